@@ -1,0 +1,101 @@
+using System;
+
+namespace Braveren.TaltaNia.AssetDb
+{
+#region Effect Db enumerations.
+	/// <summary>
+	/// The low bits give the media kind and the 0x10 to 0x80 bits give the usage; an effect may set
+	/// several of each.
+	/// </summary>
+	[Flags]
+	public enum DbEffectTypeFlags
+	{
+		Video	            = 0x00000001,
+		Audio	            = 0x00000002, 
+		UseAsSource         = 0x00000010,
+		UseAsFilter         = 0x00000020,
+		UseAsTransition     = 0x00000040,
+		UseAsQuickEffect	= 0x00000080,
+	};
+#endregion
+
+	#region Asset Db enumerations.
+
+	/// <summary>
+	/// The numeric values may be stored or passed across components, so keep existing numbers when
+	/// adding keys and append new ones at the end.
+	/// </summary>
+	public enum DbRecordSortKey
+	{
+		Unsorted		=	0,
+		DisplayGroup	=	1,
+		DisplayName		=	2,
+		Rating			=	3,
+		CreationDate	=	4,
+		ModifiedDate	=	5,
+		FileSize		=	6,
+		Tags			=	7,
+		SystemTags		=	8,
+		AssetType		=	9,
+		FileExtension	=	10,
+		Duration		=	11,
+		MissingMedia	=	12,
+		VideoCodec		=	13,
+		Album			=	14,
+		Artist			=	15,
+		Genre			=	16,
+		DateTaken		=	17,
+        FileGroup       =   18,
+        ProjectType     =   19,
+        Dimensions      =   20,
+        FramesPerSecond =   21,
+    };
+
+	 public enum DbRecordSortOrder
+	 {
+		Ascending	= 0,
+		Descending	=1,
+	 };
+
+	/// <summary>
+	/// Independent status bits; DbFileRecord sets and clears Offline itself, and the two music bits
+	/// change how its offline check works.
+	/// </summary>
+	[Flags]
+	public enum DbRecordStatusFlags
+	{
+		None						= 0x00000000,
+
+		Offline						= 0x00000001,
+		Hidden						= 0x00000002,
+		FactoryProvided				= 0x00000004,
+		ExclusivePresenter			= 0x00000008,
+		HasSceneInformation			= 0x00000010,
+		HasCorrection				= 0x00000020,
+		HasReplacement				= 0x00000040,
+		Damaged						= 0x00000080,
+		DamageCheckPending			= 0x00000100,
+		ContentLocked				= 0x00000200,
+		HasPropertyOverride			= 0x00000400,
+        NeedQuickTimePlayer         = 0x00000800,
+        TripleScoopMusic            = 0x00001000,
+        MuserkMusic                 = 0x00002000,
+        HasColor					= 0x00004000,
+	}
+
+	#endregion
+
+  /// <summary>
+  /// Builds a little-endian four-character code: the first char goes in the low byte.
+  /// </summary>
+  public class FOURCC
+  {
+    public static long mmioFOURCC(Char ch0, Char ch1, Char ch2, Char ch3)
+    {
+      // Each char is cast to byte, so only its low 8 bits are kept. Example: 'A','B','C','D' gives
+      // 0x44434241.
+      return (((byte)(ch0)) | ((byte)(ch1) << 8) | ((byte)(ch2) << 16) | ((byte)(ch3) << 24));
+    }
+    public static readonly long CINEFORM  = mmioFOURCC('D', 'H', 'F', 'C');
+  }
+}

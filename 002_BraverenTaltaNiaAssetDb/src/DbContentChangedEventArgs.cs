@@ -1,0 +1,14 @@
+using System;
+
+using Braveren.TaltaNia.Utility;
+
+
+namespace Braveren.TaltaNia.AssetDb
+{
+	/// <summary>
+	/// Carries no data; handlers learn only that something changed.
+	/// </summary>
+	public class DbContentChangedEventArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using Braveren.AppFramework;
+using Braveren.TaltaNia.Types;
+
+namespace Braveren.TaltaNia.AssetDb
+{
+    /// <summary>
+    /// Catalogue object that exposes both its database record and an image.
+    /// </summary>
+    public interface IDbObject : IImageSource
+    {
+        DbRecord Record { get; }
+    }
+}

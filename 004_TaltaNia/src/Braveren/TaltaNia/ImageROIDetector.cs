@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Braveren.TaltaNia
+{
+	//********************************************************************
+	//	ImageROIDetector - Computes regions of interest in the image
+	//********************************************************************
+	public class ImageROIDetector : ContentAnalyzer, IImageROIDetector
+	{
+		///---Construction/Destruction
+		public ImageROIDetector()
+			: base(__id, __name, __description, __contentType)
+		{
+			_roiType = ROIDetectionType.NONE;
+			_timeInterval = MTime.Zero;
+			_frameAspect = 1.0;
+			_roiList = null;
+		}
+
+		//---Deconstructors
+		protected override void Dispose(bool disposing)
+		{
+			base.Dispose(disposing);
+		}
+
+		//---Data members
+		private static ContentAnalyzerIdentifier __id = ContentAnalyzerIdentifier.IMAGE_ROI_DETECTOR;
+		private static string __name = "Image ROI Detector";
+		private static string __description =
+				"Analyzes Image to detect Region of Interest" +
+				" Face Detection & Complexity changes";
+		private static ContentType __contentType = ContentType.STILL_IMAGE;
+
+		///---Implements IImageROIDetector
+		public virtual ROIDetectionType ROIType
+		{
+			get { return _roiType; }
+		}
+
+		public virtual MTime TimeInterval
+		{
+			get { return _timeInterval; }
+			set
+			{
+				// Changing the interval or aspect invalidates results computed with the old value.
+				IsMetadataAvailable = false;
+				_timeInterval = value;
+			}
+		}
+
+		public virtual double FrameAspect
+		{
+			get { return _frameAspect; }
+			set
+			{
+				IsMetadataAvailable = false;
+				_frameAspect = value;
+			}
+		}
+
+		public override bool IsMetadataAvailable
+		{
+			// Availability means a non-empty ROI list; an empty list counts as none.
+			get { return ROIList != null && ROIList.Count > 0; }
+			protected set
+			{
+				if (!value)
+					ROIList = null;
+			}
+		}
+
+		public virtual IList<Rect> ROIList
+		{
+			get { return _roiList; }
+			set { _roiList = value; }
+		}
+
+		public override bool Analyze()
+		{
+			IsMetadataAvailable = false;
+
+			// With NONE nothing runs and the result is always false.
+			if (ROIType != ROIDetectionType.NONE)
+				base.Analyze();
+
+			return IsMetadataAvailable;
+		}
+
+		//---Data Members
+		private ROIDetectionType _roiType;
+		private MTime _timeInterval;
+		private double _frameAspect;
+		private IList<Rect> _roiList;
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+using Braveren.AppFramework;
+
+using System.Xml.Serialization;
+
+using Braveren.ElrenoServices;
+using Braveren.ElrenoServices.Debug;
+
+using Braveren.ElrenoServices.Commands.Export;
+
+namespace Braveren.ElrenoServices
+{
+	[Serializable]
+	internal class ExportInterpolationCommand : BaseExportCommand, IExportInterpolationCommand
+	{
+		/// <summary>
+		/// Stored only; nothing here reads it.
+		/// </summary>
+		private MTime _duration;
+		/// <summary>
+		/// Starts empty and this class never adds actions, so OnIsInitialized reports false unless
+		/// actions are set elsewhere.
+		/// </summary>
+		private OperatorInterpolationAction[] _actions = new OperatorInterpolationAction[0];
+
+		public override Boolean ProvidesProgress { get { return false; } }
+		public override Boolean SubCommand { get { return false; } }
+		public override Boolean ProtectDocumentVesion { get { return false; } }
+		public override String Name { get { return "\"Set Export Parameter\""; } }
+		public override String Description { get { return "\"Set Export Parameter\""; } }
+
+		public override Type GetPublicType()
+		{
+			return typeof(IExportInterpolationCommand);
+		}
+
+		public ExportInterpolationCommand() : base()
+		{
+		}
+		
+		public virtual MTime EffectDuration
+		{
+			set
+			{
+			  _duration = value;
+			}
+		}
+		public override Boolean OnIsInitialized()
+		{
+			if ( 0 == _actions.Length)
+				return (false);
+			return true;
+		}
+		
+	}
+}

@@ -1,0 +1,82 @@
+#region Using directives
+using System;
+
+using Braveren.AppFramework;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands;
+using Braveren.TaltaNia.Commands.Sequence;
+#endregion
+
+namespace Braveren.TaltaNia.Commands.Sequence
+{
+    /// <summary>
+    /// Undoable command that marks one track as the story track. It can run only once the track
+    /// index has a value.
+    /// </summary>
+    [Serializable]
+    class SequenceSetStoryTrackCommand : BaseSequenceCommand, ISequenceSetStoryTrackCommand 
+	{
+        UInt32? _trackIndex;
+		#region BaseCommand overrides
+        
+        public override bool ProvidesProgress
+        {
+            get { return false; }
+        }
+
+        public override bool SubCommand
+        {
+            get { return false; }
+        }
+
+        public override bool ProtectDocumentVesion
+        {
+            get { return false; }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return "\"Set the story track\"";
+            }
+        }
+
+        public override string Description
+        {
+            get
+            {
+                return "\"Set the story track\"";
+            }
+        }
+
+        public override System.Type GetPublicType()
+        {
+            return typeof(Braveren.TaltaNia.Commands.Sequence.ISequenceSetStoryTrackCommand);
+        }
+        #endregion
+
+        public SequenceSetStoryTrackCommand() 
+        {
+        }
+
+
+		#region BaseCommand overrides
+
+		/// <summary>
+		/// Running depends only on whether the track index is set.
+		/// </summary>
+		public override unsafe bool OnCanDoEditSequence( SequenceHandle* iSequence )
+		{
+			return IsInitialized;
+		}
+
+		public override bool OnIsInitialized() 
+		{
+			// Null means no track was chosen. Index 0 still counts as set.
+			return _trackIndex != null;
+		}
+		#endregion
+
+    }
+}

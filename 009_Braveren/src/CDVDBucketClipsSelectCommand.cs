@@ -1,0 +1,50 @@
+using System;
+using System.Windows;
+using Braveren.AppFramework;
+using Braveren.AppFramework.Attributes;
+using Braveren.AppFramework.WinToolsExtensions;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands.Sequence.Library;
+using Braveren.TaltaNia.V4;
+using DebugUtil;
+using Braveren.TaltaNia.ExceptionTypes;
+
+
+/// <summary>
+/// Selects clips; no parameter beyond the bucket id is required.
+/// </summary>
+[Serializable]
+internal class CDVDBucketClipsSelectCommand : CBaseDVDBucketCommand, IDVDBucketClipsSelectCommand
+{
+	#region member variables
+	#endregion
+
+	#region Overrides
+	public override Boolean ProvidesProgress { get { return false; } }
+	public override Boolean SubCommand { get { return false; } }
+	public override Boolean ProtectDocumentVesion { get { return false; } }
+	#endregion
+
+	#region BaseCommand Members
+	public override string Name { get { return "\"Select Clips\""; } }
+	public override string Description { get { return "\"Select Clips\""; } }
+	#endregion
+
+	#region RemoteObjectBase
+	public override Type GetPublicType() { return typeof(IDVDBucketClipsSelectCommand); }
+	#endregion
+
+	#region constructors
+	public CDVDBucketClipsSelectCommand() : base()
+	{
+	}
+	#endregion
+
+	#region Implemented Methods
+	public override bool OnIsInitialized()
+	{
+		return base.OnIsInitialized();
+	}
+
+	#endregion
+}

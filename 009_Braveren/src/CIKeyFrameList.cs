@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Braveren.TaltaNia;
+
+internal class CIKeyFrameList : CListBase<IKeyFrame>, IKeyFrameList, IDisposable
+{
+    private readonly NativeKeyFrameList _KeyFrameList;
+
+    public override int Find(IKeyFrame item)
+    {
+        // Always reports the item as not found.
+        return -1;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        if (!A_0)
+        {
+            return;
+        }
+
+        // The native list is released only on explicit disposal, never from a finalizer.
+        _KeyFrameList.Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(A_0: true);
+        GC.SuppressFinalize(this);
+    }
+}

@@ -1,0 +1,29 @@
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Braveren.TaltaNia;
+
+internal class CIPannerKeyFrameList : CIKeyFrameList, IPannerKeyFrameList
+{
+    private readonly NativePannerKeyFrameList _PannerKeyFrameList;
+
+    [HandleProcessCorruptedStateExceptions]
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        if (!A_0)
+        {
+            base.Dispose(A_0: false);
+            return;
+        }
+
+        try
+        {
+            // The base is disposed first, and the panner list is released in finally even if that
+            // throws.
+            base.Dispose(A_0: true);
+        }
+        finally
+        {
+            _PannerKeyFrameList.Dispose();
+        }
+    }
+}

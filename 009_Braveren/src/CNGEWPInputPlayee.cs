@@ -1,0 +1,54 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.IO;
+using Braveren.TaltaNia.Commands.CreateNewMediaType;
+using Braveren.AppFramework;
+using Braveren.Common;
+using LorveTro;
+
+internal class CNGEWPInputPlayee : CNGSequencePlayee
+{
+
+	/// <summary>
+	/// Closes the document only when the id is valid, then always resets it, so a second call does
+	/// nothing.
+	/// </summary>
+	private void ReleaseDocument()
+	{
+		if (!_id.IsInvalid())
+		{
+			DocumentManager.Instance().CloseDocument(_id.DocId);
+		}
+		_id = NGID.InvalidId;
+	}
+
+	/// <summary>
+	/// Lets the dispose path observe corrupted-state exceptions from the native close, so the base
+	/// dispose in finally still runs.
+	/// </summary>
+	[HandleProcessCorruptedStateExceptions]
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			try
+			{
+				//Close EWP doc
+				ReleaseDocument();
+
+
+			}
+			finally
+			{
+				base.Dispose(true);
+			}
+		}
+		else
+		{
+			base.Dispose(false);
+		}
+
+
+	}
+}

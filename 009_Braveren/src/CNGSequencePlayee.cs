@@ -1,0 +1,100 @@
+using System.Runtime.InteropServices;
+using Braveren.TaltaNia;
+
+internal class CNGSequencePlayee : CNGNativeRangePlayee, ISequencePlayee
+{
+    /// <summary> _closeDocument </summary>
+    protected bool _closeDocument;
+
+    /// <summary> _isMask3DPreview </summary>
+    protected bool _isMask3DPreview = false;
+
+
+    /// <summary> CNGSequencePlayee </summary>
+    protected CNGSequencePlayee() : base(NGID.InvalidId) { }
+
+
+    /// <summary> CNGSequencePlayee </summary>
+    public CNGSequencePlayee(NGID clipId) : base(clipId)
+    {
+        var completed = false; try
+        {
+            _closeDocument = false;
+            completed = true;
+        }
+        finally
+        {
+            if (!completed)
+            {
+                base.Dispose(true);
+            }
+        }
+    }
+
+
+    /// <summary> UnbindNGID </summary>
+    private void UnbindNGID()
+    {
+        if ((_id != null) && _id.IsInvalid() && _closeDocument)
+        {
+            DocumentManager.Instance().CloseDocument(_id.DocId);
+        }
+        // Once reset, DisplaySequence returns null.
+        _id = NGID.InvalidId;
+    }
+
+    /// <summary> DisplaySequence </summary>
+    virtual public ISequence DisplaySequence
+    {
+        get
+        {
+            if ((_id != null) && !_id.IsInvalid())
+            {
+                // Any missing step (document or root object) yields null instead of throwing.
+                IDocument pDoc = DocumentManager.Instance().IDocumentManager_GetDocument(_id);
+                if (pDoc == null)
+                {
+                    return null;
+                }
+                IObjectSnapshot snapRoot = pDoc.GetObject(pDoc.RootObjectId);
+                if (snapRoot == null)
+                {
+                    return null;
+                }
+                return snapRoot.As<ISequence>();
+            }
+            return null;
+        }
+    }
+
+    /// <summary> OnUpdateClipInOut </summary>
+    protected override bool OnUpdateClipInOut()
+    {
+        // A sequence always spans 0 to plus infinity, so DefaultViewEnd becomes 0 plus the default
+        // duration.
+        _start = new MTime(0.0);
+        _end = MTime.PInfinity;
+        return true;
+    }
+
+    /// <summary> Dispose </summary>
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (disposing)
+        {
+            try
+            {
+                // The id is unbound before base disposal. The base still runs if unbinding throws.
+                UnbindNGID();
+            }
+            finally
+            {
+                base.Dispose(true);
+            }
+        }
+        else
+        {
+            base.Dispose(false);
+        }
+    }
+}

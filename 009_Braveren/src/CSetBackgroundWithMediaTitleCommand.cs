@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using vfcomclasses20;
+using Braveren.TaltaNia;
+
+[Serializable]
+internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, ISetBackgroundWithMediaTitleCommand
+{
+    protected string _MediaPath;
+    protected int? _PixelWidth;
+    protected int? _PixelHeight;
+    /// <summary>
+    /// Opacity is optional here. It is stored when set but is not part of the readiness check.
+    /// </summary>
+    protected double? _Opacity;
+    /// <summary>
+    /// Readiness needs at least one entry in this list as well as the path and both pixel sizes.
+    /// </summary>
+    private List<object> _insertInfos;
+
+    public override bool ProvidesProgress
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return ((bool)false);
+        }
+    }
+    public override bool SubCommand
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return ((bool)false);
+        }
+    }
+    public override bool ProtectDocumentVesion
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return ((bool)false);
+        }
+    }
+
+    public override string Name
+    {
+        get
+        {
+            return ((string)"\"Set Background With Media\"");
+        }
+    }
+    public override string Description
+    {
+        get
+        {
+            return ((string)"\"Set Background With Media\"");
+        }
+    }
+
+    public override Type GetPublicType()
+    {
+        return (typeof(ISetBackgroundWithMediaTitleCommand));
+    }
+    /// <summary>
+    /// Every setter-backed field starts unset, so width and height of 0 still count as set once
+    /// assigned.
+    /// </summary>
+    public CSetBackgroundWithMediaTitleCommand() : base()
+    {
+        this._MediaPath = null;
+        this._PixelWidth = null;
+        this._PixelHeight = null;
+        this._Opacity = null;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool OnCanDoEditTitle(ColorPair* iTitle)
+    {
+        return OnDoEditTitle(iTitle);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override bool OnIsInitialized()
+    {
+        bool ret;
+        if (this._MediaPath != null && this._PixelWidth != null && this._PixelHeight != null && 0 < this._insertInfos.Count) { ret = true; } else { ret = false; }
+        return ret;
+    }
+
+    public virtual string MediaPath
+    {
+        set
+        {
+            string value2 = value;
+            this._MediaPath = value2;
+        }
+    }
+    /// <summary>
+    /// Stored as given. No range check is made, so 0 or negative values still count as set.
+    /// </summary>
+    public virtual int PixelWidth
+    {
+        set
+        {
+            int value2 = value;
+            this._PixelWidth = value2;
+        }
+    }
+    public virtual int PixelHeight
+    {
+        set
+        {
+            int value2 = value;
+            this._PixelHeight = value2;
+        }
+    }
+    public virtual double Opacity
+    {
+        set
+        {
+            double value2 = value;
+            this._Opacity = value2;
+        }
+    }
+}

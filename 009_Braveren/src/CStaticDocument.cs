@@ -1,0 +1,17 @@
+using Document;
+using System.Windows.Forms;
+using Microsoft.Win32.SafeHandles;
+using CPStream;
+
+
+/// <summary>
+/// Document type that adds nothing to CDocument; it only forwards the handle to the base
+/// constructor.
+/// </summary>
+public class CStaticDocument : CDocument
+{
+    public CStaticDocument(ObjectHandle wcpDoc)
+        : base(wcpDoc)
+    {
+    }
+}

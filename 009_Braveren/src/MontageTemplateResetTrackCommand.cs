@@ -1,0 +1,71 @@
+using System;
+using System.Runtime.InteropServices;
+using Braveren.AppFramework;
+using Braveren.DataServices;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands.Sequence;
+using Braveren.VideoFramework;
+using Braveren.VideoFramework.Core;
+using Braveren.VideoFramework.Core.Operators;
+
+[Serializable]
+internal class MontageTemplateResetTrackCommand : BaseSplitGraphCommand, IMontageTemplateResetTrackCommand
+{
+    private uint _uTrackIndex;
+
+    public override bool ProvidesProgress
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return false;
+        }
+    }
+
+    public override bool SubCommand
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return false;
+        }
+    }
+
+    public override bool ProtectDocumentVesion
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            return false;
+        }
+    }
+
+    public override string Name
+    {
+        get
+        {
+            return "\"\"";
+        }
+    }
+
+    public override string Description
+    {
+        get
+        {
+            return "\"\"";
+        }
+    }
+
+    public override Type GetPublicType()
+    {
+        return typeof(IMontageTemplateResetTrackCommand);
+    }
+
+    public virtual uint TrackIndex
+    {
+        set
+        {
+            _uTrackIndex = value;
+        }
+    }
+}

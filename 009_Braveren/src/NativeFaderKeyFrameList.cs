@@ -1,0 +1,42 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using vfcore;
+
+public partial class NativeFaderKeyFrameList : CDisposableInstance, IDisposable
+{
+    private unsafe MenuBinding* _t;
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        // Releases the native object regardless of the disposing flag.
+        ReleaseNative();
+    }
+
+    public void Dispose()
+    {
+        Dispose(A_0: true);
+        GC.SuppressFinalize(this);
+    }
+
+    /// <summary>
+    /// Gives C++/CLI member-selection access to the native pointer held by the given list.
+    /// </summary>
+    [SpecialName]
+    public static unsafe MenuBinding* op_MemberSelection(NativeFaderKeyFrameList Other)
+    {
+        return Other._t;
+    }
+
+    public unsafe MenuBinding* GetHandle()
+    {
+        return _t;
+    }
+
+    protected unsafe MenuBinding* GetProtectedHandle()
+    {
+        return _t;
+    }
+}

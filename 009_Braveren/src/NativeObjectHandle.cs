@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using vfcore;
+
+public partial class NativeObjectHandle : CDisposableInstance, IDisposable
+{
+    private unsafe ThreadSlot* _t;
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        // Both explicit disposal and the finalizer path release the native object.
+        ReleaseNative();
+    }
+
+    public void Dispose()
+    {
+        Dispose(A_0: true);
+        GC.SuppressFinalize(this);
+    }
+}

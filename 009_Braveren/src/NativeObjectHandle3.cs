@@ -1,0 +1,62 @@
+using System;
+using System.Runtime.ExceptionServices;
+using vfcore;
+
+public unsafe partial class NativeObjectHandle3 : CDisposableInstance, IDisposable
+{
+    /// <summary>
+    /// Native pointer that this handle releases on dispose.
+    /// </summary>
+    private MaterialRef* _t;
+
+    private void Destroy()
+    {
+        ReleaseNative();
+    }
+
+    public unsafe MaterialRef* GetNativePointer()
+    {
+        return _t;
+    }
+
+    protected unsafe MaterialRef* GetNativePointerInternal()
+    {
+        return _t;
+    }
+
+    /// <summary>
+    /// Releases the native object whatever the value of disposing.
+    /// </summary>
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose(bool disposing)
+    {
+        ReleaseNative();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        System.GC.SuppressFinalize(this);
+    }
+
+    /// <summary>
+    /// Returns the raw pointer without a validity check.
+    /// </summary>
+    public static unsafe MaterialRef* op_MemberSelection(NativeObjectHandle3 Other)
+    {
+        return Other._t;
+    }
+
+    /// <summary>
+    /// True only for a non-null pointer that the native module still reports as valid.
+    /// </summary>
+    public static unsafe implicit operator bool(NativeObjectHandle3 Other)
+    {
+        MaterialRef* PW = Other._t;
+        if (PW != null && NativeModule.IsValidObject((CPRTObject*)PW))
+        {
+            return true;
+        }
+        return false;
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using vfcore;
+
+public unsafe partial class NgSourceWrapper : IRTObjectWrapper, IDisposable
+{
+    /// <summary>
+    /// Readonly handle that owns the native interface.
+    /// </summary>
+    protected readonly NgSourceHandle _pInterface;
+
+    protected int _threadId;
+
+    public virtual unsafe void SetObject(ChannelHandle* pObj)
+    {
+        _SetObject(pObj);
+    }
+
+    /// <summary>
+    /// Traces the change when logging is active, then rebinds to pObj.
+    /// </summary>
+    public virtual unsafe void ObjectChanged(ChannelHandle* pObj, eObjectChangeType ctype, List<object> customChangeInfos)
+    {
+        // Logging work is skipped completely when this debug level is off.
+        if (Braveren.AppFramework.ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
+        {
+            object[] obj = new object[2];
+            CRTObject* PW = NativeModule.ToRTObject((CPRTObject*)pObj);
+            obj[0] = NativeModule.GetClassName(PW);
+            obj[1] = (int)ctype;
+            Braveren.AppFramework.DebugLog.Traceln(341u, 14u, "  " + ("rtiBase<class INGSource>::ObjectChanged" + "Class: {0}, ChangeType: {1}"), obj);
+        }
+        _SetObject(pObj);
+        // Keeps this wrapper alive until the rebind has finished.
+        System.GC.KeepAlive(this);
+    }
+
+    public void EmptyHook()
+    {
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        // The handle is disposed only when disposing is true.
+        if (disposing)
+        {
+            _pInterface.Dispose();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(disposing: true);
+        System.GC.SuppressFinalize(this);
+    }
+
+    /// <summary>
+    /// The one-byte bool marshalling matches native callers.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool IsValid()
+    {
+        // Uses the handle's implicit bool check.
+        return _pInterface;
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+internal class WNativeObjectTest : IDisposable
+{
+    private readonly NativeUnmanagedHandle _UM;
+
+    private unsafe void Test()
+    {
+        // The returned pointer is discarded.
+        _UM.Obj();
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        if (!A_0)
+        {
+            return;
+        }
+
+        // The unmanaged handle is released only on explicit disposal.
+        _UM.Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(A_0: true);
+        GC.SuppressFinalize(this);
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using Braveren.AppFramework;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.Editing.BasePlugin;
+using System.Collections.Generic;
+using NGERTFx2Wrapper;
+using vfcore;
+
+	#region -- class rtiBase<class vfngdvd::IDVDMenu> --
+
+	public unsafe partial class DVDMenuHandle : CDisposableInstance, IDisposable
+	{
+		/// <summary>
+		/// Owned native pointer, released through ReleaseNative whether the handle is disposed or
+		/// finalized.
+		/// </summary>
+		private EventBinding* _t;
+
+		public EventBinding* GetNative()
+		{
+			return _t;
+		}
+
+		protected EventBinding* GetNativeForDerived()
+		{
+			return _t;
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			ReleaseNative();
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>
+		/// Returns the raw pointer without checking it; a dead object still gives a non-null value
+		/// here.
+		/// </summary>
+		public static EventBinding* op_MemberSelection(DVDMenuHandle other)
+		{
+			return other._t;
+		}
+
+		/// <summary>
+		/// True only if the pointer is non-null and the engine reports the object alive.
+		/// </summary>
+		public static implicit operator bool(DVDMenuHandle other)
+		{
+			EventBinding* native = other._t;
+			return native != null && NativeMethods.IsAlive((CPRTObject*)native);
+		}
+	}
+
+	public unsafe partial class RtiDVDMenuBase : IRTObjectWrapper, IDisposable
+	{
+		protected readonly DVDMenuHandle _pInterface;
+		protected int _threadId;
+
+		public virtual void SetObject(ChannelHandle* pObj)
+		{
+			_SetObject(pObj);
+		}
+
+		/// <summary>
+		/// Traces the change only when debug level 341/14 is active, then rebinds to the notified
+		/// object.
+		/// </summary>
+		public virtual void ObjectChanged(ChannelHandle* pObj, eObjectChangeType ctype, List<object> customChangeInfos)
+		{
+			if (ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
+			{
+				CRTObject* rtObject = NativeMethods.GetRTObject((CPRTObject*)pObj);
+				object[] args = new object[] { NativeMethods.GetClassName(rtObject), (int)ctype };
+				DebugLog.Traceln(341u, 14u, "  " + "rtiBase<class vfngdvd::IDVDMenu>::ObjectChanged" + "Class: {0}, ChangeType: {1}", args);
+			}
+			_SetObject(pObj);
+			// Keeps this wrapper reachable until the rebind has finished.
+			GC.KeepAlive(this);
+		}
+
+		/// <summary>
+		/// Releases the handle only on the explicit Dispose path.
+		/// </summary>
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				((IDisposable)_pInterface).Dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		public bool IsValid()
+		{
+			return _pInterface;
+		}
+	}
+
+	public unsafe  class rtiDVDMenu : RtiDVDMenuBase
+	{
+                public rtiDVDMenu(ChannelHandle* pObj) : base(pObj)
+		{
+		}
+        
+        public rtiDVDMenu()
+        {
+        }
+
+
+	}
+	
+	
+	#endregion -- class rtiBase<class vfngdvd::IDVDMenu> --

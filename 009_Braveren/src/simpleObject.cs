@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty object for tests.
+/// </summary>
+public class simpleObject
+{
+}

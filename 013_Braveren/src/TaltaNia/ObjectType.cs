@@ -1,0 +1,22 @@
+namespace Braveren.TaltaNia
+{
+	/// <summary>
+	/// Values are implicit, so NGObject is 0 and each later member counts up; inserting one
+	/// renumbers the rest.
+	/// </summary>
+	public enum ObjectType
+	{
+		NGObject,
+		AV_Clip,
+		Video_Clip,
+		Audio_Clip,
+		Still,
+		Filter,
+		Transition,
+		Sequence,
+		DVD,
+		Title,
+		Montage,
+		Soundstage,
+	}
+}

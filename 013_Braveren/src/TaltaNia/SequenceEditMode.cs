@@ -1,0 +1,20 @@
+namespace Braveren.TaltaNia
+{
+	/// <summary>
+	/// Each _Trim member sits three places after its base mode, for example Smart 2 and Smart_Trim
+	/// 6.
+	/// </summary>
+	public enum SequenceEditMode
+	{
+		None, //  0
+		Alternate, // 1
+		Smart, //2
+		Overwrite, //3
+		Ripple, //4
+		Replace, //5
+		Smart_Trim, //6
+		Alternate_Trim, //7
+		Overwrite_Trim, //8
+		Ripple_Trim, //9
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Braveren.TaltaNia
+{
+  /// <summary>
+  /// Combinable flags; None, 0, requests a plain thumbnail with no option set.
+  /// </summary>
+  [Flags]
+  public enum ThumbnailRequestOptions
+  {
+    None = 0,
+    Asynchronous = 1 << 0,
+    NoCaching = 1 << 1,
+    NoMemCaching = 1 << 2,
+    HighPriority = 1 << 3,
+    GetCachedOnly = 1 << 4,
+    TransientFile = 1 << 5,
+    TransientFileOnly = 1 << 6
+  }
+}

@@ -1,0 +1,14 @@
+namespace Braveren.TaltaNia
+{
+	/// <summary>
+	/// Normal is 0, the default tool for an unset field.
+	/// </summary>
+	public enum TimelineEditTools
+	{
+		Normal,
+		Slip,
+		Slide,
+		Rolling,
+		Stretch
+	}
+}

@@ -1,0 +1,16 @@
+namespace Braveren.TaltaNia
+{
+	/// <summary>
+	/// Tells which typed value a titler entry holds; String is 0.
+	/// </summary>
+	public enum TitlerValueType
+	{
+		String,
+		Double,
+		Int64,
+		Bool,
+		Color,
+		IMGSource,
+		GradientBrush,
+	}
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using Braveren.AppFramework;
+using Braveren.AppFramework.WPF;
+
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// ResetInlay replaces the element shown in the native video area.
+    /// </summary>
+    public interface IBasePlayerView : IView, INotifyPropertyChanged
+    {
+        IView OverlayControlView { set; }
+        void ResetInlay(UIElement element);
+    }
+}

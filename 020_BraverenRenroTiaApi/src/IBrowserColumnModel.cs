@@ -1,0 +1,74 @@
+using Braveren.AppFramework.WPF;
+using Braveren.TaltaNia.AssetDb;
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Braveren.RenroTia.Api
+{
+    public enum BrowserSortKey
+    {
+        None,
+        Keywords,
+        Modified,
+        Created,
+        Tags,
+    }
+
+    /// <summary>
+    /// Maps a browser sort key onto a database view sort key; Forward gives the direction used for
+    /// that database key.
+    /// </summary>
+    public class SortKeyMapping
+    {
+        public BrowserSortKey SortKey { get; set; }
+
+        public DbViewSortKeyId Key { get; set; }
+
+        public bool Forward { get; set; }
+
+        public SortKeyMapping(BrowserSortKey sortKey, DbViewSortKeyId key, bool forward)
+        {
+            SortKey = sortKey;
+            Key = key;
+            Forward = forward;
+        }
+    }
+
+    /// <summary>
+    /// IsDirty together with MarkClean lets callers persist column width, visibility and sort state
+    /// only after a change.
+    /// </summary>
+    public interface IBrowserColumnModel : IModel, INotifyPropertyChanged
+    {
+        String ColumnName { get; }
+
+        String ColumnLabel { get; }
+
+        Boolean IsOptional { get; }
+
+        Boolean IsVisible { get; set; }
+
+        Double ColumnWidth { get; set; }
+
+        Double DefaultColumnWidth { get; }
+
+        BrowserSortKey SortKey { get; }
+
+        ListSortDirection SortOrder { get; set; }
+
+        Boolean IsSorting { get; set; }
+
+        /// <summary>
+        /// Returns the value this column shows for one database record; the type of the object
+        /// depends on the column.
+        /// </summary>
+        object GetFieldContent(DbRecord record);
+
+        bool IsDirty { get; }
+
+        void MarkClean();
+    }
+
+}

@@ -1,0 +1,16 @@
+namespace Braveren.RenroTia.Api.Import
+{
+    /// <summary>
+    /// NotExistent is zero and marks that no mode is set.
+    /// </summary>
+    public enum ImportMode
+    {
+        NotExistent,
+        AnalogCapture,
+        DVHDVCapture,
+        Import,
+        DVDBD,
+        DigitalCamera,
+        StopMotion
+    }
+}

@@ -1,0 +1,7 @@
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// Raised once an inlay has finished loading.
+    /// </summary>
+    public delegate void InlayLoadedHandler();
+}

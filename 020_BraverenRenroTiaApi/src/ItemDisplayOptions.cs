@@ -1,0 +1,36 @@
+namespace Braveren.RenroTia.Api
+{
+    using System;
+
+
+    /// <summary>
+    /// Defines item display options of a media library view.
+    /// </summary>
+    [Flags]
+    public enum ItemDisplayOptions
+    {
+        /// <summary>
+        /// Flag values; combine them with OR.
+        /// </summary>
+        None = 0x00,
+
+        /// <summary>
+        /// Leaves out items whose media is offline.
+        /// </summary>
+        HideOffline = 0x01,
+
+        /// <summary>
+        /// Show the caption of a media item.
+        /// </summary>
+        Caption =  0x02,
+
+        /// <summary>
+        /// Show the file name of a media item.
+        /// </summary>
+        Filename = 0x04,
+        /// <summary>
+        /// 0x80 stands apart from the low display bits.
+        /// </summary>
+        Plain = 0x80,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// Asks listeners to synchronize the last keyframe.
+    /// </summary>
+    public delegate void PAZSynchronizeLastkeyframeEventHandler();
+}

@@ -1,0 +1,26 @@
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// Explicit values keep stored numbers stable; add new modes after 14.
+    /// </summary>
+    public enum PlayerBarViewModes
+    {
+        None = 0,
+        Source = 1,
+        Timeline = 2,
+        Menu = 3,
+
+        Panorama = 4,
+        PanoramaView = 5,
+        PanoPreview = 6,
+        PAZ = 7,
+        PAZView = 8,
+        SeamlessView = 9,
+        ColorGrade = 10,
+        FishEyeEdit = 11,
+        MaskPreview = 12,
+        MaskAssetPreview = 13,
+
+        PathPreview = 14,
+    }
+}

@@ -1,0 +1,23 @@
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// Filter modes for query.
+    /// </summary>
+     public enum TagFilterMode
+    {
+         /// <summary>
+         /// Filter for assets tagged with at least one keyword .
+         /// </summary>
+        Any,
+
+        /// <summary>
+        /// Filter for assets tagged with all selected keywords.
+        /// </summary>
+        All,
+
+        /// <summary>
+        /// Filter for assets that are not tagges with the selected keywords.
+        /// </summary>
+        NotAny,
+    }
+}

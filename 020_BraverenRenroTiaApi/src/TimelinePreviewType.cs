@@ -1,0 +1,12 @@
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// Explicit values keep stored numbers stable.
+    /// </summary>
+    public enum TimelinePreviewType
+    {
+        Timeline = 0,
+        Title = 1,
+        ImgCrop = 2,
+    }
+}

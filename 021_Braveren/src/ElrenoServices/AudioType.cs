@@ -1,0 +1,13 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// None means there is no audio.
+	/// </summary>
+	public enum AudioType
+	{
+		None,
+		Mono,
+		Stereo,
+		Surround5_1
+	};
+}

@@ -1,0 +1,10 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Says what to do with a control when a condition applies.
+    /// </summary>
+    public enum ConditionAction
+    {
+        None, Hide,Disable
+    }
+}

@@ -1,0 +1,10 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// This is the kind of media content.
+	/// </summary>
+	public enum ContentType
+	{
+		Video, Audio, Image
+	}
+}

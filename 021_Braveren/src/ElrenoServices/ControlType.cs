@@ -1,0 +1,24 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// Controller control enumerated type
+	/// </summary>
+	public enum ControlType
+	{
+		/// <summary>
+		/// Unknown is the default value, 0.
+		/// </summary>
+		Unknown,
+		Numeric,
+		Boolean,
+		EnumList,
+		EnumDropDown,
+		Color,
+		String,
+		Font,
+		Input,
+		Binary,
+		SubProp,
+        MaskColor,
+	};
+}

@@ -1,0 +1,18 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// These are the ways the text cursor can move.
+	/// </summary>
+	public enum CursorMoveTypes
+	{
+		LeftWord,
+		LeftLetter,
+		RightWord,
+		RightLetter,
+		UpLine,
+		DownLine,
+		MousePosition,
+		StartLayer,
+		EndLayer
+	};
+}

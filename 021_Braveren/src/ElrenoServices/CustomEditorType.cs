@@ -1,0 +1,12 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Modal is used for the effect editor and Modeless for custom creation.
+    /// </summary>
+    public enum CustomEditorType
+    {
+        None,
+        Modal,      //Effect Editor
+        Modeless    //Custom Creation
+    }
+}

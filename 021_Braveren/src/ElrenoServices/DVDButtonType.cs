@@ -1,0 +1,19 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	///  The behaviour of an object type
+	/// </summary>
+	public enum DVDButtonType 
+	{
+		/// <summary>
+		/// None is the default value, 0.
+		/// </summary>
+		None,
+		Normal,							
+		Thumbnail,						
+		Previous,
+		Next,
+		Root
+	};
+
+}

@@ -1,0 +1,10 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// This is the kind of detail to process.
+	/// </summary>
+	public enum DetailTypes
+	{
+		Face, Edge, Shadow,
+	};
+}

@@ -1,0 +1,12 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// This is the scope used when estimating disc space.
+    /// </summary>
+    public enum DiscSpaceEstimationType 
+    {
+        ExportFiles,
+        RenderFiles,
+        TargetMedia
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Tells handlers which kind of error is being displayed.
+    /// </summary>
+    public enum DisplayErrorType
+    {
+        None,
+        Unknown,
+        Exception,
+        Smart_PluginLoadingFailed,
+        Smart_PluginInitializationFailed,
+    }
+
+}

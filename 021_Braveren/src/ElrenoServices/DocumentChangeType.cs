@@ -1,0 +1,47 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Describes the type of document change.
+    /// </summary>
+    public enum DocumentChangeType
+    {
+        /// <summary>
+        /// A virgin document event type -- not used!
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// One of more objects have been changed.
+        /// </summary>
+        Modified,
+
+        /// <summary>
+        /// The overall document was closed
+        /// </summary>
+        Close,
+
+        /// <summary>
+        /// Project level metadata has been changed
+        /// </summary>
+        Metadata,
+
+        /// <summary>
+        /// estimated video modified event from Track::RazorCut
+        /// </summary>
+        Modifed_Simulate = 4,
+
+        /// <summary>
+        /// Values 7 and above are numbered explicitly, and value 7 is skipped. Keep these numbers
+        /// fixed, because they may be exchanged as integers.
+        /// </summary>
+        Simulate_Start = 5,
+
+        Simulate_End = 6,
+
+        UndoRedo = 8,
+
+        Failed = 9,
+
+        Subcommand = 10
+    };
+}

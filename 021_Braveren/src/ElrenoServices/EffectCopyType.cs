@@ -1,0 +1,17 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// The effectCopyType use in Function::CopyEffect().
+    /// </summary>
+    public enum EffectCopyType
+    {
+        /// <summary>
+        /// CopyNone is the default value, 0.
+        /// </summary>
+        CopyNone,
+        CopyAll,
+        CopyProperty,
+        CopyEffect
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// Keep is the default value, 0.
+	/// </summary>
+	public enum FormatterAlphaModes
+	{
+		Keep,
+		Generate,
+		Remove,
+	};
+}

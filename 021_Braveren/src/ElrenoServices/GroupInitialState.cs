@@ -1,0 +1,7 @@
+namespace Braveren.ElrenoServices
+{
+	/// <summary>
+	/// Expanded is the default value, 0.
+	/// </summary>
+	public enum GroupInitialState { Expanded, Collapsed };
+}

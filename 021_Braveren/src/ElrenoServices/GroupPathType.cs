@@ -1,0 +1,10 @@
+using System;
+
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// This is the path type for a keyframe. The keyframe default is none.
+    /// </summary>
+    [Serializable]
+	public enum	GroupPathType { none, linear, bezier};
+}

@@ -1,0 +1,12 @@
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// None means the option was not set.
+    /// </summary>
+    public enum HardwareAccelerationOption
+    {
+        None,
+        On,
+        Off
+    };
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Describes a block of audio samples and the mark-in and mark-out range that block covers.
+    /// </summary>
+    public class Wavform
+    {
+        public int FirstSample;
+        public int SampleCount;
+        public int SamplesPerSec;
+        public byte BitsPerSample;
+        public byte Channels;
+        public MTime tMarkIn;
+        public MTime tMarkOut;
+    }
+
+    /// <summary>
+    /// The first index is the channel and the second is the sample.
+    /// </summary>
+    public class AudioDuckingWavSample
+    {
+        // Accessor for sample data
+        // [channel(0..Wavform.Channels - 1)][SampleIndex]
+        public Byte[][] m_pSamples;
+    }
+}

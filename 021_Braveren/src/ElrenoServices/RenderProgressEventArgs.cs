@@ -1,0 +1,16 @@
+using System;
+
+namespace Braveren.ElrenoServices
+{
+    /// <summary>
+    /// Helps maintain the current state of the rendering processing..
+    /// </summary>
+    public abstract class RenderProgressEventArgs : EventArgs
+    {
+        public abstract double Progress { get; }
+
+        public abstract double ProgressMax { get; }
+
+        public abstract bool Active { get; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// Render mode of a DVD player.
+    /// </summary>
+    public enum IMGMode : int
+    {
+        /// <summary>
+        /// Normal playback mode; Edit, Author and Motion3D select the other player render modes.
+        /// </summary>
+        Normal = 0,
+        Edit = 1,
+        Author = 2,
+        Motion3D = 3,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// None is last, so Layer is the default value, not None.
+    /// </summary>
+    public enum Motion3DSelectType : int
+    {
+        Layer,
+        Line,
+        Word,
+        Letter,
+        None
+    }
+}

@@ -1,0 +1,31 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// Values below Handle_None describe hover over objects; Handle_ values are transform handles.
+    /// </summary>
+    public enum MouseFeedbackTypes : int
+    {
+        None,
+        Object,
+        Multiple,
+
+        Handle_None,
+        Handle_Move,
+        Handle_Rotate,
+        /// <summary>
+        /// Suffixes name a handle position: L, C or R horizontally, then B, C or T vertically.
+        /// </summary>
+        Handle_ScaleLB,
+        Handle_ScaleCB,
+        Handle_ScaleRB,
+        Handle_ScaleRC,
+        Handle_ScaleRT,
+        Handle_ScaleCT,
+        Handle_ScaleLT,
+        Handle_ScaleLC,
+        Handle_ScaleCC,
+        Handle_MovePivot,
+        Handle_Shear,
+        Input
+    }
+}

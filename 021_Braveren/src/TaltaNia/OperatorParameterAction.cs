@@ -1,0 +1,25 @@
+namespace Braveren.TaltaNia
+{
+    using System;
+
+    /// <summary>
+    /// Parameter-wide actions, as distinct from the single-keyframe actions in
+    /// OperatorInterpolationActionType.
+    /// </summary>
+    [Serializable]
+    public enum OperatorParameterAction
+    {
+        none = 0,
+        ResetToDefault = 1,
+        Smooth,
+        Activate,
+        Deactivate,
+        EnableKeyframes,
+        DisableKeyframes,
+        EnableEaseInOut,
+        DisableEaseInOut,
+        SetLockTime,
+        SetCurTime,
+        ResetLockTime
+    }
+}

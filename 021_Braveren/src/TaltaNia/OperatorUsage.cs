@@ -1,0 +1,15 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// Role in which an operator is used.
+    /// </summary>
+    public enum OperatorUsage
+    {
+        Source,
+        Filter,
+        Transition,
+        Transformer,
+        Preset,
+        Formatter
+    }
+}

@@ -1,0 +1,16 @@
+namespace Braveren.TaltaNia
+{
+    using System;
+
+    /// <summary>
+    /// Value kinds for titler parameters, unlike ParameterType.
+    /// </summary>
+    public enum ParameterTypes
+    {
+        Double,
+        SolidColorBrush,
+        LinearGradientBrush,
+        Image,
+        Video
+    }
+}

@@ -1,0 +1,12 @@
+namespace Braveren.TaltaNia
+{
+    public enum PlayeeBoundaryMode
+    {
+        /// <summary>
+        /// Decides whether playback stops at the clip's in and out points.
+        /// </summary>
+        None,
+        Auto,
+        IgnoreClipInOut
+    }
+}

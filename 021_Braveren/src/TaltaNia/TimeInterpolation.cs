@@ -1,0 +1,21 @@
+using System;
+
+namespace Braveren.TaltaNia
+{
+    [Serializable]
+    public enum TimeInterpolation
+    {
+        linear,
+        EaseInOutAtKey,
+        EaseInOutAtAnchors,
+        /// <summary>
+        /// EaseIn and later members are powers of two; the first three stay sequential at 0, 1 and
+        /// 2.
+        /// </summary>
+        EaseIn = 4,
+        EaseOut = 8,
+        AnchorEaseIn = 16,
+        AnchorEaseOut = 32,
+        AnchorEaseInOut = 64
+    }
+}

@@ -1,0 +1,11 @@
+namespace Braveren.TaltaNia
+{
+    public enum TrackType
+    {
+        /// <summary>
+        /// Default, zero, is Normal.
+        /// </summary>
+        Normal,
+        Effect
+    }
+}

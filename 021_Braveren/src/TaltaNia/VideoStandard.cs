@@ -1,0 +1,12 @@
+namespace Braveren.TaltaNia
+{
+    public enum VideoStandard
+    {
+        /// <summary>
+        /// Default, zero, is NTSC.
+        /// </summary>
+        NTSC,
+        PAL,
+        SECAM
+    }
+}

@@ -1,0 +1,12 @@
+namespace Braveren.TaltaNia
+{
+    public enum eAnchorType
+    {
+        /// <summary>
+        /// Chapter is zero, so it is the default anchor kind.
+        /// </summary>
+        Chapter,
+        Return,
+        Mark
+    }
+}

@@ -1,0 +1,232 @@
+namespace Braveren.ULServices
+{
+    using System;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Wraps one native transfer item through an owned 16-byte wrapper.
+    /// </summary>
+    public class ULFileTransferItem : IULSFileTransferItem, IDisposable
+    {
+        ~ULFileTransferItem()
+        {
+            Dispose(false);
+        }
+        public virtual MediaType FileType
+        {
+            get
+            {
+                unsafe
+                {
+                    // The native media type is cast straight across, so both enums must keep the
+                    // same numeric values.
+                    UnifiedLibrary.MediaType dir = Module1.ULFileTransferItem__GetFileType(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return (MediaType)dir;
+                }
+            }
+            set
+            {
+                unsafe
+                {
+                    // The value is cast to the native enum without range checking.
+                    Module1.ULFileTransferItem__SetFileType(_transferItemWrp, (UnifiedLibrary.MediaType)value) ;
+                    GC.KeepAlive(this);
+                }
+            }
+        }
+        public virtual IULSParameterSet Metadata
+        {
+            get
+            {
+                unsafe
+                {
+                    // Returns a new ULParameterSet on each read; the caller owns and should
+                    // dispose it.
+                    ULParameterSet metaData = new ULParameterSet(Module1.ULFileTransferItem__GetMetadata(_transferItemWrp)) ;
+                    GC.KeepAlive(this);
+                    return metaData;
+                }
+            }
+            set
+            {
+                unsafe
+                {
+                    // Only a ULParameterSet is accepted; any other implementation fails the cast
+                    // with InvalidCastException.
+                    Module1.ULFileTransferItem__SetMetadata(_transferItemWrp, (((ULParameterSet)value).GetUnmanagedInterface())) ;
+                    GC.KeepAlive(this);
+                }
+            }
+        }
+        public virtual ulong TotalTransferSize
+        {
+            get
+            {
+                unsafe
+                {
+                    ulong size = Module1.ULFileTransferItem__GetTotalTransferSize(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return size;
+                }
+            }
+        }
+        public virtual ulong CurrentTransferSize
+        {
+            get
+            {
+                unsafe
+                {
+                    ulong size = Module1.ULFileTransferItem__GetCurrentTransferSize(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return size;
+                }
+            }
+        }
+        public virtual FileTransferStatus Status
+        {
+            get
+            {
+                unsafe
+                {
+                    UnifiedLibrary.FileTransferStatus status = Module1.ULFileTransferItem__GetStatus(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    // Direct numeric cast between the native and managed status enums.
+                    return (FileTransferStatus)status;
+                }
+            }
+        }
+        internal unsafe ULFileTransferItem(CULFileTransferItemWrapper* transferItemWrp)
+        {
+            unsafe
+            {
+                if (transferItemWrp == null)
+                {
+                    throw new Exception("Attempted to create ULFileTransferItem with NULL wrapper");
+                }
+                CULFileTransferItemWrapper* par0 = transferItemWrp ;
+                // The 16-byte allocation must match the size passed to delete in the finally block
+                // and in the teardown.
+                CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, par0) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    // If the native constructor throws, this flag stays false and the raw block is
+                    // freed.
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 16ul);
+                    }
+                }
+                _transferItemWrp = ret0;
+                GC.KeepAlive(this);
+            }
+        }
+        /// <summary>
+        /// Used by ULFileTransferItemList.GetFileTransferItem; a null interface throws before any
+        /// allocation.
+        /// </summary>
+        internal unsafe ULFileTransferItem(UnifiedLibrary.IULFileTransferItem* item)
+        {
+            unsafe
+            {
+                if (item == null)
+                {
+                    throw new Exception("Attempted to create ULFileTransferItem with NULL interface");
+                }
+                UnifiedLibrary.IULFileTransferItem* par0 = item ;
+                CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, par0) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 16ul);
+                    }
+                }
+                _transferItemWrp = ret0;
+                GC.KeepAlive(this);
+            }
+        }
+
+        internal unsafe UnifiedLibrary.IULFileTransferItem* GetUnmanagedInterface()
+        {
+            unsafe
+            {
+                // Reads the interface pointer from the first field of the wrapper; it stays valid
+                // only while this item is alive and not disposed.
+                UnifiedLibrary.IULFileTransferItem* ret = *(UnifiedLibrary.IULFileTransferItem**)_transferItemWrp ;
+                GC.KeepAlive(this);
+                return ret;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                DisposeReplacement();
+            }
+            else
+            {
+                FinalizeReplacement();
+            }
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void DisposeReplacement()
+        {
+            FinalizeReplacement();
+        }
+
+        private void FinalizeReplacement()
+        {
+            unsafe
+            {
+                CULFileTransferItemWrapper* tmp ;
+                CULFileTransferItemWrapper* tmp2 = _transferItemWrp;
+                if (tmp2 != null)
+                {
+                    tmp = tmp2;
+                    // The pointer is not cleared after freeing, so the teardown must run only
+                    // once.
+                    Module1.CULFileTransferItemWrapper___CULFileTransferItemWrapper(tmp) ;
+                    Module1.delete((void*)tmp, 16ul);
+                }
+            }
+            GC.KeepAlive(this);
+        }
+
+        private unsafe CULFileTransferItemWrapper* _transferItemWrp;
+    }
+}

@@ -1,0 +1,294 @@
+namespace Braveren.ULServices
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Wraps a native item list through a 32-byte native wrapper that this object allocates and
+    /// owns; the wrapper is destroyed and freed on Dispose or finalization.
+    /// </summary>
+    public class ULFileTransferItemList : IULSFileTransferItemList, IDisposable
+    {
+        ~ULFileTransferItemList()
+        {
+            Dispose(false);
+        }
+        public virtual uint Count
+        {
+            get
+            {
+                unsafe
+                {
+                    // The wrapper pointer is passed even when null; only GetFileTransferItem and
+                    // ClearAll check it first.
+                    uint count = Module1.ULFileTransferItemList__GetFileTransferItemCount(_itemListWrp) ;
+                    // Keeps this object reachable until the native call returns, so the finalizer
+                    // cannot free the wrapper while it is still in use.
+                    GC.KeepAlive(this);
+                    return count;
+                }
+            }
+        }
+        public virtual ulong TotalFileSize
+        {
+            get
+            {
+                unsafe
+                {
+                    ulong count = Module1.ULFileTransferItemList__GetTotalFileSize(_itemListWrp) ;
+                    GC.KeepAlive(this);
+                    return count;
+                }
+            }
+        }
+        public virtual ulong MaxFileSize
+        {
+            get
+            {
+                unsafe
+                {
+                    ulong count = Module1.ULFileTransferItemList__GetMaxFileSize(_itemListWrp) ;
+                    GC.KeepAlive(this);
+                    return count;
+                }
+            }
+        }
+        public virtual IULSFileTransferItem GetFileTransferItem(uint index)
+        {
+            unsafe
+            {
+                // The item comes back as a native interface pointer, and each call builds a new
+                // managed ULFileTransferItem with its own wrapper.
+                UnifiedLibrary.IULFileTransferItem* item ;
+                CULFileTransferItemListWrapper* itemListWrp ;
+                IULSFileTransferItem ret = null;
+                itemListWrp = _itemListWrp;
+                if (itemListWrp != null)
+                {
+                    item = Module1.ULFileTransferItemList__GetFileTransferItem(itemListWrp, index) ;
+                    // A null item, for example for an index past Count, yields null and not an
+                    // exception.
+                    if (item != null)
+                    {
+                        ret = new ULFileTransferItem(item);
+                    }
+                }
+                GC.KeepAlive(this);
+                return ret;
+            }
+        }
+        public virtual void ClearAll()
+        {
+            unsafe
+            {
+                CULFileTransferItemListWrapper* itemListWrp = _itemListWrp;
+                if (itemListWrp != null)
+                {
+                    Module1.ULFileTransferItemList__ClearAll(itemListWrp) ;
+                }
+                GC.KeepAlive(this);
+            }
+        }
+        public virtual IEnumerator<IULSFileTransferItem> GetEnumerator()
+        {
+            unsafe
+            {
+                // The enumerator gets its own copy of the wrapper, built from this list's wrapper,
+                // so it can be disposed independently of this list.
+                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, _itemListWrp) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    // Set only after the native constructor returns; if that constructor throws,
+                    // the finally block frees the raw 32-byte block.
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 32ul);
+                    }
+                }
+                // Ownership of the copied wrapper passes to the enumerator, which frees it.
+                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(ret0);
+                GC.KeepAlive(this);
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Non-generic form; it builds the same wrapper copy and enumerator type as the generic
+        /// GetEnumerator.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            unsafe
+            {
+                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, _itemListWrp) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 32ul);
+                    }
+                }
+                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(ret0);
+                GC.KeepAlive(this);
+                return ret;
+            }
+        }
+        /// <summary>
+        /// Copies the given wrapper into a new one owned by this object, so the caller keeps
+        /// ownership of its own wrapper.
+        /// </summary>
+        internal unsafe ULFileTransferItemList(CULFileTransferItemListWrapper* itemListWrp)
+        {
+            unsafe
+            {
+                if (itemListWrp == null)
+                {
+                    throw new Exception("Attempted to create ULFileTransferItemList with NULL wrapper");
+                }
+                CULFileTransferItemListWrapper* par0 = itemListWrp ;
+                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, par0) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 32ul);
+                    }
+                }
+                _itemListWrp = ret0;
+                GC.KeepAlive(this);
+            }
+        }
+        /// <summary>
+        /// Builds the owned wrapper straight from a native interface pointer; a null pointer throws
+        /// before any allocation.
+        /// </summary>
+        internal unsafe ULFileTransferItemList(UnifiedLibrary.IULFileTransferItemList* itemList)
+        {
+            unsafe
+            {
+                if (itemList == null)
+                {
+                    throw new Exception("Attempted to create ULFileTransferItemList with NULL interface");
+                }
+                UnifiedLibrary.IULFileTransferItemList* par0 = itemList ;
+                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                bool constructed = false;
+                try
+                {
+                    if (ret0 != null)
+                    {
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, par0) ;
+                    }
+                    else
+                    {
+                        ret0 = null;
+                    }
+                    constructed = true;
+                }
+                finally
+                {
+                    if (!constructed)
+                    {
+                        Module1.delete((void*)ret0, 32ul);
+                    }
+                }
+                _itemListWrp = ret0;
+                GC.KeepAlive(this);
+            }
+        }
+
+        /// <summary>
+        /// The attribute lets corrupted-state exceptions raised by the native teardown reach this
+        /// method.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // Both branches end in the same teardown, so disposal and finalization free the same
+            // native memory.
+            if (disposing)
+            {
+                DisposeReplacement();
+            }
+            else
+            {
+                FinalizeReplacement();
+            }
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            // Stops the finalizer from running a second teardown after an explicit Dispose.
+            GC.SuppressFinalize(this);
+        }
+
+        private void DisposeReplacement()
+        {
+            FinalizeReplacement();
+        }
+
+        private void FinalizeReplacement()
+        {
+            unsafe
+            {
+                CULFileTransferItemListWrapper* tmp ;
+                // The field is not cleared after freeing, so the teardown relies on running only
+                // once.
+                CULFileTransferItemListWrapper* tmp2 = _itemListWrp;
+                if (tmp2 != null)
+                {
+                    tmp = tmp2;
+                    Module1.CULFileTransferItemListWrapper___CULFileTransferItemListWrapper(tmp) ;
+                    // The size passed to delete matches the 32 bytes requested from new in the
+                    // constructors.
+                    Module1.delete((void*)tmp, 32ul);
+                }
+            }
+            GC.KeepAlive(this);
+        }
+
+        private unsafe CULFileTransferItemListWrapper* _itemListWrp;
+    }
+}

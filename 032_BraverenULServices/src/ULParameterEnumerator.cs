@@ -1,0 +1,105 @@
+namespace Braveren.ULServices
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+
+    public partial class ULParameterEnumerator : IEnumerator<IULSParameter>
+    {
+        /// <summary>
+        /// The enumerator owns the parameter-set wrapper it receives and frees it on Dispose or
+        /// finalization.
+        /// </summary>
+        ~ULParameterEnumerator()
+        {
+            Dispose(false);
+        }
+        public virtual void Reset()
+        {
+            unsafe
+            {
+                Module1.ULParameterSetEnumerator__Reset(_paramSetWrp) ;
+                GC.KeepAlive(this);
+            }
+        }
+
+        /// <summary>
+        /// Always returns the stored value, which is set to null in the constructor and is never
+        /// assigned afterwards in this class.
+        /// </summary>
+        public virtual IULSParameter Current
+        {
+            get
+            {
+                return _current;
+            }
+        }
+        object IEnumerator.Current
+        {
+            get
+            {
+                return _current;
+            }
+        }
+        /// <summary>
+        /// Takes ownership of the wrapper and resets its native cursor so enumeration starts from
+        /// the beginning.
+        /// </summary>
+        internal unsafe ULParameterEnumerator(CULParameterSetWrapper* paramSetWrp)
+        {
+            _paramSetWrp = paramSetWrp;
+            unsafe
+            {
+                Module1.ULParameterSetEnumerator__Reset(paramSetWrp) ;
+            }
+            _current = null;
+            GC.KeepAlive(this);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                DisposeReplacement();
+            }
+            else
+            {
+                FinalizeReplacement();
+            }
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void DisposeReplacement()
+        {
+            FinalizeReplacement();
+        }
+
+        private void FinalizeReplacement()
+        {
+            unsafe
+            {
+                CULParameterSetWrapper* tmp ;
+                CULParameterSetWrapper* tmp2 = _paramSetWrp;
+                if (tmp2 != null)
+                {
+                    tmp = tmp2;
+                    Module1.CULParameterSetWrapper___CULParameterSetWrapper(tmp) ;
+                    // 32 bytes, the size the parameter set requests when it allocates this
+                    // wrapper.
+                    Module1.delete((void*)tmp, 32ul);
+                }
+            }
+            GC.KeepAlive(this);
+        }
+
+        private unsafe CULParameterSetWrapper* _paramSetWrp;
+        private IULSParameter _current;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Braveren.TaltaNia.Commands.Sequence
+{
+	/// <summary>
+	/// None means a transition. FadeIn and FadeOut mean fades.
+	/// </summary>
+	public enum TransitionType
+	{
+		None,
+		FadeIn,
+		FadeOut
+	}
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Runtime.InteropServices;
+
+
+using Braveren.AppFramework;
+using Braveren.ElrenoServices;
+using Braveren.ElrenoServices.AssetDb;
+using InteropUtil;
+
+
+namespace Braveren.ElrenoServices.AssetDb
+{
+    /// <summary>
+    /// Extender registration that publishes the asset database and its query and type registry
+    /// interfaces.
+    /// </summary>
+    public class FileCenterAssetDbRegistration : Braveren.AppFramework.ExtenderRegistration
+    {
+        private FileCenterAssetDb _db;
+        private bool _isPreInit;
+
+        public FileCenterAssetDbRegistration() : base()
+        {
+            _isPreInit = false;
+        }
+
+        public override ExtenderRegistration.Error GetDependencies(ref string[] depending, ref string[] publishing)
+        {
+            // These interfaces must be up before this extender initialises.
+            depending = new string[] { "ISystem", "ICache", "ICommandRegistry", 
+                                       "IContentAnalysisService" };
+
+			publishing = new string[] { "IAssetDb", "IAssetDbQuery", "IAssetTypeRegistry" };
+
+            return ExtenderRegistration.Error.NoError;
+        }
+
+        public override ExtenderRegistration.Error PreInit(Guid id)
+        {
+            _isPreInit = true;
+            return ExtenderRegistration.Error.NoError;
+        }
+
+        public override ExtenderRegistration.Error ShutDown()
+        {
+            // _db is expected to be set before shutdown; ShutDown dereferences it unconditionally.
+            _db.ShutDown();
+            return ExtenderRegistration.Error.NoError;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Braveren.ElrenoServices;
+
+namespace InteropUtil
+{
+    /// <summary>
+    /// Converts Managed GUID to Native GUID and Vice Versa
+    /// </summary>
+    internal class GuidConverter
+    {
+    }
+}

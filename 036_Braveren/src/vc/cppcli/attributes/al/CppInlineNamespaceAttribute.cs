@@ -1,0 +1,10 @@
+using System;
+
+namespace vc.cppcli.attributes.al
+{
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    class CppInlineNamespaceAttribute : System.Attribute
+    {
+        public CppInlineNamespaceAttribute(string arg) { }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using Braveren.AppFramework;
+using Braveren.AppFramework.BraverenSystem;
+using Braveren.AppFramework.WPF;
+using Braveren.RenroTia.Api;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.BraverenSystem;
+using Braveren.TaltaNia.Commands.Transport;
+
+namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
+{
+	public interface ITrimPreviewModel : IGenericPreviewModel
+	{
+		bool IsOverTrimPoint { get; }
+		uint TrackIndex { get; set; }
+		MTime TrimMonitorPosition { get; set; }
+		TrimType TrimType { get; set; }
+		ID TrimObjectId { get; set; }
+		MTime TrimmedTime { get; set; }
+		/// <summary>
+		/// Read-only here; TrimmedTime is the value that can be set through this interface.
+		/// </summary>
+		Int32 TrimmedFrames { get; }
+	}
+}

@@ -1,0 +1,19 @@
+namespace Braveren.RenroTia.EditorComponents.Util
+{
+    /// <summary>
+    /// This is a class that represents the contrast and editing range of an element.
+    /// </summary>
+    public class OperatorToolContrast : OperatorToolBase
+    {
+        /// <summary>
+        /// Display name of this tool. The getter always returns the same constant string.
+        /// </summary>
+        public override string name
+        {
+            get
+            {
+                return "Contrast";
+            }
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+
+namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
+{
+    /// <summary>
+    /// Key frame types for the timeline toolbar HistogramView
+    /// </summary>
+    public enum ViewKeyFrameListAction
+    {
+        /// <summary>
+        /// Set value
+        /// </summary>
+        Set,
+
+        /// <summary>
+        /// Add key
+        /// </summary>
+        AddKey,
+
+        /// <summary>
+        /// Adjust a keyframe value.
+        /// </summary>
+        AdjustKey,
+
+        /// <summary>
+        /// Delete a key
+        /// </summary>
+        DeleteKey,
+
+        /// <summary>
+        /// Level
+        /// </summary>
+        Level,
+
+        /// <summary>
+        /// Level all
+        /// </summary>
+        LevelAll,
+
+        /// <summary>
+        /// Level wait for move.
+        /// </summary>
+        LevelWaitForMove,
+
+        /// <summary>
+        /// Slip
+        /// </summary>
+        Slip,
+
+        /// <summary>
+        /// Slip all
+        /// </summary>
+        SlipAll,
+
+        /// <summary>
+        /// Ramp
+        /// </summary>
+        Ramp,
+
+        /// <summary>
+        /// Ramp wait for move
+        /// </summary>
+        RampWaitForMove,
+
+        /// <summary>
+        /// Vertical slip wait for move
+        /// </summary>
+        VerticalSlipWaitForMove,
+
+        /// <summary>
+        /// Highlight key
+        /// </summary>
+        Highlight,
+
+        /// <summary>
+        /// Delete all keys
+        /// </summary>
+        DeleteAllKeys,
+
+        /// <summary>
+        /// Move
+        /// </summary>
+        Move,
+
+        /// <summary>
+        /// None
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// Set focus
+        /// </summary>
+        SetFocus,
+
+        /// <summary>
+        /// Delete all clip key
+        /// </summary>
+        DeleteAllClipKey,
+    }
+}

@@ -1,0 +1,64 @@
+using Braveren.LocalizationTools;
+using Api.Managers.MessageManager;
+using System;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+
+namespace Braveren.RenroTia.ElromexTools
+{
+    public enum PixieReportType
+    {
+        Product,
+        Feature,
+        SKU,
+        SerialNumber,
+        UpgradeID,
+        Registered,
+        Trial,
+        TrialPeriod,
+        BetaPeriod
+    }
+
+    public enum PixieSKUCode
+    {
+        None,
+        OEM,
+        HD,
+        Plus,
+        Ultimate,
+        Trial
+    }
+
+    [Flags]
+    public enum ViewDlgWindowButtons
+    {
+        Ok = 0x1,
+        Cancel = 0x2,
+        /// <summary>
+        /// OkCancel combines both flags, so test a single button with HasFlag rather than equality.
+        /// </summary>
+        OkCancel = Ok | Cancel
+    }
+
+    [Flags]
+    public enum ViewDlgWindowDefaultButton
+    {
+        /// <summary>
+        /// Values match the Ok and Cancel bits of ViewDlgWindowButtons, so a default can be checked
+        /// against the offered buttons.
+        /// </summary>
+        Ok = 0x1,
+        Cancel = 0x2
+    }
+
+    struct WindowInfo
+    {
+        /// <summary>
+        /// Zero means no window handle.
+        /// </summary>
+        public IntPtr hWnd;
+        public string szWindowName;
+        public string szClassName;
+    }
+}

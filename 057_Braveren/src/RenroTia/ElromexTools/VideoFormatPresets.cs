@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using Braveren.TaltaNia;
+
+using MediaData = Braveren.TaltaNia.MOBIDEXT.Data;
+using Braveren.AppFramework.WPF;
+
+namespace Braveren.RenroTia.ElromexTools {
+    static public partial class VideoFormatPresets {
+        #region Constants
+
+        public const double PR_NTSC = 8.0 / 9.0;
+        public const double PR_W_NTSC = 1.2;
+        public const double PR_PAL = 16.0 / 15.0;
+        public const double PR_W_PAL = 64.0 / 45.0;
+        public const double PR_HDV = 4.0 / 3.0;
+        public const double PR_1_1 = 1.0;
+
+        /// <summary>
+        /// Frame durations in seconds, e.g. 1 / 50 = 0.02.
+        /// </summary>
+        public const double Speed_50 = 0.02;
+        public const double Speed_25 = 0.04;
+        public const double Speed_24 = 0.041666666666666664;
+        /// <summary>
+        /// Seconds per frame at 24000/1001 fps: 1.001 / 24 = 0.04170833.
+        /// </summary>
+        public const double Speed_23_976 = 0.04170833333333333;
+        /// <summary>
+        /// 1.001 / 30 = 0.03336667 seconds per frame.
+        /// </summary>
+        public const double Speed_29_97 = 0.03336666666666667;
+        /// <summary>
+        /// 1.001 / 60 = 0.01668333 seconds per frame.
+        /// </summary>
+        public const double Speed_59_94 = 0.016683333333333335;
+        #endregion Constants
+
+        //
+        // Returns the first registered name that exactly matches the provided VideoFormat,
+        //
+        public static string GetPresetName( VideoFormat videoFormat ) {
+            // The first match wins, so the order of the preset list decides which name is returned
+            // when presets overlap.
+            for( int i = 0; i < Presets.Count; i++ ) {
+                if( Presets[i].IsVideoFormat( videoFormat ) ) {
+                    return Presets[i].Name;
+                }
+            }
+
+            // Returned when no preset matches, including when the list is empty.
+            return StringTranslator.GetString( "ElromexTools.VideoFormatPreset.Custom");
+        }
+
+        #region Private methods
+
+        /// <summary>
+        /// Tolerance for comparing pixel aspects, because constants like 8/9 and 64/45 are not
+        /// exact in binary floating point.
+        /// </summary>
+        private const double _roundingError = 0.0001;
+
+        public static bool IsStandard( VideoFormat vf ) {
+            return Math.Abs( vf.PixelAspect.Value - PR_NTSC ) < _roundingError
+                || Math.Abs( vf.PixelAspect.Value - PR_PAL ) < _roundingError;
+        }
+
+        public static bool IsWideScreen21(VideoFormat vf ) {
+            return (vf.PixelAspect.HasValue && vf.PixelX.HasValue && vf.PixelY.HasValue && vf.PixelY.Value != 0
+                && Math.Abs( vf.PixelAspect.Value - PR_1_1 ) < _roundingError
+                && vf.PixelX.Value / vf.PixelY.Value == 2);
+        }
+
+        public static bool IsSuqare( VideoFormat vf ) {
+            return (vf.PixelAspect.HasValue && vf.PixelX.HasValue && vf.PixelY.HasValue && vf.PixelY.Value != 0
+                && Math.Abs( vf.PixelAspect.Value - 1.0 ) < _roundingError   
+                && vf.PixelX.Value == vf.PixelY.Value );
+        }
+
+        public static bool IsMobile(VideoFormat vf) {
+            return (vf.PixelAspect.HasValue && vf.PixelX.HasValue && vf.PixelY.HasValue && vf.PixelY.Value != 0
+                && Math.Abs( vf.PixelAspect.Value - 1.0 ) < _roundingError
+                && 16 * vf.PixelX.Value == 9 * vf.PixelY.Value );
+        }
+
+        public static double GetAspectRatio(VideoFormat vf) {
+            // IsStandard runs first and reads PixelAspect.Value without a HasValue check, so a
+            // format without a pixel aspect fails here instead of falling through to the
+            // widescreen default.
+            if( IsStandard( vf ) ) {
+                return STANDARD_ASPECT_RATIO;
+            }
+            if( IsWideScreen21( vf ) ) {
+                return WIDESCREEN21_ASPECT_RATIO;
+            }
+            if( IsSuqare( vf ) ) {
+                return SQUARE_ASPECT_RATIO;
+            }
+            if (IsMobile(vf)) {
+                return MOBILE_ASPECT_RATIO;
+            }
+            // Any frame shape not matched above is reported as 16:9.
+            return WIDESCREEN_ASPECT_RATIO;
+        }
+
+        //
+        // Checks if the provided VideoFormat matches a preset whose pixel aspect is 1:1 or 4:3.
+        //
+        public static bool IsHighDefinition( VideoFormat videoFormat ) {
+            for( int i = 0; i < Presets.Count; i++ ) {
+                if( Presets[i].IsVideoFormat( videoFormat ) 
+                    && (Presets[i].VideoSourceInfo.VideoFormat.PixelAspect == VideoFormatPresets.PR_1_1 
+                        || Presets[i].VideoSourceInfo.VideoFormat.PixelAspect == VideoFormatPresets.STANDARD_ASPECT_RATIO) ) {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        //
+        // Checks if the provided VideoFormat is at least 3840 pixels wide and 1714 pixels high.
+        //
+        public static bool IsUltraHighDefinition(VideoFormat videoFormat) {
+            return videoFormat.PixelX >= 3840 && videoFormat.PixelY >= 1714;
+        }
+        #endregion
+
+        static VideoFormatPresets() {
+            // Fills Presets before any member of the class is used.
+            FillVideoFormatPresetList(VideoStandard.Default);
+            _defaultStandard = OutStandard.None;
+        }
+        //
+        // Gets the registered Video Format presets.
+        //
+        public static List<Preset> Presets { get; private set; }
+
+        public const double STANDARD_ASPECT_RATIO = PR_HDV;
+        /// <summary>
+        /// 16 / 9.
+        /// </summary>
+        public const double WIDESCREEN_ASPECT_RATIO = 1.7777777777777777;
+        public const double WIDESCREEN21_ASPECT_RATIO = 2;
+        public const double SQUARE_ASPECT_RATIO = 1;
+        /// <summary>
+        /// 9 / 16, a portrait frame.
+        /// </summary>
+        public const double MOBILE_ASPECT_RATIO = 0.5625;
+        
+        public static OutStandard _defaultStandard;
+    }
+}

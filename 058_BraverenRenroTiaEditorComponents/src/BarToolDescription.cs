@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using Braveren.AppFramework; 
+using Braveren.AppFramework.WPF;
+using Braveren.RenroTia.Api;
+using Braveren.AppFramework.NGAppContainer;
+using Braveren.TaltaNia.AssetDb;
+using IEditInterface = Braveren.AppFramework.IEditCommands.IEditCommands;
+using Braveren.AppFramework.IEditCommands;
+using Braveren.RenroTia.X_ClipEditorComponents;
+using X_Util.XHelperFunctions;
+using X_LibraryComponent = X_MediaBrowserComponents.X_Library.X_LibraryComponent;
+using X_LibraryModel = X_MediaBrowserComponents.X_LibraryModel;
+using X_MediaRetrievalEvents;
+using AppTypes;
+using Braveren.TaltaNia.AssetWatcherService;
+using Braveren.TaltaNia.AssetWatcherService.AssetDb;
+using X_ElromexTools.XUtil;
+
+namespace Braveren.RenroTia.EditorComponents.MediaBrowser
+{
+    /// <summary>
+    /// Pairs a display label with a library bar tool.
+    /// </summary>
+    class BarToolDescription
+    {
+        private string _label;
+        private ILibraryBarTool _tool;
+
+        /// <summary>
+        /// Neither argument is checked, so Label or Tool may hold null.
+        /// </summary>
+        public BarToolDescription(string label, ILibraryBarTool tool)
+        {
+            Label = label;
+            Tool = tool;
+        }
+
+        /// <summary>
+        /// Both properties are settable, so a description can be relabeled or given another tool
+        /// after construction.
+        /// </summary>
+        public string Label
+        {
+            get { return _label; }
+            set { _label = value; }
+        }
+
+        public ILibraryBarTool Tool
+        {
+            get { return _tool; }
+            set { _tool = value; }
+        }
+    }
+}

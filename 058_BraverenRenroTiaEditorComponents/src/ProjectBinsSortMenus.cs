@@ -1,0 +1,27 @@
+namespace Braveren.RenroTia.EditorComponents.MediaBrowser
+{
+    using System.Windows;
+    using System.Windows.Controls;
+    using Braveren.RenroTia.Api;
+    using Braveren.AppFramework;
+    using Braveren.TaltaNia.AssetDb;
+
+    /// <summary>
+    /// Interaction logic for ProjectBinsSortMenus.xaml
+    /// </summary>
+    public partial class ProjectBinsSortMenus : UserControl
+    {
+        public ProjectBinsSortMenus()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Null when DataContext is not a library model.
+        /// </summary>
+        IMediaLibraryModel LibModel
+        {
+            get { return DataContext as IMediaLibraryModel; }
+        }
+    }
+}

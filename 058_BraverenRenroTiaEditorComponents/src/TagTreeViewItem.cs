@@ -1,0 +1,49 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Braveren.AppFramework.WPF;
+
+namespace Braveren.RenroTia.EditorComponents.MediaBrowser
+{
+    /// <summary>
+    /// Tree entry for the tag view; child containers are also TagTreeViewItem so nested tags behave
+    /// the same at every depth.
+    /// </summary>
+    class TagTreeViewItem : GroupTreeViewItem
+    {
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new TagTreeViewItem();
+        }
+
+        /// <summary>
+        /// Raises a drag request before the selection request, both carrying this click, after the
+        /// base handling runs.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            DragManager.RequestBeginDragEventArgs args = new DragManager.RequestBeginDragEventArgs(DragManager.RequestBeginDragEvent);
+            args.MouseDownEventArgs = e;
+            RaiseEvent(args);
+
+            SelectionAdorner.SelectEventArgs args2 = new SelectionAdorner.SelectEventArgs(SelectionAdorner.SelectEvent);
+            args2.MousePosition = e.GetPosition(this);
+            RaiseEvent(args2);
+        }
+
+        protected override void OnGotFocus(RoutedEventArgs e)
+        {
+            // Only reacts when this item itself took focus, not when focus moved to a descendant
+            // and bubbled up.
+            if (e.Source == e.OriginalSource)
+            {
+                base.OnGotFocus(e);
+                SelectionAdorner.SelectEventArgs args = new SelectionAdorner.SelectEventArgs(SelectionAdorner.SelectEvent);
+                // With no mouse position, the item's centre stands in as the selection point.
+                args.MousePosition = TranslatePoint(new Point(Width / 2, Height / 2), this);
+                RaiseEvent(args);
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Windows;
+using System.Windows.Controls;
+using Braveren.RenroTia.Api.Import.DeviceManagement;
+using Braveren.ULServices.AFClient.Files;
+using Braveren.ULServices.AFClient.Images;
+using Braveren.ULServices;
+using Braveren.ULServices.SecurityToken;
+using X_LocalizationTools;
+
+namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
+{
+    /// <summary>
+    /// Wraps a cloud provider so a list control can show it by name through ToString.
+    /// </summary>
+    public class CloudPrviderHolder
+    {
+        private IULSProvider _provider;
+
+        public CloudPrviderHolder(IULSProvider provider)
+        {
+            _provider = provider;
+        }
+
+        public IULSProvider Provider
+        {
+            get { return _provider; }
+        }
+
+        public override string ToString()
+        {
+            // Throws if the holder was built with a null provider.
+            return _provider.Name;
+        }
+    }
+}

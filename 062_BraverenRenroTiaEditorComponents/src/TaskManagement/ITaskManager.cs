@@ -1,0 +1,21 @@
+using System;
+
+using Braveren.AppFramework;
+
+using Braveren.RenroTia.EditorComponents.Import.SourceManagement;
+
+namespace Braveren.RenroTia.EditorComponents.Import.TaskManagement
+{
+    /// <summary>
+    /// Start and Stop should be safe to repeat, and StateChanged fires after IsRunning changes.
+    /// </summary>
+    public interface ITaskManager : IPublicInterface
+    {
+        void Start();
+        void Stop();
+
+        bool IsRunning { get; }
+
+        event EventHandler StateChanged;
+    }
+}
