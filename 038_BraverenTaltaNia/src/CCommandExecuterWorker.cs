@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Globalization;
 
 namespace Braveren.TaltaNia
 {

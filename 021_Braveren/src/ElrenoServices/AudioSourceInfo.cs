@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	/// <summary>
 	/// Describes the sample type, channel count and sampling rate of an audio source.

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	/// <summary>
 	/// None means there is no audio.

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// 	called by the Video Engine to handle Block Box processing (renders and exports)

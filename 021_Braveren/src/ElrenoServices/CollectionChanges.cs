@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Describes changes to a track's element list and which element IDs should be substituted.

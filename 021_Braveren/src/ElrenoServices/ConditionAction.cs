@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Says what to do with a control when a condition applies.

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	/// <summary>
 	/// Controller control enumerated type

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Holds the player type. The third constructor copies it and throws if given null.

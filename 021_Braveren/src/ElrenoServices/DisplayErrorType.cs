@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Tells handlers which kind of error is being displayed.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Describes one changed object. CustomChangeInfo may carry extra data about the change.

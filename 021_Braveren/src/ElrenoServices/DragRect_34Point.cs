@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Describes a slip, slide or rolling drag on a clip, given by track index and clip index, with

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     public delegate void EffectEditorChangedHandler(object sender, EffectEditorChangedEventArgs e);
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// GUIDs that name the exporter engine and its targets in XML. The exporter hard-codes the same

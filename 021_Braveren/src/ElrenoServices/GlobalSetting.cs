@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 { 
     /// <summary>
     /// These keys select global settings.

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	/// <summary>
 	/// Expanded is the default value, 0.

@@ -1,7 +1,7 @@
 using System.Xml.XPath;
 using System.Xml;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Accessing the effect property interface

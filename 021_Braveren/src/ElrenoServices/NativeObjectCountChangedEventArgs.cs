@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Count is 0 when no instances of the class exist.

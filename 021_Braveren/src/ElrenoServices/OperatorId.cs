@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// The friend operator Id structure

@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Holds the name, time and details for one render step.

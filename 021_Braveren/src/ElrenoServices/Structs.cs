@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Holds timeline data for a single scene identified by SubId.

@@ -1,4 +1,4 @@
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	/// <summary>
 	/// Describes how a background is fitted to the output.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
 	[Serializable]
 	public struct

@@ -1,6 +1,6 @@
 using System;
 
-namespace Braveren.ElrenoServices
+namespace Braveren.TaltaNia
 {
     /// <summary>
     /// Carries XML-encoded arguments to a handler, which answers through XMLReturn. XMLReturn stays

@@ -236,10 +236,10 @@ namespace Braveren.TaltaNia.Commands.Sequence
     }
 
     /// <summary>
-    /// Specifies the record insert information.
+    /// Specifies the record insert information; the rest of the class (base MarkRange, the
+    /// constructors and RecordGuid) is in SpeedSetCommandsDefs.cs.
     /// </summary>
-    [Serializable]
-    public class RecordInsertInfo
+    public partial class RecordInsertInfo
     {
         /// <summary>
         /// 静帧的类型(为true时当时静帧处理，为false时为db插入播放(delete时需要评判)

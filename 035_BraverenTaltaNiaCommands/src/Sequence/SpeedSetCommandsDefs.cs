@@ -159,7 +159,7 @@ namespace Braveren.TaltaNia.Commands.Sequence
 
     #region class RecordInsertInfo
     [Serializable]
-    public class RecordInsertInfo : MarkRange
+    public partial class RecordInsertInfo : MarkRange
     {
         /// <summary> Constructor. </summary>
         /// <param name="recordGuid">Record Guid.</param>

@@ -524,7 +524,7 @@ namespace Braveren.TaltaNia
     /// <summary>
     /// 轨道特效基础命令
     /// </summary>
-    public interface ITrackEffectBaseCommand
+    public interface ITrackEffectBaseCommand : ICommand
     {
         /// <summary>
         /// 轨道索引

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
-using Braveren.TaltaNia.Util;
 using System.Collections;
 
 namespace Braveren.TaltaNia
@@ -466,7 +465,7 @@ namespace Braveren.TaltaNia
     #endregion
 
     #region IBaseSplitGraphCommand
-    public interface IBaseSplitGraphCommand : Braveren.TaltaNia.Commands.Sequence.ISequenceEditCommand
+    public interface IBaseSplitGraphCommand : Braveren.TaltaNia.Commands.Sequence.ISequenceEditCommand, ICommand
     {
         /// <summary>
         /// Returns whether the record to split was accepted.
@@ -485,7 +484,7 @@ namespace Braveren.TaltaNia
     /// <summary>
     /// Targets one clip by track index and clip index.
     /// </summary>
-    public interface IClipSpeedCommand : Braveren.TaltaNia.Commands.Sequence.ISequenceEditCommand
+    public interface IClipSpeedCommand : Braveren.TaltaNia.Commands.Sequence.ISequenceEditCommand, ICommand
     {
         uint TrackIndex { set; }
         uint ClipIndex { set; }

@@ -1,0 +1,9 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// An object that gives composited images.
+    /// </summary>
+    public interface ICompositedImageSource
+    {
+    }
+}

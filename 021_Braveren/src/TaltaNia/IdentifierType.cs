@@ -1,0 +1,9 @@
+namespace Braveren.TaltaNia
+{
+    /// <summary>
+    /// Which identifier of a sequence node ISequence.GetNodeIdentifier returns.
+    /// </summary>
+    public enum IdentifierType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Braveren.TaltaNia
+{
+	/// <summary>
+	/// Turns the selected DVD buttons back into plain layers.
+	/// </summary>
+	public interface IRemoveDVDButtonFromSelectionTitleCommand : ITitleCommand, Braveren.AppFramework.ICommand
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Braveren.AppFramework
+{
+    public enum CacheRequestPriority
+    {
+        Normal,
+        High,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Braveren.AppFramework
+{
+    /// <summary>
+    /// A service that extenders publish through PublicInterface.
+    /// </summary>
+    public interface IPublicInterface
+    {
+        string Description { get; }
+    }
+}

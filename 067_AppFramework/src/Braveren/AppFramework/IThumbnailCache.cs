@@ -1,0 +1,7 @@
+namespace Braveren.AppFramework
+{
+    /// <summary>The cache of thumbnails.</summary>
+    public interface IThumbnailCache : ICache
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace Braveren.AppFramework
+{
+    public delegate void NotifyBraverenCollectionChangedEventHandler(object sender, NotifyBraverenCollectionChangedEventArgs e);
+}
