@@ -673,7 +673,7 @@ namespace Braveren.CloudManager
         {
             // Throws on a null or empty list or blank transfer data; a failure inside
             // ParseTransferData only returns false, so construction still succeeds.
-            if (fileList == null || fileList.Count == 0 || string.IsNullOrWhiteSpace(transferData)) throw new ULException((int)ULError.ErrorCode.ArgumentError, "Empty parameter for FileDownloadProcess");
+            if (fileList == null || fileList.Count == 0 || string.IsNullOrWhiteSpace(transferData)) throw new ULException((int)ULError.ErrorCode.InvalidFileTransferRequest, "Empty parameter for FileDownloadProcess");
 
             ParseTransferData(transferData);
 

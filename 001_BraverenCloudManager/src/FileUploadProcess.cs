@@ -144,7 +144,7 @@ namespace Braveren.CloudManager
         {
             if (fileList == null || fileList.Count == 0 || string.IsNullOrWhiteSpace(transferData))
             {
-                throw new ULException((int)ULError.ErrorCode.InvalidParameter,
+                throw new ULException((int)ULError.ErrorCode.InvalidFileTransferRequest,
                     "Invalid parameter for FileUploadProcess");
             }
 
@@ -309,7 +309,7 @@ namespace Braveren.CloudManager
             FileTransferProgress fileProgress = null;
             lock(_processLock)
             {
-                fileProgress = _fileTransferItemList[_currentFileIndex].Progress.Clone();
+                fileProgress = _fileTransferItemList[(int)fileIndex].Progress.Clone();
             }
             return fileProgress;
         }

@@ -101,14 +101,14 @@ namespace Braveren.CloudManager
         /// <param name="maxPipes">The maximum pipes.</param>
         internal PipeServer(string name, int maxPipes)
         {
-            // Up to maxPipes server instances may share this pipe name at once, and message mode
-            // keeps each client write as one message.
+            // Up to maxPipes server instances may share this pipe name at once. Byte mode, since
+            // message mode is Windows only; StreamString's length prefix frames each message.
             _pipeServer = 
                 new NamedPipeServerStream( 
                     name, 
                     PipeDirection.InOut, 
                     maxPipes, 
-                    PipeTransmissionMode.Message );
+                    PipeTransmissionMode.Byte );
 
             _pipeThread = new Thread(PipeListener);
             // A background thread does not keep the process alive once the foreground threads end.

@@ -20,10 +20,10 @@ namespace Braveren.CloudManager
 			if (httpResponse.StatusCode == HttpStatusCode.OK ||
 				httpResponse.StatusCode == HttpStatusCode.Created)
 			{
-				// Success becomes NeedsTranscoding when the caller asks for extra processing.
+				// Success becomes Processing when more requests follow for the file.
 				// Request types other than Verify and Complete keep this status without reading
 				// the body.
-				Status = (additionalProcessing) ? FileTransferStatus.NeedsTranscoding : FileTransferStatus.OK;
+				Status = (additionalProcessing) ? FileTransferStatus.Processing : FileTransferStatus.Complete;
 
 				// Parse verify response
 				if (string.Compare(httpRequestType, "Verify", true) == 0)

@@ -19,7 +19,7 @@ namespace Braveren.CloudManager
 			if (httpResponse.StatusCode == HttpStatusCode.OK ||
 				httpResponse.StatusCode == HttpStatusCode.Created)
 			{
-				Status = (additionalProcessing) ? FileTransferStatus.NeedsTranscoding : FileTransferStatus.OK;
+				Status = (additionalProcessing) ? FileTransferStatus.Processing : FileTransferStatus.Complete;
 
 				// Parse Atom response
 				XmlDocument xmlDoc = new XmlDocument();

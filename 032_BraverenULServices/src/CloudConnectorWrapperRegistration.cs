@@ -19,7 +19,7 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 
 	private static ISystem _sISystem = null;
 
-	public override ExtenderRegistration.Error GetDependencies(ref string[] depending, ref string[] publishing) {
+	public override ExtenderRegistration.Error GetDependencies(out string[] depending, out string[] publishing) {
 		depending = new string[] { "ISystem", "ISettings" };
 
 		publishing = new string[] { "IULSCloudConnector" };
@@ -73,8 +73,23 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 		return ExtenderRegistration.Error.None;
 	}
 
+	/// <summary>
+	/// Starts the cloud manager on the stored server, publishes the connector, and refreshes the
+	/// provider lists on a background thread.
+	/// </summary>
 	private static void StartupCloudConnectorWrapper(object sender, EventArgs e)
 	{
+		ccs = ULCloudConnectorService.Instance();
+		ISettings settings = PublicInterface.Get<ISettings>();
+		if (settings != null)
+		{
+			ccs.ConnectionServer = (BraverenWebServiceServer)settings.ReadSettingInt("CloudManager", "Server", (int)ccs.ConnectionServer);
+		}
+		ccs.InitCloudManager();
+		PublicInterface.Publish<IULSCloudConnector>(ccs);
+		providerListUpdater = new Thread(UpdateProviderLists);
+		providerListUpdater.IsBackground = true;
+		providerListUpdater.Start();
 	}
 
 	/// <summary>

@@ -96,9 +96,50 @@ namespace Braveren.ULServices {
 		}
 
 		public static readonly Dictionary<ProviderListTypes, ProviderListSettings> ProviderListSettingsMap = new Dictionary<ProviderListTypes,
-			ProviderListSettings>() {};
+			ProviderListSettings>() {
+			{ ProviderListTypes.websessions, new ProviderListSettings(ProviderCategory.video, ProviderCapability.upload) }
+		};
 
 		private unsafe CULCloudConnectorWrapper* _cloudConnectorWrp = null;
+
+		private unsafe ULCloudConnectorService() {
+			// The 8-byte block is built in place, like the other wrappers, and freed if that throws.
+			CULCloudConnectorWrapper* wrapper = (CULCloudConnectorWrapper*)global::Module1.@new(8UL);
+			try {
+				_cloudConnectorWrp = wrapper != null ? global::Module1.ConstructCloudConnectorWrapper(wrapper) : null;
+			}
+			catch {
+				global::Module1.delete(wrapper, 8UL);
+				throw;
+			}
+		}
+
+		public virtual unsafe string AppVersion {
+			get { return _cloudConnectorWrp->AppVersion; }
+		}
+
+		public virtual unsafe string Culture {
+			get { return _cloudConnectorWrp->Culture; }
+		}
+
+		/// <summary>
+		/// A new list with the filter of the list type, filled from the web service; null for a
+		/// type that has no settings.
+		/// </summary>
+		public virtual unsafe IULSProviderList CreateProviderList(ProviderListTypes listType) {
+			ProviderListSettings settings;
+			if (!ProviderListSettingsMap.TryGetValue(listType, out settings))
+				return null;
+			return new ULProviderList(_cloudConnectorWrp->CreateProviderList((uint)settings.Category, (uint)settings.Capabilities));
+		}
+
+		public virtual unsafe IULSFileTransferJob CreateFileTransferJob(IULSProvider provider, FileTransferDirection direction) {
+			ULProvider ulProvider = provider as ULProvider;
+			if (ulProvider == null)
+				return null;
+			UnifiedLibrary.IULFileTransferJob* job = _cloudConnectorWrp->CreateFileTransferJob(ulProvider.GetUnmanagedInterface(), (UnifiedLibrary.FileTransferDirection)direction);
+			return job != null ? new ULFileTransferJob(job) : null;
+		}
 
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

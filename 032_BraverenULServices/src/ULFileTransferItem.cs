@@ -13,6 +13,85 @@ namespace Braveren.ULServices
         {
             Dispose(false);
         }
+        public virtual string FileName
+        {
+            get
+            {
+                unsafe
+                {
+                    string text = Module1.ULFileTransferItem__GetFileName(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return text;
+                }
+            }
+        }
+        public virtual string LocalFilePath
+        {
+            get
+            {
+                unsafe
+                {
+                    string text = Module1.ULFileTransferItem__GetLocalFilePath(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return text;
+                }
+            }
+        }
+        public virtual string StatusLocalizedMessage
+        {
+            get
+            {
+                unsafe
+                {
+                    string text = Module1.ULFileTransferItem__GetStatusLocalizedMessage(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return text;
+                }
+            }
+        }
+        public virtual string TransferDetails
+        {
+            get
+            {
+                unsafe
+                {
+                    string text = Module1.ULFileTransferItem__GetTransferDetails(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return text;
+                }
+            }
+        }
+        public virtual string ErrorReason
+        {
+            get
+            {
+                unsafe
+                {
+                    string text = Module1.ULFileTransferItem__GetErrorReason(_transferItemWrp) ;
+                    GC.KeepAlive(this);
+                    return text;
+                }
+            }
+        }
+        public virtual void SetMetadataParameter(string key, string value)
+        {
+            unsafe
+            {
+                Module1.ULFileTransferItem__SetMetadataParameter(_transferItemWrp, key, value) ;
+                GC.KeepAlive(this);
+            }
+        }
+        /// <summary>
+        /// Adds the value after the separator, or sets it when the parameter is empty.
+        /// </summary>
+        public virtual void AppendMetadataParameter(string key, string value, string separator)
+        {
+            unsafe
+            {
+                Module1.ULFileTransferItem__AppendMetadataParameter(_transferItemWrp, key, value, separator) ;
+                GC.KeepAlive(this);
+            }
+        }
         public virtual MediaType FileType
         {
             get

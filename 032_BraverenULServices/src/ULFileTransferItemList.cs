@@ -56,6 +56,18 @@ namespace Braveren.ULServices
                 }
             }
         }
+        /// <summary>
+        /// Gives the new item's index, or -1 when the file cannot be added.
+        /// </summary>
+        public virtual int AddFileTransferItem(string localFilePath)
+        {
+            unsafe
+            {
+                int index = Module1.ULFileTransferItemList__AddFileTransferItem(_itemListWrp, localFilePath) ;
+                GC.KeepAlive(this);
+                return index;
+            }
+        }
         public virtual IULSFileTransferItem GetFileTransferItem(uint index)
         {
             unsafe

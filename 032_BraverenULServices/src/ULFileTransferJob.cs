@@ -32,6 +32,21 @@ namespace Braveren.ULServices
             }
         }
         /// <summary>
+        /// The provider's page on which the user confirms this job's web session.
+        /// </summary>
+        public virtual string WebAppUrl
+        {
+            get
+            {
+                unsafe
+                {
+                    string url = Module1.ULFileTransferJob__GetWebAppUrl(_transferJobWrp) ;
+                    GC.KeepAlive(this);
+                    return url;
+                }
+            }
+        }
+        /// <summary>
         /// The native enum value is cast straight across, so both enums must keep the same numeric
         /// values.
         /// </summary>
@@ -323,6 +338,15 @@ namespace Braveren.ULServices
                 InitJobCache();
                 GC.KeepAlive(this);
             }
+        }
+
+        /// <summary>
+        /// Caches the values that stay for the job's life: its id and its provider.
+        /// </summary>
+        private unsafe void InitJobCache()
+        {
+            _jobId = Module1.ULFileTransferJob__GetJobId(_transferJobWrp) ;
+            _provider = new ULProvider(Module1.ULFileTransferJob__GetProvider(_transferJobWrp)) ;
         }
 
         /// <summary>

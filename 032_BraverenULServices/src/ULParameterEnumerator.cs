@@ -25,9 +25,24 @@ namespace Braveren.ULServices
             }
         }
 
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool MoveNext()
+        {
+            unsafe
+            {
+                _current = null;
+                bool moved = Module1.ULParameterSetEnumerator__MoveNext(_paramSetWrp) ;
+                if (moved)
+                {
+                    _current = new ULParameter(Module1.ULParameterSetEnumerator__GetKey(_paramSetWrp), Module1.ULParameterSetEnumerator__GetValue(_paramSetWrp));
+                }
+                GC.KeepAlive(this);
+                return moved;
+            }
+        }
+
         /// <summary>
-        /// Always returns the stored value, which is set to null in the constructor and is never
-        /// assigned afterwards in this class.
+        /// Returns the stored value: null from the constructor until MoveNext finds a parameter.
         /// </summary>
         public virtual IULSParameter Current
         {

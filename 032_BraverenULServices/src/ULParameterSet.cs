@@ -43,6 +43,16 @@ namespace Braveren.ULServices
                 GC.KeepAlive(this);
             }
         }
+        public virtual string GetParameter(string key)
+        {
+            unsafe
+            {
+                // Null for a key the set does not hold.
+                string value = Module1.ULParameterSet__GetParameter(_paramSetWrp, key) ;
+                GC.KeepAlive(this);
+                return value;
+            }
+        }
         public virtual void ClearAll()
         {
             unsafe

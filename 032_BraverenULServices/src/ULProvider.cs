@@ -14,6 +14,10 @@ namespace Braveren.ULServices {
 			get { return _providerWrp->ID; }
 		}
 
+		public virtual unsafe string Name {
+			get { return _providerWrp->Name; }
+		}
+
 		public virtual unsafe UInt32 Capabilities {
 			get { return _providerWrp->Capabilities; }
 		}

@@ -37,6 +37,32 @@ namespace Braveren.ULServices
             GC.KeepAlive(this);
         }
 
+        /// <summary>
+        /// Frees the previous job wrapper and wraps the queue's next job.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool MoveNext()
+        {
+            unsafe
+            {
+                CULFileTransferJobWrapper* tmp = _currentJob;
+                if (tmp != null)
+                {
+                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp) ;
+                    Module1.delete((void*)tmp, 16ul);
+                    _currentJob = null;
+                }
+                UnifiedLibrary.IULFileTransferJob* job = Module1.ULFileTransferJobQueueEnumerator__MoveNext(_jobQueueWrp) ;
+                if (job != null)
+                {
+                    CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
+                    _currentJob = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, job) ;
+                }
+                GC.KeepAlive(this);
+                return job != null;
+            }
+        }
+
         public virtual IULSFileTransferJob Current
         {
             get

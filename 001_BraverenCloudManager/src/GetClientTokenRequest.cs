@@ -1,0 +1,21 @@
+namespace Braveren.CloudManager
+{
+    // SOAP message of the Unified Library web service, shared by ULServiceReference and
+    // ULSecureServiceReference (both contracts use the same namespace and actions).
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName = "GetClientToken", WrapperNamespace = "http://braveren.com/UnifiedLibraryWS/", IsWrapped = true)]
+    public class GetClientTokenRequest
+    {
+        [System.ServiceModel.MessageHeaderAttribute(Namespace = "http://braveren.com/UnifiedLibraryWS/")]
+        public AuthSoapHeader AuthSoapHeader;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://braveren.com/UnifiedLibraryWS/", Order = 0)]
+        public string ClientID;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://braveren.com/UnifiedLibraryWS/", Order = 1)]
+        public int CategoryID;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://braveren.com/UnifiedLibraryWS/", Order = 2)]
+        public string ProviderName;
+    }
+}

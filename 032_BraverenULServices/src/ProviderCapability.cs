@@ -1,0 +1,10 @@
+namespace Braveren.ULServices
+{
+    /// <summary>
+    /// Provider capability bits of the web service's provider list.
+    /// </summary>
+    public enum ProviderCapability : uint
+    {
+        upload = 1
+    }
+}

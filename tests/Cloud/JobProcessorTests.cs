@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Braveren.CloudManager;
+using Xunit;
+
+namespace Tests.Cloud
+{
+    /// <summary>
+    /// The rules the cloud manager's job processor rests on.
+    /// </summary>
+    public class JobProcessorTests
+    {
+        [Fact]
+        public void PriorityQueueGivesLowestNumberFirstThenArrivalOrder()
+        {
+            PriorityQueue queue = new PriorityQueue();
+            FileTransferJob[] jobs = new FileTransferJob[4];
+            uint[] priorities = { 5, 1, 5, 0 };
+            for (int i = 0; i < jobs.Length; i++)
+            {
+                jobs[i] = new FileTransferJob(Guid.NewGuid(), FileTransferDirection.Upload);
+                queue.Enqueue(jobs[i], priorities[i]);
+            }
+            Assert.Equal(jobs[3], queue.Dequeue());
+            Assert.Equal(jobs[1], queue.Dequeue());
+            Assert.Equal(jobs[0], queue.Dequeue());
+            Assert.Equal(jobs[2], queue.Dequeue());
+            Assert.Equal(FileTransferJob.NoJob, queue.Dequeue());
+        }
+
+        [Fact]
+        public void CancellingAPendingJobTakesItOffTheQueue()
+        {
+            FileTransferJob job = new FileTransferJob(Guid.NewGuid(), FileTransferDirection.Upload);
+            Assert.True(FileTransferJobManager.AddJob(job));
+            job.TransferData = "<ULProviderInfo/>";
+            Assert.True(FileTransferJobManager.ActivateJob(job));
+            Assert.Equal(FileTransferStatus.Pending, job.Status);
+            Assert.True(FileTransferJobManager.CancelActiveJob(job.JobId));
+            Assert.Equal(FileTransferStatus.Cancelled, job.Status);
+            Assert.Equal(0u, FileTransferJobManager.PendingJobCount);
+            Assert.False(FileTransferJobManager.CancelActiveJob(job.JobId));
+        }
+
+        [Fact]
+        public void UploadToASiteThatRefusesEndsErrorAborted()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[1000]);
+            string transferData = "<ULProviderInfo><Upload><Provider>YouTube</Provider></Upload><UploadData><UploadURL>http://127.0.0.1:" + port +
+                "/upload</UploadURL><UploadHTTPHeaders><Header><Name>Content-Length</Name><Value>0</Value></Header></UploadHTTPHeaders></UploadData></ULProviderInfo>";
+            FileUploadProcess process = new FileUploadProcess(new[] { new FileTransferItem(file) }, transferData);
+            Assert.False(process.Execute());
+            Assert.Equal(FileTransferStatus.ErrorAborted, process.Status);
+            Assert.Equal(FileTransferStatus.ErrorAborted, process.GetFileProgress(0).Status);
+            File.Delete(file);
+        }
+    }
+}
