@@ -1,0 +1,4 @@
+namespace Braveren.AppFramework.WPF
+{
+    public delegate void CanDropEventHandler(object sender, DropEventArgs e);
+}

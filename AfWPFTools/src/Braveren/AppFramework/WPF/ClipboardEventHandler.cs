@@ -1,0 +1,4 @@
+namespace Braveren.AppFramework.WPF
+{
+    public delegate void ClipboardEventHandler(object sender, ClipboardEventArgs e);
+}

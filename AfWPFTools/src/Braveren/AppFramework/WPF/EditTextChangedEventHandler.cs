@@ -1,0 +1,4 @@
+namespace Braveren.AppFramework.WPF
+{
+    public delegate void EditTextChangedEventHandler(object sender, EditTextChangedEventArgs e);
+}

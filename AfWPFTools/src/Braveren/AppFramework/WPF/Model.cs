@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Braveren.AppFramework.WPF
+{
+    /// <summary>
+    /// Base of the framework's models: property change notification and the tree of nested
+    /// models that views show as child views.
+    /// </summary>
+    public class Model : IModel
+    {
+        private readonly List<IModel> _nestedModels = new List<IModel>();
+        private IModel _parentModel;
+        private MVCInfo _mvcInfo;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public event ModelShuttingDownEventHandler ShuttingDown;
+
+        // Tell the views of this model about changes of the nested models.
+        internal event Action<IModel> NestedModelAdded;
+        internal event Action<IModel> NestedModelRemoved;
+
+        public IModel ParentModel
+        {
+            get { return _parentModel; }
+            set { _parentModel = value; }
+        }
+
+        public IList<IModel> NestedModels
+        {
+            get { return _nestedModels; }
+        }
+
+        public bool HasNestedModels
+        {
+            get { return _nestedModels.Count > 0; }
+        }
+
+        public MVCInfo MVCInfo
+        {
+            get { return _mvcInfo; }
+        }
+
+        public virtual void Initialize(MVCInfo info)
+        {
+            _mvcInfo = info;
+        }
+
+        /// <summary>
+        /// Tells the listeners, then shuts the nested models down; false when one of them refused.
+        /// </summary>
+        public virtual bool Shutdown()
+        {
+            ModelShuttingDownEventHandler handler = ShuttingDown;
+            if (handler != null)
+            {
+                handler(this, new ModelShuttingDownEventArgs());
+            }
+            bool result = true;
+            foreach (IModel model in _nestedModels.ToArray())
+            {
+                if (!model.Shutdown())
+                {
+                    result = false;
+                }
+            }
+            return result;
+        }
+
+        public virtual void AddNestedModel(IModel model)
+        {
+            if (model != null && !_nestedModels.Contains(model))
+            {
+                _nestedModels.Add(model);
+                model.ParentModel = this;
+                NotifyNestedModelAdded(model);
+                if (NestedModelAdded != null)
+                {
+                    NestedModelAdded(model);
+                }
+            }
+        }
+
+        public virtual void RemoveNestedModel(IModel model)
+        {
+            if (_nestedModels.Remove(model))
+            {
+                if (model.ParentModel == this)
+                {
+                    model.ParentModel = null;
+                }
+                if (NestedModelRemoved != null)
+                {
+                    NestedModelRemoved(model);
+                }
+            }
+        }
+
+        public virtual void NotifyNestedModelAdded(IModel model)
+        {
+        }
+
+        /// <summary>
+        /// The first nested model of the given type, searching the nested models' own nested
+        /// models too when recursive.
+        /// </summary>
+        public IModel FindModel(Type type, bool? recursive)
+        {
+            foreach (IModel model in _nestedModels)
+            {
+                if (type.IsInstanceOfType(model))
+                {
+                    return model;
+                }
+            }
+            if (recursive == true)
+            {
+                foreach (IModel model in _nestedModels)
+                {
+                    IModel found = model.FindModel(type, true);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The model itself when it is of the type, else the first of its nested models that is.
+        /// </summary>
+        public static IModel FindModelFrom(IModel start, Type type, bool recursive)
+        {
+            if (start == null)
+            {
+                return null;
+            }
+            if (type.IsInstanceOfType(start))
+            {
+                return start;
+            }
+            return start.FindModel(type, recursive);
+        }
+
+        public IModel FindRootModel()
+        {
+            IModel root = this;
+            while (root.ParentModel != null)
+            {
+                root = root.ParentModel;
+            }
+            return root;
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

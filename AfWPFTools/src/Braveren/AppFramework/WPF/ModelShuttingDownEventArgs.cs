@@ -1,0 +1,11 @@
+using System;
+
+namespace Braveren.AppFramework.WPF
+{
+    /// <summary>
+    /// Sent by a model when it shuts down.
+    /// </summary>
+    public class ModelShuttingDownEventArgs : EventArgs
+    {
+    }
+}

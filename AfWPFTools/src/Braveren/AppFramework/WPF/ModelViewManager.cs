@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+
+namespace Braveren.AppFramework.WPF
+{
+    /// <summary>
+    /// Holds the registered view factories and creates, for a model, the view of the factory that
+    /// ranks it highest.
+    /// </summary>
+    public static class ModelViewManager
+    {
+        private static readonly List<IViewFactory> s_Factories = new List<IViewFactory>();
+
+        public static void RegisterView(IViewFactory factory)
+        {
+            lock (s_Factories)
+            {
+                if (!s_Factories.Contains(factory))
+                {
+                    s_Factories.Add(factory);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The first registered factory wins among equal rankings; null when none can show the
+        /// model. The created view gets the model.
+        /// </summary>
+        public static IView GetView(IModel model, MvViewHint hint)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+            IViewFactory best = null;
+            MvRanking bestRanking = MvRanking.CantHandle;
+            lock (s_Factories)
+            {
+                foreach (IViewFactory factory in s_Factories)
+                {
+                    MvRanking ranking = factory.GetRanking(model, hint);
+                    if (ranking > bestRanking)
+                    {
+                        best = factory;
+                        bestRanking = ranking;
+                    }
+                }
+            }
+            if (best == null)
+            {
+                return null;
+            }
+            IView view = best.Create(model, hint);
+            if (view != null && view.Model != model)
+            {
+                view.Model = model;
+            }
+            return view;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Braveren.AppFramework.WPF
+{
+    public delegate void ParentControlQueryEventHandler(object sender, ParentControlQueryArgs e);
+}

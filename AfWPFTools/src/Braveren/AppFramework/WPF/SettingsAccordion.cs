@@ -1,0 +1,57 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Braveren.AppFramework.WPF
+{
+    /// <summary>
+    /// A list of settings panels whose panels can be dragged into another order.
+    /// </summary>
+    public class SettingsAccordion : ItemsControl
+    {
+        public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register(
+            "ContentTemplate", typeof(DataTemplate), typeof(SettingsAccordion), new PropertyMetadata(null));
+
+        public DataTemplate ContentTemplate
+        {
+            get { return (DataTemplate)GetValue(ContentTemplateProperty); }
+            set { SetValue(ContentTemplateProperty, value); }
+        }
+
+        public event CanDragEventHandler CanDrag;
+
+        public event DraggingEventHandler BeginDrag;
+
+        public event CanDropEventHandler CanDrop;
+
+        public event DroppedEventHandler Dropped;
+
+        private readonly DragManager _dragManager;
+        private readonly DropManager _dropManager;
+
+        public SettingsAccordion()
+        {
+            _dragManager = new DragManager(this);
+            _dragManager.CanDrag += delegate(object sender, CanDragEventArgs e) { if (CanDrag != null) CanDrag(this, e); };
+            _dragManager.BeginDrag += delegate(object sender, DraggingEventArgs e) { if (BeginDrag != null) BeginDrag(this, e); };
+            _dropManager = new DropManager(this);
+            _dropManager.CanDrop += delegate(object sender, DropEventArgs e) { if (CanDrop != null) CanDrop(this, e); };
+            _dropManager.Dropped += delegate(object sender, DropEventArgs e) { if (Dropped != null) Dropped(this, e); };
+        }
+
+        public DragManager DragManager
+        {
+            get { return _dragManager; }
+        }
+
+        public DropManager DropManager
+        {
+            get { return _dropManager; }
+        }
+
+        public DropFlags AllowDropFlags
+        {
+            get { return _dropManager.AllowDropFlags; }
+            set { _dropManager.AllowDropFlags = value; }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Braveren.AppFramework.WPF
+{
+    /// <summary>
+    /// The format of audio samples.
+    /// </summary>
+    public class WaveFormat
+    {
+        public uint nSamplesPerSec;
+        public ushort wBitsPerSample;
+        public ushort nChannels;
+        public uint nAvgBytesPerSec;
+
+        public WaveFormat(double samplesPerSec, int bitsPerSample, int channels)
+        {
+            nSamplesPerSec = (uint)samplesPerSec;
+            wBitsPerSample = (ushort)bitsPerSample;
+            nChannels = (ushort)channels;
+            nAvgBytesPerSec = (uint)(nSamplesPerSec * nChannels * wBitsPerSample / 8);
+        }
+    }
+}
