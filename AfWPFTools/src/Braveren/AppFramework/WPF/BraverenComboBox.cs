@@ -1,25 +1,24 @@
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace Braveren.AppFramework.WPF
 {
     /// <summary>
-    /// The program's combo box; KeyDownHandler hears the keys pressed in it.
+    /// The program's combo box; KeyDownHandler hears each key pressed in it and whether it was
+    /// Enter.
     /// </summary>
     public class BraverenComboBox : ComboBox
     {
-        public event KeyEventHandler KeyDownHandler;
+        public delegate void KeyDownEventHandler(object sender, bool isEnter);
 
-        protected override void OnKeyDown(KeyEventArgs e)
+        public event KeyDownEventHandler KeyDownHandler;
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
+            base.OnPreviewKeyDown(e);
             if (KeyDownHandler != null)
             {
-                KeyDownHandler(this, e);
-            }
-            if (!e.Handled)
-            {
-                base.OnKeyDown(e);
+                KeyDownHandler(this, e.Key == Key.Enter || e.Key == Key.Return);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -8,12 +9,16 @@ namespace Braveren.AppFramework.WPF
 {
     /// <summary>
     /// Picks a colour: pressed, it follows the mouse over the window and takes the colour under
-    /// it; released, it keeps the last one.
+    /// it; released, it keeps the last one and tells so through EyeDropperState.
     /// </summary>
-    public class ColorEyeDropper : Control
+    public class ColorEyeDropper : Control, INotifyPropertyChanged
     {
         public static readonly DependencyProperty CurrentColorProperty = DependencyProperty.Register(
             "CurrentColor", typeof(Color), typeof(ColorEyeDropper), new PropertyMetadata(Colors.Black));
+
+        private ColorEyeDropperState _eyeDropperState;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public Color CurrentColor
         {
@@ -21,7 +26,21 @@ namespace Braveren.AppFramework.WPF
             set { SetValue(CurrentColorProperty, value); }
         }
 
-        public ColorEyeDropperState EyeDropperState { get; private set; }
+        public ColorEyeDropperState EyeDropperState
+        {
+            get { return _eyeDropperState; }
+            private set
+            {
+                if (_eyeDropperState != value)
+                {
+                    _eyeDropperState = value;
+                    if (PropertyChanged != null)
+                    {
+                        PropertyChanged(this, new PropertyChangedEventArgs("EyeDropperState"));
+                    }
+                }
+            }
+        }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
@@ -59,8 +78,8 @@ namespace Braveren.AppFramework.WPF
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
-            EyeDropperState = ColorEyeDropperState.Released;
             ReleaseMouseCapture();
+            EyeDropperState = ColorEyeDropperState.Released;
         }
     }
 }

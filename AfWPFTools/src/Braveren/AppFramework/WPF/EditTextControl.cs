@@ -19,6 +19,25 @@ namespace Braveren.AppFramework.WPF
 
         public event EditTextChangedEventHandler EditTextChanged;
 
+        /// <summary>
+        /// Setting it starts or ends (and reports) an edit.
+        /// </summary>
+        public bool IsInEditMode
+        {
+            get { return !IsReadOnly; }
+            set
+            {
+                if (value && IsReadOnly)
+                {
+                    FocusTextBox();
+                }
+                else if (!value)
+                {
+                    EndEdit(true);
+                }
+            }
+        }
+
         public void FocusTextBox()
         {
             _textBeforeEdit = Text;

@@ -48,12 +48,20 @@ namespace Braveren.AppFramework.WPF
                 throw new OutOfMemoryException("No memory section for a bitmap of " + width + "x" + height + ".");
             }
             _view = MapViewOfFile(_section, FILE_MAP_ALL_ACCESS, 0, 0, new UIntPtr(size));
-            IoBitmap = (InteropBitmap)Imaging.CreateBitmapSourceFromMemorySection(_section, width, height, format, width * 4, 0);
+            IoBitmap = (System.Windows.Interop.InteropBitmap)Imaging.CreateBitmapSourceFromMemorySection(_section, width, height, format, Stride, 0);
         }
 
         public int Width { get; private set; }
 
         public int Height { get; private set; }
+
+        /// <summary>
+        /// The bytes of one row.
+        /// </summary>
+        public int Stride
+        {
+            get { return Width * 4; }
+        }
 
         /// <summary>
         /// The first byte of the pixels, row by row from the top.
@@ -63,7 +71,7 @@ namespace Braveren.AppFramework.WPF
             get { return _view; }
         }
 
-        public InteropBitmap IoBitmap { get; private set; }
+        public System.Windows.Interop.InteropBitmap IoBitmap { get; private set; }
 
         public void Dispose()
         {

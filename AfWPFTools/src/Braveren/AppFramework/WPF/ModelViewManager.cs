@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace Braveren.AppFramework.WPF
 {
@@ -23,7 +24,7 @@ namespace Braveren.AppFramework.WPF
 
         /// <summary>
         /// The first registered factory wins among equal rankings; null when none can show the
-        /// model. The created view gets the model.
+        /// model. The created view gets the model and the hint it was made for.
         /// </summary>
         public static IView GetView(IModel model, MvViewHint hint)
         {
@@ -50,11 +51,27 @@ namespace Braveren.AppFramework.WPF
                 return null;
             }
             IView view = best.Create(model, hint);
-            if (view != null && view.Model != model)
+            if (view == null)
+            {
+                return null;
+            }
+            if (view.Model != model)
             {
                 view.Model = model;
             }
+            SetHint(view, hint);
             return view;
+        }
+
+        // Apart from GetView, so that choosing a factory needs no UI types loaded.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void SetHint(IView view, MvViewHint hint)
+        {
+            View modelView = view as View;
+            if (modelView != null)
+            {
+                modelView.MvViewHint = hint;
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Braveren.AppFramework.WPF
         public MvViewHint MvViewHint
         {
             get { return _mvViewHint; }
-            set { _mvViewHint = value; }
+            internal set { _mvViewHint = value; }
         }
 
         public IList<IView> NestedViews
@@ -117,12 +117,16 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
-        /// Keeps the info and creates the child views.
+        /// Keeps the info, creates the child views and initializes them with the same info.
         /// </summary>
         public virtual void Initialize(MVCInfo info)
         {
             _mvcInfo = info;
             CreateChildViews();
+            foreach (IView view in _nestedViews.ToArray())
+            {
+                view.Initialize(info);
+            }
         }
 
         public virtual bool Configure(MvViewHint hint)
