@@ -10,6 +10,11 @@ namespace MyDVDProjectDataMgr
    		TypeButton		= 1,
 		TypeText		= 2,
 		TypeOverlay		= 3,
-		TypeGroup		= 4
+		TypeGroup		= 4,
+		// The names the template designer uses.
+		Button			= TypeButton,
+		Text			= TypeText,
+		Overlay			= TypeOverlay,
+		Group			= TypeGroup
     }
 }

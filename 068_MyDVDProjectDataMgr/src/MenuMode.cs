@@ -7,6 +7,9 @@ namespace MyDVDProjectDataMgr
         /// </summary>
         None,
         MainMenu,
-        ChapterMenu
+        ChapterMenu,
+        // The names the template designer uses: no menu being edited, and the main menu.
+        Normal_CH = None,
+        Nav_CH = MainMenu
     }
 }

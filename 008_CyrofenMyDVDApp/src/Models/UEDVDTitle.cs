@@ -1,5 +1,4 @@
 using System;
-using Cyrofen.MyDVDApp.Models.DSProject;
 using Cyrofen.MyDVDApp.Models;
 using Cyrofen.MyDVDApp.Interfaces;
 

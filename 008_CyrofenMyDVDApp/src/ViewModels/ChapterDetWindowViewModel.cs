@@ -12,14 +12,8 @@ using DSChapterDetectDialogLib;
 using SbdDataLib;
 
 using Cyrofen.MyDVDApp.Commands;
-using Cyrofen.MyDVDApp.Enums;
 using Cyrofen.MyDVDApp.Interfaces;
-using Cyrofen.MyDVDApp.Models.AppMenu;
 using Cyrofen.MyDVDApp.Models.DVDProject;
-using Cyrofen.MyDVDApp.Models.DVDProject.Resources;
-using Cyrofen.MyDVDApp.Localization;
-using Cyrofen.MyDVDApp.Window;
-using Cyrofen.MyDVDApp.Utilities;
 
 namespace Cyrofen.MyDVDApp.ViewModels
 {

@@ -5,7 +5,6 @@ namespace Cyrofen.MyDVDApp.ViewModels
     using Cyrofen.MyDVDApp.Models;
     using Cyrofen.MyDVDApp.Models.Burn;
     using Cyrofen.MyDVDApp.Models.DVDProject;
-    using Cyrofen.MyDVDApp.Services;
     using Cyrofen.MyDVDApp.Utility;
     using Cyrofen.MyDVDApp.Utility.General;
     using DSBurner;
@@ -20,6 +19,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
     using System.Windows;
     using System.Windows.Threading;
     using System.Windows.Forms.Integration;
+    using TransferPackage = Cyrofen.MyDVDApp.Utility.General.TransferPackage;
 
     public class DVDMakerViewModelBase : ViewModelBase
     {
@@ -1016,6 +1016,13 @@ namespace Cyrofen.MyDVDApp.ViewModels
         }
 
         /// <summary>
+        /// Attaches (or detaches) this view's handlers of the project events; each work view says which.
+        /// </summary>
+        public virtual void SetupNotifications(bool bAttach = true)
+        {
+        }
+
+        /// <summary>
         /// Swaps the hosted menu editor for a bitmap snapshot of it, so a WPF overlay can be drawn
         /// above it, and locks resizing so the snapshot stays correct. With delayShowIt true, the
         /// editor is hidden 500 ms later and then delayCallback runs.
@@ -1067,6 +1074,34 @@ namespace Cyrofen.MyDVDApp.ViewModels
             BurnDisc,
             BurnISO,
             InitBurn
+        }
+
+        /// <summary>
+        /// Burns the open project: the burner is set up on it with this view's handlers, and the
+        /// drive is picked a second later (OnBurnProjectTimerTick).
+        /// </summary>
+        public void BurnDVDProject()
+        {
+            StartBurnTask(OnBurnProjectTimerTick);
+        }
+
+        /// <summary>
+        /// Erases the disc of a drive the user picks a second later (OnEraseDiscTimerTick).
+        /// </summary>
+        public void EraseDisc()
+        {
+            StartBurnTask(OnEraseDiscTimerTick);
+        }
+
+        private void StartBurnTask(EventHandler firstStage)
+        {
+            PrepareBurning();
+            ResetBurningUI(BurnTask.InitBurn, UIStateType.Progress, null, false);
+            Burner.InitBurner(DVDProjectManager.Inst.ProjectDataObj, OnBurningProgress, OnBurningError, OnBurningStateChanged, onPlasmaEvent);
+            _DelayTimer = new DispatcherTimer();
+            _DelayTimer.Interval = new TimeSpan(0, 0, 1);
+            _DelayTimer.Tick += firstStage;
+            _DelayTimer.Start();
         }
 
         /// <summary>

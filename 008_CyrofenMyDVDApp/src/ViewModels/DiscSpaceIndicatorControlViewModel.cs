@@ -119,6 +119,16 @@ namespace Cyrofen.MyDVDApp.ViewModels
         }
 
         /// <summary>
+        /// Sets the estimator on the project now open, with the disc size it is measured against.
+        /// </summary>
+        private void InitProjectSizeEstimator(double discSize)
+        {
+            if (_Estimator == null)
+                _Estimator = new CDSSizeEstimator();
+            _Estimator.Init(DVDProjectManager.Inst.ProjectDataObj, discSize);
+        }
+
+        /// <summary>
         /// Returns used space in MB. It returns 0 when no project data is loaded. targetDiscSize
         /// does not affect the result.
         /// </summary>

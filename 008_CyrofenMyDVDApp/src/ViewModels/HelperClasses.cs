@@ -1,5 +1,4 @@
 using Cyrofen.MyDVDApp.Models.DVDProject;
-using Cyrofen.MyDVDApp.Properties;
 using DSBurner;
 using MyDVDProjectDataMgr;
 using System.Windows;

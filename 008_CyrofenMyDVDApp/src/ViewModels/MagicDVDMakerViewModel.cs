@@ -276,7 +276,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 {
                     // No break is taken, so the last item with a matching name wins. If nothing
                     // matches, the selection is left unchanged.
-                    foreach (var themeItem in _ThemeSelectionCtrlVM.ThemeList)
+                    foreach (UEDVDThemeItem themeItem in _ThemeSelectionCtrlVM.ThemeList)
                         if (themeItem.ThemeStyleName.CompareTo(themeName) == 0)
                             _ThemeSelectionCtrlVM.SelectedThemeItem = themeItem;
                 }
@@ -288,7 +288,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 // Changing the style here replaces ThemeList before the loop below searches it.
                 _ThemeSelectionCtrlVM.SelectedMenutStyleValue = themeMenuStyle;
                 // get current project theme & default theme
-                foreach (var themeItem in _ThemeSelectionCtrlVM.ThemeList)
+                foreach (UEDVDThemeItem themeItem in _ThemeSelectionCtrlVM.ThemeList)
                     if (themeItem.ThemeStyleName.CompareTo(DVDProjectManager.Inst.GetThemeFromProject()) == 0)
                         _ThemeSelectionCtrlVM.SelectedThemeItem = themeItem;
                 _ThemeSelectionCtrlVM.ThemeSelectedEvent += OnThemeSelectedChanged;

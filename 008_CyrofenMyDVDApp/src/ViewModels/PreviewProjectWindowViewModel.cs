@@ -10,7 +10,6 @@ using Cyrofen.MyDVDApp.Models.DVDProject;
 using Cyrofen.MyDVDApp.Commands;
 
 using AxDVDPreview;
-using Cyrofen.MyDVDApp.Views;
 
 namespace Cyrofen.MyDVDApp.ViewModels
 {

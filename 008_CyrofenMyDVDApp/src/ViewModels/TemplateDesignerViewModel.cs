@@ -16,7 +16,6 @@ namespace Cyrofen.MyDVDApp.ViewModels
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using Cyrofen.MyDVDApp.Commands;
-    using Cyrofen.MyDVDApp.Resources;
     using Cyrofen.MyDVDApp.Utility;
     using Cyrofen.MyDVDApp.Utility.General;
     using DSProjectData;
@@ -1830,7 +1829,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
                 float rot = 0;
 
-                m_dataMgr.GetButtonBoundingRect(button, ref center, ref size, ref rot);
+                m_dataMgr.GetButtonBoundingRect(button, ref center, ref size, out rot);
                 rotate = rot;
             }
             else if (type == ElementType.Text)
@@ -1841,7 +1840,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
                 float rot = 0;
 
-                m_dataMgr.GetTextBoundingRect(text, ref center, ref size, ref rot);
+                m_dataMgr.GetTextBoundingRect(text, ref center, ref size, out rot);
                 rotate = rot;
             }
             else if (type == ElementType.Group)
@@ -1852,7 +1851,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
                 m_dataMgr.GetGroupRect(group.ID, ref center, ref size);
                 double rot = 0;
-                m_dataMgr.GetGroupRotation(group.ID, ref rot);
+                m_dataMgr.GetGroupRotation(group.ID, out rot);
                 rotate = rot;
             }
             else if (type == ElementType.Overlay)
@@ -1863,7 +1862,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
                 float rot = 0.0f;
 
-                m_dataMgr.GetOverlayBoundingRect(overlay, ref center, ref size, ref rot);
+                m_dataMgr.GetOverlayBoundingRect(overlay, ref center, ref size, out rot);
                 rotate = rot;
             }
         }
@@ -1920,7 +1919,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
             IDSMenuButton button = element as IDSMenuButton;
             if (null != button)
             {
-                IDSMenuElement textElement = button.GetButtonBindText();
+                IDSMenuElement textElement = button.GetButtonBindText() as IDSMenuElement;
                 if (null != textElement)
                     element = textElement;
             }
@@ -2823,7 +2822,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 _selectContentStyle = ContentStyle.Albumn;
 
             int rowNum = 0, columnNum = 0;
-            m_dataMgr.GetContentRowColNum(ref rowNum, ref columnNum);
+            m_dataMgr.GetContentRowColNum(out rowNum, out columnNum);
             // Counts from the data manager are one-based, so 3 rows become combo index 2.
             m_rowComboBoxSelectedIndex = rowNum - 1;
             m_columnComboBoxSelectedIndex = columnNum - 1;

@@ -1,4 +1,3 @@
-using Cyrofen.MyDVD.UndoFramework;
 using Cyrofen.MyDVDApp.Interfaces;
 using DSBurner;
 using DSProjectData;

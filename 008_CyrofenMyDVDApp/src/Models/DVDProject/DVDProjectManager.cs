@@ -9,6 +9,7 @@ using DSProjectData;
 using DSProjectUtilitiesCOMLib;
 using GraphBuilderLib;
 using Microsoft.WindowsAPICodePack.Shell;
+using MyDVDUtility;
 using SbdDataLib;
 using System;
 using System.Collections;
@@ -196,7 +197,7 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                 if (ProjectDataObj != null)
                 {
                     IDSEncodingParams encoParams = ProjectDataObj as IDSEncodingParams;
-                    return encoParams.AspectRatio;
+                    return (MyDVDAspectRatio)encoParams.AspectRatio;
                 }
                 // With no project open, the aspect ratio reads as 16:9.
                 return MyDVDAspectRatio.aspectratio_16x9;
@@ -204,7 +205,7 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
             set
             {
                 IDSEncodingParams encodingParams = ProjectDataObj as IDSEncodingParams;
-                encodingParams.AspectRatio = value;
+                encodingParams.AspectRatio = (AspectRatio)value;
             }
         }
 

@@ -1,4 +1,3 @@
-using Cyrofen.MyDVD.UndoFramework;
 
 namespace Cyrofen.MyDVDApp.ViewModels.ViewModels
 {

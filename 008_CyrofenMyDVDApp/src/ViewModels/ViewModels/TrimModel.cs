@@ -1,5 +1,4 @@
 using System;
-using Cyrofen.MyDVDApp.Models.Video;
 
 namespace Cyrofen.MyDVDApp.ViewModels.ViewModels
 {

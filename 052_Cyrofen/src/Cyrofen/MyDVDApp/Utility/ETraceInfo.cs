@@ -6,6 +6,7 @@ namespace Cyrofen.MyDVDApp.Utility
     /// </summary>
     public enum ETraceInfo : int
     {
+        eTraceInfoUseDefault  = -1,			// the trace's default information
         eTraceInfoNone        = 0x00000000,
         eTraceInfoUser        = 0x00000001,		// User id
         eTraceInfoMachine	  = 0x00000002,		// Machine name

@@ -1378,7 +1378,7 @@ namespace Cyrofen.MyDVDApp.Utility
         /// Returns a new dictionary each time, so callers may change it without affecting the
         /// stored features.
         /// </summary>
-        public static IDictionary<string, bool> CheckAllowedProjectTypesFromConfiguraionFile()
+        public static Dictionary<string, bool> CheckAllowedProjectTypesFromConfiguraionFile()
         {
             Dictionary<string, bool> projectTypes = new Dictionary<string, bool>(4);
             projectTypes.Add("dvd-project", (bool)featuresFromConfigfile["dvd-project"]);
@@ -1397,7 +1397,7 @@ namespace Cyrofen.MyDVDApp.Utility
         }//end GetProductNameFromConfigurationFile
 
 
-        public static IDictionary<string, bool> CheckUpgradeAndRegisterAllowedFromConfiguraionFile()
+        public static Dictionary<string, bool> CheckUpgradeAndRegisterAllowedFromConfiguraionFile()
         {
             Dictionary<string, bool> allowed = new Dictionary<string, bool>(3);
             allowed.Add("register-allowed", (bool)featuresFromConfigfile["register-allowed"]);

@@ -1,0 +1,7 @@
+// Stands in for MSXML2's IXMLDOMNodeList COM interface (the XML DOM of Windows); the messaging interfaces only pass it along.
+namespace MSXML2
+{
+	public interface IXMLDOMNodeList
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the VCUSelection COM library's selection of menus in the menu editor.
+namespace VCUSelectionLib
+{
+	public class VCUMenuSelectionClass
+	{
+	}
+}
