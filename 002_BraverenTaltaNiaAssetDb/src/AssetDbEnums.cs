@@ -16,6 +16,15 @@ namespace Braveren.TaltaNia.AssetDb
 		UseAsFilter         = 0x00000020,
 		UseAsTransition     = 0x00000040,
 		UseAsQuickEffect	= 0x00000080,
+		UseAsMulti			= 0x00000100,
+		ImageNotEfficient	= 0x00000200,
+
+		// Names the effect watcher uses for the bits above.
+		AllTypesImage		= Video,
+		AllTypesAudio		= Audio,
+		Single				= UseAsFilter,
+		Transition			= UseAsTransition,
+		Multi				= UseAsMulti,
 	};
 #endregion
 
@@ -49,6 +58,8 @@ namespace Braveren.TaltaNia.AssetDb
         ProjectType     =   19,
         Dimensions      =   20,
         FramesPerSecond =   21,
+
+		None			=	Unsorted,
     };
 
 	 public enum DbRecordSortOrder
@@ -62,7 +73,7 @@ namespace Braveren.TaltaNia.AssetDb
 	/// change how its offline check works.
 	/// </summary>
 	[Flags]
-	public enum DbRecordStatusFlags
+	public enum DbRecordStatusFlags : long
 	{
 		None						= 0x00000000,
 
@@ -81,6 +92,36 @@ namespace Braveren.TaltaNia.AssetDb
         TripleScoopMusic            = 0x00001000,
         MuserkMusic                 = 0x00002000,
         HasColor					= 0x00004000,
+		OperatorLocked				= 0x00008000,
+		FrozenDbData				= 0x00010000,
+		UserDataWriteProtected		= 0x00020000,
+		LocalUri					= 0x00040000,
+		LockPending					= 0x00080000,
+		IsKeyframed					= 0x00100000,
+		IsCurveSet					= 0x00200000,
+		ImportPending				= 0x00400000,
+		IgnoreTimeMatch				= 0x00800000,
+		FileMetadataPending			= 0x01000000,
+		Virtual						= 0x02000000,
+		MovIsAudio					= 0x04000000,
+		IsDragDrop					= 0x08000000,
+		InOriginalLibrary			= 0x10000000,
+		InBrowserTree				= 0x20000000,
+		ErrPlaceHolder				= 0x40000000,
+
+		// The kind of media a file record holds.
+		Master						= 0x080000000,
+		Video						= 0x100000000,
+		Audio						= 0x200000000,
+		Graphic						= 0x400000000,
+		InfoPlaylist				= 0x800000000,
+
+		// Other names the callers use for the bits above.
+		Normal						= None,
+		IsOffline					= Offline,
+		Invisible					= Hidden,
+		FactoryAsset				= FactoryProvided,
+		HasScenes					= HasSceneInformation,
 	}
 
 	#endregion

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Braveren.AppFramework;
-// need this to use MTime
-using Braveren.TaltaNia.Utility;
 
 namespace Braveren.TaltaNia.AssetDb
 {
@@ -50,6 +48,13 @@ namespace Braveren.TaltaNia.AssetDb
 
 		/// <summary>Occurs when a effect tag has been renamed.</summary>
 		TagRenamed,
+
+		// Other names the callers use for the actions above.
+		StartUpCompleted = StartSessionCompleted,
+		StartUpFailed = StartSessionFailed,
+		DBStarted = StartSessionCompleted,
+		AddedFile = RecordAdded,
+		RefsResolved = RecordAdded,
 	}
 
 

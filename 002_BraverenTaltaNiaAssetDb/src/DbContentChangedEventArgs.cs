@@ -1,6 +1,5 @@
 using System;
 
-using Braveren.TaltaNia.Utility;
 
 
 namespace Braveren.TaltaNia.AssetDb

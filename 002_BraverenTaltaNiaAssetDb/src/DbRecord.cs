@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Braveren.AppFramework;
-// need this to use MTime
-using Braveren.TaltaNia.Utility;
 
 namespace Braveren.TaltaNia.AssetDb
 {

@@ -1,4 +1,3 @@
-using Braveren.TaltaNia.Utility;
 
 namespace Braveren.TaltaNia.AssetDb
 {

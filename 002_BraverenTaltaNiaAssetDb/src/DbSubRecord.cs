@@ -1,7 +1,6 @@
 using System;
 
 using Braveren.AppFramework;
-using Braveren.TaltaNia.Utility;
 
 
 namespace Braveren.TaltaNia.AssetDb

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Braveren.AppFramework;	//	define in braveren.appframework.exe
-using Braveren.TaltaNia.Utility;
 
 
 namespace Braveren.TaltaNia.AssetDb
@@ -89,5 +88,35 @@ namespace Braveren.TaltaNia.AssetDb
 		/// The new sub-clip created by the split, read after the command has run.
 		/// </summary>
 		DbSubRecord NewRecord { get; }
+	}
+
+	// AssetDb "AddTagCmd" command interface.
+	public interface IAssetDbAddTagCmd : IAssetDbTagBaseCmd
+	{
+	}
+
+	// AssetDb "DeleteTagsCmd" command interface.
+	public interface IAssetDbDeleteTagsCmd : IAssetDbTagsBaseCmd
+	{
+	}
+
+	// AssetDb "RecordAddTagsCmd" command interface.
+	public interface IAssetDbRecordAddTagsCmd : IAssetDbRecordBaseCmd, IAssetDbTagsBaseCmd
+	{
+	}
+
+	// AssetDb "RecordRemoveTagsCmd" command interface.
+	public interface IAssetDbRecordRemoveTagsCmd : IAssetDbRecordBaseCmd, IAssetDbTagsBaseCmd
+	{
+	}
+
+	// AssetDb "PurgeCmd" command interface.
+	public interface IAssetDbPurgeCmd : ICommandControl
+	{
+	}
+
+	// AssetDb "CombineSubClipsCmd" command interface.
+	public interface IAssetDbCombineSubClipsCmd : IAssetDbRecordBaseCmd
+	{
 	}
 }

@@ -1,5 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.TaltaNia.Types;
 
 namespace Braveren.TaltaNia.AssetDb
 {

@@ -1578,8 +1578,24 @@ namespace Braveren.RenroTia.Api
         {
             Projects = 0,
             CreativeElements = 1,
-            AllMedia = 2
+            AllMedia = 2,
+            ProjectBins = 3,
+
+            ProjectGroup = Projects,
+            CEGroup = CreativeElements,
+            Create = CreativeElements,
+            MediaGroup = AllMedia,
+            LibraryMedia = AllMedia,
+            kGeneralAssets = AllMedia
         };
+
+        /// <summary>
+        /// Shortest form: no tooltip text.
+        /// </summary>
+        public CustomFilterUiHints(string label, string iconGeometryResourceKey)
+            : this(label, iconGeometryResourceKey, null, null)
+        {
+        }
 
         /// <summary>
         /// Short form that places the filter under the CreativeElements group and uses no linked

@@ -12,5 +12,10 @@ namespace Braveren.RenroTia.Api
         NotImported = 0,
         FileExists = 1,
         DuplicateExists = 2,
+
+        NONE = NotImported,
+        FileNotImported = NotImported,
+        ALREADY_IMPORTED = FileExists,
+        POSSIBLE_DUPLICATE = DuplicateExists,
     }
 }

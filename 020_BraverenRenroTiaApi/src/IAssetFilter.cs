@@ -16,7 +16,15 @@ namespace Braveren.RenroTia.Api
         GreaterThan,
         GreaterOrEqual,
         Equal,
-        NotEqual
+        NotEqual,
+
+        LessThanOrEqual = LessOrEqual,
+        GreaterThanOrEqual = GreaterOrEqual,
+        Minimum = LessOrEqual,
+        Maximum = GreaterOrEqual,
+        Equals = Equal,
+        LeastRating = GreaterOrEqual,
+        ExactRating = Equal,
     }
 
     public enum DateRangeFilterMode

@@ -6,16 +6,6 @@ using System.Windows.Media;
 namespace Braveren.RenroTia.Api
 {
     /// <summary>
-    /// Flags enum; Default (0) means no special position is requested.
-    /// </summary>
-    [Flags]
-    public enum WindowPositionSet
-    {
-        Default             = 0,
-        GraphEditor         = 1,
-        GradientWindow      = 2,
-    }
-    /// <summary>
     /// Each job is identified by the int returned from StartBackgroundJob, and every later call
     /// must pass that id.
     /// </summary>

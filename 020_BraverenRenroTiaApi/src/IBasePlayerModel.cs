@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using PinnacleServicesTypes;
 
 namespace Braveren.RenroTia.Api
 {

@@ -24,11 +24,11 @@ namespace Braveren.RenroTia.Api
     {
         public BrowserSortKey SortKey { get; set; }
 
-        public DbViewSortKeyId Key { get; set; }
+        public DbRecordSortKey Key { get; set; }
 
         public bool Forward { get; set; }
 
-        public SortKeyMapping(BrowserSortKey sortKey, DbViewSortKeyId key, bool forward)
+        public SortKeyMapping(BrowserSortKey sortKey, DbRecordSortKey key, bool forward)
         {
             SortKey = sortKey;
             Key = key;

@@ -15,37 +15,6 @@ namespace Braveren.RenroTia.Api
         Number,
     };
 
-    public enum BrowserItemToolDescription
-    {
-        SortKeyType,
-        SortKey,
-        SortKeyDate,
-        Tags,
-        UserAssetCreator,
-        Favorite,
-        SoundEffect,
-        Locked,
-        Start,
-        Duration,
-        Filled,
-        MediaType,
-        MediaTypeAndAlbumCover,
-        AssetName,
-        RatingStars,
-        IngestProgress,
-        FrameFilled,
-        SceneNumber,
-        UserRating,
-        OfflineIcon,
-        FilterMatchingKeywords,
-        ActiveScene,
-        SRHighlight,
-        SceneTimecodeInfo,
-        RecordingState,
-        LivePlayback,
-        StarRatingOverlay,
-    };
-
     /// <summary>
     /// SlotPosition orders tools within their Placement; DetachFromLibrary releases the tool's tie
     /// to the library when the item goes away.

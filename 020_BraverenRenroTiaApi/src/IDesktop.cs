@@ -7,12 +7,10 @@ using System.Windows.Input;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using PinnacleServicesTypes;
 
 using Braveren.AppFramework.WPF;
 using Braveren.AppFramework;
 
-using Braveren.X.Support;
 
 namespace Braveren.RenroTia.Api
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.X.Support;
 
 namespace Braveren.RenroTia.Api
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
+using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.RenroTia.Api
 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Windows;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 

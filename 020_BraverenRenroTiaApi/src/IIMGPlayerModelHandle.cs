@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Braveren.AppFramework;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.AssetDb.AssetManager;
 
 namespace Braveren.RenroTia.Api
 {

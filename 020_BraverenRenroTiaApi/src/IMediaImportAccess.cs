@@ -63,22 +63,4 @@ namespace Braveren.RenroTia.Api
 		void AddWatchFolder(string folder);
 		bool IsWatchFolder(string folder);
 	}
-	
-	
-
-	/// <summary>
-	/// Enum describing the type of check done on MediaId
-	/// 
-	/// NotFound     : The mediaId is not present in AssetRecord table, it could happen importing a clip inside a subproject
-	/// NotImported  : the mediaId is not present into the DB
-	/// DuplicateRecord : the mediaId is present into DB
-	/// ImportedRecordCopyCommand : the mediaId is already present and its file path.
-	/// </summary>
-	public enum FileImportCheckResult
-	{
-		NotFound,
-		NotImported,
-		DuplicateRecord,
-		ImportedRecordCopyCommand
-	}
 }

@@ -8,11 +8,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Input;
 using Braveren.RenroTia.Api;
-using Braveren.TaltaNia.Logging;
-using Braveren.RenroTia.CDX.Card2CardHelper;
-using Braveren.AppFramework.Tracing;
 
 namespace Braveren.RenroTia.Api
 {

@@ -2,7 +2,6 @@ using Braveren.AppFramework;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Braveren.AppFramework.Tracing;
 
 namespace Braveren.RenroTia.Api
 {

@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Input;
 using Braveren.RenroTia;
-using Braveren.RenroTia.SMSetting;
 using Braveren.AppFramework;
 
 namespace Braveren.RenroTia.Api

@@ -495,6 +495,12 @@ namespace CyriRel
         /// <value> The name of the capture file.</value>
         public unsafe string CaptureFileName
         {
+            get
+            {
+                string fileName = Util.FromBSTR(NativeMethods.CaptureControlWrp_get_CaptureFileName_Adapter(this._captureControl));
+                GC.KeepAlive(this);
+                return fileName;
+            }
             set
             {
                 // The BSTR is freed right after the call, so the driver must copy the name if it

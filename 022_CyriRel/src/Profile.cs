@@ -148,7 +148,7 @@ namespace CyriRel
   /// <summary>
   /// Enumerates profiles.
   /// </summary>
-  public class ProfileEnumerator : IDisposable
+  public partial class ProfileEnumerator : IDisposable
   {
     private unsafe CaptureControlWrp* _captureControl;
     private unsafe ProfileEnumeratorWrp* _profileEnumerator;

@@ -53,7 +53,7 @@ namespace CyriRel
   /// <summary>
   /// Controls scene detector - if supported by capture device.
   /// </summary>
-  public class SceneDetector : IDisposable
+  public partial class SceneDetector : IDisposable
   {
     private const uint TraceComponentId = 906;
     private const uint TraceLevelError = 0;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
 using Braveren.TaltaNia.__Native;
+using static DiscImporterNative;
 
 namespace DiscImporter
 {

@@ -6,10 +6,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
-using Braveren.RenroTia.EditorComponents.Import.DriverWrapper;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.LocalizationTools;
-using DriverFactory = Braveren.RenroTia.EditorComponents.Import.DriverWrapper.DriverFactory;
 
 
 

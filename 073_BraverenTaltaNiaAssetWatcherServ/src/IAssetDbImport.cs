@@ -11,7 +11,15 @@ namespace Braveren.TaltaNia.AssetWatcherService
         Updating,
         Finished,
         DetectingScenes,
-        SceneDetectionFinished
+        SceneDetectionFinished,
+        InitiatedTranscode,
+        FinishedTranscode,
+
+        // Names the import uses for the stages above.
+        Initializing = CheckingChanges,
+        AddingToDatabase = Adding,
+        MarkImportComplete = Updating,
+        Completed = Finished,
     }
 
     /// <summary>
@@ -24,7 +32,13 @@ namespace Braveren.TaltaNia.AssetWatcherService
         NotImported = 0,
         DbEntryExists = 0x1,
         FileExists = 0x2,
-        DuplicateDbEntryExists = 0x4
+        DuplicateDbEntryExists = 0x4,
+
+        // Names the import uses for the values above.
+        ImportNotRequired = NotImported,
+        DatabaseRecordFound = DbEntryExists,
+        FileAlreadyImported = FileExists,
+        DatabaseDuplicateFound = DuplicateDbEntryExists,
     }
 
     public interface IAssetDbImport : IPublicInterface

@@ -9,7 +9,15 @@ namespace Braveren.TaltaNia.AssetWatcherService
     {
         Normal,
         ForceRebuild,
-        InitMode
+        InitMode,
+        /// <summary>
+        /// Started together with its parent: only the scan runs, no folder watchers are installed.
+        /// </summary>
+        OnParentStart,
+
+        // Names the watchers use for the modes above.
+        Quick = Normal,
+        Rebuild = ForceRebuild,
     }
 
     public enum AssetWatcherActivity
@@ -20,12 +28,24 @@ namespace Braveren.TaltaNia.AssetWatcherService
         AssetUpdated,
         WatcherStarted,
         InitialUpdateCompleted,
+        Relinked,
+        Scanned,
+        Operational,
+        DbWatchStart,
+        DbWatchEnd,
+
+        // Names the watchers use for the activities above.
+        Started = WatcherStarted,
+        Imported = AssetAdded,
+        Removed = AssetRemoved,
+        InitializationCompleted = InitialUpdateCompleted,
     }
 
     public enum AssetWatcherError
     {
         None,
-        RootPathsMissing
+        RootPathsMissing,
+        Warning,
     }
 
     /// <summary>
@@ -42,7 +62,13 @@ namespace Braveren.TaltaNia.AssetWatcherService
         /// 0x10 rather than 0x8, so it stays clear of the three resolution bits. Combined with one
         /// resolution, e.g. OverrideDbEntry | ApplyToAll = 0x11.
         /// </summary>
-        ApplyToAll = 0x10
+        ApplyToAll = 0x10,
+
+        // Names the import uses for the values above.
+        Default = Unspecified,
+        AcceptExternal = OverrideDbEntry,
+        AcceptDb = OverrideExternal,
+        SaveResolution = ApplyToAll,
     }
     
     public class AssetWatcherActivityEventArgs : EventArgs

@@ -16,7 +16,20 @@ namespace Braveren.TaltaNia.AssetWatcherService
         /// <summary>
         /// Covers the three media bits only, 0x1C, and leaves out Recursive and ScanNow.
         /// </summary>
-        WatchAllMediaFiles = WatchAudioFiles | WatchPictureFiles | WatchVideoFiles
+        WatchAllMediaFiles = WatchAudioFiles | WatchPictureFiles | WatchVideoFiles,
+        EnableStartupQuery = 0x20,
+        DeleteNonExistent = 0x40,
+        WatchDefaultFolders = 0x80,
+        RequireUniqueCrc = 0x100,
+        RequireStillVideoFormat = 0x200,
+        RequireStreamVideoFormat = 0x400,
+
+        // Names the watchers use for the options above.
+        ScanRecursive = Recursive,
+        ScanInitialContent = ScanNow,
+        Audio = WatchAudioFiles,
+        Image = WatchPictureFiles,
+        Video = WatchVideoFiles,
     }
 
     [Flags]
@@ -33,14 +46,28 @@ namespace Braveren.TaltaNia.AssetWatcherService
         /// <summary>
         /// 0xFF also sets bit 0x80, which names no event, so it matches every defined event.
         /// </summary>
-        All = 0xFF
+        All = 0xFF,
+
+        // Names the folder watcher uses for the events above.
+        OnFileAdded = FileAdd,
+        OnFileChanged = FileChange,
+        OnFileDeleted = FileDelete,
+        OnFileRenamed = FileMove,
+        OnFolderAdded = FolderAdd,
+        OnFolderDeleted = FolderDelete,
+        OnFolderRenamed = FolderRename,
     }
 
     public enum FolderWatcherError
     {
         None,
         CantAddExistingFolder,
-        CantAddSubFolder
+        CantAddSubFolder,
+
+        // Names the folder watcher uses for the errors above.
+        NoError = None,
+        AlreadyWatching = CantAddExistingFolder,
+        AlreadyWatchingRecursiveParentFolder = CantAddSubFolder,
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.EditorComponents.Import.LoggingAndReporting;
 using Braveren.RenroTia.Api.Import.ImportManagement;
 using CyriRel;
 using Braveren.RenroTia.EditorComponents.Import.TaskManagement;

@@ -6,7 +6,7 @@ using Braveren.RenroTia.Api.CyriRel;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
 using Braveren.RenroTia.EditorComponents.Import.TaskManagement;
 using CyriRel;
-using DebugLog = Braveren.RenroTia.Api.CyriRel.DebugLog;
+using DebugLog = Braveren.RenroTia.EditorComponents.Import.DebugLog;
 
 namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
 {

@@ -1,4 +1,3 @@
-using Braveren.RenroTia.EditorComponents.Import.ThumbnailManagement;
 
 namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 {

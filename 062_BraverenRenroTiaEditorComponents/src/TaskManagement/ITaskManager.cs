@@ -2,7 +2,6 @@ using System;
 
 using Braveren.AppFramework;
 
-using Braveren.RenroTia.EditorComponents.Import.SourceManagement;
 
 namespace Braveren.RenroTia.EditorComponents.Import.TaskManagement
 {

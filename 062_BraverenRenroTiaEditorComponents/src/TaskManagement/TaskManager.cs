@@ -1,7 +1,6 @@
 using System;
 using Braveren.LocalizationTools;
 
-using Braveren.RenroTia.EditorComponents.Import.Controls.ToolTips;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
 
 namespace Braveren.RenroTia.EditorComponents.Import.TaskManagement

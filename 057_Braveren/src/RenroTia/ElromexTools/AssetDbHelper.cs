@@ -6,8 +6,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.RenroTia.ElromexResource;
-using Braveren.RenroTia.Api.Properties;
 using ProjectFileTypes = Braveren.RenroTia.Api.ProjectFileTypes;
 using IMovieEditorModelFactory = Braveren.RenroTia.Api.IMovieEditorModelFactory;
 using System.IO;

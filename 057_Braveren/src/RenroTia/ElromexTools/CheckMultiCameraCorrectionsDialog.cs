@@ -4,7 +4,6 @@ using Braveren.AppFramework.WPF;
 using System.Windows;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
-using Braveren.RenroTia.ElromexResource;
 using Braveren.AppFramework;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.AppFramework.WPF;
 using System.Windows;
-using Braveren.RenroTia.ElromexResource;
 
 namespace Braveren.RenroTia.ElromexTools
 {

@@ -1,5 +1,4 @@
 using Braveren.LocalizationTools;
-using Api.Managers.MessageManager;
 using System;
 using System.Windows;
 using System.Windows.Automation;

@@ -14,14 +14,11 @@ using System.Windows.Forms;
 using System.Xml;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.Capture;
-using Braveren.Media;
 using Braveren.RenroTia.Api;
 using Braveren.Pixie;
 using Braveren.PixieService;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.VideoEngine;
 using Microsoft.Win32;
 using IPP = IPPCS.IPPAdapter;
 namespace Braveren.RenroTia.ElromexTools
@@ -1940,7 +1937,8 @@ namespace Braveren.RenroTia.ElromexTools
             purchase = 2,
             export = 3,
             expired = 4,
-            scheduled = 5
+            scheduled = 5,
+            PinnacleTrialIsGoingToExpire14 = 6
         }
 
         #region Native imports

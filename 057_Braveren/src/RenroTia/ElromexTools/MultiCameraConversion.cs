@@ -15,6 +15,7 @@ using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.RenroTia.Api;
 
 using Cyrofen.TaltaNia.MultiCam;
+using TrackInfo = Cyrofen.TaltaNia.MultiCam.TrackInfo;
 
 namespace Braveren.RenroTia.ElromexTools
 {

@@ -5,7 +5,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.AppFramework;
 using System.Collections.Concurrent;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Video;
 
 namespace Braveren.RenroTia.ElromexTools
 {

@@ -6,8 +6,6 @@ using System.Xml.XPath;
 using System.Windows;
 using System.Windows.Interop;
 using IPPCS;
-using Braveren.RenroTia.ApiServices;
-using Braveren.RenroTia.BaseTools;
 
 namespace Braveren.RenroTia.ElromexTools
 {

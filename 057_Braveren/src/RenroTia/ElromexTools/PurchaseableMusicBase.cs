@@ -1,4 +1,3 @@
-using Braveren.RenroTia.ApiServices;
 using IPPCS;
 using System;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.PinnacleServicesTypes;
-using Braveren.Play;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using System.Diagnostics;

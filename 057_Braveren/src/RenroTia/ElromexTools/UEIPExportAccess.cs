@@ -1,4 +1,3 @@
-using Braveren.IO;
 using Braveren.UEIPBox;
 using System;
 using System.Collections.Generic;

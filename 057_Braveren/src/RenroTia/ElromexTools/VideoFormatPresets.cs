@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
 
-using MediaData = Braveren.TaltaNia.MOBIDEXT.Data;
 using Braveren.AppFramework.WPF;
 
 namespace Braveren.RenroTia.ElromexTools {
@@ -131,6 +130,50 @@ namespace Braveren.RenroTia.ElromexTools {
             FillVideoFormatPresetList(VideoStandard.Default);
             _defaultStandard = OutStandard.None;
         }
+        //
+        // Fills Presets: the presets of the given standard first, then those of the other one, so
+        // Presets[0] is the default format of the given standard. SECAM and Auto count as PAL.
+        //
+        public static void FillVideoFormatPresetList( VideoStandard standard ) {
+            List<Preset> presets = new List<Preset>();
+            bool ntscFirst = VideoStandard.NTSC.Equals( standard );
+            AddStandardPresets( presets, ntscFirst ? VideoStandard.NTSC : VideoStandard.PAL );
+            AddStandardPresets( presets, ntscFirst ? VideoStandard.PAL : VideoStandard.NTSC );
+            Presets = presets;
+        }
+
+        private static void AddStandardPresets( List<Preset> presets, VideoStandard standard ) {
+            bool ntsc = VideoStandard.NTSC.Equals( standard );
+            double speed = ntsc ? Speed_29_97 : Speed_25;
+            double doubleSpeed = ntsc ? Speed_59_94 : Speed_50;
+            string rate = ntsc ? "29.97" : "25";
+            string doubleRate = ntsc ? "59.94" : "50";
+            uint sdHeight = ntsc ? 480u : 576u;
+
+            AddPreset( presets, standard, "HD1080", 1920, 1080, PR_1_1, speed, rate );
+            AddPreset( presets, standard, "HD720", 1280, 720, PR_1_1, doubleSpeed, doubleRate );
+            AddPreset( presets, standard, "UHD", 3840, 2160, PR_1_1, speed, rate );
+            AddPreset( presets, standard, "SD", 720, sdHeight, ntsc ? PR_NTSC : PR_PAL, speed, rate );
+            AddPreset( presets, standard, "SDWide", 720, sdHeight, ntsc ? PR_W_NTSC : PR_W_PAL, speed, rate );
+            AddPreset( presets, standard, "Wide21", 2160, 1080, PR_1_1, speed, rate );
+            AddPreset( presets, standard, "Square", 1080, 1080, PR_1_1, speed, rate );
+            AddPreset( presets, standard, "Mobile", 1080, 1920, PR_1_1, speed, rate );
+        }
+
+        private static void AddPreset( List<Preset> presets, VideoStandard standard, string name, uint pixelX, uint pixelY, double pixelAspect, double frameLength, string rate ) {
+            VideoSourceInfo info = new VideoSourceInfo();
+            info.VideoFormat.PixelX = pixelX;
+            info.VideoFormat.PixelY = pixelY;
+            info.VideoFormat.PixelAspect = pixelAspect;
+            info.VideoFormat.FrameLength = frameLength;
+            info.FrameStart = 0.0;
+            presets.Add( new Preset( "ElromexTools.VideoFormatPreset." + name,
+                                     "ElromexTools.VideoFormatPreset.Size." + pixelX + "x" + pixelY,
+                                     "ElromexTools.VideoFormatPreset.Framerate." + rate,
+                                     info, standard,
+                                     "ElromexTools.VideoFormatPreset." + ( VideoStandard.NTSC.Equals( standard ) ? "NTSC" : "PAL" ) ) );
+        }
+
         //
         // Gets the registered Video Format presets.
         //

@@ -9,7 +9,6 @@ using Braveren.RenroTia.EditorComponents.Import.Win32DllImport;
 using Braveren.RenroTia.Api.Import.DeviceManagement;
 
 using Braveren.LocalizationTools;
-using Braveren.RenroTia.EditorComponents.Import.UI.Browser.View.Controls;
 
 namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 
 using CyriRel;
-using IExperiment18;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.CyriRel;

@@ -1,5 +1,4 @@
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.ElromexTools.ArchiveRestore.ViewModels;
 using System.Windows;
 using System.Windows.Data;
 

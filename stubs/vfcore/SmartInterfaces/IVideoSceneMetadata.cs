@@ -1,0 +1,7 @@
+// Stand-in for the smart analysis engine's COM interface IVideoSceneMetadata, which the C++/CLI glue only handles by pointer.
+namespace SmartInterfaces
+{
+	public struct IVideoSceneMetadata
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the native engine's PngWrapper, which the C++/CLI glue only handles by pointer or passes on.
+namespace vfcore
+{
+	public struct PngWrapper
+	{
+	}
+}
