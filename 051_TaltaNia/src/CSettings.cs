@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Serialization;
 
 internal partial class CSettings : ISettings, IDisposable
 {
@@ -488,6 +489,105 @@ internal partial class CSettings : ISettings, IDisposable
 	public virtual TSerializedObject ReadObjectXml<TSerializedObject>(string tagPath, string tagName, TSerializedObject defaultObj) where TSerializedObject : class
 	{
 		return ReadObjectXml(tagPath, tagName, defaultObj, null);
+	}
+
+	public virtual string ReadSettingString(string tagPath, string tagName, string defaultValue, string moduleName, uint uVer)
+	{
+		string result;
+		using (_UMGD moduleName2 = new _UMGD(moduleName))
+		using (_UMGD tagName2 = new _UMGD(tagName))
+		using (_UMGD tagPath2 = new _UMGD(tagPath))
+		{
+			result = Module1.ReadString(tagPath2, tagName2, defaultValue, moduleName2, uVer);
+		}
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	public virtual string ReadSettingString(string tagPath, string tagName, string defaultValue, string moduleName)
+	{
+		return ReadSettingString(tagPath, tagName, defaultValue, moduleName, 0u);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool WriteSettingBin(string tagPath, string tagName, byte[] data, [MarshalAs(UnmanagedType.U1)] bool bAllUsers, string moduleName)
+	{
+		bool result;
+		using (_UMGD moduleName2 = new _UMGD(moduleName))
+		using (_UMGD tagName2 = new _UMGD(tagName))
+		using (_UMGD tagPath2 = new _UMGD(tagPath))
+		{
+			result = Module1.WriteBin(tagPath2, tagName2, data, bAllUsers, moduleName2);
+		}
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	public virtual byte[] ReadSettingBin(string tagPath, string tagName, byte[] defaultData, string moduleName, uint uVer)
+	{
+		byte[] result;
+		using (_UMGD moduleName2 = new _UMGD(moduleName))
+		using (_UMGD tagName2 = new _UMGD(tagName))
+		using (_UMGD tagPath2 = new _UMGD(tagPath))
+		{
+			result = Module1.ReadBin(tagPath2, tagName2, defaultData, moduleName2, uVer);
+		}
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	public virtual byte[] ReadSettingBin(string tagPath, string tagName, byte[] defaultData, string moduleName)
+	{
+		return ReadSettingBin(tagPath, tagName, defaultData, moduleName, 0u);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool WriteObjectXml(string tagPath, string tagName, object obj, [MarshalAs(UnmanagedType.U1)] bool bAllUsers, string moduleName)
+	{
+		XmlSerializer serializer = new XmlSerializer(obj.GetType());
+		StringWriter writer = new StringWriter();
+		serializer.Serialize(writer, obj);
+		writer.Close();
+		return WriteSettingString(tagPath, tagName, writer.ToString(), bAllUsers, moduleName);
+	}
+
+	public virtual TSerializedObject ReadObjectXml<TSerializedObject>(string tagPath, string tagName, TSerializedObject defaultObj, string moduleName, uint uVer) where TSerializedObject : class
+	{
+		string text = ReadSettingString(tagPath, tagName, string.Empty, moduleName, uVer);
+		if (text.Length == 0)
+		{
+			return defaultObj;
+		}
+		XmlSerializer serializer = new XmlSerializer(typeof(TSerializedObject));
+		StringReader reader = new StringReader(text);
+		try
+		{
+			return (TSerializedObject)serializer.Deserialize(reader);
+		}
+		catch (InvalidOperationException)
+		{
+			return defaultObj;
+		}
+		finally
+		{
+			reader.Close();
+		}
+	}
+
+	public virtual TSerializedObject ReadObjectXml<TSerializedObject>(string tagPath, string tagName, TSerializedObject defaultObj, string moduleName) where TSerializedObject : class
+	{
+		return ReadObjectXml(tagPath, tagName, defaultObj, moduleName, 0u);
+	}
+
+	public virtual string ExpandSymbolicPath(string path)
+	{
+		string result;
+		using (_UMGD path2 = new _UMGD(path))
+		{
+			result = Module1.ExpandSymbolicPath(path2);
+		}
+		GC.KeepAlive(this);
+		return result;
 	}
 
 	public virtual string Description => "Settings";

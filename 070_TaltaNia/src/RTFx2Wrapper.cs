@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
@@ -159,8 +160,10 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 	/// at the end returns false.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	public virtual bool DeterminePathRange(int pathId, ref double from, ref double to)
+	public virtual bool DeterminePathRange(int pathId, out double from, out double to)
 	{
+		from = 0;
+		to = 0;
 		IList<Keyframe> kf = Keyframes;
 		if (kf == null)
 		{
@@ -329,7 +332,302 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 		return InterpolationTypesToInterpolationType(man);
 	}
 
+	/// <summary>
+	/// Wraps one native parameter of a property; the wrapper owns it from here on.
+	/// </summary>
+	unsafe internal CXMLEffectParameter(RTFxV2.IParameter* iP, MTime duration)
+	{
+		_iP = iP;
+		_Duration = duration;
+		Init();
+	}
 
+	/// <summary>
+	/// Reads the parameter's description from the engine and marks value and keyframes for reading.
+	/// </summary>
+	unsafe void Init()
+	{
+		if (_iP == null)
+			return;
+		_ParamID = (int)RTFxV2.IParameter.GetNumber(_iP, "ID", 0);
+		_name = RTFxV2.IParameter.Get(_iP, "Name", string.Empty);
+		ParameterType type;
+		_ValueType = Enum.TryParse(RTFxV2.IParameter.Get(_iP, "Type", "Double"), out type) ? type : ParameterType.Double;
+		_dmin = RTFxV2.IParameter.GetNumber(_iP, "Min", 0);
+		_dmax = RTFxV2.IParameter.GetNumber(_iP, "Max", 0);
+		_ddefault = RTFxV2.IParameter.GetNumber(_iP, "Default", 0);
+		_dgranularity = RTFxV2.IParameter.GetNumber(_iP, "Granularity", 0);
+		uint rt = (uint)RTFxV2.IParameter.GetNumber(_iP, "Interpolation", RT_LINEAR);
+		_Interpolationtypes = InterpolationTypeToInterpolationTypes(rt);
+		_hasCustomInterpolation = (rt & RT_CUSTOM) != 0;
+		_bCanDeactivate = RTFxV2.IParameter.Get(_iP, "CanDeactivate", "0") == "1";
+		_defaultValue = ToParameterValue(RTFxV2.IParameter.Get(_iP, "Default", string.Empty));
+		_needRefresh = true;
+		_needRefreshKeyframe = true;
+	}
+
+	unsafe void Release_iP()
+	{
+		RTFxV2.IParameter.Release(_iP);
+		_iP = null;
+	}
+
+	unsafe static void ParameterSubPropertyProperty_Clear(RTFxV2.ParameterSubPropertyProperty* subProp)
+	{
+		RTFxV2.ParameterSubPropertyProperty.Clear(subProp);
+	}
+
+	unsafe static void delete(RTFxV2.ParameterSubPropertyProperty* subProp)
+	{
+		RTFxV2.ParameterSubPropertyProperty.Delete(subProp);
+	}
+
+	unsafe static RTFxV2.ParameterValueProperty* CreateNativeParameterValueProperty(ParameterType pt)
+	{
+		return RTFxV2.ParameterValueProperty.Create((int)pt);
+	}
+
+	unsafe static void ParameterValueProperty_Release(RTFxV2.ParameterValueProperty* vp)
+	{
+		RTFxV2.ParameterValueProperty.Release(vp);
+	}
+
+	/// <summary>
+	/// The engine keeps values as text; this gives the typed value of this parameter's type.
+	/// </summary>
+	ParameterValue ToParameterValue(string text)
+	{
+		CultureInfo c = CultureInfo.InvariantCulture;
+		switch (_ValueType)
+		{
+			case ParameterType.Boolean: return new TypedParameterValue<bool>(_ValueType, text == "1" || text == "true" || text == "True");
+			case ParameterType.Byte: return new TypedParameterValue<byte>(_ValueType, text.Length == 0 ? (byte)0 : byte.Parse(text, c));
+			case ParameterType.Int32:
+			case ParameterType.Enumeration: return new TypedParameterValue<int>(_ValueType, text.Length == 0 ? 0 : int.Parse(text, c));
+			case ParameterType.Double: return new TypedParameterValue<double>(_ValueType, text.Length == 0 ? 0.0 : double.Parse(text, c));
+			case ParameterType.Binary: return new TypedParameterValue<byte[]>(_ValueType, Convert.FromBase64String(text));
+		}
+		return new TypedParameterValue<string>(_ValueType, text);
+	}
+
+	static string ToText(ParameterValue pv)
+	{
+		if (pv is TypedParameterValue<byte[]>)
+			return Convert.ToBase64String(((TypedParameterValue<byte[]>)pv).Value);
+		if (pv is TypedParameterValue<bool>)
+			return ((TypedParameterValue<bool>)pv).Value ? "1" : "0";
+		object value = pv.GetType().GetProperty("Value").GetValue(pv, null);
+		return Convert.ToString(value, CultureInfo.InvariantCulture);
+	}
+
+	public virtual IList<Keyframe> Keyframes
+	{
+		get
+		{
+			if (_needRefreshKeyframe || _keyframe == null)
+				ReadKeyframes();
+			return _keyframe;
+		}
+	}
+
+	unsafe void ReadKeyframes()
+	{
+		_keyframe = new List<Keyframe>();
+		if (_iP != null)
+		{
+			foreach (string[] k in RTFxV2.IParameter.GetKeyframes(_iP))
+			{
+				MTime time = (MTime)double.Parse(k[0], CultureInfo.InvariantCulture);
+				uint rt = k[2].Length == 0 ? RT_LINEAR : uint.Parse(k[2], CultureInfo.InvariantCulture);
+				uint ti = k[3].Length == 0 ? 0 : uint.Parse(k[3], CultureInfo.InvariantCulture);
+				_keyframe.Add(new Keyframe(new ParameterPoint(ToParameterValue(k[1]), time), null, InterpolationTypeToInterpolationTypes(rt), (TimeInterpolation)ti));
+			}
+		}
+		_needRefreshKeyframe = false;
+	}
+
+	unsafe void WriteKeyframes(List<Keyframe> keys)
+	{
+		keys.Sort((a, b) => ((double)a.key.Time).CompareTo((double)b.key.Time));
+		List<string[]> native = new List<string[]>();
+		foreach (Keyframe k in keys)
+		{
+			native.Add(new string[] { ((double)k.key.Time).ToString("R", CultureInfo.InvariantCulture), ToText(k.key.Value),
+				ConvertManagedInterpolation(k.Interpolation).ToString(CultureInfo.InvariantCulture), TimeInterpolationToTimeTranslationType(k.TimeInterpolation).ToString(CultureInfo.InvariantCulture) });
+		}
+		RTFxV2.IParameter.SetKeyframes(_iP, native);
+		_needRefreshKeyframe = true;
+		_needRefresh = true;
+	}
+
+	public virtual bool KeyframesEnabled
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get { unsafe { return _iP != null && RTFxV2.IParameter.Get(_iP, "Keyframes", "0") == "1"; } }
+	}
+
+	public virtual bool EaseInOutEnabled
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get { unsafe { return _iP != null && RTFxV2.IParameter.Get(_iP, "EaseInOut", "0") == "1"; } }
+	}
+
+	public virtual bool IsActivated
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get { unsafe { return _iP == null || RTFxV2.IParameter.Get(_iP, "Active", "1") != "0"; } }
+	}
+
+	/// <summary>
+	/// Without keyframes the constant value; with them a double is interpolated linearly between the
+	/// two keyframes around position, and other types take the last keyframe at or before it.
+	/// </summary>
+	public virtual ParameterValue InterpolatedValue(MTime position)
+	{
+		IList<Keyframe> keys = Keyframes;
+		if (!KeyframesEnabled || keys.Count == 0)
+		{
+			unsafe
+			{
+				string text = _iP == null ? null : RTFxV2.IParameter.Get(_iP, "Value", null);
+				return text == null ? _defaultValue : ToParameterValue(text);
+			}
+		}
+		double t = (double)position;
+		if (t <= (double)keys[0].key.Time)
+			return keys[0].key.Value;
+		for (int i = 1; i < keys.Count; i++)
+		{
+			double t1 = (double)keys[i].key.Time;
+			if (t < t1)
+			{
+				double t0 = (double)keys[i - 1].key.Time;
+				TypedParameterValue<double> v0 = keys[i - 1].key.Value as TypedParameterValue<double>;
+				TypedParameterValue<double> v1 = keys[i].key.Value as TypedParameterValue<double>;
+				if (v0 == null || v1 == null || (keys[i - 1].Interpolation & InterpolationTypes.kLinear) == 0)
+					return keys[i - 1].key.Value;
+				return new TypedParameterValue<double>(_ValueType, v0.Value + (v1.Value - v0.Value) * (t - t0) / (t1 - t0));
+			}
+		}
+		return keys[keys.Count - 1].key.Value;
+	}
+
+	public virtual double[] InterpolatedValues(MTime start, MTime step, int samples)
+	{
+		double[] values = new double[samples];
+		for (int i = 0; i < samples; i++)
+		{
+			TypedParameterValue<double> v = InterpolatedValue((MTime)((double)start + i * (double)step)) as TypedParameterValue<double>;
+			values[i] = v == null ? 0.0 : v.Value;
+		}
+		return values;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool SetConstantValue(ParameterValue pv)
+	{
+		if (!_bWritable || pv == null)
+			return false;
+		SetConstantText(ToText(pv));
+		return true;
+	}
+
+	unsafe internal void SetConstantText(string text)
+	{
+		if (_iP == null)
+			return;
+		RTFxV2.IParameter.Set(_iP, "Value", text);
+		_needRefresh = true;
+	}
+
+	/// <summary>
+	/// With keyframes (or when asked to add one) the key replaces any keyframe at its time, else it
+	/// sets the constant value.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	public bool SetValue(Keyframe key, [MarshalAs(UnmanagedType.U1)] bool bAddKeyframe)
+	{
+		unsafe
+		{
+			if (!_bWritable || _iP == null)
+				return false;
+		}
+		if (!KeyframesEnabled && !bAddKeyframe)
+		{
+			SetConstantText(ToText(key.key.Value));
+			return true;
+		}
+		List<Keyframe> keys = new List<Keyframe>(Keyframes);
+		keys.RemoveAll(k => Math.Abs((double)k.key.Time - (double)key.key.Time) < 1E-08);
+		keys.Add(key);
+		WriteKeyframes(keys);
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal bool ModifyKeyframe(Keyframe oldKey, Keyframe newKey)
+	{
+		List<Keyframe> keys = new List<Keyframe>(Keyframes);
+		int index = keys.FindIndex(k => Math.Abs((double)k.key.Time - (double)oldKey.key.Time) < 1E-08);
+		if (!_bWritable || index < 0)
+			return false;
+		keys[index] = newKey;
+		WriteKeyframes(keys);
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal bool RemoveKeyframe(MTime position)
+	{
+		List<Keyframe> keys = new List<Keyframe>(Keyframes);
+		if (!_bWritable || keys.RemoveAll(k => Math.Abs((double)k.key.Time - (double)position) < 1E-08) == 0)
+			return false;
+		WriteKeyframes(keys);
+		return true;
+	}
+
+	unsafe internal void EnableKeyframes(bool bEnable)
+	{
+		if (_iP != null)
+			RTFxV2.IParameter.Set(_iP, "Keyframes", bEnable ? "1" : "0");
+	}
+
+	/// <summary>
+	/// Range of a numeric parameter; false, with the zeros already set, for other types.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	public bool GetNumericParameterInfo(ref double dmin, ref double dmax, ref double ddefault, ref double dgranularity)
+	{
+		if (_ValueType != ParameterType.Double && _ValueType != ParameterType.Int32 && _ValueType != ParameterType.Byte)
+			return false;
+		dmin = _dmin;
+		dmax = _dmax;
+		ddefault = _ddefault;
+		dgranularity = _dgranularity;
+		return true;
+	}
+
+	/// <summary>
+	/// The times, from the keyframe Start on, at which the interpolated value reaches value.
+	/// </summary>
+	public double[] GetNumericValuePositions(Keyframe Start, double value)
+	{
+		List<double> positions = new List<double>();
+		IList<Keyframe> keys = Keyframes;
+		for (int i = 1; i < keys.Count; i++)
+		{
+			if ((double)keys[i - 1].key.Time < (double)Start.key.Time)
+				continue;
+			TypedParameterValue<double> v0 = keys[i - 1].key.Value as TypedParameterValue<double>;
+			TypedParameterValue<double> v1 = keys[i].key.Value as TypedParameterValue<double>;
+			if (v0 == null || v1 == null || v0.Value == v1.Value)
+				continue;
+			double f = (value - v0.Value) / (v1.Value - v0.Value);
+			if (f >= 0.0 && f <= 1.0)
+				positions.Add((double)keys[i - 1].key.Time + f * ((double)keys[i].key.Time - (double)keys[i - 1].key.Time));
+		}
+		return positions.ToArray();
+	}
 }
 
 
@@ -445,7 +743,7 @@ partial class CXMLEffectProperty : IOperatorProperty, ISerializable, IDisposable
 	/// Outputs are zeroed first so a missing ID still returns defined values.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	public virtual bool GetNumericParameterInfo(int ParamID, ref double dmin, ref double dmax, ref double ddefault, ref double dgranularity)
+	public virtual bool GetNumericParameterInfo(int ParamID, out double dmin, out double dmax, out double ddefault, out double dgranularity)
 	{
 		dmin = 0;
 		dmax = 0;
@@ -667,6 +965,112 @@ partial class CXMLEffectProperty : IOperatorProperty, ISerializable, IDisposable
 		OperatorId oid = ID;
 		info.AddValue("ID", oid.XML.OuterXml);
 		info.AddValue("XML", XML.OuterXml);
+	}
+
+	private MTime _duration;
+
+	/// <summary>
+	/// Builds the property from its XML through the engine's parameter collection.
+	/// </summary>
+	unsafe internal CXMLEffectProperty(XmlElement xml, OperatorId id)
+	{
+		_ID = id;
+		_MyWeakReference = new System.WeakReference(this);
+		_iPCW = RTFxV2.IParameterCollection.Create(xml);
+		_params = new List<IParameter>();
+		_parammapper = new System.Collections.Generic.Dictionary<int, int>();
+		int count = RTFxV2.IParameterCollection.Count(_iPCW);
+		for (int i = 0; i < count; i++)
+		{
+			CXMLEffectParameter p = new CXMLEffectParameter(RTFxV2.IParameterCollection.GetParameter(_iPCW, i), _duration);
+			_parammapper[p.ID] = _params.Count;
+			_params.Add(p);
+		}
+	}
+
+	protected CXMLEffectProperty(SerializationInfo info, StreamingContext context)
+		: this(Load(info.GetString("XML")), new OperatorId(Load(info.GetString("ID"))))
+	{
+	}
+
+	static XmlElement Load(string xml)
+	{
+		XmlDocument document = new XmlDocument();
+		document.LoadXml(xml);
+		return document.DocumentElement;
+	}
+
+	unsafe void ReleaseRT()
+	{
+		if (_params != null)
+		{
+			foreach (CXMLEffectParameter p in _params)
+				p.Dispose();
+		}
+		RTFxV2.IParameterCollection.Release(_iPCW);
+		_iPCW = null;
+	}
+
+	unsafe ushort* GetString()
+	{
+		return _iPCW == null ? null : RTFxV2.IParameterCollection.GetString(_iPCW);
+	}
+
+	unsafe static void OperatorDestroyString(void* pStr)
+	{
+		RTFxV2.IParameterCollection.DestroyString(pStr);
+	}
+
+	public virtual MTime Duration
+	{
+		get { return _duration; }
+		set
+		{
+			_duration = value;
+			foreach (CXMLEffectParameter p in _params)
+				p.Duration = value;
+		}
+	}
+
+	/// <summary>
+	/// Sets each parameter the preset gives a value for.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool ApplyPreset(IOperatorPreset iEP)
+	{
+		if (iEP == null)
+			return false;
+		foreach (CXMLEffectParameter p in _params)
+		{
+			string value = iEP.GetParameterValue(p.ID);
+			if (value != null)
+				p.SetConstantText(value);
+		}
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool InterpolatePositions(int ParamIDX, int ParamIDY, MTime start, MTime step, int samples, double[] PosX, double[] PosY)
+	{
+		IParameter x = GetParameter(ParamIDX);
+		IParameter y = GetParameter(ParamIDY);
+		if (x == null || y == null || PosX == null || PosY == null || PosX.Length < samples || PosY.Length < samples)
+			return false;
+		Array.Copy(x.InterpolatedValues(start, step, samples), PosX, samples);
+		Array.Copy(y.InterpolatedValues(start, step, samples), PosY, samples);
+		return true;
+	}
+
+	/// <summary>
+	/// noparameterV when there is no such parameter, defaultV when its value is of another type.
+	/// </summary>
+	public virtual T InterpolatePositions<T>(int pID, MTime pos, T defaultV, T noparameterV)
+	{
+		IParameter p = (_parammapper != null && _parammapper.ContainsKey(pID)) ? _params[_parammapper[pID]] : null;
+		if (p == null)
+			return noparameterV;
+		TypedParameterValue<T> value = p.InterpolatedValue(pos) as TypedParameterValue<T>;
+		return value == null ? defaultV : value.Value;
 	}
 
 	unsafe public static RTFxV2.IParameterCollection* GetIPC(CXMLEffectProperty cep)

@@ -1,3 +1,4 @@
+extern alias CommandSequence;
 using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
@@ -14,7 +15,7 @@ namespace Tests.Commands
         public CommandSequenceTests()
         {
             // Joined to the program as the ExtenderManager does it: the registration publishes both services.
-            new Registration().Init();
+            new CommandSequence::Braveren.TaltaNia.Registration().Init();
             _registry = PublicInterface.Get<ICommandRegistry>();
             _registry.RegisterCommandClass(typeof(SetValueCommand));
             _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("Tests");

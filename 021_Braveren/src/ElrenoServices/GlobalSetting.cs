@@ -8,6 +8,7 @@ namespace Braveren.TaltaNia
         GS_StillDuration,
         GS_TransitionDuration,
         GS_SEWPDuration,
-        GS_SEWPMontageScaling
+        GS_SEWPMontageScaling,
+        eMemoryForImages
     };
 }

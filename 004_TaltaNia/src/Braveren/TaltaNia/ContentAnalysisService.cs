@@ -194,6 +194,44 @@ namespace Braveren.TaltaNia
 			return true;	// Success
 		}
 
+		/// <summary>
+		/// IContentAnalysisService interface implementation: a new analyzer, kept for
+		/// GetAnalyzerInstance under its instance id.
+		/// </summary>
+		public virtual IContentAnalyzer GetAnalyzer(ContentAnalyzerIdentifier id)
+		{
+			IContentAnalyzer analyzer = CreateAnalyzer(id) as IContentAnalyzer;
+			if (analyzer != null)
+			{
+				lock (_instances)
+					_instances[analyzer.Uiid] = analyzer;
+			}
+			return analyzer;
+		}
+
+		/// <summary>
+		/// IContentAnalysisService interface implementation.
+		/// </summary>
+		public virtual IContentAnalyzer GetAnalyzerInstance(uint instanceId)
+		{
+			IContentAnalyzer analyzer;
+			lock (_instances)
+				_instances.TryGetValue(instanceId, out analyzer);
+			return analyzer;
+		}
+
+		/// <summary>
+		/// IContentAnalysisService interface implementation: the empty id flushes the whole cache.
+		/// Records are kept by source, and a database object's source is not known here, so other ids
+		/// flush nothing.
+		/// </summary>
+		public virtual bool FlushCache(Guid dbObjectID)
+		{
+			if (dbObjectID == Guid.Empty)
+				return FlushCache(uint.MaxValue);
+			return false;
+		}
+
 		#region Load/Unload methods
 		/// <summary>
 		/// IContentAnalysisService interface implementation.
@@ -264,6 +302,7 @@ namespace Braveren.TaltaNia
 		#region Members
 
 		private IList<IContentAnalyzerDescriptor>		_analyzer_list;		///< List of available analyzers
+		private Dictionary<uint, IContentAnalyzer>		_instances = new Dictionary<uint, IContentAnalyzer>();	///< Analyzers handed out, by instance id
 
 		#endregion
 	}

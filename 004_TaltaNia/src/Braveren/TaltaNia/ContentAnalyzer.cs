@@ -1,6 +1,10 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Threading;
+using System.Xml;
 using Braveren.AppFramework;
 
 namespace Braveren.TaltaNia
@@ -239,6 +243,214 @@ namespace Braveren.TaltaNia
 			return false;
 		}
 
+		public virtual bool SetContent(ID objectID)
+		{
+			// Engine objects carry no media file this analyzer could open.
+			return false;
+		}
+
+		public virtual bool SetContent(Guid dbObjectID)
+		{
+			// Only the empty id is handled here: it unbinds the current content.
+			if (dbObjectID != Guid.Empty)
+				return false;
+			return _SetContentFile(string.Empty);
+		}
+
+		//---Content of the analysis
+		protected string GetContentFilePath()
+		{
+			return _contentFilePath ?? string.Empty;
+		}
+
+		protected virtual unsafe MTime GetContentDuration()
+		{
+			if (_contentWrapper == null)
+				return MTime.Zero;
+			return (MTime)_contentWrapper->Duration;
+		}
+
+		protected virtual unsafe uint GetContentFPS()
+		{
+			if (_contentWrapper == null)
+				return 0;
+			return _contentWrapper->FramesPerSecond;
+		}
+
+		/// <summary>
+		/// Binds a media file: an empty path only unbinds the current one. The file is opened at once,
+		/// so a file that cannot be read is refused here.
+		/// </summary>
+		protected unsafe bool _SetContentFile(string mediaFilePath)
+		{
+			if (Busy)
+				return false;
+
+			ResetContent();
+			IsMetadataAvailable = false;
+			_contentFilePath = string.Empty;
+			_referenceInnerXML = string.Empty;
+			_referenceXML = string.Empty;
+			if (string.IsNullOrEmpty(mediaFilePath))
+				return true;
+
+			ContentWrapper* contentWrapper;
+			if (!GetContentWrapper(&contentWrapper) || !ContentWrapper.Open(contentWrapper, mediaFilePath))
+			{
+				ResetContent();
+				return false;
+			}
+
+			_contentFilePath = mediaFilePath;
+			if (CreateReferenceInnerXMLFromFilePath(mediaFilePath))
+				_referenceXML = CreateReferenceXML();
+			return true;
+		}
+
+		/// <summary>
+		/// The reference of a media file: one Info element with its path.
+		/// </summary>
+		protected bool CreateFileReferenceInnerXML(string mediaFilePath)
+		{
+			XmlDocument document = new XmlDocument();
+			XmlElement info = document.CreateElement(SourceList_XMLTags.Info_NodeName);
+			info.SetAttribute(SourceList_XMLTags.Info_Path_ParamName, mediaFilePath);
+			_referenceInnerXML = info.OuterXml;
+			return true;
+		}
+
+		/// <summary>
+		/// The source list of the current content: one source with the marks, holding the reference.
+		/// </summary>
+		protected string CreateReferenceXML()
+		{
+			XmlDocument document = new XmlDocument();
+			XmlElement root = document.CreateElement(SourceList_XMLTags.Root_NodeName);
+			document.AppendChild(root);
+			XmlElement list = document.CreateElement(SourceList_XMLTags.List_NodeName);
+			list.SetAttribute(SourceList_XMLTags.List_Name_ParamName, Name);
+			root.AppendChild(list);
+			XmlElement source = document.CreateElement(SourceList_XMLTags.Source_NodeName);
+			source.SetAttribute(SourceList_XMLTags.Source_MarkIn_ParamName, MarkIn.Seconds.ToString(CultureInfo.InvariantCulture));
+			source.SetAttribute(SourceList_XMLTags.Source_Duration_ParamName, (MarkOut - MarkIn).Seconds.ToString(CultureInfo.InvariantCulture));
+			list.AppendChild(source);
+			XmlElement reference = document.CreateElement(SourceList_XMLTags.Reference_NodeName);
+			reference.SetAttribute(SourceList_XMLTags.Reference_Type_ParamName, ReferenceType.ToString("B"));
+			reference.InnerXml = _referenceInnerXML;
+			source.AppendChild(reference);
+			return root.OuterXml;
+		}
+
+		/// <summary>
+		/// The CRC-32 of a source record, which names its file in the metadata cache.
+		/// </summary>
+		protected static uint SourceRecordCRC(string referenceXML)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in Encoding.UTF8.GetBytes(referenceXML))
+			{
+				crc ^= b;
+				for (int i = 0; i < 8; i++)
+					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return ~crc;
+		}
+
+		/// <summary>
+		/// Lists a metadata file made for the current content in the source's record
+		/// (?{UserCompanyScratch}SmartMetadata\crc.SPM.xml), so that flushing the cache deletes it.
+		/// </summary>
+		protected bool AddMetadataFile(string metadataFilePath)
+		{
+			if (string.IsNullOrEmpty(metadataFilePath) || string.IsNullOrEmpty(_referenceXML))
+				return false;
+
+			ISettings settings = PublicInterface.Get<ISettings>();
+			if (settings == null)
+				return false;
+
+			string smartMetaPath = settings.ExpandSymbolicPath("?{UserCompanyScratch}SmartMetadata\\");
+			string recordPath = smartMetaPath + SourceRecordCRC(_referenceXML).ToString("x") + ".SPM.xml";
+			try
+			{
+				Directory.CreateDirectory(smartMetaPath);
+				XmlDocument document = new XmlDocument();
+				if (File.Exists(recordPath))
+					document.Load(recordPath);
+				else
+					document.AppendChild(document.CreateElement(SourceRecord_XMLTags.Root_NodeName));
+
+				foreach (XmlElement node in document.DocumentElement.GetElementsByTagName(SourceRecord_XMLTags.MetadataFile_NodeName))
+				{
+					if (node.GetAttribute(SourceRecord_XMLTags.MetadataFile_FilePath_ParamName) == metadataFilePath)
+						return true;
+				}
+
+				XmlElement file = document.CreateElement(SourceRecord_XMLTags.MetadataFile_NodeName);
+				file.SetAttribute(SourceRecord_XMLTags.MetadataFile_FilePath_ParamName, metadataFilePath);
+				document.DocumentElement.AppendChild(file);
+				document.Save(recordPath);
+			}
+			catch (Exception e)
+			{
+				DebugLog.Traceln(795, 0, "ContentAnalyzer::AddMetadataFile: Exception ({0}) while writing {1}\n",
+					new object[] { e.Message, Path.GetFileName(recordPath) });
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Body of the analysis thread: runs the source processor of MetadataType over the content
+		/// between the marks and lets Infer read its results.
+		/// </summary>
+		private unsafe void _Analyze()
+		{
+			try
+			{
+				RaiseJobEvent(new JobEventArgs(JobProgressionState.Started));
+
+				ContentWrapper* contentWrapper;
+				if (_contentFilePath == null || _contentFilePath.Length == 0 || !GetContentWrapper(&contentWrapper))
+					return;
+
+				IUnknown* metadata = null;
+				lock (_sourceProcessorLock)
+				{
+					if (_sourceProcessorWrapper == null)
+						_sourceProcessorWrapper = SourceProcessorWrapper.Create(MetadataType);
+
+					if (!Configure(null))
+						return;
+
+					metadata = SourceProcessorWrapper.Process(_sourceProcessorWrapper, contentWrapper, MarkIn.Seconds, MarkOut.Seconds);
+				}
+
+				if (metadata == null)
+					return;
+				try
+				{
+					_analysisResult = Infer(metadata);
+				}
+				finally
+				{
+					IUnknown.Release(metadata);
+				}
+
+				if (_analysisResult)
+					RaiseJobEvent(new JobEventArgs(JobCompletionStatus.Succeeded));
+			}
+			catch (Exception e)
+			{
+				DebugLog.Traceln(795, 0, "ContentAnalyzer::_Analyze: Exception ({0})\n", new object[] { e.Message });
+				_analysisResult = false;
+			}
+			finally
+			{
+				_analysisDoneEvent.Set();
+			}
+		}
+
 		//---Other members
 		private void _CleanUp()
 		{
@@ -275,5 +487,6 @@ namespace Braveren.TaltaNia
 
 		private string _referenceInnerXML;
 		private string _referenceXML;
+		private string _contentFilePath;
 	}
 }

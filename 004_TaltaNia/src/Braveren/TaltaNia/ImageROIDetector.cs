@@ -12,7 +12,7 @@ namespace Braveren.TaltaNia
 		public ImageROIDetector()
 			: base(__id, __name, __description, __contentType)
 		{
-			_roiType = ROIDetectionType.NONE;
+			_roiType = ROIDetectionType.None;
 			_timeInterval = MTime.Zero;
 			_frameAspect = 1.0;
 			_roiList = null;
@@ -25,17 +25,22 @@ namespace Braveren.TaltaNia
 		}
 
 		//---Data members
-		private static ContentAnalyzerIdentifier __id = ContentAnalyzerIdentifier.IMAGE_ROI_DETECTOR;
+		private static ContentAnalyzerIdentifier __id = ContentAnalyzerIdentifier.ImageROIDetector;
 		private static string __name = "Image ROI Detector";
 		private static string __description =
 				"Analyzes Image to detect Region of Interest" +
 				" Face Detection & Complexity changes";
-		private static ContentType __contentType = ContentType.STILL_IMAGE;
+		private static ContentType __contentType = ContentType.Image;
 
 		///---Implements IImageROIDetector
 		public virtual ROIDetectionType ROIType
 		{
 			get { return _roiType; }
+			set
+			{
+				IsMetadataAvailable = false;
+				_roiType = value;
+			}
 		}
 
 		public virtual MTime TimeInterval
@@ -80,10 +85,41 @@ namespace Braveren.TaltaNia
 		{
 			IsMetadataAvailable = false;
 
-			// With NONE nothing runs and the result is always false.
-			if (ROIType != ROIDetectionType.NONE)
+			// With None nothing runs and the result is always false.
+			if (ROIType != ROIDetectionType.None)
 				base.Analyze();
 
+			return IsMetadataAvailable;
+		}
+
+		public override bool SetContent(string mediaFilePath)
+		{
+			MetadataType = SourceProcessorWrapper.RegionOfInterestMetadataType;
+			return _SetContentFile(mediaFilePath);
+		}
+
+		protected override bool CreateReferenceInnerXMLFromFilePath(string mediaFilePath)
+		{
+			return CreateFileReferenceInnerXML(mediaFilePath);
+		}
+
+		protected override unsafe bool Configure(IUnknown* pSettings)
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// The engine gives each region as x, y, width and height, normalized to the frame.
+		/// </summary>
+		protected override unsafe bool Infer(IUnknown* pMetadata)
+		{
+			if (pMetadata == null)
+				return false;
+
+			List<Rect> roiList = new List<Rect>();
+			for (int i = 0; i + 3 < pMetadata->Count; i += 4)
+				roiList.Add(new Rect(pMetadata->Values[i], pMetadata->Values[i + 1], pMetadata->Values[i + 2], pMetadata->Values[i + 3]));
+			ROIList = roiList;
 			return IsMetadataAvailable;
 		}
 

@@ -5,7 +5,7 @@ namespace Braveren.TaltaNia
 	/// </summary>
 	public class Registration : AppFramework.ExtenderRegistration
 	{
-		public override AppFramework.ExtenderRegistration.Error GetDependencies( ref string[] depending, ref string[] publishing )
+		public override AppFramework.ExtenderRegistration.Error GetDependencies( out string[] depending, out string[] publishing )
 		{
 			depending = new string[] { "ISystem" };
 			publishing = new string[] { "ContentAnalysisService" };

@@ -15,8 +15,8 @@ namespace Braveren.TaltaNia
 		public VideoSceneDetector()
 			: base(__id, __name, __description, __contentType)
 		{
-			// Starts in MANUAL mode, for which Analyze neither detects nor builds a list.
-			_sceneType = SceneDetectionType.MANUAL;
+			// Starts in None mode, for which Analyze neither detects nor builds a list.
+			_sceneType = SceneDetectionType.None;
 			_timeInterval = MTime.Zero;
 			_sceneList = null;
 			_sceneListFilePath = string.Empty;
@@ -30,15 +30,16 @@ namespace Braveren.TaltaNia
 		}
 
 		//---Data members
-		private static ContentAnalyzerIdentifier __id = ContentAnalyzerIdentifier.VIDEO_SCENE_DETECTOR;
+		private static ContentAnalyzerIdentifier __id = ContentAnalyzerIdentifier.VideoSceneDetector;
 		private static string __name = "Video Scene Detector";
 		private static string __description = "Analyzes Video to detect Scene Changes by calculating Luminance & Complexity changes";
-		private static ContentType __contentType = ContentType.MOVING_IMAGE;
+		private static ContentType __contentType = ContentType.Video;
 
 		///---Implements IVideoSceneDetector
 		public virtual SceneDetectionType SceneType
 		{
 			get { return _sceneType; }
+			set { _sceneType = value; }
 		}
 
 		public virtual MTime TimeInterval
@@ -100,24 +101,24 @@ namespace Braveren.TaltaNia
 			DebugLog.Traceln(795, 2, "VideoSceneDetector::Analyze: {0}",
 				new object[] { Path.GetFileName(GetContentFilePath()) });
 
-			if (SceneType == SceneDetectionType.INTERVAL)
+			if (SceneType == SceneDetectionType.Interval)
 			{
-				RaiseJobEvent(new JobEventArgs(JobProgressionState.STARTED));
+				RaiseJobEvent(new JobEventArgs(JobProgressionState.Started));
 
-				// INTERVAL mode is computed synchronously here without the background thread.
+				// Interval mode is computed synchronously here without the background thread.
 				SceneList = _CreateSceneListFromTimeInterval(TimeInterval);
 				// Written after the list is set, because _CreateSceneListFile returns empty when
 				// no metadata is available.
 				SceneListFilePath = _CreateSceneListFile();
 
-				RaiseJobEvent(new JobEventArgs(JobCompletionStatus.SUCCEEDED));
+				RaiseJobEvent(new JobEventArgs(JobCompletionStatus.Succeeded));
 			}
-			else if (SceneType == SceneDetectionType.VIDEO || SceneType == SceneDetectionType.TIMESTAMP)
+			else if (SceneType == SceneDetectionType.Content || SceneType == SceneDetectionType.DateAndTime)
 			{
-				// VIDEO and TIMESTAMP run the timed background analysis; only failure raises an
+				// Content and DateAndTime run the timed background analysis; only failure raises an
 				// event here, success is reported elsewhere.
 				if (!base.Analyze())
-					RaiseJobEvent(new JobEventArgs(JobCompletionStatus.FAILED));
+					RaiseJobEvent(new JobEventArgs(JobCompletionStatus.Failed));
 			}
 
 			return IsMetadataAvailable;
@@ -125,6 +126,72 @@ namespace Braveren.TaltaNia
 
 		protected override unsafe bool Configure(IUnknown* pSettings)
 		{
+			return true;
+		}
+
+		public override bool SetContent(string mediaFilePath)
+		{
+			MetadataType = SourceProcessorWrapper.SceneMetadataType;
+			Redetect = false;
+			return _SetContentFile(mediaFilePath);
+		}
+
+		protected override bool CreateReferenceInnerXMLFromFilePath(string mediaFilePath)
+		{
+			return CreateFileReferenceInnerXML(mediaFilePath);
+		}
+
+		/// <summary>
+		/// Takes the scene times found by the engine, writes them to the scene list file and lists
+		/// that file in the source record.
+		/// </summary>
+		protected override unsafe bool Infer(IUnknown* pMetadata)
+		{
+			if (pMetadata == null)
+				return false;
+
+			List<MTime> sceneList = new List<MTime>();
+			for (int i = 0; i < pMetadata->Count; i++)
+				sceneList.Add((MTime)pMetadata->Values[i]);
+			SceneList = sceneList;
+
+			SceneListFilePath = _CreateSceneListFile();
+			if (string.IsNullOrEmpty(SceneListFilePath))
+				return false;
+
+			AddMetadataFile(SceneListFilePath);
+			return true;
+		}
+
+		/// <summary>
+		/// A list in memory counts first; else the scene list file beside the media is read, else an
+		/// SCN file there is converted. A list read from a file also gives its method and redo flag.
+		/// </summary>
+		protected unsafe bool _FindSceneList()
+		{
+			if (_sceneList != null && _sceneList.Count > 0)
+				return true;
+
+			string contentFilePath = GetContentFilePath();
+			if (contentFilePath == string.Empty)
+				return false;
+
+			SceneDetectionType sceneType = _sceneType;
+			bool redetect = false;
+			IList<MTime> sceneList = null;
+			string sceneListFilePath = contentFilePath + GetSceneListFileExt();
+			if (File.Exists(sceneListFilePath))
+				sceneList = _CreateSceneListFromSceneListFile(sceneListFilePath, &sceneType, &redetect);
+			else if (File.Exists(contentFilePath + GetSCNFileExt()))
+				sceneList = _CreateSceneListFromSCNFile(contentFilePath + GetSCNFileExt(), &sceneType, &redetect);
+
+			if (sceneList == null || sceneList.Count == 0)
+				return false;
+
+			_sceneList = sceneList;
+			_sceneListFilePath = sceneListFilePath;
+			_sceneType = sceneType;
+			_redetect = redetect;
 			return true;
 		}
 
@@ -265,33 +332,33 @@ namespace Braveren.TaltaNia
 		{
 			string sceneTypeName = string.Empty;
 
-			if (sceneType == SceneDetectionType.MANUAL)
+			if (sceneType == SceneDetectionType.None)
 				sceneTypeName = SceneList_XMLTags.Type_Manual_ValueName;
-			else if (sceneType == SceneDetectionType.VIDEO)
+			else if (sceneType == SceneDetectionType.Content)
 				sceneTypeName = SceneList_XMLTags.Type_Video_ValueName;
-			else if (sceneType == SceneDetectionType.TIMESTAMP)
+			else if (sceneType == SceneDetectionType.DateAndTime)
 				sceneTypeName = SceneList_XMLTags.Type_Timestamp_ValueName;
-			else if (sceneType == SceneDetectionType.INTERVAL)
+			else if (sceneType == SceneDetectionType.Interval)
 				sceneTypeName = SceneList_XMLTags.Type_Interval_ValueName;
 
 			return sceneTypeName;
 		}
 
 		/// <summary>
-		/// Unknown or missing names fall back to MANUAL.
+		/// Unknown or missing names fall back to None.
 		/// </summary>
 		protected SceneDetectionType GetSceneType(string sceneTypeName)
 		{
-			SceneDetectionType sceneType = SceneDetectionType.MANUAL;
+			SceneDetectionType sceneType = SceneDetectionType.None;
 
 			if (sceneTypeName == SceneList_XMLTags.Type_Manual_ValueName)
-				sceneType = SceneDetectionType.MANUAL;
+				sceneType = SceneDetectionType.None;
 			else if (sceneTypeName == SceneList_XMLTags.Type_Video_ValueName)
-				sceneType = SceneDetectionType.VIDEO;
+				sceneType = SceneDetectionType.Content;
 			else if (sceneTypeName == SceneList_XMLTags.Type_Timestamp_ValueName)
-				sceneType = SceneDetectionType.TIMESTAMP;
+				sceneType = SceneDetectionType.DateAndTime;
 			else if (sceneTypeName == SceneList_XMLTags.Type_Interval_ValueName)
-				sceneType = SceneDetectionType.INTERVAL;
+				sceneType = SceneDetectionType.Interval;
 
 			return sceneType;
 		}
@@ -308,8 +375,8 @@ namespace Braveren.TaltaNia
 
 		protected bool _CanSceneDetect()
 		{
-			// Only TIMESTAMP mode is restricted; it requires DV (dvsd) video.
-			if (SceneType != SceneDetectionType.TIMESTAMP)
+			// Only DateAndTime mode is restricted; it requires DV (dvsd) video.
+			if (SceneType != SceneDetectionType.DateAndTime)
 				return true;
 
 			string contentFilePath = GetContentFilePath();
@@ -321,7 +388,7 @@ namespace Braveren.TaltaNia
 			if (mediaManager == null)
 				return true;
 
-			IMediaObject mediaObject = mediaManager.GetMediaObject(contentFilePath, SourceCategories.VIDEO);
+			IMediaObject mediaObject = mediaManager.GetMediaObject(contentFilePath, SourceCategories.Video);
 			if (mediaObject == null)
 				return true;
 

@@ -15,7 +15,7 @@ using Braveren.TaltaNia;
 /// </summary>
 public class CSystemRegistration : ExtenderRegistration
 {
-	public override ExtenderRegistration.Error GetDependencies( ref string[] depending, ref string[] publishing )
+	public override ExtenderRegistration.Error GetDependencies( out string[] depending, out string[] publishing )
 	{
         depending = new string[0];
 		publishing = new string[4];
@@ -293,6 +293,14 @@ namespace Braveren.TaltaNia
 		}
 
 		/// <summary>
+		/// The float form is passed on as a whole number.
+		/// </summary>
+		public virtual bool Set(GlobalSetting Ident, float value)
+		{
+			return Set(Ident, (int)value);
+		}
+
+		/// <summary>
 		/// Returns 0 for every setting.
 		/// </summary>
 		public virtual float Get(GlobalSetting Ident)
@@ -349,6 +357,108 @@ namespace Braveren.TaltaNia
 		}
 
 		private static string m_RenderPath = null;
+
+		/// <summary>
+		/// Hands the engine the runtime values that Exit stored; a value never stored keeps the
+		/// engine's own.
+		/// </summary>
+		public virtual bool Init()
+		{
+			ISettings set = PublicInterface.Get<ISettings>();
+			if (null == set)
+				return false;
+
+			NGRuntimeSettings rs = NGEngine.GetRuntimeSettings();
+			NGEngine.SetStillFieldDisplay(rs, (RTStillFieldDisplay)set.ReadSettingInt("Runtime", "StillFieldDisplay", (int)StillFieldDisplay));
+			NGEngine.SetDisplayQuality(rs, (RTDisplayQuality)set.ReadSettingInt("Runtime", "DisplayQuality", (int)DisplayQuality));
+			NGEngine.SetProcessingQuality(rs, (RTProcessingQuality)set.ReadSettingInt("Runtime", "ProcessingQuality", (int)ProcessingQuality));
+			NGEngine.SetDefaultViewingMode(rs, (PlaybackDisplayMode)set.ReadSettingInt("Runtime", "DefaultViewingMode", (int)DefaultViewingMode));
+			NGEngine.SetRenderYellow(rs, set.ReadSettingInt("Runtime", "RenderYellow", RenderYellow));
+			NGEngine.SetBGRender(rs, set.ReadSettingBool("Runtime", "BGRender", BGRender));
+			NGEngine.SetBGRenderWhilePlay(rs, (RTBGRenderWhilePlay)set.ReadSettingInt("Runtime", "BGRenderWhilePlay", (int)BGRenderWhilePlay));
+			NGEngine.SetAudioMonitorVolume(rs, (float)set.ReadSettingDouble("Runtime", "AudioMonitorVol", (double)NGEngine.GetAudioMonitorVolume(rs)));
+			NGEngine.SetAudioMonitorMute(rs, set.ReadSettingBool("Runtime", "AudioMonitorMute", NGEngine.GetAudioMonitorMute(rs)));
+			NGEngine.SetHWOutput(rs, (uint)set.ReadSettingInt("Runtime", "HWOutput", HWOutput));
+			NGEngine.SetHWOutStandard(rs, (RTHWOutStandard)set.ReadSettingInt("Runtime", "HWOutStandard", (int)HWOutStandard));
+			NGEngine.SetStereoHardwareAlwaysOn(rs, set.ReadSettingBool("Runtime", "StereoHardwareAlwaysOn", StereoHardwareAlwaysOn));
+			NGEngine.SetHardwareAcceleration(rs, (RTHardwareAcceleration)set.ReadSettingInt("Runtime", "HardwareAcceleration", (int)HardwareAcceleration));
+			NGEngine.SetThirdPartyCodec(rs, set.ReadSettingBool("Runtime", "ThirdPartyState", ThirdPartyCodec));
+			NGEngine.SetFloatingPreviewThumbnail(rs, set.ReadSettingBool("Runtime", "FloatingPreviewThumbnail", FloatingPreviewThumbnail));
+
+			m_RenderPath = set.ReadSettingString("Runtime", "RenderPath", null);
+			if (m_RenderPath != null)
+			{
+				using (MarshalStringW m = new MarshalStringW(m_RenderPath))
+					NGEngine.SetRenderPath(m);
+			}
+
+			NGEngine.Recompile();
+			return (true);
+		}
+
+		public virtual bool SetBlockBox(BlockBox BB)
+		{
+			m_BB = BB;
+			return (true);
+		}
+
+		public virtual bool SetInfoProc(InfoProc IP)
+		{
+			m_IP = IP;
+			return (true);
+		}
+
+		public virtual bool DeleteRenderFiles()
+		{
+			return NGEngine.DeleteRenderFiles();
+		}
+
+		public virtual int GetWorkTime()
+		{
+			return NGEngine.GetWorkTime();
+		}
+
+		public virtual int PauseBR(bool bPause)
+		{
+			return NGEngine.PauseBackgroundRender(bPause);
+		}
+
+		public virtual void SetBRCurFrame(long nFrame)
+		{
+			NGEngine.SetBackgroundRenderFrame(nFrame);
+		}
+
+		/// <summary>
+		/// One entry for each hardware output the engine found.
+		/// </summary>
+		public virtual RTHWOutputInfo[] GetHWOutputs()
+		{
+			string[] outputs = NGEngine.GetHWOutputNames();
+			RTHWOutputInfo[] infos = new RTHWOutputInfo[outputs.Length];
+			for (int i = 0; i < outputs.Length; i++)
+			{
+				infos[i].ID = i + 1;
+				infos[i].bNone = false;
+				infos[i].DriverName = outputs[i];
+				infos[i].OutputName = outputs[i];
+			}
+			return infos;
+		}
+
+		public virtual void ForceCPUDisplay(bool bActive)
+		{
+			NGEngine.ForceCPUDisplay(bActive);
+		}
+
+		public virtual bool CheckD3DDevice()
+		{
+			return NGEngine.CheckD3DDevice();
+		}
+
+		public virtual RTHardwareAcceleration AutoDetectHardwareAcceleration()
+		{
+			return (RTHardwareAcceleration)NGEngine.AutoDetectHardwareAcceleration();
+		}
 
 		public virtual bool Exit()
 		{

@@ -159,9 +159,9 @@ namespace Braveren.AppFramework
                 Stopwatch watch = Stopwatch.StartNew();
                 try
                 {
-                    foreach (Type type in Assembly.LoadFrom(file).GetTypes())
+                    foreach (Type type in LoadableTypes(Assembly.LoadFrom(file)))
                     {
-                        if (!type.IsAbstract && typeof(ExtenderRegistration).IsAssignableFrom(type))
+                        if (type != null && !type.IsAbstract && typeof(ExtenderRegistration).IsAssignableFrom(type))
                         {
                             registrations.Add((ExtenderRegistration)Activator.CreateInstance(type, true));
                         }
@@ -208,6 +208,19 @@ namespace Braveren.AppFramework
                 ResDebug.wPrintf(TraceUser, 0u, "ExtenderManager: " + registration.GetType().FullName + "." + step + " returned " + error + "\n");
             }
             return error;
+        }
+
+        /// <summary>The types of a part that load; a part whose other types need a missing assembly still gives its registration.</summary>
+        private static Type[] LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types;
+            }
         }
     }
 }

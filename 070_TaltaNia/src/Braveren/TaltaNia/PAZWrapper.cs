@@ -3,17 +3,8 @@ using System.Collections.Generic;
 
 using Braveren;
 using Braveren.AppFramework;
-using Braveren.AfBaseTools;
-using Braveren.IVideoEngineOperators;
-using Braveren.IOperators;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Common;
-using Braveren.TaltaNia.Common.Operators;
-using Braveren.TaltaNia.Operators;
-using Braveren.TaltaNia.Operators.Commands;
-
-using PZServicesTypes;
 
 namespace Braveren.TaltaNia
 {
@@ -310,6 +301,88 @@ namespace Braveren.TaltaNia
             return new DragRange( posToPrev - position + delta, posToNext - position - delta );
         }
 
+        /// <summary>
+        /// Adds a keyframe at position to each of the four parameters, holding the values shown
+        /// there.
+        /// </summary>
+        public void AddKeyframe( double position )
+        {
+            if ( _prop == null )
+            {
+                return;
+            }
+            for ( int i = 0; i <= 3; ++i )
+            {
+                IParameter param = getParameter( i );
+                if ( param != null )
+                {
+                    Keyframe key = new Keyframe( new ParameterPoint( param.InterpolatedValue( (MTime)position ), (MTime)position ),
+                        null,
+                        default( InterpolationTypes ),
+                        0 );
+                    _rt.Parameter_SetValue( param, key );
+                }
+            }
+            RaiseChangedEvent();
+        }
+
+        /// <summary>
+        /// Sets the copied values at position; nothing happens before CopyKeyframe.
+        /// </summary>
+        public void PasteKeyframe( double position )
+        {
+            if ( !CanPasteKeyframe() )
+            {
+                return;
+            }
+            var actions = new OperatorInterpolationAction[pasteActions.Count];
+            for ( int i = 0; i < actions.Length; ++i )
+            {
+                actions[i] = pasteActions[i];
+                actions[i].key = new Keyframe( new ParameterPoint( pasteActions[i].key.key.Value, (MTime)position ),
+                    null,
+                    pasteActions[i].key.Interpolation,
+                    pasteActions[i].key.TimeInterpolation );
+            }
+            ExecuteCommand( actions );
+            RaiseChangedEvent();
+        }
+
+        /// <summary>
+        /// id is the parameter index of getParameter: 0 zoom, 1 X, 2 Y, 3 rotation.
+        /// </summary>
+        public void SetDoubleValue( double position, int id, double value )
+        {
+            IParameter param = getParameter( id );
+            if ( param == null || _rt == null )
+            {
+                return;
+            }
+            Keyframe key = new Keyframe( new ParameterPoint( new TypedParameterValue<double>( ParameterType.Double, value ), (MTime)position ),
+                null,
+                default( InterpolationTypes ),
+                0 );
+            _rt.Parameter_SetValue( param, key );
+            RaiseChangedEvent();
+        }
+
+        /// <summary>
+        /// Leaves *value as it is when the parameter is not set.
+        /// </summary>
+        public unsafe void GetDoubleValue( double position, int id, double* value )
+        {
+            IParameter param = getParameter( id );
+            if ( param == null )
+            {
+                return;
+            }
+            var typed = param.InterpolatedValue( (MTime)position ) as TypedParameterValue<double>;
+            if ( typed != null )
+            {
+                *value = typed.Value;
+            }
+        }
+
         public static PAZWrapper Instance()
         {
             return _pazWrapper;
@@ -432,6 +505,9 @@ namespace Braveren.TaltaNia
         #region Private members
 
         static private PAZWrapper _pazWrapper = new PAZWrapper();
+
+        // Cleared between BeginSetValue and EndSetValue.
+        static internal bool __CanPAZWrapperNotify__ = true;
 
         private List<OperatorInterpolationAction> pasteActions = null;
 

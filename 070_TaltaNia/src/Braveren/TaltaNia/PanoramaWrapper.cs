@@ -154,6 +154,86 @@ namespace Braveren.TaltaNia
 		}
 
 		/// <summary>
+		/// Parameter IDs of the panorama operator.
+		/// </summary>
+		public enum CamIdx
+		{
+			CAM_PAN = 0,
+			CAM_TILT,
+			CAM_FOV,
+			CAM_LEFT_CENTER_X,
+			CAM_LEFT_CENTER_Y,
+			CAM_RIGHT_CENTER_X,
+			CAM_RIGHT_CENTER_Y,
+			CAM_RADIUS
+		}
+
+		/// <summary>
+		/// Takes the parameters of the property to edit; a null property clears them.
+		/// </summary>
+		public static void SetPanoramaProperty(IOperatorProperty prop)
+		{
+			_prop = prop;
+			_rt = prop == null ? null : new RTFx2Wrapper();
+			_pan = Parameter(CamIdx.CAM_PAN);
+			_tilt = Parameter(CamIdx.CAM_TILT);
+			_fov = Parameter(CamIdx.CAM_FOV);
+			_leftCenterX = Parameter(CamIdx.CAM_LEFT_CENTER_X);
+			_leftCenterY = Parameter(CamIdx.CAM_LEFT_CENTER_Y);
+			_rightCenterX = Parameter(CamIdx.CAM_RIGHT_CENTER_X);
+			_rightCenterY = Parameter(CamIdx.CAM_RIGHT_CENTER_Y);
+			_radius = Parameter(CamIdx.CAM_RADIUS);
+		}
+
+		static IParameter Parameter(CamIdx idx)
+		{
+			return _prop == null ? null : _prop.GetParameter((int)idx);
+		}
+
+		static void SetValue(IParameter param, double position, double value)
+		{
+			if (param != null)
+			{
+				Keyframe key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, value), (MTime)position), null, default(InterpolationTypes), 0);
+				_rt.Parameter_SetValue(param, key);
+			}
+		}
+
+		public static void SetPanoramaAngle(double position, double pan, double tilt, double fov)
+		{
+			SetValue(_pan, position, pan);
+			SetValue(_tilt, position, tilt);
+			SetValue(_fov, position, fov);
+		}
+
+		public static void SetPanoramaPan(double position, double pan, double tilt)
+		{
+			SetValue(_pan, position, pan);
+			SetValue(_tilt, position, tilt);
+		}
+
+		public static void SetPanoramaZoom(double position, double fov)
+		{
+			SetValue(_fov, position, fov);
+		}
+
+		/// <summary>
+		/// Adds a keyframe at position to each of pan, tilt and fov that is set, holding the values
+		/// shown there.
+		/// </summary>
+		public static void AddKeyframe(double position)
+		{
+			foreach (IParameter param in new IParameter[] { _pan, _tilt, _fov })
+			{
+				if (param != null)
+				{
+					Keyframe key = new Keyframe(new ParameterPoint(param.InterpolatedValue((MTime)position), (MTime)position), null, default(InterpolationTypes), 0);
+					_rt.Parameter_SetValue(param, key);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Only stored here; no method in this file reads _frameLen.
 		/// </summary>
 		public static void SetFrameLength(double frameLen)

@@ -1,6 +1,4 @@
-using AssetMgmtDBFramework;
 using Braveren.AppFramework;
-using Braveren.WPF.Liquid;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -331,6 +329,52 @@ namespace Braveren.TaltaNia.Liquid
 
                 return "Real Engine";
             }
+        }
+
+        /// <summary>
+        /// True from a successful Start until Shutdown has deleted the native instance.
+        /// </summary>
+        public virtual Boolean IsStarted()
+        {
+            return NGSystem.IsInitialized;
+        }
+
+        /// <summary>
+        /// This instance once the native system has been initialized, else null.
+        /// </summary>
+        private CSystem SystemInstance
+        {
+            get { return NGSystem.IsInitialized ? this : null; }
+        }
+
+        private static int CSystem_Initialize(_UMGD dataStore, int codePage, bool debuggerAttached)
+        {
+            return NGSystem.Initialize(dataStore, codePage, debuggerAttached);
+        }
+
+        private static IntPtr MCSystem_New()
+        {
+            return NGSystem.New();
+        }
+
+        private static void CSystem_SetSystemInstance(IntPtr pInstance, CSystem system)
+        {
+            NGSystem.SetSystemInstance(pInstance, system);
+        }
+
+        private static void MCSystem_ClearSystemInstance(IntPtr pInstance)
+        {
+            NGSystem.ClearSystemInstance(pInstance);
+        }
+
+        private static void MCSystem_Delete(IntPtr pInstance)
+        {
+            NGSystem.Delete(pInstance);
+        }
+
+        private static int CCDAssetHandle_hcount()
+        {
+            return NGSystem.AssetHandleCount();
         }
 
         public void RenderNotifyCallback(Boolean active, int progress)
