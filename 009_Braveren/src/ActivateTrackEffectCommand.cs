@@ -1,7 +1,6 @@
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Security.Permissions;
 using System;
-using DebugUtilFx.Core;
 using System.Runtime.InteropServices;
 using vfcore;
 
@@ -62,5 +61,10 @@ internal partial class ActivateTrackEffectCommand:
     {
         // Active state, position and track index must all be set; the clip index may stay unset.
         return _active != null && _position != null && TrackIndex != null;
+    }
+
+    public virtual int Position
+    {
+        set { _position = value; }
     }
 }

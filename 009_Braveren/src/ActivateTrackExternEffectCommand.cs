@@ -66,4 +66,19 @@ internal partial class ActivateTrackExternEffectCommand :
             && TrackIndex != null
             && _clipIndexList.Count == _trackIndexList.Count;
     }
+
+    public virtual int Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual void AddClipIndex(uint clipIndex)
+    {
+        _clipIndexList.Add(clipIndex);
+    }
+
+    public virtual void AddTrackIndex(uint trackIndex)
+    {
+        _trackIndexList.Add(trackIndex);
+    }
 }

@@ -73,4 +73,14 @@ internal partial class AddParameterTrackEffectCommand :
         // clip index.
         return (_Properties != null && _trackIndex != null) || (_trackIndex != null && _clipIndex != null);
     }
+
+    public virtual int Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual IOperatorProperty Properties
+    {
+        set { _Properties = value; }
+    }
 }

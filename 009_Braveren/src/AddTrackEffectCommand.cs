@@ -1,6 +1,5 @@
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using DebugUtilFx.Core;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;
@@ -127,5 +126,20 @@ internal partial class AddTrackEffectCommand :
         GC.KeepAlive(this);
         // Unlike the base classes, this returns true.
         return true;
+    }
+
+    public virtual int Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual void AddClipIndex(uint clipIndex)
+    {
+        _clipIndexList.Add(clipIndex);
+    }
+
+    public virtual void AddTrackIndex(uint trackIndex)
+    {
+        _trackIndexList.Add(trackIndex);
     }
 }

@@ -2,7 +2,6 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using System;
 using System.Collections.Generic;
-using DebugUtilFx.Core;
 using System.Security.Permissions;
 using System.Runtime.InteropServices;
 
@@ -107,5 +106,20 @@ internal partial class AddTrackExternEffectCommand:
         }
         GC.KeepAlive(this);
         return true;
+    }
+
+    public virtual int Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual void AddClipIndex(uint clipIndex)
+    {
+        _clipIndexList.Add(clipIndex);
+    }
+
+    public virtual void AddTrackIndex(uint trackIndex)
+    {
+        _trackIndexList.Add(trackIndex);
     }
 }

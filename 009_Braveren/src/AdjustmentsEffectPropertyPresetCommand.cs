@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using DebugUtilCppCLI;
 
    /// <summary>
    /// Same preset command with a different public type; adds a source object id for subclasses.

@@ -1,7 +1,6 @@
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Security.Permissions;
 using System;
-using DebugUtilFx.Core;
 using System.Runtime.InteropServices;
 using vfcore;
 

@@ -54,4 +54,14 @@ class AttributesPasteCommand : BaseSequenceCommand, IAttributesPasteCommand
     {
         return _position != null && _clipboardObject != null;
     }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual IClipboardObject Clipboard
+    {
+        set { _clipboardObject = value; }
+    }
 }

@@ -4,10 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
 	/// <summary>
 	/// Base for commands that edit an effect filter; readiness needs the base checks, an assigned
@@ -30,15 +26,24 @@ using DebugUtilCppCLI;
 		{
 		}
 		
-		unsafe public abstract bool OnCanDoEditFilter(CPRTObject* filter);
-		unsafe public abstract bool OnDoEditFilter(CPRTObject* filter);
+		unsafe public virtual bool OnCanDoEditFilter(CPRTObject* filter) { return OnDoEditFilter(filter); }
+		unsafe public virtual bool OnDoEditFilter(CPRTObject* filter) { return NativeEdit.Apply(this, filter); }
+		// The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+		public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditFilter((CPRTObject*)cpTarget) ? cpTarget : null; }
+		public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditFilter((CPRTObject*)cpTarget) ? cpTarget : null; }
       public override bool IsInitialized { get { return base.IsInitialized && _duration.IsAssigned && OnIsInitialized(); } }
       public abstract bool OnIsInitialized();
 		
 		public virtual MTime EffectDuration { set { _duration = value;	} }
 		public virtual bool SyncKeyframes { set { _syncKeyframes = value;	} }
 		
-		public virtual bool SubCommand
+		// The effect is the target object of the edit.
+		public virtual ID EffectId
+		{
+			set { _idTargetObject = value as NGID; }
+		}
+
+		public override bool SubCommand
 		{
 			get
 			{

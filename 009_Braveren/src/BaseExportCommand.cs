@@ -3,14 +3,16 @@ using System;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Export;
-using Braveren.TaltaNia.Orchestration;
 
 [Serializable]
 abstract partial class BaseExportCommand : BaseSingleObjectCommand, IExportEditCommand
 {
   #region overloads
-  public unsafe abstract bool OnCanDoEditExport(vfcore.MetricPair* iNGCollection);
-  public unsafe abstract bool OnDoEditExport(vfcore.MetricPair* iNGCollection);
+  public unsafe virtual bool OnCanDoEditExport(vfcore.MetricPair* iNGCollection) { return OnDoEditExport(iNGCollection); }
+  public unsafe virtual bool OnDoEditExport(vfcore.MetricPair* iNGCollection) { return NativeEdit.Apply(this, iNGCollection); }
+  // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+  public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditExport((vfcore.MetricPair*)cpTarget) ? cpTarget : null; }
+  public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditExport((vfcore.MetricPair*)cpTarget) ? cpTarget : null; }
   public abstract bool OnIsInitialized();
   #endregion
 

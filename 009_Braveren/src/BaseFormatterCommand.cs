@@ -6,10 +6,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
    /// <summary>
    /// Base for commands that target one clip on one track; both indexes are nullable so index 0
@@ -99,6 +95,16 @@ using DebugUtilCppCLI;
                 _clipIndices.Count >  0 &&
                 _clipIndices.Count == _trackIndices.Count;
       }
+
+       public virtual UInt32 ClipIndex
+       {
+           set { _clipIndex = value; }
+       }
+
+       public virtual UInt32 TrackIndex
+       {
+           set { _trackIndex = value; }
+       }
    }
 
    /// <summary>

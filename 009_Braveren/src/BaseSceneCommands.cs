@@ -13,17 +13,26 @@ using System.Runtime.InteropServices;
 [Serializable]
 internal abstract class CBaseSceneCommand : BaseSingleObjectCommand
 {
+    // The clip's source is the target object of the scene edit.
+    public virtual ID SourceId
+    {
+        set { _idTargetObject = value as NGID; }
+    }
+
     /// <summary>
     /// Inherited subclass implement this function by calling appropriate low level functions.
     /// </summary>
     /// <param name="iScene"></param>
     /// <returns></returns>
-    public unsafe abstract bool OnCanDoEditScene(LightHandle* iScene);
+    public unsafe virtual bool OnCanDoEditScene(LightHandle* iScene) { return OnDoEditScene(iScene); }
     /// <summary>
     /// Performs the edit on the scene handle; subclasses that do not override CanDo let CanDo call
     /// this directly, so the edit runs during the check.
     /// </summary>
-    public unsafe abstract bool OnDoEditScene(LightHandle* iScene);
+    public unsafe virtual bool OnDoEditScene(LightHandle* iScene) { return NativeEdit.Apply(this, iScene); }
+    // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditScene((LightHandle*)cpTarget) ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditScene((LightHandle*)cpTarget) ? cpTarget : null; }
 
     public abstract bool OnIsInitialized();
 
@@ -111,6 +120,11 @@ internal partial class CAddClipSceneCommand : CBaseSceneCommand, IAddClipSceneCo
         // The command cannot run until the scene start has been set.
         return _sceneStart != null;
     }
+
+    public virtual MTime SceneStart
+    {
+        set { _sceneStart = value; }
+    }
 }
 
 [Serializable]
@@ -185,6 +199,11 @@ internal partial class CMoveClipSceneCommand : CBaseSceneCommand, IMoveClipScene
         // Both the scene index and the new start must be set before the command counts as
         // initialized.
         return _sceneIdx != null && _newSceneStart != null;
+    }
+
+    public virtual MTime NewSceneStart
+    {
+        set { _newSceneStart = value; }
     }
 }
 

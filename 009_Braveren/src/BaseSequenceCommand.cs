@@ -7,7 +7,7 @@ using vfcore;
 
 [Serializable]
 internal abstract partial class BaseSequenceCommand:
-    Braveren.TaltaNia.Commands.BaseSingleObjectCommand,
+    global::BaseSingleObjectCommand,
     Braveren.TaltaNia.Commands.Sequence.ISequenceEditCommand
 {
     /// <summary>
@@ -75,11 +75,24 @@ internal abstract partial class BaseSequenceCommand:
     protected Braveren.TaltaNia.SequenceEditMode GetEditMode() { return _editMode; }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract unsafe bool OnCanDoEditSequence(SequenceHandle* iSequence );
+    public unsafe virtual bool OnCanDoEditSequence(SequenceHandle* iSequence) { return OnDoEditSequence(iSequence); }
     
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract unsafe bool OnDoEditSequence(SequenceHandle* iSequence );
+    public unsafe virtual bool OnDoEditSequence(SequenceHandle* iSequence) { return NativeEdit.Apply(this, iSequence); }
+    // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditSequence((SequenceHandle*)cpTarget) ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditSequence((SequenceHandle*)cpTarget) ? cpTarget : null; }
     
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract bool OnIsInitialized( );
+    // A subclass without mandatory parameters of its own is ready once its sequence is set.
+    public virtual bool OnIsInitialized( ) { return true; }
+
+    /// <summary>
+    /// Ready only when the target sequence is set and the subclass's own check passes.
+    /// </summary>
+    public override bool IsInitialized
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get { return base.IsInitialized && OnIsInitialized(); }
+    }
 }

@@ -16,7 +16,7 @@ internal abstract class BaseSequenceSubCommand:
     /// </summary>
     protected bool _IsSub;
     
-    public virtual bool SubCommand
+    public override bool SubCommand
     {
         [param: MarshalAs(UnmanagedType.U1)]
         set { _IsSub = value; }

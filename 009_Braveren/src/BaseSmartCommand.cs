@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Commands.Smart;
 
   [Serializable]
   abstract class BaseSmartCommand : BaseSingleObjectCommand, ISmartEditCommand
@@ -58,10 +57,13 @@ using Braveren.ElrenoServices.Commands.Smart;
 
     
     [return: MarshalAs(UnmanagedType.U1)]
-    unsafe public abstract bool OnCanDoEditSmart(MetricPair *iNGCollection);
+    unsafe public virtual bool OnCanDoEditSmart(MetricPair* iNGCollection) { return OnDoEditSmart(iNGCollection); }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    unsafe public abstract bool OnDoEditSmart(MetricPair *iNGCollection);
+    unsafe public virtual bool OnDoEditSmart(MetricPair* iNGCollection) { return NativeEdit.Apply(this, iNGCollection); }
+    // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditSmart((MetricPair*)cpTarget) ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditSmart((MetricPair*)cpTarget) ? cpTarget : null; }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool OnIsSimulateAbsolute()

@@ -1,8 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Editing.BasePlugin;
 using System.Collections.Generic;
-using NGERTFx2Wrapper;
 
 	#region BaseSourceTrackEntry
 

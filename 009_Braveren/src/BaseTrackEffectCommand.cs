@@ -7,7 +7,8 @@ using vfcore;
 
 [Serializable]
 internal abstract partial class BaseTrackEffectCommand :
-    BaseSequenceCommand
+    BaseSequenceCommand,
+    ITrackEffectBaseCommand
 {
     protected uint? TrackIndex;
     
@@ -15,12 +16,22 @@ internal abstract partial class BaseTrackEffectCommand :
     
     protected bool _isSub;
     
-    public virtual bool SubCommand
+    public override bool SubCommand
     {
         [return: MarshalAs(UnmanagedType.U1)]
         get { return _isSub; }
         [param: MarshalAs(UnmanagedType.U1)]
         set { _isSub = value; }
+    }
+
+    uint ITrackEffectBaseCommand.TrackIndex
+    {
+        set { TrackIndex = value; }
+    }
+
+    uint ITrackEffectBaseCommand.ClipIndex
+    {
+        set { _clipIndex = value; }
     }
     
     /// <summary>

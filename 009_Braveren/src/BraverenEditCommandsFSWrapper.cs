@@ -49,6 +49,11 @@ using System.Runtime.InteropServices;
 			// itself as not initialized.
 			return _audioFormat.HasValue;
 		}
+
+		public virtual AudioFormat AudioFormat
+		{
+			set { _audioFormat = value; }
+		}
 	}
 
     #endregion
@@ -88,6 +93,24 @@ using System.Runtime.InteropServices;
             // always considered initialized.
             return true;
         }
+
+        /// <summary>
+        /// Ready only when the DVD project is set and the subclass's own check passes.
+        /// </summary>
+        public override bool IsInitialized
+        {
+            get { return base.IsInitialized && OnIsInitialized(); }
+        }
+
+        // The disc project is the target of every disc authoring command.
+        public virtual Braveren.TaltaNia.ID DVDProjectId
+        {
+            set { _idTargetObject = value as NGID; }
+        }
+
+        // The native part of the disc authoring edit, applied to the command's target object.
+        public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEdit(p0, cpTarget); }
+        public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return NativeEdit.Apply(this, cpTarget) ? cpTarget : null; }
 
         /// <summary>
         /// Call this before reading a Nullable parameter with .Value. An unset Nullable would throw
@@ -151,6 +174,42 @@ using System.Runtime.InteropServices;
 
         public virtual System.Int32 InstanceID
         { set { System.Nullable<System.Int32> nullableValue = value; _instanceID = nullableValue; } }
+
+        public virtual string BucketMetadata
+        {
+            set { _bucketMetadata = value; }
+        }
+
+        public virtual string BucketName
+        {
+            set { _bucketName = value; }
+        }
+
+        public virtual MTime DefaultDuration
+        {
+            set { _defaultDuration = value; }
+        }
+
+        public virtual MTime Duration
+        {
+            set { _duration = value; }
+        }
+
+        public virtual uint InsertBeforeIndex
+        {
+            set { _insertBeforeIndex = value; }
+        }
+
+        public virtual uint TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
     }
     /// <summary>
     /// Adds a page to the menu given by MenuIndex, which is the only required parameter.
@@ -240,6 +299,47 @@ using System.Runtime.InteropServices;
                    result = 0;
               return result != 0;
         }
+
+        public virtual ID BucketId
+        {
+            set { _bucketId = NGID.op_Implicit(value); }
+        }
+
+        public virtual string BucketMetadata
+        {
+            set { _bucketMetadata = value; }
+        }
+
+        public virtual string BucketName
+        {
+            set { _bucketName = value; }
+        }
+
+        public virtual MTime DefaultDuration
+        {
+            set { _defaultDuration = value; }
+        }
+
+        public virtual MTime Duration
+        {
+            set { _duration = value; }
+        }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual uint TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
     }
     /// <summary>
     /// Links a bucket anchor to a menu target. The target can be named in two ways.
@@ -298,6 +398,11 @@ using System.Runtime.InteropServices;
               else
                    result = 0;
               return result != 0;
+        }
+
+        public virtual uint AnchorUID
+        {
+            set { _anchorUID = value; }
         }
     }
     /// <summary>
@@ -368,6 +473,16 @@ using System.Runtime.InteropServices;
             }
 
         }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime Position
+        {
+            set { _position = value; }
+        }
     }
     /// <summary>
     /// Links a menu button to a menu. It needs both the link UID and the target menu index.
@@ -413,6 +528,11 @@ using System.Runtime.InteropServices;
                    result = 0;
               return result != 0;
         }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
     }
     /// <summary>
     /// Removes the link from a menu button. The link UID is the only required parameter.
@@ -447,6 +567,11 @@ using System.Runtime.InteropServices;
         {
              // Initialized only after a link UID has been stored.
              return _linkUID.HasValue;
+        }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
         }
     }
     /// <summary>
@@ -535,6 +660,11 @@ using System.Runtime.InteropServices;
                    result = 0;
               return result != 0;
         }
+
+        public virtual uint TargetLinkUID
+        {
+            set { _targetLinkUID = value; }
+        }
     }
     /// <summary>
     /// Applies a menu template to a menu. Only the menu index is required.
@@ -578,6 +708,11 @@ using System.Runtime.InteropServices;
         { set { System.Nullable<uint> nullableValue = value; _menuIndex = nullableValue; } }
         public virtual System.Int32 InstanceID
         { set { System.Nullable<System.Int32> nullableValue = value; _instanceID = nullableValue; } }
+
+        public virtual Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo MenuTemplate
+        {
+            set { _menuTemplate = value; }
+        }
     }
     /// <summary>
     /// Selects one or more menus. It needs at least one index added through AddMenu and a selection

@@ -4,10 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
    /// <summary>
    /// Scene-level counterpart of the default clip effect add; ready only once both an effect id and

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using vfcomclasses20;
 using Braveren.TaltaNia;
 using System.Collections.Generic;
 
@@ -137,5 +136,17 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
             FillSpreadTypes value2 = value;
             this._FillSpreadType = value2;
         }
+    }
+
+    public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.SceneInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }

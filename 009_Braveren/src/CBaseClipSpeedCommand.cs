@@ -23,4 +23,14 @@ using Braveren.ElrenoServices;
 		}
 
 		#endregion ISequenceCommand Members
+
+		public virtual uint ClipIndex
+		{
+			set { _clipIndex = value; }
+		}
+
+		public virtual uint TrackIndex
+		{
+			set { _trackIndex = value; }
+		}
 	}

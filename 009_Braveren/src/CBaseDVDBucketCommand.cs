@@ -1,6 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
-using Braveren.TaltaNia.V4;
 using System;
 using System.Runtime.InteropServices;
 
@@ -37,6 +35,28 @@ internal abstract class CBaseDVDBucketCommand : BaseSingleObjectCommand
 	{
 		return _bucketId != null;
 	}
+
+	/// <summary>
+	/// Ready only when the DVD project is set and the subclass's own check passes.
+	/// </summary>
+	public override bool IsInitialized
+	{
+		get { return base.IsInitialized && OnIsInitialized(); }
+	}
+
+	// The bucket is edited through its DVD project, the command's target.
+	public virtual ID DVDProjectId
+	{
+		set { _idTargetObject = value as NGID; }
+	}
+
+	public virtual ID BucketId
+	{
+		set { _bucketId = value as NGID; }
+	}
+
+	public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEdit(p0, cpTarget); }
+	public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return NativeEdit.Apply(this, cpTarget) ? cpTarget : null; }
 
 	#endregion
 

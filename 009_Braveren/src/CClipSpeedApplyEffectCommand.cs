@@ -27,8 +27,8 @@ using Braveren.ElrenoServices;
 		#endregion
 
 		#region IClipSpeedCommand member
-		private Braveren.ElrenoServices.MTime? _anchorPosition;
-		public virtual Braveren.ElrenoServices.MTime AnchorPosition
+		private Braveren.TaltaNia.MTime? _anchorPosition;
+		public virtual Braveren.TaltaNia.MTime AnchorPosition
 		{
 			set { _anchorPosition = value; }
 		}
@@ -37,8 +37,8 @@ using Braveren.ElrenoServices;
 		{
 			set { _speed = value; }
 		}
-		private Braveren.ElrenoServices.SpeedMode? _speedMode;
-		public virtual Braveren.ElrenoServices.SpeedMode Mode
+		private Braveren.TaltaNia.SpeedMode? _speedMode;
+		public virtual Braveren.TaltaNia.SpeedMode Mode
 		{
 			set { _speedMode = value; }
 		}

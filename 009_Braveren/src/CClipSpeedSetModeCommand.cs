@@ -38,4 +38,8 @@ using Braveren.ElrenoServices;
 			return (_speedMode.HasValue);
 		}
 
+		public virtual SpeedMode Mode
+		{
+			set { _speedMode = value; }
+		}
 	}

@@ -8,7 +8,7 @@ using Braveren.ElrenoServices;
 		/// <summary>
 		/// Both fields stay null until their setters run, and OnIsInitialized needs both of them.
 		/// </summary>
-		private Braveren.ElrenoServices.MTime? _anchorPosition;
+		private Braveren.TaltaNia.MTime? _anchorPosition;
 		private double? _speed;
 
 		public override bool ProvidesProgress { [return: MarshalAs(UnmanagedType.U1)]get { return false; } }

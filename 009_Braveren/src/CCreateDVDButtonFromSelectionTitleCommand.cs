@@ -1,6 +1,5 @@
 using System;
 using Braveren.TaltaNia;
-using IMGAdapter;
 
 [Serializable]
 internal partial class CCreateDVDButtonFromSelectionTitleCommand : CBaseTitleCommand, ICreateDVDButtonFromSelectionTitleCommand

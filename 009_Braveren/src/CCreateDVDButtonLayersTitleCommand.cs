@@ -92,4 +92,9 @@ internal partial class CCreateDVDButtonLayersTitleCommand : CBaseTitleCommand, I
 
 	#endregion
 
+	public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
 }

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Commands.Sequence.Library;
-using Braveren.TaltaNia.V4;
-using DebugUtil;
-using Braveren.TaltaNia.ExceptionTypes;
 
 
 /// <summary>
@@ -62,4 +57,30 @@ internal class CDVDBucketAddClipsCommand : CBaseDVDBucketCommand, IDVDBucketAddC
 	}
 
 	#endregion
+
+	public virtual MTime DefaultDuration
+	{
+		set { _defaultDuration = value; }
+	}
+
+	public virtual MTime Duration
+	{
+		set { _duration = value; }
+	}
+
+	public virtual MTime Position
+	{
+		set { _position = value; }
+	}
+
+	public virtual uint TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
+
+	public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
 }

@@ -4,13 +4,8 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Xml;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Sequence.Library;
-using Braveren.TaltaNia.V4;
-using DebugUtil;
-using Braveren.TaltaNia.ExceptionTypes;
 
 
 /// <summary>
@@ -108,4 +103,14 @@ internal class CDVDBucketAnchorSetCommand : CBaseDVDBucketCommand, IDVDBucketAnc
 		}
 	}
 	#endregion
+
+	public virtual MTime Position
+	{
+		set { _position = value; }
+	}
+
+	public virtual string AnchorName
+	{
+		set { _name = value; }
+	}
 }

@@ -2,13 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Sequence.Library;
-using Braveren.TaltaNia.V4;
-using DebugUtil;
-using Braveren.TaltaNia.ExceptionTypes;
 
 
 /// <summary>

@@ -1,13 +1,8 @@
 using System;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Sequence.Library;
-using Braveren.TaltaNia.V4;
-using DebugUtil;
-using Braveren.TaltaNia.ExceptionTypes;
 
 
 /// <summary>
@@ -51,4 +46,14 @@ internal class CDVDBucketMoveSelectedClipsCommand : CBaseDVDBucketCommand, IDVDB
 		return base.OnIsInitialized() && _position.HasValue;
 	}
 	#endregion
+
+	public virtual MTime Position
+	{
+		set { _position = value; }
+	}
+
+	public virtual uint TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
 }

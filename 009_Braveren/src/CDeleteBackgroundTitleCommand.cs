@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using vfcomclasses20;
 using Braveren.TaltaNia;
 
 [Serializable]

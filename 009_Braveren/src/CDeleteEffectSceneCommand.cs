@@ -4,10 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
    /// <summary>
    /// Scene-level delete of a clip effect; ready once a scene index and the position of the effect

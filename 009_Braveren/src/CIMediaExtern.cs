@@ -88,7 +88,7 @@ internal class CIMediaExtern : CProxyObjectSnapshot, IMediaExtern
     }
   }
 
-  public virtual IMediaObject GetMediaObject(SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream, uint index)
+  public virtual IMediaObject GetMediaObject(Braveren.TaltaNia.SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream, uint index)
   {
     if (ResDebug.Is_wPrintf_User_Level_Active(341,4))
     { 
@@ -111,7 +111,7 @@ internal class CIMediaExtern : CProxyObjectSnapshot, IMediaExtern
     return mediaManager.GetMediaObject(mediaId, category, stream, index);
   }
 
-  public virtual IMediaObject GetMediaObject(SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream)
+  public virtual IMediaObject GetMediaObject(Braveren.TaltaNia.SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream)
   {      
     if (ResDebug.Is_wPrintf_User_Level_Active(341,4))
     { 
@@ -129,7 +129,7 @@ internal class CIMediaExtern : CProxyObjectSnapshot, IMediaExtern
     return GetMediaObject(category, stream, 0);
   }
 
-  public virtual IMediaObject GetMediaObject(SourceCategories category)
+  public virtual IMediaObject GetMediaObject(Braveren.TaltaNia.SourceCategories category)
   {      
     if (ResDebug.Is_wPrintf_User_Level_Active(341,4))
     { 
@@ -156,7 +156,7 @@ internal class CIMediaExtern : CProxyObjectSnapshot, IMediaExtern
     get { return _rtiExternalMedia.GetMediaRef(); }
   }
 
-  IMediaObject _GetMediaObject(SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream, uint index)
+  IMediaObject _GetMediaObject(Braveren.TaltaNia.SourceCategories category, [MarshalAsAttribute(UnmanagedType.U2)] uint stream, uint index)
   {
     IMediaManager mediaManager=CMediaManager.Instance(false);
     if (mediaManager == null) return null;

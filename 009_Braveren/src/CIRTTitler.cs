@@ -5,10 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using vfcore;
-using vflib;
-using IMGAdapter;
-using WCPRenderThread;
-using RTFxWrapper;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 

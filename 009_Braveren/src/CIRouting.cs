@@ -59,14 +59,14 @@ internal class CIRouting : CProxyObjectSnapshot, IRouting
   #endregion
   #region IRouting implementation
 
-  public virtual Routings GetAllowedRoutings(SourceCategories categories)
+  public virtual Routings GetAllowedRoutings(Braveren.TaltaNia.SourceCategories categories)
   {
     // The managed categories are cast directly to the native enum, so the two enums must keep
     // matching values.
     return _rtiGetRouting.GetAllowedRouting((eSourceCategory)categories);
   }
 
-  public virtual Routings GetRoutings(SourceCategories categories)
+  public virtual Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
   {
     return _rtiGetRouting.GetRouting((eSourceCategory)categories);
   }

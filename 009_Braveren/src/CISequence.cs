@@ -163,7 +163,7 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     /// <summary>
     /// Gets the SourceCategories of the specified track.
     /// </summary>
-    public virtual unsafe SourceCategories GetTrackAllowedSourceCategories(uint trackIndex)
+    public virtual unsafe Braveren.TaltaNia.SourceCategories GetTrackAllowedSourceCategories(uint trackIndex)
     {
         // The header is read through an adapter that takes the native header, so KeepAlive below
         // keeps this proxy, and with it the sequence, reachable until the read has finished.
@@ -175,7 +175,7 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     /// <summary>
     /// Gets the SourceCategories of the specified track.
     /// </summary>
-    public virtual unsafe SourceCategories GetTrackSourceCategories(uint trackIndex)
+    public virtual unsafe Braveren.TaltaNia.SourceCategories GetTrackSourceCategories(uint trackIndex)
     {
         SourceCategories sc = (SourceCategories)rtiNGRecordingTrackHeaderWithCategoryNetAdapter.Get_sourceCategory(_rtiNGSequence.Track_GetHeader(trackIndex));
         GC.KeepAlive(this);

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Editing;
-using Braveren.TaltaNia.Internal;
-using Braveren.NG.MotionEffects;
 
-using Braveren.NG.CppBindingHelpers;
 
 internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 {

@@ -5,7 +5,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.Pixie;
 
 class CLockedMediaUsageEventArgs : LockedMediaUsageEventArgs
 {
@@ -74,25 +73,25 @@ partial class CMediaManager :
 	#region QueryMediaObject functions
 
 	[return: MarshalAs (UnmanagedType.U1)]
-	public virtual bool  QueryMediaObject(Guid mediaGuid, SourceCategories category, uint stream)
+	public virtual bool  QueryMediaObject(Guid mediaGuid, Braveren.TaltaNia.SourceCategories category, uint stream)
 	{
 		return QueryMediaObject(mediaGuid, category, stream, 0);
 	}
 
 	[return: MarshalAs (UnmanagedType.U1)]
-	public virtual bool  QueryMediaObject(Guid mediaGuid, SourceCategories category)
+	public virtual bool  QueryMediaObject(Guid mediaGuid, Braveren.TaltaNia.SourceCategories category)
 	{
 		return QueryMediaObject(mediaGuid, category, 0, 0);
 	}
 
 	[return: MarshalAs (UnmanagedType.U1)]
-	public virtual bool  QueryMediaObject(string filename, SourceCategories category, uint stream)
+	public virtual bool  QueryMediaObject(string filename, Braveren.TaltaNia.SourceCategories category, uint stream)
 	{
 		return QueryMediaObject(filename, category, stream, 0);
 	}
 
 	[return: MarshalAs (UnmanagedType.U1)]
-	public virtual bool  QueryMediaObject(string filename, SourceCategories category)
+	public virtual bool  QueryMediaObject(string filename, Braveren.TaltaNia.SourceCategories category)
 	{
 		return QueryMediaObject(filename, category, 0, 0);
 	}
@@ -101,22 +100,22 @@ partial class CMediaManager :
 
 	#region GetMediaObject functions
 
-	public virtual IMediaObject  GetMediaObject(Guid mediaGuid, SourceCategories category, uint stream)
+	public virtual IMediaObject  GetMediaObject(Guid mediaGuid, Braveren.TaltaNia.SourceCategories category, uint stream)
 	{
 		return GetMediaObject(mediaGuid, category, stream, 0);
 	}
 
-	public virtual IMediaObject  GetMediaObject(Guid mediaGuid, SourceCategories category)
+	public virtual IMediaObject  GetMediaObject(Guid mediaGuid, Braveren.TaltaNia.SourceCategories category)
 	{
 		return GetMediaObject(mediaGuid, category, 0, 0);
 	}
 
-	public virtual IMediaObject  GetMediaObject(string filename, SourceCategories category, uint stream)
+	public virtual IMediaObject  GetMediaObject(string filename, Braveren.TaltaNia.SourceCategories category, uint stream)
 	{
 		return GetMediaObject(filename, category, stream, 0);
 	}
 
-	public virtual IMediaObject  GetMediaObject(string filename, SourceCategories category)
+	public virtual IMediaObject  GetMediaObject(string filename, Braveren.TaltaNia.SourceCategories category)
 	{
 		return GetMediaObject(filename, category, 0, 0);
 	}

@@ -4,10 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
    /// <summary>
    /// Scene-level move of a clip effect; needs the scene index plus both the current and target

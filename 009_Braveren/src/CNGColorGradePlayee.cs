@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Mask;
 using Braveren.AppFramework;
 
 #region CNGColorGradePlayee

@@ -1,13 +1,10 @@
 using System;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Client;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Commands.EffectCustomEditor;
 
 using Braveren.AppFramework;
-using DebugUtilCpp;
 
 /// <summary>
 /// Module registration object. The expected call order is PreInit, then Init, then ShutDown. Init
@@ -28,7 +25,7 @@ public class CNGEBaseRegistration : ExtenderRegistration
 	/// ISystem through PublicInterface.Get, so those names must be resolvable by the time Init
 	/// runs.
 	/// </summary>
-	public override Error GetDependencies( ref string[] depending, ref string[] publishing )
+	public override Error GetDependencies( out string[] depending, out string[] publishing )
 	{
 		publishing	= new string[]{	"IOperatorManager", 
 									"IEffectManager",
@@ -189,7 +186,7 @@ public class CNGEBaseRegistration : ExtenderRegistration
 		effectProperytHelper.InitDefaultCorrections();
 		PublicInterface.Publish<IEffectPropertyHelper>((IEffectPropertyHelper)effectProperytHelper);
 
-        PublicInterface.Publish<Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper>((Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper)new Braveren.TaltaNia.Commands.Sequence.CStaticSourceHelper());
+        PublicInterface.Publish<Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper>((Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper)new global::CStaticSourceHelper());
 
 		PublicInterface.Publish<IUpdateManager>((IUpdateManager)new UpdateManager());
 		

@@ -1,10 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.IO;
-using Braveren.TaltaNia.Commands.CreateNewMediaType;
 using Braveren.AppFramework;
-using Braveren.Common;
 using LorveTro;
 
 internal class CNGEWPInputPlayee : CNGSequencePlayee

@@ -94,12 +94,12 @@ internal class CNullPlayee : CPlayee
     /// Advertises both video and audio categories but returns empty routings, so nothing is
     /// actually routed.
     /// </summary>
-    public override Routings GetRoutings(SourceCategories categories)
+    public override Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
     {
         return Routings.ROUTINGS_EMPTY;
     }
 
-    public override SourceCategories Categories => SourceCategories.SOURCE_VIDEO | SourceCategories.SOURCE_AUDIO;
+    public override Braveren.TaltaNia.SourceCategories Categories => SourceCategories.SOURCE_VIDEO | SourceCategories.SOURCE_AUDIO;
 
     public override void InitializeUpdateForThisThread()
     {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Braveren.AppFramework;
-using Braveren.Assets;
-using Braveren.AssetServices;
 using Braveren.TaltaNia;
 
 public sealed class vfRTObjectFactory

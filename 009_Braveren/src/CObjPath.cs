@@ -2,9 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Braveren.TaltaNia.Commands;
 using System.Drawing;
-using Braveren.TaltaNia.Collaboration;
-using AMA;
-using DebugUtilFx.Core;
 
 /// <summary>
 /// Mirrors an 8-byte native type; the Size and sequential layout must match it.

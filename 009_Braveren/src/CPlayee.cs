@@ -38,10 +38,10 @@ public abstract class CPlayee : CExternalInterface, IPlayee
     public abstract bool GetAudioSourceInfo(MTime position, ref AudioSourceInfo info);
 
     /// <summary> Categories </summary>
-    public abstract SourceCategories Categories { get; }
+    public abstract Braveren.TaltaNia.SourceCategories Categories { get; }
 
     /// <summary> GetRoutings </summary>
-    public abstract Routings GetRoutings(SourceCategories categories);
+    public abstract Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories);
 
     /// <summary> IsNullPlayee </summary>
     virtual public bool IsNullPlayee

@@ -1,12 +1,17 @@
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.V4;
 
 internal class CPositionCommandInfo : CommandInfo, IPositionCommandInfo
 {
 	#region Member variables
 	private MTime _position;
     #endregion
+
+	public CPositionCommandInfo(System.Type commandType, bool success, long uniqueId, bool simulate, CommandExecutionMode executionMode, MTime position)
+		: base(commandType, success, uniqueId, simulate, executionMode, null)
+	{
+		_position = position;
+	}
 
 	#region Public Properties
 	/// <summary>

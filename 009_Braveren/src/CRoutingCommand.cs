@@ -14,7 +14,7 @@ internal partial class CRoutingCommand : BaseSequenceCommand, IRoutingCommand
     protected uint? _trackIndex;
 
     protected uint? _clipIndex;
-    protected SourceCategories _sourceCategories;
+    protected Braveren.TaltaNia.SourceCategories _sourceCategories;
 
     public override bool ProvidesProgress => false;
 
@@ -28,7 +28,7 @@ internal partial class CRoutingCommand : BaseSequenceCommand, IRoutingCommand
 
     public override Type GetPublicType() => typeof(IRoutingCommand);
 
-    public virtual SourceCategories Categories
+    public virtual Braveren.TaltaNia.SourceCategories Categories
     {
         set
         {
@@ -52,6 +52,16 @@ internal partial class CRoutingCommand : BaseSequenceCommand, IRoutingCommand
 
     public CRoutingCommand()
     {
+    }
+
+    public virtual UInt32 ClipIndex
+    {
+        set { _clipIndex = value; }
+    }
+
+    public virtual UInt32 TrackIndex
+    {
+        set { _trackIndex = value; }
     }
 }
 #pragma warning restore CS1591

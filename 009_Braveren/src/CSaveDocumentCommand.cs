@@ -6,7 +6,6 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands.Documents;
-using Braveren.TaltaNia.Orchestration;
 
 /// <summary>
 /// Command that saves a document, optionally to a new path, and can then import the saved file into

@@ -101,4 +101,9 @@ class CSequenceAddMotionTrackClipCommand : BaseSequenceCommand, ISequenceAddMoti
     {
         return true;
     }
+
+    public virtual string TrackName
+    {
+        set { _trackName = value; }
+    }
 }

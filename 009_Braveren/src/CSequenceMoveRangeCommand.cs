@@ -46,4 +46,9 @@ internal class CSequenceMoveRangeCommand : BaseSequenceCommand, ISequenceMoveRan
   public override string Name => "\"Move Range\"";
 
   public override string Description => "\"Move Range\"";
+
+    public virtual MTime TimeShift
+    {
+        set { _timeShift = value; }
+    }
 }

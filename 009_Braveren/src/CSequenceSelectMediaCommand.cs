@@ -52,4 +52,9 @@ internal class CSequenceSelectMediaCommand :
   public override string Name => "\"Select Media in Sequence\"";
 
   public override string Description => "\"Select Media in Sequence\"";
+
+    public virtual Guid MediaGuid
+    {
+        set { _mediaGuid = value; }
+    }
 }

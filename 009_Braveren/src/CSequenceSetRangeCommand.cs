@@ -56,4 +56,14 @@ internal class CSequenceSetRangeCommand : BaseSequenceCommand, ISequenceSetRange
   public override string Name => "\"Set Range\"";
 
   public override string Description => "\"Set Range\"";
+
+    public virtual MTime End
+    {
+        set { _end = value; }
+    }
+
+    public virtual MTime Start
+    {
+        set { _start = value; }
+    }
 }

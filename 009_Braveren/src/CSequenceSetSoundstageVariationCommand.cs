@@ -81,4 +81,9 @@ class CSequenceSetSoundstageVariationCommand : BaseSequenceCommand, ISequenceSet
 			_duration.IsAssigned &&
 			_duration >= new MTime(1d);
 	}
+
+	public virtual MTime Duration
+	{
+		set { _duration = value; }
+	}
 }

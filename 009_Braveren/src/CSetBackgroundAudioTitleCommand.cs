@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using vfcomclasses20;
 using Braveren.TaltaNia;
 
 [Serializable]
@@ -98,5 +97,23 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
             double value2 = value;
             this._EndTime = value2;
         }
+    }
+
+    public virtual bool AddInsertInfo(IDInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual bool AddInsertInfo(RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual bool AddInsertInfo(SceneInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using vfcomclasses20;
 using Braveren.TaltaNia;
 
 [Serializable]
@@ -122,5 +121,17 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
             double value2 = value;
             this._Opacity = value2;
         }
+    }
+
+    public virtual bool AddInsertInfo(RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual bool AddInsertInfo(SceneInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }

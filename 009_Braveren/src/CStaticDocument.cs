@@ -1,7 +1,5 @@
-using Document;
 using System.Windows.Forms;
 using Microsoft.Win32.SafeHandles;
-using CPStream;
 
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Braveren.TaltaNia.GenericServices;
-using Braveren.TaltaNia.TitlingTypes;
 using Braveren.TaltaNia;
 
 [Serializable]

@@ -104,4 +104,112 @@ internal class CUpdateFillImageDetailTitleCommand : CBaseTitleCommand, IUpdateFi
 			_Image = value;
 		}
 	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
 }

@@ -474,7 +474,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
         get { return _piconwidth; }
     }
 
-    public SourceCategories SupportedSourceCategories
+    public Braveren.TaltaNia.SourceCategories SupportedSourceCategories
     {
         get { return _SourceCategories; }
     }
@@ -583,7 +583,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
     private int _piconindex;
     private int _piconwidth;
     private int _NInputs;
-    private SourceCategories _SourceCategories;
+    private Braveren.TaltaNia.SourceCategories _SourceCategories;
     private IList<string> _ExternalSourceFiles;
     private string _Host;
     private DateTime _TimeStamp;

@@ -56,7 +56,7 @@ public abstract partial class BaseSingleObjectCommand : BaseCommand
     protected int? _initialVersion;
     protected int? _finalVersion;
 
-    protected NGID TargetObjectId { get { return _idTargetObject; } }
+    protected NGID TargetObjectId { get { return _idTargetObject; } set { _idTargetObject = value; } }
     public override CommandContext TargetContext { get { return CommandContext.Empty; } }
     public override CommandContext OperationContext { get { return CommandContext.Empty; } }
     public override bool IsInitialized { get { return _idTargetObject.IsInvalid() == false; } }
@@ -131,5 +131,57 @@ public abstract partial class BaseSingleObjectCommand : BaseCommand
     /// </summary>
     [return: MarshalAs(UnmanagedType.I1)]
     public abstract bool OnIsSimulateAbsolute();
+
+    /// <summary>
+    /// Finds the target object in its document and runs this level's edit on it: the check when
+    /// simulating, after which the document is left as it was, or the edit, which makes a new
+    /// document version. The versions before and after the edit are kept for Undo and Redo.
+    /// </summary>
+    protected unsafe bool Do(bool simulate)
+    {
+        if (!IsInitialized)
+        {
+            return false;
+        }
+        uint docId = _idTargetObject.DocId;
+        CPNGObject* target = Module1.GetDocumentObject(docId, _idTargetObject.ObjPath);
+        if (target == null)
+        {
+            return false;
+        }
+        int initialVersion = NativeDocumentStore.GetVersion(docId);
+        NativeDocumentStore.BeginEdit(docId);
+        bool done = (simulate ? OnCanDoEdit(null, target) : OnDoEdit(null, target)) != null;
+        if (done && !simulate)
+        {
+            done = OnCommit(target, _idTargetObject.ObjPath);
+        }
+        int finalVersion = NativeDocumentStore.EndEdit(docId, done && !simulate);
+        if (done && !simulate)
+        {
+            _initialVersion = initialVersion;
+            _finalVersion = finalVersion;
+        }
+        return done;
+    }
+
+    /// <summary>
+    /// Called with the edited object before its edit becomes a document version; false drops the edit.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.I1)]
+    public virtual unsafe bool OnCommit(CPNGObject* cpEdited, CObjPath* editedPath)
+    {
+        return true;
+    }
+
+    public override bool Undo()
+    {
+        return _initialVersion.HasValue && NativeDocumentStore.SetVersion(_idTargetObject.DocId, _initialVersion.Value);
+    }
+
+    public override bool Redo()
+    {
+        return _finalVersion.HasValue && NativeDocumentStore.SetVersion(_idTargetObject.DocId, _finalVersion.Value);
+    }
 }
 #endregion

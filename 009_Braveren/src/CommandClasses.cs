@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Braveren.TaltaNia;
 using System.Runtime.InteropServices;
 using vfcore;
-using vfx2_core;
-using rtf2alg;
-using Braveren.MetaObjects;
 using Braveren.AppFramework;
 
 #region Generic classes
@@ -296,6 +293,12 @@ class ObjectGeometry : IObjectGeometry
 [Serializable]
 abstract class CBaseTitleCommand : BaseSingleObjectCommand, ITitleCommand
 {
+    // The title source is the target object of the edit.
+    public virtual ID SourceId
+    {
+        set { _idTargetObject = value as NGID; }
+    }
+
     /// <summary>
     /// This flag is static, so it is shared by every title command in the process, not held per
     /// instance.
@@ -385,12 +388,15 @@ abstract class CBaseTitleCommand : BaseSingleObjectCommand, ITitleCommand
     /// Subclasses decide whether the edit can be applied to the given title.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract unsafe bool OnCanDoEditTitle(ColorPair* iTitle);
+    public unsafe virtual bool OnCanDoEditTitle(ColorPair* iTitle) { return OnDoEditTitle(iTitle); }
     /// <summary>
     /// Subclasses apply the edit to the given title.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract unsafe bool OnDoEditTitle(ColorPair* iTitle);
+    public unsafe virtual bool OnDoEditTitle(ColorPair* iTitle) { return NativeEdit.Apply(this, iTitle); }
+    // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditTitle((ColorPair*)cpTarget) ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditTitle((ColorPair*)cpTarget) ? cpTarget : null; }
     /// <summary>
     /// Subclasses report whether their own mandatory parameters are set. The base adds its own
     /// checks and the instance ID check in IsInitialized.

@@ -64,4 +64,9 @@ internal partial class DeleteTrackEffectCommand :
     {
         return _position != null;
     }
+
+    public virtual int Position
+    {
+        set { _position = value; }
+    }
 }

@@ -58,4 +58,9 @@ internal partial class DeleteTrackExternEffectCommand:
             && _clipIndexList.Count == _trackIndexList.Count
             && _position != null;
     }
+
+    public virtual Int32 Position
+    {
+        set { _position = value; }
+    }
 }

@@ -5,7 +5,6 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
-using DebugUtil;
 
 
 /// <summary>

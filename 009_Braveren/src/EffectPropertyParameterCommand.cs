@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using DebugUtilCppCLI;
 
 	[Serializable]
 	internal partial class EffectPropertyParameterCommand : BaseEffectCommand, IEffectPropertyParameterCommand

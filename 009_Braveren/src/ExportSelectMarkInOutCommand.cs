@@ -3,7 +3,6 @@ using System;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Export;
-using Braveren.TaltaNia.Orchestration;
 
 /// <summary>
 /// Export command that carries a mark in and mark out for the export collection.

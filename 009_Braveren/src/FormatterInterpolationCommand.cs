@@ -76,4 +76,14 @@ using Braveren.ElrenoServices;
 			// The local check runs first, so the base check is skipped when there are no actions.
 			return _actions.Length > 0 && base.OnIsInitialized() ? true : false;
 		}
+
+		public virtual UInt32 ClipIndex
+		{
+			set { _clipIndex = value; }
+		}
+
+		public virtual UInt32 TrackIndex
+		{
+			set { _trackIndex = value; }
+		}
 	}

@@ -80,4 +80,14 @@ using Braveren.ElrenoServices;
 		{
 			set { _InterpolationMode = value; }
 		}
+
+		public virtual UInt32 ClipIndex
+		{
+			set { _clipIndex = value; }
+		}
+
+		public virtual UInt32 TrackIndex
+		{
+			set { _trackIndex = value; }
+		}
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using Braveren.NRTFx2;
 using Braveren.ElrenoServices;
 
 	/// <summary>
@@ -117,4 +116,14 @@ using Braveren.ElrenoServices;
 			return true;
 		}
 		#endregion
+
+		public virtual UInt32 ClipIndex
+		{
+			set { _clipIndex = value; }
+		}
+
+		public virtual UInt32 TrackIndex
+		{
+			set { _trackIndex = value; }
+		}
 	}

@@ -88,4 +88,14 @@ using Braveren.ElrenoServices;
       return (NewProp !=null);
 		}
 		#endregion
+
+		public virtual UInt32 ClipIndex
+		{
+			set { _clipIndex = value; }
+		}
+
+		public virtual UInt32 TrackIndex
+		{
+			set { _trackIndex = value; }
+		}
 	}

@@ -61,4 +61,10 @@ public unsafe partial class GetResolutionHandle : CDisposableInstance, IDisposab
         }
         return false;
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

@@ -67,4 +67,11 @@ public unsafe partial class GetRoutingWrapper : IRTObjectWrapper, IDisposable
         // False when the pointer is null or the native object is no longer valid.
         return _pInterface;
     }
+
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
 }

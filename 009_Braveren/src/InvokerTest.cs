@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using PShared;
 
 /// <summary>
 /// Console exercise of keyed dispatch, run once with delegate handlers and once with weakly held

@@ -35,6 +35,13 @@ public partial class InputListWrapper : IRTObjectWrapper, System.IDisposable {
     public bool IsValid() {
         return (bool)_pInterface;
     }
+
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
 }
 /// <summary>
 /// Adds nothing of its own; the constructor forwards the channel pointer to the base wrapper.

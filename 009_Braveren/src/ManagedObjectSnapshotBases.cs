@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.GenericServices;
-using Braveren.TaltaNia.TitlingTypes;
 
 internal abstract partial class CIObjectListBase<T> : CProxyObjectSnapshot, IObjectList<T>
 {

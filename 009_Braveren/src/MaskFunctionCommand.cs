@@ -4,9 +4,6 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WinToolsExtensions;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Sequence.Library;
-using Braveren.TaltaNia.V0;
-using DebugUtil;
 
 /// <summary>
 /// Switches a track or clip mask function between indices; it is always reported as initialized and

@@ -64,6 +64,26 @@ internal class SyncPipWithSplitShapeCommand : BaseSplitGraphCommand, ISyncPipWit
         return SyncPipWithSplitShape(iSequence, (uint)_trackIndex, (uint)_clipIndex);
     }
 
+    public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual MTime CurrentTime
+    {
+        set { _currentTime = value; }
+    }
+
+    public virtual MTime Duration
+    {
+        set { _duration = value; }
+    }
+
+    public virtual bool DynamicSplitScreenFeatureEnable
+    {
+        set { _dynamicSplitScreenFeatureEnable = value; }
+    }
 }
 
 [Serializable]
@@ -265,4 +285,24 @@ internal class SetMotionTrackPathCommand : BaseSplitGraphCommand, ISetMotionTrac
         return new TGPoint(cos * x - sin * y + centerX, sin * x + cos * y + centerY);
     }
 
+    public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual MTime CurrentTime
+    {
+        set { _currentTime = value; }
+    }
+
+    public virtual MTime Duration
+    {
+        set { _duration = value; }
+    }
+
+    public virtual bool DynamicSplitScreenFeatureEnable
+    {
+        set { _dynamicSplitScreenFeatureEnable = value; }
+    }
 }

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Security;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using IMGAdapter;
 using vfcore;
 
 internal static partial class Module1
@@ -410,7 +409,7 @@ internal static partial class Module1
 	/// and Vector sources give 0x20000-based values. GenerateMatte and the zero usage share flags,
 	/// and any other category or usage gives 0.
 	/// </summary>
-	internal static uint GetdwVFType(OperatorUsage Usage, SourceCategories SupportedSourceCategories)
+	internal static uint GetdwVFType(OperatorUsage Usage, Braveren.TaltaNia.SourceCategories SupportedSourceCategories)
 	{
 		uint num = 0u;
 		if (Usage != 0)

@@ -1,12 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
-using Braveren.DataServices;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.VideoFramework;
-using Braveren.VideoFramework.Core;
-using Braveren.VideoFramework.Core.Operators;
 
 [Serializable]
 internal class MontageTemplateResetTrackCommand : BaseSplitGraphCommand, IMontageTemplateResetTrackCommand

@@ -52,4 +52,14 @@ internal partial class MoveTrackEffectCommand :
     {
         return _targetPosition != null && _position != null && TrackIndex != null;
     }
+
+    public virtual Int32 Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual Int32 TargetPosition
+    {
+        set { _targetPosition = value; }
+    }
 }

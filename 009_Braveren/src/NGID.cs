@@ -178,7 +178,7 @@ public partial class NGID : Braveren.TaltaNia.ID, ISerializable, Braveren.TaltaN
         }
     }
 
-    public sealed override void Dispose()
+    public void Dispose()
     {
         Dispose(true);
         GC.SuppressFinalize(this);
@@ -194,4 +194,67 @@ public partial class NGID : Braveren.TaltaNia.ID, ISerializable, Braveren.TaltaN
     /// first used.
     /// </summary>
     private static NGID _invalidID = (NGID)(Braveren.TaltaNia.ID.SetInvalidId(new NGID()));
+
+    // Serialization keeps the document id and the object path as a list of path elements.
+    protected unsafe NGID(SerializationInfo info, StreamingContext context)
+    {
+        Init();
+        _docId = info.GetUInt32("DocId");
+        uint[] path = (uint[])info.GetValue("Path", typeof(uint[]));
+        fixed (uint* p = path)
+        {
+            Module1.AppendObjPath(_pObjPath, p, path.Length);
+        }
+    }
+
+    public virtual unsafe void GetObjectData(SerializationInfo info, StreamingContext context)
+    {
+        info.AddValue("DocId", _docId);
+        info.AddValue("Path", Module1.GetObjPath(_pObjPath));
+    }
+
+    public override unsafe int GetHashCode()
+    {
+        int hash = (int)_docId;
+        foreach (uint element in Module1.GetObjPath(_pObjPath))
+        {
+            hash = hash * 31 + (int)element;
+        }
+        return hash;
+    }
+
+    // The parent of the root is the invalid id.
+    public override unsafe Braveren.TaltaNia.ID GetParentID()
+    {
+        uint[] path = Module1.GetObjPath(_pObjPath);
+        if (path.Length == 0)
+        {
+            return InvalidId;
+        }
+        NGID parent = new NGID(_docId);
+        fixed (uint* p = path)
+        {
+            Module1.AppendObjPath(parent._pObjPath, p, path.Length - 1);
+        }
+        return parent;
+    }
+
+    internal unsafe CObjPath* ObjPath
+    {
+        get { return _pObjPath; }
+    }
+
+    private static unsafe bool ObjPathEquals(CObjPath* path1, CObjPath* path2)
+    {
+        return System.Linq.Enumerable.SequenceEqual(Module1.GetObjPath(path1), Module1.GetObjPath(path2));
+    }
+
+    private unsafe void nlk()
+    {
+        if (_pObjPath != null)
+        {
+            CObjPath.ReleaseNative(_pObjPath);
+            _pObjPath = null;
+        }
+    }
 }

@@ -7,14 +7,13 @@ using System.Runtime.ExceptionServices; // For [HandleProcessCorruptedStateExcep
 using System.Threading; // For synchronization
 using Braveren.TaltaNia; // For ID, ObjectChangedInfo
 using Braveren.AppFramework;
-using Braveren.RTFX.Infragistics;
 using System.Windows.Forms;
 
 public partial class NotificationManager : IObjectChangedCallback, IDisposable
 {
 
     private static Dictionary<UInt32, WeakReference> _notificationManagers = new Dictionary<UInt32, WeakReference>();
-    private List<Braveren.MediaEngineInterface.INotificationClient> _clients;
+    private List<global::INotificationClient> _clients;
     private List<DocumentChangeEntry> _documentChangesBuffer = new List<DocumentChangeEntry> ();
     private DocumentChangeEntry _previousChangeEntry;
     private List<Braveren.TaltaNia.ObjectChangedInfo> _changeList = new List<ObjectChangedInfo>();
@@ -83,7 +82,7 @@ public partial class NotificationManager : IObjectChangedCallback, IDisposable
         }
     }
 
-    public void RegisterClient(Braveren.MediaEngineInterface.INotificationClient client)
+    public void RegisterClient(global::INotificationClient client)
     {
         using (new msclr.@lock(_clients, -1))
         {
@@ -99,7 +98,7 @@ public partial class NotificationManager : IObjectChangedCallback, IDisposable
         }
     }
 
-    public bool UnregisterClient(Braveren.MediaEngineInterface.INotificationClient client)
+    public bool UnregisterClient(global::INotificationClient client)
     {
         using (new msclr.@lock(_clients, -1))
         {
@@ -210,7 +209,7 @@ public partial class NotificationManager : IObjectChangedCallback, IDisposable
             // The clients are snapshotted and the lock is released before the callbacks run, so a
             // client can register or unregister from inside its callback without a deadlock or a
             // changed-collection error.
-            Braveren.MediaEngineInterface.INotificationClient[] realizedClients = new Braveren.MediaEngineInterface.INotificationClient[_clients.Count];
+            global::INotificationClient[] realizedClients = new global::INotificationClient[_clients.Count];
             _clients.CopyTo(realizedClients);
             clientsLock.release();
             NotifyClients(realizedClients, ref nextEntry);

@@ -32,4 +32,10 @@ public partial class NativeKeyFrameList : CDisposableInstance, IDisposable
     {
         return _t;
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

@@ -19,4 +19,10 @@ public partial class NativeObjectHandle : CDisposableInstance, IDisposable
         Dispose(A_0: true);
         GC.SuppressFinalize(this);
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

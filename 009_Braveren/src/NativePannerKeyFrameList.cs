@@ -39,4 +39,10 @@ public partial class NativePannerKeyFrameList : CDisposableInstance, IDisposable
     {
         return _t;
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

@@ -38,4 +38,10 @@ public unsafe partial class NgObjectHandle : CDisposableInstance, IDisposable
         Dispose(true);
         System.GC.SuppressFinalize(this);
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

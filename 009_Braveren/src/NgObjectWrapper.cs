@@ -55,4 +55,11 @@ public unsafe partial class NgObjectWrapper : IRTObjectWrapper, IDisposable
         Dispose(disposing: true);
         System.GC.SuppressFinalize(this);
     }
+
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
 }

@@ -45,4 +45,10 @@ using vfcore;
 			ColorPair* native = other._t;
 			return native != null && NativeMethods.IsAlive((CPRTObject*)native);
 		}
+
+		// Lets go of the native object; the engine owns its memory.
+		private unsafe void ReleaseNative()
+		{
+		    _t = null;
+		}
 	}

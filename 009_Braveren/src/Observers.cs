@@ -3,7 +3,6 @@ using Braveren.TaltaNia;
 
 using msclr;
 
-using S_RTFx2Wrapper;
 
 
 

@@ -60,4 +60,9 @@ class PasteToMontageInputCommand : BaseSequenceCommand, IPasteToMontageInputComm
     {
         return _trackIndex != null && _clipIndex != null && _dropzoneIndex != null && _clipboardObject != null;
     }
+
+    public virtual IClipboardObject Clipboard
+    {
+        set { _clipboardObject = value; }
+    }
 }

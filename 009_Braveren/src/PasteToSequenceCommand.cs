@@ -55,4 +55,14 @@ class PasteToSequenceCommand : BaseSequenceCommand, IPasteToSequenceCommand
     {
         return _position != null && _clipboardObject != null;
     }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual IClipboardObject Clipboard
+    {
+        set { _clipboardObject = value; }
+    }
 }

@@ -39,4 +39,14 @@ class PasteToTrackPositionCommand : BaseSequenceCommand, IPasteToTrackPositionCo
     {
         return _position != null && _clipboardObject != null;
     }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual IClipboardObject Clipboard
+    {
+        set { _clipboardObject = value; }
+    }
 }

@@ -30,4 +30,14 @@ class PasteTrackEffectsCommand : BaseSequenceCommand, IPasteTrackEffectsCommand
     {
         return _trackIndex != null && _clipboardObject != null;
     }
+
+    public virtual uint TrackIndex
+    {
+        set { _trackIndex = value; }
+    }
+
+    public virtual IClipboardObject Clipboard
+    {
+        set { _clipboardObject = value; }
+    }
 }

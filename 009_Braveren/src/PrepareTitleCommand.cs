@@ -4,10 +4,6 @@ using System.Windows.Forms;
 using vfcore;
 using Braveren.TaltaNia;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using InteropUtils;
-using DebugUtilCppCLI;
 
    [Serializable]
    internal partial class PrepareTitleCommand : BaseObjectCommand, IPrepareTitleCommand
@@ -63,4 +59,9 @@ using DebugUtilCppCLI;
       {
          return _videoFormat != null || _duration.IsAssigned;
       }
+
+       public virtual VideoFormat VideoFormat
+       {
+           set { _videoFormat = value; }
+       }
    }

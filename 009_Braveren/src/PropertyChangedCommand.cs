@@ -1,13 +1,8 @@
 using System;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using vftypes;
 using vfcore;
-using DebugUtilCppCLI;
 
-using RTFx2.Effects;
-using RTFWrapper.vfparam;
-using EditCommands;
 
 	/// <summary>
 	/// Reports property changes; every field is optional, and readiness rests only on the base

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
-using Braveren.VideoEngine;
-using InteropUtils;
 using vfcore;
 
 //-------------------------------
@@ -202,6 +200,13 @@ public unsafe partial class CorrectionsWrapper : IRTObjectWrapper, IDisposable
     public bool IsValid()
     {
         return _pInterface;
+    }
+
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
     }
 }
 

@@ -1,12 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
-using Braveren.DataServices;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.VideoFramework;
-using Braveren.VideoFramework.Core;
-using Braveren.VideoFramework.Core.Operators;
 
 [Serializable]
 internal class ReCalcSplitGraphCommand : BaseSplitGraphCommand, IReCalcSplitGraphCommand
@@ -63,5 +59,26 @@ internal class ReCalcSplitGraphCommand : BaseSplitGraphCommand, IReCalcSplitGrap
     public override unsafe bool OnDoEditSequence(SequenceHandle* iSequence)
     {
         return true;
+    }
+
+    public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
+    }
+
+    public virtual MTime CurrentTime
+    {
+        set { _currentTime = value; }
+    }
+
+    public virtual MTime Duration
+    {
+        set { _duration = value; }
+    }
+
+    public virtual bool DynamicSplitScreenFeatureEnable
+    {
+        set { _dynamicSplitScreenFeatureEnable = value; }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic; // For Dictionary, List
 using System.Data.Common;
 using System.Threading; // For synchronization
 using Braveren.TaltaNia; // For ID, ObjectChangedInfo
-using Braveren.MediaEngineInterface; // For INotificationClient
 using System.Windows.Forms;
 
 public partial class RtObjectHandle : CDisposableInstance, IDisposable

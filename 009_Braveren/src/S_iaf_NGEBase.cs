@@ -472,7 +472,7 @@ internal struct SplitGraphVertex
 /// The player is passed explicitly as thisPtr, so one delegate instance can raise PropertyChanged
 /// for any CPlayer.
 /// </summary>
-internal delegate void PropertyChangedEventRaisingDelegate(CPlayer thisPtr, System.ComponentModel.PropertyChangedEventArgs args);
+internal delegate void PropertyChangedEventRaisingDelegate(CompositeCProxy.CPlayer thisPtr, System.ComponentModel.PropertyChangedEventArgs args);
 
 public class ThumbnailInfo_URI : BaseThumbnailInfo
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using vfparamWrapper;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Comp;
 using Braveren.TaltaNia.Commands.Sequence;
 
 
@@ -155,6 +153,12 @@ class SequenceEffectTrackCommand : BaseSequenceCommand, ISequenceAddEffectClipCo
     {
         [param: MarshalAs(UnmanagedType.U1)]
         set { _isSubCommand = value; }
+    }
+
+    public virtual bool AddInsertInfo(RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }
 /// <summary>
@@ -609,6 +613,12 @@ class SequenceLoadTrackMaskCommand : BaseSequenceCommand, ISequenceLoadTrackMask
     public virtual double FrameLength
     {
         set { _frameLen = value;}
+    }
+
+    public virtual bool AddInsertInfo(RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }
 

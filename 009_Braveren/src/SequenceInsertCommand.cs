@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Runtime.Content;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.AppFramework;
 /// <summary>
@@ -30,7 +29,7 @@ class SequenceInsertCommand : BaseSequenceCommand, ISequenceInsertCommand
 	protected readonly List<ID> _insertedIds = new List<ID>();
 
 	protected int _snapFrames = 0;
-	protected SourceCategories _sourceCategories;
+	protected Braveren.TaltaNia.Commands.Sequence.SourceCategories _sourceCategories;
 	protected bool _bDeduceFormatFromFirstClip;
 	protected bool _isSubcommand; //subcommand or not
 	protected VideoFormat? _defaultFormat;
@@ -54,7 +53,7 @@ class SequenceInsertCommand : BaseSequenceCommand, ISequenceInsertCommand
 		_newTrackName = null;
 
 		_snapFrames = 0;
-		_sourceCategories = SourceCategories.ITEMCAT_ALL;
+		_sourceCategories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.ITEMCAT_ALL;
 		_isSubcommand = false;
 	}
 
@@ -95,7 +94,7 @@ class SequenceInsertCommand : BaseSequenceCommand, ISequenceInsertCommand
 	/// <summary>
 	/// set Source Categories
 	/// </summary>
-	public virtual SourceCategories Categories
+	public virtual Braveren.TaltaNia.Commands.Sequence.SourceCategories Categories
 	{
 		set { _sourceCategories = value; }
 	}
@@ -231,4 +230,31 @@ class SequenceInsertCommand : BaseSequenceCommand, ISequenceInsertCommand
 		}
 	}
 
+	public virtual MTime Position
+	{
+		set { _position = value; }
+	}
+
+	public virtual uint TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
+
+	public virtual bool AddInsertInfo(IDInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(RecordInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
+
+	public virtual bool AddInsertInfo(SceneInsertInfo info)
+	{
+		_insertInfos.Add(info);
+		return true;
+	}
 }

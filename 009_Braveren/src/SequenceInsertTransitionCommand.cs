@@ -91,4 +91,24 @@ internal class SequenceInsertTransitionCommand : BaseSequenceCommand, ISequenceI
   public override string Name => "\"Insert Transition\"";
 
   public override string Description => "\"Insert Transition into Sequence\"";
+
+    public virtual Guid DbRecordGuid
+    {
+        set { _dbRecordGuid = value; }
+    }
+
+    public virtual MTime DefaultDuration
+    {
+        set { _defaultDuration = value; }
+    }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual uint TrackIndex
+    {
+        set { _trackIndex = value; }
+    }
 }

@@ -125,4 +125,14 @@ internal class SequenceMoveSelectedCommand :
   public override string Name => "\"Move Selected Clips\"";
 
   public override string Description => "\"Move Selection\"";
+
+    public virtual MTime MouseDownTime
+    {
+        set { _mouseDownTime = value; }
+    }
+
+    public virtual MTime TimeShift
+    {
+        set { _timeShift = value; }
+    }
 }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using vfparamWrapper;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Comp;
-using Braveren.TaltaNia.Attributes;
 using Braveren.TaltaNia.Commands.Sequence;
 
 /// <summary>
@@ -58,7 +55,10 @@ abstract class SequencePanelSourceCommandBase : BaseSingleObjectCommand, ISequen
     /// one byte.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract unsafe bool OnDoEditFilterSource(PenHandle* iSource);
+    public virtual unsafe bool OnDoEditFilterSource(PenHandle* iSource) { return NativeEdit.Apply(this, iSource); }
+    // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditFilterSource((PenHandle*)cpTarget) ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditFilterSource((PenHandle*)cpTarget) ? cpTarget : null; }
 
     public virtual bool IsSubcommand
     {
@@ -100,6 +100,12 @@ abstract class SequencePanelSourceCommandBase : BaseSingleObjectCommand, ISequen
     public virtual int SourceShapeIndex
     {
         set { _sourceShapeIndex = value; }
+    }
+
+    public virtual bool AddInsertInfo(RecordInsertInfo info)
+    {
+        _insertInfos.Add(info);
+        return true;
     }
 }
 

@@ -3,7 +3,6 @@ using System;
 using Braveren.AppFramework;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.SequenceOrchestration;
 using Braveren.TaltaNia.Commands.Sequence;
 
 /// <summary>
@@ -63,7 +62,7 @@ class SequenceRemoveTransitionCommand : BaseSequenceCommand, ISequenceRemoveTran
   #endregion
 
   #region Overloads
-  public override unsafe bool OnCanDoEditSequence(vfcore.SequenceHandle* iSequence)
+  public override unsafe bool OnCanDoEditSequence(SequenceHandle* iSequence)
   {
     bool result = true;
     return result;

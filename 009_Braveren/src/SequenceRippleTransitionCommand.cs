@@ -2,7 +2,6 @@ using System;
 
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.SequenceOrchestration;
 using Braveren.TaltaNia.Commands.Sequence;
 
 /// <summary>

@@ -57,4 +57,9 @@ internal class SequenceSetTrackVolumeCommand :
   public override string Name => "\"Set the volume of a track\"";
 
   public override string Description => "\"Set the volume of a track\"";
+
+    public virtual uint TrackIndex
+    {
+        set { _trackIndex = value; }
+    }
 }

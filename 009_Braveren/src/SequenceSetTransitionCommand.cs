@@ -2,7 +2,6 @@ using System;
 
 using Braveren.AppFramework;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.SequenceOrchestration;
 using Braveren.TaltaNia;
 
 /// <summary>
@@ -139,4 +138,19 @@ class SequenceSetTransitionCommand : BaseSequenceCommand, ISequenceSetTransition
     return (uint)i > 0u;
   }
   #endregion
+
+    public virtual Guid EngGuid
+    {
+        set { _engGuid = value; }
+    }
+
+    public virtual Guid FxGuid
+    {
+        set { _fxGuid = value; }
+    }
+
+    public virtual Guid UiGuid
+    {
+        set { _uiGuid = value; }
+    }
 }

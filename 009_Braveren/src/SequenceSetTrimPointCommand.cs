@@ -85,4 +85,9 @@ internal class SequenceSetTrimPointCommand :
   public override string Name => "\"Select Trim Points in Sequence\"";
 
   public override string Description => "\"Select Trim Points in Sequence\"";
+
+    public virtual MTime Position
+    {
+        set { _trimPosition = value; }
+    }
 }

@@ -196,4 +196,14 @@ internal class SequenceTrackPanKnobCommand : BaseSequenceCommand, ISequenceTrack
 								}
 								return false;
 				}
+
+	public virtual uint TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
+
+	public virtual uint ObjectIndex
+	{
+		set { _objIndex = value; }
+	}
 }

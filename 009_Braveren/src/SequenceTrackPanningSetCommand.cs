@@ -117,4 +117,14 @@ internal class SequenceTrackPanningSetCommand : BaseSequenceTrackPanningCommand,
 												_Focus = nullable;
 								}
 				}
+
+	public virtual UInt32 TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
+
+	public virtual UInt32 ObjectIndex
+	{
+		set { _objIndex = value; }
+	}
 }

@@ -141,4 +141,29 @@ internal class SequenceTrimCommand : BaseSequenceCommand, ISequenceTrimCommand
 								GC.KeepAlive(this);
 								return true;
 				}
+
+	public virtual uint TrackIndex
+	{
+		set { _trackIndex = value; }
+	}
+
+	public virtual MTime TrimFocus
+	{
+		set { _trimFocus = value; }
+	}
+
+	public virtual TrimPosition TrimPosition
+	{
+		set { _trimPosition = value; }
+	}
+
+	public virtual MTime TrimTime
+	{
+		set { _trimTime = value; }
+	}
+
+	public virtual TrimType TrimType
+	{
+		set { _trimType = value; }
+	}
 }

@@ -51,4 +51,9 @@ internal class SequenceTrimSnapMonitorCommand : BaseSequenceCommand, ISequenceTr
 				{
 								return _time.HasValue;
 				}
+
+	public virtual MTime Time
+	{
+		set { _time = value; }
+	}
 }

@@ -85,4 +85,14 @@ internal class SequenceVolumeKeyframeCommand :
   public override string Name => "\"Modify the volume of a clip\"";
 
   public override string Description => "\"Modify the volume of a clip\"";
+
+    public virtual uint TrackIndex
+    {
+        set { _trackIndex = value; }
+    }
+
+    public virtual uint ObjectIndex
+    {
+        set { _objIndex = value; }
+    }
 }

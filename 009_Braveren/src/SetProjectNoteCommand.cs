@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Attributes;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.ExceptionTypes;
-using Braveren.TaltaNia.Project;
-using Braveren.TaltaNia.Sequences;
-using Braveren.TaltaNia.Commands.Sequence.Library;
 
 // ReSharper disable EmptyConstructor
 // ReSharper disable CheckNamespace

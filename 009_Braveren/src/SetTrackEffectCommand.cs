@@ -1,5 +1,4 @@
 using Braveren.TaltaNia.Commands.Sequence;
-using DebugUtilFx.Core.SerializationHelper;
 using System.Security.Permissions;
 using System;
 using System.Collections.Generic;
@@ -63,5 +62,15 @@ internal partial class SetTrackEffectCommand :
         // non-empty track and clip lists of equal length.
         return (this.TrackIndex != null) || ((_trackIndexList.Count > 0) 
             && (_clipIndexList.Count == _trackIndexList.Count));
+    }
+
+    public virtual void AddClipIndex(uint clipIndex)
+    {
+        _clipIndexList.Add(clipIndex);
+    }
+
+    public virtual void AddTrackIndex(uint trackIndex)
+    {
+        _trackIndexList.Add(trackIndex);
     }
 }

@@ -87,4 +87,9 @@ internal class SetVideoFormatCommand : BaseObjectCommand, ISetVideoFormatCommand
 				{
 								return _videoFormat.HasValue;
 				}
+
+	public virtual VideoFormat VideoFormat
+	{
+		set { _videoFormat = value; }
+	}
 }

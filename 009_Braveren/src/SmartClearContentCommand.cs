@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Commands.Smart;
 
 	/// <summary>
 	/// Removes all content from SMART Collection pins.

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Commands.Smart;
 
 	/// <summary>
 	/// Removes storyboards and SMART Collections from the specified SMART Collection.

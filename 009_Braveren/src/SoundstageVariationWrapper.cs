@@ -66,4 +66,11 @@ public unsafe partial class SoundstageVariationWrapper : IRTObjectWrapper, IDisp
         // Uses the handle's implicit bool check.
         return _pInterface;
     }
+
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
 }

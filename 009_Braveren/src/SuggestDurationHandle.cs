@@ -59,4 +59,10 @@ public unsafe partial class SuggestDurationHandle : CDisposableInstance, IDispos
     {
         return Other._t;
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

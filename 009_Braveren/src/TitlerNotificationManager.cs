@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Editor;
 using Braveren.AppFramework;
 
 public partial class TitlerNotificationManager : IDisposable

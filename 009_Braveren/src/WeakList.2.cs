@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Braveren.TaltaNia.Setup;
 
 internal partial class WeakList<TItem> : BaseWeakCollection<TItem, EquatableWeakReferenceT<TItem>>, IList<TItem> where TItem : class
 {

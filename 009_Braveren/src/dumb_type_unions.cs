@@ -243,6 +243,16 @@ internal class SequenceSpeedCommand : BaseSequenceCommand, Braveren.TaltaNia.Com
         GC.KeepAlive(this);
         return true;
     }
+
+    public virtual MTime Duration
+    {
+        set { _duration = value; }
+    }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
 };
 
 // -------------------------------------
@@ -416,4 +426,23 @@ internal class SequenceInsertMorphingTransitionCommand : BaseSequenceCommand, Br
         }
     }
 
+    public virtual Guid DbRecordGuid
+    {
+        set { _dbRecordGuid = value; }
+    }
+
+    public virtual MTime DefaultDuration
+    {
+        set { _defaultDuration = value; }
+    }
+
+    public virtual MTime Position
+    {
+        set { _position = value; }
+    }
+
+    public virtual uint TrackIndex
+    {
+        set { _trackIndex = value; }
+    }
 };

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.VideoEngine;
-using InteropUtils;
 using vfcore;
-using VFParamWrapper;
 
 public unsafe partial class ngObject : rtObject
 {

@@ -4,10 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.VideoEngine;
-using InteropUtils;
 using vfcore;
-using VFParamWrapper;
 
 public unsafe partial class rtObject : INotifyingRTObjectWrapper, IDisposable
 {

@@ -1,9 +1,7 @@
 using System;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Editing.BasePlugin;
 using System.Collections.Generic;
-using NGERTFx2Wrapper;
 using vfcore;
 
 	#region -- class rtiBase<class vfngdvd::IDVDBucket> --
@@ -103,6 +101,13 @@ using vfcore;
 		public bool IsValid()
 		{
 			return _pInterface;
+		}
+
+		// The engine hands a wrapper only objects of its kind.
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+		{
+		    return pObj != null;
 		}
 	}
 

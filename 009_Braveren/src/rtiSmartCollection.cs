@@ -1,7 +1,5 @@
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Editing.BasePlugin;
-using NGERTFx2Wrapper;
 using vfcore;
 
 	#region -- class rtiBase<class INGCollection> --

@@ -23,7 +23,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 	private List<IOperatorPreset> _presets;
 	private List<GroupPathDependentParameter> _pathPresets;
 
-	private SourceCategories _media;
+	private Braveren.TaltaNia.SourceCategories _media;
 	private CustomEditorType _custom;
 	
 	private bool _automatic;
@@ -386,7 +386,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 	public IList<IOperatorEditorElement> Elements { get{return ((_elements == null) ? null : _elements.AsReadOnly());} }
 
 	public IList<IOperatorPreset> Presets { get{return ((_presets == null) ? null : _presets.AsReadOnly());} }
-	public SourceCategories SupportedSourceCategories { get{return _media;} }
+	public Braveren.TaltaNia.SourceCategories SupportedSourceCategories { get{return _media;} }
 	public CustomEditorType CustomEditor { get{return _custom;} }
 	
 	public bool IsAutomaticActive { get{return _automatic;} }

@@ -5,16 +5,12 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows;
-using SIMSharedAssets;
-using Pao;
 using Braveren.AppFramework;
 
 
 
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Service;
-using Braveren.TaltaNia.NGE;
 
 #pragma warning disable 0067
 

@@ -2,10 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Windows;
-using Pao;
-using SIMSharedAssets;
 
-using Braveren.TaltaNia.NGE;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 

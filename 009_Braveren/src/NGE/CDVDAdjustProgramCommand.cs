@@ -100,5 +100,15 @@ namespace NGE
                 return new CPositionCommandInfo(GetPublicType(), QuerySuccess(), UniqueId, Simulate, ExecutionMode, newPosition);
             }
         }
+
+        public virtual uint AnchorUID
+        {
+            set { _anchorUID = value; }
+        }
+
+        public virtual MTime NewPosition
+        {
+            set { _newPosition = value; }
+        }
     }
 }

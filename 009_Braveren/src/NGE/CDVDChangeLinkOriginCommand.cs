@@ -77,5 +77,14 @@ namespace NGE
         protected uint? _linkUID;
         protected MTime? _position;
 
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime Position
+        {
+            set { _position = value; }
+        }
     }
 }

@@ -68,5 +68,15 @@ namespace NGE
 
         protected uint? _linkUID;
         protected uint? _newTargetAnchorUID;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual uint NewTargetAnchorUID
+        {
+            set { _newTargetAnchorUID = value; }
+        }
     }
 }

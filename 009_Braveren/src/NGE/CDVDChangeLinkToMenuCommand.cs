@@ -68,5 +68,15 @@ namespace NGE
 
         protected uint? _linkUID;
         protected uint? _newTargetLinkUID;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual uint NewTargetLinkUID
+        {
+            set { _newTargetLinkUID = value; }
+        }
     }
 }

@@ -70,5 +70,15 @@ namespace NGE
         protected uint? _linkUID;
         protected MTime? _newTargetPosition;
         protected ID _newTargetBucket;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime NewTargetPosition
+        {
+            set { _newTargetPosition = value; }
+        }
     }
 }

@@ -67,5 +67,15 @@ namespace NGE
 
         protected uint? _linkUID;
         protected uint? _targetAnchorUID;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual uint TargetAnchorUID
+        {
+            set { _targetAnchorUID = value; }
+        }
     }
 }

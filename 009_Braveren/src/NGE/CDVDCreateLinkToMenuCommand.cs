@@ -68,5 +68,15 @@ namespace NGE
 
         protected uint? _linkUID;
         protected uint? _targetLinkUID;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual uint TargetLinkUID
+        {
+            set { _targetLinkUID = value; }
+        }
     }
 }

@@ -69,5 +69,15 @@ namespace NGE
         protected uint? _linkUID;
         protected MTime? _targetPosition;
         protected ID _targetBucket;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime TargetPosition
+        {
+            set { _targetPosition = value; }
+        }
     }
 }

@@ -67,5 +67,10 @@ namespace NGE
         #endregion
 
         protected uint? _anchorUID;
+
+        public virtual uint AnchorUID
+        {
+            set { _anchorUID = value; }
+        }
     }
 }

@@ -69,5 +69,15 @@ namespace NGE
 
         protected uint? _linkUID;
         protected MTime? _thumbnailPosition;
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime ThumbnailPosition
+        {
+            set { _thumbnailPosition = value; }
+        }
     }
 }

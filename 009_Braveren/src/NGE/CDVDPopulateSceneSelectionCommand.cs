@@ -160,5 +160,16 @@ namespace NGE
         /// </summary>
         private List<RecordInsertInfo> _insertInfos;
     
+
+        public virtual uint InsertBeforeIndex
+        {
+            set { _insertBeforeIndex = value; }
+        }
+
+        public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
     }
 }

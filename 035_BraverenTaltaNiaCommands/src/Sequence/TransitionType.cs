@@ -7,6 +7,8 @@ namespace Braveren.TaltaNia.Commands.Sequence
 	{
 		None,
 		FadeIn,
-		FadeOut
+		FadeOut,
+		// Not set yet.
+		Unassigned
 	}
 }

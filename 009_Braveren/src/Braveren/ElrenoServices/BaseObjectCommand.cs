@@ -13,16 +13,19 @@ namespace Braveren.ElrenoServices
     internal abstract class BaseObjectCommand : BaseSingleObjectCommand
     {
       [return: MarshalAs(UnmanagedType.U1)]
-      protected abstract unsafe bool OnCanDoEditObject(HookHandle* cObject);
+      public unsafe virtual bool OnCanDoEditObject(HookHandle* cObject) { return OnDoEditObject(cObject); }
       [return: MarshalAs(UnmanagedType.U1)]
-      protected abstract unsafe bool OnDoEditObject(HookHandle* cObject);
+      public unsafe virtual bool OnDoEditObject(HookHandle* cObject) { return NativeEdit.Apply(this, cObject); }
+      // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+      public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditObject((HookHandle*)cpTarget) ? cpTarget : null; }
+      public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditObject((HookHandle*)cpTarget) ? cpTarget : null; }
       [return: MarshalAs(UnmanagedType.U1)]
-      protected abstract bool OnIsInitialized();
+      public abstract bool OnIsInitialized();
 
       public BaseObjectCommand()
       {
       }
-      public override Braveren.ElrenoServices.CommandContext TargetContext
+      public override Braveren.AppFramework.CommandContext TargetContext
       {
         get
         {
@@ -30,7 +33,7 @@ namespace Braveren.ElrenoServices
           return CommandContext.Empty;
         }
       }
-      public override Braveren.ElrenoServices.CommandContext OperationContext
+      public override Braveren.AppFramework.CommandContext OperationContext
       {
         get
         {

@@ -11,17 +11,26 @@ namespace Braveren.ElrenoServices
     /// readiness check.
     /// </summary>
     [Serializable]
-    internal abstract class BaseSourceCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSingleObjectCommand
+    internal abstract class BaseSourceCommand : global::BaseSingleObjectCommand
     {
       [return: MarshalAs(UnmanagedType.U1)]
-      public abstract unsafe bool OnCanDoEditSource(TileRef* iSource);
+      public unsafe virtual bool OnCanDoEditSource(TileRef* iSource) { return OnDoEditSource(iSource); }
       [return: MarshalAs(UnmanagedType.U1)]
-      public abstract unsafe bool OnDoEditSource(TileRef* iSource);
+      public unsafe virtual bool OnDoEditSource(TileRef* iSource) { return NativeEdit.Apply(this, iSource); }
+      // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+      public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditSource((TileRef*)cpTarget) ? cpTarget : null; }
+      public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditSource((TileRef*)cpTarget) ? cpTarget : null; }
       [return: MarshalAs(UnmanagedType.U1)]
       public abstract bool OnIsInitialized();
 
       public BaseSourceCommand()
       {
+      }
+
+      // The source is the target object of the edit.
+      public virtual ID SourceId
+      {
+        set { _idTargetObject = value as NGID; }
       }
       public override bool IsInitialized
       {

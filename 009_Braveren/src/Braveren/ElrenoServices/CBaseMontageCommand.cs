@@ -1,10 +1,8 @@
 using System;
 
 using Braveren.AppFramework;
-using Braveren.BaseTools.Debug;
 using Braveren.ElrenoServices;
 using Braveren.ElrenoServices.Commands;
-using Braveren.ElrenoServices.Commands.Montage;
 using vfcore;
 
 namespace Braveren.ElrenoServices
@@ -12,8 +10,11 @@ namespace Braveren.ElrenoServices
 	[Serializable]
 	internal abstract class CBaseMontageCommand : BaseSingleObjectCommand
 	{
-		public abstract unsafe Boolean OnCanDoEditMontage(ColorPair* iScene);
-		public abstract unsafe Boolean OnDoEditMontage(ColorPair* iScene);
+		public unsafe virtual Boolean OnCanDoEditMontage(ColorPair* iScene) { return OnDoEditMontage(iScene); }
+		public unsafe virtual Boolean OnDoEditMontage(ColorPair* iScene) { return NativeEdit.Apply(this, iScene); }
+		// The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+		public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditMontage((ColorPair*)cpTarget) ? cpTarget : null; }
+		public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditMontage((ColorPair*)cpTarget) ? cpTarget : null; }
 		public abstract Boolean OnIsInitialized();
 		public CBaseMontageCommand() : base()
 		{

@@ -4,12 +4,8 @@ using System.Xml;
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
 
-using Braveren.ElrenoServices.TemplateInterfaces;
-using Braveren.ElrenoServices.Commands.Export;
 
 using vfcore;
-using Braveren.ElrenoServices.Debug;
-using Braveren.BaseTools.Debug;
 
 namespace Braveren.ElrenoServices
 {

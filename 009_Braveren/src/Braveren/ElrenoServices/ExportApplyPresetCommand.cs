@@ -3,7 +3,6 @@ using System;
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
 
-using Braveren.ElrenoServices.Commands.Export;
 
 
 namespace Braveren.ElrenoServices

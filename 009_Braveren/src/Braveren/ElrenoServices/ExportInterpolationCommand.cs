@@ -4,9 +4,7 @@ using Braveren.AppFramework;
 using System.Xml.Serialization;
 
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Debug;
 
-using Braveren.ElrenoServices.Commands.Export;
 
 namespace Braveren.ElrenoServices
 {

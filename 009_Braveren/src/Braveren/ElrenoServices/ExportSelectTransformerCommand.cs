@@ -2,15 +2,9 @@ using System;
 
 using Braveren.AppFramework;
 
-using Braveren.XML;
-using Braveren.BaseTools.Debug;
 
 using vfcore;
-using Braveren.ElrenoServices.Debug;
-using Braveren.ElrenoServices.PixieService;
-using Braveren.ElrenoServices.Application;
 
-using Braveren.ElrenoServices.Commands.Export;
 
 namespace Braveren.ElrenoServices
 {

@@ -12,7 +12,7 @@ namespace Braveren.ElrenoServices
     /// has been set to a non-null list.
     /// </summary>
     [Serializable]
-    internal class SequenceCloseGapsCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceCloseGapsCommand
+    internal class SequenceCloseGapsCommand : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceCloseGapsCommand
     {
       public override bool ProvidesProgress
       {
@@ -88,7 +88,7 @@ namespace Braveren.ElrenoServices
       /// <summary>
       /// Write-only. An empty list still counts as initialized, because only null is rejected.
       /// </summary>
-      public virtual List<Braveren.ElrenoServices.Commands.Sequence.CloseGapClipListInTrack> TrackList
+      public virtual List<Braveren.TaltaNia.Commands.Sequence.CloseGapClipListInTrack> TrackList
       {
         set
         {
@@ -108,7 +108,7 @@ namespace Braveren.ElrenoServices
         return _TrackList != null;
       }
 
-      private List<Braveren.ElrenoServices.Commands.Sequence.CloseGapClipListInTrack> _TrackList;
+      private List<Braveren.TaltaNia.Commands.Sequence.CloseGapClipListInTrack> _TrackList;
     }
   }
 }

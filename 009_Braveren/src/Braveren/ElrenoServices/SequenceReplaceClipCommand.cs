@@ -11,7 +11,7 @@ namespace Braveren.ElrenoServices
     /// set" sentinel.
     /// </summary>
     [Serializable]
-    internal class SequenceReplaceClipCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, ISequenceReplaceClipCommand
+    internal class SequenceReplaceClipCommand : global::BaseSequenceCommand, ISequenceReplaceClipCommand
     {
       public override bool ProvidesProgress
       {
@@ -97,7 +97,7 @@ namespace Braveren.ElrenoServices
           _snapFrames = value;
         }
       }
-      public virtual Braveren.ElrenoServices.SourceCategories Categories
+      public virtual Braveren.TaltaNia.Commands.Sequence.SourceCategories Categories
       {
         set
         {
@@ -126,17 +126,62 @@ namespace Braveren.ElrenoServices
       }
 
       private object _insertInfo;
-      private Braveren.ElrenoServices.MTime _position;
+      private Braveren.TaltaNia.MTime _position;
       private uint _trackIndex;
       private uint _clipIndex;
       private uint _sourceEffectTrackIndex;
       private uint _sourceEffectClipIndex;
-      private Braveren.ElrenoServices.MTime? _timeShift;
+      private Braveren.TaltaNia.MTime? _timeShift;
       private int _snapFrames;
-      private Braveren.ElrenoServices.SourceCategories _sourceCategories;
+      private Braveren.TaltaNia.Commands.Sequence.SourceCategories _sourceCategories;
       private uint _virtualTrackIndex;
       private MTime _virtualMediaBeginTime;
       private string _virtualTrackName;
+
+        public virtual uint ClipIndex
+        {
+            set { _clipIndex = value; }
+        }
+
+        public virtual RecordInsertInfo InsertInfo
+        {
+            set { _insertInfo = value; }
+        }
+
+        public virtual MTime Position
+        {
+            set { _position = value; }
+        }
+
+        public virtual uint SourceEffectClipIndex
+        {
+            set { _sourceEffectClipIndex = value; }
+        }
+
+        public virtual uint SourceEffectTrackIndex
+        {
+            set { _sourceEffectTrackIndex = value; }
+        }
+
+        public virtual MTime TimeShift
+        {
+            set { _timeShift = value; }
+        }
+
+        public virtual uint TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual uint VirtualTrackIndex
+        {
+            set { _virtualTrackIndex = value; }
+        }
+
+        public virtual string VirtualTrackName
+        {
+            set { _virtualTrackName = value; }
+        }
     }
   }
 }

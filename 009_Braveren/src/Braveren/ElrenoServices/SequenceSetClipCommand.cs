@@ -11,7 +11,7 @@ namespace Braveren.ElrenoServices
     /// defaults of unset fields reach execution unchecked.
     /// </summary>
     [Serializable]
-    internal class SequenceSetClipCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, ISequenceSetClipCommand
+    internal class SequenceSetClipCommand : global::BaseSequenceCommand, ISequenceSetClipCommand
     {
       public override bool ProvidesProgress
       {
@@ -101,14 +101,14 @@ namespace Braveren.ElrenoServices
           _subCommand = value;
         }
       }
-      public virtual Braveren.ElrenoServices.MTime RecIn
+      public virtual Braveren.TaltaNia.MTime RecIn
       {
         set
         {
           _recIn = value;
         }
       }
-      public virtual Braveren.ElrenoServices.MTime RecOut
+      public virtual Braveren.TaltaNia.MTime RecOut
       {
         set
         {
@@ -131,8 +131,8 @@ namespace Braveren.ElrenoServices
       }
 
       private bool _subCommand;
-      private Braveren.ElrenoServices.MTime _recIn;
-      private Braveren.ElrenoServices.MTime _recOut;
+      private Braveren.TaltaNia.MTime _recIn;
+      private Braveren.TaltaNia.MTime _recOut;
       private uint _trackIndex;
       private uint _clipIndex;
     }

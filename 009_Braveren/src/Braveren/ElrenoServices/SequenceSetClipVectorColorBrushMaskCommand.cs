@@ -12,7 +12,7 @@ namespace Braveren.ElrenoServices
     /// Command that applies a brush mask byte array to one clip.
     /// </summary>
     [Serializable]
-    internal class SequenceSetClipVectorColorBrushMaskCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, ISequenceSetClipVectorColorBrushMaskCommand
+    internal class SequenceSetClipVectorColorBrushMaskCommand : global::BaseSequenceCommand, ISequenceSetClipVectorColorBrushMaskCommand
     {
       public override bool ProvidesProgress
       {

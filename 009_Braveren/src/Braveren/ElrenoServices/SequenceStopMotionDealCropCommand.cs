@@ -12,7 +12,7 @@ namespace Braveren.ElrenoServices
     /// keyframe sync.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionDealCropCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionDealCropCommand
+    internal class SequenceStopMotionDealCropCommand : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionDealCropCommand
     {
       public override bool ProvidesProgress
       {
@@ -117,7 +117,7 @@ namespace Braveren.ElrenoServices
           _syncKeyframes = value;
         }
       }
-      public virtual List<Braveren.ElrenoServices.Commands.Sequence.DealCropParam> Params
+      public virtual List<Braveren.TaltaNia.Commands.Sequence.DealCropParam> Params
       {
         set
         {
@@ -125,7 +125,7 @@ namespace Braveren.ElrenoServices
         }
       }
 
-      private List<Braveren.ElrenoServices.Commands.Sequence.DealCropParam> _params;
+      private List<Braveren.TaltaNia.Commands.Sequence.DealCropParam> _params;
       private bool _syncKeyframes;
       private MTime _KeySnapTolerance;
       private OperatorId _property;

@@ -11,7 +11,7 @@ namespace Braveren.ElrenoServices
     /// Stop-motion command that deletes the frames whose indices are listed.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionDeleteFrame : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionDeleteFrame
+    internal class SequenceStopMotionDeleteFrame : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionDeleteFrame
     {
       public override bool ProvidesProgress
       {

@@ -12,7 +12,7 @@ namespace Braveren.ElrenoServices
     /// initialization goes.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionInsertFrame : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionInsertFrame
+    internal class SequenceStopMotionInsertFrame : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionInsertFrame
     {
       public override bool ProvidesProgress
       {

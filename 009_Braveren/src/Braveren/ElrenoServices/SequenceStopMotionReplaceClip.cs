@@ -11,7 +11,7 @@ namespace Braveren.ElrenoServices
     /// Stop-motion command that replaces clips listed as ReplaceParam entries.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionReplaceClip : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionReplaceClip
+    internal class SequenceStopMotionReplaceClip : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionReplaceClip
     {
       public override bool ProvidesProgress
       {

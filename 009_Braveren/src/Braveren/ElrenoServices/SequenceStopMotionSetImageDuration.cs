@@ -11,7 +11,7 @@ namespace Braveren.ElrenoServices
     /// Stop-motion command that sets the duration of the listed images.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionSetImageDuration : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionSetImageDuration
+    internal class SequenceStopMotionSetImageDuration : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionSetImageDuration
     {
       public override bool ProvidesProgress
       {

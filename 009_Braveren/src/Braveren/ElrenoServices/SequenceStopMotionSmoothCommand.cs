@@ -12,7 +12,7 @@ namespace Braveren.ElrenoServices
     /// timing values used to place keys.
     /// </summary>
     [Serializable]
-    internal class SequenceStopMotionSmoothCommand : Braveren.ElrenoServices.Commands.Sequence.BaseSequenceCommand, Braveren.ElrenoServices.Commands.Sequence.ISequenceStopMotionSmoothCommand
+    internal class SequenceStopMotionSmoothCommand : global::BaseSequenceCommand, Braveren.TaltaNia.Commands.Sequence.ISequenceStopMotionSmoothCommand
     {
       public override bool ProvidesProgress
       {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Braveren.ElrenoServices.Commands.Sequence;
-using Braveren.ElrenoServices.Commands.Smart;
 using vfcore;
 
 

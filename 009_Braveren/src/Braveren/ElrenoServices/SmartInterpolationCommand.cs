@@ -5,12 +5,8 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Debug;
-using Braveren.BaseTools.Debug;
-using Braveren.ElrenoServices.PixieService;
 using vfcore;
 
-using Braveren.ElrenoServices.Commands.Smart;
 
 namespace Braveren.ElrenoServices
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using Braveren.ElrenoServices.Commands.Sequence;
-using Braveren.ElrenoServices.Commands.Smart;
 
 namespace Braveren.ElrenoServices
 {

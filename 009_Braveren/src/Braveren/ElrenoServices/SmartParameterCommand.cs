@@ -4,11 +4,7 @@ using Braveren.AppFramework;
 using System.Xml.Serialization;
 
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Debug;
-using Braveren.BaseTools.Debug;
-using Braveren.ElrenoServices.PixieService;
 
-using Braveren.ElrenoServices.Commands.Smart;
 
 namespace Braveren.ElrenoServices
 {

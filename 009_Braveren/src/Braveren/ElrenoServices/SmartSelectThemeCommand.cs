@@ -2,14 +2,8 @@ using System;
 
 using Braveren.AppFramework;
 
-using Braveren.BaseTools.Debug;
-using Braveren.XML;
 
-using Braveren.ElrenoServices.Debug;
-using Braveren.ElrenoServices.PixieService;
-using Braveren.ElrenoServices.Application;
 using vfcore;
-using Braveren.ElrenoServices.Commands.Smart;
 
 namespace Braveren.ElrenoServices
 {

@@ -1,15 +1,11 @@
 using System;
 using Braveren.ElrenoServices;
 using vfcore;
-using Braveren.ElrenoServices.vfx2service;
 
-using Braveren.ElrenoServices.Debug;
 
 using Braveren.ElrenoServices.Commands;
 using Braveren.ElrenoServices.Commands.Sequence;
-using Braveren.ElrenoServices.Commands.Smart;
 using Braveren.AppFramework;
-using Braveren.BaseTools.Debug;
 
 namespace Braveren.ElrenoServices
 {

@@ -2,7 +2,6 @@ using System;
 using Braveren.ElrenoServices;
 using Braveren.ElrenoServices.Commands;
 using vfcore;
-using Braveren.ElrenoServices.Application;
 
 namespace Braveren.ElrenoServices
 {
@@ -56,6 +55,16 @@ namespace Braveren.ElrenoServices
 			{
 				return false;
 			}
+		}
+
+		public virtual MTime ClipIn
+		{
+			set { _ClipIn = value; }
+		}
+
+		public virtual MTime ClipOut
+		{
+			set { _ClipOut = value; }
 		}
 	} // end of class SourceSetClipInOutCommand
 

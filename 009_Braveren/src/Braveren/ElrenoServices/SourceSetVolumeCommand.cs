@@ -48,6 +48,13 @@ namespace Braveren.ElrenoServices
 				return (false);
 		}
 
+		// The native part of the edit: the source takes the volume.
+		public unsafe override Boolean OnDoEditSource(TileRef* iSource)
+		{
+			iSource->SetVolume(_Volume.Value);
+			return true;
+		}
+
 		public override Boolean OnIsInitialized()
 		{
 			return  (_Volume.HasValue);

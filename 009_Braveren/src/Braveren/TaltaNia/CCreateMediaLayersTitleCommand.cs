@@ -2,8 +2,6 @@ using Braveren.TaltaNia;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Starview;
-using Braveren.TaltaNia.Internal;
 
 namespace Braveren.TaltaNia {
     #region ICreateMediaLayersTitleCommand Implementation

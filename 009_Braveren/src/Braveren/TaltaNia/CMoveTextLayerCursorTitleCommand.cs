@@ -1,8 +1,6 @@
 using Braveren.TaltaNia;
 using System;
 using System.ComponentModel;
-using Starview;
-using Braveren.TaltaNia.Internal;
 
 namespace Braveren.TaltaNia {
 	#region IMoveTextLayerCursorTitleCommand Implementation

@@ -1,7 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.MediaManager;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -578,7 +578,7 @@ class CIDescription : CProxyObjectSnapshot, IDescription
 	/// Basic info and codec info are always concatenated, in that order. EXIF data is added only
 	/// for the original category and ID3 data only for the source category.
 	/// </summary>
-	public virtual string GetInfo(uint displayInfoDetailLevel, SourceCategories category, bool isOriginal)
+	public virtual string GetInfo(uint displayInfoDetailLevel, Braveren.TaltaNia.SourceCategories category, bool isOriginal)
 	{
 		string info = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.BasicInfo, displayInfoDetailLevel, category, isOriginal);
 		info += _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.CodecInfo, displayInfoDetailLevel, category, isOriginal);

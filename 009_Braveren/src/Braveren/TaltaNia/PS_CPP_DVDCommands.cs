@@ -292,6 +292,16 @@ namespace Braveren.TaltaNia
                 _snapFrames = value;
             }
         }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
+        }
+
+        public virtual MTime Position
+        {
+            set { _position = value; }
+        }
     }
 
 
@@ -328,6 +338,16 @@ namespace Braveren.TaltaNia
         public override bool OnIsInitialized()
         {
             return (_linkUID != null);
+        }
+
+        public virtual string ButtonName
+        {
+            set { _buttonName = value; }
+        }
+
+        public virtual uint LinkUID
+        {
+            set { _linkUID = value; }
         }
     }
 }

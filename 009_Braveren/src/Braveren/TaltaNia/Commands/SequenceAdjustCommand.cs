@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.CoreMediaOps;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Keyframes;
 using Braveren.AppFramework;
 
 namespace Braveren.TaltaNia.Commands
@@ -227,5 +225,15 @@ namespace Braveren.TaltaNia.Commands
       return iEP;
     }
     #endregion
+
+      public virtual MTime Position
+      {
+          set { _position = value; }
+      }
+
+      public virtual MTime Shift
+      {
+          set { _shift = value; }
+      }
   }
 }

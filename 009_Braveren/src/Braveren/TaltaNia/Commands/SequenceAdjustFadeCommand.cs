@@ -2,7 +2,6 @@ using System;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.CoreMediaOps;
 using Braveren.TaltaNia.Commands.Sequence;
 
 namespace Braveren.TaltaNia.Commands
@@ -167,5 +166,15 @@ namespace Braveren.TaltaNia.Commands
       return true;
     }
     #endregion
+
+      public virtual MTime Position
+      {
+          set { _position = value; }
+      }
+
+      public virtual MTime Shift
+      {
+          set { _shift = value; }
+      }
   }
 }

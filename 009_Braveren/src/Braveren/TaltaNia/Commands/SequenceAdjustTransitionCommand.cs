@@ -2,9 +2,7 @@ using System;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.CoreMediaOps;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Keyframes;
 using Braveren.AppFramework;
 
 namespace Braveren.TaltaNia.Commands
@@ -142,5 +140,10 @@ namespace Braveren.TaltaNia.Commands
       return true;
     }
     #endregion
+
+      public virtual MTime Shift
+      {
+          set { _shift = value; }
+      }
   }
 }

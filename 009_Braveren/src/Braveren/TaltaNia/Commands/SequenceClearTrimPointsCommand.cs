@@ -86,5 +86,9 @@ namespace Braveren.TaltaNia.Commands
     }
     #endregion
 
+      public virtual uint TrackIndex
+      {
+          set { _trackIndex = value; }
+      }
   }
 }

@@ -3,7 +3,6 @@ using System;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Commands.CoreMediaOps;
 
 namespace Braveren.TaltaNia.Commands
 {

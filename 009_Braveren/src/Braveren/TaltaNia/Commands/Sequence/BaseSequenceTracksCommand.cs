@@ -23,7 +23,7 @@ namespace Braveren.TaltaNia.Commands.Sequence
             _IsSub = false;
         }
 
-        public virtual bool SubCommand
+        public override bool SubCommand
         {
             set { _IsSub = value; }
         }

@@ -101,5 +101,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual uint TrackIndex
+    	{
+    		set { _trackIndex = value; }
+    	}
     }
 }

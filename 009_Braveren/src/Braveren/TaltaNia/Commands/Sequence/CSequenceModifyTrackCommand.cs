@@ -182,5 +182,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual uint TrackIndex
+    	{
+    		set { _trackIndex = value; }
+    	}
     }
 }

@@ -96,5 +96,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual uint TargetIndex
+    	{
+    		set { _targetIndex = value; }
+    	}
     }
 }

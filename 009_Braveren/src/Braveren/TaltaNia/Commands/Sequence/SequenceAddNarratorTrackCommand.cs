@@ -77,5 +77,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual string TrackName
+    	{
+    		set { _trackName = value; }
+    	}
     }
 }

@@ -78,5 +78,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual uint TrackIndex
+    	{
+    		set { _trackIndex = value; }
+    	}
     }
 }

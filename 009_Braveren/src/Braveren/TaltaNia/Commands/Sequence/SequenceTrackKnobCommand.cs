@@ -130,5 +130,14 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		}
 		#endregion
 
+    	public virtual uint TrackIndex
+    	{
+    		set { _trackIndex = value; }
+    	}
+
+    	public virtual uint ObjectIndex
+    	{
+    		set { _objIndex = value; }
+    	}
     }
 }

@@ -78,5 +78,15 @@ namespace Braveren.TaltaNia.Commands.Sequence
         public SequenceTrackPanningBalanceCommand()
         {
         }
+
+        public virtual UInt32 TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual UInt32 ObjectIndex
+        {
+            set { _objIndex = value; }
+        }
     }
 }

@@ -60,5 +60,15 @@ namespace Braveren.TaltaNia.Commands.Sequence
             // indices remain to be set.
             Position = new MTime(0d);
         }
+
+        public virtual UInt32 TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual UInt32 ObjectIndex
+        {
+            set { _objIndex = value; }
+        }
     }
 }

@@ -58,5 +58,15 @@ namespace Braveren.TaltaNia.Commands.Sequence
         public SequenceTrackPanningDeleteCommand()
         {
         }
+
+        public virtual UInt32 TrackIndex
+        {
+            set { _trackIndex = value; }
+        }
+
+        public virtual UInt32 ObjectIndex
+        {
+            set { _objIndex = value; }
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Braveren.TaltaNia.Commands.Sequence;
-using PixieService.PixieDbModel;
 
 namespace Braveren.PixiePro.Services.ServerUtils.Sequence
 {
@@ -81,7 +80,7 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
         /// Marshalled as a one-byte boolean for the native caller.
         /// </summary>
         [return: MarshalAs(UnmanagedType.I1)]
-        public unsafe override bool OnCanDoEditSequence(vfcore.SequenceHandle* iSequence)
+        public unsafe override bool OnCanDoEditSequence(SequenceHandle* iSequence)
         {
             // Readiness depends only on both indices being set; the sequence handle itself is not
             // inspected.

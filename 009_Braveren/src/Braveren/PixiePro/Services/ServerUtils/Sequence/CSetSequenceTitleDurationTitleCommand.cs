@@ -1,10 +1,7 @@
 using System;
 using Braveren.TaltaNia;
-using Braveren.PixiePro.Debug.Utils;
 using System.Runtime.InteropServices;
-using vfparam;
 using vfcore;
-using Braveren.PixiePro.BaseTools;
 
 namespace Braveren.PixiePro.Services.ServerUtils.Sequence
 {
@@ -90,5 +87,15 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
                 && (_instanceId != null));
         }
         #endregion
+
+        public virtual MTime Duration
+        {
+            set { _duration = value; }
+        }
+
+        public virtual ID TitleObjId
+        {
+            set { _titleObjId = value; }
+        }
     }
 }

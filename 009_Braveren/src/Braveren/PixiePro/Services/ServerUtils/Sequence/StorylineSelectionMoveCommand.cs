@@ -1,6 +1,5 @@
 using System;
 using Braveren.TaltaNia.Commands.Sequence;
-using PixieService.PixieDbModel;
 
 namespace Braveren.PixiePro.Services.ServerUtils.Sequence
 {

@@ -3,9 +3,7 @@ using vfcore;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Runtime.InteropServices;
-using vfparam;
 using System.Collections.Generic;
-using Braveren.PixiePro.Debug.Utils;
 
 namespace Braveren.PixiePro.Services.ServerUtils.Sequence
 {
@@ -27,7 +25,7 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
         /// Nullable, but the constructor assigns it, so HasValue is always true after construction.
         /// </summary>
         private uint? _uInsertGridIndex;
-        SourceCategories _sourceCategories;
+        Braveren.TaltaNia.Commands.Sequence.SourceCategories _sourceCategories;
         bool _bReplaceExisting;
         bool _bDeduceFormatFromFirstClip;
         bool _is3DEnable;
@@ -85,7 +83,7 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
         }
 
         
-        public virtual SourceCategories Categories
+        public virtual Braveren.TaltaNia.Commands.Sequence.SourceCategories Categories
         {
             set
             {

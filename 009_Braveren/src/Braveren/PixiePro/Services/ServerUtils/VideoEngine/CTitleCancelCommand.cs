@@ -1,9 +1,6 @@
 using System;
 using vfcore;
 using Braveren.TaltaNia;
-using Braveren.PixiePro.VideoEngineOperator;
-using vfparam;
-using Braveren.PixiePro.Debug.Utils;
 
 namespace Braveren.PixiePro.Services.ServerUtils.VideoEngine
 {
