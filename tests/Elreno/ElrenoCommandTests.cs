@@ -1,3 +1,4 @@
+extern alias CommandSequence;
 using System;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
