@@ -21,7 +21,7 @@ namespace Tests.Elreno
 
         public ElrenoCommandTests()
         {
-            new Braveren.TaltaNia.Registration().Init();
+            new CommandSequence::Braveren.TaltaNia.Registration().Init();
             _registry = PublicInterface.Get<ICommandRegistry>();
             foreach (string name in new[] { "Braveren.ElrenoServices.SourceSetVolumeCommand", "CClipSpeedSetSpeedCommand", "CDVDBucketAnchorSetCommand" })
                 _registry.RegisterCommandClass(typeof(NGID).Assembly.GetType(name, true));
