@@ -7,7 +7,7 @@ namespace Braveren.AppFramework
     /// The side of a command that its command sequence drives: running, undoing and redoing it,
     /// and what it reports about the run.
     /// </summary>
-    public interface ICommandControl
+    public interface ICommandControl : ICommand
     {
         string Name { get; }
 
