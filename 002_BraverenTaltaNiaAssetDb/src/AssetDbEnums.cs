@@ -116,6 +116,10 @@ namespace Braveren.TaltaNia.AssetDb
 		Graphic						= 0x400000000,
 		InfoPlaylist				= 0x800000000,
 
+		// The multi-camera editor has corrected the file's audio or video.
+		MultiCameraAudioCorrected	= 0x1000000000,
+		MultiCameraVideoCorrected	= 0x2000000000,
+
 		// Other names the callers use for the bits above.
 		Normal						= None,
 		IsOffline					= Offline,

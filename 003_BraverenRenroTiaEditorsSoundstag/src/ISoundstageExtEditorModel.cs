@@ -20,5 +20,6 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
       bool Shutdown();
       bool ExtUiActivate();
       bool ExtUiDeactivate();
+      void StartActiveTimer();
    }
 }

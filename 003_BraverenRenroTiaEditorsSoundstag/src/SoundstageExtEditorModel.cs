@@ -11,26 +11,6 @@ using Braveren.TaltaNia.Commands.Sequence;
 
 namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 {
-    public interface ISoundstageExtEditorModel
-    {
-        IDocumentManager DocumentManager { get; }
-
-        /// <summary>
-        /// Explicitly activate external UI
-        /// </summary>
-        bool ExtUiActivate();
-
-        /// <summary>
-        /// Explicitly deactivate external UI
-        /// </summary>
-        bool ExtUiDeactivate();
-
-        /// <summary>
-        /// Start active timer
-        /// </summary>
-        void StartActiveTimer();
-    }
-
     /// <summary>
     /// Drives one pass of the external selection tool: objData picks add or modify, the tool's
     /// events set a requested operation, and a timer applies it and shuts the editor down.

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.api;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;

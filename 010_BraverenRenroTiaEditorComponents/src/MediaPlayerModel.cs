@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 
+using Braveren.AppFramework;
+using ICommand = System.Windows.Input.ICommand;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 
@@ -32,7 +34,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         #region IMediaPlayerModel implementation
         public bool IsPlaying
         {
-            get { return m_MediaPlayer != null && m_MediaPlayer.MediaPlayerState == MediaPlayerState.Playing; }
+            get { return m_MediaPlayer != null && m_MediaPlayer.MediaPlayerState == MediaPlayerState.Running; }
         }
         public bool IsPaused
         {
@@ -194,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteTogglePlay( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.PlaySource );
+            return HasCurrentCap( MediaPlayerCapabilities.CanPlay );
         }
         /// <summary>
         /// Only reachable when CanExecuteTogglePlay saw a player, since the player is used without
@@ -202,7 +204,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         /// </summary>
         private void ExecuteTogglePlay( object param )
         {
-            if ( m_MediaPlayer.MediaPlayerState == MediaPlayerState.Playing )
+            if ( m_MediaPlayer.MediaPlayerState == MediaPlayerState.Running )
             {
                 m_MediaPlayer.Pause();
             }
@@ -217,7 +219,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecutePlay( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.PlaySource );
+            return HasCurrentCap( MediaPlayerCapabilities.CanPlay );
         }
         private void ExecutePlay( object param )
         {
@@ -242,7 +244,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteGotoStart( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.GotoStart );
+            return HasCurrentCap( MediaPlayerCapabilities.CanGotoStart );
         }
         private void ExecuteGotoStart( object param )
         {
@@ -254,7 +256,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteGotoEnd( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.GotoEnd );
+            return HasCurrentCap( MediaPlayerCapabilities.CanGotoEnd );
         }
         private void ExecuteGotoEnd( object param )
         {
@@ -266,7 +268,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteStepForward( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.StepForward );
+            return HasCurrentCap( MediaPlayerCapabilities.CanStepForward );
         }
         private void ExecuteStepForward( object param )
         {
@@ -278,7 +280,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteStepBack( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.StepBackward );
+            return HasCurrentCap( MediaPlayerCapabilities.CanStepBack );
         }
         private void ExecuteStepBack( object param )
         {
@@ -290,7 +292,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         }
         private bool CanExecuteToggleMute( object param )
         {
-            return HasCurrentCap( MediaPlayerCapabilities.AudioVolume );
+            return HasCurrentCap( MediaPlayerCapabilities.HasVolume );
         }
         private void ExecuteToggleMute( object param )
         {

@@ -22,7 +22,7 @@ namespace JalreVia
         public static string JalreViaRegPath = "Braveren\\Studio 25";
         public static string JalreViaAppName  = "RalveTia";
         public static string JalreViaExeName  = "Splash";
-        public static string JalreViaNGExeName = "RalveTia";
+        public static string JalreViaNGExeName = "RenroTia";
 
         public static string OSVersionKey = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion";
 

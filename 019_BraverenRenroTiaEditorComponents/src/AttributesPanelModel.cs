@@ -8,6 +8,7 @@ using Braveren.TaltaNia;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {

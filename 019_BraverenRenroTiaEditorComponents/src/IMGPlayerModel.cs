@@ -15,6 +15,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.Commands;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {

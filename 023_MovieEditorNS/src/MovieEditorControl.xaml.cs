@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using Braveren.TaltaNia.Effects;
-using Braveren.TaltaNia.Tranzitions;
 using Font = System.Windows.Media.FontFamily;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;

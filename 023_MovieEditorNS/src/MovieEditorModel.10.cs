@@ -10,21 +10,11 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.PinnacleServicesTypes;
-using Braveren.TaltaNia.Fields;
-using Braveren.TaltaNia.Track;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.MediaBrowser;
-using Braveren.RenroTia.AssetWatcher;
-using Braveren.RenroTia.IMedia;
-using Braveren.CommandHandling;
-using Braveren.RenroTia.Util;
-using Braveren.AppFramework.WPF.Behaviors;
-using Braveren.RenroTia.EditorComponents.Mask;
-using Braveren.RenroTia.Api.ColorCorrection;
-using CheckFontSizes;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace MovieEditorNS
 {

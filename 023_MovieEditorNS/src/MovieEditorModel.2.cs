@@ -19,9 +19,7 @@ using Braveren.TaltaNia.AssetWatcherService;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AfWPF.Tools;
 
-using Braveren.RenroTia.MediaManager.Common;
 
 
 namespace MovieEditorNS

@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Components;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.Clips;
 using Braveren.RenroTia.Api.MovieEditor;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.Pinnacle.ElromexTools.Util;
-using Braveren.RenroTia.Api.MovieEditorComponents;
-using Braveren.RenroTia.ElromexTools.FocusedSelection;
-using Braveren.RenroTia.EditorComponents.Common;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.MediaDelivery.Services.Naming.Api;
 
 #pragma warning disable 1591
 

@@ -6,40 +6,26 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using Braveren.AppFramework;
-using Braveren.AppFramework.LowLevel;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.Desktop;
-using Braveren.RenroTia.EditorComponents.MovieEditor.MovieEditorComponents;
-using Braveren.RenroTia.EditorComponents.MovieEditor.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.MovieEditor.ClipEditorComponents.LowLevel;
-using Braveren.RenroTia.EditorComponents.MovieEditor.ClipEditorComponents.LowLevel.EditCommands;
-using Braveren.RenroTia.EditorComponents.Utilities.Diagnostic;
-using Braveren.RenroTia.EditorComponents.MovieEditor.MovieEditorComponents.StartupLogic;
-using Braveren.RenroTia.EditorComponents.MovieEditor.MovieEditorComponents.HelpDialog;
 using Braveren.RenroTia.EditorComponents.Util;
 using AB = Braveren.RenroTia.Api.Desktop;
 using ICommand = System.Windows.Input.ICommand;
-using Braveren.RenroTia.EditorComponents.CoreUtilities.EventArgs;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Documents;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.PlayerTypes;
-using Braveren.TaltaNia.Player;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.InfoModel;
-using Braveren.RenroTia.EditorComponents.MovieEditor.MovieEditorComponents.InformationPanel;
-using Braveren.RenroTia.EditorComponents.MovieEditor.ClipEditorComponents.LowLevel.Player;
 
 
 #region Braveren Members
 
 namespace MovieEditorNS
 {
-	public class MovieEditorModel : EditorModel, IMovieEditorModel, IPublicInterface, INestedObjectEditorHost, IFeatureService, IExporting, IStuffInsert, ITitleInsert
+	public partial class MovieEditorModel : EditorModel, IMovieEditorModel, IPublicInterface, INestedObjectEditorHost, IFeatureService, IExporting, IStuffInsert, ITitleInsert
 	{
 		#region Properties
 

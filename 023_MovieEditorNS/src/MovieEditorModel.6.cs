@@ -7,18 +7,15 @@ using System.Diagnostics;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq;
-using Braveren.WinSys;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.AppFramework;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.AfTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.EditorComponents.EditorComponentsUtil;
 using Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 
 

@@ -7,8 +7,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.EditorComponents.TimelineEditor;
-using Braveren.RenroTia.EditorComponents.PreviewEditor;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;

@@ -10,31 +10,17 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;     // CurTabTyp
 using Braveren.RenroTia.ElromexTools;                             // EditorModel
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPFCommands;
-using Braveren.AppFramework.WPFControls;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Services;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.Bin;
-using Braveren.TaltaNia.Commands.MarkList;
-using Braveren.TaltaNia.Commands.Document;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.DatabaseWatcherService;
-using Braveren.TaltaNia.Players;
-using Braveren.TaltaNia.Utility;
 using Braveren.RenroTia.EditorComponents.Util;
-using RenderBuilder = Braveren.TaltaNia.Commands.Player.CreateRenderBuilder;
 using MovieEditorComponents = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.TitleDesigner.DataContracts;
-using Braveren.TitleDesigner.DataContracts.Services;
-using Braveren.RenroTia.DataContracts;
-using Braveren.TitleDesigner.Effect;
 
 // -----------------------------------------------------------------------
 // MovieEditorModel uses the Pinnacle object model to play a sequence.

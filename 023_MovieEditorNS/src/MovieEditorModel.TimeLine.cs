@@ -1,25 +1,17 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.Interop;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.BaseLib;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.ColorCorrectionLib;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ObjectEditor.Base;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.SmartTrim;
-using Braveren.TaltaNia.VEP;
-using ImageColorCorrection;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using X_Api.PresentationAbility.SubProject;
 using static Braveren.RenroTia.Api.AssetExtensions;
 
 namespace MovieEditorNS

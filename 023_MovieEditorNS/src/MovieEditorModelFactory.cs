@@ -14,7 +14,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using UEIPCS;
+using ICommand = System.Windows.Input.ICommand;
 
 using Application = System.Windows.Application;
 using MenuItem = System.Windows.Controls.MenuItem;

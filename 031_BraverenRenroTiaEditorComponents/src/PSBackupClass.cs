@@ -273,9 +273,7 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
             filename = filename.Replace("/", "_");
             filename = filename.Replace(":", "_");
             filename = StringTranslator.GetString("Braveren.RenroTia.EditorComponents.Menu.ControlPanel.BackupPrefix") + "_" + filename;
-            // backupPath has no trailing separator, so the prefix is joined straight onto the
-            // folder name.
-            return backupPath + filename + suffix;
+            return Path.Combine(backupPath, filename + suffix);
         }
     }
 }

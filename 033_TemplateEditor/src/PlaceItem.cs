@@ -7,7 +7,6 @@ using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.AssetDb;
 using System.Runtime.InteropServices;
 using System.Runtime.ConstrainedExecution;
-using Braveren.RenroTia.CommonModels;
 
 
 namespace TemplateEditor

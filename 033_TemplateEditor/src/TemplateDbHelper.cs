@@ -1,4 +1,3 @@
-using Braveren.RenroTia.CommonModels;
 using System;
 using System.Text;
 using System.IO;

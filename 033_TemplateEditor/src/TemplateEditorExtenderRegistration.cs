@@ -1,7 +1,6 @@
 using Braveren.AppFramework;
 using System;
 using System.Windows;
-using Braveren.RenroTia.CommonModels;
 using Braveren.RenroTia.Api;
 using Braveren.AppFramework.WPF;
 

@@ -24,7 +24,6 @@ using Braveren.RenroTia.EditorComponents;
 using System.Diagnostics;
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Security.Cryptography.X509Certificates;
-using Braveren.TaltaNia.ElromexTools;
 
 
 using Braveren.TaltaNia.AssetWatcherService;

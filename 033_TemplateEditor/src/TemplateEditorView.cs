@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
+using ICommand = System.Windows.Input.ICommand;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 namespace TemplateEditor

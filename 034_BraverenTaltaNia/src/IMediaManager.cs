@@ -34,6 +34,12 @@ namespace Braveren.TaltaNia
         /// leaves the Video and Audio bits, for example Virtual | AV (0x07) becomes AV (0x03).
         /// </summary>
         Flags = 0x04,
+
+        /// <summary>
+        /// Still images; Still is the name the operator descriptions use for it.
+        /// </summary>
+        Image = 0x08,
+        Still = Image,
     }
 
     public interface IMediaManager : Braveren.AppFramework.IPublicInterface

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -10,4 +11,13 @@ using System.Runtime.InteropServices;
 internal struct CFXRecord
 {
 	private long _storage;
+
+	/// <summary>
+	/// The first word holds the media database's record as a GCHandle; the main, file, effect and
+	/// sub-record views of one record share it.
+	/// </summary>
+	internal FcRecord Record
+	{
+		get { return (FcRecord)GCHandle.FromIntPtr((IntPtr)_storage).Target; }
+	}
 }

@@ -1,4 +1,3 @@
-using Braveren.RenroTia.ToolsCore;
 using System;
 using System.Windows;
 using System.Windows.Data;

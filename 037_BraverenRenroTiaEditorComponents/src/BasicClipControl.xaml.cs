@@ -24,6 +24,7 @@ using Braveren.LocalizationTools;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -2907,11 +2908,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // action.
                 switch (keyl.GetType(ref position, (MTime)snap))
                 {
-                    case PinnacleServices.FaderKeyType.FaderKeyType_MultipleTypes:
+                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_MultipleTypes:
                         return ViewKeyFrameListAction.VKA_GLOB;
-                    case PinnacleServices.FaderKeyType.FaderKeyType_Standard:
+                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_Standard:
                         return ViewKeyFrameListAction.VKA_NONE;
-                    case PinnacleServices.FaderKeyType.FaderKeyType_Volume:
+                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_Volume:
                         return ViewKeyFrameListAction.VKA_GLOB;
                 }
             }

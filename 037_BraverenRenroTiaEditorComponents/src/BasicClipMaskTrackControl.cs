@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -4,13 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Common;
 using Braveren.TaltaNia;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using Braveren.RenroTia.Services.BasicTypes;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

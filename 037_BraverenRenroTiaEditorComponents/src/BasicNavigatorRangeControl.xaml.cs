@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPFTools;
 using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -7,11 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
-using Braveren.RenroTia.EditorComponents.EditorComponentsUtil;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System.ComponentModel;
-using ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

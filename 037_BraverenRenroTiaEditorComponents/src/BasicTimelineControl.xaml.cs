@@ -18,7 +18,6 @@ using System.Threading;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.EditorComponentsUtil;
 using Braveren.LocalizationTools;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
@@ -593,7 +592,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           bool isTrackProtected = Sequence.IsTrackProtected(trackIndex);
           // check if track is the master audio track.
           bool isMasterAudioTrack = Sequence.GetTrackSourceCategories(trackIndex) ==
-              PinnacleServices.SourceCategories.scMasterAudio;
+              Braveren.TaltaNia.SourceCategories.scMasterAudio;
           // if the track is not protected and is not master audio track, it's not all tracks locked, return false.
           if (!isTrackProtected && !isMasterAudioTrack)
             return false;
@@ -614,11 +613,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         uint trackCount = Sequence.GetTrackCount();
         for (uint i = 0; i < trackCount; i++)
         {
-          PinnacleServices.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
+          Braveren.TaltaNia.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
           // Only tracks whose source is exactly audio, or exactly audio plus video, count as
           // monitoring audio.
           if (sourceCategories == (SourceCategories.scAudio | SourceCategories.scVideo) ||
-             sourceCategories == PinnacleServices.SourceCategories.scAudio)
+             sourceCategories == Braveren.TaltaNia.SourceCategories.scAudio)
             return false;
         }
         return true;
@@ -636,9 +635,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         uint trackCount = Sequence.GetTrackCount();
         for (uint i = 0; i < trackCount; i++)
         {
-          PinnacleServices.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
+          Braveren.TaltaNia.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
           if (sourceCategories == (SourceCategories.scAudio | SourceCategories.scVideo) ||
-                sourceCategories == PinnacleServices.SourceCategories.scVideo)
+                sourceCategories == Braveren.TaltaNia.SourceCategories.scVideo)
             return false;
         }
         return true;
@@ -657,7 +656,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       SequenceModel.DoEditAction(Braveren.RenroTia.Api.EditActions.eaTrackSourceSet,
           Braveren.RenroTia.Api.EditActionType.Complete,
           new EditActionParameterTrackSourceSet(
-              PinnacleServices.SourceCategories.scVideo,
+              Braveren.TaltaNia.SourceCategories.scVideo,
               Sequence.GetTrackCount(), AllTracksVideoOffMonitoring));
     }
 
@@ -666,7 +665,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       SequenceModel.DoEditAction(Braveren.RenroTia.Api.EditActions.eaTrackSourceSet,
           Braveren.RenroTia.Api.EditActionType.Complete,
           new EditActionParameterTrackSourceSet(
-              PinnacleServices.SourceCategories.scAudio,
+              Braveren.TaltaNia.SourceCategories.scAudio,
               Sequence.GetTrackCount(), AllTracksAudioOffMonitoring));
     }
 
@@ -1138,10 +1137,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           }
           else
           {
-            double durPrev = (PinnacleServices.MTime)mouseTime -
+            double durPrev = (Braveren.TaltaNia.MTime)mouseTime -
               (track.GetRecIn(clipIndex - 1) + track.GetDuration(
               clipIndex - 1));
-            double durNext = track.GetRecIn(clipIndex) - (PinnacleServices.MTime)mouseTime;
+            double durNext = track.GetRecIn(clipIndex) - (Braveren.TaltaNia.MTime)mouseTime;
 
             diff = durPrev + durNext;
             // Picks the closer neighbour. The distance to that clip becomes mindiff, and the whole
@@ -1193,10 +1192,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
           // CLIP Part
           double mouseTime = GetMouseTime(e);
-          PinnacleServices.MTime start = track.GetRecIn(clipIndex);
-          PinnacleServices.MTime end = start + track.GetDuration(clipIndex);
-          PinnacleServices.MTime left = end - (PinnacleServices.MTime)mouseTime;
-          PinnacleServices.MTime right = (PinnacleServices.MTime)mouseTime - start;
+          Braveren.TaltaNia.MTime start = track.GetRecIn(clipIndex);
+          Braveren.TaltaNia.MTime end = start + track.GetDuration(clipIndex);
+          Braveren.TaltaNia.MTime left = end - (Braveren.TaltaNia.MTime)mouseTime;
+          Braveren.TaltaNia.MTime right = (Braveren.TaltaNia.MTime)mouseTime - start;
 
           // left is the distance to the clip's end and right is the distance to its start, so left
           // < right means the mouse is nearer the right edge. The neighbour index is clamped to
@@ -1264,15 +1263,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           }
 
           bool over100 = IsMouseInFadeArea(e);
-          PinnacleServices.MTime start = over100 ? track.GetRecFadeIn(clipIndex) + (MTime)leftTransitionWidth : track.GetRecIn(clipIndex);
-          PinnacleServices.MTime end = over100 ?
+          Braveren.TaltaNia.MTime start = over100 ? track.GetRecFadeIn(clipIndex) + (MTime)leftTransitionWidth : track.GetRecIn(clipIndex);
+          Braveren.TaltaNia.MTime end = over100 ?
             track.GetRecFadeOut(
             clipIndex) + (MTime)rightTransitionWidth
             : start + track.GetDuration(
             clipIndex);
 
-          PinnacleServices.MTime left = end - (PinnacleServices.MTime)mouseTime;
-          PinnacleServices.MTime right = (PinnacleServices.MTime)mouseTime - start;
+          Braveren.TaltaNia.MTime left = end - (Braveren.TaltaNia.MTime)mouseTime;
+          Braveren.TaltaNia.MTime right = (Braveren.TaltaNia.MTime)mouseTime - start;
 
           // left is measured to the end, so a smaller left means the pointer is in the right half
           // and isPointingToRight is true. In trim mode over the fade strip, the halves are split
@@ -1339,7 +1338,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 
           // Grab the end
-          PinnacleServices.MTime prevClipEnd =
+          Braveren.TaltaNia.MTime prevClipEnd =
           track.GetRecIn(indexCnt - 1) + track.GetDuration(indexCnt - 1);
 
 
@@ -1349,11 +1348,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 
           // Grab the start of the next clip.
-          PinnacleServices.MTime nextClipStart =
+          Braveren.TaltaNia.MTime nextClipStart =
           track.GetRecIn(startClipIndex);
 
-          PinnacleServices.MTime left = prevClipEnd - (PinnacleServices.MTime)mouseTime;
-          PinnacleServices.MTime right = (PinnacleServices.MTime)mouseTime - nextClipStart;
+          Braveren.TaltaNia.MTime left = prevClipEnd - (Braveren.TaltaNia.MTime)mouseTime;
+          Braveren.TaltaNia.MTime right = (Braveren.TaltaNia.MTime)mouseTime - nextClipStart;
 
           isPointingToRight = left < right;
 
@@ -1421,15 +1420,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       track.GetRange((MTime)VisibleStartTime, (MTime)VisibleEndTime, out startClipIndex, out endClipIndex);
 
       uint trimTrackIndex;
-      PinnacleServices.TrimType trimType;
+      Braveren.TaltaNia.TrimType trimType;
       uint trimClipIndex;
-      PinnacleServices.TrimType trimLocationType;
+      Braveren.TaltaNia.TrimType trimLocationType;
       track.Trim_GetSelection(out trimTrackIndex, out trimType, out trimClipIndex, out trimLocationType);
       // The left handle counts as a transition trim when another clip in the visible range holds
       // the trim selection, or when the track trims from the right or rolls. It then only matches
       // if a transition-in exists, and bAdjustFade reports it. Otherwise it matches only when the
       // track is in left-trim.
-      PinnacleServices.TrimCode trimCodeFlags = Sequence.GetTrimCode(trackIndex);
+      Braveren.TaltaNia.TrimCode trimCodeFlags = Sequence.GetTrimCode(trackIndex);
       if (leftTrimTrans)
       {
         if (track.GetClipTransitionIn(clipIndex, ref leftTransitionLength, ref leftTransitionDuration, ref leftTransitionStart, ref leftTransitionImportSetting))
@@ -1530,7 +1529,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           uint startClipIndex;
           uint indexCnt;
 
-          PinnacleServices.MTime startTime;
+          Braveren.TaltaNia.MTime startTime;
           if (isPointingToRight)
           {
             //
@@ -1726,7 +1725,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         // edge-adjust areas. Reordering them changes which action wins where regions overlap.
         // IsMouseOverRollingArea and IsMouseOverStretchLine also store the clip index and type
         // that DoClipRolling and DoClipStretch use later.
-        if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.ROLL &&
+        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.ROLL &&
                 !MyModel.IsTrimMode &&
                 clController != null &&
                 clController.IsMouseOverRollingArea(e, ref _rollingClipIndex, ref _rollingType))
@@ -1734,7 +1733,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           return EditStates.clipWaitForRolling;
         }
 
-        if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.STRETCH &&
+        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.STRETCH &&
                 !MyModel.IsTrimMode &&
                 clController != null &&
                 clController.IsMouseOverStretchLine(e, ref _stretchClipIndex, ref _stretchType))
@@ -2574,8 +2573,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // An unselected clip, or any clip under the slip or slide tools, is selected at the
             // press point before it moves. The clip's object id goes along as notification data.
             if (!_editStateMachine.Selected ||
-                (SequenceModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIP) ||
-                (SequenceModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIDE))
+                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP) ||
+                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE))
             {
               if (GetClipIndexUnderMouse(e, out clipIndex, trackIndex))
               {
@@ -2654,8 +2653,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
               // until release.
               if (isOverFadeArea)
               {
-                PinnacleServices.TrimCode tc = Sequence.GetTrimCode(trackIndex);
-                if (tc != PinnacleServices.TrimCode.TF_NONE && (tc == PinnacleServices.TrimCode.TF_TRIMR || tc == PinnacleServices.TrimCode.TF_TRIML))
+                Braveren.TaltaNia.TrimCode tc = Sequence.GetTrimCode(trackIndex);
+                if (tc != Braveren.TaltaNia.TrimCode.TF_NONE && (tc == Braveren.TaltaNia.TrimCode.TF_TRIMR || tc == Braveren.TaltaNia.TrimCode.TF_TRIML))
                 {
                   DoClipTrim(e, Braveren.RenroTia.Api.EditActionType.Hover, false, true);
                   _adjustTransition = true;
@@ -2692,8 +2691,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
               // so in effect we need to negate the area
               if (isOverFadeArea)
               {
-                PinnacleServices.TrimCode tc = Sequence.GetTrimCode(trackIndex);
-                if (tc != PinnacleServices.TrimCode.TF_NONE && (tc == PinnacleServices.TrimCode.TF_TRIMR || tc == PinnacleServices.TrimCode.TF_TRIML))
+                Braveren.TaltaNia.TrimCode tc = Sequence.GetTrimCode(trackIndex);
+                if (tc != Braveren.TaltaNia.TrimCode.TF_NONE && (tc == Braveren.TaltaNia.TrimCode.TF_TRIMR || tc == Braveren.TaltaNia.TrimCode.TF_TRIML))
                   // over IN side, setting try on OUT side, this is a no-op
                   isOverFadeArea = false;
 
@@ -3386,7 +3385,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
       // The drop time is read from the current mouse and aligned to the frame length, so inserts
       // land on frame boundaries.
-      PinnacleServices.MTime time = (PinnacleServices.MTime)GetMouseTime(null);
+      Braveren.TaltaNia.MTime time = (Braveren.TaltaNia.MTime)GetMouseTime(null);
 
       time = time.Align(MyModel.FrameLength);
 
@@ -3861,8 +3860,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           // chooses between the adjust hint and the start-trim hint.
           if (MyModel.IsTrimMode)
           {
-            PinnacleServices.TrimType trimType;
-            PinnacleServices.TrimType locationType;
+            Braveren.TaltaNia.TrimType trimType;
+            Braveren.TaltaNia.TrimType locationType;
             uint TrackIndex;
             uint ClipIndex;
             ITrack track = Sequence.GetTrack(_editStateMachine.MouseMoveToTrackIndex);
@@ -4005,17 +4004,17 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           CursorMode = CursorModes.Adjusting;
           break;
         case EditStates.clipMoving:
-          if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIDE)
+          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE)
             CursorMode = CursorModes.MoveSlide;
-          else if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIP)
+          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP)
             CursorMode = CursorModes.MoveSlip;
           else
             CursorMode = (MyModel.ControlMode ? CursorModes.MoveCopy : CursorModes.Move);
           break;
         case EditStates.clipMoveArea:
-          if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIDE)
+          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE)
             CursorMode = CursorModes.MoveSlide;
-          else if (MyModel.TimelineEditTool == PinnacleServices.TimelineEditTools.SLIP)
+          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP)
             CursorMode = CursorModes.MoveSlip;
           else
             CursorMode = CursorModes.None;
@@ -4159,8 +4158,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       {
         if (Sequence != null)
         {
-          PinnacleServices.MTime inTime;
-          PinnacleServices.MTime outTime;
+          Braveren.TaltaNia.MTime inTime;
+          Braveren.TaltaNia.MTime outTime;
           if (Sequence.GetActiveRange(out inTime, out outTime))
             return inTime;
           else
@@ -4178,8 +4177,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       {
         if (Sequence != null)
         {
-          PinnacleServices.MTime inTime;
-          PinnacleServices.MTime outTime;
+          Braveren.TaltaNia.MTime inTime;
+          Braveren.TaltaNia.MTime outTime;
           if (Sequence.GetActiveRange(out inTime, out outTime))
             return outTime;
           else
@@ -4449,11 +4448,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       }
     }
 
-    private PinnacleServices.MTime _popupPosition;
+    private Braveren.TaltaNia.MTime _popupPosition;
     /// <summary>
     /// The popup thumbnail is relative with which timecode/position
     /// </summary>
-    public PinnacleServices.MTime PopupPosition
+    public Braveren.TaltaNia.MTime PopupPosition
     {
       get { return _popupPosition; }
       private set
@@ -4562,8 +4561,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
       // curClipEnd is the last frame of the clip before the selected one. The thumbnail is shown
       // only when the next clip starts within one frame of it.
-      PinnacleServices.MTime curClipEnd = track.GetRecIn(_popupClipIndex) + track.GetDuration(_popupClipIndex) - SequenceModel.VideoFormat.FrameLength;
-      PinnacleServices.MTime nextClipBegin = track.GetRecIn(_popupClipIndex + 1);
+      Braveren.TaltaNia.MTime curClipEnd = track.GetRecIn(_popupClipIndex) + track.GetDuration(_popupClipIndex) - SequenceModel.VideoFormat.FrameLength;
+      Braveren.TaltaNia.MTime nextClipBegin = track.GetRecIn(_popupClipIndex + 1);
 
       if ((nextClipBegin - curClipEnd) > SequenceModel.VideoFormat.FrameLength)
       {
@@ -4604,8 +4603,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           // shows the clip before it, so a nearest clip at index 0 hides the popup.
           if (track.IsSelected(i))
           {
-            PinnacleServices.MTime res = (Braveren.TaltaNia.MTime)Math.Abs((double)(track.GetRecIn(i) - (PinnacleServices.MTime)SequenceModel.ScrubberTime));
-            if (res < (PinnacleServices.MTime)minRange)
+            Braveren.TaltaNia.MTime res = (Braveren.TaltaNia.MTime)Math.Abs((double)(track.GetRecIn(i) - (Braveren.TaltaNia.MTime)SequenceModel.ScrubberTime));
+            if (res < (Braveren.TaltaNia.MTime)minRange)
             {
               minRange = res;
               if (i > 0)
@@ -4649,14 +4648,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         // Sequence.SequenceZoomInPercent == 1.3, 0.7692307692307692
         double factor = (diff < 0) ? 1.3 : (1.0 / 1.3);
         Braveren.TaltaNia.MTime origin =
-          (PinnacleServices.MTime)GetTimeFromX(MouseUtil.GetPosition(this).X);
-        if ((origin > (PinnacleServices.MTime)VisibleStartTime) &&
-            (origin < (PinnacleServices.MTime)VisibleEndTime))
+          (Braveren.TaltaNia.MTime)GetTimeFromX(MouseUtil.GetPosition(this).X);
+        if ((origin > (Braveren.TaltaNia.MTime)VisibleStartTime) &&
+            (origin < (Braveren.TaltaNia.MTime)VisibleEndTime))
         {
           // Suppressing zoom level persistance on mouse wheel
           // zoom as this was causing lost timeline zoom level
           // after project open/close
-          MyModel.Zoom(factor, (PinnacleServices.MTime)origin, true);
+          MyModel.Zoom(factor, (Braveren.TaltaNia.MTime)origin, true);
         }
       }
     }
@@ -4680,7 +4679,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           frameScrubThreshold = 10;
       }
 
-      MyModel.Scrub((PinnacleServices.MTime)(deltaSign < 0 ? frameScrubThreshold : -frameScrubThreshold));
+      MyModel.Scrub((Braveren.TaltaNia.MTime)(deltaSign < 0 ? frameScrubThreshold : -frameScrubThreshold));
     }
 
     #endregion // Duplicated implementations

@@ -12,10 +12,10 @@ using System.Windows.Shapes;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.TaltaNia.Api;
 using EditActions = Braveren.RenroTia.Api.EditActions;
 using System.Windows.Input;
 using System.Linq;
+using ICommand = System.Windows.Input.ICommand;
 using FontFamily = System.Windows.Media.FontFamily;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
@@ -1176,7 +1176,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var clip = Track == null ? null : Track.GetClip(ClipIndex);
                 if (clip != null)
                 {
-                    if (clip.ObjectType == PinnacleServices.ObjectType.TitleClip)
+                    if (clip.ObjectType == Braveren.TaltaNia.ObjectType.TitleClip)
                     {
                         EditorHintText = StringTranslator.GetString("TimelineView.BasicTrackControl.EditingInTitleEditor");
                     }

@@ -18,6 +18,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.AppFramework.WPF.Controls.AudioControls;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -7,7 +7,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Base;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

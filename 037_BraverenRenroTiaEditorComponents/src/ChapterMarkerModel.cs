@@ -15,6 +15,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

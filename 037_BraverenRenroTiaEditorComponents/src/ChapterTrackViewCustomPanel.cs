@@ -8,11 +8,6 @@ using Braveren.TaltaNia;
 
 using Braveren.RenroTia.Api.MovieEditor;
 using System.Windows.Media.Effects;
-using Braveren.RenroTia.Api.DragDrop;
-using Braveren.RenroTia.Api.Players;
-using Braveren.RenroTia.Api.Navigation;
-using Braveren.ADT.UI;
-using Braveren.RenroTia.Api.Sequences;
 
 #pragma warning disable CA1416 // UWP警告無視
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.EditorTools;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.AdornmentInterface;
 
 using Braveren.RenroTia.Api;
 

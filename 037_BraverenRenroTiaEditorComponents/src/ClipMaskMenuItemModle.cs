@@ -2,10 +2,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
 	using System.Windows;
 	using System.Windows.Controls;
-    using Braveren.RenroTia.EditorComponents.EditCommands;
     using System.Collections.Generic;
     using Braveren.AppFramework;
-    using Braveren.RenroTia.DecoratedComponents;
     using global::MediaManager;
     using Braveren.RenroTia.Api;
     using Braveren.AppFramework.WPF;

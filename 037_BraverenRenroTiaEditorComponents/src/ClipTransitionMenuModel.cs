@@ -8,10 +8,10 @@ using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Service;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -1,6 +1,5 @@
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Types;
 using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -1,14 +1,13 @@
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.Generic;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.TaltaNia.Types;
 using Braveren.AppFramework.WPF;
 using Braveren.AppFramework;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -15,6 +15,7 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using System.Windows.Threading;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

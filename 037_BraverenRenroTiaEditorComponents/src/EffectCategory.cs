@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Braveren.AppFramework.WPF;
-using Braveren.EditCore;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using Braveren.RenroTia.EditorComponents.TimelineReferencing;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.Commands.Sequence;

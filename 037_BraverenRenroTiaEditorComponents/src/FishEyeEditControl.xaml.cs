@@ -4,8 +4,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.AniUtil;
-using Braveren.TaltaNia.Types;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

@@ -14,8 +14,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.MovieEditor;
 using Braveren.TaltaNia;
-using Braveren.RenroTia.EditorComponents.MediaBrowserComponents;
-using Braveren.RenroTia.EditorComponents.EditorComponentToolkit;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Windows.Threading;
 

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Collections;
 using Braveren.ElrenoServices.AssetDb;
-using Braveren.ElrenoServices.Knobs;
 using System.ComponentModel;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Braveren.AppFramework.Tools;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 

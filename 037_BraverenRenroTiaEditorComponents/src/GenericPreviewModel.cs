@@ -7,10 +7,8 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.ServicesTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Timeline;
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
     /// <summary>

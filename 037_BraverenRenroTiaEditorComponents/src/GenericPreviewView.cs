@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.PluginComponents.Effects;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
 using Braveren.RenroTia.ElromexTools;
 

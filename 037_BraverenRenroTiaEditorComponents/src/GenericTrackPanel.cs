@@ -8,10 +8,6 @@ using System.Windows.Media;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.Extensions;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.TransformationsHelper;
-using Braveren.RenroTia.PinnacleServices;
-using Braveren.RenroTia.EditorComponents.Extensions.Braveren.PinnacleServices.IVideoEngine;
 using Microsoft.PinnacleCore.EditCommands;
 using Microsoft.PinnacleCore.IAssetFramework;
 using Microsoft.PinnacleCore.MediaManager.Runtime;
@@ -19,7 +15,6 @@ using Microsoft.PinnacleCore.PlaybackViews;
 using TempClipConversions = Microsoft.PinnacleCore.EditCommands.ClipConversions;
 using TempTransType = Microsoft.PinnacleCore.EditCommands.ClipTransition.EditTransitionTypes;
 using IIPVideoInput = Microsoft.PinnacleCore.PlaybackViews.IVideoInput;
-using BraverenUsageLogger2;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -3,8 +3,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Commands.Transport;
-using Braveren.TaltaNia.PinnacleEventSystem;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

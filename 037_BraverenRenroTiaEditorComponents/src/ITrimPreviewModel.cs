@@ -1,11 +1,8 @@
 using System;
 using Braveren.AppFramework;
-using Braveren.AppFramework.BraverenSystem;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.BraverenSystem;
-using Braveren.TaltaNia.Commands.Transport;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

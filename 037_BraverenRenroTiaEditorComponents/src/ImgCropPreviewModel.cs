@@ -9,12 +9,10 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.InternalInterfaces;
 using Braveren.TaltaNia;
 
 using System.Windows.Media.Imaging;
 using System;
-using Braveren.RenroTia.VideoEngine;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

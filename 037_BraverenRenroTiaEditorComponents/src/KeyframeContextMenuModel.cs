@@ -2,6 +2,7 @@ using System.Windows.Input;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -12,9 +12,7 @@ using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;
 using System.Collections.Generic;
-using Braveren.RenroTia.EditorComponents.EditorWindows;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.CommonUtil;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

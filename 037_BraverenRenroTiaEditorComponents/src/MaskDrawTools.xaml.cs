@@ -11,12 +11,10 @@ using System.Windows.Shapes;
 using System.Windows.Media;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.ResourceTimer;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools;
 using System.ComponentModel;
-using Braveren.RenroTia.UI.Plugin;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -25,7 +23,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows.Markup;
     using System.Windows.Media.Media3D;
     using System.Windows.Threading;
-    using Braveren.AppFramework.Common;
 
     public partial class MaskDrawTools : DrawingToolsBase, INotifyPropertyChanged
     {

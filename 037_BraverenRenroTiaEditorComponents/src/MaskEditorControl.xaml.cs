@@ -1,5 +1,4 @@
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.ClipEditorComponents;
 using Braveren.RenroTia.Api;
 using System;
 using System.Collections.Generic;
@@ -13,25 +12,13 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.ComponentModel;
 using Braveren.AppFramework;
-using Core.MINT.EffectsCore;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.Video;
 using System.Diagnostics;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Core.MINT.MinTPropertyBag;
-using Core.MINT;
-using Braveren.RenroTia.Api.Interface;
 using System.Collections;
-using Braveren.RenroTia.PinnacleServicesTypes;
-using AllOfMe;
 using System.ServiceModel;
-using Braveren.MediaFoundation.PinnacleServicesMediaManagementClient;
-using AllOfMe.Themes;
-using Braveren.WPFHelper;
-using Braveren.WPF.Library;
 using System.Windows.Media.Animation;
-using Braveren.RenroTia.MediaEditor;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

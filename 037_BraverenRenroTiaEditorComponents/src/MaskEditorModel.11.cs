@@ -6,14 +6,11 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.WPFTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.WPFTools.Services.NgsConsoleBridgeService;
 using System.Windows;
 
 using AppExtensions = Braveren.RenroTia.EditorComponents.MovieEditorComponents.Properties.Resources;
-using Braveren.RenroTia.ElromexTools.DynamicHintsPanel;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Runtime.InteropServices;
 using System.Windows.Data;

@@ -1,7 +1,6 @@
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
-using Braveren.RenroTia.MediaManager;
 using Braveren.RenroTia.Api;
 using System;
 using System.Collections.Generic;
@@ -9,9 +8,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Threading;
 using System.ComponentModel;
-using IAssetWatcher;
 using System.Windows.Controls;
-using Braveren.RenroTia.IPCServices;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -10,15 +10,12 @@ using System.Windows.Threading;
 
 
 using Braveren.AppFramework;
-using Braveren.RenroTia.Foundation;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Events;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents;
 
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.TimelineEditorComponents;
 using Braveren.RenroTia.EditorComponents.MediaBrowser;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 

@@ -15,16 +15,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows.Media.Effects;
     using System.Collections.Concurrent;
     using System.Windows.Input;
-    using Braveren.TaltaNia.Commands.TrackEffect;
     using Braveren.AppFramework.WPF;
-    using Braveren.RenroTia.EditorComponents.Util.CompositeControl;
-    using Braveren.RenroTia.EditorComponents.Util.Trails;
-    using Braveren.TaltaNia.Scrubber;
     using System.Windows.Controls;
     using System.Xml.Serialization;
-    using Braveren.TaltaNia.AssetDb.AssetInfo;
-    using Braveren.TaltaNia.Commands.Other;
-    using Braveren.RenroTia.Base.Cuts;
     using System.Windows.Controls.Primitives;
     using System.Windows.Forms;
     using System.IO;

@@ -2,8 +2,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents.Extention;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents.Extention.Impl;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
@@ -20,6 +18,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

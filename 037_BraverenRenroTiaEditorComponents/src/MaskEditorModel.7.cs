@@ -1,36 +1,15 @@
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
-    using EditorComponents.Util;
-    using ElromexTools;
     using System;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Media.Effects;
 
-    using Api;
-    using AppFramework;
-    using AppFramework.Commands;
-    using AppFramework.ComponentModel;
-    using AppFramework.WPF;
-    using ClipEditorComponents;
-    using ClipEditorComponents.Timeline;
-    using EditCommands;
-    using MediaBrowserComponents;
-    using MediaManager;
-    using PinnacleServices;
-    using PinnacleServices.AssetDb;
-    using PinnacleServices.Commands.Obj;
-    using PinnacleServices.Commands.Sequence;
-    using PinnacleServices.ComponentModel;
-    using PinnacleServices.Factory;
-    using VideoEngineOperators;
-    using VideoEngine;
-    using Braveren.AppFramework.Api;
     using Microsoft.Win32;
     using System.Windows.Controls;
     using System.Windows.Shell;
     using System.Linq;
-    using AppFramework.Config;
+    using Braveren.TaltaNia;
 
     public partial class MaskEditorModel : EditorModel
         , IMediaEditorKeyframeContentModel

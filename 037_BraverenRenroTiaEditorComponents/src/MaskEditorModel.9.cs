@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Commands;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
@@ -15,10 +14,7 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Vfx2.TransitionParameters;
-using Braveren.TaltaNia.Vfx2.TrackEffectParameters;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.UI;
 
 using SWF = System.Windows.Forms;
 using System.Windows;
@@ -26,8 +22,6 @@ using System.Windows.Media;
 using System.Windows.Input;
 using ICommand = System.Windows.Input.ICommand;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
-using Braveren.TaltaNia.Assets;
-using Braveren.RenroTia.EditorComponents.XMaskLibrary;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

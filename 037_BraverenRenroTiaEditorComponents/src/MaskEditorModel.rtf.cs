@@ -11,12 +11,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using Braveren.AppFramework.WPF;
     using Braveren.RenroTia.Api;
     using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-    using Braveren.RenroTia.EditorComponents.Properties;
     using Braveren.RenroTia.EditorComponents.Util;
-    using Braveren.RenroTia.Foundation.Util.Workbench;
     using Braveren.RenroTia.ElromexTools;
-    using Braveren.RenroTia.ElromexTools.Commands;
-    using Braveren.RenroTia.ElromexTools.PeopleManagement.Api;
     using Braveren.TaltaNia;
     using Braveren.TaltaNia.AssetDb;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.AppSupport;
 using Braveren.TaltaNia;
 using System.ComponentModel;
 using System.Resources;

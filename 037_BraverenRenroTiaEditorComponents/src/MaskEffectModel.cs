@@ -13,7 +13,6 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.ElromexTools.UserControls;
 using System.Runtime.InteropServices;
 using System.Windows.Controls.Primitives;
 using System.Threading;
@@ -86,14 +85,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
 
                     // The graph type is read at time 0. It is treated as constant across the clip.
-                    MultiPolygonGraphType graphType = (MultiPolygonGraphType)shape.IEP.InterpolatePositions<int>(OperatorIDs.MaskGraphCommonID_GraphType, new PinnacleServices.MTime(0), 1000);
+                    MultiPolygonGraphType graphType = (MultiPolygonGraphType)shape.IEP.InterpolatePositions<int>(OperatorIDs.MaskGraphCommonID_GraphType, new Braveren.TaltaNia.MTime(0), 1000);
                     if (graphType != MultiPolygonGraphType.Graph_Objects)
                     {
                         return;
                     }
 
-                    PinnacleServices.ITrack parentTrack;
-                    PinnacleServices.IBaseClip parentClip;
+                    Braveren.TaltaNia.ITrack parentTrack;
+                    Braveren.TaltaNia.IBaseClip parentClip;
                     if (_MaskEditorModel.GetVideoTrackAndClip(out parentTrack, out parentClip))
                     {
                         SmartBrushTrackTest(shape.TheBag, parentTrack, parentClip);
@@ -116,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             return iopClip;
         }
 
-        protected T GetClipPropertyValue<T>(int pID, T defaultV, IOperatorProperty clipPropertyIOP, PinnacleServices.MTime positon)
+        protected T GetClipPropertyValue<T>(int pID, T defaultV, IOperatorProperty clipPropertyIOP, Braveren.TaltaNia.MTime positon)
         {
             IOperatorProperty property = clipPropertyIOP;
             if (property == null)
@@ -210,7 +209,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             return typedpv.Value;
         }
 
-        private void SmartBrushTrackTest(ValuePropertyBag bag, PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip)
+        private void SmartBrushTrackTest(ValuePropertyBag bag, Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip)
         {
             OperatorPropertyBag shapePropertyBag = _MaskEditorModel.GetCurShapePropertyBag();
             IOperatorProperty iopShape = GetShapeIOPForBag(bag);
@@ -555,7 +554,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
         }
 
-        private bool ObjectAnalysis(PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, ref OperatorPropertyBag shape, MotionParseMode motionParseMode, List<Point> pointList, int missedPointLimited)
+        private bool ObjectAnalysis(Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, ref OperatorPropertyBag shape, MotionParseMode motionParseMode, List<Point> pointList, int missedPointLimited)
         {
             bool trackingResult = false;
 
@@ -1057,7 +1056,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
         }
 
-        private void OnMotionTrackObjectAnalysis(ValuePropertyBag bag, PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, MotionParseMode motionParseMode)
+        private void OnMotionTrackObjectAnalysis(ValuePropertyBag bag, Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, MotionParseMode motionParseMode)
         {
             IOperatorProperty iop = GetShapeIOPForBag(bag);
             List<System.Windows.Point> pointList = GetShapePotionList(iop);
@@ -1080,7 +1079,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             SeekAfterMotionStep(motionParseMode);
         }
 
-        private void OnMotionTrackSegmentationAnalysis(ValuePropertyBag bag, PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, MotionParseMode motionParseMode)
+        private void OnMotionTrackSegmentationAnalysis(ValuePropertyBag bag, Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, MotionParseMode motionParseMode)
         {
             OperatorPropertyBag shape = _MaskEditorModel.GetCurShapePropertyBag();
             IOperatorProperty iop = GetShapeIOPForBag(bag);
@@ -1167,7 +1166,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ApplyShapePathChange(shape);
             SeekAfterMotionStep(motionParseMode);
         }
-        byte[] SegmentationTrack_ObjectObjectAnalysis(PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, MotionParseMode motionParseMode, List<Point> pointList, int sensitivity, int trakingAlgorithm)
+        byte[] SegmentationTrack_ObjectObjectAnalysis(Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, MotionParseMode motionParseMode, List<Point> pointList, int sensitivity, int trakingAlgorithm)
         {
             uint sampleCount = GetSampleCount(motionParseMode);
             if (sampleCount == 0)
@@ -1502,7 +1501,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             return bag;
         }
 
-        private void OnMotionTrackFaceAnalysis(ValuePropertyBag bag, PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, MotionParseMode motionParseMode)
+        private void OnMotionTrackFaceAnalysis(ValuePropertyBag bag, Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, MotionParseMode motionParseMode)
         {
             IOperatorProperty iop = GetShapeIOPForBag(bag);
             Guid oldID = Guid.Empty;
@@ -1546,7 +1545,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             SeekAfterMotionStep(motionParseMode);
         }
 
-        byte[] FaceTrack_ObjectObjectAnalysis(PinnacleServices.ITrack track, PinnacleServices.IBaseClip clip, MotionParseMode motionParseMode, float[] faceBoundary)
+        byte[] FaceTrack_ObjectObjectAnalysis(Braveren.TaltaNia.ITrack track, Braveren.TaltaNia.IBaseClip clip, MotionParseMode motionParseMode, float[] faceBoundary)
         {
             uint sampleCount = GetSampleCount(motionParseMode);
             if (sampleCount == 0)
@@ -1835,8 +1834,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void Analysis(ValuePropertyBag bag, MotionParseMode motionParseMode)
         {
-            PinnacleServices.ITrack parentTrack;
-            PinnacleServices.IBaseClip parentClip;
+            Braveren.TaltaNia.ITrack parentTrack;
+            Braveren.TaltaNia.IBaseClip parentClip;
             if (!_MaskEditorModel.GetVideoTrackAndClip(out parentTrack, out parentClip))
             {
                 return;
@@ -1953,7 +1952,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             ICommandRegistry registry = AppFramework.PublicInterface.Get<ICommandRegistry>();
 
-            var command = registry.CreateCommand<PinnacleServices.IEffectInterpolationCommand>();
+            var command = registry.CreateCommand<Braveren.TaltaNia.IEffectInterpolationCommand>();
             command.EffectId = this.iE.ObjectId;
             command.SetActions(actions);
             command.KeySnapTolerance = this.FrameLength;

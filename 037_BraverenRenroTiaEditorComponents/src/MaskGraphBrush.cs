@@ -12,9 +12,7 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Application = System.Windows.Application;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Compositor;
 using System.Windows.Threading;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Effect;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System.Windows.Media.Imaging;
-using Braveren.RenroTia.EditorComponents.HistogramEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 

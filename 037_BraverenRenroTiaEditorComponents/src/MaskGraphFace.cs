@@ -3,8 +3,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.MediaBrowserComponents;
-using Braveren.RenroTia.Sequences;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using System;

@@ -1,13 +1,7 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.Annotations;
-using Braveren.AppFramework.Debugging;
-using Braveren.AppFramework.ResCommon.LogTools;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.InfoTipTools;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Toolkit;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Argument;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
 using System;

@@ -11,6 +11,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using System.Runtime.InteropServices;
 
 #endregion

@@ -1,13 +1,7 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.ConfigurationService;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.MediaManager.Resources;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.AssetRecordManipulation;
-using Braveren.TaltaNia.MediaObjects;
-using Braveren.TaltaNia.Operators;
-using Braveren.TaltaNia.Rendering;
 using System;
 using System.Collections.Generic;
 using System.Linq;

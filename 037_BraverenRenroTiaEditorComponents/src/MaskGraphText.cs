@@ -15,7 +15,6 @@ using System.Xml;
 using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 using System.IO;
-using Braveren.ToolsClientResources;
 
 #endregion
 
@@ -514,8 +513,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP, TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
@@ -524,8 +523,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
 
@@ -535,8 +534,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -545,8 +544,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -555,8 +554,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _size),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _size),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -565,8 +564,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -575,8 +574,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             iopAction.key = new Keyframe(
-                new PinnacleServices.ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RawData, PathToArray()),
-                new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RawData, PathToArray()),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
                 null, InterpolationTypes.NTAP,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -586,40 +585,40 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
             // The preview size is stored in whole pixels next to the normalised values. This lets
             // the stored fractions be related back to the view they were measured against.
-            iopAction.key = new PinnacleServices.Keyframe(
-                new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<int>(PinnacleServices.ParameterType.Int32, (int)size.Width),
-                    new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
-                null, PinnacleServices.InterpolationTypes.NTAP, PinnacleServices.TimeInterpolation.Linear);
+            iopAction.key = new Braveren.TaltaNia.Keyframe(
+                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Width),
+                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
-            iopAction.key = new PinnacleServices.Keyframe(
-               new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<int>(PinnacleServices.ParameterType.Int32, (int)size.Height),
-                   new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
-               null, PinnacleServices.InterpolationTypes.NTAP, PinnacleServices.TimeInterpolation.Linear);
+            iopAction.key = new Braveren.TaltaNia.Keyframe(
+               new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Height),
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-            iopAction.key = new PinnacleServices.Keyframe(
-               new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<int>(PinnacleServices.ParameterType.Int32,
+            iopAction.key = new Braveren.TaltaNia.Keyframe(
+               new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsCompleteGraph)),
-                   new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
-               null, PinnacleServices.InterpolationTypes.NTAP, PinnacleServices.TimeInterpolation.Linear);
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
             iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
             iopAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            iopAction.key = new PinnacleServices.Keyframe(
-               new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<int>(PinnacleServices.ParameterType.Int32,
+            iopAction.key = new Braveren.TaltaNia.Keyframe(
+               new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsDisplayEffect)),
-                   new MTime(_position)) { ParameterPointTimeType = PinnacleServices.ParameterPointTimeTypes.Position },
-               null, PinnacleServices.InterpolationTypes.NTAP, PinnacleServices.TimeInterpolation.Linear);
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
             // All keyframes are committed at _position. The returned operator replaces _iop, so
             // later reads see the new keyframes.

@@ -12,8 +12,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.ErrorLogger;
-using Braveren.ServiceFramework;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Windows.Data;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
-using Braveren.RenroTia.EditorComponents.Util.History;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

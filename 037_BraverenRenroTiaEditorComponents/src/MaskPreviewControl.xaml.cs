@@ -1,7 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.ObjModel.EditHelper;
 using Braveren.TaltaNia;
 using System;
 using System.Windows;

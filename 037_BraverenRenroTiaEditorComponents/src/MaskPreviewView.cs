@@ -11,14 +11,12 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.LocalizationTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.UndoCommands;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Util;
-using Braveren.RenroTia.Localization;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
+using ICommand = System.Windows.Input.ICommand;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

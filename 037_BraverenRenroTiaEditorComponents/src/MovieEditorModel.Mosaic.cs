@@ -6,14 +6,12 @@ using System.Windows;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.DictionaryData.Package;
-using Braveren.Localization;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Windows.Input;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.Annotation;
+using ICommand = System.Windows.Input.ICommand;
 using PinnacleWindows = Braveren.RenroTia.PinnacleWindows;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

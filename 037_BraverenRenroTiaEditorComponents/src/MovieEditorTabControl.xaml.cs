@@ -8,7 +8,6 @@ using PS = Braveren.TaltaNia;
 using System.Diagnostics;
 using Braveren.AppFramework;
 using Braveren.RenroTia.ElromexTools;
-using UEIPCS;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -5,6 +5,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System.Windows;

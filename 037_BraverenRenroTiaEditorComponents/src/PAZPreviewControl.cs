@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Extensions;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 

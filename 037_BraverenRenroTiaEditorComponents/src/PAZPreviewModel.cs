@@ -10,7 +10,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Services;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;

@@ -6,9 +6,7 @@ using System.Windows.Threading;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.Infra.Trace;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Infra;
 using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 using Braveren.RenroTia.Api;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.Api.PlayerWindow;
 using System.Windows.Input;
 using Braveren.TaltaNia;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using System.Windows;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.AppFramework.WPF.Support;
-using Braveren.RenroTia.Api.PinnacleServices;
 using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -13,9 +13,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
-using Braveren.AppFramework.Xml;
 using System.Windows.Threading;
-using Braveren.UIFramework;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -5,10 +5,10 @@ using System.Windows.Input;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.PluginComponents.Effects;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
 using System.Collections.Generic;
 using Braveren.LocalizationTools;
+using ICommand = System.Windows.Input.ICommand;
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
     /// <summary>

@@ -1,15 +1,9 @@
 using System.Windows;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.AppFramework.WPF.Support;
 
-using Braveren.RenroTia.Api.Models;
-using Braveren.WWUtilityLibrary8.TimecodeUtilities;
 using System.Windows.Controls;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.PinnacleServices;
-using Braveren.RenroTia.Util;
-using Braveren.AppFramework.WPF.Resource;
 using System.Windows.Threading;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -1,24 +1,14 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
-using WPFLayoutToolkit;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
-	using PinnacleServices.Commands.Sequence;
 	using Braveren.RenroTia.Api;
 
-	using Braveren.RenroTia.Api.Skin;
 	using System.Windows.Controls;
 	using Braveren.TaltaNia;
-	using Braveren.TaltaNia.BraverenSystem;
 	using Braveren.AppFramework.WPF;
-	using Braveren.AppFramework.BraverenSystem;
-	using Braveren.RenroTia.Api.Preferences;
-	using Braveren.TaltaNia.Commands.UserProject;
-	using Braveren.TaltaNia.Commands.Bins;
-	using Braveren.TaltaNia.AMA;
-	using Braveren.TaltaNia.Commands.Apple;
 
 	public static class StorylineConst
 	{

@@ -5,16 +5,12 @@ using System.Windows;
 using System.Diagnostics;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AssetDb;
-using Braveren.RenroTia.PixieTools;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.AMPlatformTools;
-using Braveren.RenroTia.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.PATT.LocalizationTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -2148,7 +2144,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            DoEditAction(EditActions.StorylineSelectionSet, EditActionType.Edit, new EditActionStorylineSelectionSetParameter(0, ClipsCount - 1, PinnacleServices.SelectionType.Select));
+            DoEditAction(EditActions.StorylineSelectionSet, EditActionType.Edit, new EditActionStorylineSelectionSetParameter(0, ClipsCount - 1, Braveren.TaltaNia.SelectionType.Select));
         }
 
         public ICommand DeleteSelectionCommand
@@ -2234,18 +2230,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 uint selectStartIndex;
                 uint selectEndIndex;
 
-                PinnacleServices.SelectionType selectType;
+                Braveren.TaltaNia.SelectionType selectType;
                 // Shift asks for a delta selection of the new item; without it the new item
                 // replaces the selection. Both use the same single-item range.
                 if (KeyboardModeShift)
                 {
-                    selectType = PinnacleServices.SelectionType.Delta;
+                    selectType = Braveren.TaltaNia.SelectionType.Delta;
                     selectStartIndex = newIndex;
                     selectEndIndex = newIndex;
                 }
                 else
                 {
-                    selectType = PinnacleServices.SelectionType.Select;
+                    selectType = Braveren.TaltaNia.SelectionType.Select;
                     selectStartIndex = newIndex;
                     selectEndIndex = newIndex;
                 }
@@ -2263,7 +2259,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecuteToggleFocusedClipSelection(object parameter)
         {
             // Toggles the selection of the focused item and keeps it focused.
-            DoEditAction(EditActions.StorylineSelectionSet, EditActionType.Edit, new EditActionStorylineSelectionSetParameter(_focusedIndex, _focusedIndex, FocusedIndex, PinnacleServices.SelectionType.Toggle));
+            DoEditAction(EditActions.StorylineSelectionSet, EditActionType.Edit, new EditActionStorylineSelectionSetParameter(_focusedIndex, _focusedIndex, FocusedIndex, Braveren.TaltaNia.SelectionType.Toggle));
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.ControllerImplementation;
 using System.Windows.Controls;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 

@@ -8,9 +8,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.MediaBrowserComponents.Util;
-using Braveren.RenroTia.UI;
-using MR_RenderUtil;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

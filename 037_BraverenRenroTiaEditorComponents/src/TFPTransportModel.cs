@@ -6,17 +6,12 @@ using Braveren.TaltaNia;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.AggregatorEventArgs;
-using Braveren.RenroTia.EditorComponents.Util.AggregatorEvents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
 using Braveren.AppFramework.WPF.EventAggregator;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
-    interface ITrimEditorTransportModel
-    {
-    }
-
     /// <summary>
     /// Transport model shared by the two trim-editor previews, so one play/stop and display-mode
     /// control drives both players at once.

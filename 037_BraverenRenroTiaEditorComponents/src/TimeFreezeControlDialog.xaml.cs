@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.AppSupport;
 using Braveren.TaltaNia;
 using System.ComponentModel;
 using System.Resources;

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.External.Common;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.Util;
@@ -216,12 +215,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 //  Check if we actually have to close anything.
 
                 //  We may have an invalid or not open view and source, so we explicitly check for that case.
-                if (_titleDoc != null || _viewID != PinnacleServices.ID.InvalidId || _sourceID != PinnacleServices.ID.InvalidId
+                if (_titleDoc != null || _viewID != Braveren.TaltaNia.ID.InvalidId || _sourceID != Braveren.TaltaNia.ID.InvalidId
                     || _titlePlayerModel.Document != null || TimelineEditType == TimelinePreviewType.TitleEditor)
                 {
                     _titleDoc = null;
-                    _viewID = PinnacleServices.ID.InvalidId; ;
-                    _sourceID = PinnacleServices.ID.InvalidId; ;
+                    _viewID = Braveren.TaltaNia.ID.InvalidId; ;
+                    _sourceID = Braveren.TaltaNia.ID.InvalidId; ;
 
                     _titlePlayerModel.Document = null;
 

@@ -12,7 +12,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
     using Braveren.RenroTia.ElromexTools;
     using System.Windows.Data;
-    using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Undock;
     using Braveren.TaltaNia;
     using System.Diagnostics.CodeAnalysis;
     using Braveren.RenroTia.EditorComponents.ClipEditorComponents.Helper;

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media.Animation;
 using Braveren.AppFramework.WPF;
-using Braveren.EditCore;
 using System.Windows.Threading;
-using Braveren.ElrenoServicesTypes;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -14,6 +14,7 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -13,6 +13,7 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.Api;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

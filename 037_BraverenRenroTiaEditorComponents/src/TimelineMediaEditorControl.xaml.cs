@@ -14,8 +14,6 @@ using System.Windows.Input;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Util;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.MediaManager;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
 using Braveren.RenroTia.EditorComponents.Util;

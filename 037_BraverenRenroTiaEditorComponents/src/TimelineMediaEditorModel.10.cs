@@ -1,38 +1,18 @@
 using Braveren.TaltaNia;
 using System;
-using Braveren.AppFramework.PublicAPI;
-using Braveren.TaltaNia.PublicAPI;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.PublicAPI;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows;
 using System.Windows.Resources;
-using Braveren.RenroTia.CylavikTools;
 using Braveren.AppFramework.WPF;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Braveren.RenroTia.ElromexTools.Filter;
-using Braveren.RenroTia.Api.CommandAPI;
-using Braveren.RenroTia.EditCommands.CommandAPI;
-using Braveren.RenroTia.EditCommands;
 using Braveren.AppFramework;
-using Braveren.TaltaNia.PublicAPI.Classes;
-using Braveren.TaltaNia.PublicAPI.Enums;
-using Braveren.RenroTia.MediaBrowserComponents.MediaData;
-using BraverenHttpClient;
-using Braveren.AppFramework.Messaging;
-using Braveren.AppFramework.Messaging.MSGEvent;
-using Braveren.RenroTia.Api.Messages;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditCommands.Enable3DParallelApi;
-using S_RTFx2Wrapper;
-using Braveren.TaltaNia.PublicAPI.Structs;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents.WaveformGenerate;
-using Braveren.RenroTia.CylavikTools.DataMuse;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

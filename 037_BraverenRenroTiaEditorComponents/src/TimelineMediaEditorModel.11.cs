@@ -1,13 +1,9 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.AssetDatabaseApplication;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.KeyframeEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Collections;
-using Braveren.TaltaNia.MediaFoundation;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

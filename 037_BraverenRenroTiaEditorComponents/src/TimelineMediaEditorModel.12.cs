@@ -5,17 +5,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Tools;
-using Braveren.AppFramework.VideoTools;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.C_UEIPCS_SCRIPT_INTERFACE;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Edit;
-using Braveren.TaltaNia.Commands.Effect;
 using Braveren.TaltaNia.Commands.Sequence;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

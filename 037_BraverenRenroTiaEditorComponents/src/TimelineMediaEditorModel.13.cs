@@ -7,12 +7,8 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.TraceSupport;
-using Braveren.RenroTia.VideoEngine;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Document;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Locking;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -1,23 +1,9 @@
-using Braveren.AdhereTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Asset;
-using Braveren.RenroTia.AssetWatcher;
-using Braveren.RenroTia.EditCommands;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.UserGuidePortal;
-using Braveren.RenroTia.LocalizationTools;
-using Braveren.RenroTia.Media;
-using Braveren.RenroTia.MediaBrowserComponents;
-using Braveren.RenroTia.MediaManagerTypes;
-using Braveren.RenroTia.VideoEngine;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Types;
-using Braveren.TaltaNia.UnifiedEffects;
-using Braveren.TaltaNia.Visitors;
-using Braveren.RenroTia.S_RTFx2Wrapper;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -28,6 +14,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.TextFormatting;
+using ICommand = System.Windows.Input.ICommand;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -5,8 +5,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Clip;
-using Braveren.TaltaNia.TipsOptions;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Xml;

@@ -16,18 +16,11 @@ using PE = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using PD = Braveren.RenroTia.EditorComponents.ClipEditorComponents.EnhanceEffects;
 using PA = Braveren.RenroTia.Api;
 using SKU_Type = Braveren.RenroTia.ElromexTools.PixieSKUCode;
-using MEDIA_TYPE = Braveren.RenroTia.ElromexTools.PixieMediaType;
-using PROJECT_SETTING = Braveren.RenroTia.Api.ProjectSetting_StringProperties;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.XML;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.StudioMessages;
-using Braveren.RenroTia.IntPiUI_V2;
 
 #region Copied from thumbnail holder
 
-using Braveren.RenroTia.Api.Media.Wrappers;
-using Braveren.RenroTia.Api.Media.ThumbnailUsers;
 using PixieHelper = Braveren.RenroTia.ElromexTools.PixieHelper;
 using PixieFeatureenum = Braveren.RenroTia.ElromexTools.PixieFeatureenum;
 #endregion

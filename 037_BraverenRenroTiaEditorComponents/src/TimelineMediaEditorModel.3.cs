@@ -10,12 +10,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
     using System.Xml.Serialization;
     using System.IO;
     using System.Reflection;
-    using IVE = Braveren.TaltaNia.VideoEngine;
     using Braveren.TaltaNia;
     using Braveren.TaltaNia.AssetDb;
     using Braveren.AppFramework;
     using Braveren.AppFramework.WPF;
-    using Braveren.EditCommands;
     using Braveren.RenroTia.Api;
     using Braveren.RenroTia.ElromexTools;
     using Braveren.RenroTia.EditorComponents.ClipEditorComponents;

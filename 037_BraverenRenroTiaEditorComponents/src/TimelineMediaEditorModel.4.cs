@@ -12,18 +12,14 @@ using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 
-using Braveren.LDiv.RenroTia.IAssetDbService;
-using Braveren.LDiv.LEAF.IEditCommands;
-using Braveren.LDiv.UISkin.IAssetWatcherService;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.MediaBrowserComponents;
 using Braveren.RenroTia.EditorComponents.Util;
+using ICommand = System.Windows.Input.ICommand;
 
-using Braveren.AppFramework.LocalizationServices.API;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -13,7 +13,6 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.AssetInfoModel;
 using Braveren.RenroTia.EditorComponents.Util;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -7,23 +7,10 @@ using System.Windows.Threading;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.BraverenMediaTool;
-using Braveren.RenroTia.ClipEditorComponents.Effects;
-using Braveren.RenroTia.EditCommands;
-using Braveren.RenroTia.EditorComponentsUtil;
-using Braveren.RenroTia.Framework.Services;
-using Braveren.RenroTia.IMediaEngineService;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Localization;
-using Braveren.RenroTia.MediaBrowserComponents.Models;
-using Braveren.RenroTia.MediaManagementTypes;
-using Braveren.RenroTia.TimeBasedEffects;
-using Braveren.RenroTia.VideoEngine;
-using Braveren.RenroTia.VideoEngineOperators;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.RenroTia.MovieEditorComponents;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -8,26 +8,13 @@ using System.Text;
 using System.Timers;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.ConnectionPoints;
-using Braveren.AppFramework.IPCS;
-using Braveren.AppFramework.IPCS.Client;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents.EnhanceEffects;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.MediaDeviceControl;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.PanAndZoom;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.PanZoomControl;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.ConnectionPoints;
-using Braveren.RenroTia.ElromexTools.EffectControls;
-using Braveren.RenroTia.ElromexTools.GeometryControls;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Impl;
-using Braveren.TaltaNia.SettingDevice;
-using Braveren.VideoEngine.Types;
-using Braveren.VideoEngine.Utilities;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

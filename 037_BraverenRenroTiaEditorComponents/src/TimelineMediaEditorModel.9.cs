@@ -1,14 +1,11 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.Preferences;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.X.LocalizationTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Plugin;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,6 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Braveren.ElrenoServices.Api;
 using Braveren.AppFramework.WPF;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Undo;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
 using System.ComponentModel;

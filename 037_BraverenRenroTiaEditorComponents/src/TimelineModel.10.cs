@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.Factories;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.Project;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.ElromexTools;
 

@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // are skipped here instead of being passed to GetTrack or ClipSelectCommand.
                 if (clipInfo.trackIndex < Sequence.GetTrackCount())
                 {
-                    PinnacleServices.ITrack hTrack = Sequence.GetTrack(clipInfo.trackIndex);
+                    Braveren.TaltaNia.ITrack hTrack = Sequence.GetTrack(clipInfo.trackIndex);
                     // clipTime is computed before the null check on hTrack and never used. The
                     // call inside the if recomputes the same value.
                     double clipTime = GetClickClipTime(hTrack, clipInfo.clipIndex);
@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ClipInfo clipInfo = _selectAllClip[index];
                 if (clipInfo.trackIndex < Sequence.GetTrackCount())
                 {
-                    PinnacleServices.ITrack hTrack = Sequence.GetTrack(clipInfo.trackIndex);
+                    Braveren.TaltaNia.ITrack hTrack = Sequence.GetTrack(clipInfo.trackIndex);
                     if (hTrack != null &&
                         clipInfo.clipIndex < hTrack.GetTrackLength() &&
                         Sequence.GetTrackSubLevel(clipInfo.trackIndex) > 0)
@@ -81,7 +81,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // expected to agree. A null track is skipped.
             for (uint n = 0; n < this.TrackStructure.Count; n++)
             {
-                PinnacleServices.ITrack hTrack = Sequence.GetTrack(n);
+                Braveren.TaltaNia.ITrack hTrack = Sequence.GetTrack(n);
                 if (hTrack != null)
                 {
                     uint trackLength = hTrack.GetTrackLength();
@@ -121,7 +121,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // true, even if the clip was not in the selection.
             if (clip.trackIndex >= Sequence.GetTrackCount())
                 return false;
-            PinnacleServices.ITrack hTrack = Sequence.GetTrack(clip.trackIndex);
+            Braveren.TaltaNia.ITrack hTrack = Sequence.GetTrack(clip.trackIndex);
             if (hTrack == null)
                 return false;
             uint GroupID = hTrack.GetGroup(clip.clipIndex);
@@ -167,7 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (paramSelect.StartTrack >= Sequence.GetTrackCount())
                 return error;
 
-            PinnacleServices.ITrack hTrack = Sequence.GetTrack(paramSelect.StartTrack);
+            Braveren.TaltaNia.ITrack hTrack = Sequence.GetTrack(paramSelect.StartTrack);
             if (hTrack == null)
                 return error;
 
@@ -175,7 +175,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The probe range is one frame long, from StartTime to StartTime + FrameLength. The
             // out arguments are passed as (end, start), so nClipIndexEnd ends up holding the clip
             // under the cursor. When both indices come back equal, no clip covers that frame.
-            hTrack.GetRange(new PinnacleServices.MTime(paramSelect.StartTime), new PinnacleServices.MTime(paramSelect.StartTime) + VideoFormat.FrameLength,
+            hTrack.GetRange(new Braveren.TaltaNia.MTime(paramSelect.StartTime), new Braveren.TaltaNia.MTime(paramSelect.StartTime) + VideoFormat.FrameLength,
                                                                         out nClipIndexEnd, out nClipIndex);
             // Equal indices mean the probe range covers no clip, so there is nothing to select.
             if (nClipIndex == nClipIndexEnd)        //未找到
@@ -184,14 +184,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint group = hTrack.GetGroup(nClipIndexEnd);    //要求选中的clip是否属于任意板块
             // A click on a clip that belongs to a known group, outside ADD mode, only moves the
             // cursor to that clip. The group's selection is left as it is.
-            if (group != 0 && _arrayGroup.Contains(group) && paramSelect.SelectionType != PinnacleServices.SelectionType.ADD)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
+            if (group != 0 && _arrayGroup.Contains(group) && paramSelect.SelectionType != Braveren.TaltaNia.SelectionType.ADD)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
             {
                 ClickClipCursor(paramSelect);
 
                 return error;
             }
             
-            if (paramSelect.SelectionType == PinnacleServices.SelectionType.REPLACE)        //Replace 替换已经存在的Selections
+            if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.REPLACE)        //Replace 替换已经存在的Selections
             {
                 ClipInfo clip = new ClipInfo();
                 clip.trackIndex = paramSelect.StartTrack;
@@ -200,7 +200,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The overlap search is not rebuilt.
                 if (_selectAllClip.Contains(clip))
                 {
-                    error.CanDo = SelectSingle(clip.trackIndex, new PinnacleServices.MTime(GetClickClipTime(hTrack, clip.clipIndex)), paramSelect.SelectionType, null);
+                    error.CanDo = SelectSingle(clip.trackIndex, new Braveren.TaltaNia.MTime(GetClickClipTime(hTrack, clip.clipIndex)), paramSelect.SelectionType, null);
                     OnPropertyChanged("CheckPanoramaView"); //检查是否修改过或需要走预览线
                 }
                 else
@@ -226,14 +226,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         ClipInfo o = _selectAllClip[0];
                         hTrack = Sequence.GetTrack(o.trackIndex);
-                        error.CanDo = SelectSingle(o.trackIndex, new PinnacleServices.MTime(GetClickClipTime(hTrack, o.clipIndex)), paramSelect.SelectionType, paramSelect.UserData);
+                        error.CanDo = SelectSingle(o.trackIndex, new Braveren.TaltaNia.MTime(GetClickClipTime(hTrack, o.clipIndex)), paramSelect.SelectionType, paramSelect.UserData);
                         OnPropertyChanged("UpdatePanoramaView");    //检查是否修改过或需要走预览线
                     }
                     else
                         error.CanDo = AllClipsSelectCommand();
                 }
             }
-            else if (paramSelect.SelectionType == PinnacleServices.SelectionType.ADD)//第一次一组CLIP添加
+            else if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.ADD)//第一次一组CLIP添加
             {
                 ClipInfo clip = new ClipInfo();
                 clip.trackIndex = paramSelect.StartTrack;
@@ -250,7 +250,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         ClipInfo o = _selectAllClip[0];
                         hTrack = Sequence.GetTrack(o.trackIndex);
-                        error.CanDo = SelectSingle(o.trackIndex, new PinnacleServices.MTime(GetClickClipTime(hTrack, o.clipIndex)), paramSelect.SelectionType, null);
+                        error.CanDo = SelectSingle(o.trackIndex, new Braveren.TaltaNia.MTime(GetClickClipTime(hTrack, o.clipIndex)), paramSelect.SelectionType, null);
                     }
                     else
                     {
@@ -306,7 +306,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return result;
             }
-            PinnacleServices.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.GetData(iDO, DragDropFormats.Braveren_PinnacleServices_IClipboardObject) as PinnacleServices.IClipboardObject;
+            Braveren.TaltaNia.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.GetData(iDO, DragDropFormats.Braveren_PinnacleServices_IClipboardObject) as Braveren.TaltaNia.IClipboardObject;
             if (clipboard == null)
             {
                 return result;
@@ -330,7 +330,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     pasteToSequence.TrackIndex = editActionParameterClipMask.TrackIndex;
                 }
-                pasteToSequence.Position = (PinnacleServices.MTime)this.ScrubberTime;
+                pasteToSequence.Position = (Braveren.TaltaNia.MTime)this.ScrubberTime;
                 pasteToSequence.Clipboard = clipboard;
                 if (editActionParameterClipMask != null)
                 {
@@ -360,7 +360,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return result;
             }
-            PinnacleServices.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.GetData(iDO, DragDropFormats.Braveren_PinnacleServices_IClipboardObject) as PinnacleServices.IClipboardObject;
+            Braveren.TaltaNia.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.GetData(iDO, DragDropFormats.Braveren_PinnacleServices_IClipboardObject) as Braveren.TaltaNia.IClipboardObject;
             if (clipboard == null)
             {
                 return result;
@@ -384,7 +384,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     pasteToSequence.TrackIndex = editActionParameterTrackIndex.TrackIndex;
                 }
-                pasteToSequence.Position = (PinnacleServices.MTime)this.ScrubberTime;
+                pasteToSequence.Position = (Braveren.TaltaNia.MTime)this.ScrubberTime;
                 pasteToSequence.Clipboard = clipboard;
                 result.CanDo = base.ExecuteCommand(pasteToSequence, (actionType == EditActionType.ExecuteCommand), testOnly);
             }
@@ -410,9 +410,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return result;
             }
-            PinnacleServices.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.
+            Braveren.TaltaNia.IClipboardObject clipboard = AppFramework.WPF.DataObjectHelper.
                 GetData(dataObject, DragDropFormats.Braveren_PinnacleServices_IClipboardObject) 
-                as PinnacleServices.IClipboardObject;
+                as Braveren.TaltaNia.IClipboardObject;
             if (clipboard == null)
             {
                 return result;
@@ -446,9 +446,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             if (dataObject.GetDataPresent(DragDropFormats.Braveren_PinnacleServices_IClipboardObject))
             {
-                PinnacleServices.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
+                Braveren.TaltaNia.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
                     GetData(dataObject, DragDropFormats.Braveren_PinnacleServices_IClipboardObject)
-                    as PinnacleServices.IClipboardObject;
+                    as Braveren.TaltaNia.IClipboardObject;
                 if (paramClipboard != null)
                 {
                     // Application clipboard objects paste at the scrubber through PasteToMovie.
@@ -473,9 +473,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             if (dataObject.GetDataPresent(DragDropFormats.Braveren_PinnacleServices_IClipboardObject))
             {
-                PinnacleServices.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
+                Braveren.TaltaNia.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
                     GetData(dataObject, DragDropFormats.Braveren_PinnacleServices_IClipboardObject)
-                    as PinnacleServices.IClipboardObject;
+                    as Braveren.TaltaNia.IClipboardObject;
                 if (paramClipboard!=null)
                 {
                     // The CommandExecuted check comes after the clipboard checks. With no usable
@@ -500,7 +500,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             command.TrackIndex = parameterTrackIndex.TrackIndex;
                         }
-                        command.Position = (PinnacleServices.MTime)this.ScrubberTime;
+                        command.Position = (Braveren.TaltaNia.MTime)this.ScrubberTime;
                         command.Clipboard = paramClipboard;
                         result.CanDo = base.ExecuteCommand(command, (actionType == EditActionType.ExecuteCommand), testOnly);
                     }
@@ -534,7 +534,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IEditActionResult result = EditActionResultBase.ErrorResult;
             // false requests a full clip copy. DoEditAction_AttributesCopy passes true for an
             // attributes-only clipboard.
-            PinnacleServices.IClipboardObject clipboard = Sequence.GetClipboard(false);
+            Braveren.TaltaNia.IClipboardObject clipboard = Sequence.GetClipboard(false);
 
             result.CanDo = clipboard != null;
             // A test run reports whether there is anything to copy and leaves the system clipboard
@@ -561,7 +561,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return EditActionResultBase.SuccessResult;
             }
             IEditActionResult result = EditActionResultBase.ErrorResult;
-            PinnacleServices.IClipboardObject clipboard = Sequence.GetClipboard(true);
+            Braveren.TaltaNia.IClipboardObject clipboard = Sequence.GetClipboard(true);
 
             result.CanDo = clipboard != null;
             if (testOnly)
@@ -590,7 +590,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // EditActionParameterClipSetFormatter.
             EditActionParameterClipSetFormatter parameterClipFormatter = parameter as EditActionParameterClipSetFormatter;
 
-            PinnacleServices.ISetFormatterModesCommand command = CreateCommand<PinnacleServices.ISetFormatterModesCommand>();
+            Braveren.TaltaNia.ISetFormatterModesCommand command = CreateCommand<Braveren.TaltaNia.ISetFormatterModesCommand>();
             command.SetSequence(this.GetSequence());
             command.SetEditMode(this.EditMode);
             command.AlphaMode = parameterClipFormatter.AlphaModes;
@@ -652,8 +652,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint newTrackNumber = 0;
             for (int i = 0; i < Sequence.GetTrackCount(); i++)
             {
-                PinnacleServices.ITrack itrack = Sequence.GetTrack((uint)i);
-                if (itrack.GetTrackType() == PinnacleServices.TrackType.Normal)
+                Braveren.TaltaNia.ITrack itrack = Sequence.GetTrack((uint)i);
+                if (itrack.GetTrackType() == Braveren.TaltaNia.TrackType.Normal)
                 {
                     newTrackNumber++;
                 }
@@ -679,8 +679,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // insert at 2, the count is 2 + 1 = 3.
                 for (int i = (int)insertTrackIndex; i < nTrackCnt; i++)
                 {
-                    PinnacleServices.ITrack track = Sequence.GetTrack((uint)i);
-                    if (track.GetTrackType() != PinnacleServices.TrackType.Mask)
+                    Braveren.TaltaNia.ITrack track = Sequence.GetTrack((uint)i);
+                    if (track.GetTrackType() != Braveren.TaltaNia.TrackType.Mask)
                     {
                         break;
                     }
@@ -689,8 +689,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 for (int i = (int)insertTrackIndex - 1; i >= 0; i--)
                 {
-                    PinnacleServices.ITrack track = Sequence.GetTrack((uint)i);
-                    if (track.GetTrackType() != PinnacleServices.TrackType.Mask)
+                    Braveren.TaltaNia.ITrack track = Sequence.GetTrack((uint)i);
+                    if (track.GetTrackType() != Braveren.TaltaNia.TrackType.Mask)
                     {
                         break;
                     }
@@ -777,9 +777,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return result;
             }
-            PinnacleServices.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
+            Braveren.TaltaNia.IClipboardObject paramClipboard = AppFramework.WPF.DataObjectHelper.
                     GetData(dataObject, DragDropFormats.Braveren_PinnacleServices_IClipboardObject)
-                    as PinnacleServices.IClipboardObject;
+                    as Braveren.TaltaNia.IClipboardObject;
             if (paramClipboard == null)
             {
                 return result;

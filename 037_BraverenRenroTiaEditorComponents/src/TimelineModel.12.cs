@@ -1,14 +1,7 @@
-using Braveren.Bitstream.IGLibrary;
-using Braveren.Controls.Interop;
-using Braveren.ElromexEditorComponents.Utils;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Interfaces;
-using Braveren.TaltaNia.Migrations.FX;
-using Braveren.TaltaNia.Migrations.FX.Motion;
-using Braveren.WPFControls;
 using System;
 using System.Collections.Generic;
 using static Braveren.TaltaNia.AssetDb.DbRecord;

@@ -1,22 +1,14 @@
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents.Helper;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Helper;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Sequencer;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Sequencer.MessageAdapter;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Sequencer.Service;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.ApplicationFramework;
 using Braveren.RenroTia.Api;
-using Braveren.NexTimeline.PlayerComponents.Sequencer.Service;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Sequencer.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using MovieEditorComponents.Properties;
 
 using ClipType = Braveren.PinnacleServicesTypes.ClipType;
 

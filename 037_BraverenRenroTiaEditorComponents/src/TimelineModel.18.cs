@@ -1030,7 +1030,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 WaveFormat waveformat = default(WaveFormat);
                 // The whole pass stops, and no command is issued, if any master clip fails to
                 // return samples.
-                if (avidwaveform.GetAudioDuckingSamples(ref waveformat, 0, 0))
+                if (avidwaveform.GetAudioDuckingSamples(out waveformat, 0, 0))
                 {
                     int samplesLen = 0;
 

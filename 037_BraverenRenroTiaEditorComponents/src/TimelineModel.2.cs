@@ -13,16 +13,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Timers;
     using System.Windows;
     using System.Windows.Forms;
-    using Api;
-    using AppFramework;
-    using AppFramework.WPF;
-    using ClipEditorComponents;
-    using PinnacleServices;
-    using PinnacleServices.AssetDb;
-    using PinnacleServices.AssetWatcherService;
-    using PinnacleServices.Commands.Sequence;
-    using ElromexTools;
     using System.Linq;
+    using Braveren.TaltaNia;
 
     #endregion Using directives
 

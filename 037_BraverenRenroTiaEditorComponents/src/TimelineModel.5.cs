@@ -6,8 +6,8 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.TfpEd;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -12,12 +12,8 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.ClipEditor;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.GeometricItems;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Localization;
-using Braveren.RenroTia.PowerEffect;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor;
 using System.Runtime.InteropServices;
 

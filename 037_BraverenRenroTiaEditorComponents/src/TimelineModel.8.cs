@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using WPFToolkit.AvalonDock;
 using System.Linq;
 using Braveren.AppFramework;
-using Braveren.AppFramework.ComponentModel;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.AppFramework.Components;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.Commands.Catalog;
-using Braveren.TaltaNia.Commands.Settings;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Fx;
-using Braveren.TaltaNia.ObjectModel;
-using Braveren.TaltaNia.Render;
-using Braveren.TaltaNia.Settings;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.TaltaNia.Commands.Dvemb;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Braveren.ElrenoServices.Api;
-using Braveren.ElrenoServices.Model;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

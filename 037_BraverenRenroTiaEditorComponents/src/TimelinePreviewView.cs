@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Braveren.AppFramework.WPF;
-using Braveren.Interfaces.Foundation;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 

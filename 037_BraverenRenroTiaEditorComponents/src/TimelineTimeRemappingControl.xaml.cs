@@ -1,8 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.Properties;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.EditPlayback;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 
@@ -8,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

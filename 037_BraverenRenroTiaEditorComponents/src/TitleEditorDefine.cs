@@ -1,4 +1,3 @@
-using Braveren.AppFramework.Collections;
 using Braveren.AppFramework.WPF;
 using System;
 using System.Linq;

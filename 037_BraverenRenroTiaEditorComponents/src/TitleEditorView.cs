@@ -1,4 +1,3 @@
-using Braveren.AppFramework.Collections;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;

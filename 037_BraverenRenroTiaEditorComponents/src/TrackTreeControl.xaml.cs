@@ -3,14 +3,8 @@ using Braveren.TaltaNia;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using Braveren.AppFramework.WPF.Ripple;
-using Braveren.AppFramework.WPF.Support;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.EditCommands;
-using Braveren.RenroTia.Api.Models;
-using Braveren.RenroTia.Api.PinnacleServices;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Controls;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 

@@ -6,14 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.AdapterLayer;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.Models;
-using Braveren.RenroTia.Api.PinnacleServices;
-using Braveren.RenroTia.EditorComponentsUtil.ViewModels;
 using Braveren.TaltaNia;
-using Braveren.RenroTia.EditorCommands.Util;
-using Braveren.RenroTia.GlobalLayout.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using System.Windows.Media;
 using System.Windows.Markup;

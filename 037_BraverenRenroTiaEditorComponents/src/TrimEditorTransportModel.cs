@@ -3,10 +3,8 @@ using Braveren.AppFramework.WPF.EventAggregator;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.AggregatorEventArgs;
-using Braveren.RenroTia.EditorComponents.Util.AggregatorEvents;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Timecode;
 using System;
 using System.Windows;
 

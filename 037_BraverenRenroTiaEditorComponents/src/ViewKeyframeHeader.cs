@@ -4,7 +4,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows;
     using System.Windows.Media;
     using Braveren.AppFramework;
-    using Braveren.RenroTia.DecoratedComponents;
     using Braveren.TaltaNia;
     using System.Runtime.Remoting;
     using Braveren.AppFramework.WPF;

@@ -14,7 +14,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.CommonPublicInterface;
 using System.Runtime.InteropServices;
 
 #endregion

@@ -1,5 +1,4 @@
 using System.Windows;
-using Braveren.RenroTia.ToolsCore;
 using System.ComponentModel;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

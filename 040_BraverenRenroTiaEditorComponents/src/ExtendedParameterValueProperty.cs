@@ -11,6 +11,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
     using Braveren.RenroTia.Api;
     using Braveren.RenroTia.ElromexTools;
     using Braveren.TaltaNia;
+    using ICommand = System.Windows.Input.ICommand;
 
     /// <summary>
     /// Value property that also includes support for keyframing. Intended for use with WPF and VariantParameterValue values only.

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows;
 using System.Globalization;
 using Braveren.TaltaNia;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {
@@ -72,8 +73,6 @@ namespace Braveren.RenroTia.EditorComponents.Util
             throw new System.NotSupportedException();
         }
     }
-
-    public delegate void HierarchicalLayerShutdown();
 
     /// <summary>
     /// List-model node for one titler object. The ID keys every query and command sent through the

@@ -10,6 +10,7 @@ using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
+using ICommand = System.Windows.Input.ICommand;
 
 
 namespace Braveren.RenroTia.EditorComponents.Util

@@ -688,8 +688,6 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         private int _nextBaseCount = -1;
 
-        public delegate string ShapeDynamicNameHandler(CC.ValuePropertyBase BagItem);
-
         public OperatorPropertyBag.ShapeDynamicNameHandler GetShapeDynamicName;
 
         public event CC.ValuePropertyBase.ChangeEventHandler BagChanged;

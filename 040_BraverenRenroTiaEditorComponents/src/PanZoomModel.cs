@@ -6,6 +6,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System.Windows.Controls;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {    

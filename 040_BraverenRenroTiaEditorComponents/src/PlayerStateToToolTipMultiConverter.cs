@@ -38,7 +38,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 trimInfo = (bool)parameter;
 
             PlayerStates playerState = (PlayerStates)values[1];
-            if ((playerState & PlayerStates.PlayerStateRun) == 0)
+            if ((playerState & PlayerStates.Playing) == 0)
             {
                 if (trimInfo)
                 {

@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // Only the run flag is tested, and other bits never change the result. A null or
             // non-PlayerStates value makes this cast throw.
             PlayerStates playerState = (PlayerStates)value;
-            if ((playerState & PlayerStates.PlayerStateRun) == 0)  // Play
+            if ((playerState & PlayerStates.Playing) == 0)  // Play
                 return 0;
             else // pause
                 return 1;

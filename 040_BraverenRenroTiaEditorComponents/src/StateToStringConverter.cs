@@ -22,7 +22,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // Unlike StateToIntConverter, targetType is not checked here. A null or
             // non-PlayerStates value makes this cast throw.
             PlayerStates playerState = (PlayerStates)value;
-            if ((playerState & PlayerStates.PlayerStateRun) == 0)  // Play
+            if ((playerState & PlayerStates.Playing) == 0)  // Play
                 return StringTranslator.GetString("ToolTipPlay");
             else // pause
                 return StringTranslator.GetString("ToolTipPause");

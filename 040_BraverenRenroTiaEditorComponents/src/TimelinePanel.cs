@@ -8,11 +8,6 @@ using Braveren.AppFramework.WPF;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {
-	public delegate void PreChangedHandler(UIElement child);
-	public delegate void StartChangedHandler(UIElement child, double newStart, double delta, bool isPreview);
-	public delegate void DurationChangedHandler(UIElement child, double delta, double newDuration, bool isPreview);
-	public delegate void StartAndDurationChangedHandler(UIElement child, double delta_start, double new_start, double new_duration, bool isPreview);
-
 	public class TimelinePanel : Panel
 	{
 		public static readonly DependencyProperty DurationTypeProperty =

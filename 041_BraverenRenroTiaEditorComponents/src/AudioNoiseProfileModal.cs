@@ -13,8 +13,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     using Braveren.AppFramework;
 
     using Braveren.AppFramework.WPF;
+    using Braveren.TaltaNia;
 
-    using PinnacleServices;
 
 
 
@@ -113,7 +113,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 }
 
                 // The denoise effect is recognised solely by this operator id.
-                return (this.effectModel.TheEffectProperty.ID == (PinnacleServices.OperatorId)denoiseID);
+                return (this.effectModel.TheEffectProperty.ID == (Braveren.TaltaNia.OperatorId)denoiseID);
 
             }
 
@@ -968,7 +968,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             TypedParameterValue<byte[]> paraValue = new TypedParameterValue<byte[]>(ParameterType.Binary, data);
 
-            OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction();
+            OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             // Throws if the effect has no properties or no profile parameter. The caller only
             // reaches this path with the denoise effect loaded.
@@ -978,11 +978,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = param.ID;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
 
 
@@ -1004,7 +1004,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             TypedParameterValue<byte[]> paraValue = new TypedParameterValue<byte[]>(ParameterType.Binary, data);
 
-            OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction();
+            OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             IParameter param = this.effectModel.TheEffectProperty.GetParameter((int)NoiseRedctuionParameter.NoiseProfileCreateTime);
 
@@ -1012,11 +1012,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = param.ID;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
 
 
@@ -1036,17 +1036,17 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             TypedParameterValue<double> paraValue = new TypedParameterValue<double>(ParameterType.Double, NoiseStartTime);
 
-            OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction();
+            OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             // The id is taken directly from the enum index here, whereas the profile writers use
             // param.ID. Both assume the effect numbers its parameters in the enum's order.
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfileStartTime;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
 
 
@@ -1056,15 +1056,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             paraValue = new TypedParameterValue<double>(ParameterType.Double, NoiseEndTime);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfileEndTime;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
 
 
@@ -1135,15 +1135,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             TypedParameterValue<double> paraValue = new TypedParameterValue<double>(ParameterType.Double, smoothDoubleValue);
 
-            OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction();
+            OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.Smoothing;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1151,15 +1151,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             paraValue = new TypedParameterValue<double>(ParameterType.Double, setivityDoubleValue);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.Sensitivity;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1167,15 +1167,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             paraValue = new TypedParameterValue<double>(ParameterType.Double, reductionDoubleValue);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.Reduction;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1201,15 +1201,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             TypedParameterValue<byte[]> paraValue = new TypedParameterValue<byte[]>(ParameterType.Binary, data);
 
-            OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction();
+            OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfile;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1217,15 +1217,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             paraValue = new TypedParameterValue<byte[]>(ParameterType.Binary, data);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(paraValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfileCreateTime;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1234,15 +1234,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // A range of 0 to 0 matches the "nothing selected" state set by OnResetStartEndTime.
             TypedParameterValue<double> depthFloatValue = new TypedParameterValue<double>(ParameterType.Double, 0);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(depthFloatValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfileStartTime;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 
@@ -1250,15 +1250,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             depthFloatValue = new TypedParameterValue<double>(ParameterType.Double, 0);
 
-            action = new PinnacleServices.OperatorInterpolationAction();
+            action = new Braveren.TaltaNia.OperatorInterpolationAction();
 
             action.key = new Keyframe(new ParameterPoint(depthFloatValue, new MTime(0)), null,
 
-                             PinnacleServices.InterpolationTypes.Step, TimeInterpolation.Linear);
+                             Braveren.TaltaNia.InterpolationTypes.Step, TimeInterpolation.Linear);
 
             action.ParameterID = (int)NoiseRedctuionParameter.NoiseProfileEndTime;
 
-            action.type = PinnacleServices.OperatorInterpolationActionType.Set;
+            action.type = Braveren.TaltaNia.OperatorInterpolationActionType.Set;
 
             commands.Add(action);
 

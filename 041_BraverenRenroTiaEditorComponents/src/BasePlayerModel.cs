@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void LoadMediaInPlayerImpl()
         {
-            LoadMediaInPlayerImpl(PinnacleServices.MTime.Unassigned, false);
+            LoadMediaInPlayerImpl(Braveren.TaltaNia.MTime.Unassigned, false);
         }
 
         private void LoadMediaInPlayerImpl(MTime FirstSeekPosition)
@@ -532,7 +532,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         }
 
         private IBaseClip _currentClip;
-        public PinnacleServices.IBaseClip CurrentClip
+        public Braveren.TaltaNia.IBaseClip CurrentClip
         {
             get
             {

@@ -8,8 +8,6 @@ using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.AppFramework.WPF.EventAggregator;
 
-using Braveren.RenroTia.Modules.BraverenInlay;
-using Braveren.RenroTia.EditorComponents.Util.AggregatorEvents;
 using Braveren.RenroTia.EditorComponents.Util.AggregatorEventArgs;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;

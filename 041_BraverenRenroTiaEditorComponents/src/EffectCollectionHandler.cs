@@ -5,12 +5,9 @@ using System.Security;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.HighRes;
-using Braveren.TaltaNia.SequenceUtilities.HighRes;
 
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.BraverenTools;
 
 using Braveren.AppFramework;
 using Braveren.TaltaNia.AssetDb;

@@ -1,4 +1,3 @@
-using Braveren.RenroTia.EditorComponents.ClipEditor;
 using System.Windows;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
@@ -16,7 +15,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         #region ✫ IImageOperator Implementation (added to base) ✫
 
         // must override to provide destination for strings.txt text
-        public override string OperatorName { get { return UserGeoOperationsStrings["UserOperationsEnhanceName"]; } }
+        public override string OperatorName { get { return UserGeoOperationsStrings.Item("UserOperationsEnhanceName"); } }
 
         public override bool IsActive
         {

@@ -4,7 +4,6 @@ using System.Windows.Media.Imaging;
 using System.Xml;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.ClipEditor;
 
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
@@ -53,7 +52,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
         #region ✫ IImageOperator Implementation ✫
 
         public override Braveren.TaltaNia.OperatorId ID { get { return ImageOperator.CropID; } }
-        public override string OperatorName { get { return UserGeoOperationsStrings["UserOperationsCropName"]; } }
+        public override string OperatorName { get { return UserGeoOperationsStrings.Item("UserOperationsCropName"); } }
 
         public override bool IsActive
         {
@@ -308,15 +307,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
 
         public ImageCrop()
         {
-            _parameters = new ValuePropertyBag(UserGeoOperationsStrings["UserOperationsCropName"]);
+            _parameters = new ValuePropertyBag(UserGeoOperationsStrings.Item("UserOperationsCropName"));
             if (_parameters != null)
             {
                 _parameters.IsExpanded = true;
             
-                _CropAspectEnumParname = UserGeoOperationsStrings["UserOperationsCropAspect"];
+                _CropAspectEnumParname = UserGeoOperationsStrings.Item("UserOperationsCropAspect");
                 string sHelp = StringTranslator.GetString("Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageCrop.ToolTip");
                 ValuePropertyItemList AspectCombo = new ValuePropertyItemList(_CropAspectEnumParname, sHelp, true, true, false, null, null);
-                string CropAspectEnumList = UserGeoOperationsStrings["UserOperationsCropAspectEnum"];
+                string CropAspectEnumList = UserGeoOperationsStrings.Item("UserOperationsCropAspectEnum");
                 _CropAspectNames = CropAspectEnumList.Split(';');
                 foreach (string s in _CropAspectNames)
                 {

@@ -27,7 +27,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			get
 			{
-				return UserGeoOperationsStrings["UserOperationsFlipYName"];
+				return UserGeoOperationsStrings.Item("UserOperationsFlipYName");
 			}
 		}
 

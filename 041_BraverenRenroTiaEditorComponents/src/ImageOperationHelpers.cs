@@ -253,8 +253,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 					if (extractedFinishNonGeo.Count != 0)
 					{
 						ResDebug.wPrintf(RD.User, RD.PIMMessage, "ImageViewer.TransformPreview RTFx before geo\n");
-						Braveren.ElrenoServices.RTFx2Wrapper _RTFx2Runner;
-						_RTFx2Runner = new Braveren.ElrenoServices.RTFx2Wrapper();
+						Braveren.TaltaNia.RTFx2Wrapper _RTFx2Runner;
+						_RTFx2Runner = new Braveren.TaltaNia.RTFx2Wrapper();
 						_RTFx2Runner.InitJob();
 						// Every extracted operator is assumed to be an RTFxImageOperator. Any
 						// other kind gives a null dereference here.
@@ -284,8 +284,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 					if (originalFinishNonGeo.Count + currentNonGeo.Count > 0)
 					{
 						ResDebug.wPrintf(RD.User, RD.PIMMessage, "ImageViewer.TransformPreview RTFx after geo\n");
-						Braveren.ElrenoServices.RTFx2Wrapper _RTFx2Runner;
-						_RTFx2Runner = new Braveren.ElrenoServices.RTFx2Wrapper();
+						Braveren.TaltaNia.RTFx2Wrapper _RTFx2Runner;
+						_RTFx2Runner = new Braveren.TaltaNia.RTFx2Wrapper();
 						_RTFx2Runner.InitJob();
 						foreach (ImageOperator effect in originalFinishNonGeo)
 						{
@@ -361,8 +361,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				if (extractedCurrentNonGeo.Count > 0)
 				{
 					ResDebug.wPrintf(RD.User, RD.PIMMessage, "ImageViewer.TransformPreview RTFx CurrentOperation\n");
-					Braveren.ElrenoServices.RTFx2Wrapper _RTFx2Runner;
-					_RTFx2Runner = new Braveren.ElrenoServices.RTFx2Wrapper();
+					Braveren.TaltaNia.RTFx2Wrapper _RTFx2Runner;
+					_RTFx2Runner = new Braveren.TaltaNia.RTFx2Wrapper();
 					_RTFx2Runner.InitJob();
 					foreach (ImageOperator effect in extractedCurrentNonGeo)
 					{

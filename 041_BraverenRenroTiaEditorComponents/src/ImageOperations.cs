@@ -13,11 +13,7 @@ using System.Xml;
 using Braveren.RenroTia.Api;
 
 #if NO_RENROTIA
-using Braveren.RalveTia.BaseTools;
-using Braveren.RalveTia.Api;
-using Braveren.PinnacleServicesTypes;
 #else
-using Braveren.RalveTia.Api;
 #endif
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents

@@ -13,7 +13,6 @@ using System.Windows.Shapes;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.Common;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows.Threading;
 

@@ -19,6 +19,7 @@ using Braveren.AppFramework.WPF ;
 using Braveren.RenroTia.EditorComponents.Util;
 using System.Windows.Media.Effects;
 using Braveren.RenroTia.Api;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Xml;
 using Braveren.AppFramework;
-using Braveren.RenroTia.EditorComponents.ClipEditor;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {
@@ -33,7 +32,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             _parameters = new ValuePropertyBag();
             if ( _parameters != null )
             {
-                ValuePropertyLabel pLabel = new ValuePropertyLabel( "", UserGeoOperationsStrings["UserOperationsRedEyeInfo"] );
+                ValuePropertyLabel pLabel = new ValuePropertyLabel( "", UserGeoOperationsStrings.Item("UserOperationsRedEyeInfo") );
                 _parameters.AddProperty( pLabel );
             }
 			// Called after the constructor has filled _rects and indims, so the first parameter
@@ -46,7 +45,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         #region ✫ IImageOperator Implementation (added to base) ✫
 
         // must override to provide destination for strings.txt text
-        public override string OperatorName { get { return UserGeoOperationsStrings["UserOperationsRedEyeName"]; } }
+        public override string OperatorName { get { return UserGeoOperationsStrings.Item("UserOperationsRedEyeName"); } }
 
         public override bool IsActive
         {

@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			get
 			{
-				return UserGeoOperationsStrings["UserOperationsRotateName"];
+				return UserGeoOperationsStrings.Item("UserOperationsRotateName");
 			}
 		}
 

@@ -36,7 +36,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			get
 			{
-				return UserGeoOperationsStrings["UserOperationsStraightenName"];
+				return UserGeoOperationsStrings.Item("UserOperationsStraightenName");
 			}
 		}
 
@@ -213,11 +213,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		#region Creator
 		public ImageStraighten()
 		{
-			this._parameters = new ValuePropertyBag(UserGeoOperationsStrings["UserOperationsStraightenName"]);
+			this._parameters = new ValuePropertyBag(UserGeoOperationsStrings.Item("UserOperationsStraightenName"));
 			if(this._parameters != null)
 			{
 				this._parameters.IsExpanded = true;
-				this._angleParname = UserGeoOperationsStrings["UserOperationsStraightenAngle"];
+				this._angleParname = UserGeoOperationsStrings.Item("UserOperationsStraightenAngle");
 				ValuePropertyDouble angle = new ValuePropertyDouble(this._angleParname, "", -20.0, 20.0, 0.0, 0.01);
 				angle.HasUpDownButton = true;
 				Braveren.RenroTia.EditorComponents.Util.ExtendedParameterValueProperty extAngle = new Braveren.RenroTia.EditorComponents.Util.ExtendedParameterValueProperty(angle, Braveren.TaltaNia.ModuleDef.ImageCorrection.param.Parameters[0], false);

@@ -72,18 +72,18 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         }
 
-        public bool IsKeyAtPos(KeyframeListItem kfli, PinnacleServices.MTime pos)
+        public bool IsKeyAtPos(KeyframeListItem kfli, Braveren.TaltaNia.MTime pos)
         {
-            PinnacleServices.MTime diff = kfli.Key.key.Time - pos;
+            Braveren.TaltaNia.MTime diff = kfli.Key.key.Time - pos;
             // The match window is one-sided: it covers keys from pos up to, but not including, pos
             // + 0.001. For example, pos 5.0 matches a key at 5.0005 but not one at 4.9995.
-            return (diff >= (PinnacleServices.MTime)0.0  &&  diff < (PinnacleServices.MTime)_keytolerance);
+            return (diff >= (Braveren.TaltaNia.MTime)0.0  &&  diff < (Braveren.TaltaNia.MTime)_keytolerance);
 
         }
         /// <summary>
         /// Returns the first match in list order, or null.
         /// </summary>
-        public KeyframeListItem KeyAtPos(PinnacleServices.MTime pos)
+        public KeyframeListItem KeyAtPos(Braveren.TaltaNia.MTime pos)
             {
             for (int idx = 0; idx < Count; ++idx)
             {

@@ -22,9 +22,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// </summary>
         public KeyframeList Parent;
         #region Members
-        private PinnacleServices.Keyframe _Keyframe;
-        private PinnacleServices.Keyframe _AnchorKeyframe;
-        private PinnacleServices.ParameterPoint _Anchor;
+        private Braveren.TaltaNia.Keyframe _Keyframe;
+        private Braveren.TaltaNia.Keyframe _AnchorKeyframe;
+        private Braveren.TaltaNia.ParameterPoint _Anchor;
         private Boolean _IsSelected;
         private string _ToolTip;
         private bool _CreatedFromKey;
@@ -37,20 +37,20 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// <summary>
         /// Item backed by a real keyframe; Time comes from its key.
         /// </summary>
-        public KeyframeListItem(PinnacleServices.Keyframe keyframe)
+        public KeyframeListItem(Braveren.TaltaNia.Keyframe keyframe)
         {
             this._Keyframe = keyframe;
             this._CreatedFromKey = true;
 
         }
 
-        public KeyframeListItem(PinnacleServices.Keyframe keyframe, string tooltip) 
+        public KeyframeListItem(Braveren.TaltaNia.Keyframe keyframe, string tooltip) 
             : this(keyframe)
         {
             this._ToolTip = tooltip;
         }
 
-        public PinnacleServices.Keyframe Key
+        public Braveren.TaltaNia.Keyframe Key
         {
             get { return _Keyframe; }
         }
@@ -59,7 +59,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// Item backed by a parameter point. Key stays null, so such items must not go through
         /// KeyframeList.InsertAtPos or IsKeyAtPos.
         /// </summary>
-        public KeyframeListItem(PinnacleServices.Keyframe keyframe, PinnacleServices.ParameterPoint Anchor)
+        public KeyframeListItem(Braveren.TaltaNia.Keyframe keyframe, Braveren.TaltaNia.ParameterPoint Anchor)
         {
             this._AnchorKeyframe = keyframe;
             this._Anchor = Anchor;
@@ -68,7 +68,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         #endregion
 
         #region Properties
-        public PinnacleServices.MTime Time
+        public Braveren.TaltaNia.MTime Time
         {
             get
             {

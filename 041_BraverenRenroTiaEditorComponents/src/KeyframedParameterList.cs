@@ -11,8 +11,6 @@ using Braveren.RenroTia.EditorComponents.Util;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {
-    public enum KeyframedParametersListChangeRequestType {Selected, Focussed, Deleted, Moved, MoveStarted };
-
     /// <summary>
     /// Argument-class for extended Control EnhanceEditorView_Keyframe.
     /// Values for some functions are assigned and passed on. Needed for MoveKeyframe.
@@ -21,7 +19,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     {
         KeyframedParametersListChangeRequestType _type;
         Collection<KeyframeListItem> _items;
-        PinnacleServices.MTime _moveOfs;
+        Braveren.TaltaNia.MTime _moveOfs;
         bool _commit;
 
         /// <summary>
@@ -29,7 +27,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// Values for ChangeType, changed KeyFrames an offset value and commit flag are assigned and passed on. 
         /// Needed for MoveKeyframe.
         /// </summary>
-        public KeyframedParametersListChangeRequestArgs(KeyframedParametersListChangeRequestType type, Collection<KeyframeListItem> items, PinnacleServices.MTime moveOfs, bool commit)
+        public KeyframedParametersListChangeRequestArgs(KeyframedParametersListChangeRequestType type, Collection<KeyframeListItem> items, Braveren.TaltaNia.MTime moveOfs, bool commit)
         {
             this._type = type;
             this._items = items;
@@ -55,7 +53,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// <summary>
         /// Time offset carried for move requests. The constructor takes it for every request type.
         /// </summary>
-        public PinnacleServices.MTime MoveOffset
+        public Braveren.TaltaNia.MTime MoveOffset
         {
             get
             { return _moveOfs; }

@@ -9,6 +9,7 @@ using Braveren.RenroTia.Api;
 
 using System.ComponentModel;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

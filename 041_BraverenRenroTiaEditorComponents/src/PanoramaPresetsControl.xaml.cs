@@ -112,7 +112,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             foreach (XmlElement ele in preset.ChildNodes)
             {
-                int paraID = int.Parse(ele.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Parameter_ID));
+                int paraID = int.Parse(ele.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Parameter_ID));
                 if (paraID == id)
                     return ele;
             }
@@ -137,7 +137,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         bool IsPreset(string presetName)
         {
-            PinnacleServices.IOperatorManager om = PublicInterface.Get<PinnacleServices.IOperatorManager>();
+            Braveren.TaltaNia.IOperatorManager om = PublicInterface.Get<Braveren.TaltaNia.IOperatorManager>();
             EffectModel effect = this.DataContext as EffectModel;
             if (effect == null || om == null)
                 return false;
@@ -146,7 +146,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             if (mmodel == null)
                 return false;
 
-            PinnacleServices.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
+            Braveren.TaltaNia.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
             if (property == null)
                 return false;
 
@@ -155,7 +155,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             XmlElement preset = GetPresetFromFile(FindPresetFileNameByPresetName(presetName));
             if (preset == null)
                 return false;
-            IList<PinnacleServices.IParameter> parameters = effect.TheEffectProperty.Parameters;
+            IList<Braveren.TaltaNia.IParameter> parameters = effect.TheEffectProperty.Parameters;
             foreach (var par in parameters)
             {
                 // skip in/out
@@ -165,36 +165,36 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 XmlElement pele = FindParameterInPreset(preset, par.ID);
                 if (pele != null)
                 {
-                    List<PinnacleServices.Keyframe> kfs = new List<PinnacleServices.Keyframe>();
+                    List<Braveren.TaltaNia.Keyframe> kfs = new List<Braveren.TaltaNia.Keyframe>();
                     foreach (XmlElement ele in pele.ChildNodes)
                     {
-                        double value = Convert.ToDouble(ele.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Value), System.Globalization.CultureInfo.InvariantCulture);
+                        double value = Convert.ToDouble(ele.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Value), System.Globalization.CultureInfo.InvariantCulture);
                         // Positions in the file are fractions of the effect duration. For example,
                         // 0.5 on an effect with duration 10 gives time 5, which is then aligned to
                         // the frame length. This must stay the same as in button_Click, or a
                         // preset that was just applied will not match.
-                        double pos = Convert.ToDouble(ele.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Position), System.Globalization.CultureInfo.InvariantCulture) * effect.TheEffectProperty.Duration;
-                        string type = ele.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation);
+                        double pos = Convert.ToDouble(ele.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Position), System.Globalization.CultureInfo.InvariantCulture) * effect.TheEffectProperty.Duration;
+                        string type = ele.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation);
 
-                        PinnacleServices.InterpolationTypes intType = PinnacleServices.InterpolationTypes.Default;
+                        Braveren.TaltaNia.InterpolationTypes intType = Braveren.TaltaNia.InterpolationTypes.Default;
                         // Preset "Linear" corresponds to Kink and "Bezier" to Smooth. Any other
                         // string stays Default. Only time and value are compared below, never the
                         // interpolation.
                         switch (type)
                         {
                             case "Hold":
-                                intType = PinnacleServices.InterpolationTypes.Hold;
+                                intType = Braveren.TaltaNia.InterpolationTypes.Hold;
                                 break;
                             case "Linear":
-                                intType = PinnacleServices.InterpolationTypes.Kink;
+                                intType = Braveren.TaltaNia.InterpolationTypes.Kink;
                                 break;
                             case "Bezier":
-                                intType = PinnacleServices.InterpolationTypes.Smooth;
+                                intType = Braveren.TaltaNia.InterpolationTypes.Smooth;
                                 break;
                         }
 
                         
-                        kfs.Add(new PinnacleServices.Keyframe(new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<double>(PinnacleServices.ParameterType.Real, value), new PinnacleServices.MTime(pos).Align(mmodel.FrameLength)), null, intType));
+                        kfs.Add(new Braveren.TaltaNia.Keyframe(new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Real, value), new Braveren.TaltaNia.MTime(pos).Align(mmodel.FrameLength)), null, intType));
                     }
 
                     // For a parameter listed in the file, the effect must have keyframes enabled
@@ -216,7 +216,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     // A parameter missing from the file must still be at its operator default.
                     // First() throws when the operator has no parameter with that ID, so the null
                     // check that follows never takes effect.
-                    PinnacleServices.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
+                    Braveren.TaltaNia.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
                     if (operatorParam != null)
                     {
                         if (!CompareParameter(par, operatorParam))
@@ -230,16 +230,16 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         bool IsSamsungGear360Preset()
         {
-            PinnacleServices.IOperatorManager om = PublicInterface.Get<PinnacleServices.IOperatorManager>();
+            Braveren.TaltaNia.IOperatorManager om = PublicInterface.Get<Braveren.TaltaNia.IOperatorManager>();
             EffectModel effect = this.DataContext as EffectModel;
             if (effect == null || om == null)
                 return false;
 
-            PinnacleServices.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
+            Braveren.TaltaNia.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
             if (property == null)
                 return false;
 
-            IList<PinnacleServices.IParameter> parameters = effect.TheEffectProperty.Parameters;
+            IList<Braveren.TaltaNia.IParameter> parameters = effect.TheEffectProperty.Parameters;
             // The two lists are parallel: each ID's expected keyframe value sits at the same index
             // in values. The double-fisheye-to-standard operator uses IDs shifted by 3 for the
             // same six values. These IDs and values must stay identical to those in
@@ -272,14 +272,14 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     // Only the first keyframe is checked, and it must sit at time zero with an
                     // exact double value. Any later keyframes on these parameters are ignored.
                     if (!par.KeyframesEnabled || par.Keyframes == null || par.Keyframes.Count == 0
-                        || par.Keyframes[0].key.Time != PinnacleServices.MTime.Zero
-                        || !(par.Keyframes[0].key.Value is PinnacleServices.TypedParameterValue<double>)
-                        || (par.Keyframes[0].key.Value as PinnacleServices.TypedParameterValue<double>).Value != values[ranges.IndexOf(par.ID)])
+                        || par.Keyframes[0].key.Time != Braveren.TaltaNia.MTime.Zero
+                        || !(par.Keyframes[0].key.Value is Braveren.TaltaNia.TypedParameterValue<double>)
+                        || (par.Keyframes[0].key.Value as Braveren.TaltaNia.TypedParameterValue<double>).Value != values[ranges.IndexOf(par.ID)])
                         return false;
                 }
                 else
                 {
-                    PinnacleServices.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
+                    Braveren.TaltaNia.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
                     if (operatorParam != null)
                     {
                         if (!CompareParameter(par, operatorParam))
@@ -293,23 +293,23 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         bool IsDefaultPreset()
         {
-            PinnacleServices.IOperatorManager om = PublicInterface.Get<PinnacleServices.IOperatorManager>();
+            Braveren.TaltaNia.IOperatorManager om = PublicInterface.Get<Braveren.TaltaNia.IOperatorManager>();
             EffectModel effect = this.DataContext as EffectModel;
             if (effect == null || om == null)
                 return false;
 
-            PinnacleServices.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
+            Braveren.TaltaNia.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
             if (property == null)
                 return false;
 
-            IList<PinnacleServices.IParameter> parameters = effect.TheEffectProperty.Parameters;
+            IList<Braveren.TaltaNia.IParameter> parameters = effect.TheEffectProperty.Parameters;
             foreach(var par in parameters)
             {
                 // skip in/out
                 if (par.ID == 1000 || par.ID == 1001)
                     continue;
 
-                PinnacleServices.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
+                Braveren.TaltaNia.IParameter operatorParam = property.Parameters.First(t => t.ID == par.ID);
                 if (operatorParam != null)
                 {
                     if (!CompareParameter(par, operatorParam))
@@ -322,7 +322,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             return true;
         }
 
-        bool CompareParameter(PinnacleServices.IParameter first, PinnacleServices.IParameter second)
+        bool CompareParameter(Braveren.TaltaNia.IParameter first, Braveren.TaltaNia.IParameter second)
         {
             if(first == null && second == null)
                 return true;
@@ -367,7 +367,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 if (first.Keyframes.Count != 1)
                     return false;
 
-                if (first.Keyframes[0].key.Time != PinnacleServices.MTime.Zero)
+                if (first.Keyframes[0].key.Time != Braveren.TaltaNia.MTime.Zero)
                     return false;
 
                 if (!CompareValue(first.Keyframes[0].key.Value, second.InterpolatedValue(0), first.ValueType))
@@ -378,7 +378,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 if (second.Keyframes.Count != 1)
                     return false;
 
-                if (second.Keyframes[0].key.Time != PinnacleServices.MTime.Zero)
+                if (second.Keyframes[0].key.Time != Braveren.TaltaNia.MTime.Zero)
                     return false;
 
                 if (!CompareValue(second.Keyframes[0].key.Value, first.InterpolatedValue(0), first.ValueType))
@@ -388,23 +388,23 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             return true;
         }
 
-        bool CompareValue(PinnacleServices.ParameterValue v1, PinnacleServices.ParameterValue v2, PinnacleServices.ParameterType valueType)
+        bool CompareValue(Braveren.TaltaNia.ParameterValue v1, Braveren.TaltaNia.ParameterValue v2, Braveren.TaltaNia.ParameterType valueType)
         {
             // Values are equal only when both are the same typed value for the given type. Real
             // values use exact double equality, with no tolerance. An unknown type, or values of
             // mismatched types, shows a message box and counts as not equal.
             switch (valueType)
             {
-                case PinnacleServices.ParameterType.Integer:
+                case Braveren.TaltaNia.ParameterType.Integer:
                     {
-                        if ((v1 is PinnacleServices.TypedParameterValue<int>) && (v2 is PinnacleServices.TypedParameterValue<int>))
-                            return (v1 as PinnacleServices.TypedParameterValue<int>).Value == (v2 as PinnacleServices.TypedParameterValue<int>).Value;
+                        if ((v1 is Braveren.TaltaNia.TypedParameterValue<int>) && (v2 is Braveren.TaltaNia.TypedParameterValue<int>))
+                            return (v1 as Braveren.TaltaNia.TypedParameterValue<int>).Value == (v2 as Braveren.TaltaNia.TypedParameterValue<int>).Value;
                     }
                     break;
-                case PinnacleServices.ParameterType.Real:
+                case Braveren.TaltaNia.ParameterType.Real:
                     {
-                        if ((v1 is PinnacleServices.TypedParameterValue<double>) && (v2 is PinnacleServices.TypedParameterValue<double>))
-                            return (v1 as PinnacleServices.TypedParameterValue<double>).Value == (v2 as PinnacleServices.TypedParameterValue<double>).Value;
+                        if ((v1 is Braveren.TaltaNia.TypedParameterValue<double>) && (v2 is Braveren.TaltaNia.TypedParameterValue<double>))
+                            return (v1 as Braveren.TaltaNia.TypedParameterValue<double>).Value == (v2 as Braveren.TaltaNia.TypedParameterValue<double>).Value;
                     }
                     break;
                 default:
@@ -654,15 +654,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             AddItem(presetName, "SamsungGear360");
         }
 
-        PinnacleServices.OperatorInterpolationAction GetAction(int id, double value)
+        Braveren.TaltaNia.OperatorInterpolationAction GetAction(int id, double value)
         {
-            return new PinnacleServices.OperatorInterpolationAction()
+            return new Braveren.TaltaNia.OperatorInterpolationAction()
             {
-                type = PinnacleServices.OperatorInterpolationActionType.ModifyKeyframe,
+                type = Braveren.TaltaNia.OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = id,
-                key = new PinnacleServices.Keyframe(new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<double>(PinnacleServices.ParameterType.Real, value), new PinnacleServices.MTime(0)),
+                key = new Braveren.TaltaNia.Keyframe(new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Real, value), new Braveren.TaltaNia.MTime(0)),
                                                     null,
-                                                    PinnacleServices.InterpolationTypes.Kink)
+                                                    Braveren.TaltaNia.InterpolationTypes.Kink)
             };
         }
 
@@ -672,7 +672,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             if (effect == null)
                 return;
 
-            List<PinnacleServices.OperatorInterpolationAction> actions = new List<PinnacleServices.OperatorInterpolationAction>();
+            List<Braveren.TaltaNia.OperatorInterpolationAction> actions = new List<Braveren.TaltaNia.OperatorInterpolationAction>();
             if (effect.TheEffectProperty.ID.Operator.Equals(ElromexTools.JalreVia.DoubleFisheyeToEquirectangularGuid))
             {
                 actions.Add(GetAction(0, 190));
@@ -739,7 +739,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             DirectoryInfo directoryInfo = GetDefaultFolder();
             bool isKeyframeExist = false;
             bool isPresetFormPackage = false;
-            List<PinnacleServices.OperatorInterpolationAction> actions = new List<PinnacleServices.OperatorInterpolationAction>();
+            List<Braveren.TaltaNia.OperatorInterpolationAction> actions = new List<Braveren.TaltaNia.OperatorInterpolationAction>();
             // Several files can share a name but have different extensions. In that case the
             // actions from all of them are applied together. A file that cannot be read still
             // marks the preset as found.
@@ -754,7 +754,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         continue;
                     foreach (XmlElement ele in preset.ChildNodes)
                     {
-                        int paraID = int.Parse(ele.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Parameter_ID));
+                        int paraID = int.Parse(ele.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Parameter_ID));
 
                         // skip in/out
                         if (paraID == 1000 || paraID == 1001)
@@ -763,29 +763,29 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         isKeyframeExist = true;
                         foreach (XmlElement child in ele.ChildNodes)
                         {
-                            double value = Convert.ToDouble(child.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Value), System.Globalization.CultureInfo.InvariantCulture);
-                            double pos = Convert.ToDouble(child.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Position), System.Globalization.CultureInfo.InvariantCulture) * effect.TheEffectProperty.Duration;
-                            string type = child.GetAttribute(PinnacleServices.OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation);
+                            double value = Convert.ToDouble(child.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Value), System.Globalization.CultureInfo.InvariantCulture);
+                            double pos = Convert.ToDouble(child.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Position), System.Globalization.CultureInfo.InvariantCulture) * effect.TheEffectProperty.Duration;
+                            string type = child.GetAttribute(Braveren.TaltaNia.OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation);
 
-                            PinnacleServices.InterpolationTypes intType = PinnacleServices.InterpolationTypes.Default;
+                            Braveren.TaltaNia.InterpolationTypes intType = Braveren.TaltaNia.InterpolationTypes.Default;
                             switch (type)
                             {
                                 case "Hold":
-                                    intType = PinnacleServices.InterpolationTypes.Hold;
+                                    intType = Braveren.TaltaNia.InterpolationTypes.Hold;
                                     break;
                                 case "Linear":
-                                    intType = PinnacleServices.InterpolationTypes.Kink;
+                                    intType = Braveren.TaltaNia.InterpolationTypes.Kink;
                                     break;
                                 case "Bezier":
-                                    intType = PinnacleServices.InterpolationTypes.Smooth;
+                                    intType = Braveren.TaltaNia.InterpolationTypes.Smooth;
                                     break;
                             }
 
-                            PinnacleServices.OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction()
+                            Braveren.TaltaNia.OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction()
                             {
-                                type = PinnacleServices.OperatorInterpolationActionType.ModifyKeyframe,
+                                type = Braveren.TaltaNia.OperatorInterpolationActionType.ModifyKeyframe,
                                 ParameterID = paraID,
-                                key = new PinnacleServices.Keyframe(new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<double>(PinnacleServices.ParameterType.Real, value), new PinnacleServices.MTime(pos).Align(mmodel.FrameLength)),
+                                key = new Braveren.TaltaNia.Keyframe(new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Real, value), new Braveren.TaltaNia.MTime(pos).Align(mmodel.FrameLength)),
                                                                     null,
                                                                     intType)
                             };
@@ -841,11 +841,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             if (effect == null)
                 return;
 
-            PinnacleServices.IOperatorManager om = PublicInterface.Get<PinnacleServices.IOperatorManager>();
+            Braveren.TaltaNia.IOperatorManager om = PublicInterface.Get<Braveren.TaltaNia.IOperatorManager>();
             if (om == null)
                 return;
 
-            PinnacleServices.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
+            Braveren.TaltaNia.IOperatorProperty property = om.GetOperatorProperties(effect.TheEffectProperty.ID);
             if (property == null)
                 return;
 
@@ -853,9 +853,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // values are read.
             property.Duration = effect.TheEffectProperty.Duration;
 
-            List<PinnacleServices.OperatorInterpolationAction> actions = new List<PinnacleServices.OperatorInterpolationAction>();
+            List<Braveren.TaltaNia.OperatorInterpolationAction> actions = new List<Braveren.TaltaNia.OperatorInterpolationAction>();
             
-            IList<PinnacleServices.IParameter> parameters = effect.TheEffectProperty.Parameters;
+            IList<Braveren.TaltaNia.IParameter> parameters = effect.TheEffectProperty.Parameters;
             foreach (var par in parameters)
             {
                 // skip in/out
@@ -865,13 +865,13 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 // Keyframes after time zero are deleted. The keyframe at time zero is reset to the
                 // operator's default value, keeping its interpolation. The code assumes every
                 // parameter is a real value.
-                foreach (PinnacleServices.Keyframe keyframe in par.Keyframes)
+                foreach (Braveren.TaltaNia.Keyframe keyframe in par.Keyframes)
                 {
-                    if (keyframe.key.Time != PinnacleServices.MTime.Zero)
+                    if (keyframe.key.Time != Braveren.TaltaNia.MTime.Zero)
                     {
-                        PinnacleServices.OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction()
+                        Braveren.TaltaNia.OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction()
                         {
-                            type = PinnacleServices.OperatorInterpolationActionType.DeleteKeyframe,
+                            type = Braveren.TaltaNia.OperatorInterpolationActionType.DeleteKeyframe,
                             ParameterID = par.ID,
                             key = keyframe
                         };
@@ -880,13 +880,13 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     }
                     else
                     {
-                        PinnacleServices.IParameter operatorParam = property.GetParameter(par.ID);
-                        double value = (operatorParam.InterpolatedValue(0) as PinnacleServices.TypedParameterValue<double>).Value;
-                        PinnacleServices.OperatorInterpolationAction action = new PinnacleServices.OperatorInterpolationAction()
+                        Braveren.TaltaNia.IParameter operatorParam = property.GetParameter(par.ID);
+                        double value = (operatorParam.InterpolatedValue(0) as Braveren.TaltaNia.TypedParameterValue<double>).Value;
+                        Braveren.TaltaNia.OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction()
                         {
-                            type = PinnacleServices.OperatorInterpolationActionType.ModifyKeyframe,
+                            type = Braveren.TaltaNia.OperatorInterpolationActionType.ModifyKeyframe,
                             ParameterID = par.ID,
-                            key = new PinnacleServices.Keyframe(new PinnacleServices.ParameterPoint(new PinnacleServices.TypedParameterValue<double>(PinnacleServices.ParameterType.Real, value), keyframe.key.Time),
+                            key = new Braveren.TaltaNia.Keyframe(new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Real, value), keyframe.key.Time),
                                                                 null,
                                                                 keyframe.Interpolation,
                                                                 keyframe.TimeInterpolation)
@@ -900,7 +900,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             ExecuteModifyKeyframesCommand(actions.ToArray(), true, bSubCommand);
         }
 
-        bool ExecuteModifyKeyframesCommand(PinnacleServices.OperatorInterpolationAction[] actions, bool bCommit, bool bSubCommand = false, bool SyncKeyframes = false)
+        bool ExecuteModifyKeyframesCommand(Braveren.TaltaNia.OperatorInterpolationAction[] actions, bool bCommit, bool bSubCommand = false, bool SyncKeyframes = false)
         {
             EffectModel effect = this.DataContext as EffectModel;
             if (effect == null)
@@ -914,7 +914,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             if (registry == null)
                 return false;
 
-            PinnacleServices.IEffectInterpolationCommand command = registry.CreateCommand<PinnacleServices.IEffectInterpolationCommand>();
+            Braveren.TaltaNia.IEffectInterpolationCommand command = registry.CreateCommand<Braveren.TaltaNia.IEffectInterpolationCommand>();
             if (command == null)
                 return false;
 

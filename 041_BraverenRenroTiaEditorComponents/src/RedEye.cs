@@ -6,10 +6,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Interop;
-using Braveren.AppFramework.R;
 using Braveren.TaltaNia;
-using PinnacleServices.Types;
-using Braveren.TaltaNia.BinExtensions.Types;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Data;
 using Braveren.AppFramework.WPF;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

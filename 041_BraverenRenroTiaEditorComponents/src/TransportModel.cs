@@ -8,10 +8,9 @@ using Braveren.AppFramework.WPF;
 using Braveren.AppFramework.WPF.EventAggregator;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.PPro;
-using Braveren.RenroTia.EditorComponents.Util.AggregatorEvents;
 using Braveren.RenroTia.EditorComponents.Util.AggregatorEventArgs;
 using Braveren.TaltaNia;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

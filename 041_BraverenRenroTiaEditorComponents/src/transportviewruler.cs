@@ -3,7 +3,6 @@ using System.Windows;
 using IMVC = Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Base;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {

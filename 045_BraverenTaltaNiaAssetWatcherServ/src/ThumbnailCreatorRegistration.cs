@@ -6,6 +6,7 @@ using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
+using StatusFlags = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags;
 
 namespace Braveren.TaltaNia.AssetWatcherService
 	{

@@ -1,5 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.PublicInterface;
 using Braveren.RenroTia.ElromexTools;
 
 namespace PinnacleTrialNotifierWrapper

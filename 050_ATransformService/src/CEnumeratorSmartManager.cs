@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
-using Braveren.RalveTia.AppFramework;
-using Braveren.RalveTia.AssetDb;
 using System.Threading;
 using Braveren.TaltaNia.AssetDb;
-using SmartBase;
 using System.Windows;
 using SmartInterfaces.Job;
 using SmartInterfaces;

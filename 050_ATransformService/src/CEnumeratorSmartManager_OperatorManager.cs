@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.RalveTia.AppFramework;
 using SmartInterfaces;
-using Braveren.RalveTia.AssetDb;
 using System.Collections;
-using Braveren.RalveTia.MediaManager;
 using Braveren.TaltaNia.AssetDb;
 using System.Runtime.InteropServices;
-using SmartBase;
 
 /// <summary>
 /// Part of CEnumeratorSmartManager class. Contains all methods for work with OperatorManager.

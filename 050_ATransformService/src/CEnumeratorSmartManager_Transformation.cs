@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
-using Braveren.RalveTia.AppFramework;
-using Braveren.RalveTia.AssetDb;
 using Braveren.TaltaNia.AssetDb;
-using SmartBase;
 using System.Windows;
 using SmartInterfaces;
-using Braveren.RalveTia.PixieService;
 using IST = Braveren.TaltaNia;
 using SmartInterfaces2;
 /// <summary>

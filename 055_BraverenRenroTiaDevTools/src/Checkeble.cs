@@ -385,11 +385,11 @@ namespace Braveren.RenroTia.DevTools {
       result.TotalCounter = this.Value.Count;
       foreach (var testClass in base.Value) {
         if (testClass.IsTestWasExecuted) {
-          if (testClass.Result == TestResult.Failed.ToString()) {
+          if (testClass.Result == TestResult.Error.ToString()) {
             result.FailedCounter++;
           } else if (testClass.Result == TestResult.Skipped.ToString()) {
             result.SkippedCounter++;
-          } else if (testClass.Result == TestResult.Successful.ToString()) {
+          } else if (testClass.Result == TestResult.Success.ToString()) {
             result.SuccessfulCounter++;
           }
         } else {
@@ -415,15 +415,15 @@ namespace Braveren.RenroTia.DevTools {
 
         childTest.ClearResults();
         if (childTest.IsChecked) {
-          if (childTest.RunTest(false) == TestResult.Failed) {
-            result = TestResult.Failed;
+          if (childTest.RunTest(false) == TestResult.Error) {
+            result = TestResult.Error;
           } else {
             isSuccess = true;
           }
         }
       }
-      if ((isSuccess && result != TestResult.Failed)) {
-        result = TestResult.Successful;
+      if ((isSuccess && result != TestResult.Error)) {
+        result = TestResult.Success;
       }
       if (isRaiseEvent) OnTestFinished();
       return result;
@@ -474,16 +474,16 @@ namespace Braveren.RenroTia.DevTools {
 
         // A group with no checked tests returns Skipped, which counts as success here. So with
         // nothing checked, the root reports Successful.
-        if (hierTest.RunTest(false) == TestResult.Failed) {
-          result = TestResult.Failed;
+        if (hierTest.RunTest(false) == TestResult.Error) {
+          result = TestResult.Error;
         } else {
           isSuccess = true;
         }
       }
       // No keeper is produced, so the root's TextResultSimple ends empty.
       res = null;
-      if (isSuccess && result != TestResult.Failed) {
-        result = TestResult.Successful;
+      if (isSuccess && result != TestResult.Error) {
+        result = TestResult.Success;
       }
       if (isRaiseEvent) OnTestFinished();
       return result;

@@ -7,7 +7,6 @@ using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.WPF;
 
 using System.ComponentModel;
 

@@ -14,11 +14,11 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.ElrenoServices.AssetDb;
 
 using System.Windows.Threading;
-using Braveren.ElrenoServices.Commands.Documents;
-using Braveren.ElrenoServices.Commands.Project;
+using Braveren.TaltaNia.Commands.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 

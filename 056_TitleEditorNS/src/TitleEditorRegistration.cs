@@ -8,7 +8,6 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.WPF;
 
 namespace TitleEditorNS
 {

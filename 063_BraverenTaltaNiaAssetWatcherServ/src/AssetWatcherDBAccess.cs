@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Braveren.AppFramework;
 using BraverenServices=Braveren.TaltaNia;
-using BraverenUtil = Braveren.TaltaNia.Utils;
 using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.TaltaNia.AssetWatcherService

@@ -1,7 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.Utils;
 using BraverenServices = Braveren.TaltaNia;
 
 namespace Braveren.TaltaNia.AssetWatcherService

@@ -4,7 +4,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 
-using Braveren.TaltaNia.TimelineGraphics;
 
 namespace Braveren.RenroTia.Editors.MultiCamEditor
 {

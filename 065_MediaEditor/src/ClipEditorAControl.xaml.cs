@@ -9,8 +9,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Effects;
-using Braveren.RenroTia.EngineIf;
 using Braveren.AppFramework.WPF;
 
 

@@ -8,8 +8,7 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.SharedStructures;
-using Braveren.RenroTia.Services.MediaManager;
+using Braveren.TaltaNia;
 
 namespace MediaEditor
 {

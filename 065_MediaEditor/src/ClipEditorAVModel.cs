@@ -12,18 +12,13 @@ using Microsoft.Win32;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Types;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents.PreviewMediaPlayerModel;
-using Braveren.RenroTia.EditorComponents.TimingComponents;
-using Braveren.RenroTia.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.IVideoEngine;
+using ICommand = System.Windows.Input.ICommand;
 
-using MediaTool;
 
 namespace MediaEditor
 {

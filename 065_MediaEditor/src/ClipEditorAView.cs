@@ -4,10 +4,8 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Engine;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EngineIf;
 
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,5 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.Audio;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System;
 using System.Collections.Generic;

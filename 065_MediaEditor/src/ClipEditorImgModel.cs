@@ -14,11 +14,9 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.Collections;
 using Braveren.RenroTia.EditorComponents.MediaBrowser;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.VideoEngine;
-using Braveren.RenroTia.VideoEngine.Operators;
+using ICommand = System.Windows.Input.ICommand;
 
 
 namespace MediaEditor

@@ -14,15 +14,12 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.Api;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows.Media;
-using Braveren.ElrenoServices.ITrackOperators;
-using Api;
 
 using MediaEditor;
 
-using Braveren.ElrenoServices.TrackOperatorTypes;
-using Braveren.ElrenoServices.ITrackOperatorTypes;
 using ITrackOperatorTypes = Braveren.ElrenoServices.ITrackOperatorTypes;
 using Braveren;
 

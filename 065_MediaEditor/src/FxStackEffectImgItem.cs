@@ -1,10 +1,10 @@
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
-using Braveren.IVideoEngineOperators;
 
 namespace MediaEditor
 {

@@ -11,7 +11,9 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using System.Windows.Forms;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace MediaEditor
 {

@@ -1,23 +1,16 @@
 using System;
-using _VFX = Braveren.TaltaNia.VFXService;
 using _PS = Braveren.TaltaNia;
 using _PSU = Braveren.TaltaNia.Util;
-using _RItypes = Braveren.RenroTia.ElromexTools.RealTimeHelpers.TypeId;
-using _RI = Braveren.RenroTia.ElromexTools.RealTimeHelpers.Info;
-using _EC = Braveren.RenroTia.EditorComponents;
 using _MEC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
 using Braveren.AppFramework.WPF;
 using System.ComponentModel;
-using _VIU = Braveren.AppFramework.UI;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using _CE = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Windows.Media.Imaging;
 using _VA_EC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using _NGAP = Braveren.RenroTia.Api;
-using Braveren.Xaf.Push;
-using Braveren.RenroTia.ElromexTools.Utility;
 using Braveren.RenroTia.Api;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using Braveren.AppFramework;

@@ -3,7 +3,6 @@ using _VA_CE = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using _VA_EC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using System.ComponentModel;
 using System.Windows.Input;
-using Braveren.Xaf.Push;
 
 namespace MediaEditor
 {

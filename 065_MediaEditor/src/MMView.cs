@@ -1,14 +1,9 @@
 using System;
-using _VFX = Braveren.TaltaNia.VFXService;
 using _PS = Braveren.TaltaNia;
 using _PSU = Braveren.TaltaNia.Util;
 using _AFU = Braveren.AppFramework.Util;
-using _RItypes = Braveren.RenroTia.ElromexTools.RealTimeHelpers.TypeId;
-using _RI = Braveren.RenroTia.ElromexTools.RealTimeHelpers.Info;
-using _EC = Braveren.RenroTia.EditorComponents;
 using _CE = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using _MEC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using _MELib = Braveren.RenroTia.EditorComponents.MediaEditor;
 using _NGAP = Braveren.RenroTia.Api;
 
 using System.Windows;
@@ -18,7 +13,6 @@ using Braveren.AppFramework;
 using System.ComponentModel;
 using System.Windows.Controls;
 using Braveren.TaltaNia.AssetDb;
-using _XAF = Braveren.Xaf.Push;
 
 namespace MediaEditor
 {

@@ -3,17 +3,9 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.DataHandlers;
-using Braveren.RenroTia.DataHandlers.CommandEnabledModel;
-using Braveren.RenroTia.DataHandlers.EffectLibrary;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.CommonProject;
-using Braveren.X.ClipEditor;
-using Braveren.X.EditorComponents;
-using ClipEditorComponents;
-using ClipEditorComponents.Effects;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,26 +4,16 @@ using System.ComponentModel;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPFThumbnailControl;
 
-using Braveren.RenroTia.Util;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Effects;
-using Braveren.RenroTia.EditorComponents.Effects.Util;
-using Braveren.RenroTia.EngineIf;
-using Braveren.RenroTia.MovieEditorComponents;
-using Braveren.RenroTia.Utilities.Format.Timecode;
 
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using MediaEditor.Properties;
-using MediaBrowser.Properties;
-using Braveren.RenroTia.PlayoutCS;
 
 namespace MediaEditor
 {

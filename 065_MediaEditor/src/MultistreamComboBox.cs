@@ -2,9 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Timeline = Braveren.TaltaNia.TimelineServices;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
+using ICommand = System.Windows.Input.ICommand;
 
 
 namespace MediaEditor

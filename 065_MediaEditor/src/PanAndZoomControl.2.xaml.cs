@@ -9,8 +9,6 @@ using System.Windows.Media;
 
 
 
-using Braveren.AppFramework.WPF.Converters;
-using Braveren.RenroTia.EditorComponents.CommonUI;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;

@@ -3,12 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 using Braveren.AppFramework;
-using Braveren.RenroTia.EditorComponents.MediaBrowserComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.AppFramework.Common;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.Playback.Common;
 
 namespace MediaEditor
 {

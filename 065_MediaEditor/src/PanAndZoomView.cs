@@ -6,13 +6,9 @@ using System.Windows.Data;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.Composition;
-using Braveren.RenroTia.Utility;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.MacroService;
-using Braveren.RenroTia.EditorComponents.CommonUI;
 using ClipEditorComponents = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 namespace MediaEditor
 {

@@ -1,6 +1,5 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.Composition;
 using Braveren.RenroTia.Api;
 
 

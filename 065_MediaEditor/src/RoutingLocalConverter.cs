@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Data;
-using Braveren.AppFramework.Contracts;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 

@@ -16,6 +16,7 @@ using Braveren.RenroTia.Api.MovieEditor;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows.Media.Imaging;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.ElrenoServices.AssetDb;
 using ICommand = System.Windows.Input.ICommand;
 
@@ -981,7 +982,7 @@ namespace MediaEditor
             if (CurrentPanoramaMode == mode) return;
 
             OperatorId opId = ConvertModeToOperatorID(mode);
-            if (opId == Braveren.ElrenoServices.OperatorId.Empty)
+            if (opId == Braveren.TaltaNia.OperatorId.Empty)
             {
                 ResDebug.wPrintf(808u, 4u, "Video360 Model::Set Mode::Operator Id is empty");
                 return;

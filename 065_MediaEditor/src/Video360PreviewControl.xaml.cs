@@ -3,12 +3,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
-using _XAF = Braveren.Xaf.Push;
-using _VFX = Braveren.TaltaNia.VFXService;
-using _EC = Braveren.RenroTia.EditorComponents;
 using _MEC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using _XAF_Util = Braveren.Xaf.Push.Util;
-using _MELib = Braveren.RenroTia.EditorComponents.MediaEditor;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System;
@@ -18,16 +13,13 @@ using System.Windows.Media;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using _AFU = Braveren.AppFramework.Util;
 using Braveren.TaltaNia;
-using _RItypes = Braveren.RenroTia.ElromexTools.RealTimeHelpers.TypeId;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Drawing;
 using DataObject = System.Windows.Forms.DataObject;
 using Point = System.Drawing.Point;
-using Braveren.TaltaNia.AssetDb.ClientData;
 using Size = System.Drawing.Size;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using Braveren.AppFramework.IpcMessaging;
 using Braveren.RenroTia.ElromexTools;
 
 namespace MediaEditor

@@ -4,7 +4,6 @@ using System.Windows.Input;
 
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.VisualEffect;
 using Braveren.RenroTia.Api;
 
 using Braveren.AppFramework;

@@ -1,6 +1,5 @@
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.VisualEffect;
 using System.Windows;
 using System.Windows.Controls;
 

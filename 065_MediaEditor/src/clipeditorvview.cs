@@ -9,19 +9,14 @@ using System.Windows.Threading;
 using System.Windows.Shapes;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.ChainedLib;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.Xml;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.BrowserComponents;
 
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditorComponents.VisualEffect;
 
 using pp = Braveren.TaltaNia;
-using ppt = Braveren.TaltaNia.Types;
 using Braveren.TaltaNia;
 
 namespace MediaEditor

@@ -1,5 +1,4 @@
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.LAAS;
 using Braveren.AppFramework.WPF;
 using System;
 using System.Windows;

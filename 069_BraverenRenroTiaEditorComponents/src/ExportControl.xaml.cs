@@ -1,15 +1,8 @@
 using System;
 using Braveren.LocalizationTools;
-using Braveren.UEIPCS.Client;
 using System.Windows;
 using System.Windows.Controls;
-using Braveren.AIMC.Services;
-using Utils;
-using Braveren.IVideoEngineOperators;
-using Braveren.RenroTia.MovieEditor;
 using System.Collections.Generic;
-using Braveren.RenroTia.X_ClipEditor;
-using Braveren.Framework.InterProcess.UEIPCS.Client;
 using Braveren.AppFramework.WPF;
 using System.Windows.Documents;
 using System.Diagnostics;

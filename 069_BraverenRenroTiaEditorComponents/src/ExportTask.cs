@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
-using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using System;

@@ -23,6 +23,7 @@ using Braveren.RenroTia.EditorComponents.Export.VideoPreview;
 using Braveren.RenroTia.EditorComponents.Export.Controls;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Export
 {

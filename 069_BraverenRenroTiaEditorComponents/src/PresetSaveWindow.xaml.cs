@@ -1,10 +1,8 @@
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.ProductLanguage;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Braveren.RenroTia.EditorComponents.Dialog;
 
 namespace Braveren.RenroTia.EditorComponents.Export
 {

@@ -11,6 +11,7 @@ using Braveren.RenroTia.EditorComponents.WatchFolderEditor;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 {

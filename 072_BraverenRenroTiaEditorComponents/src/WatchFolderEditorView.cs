@@ -10,6 +10,7 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.WatchFolderEditor;
 using Braveren.TaltaNia.AssetWatcherService;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 {

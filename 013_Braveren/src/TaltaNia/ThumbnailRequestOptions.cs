@@ -15,6 +15,8 @@ namespace Braveren.TaltaNia
     HighPriority = 1 << 3,
     GetCachedOnly = 1 << 4,
     TransientFile = 1 << 5,
-    TransientFileOnly = 1 << 6
+    TransientFileOnly = 1 << 6,
+    // Hands on the samples that are ready so far instead of waiting for the whole range.
+    REQUEST_PARTIAL = 1 << 7
   }
 }

@@ -14,6 +14,18 @@ namespace Braveren.TaltaNia
         public byte Channels;
         public MTime tMarkIn;
         public MTime tMarkOut;
+
+        /// <summary>
+        /// A Wavform whose mark-in and mark-out are unassigned, so the source's own range applies
+        /// until they are set.
+        /// </summary>
+        public static Wavform MakeWavform()
+        {
+            Wavform wavform = new Wavform();
+            wavform.tMarkIn = MTime.Unassigned;
+            wavform.tMarkOut = MTime.Unassigned;
+            return wavform;
+        }
     }
 
     /// <summary>

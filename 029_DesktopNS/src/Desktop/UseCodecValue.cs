@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.Serialization;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.EditorComponentsUtil.WPF;
 
 namespace Desktop
 {

@@ -3,7 +3,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.ElrenoServices;
-using Braveren.X.HelpTools;
 
 namespace DesktopNS
 {

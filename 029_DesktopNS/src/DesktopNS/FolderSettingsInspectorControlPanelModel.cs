@@ -913,7 +913,7 @@ namespace DesktopNS
             ISettings settings = PublicInterface.Get<ISettings>();
 
             string ralveTiaPath = String.Empty;
-            if (JalreVia.RestoreSymbolicPath(settings, "?{AppDir}RalveTia.exe", out ralveTiaPath) == false)
+            if (JalreVia.RestoreSymbolicPath(settings, "?{AppDir}RenroTia.exe", out ralveTiaPath) == false)
             {
                 return;
 

@@ -1,5 +1,6 @@
 using Braveren.AppFramework;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 
 namespace DesktopNS
 {

@@ -7,5 +7,9 @@ namespace InteropUtil
     /// </summary>
     internal class GuidConverter
     {
+        public static _GUID GuidToGUID(ref System.Guid guid)
+        {
+            return new _GUID(guid);
+        }
     }
 }

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Extensibility;
 using Braveren.AppFramework.WPF;
 
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Persistence;
 using Braveren.RenroTia.ElromexTools;
 
 using Braveren.TaltaNia;

@@ -1,7 +1,6 @@
 using System.Windows;
 
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Persistence;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEditor
 {

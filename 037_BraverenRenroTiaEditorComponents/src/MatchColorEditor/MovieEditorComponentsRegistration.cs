@@ -2,16 +2,12 @@ using System;
 using System.Windows;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Extensibility;
 using Braveren.AppFramework.WPF;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.MovieEditor;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents.MaskEditor;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.Persistence;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.SurroundPanel;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor;
-using Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineView;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 

@@ -14,7 +14,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
     /// A drawing canvas whose multi-line points are reported to the model as fractions of its size,
     /// with right-click point deletion.
     /// </summary>
-    public class MorphingTransitionDrawingCanvas : DrawingCanvas
+    public partial class MorphingTransitionDrawingCanvas : DrawingCanvas
     {
         /// <summary>
         /// This is a zero-based index into PointList, set by the right-click handler before the

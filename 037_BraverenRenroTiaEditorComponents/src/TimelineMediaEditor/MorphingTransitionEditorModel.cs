@@ -5,16 +5,10 @@ using System.Text;
 using System.Diagnostics;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Commands.AssetMgrBase;
-using Braveren.TaltaNia.AssetMgrBase;
-using Braveren.TaltaNia.Commands.Base;
-using Braveren.TaltaNia.Base;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Errors;
-using Braveren.RenroTia.PopupControl;
 using Braveren.RenroTia.ElromexTools;
 
 
@@ -257,8 +251,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                                     PixelX = 0,
                                     PixelY = 0,
                                     PixelAspect = 1.0,
-                                    InterlacedType = PinnacleServices.InterlacedType.PROGRESSIVE,
-                                    StereoscopicType = PinnacleServices.StereoscopicType.NORMAL,
+                                    InterlacedType = Braveren.TaltaNia.InterlacedType.PROGRESSIVE,
+                                    StereoscopicType = Braveren.TaltaNia.StereoscopicType.NORMAL,
                                     Bitrate = 0
                                 };
                                 VideoSourceInfo videoSourceInfo;

@@ -11,7 +11,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
     using Braveren.TaltaNia.Commands.Sequence;
     using Braveren.RenroTia.ElromexTools;
     using Braveren.RenroTia.EditorComponents.Util;
-	using EditCommands.Consolidate;
 
 	/// <summary>
 	/// Hosts the morphing transition editor and nests the transport controls, preview inlay and

@@ -10,7 +10,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using EditCommands.Consolidate;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor
 {

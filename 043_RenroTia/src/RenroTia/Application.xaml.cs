@@ -8,6 +8,7 @@ using System.Reflection;
 using System.IO;
 using System.Threading;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using System.Windows.Threading;

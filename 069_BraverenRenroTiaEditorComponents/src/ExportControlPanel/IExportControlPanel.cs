@@ -5,7 +5,6 @@ using System.ComponentModel;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 
-using Braveren.RenroTia.EditorComponents.Settings;
 using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.Export.ExportControlPanel

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 
-using Braveren.RenroTia.Tools.UI;
 
 namespace Braveren.RenroTia.EditorComponents.Export.ExportProgress
 {

@@ -6,7 +6,6 @@ using Braveren.RenroTia.Api.Export;
 using Braveren.RenroTia.EditorComponents.Export.BurnImage;
 using Braveren.RenroTia.EditorComponents.Export.Controls;
 using Braveren.RenroTia.EditorComponents.Export.FileUpload;
-using Braveren.RenroTia.EditorComponents.Export.ModelNotification;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;

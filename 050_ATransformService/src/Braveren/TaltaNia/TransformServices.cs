@@ -197,7 +197,7 @@ namespace Braveren.TaltaNia
 {
   public class Registration : Braveren.AppFramework.ExtenderRegistration
   {
-    public override ExtenderRegistration.Error GetDependencies(ref string[] depending, ref string[] publishing)
+    public override ExtenderRegistration.Error GetDependencies(out string[] depending, out string[] publishing)
     {
       // Other extenders can depend on "TransformService"; ISystem and RTFX2Wrapper must be
       // initialized before this one.

@@ -76,7 +76,7 @@ namespace Braveren.RenroTia.ElromexTools
                         IDbObject mediaObject = assetDbQuery.GetDbObject(mediaGuid);
                         if (mediaObject != null &&
                             mediaObject.Record != null &&
-                            (mediaObject.Record.StatusFlags & (DbRecordStatusFlags.MultiCameraAudioCorrected | DbRecordStatusFlags.MultiCameraVideoCorrected)) != DbRecordStatusFlags.none)
+                            (mediaObject.Record.StatusFlags & (DbRecordStatusFlags.MultiCameraAudioCorrected | DbRecordStatusFlags.MultiCameraVideoCorrected)) != DbRecordStatusFlags.None)
                         {
                             return true;
                         }

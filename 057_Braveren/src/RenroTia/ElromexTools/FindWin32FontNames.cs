@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Braveren.AppFramework.Errors;
 using RD = Braveren.RenroTia.ElromexTools.RD;
 
 #pragma warning disable CS0067	// The event <event> is never used

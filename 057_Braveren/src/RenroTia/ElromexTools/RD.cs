@@ -1,4 +1,3 @@
-using Braveren.AppFramework.Errors;
 using System.Resources;
 using Braveren.AppFramework;
 

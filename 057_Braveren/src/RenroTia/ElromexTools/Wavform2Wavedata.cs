@@ -41,13 +41,13 @@ namespace Braveren.RenroTia.ElromexTools
                 Wavform.tMarkIn = _markIn;
             if (_markOut.IsAssigned)
                 Wavform.tMarkOut = _markOut;
-            if (_wf.GetAudioDuckingSamples(Wavform, ref m_pSamples))
+            if (_wf.GetAudioDuckingSamples(Wavform, out m_pSamples))
                 return true;
             GetInfo(1500, out OutFormat, out Bytes);
             Wavform.BitsPerSample = (byte)OutFormat.wBitsPerSample;
             Wavform.Channels = (byte)OutFormat.nChannels;
             Wavform.SamplesPerSec = OutFormat.nSamplesPerSec;
-            if (_wf.GetAudioDuckingSamples(Wavform, ref m_pSamples))
+            if (_wf.GetAudioDuckingSamples(Wavform, out m_pSamples))
                 return true;
 
             return false;

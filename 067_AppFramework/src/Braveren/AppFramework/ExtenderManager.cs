@@ -157,15 +157,10 @@ namespace Braveren.AppFramework
             foreach (string file in files)
             {
                 Stopwatch watch = Stopwatch.StartNew();
+                Type[] types;
                 try
                 {
-                    foreach (Type type in LoadableTypes(Assembly.LoadFrom(file)))
-                    {
-                        if (type != null && !type.IsAbstract && typeof(ExtenderRegistration).IsAssignableFrom(type))
-                        {
-                            registrations.Add((ExtenderRegistration)Activator.CreateInstance(type, true));
-                        }
-                    }
+                    types = LoadableTypes(Assembly.LoadFrom(file));
                 }
                 catch (Exception ex)
                 {
@@ -173,6 +168,26 @@ namespace Braveren.AppFramework
                     if (!bCustomerReleaseBuild)
                     {
                         throw;
+                    }
+                    types = new Type[0];
+                }
+                // Each registration on its own: one that cannot be made leaves the part's others.
+                foreach (Type type in types)
+                {
+                    try
+                    {
+                        if (type != null && !type.IsAbstract && typeof(ExtenderRegistration).IsAssignableFrom(type))
+                        {
+                            registrations.Add((ExtenderRegistration)Activator.CreateInstance(type, true));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ResDebug.wPrintf(TraceUser, 0u, "ExtenderManager: cannot make " + type + " of " + file + ": " + ex.Message + "\n");
+                        if (!bCustomerReleaseBuild)
+                        {
+                            throw;
+                        }
                     }
                 }
                 timing.AppendLine(Path.GetFileName(file) + ": " + watch.ElapsedMilliseconds);

@@ -350,6 +350,14 @@ namespace Braveren.AppFramework
         }
 
         /// <summary>
+        /// Tells the ChangeEvent subscribers of a change, naming the given sender.
+        /// </summary>
+        protected void OnChange(ValuePropertyBase sender, string propertyName)
+        {
+            RaiseChange(sender, propertyName);
+        }
+
+        /// <summary>
         /// Raises ChangeEvent for a change of another property, e.g. one inside a bag.
         /// </summary>
         protected void RaiseChange(ValuePropertyBase sender, string propertyName)

@@ -5,9 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Xml;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Interactions;
 using Braveren.LocalizationTools;
-using Braveren.RenroTia.EditorComponents.Export.Properties;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools;
 

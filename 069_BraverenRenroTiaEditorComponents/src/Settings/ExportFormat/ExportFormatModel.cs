@@ -13,7 +13,6 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 	using Braveren.AppFramework.WPF;
 	using Braveren.LocalizationTools;
 	using Braveren.TaltaNia;
-	using Braveren.TaltaNia.Extensibility;
 	using Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector;
 	using Braveren.RenroTia.EditorComponents.Export.Tools;
 	using Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive;

@@ -4,10 +4,8 @@ using System.Globalization;
 using System.Windows.Data;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Interactions;
 using Braveren.LocalizationTools;
 using Braveren.RenroTia.EditorComponents.Export.Controls;
-using Braveren.RenroTia.EditorComponents.Export.Properties;
 using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportMode

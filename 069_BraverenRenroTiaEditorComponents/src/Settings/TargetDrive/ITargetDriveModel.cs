@@ -2,7 +2,6 @@ using System.ComponentModel;
 
 using Braveren.AppFramework.WPF;
 
-using Braveren.RenroTia.EditorComponents.Tools;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.ProductResources;
 
 using Braveren.RenroTia.EditorComponents.MediaBrowser;
 

@@ -7,7 +7,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.MediaBrowser;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.ProductResources;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 {

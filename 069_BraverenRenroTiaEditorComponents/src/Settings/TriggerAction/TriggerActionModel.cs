@@ -7,7 +7,6 @@ using Braveren.RenroTia.EditorComponents.Export.ExportControlPanel;
 using System.ComponentModel;
 using Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector;
 using System.IO;
-using PinnacleServices.AssetDb;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.Api;
 using System.Media;
@@ -17,7 +16,6 @@ using Braveren.RenroTia.EditorComponents.Export.Tools;
 using System.Windows.Threading;
 using Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive;
 using System.Diagnostics;
-using Braveren.RenroTia.EditorComponents.Export.Settings.Preview;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction
 {

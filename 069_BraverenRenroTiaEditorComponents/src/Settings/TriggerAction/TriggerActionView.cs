@@ -2,11 +2,9 @@ using Braveren.AppFramework.WPF;
 using System.Windows;
 using System.Windows.Input;
 using Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive;
-using Braveren.RenroTia.EditorComponents.Export.ExportTask;
 using Braveren.RenroTia.EditorComponents.Export.Controls;
 using Braveren.AppFramework;
 using System.ComponentModel;
-using Braveren.RenroTia.EditorComponents.Common;
 using Braveren.RenroTia.ElromexTools;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction

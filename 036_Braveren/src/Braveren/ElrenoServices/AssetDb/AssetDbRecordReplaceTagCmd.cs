@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Braveren.ElrenoServices.AssetDbEx; // IAssetDbRecordReplaceTagCmd
 using Braveren.ElrenoServices.AssetDb;
 
 namespace Braveren.ElrenoServices.AssetDb

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Braveren.ElrenoServices.AssetDbEx; // IAssetDbRecordSetTitleCmd
 
 
 namespace Braveren.ElrenoServices.AssetDb

@@ -23,6 +23,37 @@ namespace Braveren.ElrenoServices.AssetDb
 
         #region ICacheDataGenerator Members
 
+        /// <summary>
+        /// One thumbnail item for each record.
+        /// </summary>
+        public CacheKey CreateCacheKey(object srcObject, object requestProps)
+        {
+            return new CacheKey(GetType(), (srcObject as FileCenterDbObject).Record.Guid.GetHashCode());
+        }
+
+        /// <summary>
+        /// Hands the item's pixels to the target, described by a ThumbnailBufferDescription.
+        /// </summary>
+        public bool Deliver(ICacheRequest request, object srcObject, object requestProps, ICacheItem cacheItem, ICacheDataTarget target)
+        {
+            DbObjectThumbnailCacheItem item = cacheItem as DbObjectThumbnailCacheItem;
+            if (item == null || item.BufferSize == 0)
+                return false;
+
+            ThumbnailBufferDescription description = new ThumbnailBufferDescription();
+            description.PixelWidth = item.Width;
+            description.PixelHeight = item.Height;
+            description.BitsPerPixel = item.BitsPerPixel;
+            description.Stride = item.Stride;
+            description.BufferSize = item.BufferSize;
+            description.OriginalWidth = item.OriginalWidth;
+            description.OriginalHeight = item.OriginalHeight;
+            description.OriginalAspect = item.OriginalAspect;
+            if (item.ManagedPixels != null)
+                return target.Create(request, item.ManagedPixels, description);
+            return target.Create(request, item.UnmanagedPixels, description);
+        }
+
         public ICacheItem CreateCacheItem()
         {
             return new DbObjectThumbnailCacheItem();

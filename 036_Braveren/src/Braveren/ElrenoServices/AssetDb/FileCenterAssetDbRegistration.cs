@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 
@@ -24,7 +25,7 @@ namespace Braveren.ElrenoServices.AssetDb
             _isPreInit = false;
         }
 
-        public override ExtenderRegistration.Error GetDependencies(ref string[] depending, ref string[] publishing)
+        public override ExtenderRegistration.Error GetDependencies(out string[] depending, out string[] publishing)
         {
             // These interfaces must be up before this extender initialises.
             depending = new string[] { "ISystem", "ICache", "ICommandRegistry", 
@@ -38,6 +39,26 @@ namespace Braveren.ElrenoServices.AssetDb
         public override ExtenderRegistration.Error PreInit(Guid id)
         {
             _isPreInit = true;
+            return ExtenderRegistration.Error.NoError;
+        }
+
+        /// <summary>
+        /// Publishes the type registry and the database, registers the asset database commands and
+        /// the thumbnail generator of its objects, and starts the database session in the user's
+        /// application data.
+        /// </summary>
+        public override ExtenderRegistration.Error Init()
+        {
+            string dataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "FileCenter");
+            Directory.CreateDirectory(dataDirectory);
+
+            PublicInterface.Publish<IAssetTypeRegistry>(new AssetTypeRegistry(dataDirectory, "AssetTypeRegistry.xml"));
+            _db = new FileCenterAssetDb();
+            PublicInterface.Publish<IAssetDb>(_db);
+            PublicInterface.Publish<IAssetDbQuery>(_db);
+            Module1.RegisterAssetDbCommands();
+            Caches.ThumbnailCache.RegisterGenerator<FileCenterDbObject>(new DbObjectThumbnailGenerator());
+            _db.StartUp(dataDirectory);
             return ExtenderRegistration.Error.NoError;
         }
 

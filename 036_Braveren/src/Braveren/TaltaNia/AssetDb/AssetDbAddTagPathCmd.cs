@@ -33,7 +33,7 @@ namespace Braveren.TaltaNia.AssetDb
             set { _separator = value; }
         }
 
-        protected override void DoCore()
+        public override void DoCore()
         {
             if (Tag == null)
             {
@@ -60,7 +60,7 @@ namespace Braveren.TaltaNia.AssetDb
             Success = AddTag(Tag);
         }
 
-        protected override bool UndoCore()
+        public override bool UndoCore()
         {
             if (Tag == null)
             {

@@ -25,13 +25,13 @@ namespace Braveren.TaltaNia.AssetDb
         /// <summary>
         /// Performs the actual work of the command.
         /// </summary>
-        protected abstract void DoCore();
+        public abstract void DoCore();
 
         /// <summary>
         /// Reverts the actual work of the command.
         /// </summary>
         /// <returns>true if succesful</returns>
-        protected abstract bool UndoCore();
+        public abstract bool UndoCore();
 
         public AssetDbBaseCmd(Type interfaceType, string name)
         {

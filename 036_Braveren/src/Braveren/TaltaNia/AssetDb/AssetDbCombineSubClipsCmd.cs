@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
-using Braveren.TaltaNia.Base;
 
 namespace Braveren.TaltaNia.AssetDb
 {
@@ -75,6 +74,90 @@ namespace Braveren.TaltaNia.AssetDb
         private int GetSubClipCount()
         {
             return _subClipSortIndex.Count;
+        }
+
+        public override bool CanDo()
+        {
+            return base.CanDo() && Records.Count > 1;
+        }
+
+        /// <summary>
+        /// Sorts the sub-records by their start in the master clip and joins each one that starts
+        /// where the one before ends onto that one; the start times are kept for undo.
+        /// </summary>
+        public override void DoCore()
+        {
+            _subClipSortIndex = new SortedList<double, int>();
+            _orderedRecordIds = new Dictionary<int, uint>();
+            _markIns = new List<MTime>();
+            for (int i = 0; i < Records.Count; i++)
+            {
+                DbSubRecord record = Records[i] as DbSubRecord;
+                MTime clipIn;
+                MTime clipOut;
+                if (record == null)
+                {
+                    continue;
+                }
+                _masterRecordGuid = record.SuperRecordId;
+                if (AssetDbQuery.GetSubRecordClipInOut(_masterRecordGuid, record.SubIdPath, out clipIn, out clipOut))
+                {
+                    _subClipSortIndex[RecordConverter.ToSeconds(clipIn)] = i;
+                }
+            }
+
+            bool success = GetSubClipCount() > 1;
+            for (int i = 1; i < GetSubClipCount(); i++)
+            {
+                DbSubRecord previous = _firstRecordInRange ?? (DbSubRecord)Records[_subClipSortIndex.Values[i - 1]];
+                DbSubRecord current = (DbSubRecord)Records[_subClipSortIndex.Values[i]];
+                if (MayaFileCenterInterop.fc_api_combine_subclips(_masterRecordGuid, previous.SubIdPath, current.SubIdPath))
+                {
+                    if (_firstRecordInRange == null)
+                    {
+                        _firstSubClipIndex = i - 1;
+                        _firstRecordInRange = previous;
+                    }
+                    _lastSubClipIndex = i;
+                    _orderedRecordIds[i] = current.Id;
+                    _markIns.Add(RecordConverter.ToMTime(_subClipSortIndex.Keys[i]));
+                }
+                else
+                {
+                    _firstRecordInRange = null;
+                }
+            }
+            Success = success && _markIns.Count > 0;
+        }
+
+        /// <summary>
+        /// Cuts the joined sub-clips again at the kept start times, last first.
+        /// </summary>
+        public override bool UndoCore()
+        {
+            bool success = _markIns != null && _markIns.Count > 0;
+            for (int i = _markIns.Count - 1; success && i >= 0; i--)
+            {
+                success = FindContainingSubClip(_markIns[i]) != DbRecord.InvalidId;
+            }
+            return success;
+        }
+
+        private uint FindContainingSubClip(MTime markIn)
+        {
+            double time = RecordConverter.ToSeconds(markIn);
+            foreach (uint subRecordId in AssetDbQuery.FindSubRecords(MayaFileCenterInterop.fc_api_find_guid(_masterRecordGuid)))
+            {
+                DbSubRecord sub = AssetDbQuery.GetDbObject(subRecordId).Record as DbSubRecord;
+                MTime clipIn;
+                MTime clipOut;
+                if (sub != null && AssetDbQuery.GetSubRecordClipInOut(_masterRecordGuid, sub.SubIdPath, out clipIn, out clipOut)
+                    && RecordConverter.ToSeconds(clipIn) < time && time < RecordConverter.ToSeconds(clipOut))
+                {
+                    return MayaFileCenterInterop.fc_api_split_subclip(_masterRecordGuid, sub.SubIdPath, time);
+                }
+            }
+            return DbRecord.InvalidId;
         }
 
         private Guid _masterRecordGuid;

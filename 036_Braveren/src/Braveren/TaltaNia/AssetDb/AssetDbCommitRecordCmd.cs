@@ -1,6 +1,5 @@
 using System;
 
-using Braveren.TaltaNia.Base;
 
 namespace Braveren.TaltaNia.AssetDb
 {

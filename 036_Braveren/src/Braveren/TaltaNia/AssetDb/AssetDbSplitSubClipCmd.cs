@@ -60,5 +60,52 @@ namespace Braveren.TaltaNia.AssetDb
         {
             get { return _newSubRecord; }
         }
+
+        /// <summary>
+        /// The media database cuts the sub-clip at SplitTime and makes the part after it a new
+        /// sub-record; the master record is marked as having scenes.
+        /// </summary>
+        public override void DoCore()
+        {
+            DbSubRecord record = (DbSubRecord)Records[0];
+            _masterRecordGuid = record.SuperRecordId;
+            _origSubClipPath = record.SubIdPath;
+
+            uint newRecordId = MayaFileCenterInterop.fc_api_split_subclip(_masterRecordGuid, _origSubClipPath, RecordConverter.ToSeconds(_splitTime));
+            Success = newRecordId != DbRecord.InvalidId;
+            if (!Success)
+            {
+                return;
+            }
+            _newSubRecord = (DbSubRecord)AssetDbQuery.GetDbObject(newRecordId).Record;
+
+            IDbObject master = AssetDbQuery.GetDbObject(_masterRecordGuid);
+            if (master != null)
+            {
+                _origSceneFlag = (master.Record.StatusFlags & DbRecordStatusFlags.HasScenes) != 0;
+                if (!_origSceneFlag)
+                {
+                    master.Record.StatusFlags |= DbRecordStatusFlags.HasScenes;
+                    AssetDb.UpdateRecord(master.Record);
+                }
+            }
+        }
+
+        public override bool UndoCore()
+        {
+            if (_newSubRecord == null)
+            {
+                return false;
+            }
+            bool success = MayaFileCenterInterop.fc_api_combine_subclips(_masterRecordGuid, _origSubClipPath, _newSubRecord.SubIdPath);
+            IDbObject master = AssetDbQuery.GetDbObject(_masterRecordGuid);
+            if (success && master != null && !_origSceneFlag)
+            {
+                master.Record.StatusFlags &= ~DbRecordStatusFlags.HasScenes;
+                AssetDb.UpdateRecord(master.Record);
+            }
+            _newSubRecord = null;
+            return success;
+        }
     }
 }

@@ -10,6 +10,7 @@ using Braveren.RenroTia.Api.Desktop;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
 {
@@ -632,6 +633,22 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
         #endregion
 
         #region Interface Implementation
+
+        /// <summary>
+        /// Unpacks a double-clicked bundle; files already on disk are overwritten without a prompt.
+        /// </summary>
+        public bool OnDoubleClickAxxFileUnPackBundle(string inProjectBundleFileName, bool isProcessTitleBundle)
+        {
+            isOnDoubleClickAxxFileUnPackBundle = true;
+            try
+            {
+                return UnPackBundle(inProjectBundleFileName, null, isProcessTitleBundle);
+            }
+            finally
+            {
+                isOnDoubleClickAxxFileUnPackBundle = false;
+            }
+        }
 
         /// <summary>
         /// Unpack title bundle

@@ -134,6 +134,27 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
+        /// A box over the main window that is not shown again once the user asked so.
+        /// </summary>
+        public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, string message, string caption)
+        {
+            return Show(dontAskAgainId, dontAskAgainResult, GetActiveWindow(), message, caption, MessageBoxButton.OK, dontAskAgainResult);
+        }
+
+        public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, Window owner, string message, string caption,
+            MessageBoxButton button)
+        {
+            return Show(dontAskAgainId, dontAskAgainResult, owner, message, caption, button, dontAskAgainResult);
+        }
+
+        public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, Window owner, string message, string caption,
+            MessageBoxButton button, MessageBoxResult defaultResult)
+        {
+            return Show(dontAskAgainId, dontAskAgainResult, owner, message, caption, button, MessageBoxImage.None, defaultResult, true,
+                string.Empty, StringTranslator.GetString("BraverenMessageBox.DontAskAgain"));
+        }
+
+        /// <summary>
         /// A box that is not shown again once the user asked so: the answer is stored under the id.
         /// </summary>
         public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, Window owner, string message, string caption,

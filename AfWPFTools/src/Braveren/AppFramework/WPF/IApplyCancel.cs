@@ -7,6 +7,6 @@ namespace Braveren.AppFramework.WPF
     {
         bool ApplyChanges();
 
-        void CancelChanges();
+        bool CancelChanges();
     }
 }

@@ -12,7 +12,7 @@ namespace Braveren.AppFramework.WPF
     /// </summary>
     public class SelectionModel<T> : Model
     {
-        private readonly ObservableCollection<T> _selectedItems = new ObservableCollection<T>();
+        private readonly BraverenObservableCollection<T> _selectedItems = new BraverenObservableCollection<T>();
         private T _currentItem;
         private bool _hasCurrentItem;
         private T _activeItem;
@@ -22,7 +22,7 @@ namespace Braveren.AppFramework.WPF
 
         public SelectionModel()
         {
-            _selectedItems.CollectionChanged += OnSelectedItemsChanged;
+            ((INotifyCollectionChanged)_selectedItems).CollectionChanged += OnSelectedItemsChanged;
         }
 
         public event EventHandler SelectionChanged;
@@ -34,7 +34,7 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         public event EventHandler SingleItemReselected;
 
-        public ObservableCollection<T> SelectedItems
+        public BraverenObservableCollection<T> SelectedItems
         {
             get { return _selectedItems; }
         }

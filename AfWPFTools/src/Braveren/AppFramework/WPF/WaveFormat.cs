@@ -5,14 +5,14 @@ namespace Braveren.AppFramework.WPF
     /// </summary>
     public class WaveFormat
     {
-        public uint nSamplesPerSec;
+        public int nSamplesPerSec;
         public ushort wBitsPerSample;
         public ushort nChannels;
         public uint nAvgBytesPerSec;
 
         public WaveFormat(double samplesPerSec, int bitsPerSample, int channels)
         {
-            nSamplesPerSec = (uint)samplesPerSec;
+            nSamplesPerSec = (int)samplesPerSec;
             wBitsPerSample = (ushort)bitsPerSample;
             nChannels = (ushort)channels;
             nAvgBytesPerSec = (uint)(nSamplesPerSec * nChannels * wBitsPerSample / 8);

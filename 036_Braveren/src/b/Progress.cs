@@ -1,0 +1,12 @@
+namespace b
+{
+    /// <summary>
+    /// How far a stage of the C++ module's start-up or shutdown has come.
+    /// </summary>
+    internal enum Progress
+    {
+        NotStarted,
+        Started,
+        Finished,
+    }
+}

@@ -1,0 +1,9 @@
+namespace b
+{
+    /// <summary>
+    /// Marks the module of this assembly for resolving method tokens.
+    /// </summary>
+    internal class ThisModule
+    {
+    }
+}

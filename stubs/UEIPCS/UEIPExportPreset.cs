@@ -1,0 +1,7 @@
+// Stand-in for the usage-report adapter's export preset record.
+namespace UEIPCS
+{
+    public class UEIPExportPreset
+    {
+    }
+}

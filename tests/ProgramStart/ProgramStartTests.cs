@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Tests.ProgramStart
+{
+    public class ProgramStartTests
+    {
+        /// <summary>The pattern that App.InitExtenders gives the ExtenderManager.</summary>
+        private const string ProgramPattern = "D_*.dll,S_*.dll,X_*.dll,R_*.dll";
+
+        /// <summary>
+        /// The parts in the build that hold a registration, each with it. Grows as parts come in.
+        /// </summary>
+        private static readonly string[][] Parts =
+        {
+            new[] { "S_CommandSequence.dll", "Braveren.TaltaNia.Registration" },
+            new[] { "S_ContentAnalysis.dll", "Braveren.TaltaNia.Registration" },
+            new[] { "S_ULServices.dll", "CloudConnectorWrapperRegistration" },
+            new[] { "R_RTStrings.dll", "RTStrings.RTStrings" },
+        };
+
+        [Fact]
+        public void StartJoinsEveryPartOfTheProgramsFolder()
+        {
+            string folder = ProgramFolder();
+            Assert.True(File.Exists(Path.Combine(folder, "RenroTia.exe")), folder);
+
+            AppDomain domain = AppDomain.CreateDomain("RenroTia", null, new AppDomainSetup { ApplicationBase = folder });
+            try
+            {
+                PartProbe probe = (PartProbe)domain.CreateInstanceFromAndUnwrap(typeof(PartProbe).Assembly.Location, typeof(PartProbe).FullName);
+                string[] joined = probe.Join(ProgramPattern);
+
+                foreach (string[] part in Parts)
+                {
+                    Assert.Contains(part[0] + ": ", joined[0]);
+                    Assert.Contains(part[1] + ": ", joined[1]);
+                }
+                // Every registration of the folder's parts is run, those of the WPF parts too.
+                foreach (string registration in probe.Registrations(ProgramPattern))
+                {
+                    Assert.Contains(registration + ": ", joined[1]);
+                }
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static string ProgramFolder()
+        {
+            DirectoryInfo dir = new DirectoryInfo(Path.GetDirectoryName(typeof(ProgramStartTests).Assembly.Location));
+            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "043_RenroTia")))
+            {
+                dir = dir.Parent;
+            }
+            Assert.NotNull(dir);
+            return Path.Combine(dir.FullName, "043_RenroTia", "bin", "Debug");
+        }
+    }
+}
