@@ -119,6 +119,11 @@ namespace Braveren.TaltaNia.AssetDb
 		// The multi-camera editor has corrected the file's audio or video.
 		MultiCameraAudioCorrected	= 0x1000000000,
 		MultiCameraVideoCorrected	= 0x2000000000,
+		Deleted						= 0x4000000000,
+		ThirdParty					= 0x8000000000,
+		ThirdParty2					= 0x10000000000,
+		Temporary					= 0x20000000000,
+		Protected					= 0x40000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,

@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using Braveren.RenroTia.Api;
 using System.Windows.Threading;
 using MECUtil = Braveren.RenroTia.EditorComponents.Util;
-using Braveren.Platform.Common;
-using Braveren.PSInterop.TypedAssets;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

@@ -99,8 +99,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 			if (pan.PnZ != null && (bool)e.NewValue == true)
 			{
-				if (pan.PnZ.ZoomMode != ZoomModes.ZoomMode_Fit)
-					pan.PnZ.ZoomMode = ZoomModes.ZoomMode_Fit;
+				if (pan.PnZ.ZoomMode != ZoomModes.Fit)
+					pan.PnZ.ZoomMode = ZoomModes.Fit;
 			}
 		}
 
@@ -273,7 +273,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 		public Point FitContent()
 		{
-			_PnZ.ZoomMode = ZoomModes.ZoomMode_Fit;
+			_PnZ.ZoomMode = ZoomModes.Fit;
 			return _PnZ.ContentRect.TopLeft;
 		}
 
@@ -511,9 +511,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
 							case EditMode.EditMode_None:
 								// With no edit mode, double-click toggles between Fit and the
 								// state PopState restores.
-								if (_PnZ.ZoomMode != ZoomModes.ZoomMode_Fit)
+								if (_PnZ.ZoomMode != ZoomModes.Fit)
 								{
-									_PnZ.ZoomMode = ZoomModes.ZoomMode_Fit;
+									_PnZ.ZoomMode = ZoomModes.Fit;
 								}
 								else
 								{
@@ -522,7 +522,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 								break;
 							case EditMode.EditMode_360:
 							case EditMode.EditMode_Pip:
-								_PnZ.ZoomMode = ZoomModes.ZoomMode_Fit;
+								_PnZ.ZoomMode = ZoomModes.Fit;
 								break;
 							default:
 								break;

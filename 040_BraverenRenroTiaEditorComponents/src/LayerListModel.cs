@@ -5,15 +5,13 @@ using System.Windows.Input;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.AssetDb;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.Commands.Title;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.Api;
-using Braveren.Valadium.AssetDb.RecordFactory;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

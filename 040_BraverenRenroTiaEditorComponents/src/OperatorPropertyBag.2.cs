@@ -6,7 +6,6 @@ using Braveren.AppFramework;
 using System.Windows;
 using System.Xml.Serialization;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Types;
 using System.Globalization;
 using Braveren.RenroTia.ElromexTools;
 

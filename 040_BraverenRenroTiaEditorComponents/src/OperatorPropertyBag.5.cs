@@ -6,14 +6,9 @@ using System.Windows.Controls;
 using System.Linq;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.IVideoEngineOperators;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.IEditCommands;
-using Braveren.IMediaManager;
-using Braveren.IVideoEngine;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.TaltaNia.Types;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {
@@ -587,7 +582,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 GetAllToggleKeyframeAction_Normal(bag, out retAct, isAdd);
             }
         }
-        public void GetToggleKeyframeAction(ExtendedParameterValueProperty item, out Object actions, out Object parameters, bool getLockActions = true, OperatorInterpolationActionType LockActionType = OperatorInterpolationActionType.OperatorInterpolationActionNone )
+        public void GetToggleKeyframeAction(ExtendedParameterValueProperty item, out Object actions, out Object parameters, bool getLockActions = true, OperatorInterpolationActionType LockActionType = OperatorInterpolationActionType.none )
         {
             actions = parameters = null;
             bool isSubKey = (FindRootSubProp(item.ValueProperty) != null);
@@ -602,7 +597,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
         }
 
-        private void GetToggleNormalKeyframeAction(ExtendedParameterValueProperty item, out Object actions, out Object parameters, bool getLockActions = true, OperatorInterpolationActionType LockActionType = OperatorInterpolationActionType.OperatorInterpolationActionNone)
+        private void GetToggleNormalKeyframeAction(ExtendedParameterValueProperty item, out Object actions, out Object parameters, bool getLockActions = true, OperatorInterpolationActionType LockActionType = OperatorInterpolationActionType.none)
         {
             actions = parameters = null;
             int[] ids = GetPropertyIDs(item.ValueProperty);
@@ -616,7 +611,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             MTime propCurTime = (MTime)(item.Position - item.GetLockTimeShift());
             // When called for a linked property, the caller's action type is forced, so every
             // linked parameter is added or removed together even if its own selection differs.
-            if (LockActionType != OperatorInterpolationActionType.OperatorInterpolationActionNone)
+            if (LockActionType != OperatorInterpolationActionType.none)
             {
                 actType = LockActionType;
             }

@@ -3,22 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditCommands;
-using Braveren.RenroTia.FileSystem;
-using Braveren.RenroTia.ImageCodecs;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Logging;
-using Braveren.RenroTia.Media;
-using Braveren.RenroTia.PinnacleServicesTypes;
-using Braveren.RenroTia.Services;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.Signal2LinkService;
-using Braveren.RenroTia.VideoEngine;
-using Braveren.RenroTia.Settings;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

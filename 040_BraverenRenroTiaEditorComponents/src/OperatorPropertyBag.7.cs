@@ -4,13 +4,8 @@ using System.Drawing;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
-using Braveren.RenroTia.ElromexTools.Interfaces;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.Interfaces;
-using Braveren.RenroTia.IVideoEngineServices;
-using Braveren.RenroTia.AssetDb;
 using System.Windows;
-using Braveren.TaltaNia.Matrix;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools;
+using VideoStandard = Braveren.RenroTia.ElromexTools.VideoStandard;
 
 #endregion
 

@@ -9,6 +9,7 @@ using Braveren.AppFramework.WPF;
 using System.Windows.Input;
 using System.ComponentModel;
 using Braveren.RenroTia.Api;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

@@ -139,7 +139,7 @@ namespace Braveren.RenroTia.ElromexTools
             ImportInfo importInfo = new ImportInfo();
             importInfo.AssetTypeId = assetType;
             DbFileRecord fileRecord = null;
-            import.ImportFile(audioName, true, importInfo, out fileRecord);
+            import.ImportFile(audioName, true, importInfo, ref fileRecord);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Braveren.RenroTia.ElromexTools
             ImportInfo importInfo = new ImportInfo();
             importInfo.AssetTypeId = assetType;
             DbFileRecord fileRecord = null;
-            if (!import.ImportFile(file, true, importInfo, out fileRecord))
+            if (!import.ImportFile(file, true, importInfo, ref fileRecord))
             {
                 return null;
             }

@@ -459,7 +459,7 @@ namespace Braveren.RenroTia.ElromexTools
                     UEIPAdapter.Trace("MultiCam edit window - SDK", "Close");
                     // Success with no output files is handled the same as failure, and the editor
                     // is closed without saving.
-                    if (multiCamSDKCommand.Param.result == MultiCamResult.Success && multiCamSDKCommand.Param.szOutputXMLFiles.Count > 0)
+                    if (multiCamSDKCommand.Param.result == MultiCamResult.ExeOk && multiCamSDKCommand.Param.szOutputXMLFiles.Count > 0)
                     {
                         MultiCameraConversion conversion = new MultiCameraConversion();
                         string stInputXML = multiCamSDKCommand.Param.szOutputXMLFiles[0];

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
+using PinnacleServices = Braveren.TaltaNia;
 
 using Braveren.RenroTia.Api;
 using System.IO;

@@ -1030,11 +1030,11 @@ namespace Braveren.RenroTia.ElromexTools
             result = string.Empty;
             if (command.Equals("IPP_InvokeNewDlg"))
             {
-                PublicInterface.Get<IDesktop>().OpenNewEditor(new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie", false);
+                PublicInterface.Get<IDesktop>().OpenNewEditor(new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie", false, null, false, null);
             }
             else if (command.Equals("IPP_InvokeOpenDlg"))
             {
-                PublicInterface.Get<IDesktop>().ExecuteOpen();
+                PublicInterface.Get<IDesktop>().ExecuteOpen(null);
             }
             else if (command.Equals("IPP_GetFileList"))
             {

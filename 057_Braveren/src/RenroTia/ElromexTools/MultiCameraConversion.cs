@@ -1211,7 +1211,7 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 VideoFormat info, finalFormat = new VideoFormat();
                 if (GetVideoPixelInfo(i, out info) &&
-                    matcher.DeduceVideoFormat(info, ref finalFormat))
+                    matcher.DeduceVideoFormat(info, out finalFormat))
                 {
                     formatList.Add(finalFormat);
                 }

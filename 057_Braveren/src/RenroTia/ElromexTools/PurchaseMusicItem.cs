@@ -193,8 +193,8 @@ namespace Braveren.RenroTia.ElromexTools
                     IPP_Item purchasedItem = musicBase.GetItem(item.PurchasedID);
                     if (null != purchasedItem)
                     {
-                        string musicName = musicBase.GetMetadataValue(purchasedItem, Braveren.TaltaNia.AssetWatcherService.PurchaseableMusicBase.MusicNameKey);
-                        string musicArtist = musicBase.GetMetadataValue(purchasedItem, Braveren.TaltaNia.AssetWatcherService.PurchaseableMusicBase.ArtistNameKey);
+                        string musicName = musicBase.GetMetadataValue(purchasedItem, PurchaseableMusicBase.MusicNameKey);
+                        string musicArtist = musicBase.GetMetadataValue(purchasedItem, PurchaseableMusicBase.ArtistNameKey);
                         string pricePerMarket = purchasedItem.list_price_formated;
                         string musicPrice = purchasedItem.sale_price_formated;
 

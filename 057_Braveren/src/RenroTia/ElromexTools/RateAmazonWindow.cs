@@ -337,7 +337,7 @@ namespace Braveren.RenroTia.ElromexTools
                 Braveren.TaltaNia.IForceRegistration fr = Braveren.AppFramework.PublicInterface.Get<Braveren.TaltaNia.IForceRegistration>();
                 string megramId = string.Empty;
                 // GetMachineID is called without a null check on fr.
-                fr.GetMachineID(ref megramId);
+                fr.GetMachineID(out megramId);
 
                 // GeoId is the numeric Windows region id of the current user, for example 244 when
                 // the region is United States.

@@ -426,20 +426,20 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 			switch (clip.ObjectType)
 			{
-				case PinnacleServices.ObjectType.AudioClip:
+				case PinnacleServices.ObjectType.Audio_Clip:
 					return "Audio";
 				case PinnacleServices.ObjectType.Sequence:
 					return "Sequence";
-				case PinnacleServices.ObjectType.SoundstageProject:
+				case PinnacleServices.ObjectType.Montage:
 					return "Montage";
 				case PinnacleServices.ObjectType.Soundstage:
 					return "Soundstage";
-				case PinnacleServices.ObjectType.Titler:
+				case PinnacleServices.ObjectType.Title:
 					return "Title";
 				case PinnacleServices.ObjectType.Still:
 					return "Still";
-				case PinnacleServices.ObjectType.VideoClip:
-				case PinnacleServices.ObjectType.AudioVideoClip:
+				case PinnacleServices.ObjectType.Video_Clip:
+				case PinnacleServices.ObjectType.AV_Clip:
 					return "Video";
 				default:
 					return null;
@@ -1038,7 +1038,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (track != null)
 				return track.GetFormatterAlphaMode(clipIndex);
 
-			return PinnacleServices.FormatterAlphaModes.ALPHA_KEEP;
+			return PinnacleServices.FormatterAlphaModes.Keep;
 		}
 
 		/// <summary>
@@ -1052,7 +1052,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (track != null)
 				return track.GetFormatterScalerMode(clipIndex);
 
-			return PinnacleServices.FormatterScalerModes.ASPECT;
+			return PinnacleServices.FormatterScalerModes.FitAspect;
 		}
 
 		/// <summary>
@@ -1063,7 +1063,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if FitTo, false if not.</returns>
 		public static bool IsClipFitChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.FIT)
+			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.Fit)
 			{
 				return true;
 			}
@@ -1079,7 +1079,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if FitToAspect, false if not.</returns>
 		public static bool IsClipFitAspectChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.ASPECT)
+			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.FitAspect)
 			{
 				return true;
 			}
@@ -1095,7 +1095,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if FitToAspectCrop, false if not.</returns>
 		public static bool IsClipFitAspectCropChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.ASPECT_CROP)
+			if (track != null && track.GetFormatterScalerMode(clipIndex) == PinnacleServices.FormatterScalerModes.FitAspectCrop)
 			{
 				return true;
 			}
@@ -1111,7 +1111,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if AlphaKeep, false if not.</returns>
 		public static bool IsClipAlphaKeepChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.ALPHA_KEEP) // AlphaKeep
+			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.Keep) // AlphaKeep
 			{
 				return true;
 			}
@@ -1127,7 +1127,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if AlphaRemove, false if not.</returns>
 		public static bool IsClipAlphaRemoveChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.ALPHA_REMOVE) // AlphaRemove
+			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.Remove) // AlphaRemove
 			{
 				return true;
 			}
@@ -1143,7 +1143,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// <returns>true if AlphaGenerate, false if not.</returns>
 		public static bool IsClipAlphaGenerateChecked(PinnacleServices.ITrack track, uint clipIndex)
 		{
-			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.ALPHA_GENERATE) // AlphaGenerate
+			if (track != null && track.GetFormatterAlphaMode(clipIndex) == PinnacleServices.FormatterAlphaModes.Generate) // AlphaGenerate
 			{
 				return true;
 			}

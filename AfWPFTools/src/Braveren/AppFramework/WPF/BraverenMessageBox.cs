@@ -93,6 +93,11 @@ namespace Braveren.AppFramework.WPF
             return MessageBox.Show(owner, message, caption, button, image, defaultResult);
         }
 
+        public static MessageBoxResult Show(string message, string caption, MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult)
+        {
+            return Show(GetActiveWindow(), message, caption, button, image, defaultResult);
+        }
+
         /// <summary>
         /// A box that shows an element as its message, with the buttons under it.
         /// </summary>
