@@ -10,6 +10,7 @@ namespace Braveren.TaltaNia.AssetDb
 	[Flags]
 	public enum DbEffectTypeFlags
 	{
+		None				= 0,
 		Video	            = 0x00000001,
 		Audio	            = 0x00000002, 
 		UseAsSource         = 0x00000010,
@@ -131,6 +132,15 @@ namespace Braveren.TaltaNia.AssetDb
 		Invisible					= Hidden,
 		FactoryAsset				= FactoryProvided,
 		HasScenes					= HasSceneInformation,
+		NONE						= None,
+		IS_OFFLINE					= Offline,
+		DX_OFFLINE					= Offline,
+		UnavailableMedia			= Offline,
+		Flag10						= HasSceneInformation,
+		FileIsReplaced				= HasReplacement,
+		IsTripleScoop				= TripleScoopMusic,
+		MusicFlag_IsTripleScoop		= TripleScoopMusic,
+		IsMuserk					= MuserkMusic,
 	}
 
 	#endregion

@@ -55,6 +55,27 @@ namespace Braveren.TaltaNia.AssetDb
 		DBStarted = StartSessionCompleted,
 		AddedFile = RecordAdded,
 		RefsResolved = RecordAdded,
+		AddNew = RecordAdded,
+		Insert = RecordAdded,
+		// A record's data, name, place, status or tags changed.
+		Change = RecordChanged,
+		Changed = RecordChanged,
+		Update = RecordChanged,
+		UpdateExisting = RecordChanged,
+		ObjectsChanged = RecordChanged,
+		ItemRenamed = RecordChanged,
+		ItemMoved = RecordChanged,
+		RecordRenamed = RecordChanged,
+		RecordStatusChanged = RecordChanged,
+		TagsAdded = RecordChanged,
+		TagsRemoved = RecordChanged,
+		TagsModified = RecordChanged,
+		Delete = RecordDeleted,
+		TagCreated = TagAdded,
+		// The contents are all there once a session has started, and gone once it has ended.
+		FinishInsert = StartSessionCompleted,
+		Clear = EndSessionCompleted,
+		ClearingDb = EndSessionCompleted,
 	}
 
 

@@ -1,5 +1,6 @@
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using DebugUtilFx.Core;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;
@@ -121,5 +122,16 @@ internal partial class AddTrackExternEffectCommand:
     public virtual void AddTrackIndex(uint trackIndex)
     {
         _trackIndexList.Add(trackIndex);
+    }
+
+    // An effect is kept either as its operator and preset or as the database guid of a copied composition.
+    public virtual void AddInsertInfo(OperatorId operatorId, int presetId)
+    {
+        _effectList.Add(new EffectDescription(operatorId, presetId));
+    }
+
+    public virtual void AddInsertInfo(Guid dbEffectCompositionGuid)
+    {
+        _effectList.Add(dbEffectCompositionGuid);
     }
 }

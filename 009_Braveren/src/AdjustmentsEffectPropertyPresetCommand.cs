@@ -29,9 +29,10 @@ using Braveren.TaltaNia;
         return typeof(IAdjustmentsEffectPropertyPresetCommand);
       }
 
-      /// <summary>
-      /// Read-only here; nothing in this class assigns the field, so it holds its default until set
-      /// elsewhere.
-      /// </summary>
       protected NGID SourceObjectId {get { return _idSourceObject; }}
+
+      public virtual ID SourceId
+      {
+         set { _idSourceObject = value as NGID; }
+      }
    }

@@ -133,6 +133,18 @@ abstract partial class BaseExportCommand : BaseSingleObjectCommand, IExportEditC
   }
   
   /// <summary>
+  /// The export collection that is the command's target, found through its document; null when
+  /// there is none.
+  /// </summary>
+  protected IExportCollection GetExportCollection()
+  {
+    IDocumentManager documentManager = PublicInterface.Get<IDocumentManager>();
+    IDocument document = (documentManager == null) ? null : documentManager.GetDocument(TargetObjectId);
+    IObjectSnapshot snapshot = (document == null) ? null : document.GetObject(TargetObjectId);
+    return (snapshot == null) ? null : snapshot.As<IExportCollection>();
+  }
+
+  /// <summary>
   /// Returns null when there is no export collection.
   /// </summary>
   protected IOperatorProperty GetCurrentParameters()

@@ -421,6 +421,13 @@ internal partial class CDeleteClipScenesCommand : CBaseSceneCommand, IDeleteClip
         // Requires at least one index; a null or empty array leaves the command uninitialized.
         return (_Indexes != null && _Indexes.Length > 0);
     }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool SetSceneIndexes(uint[] Indexes)
+    {
+        _Indexes = Indexes;
+        return true;
+    }
 }
 
 [Serializable]

@@ -114,6 +114,21 @@ using Braveren.ElrenoServices;
       return RewriteProperty(iNGCollection, iOP);
     }     
 
+    /// <summary>
+    /// Applies the global parameters to the collection's current theme.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    unsafe protected bool ApplyGloblalParameters(MetricPair *iNGCollection)
+    {
+      return DoApplyGlobalParameters(iNGCollection, GetCurrentTheme(iNGCollection));
+    }
+
+    // The collection's theme and its properties are kept by the engine.
+    unsafe protected OperatorId GetCurrentTheme(MetricPair *iNGCollection)
+    {
+      return Module1.GetCurrentTheme(iNGCollection);
+    }
+
     protected IOperatorProperty GetParameters(OperatorId operatorId)
     {
       IOperatorManager operatorManager = PublicInterface.Get<IOperatorManager>();
@@ -148,7 +163,7 @@ using Braveren.ElrenoServices;
         // Any value that is not null and differs is applied as a static value at once; one failed
         // set stops the loop, leaving the earlier parameters changed.
         if (newValue != null && newValue != currValue)
-          if (! new Braveren.ElrenoServices.RTFx2Wrapper().Parameter_SetStaticValue(iP, newValue))
+          if (! new RTFx2Wrapper().Parameter_SetStaticValue(iP, newValue))
             return E_FAIL;
       }
       return 0;

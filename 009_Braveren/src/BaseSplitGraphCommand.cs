@@ -5,6 +5,7 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using vfcore;
 
 [Serializable]
 internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitGraphCommand
@@ -399,5 +400,108 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
         {
             _dynamicSplitScreenFeatureEnable = value;
         }
+    }
+    /// <summary>
+    /// How near to an arc a point must lie, in units of the frame (0..1), to count as on it.
+    /// </summary>
+    private const double BezierHitTolerance = 0.005;
+    private const int BezierSamples = 1000;
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected bool IsPointInQuadraticBezier(TGPoint point, TGPoint p0, TGPoint p1, TGPoint p2)
+    {
+        for (int i = 0; i <= BezierSamples; i++)
+        {
+            double t = (double)i / BezierSamples;
+            double u = 1.0 - t;
+            double x = u * u * p0.X + 2.0 * u * t * p1.X + t * t * p2.X;
+            double y = u * u * p0.Y + 2.0 * u * t * p1.Y + t * t * p2.Y;
+            if (Math.Sqrt(Math.Pow(x - point.X, 2.0) + Math.Pow(y - point.Y, 2.0)) <= BezierHitTolerance)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected bool IsPointInCubicBezier(TGPoint point, TGPoint p0, TGPoint p1, TGPoint p2, TGPoint p3)
+    {
+        for (int i = 0; i <= BezierSamples; i++)
+        {
+            double t = (double)i / BezierSamples;
+            double u = 1.0 - t;
+            double x = u * u * u * p0.X + 3.0 * u * u * t * p1.X + 3.0 * u * t * t * p2.X + t * t * t * p3.X;
+            double y = u * u * u * p0.Y + 3.0 * u * u * t * p1.Y + 3.0 * u * t * t * p2.Y + t * t * t * p3.Y;
+            if (Math.Sqrt(Math.Pow(x - point.X, 2.0) + Math.Pow(y - point.Y, 2.0)) <= BezierHitTolerance)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Moves the point step by step along the direction until it leaves the frame (0..1 on both
+    /// axes), so that the shape's edge reaches the frame border. A zero or undefined direction
+    /// leaves the point where it is.
+    /// </summary>
+    private unsafe void ExtendPointWithDirectionVector(SequenceHandle* iSequence, TGPoint point, TGPoint direction)
+    {
+        if ((direction.X == 0.0 && direction.Y == 0.0) || double.IsNaN(direction.X) || double.IsNaN(direction.Y))
+        {
+            return;
+        }
+
+        while (!TGPoint.IsExternPoint(point))
+        {
+            point.X += direction.X;
+            point.Y += direction.Y;
+        }
+    }
+
+    // The split-screen shapes and picture-in-picture values of a track are the engine's.
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected unsafe bool ApplySplitGraphEffect(SequenceHandle* iSequence, uint uTrackIndex, SplitGraph splitGraph, MTime time)
+    {
+        return Module1.SetSplitGraph(iSequence, uTrackIndex, splitGraph, time);
+    }
+
+    protected unsafe SplitGraph GetSplitGraph(SequenceHandle* iSequence, uint trackIndex, int graphID, MTime time)
+    {
+        return Module1.GetSplitGraph(iSequence, trackIndex, graphID, time);
+    }
+
+    protected unsafe Dictionary<int, double> GetPipPropertyValue(SequenceHandle* iSequence, uint uTrackIndex, uint uClipIndex, MTime time)
+    {
+        return Module1.GetPipValues(iSequence, uTrackIndex, uClipIndex, time);
+    }
+
+    /// <summary>
+    /// The picture-in-picture values that fit the track's split shape (null: its current one).
+    /// </summary>
+    protected unsafe Dictionary<int, double> GetPipPropertyValue(SequenceHandle* iSequence, uint uTrackIndex, MTime time, SplitGraph graph)
+    {
+        return Module1.GetPipValuesForShape(iSequence, uTrackIndex, time, graph);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected unsafe bool ApplyPip(SequenceHandle* iSequence, uint uTrackIndex, uint uClipIndex, Dictionary<int, double> values, MTime time)
+    {
+        return Module1.SetPipValues(iSequence, uTrackIndex, uClipIndex, values, time);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected unsafe bool AddTrack(SequenceHandle* iSequence, uint trackIndex)
+    {
+        return NativeEdit.Apply(this, iSequence);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected unsafe bool CopyFilterList(SequenceHandle* iSequence, uint srcTrackIndex, uint dstTrackIndex, int graphID, int locationIndex)
+    {
+        return NativeEdit.Apply(this, iSequence);
     }
 }

@@ -38,12 +38,12 @@ using System.Runtime.InteropServices;
 		/// unmanaged side of the hook.
 		/// </summary>
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-		protected override unsafe bool OnCanDoEditObject(vfcore.HookHandle* cObject)
+		public override unsafe bool OnCanDoEditObject(vfcore.HookHandle* cObject)
 		{
 			return OnDoEditObject(cObject);
 		}
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-		protected override bool OnIsInitialized()
+		public override bool OnIsInitialized()
 		{
 			// The only required parameter is the audio format. Without it the command reports
 			// itself as not initialized.

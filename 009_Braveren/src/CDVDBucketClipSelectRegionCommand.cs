@@ -55,5 +55,13 @@ internal class CDVDBucketClipSelectRegionCommand : CBaseDVDBucketCommand, IDVDBu
 			&& _includeStartEnd.HasValue;
 	}
 
+	public virtual void SetRegion(IList<RegionTrackInfo> regions, SelectionType selectionType, bool includeStartEnd)
+	{
+		_regions.Clear();
+		_regions.AddRange(regions);
+		_selectionType = selectionType;
+		_includeStartEnd = includeStartEnd;
+	}
+
 	#endregion
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WinToolsExtensions;
@@ -12,6 +13,8 @@ using Braveren.TaltaNia;
 internal class CDVDBucketClipsSelectCommand : CBaseDVDBucketCommand, IDVDBucketClipsSelectCommand
 {
 	#region member variables
+	private readonly List<ClipTrackInfo> _clips = new List<ClipTrackInfo>();
+	private SelectionType? _selectionType;
 	#endregion
 
 	#region Overrides
@@ -39,6 +42,13 @@ internal class CDVDBucketClipsSelectCommand : CBaseDVDBucketCommand, IDVDBucketC
 	public override bool OnIsInitialized()
 	{
 		return base.OnIsInitialized();
+	}
+
+	public virtual void SetClips(IList<ClipTrackInfo> clipIndices, SelectionType selectionType)
+	{
+		_clips.Clear();
+		_clips.AddRange(clipIndices);
+		_selectionType = selectionType;
 	}
 
 	#endregion

@@ -7,6 +7,10 @@ internal abstract partial class CListBase<T> : IList<T>
 {
     public partial class CListBaseEnumerator : IEnumerator<T>
     {
+        // The list walked and the position in it; -1 is before the first item.
+        private CListBase<T> _list;
+        private int _index;
+
         public T Current
         {
             get

@@ -70,6 +70,21 @@ internal class CSequenceSelectCommand :
   public override string Description => "\"Select Clips in Sequence\"";
 
   /// <summary>
+  /// Adds one selection area; each call adds another.
+  /// </summary>
+  public virtual void SetRegion(uint startTrack, uint endTrack, MTime start, MTime end, SelectionType selectionType, [MarshalAs(UnmanagedType.U1)] bool includeStartEnd)
+  {
+    CSequenceSelectCommand.MarkRegion region = new CSequenceSelectCommand.MarkRegion();
+    region.trackStart = startTrack;
+    region.trackEnd = endTrack;
+    region.start = start;
+    region.end = end;
+    region.selectionType = selectionType;
+    region.includeStartEnd = includeStartEnd;
+    this._regions.Add(region);
+  }
+
+  /// <summary>
   /// One selection area: a span of tracks and a time span, with the selection type and whether the
   /// start and end points are included.
   /// </summary>

@@ -57,4 +57,14 @@ internal class CSequenceSelectMediaCommand :
     {
         set { _mediaGuid = value; }
     }
+
+    public virtual MTime MediaStart
+    {
+        set { _tStart = value; }
+    }
+
+    public virtual MTime MediaEnd
+    {
+        set { _tEnd = value; }
+    }
 }

@@ -86,4 +86,9 @@ class CSequenceSetSoundstageVariationCommand : BaseSequenceCommand, ISequenceSet
 	{
 		set { _duration = value; }
 	}
+
+	public virtual ID VariationId
+	{
+		set { _idVariation = value as NGID; }
+	}
 }

@@ -101,6 +101,18 @@ class  CSetInitialDataCommand : BaseSingleObjectCommand, ISetInitialDataCommand
         set { _isSubcommand = value; }
     }
 
+    /// <summary>
+    /// Set the source whose nested objects get the data
+    /// </summary>
+    public new virtual ID TargetObjectId
+    {
+        set { _idTargetObject = value as NGID; }
+    }
+
+    // The native part of the edit, applied to the command's target object.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEdit(p0, cpTarget); }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return vfcore.NativeEdit.Apply(this, cpTarget) ? cpTarget : null; }
+
 
     #endregion
 

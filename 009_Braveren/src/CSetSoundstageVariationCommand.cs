@@ -11,8 +11,7 @@ class CSetSoundstageVariationCommand : BaseSingleObjectCommand, ISetSoundstageVa
 	protected string _organization;
 	protected string _cookie;
 	/// <summary>
-	/// Only the constructor sets this, to zero, and the check below requires at least 1, so this
-	/// command never reports itself initialized.
+	/// Starts at zero, and the check below requires at least 1.
 	/// </summary>
 	protected MTime _default_duration;
 
@@ -63,6 +62,25 @@ class CSetSoundstageVariationCommand : BaseSingleObjectCommand, ISetSoundstageVa
 
 	public virtual string SelectionCookie
 	{ set { _cookie = value; } }
+
+	// The variation is the target object of the edit.
+	public virtual ID VariationId
+	{ set { _idTargetObject = value as NGID; } }
+
+	public virtual MTime DefaultDuration
+	{ set { _default_duration = value; } }
+
+	public override bool IsInitialized
+	{ get { return base.IsInitialized && OnIsInitialized(); } }
+
+	public virtual unsafe bool OnDoEditSoundstageVariation(ImageRef* iNGSoundstageVariation)
+	{
+		return vfcore.NativeEdit.Apply(this, iNGSoundstageVariation);
+	}
+
+	// The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
+	public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditSoundstageVariation((ImageRef*)cpTarget) ? cpTarget : null; }
+	public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditSoundstageVariation((ImageRef*)cpTarget) ? cpTarget : null; }
 
 	public override bool OnIsSimulateAbsolute()
 	{

@@ -25,7 +25,7 @@ internal partial class CUpdateDoubleDetailTitleCommand : CBaseTitleCommand, IUpd
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public override unsafe bool OnCanDoEditTitle(vfcore.dg* iTitle)
+    public override unsafe bool OnCanDoEditTitle(vfcore.ColorPair* iTitle)
     {
         // The can-do check runs the same edit as the do step and returns its result.
         return OnDoEditTitle(iTitle);

@@ -62,9 +62,9 @@ internal class CUpdateFillImageDetailTitleCommand : CBaseTitleCommand, IUpdateFi
 	protected IImageParameterValue _Image = null;
 
 	/// <summary>
-	/// This list has no setter here, so it is filled only from inside this class.
+	/// Filled through AddInsertInfo; OnIsInitialized needs at least one entry.
 	/// </summary>
-	private System.Collections.Generic.List<object> _insertInfos = null;
+	private System.Collections.Generic.List<object> _insertInfos = new System.Collections.Generic.List<object>();
 
 	public CUpdateFillImageDetailTitleCommand()
 	{
@@ -105,109 +105,13 @@ internal class CUpdateFillImageDetailTitleCommand : CBaseTitleCommand, IUpdateFi
 		}
 	}
 
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
+	public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
 	{
 		_insertInfos.Add(info);
 		return true;
 	}
 
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.RecordInsertInfo info)
-	{
-		_insertInfos.Add(info);
-		return true;
-	}
-
-	public virtual bool AddInsertInfo(Commands.Sequence.SceneInsertInfo info)
+	public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.SceneInsertInfo info)
 	{
 		_insertInfos.Add(info);
 		return true;

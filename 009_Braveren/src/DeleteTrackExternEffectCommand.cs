@@ -63,4 +63,14 @@ internal partial class DeleteTrackExternEffectCommand:
     {
         set { _position = value; }
     }
+
+    public virtual void AddClipIndex(uint clipIndex)
+    {
+        _clipIndexList.Add(clipIndex);
+    }
+
+    public virtual void AddTrackIndex(uint trackIndex)
+    {
+        _trackIndexList.Add(trackIndex);
+    }
 }

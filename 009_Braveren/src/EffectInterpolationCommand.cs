@@ -51,4 +51,6 @@ using Braveren.TaltaNia;
 		}
 
 		public virtual MTime KeySnapTolerance { set { _KeySnapTolerance = value; } }
+
+		public virtual bool SetActions(OperatorInterpolationAction[] actions) { _actions = actions; return true; }
 	}

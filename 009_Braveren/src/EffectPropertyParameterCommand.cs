@@ -58,4 +58,5 @@ using Braveren.TaltaNia;
 		public virtual bool SetAction(OperatorParameterAction action) { _action = action; return true; }
       public virtual bool SetPosition(MTime pos) { _pos = pos; return true; }
       public virtual bool SetParameterPointTimeType(ParameterPointTimeTypes value) { _parameterPointTimeType = value; return true; }
+      public virtual bool SetParameterIDs(int[] IDs) { _IDs = IDs; return true; }
    }

@@ -86,4 +86,6 @@ using Braveren.ElrenoServices;
 		{
 			set { _trackIndex = value; }
 		}
+
+		public virtual bool SetActions(OperatorInterpolationAction[] actions) { _actions = actions; return true; }
 	}

@@ -126,4 +126,6 @@ using Braveren.ElrenoServices;
 		{
 			set { _trackIndex = value; }
 		}
+
+		public virtual bool SetParameterIDs(int[] IDs) { _IDs = IDs; return true; }
 	}

@@ -11,8 +11,7 @@ using Braveren.TaltaNia;
 class CMontageSetInputCommand : CBaseMontageCommand, IMontageSetInputCommand
 {
 	/// <summary>
-	/// Stays null in every path shown, so OnIsInitialized returns false for this command until
-	/// something else assigns it.
+	/// Null until SetInsertInfo is called; OnIsInitialized needs it.
 	/// </summary>
 	protected object	_insertInfo = null;
 	/// <summary>
@@ -44,6 +43,18 @@ class CMontageSetInputCommand : CBaseMontageCommand, IMontageSetInputCommand
 
 	public  virtual int InputId
 	{ set { _inputId = value; } }
+
+	public virtual bool SetInsertInfo(RecordInsertInfo info)
+	{
+		_insertInfo = info;
+		return true;
+	}
+
+	public virtual bool SetInsertInfo(SceneInsertInfo info)
+	{
+		_insertInfo = info;
+		return true;
+	}
 
 	/// <summary>
 	/// The check runs the edit itself on the given scene, so any side effects of the edit also

@@ -55,9 +55,6 @@ class MotionTrackEffectUpdateCommand : BaseSequenceCommand, IMotionTrackEffectUp
 
 
 
-    /// <summary>
-    /// Neither array is assigned here, so both stay null.
-    /// </summary>
     private ID[] _ids;
     private OperatorInterpolationAction[] _actions;
     private MTime _duration;
@@ -79,6 +76,18 @@ class MotionTrackEffectUpdateCommand : BaseSequenceCommand, IMotionTrackEffectUp
 
     public override bool OnIsInitialized()
     {
+        return true;
+    }
+
+    public virtual bool SetEffectIds(ID[] ids)
+    {
+        _ids = ids;
+        return true;
+    }
+
+    public virtual bool SetActions(OperatorInterpolationAction[] actions)
+    {
+        _actions = actions;
         return true;
     }
 }

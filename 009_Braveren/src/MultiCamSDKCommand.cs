@@ -43,4 +43,12 @@ class MultiCamSDKCommand : BaseSequenceCommand, IMultiCamSDKCommand
     {
         return true;
     }
+
+    /// <summary>
+    /// Runs the multicam plug-in with Param; it hands back Param with its result and output files.
+    /// </summary>
+    public virtual void OpenMultiCamSDK()
+    {
+        _Param = Module1.OpenMultiCamSDK(_Param);
+    }
 }

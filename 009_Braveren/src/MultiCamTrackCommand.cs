@@ -74,6 +74,10 @@ class MultiCamTrackCommand : BaseSingleObjectCommand, IMultiCamTrackCommand
         return true;
     }
 
+    // The track edit needs no native target of its own; the track action carries it.
+    public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditTrack() ? cpTarget : null; }
+    public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditTrack() ? cpTarget : null; }
+
     public virtual bool OnIsInitialized()
     {
         return true;

@@ -31,9 +31,12 @@ internal class PanoramaInterpolationCommand : PanoramaBaseEffect, IPanoramaInter
             _duration = value;
         }
     }
-    /// <summary>
-    /// Nothing in this class assigns this field, so it keeps its default of null.
-    /// </summary>
+    public virtual bool SetActions(OperatorInterpolationAction[] actions)
+    {
+        _actions = actions;
+        return true;
+    }
+
     private OperatorInterpolationAction[] _actions;
     private MTime _duration;
 }

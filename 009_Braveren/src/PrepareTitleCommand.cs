@@ -46,7 +46,7 @@ using Braveren.TaltaNia;
       /// The check runs the edit itself, so whatever OnDoEditObject changes also happens during the
       /// check.
       /// </summary>
-      unsafe protected override bool OnCanDoEditObject(HookHandle* cObject)
+      unsafe public override bool OnCanDoEditObject(HookHandle* cObject)
       {
          return OnDoEditObject(cObject);
       }
@@ -55,7 +55,7 @@ using Braveren.TaltaNia;
       /// Either a video format or an assigned duration is enough; neither one is required on its
       /// own.
       /// </summary>
-      protected override bool OnIsInitialized()
+      public override bool OnIsInitialized()
       {
          return _videoFormat != null || _duration.IsAssigned;
       }

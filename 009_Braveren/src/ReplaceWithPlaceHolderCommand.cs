@@ -39,6 +39,10 @@ internal class ReplaceWithPlaceHolderCommand : BaseSequenceCommand, IReplaceWith
         return _itemList != null && _itemList.Length > 0;
     }
 
-
+    public virtual bool SetPlaceItemList(PlaceHolderItem[] itemList)
+    {
+        _itemList = itemList;
+        return true;
+    }
 }
 #pragma warning restore CS1591

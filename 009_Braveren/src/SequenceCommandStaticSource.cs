@@ -18,6 +18,14 @@ class CStaticSourceHelper : IStaticSourceHelper
             return "CStaticSourceHelper";
         }
     }
+
+    /// <summary>
+    /// The data of the static source with this id, as the engine keeps it; null for an unknown id.
+    /// </summary>
+    public virtual byte[] GetStaticSource(Guid id)
+    {
+        return Module1.GetStaticSource(id);
+    }
 }
 
 /// <summary>

@@ -115,10 +115,10 @@ internal class SequenceMoveSelectedCommand :
   {
     base.CalculateCRC(ref crc);
     MTime timeShift = this._timeShift.GetValueOrDefault();
-    crc = CrcUtil.Update((uint) timeShift.GetHashCode(), crc);
-    crc = CrcUtil.Update((uint) this._trackShift.GetValueOrDefault().GetHashCode(), crc);
-    crc = CrcUtil.Update((uint) this._copy.GetHashCode(), crc);
-    crc = CrcUtil.Update((uint) this._snapFrames.GetHashCode(), crc);
+    crc = DebugUtilFx.Core.CRC32.CalcCRC32((int) timeShift.GetHashCode(), crc);
+    crc = DebugUtilFx.Core.CRC32.CalcCRC32((int) this._trackShift.GetValueOrDefault().GetHashCode(), crc);
+    crc = DebugUtilFx.Core.CRC32.CalcCRC32((int) this._copy.GetHashCode(), crc);
+    crc = DebugUtilFx.Core.CRC32.CalcCRC32((int) this._snapFrames.GetHashCode(), crc);
     return true;
   }
 

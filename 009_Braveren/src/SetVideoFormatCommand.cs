@@ -75,7 +75,7 @@ internal class SetVideoFormatCommand : BaseObjectCommand, ISetVideoFormatCommand
 				/// Readiness is decided only by running the edit, without checking initialisation
 				/// first.
 				/// </summary>
-				protected override unsafe bool OnCanDoEditObject(HookHandle* cObject)
+				public override unsafe bool OnCanDoEditObject(HookHandle* cObject)
 				{
 								return OnDoEditObject(cObject);
 				}
@@ -83,7 +83,7 @@ internal class SetVideoFormatCommand : BaseObjectCommand, ISetVideoFormatCommand
 				/// Only the format is required; the track and clip indexes may stay at their
 				/// defaults.
 				/// </summary>
-				protected override bool OnIsInitialized()
+				public override bool OnIsInitialized()
 				{
 								return _videoFormat.HasValue;
 				}

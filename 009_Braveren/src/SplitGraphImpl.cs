@@ -101,4 +101,17 @@ class SplitGraphImpl {
         *outX = *outX * rate;
         *outY = *outY * rate;
     }
+
+    /// <summary>
+    /// A shape is extern when one of its corners lies off the frame; corners it does not use are
+    /// left out.
+    /// </summary>
+    public bool IsExternSplitGraph(Braveren.TaltaNia.SplitGraph graph) {
+        foreach (var corner in new[] { graph.TopLeft, graph.TopRight, graph.BottomRight, graph.BottomLeft }) {
+            if (corner != null && Braveren.TaltaNia.TGPoint.IsExternPoint(corner)) {
+                return true;
+            }
+        }
+        return false;
+    }
 }

@@ -69,7 +69,7 @@ internal class SplitGraphKeyFrameCommand : BaseSplitGraphCommand, ISplitGraphKey
         // -1 means no graph is selected. The operator and the drag and move times start
         // unassigned, so nothing acts until they are set.
         _selectedGraphIndex = -1;
-        _keyFrameOperator = SplitGraphKeyFrameOperator.none;
+        _keyFrameOperator = SplitGraphKeyFrameOperator.None;
         _dragKeyFrameTime = MTime.Unassigned;
         _moveOffsetTime = MTime.Unassigned;
     }

@@ -382,22 +382,22 @@ internal class SequenceInsertMorphingTransitionCommand : BaseSequenceCommand, Br
         }
 
         Braveren.TaltaNia.OperatorInterpolationAction action = new Braveren.TaltaNia.OperatorInterpolationAction();
-        action.type = Braveren.TaltaNia.OperatorInterpolationActionType.AddKey;
+        action.type = Braveren.TaltaNia.OperatorInterpolationActionType.AddKeyframe;
 
         Braveren.TaltaNia.Keyframe keyFrame;
 
-        Braveren.TaltaNia.TypedParameterValue<double> doubleValue = new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.PT_Double, value);
+        Braveren.TaltaNia.TypedParameterValue<double> doubleValue = new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Double, value);
         Braveren.TaltaNia.MTime timeValue;
         // The double is converted to MTime and tagged below as a frame time, so the value is a
         // frame count, not seconds.
         timeValue = (Braveren.TaltaNia.MTime)time;
         Braveren.TaltaNia.ParameterPoint pp = new Braveren.TaltaNia.ParameterPoint(doubleValue, timeValue);
-        pp.ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PointTimeType_Frame;
+        pp.ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.FrameAligned;
         // No interpolation between keys: each value holds until the next key.
         keyFrame = new Braveren.TaltaNia.Keyframe(pp,
                                                          null,
                                                          Braveren.TaltaNia.InterpolationTypes.None,
-                                                         Braveren.TaltaNia.TimeInterpolation.Frame);
+                                                         Braveren.TaltaNia.TimeInterpolation.linear);
         action.key = keyFrame;
         action.ParameterID = parameterID;
         actionList.Add(action);

@@ -91,7 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         /// </summary>
         public void Run()
         {
-            if (m_MediaPlayerState == MediaPlayerState.Playing)
+            if (m_MediaPlayerState == MediaPlayerState.Running)
                 return;
             // At the last slide Run does nothing, even when looping is on.
             if (CurrentPosition == MaxPosition)
@@ -102,7 +102,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
             StartAudio();
             TriggerTimer();
 
-            MediaPlayerState = MediaPlayerState.Playing;
+            MediaPlayerState = MediaPlayerState.Running;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.ComponentModel;
 
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
-using Braveren.RenroTia.EditorComponents.ControlPanelComponents.Settings;
 
 namespace Braveren.RenroTia.EditorComponents.MediaPlayer
 {

@@ -5,6 +5,7 @@ using System.Text;
 using Braveren.AppFramework;
 using Braveren.TaltaNia.AssetDb;
 using System.IO;
+using OperatorSourceCategory = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.TaltaNia.AssetWatcherService
 {
@@ -96,13 +97,13 @@ namespace Braveren.TaltaNia.AssetWatcherService
             _assetTypeDict.Add(OperatorCategory.Transition, iATR.GetTypeIdByName("Transition"));
             _assetTypeDict.Add(OperatorCategory.Title, iATR.GetTypeIdByName("Title"));
             _assetTypeDict.Add(OperatorCategory.DVDMenu, iATR.GetTypeIdByName("DVDMenu"));
-            _assetTypeDict.Add(OperatorCategory.TitleMontage, iATR.GetTypeIdByName("Montage"));
+            _assetTypeDict.Add(OperatorCategory.Montage, iATR.GetTypeIdByName("Montage"));
             _assetTypeDict.Add(OperatorCategory.TitleLook, iATR.GetTypeIdByName("TitleLook"));
             _assetTypeDict.Add(OperatorCategory.TitleMotion, iATR.GetTypeIdByName("TitleMotion"));
             _assetTypeDict.Add(OperatorCategory.MenuButton, iATR.GetTypeIdByName("MenuButton"));
             _assetTypeDict.Add(OperatorCategory.SmartMovie, iATR.GetTypeIdByName("SmartMovie"));
             _assetTypeDict.Add(OperatorCategory.SoundStage, iATR.GetTypeIdByName(SoundStageID));
-            _assetTypeDict.Add(OperatorCategory.SoundStageExt, iATR.GetTypeIdByName(SoundStageExtID));
+            _assetTypeDict.Add(OperatorCategory.SoundStageExtUi, iATR.GetTypeIdByName(SoundStageExtID));
 
             if (_effman == null)
             {
@@ -150,7 +151,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             	(!isUpdated);
 
 			// Without a forced rebuild and with an existing init thread, only the watchers are
-			// reinstalled, and only when the HighSystem prio group is already initialized;
+			// reinstalled, and only when the System prio group is already initialized;
 			// otherwise the prio group callback installs them.
 			if ((_bInitForceRebuild) || (_InitializationThread == null))
 			{
@@ -164,7 +165,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 			}
 			else
 			{
-				if (_effman.IsPrioGroupInitialized(OperatorLoadingPriority.HighSystem))
+				if (_effman.IsPrioGroupInitialized(OperatorLoadingPriority.System))
 				{
 					lock (_watchers)
 					{
@@ -549,7 +550,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
 		private void ModifyRecord(ref DbFxRecord record, IOperatorTypeDescription iEDT)
 		{
-			if (iEDT.Category == OperatorCategory.TitleMontage)
+			if (iEDT.Category == OperatorCategory.Montage)
 				record.DisplayGroupName = AppFramework.WPF.StringTranslator.GetString("effectThemes") + "/" + record.DisplayGroupName;
 		}
 		
@@ -563,7 +564,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				return;
 			}
 
-			if (action == Braveren.TaltaNia.OperatorChangedAction.Reset)
+			if (action == Braveren.TaltaNia.OperatorChangedAction.ResetAll)
 			{
 				ResetDB();
 				return;
@@ -708,7 +709,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 					// this is an lost sub record -> trash it.
 					// exception: internal operator of "Soundstage" and "Soundstage-Ext":
 					// they doesn't have presets
-					if (iEDT.Category == OperatorCategory.SoundStage || iEDT.Category == OperatorCategory.SoundStageExt)
+					if (iEDT.Category == OperatorCategory.SoundStage || iEDT.Category == OperatorCategory.SoundStageExtUi)
 					{
 						// keep the sub record as it is
 						continue;

@@ -122,10 +122,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
                 // with no folders.
                 _folders.Clear();
                 if (null == _settings) return;
-                string[] folders = _settings.ReadObjectBin<string[]>(_StorageName, "folders");
+                string[] folders = _settings.ReadObjectBin<string[]>(_StorageName, "folders", null);
                 if (folders != null)
                 {
-                    int[] options = _settings.ReadObjectBin<int[]>(_StorageName, "folderOptions");
+                    int[] options = _settings.ReadObjectBin<int[]>(_StorageName, "folderOptions", null);
                     for (int i = 0; i < folders.Length; i++)
                     {
                         AddWatchFolderInternal(

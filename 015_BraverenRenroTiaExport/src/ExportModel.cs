@@ -63,9 +63,9 @@ namespace Braveren.RenroTia.Export
                 {
                     _supportedExportTypes = new List<TransformType>();
                     _supportedExportTypes.Add(TransformType.File);
-                    _supportedExportTypes.Add(TransformType.DVD);
+                    _supportedExportTypes.Add(TransformType.Dvd);
                     _supportedExportTypes.Add(TransformType.Web);
-                    _supportedExportTypes.Add(TransformType.Mobile);
+                    _supportedExportTypes.Add(TransformType.MobileDevice);
                     _supportedExportTypes.Add(TransformType.XML);
                 }
                 return _supportedExportTypes;
@@ -214,11 +214,11 @@ namespace Braveren.RenroTia.Export
         {
             switch (type)
             {
-                case TransformType.DVD:
+                case TransformType.Dvd:
                     return GetExporters(ExporterDefines.DvdTargetGuid);
                 case TransformType.File:
                     return GetExporters(ExporterDefines.FileTargetGuid);
-                case TransformType.Mobile:
+                case TransformType.MobileDevice:
                     return GetExporters(ExporterDefines.MobileDeviceTargetGuid);
                 case TransformType.Web:
                     return GetExporters(ExporterDefines.WebTargetGuid);

@@ -487,7 +487,7 @@ namespace Braveren.RenroTia.Export
             project.AnchorList_GetInfo(out listAnchor);
             foreach (IAnchorInfo info in listAnchor)
             {
-                if (info.AnchorType == eAnchorType.ANCHOR_EXIT)
+                if (info.AnchorType == eAnchorType.PlayAll)
                 {
                     hasMainEntry = true;
                     break;

@@ -113,22 +113,22 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             MouseFeedbackTypes type = ModeManager.Adapter.Titler.GetMouseFeedbackType(MousePoint.X, MousePoint.Y, 0, 0);
             switch (type)
             {
-                case MouseFeedbackTypes.CB_FEEDBACK_POINTER:
+                case MouseFeedbackTypes.None:
                     ModeManager.Cursor = Cursors.Arrow;
                     break;
-                case MouseFeedbackTypes.CB_FEEDBACK_DRAG:
-                case MouseFeedbackTypes.CB_FEEDBACK_MOVE:
+                case MouseFeedbackTypes.Object:
+                case MouseFeedbackTypes.Handle_Move:
                     ModeManager.Cursor = Cursors.SizeAll;
                     break;
-                case MouseFeedbackTypes.CB_FEEDBACK_SEND_TO_BACK:
+                case MouseFeedbackTypes.Handle_Rotate:
                     // Uses the custom rotate cursor resource when present, falling back to the
                     // hand cursor.
                     ModeManager.Cursor = Application.Current.Resources.Contains("TitlePlayerRotateCursor") ? 
                         (Application.Current.FindResource("TitlePlayerRotateCursor") as CursorHelper).Cursor : 
                         Cursors.Hand;
                     break;
-                case MouseFeedbackTypes.CB_FEEDBACK_ROTATE:
-                case MouseFeedbackTypes.CB_FEEDBACK_ROTATE_DRAG:
+                case MouseFeedbackTypes.Handle_ScaleCT:
+                case MouseFeedbackTypes.Handle_ScaleCB:
                     {
                         // Resize cursors depend on the object's rotation quadrant 0 to 3; a point
                         // with no object (-1) or any other quadrant keeps the current cursor.
@@ -156,8 +156,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         }
                         break;
                     }
-                case MouseFeedbackTypes.CB_FEEDBACK_HOR_SCALE:
-                case MouseFeedbackTypes.CB_FEEDBACK_SCALE:
+                case MouseFeedbackTypes.Handle_ScaleLC:
+                case MouseFeedbackTypes.Handle_ScaleRC:
                     {
                         int ObjectID = _modeManager.Adapter.Titler.GetObject(MousePoint.X, MousePoint.Y);
                         if (ObjectID != -1)
@@ -185,8 +185,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         }
                         break;
                     }
-                case MouseFeedbackTypes.CB_FEEDBACK_VERT_SCALE:
-                case MouseFeedbackTypes.CB_FEEDBACK_VVOR_DRAG:
+                case MouseFeedbackTypes.Handle_ScaleLT:
+                case MouseFeedbackTypes.Handle_ScaleRB:
                     {
                         int ObjectID = _modeManager.Adapter.Titler.GetObject(MousePoint.X, MousePoint.Y);
                         if (ObjectID != -1)
@@ -212,8 +212,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         }
                         break;
                     }
-                case MouseFeedbackTypes.CB_FEEDBACK_NWSE_RESIZE:
-                case MouseFeedbackTypes.CB_FEEDBACK_VOR_DRAG:
+                case MouseFeedbackTypes.Handle_ScaleRT:
+                case MouseFeedbackTypes.Handle_ScaleLB:
                     {
                         int ObjectID = _modeManager.Adapter.Titler.GetObject(MousePoint.X, MousePoint.Y);
                         if (ObjectID != -1)
@@ -239,14 +239,14 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         }
                         break;
                     }
-                case MouseFeedbackTypes.CB_FEEDBACK_BOLD:
+                case MouseFeedbackTypes.Bold:
                     ModeManager.Cursor = Cursors.Hand;
                     break;
-                case MouseFeedbackTypes.CB_FEEDBACK_CREATE_BOX:
+                case MouseFeedbackTypes.CreateBox:
                     ModeManager.Cursor = Cursors.Cross;
                     break;
-                case MouseFeedbackTypes.E_FEEDBACK_BUTTON:
-                case MouseFeedbackTypes.CB_FEEDBACK_TEXT_POINTER:
+                case MouseFeedbackTypes.Input:
+                case MouseFeedbackTypes.Handle_None:
                     {
                         int ObjectID = ModeManager.Adapter.Titler.GetObject(MousePoint.X, MousePoint.Y);
                         if (ObjectID != -1)
@@ -256,16 +256,16 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                             TitlerObjectTypes ObjectType = ModeManager.Adapter.Titler.GetObjectType(ObjectID);
                             switch (ObjectType)
                             {
-                                case TitlerObjectTypes.CB_TEXT_TYPE:
+                                case TitlerObjectTypes.Text:
                                     ModeManager.Cursor = Cursors.IBeam;
                                     break;
-                                case TitlerObjectTypes.CB_VIDEO_TYPE:
+                                case TitlerObjectTypes.Media:
                                     ModeManager.Cursor = Cursors.SizeAll;
                                     break;
-                                case TitlerObjectTypes.CB_ROLL_TYPE:
+                                case TitlerObjectTypes.Roll:
                                     ModeManager.Cursor = Cursors.SizeAll;
                                     break;
-                                case TitlerObjectTypes.CB_CRAWL_TYPE:
+                                case TitlerObjectTypes.Crawl:
                                     ModeManager.Cursor = Cursors.SizeAll;
                                     break;
                                 default:

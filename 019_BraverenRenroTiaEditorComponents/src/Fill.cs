@@ -80,9 +80,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         private FillColor _color;
         private FillClip _clip;
         /// <summary>
-        /// A new Fill has no colour and no clip, but its spread types already combine Color and
-        /// Stretch.
+        /// A new Fill has no colour and no clip, and spreads as one overall fill.
         /// </summary>
-        private FillSpreadTypes _types = FillSpreadTypes.Color | FillSpreadTypes.Stretch;
+        private FillSpreadTypes _types = FillSpreadTypes.None;
     }
 }

@@ -46,21 +46,21 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // TextFlowTypes, or an unlisted member, yields an empty string.
             if (value is TextFlowTypes) {
                 switch ((TextFlowTypes)value) {
-                    case TextFlowTypes.VerticalLeftToRightTopToBottom:
+                    case TextFlowTypes.LeftToRightTopToBottom:
                         return Application.Current.Resources["Skin_TextFlowLeftRightBottomTop_Geometry"];
-                    case TextFlowTypes.VerticalRightToLeftBottomToTop:
+                    case TextFlowTypes.RightToLeftBottomToTop:
                         return Application.Current.Resources["Skin_TextFlowRightLeftBottomTop_Geometry"];
-                    case TextFlowTypes.VerticalLeftToRightBottomToTop:
+                    case TextFlowTypes.LeftToRightBottomToTop:
                         return Application.Current.Resources["Skin_TextFlowLeftRightTopBottom_Geometry"];
-                    case TextFlowTypes.VerticalRightToLeftTopToBottom:
+                    case TextFlowTypes.RightToLeftTopToBottom:
                         return Application.Current.Resources["Skin_TextFlowRightLeftTopBottom_Geometry"];
-                    case TextFlowTypes.HorizontalTopToBottomLeftToRight:
+                    case TextFlowTypes.TopToBottomLeftToRight:
                         return Application.Current.Resources["Skin_TextFlowTopBottomLeftRight_Geometry"];
-                    case TextFlowTypes.HorizontalTopToBottomRightToLeft:
+                    case TextFlowTypes.TopToBottomRightToLeft:
                         return Application.Current.Resources["Skin_TextFlowTopBottomRightLeft_Geometry"];
-                    case TextFlowTypes.HorizontalBottomToTopLeftToRight:
+                    case TextFlowTypes.BottomToTopLeftToRight:
                         return Application.Current.Resources["Skin_TextFlowBottomTopLeftRight_Geometry"];
-                    case TextFlowTypes.HorizontalBottomToTopRightToLeft:
+                    case TextFlowTypes.BottomToTopRightToLeft:
                         return Application.Current.Resources["Skin_TextFlowBottomTopRightLeft_Geometry"];
                 }
             }

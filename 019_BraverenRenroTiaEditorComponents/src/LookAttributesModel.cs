@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml;
 using Braveren.AppFramework;
-using Braveren.AppFramework.ReservedDebugFlags;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
@@ -23,16 +22,6 @@ using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
-	public class LookSelectKeyframeItem
-	{
-		public void Clear()
-		{
-			KeyframeControl = null;
-			SelectTimes.Clear();
-		}
-		public TitlerKeyframeControl KeyframeControl;
-		public List<double> SelectTimes = new List<double>();
-	}
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
 	public class LookAttributesModel : BaseTitleEditorModel, ILookAttributesModel
 	{

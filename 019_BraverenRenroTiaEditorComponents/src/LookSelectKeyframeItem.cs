@@ -11,6 +11,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
     /// </summary>
     public class LookSelectKeyframeItem
     {
+        public void Clear()
+        {
+            KeyframeControl = null;
+            SelectTimes.Clear();
+        }
+
         public bool IsSelectTime(double time, double frameLen)
         {
             return GetSelectTimeIndex(time, frameLen) != -1;

@@ -325,13 +325,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
             switch((Motion3DSelectType)value)
             {
-                case Motion3DSelectType.e3DSelectLayer:
+                case Motion3DSelectType.Layer:
                     return Application.Current.FindResource("Skin02_TitlePage_Geometry");
-                case Motion3DSelectType.e3DSelectCharacter:
+                case Motion3DSelectType.Letter:
                     return Application.Current.FindResource("Skin02_TitleLetter_Geometry");
-                case Motion3DSelectType.e3DSelectLine:
+                case Motion3DSelectType.Line:
                     return Application.Current.FindResource("Skin02_TitleLine_Geometry");
-                case Motion3DSelectType.e3DSelectWord:
+                case Motion3DSelectType.Word:
                     return Application.Current.FindResource("Skin02_TitleWord_Geometry");
                 default:
                     return null;
@@ -360,13 +360,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
             switch((Motion3DSelectType)value)
             {
-                case Motion3DSelectType.e3DSelectLayer:
+                case Motion3DSelectType.Layer:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Layer.Content");
-                case Motion3DSelectType.e3DSelectCharacter:
+                case Motion3DSelectType.Letter:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Letter.Content");
-                case Motion3DSelectType.e3DSelectLine:
+                case Motion3DSelectType.Line:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Line.Content");
-                case Motion3DSelectType.e3DSelectWord:
+                case Motion3DSelectType.Word:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Word.Content");
                 default:
                     return "";
@@ -392,13 +392,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
             switch((Motion3DSelectType)value)
             {
-                case Motion3DSelectType.e3DSelectLayer:
+                case Motion3DSelectType.Layer:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Layer.Caption");
-                case Motion3DSelectType.e3DSelectCharacter:
+                case Motion3DSelectType.Letter:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Letter.Caption");
-                case Motion3DSelectType.e3DSelectLine:
+                case Motion3DSelectType.Line:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Line.Caption");
-                case Motion3DSelectType.e3DSelectWord:
+                case Motion3DSelectType.Word:
                     return Application.Current.FindResource("TitleEditor.Motions.TypeButton.Word.Caption");
                 default:
                     return "";

@@ -42,7 +42,16 @@ namespace Braveren.RenroTia.Api
     public enum BoolConjunction
     {
         ConjunctionOr,
-        ConjunctionAnd
+        ConjunctionAnd,
+        True,
+        False,
+
+        // Names the library uses for the values above.
+        Or = ConjunctionOr,
+        Any = ConjunctionOr,
+        And = ConjunctionAnd,
+        AND = ConjunctionAnd,
+        All = ConjunctionAnd
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ namespace Braveren.RenroTia.Api
 	/// <summary>
 	/// Built through asynchronous initialisation; EditMovieCommand opens the movie editor.
 	/// </summary>
-	public interface IMovieEditorModelFactory : IPublicInterface, IAsycInitModel
+	public interface IMovieEditorModelFactory : IEditorModelFactory, IPublicInterface, IAsycInitModel
 	{
 		StateModelCommand EditMovieCommand { get; }
 	}

@@ -54,5 +54,9 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         bool IsOverLapOrMaintainTimeline { get; set; }
 
+        /// <summary>
+        /// Applies the settings changed on the model and stores them.
+        /// </summary>
+        bool ApplyChanges();
     }
 }

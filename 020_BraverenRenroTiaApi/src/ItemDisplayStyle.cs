@@ -13,6 +13,23 @@ namespace Braveren.RenroTia.Api
         Thumbnail,
         Text,
         SquareThumbnail,
-        EffectThumbnail
+        EffectThumbnail,
+        Auto,
+        Cinema,
+        Columns,
+        FileList,
+        Grid,
+        IconView,
+        Large,
+        List,
+        ListView,
+        Scenes,
+        Small,
+        Thumbnail4_3,
+        WideThumbnail,
+
+        // Names the library uses for the values above.
+        Square = SquareThumbnail,
+        EffectsListThumbnail = EffectThumbnail
     }
 }

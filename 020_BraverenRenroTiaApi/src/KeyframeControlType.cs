@@ -8,5 +8,7 @@ namespace Braveren.RenroTia.Api
         FrameAndNumber,
 
         FrameOnly,
+
+        KF_RENDER,
     }
 }

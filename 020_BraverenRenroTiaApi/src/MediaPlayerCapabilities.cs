@@ -32,7 +32,20 @@ namespace Braveren.RenroTia.Api
         /// <summary>
         /// Values grow by hex digits, so each one is still a single bit.
         /// </summary>
-        HasDisplayDuration =  0x100000
+        HasDisplayDuration =  0x100000,
 
+        Music =             0x200000,
+        SlideShow =         0x400000,
+        Transition =        0x800000,
+        SetPrevious =       0x1000000,
+        SetNext =           0x2000000,
+
+        // Names the media player uses for the values above.
+        StepForward =       CanStepForward,
+        StepBack =          CanStepBack,
+
+        All = CanPlay | CanPause | CanSeek | CanGotoStart | CanGotoEnd | CanStepForward | CanStepBack |
+              CanPlaySpeedFw | CanPlaySpeedBw | HasVolume | IsInterActive | HasDisplayDuration |
+              Music | SlideShow | Transition | SetPrevious | SetNext
     }
 }

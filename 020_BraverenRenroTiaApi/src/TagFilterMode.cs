@@ -19,5 +19,19 @@ namespace Braveren.RenroTia.Api
         /// Filter for assets that are not tagges with the selected keywords.
         /// </summary>
         NotAny,
+
+        /// <summary>
+        /// How the tag filter is shown: radio buttons, check boxes or a menu.
+        /// </summary>
+        RadioButtonTagFilter,
+        CheckboxTagFilter,
+        MenuTagFilter,
+
+        // Names the library uses for the values above.
+        Or = Any,
+        MatchAny = Any,
+        And = All,
+        NoneOf = NotAny,
+        MatchMissing = NotAny,
     }
 }

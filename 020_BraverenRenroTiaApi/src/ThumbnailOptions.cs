@@ -52,6 +52,25 @@ namespace Braveren.RenroTia.Api
         /// <summary>
         /// All is 0xFF, the eight thumbnail symbols together.
         /// </summary>
-        All = Rating | Tags | Collections | Infoicon | Corrections | Stereoscopic | Shortcut | Checkmark
+        All = Rating | Tags | Collections | Infoicon | Corrections | Stereoscopic | Shortcut | Checkmark,
+
+        // What else a thumbnail may show.
+        AudioBackground = 0x100,
+        AudioTime = 0x200,
+        AudioWaveforms = 0x400,
+        MarkIn = 0x800,
+        RWTime = 0x1000,
+        Scrubber = 0x2000,
+        StopMotion = 0x4000,
+        UsedMediaIndicator = 0x8000,
+        VideoTime = 0x10000,
+
+        // Names the library uses for the values above.
+        Ratings = Rating,
+        TagIndicator = Tags,
+        Collectionindicator = Collections,
+        CorrectionsIndicator = Corrections,
+        StereoscopicIndicator = Stereoscopic,
+        ShortcutIndicator = Shortcut
     }
 }

@@ -9,6 +9,14 @@ namespace Braveren.RenroTia.Api
         LeftBottom,
         RightTop,
         RightBottom,
-        None
+        None,
+        Right,
+        TopCenter,
+
+        // Names the desktop and import windows use for the values above.
+        TopLeft = LeftTop,
+        TopRight = RightTop,
+        BottomLeft = LeftBottom,
+        BottomRight = RightBottom
     }
 }

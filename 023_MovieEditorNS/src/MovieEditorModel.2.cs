@@ -279,7 +279,7 @@ namespace MovieEditorNS
 
             RefreshMaskViewerEnable(false, true);
 
-            _timelineModel.TimelineEditTool = TimelineEditTools.Default;
+            _timelineModel.TimelineEditTool = TimelineEditTools.Normal;
 
             // record project
             if (document != null)

@@ -194,7 +194,7 @@ namespace MovieEditorNS
 					// project is emptied.
 					if (settings.ReadSettingBool("IsSaveAsFile", "IsSaveAsFile", false))
 					{
-						List<Braveren.PinnacleServices.ProjectNote> lstProjectNote = new List<Braveren.PinnacleServices.ProjectNote>();
+						List<Braveren.TaltaNia.ProjectNote> lstProjectNote = new List<Braveren.TaltaNia.ProjectNote>();
 						List<IProjectNoteInfo> lstProjectNoteInfo = new List<IProjectNoteInfo>();
 						Sequence.GetProjectNoteList(ref lstProjectNoteInfo);
 						if (lstProjectNoteInfo.Count > 0)
@@ -315,13 +315,13 @@ namespace MovieEditorNS
 			return Save();
 		}
 
-		public void SaveAsTxt(string folderPath, List<Braveren.PinnacleServices.ProjectNote> lstProjectNote)
+		public void SaveAsTxt(string folderPath, List<Braveren.TaltaNia.ProjectNote> lstProjectNote)
 		{
 			string filePath = Path.Combine(folderPath, Path.GetFileNameWithoutExtension(FilePath) + ".txt");
 
 			// Blank notes are removed from the caller's list, so that list is changed in place.
-			List<Braveren.PinnacleServices.ProjectNote> lstBlank = lstProjectNote.Where(pn => pn.ProjectNoteDetail.Trim().Length == 0).ToList<Braveren.PinnacleServices.ProjectNote>();
-			foreach (Braveren.PinnacleServices.ProjectNote pn in lstBlank)
+			List<Braveren.TaltaNia.ProjectNote> lstBlank = lstProjectNote.Where(pn => pn.ProjectNoteDetail.Trim().Length == 0).ToList<Braveren.TaltaNia.ProjectNote>();
+			foreach (Braveren.TaltaNia.ProjectNote pn in lstBlank)
 			{
 				lstProjectNote.Remove(pn);
 			}
@@ -354,7 +354,7 @@ namespace MovieEditorNS
 						{
 							strToDoAdapter += " ";
 						}
-						foreach (Braveren.PinnacleServices.ProjectNote pn in lstProjectNote)
+						foreach (Braveren.TaltaNia.ProjectNote pn in lstProjectNote)
 						{
 							if (pn.ProjectNoteDetail.Trim().Length > 0)
 							{

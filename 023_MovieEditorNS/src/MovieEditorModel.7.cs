@@ -55,8 +55,8 @@ namespace MovieEditorNS
                     // extend the selected clip, Rolling rolls the current rolling edit, and any
                     // other tool ignores the jump.
                     case -1:  // Previous edit
-                        if (timelineModel.TimelineEditTool == TimelineEditTools.Selection
-                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
+                        if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
+                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
                         {
                             // For Extend the frame length goes in the left amount for leftward
                             // jumps and in the right amount for rightward jumps; the action type
@@ -71,8 +71,8 @@ namespace MovieEditorNS
                                 tfpModel.CurRollingClipIndex, tfpModel.CurRollingType, (double)(-VideoFormat.FrameLength)));
                         break;
                     case -2: // Left half second
-                        if (timelineModel.TimelineEditTool == TimelineEditTools.Selection
-                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
+                        if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
+                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
                         {
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(
@@ -84,8 +84,8 @@ namespace MovieEditorNS
                                 tfpModel.CurRollingClipIndex, tfpModel.CurRollingType, (double)((MTime)(-10) * VideoFormat.FrameLength)));
                         break;
                     case 1:   // Next edit
-                        if (timelineModel.TimelineEditTool == TimelineEditTools.Selection
-                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
+                        if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
+                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
                         { 
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(
@@ -97,8 +97,8 @@ namespace MovieEditorNS
                                 tfpModel.CurRollingClipIndex, tfpModel.CurRollingType, (double)VideoFormat.FrameLength));
                         break;
                     case 2:   // Right half second
-                        if (timelineModel.TimelineEditTool == TimelineEditTools.Selection
-                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
+                        if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
+                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
                         {
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(

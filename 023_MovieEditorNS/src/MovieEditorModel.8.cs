@@ -444,7 +444,7 @@ namespace MovieEditorNS
 
             _isSetDocumentAndSequence = false;
 
-            _timelineModel.TimelineEditTool = TimelineEditTools.Selection;
+            _timelineModel.TimelineEditTool = TimelineEditTools.Normal;
 
             if (_currentData.VisibleTimespan.HasValue)
             {

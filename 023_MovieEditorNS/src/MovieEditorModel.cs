@@ -21,14 +21,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using AssetDbHelper = Braveren.RenroTia.ElromexTools.AssetDbHelper;
-using PanelNames = Braveren.RenroTia.Api.PanelNames;
 using IQueryInterface = Braveren.TaltaNia.IQueryInterface;
 using ISequence = Braveren.TaltaNia.ISequence;
 using IObjectSnapshot = Braveren.TaltaNia.IObjectSnapshot;
-using DisplayAspectRatioMode = Braveren.TaltaNia.DisplayAspectRatioMode;
 using MTime = Braveren.TaltaNia.MTime;
 using IBaseClip = Braveren.TaltaNia.IBaseClip;
-using IEffectUtilities = Braveren.TaltaNia.Effects.IEffectUtilities;
 
 namespace MovieEditorNS
 {

@@ -363,7 +363,7 @@ namespace Braveren.RenroTia.Editors.WelcomeBookEditor
             }
             else
             {
-                if (objData is System.Collections.Generic.IList<PinnacleServices.AssetDb.IDbObject>)
+                if (objData is System.Collections.Generic.IList<Braveren.TaltaNia.AssetDb.IDbObject>)
                 {
                     model.objData = objData;
                     return model;
@@ -476,7 +476,7 @@ namespace Braveren.RenroTia.Editors.WelcomeBookEditor
             }
             else
             {
-                desk.OpenNewEditor(new System.Collections.ObjectModel.Collection<PinnacleServices.AssetDb.IDbObject>(), "Welcome", false, null, false, null);
+                desk.OpenNewEditor(new System.Collections.ObjectModel.Collection<Braveren.TaltaNia.AssetDb.IDbObject>(), "Welcome", false, null, false, null);
             }
         }
         void desk_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

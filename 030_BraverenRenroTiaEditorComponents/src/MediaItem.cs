@@ -4,7 +4,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.LocalizationTools;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.Smart.Resources;
 using Braveren.TaltaNia;
 using System.IO;
 using System.Xml;

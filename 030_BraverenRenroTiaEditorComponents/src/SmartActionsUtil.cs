@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace Braveren.RenroTia.EditorComponents.Smart
 {
-    using Resources;
 
     /// <summary>
     /// Data class representing an action associated with a ribbon button, e.g. Preview or Export.

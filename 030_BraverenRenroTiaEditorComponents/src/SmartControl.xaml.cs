@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.Smart.Controls;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.ElromexTools.VideoFormatPresets;
 
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;

@@ -5,7 +5,6 @@ namespace Braveren.RenroTia.EditorComponents.Smart
     using System.Diagnostics.CodeAnalysis;
     using System.Windows;
     using Braveren.AppFramework.WPF;
-    using global::Vortex.ViewModel.DevContainer;
 
     /// <summary>
     /// SmartMediaEditView.

@@ -2,7 +2,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.LocalizationTools;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.BarTools;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;

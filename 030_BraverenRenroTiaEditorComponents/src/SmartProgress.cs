@@ -2,9 +2,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 {
     using System;
 
-    using Braveren.TaltaNia.Common.PlaylistStatus;
-    using Braveren.TaltaNia.UpdateEventArgs;
-    using global::Vortex.ViewModel.DevContainer;
+    using static Braveren.TaltaNia.UpdateEventArgs;
 
     /// <summary>
     /// Progress stages for SMART.

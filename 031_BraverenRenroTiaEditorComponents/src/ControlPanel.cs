@@ -57,6 +57,15 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
     /// </summary>
     public sealed class ControlPanel : IControlPanel
     {
+        /// <summary>
+        /// Priorities of the panel's groups for Register: lower values are listed first. The
+        /// system preference pages share the priority the error handler's page registers with.
+        /// </summary>
+        public static class SortType
+        {
+            public const int SystemPreferences = 100;
+        }
+
         private ControlPanelMainModel _model = new ControlPanelMainModel();
         public ControlPanelMainModel Model { get { return _model; } }
 

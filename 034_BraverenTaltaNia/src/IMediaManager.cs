@@ -40,6 +40,33 @@ namespace Braveren.TaltaNia
         /// </summary>
         Image = 0x08,
         Still = Image,
+
+        /// <summary>
+        /// Media objects that are kept for the asset database (CFastPersistent: without a full probe).
+        /// </summary>
+        Persistent = 0x10,
+        CFastPersistent = 0x20,
+
+        /// <summary>
+        /// The operator kinds of an effect object (IAccessProperty.GetProperty).
+        /// </summary>
+        Source = 0x40,
+        Effect = 0x80,
+        Transition = 0x100,
+        Generator = 0x200,
+        FadeInEffect = 0x400,
+        FadeOutEffect = 0x800,
+
+        /// <summary>
+        /// Track kinds (ISequence.GetTrackSourceCategories) beside the media ones.
+        /// </summary>
+        Program = 0x1000,
+        MediaIn = 0x2000,
+        Static = 0x4000,
+        MultiCamera = 0x8000,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        VideoAudio = AV,
     }
 
     public interface IMediaManager : Braveren.AppFramework.IPublicInterface
@@ -509,6 +536,11 @@ namespace Braveren.TaltaNia
        /// Flags equals Both (0x03), the mask of all support-type bits.
        /// </summary>
        Flags = Both,
+
+       /// <summary>
+       /// A qualifier outside Flags: only the formats whose audio alone is imported (audio-only files).
+       /// </summary>
+       AudioOnly = 0x04,
     }
 
     public interface IMediaMetaData
@@ -732,6 +764,9 @@ Field_50,
 Field_50_CrossEyed,
 MultiStream,
 MultiStream_CrossEyed,
+
+// Spellings used by several parts (see DECISIONS.md of the engine core).
+Mono = None,
 }
 
     public class ImageResolution

@@ -825,7 +825,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 TimelineModel model = this.SequenceModel as TimelineModel;
-                return model != null && model.TimelineEditTool == TimelineEditTools.RippleEdit; 
+                return model != null && model.TimelineEditTool == TimelineEditTools.Trim; 
             }
         }
 
@@ -839,7 +839,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 TimelineModel model = this.SequenceModel as TimelineModel;
-                if (model != null && model.TimelineEditTool == TimelineEditTools.StretchEdit && BaseClip != null)
+                if (model != null && model.TimelineEditTool == TimelineEditTools.Stretch && BaseClip != null)
                 {
                     // Sequence, score fitter, title and montage clips cannot be stretched.
                     if (ObjectType.Sequence == BaseClip.ObjectType ||
@@ -850,7 +850,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         return false;
                     }
                 }
-                return model != null && model.TimelineEditTool == TimelineEditTools.StretchEdit;
+                return model != null && model.TimelineEditTool == TimelineEditTools.Stretch;
             }
         }
 

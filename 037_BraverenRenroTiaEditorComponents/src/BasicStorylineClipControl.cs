@@ -502,10 +502,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (categories != null && categories.Valid)
                 {
                     var sourceCategory = categories.Categories;
-                    if ((sourceCategory & SourceCategories.HasAudio) == 0)
+                    if ((sourceCategory & SourceCategories.Audio) == 0)
                         bIsVisibleAudio = false;
 
-                    if ((sourceCategory & SourceCategories.HasVideo) == 0)
+                    if ((sourceCategory & SourceCategories.Video) == 0)
                         bIsVisibleVideo = false;
                 }
             }

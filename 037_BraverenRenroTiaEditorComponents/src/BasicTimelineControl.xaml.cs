@@ -19,13 +19,14 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.LocalizationTools;
+using PinnacleServices = Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
   /// <summary>
   /// Interaction logic for BasicTimelineControl.xaml
   /// </summary>
-  public partial class BasicTimelineControl : BasicSelectionControl, Braveren.RenroTia.EditorComponents.EditorComponentsUtil.IBasicControlInfo
+  public partial class BasicTimelineControl : BasicSelectionControl, IBasicControlInfo
   {
     private IPixieHandler _pixie;
     private ClipboardManager _clipboardMgr;
@@ -616,7 +617,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           Braveren.TaltaNia.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
           // Only tracks whose source is exactly audio, or exactly audio plus video, count as
           // monitoring audio.
-          if (sourceCategories == (SourceCategories.scAudio | SourceCategories.scVideo) ||
+          if (sourceCategories == (SourceCategories.Audio | SourceCategories.Video) ||
              sourceCategories == Braveren.TaltaNia.SourceCategories.scAudio)
             return false;
         }
@@ -636,7 +637,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         for (uint i = 0; i < trackCount; i++)
         {
           Braveren.TaltaNia.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
-          if (sourceCategories == (SourceCategories.scAudio | SourceCategories.scVideo) ||
+          if (sourceCategories == (SourceCategories.Audio | SourceCategories.Video) ||
                 sourceCategories == Braveren.TaltaNia.SourceCategories.scVideo)
             return false;
         }
@@ -1238,7 +1239,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         uint clipIndex;
         ITrack track = Sequence.GetTrack(trackIndex);
         double mouseTime = GetMouseTime(e);
-        isMask = (track.GetTrackType() == TrackType.MASK);
+        isMask = (track.GetTrackType() == TrackType.Mask);
         if (GetClipIndexUnderMouse(e, out clipIndex, trackIndex))
         {
           isOverClip = true;
@@ -1492,7 +1493,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         return false;
 
       // In an empty spot over an Effect track?
-      if (track.GetTrackType() != TrackType.MASK)
+      if (track.GetTrackType() != TrackType.Mask)
         // NO
         return false;
 
@@ -1725,7 +1726,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         // edge-adjust areas. Reordering them changes which action wins where regions overlap.
         // IsMouseOverRollingArea and IsMouseOverStretchLine also store the clip index and type
         // that DoClipRolling and DoClipStretch use later.
-        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.ROLL &&
+        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Rolling &&
                 !MyModel.IsTrimMode &&
                 clController != null &&
                 clController.IsMouseOverRollingArea(e, ref _rollingClipIndex, ref _rollingType))
@@ -1733,7 +1734,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           return EditStates.clipWaitForRolling;
         }
 
-        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.STRETCH &&
+        if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Stretch &&
                 !MyModel.IsTrimMode &&
                 clController != null &&
                 clController.IsMouseOverStretchLine(e, ref _stretchClipIndex, ref _stretchType))
@@ -2573,8 +2574,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // An unselected clip, or any clip under the slip or slide tools, is selected at the
             // press point before it moves. The clip's object id goes along as notification data.
             if (!_editStateMachine.Selected ||
-                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP) ||
-                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE))
+                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slip) ||
+                (SequenceModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slide))
             {
               if (GetClipIndexUnderMouse(e, out clipIndex, trackIndex))
               {
@@ -4004,17 +4005,17 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           CursorMode = CursorModes.Adjusting;
           break;
         case EditStates.clipMoving:
-          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE)
+          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slide)
             CursorMode = CursorModes.MoveSlide;
-          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP)
+          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slip)
             CursorMode = CursorModes.MoveSlip;
           else
             CursorMode = (MyModel.ControlMode ? CursorModes.MoveCopy : CursorModes.Move);
           break;
         case EditStates.clipMoveArea:
-          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIDE)
+          if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slide)
             CursorMode = CursorModes.MoveSlide;
-          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.SLIP)
+          else if (MyModel.TimelineEditTool == Braveren.TaltaNia.TimelineEditTools.Slip)
             CursorMode = CursorModes.MoveSlip;
           else
             CursorMode = CursorModes.None;
@@ -4834,7 +4835,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     }
 
   }
-  public partial class BasicTimelineControl : BasicSelectionControl, Braveren.RenroTia.EditorComponents.EditorComponentsUtil.IBasicControlInfo
+  public partial class BasicTimelineControl : BasicSelectionControl, IBasicControlInfo
   {
     #region States
     private const int DRAGOVERINSERTTRACKDELAYCOUNTER = 8;

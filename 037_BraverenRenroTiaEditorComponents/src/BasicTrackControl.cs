@@ -188,7 +188,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return false;
                 }
                 ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
-                return track.GetTrackType() == TrackType.TrackType_Mask;
+                return track.GetTrackType() == TrackType.Mask;
             }
         }
 
@@ -199,7 +199,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (TrackStructure != null && Sequence != null && TrackStructure.TrackIndex < Sequence.GetMainTrackIndex())
                 {
                     ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
-                    if (track.GetTrackType() == TrackType.TrackType_Mask)
+                    if (track.GetTrackType() == TrackType.Mask)
                     {
                         bool hasUpperMainTrack = false;
                         // The scan runs from just above the main track up to and including this
@@ -208,7 +208,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         for (int i = (int)Sequence.GetMainTrackIndex() - 1; i >= TrackStructure.TrackIndex; i--)
                         {
                             track = Sequence.GetTrack((uint)i);
-                            if (track.GetTrackType() == TrackType.TrackType_Main)
+                            if (track.GetTrackType() == TrackType.Normal)
                             {
                                 hasUpperMainTrack = true;
                                 break;
@@ -263,7 +263,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (Track != null && Track.GetTrackType() == TrackType.TrackType_Mask && Track.GetSelectClipCount() > 0)
+                if (Track != null && Track.GetTrackType() == TrackType.Mask && Track.GetSelectClipCount() > 0)
                 {
                     return true;
                 }
@@ -525,7 +525,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // The mask drag overlay needs three things at once: a mask track, Ctrl held, and at
             // least one assigned create time.
-            if (track.GetTrackType() == TrackType.TrackType_Mask && ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && (!createStarttime.IsUnassigned || !createEndtime.IsUnassigned)))
+            if (track.GetTrackType() == TrackType.Mask && ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && (!createStarttime.IsUnassigned || !createEndtime.IsUnassigned)))
             {
                 IsDragMaskEnable = Visibility.Visible;
             }

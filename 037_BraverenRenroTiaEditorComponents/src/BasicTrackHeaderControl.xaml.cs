@@ -580,7 +580,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (IsDataValid)
             {
-                return Sequence.GetTrackSourceCategories(trackIndex) == SourceCategories.SourceCategoriesSourceVirtualFilmGuideline;
+                return Sequence.GetTrackSourceCategories(trackIndex) == SourceCategories.Virtual;
             }
             return false;
         }
@@ -788,7 +788,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (trackIndex != 0)
             {
                 ITrack track = Sequence.GetTrack(trackIndex - 1);
-                bool isMaskTrack = (track.GetTrackType() == TrackType.TrackTypeEffect);
+                bool isMaskTrack = (track.GetTrackType() == TrackType.Effect);
                 if (isMaskTrack && Sequence.IsTrackProtected(trackIndex - 1) == Sequence.IsTrackProtected(startTrackIndex))
                 {
                     // Recursing before toggling means the topmost matching mask is switched first
@@ -887,17 +887,17 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // and Nothing gain it.
                 switch (state)
                 {
-                    case SourceCategories.SourceCategoriesBoth:
-                        newState = SourceCategories.SourceCategoriesSourceAudio;
+                    case SourceCategories.AV:
+                        newState = SourceCategories.Audio;
                         break;
-                    case SourceCategories.SourceCategoriesSourceVideo:
-                        newState = SourceCategories.SourceCategoriesNothing;
+                    case SourceCategories.Video:
+                        newState = SourceCategories.None;
                         break;
-                    case SourceCategories.SourceCategoriesSourceAudio:
-                        newState = SourceCategories.SourceCategoriesBoth;
+                    case SourceCategories.Audio:
+                        newState = SourceCategories.AV;
                         break;
                     default:
-                        newState = SourceCategories.SourceCategoriesSourceVideo;
+                        newState = SourceCategories.Video;
                         break;
                 }
                 if (Keyboard.Modifiers == ModifierKeys.Control)
@@ -905,7 +905,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // With Ctrl held, video is set for all tracks at once; the track count is
                     // passed as the index and acts as an "all tracks" marker.
                     SequenceModel.DoEditAction(EditActions.SetTrackSourceState, EditActionType.Execute,
-                        new EditActionParameterTrackSourceSet(SourceCategories.SourceCategoriesSourceVideo, Sequence.GetTrackCount(),
+                        new EditActionParameterTrackSourceSet(SourceCategories.Video, Sequence.GetTrackCount(),
                             !IsVideoEnabled));
                 }
                 else
@@ -931,7 +931,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             SequenceModel.DoEditAction(EditActions.SetTrackSourceState, EditActionType.Execute,
-                                        new EditActionParameterTrackSourceSet(SourceCategories.SourceCategoriesSourceVideo, Sequence.GetTrackCount(), value));
+                                        new EditActionParameterTrackSourceSet(SourceCategories.Video, Sequence.GetTrackCount(), value));
         }
         #endregion
 
@@ -962,23 +962,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The audio switch toggles only the audio bit, the mirror of the video switch.
                 switch (state)
                 {
-                    case SourceCategories.SourceCategoriesBoth:
-                        newState = SourceCategories.SourceCategoriesSourceVideo;
+                    case SourceCategories.AV:
+                        newState = SourceCategories.Video;
                         break;
-                    case SourceCategories.SourceCategoriesSourceVideo:
-                        newState = SourceCategories.SourceCategoriesBoth;
+                    case SourceCategories.Video:
+                        newState = SourceCategories.AV;
                         break;
-                    case SourceCategories.SourceCategoriesSourceAudio:
-                        newState = SourceCategories.SourceCategoriesNothing;
+                    case SourceCategories.Audio:
+                        newState = SourceCategories.None;
                         break;
                     default:
-                        newState = SourceCategories.SourceCategoriesSourceAudio;
+                        newState = SourceCategories.Audio;
                         break;
                 }
                 if (Keyboard.Modifiers == ModifierKeys.Control)
                 {
                     SequenceModel.DoEditAction(EditActions.SetTrackSourceState, EditActionType.Execute,
-                        new EditActionParameterTrackSourceSet(SourceCategories.SourceCategoriesSourceAudio, Sequence.GetTrackCount(),
+                        new EditActionParameterTrackSourceSet(SourceCategories.Audio, Sequence.GetTrackCount(),
                             !IsAudioEnabled));
                 }
                 else
@@ -1005,7 +1005,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             SequenceModel.DoEditAction(EditActions.SetTrackSourceState, EditActionType.Execute,
-                                        new EditActionParameterTrackSourceSet(SourceCategories.SourceCategoriesSourceAudio, Sequence.GetTrackCount(), value));
+                                        new EditActionParameterTrackSourceSet(SourceCategories.Audio, Sequence.GetTrackCount(), value));
         }
         #endregion
 
@@ -1067,7 +1067,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (IsDataValid)
                 {
                     SourceCategories state = Sequence.GetTrackSourceCategories(TrackStructure.TrackIndex);
-                    if (state == SourceCategories.SourceCategoriesBoth || state == SourceCategories.SourceCategoriesSourceVideo)
+                    if (state == SourceCategories.AV || state == SourceCategories.Video)
                     {
                         return true;
                     }
@@ -1295,7 +1295,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (IsDataValid)
                 {
                     SourceCategories state = Sequence.GetTrackSourceCategories(TrackStructure.TrackIndex);
-                    if (state == SourceCategories.SourceCategoriesBoth || state == SourceCategories.SourceCategoriesSourceAudio)
+                    if (state == SourceCategories.AV || state == SourceCategories.Audio)
                     {
                         return true;
                     }
@@ -1512,7 +1512,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (TrackStructure != null && Sequence != null && TrackStructure.TrackIndex < Sequence.GetMainTrackIndex())
                 {
                     ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
-                    if (track.GetTrackType() == TrackType.TrackTypeEffect)
+                    if (track.GetTrackType() == TrackType.Effect)
                     {
                         bool videoFind = false;
                         // Looks at the tracks from just above the main track up to this one; the
@@ -1521,7 +1521,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         for (int i = (int)Sequence.GetMainTrackIndex() - 1; i >= (int)TrackStructure.TrackIndex; i--)
                         {
                             track = Sequence.GetTrack((uint)i);
-                            if (track.GetTrackType() == TrackType.TrackTypeVideo)
+                            if (track.GetTrackType() == TrackType.Normal)
                             {
                                 videoFind = true;
                                 break;
@@ -1552,7 +1552,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Effect (mask) tracks can never become the main track.
             ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
-            if (track.GetTrackType() == TrackType.TrackTypeEffect)
+            if (track.GetTrackType() == TrackType.Effect)
             {
                 return false;
             }
@@ -1616,7 +1616,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // A clip under the scrubber that carries audio clears hasAudio, and
                             // that enables the mixer. The flag is inverted: "hasAudio" true means
                             // no audio clip was found.
-                            if ((sct & SourceCategories.SourceCategoriesSourceAudio) != 0)
+                            if ((sct & SourceCategories.Audio) != 0)
                             {
                                 hasAudio = false;
                             }

@@ -252,7 +252,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool IsTrackSourceCategoriesVirtual(uint trackIndex)
         {
-            return IsClipModelValid && ClipModel.Sequence.GetTrackSourceCategories(trackIndex) == SourceCategories.SC_VIRTUAL;
+            return IsClipModelValid && ClipModel.Sequence.GetTrackSourceCategories(trackIndex) == SourceCategories.Virtual;
         }
 
         private IEnumerable<IEffectItemModel> _effectList;
@@ -2059,7 +2059,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteRemoveSpeed(object parameter)
         {
-            ClipModel.SequenceModel.DoEditAction(EditActions.SpeedClip, EditActionType.Default, new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.eCopyAll));
+            ClipModel.SequenceModel.DoEditAction(EditActions.SpeedClip, EditActionType.Default, new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyAll));
         }
 
         private bool CanExecuteRemoveSpeed(object parameter)
@@ -2206,7 +2206,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteActivateVideoStream(object parameter)
         {
-            ActivateStreamCore(SourceCategories.SC_VIDEO);
+            ActivateStreamCore(SourceCategories.Video);
         }
 
         /// <summary>
@@ -2228,7 +2228,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteActivateAudioStream(object parameter)
         {
-            ActivateStreamCore(SourceCategories.SC_AUDIO);
+            ActivateStreamCore(SourceCategories.Audio);
         }
 
         private bool CanExecuteActivateAudioStream(object parameter)
@@ -2931,11 +2931,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<OperatorInterpolationAction> _actions = new List<OperatorInterpolationAction>();
             MTime time = MTime.Zero;
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OIAT_CHANGE_KEY_VALUE;
-            action.key = new Keyframe(new ParameterPoint(_values[0], time), null, InterpolationTypes.IT_STEP, TimeInterpolation.TM_NONE);
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
+            action.key = new Keyframe(new ParameterPoint(_values[0], time), null, InterpolationTypes.hold, TimeInterpolation.linear);
             action.ParameterID = 5;
 
-            action.type = OperatorInterpolationActionType.OIAT_SET_DEFAULT_VALUE;
+            action.type = OperatorInterpolationActionType.SetConstantValue;
             _actions.Add(action);
             actions = _actions.ToArray();
         }
@@ -3044,11 +3044,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(1, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3082,11 +3082,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(2, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3119,11 +3119,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(3, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3157,11 +3157,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(4, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3195,11 +3195,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(5, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3233,11 +3233,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint srcTrackIndex, srcClipIndex;
 
-            SourceCategories videoIsAudio = SourceCategories.SC_INVALID;
+            SourceCategories videoIsAudio = SourceCategories.None;
 
             if (IsClipModelValid && !SequenceHelper.IsClipActiveTrackAudioOn(ClipModel.Track, ClipModel.ClipIndex))
             {
-                videoIsAudio = SourceCategories.SC_AUDIO;
+                videoIsAudio = SourceCategories.Audio;
             }
 
             if (ClipCanRepalceMultiCameraTrack(6, ClipModel.TrackIndex, ClipModel.ClipIndex, out srcTrackIndex, out srcClipIndex) == true)
@@ -3751,7 +3751,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                            EditActionType.Default,
                                                            new EditActionParameterTrackClipIndex(ClipModel.ClipIndex,
                                                                                                  ClipModel.TrackIndex,
-                                                                                                 EffectCopyType.eCopyAll));
+                                                                                                 EffectCopyType.CopyAll));
 
             return result.CanDo;
         }
@@ -3791,7 +3791,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                            EditActionType.Default,
                                                            new EditActionParameterTrackClipIndex(ClipModel.ClipIndex,
                                                                                                  ClipModel.TrackIndex,
-                                                                                                 EffectCopyType.eCopyAll));
+                                                                                                 EffectCopyType.CopyAll));
 
             ClipModel.SequenceModel.Document.PurgeBetween(version, ClipModel.SequenceModel.Document.DocumentVersion);
             ClipModel.SequenceModel.Document.SetVersionProtection(version, false);

@@ -351,7 +351,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecutePanAndZoomCopy(object parameter)
         {
             ClipModel.SequenceModel.DoEditAction(EditActions.CopyPanAndZoom, EditActionType.Standalone,
-                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
         }
         bool CanExecutePanAndZoomCopy(object parameter)
         {
@@ -380,7 +380,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecuteEffectCutAll(object parameter)
         {
             ClipModel.SequenceModel.DoEditAction(EditActions.CutAllEffects, EditActionType.Standalone,
-                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
         }
         bool CanExecuteEffectCutAll(object parameter)
         {
@@ -400,15 +400,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public ICommand EffectCopyAllCommand { get { return _effectCopyAllCommand; } }
         void ExecuteEffectCopyAll(object parameter)
         {
-            EffectCopyType copyType = EffectCopyType.All;
+            EffectCopyType copyType = EffectCopyType.CopyAll;
 
             // The command parameter picks what is copied. "CopyProperty" copies only properties,
             // "CopyEffect" copies effects without properties, and any other value, including null,
             // copies everything.
             if (Convert.ToString(parameter) == "CopyProperty")
-                copyType = EffectCopyType.Properties;
+                copyType = EffectCopyType.CopyProperty;
             else if (Convert.ToString(parameter) == "CopyEffect")
-                copyType = EffectCopyType.EffectsNotProperties;
+                copyType = EffectCopyType.CopyEffect;
 
 
             ClipModel.SequenceModel.DoEditAction(EditActions.CopyAllEffects, EditActionType.Standalone,
@@ -430,7 +430,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecuteEffectDeleteAll(object parameter)
         {
             ClipModel.SequenceModel.DoEditAction(EditActions.RemoveAllEffects, EditActionType.Standalone,
-                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
         }
         bool CanExecuteEffectDeleteAll(object parameter)
         {
@@ -444,7 +444,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Saves every effect on the clip as a composition with an empty name. BagFromEffects
             // runs over all source categories before the save dialog opens.
             EffectCompositionModel model = new EffectCompositionModel("", collection);
-            model.BagFromEffects(SourceCategories.All);
+            model.BagFromEffects(SourceCategories.AV);
             EffectCompositionSaveDialog.RunDialog(model);
         }
         bool CanExecuteEffectSaveEffectCollection(object parameter)
@@ -463,7 +463,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		void ExecuteCorrectionCopyAll(object parameter)
         {        
 			ClipModel.SequenceModel.DoEditAction(EditActions.ColorCorrectionCopy, EditActionType.Standalone,
-																new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+																new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
 		}
 		bool CanExecuteCorrectionCopyAll(object parameter)
 		{
@@ -541,7 +541,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecuteColorCopy(object parameter)
         {
             ClipModel.SequenceModel.DoEditAction(EditActions.ColorCopy, EditActionType.Standalone,
-                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
         }
         bool CanExecuteColorCopy(object parameter)
         {
@@ -566,7 +566,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The sequence model is cast without a null check here, unlike the edit commands, so
             // this needs a TimelineModel.
             _seq = timelineModel.CommandSequence;
-            EffectCollectionHandler.RemoveAllEffect(source, EffectUsage.EditColor, _seq);
+            EffectCollectionHandler.RemoveAllEffect(source, EffectUsage.Colors, _seq);
         }
         bool CanExecuteColorDelete(object parameter)
         {
@@ -577,7 +577,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExecutePanoramaCopy(object parameter)
         {
             ClipModel.SequenceModel.DoEditAction(EditActions.PanoramaCopy, EditActionType.Standalone,
-                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.Effects));
+                new EditActionParameterTrackClipIndex(ClipModel.ClipIndex, ClipModel.TrackIndex, EffectCopyType.CopyEffect));
         }
         bool CanExecutePanoramaCopy(object parameter)
         {

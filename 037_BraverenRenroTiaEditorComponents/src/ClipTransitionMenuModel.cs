@@ -319,7 +319,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       }
       if (transition != null)
       {
-        return transition.GetProperty(SourceCategories.SyncPropertiesTo).ID.Operator.Equals(
+        return transition.GetProperty(SourceCategories.Transition).ID.Operator.Equals(
             JalreVia.MorphingTransitionEffectGUID);
       }
       return false;

@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     PointValue eValue = point.ValueList[1];
                     action = new OperatorInterpolationAction() { type = OperatorInterpolationActionType.Keyframe, ParameterID = pId };
                     ParameterPoint vp = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, i == 0 ? beginPos : endPos), i == 0 ? _pathFrom : _pathTo);
-                    action.key = new Keyframe(vp, null, InterpolationTypes.Constant, TimeInterpolation.None);
+                    action.key = new Keyframe(vp, null, InterpolationTypes.Constant, TimeInterpolation.linear);
 
                     if (eValue.Anchors != null && eValue.Anchors.Count > 0)
                     {
@@ -202,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         action.key.EaseAnchorPoints = ps.ToArray();
                     }
                     // The ease mode is set even when there are no anchors.
-                    action.key.TimeInterpolation = TimeInterpolation.EaseSpeedAnchors;
+                    action.key.TimeInterpolation = TimeInterpolation.EaseInOutAtAnchors;
                     action.key.PathID = this._pathId;
                     action.key.PathType = eValue.Type;
                     action.key.Direction = GetDirection(pId);

@@ -17,7 +17,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// <param name="clipIndex"></param>
         /// <param name="selectionType"></param>
         public EditActionParameterSelectIndex(uint trackIndex, uint clipIndex, SelectionType selectionType)
-            : base(clipIndex, trackIndex, EffectCopyType.eNone)
+            : base(clipIndex, trackIndex, EffectCopyType.CopyNone)
         {
             _selectionType = selectionType;
         }

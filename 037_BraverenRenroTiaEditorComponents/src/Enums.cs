@@ -81,6 +81,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         RenderBlocking = 1,
         FullControl = 2,
         RenderBlockingAndFullControl = 3,
+        /// <summary>
+        /// The panel shows clip controls of its own (full control), so it reuses them.
+        /// </summary>
+        ReuseChildrenCores = FullControl,
     }
 
     /// <summary>

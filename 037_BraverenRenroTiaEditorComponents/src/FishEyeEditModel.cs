@@ -856,7 +856,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<ActionParameter> actionParameters = CreateActionParametersForDescribe(videoModel.Describe);
             if(actionParameters.Count > 0)
             {
-                OperatorInterpolationAction[] actions = CreateActionArray(actionParameters, TimeInterpolation.LinearSpeed);
+                OperatorInterpolationAction[] actions = CreateActionArray(actionParameters, TimeInterpolation.linear);
                 // While dragging, the change is simulated (and run asynchronously) rather than
                 // committed. This keeps intermediate drag steps out of the real edit.
                 this.Dragging = videoModel.Dragging;

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Collections;
 using Braveren.ElrenoServices.AssetDb;
 using System.ComponentModel;
+using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -8,13 +8,7 @@ using System.Windows.Media;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Microsoft.PinnacleCore.EditCommands;
-using Microsoft.PinnacleCore.IAssetFramework;
-using Microsoft.PinnacleCore.MediaManager.Runtime;
-using Microsoft.PinnacleCore.PlaybackViews;
-using TempClipConversions = Microsoft.PinnacleCore.EditCommands.ClipConversions;
-using TempTransType = Microsoft.PinnacleCore.EditCommands.ClipTransition.EditTransitionTypes;
-using IIPVideoInput = Microsoft.PinnacleCore.PlaybackViews.IVideoInput;
+using Braveren.TaltaNia;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents

@@ -110,7 +110,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             var corrPos = EffectCollectionHandler.FindCorrectionPos(
                 _source,
                 ImageOperator.Image2dID,
-                SourceCategories.Geometric);
+                SourceCategories.Effect);
             IEffectCollection effectCollection;
 
             effectCollection = EffectCollectionHandler.GetCollection(_source, EffectUsage.Correction);
@@ -119,7 +119,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (effectCollection != null &&
                 corrPos >= 0 && corrPos < effectCollection.Count)
             {
-                SyncProperty(effectCollection[corrPos].GetProperty(SourceCategories.Geometric));
+                SyncProperty(effectCollection[corrPos].GetProperty(SourceCategories.Effect));
             }
         }
 
@@ -152,14 +152,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             var corrPos = EffectCollectionHandler.FindCorrectionPos(
                 _source,
                 ImageOperator.Image2dID,
-                SourceCategories.Geometric);
+                SourceCategories.Effect);
             IEffectCollection effectCollection;
 
             effectCollection = EffectCollectionHandler.GetCollection(_source, EffectUsage.Correction);
             if (effectCollection != null &&
                 corrPos >= 0 && corrPos < effectCollection.Count)
             {
-                IOperatorProperty sourceProperty = effectCollection[corrPos].GetProperty(SourceCategories.Geometric);
+                IOperatorProperty sourceProperty = effectCollection[corrPos].GetProperty(SourceCategories.Effect);
                 // The default property from the helper supplies the neutral values that replace
                 // the edited operator.
                 IOperatorProperty operatorProperty = helper.GetOperatorByID(ImageOperator.Image2dID);
@@ -454,13 +454,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return;
                 // The write goes through CommandSequence, so the change can be undone.
                 EffectCollectionHandler.SetEffectProperty(_source,
-                    geoOper.EffectProperty, EffectUsage.Correction, SourceCategories.Geometric, CommandSequence);
+                    geoOper.EffectProperty, EffectUsage.Correction, SourceCategories.Effect, CommandSequence);
             }
             else if (oper is RTFxImageOperator && !(oper is ImageCorrection) && !(oper is LensCorrection))
             {
                 RTFxImageOperator rtfxOper = oper as RTFxImageOperator;
                 EffectCollectionHandler.SetEffectProperty(_source,
-                    rtfxOper.EffectProperty, EffectUsage.Correction, SourceCategories.Geometric, CommandSequence);
+                    rtfxOper.EffectProperty, EffectUsage.Correction, SourceCategories.Effect, CommandSequence);
             }
             // Clearing _source makes the next RefreshClip with the same clip count as a change,
             // which reloads the image and re-syncs from the stored effect.

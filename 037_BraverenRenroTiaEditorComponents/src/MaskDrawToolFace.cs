@@ -84,7 +84,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
                 .Value;
 
             var op = new OperatorInterpolationAction {
-                type = OperatorInterpolationActionType.LET,
+                type = OperatorInterpolationActionType.SetValue,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID,
                 key = new Keyframe(new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, parameterName), new MTime(0d)), null,
                     InterpolationTypes.none)

@@ -1552,7 +1552,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             graphArray.type = OperatorInterpolationActionType.Set;
             graphArray.ParameterID = OperatorIDs.MaskShapeGroupID_Shapes;
             graphArray.key =
-                new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OperatorPropertyArray,
+                new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp,
                                                                                             operatPropList.ToArray()),
                                                 new MTime(0.0)));
 

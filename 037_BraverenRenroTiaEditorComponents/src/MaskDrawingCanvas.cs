@@ -983,9 +983,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction oia = new OperatorInterpolationAction();
             List<OperatorInterpolationAction> oiaList = new List<OperatorInterpolationAction>();
             ParameterPoint v = new ParameterPoint(new TypedParameterValue<string>(ParameterType.StrokeWord, strName), new MTime(0));
-            oia.type = OperatorInterpolationActionType.Actioning;
+            oia.type = OperatorInterpolationActionType.SetValue;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID;
-            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.Constant);
+            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             oiaList.Add(oia);
             // The helper returns the modified operator. Callers must use the returned value.
             iop = opHelper.ModifyOperator(iop, oiaList.ToArray(), MTime.Zero);
@@ -1003,9 +1003,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction oia = new OperatorInterpolationAction();
             List<OperatorInterpolationAction> oiaList = new List<OperatorInterpolationAction>();
             ParameterPoint v = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, isMotionTrackEnable ? 1 : 0), new MTime(0));
-            oia.type = OperatorInterpolationActionType.Actioning;
+            oia.type = OperatorInterpolationActionType.SetValue;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsMotionTrackEnableID;
-            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.Constant);
+            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             oiaList.Add(oia);
             iop = opHelper.ModifyOperator(iop, oiaList.ToArray(), MTime.Zero);
 
@@ -1022,15 +1022,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction oia = new OperatorInterpolationAction();
             List<OperatorInterpolationAction> oiaList = new List<OperatorInterpolationAction>();
             ParameterPoint v = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, isMotionTrackEnable ? 1 : 0), new MTime(0));
-            oia.type = OperatorInterpolationActionType.Actioning;
+            oia.type = OperatorInterpolationActionType.SetValue;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsMotionTrackEnableID;
-            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.Constant);
+            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             oiaList.Add(oia);
 
             v = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, isMotionTrackEnable ? 1 : 0), new MTime(0));
-            oia.type = OperatorInterpolationActionType.Actioning;
+            oia.type = OperatorInterpolationActionType.SetValue;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsSegmentationTrackEnableID;
-            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.Constant);
+            oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             oiaList.Add(oia);
             iop = opHelper.ModifyOperator(iop, oiaList.ToArray(), MTime.Zero);
 

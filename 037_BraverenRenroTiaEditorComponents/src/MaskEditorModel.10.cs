@@ -233,12 +233,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorProperty[] properties3d = new IOperatorProperty[] { property3d };
             
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SetValueWithKeys;
+            action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
 
             // The payload is a one-element IOperatorProperty array passed as Bytes_Ptr at time 0
             // with STEP interpolation, so the value holds as-is with no blending.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.NONE);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }
@@ -491,10 +491,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorProperty[] properties3d = new IOperatorProperty[] { property3d };
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SetValueWithKeys;
+            action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
 
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.NONE);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }
@@ -784,7 +784,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (uint i = packetSourceTrackIndex; i < seq.GetTrackCount(); ++i)
             {
                 track = seq.GetTrack(i);
-                if (track.GetTrackType() != TrackType.Video)
+                if (track.GetTrackType() != TrackType.Normal)
                     continue;
 
                 for (uint clipIndex = 0; clipIndex < track.GetClipCount(); ++clipIndex)

@@ -317,7 +317,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (int i = (int)selectedTrackIndex - 1; i >= 0; i--)
             {
                 var track = _seq.GetTrack((uint)i) as ITrack;
-                if (track.GetTrackType() == TrackType.TrackTypeVideo)
+                if (track.GetTrackType() == TrackType.Normal)
                 {
                     beginTrackIndex = i;
                     break;
@@ -507,7 +507,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 
         #region 异步删除回调事件
-        public delegate void AsynRemoveHandleHandler();
         /// <summary>
         /// 异步删除对应横线，额外处理
         /// </summary>
@@ -655,7 +654,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			for (uint i = _trackIndex; i < seq.GetTrackCount(); i++)
 			{
 				ITrack trackButtom = seq.GetTrack(i);
-				if (trackButtom.GetTrackType() == TrackType.TrackTypeVideo)
+				if (trackButtom.GetTrackType() == TrackType.Normal)
 				{
 					if (trackButtom.GetClipCount() <= 0)
 					{

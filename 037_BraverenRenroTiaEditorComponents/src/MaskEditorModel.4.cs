@@ -150,19 +150,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void EffectEditor_MaskColorSelectStraw(object sender, MaskColorSelectStrawEventArgs e)
         {
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.MODIFY;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.ParameterID = OperatorIDs.MaskParameterID_Active;
             if (e.PropertyName == "ColorSelectStraw")
             {
                 action.key = new Keyframe(
                         new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(0)), new MTime(_position)),
-                        null, InterpolationTypes.SINGLE);
+                        null, InterpolationTypes.hold);
             }
             else if(e.PropertyName == "CompleteColorSelectStraw")
             {
                 action.key = new Keyframe(
                         new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(1)), new MTime(_position)),
-                        null, InterpolationTypes.SINGLE);
+                        null, InterpolationTypes.hold);
             }
 
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>
@@ -909,7 +909,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             action = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.MODIFY,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskParameterID_Shapes,
                 key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOP_ARRAY, curShapes.ToArray()), 0), null, InterpolationTypes.LINEAR)
             };

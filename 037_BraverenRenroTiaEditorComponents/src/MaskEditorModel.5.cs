@@ -304,7 +304,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ITrack track = Sequence.GetTrack((uint)i);
 
-                if (track.GetTrackType() != TrackType.Video)
+                if (track.GetTrackType() != TrackType.Normal)
                 {
                     targetTrackIndex = (uint)(i + 1);
                     break;
@@ -648,7 +648,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Only keyframe and static value writes are mirrored. Other action types are returned
             // as they are, and those copies are still added alongside the originals.
             if (action.type != OperatorInterpolationActionType.SetKeyframe &&
-                action.type != OperatorInterpolationActionType.SetStaticValue)
+                action.type != OperatorInterpolationActionType.SetConstantValue)
             {
                 return action;
             }
@@ -757,8 +757,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 int v = original3DProperty.InterpolatePositions<int>(OperatorIDs.Mask3DParameterID_PivotType, 0, 1, 0);
                 OperatorInterpolationAction p = new OperatorInterpolationAction();
                 p.ParameterID = OperatorIDs.Mask3DParameterID_PivotType;
-                p.type = OperatorInterpolationActionType.SetStaticValue;
-                p.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT32, v), 0), null, InterpolationTypes.None, TimeInterpolation.Sample);
+                p.type = OperatorInterpolationActionType.SetConstantValue;
+                p.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT32, v), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
                 list.Add(p);
                 actions = list.ToArray();
             }
@@ -782,9 +782,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorProperty[] p = new IOperatorProperty[1];
             p[0] = iop;
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SetStaticValue;
+            action.type = OperatorInterpolationActionType.SetConstantValue;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OPARRAY, p), 0), null, InterpolationTypes.None, TimeInterpolation.Sample);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OPARRAY, p), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
             OnEffectParametersChanged(new OperatorInterpolationAction[] { action }, commit);
         }
 

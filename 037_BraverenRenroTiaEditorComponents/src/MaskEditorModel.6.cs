@@ -280,7 +280,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     return false;
                 }
-                return track.GetTrackType() == TrackType.TrackTypeVideo;
+                return track.GetTrackType() == TrackType.Normal;
             }
         }
 
@@ -507,7 +507,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 OperatorInterpolationAction interpolation = new OperatorInterpolationAction();
                 interpolation = new OperatorInterpolationAction();
-                interpolation.type = OperatorInterpolationActionType.kInterpolationActionAddKey;
+                interpolation.type = OperatorInterpolationActionType.AddKeyframe;
                 interpolation.ParameterID = type2;
                 interpolation.key = new Keyframe(
                     new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.kParameterInt, Convert.ToInt32(1)), new MTime(_position))
@@ -515,8 +515,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         ParameterPointTimeType = ParameterPointTimeTypes.kParameterPointTimeFieldRelative,
                     },
                     null,
-                    InterpolationTypes.kHoldIn,
-                    TimeInterpolation.kTimeInterpolationOff);
+                    InterpolationTypes.hold,
+                    TimeInterpolation.linear);
                 interpolationList.Add(interpolation);
             }
 
@@ -605,13 +605,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
                     var interpolation = new OperatorInterpolationAction();
                     interpolation = new OperatorInterpolationAction();
-                    interpolation.type = OperatorInterpolationActionType.kInterpolationActionAddKey;
+                    interpolation.type = OperatorInterpolationActionType.AddKeyframe;
                     interpolation.ParameterID = 0;
                     interpolation.key = new Keyframe(
                         new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.kParameterInt, intItm), new MTime(0.0)),
                         null,
                         InterpolationTypes.kLinear,
-                        TimeInterpolation.kTimeInterpolationOff);
+                        TimeInterpolation.linear);
                     var iActions = new OperatorInterpolationAction[] { interpolation };
                     var Command = cmdRegistry.CreateCommand<IEffectInterpolationCommand>();
                     Command.EffectId = Effect.ObjectId;

@@ -216,7 +216,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction action;
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.ModifyKeyframeSetValue;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             // Size X and size Y sit at indexes 0 and 1 of listID, so both get 100; this loop
             // depends on that array order.
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 100), (MTime)0));
@@ -648,13 +648,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action = new OperatorInterpolationAction();
             action.key = new Keyframe(new ParameterPoint(opDefaultValueObj, (MTime)0));
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_Opacity;
-            action.type = OperatorInterpolationActionType.ModifyKeyframeSetValue;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             actions.Add(action);
 
             action = new OperatorInterpolationAction();
             action.key = new Keyframe(new ParameterPoint(edgeDefaultValueObj, (MTime)0));
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_EdgeSoftness;
-            action.type = OperatorInterpolationActionType.ModifyKeyframeSetValue;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             actions.Add(action);
 
             ICommandRegistry commandRegistry = PublicInterface.Get<ICommandRegistry>();

@@ -43,8 +43,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT_ARRAY, shapes),
         MTime.Zero),
         null,
-        InterpolationTypes.eLinear,
-        TimeInterpolation.PointInterpolation())
+        InterpolationTypes.linear,
+        TimeInterpolation.linear())
       };
       OperatorInterpolationAction[] actions = new OperatorInterpolationAction[] { action };
       IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
@@ -114,8 +114,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
              new ParameterPoint(new TypedParameterValue<string>(ParameterType.TEXT, name),
                                 new MTime(0)),
                                 null,
-                                InterpolationTypes.eLinear,
-                                TimeInterpolation.PointInterpolation()),
+                                InterpolationTypes.linear,
+                                TimeInterpolation.linear()),
       };
       actions = new List<OperatorInterpolationAction>() { action };
       // Naming the template before MaskGraphImport is built makes the graph start out with the
@@ -142,8 +142,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
              new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT_ARRAY, ShapeIOPList.ToArray()),
                                 new MTime(0d)),
                                 null,
-                                InterpolationTypes.eNormal,
-                                TimeInterpolation.PointInterpolation()),
+                                InterpolationTypes.linear,
+                                TimeInterpolation.linear()),
       };
       actions = new List<OperatorInterpolationAction>() { action };
       // This only updates the local copy of the area. The editor state changes only when the
@@ -217,8 +217,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                ParameterPointTimeType = ParameterPointTimeTypes.Relative
              },
                                 null,
-                                InterpolationTypes.eLinear,
-                                TimeInterpolation.PointInterpolation()),
+                                InterpolationTypes.linear,
+                                TimeInterpolation.linear()),
       };
     }
 
@@ -361,8 +361,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 new TypedParameterValue<int>(ParameterType.INTEGER, linkMode < -1 ? CurLinkAssetMode : linkMode),
                                 new MTime(0d)),
                                 null,
-                                InterpolationTypes.eNormal,
-                                TimeInterpolation.PointInterpolation()),
+                                InterpolationTypes.linear,
+                                TimeInterpolation.linear()),
       };
       actions.Add(action);
       ICommandRegistry cmdRegistry = PublicInterface.Get<ICommandRegistry>();

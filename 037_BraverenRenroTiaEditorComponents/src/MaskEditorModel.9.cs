@@ -188,7 +188,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action;
             List<OperatorInterpolationAction> actionList = new List<OperatorInterpolationAction>();
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.INTERPOLATE_OperatorInterpolationActionType_InsertKeyframe;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<string>(ParameterType.STRING, defaultName), new MTime(0)), null,
@@ -202,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OperatorInterpolationAction actionEnd;
             actionEnd = new OperatorInterpolationAction();
-            actionEnd.type = OperatorInterpolationActionType.INTERPOLATE_OperatorInterpolationActionType_InsertKeyframe;
+            actionEnd.type = OperatorInterpolationActionType.InsertKeyFrame;
             actionEnd.ParameterID = OperatorIDs.MaskParameterID_Shapes;
             actionEnd.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(
                 ParameterType.GENERICINTERPOLATED, shape.ToArray()),
@@ -681,7 +681,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (uint i = _trackIndex; i < _seq.GetTrackCount(); ++i)
             {
                 ITrack track = _seq.GetTrack(i);
-                if (track.GetTrackType() == TrackType.VIDEO)
+                if (track.GetTrackType() == TrackType.Normal)
                 {
                     // Find clip within current position
                     uint clipCount = track.GetClipCount();

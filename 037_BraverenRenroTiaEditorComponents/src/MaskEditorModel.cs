@@ -14,7 +14,6 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
-using LogLevel = Braveren.TaltaNia.Log.LogLevel;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

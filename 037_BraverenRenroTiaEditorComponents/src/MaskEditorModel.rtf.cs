@@ -17,6 +17,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using Braveren.TaltaNia.AssetDb;
 
     using Api = Braveren.RenroTia.Api;
+    using ICommand = System.Windows.Input.ICommand;
 
     public partial class MaskEditorModel : EditorModel, IMediaEditorKeyframeContentModel, IMediaEditorKeyframeMunipulatorContorl, IMediaEditorKeyframeGroupContentModel
     {

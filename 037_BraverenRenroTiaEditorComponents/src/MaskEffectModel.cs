@@ -952,35 +952,35 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 // Constant interpolation keeps each tracked frame's box and path until the next
                 // keyframe, with no blending between tracked shapes.
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, x), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, x), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                 action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
 
                 var actionList = new List<OperatorInterpolationAction>() { action };
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, y), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, y), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, w), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, w), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, h), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, h), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, array), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, array), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 }
                 actionList.Add(action);
@@ -1034,7 +1034,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // Before object tracking, the target shape gets the draw-rect-on-point
                             // flag and path keyframing. The rest of the group is copied through
                             // unchanged.
-                            shapeAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                            shapeAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                             shapeAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDrawRectOnPoint;
                             var actionList = new List<OperatorInterpolationAction>() { shapeAction };
 
@@ -1434,44 +1434,44 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ParameterPoint pp = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, id.ToByteArray()), 0);
             pp.ParameterPointTimeType = ParameterPointTimeTypes.Percent;
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsTrackFinishedID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 100.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 100.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 100.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 100.0f), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             // These values come from the last worker that read a sample, so they match the frame
             // size the tracker ran on.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgHeight), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgHeight), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgWidth), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgWidth), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
             actions.Add(action);
 
@@ -1493,7 +1493,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, arr), 0) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, arr), 0) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ExtraTrackSourcePathID;
 
             actions.Add(action);
@@ -1747,22 +1747,22 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ParameterPoint pp = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, id.ToByteArray()), 0);
             pp.ParameterPointTimeType = ParameterPointTimeTypes.Percent;
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsTrackFinishedID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgHeight), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgHeight), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
             actions.Add(action);
 
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgWidth), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, _TrackImgWidth), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
             actions.Add(action);
 
@@ -2071,7 +2071,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     case "ToggleKeyframe":
                         UnSelectAllKeyframes();
 
-                        _EffectPropertyBag.GetToggleKeyframeAction(extended, out actions, out parameterIDs, true, OperatorInterpolationActionType.Default);
+                        _EffectPropertyBag.GetToggleKeyframeAction(extended, out actions, out parameterIDs, true, OperatorInterpolationActionType.none);
                         SetNeedSelectChangedKeyframe(sender);
                         if (actions is OperatorInterpolationAction[])
                         {
@@ -2607,7 +2607,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOPArray, property3ds), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOPArray, property3ds), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             return true;
         }
 
@@ -2689,7 +2689,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             groupAction = new OperatorInterpolationAction();
             groupAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             groupAction.ParameterID = OperatorIDs.MaskParameterID_LinkAssetModeIndex;
-            groupAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), 0), null, InterpolationTypes.Constant, TimeInterpolation.Default);
+            groupAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), 0), null, InterpolationTypes.Constant, TimeInterpolation.linear);
             actionList.Add(groupAction);
             return true;
         }
@@ -2734,7 +2734,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keyframe.SetGroupID(-1);
                 if (_modifiedBagItem.SelectedKeyframe == null)
                 {
-                    keyframe = new Keyframe(new ParameterPoint(parameter.InterpolatedValue(actionTime), actionTime) { ParameterPointTimeType = _EffectPropertyBag.ParameterPointTimeType }, null, InterpolationTypes.Constant, TimeInterpolation.Default);
+                    keyframe = new Keyframe(new ParameterPoint(parameter.InterpolatedValue(actionTime), actionTime) { ParameterPointTimeType = _EffectPropertyBag.ParameterPointTimeType }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                 }
                 else if (!GetKeyframeAtTime(parameter.Keyframes, actionTime, ref keyframe))
                 {

@@ -457,7 +457,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         protected OperatorInterpolationAction GetSetAction(int pid, ParameterType type, object value)
         {
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SetPoint;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = pid;
             ParameterValue pv = null;
             switch (type)

@@ -910,7 +910,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<OperatorInterpolationAction> operatorInterpolationActions = new List<OperatorInterpolationAction>();
 
             OperatorInterpolationAction actionX = new OperatorInterpolationAction();
-            actionX.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            actionX.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             actionX.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             ParameterPoint pointX = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100), new MTime(_position));
             pointX.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -918,7 +918,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(actionX);
 
             OperatorInterpolationAction actionY = new OperatorInterpolationAction();
-            actionY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            actionY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             actionY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             ParameterPoint pointY = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100), new MTime(_position));
             pointY.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -926,7 +926,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(actionY);
 
             OperatorInterpolationAction actionSX = new OperatorInterpolationAction();
-            actionSX.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            actionSX.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             actionSX.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             ParameterPoint pointSX = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100), new MTime(_position));
             pointSX.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -934,7 +934,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(actionSX);
 
             OperatorInterpolationAction actionSY = new OperatorInterpolationAction();
-            actionSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            actionSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             actionSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             ParameterPoint pointSY = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100), new MTime(_position));
             pointSY.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -942,7 +942,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(actionSY);
 
             OperatorInterpolationAction rotateSY = new OperatorInterpolationAction();
-            rotateSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            rotateSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             rotateSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             ParameterPoint rotatePoint = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate), new MTime(_position));
             rotatePoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -950,7 +950,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(rotateSY);
 
             OperatorInterpolationAction featherSY = new OperatorInterpolationAction();
-            featherSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            featherSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             featherSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             ParameterPoint featherPoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(_feather)), new MTime(_position));
             featherPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -959,7 +959,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Only written here; each stroke's own flag in _isBrushMaskInvert controls inversion.
             OperatorInterpolationAction invertEnableSY = new OperatorInterpolationAction(); //笔刷反转键，该值设0时点单个笔刷无法反转（实际应用并没用到这个）
-            invertEnableSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            invertEnableSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             invertEnableSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsInvertMaskEnableID;
             ParameterPoint invertEnablePoint = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(_isInvertEnable)), new MTime(_position));
             invertEnablePoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -969,7 +969,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (!_isSmartBrush)
             {
                 OperatorInterpolationAction pathSY = new OperatorInterpolationAction();
-                pathSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+                pathSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
                 pathSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathPointList, _brushAxisXPercentList, _brushAxisYPercentList, true)), new MTime(_position));
                 pathPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -979,7 +979,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else
             {
                 OperatorInterpolationAction pathSY = new OperatorInterpolationAction(); //smart笔刷里保存的是边界点路径值
-                pathSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+                pathSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
                 pathSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 // The smart brush stores boundary contours in place of strokes and radii.
                 ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathBoundaryPointList, false)), new MTime(_position));
@@ -989,7 +989,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             OperatorInterpolationAction IsCompleteGraphSY = new OperatorInterpolationAction();
-            IsCompleteGraphSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            IsCompleteGraphSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             IsCompleteGraphSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             ParameterPoint isCompleteGraphPoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(IsCompleteGraph)), new MTime(_position));
             isCompleteGraphPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -997,7 +997,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(IsCompleteGraphSY);
 
             OperatorInterpolationAction IsDisplayEffectSY = new OperatorInterpolationAction();
-            IsDisplayEffectSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            IsDisplayEffectSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             IsDisplayEffectSY.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             ParameterPoint isDisplayEffectPoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(IsDisplayEffect)), new MTime(_position));
             isDisplayEffectPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1005,7 +1005,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(IsDisplayEffectSY);
 
             OperatorInterpolationAction IsSmartBrushSY = new OperatorInterpolationAction();
-            IsSmartBrushSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            IsSmartBrushSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             IsSmartBrushSY.ParameterID = OperatorIDs.MaskGraphCommonID_IsSmartBrush;
             ParameterPoint isSmartBrushPoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(_isSmartBrush)), new MTime(_position));
             isSmartBrushPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1013,7 +1013,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(IsSmartBrushSY);
 
             OperatorInterpolationAction eraserPathY = new OperatorInterpolationAction();
-            eraserPathY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            eraserPathY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             eraserPathY.ParameterID = OperatorIDs.MaskGraphCommonID_EraserPath;
             ParameterPoint eraserPathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathEraserPointList, _eraserAxisXPercentList, _eraserAxisYPercentList, false)), new MTime(_position));
             eraserPathPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1021,7 +1021,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(eraserPathY);
 
             OperatorInterpolationAction groupXSY = new OperatorInterpolationAction();
-            groupXSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            groupXSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             groupXSY.ParameterID = OperatorIDs.MaskGraphCommonID_DropperGroupX;
             ParameterPoint groupXPoint = new ParameterPoint(new TypedParameterValue<Double>(ParameterType.Double, _groupX * 100), new MTime(_position));
             groupXPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1031,7 +1031,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(groupXSY);
 
             OperatorInterpolationAction groupYSY = new OperatorInterpolationAction();
-            groupYSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            groupYSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             groupYSY.ParameterID = OperatorIDs.MaskGraphCommonID_DropperGroupY;
             ParameterPoint groupYPoint = new ParameterPoint(new TypedParameterValue<Double>(ParameterType.Double, _groupY * 100), new MTime(_position));
             groupYPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1039,7 +1039,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(groupYSY);
 
             OperatorInterpolationAction IsSegmentationTrackEnableSY = new OperatorInterpolationAction();
-            IsSegmentationTrackEnableSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            IsSegmentationTrackEnableSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             IsSegmentationTrackEnableSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsSegmentationTrackEnableID;
             ParameterPoint isSegmentationTrackEnablePoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(_IsSegmentationTrackEnable)), new MTime(_position));
             isSegmentationTrackEnablePoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
@@ -1047,7 +1047,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             operatorInterpolationActions.Add(IsSegmentationTrackEnableSY);
 
             OperatorInterpolationAction IsSegmentationFinshedSY = new OperatorInterpolationAction();
-            IsSegmentationFinshedSY.type = OperatorInterpolationActionType.ModifyInterpolatedParameter;
+            IsSegmentationFinshedSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             IsSegmentationFinshedSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_IsTrackFinishedID;
             ParameterPoint isSegmentationFinishedPoint = new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int, Convert.ToInt32(_IsSegmentationFinished)), new MTime(_position));
             isSegmentationFinishedPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;

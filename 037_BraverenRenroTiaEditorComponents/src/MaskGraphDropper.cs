@@ -325,7 +325,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action;
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ToleranceID;
             // Hold interpolation keeps the value fixed until the next keyframe, so flags and mask
             // data never blend between keys. Only the four position/group values below use linear
@@ -333,109 +333,109 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(_tolerance)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             if (discard)
             {
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RAWData, _discardArray), new MTime((double)_position))
                 {
                     ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-                }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+                }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             }
             else
             {
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RAWData, PathToArray()), new MTime((double)_position))
                 {
                     ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-                }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+                }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             }
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsCompleteGraph)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsDisplayEffect)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_PositionX;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imagePositionX * 100), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Linear, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_PositionY;
             // Y is negated on write and negated again in GetParameterFromIOP and GetOriMask.
             // Change both sides together, or the mask will flip vertically after a round trip.
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_imagePositionY * 100), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Linear, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_ImageGroupX;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imageGroupX * 100), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Linear, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_ImageGroupY;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imageGroupY * 100), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Linear, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInReplaceMode)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInModifyMode)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Set;
+            action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInAutoAdvanceMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInAutoAdvanceMode)), new MTime((double)_position))
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
-            }, null, InterpolationTypes.InterpolationType_Hold, TimeInterpolation.TimeInterpolation_Linear);
+            }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
             // ModifyOperator hands back the operator to use from now on. Keeping the old reference

@@ -504,16 +504,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<OperatorInterpolationAction> actionList = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction act;
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             ParameterPoint p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, IsCompleteGraph ? 1 : 0), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             // Each write replaces the static source. The old blob is deleted, a fresh id is
@@ -522,30 +522,30 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _MaskEditorModel.DeleteStaticSource(_Guid);
             _Guid = Guid.NewGuid();
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             p = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.TYPE_BINARY, _Guid.ToByteArray()), new MTime(0));
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             // The blob is stored under the new id before ModifyOperator is called, so the id
             // keyframe never points to missing data.
             _MaskEditorModel.SetStaticSource(_Guid, GraphFaceHelper.ConvertMontionFaceInfosToArray(_faces, _MaskEditorModel.FrameLength));
 
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
             p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInModifyMode)), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
             p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInReplaceMode)), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             // The view size keyframes are written only after a tracked frame has set them to a
@@ -553,48 +553,48 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (_TrackImgHeight != 0)
             {
                 act = new OperatorInterpolationAction();
-                act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+                act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
                 p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgHeight)), (MTime)_position);
                 p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-                act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+                act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);
             }
             if (_TrackImgWidth != 0)
             {
                 act = new OperatorInterpolationAction();
-                act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+                act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
                 p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgWidth)), (MTime)_position);
                 p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-                act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+                act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);
             }
 
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionXID;
             // The image position is stored back as a percentage by multiplying by 100. Y is
             // negated again here, which reverses the negation in GetParamFromImagePropertyIOP.
             p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, _image_positionX * 100), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionYID;
             p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, -_image_positionY * 100), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionZID;
             p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, _image_positionZ * 100), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
-            act.key = new Keyframe(p, null, InterpolationTypes.Static, default(TimeInterpolation));
+            act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             _iop = helper.ModifyOperator(IOP, actionList.ToArray(), MTime.Zero, true);
         }
@@ -648,10 +648,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
             List<OperatorInterpolationAction> actionList = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction act = new OperatorInterpolationAction();
-            act.type = OperatorInterpolationActionType.OIAKeyframeAdd;
+            act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.TYPE_BINARY, guid.ToByteArray()), new MTime(0))
-            { ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative }, null, InterpolationTypes.Static, default(TimeInterpolation));
+            { ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative }, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             _iop = helper.ModifyOperator(IOP, actionList.ToArray(), MTime.Zero);

@@ -163,7 +163,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction interpolationAction;
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._positionX * 100), new MTime((double)this._position))
@@ -172,11 +172,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -this._positionY * 100), new MTime((double)this._position))
@@ -185,11 +185,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._sizeX * 100), new MTime((double)this._position))
@@ -198,11 +198,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._sizeY * 100), new MTime((double)this._position))
@@ -211,11 +211,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -this._rotate), new MTime((double)this._position))
@@ -224,11 +224,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this._feather)), new MTime((double)this._position))
@@ -237,11 +237,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Blob, PathToArray()), new MTime((double)this._position))
@@ -250,11 +250,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this.IsCompleteGraph)), new MTime((double)this._position))
@@ -263,12 +263,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet
+                TimeInterpolation.linear
                 );
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
-            interpolationAction.type = OperatorInterpolationActionType.Modifying;
+            interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this.IsDisplayEffect)), new MTime((double)this._position))
@@ -277,7 +277,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.NotSet);
+                TimeInterpolation.linear);
             Interpolations.Add(interpolationAction);
 
             // The helper returns the updated operator, which replaces the one held here.

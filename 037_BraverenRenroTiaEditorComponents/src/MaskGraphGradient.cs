@@ -84,7 +84,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action;
             //positionX
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             // Position and size are saved as percent of the canvas, so 0.25 is stored as 25. Y
             // position and rotation are saved negated.
@@ -97,7 +97,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             actions.Add(action);
             //positionY
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -109,7 +109,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             //SizeX
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             actions.Add(action);
             //SizeY
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -132,7 +132,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             //Rotate
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -144,7 +144,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             //Path
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -156,7 +156,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             //Complete
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint
             {
@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             //IsDisplayEffect
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.SET_KEY_FRAME;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint
             {

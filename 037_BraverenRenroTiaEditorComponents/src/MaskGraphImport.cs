@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Runtime.InteropServices;
 using System.IO;
-using DataFileType = Braveren.AppFramework.IDataFile.DataFileType;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
@@ -103,79 +102,79 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 OperatorInterpolationAction keyPathID = new OperatorInterpolationAction();
 
-                keyPathID.type = OperatorInterpolationActionType.Edit;
+                keyPathID.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 keyPathID.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
 
                 keyPathID.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<byte[]>(ParameterType.Data, _dataId.ToByteArray()),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPathID);
 
                 OperatorInterpolationAction KeyGroupType = new OperatorInterpolationAction();
 
-                KeyGroupType.type = OperatorInterpolationActionType.Edit;
+                KeyGroupType.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 KeyGroupType.ParameterID = EffectGuidParameterIDs.MaskParameterID_AssetTypeID;
 
                 KeyGroupType.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(_assertType)),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(KeyGroupType);
 
                 OperatorInterpolationAction keyPositionX = new OperatorInterpolationAction();
 
-                keyPositionX.type = OperatorInterpolationActionType.Edit;
+                keyPositionX.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 keyPositionX.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
 
                 keyPositionX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _positionX*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPositionX);
 
                 OperatorInterpolationAction keyPositionY = new OperatorInterpolationAction();
 
-                keyPositionY.type = OperatorInterpolationActionType.Edit;
+                keyPositionY.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 keyPositionY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
 
                 keyPositionY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, -_positionY*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPositionY);
 
                 OperatorInterpolationAction keySizeX = new OperatorInterpolationAction();
 
-                keySizeX.type = OperatorInterpolationActionType.Edit;
+                keySizeX.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 keySizeX.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
 
                 keySizeX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeX*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keySizeX);
 
                 OperatorInterpolationAction keySizeY = new OperatorInterpolationAction();
 
-                keySizeY.type = OperatorInterpolationActionType.Edit;
+                keySizeY.type = OperatorInterpolationActionType.ModifyKeyframe;
 
                 keySizeY.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
 
                 keySizeY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeY*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keySizeY);
 

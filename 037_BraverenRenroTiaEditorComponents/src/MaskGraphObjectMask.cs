@@ -122,203 +122,203 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             //position X
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _positionX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _positionX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //position Y
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_positionY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_positionY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //size X
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //size Y
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //rotate
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //feather
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //_pathData
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.BinaryObject, PathToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.BinaryObject, PathToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //Complete
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //IsDisplayEffect
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //view width
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             //view height
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskType,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskStyle,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskSize,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectSize), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectSize), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBlur,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskOpacity,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectOpacity), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectOpacity), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderWidth,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _borderWidth), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _borderWidth), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
             opInterAction = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.ModifyingKeyframe,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderSoftness,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.Slow)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 

@@ -510,115 +510,115 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             List<OperatorInterpolationAction> iopActions = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction iopAction = new OperatorInterpolationAction();
 
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP, TimeInterpolation.Linear);
+                null, InterpolationTypes.none, TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _size),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RawData, PathToArray()),
                 new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, InterpolationTypes.NTAP,
+                null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
             iopAction = new OperatorInterpolationAction();
 
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
             // The preview size is stored in whole pixels next to the normalised values. This lets
             // the stored fractions be related back to the view they were measured against.
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Width),
                     new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-                null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
+                null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Height),
                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
+               null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsCompleteGraph)),
                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
+               null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
             iopAction = new OperatorInterpolationAction();
-            iopAction.type = OperatorInterpolationActionType.KeyframeCommit;
+            iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsDisplayEffect)),
                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
-               null, Braveren.TaltaNia.InterpolationTypes.NTAP, Braveren.TaltaNia.TimeInterpolation.Linear);
+               null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
             // All keyframes are committed at _position. The returned operator replaces _iop, so
             // later reads see the new keyframes.

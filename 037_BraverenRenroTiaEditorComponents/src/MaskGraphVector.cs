@@ -95,76 +95,76 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // stored with their signs flipped, and GetParameterFromIOP flips them back when it
             // reads them.
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<double>(ParameterType.Parameter_Double, _positionX * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<double>(ParameterType.Parameter_Double, -_positionY * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<double>(ParameterType.Parameter_Double, _sizeX * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<double>(ParameterType.Parameter_Double, _sizeY * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<double>(ParameterType.Parameter_Double, -_rotate),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             // Feather is stored as Int32, so any fractional part is rounded away here.
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(_feather)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<byte[]>(ParameterType.Parameter_Binary, PathToArray()),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(this.IsCompleteGraph)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.OperatorInterpolationAction_Put_Key;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint(
                 new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(this.IsDisplayEffect)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.InterpolationLinear);
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             // The modified operator is kept so that later reads and writes act on the updated

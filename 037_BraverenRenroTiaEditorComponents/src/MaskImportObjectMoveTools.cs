@@ -602,25 +602,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // rotation negated to match GetParameterFromIOP.
             List<OperatorInterpolationAction> actionsPositionCenter = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.DefaultInterpolated;
+            action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapePositionX;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapePosX * 100), new MTime((double)model.EffectPosition)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapePosX * 100), new MTime((double)model.EffectPosition)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapePositionY;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapePosY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapePosY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeSizeX;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeX * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeX * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeSizeY;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeRotate;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapeRotate), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.Default);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapeRotate), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             IOperatorProperty iop = model.Get3DProeprty();

@@ -12,7 +12,7 @@ using Braveren.TaltaNia.Commands.Sequence;
 using System.Windows.Input;
 using Braveren.RenroTia.Api;
 using ICommand = System.Windows.Input.ICommand;
-using PinnacleWindows = Braveren.RenroTia.PinnacleWindows;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -443,7 +443,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             mediaEditor.IsSelectedEditorTab = _curTab == CurTabType.Editor;
                             if (mediaEditor.IsSelectedEditorTab)
                             {
-                                mediaEditor.TimelineModel.TimelineEditTool = Braveren.TaltaNia.TimelineEditTools.NONE;
+                                mediaEditor.TimelineModel.TimelineEditTool = Braveren.TaltaNia.TimelineEditTools.Normal;
                             }
                             break;
                         }

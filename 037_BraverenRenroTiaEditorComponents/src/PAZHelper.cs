@@ -91,7 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
                 else
                 {
-                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.Default, pzpOfAction0th, ti, position, iop, frameLength);
+                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.none, pzpOfAction0th, ti, position, iop, frameLength);
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void CreateKeyframeActions(OperatorInterpolationAction[] actions, MTime Position, IOperatorProperty iop, MTime frameLength, TimeInterpolation ti, double value, int pId, int actionIndex)
         {
             ParameterPoint[] anchors = null;
-            actions[actionIndex].type = OperatorInterpolationActionType.Default;
+            actions[actionIndex].type = OperatorInterpolationActionType.none;
             actions[actionIndex].ParameterID = pId;
             // At time zero the new keyframe takes over the anchors of the parameter's first
             // keyframe.
@@ -160,7 +160,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Drops anchors that fall strictly inside the frame containing Position.
             AlignAnchors(Position, frameLength, ref anchors);
 
-            actions[actionIndex].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, value), Position), anchors, InterpolationTypes.InterpOut, ti);
+            actions[actionIndex].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, value), Position), anchors, InterpolationTypes.easeOut, ti);
             if (iop.GetParameter(pId).Keyframes.Count > 0)
             {
                 // Keeps the group ID of the existing first keyframe when there is one.
@@ -193,7 +193,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!iop.Parameters[InterpolationActions[i].ParameterID].KeyframesEnabled)
                 {
                     OperatorInterpolationAction changeAction = new OperatorInterpolationAction();
-                    changeAction.type = (OperatorInterpolationActionType.Default);
+                    changeAction.type = (OperatorInterpolationActionType.none);
                     changeAction.key = (InterpolationActions[0].key);
                     changeAction.ParameterID = (InterpolationActions[i].ParameterID);
                     actions[i] = changeAction;

@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                     List<OperatorInterpolationAction> operatorActions = new List<OperatorInterpolationAction>();
                     OperatorInterpolationAction action = new OperatorInterpolationAction();
-                    action.type = OperatorInterpolationActionType.SetValueFromKeyframe;
+                    action.type = OperatorInterpolationActionType.SetValue;
                     action.ParameterID = OperatorIDs.Mask3DParameterID_PivotX;
                     action.key = new Keyframe(
                         value: new ParameterPoint(
@@ -249,7 +249,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             pt: model.EffectPosition
                         ),
                         previousControlPoint: null,
-                        next: InterpolationTypes.TimeConstant,
+                        next: InterpolationTypes.hold,
                         movement: TimeInterpolation.Smooth);
                     operatorActions.Add(action);
                     // The same action object is changed and added again, so both list entries
@@ -261,7 +261,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             pt: model.EffectPosition
                         ),
                         previousControlPoint: null,
-                        next: InterpolationTypes.TimeConstant,
+                        next: InterpolationTypes.hold,
                         movement: TimeInterpolation.Smooth);
                     operatorActions.Add(action);
 
@@ -323,7 +323,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 List<OperatorInterpolationAction> operatorActions = new List<OperatorInterpolationAction>();
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.type = OperatorInterpolationActionType.SetValueFromKeyframe;
+                action.type = OperatorInterpolationActionType.SetValue;
                 action.ParameterID = paramx;
                 action.key = new Keyframe(
                     value: new ParameterPoint(
@@ -334,7 +334,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         ParameterPointTimeType = ParameterPointTimeTypes.Length
                     },
                     previousControlPoint: null,
-                    next: InterpolationTypes.TimeConstant,
+                    next: InterpolationTypes.hold,
                     movement: TimeInterpolation.Smooth);
                 operatorActions.Add(action);
                 action.ParameterID = paramy;
@@ -347,7 +347,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         ParameterPointTimeType = ParameterPointTimeTypes.Length
                     },
                     previousControlPoint: null,
-                        next: InterpolationTypes.TimeConstant,
+                        next: InterpolationTypes.hold,
                     movement: TimeInterpolation.Smooth);
                 operatorActions.Add(action);
 

@@ -89,7 +89,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             foreach (ListElementChangeInfo trackChange in neofidChange.Changes)
                             {
                                 // Somethink added added removed or updated with respect to the track seqNumber.
-                                if (trackChange.ChangeType != ListElementChangeType.ElementModified ||
+                                if (trackChange.ChangeType != ListElementChangeType.Modified ||
                                     (trackChange.ChildListChanges != null &&
                                      listenToChildElements))
                                 {
@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     foreach (ListElementChangeInfo trackChange in neofidChange.Changes)
                     {
-                        if (trackChange.ChangeType != ListElementChangeType.ElementModified
+                        if (trackChange.ChangeType != ListElementChangeType.Modified
                             || trackChange.ChildListChanges != null)
                         {
                             if (trackChange.ElementId == trackEntryId && trackChange.ChildListChanges != null)
@@ -177,8 +177,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 {
                                     // Added and removed clips are left out, so only clips that
                                     // stay in the list are reported.
-                                    if (clipChanges.ChangeType != ListElementChangeType.ElementRemoved &&
-                                        clipChanges.ChangeType != ListElementChangeType.ElementAdded)
+                                    if (clipChanges.ChangeType != ListElementChangeType.Removed &&
+                                        clipChanges.ChangeType != ListElementChangeType.Added)
                                     {
                                         ret.Add(new KeyValuePair<uint, uint>(clipChanges.OldIndex,
                                                                              clipChanges.NewIndex));

@@ -16,6 +16,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands.Sequence;
+using PinnacleServices = Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -295,13 +296,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // clip pair.
             if (!IsTrimMode)
             {
-                if (SelectedClipList != null && SelectedClipList.Count == 1 && (TimelineEditTool == TimelineEditTools.TRIM || TimelineEditTool == TimelineEditTools.DEFAULT))
+                if (SelectedClipList != null && SelectedClipList.Count == 1 && (TimelineEditTool == TimelineEditTools.Trim || TimelineEditTool == TimelineEditTools.Normal))
                 {
                     IsTFPMode = true;
                     return;
                 }
 
-                if (TimelineEditTool == TimelineEditTools.ROLLING && CanRolling())
+                if (TimelineEditTool == TimelineEditTools.Rolling && CanRolling())
                 {
                     IsTFPMode = true;
                     return;

@@ -50,7 +50,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       {
         // These change types leave the connection as it is; every other document change recomputes
         // it.
-        case DocumentChangeType.ModifyCommitted:
+        case DocumentChangeType.Modified:
         case DocumentChangeType.Locking:
           return;
 

@@ -1855,7 +1855,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             MTime recordIn = MTime.Unassigned;
             MTime recordOut = MTime.Unassigned;
             MTime recordDuration = MTime.Unassigned;
-            SourceCategories srcCategory = SourceCategories.BothMedia;
+            SourceCategories srcCategory = SourceCategories.AV;
 
             if (hintString == "UseSourceMarkInMarkOut")
             {

@@ -340,7 +340,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IsShowLeftImage = false;
                     IsShowRightImage = false;
 
-                    if (TimelineEditTool == TimelineEditTools.RollTrimTool)
+                    if (TimelineEditTool == TimelineEditTools.Rolling)
                     {
                         LeftPreviewModel.Seek(Position);
                         // For a roll, the right player shows one frame after the playhead.
@@ -362,7 +362,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 isHit = true;
                                 MTime startTime = (MTime)track.GetClipTime(j, 0);
                                 MTime endTime = (MTime)track.GetClipTime(j, 1) - VideoFormat.FrameLength;
-                                if (TimelineEditTool == TimelineEditTools.RippleTrimTool)
+                                if (TimelineEditTool == TimelineEditTools.Trim)
                                 {
                                     if (startTime - VideoFormat.FrameLength < 0)
                                     {
@@ -891,7 +891,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Runs at most once. Every exit is a break to the clip scan below or a return after
             // seeking, so "while" works as a breakable if for the roll tool.
-            while (TimelineEditTool == TimelineEditTools.RollTrimTool)
+            while (TimelineEditTool == TimelineEditTools.Rolling)
             {
                 UInt32 hitTrackIndex = uint.MaxValue;
                 UInt32 hitClipIndex = uint.MaxValue;
@@ -957,7 +957,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IBaseClip clip = track.GetClip(j);
                     // Ripple and SmartTool use the first selected clip found across all tracks and
                     // return at once; later selections are ignored.
-                    if (this.TimelineEditTool == TimelineEditTools.RippleTrimTool || this.TimelineEditTool == TimelineEditTools.SmartTool)
+                    if (this.TimelineEditTool == TimelineEditTools.Trim || this.TimelineEditTool == TimelineEditTools.Normal)
                     {
                         if (track.IsSelected(j))
                         {
@@ -973,7 +973,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             LeftPreviewModel.Player.IsSeeking = true;
                             RightPreviewModel.Player.IsSeeking = true;
 
-                            if (TimelineEditTool == TimelineEditTools.RippleTrimTool)
+                            if (TimelineEditTool == TimelineEditTools.Trim)
                             {
                                 // At the sequence start there is no frame one frame earlier, so
                                 // the left player shows the clip's first frame instead of the
@@ -999,7 +999,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             return;
                         }
                     }
-                    else if (TimelineEditTool == TimelineEditTools.RollTrimTool)
+                    else if (TimelineEditTool == TimelineEditTools.Rolling)
                     {
                         MTime startTime = (MTime)(track.GetClipTime(j, 0));
                         MTime endTime = (MTime)(track.GetClipTime(j, 1));
@@ -1419,7 +1419,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             set
             {
                 _timelineEditTool = value;
-                if (_timelineEditTool == TimelineEditTools.RippleTrimTool || _timelineEditTool == TimelineEditTools.SmartTool)
+                if (_timelineEditTool == TimelineEditTools.Trim || _timelineEditTool == TimelineEditTools.Normal)
                 {
                     IsShowQuadView = true;
                 }
@@ -1483,7 +1483,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return _rightImageSource;
                 }
 
-                if (NeedFillRightImage() && TimelineEditTool == TimelineEditTools.RippleTrimTool)
+                if (NeedFillRightImage() && TimelineEditTool == TimelineEditTools.Trim)
                 {
                     return FillEndImage();
                 }
@@ -1528,7 +1528,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return _rightTopImageSource;
                 }
 
-                if (isNeedFillRightTopImage && TimelineEditTool == TimelineEditTools.RippleTrimTool)
+                if (isNeedFillRightTopImage && TimelineEditTool == TimelineEditTools.Trim)
                 {
                     return FillEndTopImage();
                 }
@@ -2252,7 +2252,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            if (TimelineEditTool == TimelineEditTools.SmartTool)
+            if (TimelineEditTool == TimelineEditTools.Normal)
             {
                 CurTrackID = (track as IObjectSnapshot).ObjectId;
                 MTime startTime = (MTime)(track.GetClipTime(clipIndex, 0));
@@ -2295,7 +2295,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 RefreshTopImageForSlipMode(clipIndex, track);
             }
-            else if (TimelineEditTool == TimelineEditTools.RippleTrimTool)
+            else if (TimelineEditTool == TimelineEditTools.Trim)
             {
                 CurTrackID = (track as IObjectSnapshot).ObjectId;
                 // A zero shift is handled as a slide to the right.
@@ -2308,7 +2308,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     RefreshImage_SlideLeft(clipIndex, track, rect);
                 }
             }
-            else if (TimelineEditTool == TimelineEditTools.RollTrimTool)
+            else if (TimelineEditTool == TimelineEditTools.Rolling)
             {
                 CurTrackID = (track as IObjectSnapshot).ObjectId;
                 MTime startTime = (MTime)(track.GetClipTime(clipIndex, 0));

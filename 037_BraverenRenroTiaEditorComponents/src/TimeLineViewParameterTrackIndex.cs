@@ -88,7 +88,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// The clip index comes before the track index, the opposite of
         /// EditActionParameterSelectIndex's own constructor order.
         /// </summary>
-        public EditActionParameterTrackClipIndex(uint clipIndex, uint trackIndex, EffectCopyType copyType = EffectCopyType.eNone)
+        public EditActionParameterTrackClipIndex(uint clipIndex, uint trackIndex, EffectCopyType copyType = EffectCopyType.CopyNone)
             : base(trackIndex)
         {
             _clipIndex = clipIndex;
@@ -146,7 +146,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// Carries one main clip plus lists of other clips. The lists are stored without copying.
         /// </summary>
         public EditActionParameterExternEffectClipList(uint trackIndex, uint clipIndex, IList<uint> trackIndices, IList<uint> clipIndices)
-            : base(clipIndex, trackIndex, EffectCopyType.eNone)
+            : base(clipIndex, trackIndex, EffectCopyType.CopyNone)
         {
             _trackIndices = trackIndices;
             _clipIndices = clipIndices;

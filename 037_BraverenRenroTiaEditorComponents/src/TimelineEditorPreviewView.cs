@@ -1252,14 +1252,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The same action instance is changed and added twice. Whether the two list entries
             // stay distinct depends on OperatorInterpolationAction's type.
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.AddKeyFrame;
+            action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.PropertyID_PivotX;
             // A constant-interpolation keyframe at the current clip-relative time holds the pivot
             // at this value from this point on.
-            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, px), pos), null, InterpolationTypes.Constant, TimeInterpolation.SequenceTime);
+            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, px), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
             actions.Add(action);
             action.ParameterID = OperatorIDs.PropertyID_PivotY;
-            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, py), pos), null, InterpolationTypes.Constant, TimeInterpolation.SequenceTime);
+            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, py), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
             actions.Add(action);
             return actions;
         }

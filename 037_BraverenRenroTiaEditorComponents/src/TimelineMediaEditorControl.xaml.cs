@@ -283,7 +283,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case "videoButton":
                 case "audioButton":
                  TimelineMediaEditorModel model = this.DataContext as TimelineMediaEditorModel;
-                 model.TimelineModel.TimelineEditTool = TimelineEditTools.None;
+                 model.TimelineModel.TimelineEditTool = TimelineEditTools.Normal;
                     break;
                 default:
                     break;

@@ -673,7 +673,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Top;
-                intrState.type = OperatorInterpolationActionType.InsertOrUpdateKey;
+                intrState.type = OperatorInterpolationActionType.InsertKeyFrame;
                 actions.Add(intrState);
 
                 intrState = new OperatorInterpolationAction();
@@ -684,7 +684,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Bottom;
-                intrState.type = OperatorInterpolationActionType.InsertOrUpdateKey;
+                intrState.type = OperatorInterpolationActionType.InsertKeyFrame;
                 actions.Add(intrState);
 
                 intrState = new OperatorInterpolationAction();
@@ -695,7 +695,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Left;
-                intrState.type = OperatorInterpolationActionType.InsertOrUpdateKey;
+                intrState.type = OperatorInterpolationActionType.InsertKeyFrame;
                 actions.Add(intrState);
 
                 intrState = new OperatorInterpolationAction();
@@ -706,7 +706,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Right;
-                intrState.type = OperatorInterpolationActionType.InsertOrUpdateKey;
+                intrState.type = OperatorInterpolationActionType.InsertKeyFrame;
                 actions.Add(intrState);
 
             }
@@ -718,7 +718,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
             intrState.ParameterID = OperatorIDs.Image2D_RotationZ;
-            intrState.type = OperatorInterpolationActionType.InsertOrUpdateKey;
+            intrState.type = OperatorInterpolationActionType.InsertKeyFrame;
             actions.Add(intrState);
 
             OnParameterChanged(straightenEffect, actions, simulate);

@@ -41,25 +41,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].X), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID = interpStartID++; // it is really point parameter id
-                action.type = OperatorInterpolationActionType.KeyframeAdd;
+                action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action = new OperatorInterpolationAction();
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Y), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID = interpStartID++; // it is really point parameter id
-                action.type = OperatorInterpolationActionType.KeyframeAdd;
+                action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Width), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID =interpStartID++; // it is really point parameter id
-                action.type = OperatorInterpolationActionType.KeyframeAdd;
+                action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Height), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID =interpStartID++; // it is really point parameter id
-                action.type = OperatorInterpolationActionType.KeyframeAdd;
+                action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
             }
 			OnParameterChanged(redEff, actions);
@@ -93,7 +93,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				OperatorInterpolationAction action=new OperatorInterpolationAction();
 				action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, r), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
 				action.ParameterID =OperatorIDs.Image2D_RotationZ;
-				action.type=OperatorInterpolationActionType.KeyframeAdd;
+				action.type=OperatorInterpolationActionType.AddKeyframe;
 				actions.Add(action);
 				_effects.Add_Correction(image2DID, 0, 1, true, actions.ToArray());
 			}
@@ -207,13 +207,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		    OperatorInterpolationAction prot = new OperatorInterpolationAction();
 		    prot.key = new Keyframe(new ParameterPoint(pvList[0], time));
 		    prot.ParameterID = OperatorIDs.PropertyID_Rotate;
-		    prot.type = OperatorInterpolationActionType.KeyframeAdd;
+		    prot.type = OperatorInterpolationActionType.AddKeyframe;
 		    intActions.Add(prot);
 		    actions = intActions.ToArray();
 		}
 		protected void ToggleCrop()
 		{
-			ToggleCorrection(ImageOperator.Image2dID, SourceCategories.SourceCategories_Canvas, CorrectionsType.Crop);
+			ToggleCorrection(ImageOperator.Image2dID, SourceCategories.Effect, CorrectionsType.Crop);
 		}
 
 		public ValuePropertyBag ValuePropertyBagParameter
@@ -367,7 +367,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			ParameterPoint newPP = new ParameterPoint(newPV, new MTime(NOT_ANIMATED_PARAMETER_TIME));
 			action.key = new Keyframe(newPP);
 			action.ParameterID = Id;
-			action.type = OperatorInterpolationActionType.ParameterModify;
+			action.type = OperatorInterpolationActionType.SetValue;
 			return action;
 		}
 		OperatorInterpolationAction[] AddSavePresetIndexActionToActions(OperatorInterpolationAction[] actions)
@@ -834,15 +834,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			switch (type)
 			{
-				case TimeInterpolation.Hold:
+				case TimeInterpolation.linear:
 					return 0;
-				case TimeInterpolation.VariableSpeed:
+				case TimeInterpolation.EaseInOutAtAnchors:
 					return 1;
 				case TimeInterpolation.Linear:
 				// Linear and Hermite both map to choice 2, so the list cannot tell them apart.
-				case TimeInterpolation.Hermite:
+				case TimeInterpolation.EaseInOutAtKey:
 					return 2;
-				case TimeInterpolation.None:
+				case TimeInterpolation.linear:
 					return 3;
 				// Unknown kinds show as choice 0, the same as Hold.
 				default:

@@ -93,7 +93,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // A restore action carries its value in the key. For other actions the
                         // last anchor point is used, falling back to the parameter's first
                         // keyframe when there are no anchors.
-                        if (action.type == OperatorInterpolationActionType.RestoreKeyframe)
+                        if (action.type == OperatorInterpolationActionType.InsertKeyFrame)
                             pvalue = action.key.key.Value;
                         else
                             pvalue = action.ModifiedKey.AnchorPoints == null || action.ModifiedKey.AnchorPoints.Length == 0 ? p.Keyframes[0].key.Value : action.ModifiedKey.AnchorPoints[action.ModifiedKey.AnchorPoints.Length - 1].Value;
@@ -220,15 +220,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // slow in and out
                 case 0:
-                    return TimeInterpolation.SLOW_IN_AND_OUT;
+                    return TimeInterpolation.EaseInOutAtKey;
                 // slow in
                 case 1:
-                    return TimeInterpolation.SLOW_IN;
+                    return TimeInterpolation.EaseIn;
                 //slow out
                 case 2:
                     // In static mode the "slow out" choice maps to FAST_IN_AND_OUT instead of
                     // SLOW_OUT.
-                    return _editMode != PanAndZoomEditMode.STATIC ? TimeInterpolation.SLOW_OUT : TimeInterpolation.FAST_IN_AND_OUT;
+                    return _editMode != PanAndZoomEditMode.STATIC ? TimeInterpolation.EaseOut : TimeInterpolation.EaseInOutAtKey;
                 //linear
                 case 3:
                     return TimeInterpolation.LINEAR;
@@ -368,7 +368,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.key = new Keyframe(point, null, default(InterpolationTypes), TimeInterpolation.LINEAR);
                 action.ParameterID = i;
                 // The type is overwritten here, so the None set above never reaches the command.
-                action.type = OperatorInterpolationActionType.RestoreKeyframe;
+                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                 actions.Add(action);
             }
 

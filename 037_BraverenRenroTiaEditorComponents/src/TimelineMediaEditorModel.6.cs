@@ -793,7 +793,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var objSnapshot = Document.GetObject(_pathEditorModel.EffectId);
                 var fxEffect = objSnapshot != null ? objSnapshot.As<IEffect>() : null;
-                var opOperatorProperty = fxEffect != null ? (fxEffect as IAccessProperty).GetProperty(SourceCategories.Operator) : null;
+                var opOperatorProperty = fxEffect != null ? (fxEffect as IAccessProperty).GetProperty(SourceCategories.Effect) : null;
                 _pathEditorModel.SetOperatorProperty(opOperatorProperty, Duration, FrameLength);
             }
         }

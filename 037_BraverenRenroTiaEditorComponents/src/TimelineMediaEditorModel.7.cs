@@ -85,7 +85,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         bool isVideoType = (objectType == ObjectType.Clip || objectType == ObjectType.Picture || objectType == ObjectType.Media || objectType == ObjectType.Generator || objectType == ObjectType.Master || objectType == ObjectType.Still);
                         // If the clip does not match the current effect category, the selected
                         // edit state is dropped before the change check below.
-                        if ((this.EffectCategories == SourceCategories.SC_AUDIO && !isAudioType) || (this.EffectCategories == SourceCategories.SC_VIDEO && !isVideoType))
+                        if ((this.EffectCategories == SourceCategories.Audio && !isAudioType) || (this.EffectCategories == SourceCategories.Video && !isVideoType))
                         {
                             this.DeleteCurSelectClipEditState();
                         }
@@ -389,14 +389,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // Bit 1 of Categories decides the category. Any effect with that bit set is read
                 // as video, and every other effect is read as audio.
-                SourceCategories sc = (((int)EffectsCollection[i].Categories & 1) != 0) ? SourceCategories.SC_VIDEO : SourceCategories.SC_AUDIO;
+                SourceCategories sc = (((int)EffectsCollection[i].Categories & 1) != 0) ? SourceCategories.Video : SourceCategories.Audio;
                 IOperatorProperty iep = EffectsCollection[i].GetProperty(sc);
                 if (iep != null)
                 {
                     if (iep.ID.Equals(TimelineMediaEditorModel.channelMixerID))
                     {
                         string correctionEffectName = this.GetCorrectionEffectName(iep);
-                        TimelineFxItem timelineFxItem = new TimelineFxItem(ChannelMixerStackCollection, this._source, this._seq, this._track, this._source.As<IBaseClip>(), EffectsCollection[i].ObjectId, this.CommandSequence, iep.ID, EffectUsage.Audio, SourceCategories.SC_AUDIO, correctionEffectName, EffectsCollection.IsActive(i), true, false, false, null, false);
+                        TimelineFxItem timelineFxItem = new TimelineFxItem(ChannelMixerStackCollection, this._source, this._seq, this._track, this._source.As<IBaseClip>(), EffectsCollection[i].ObjectId, this.CommandSequence, iep.ID, EffectUsage.Effects, SourceCategories.Audio, correctionEffectName, EffectsCollection.IsActive(i), true, false, false, null, false);
                         timelineFxItem.IsKeyframeExpand = this.IsKeyframeExpand;
                         timelineFxItem.IsExpandEnable = this.IsExpandEnable;
                         // Matches are inserted at index 0, so the displayed order is the reverse
@@ -433,7 +433,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return;
             }
-            EffectUsage effectUsage = EffectUsage.Audio;
+            EffectUsage effectUsage = EffectUsage.Effects;
             IOperatorProperty iop = null;
             for (int i = 0; i < defaultCorrections.Count; i++)
             {
@@ -480,7 +480,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
             int index = 0;
-            EffectUsage usage = EffectUsage.Audio;
+            EffectUsage usage = EffectUsage.Effects;
             // The list is reversed before the walk, so the stack shows the defaults in the
             // opposite order to how the service returns them. Each matching default reuses the
             // slot at the running index.
@@ -490,7 +490,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Video clips take both the video and the picture correction IDs, while audio
                 // clips take only the audio IDs. A default matching neither list gets no slot and
                 // does not advance the index.
-                if ((this._effectCategories == SourceCategories.SC_VIDEO && (this._videoCorrectionsOperatorIdList.Contains(iep.ID) || this._pictureCorrectionsOperatorIdList.Contains(iep.ID))) || (this._effectCategories == SourceCategories.SC_AUDIO && this._audioCorrectionsOperatorIdList.Contains(iep.ID)))
+                if ((this._effectCategories == SourceCategories.Video && (this._videoCorrectionsOperatorIdList.Contains(iep.ID) || this._pictureCorrectionsOperatorIdList.Contains(iep.ID))) || (this._effectCategories == SourceCategories.Audio && this._audioCorrectionsOperatorIdList.Contains(iep.ID)))
                 {
                     // New items are added only when the stack is shorter than the running index.
                     // Otherwise the existing item is reused and keeps its EffectEditor, so an open
@@ -622,7 +622,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // The same bit-1 test as the channel mixer. Effects of the other category are
                 // skipped entirely.
-                SourceCategories sc = (((int)EffectsCollection[i].Categories & 1) != 0) ? SourceCategories.SC_VIDEO : SourceCategories.SC_AUDIO;
+                SourceCategories sc = (((int)EffectsCollection[i].Categories & 1) != 0) ? SourceCategories.Video : SourceCategories.Audio;
                 if (this.EffectCategories == sc)
                 {
                     IOperatorProperty iep = EffectsCollection[i].GetProperty(sc);

@@ -257,7 +257,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 						presetID = p.PresetID;
 				}
 			}            
-            int idx = _effects.GetIndex_Correction(SourceCategories.tkVideoAudio, channelMixerID);
+            int idx = _effects.GetIndex_Correction(SourceCategories.AV, channelMixerID);
             // A correction is added only when none exists yet or the mixer had none before this
             // change.
             if (idx < 0 || !FxChannelMixer[0].HasChannelMixer_BeforeChange)
@@ -422,7 +422,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				ChannelMixer.AllowKeyframes = EffectModelKeyframeMode.KeyframesOptional;
 				ChannelMixer.ExtendedParameters = false;
 				ChannelMixer.Duration = Duration;
-                int index = EffectCollectionHandler.FindCorrectionPos(_source, channelMixerID, SourceCategories.tkVideoAudio);
+                int index = EffectCollectionHandler.FindCorrectionPos(_source, channelMixerID, SourceCategories.AV);
                 // The document is refreshed after locating the correction index and before that
                 // index is used to read the corrections list.
                 Document.Refresh();
@@ -573,7 +573,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			}
 		}
 
-		public delegate void ShowVectorColorCanvasEventHandler(bool IsShow);
 		public event ShowVectorColorCanvasEventHandler ShowVectorColorCanvas;
 
 		private void ExcuteShowVectorColorCanvas(bool isShow)
@@ -757,19 +756,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			{
 				case "Basic_Video":
 					ResDebug.wPrintf(822, 0, "ExecuteColor Basic_Video\r\n");
-					ToggleColor(enhanceID, SourceCategories.tkVideoOnly, ColorType.Basic_Video);
+					ToggleColor(enhanceID, SourceCategories.Video, ColorType.Basic_Video);
 					break;
 				case "ToneCurve_Video":
 					ResDebug.wPrintf(822, 0, "ExecuteColor ToneCurve_Video\r\n");
-					ToggleColor(ToneCurveID, SourceCategories.tkVideoOnly, ColorType.ToneCurve_Video);
+					ToggleColor(ToneCurveID, SourceCategories.Video, ColorType.ToneCurve_Video);
 					break;
 				case "HSLTuning":
 					ResDebug.wPrintf(822, 0, "ExecuteColor HSLTuning\r\n");
-					ToggleColor(HSLTuningID, SourceCategories.tkVideoOnly, ColorType.HSLTuning);
+					ToggleColor(HSLTuningID, SourceCategories.Video, ColorType.HSLTuning);
 					break;
 				case "ColorWheel":
 					ResDebug.wPrintf(822, 0, "ExecuteColor ColorWheel\r\n");
-					ToggleColor(ColorWheelID, SourceCategories.tkVideoOnly, ColorType.ColorWheel);
+					ToggleColor(ColorWheelID, SourceCategories.Video, ColorType.ColorWheel);
 					break;
 			}
 			ResDebug.wPrintf(822, 0, "ExecuteColor End\r\n");

@@ -167,7 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private int _selectedEffectIdx = -1;
 
-        private SourceCategories _effectCategories = SourceCategories.Effects;
+        private SourceCategories _effectCategories = SourceCategories.Effect;
 
         /// <summary>
         /// -1 means no property override is selected.

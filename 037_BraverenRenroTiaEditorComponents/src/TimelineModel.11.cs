@@ -7,6 +7,7 @@ using System.Windows.Controls;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
+using PinnacleServices = Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-using ClipType = Braveren.PinnacleServicesTypes.ClipType;
 
 
 #pragma warning disable CA1416

@@ -18,6 +18,7 @@ using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands.Sequence;
 using Cyrofen.TaltaNia.MultiCam;
 using ICommand = System.Windows.Input.ICommand;
+using VirtualTrackInfo = Braveren.RenroTia.ElromexTools.JalreVia.VirtualTrackInfo;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -293,14 +294,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             uint trackCount = Sequence.GetTrackCount();
             uint i = 0;
-            while (i < trackCount && Sequence.GetTrackSourceCategories(i) != SourceCategories.ClipMultiCamera)
+            while (i < trackCount && Sequence.GetTrackSourceCategories(i) != SourceCategories.MultiCamera)
             {
                 i++;
             }
 
             for (; i < trackCount; i++)
             {
-                if (Sequence.GetTrackSourceCategories(i) != SourceCategories.ClipMultiCamera)
+                if (Sequence.GetTrackSourceCategories(i) != SourceCategories.MultiCamera)
                 {
                     break;
                 }

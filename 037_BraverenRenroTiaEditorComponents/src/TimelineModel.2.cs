@@ -15,6 +15,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows.Forms;
     using System.Linq;
     using Braveren.TaltaNia;
+    using Braveren.RenroTia.Api;
 
     #endregion Using directives
 

@@ -12,15 +12,9 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands;
-using EditActionParameterSelectIndex = Braveren.RenroTia.Api.EditActionParameterSelectIndex;
-using RefConverter = Braveren.RenroTiaTools.RefConverter;
-using EditActionModeExtensions = Braveren.RenroTia.Api.EditActionModeExtensions;
-using LockState = Braveren.RenroTia.Api.LockState;
-using Util = Braveren.RenroTiaTools.Util;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using ICommand = System.Windows.Input.ICommand;
-using AssetType = Braveren.TaltaNia.AssetType;
 using DataObject = System.Windows.DataObject;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
@@ -232,7 +226,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // Mask editing and the other edit tools exclude each other, so turning
                         // mask editing on sets the tool back to normal. Turning it off leaves the
                         // tool as it is.
-                        TimelineEditTool = TimelineEditTools.TET_NORMAL;//If edit mask checkbox is selected, close the other edit tool checkbox
+                        TimelineEditTool = TimelineEditTools.Normal;//If edit mask checkbox is selected, close the other edit tool checkbox
                     }
                     OnPropertyChanged("IsEditMask");                  
                 }
@@ -246,7 +240,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteScrubComplete(object parameter)
         {
-            TimelineEditTool = TimelineEditTools.TET_NORMAL;//Close other edit tool
+            TimelineEditTool = TimelineEditTools.Normal;//Close other edit tool
         }
 
         public ICommand LockTrackCommand

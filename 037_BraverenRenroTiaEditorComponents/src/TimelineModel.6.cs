@@ -31,7 +31,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // skipped in that case.
                 uint trackIndex = base.GetCurSelecteClipTrackIndex(ref videoIndex);
                 IMovieEditorModel movieEditorModel = FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
-                if (TimelineEditTool == TimelineEditTools.SelectTool || TimelineEditTool == TimelineEditTools.TrimTool)
+                if (TimelineEditTool == TimelineEditTools.Normal || TimelineEditTool == TimelineEditTools.Trim)
                 {
                     if (trackIndex != UInt32.MaxValue)
                     {
@@ -50,7 +50,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
 
                 }
-                else if (TimelineEditTool == TimelineEditTools.RollTool)
+                else if (TimelineEditTool == TimelineEditTools.Rolling)
                 {
                     // A roll needs the rolling track, clip and plug type that the TFP editor
                     // holds. Without that editor nothing is done.

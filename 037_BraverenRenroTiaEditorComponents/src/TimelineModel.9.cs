@@ -126,7 +126,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             ITrack track = Sequence.GetTrack(parameterClipInsert.ToTrackIndex);
 
-            if (track.GetTrackType() == TrackType.Visual)
+            if (track.GetTrackType() == TrackType.Normal)
             {
 
                 //get track info
@@ -640,7 +640,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (parameterTrim.TrackIndex < Sequence.GetTrackCount()) 
             {
                 ITrack track = Sequence.GetTrack(parameterTrim.TrackIndex);
-                if (track != null && track.GetTrackType() == TrackType.Visual)
+                if (track != null && track.GetTrackType() == TrackType.Normal)
                 {
                     return EditActionResultBase.SuccessResult;
                 }

@@ -10,6 +10,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using PinnacleServices = Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

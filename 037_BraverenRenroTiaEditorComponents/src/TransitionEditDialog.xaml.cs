@@ -285,9 +285,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                                new MTime(0)),
                                             null,
                                             InterpolationTypes.Linear,
-                                            TimeInterpolation.None);
+                                            TimeInterpolation.linear);
             retAction[0].ParameterID = _InvertParameterID;
-            retAction[0].type = OperatorInterpolationActionType.Set_Keyframe;
+            retAction[0].type = OperatorInterpolationActionType.InsertKeyFrame;
 
             interpolationCommand.SetActions(retAction);
 
@@ -496,7 +496,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void UpdateProperty(IObjectSnapshot Transition)
         {
             // Operators is the default when the snapshot has no ICategories.
-            SourceCategories propertyCategories = SourceCategories.Operators; //Transitions are not Effects
+            SourceCategories propertyCategories = SourceCategories.Transition; //Transitions are not Effects
 
             ICategories categories = Transition.As<ICategories>();
             if (categories != null)
@@ -519,7 +519,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Reversal is offered only for an operator transition with an integer invert
             // parameter. The && stops the cast from running otherwise, and RevertTransition is
             // then false. Otherwise RevertTransition reads that parameter's value at time zero.
-            CanRevertTransition = (propertyCategories == SourceCategories.Operators) &&
+            CanRevertTransition = (propertyCategories == SourceCategories.Transition) &&
                                   (_invertParameter != null) &&
                                   (_invertParameter.ValueType == ParameterType.Int);
 

@@ -87,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
               "SourceCategoryMode",                             // Property's name as a string
               typeof(SourceCategories),                             // Type of the property
               typeof(VideoAudioSwitchBase),               // Owner of the property
-              new FrameworkPropertyMetadata( SourceCategories.Invalid,
+              new FrameworkPropertyMetadata( SourceCategories.None,
               new PropertyChangedCallback(SourceCategoryModePropertyChangedCallback))
             );
 
@@ -184,14 +184,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch (SourceCategoryMode)
             {
-                case SourceCategories.AudioVideo:
+                case SourceCategories.AV:
                     SourceCategoryMode = SourceCategories.Video;
                     break;
 
                 case SourceCategories.Video:
                     if (IsVideo && HasAudio)
                     {
-                        SourceCategoryMode = SourceCategories.AudioVideo;
+                        SourceCategoryMode = SourceCategories.AV;
                     }
                     break;
 
@@ -209,14 +209,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch (SourceCategoryMode)
             {
-                case SourceCategories.AudioVideo:
+                case SourceCategories.AV:
                     SourceCategoryMode = SourceCategories.Audio;
                     break;
 
                 case SourceCategories.Audio:
                     if (IsVideo && HasAudio)
                     {
-                        SourceCategoryMode = SourceCategories.AudioVideo;
+                        SourceCategoryMode = SourceCategories.AV;
                     }
                     break;
 
@@ -233,7 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (SourceCategoryMode)
             {
-                case SourceCategories.AudioVideo:
+                case SourceCategories.AV:
                 case SourceCategories.Video:
                     AudioButtonState = 1;
                     break;
@@ -246,7 +246,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch (SourceCategoryMode)
             {
-                case SourceCategories.AudioVideo:
+                case SourceCategories.AV:
                 case SourceCategories.Audio:
                     VideoButtonState = 1;
                     break;
@@ -263,7 +263,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             bool bNewVideoMode;
             switch (SourceCategoryMode)
             {
-                case SourceCategories.AudioVideo:
+                case SourceCategories.AV:
                 case SourceCategories.Audio:
                     bNewVideoMode=true;
                     break;

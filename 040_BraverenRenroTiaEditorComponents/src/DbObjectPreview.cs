@@ -118,7 +118,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
       }
 
       DbFxRecord fxRecord = record as DbFxRecord;
-      if (fxRecord != null && (fxRecord.TypeFlags & FxRecordTypeFlags.eNonVisualFlag) != 0)
+      if (fxRecord != null && (fxRecord.TypeFlags & DbEffectTypeFlags.Video) == 0)
       {
         return false;
       }
@@ -373,7 +373,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
       // Force2D is applied only when the model is created.
       if (_Force2D)
       {
-        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Mode2D;
+        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Stereo_Force2D;
       }
       _previewModel.PropertyChanged += OnPreviewModelPropertyChanged;
       // A model recreated after Shutdown must load the current item again.

@@ -35,7 +35,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 			}
 		}
 
-		private SoloContextMode _PreviewCompositingMode = SoloContextMode.soloContext_SoloComposite;
+		private SoloContextMode _PreviewCompositingMode = SoloContextMode.SourceAndBackground;
 		public SoloContextMode PreviewCompositingMode
 		{
 			get { return _PreviewCompositingMode; }
@@ -47,8 +47,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 				{
 					_PreviewCompositingMode = value;
 
-					btn.State = _PreviewCompositingMode == SoloContextMode.soloContext_SoloComposite ? 0 : 1;
-					arrow.Visibility = _PreviewCompositingMode == SoloContextMode.soloContext_SoloComposite ? Visibility.Hidden : Visibility.Visible;
+					btn.State = _PreviewCompositingMode == SoloContextMode.SourceAndBackground ? 0 : 1;
+					arrow.Visibility = _PreviewCompositingMode == SoloContextMode.SourceAndBackground ? Visibility.Hidden : Visibility.Visible;
 
 					//
 					// Send the appropriate command
@@ -85,7 +85,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 					break;
 				case 1: // NON-Composite
 					_SelectedSoloMode = PreviewCompositingMode;
-					PreviewCompositingMode = SoloContextMode.soloContext_SoloComposite;
+					PreviewCompositingMode = SoloContextMode.SourceAndBackground;
 					break;
 			}
 		}
@@ -98,7 +98,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 		/// </summary>
 		private void SoloComposite_Click(object sender, RoutedEventArgs e)
 		{
-			_SelectedSoloMode = SoloContextMode.soloContext_Solo;
+			_SelectedSoloMode = SoloContextMode.Solo;
 			if (btn.State == 1)
 			{
 				PreviewCompositingMode = _SelectedSoloMode;
@@ -107,7 +107,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 		private void Solo_Click(object sender, RoutedEventArgs e)
 		{
-			_SelectedSoloMode = SoloContextMode.soloContext_SingleTrack;
+			_SelectedSoloMode = SoloContextMode.Track;
 			if (btn.State == 1)
 			{
 				PreviewCompositingMode = _SelectedSoloMode;
@@ -116,7 +116,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 		private void TrackComposite_Click(object sender, RoutedEventArgs e)
 		{
-			_SelectedSoloMode = SoloContextMode.soloContext_TrackComposite;
+			_SelectedSoloMode = SoloContextMode.TrackAndBackground;
 			if (btn.State == 1)
 			{
 				PreviewCompositingMode = _SelectedSoloMode;
@@ -125,7 +125,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 		private void Track_Click(object sender, RoutedEventArgs e)
 		{
-			_SelectedSoloMode = SoloContextMode.soloContext_Track;
+			_SelectedSoloMode = SoloContextMode.All;
 			if (btn.State == 1)
 			{
 				PreviewCompositingMode = _SelectedSoloMode;
@@ -142,10 +142,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
 		/// </summary>
 		private void cm_Opened(object sender, RoutedEventArgs e)
 		{
-			SoloComposite.IsChecked = PreviewCompositingMode == SoloContextMode.soloContext_Solo;
-			Solo.IsChecked = PreviewCompositingMode == SoloContextMode.soloContext_SingleTrack;
-			Track.IsChecked = PreviewCompositingMode == SoloContextMode.soloContext_Track;
-			TrackComposite.IsChecked = PreviewCompositingMode == SoloContextMode.soloContext_TrackComposite;
+			SoloComposite.IsChecked = PreviewCompositingMode == SoloContextMode.Solo;
+			Solo.IsChecked = PreviewCompositingMode == SoloContextMode.Track;
+			Track.IsChecked = PreviewCompositingMode == SoloContextMode.All;
+			TrackComposite.IsChecked = PreviewCompositingMode == SoloContextMode.TrackAndBackground;
 
 			cm.PlacementTarget = btn;
 			cm.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;

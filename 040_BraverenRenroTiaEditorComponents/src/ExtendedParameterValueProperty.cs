@@ -260,7 +260,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // Both the global keyframe-button feature and the local flag must be on, and the
                 // feature is queried on every read.
                 var pixieHandler = PublicInterface.Get<IPixieHandler>();
-                return pixieHandler.IsFeatureEnabled(PixieFeatureenum.KeyframeButton) && this._isKeyframesEnabled;
+                return pixieHandler.IsFeatureEnabled(PixieFeatureenum.KeyFramesFeature) && this._isKeyframesEnabled;
             }
             set
             {
@@ -694,7 +694,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // identifies the target keyframe.
             this.DoOperator(this, "EaseOperator", new EaseOperatorParameter
                                                                       {
-                                                                          OperatorType = EaseOperatorParameter.EaseOperatorType.Add,
+                                                                          OperatorType = EaseOperatorParameter.EaseOperatorType.AddEase,
                                                                           Type = TimeInterpolation.Ease,
                                                                           PathID = pathId
                                                                       });
@@ -708,7 +708,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             this.DoOperator(this, "EaseOperator", new EaseOperatorParameter
                                                                       {
-                                                                          OperatorType = EaseOperatorParameter.EaseOperatorType.Edit,
+                                                                          OperatorType = EaseOperatorParameter.EaseOperatorType.EditEase,
                                                                           Type = TimeInterpolation.Ease,
                                                                           PathID = pathId
                                                                       });

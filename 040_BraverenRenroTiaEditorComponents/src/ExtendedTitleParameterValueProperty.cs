@@ -425,7 +425,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // Keyframing also depends on a feature check, made on every read, so the value can
                 // change without this property raising a notification.
                 IPixieHandler _PixieHandler = PublicInterface.Get<IPixieHandler>();
-                return _PixieHandler.IsFeatureEnabled(PixieFeatureenum.Keyframing) && _isKeyframesEnabled;
+                return _PixieHandler.IsFeatureEnabled(PixieFeatureenum.KeyFramesFeature) && _isKeyframesEnabled;
             }
             set
             {

@@ -5,13 +5,8 @@ using System.Windows;
 using System.Windows.Data;
 using System.Globalization;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.CPI;
-using Braveren.RenroTia.ElromexLuna;
-using Braveren.AppFramework.WPF.CommonDialog;
 using Braveren.AppFramework;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.Commands;
-using Braveren.AppFramework.WPF.AppWindow;
 
 #endregion
 

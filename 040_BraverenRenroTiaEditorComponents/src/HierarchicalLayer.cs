@@ -228,7 +228,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 if (_myModel == null || _myModel.Adapter == null)
                 {
-                    return TitlerObjectTypes.Invalid;
+                    return TitlerObjectTypes.Unknown;
                 }
                 return _myModel.Adapter.Titler.GetObjectType(ID);
             }
@@ -496,7 +496,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.Open);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Enter);
             }
         }
         private bool DeleteOpenMotionCanExec(Object Parameter)
@@ -537,7 +537,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.Body);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Emphasis);
             }
         }
         private bool DeleteBodyMotionCanExec(Object Parameter)
@@ -550,7 +550,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.Close);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Exit);
             }
         }
         private bool DeleteCloseMotionCanExec(Object Parameter)
@@ -570,15 +570,15 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 MotionTypes motionTypesToRemove = MotionTypes.None;
                 if (HasOpenMotion)
                 {
-                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Open;
+                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Enter;
                 }
                 if (HasBodyMotion)
                 {
-                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Body;
+                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Emphasis;
                 }
                 if (HasCloseMotion)
                 {
-                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Close;
+                    motionTypesToRemove = motionTypesToRemove | MotionTypes.Exit;
                 }
                 _myModel.DeleteMotionCommand(ID, motionTypesToRemove);
             }

@@ -231,7 +231,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         {
                             if(CurrentItemIndex < LibraryModel.AssetRecordView.Count)
                             {
-                                Guid currentItemRecordId = LibraryModel.AssetRecordView[(int)CurrentItemIndex];
+                                uint currentItemRecordId = LibraryModel.AssetRecordView[(int)CurrentItemIndex];
                                 IDbObject dbObj = LibraryModel.GetDbObject( currentItemRecordId );
                                 return dbObj;
                             }

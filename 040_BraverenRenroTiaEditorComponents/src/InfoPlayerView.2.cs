@@ -46,7 +46,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (viewToAdd != null)
                 infoContentPane.Child = viewToAdd.UIElement;
 
-            if (model.Mode == InfoPlayerMode.InfoOnly)
+            if (model.Mode == InfoPlayerMode.Info)
             {
                 controlPanel.Visibility = Visibility.Hidden;
                 playerPane.Visibility = Visibility.Hidden;
@@ -155,7 +155,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // bus output instead of the plain source.
                 if (isFxOrFxSub && _preview.PlayerModel != null)
                 {
-                    _preview.PlayerModel.PlaybackDisplayMode = PlaybackDisplayMode.PreferEffectBusOutput;
+                    _preview.PlayerModel.PlaybackDisplayMode = PlaybackDisplayMode.PS_PreferEffectBusOutput;
                 }
 
                 // first time init transport controls for playable items
@@ -249,7 +249,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // player mode opens without playing.
             _playOnLoad = _model.Mode == InfoPlayerMode.InfoAndPlayerAsPlayer || _model.Mode == InfoPlayerMode.InfoAndPlayerAsFullScreenPlayer;
 
-            if (_model.Mode != InfoPlayerMode.InfoOnly)
+            if (_model.Mode != InfoPlayerMode.Info)
                 StartLoadingPlayerContent();
 
             // Move keyboard focus to fist UIElement in this View. Without that, context sensitive help does not work 
@@ -327,7 +327,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             else if (e.PropertyName == "CurrentItemIndex")
             {
-                if (_model.Mode != InfoPlayerMode.InfoOnly)
+                if (_model.Mode != InfoPlayerMode.Info)
                 {
                     // selection changed
                     if (_preview != null && !_model.CurrentItemIndex.HasValue)
@@ -451,10 +451,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             else if (_preview != null && _preview.PlayerModel != null && _preview.PlayerModel.Player != null && !_preview.PlayerModel.IsPlayable)
             {
-                _preview.PlayerModel.Player.Seek(PinnacleServices.MTime.Zero, false);
+                _preview.PlayerModel.Player.Seek(MTime.Zero, false);
             }
 
-            if (!IsItemViewable || _model.Mode == InfoPlayerMode.InfoOnly)
+            if (!IsItemViewable || _model.Mode == InfoPlayerMode.Info)
                 playerPane.Visibility = Visibility.Collapsed;
             else
                 playerPane.Visibility = Visibility.Visible;
@@ -540,7 +540,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // normal mode
                 part_ControlPanelRow.Height = new GridLength(28.0);
                 nothingPane.Visibility = pane == InfoPlayerPane.Nothing ? Visibility.Visible : Visibility.Hidden;
-                controlPanel.Visibility = pane == InfoPlayerPane.Nothing || _model.Mode == InfoPlayerMode.InfoOnly ? Visibility.Hidden : Visibility.Visible;
+                controlPanel.Visibility = pane == InfoPlayerPane.Nothing || _model.Mode == InfoPlayerMode.Info ? Visibility.Hidden : Visibility.Visible;
                 TransportButtonsBorderHolder.Visibility = pane == InfoPlayerPane.Nothing ? Visibility.Hidden : Visibility.Visible;
                 DVDSimulationButtonsBorderHolder.Visibility = Visibility.Hidden;
                 // The slider appears only in the Player pane and only when InitTransportControls

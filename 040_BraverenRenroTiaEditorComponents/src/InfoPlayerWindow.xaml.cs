@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Windows.Media.Animation;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.KeyUIT;
 using Braveren.AppFramework.WPF;
 
 using Braveren.RenroTia.Api;

@@ -165,7 +165,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 		private DropZoneControlMedia _allowedMedia = DropZoneControlMedia.Video | DropZoneControlMedia.Still | DropZoneControlMedia.Audio;
 		private bool _refreshEnable = true;
 
-        public InputValueproperty(string id, string name, string hint, InputDesc defaultValue, bool visible, bool enabled, bool selected, string customizedControlType, ChangeEventHandler change, string displayName=null, bool bEntireTrackToPlay = false)
+        public InputValueproperty(string id, string name, string hint, InputDesc defaultValue, bool visible, bool enabled, bool selected, string customizedControlType, ChangeEventHandler change = null, string displayName=null, bool bEntireTrackToPlay = false)
 		{
 			this.ID = id;
             this.Init(name, hint, defaultValue, visible, enabled, selected, false, customizedControlType, change);

@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 action.key.SetIsBlank(true);
             }
             action.ParameterID = parameter.ID;
-            action.type = OperatorInterpolationActionType.kAddKeyframe;
+            action.type = OperatorInterpolationActionType.AddKeyframe;
             return action;
         }
 
@@ -412,7 +412,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             foreach (int i in item.SelectedSubItem)
             {
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.type = OperatorInterpolationActionType.kAddKeyframe;
+                action.type = OperatorInterpolationActionType.AddKeyframe;
                 action.ParameterID = parameter.ID;
                 Keyframe keyFrame = parameter.Keyframes[i];
                 keyFrame.SetGroupID(groupId);
@@ -480,7 +480,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 var point = item.key;
                 if (DoubleEquals((double)point.Time, (double)sourceTime))
                 {
-                    return new OperatorInterpolationAction { key = item, type = OperatorInterpolationActionType.kDeleteKeyframe, ParameterID = parameter.ID, };
+                    return new OperatorInterpolationAction { key = item, type = OperatorInterpolationActionType.RemoveKeyframe, ParameterID = parameter.ID, };
                 }
             }
             return default(OperatorInterpolationAction);
@@ -638,12 +638,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // locked property would be shifted twice.
             for (int i = 0; i < actionList.Count; i++)
             {
-                if (actionList[i].type == OperatorInterpolationActionType.kChangeKeyframe)
+                if (actionList[i].type == OperatorInterpolationActionType.ModifyKeyframe)
                 {
                     int index = i + 1;
                     while (index < actionList.Count)
                     {
-                        if (actionList[index].type == OperatorInterpolationActionType.kChangeKeyframe && actionList[index].ParameterID == actionList[i].ParameterID && actionList[index].key.key.Time == actionList[i].key.key.Time)
+                        if (actionList[index].type == OperatorInterpolationActionType.ModifyKeyframe && actionList[index].ParameterID == actionList[i].ParameterID && actionList[index].key.key.Time == actionList[i].key.key.Time)
                         {
                             actionList.RemoveAt(index);
                             continue;
@@ -712,7 +712,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         private OperatorInterpolationAction CreateDragkeyframeAction(Keyframe keyframe, int id, double shiftTime)
         {
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.kChangeKeyframe;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.key = keyframe;
             action.ParameterID = id;
             // A new keyframe is built at the shifted time with the same value and interpolation.
@@ -914,6 +914,18 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         #endregion
 
+        #region Cut
+
+        /// <summary>
+        /// A cut copies the keyframes and then deletes them, so it needs both.
+        /// </summary>
+        public virtual bool CanCut(ExtendedParameterValueProperty item)
+        {
+            return CanCopy(item) && CanDelete(item);
+        }
+
+        #endregion
+
         #region Delete
 
         public virtual bool CanDelete(ExtendedParameterValueProperty item)
@@ -1010,7 +1022,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             return new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.kDeleteKeyframe,
+                type = OperatorInterpolationActionType.RemoveKeyframe,
                 ParameterID = id,
                 key = keyframe
             };

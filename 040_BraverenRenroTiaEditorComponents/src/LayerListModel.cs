@@ -391,7 +391,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (!useName)
             {
                 var objectType = Adapter.Titler.GetObjectType(ID);
-                if (objectType == TitlerObjectTypes.TEXT_LAYER)
+                if (objectType == TitlerObjectTypes.Text)
                 {
                     nameSetter.ParameterName = "UseName";
                     nameSetter.ParameterValue = "1";
@@ -701,63 +701,63 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 switch (obj.type)
                 {
-                    case TitlerNotificationTypes.NEW_ENGINE:
+                    case TitlerNotificationTypes.SceneChange:
                         InitializeModel();
                         break;
-                    case TitlerNotificationTypes.ADD_ARG_1:
+                    case TitlerNotificationTypes.ObjectAdded:
                         // Added arguments named "input" do not change the layer structure, so they
                         // do not trigger a selection refresh.
                         if (obj.Parameter != "input") deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.ADD_ARG_2:
+                    case TitlerNotificationTypes.ObjectsCreated:
                         if (obj.Parameter != "input") deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.SET_ARG_1:
+                    case TitlerNotificationTypes.ParameterChange:
                         if (obj.Parameter == "Name") UpdateLayerName(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_15:
+                    case TitlerNotificationTypes.TextChange:
                         if (Adapter != null && !Adapter.Titler.TextLayer_GetUseName(obj.ObjectId1))
                             UpdateLayerName(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_2:
+                    case TitlerNotificationTypes.LayersChange:
                         if (obj.Parameter == "layers") InitializeModel();
                         break;
-                    case TitlerNotificationTypes.KILL_OBJECT:
+                    case TitlerNotificationTypes.ObjectDeleted:
                         DeleteLayer(obj.ObjectId1);
                         deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.CONNECT_OBJECT:
+                    case TitlerNotificationTypes.ConnectionAdded:
                         AddConnection(obj.ObjectId1, obj.ObjectId2, obj.ObjectId3);
                         deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.DISCONNECT_OBJECT:
+                    case TitlerNotificationTypes.ConnectionRemoved:
                         RemoveConnection(obj.ObjectId1, obj.ObjectId2);
                         deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.RECONNECT_OBJECT:
+                    case TitlerNotificationTypes.ConnectionChanged:
                         // The titler sends the changed object in the second slot, so the ids are
                         // passed in a different order than for CONNECT_OBJECT.
                         ChangeConnection(obj.ObjectId2, obj.ObjectId1, obj.ObjectId3);
                         deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.REORDER_OBJECT:
+                    case TitlerNotificationTypes.ConnectionMoved:
                         OrderConnection(obj.ObjectId1, obj.ObjectId2);
                         deleteSelectionUpdate = true;
                         break;
-                    case TitlerNotificationTypes.SET_ARG_3:
+                    case TitlerNotificationTypes.ObjectTime:
                         UpdateStartEndTime(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_12:
-                    case TitlerNotificationTypes.SET_ARG_13:
+                    case TitlerNotificationTypes.AddMotion:
+                    case TitlerNotificationTypes.DeleteMotion:
                         UpdateMotions(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_23:
+                    case TitlerNotificationTypes.ChangeMotionDuration:
                         UpdateMotionsDuration(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_21:
+                    case TitlerNotificationTypes.ObjectsVisibleChange:
                         UpdateLayersVisibilty(obj.ObjectId1);
                         break;
-                    case TitlerNotificationTypes.SET_ARG_9:
+                    case TitlerNotificationTypes.NaturalPosition:
                         UpdateNaturalPosition();
                         break;
                 }
@@ -844,7 +844,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // Dropping onto a group puts the item inside that group at the first position;
                     // dropping onto any other layer puts it just after that layer under the same
                     // parent.
-                    if (Adapter != null && Adapter.Titler.GetObjectType(TargetLayer.ID) == TitlerObjectTypes.GROUP)
+                    if (Adapter != null && Adapter.Titler.GetObjectType(TargetLayer.ID) == TitlerObjectTypes.Group)
                     {
                         targetInfo.AfterObjectID = -1;
                         targetInfo.ParentID = TargetLayer.ID;
@@ -1083,7 +1083,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             DeleteLayer(ChangedLayerID);
             AddConnection(ParentID, ChangedLayerID, DestLayerID);
 
-            if (Adapter.Titler.GetObjectType(ChangedLayerID) == TitlerObjectTypes.GROUP)
+            if (Adapter.Titler.GetObjectType(ChangedLayerID) == TitlerObjectTypes.Group)
             {
                 var GroupNode = FindLayer(LayerTree, ChangedLayerID);
                 var GroupSubLayers = new List<HierarchicalLayer>();

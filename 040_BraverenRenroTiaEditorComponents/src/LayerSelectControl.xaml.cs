@@ -1,4 +1,3 @@
-using Braveren.AppFramework.Editor.ViewModel.Tools;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -6,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.Editor.ViewModel;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

@@ -63,9 +63,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<IOperatorProperty> iops = GetPasteChangedIopList(item, _Bag2SubFX[parentBag.ID], isPasteBlank);
             OperatorInterpolationAction action = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.keyframeAdd,
+                type = OperatorInterpolationActionType.AddKeyframe,
                 ParameterID = _Bag2SubFX[parentBag.ID],
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null)
             };
 
             List<OperatorInterpolationAction> ret = new List<OperatorInterpolationAction>() { action };
@@ -243,9 +243,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     OperatorInterpolationAction oia = new OperatorInterpolationAction
                     {
-                        type = OperatorInterpolationActionType.keyframeAdd,
+                        type = OperatorInterpolationActionType.AddKeyframe,
                         ParameterID = kv.Key,
-                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
                     };
                     actions.Add(oia);
                 }
@@ -329,9 +329,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     OperatorInterpolationAction oia = new OperatorInterpolationAction
                     {
-                        type = OperatorInterpolationActionType.keyframeAdd,
+                        type = OperatorInterpolationActionType.AddKeyframe,
                         ParameterID = kv.Key,
-                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
                     };
                     actions.Add(oia);
                 }
@@ -371,9 +371,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     OperatorInterpolationAction oia = new OperatorInterpolationAction
                     {
-                        type = OperatorInterpolationActionType.keyframeAdd,
+                        type = OperatorInterpolationActionType.AddKeyframe,
                         ParameterID = kv.Key,
-                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
                     };
                     // The wrapping keyframe on the owning effect gets the same group id as the
                     // nested keyframes, so the group spans both levels.
@@ -414,9 +414,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     OperatorInterpolationAction oia = new OperatorInterpolationAction
                     {
-                        type = OperatorInterpolationActionType.keyframeAdd,
+                        type = OperatorInterpolationActionType.AddKeyframe,
                         ParameterID = kv.Key,
-                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
                     };
                     // -1 marks the wrapping keyframe as ungrouped, the same value UnGroup_mask
                     // writes into the member keyframes.
@@ -481,9 +481,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<IOperatorProperty> iops = GetDragChangedIopList(item, _Bag2SubFX[parentBag.ID]);
             OperatorInterpolationAction action = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.keyframeAdd,
+                type = OperatorInterpolationActionType.AddKeyframe,
                 ParameterID = _Bag2SubFX[parentBag.ID],
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null)
             };
 
             List<OperatorInterpolationAction> ret = new List<OperatorInterpolationAction>() { action };
@@ -557,9 +557,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     OperatorInterpolationAction oia = new OperatorInterpolationAction
                     {
-                        type = OperatorInterpolationActionType.keyframeAdd,
+                        type = OperatorInterpolationActionType.AddKeyframe,
                         ParameterID = kv.Key,
-                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                        key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
                     };
                     actions.Add(oia);
                 }
@@ -628,9 +628,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<IOperatorProperty> iops = GetDeleteChangedIopList(item, _Bag2SubFX[parentBag.ID]);
             OperatorInterpolationAction action = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.keyframeAdd,
+                type = OperatorInterpolationActionType.AddKeyframe,
                 ParameterID = _Bag2SubFX[parentBag.ID],
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null),
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null),
             };
             List<OperatorInterpolationAction> ret = new List<OperatorInterpolationAction>() { action };
             actionArray = ret.ToArray();
@@ -781,7 +781,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 OperatorInterpolationAction action = new OperatorInterpolationAction
                 {
-                    type = OperatorInterpolationActionType.keyframeAdd,
+                    type = OperatorInterpolationActionType.AddKeyframe,
                     ParameterID = param.ID
                 };
                 Keyframe ki = param.Keyframes[i];
@@ -886,9 +886,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<IOperatorProperty> iops = GetUnGroupChangedIopList(item, _Bag2SubFX[parentBag.ID]);
             OperatorInterpolationAction action = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.keyframeAdd,
+                type = OperatorInterpolationActionType.AddKeyframe,
                 ParameterID = _Bag2SubFX[parentBag.ID],
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null)
             };
 
             // -1 is the ungrouped value. GetMaxGroupIDFromBag also starts from -1, so ungrouped
@@ -916,9 +916,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 List<IOperatorProperty> iops = GetGroupChangedIopList(item, _Bag2SubFX[item.ID]);
                 OperatorInterpolationAction action = new OperatorInterpolationAction
                 {
-                    type = OperatorInterpolationActionType.keyframeAdd,
+                    type = OperatorInterpolationActionType.AddKeyframe,
                     ParameterID = _Bag2SubFX[item.ID],
-                    key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops.ToArray()), item.Position), null)
+                    key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops.ToArray()), item.Position), null)
                 };
 
                 // The group number is computed before the action is applied, so it is one above
@@ -954,9 +954,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<IOperatorProperty> iops1 = GetGroupChangedIopList(item, _Bag2SubFX[parentBag.ID]);
             OperatorInterpolationAction action1 = new OperatorInterpolationAction
             {
-                type = OperatorInterpolationActionType.keyframeAdd,
+                type = OperatorInterpolationActionType.AddKeyframe,
                 ParameterID = _Bag2SubFX[parentBag.ID],
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Sub, iops1.ToArray()), item.Position), null)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iops1.ToArray()), item.Position), null)
             };
 
             // The new group id is the highest GroupID anywhere under the parent bag plus one. For

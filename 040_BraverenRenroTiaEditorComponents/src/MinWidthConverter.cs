@@ -6,7 +6,6 @@ using System.Windows.Controls;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.KeyUIT;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 

@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         {
                             type = OperatorInterpolationActionType.Change,
                             ParameterID = pair.Key,
-                            key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, iProps.ToArray()),
+                            key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iProps.ToArray()),
                             CurrentPos))
                         };
                         propActions.Add(act);
@@ -190,7 +190,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 type = OperatorInterpolationActionType.Change,
                 ParameterID = propId,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, myIProps.ToArray()), CurrentPos))
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, myIProps.ToArray()), CurrentPos))
             };
             actList.Add(act2);
             actions = actList.ToArray();
@@ -274,7 +274,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // between keys and is not blended.
                     if (paramIDs[i] == EffectGuidParameterIDs.MaskParameterID_PathID && isRectangleMask)
                     {
-                        act.key = new Keyframe(point, null, InterpolationTypes.Step, TimeInterpolation.Normal);
+                        act.key = new Keyframe(point, null, InterpolationTypes.Step, TimeInterpolation.linear);
                     }
                     else
                     {
@@ -386,7 +386,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     act = new OperatorInterpolationAction();
                     act.type = OperatorInterpolationActionType.Change;
                     act.ParameterID = OperatorIDs.MaskGroupID_Shapes;
-                    act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, iProps.ToArray()),
+                    act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iProps.ToArray()),
                         CurrentPos));
                     acts.Add(act);
                 }
@@ -408,7 +408,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         public ValuePropertyBag FindRootSubProp(ValuePropertyBase bag, bool includeSelf = false)
         {
-            var pbag = bag.Parent;
+            ValuePropertyBase pbag = bag.Parent;
             // With includeSelf the bag itself may be the match. Otherwise the search starts at its
             // parent. Returns null when no ancestor is a sub-property.
             if (includeSelf)
@@ -472,7 +472,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             // All mapped parameters that exist are shown or hidden together, according to whether
             // the bag item is active.
-            actions = BagItem.IsActive ? OperatorParameterAction.Show : OperatorParameterAction.Hide;
+            actions = BagItem.IsActive ? OperatorParameterAction.Activate : OperatorParameterAction.Deactivate;
             parameters = validParams.ToArray(typeof(int));
         }
         #endregion 属性 与参数 同步

@@ -43,7 +43,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     foreach (Int32 i in pg.DependencyParameters)
                     {
-                        GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.KEYFRAME);
+                        GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.linear);
 
                         if (gpdp != null)
                         {
@@ -59,14 +59,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             if (!parameter.KeyframesEnabled)
                             {
                                 action = new OperatorInterpolationAction();
-                                action.type = OperatorInterpolationActionType.KeyframesEnable;
+                                action.type = OperatorInterpolationActionType.EnableKeyframe;
                                 action.ParameterID = gpdp.ID;
                                 aList.Add(action);
 
                                 foreach (GroupPathPresetKeyframe kf in gpdp.PresetKeyframes)
                                 {
                                     action = new OperatorInterpolationAction();
-                                    action.type = OperatorInterpolationActionType.InsertKeyframe;
+                                    action.type = OperatorInterpolationActionType.InsertKeyFrame;
                                     action.ParameterID = gpdp.ID;
 
                                     ParameterPoint[] pAnc = null;
@@ -76,7 +76,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                         foreach (GroupPathPresetAnchor presetAnchor in kf.Anchors)
                                         {
                                             ParameterPoint ancKF = new ParameterPoint(new TypedParameterValue<double>(ParameterType.DOUBLE, presetAnchor.Value), new MTime(presetAnchor.Time));
-                                            ancKF.ParameterPointTimeType = ParameterPointTimeTypes.DURATION_RATIO;
+                                            ancKF.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                                             points.Add(ancKF);
                                         }
                                         pAnc = points.ToArray();
@@ -86,7 +86,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                     // scaled here. For example, Time 0.5 with Duration 200 gives
                                     // 100. Anchor times stay as ratios, marked DURATION_RATIO
                                     // above.
-                                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DOUBLE, kf.Value), new MTime(kf.Time * (double)_iEP.Duration)), pAnc, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED)
+                                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DOUBLE, kf.Value), new MTime(kf.Time * (double)_iEP.Duration)), pAnc, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors)
                                     {
                                         PathID = pg.ID,
                                         PathType = kf.Type,
@@ -104,9 +104,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // its switch.
                     action = new OperatorInterpolationAction();
 
-                    action.type = OperatorInterpolationActionType.InsertKeyframe;
+                    action.type = OperatorInterpolationActionType.InsertKeyFrame;
                     action.ParameterID = pg.ParameterID;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 1), new MTime(0)), null, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 1), new MTime(0)), null, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors);
                     aList.Add(action);
                 }
             }
@@ -117,22 +117,22 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         foreach (Int32 i in pg.DependencyParameters)
                         {
-                            GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.KEYFRAME);
+                            GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.linear);
                             if (gpdp != null)
                             {
                                 action = new OperatorInterpolationAction();
-                                action.type = OperatorInterpolationActionType.KeyframesDisable;
+                                action.type = OperatorInterpolationActionType.DisableKeyframe;
                                 action.ParameterID = gpdp.ID;
                                 aList.Add(action);
                             }
                         }
 
                         action = new OperatorInterpolationAction();
-                        action.type = OperatorInterpolationActionType.InsertKeyframe;
+                        action.type = OperatorInterpolationActionType.InsertKeyFrame;
                         action.ParameterID = pg.ParameterID;
                         ParameterPoint pObsolete = new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 0), new MTime(0));
 
-                        action.key = new Keyframe(pObsolete, null, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED);
+                        action.key = new Keyframe(pObsolete, null, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors);
 
                         aList.Add(action);
                     }
@@ -175,7 +175,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         double dStart = 0;
                         double dEnd = 0;
 
-                        if (!parameter.DeterminePathRange(operatorParameter.PathID, ref dStart, ref dEnd))
+                        if (!parameter.DeterminePathRange(operatorParameter.PathID, out dStart, out dEnd))
                             return;
 
                         foreach (Keyframe key in parameter.Keyframes)
@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             if (Math.Abs((double)(key.key.Time - (MTime)dStart)) < 1e-5)
                             {
                                 action = new OperatorInterpolationAction();
-                                action.type = OperatorInterpolationActionType.ReplaceKeyframe;
+                                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                                 action.ParameterID = i;
                                 action.key = key;
                                 action.key.TimeInterpolation = operatorParameter.Type;
@@ -224,7 +224,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (operatorParameter == null)
                 return;
 
-            if (operatorParameter.OperatorType == EaseOperatorParameter.EaseOperatorType.Add)
+            if (operatorParameter.OperatorType == EaseOperatorParameter.EaseOperatorType.AddEase)
                 GetActionsForPathEaseOperator_Add(item, operatorParameter, out actions);
         }//GetActionsForPathEaseOperator()
 
@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                     }
 
-                    actions = ext.EnableKeyframesProperty.Value ? OperatorParameterAction.KEYFRAMES_ON : OperatorParameterAction.KEYFRAMES_OFF;
+                    actions = ext.EnableKeyframesProperty.Value ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
                     parameters = al.ToArray(typeof(int));
 
                     return;
@@ -295,7 +295,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                     }
 
-                    actions = ext.ActivateParameterProperty.Value ? OperatorParameterAction.ACTIVATE : OperatorParameterAction.DEACTIVATE;
+                    actions = ext.ActivateParameterProperty.Value ? OperatorParameterAction.Activate : OperatorParameterAction.Deactivate;
                     parameters = al.ToArray(typeof(int));
 
                     return;
@@ -332,12 +332,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     if (p.name == "Lock" && ((p.InterpolatedValue(pos)) as TypedParameterValue<int>).Value == 0)
                     {
                         OperatorInterpolationAction action = new OperatorInterpolationAction();
-                        action.type = OperatorInterpolationActionType.InsertKeyframe;
+                        action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
                         ParameterValue pValue = new TypedParameterValue<int>(ParameterType.INT, 1);
                         ParameterPoint pObsolete = new ParameterPoint(pValue, pos);
                         
-                        action.key = new Keyframe(pObsolete, null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+                        action.key = new Keyframe(pObsolete, null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
                         action.ParameterID = p.ID;
                         aList.Add(action);
 
@@ -384,12 +384,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.InsertKeyframe;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
             ParameterValue pValue = new TypedParameterValue<int>(ParameterType.INT, value);
             ParameterPoint pObsolete = new ParameterPoint(pValue, pos);
 
-            action.key = new Keyframe(pObsolete, null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+            action.key = new Keyframe(pObsolete, null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
             action.ParameterID = paraID;
             actions.Add(action);
         }//ChangeAddAnotherColorButtonState()
@@ -483,7 +483,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             foreach (Keyframe kf in curGammaLow.Keyframes)
                             {
                                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                                action.type = OperatorInterpolationActionType.InsertKeyframe;
+                                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                                 action.ParameterID = prevGammaLow.ID;
                                 action.key = new Keyframe(new ParameterPoint(kf.key.Value, kf.key.Time), null, kf.Interpolation, kf.TimeInterpolation);
                                 actions.Add(action);
@@ -502,11 +502,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         else
                         {
                             OperatorInterpolationAction action = new OperatorInterpolationAction();
-                            action.type = OperatorInterpolationActionType.InsertKeyframe;
+                            action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
                             ParameterPoint pObsolete = new ParameterPoint(curGammaLow.InterpolatedValue(pos), pos);
 
-                            action.key = new Keyframe(pObsolete, null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+                            action.key = new Keyframe(pObsolete, null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
                             action.ParameterID = prevGammaLow.ID;
                             actions.Add(action);
                         }
@@ -535,7 +535,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             foreach (Keyframe kf in curGammaHigh.Keyframes)
                             {
                                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                                action.type = OperatorInterpolationActionType.InsertKeyframe;
+                                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                                 action.ParameterID = prevGammaHigh.ID;
                                 action.key = new Keyframe(new ParameterPoint(kf.key.Value, kf.key.Time), null, kf.Interpolation, kf.TimeInterpolation);
                                 actions.Add(action);
@@ -551,11 +551,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         else
                         {
                             OperatorInterpolationAction action = new OperatorInterpolationAction();
-                            action.type = OperatorInterpolationActionType.InsertKeyframe;
+                            action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
                             ParameterPoint pObsolete = new ParameterPoint(curGammaHigh.InterpolatedValue(pos), pos);
 
-                            action.key = new Keyframe(pObsolete, null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+                            action.key = new Keyframe(pObsolete, null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
                             action.ParameterID = prevGammaHigh.ID;
                             actions.Add(action);
                         }
@@ -588,9 +588,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<OperatorInterpolationAction> aList = new List<OperatorInterpolationAction>();
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.InsertKeyframe;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(TheBag.DisplayEffect)), new MTime((double)CurrentPos)), null, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(TheBag.DisplayEffect)), new MTime((double)CurrentPos)), null, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors);
             aList.Add(action);
 
             // Each sub-property slot gets a constant keyframe holding the children's current
@@ -602,9 +602,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     propList.Add(bag._iEP);
 
                 action = new OperatorInterpolationAction();
-                action.type = OperatorInterpolationActionType.InsertKeyframe;
+                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                 action.ParameterID = subProp.Key;
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT, propList.ToArray()), CurrentPos), null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, propList.ToArray()), CurrentPos), null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
                 aList.Add(action);
             }
 
@@ -631,9 +631,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 List<OperatorInterpolationAction> innerNewAction = new List<OperatorInterpolationAction>();
                 OperatorInterpolationAction innerAction = new OperatorInterpolationAction();
 
-                innerAction.type = OperatorInterpolationActionType.InsertKeyframe;
+                innerAction.type = OperatorInterpolationActionType.InsertKeyFrame;
                 innerAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-                innerAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(TheBag.DisplayEffect)), new MTime((double)CurrentPos)), null, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED);
+                innerAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(TheBag.DisplayEffect)), new MTime((double)CurrentPos)), null, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors);
                 innerNewAction.Add(innerAction);
                 IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
                 // The change is applied to _iEP at once rather than returned, because parents read
@@ -660,9 +660,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 List<OperatorInterpolationAction> newAction = new List<OperatorInterpolationAction>();
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
 
-                action.type = OperatorInterpolationActionType.InsertKeyframe;
+                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                 action.ParameterID = subProp.Key;
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT, propList.ToArray()), CurrentPos), null, InterpolationTypes.CONSTANT, TimeInterpolation.SPEED);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, propList.ToArray()), CurrentPos), null, InterpolationTypes.hold, TimeInterpolation.EaseInOutAtAnchors);
                 newAction.Add(action);
 
                 IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
@@ -679,9 +679,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 List<OperatorInterpolationAction> innerNewAction = new List<OperatorInterpolationAction>();
                 OperatorInterpolationAction innerAction = new OperatorInterpolationAction();
 
-                innerAction.type = OperatorInterpolationActionType.InsertKeyframe;
+                innerAction.type = OperatorInterpolationActionType.InsertKeyFrame;
                 innerAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-                innerAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(hasActiveChildren)), new MTime((double)CurrentPos)), null, InterpolationTypes.SMOOTH, TimeInterpolation.SPEED);
+                innerAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, Convert.ToInt32(hasActiveChildren)), new MTime((double)CurrentPos)), null, InterpolationTypes.spline, TimeInterpolation.EaseInOutAtAnchors);
                 innerNewAction.Add(innerAction);
                 IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
                 _iEP = helper.ModifyOperator(_iEP, innerNewAction.ToArray(), MTime.Zero);

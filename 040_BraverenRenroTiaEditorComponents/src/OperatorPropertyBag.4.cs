@@ -155,7 +155,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // The remaining shapes are written back as one key on the sub-effect parameter at
             // CurrentPos, replacing the whole list.
             subAction.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, opList.ToArray()), CurrentPos),
+                new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, opList.ToArray()), CurrentPos),
                 null, InterpolationTypes.Linear, TimeInterpolation.Linear);
             List<OperatorInterpolationAction> _actions = new List<OperatorInterpolationAction>() { subAction };
             actions = _actions.ToArray();
@@ -217,7 +217,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     OperatorInterpolationAction subAction = new OperatorInterpolationAction();
                     subAction.type = OperatorInterpolationActionType.SetKey;
                     subAction.ParameterID = subProp.Key;
-                    subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, opList.ToArray()), CurrentPos),
+                    subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, opList.ToArray()), CurrentPos),
                         null, InterpolationTypes.Linear, TimeInterpolation.Linear);
                     _actions.Add(subAction);
                 }
@@ -279,7 +279,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             OperatorInterpolationAction subAction = new OperatorInterpolationAction();
             subAction.type = OperatorInterpolationActionType.SetKey;
             subAction.ParameterID = subID;
-            subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, opList.ToArray()), CurrentPos),
+            subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, opList.ToArray()), CurrentPos),
                 null, InterpolationTypes.Linear, TimeInterpolation.Linear);
             List<OperatorInterpolationAction> _actions = new List<OperatorInterpolationAction>() { subAction };
             actions = _actions.ToArray();
@@ -412,7 +412,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                 IParameter slpParam = curProp == null ? null : curProp.GetParameter(subProp.Key);
                 IOperatorProperty[] sopsList = null;
-                if (slpParam != null && slpParam.ValueType == ParameterType.Operator)
+                if (slpParam != null && slpParam.ValueType == ParameterType.SubProp)
                 {
                     var tmp = slpParam.InterpolatedValue(0) as TypedParameterValue<IOperatorProperty[]>;
                     sopsList = tmp == null ? null : tmp.Value;
@@ -453,7 +453,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     OperatorInterpolationAction subAction = new OperatorInterpolationAction();
                     subAction.type = OperatorInterpolationActionType.SetKey;
                     subAction.ParameterID = subProp.Key;
-                    subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Operator, opList.ToArray()), CurrentPos),
+                    subAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, opList.ToArray()), CurrentPos),
                         null, InterpolationTypes.Linear, TimeInterpolation.Linear);
                     _actions.Add(subAction);
                 }
@@ -524,7 +524,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (curItem.IsKeyframeSelected(curItem.GetKeyframeIndex(key.key.Time)))
                 {
                     OperatorInterpolationAction action = new OperatorInterpolationAction();
-                    action.type = OperatorInterpolationActionType.ModifyKey;
+                    action.type = OperatorInterpolationActionType.ModifyKeyframe;
                     action.ParameterID = ParameterID;
                     action.key = key;
                     MTime timeTmp = key.key.Time + ShiftTime;
@@ -554,7 +554,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         Keyframe lockItem = curItem.Keyframes[selKeyID];
 
                         OperatorInterpolationAction action_l = new OperatorInterpolationAction();
-                        action_l.type = OperatorInterpolationActionType.ModifyKey;
+                        action_l.type = OperatorInterpolationActionType.ModifyKeyframe;
                         action_l.ParameterID = ParameterID;
                         action_l.key = lockItem;
                         MTime lockTime = lockItem.key.Time + ShiftTime;
@@ -569,7 +569,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     if (key.AnchorPoints != null)
                     {
                         OperatorInterpolationAction action = new OperatorInterpolationAction();
-                        action.type = OperatorInterpolationActionType.ModifyKey;
+                        action.type = OperatorInterpolationActionType.ModifyKeyframe;
                         action.ParameterID = ParameterID;
                         action.key = key;
 

@@ -105,7 +105,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             foreach(int selectedKeyframeIndex in item.SelectedSubItem)
             {
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeModified;
+                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 action.ParameterID = par.ID;
                 Keyframe modifiedKeyframe = par.Keyframes[selectedKeyframeIndex];
                 // SetGroupID mutates the keyframe held in the parameter before it is returned in
@@ -340,11 +340,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // key time drops the lock shift so it lines up with how the parameter stores
                     // its keyframes.
                     OperatorInterpolationAction clearAct = new OperatorInterpolationAction();
-                    clearAct.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeRemoved;
+                    clearAct.type = OperatorInterpolationActionType.RemoveKeyframe;
                     IParameter copyPar = prop.GetParameter(curPropID);
                     clearAct.ParameterID = curPropID;
                     clearAct.key = new Keyframe(new ParameterPoint(copyPar.InterpolatedValue(copyTime), copyTime - (MTime)item.GetLockTimeShift()) 
-                    { ParameterPointTimeType = _parameterPointTimeType }, null, InterpolationTypes.kInterpolationStep, TimeInterpolation.kTimeInterpolationLinear);
+                    { ParameterPointTimeType = _parameterPointTimeType }, null, InterpolationTypes.hold, TimeInterpolation.linear);
                     retActionList.Add(clearAct);
                 }
                 // Emptying the clipboard after a cut makes a second paste find no data, so a cut
@@ -365,14 +365,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             if (!isPanAndZoom)
             {
-                action.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeModified;
+                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 action.ParameterID = parameterId;
                 ParameterValue v = copyPro.InterpolatedValue((MTime)copyTime);
                 ParameterPoint p = new ParameterPoint(v, (MTime)pasteTime);
                 p.ParameterPointTimeType = _parameterPointTimeType;
                 // The pasted value is the source interpolated at the copy time, written as a
                 // single linear keyframe at the paste time.
-                action.key = new Keyframe(p, null, InterpolationTypes.kInterpolationLinear, TimeInterpolation.kTimeInterpolationLinear);
+                action.key = new Keyframe(p, null, InterpolationTypes.linear, TimeInterpolation.linear);
                 return true;
             }
             else
@@ -405,7 +405,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 ParameterValue v = copyPro.InterpolatedValue((MTime)copyTime);
                 anchors.Insert(index, new ParameterPoint(v, (MTime)pasteTime));
                 Keyframe modifyFrame = new Keyframe(frame.key, anchors.ToArray(), frame.Interpolation, frame.TimeInterpolation);
-                action.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeAnchorsModified;
+                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 action.ParameterID = parameterId;
                 // key holds the unchanged first keyframe and ModifiedKey its copy with the extra
                 // anchor, so the anchor-modified action can replace one with the other.
@@ -521,12 +521,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
             //最终的ieps
             List<OperatorInterpolationAction> acts_newKeys = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction tmpAct = new OperatorInterpolationAction();
-            tmpAct.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeModified;
+            tmpAct.type = OperatorInterpolationActionType.ModifyKeyframe;
             tmpAct.ParameterID = fxID;
             // The composite effect's parameter fxID gets a step keyframe at the playhead that
             // holds the full child-operator array. This is how changes inside nested effects reach
             // the parent.
-            tmpAct.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.kParameterTypeOperatorPropertyArray, ieps.ToArray()), CurrentPos),null, InterpolationTypes.kInterpolationStep, TimeInterpolation.kTimeInterpolationLinear);
+            tmpAct.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, ieps.ToArray()), CurrentPos),null, InterpolationTypes.hold, TimeInterpolation.linear);
             acts_newKeys.Add(tmpAct);
             retAct = acts_newKeys.ToArray();
         }
@@ -549,11 +549,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         foreach (OperatorInterpolationAction act in actions)
                         {
-                            if (act.type == OperatorInterpolationActionType.OperatorInterpolationActionKeyframeAdded && isAdd)
+                            if (act.type == OperatorInterpolationActionType.AddKeyframe && isAdd)
                             {
                                 finalActs.Add(act);
                             }
-                            else if (act.type == OperatorInterpolationActionType.OperatorInterpolationActionKeyframeRemoved && !isAdd)
+                            else if (act.type == OperatorInterpolationActionType.RemoveKeyframe && !isAdd)
                             {
                                 finalActs.Add(act);
                             }
@@ -617,16 +617,16 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             else if (item.SelectedKeyframe == null)
             {
-                actType = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeAdded;
+                actType = OperatorInterpolationActionType.AddKeyframe;
             }
             else
             {
-                actType = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeRemoved;
+                actType = OperatorInterpolationActionType.RemoveKeyframe;
             }
 
             List<OperatorInterpolationAction> retActionList = new List<OperatorInterpolationAction>();
             bool containsMaskID = false;
-            InterpolationTypes pointEdited = InterpolationTypes.kInterpolationStep;
+            InterpolationTypes pointEdited = InterpolationTypes.hold;
             foreach (int id in ids)
             {
                 if (id == EffectGuidParameterIDs.MaskParameterID_PathID)
@@ -643,14 +643,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (pi != null)
                 {
                     ParameterValue graphType = pi.InterpolatedValue(propCurTime);
-                    if (graphType.ValueType == ParameterType.kParameterTypeEnum)
+                    if (graphType.ValueType == ParameterType.Enumeration)
                     {
                         int type = (int)Convert.ChangeType((graphType as TypedParameterValue<int>).Value, typeof(int));
                         // Mask graph types 3 and 4 get point-cloud interpolation for new keys; all
                         // other masks, and non-mask parameters, use step.
                         if (type == 3 || type == 4)
                         {
-                            pointEdited = InterpolationTypes.kInterpolationPointCloud;
+                            pointEdited = InterpolationTypes.spline;
                         }
                     }
                 }
@@ -666,7 +666,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 modifiedFrame.SetGroupID(-1);
                 if (item.SelectedKeyframe == null)
                 {
-                    modifiedFrame = new Keyframe(new ParameterPoint(pi.InterpolatedValue(propCurTime), propCurTime) { ParameterPointTimeType = _parameterPointTimeType }, null, pointEdited, TimeInterpolation.kTimeInterpolationLinear);
+                    modifiedFrame = new Keyframe(new ParameterPoint(pi.InterpolatedValue(propCurTime), propCurTime) { ParameterPointTimeType = _parameterPointTimeType }, null, pointEdited, TimeInterpolation.linear);
                 }
                 else
                 {
@@ -743,7 +743,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     if (frame.key.IsPasteStage != isPasteStage)
                     {
                             OperatorInterpolationAction act = new OperatorInterpolationAction();
-                            act.type = OperatorInterpolationActionType.OperatorInterpolationActionKeyframeModified;
+                            act.type = OperatorInterpolationActionType.ModifyKeyframe;
                             ParameterPoint pp = frame.key;
                             // The keyframe is rebuilt without anchor points, keeping the point and
                             // its interpolation settings, and only the paste-stage flag changes.

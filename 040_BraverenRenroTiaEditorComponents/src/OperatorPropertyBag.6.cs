@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
@@ -45,7 +46,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 if (list[i]._bag == subBag)
                 {
-                    OperatorParameterAction op = subBag.SubPropKeyframesEnabled ? OperatorParameterAction.KeyframeEnable : OperatorParameterAction.KeyframeDisable;
+                    OperatorParameterAction op = subBag.SubPropKeyframesEnabled ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
 
                     List<ValuePropertyBase> paras = new List<ValuePropertyBase>();
                     GetBagPropertyList(subBag, paras);
@@ -65,10 +66,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // The result is one InsertedValue action on the parent list parameter at the current
             // position, holding all sub-operators.
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.InsertedValue;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = parentBagID;
             action.key = new Keyframe(
-                new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.KeyframableOperatorList, valueList.ToArray()), CurrentPos));
+                new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, valueList.ToArray()), CurrentPos));
 
             List<OperatorInterpolationAction> alist = new List<OperatorInterpolationAction>() { action };
             actions = alist.ToArray();
@@ -146,10 +147,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.InsertedValue;
+            action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = parentBagID;
             action.key = new Keyframe(
-                new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.KeyframableOperatorList, valueList.ToArray()), CurrentPos));
+                new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, valueList.ToArray()), CurrentPos));
 
             List<OperatorInterpolationAction> alist = new List<OperatorInterpolationAction>() { action };
             actions = alist.ToArray();
@@ -166,7 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 case BagKeyframeOperator.KeyfameEnabled:
                     {
-                        OperatorParameterAction action = bagItem.KeyframesEnabled ? OperatorParameterAction.KeyframeEnable : OperatorParameterAction.KeyframeDisable;
+                        OperatorParameterAction action = bagItem.KeyframesEnabled ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
                         int[] paramIDList = GetLocksIDS(bagItem);
 
                         IList<int> idList = new List<int>(paramIDList);
@@ -178,7 +179,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             // When a control names a related parameter in DisableRelatedKeyFrames,
                             // disabling this control's keyframes also disables that parameter's,
                             // added once.
-                            if (int.TryParse(strVal, out tmp) && action == OperatorParameterAction.KeyframeDisable)
+                            if (int.TryParse(strVal, out tmp) && action == OperatorParameterAction.DisableKeyframes)
                             {
                                 if (idList.Contains(tmp) == false)
                                     idList.Add(tmp);
@@ -203,7 +204,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                             // Related IDs are only collected on enable;
                                             // paramIDList[0] stays the main ID because new IDs are
                                             // appended after it.
-                                            if (int.TryParse(strVal, out tmp) && tmp == paramIDList[0] && action == OperatorParameterAction.KeyframeEnable)
+                                            if (int.TryParse(strVal, out tmp) && tmp == paramIDList[0] && action == OperatorParameterAction.EnableKeyframes)
                                             {
                                                 if (idList.Contains(parID) == false)
                                                     idList.Add(parID);
@@ -655,8 +656,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 return new TypedParameterValue<int>(ParameterType.Int, (int)val);
             if (par.ValueType == ParameterType.Bool)
                 return new TypedParameterValue<bool>(ParameterType.Bool, val == 0.0 ? false : true);
-            if (par.ValueType == ParameterType.IntegerEnumeration)
-                return new TypedParameterValue<int>(ParameterType.IntegerEnumeration, (int)val);
+            if (par.ValueType == ParameterType.Enumeration)
+                return new TypedParameterValue<int>(ParameterType.Enumeration, (int)val);
             return null;
         }
 
@@ -667,8 +668,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (null == par)
                 return null;
-            if (par.ValueType == (ParameterType)ParameterType3.Binary)
-                return new TypedParameterValue<byte[]>((ParameterType)ParameterType3.Binary, val);
+            if (par.ValueType == (ParameterType)ParameterType.Binary)
+                return new TypedParameterValue<byte[]>((ParameterType)ParameterType.Binary, val);
             return null;
         }
 

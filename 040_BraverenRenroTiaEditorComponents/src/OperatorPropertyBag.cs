@@ -21,7 +21,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         private PS.MTime pos = PS.MTime.Unassigned;
 
-        protected PS.ParameterPointTimeTypes _parameterPointTimeType = PS.ParameterPointTimeTypes.None;
+        protected PS.ParameterPointTimeTypes _parameterPointTimeType = PS.ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
 
         public OperatorPropertyBag()
         {
@@ -29,7 +29,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             this._iEED = null;
             this._opMan = CC.PublicInterface.Get<PS.IOperatorManager>();
             this.pos = PS.MTime.Zero;
-            this._parameterPointTimeType = PS.ParameterPointTimeTypes.None;
+            this._parameterPointTimeType = PS.ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
         }
 
         public PS.IConditionEnvironment Environment
@@ -864,7 +864,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             else if (sender == this._customEditProp)
             {
-                if (this._iEED.CustomEditor == PS.CustomEditorType.DialogNonModal)
+                if (this._iEED.CustomEditor == PS.CustomEditorType.Modeless)
                 {
                     if (this.QueryCustomUI != null)
                     {

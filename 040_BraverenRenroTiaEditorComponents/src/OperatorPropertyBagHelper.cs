@@ -595,10 +595,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             switch (control.Type)
             {
-                case ControlType.LabelControl:
+                case ControlType.Label:
                     break;
 
-                case ControlType.DoubleControl:
+                case ControlType.Numeric:
                 {
                     res = CreateNumericProperty(iEP, control, sIdx, 0, true, hint);
 
@@ -649,7 +649,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     break;
                 }
 
-                case ControlType.BoolControl:
+                case ControlType.Boolean:
                 {
                     if (!iEP.GetNumericParameterInfo(control.ParameterIDs[0], out dmin, out dmax, out dVal, out dGran))
                     {
@@ -679,8 +679,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     break;
                 }
 
-                case ControlType.ComboControl:
-                case ControlType.ListControl:
+                case ControlType.EnumDropDown:
+                case ControlType.EnumList:
                 {
                     if (!iEP.GetNumericParameterInfo(control.ParameterIDs[0], out dmin, out dmax, out dVal, out dGran))
                     {
@@ -753,7 +753,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     break;
                 }
 
-                case ControlType.StringControl:
+                case ControlType.String:
                 {
                     ushort nLines = 1;
                     string strLines = control.GetAttribute(OperatorXMLTags.UIDesc_Editor_StringControl_Lines);
@@ -820,7 +820,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     }
                     break;
                 }
-                case ControlType.ColorControl:
+                case ControlType.Color:
                 {
                     // Fewer than three parameters means no colour entry is created at all.
                     if (control.ParameterIDs.Count < 3)
@@ -857,7 +857,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     (res as ValuePropertyColor).HideHead = bHideHead;
                     break;
                 }
-                case ControlType.MaskColorControl:
+                case ControlType.MaskColor:
                 {
                     if (control.ParameterIDs.Count != 3 ||
                         !iEP.GetNumericParameterInfo(control.ParameterIDs[0], out dmin, out dmax, out double min, out dGran) ||
@@ -877,7 +877,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     res = new ValuePropertyMaskColor(sIdx, control.name, hint, mask_value, true, true, false, false, null, null);
                     break;
                 }                
-                case ControlType.DnDControl:
+                case ControlType.Input:
                 { 
                     res = new InputValueproperty(sIdx, control.name, hint, null, true, true, false, "DropZone");
                     string strInput = control.GetAttribute(OperatorXMLTags.UIDesc_Editor_InputControl_Media);
@@ -904,7 +904,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     break;
                 }
                 
-                case ControlType.BinaryControl:
+                case ControlType.Binary:
                 {
                     if (iEED.ID.Operator.Equals(JalreVia.SelectiveColorEffectGUID))
                     {
@@ -938,7 +938,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     
                     break;
                 }
-                case ControlType.BagControl:
+                case ControlType.SubProp:
                 {
                     string CustomSubItemTemplate = control.GetAttribute("CustomizedItemTemplate");
                     res = new ValuePropertyBag(sIdx);
@@ -1042,7 +1042,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 }
 
                 // create a subclass of the ControlType-subclass for title or extended parameter viewing
-                if ((ExtendedParameters || ExtendedTitlerParameters || bNeedExpand) && control.Type != ControlType.LabelControl && control.Type != ControlType.DnDControl)
+                if ((ExtendedParameters || ExtendedTitlerParameters || bNeedExpand) && control.Type != ControlType.Label && control.Type != ControlType.Input)
                 {
                     Braveren.TaltaNia.IParameter par = iEP.GetParameter(control.ParameterIDs[0]);
                     if (ExtendedTitlerParameters)
@@ -1077,7 +1077,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         res.CustomizedControlType = ExtendedCustomType;
                     }
                 }
-                if (control.Type == ControlType.LabelControl)
+                if (control.Type == ControlType.Label)
                 {
                     string customTooltip = control.GetAttribute("CustomizedTooltip");
                     if (!string.IsNullOrEmpty(customTooltip))
@@ -1593,7 +1593,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 switch (control.Type)
                 {
-                    case ControlType.DoubleControl:
+                    case ControlType.Numeric:
                         if (data.BagProp[propcount] is ValuePropertyDouble)
                             (data.BagProp[propcount] as ValuePropertyDouble).Default = dVal;
                         break;
@@ -1626,7 +1626,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (par == null)
             {
                 bool compatibilityValue;
-                if (control.Type == ControlType.BoolControl &&
+                if (control.Type == ControlType.Boolean &&
                     bool.TryParse(control.GetAttribute("NoParameterValue"), out compatibilityValue))
                 {
                     ValuePropertyBool bool_bag = data.BagProp[propcount] as ValuePropertyBool;
@@ -1656,11 +1656,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 switch (control.Type)
                 {
-                    case ControlType.LabelControl:
+                    case ControlType.Label:
                     {
                         break;    
                     }
-                    case ControlType.DoubleControl:
+                    case ControlType.Numeric:
                     {
                         // Distribute parameters have no numeric value here; the placeholder slider
                         // from CreateNumericProperty is held at 0.
@@ -1672,25 +1672,25 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             (data.BagProp[propcount] as ValuePropertyInt).Value = (int)IParamererToDouble(par, time);
                         break;
                     }
-                    case ControlType.BoolControl:
+                    case ControlType.Boolean:
                         (data.BagProp[propcount] as ValuePropertyBool).Value = (IParamererToDouble(par, time) == 0 ? false : true);
                         break;
-                    case ControlType.ComboControl:
-                    case ControlType.ListControl:
+                    case ControlType.EnumDropDown:
+                    case ControlType.EnumList:
                         (data.BagProp[propcount] as ValuePropertyMappedItemList).MappedSelectedItem =
                             (int)IParamererToDouble(par, time);
                         break;
-                    case ControlType.BinaryControl:
+                    case ControlType.Binary:
                         (data.BagProp[propcount] as ValuePropertyBinary).Value = IParameterToByteArray(par, time);
                         break;
-                    case ControlType.DnDControl:
+                    case ControlType.Input:
                         // Drop zones return before the visibility and keyframe steps and without
                         // advancing propcount.
                         return;
-                    case ControlType.BagControl:
+                    case ControlType.SubProp:
                         data.IParameterToSubProp(par, data.BagProp[propcount] as ValuePropertyBag);
                         break;
-                    case ControlType.StringControl:
+                    case ControlType.String:
                     {
                         if (par.ValueType == (ParameterType)ParameterType.String)
                         {
@@ -1702,7 +1702,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                         break; 
                     }    
-                    case ControlType.ColorControl:
+                    case ControlType.Color:
                     {
                         if (control.ParameterIDs.Count == 3)
                         {
@@ -1726,7 +1726,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                         break;
                     }
-                    case ControlType.MaskColorControl:
+                    case ControlType.MaskColor:
                     {
                         if (control.ParameterIDs.Count == 3)
                         {
@@ -1754,7 +1754,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             // Label entries only take part when a handler claimed them, matching DoInitControl,
             // which adds label results to BagProps only when the callback supplies one.
-            if (bHandled || control.Type != ControlType.LabelControl)
+            if (bHandled || control.Type != ControlType.Label)
             {
                 bool isDefaultParam = true;
                 
@@ -1799,7 +1799,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 controlKeyframeEnable = System.Convert.ToBoolean(strIsKeyframesEnabled);
             }
             //-- Keyframing
-            if (control.Type != ControlType.LabelControl)
+            if (control.Type != ControlType.Label)
             {
                 ExtendedParameterValueProperty itePar = ExtendedParameterValuePropertyBase.FromSubProperty(data.BagProp[propcount]) as ExtendedParameterValueProperty;
                 if (itePar != null)
@@ -1850,7 +1850,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             // propcount advances under the same rule as the block above, so callers walking
             // SetControlValues and SetGroupValues in description order stay in step with BagProps.
-            if (bHandled || control.Type != ControlType.LabelControl)
+            if (bHandled || control.Type != ControlType.Label)
             {
                 propcount++;
             }

@@ -122,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (param != null)
             {
                 OperatorInterpolationAction action = default(OperatorInterpolationAction);
-                action.type = OperatorInterpolationActionType.Key_Modified;
+                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 action.ParameterID = param.ID;
                 action.key = param.Keyframes[0];
                 Keyframe modifiedKey = new Keyframe(action.key.key, anchorPoints.ToArray(), action.key.Interpolation, action.key.TimeInterpolation);
@@ -430,7 +430,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 List<ParameterPoint> newPoints = map[pId];
                 OperatorInterpolationAction action = default(OperatorInterpolationAction);
-                action.type = OperatorInterpolationActionType.Key_Modified;
+                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 action.ParameterID = pId;
                 // Each action replaces the first keyframe's anchor array with the rebuilt list.
                 action.key = _iEP.GetParameter(pId).Keyframes[0];
@@ -530,7 +530,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<ParameterPoint> anchorPoints = new List<ParameterPoint>(param.Keyframes[0].AnchorPoints);
             action.ModifiedKey = new Keyframe(param.Keyframes[0].key, anchorPoints.ToArray(), param.Keyframes[0].Interpolation, param.Keyframes[0].TimeInterpolation);
             action.key = param.Keyframes[0];
-            action.type = OperatorInterpolationActionType.Key_Modified;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.ParameterID = param.ID;
 
             foreach (int i in item.SelectedSubItem)
@@ -558,7 +558,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             Keyframe key = parameter.Keyframes[0];
             OperatorInterpolationAction action = default(OperatorInterpolationAction);
-            action.type = OperatorInterpolationActionType.Key_Modified;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.ParameterID = parameter.ID;
             action.key = key;
 
@@ -759,7 +759,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 }
 
 
-                action.type = OperatorInterpolationActionType.Key_Group;
+                action.type = OperatorInterpolationActionType.InsertKeyFrame;
                 action.ParameterID = param.ID;
                 action.key = modifiedKey;
                 list.Add(action);

@@ -22,7 +22,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         // public properties
         //----------------------------------------------------------------------------
         //states of the modes
-        private PanZoomStates _panZoomState = PanZoomStates.Show;
+        private PanZoomStates _panZoomState = PanZoomStates.AllVisible;
         /// <summary>
         /// Setter always raises PropertyChanged, even when the value is unchanged, so bound views
         /// refresh on every assignment.
@@ -167,7 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         private void ZoomFitToScreenCommandExecute(object Parameter)
         {
             PnZCal.Pan = new Vector(0, 0);
-            PnZCal.ZoomMode = ZoomModes.FitToScreen;
+            PnZCal.ZoomMode = ZoomModes.Fit;
         }
 
         //zoom 1:1 command
@@ -254,7 +254,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                 // Exact double comparison: a fit factor that differs in the last bit leaves the
                 // state false.
-                if (s.ZoomMode == ZoomModes.FitToScreen && s.ZoomFactor == s.FitZoomFactor)
+                if (s.ZoomMode == ZoomModes.Fit && s.ZoomFactor == s.FitZoomFactor)
                 {
                     _PanZoomCommand.State = true;
                 }

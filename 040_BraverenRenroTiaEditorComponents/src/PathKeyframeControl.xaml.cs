@@ -5,11 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Commands;
-using Braveren.RenroTia.Command;
-using Braveren.RenroTia.ClientServices;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.AppUtils.Logging;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {
@@ -20,7 +16,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 			DependencyProperty.RegisterAttached("PathID", typeof(int), typeof(PathKeyframeControl), new PropertyMetadata(-1));
 
 		public static readonly DependencyProperty TimeInterpolationProperty =
-			DependencyProperty.RegisterAttached("TimeInterpolation", typeof(TimeInterpolation), typeof(PathKeyframeControl), new PropertyMetadata(TimeInterpolation.TimeInterpolation_Sharp));
+			DependencyProperty.RegisterAttached("TimeInterpolation", typeof(TimeInterpolation), typeof(PathKeyframeControl), new PropertyMetadata(TimeInterpolation.linear));
 
 		/// <summary>
 		/// Default constructor.
@@ -188,8 +184,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 			// Enables Add Ease for any interpolation except Freeze, and Edit Ease only for Freeze.
 			// The index lists select the submenu entries by position, so reordering the menu items
 			// in XAML changes which one is toggled.
-			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 0 }, ti != TimeInterpolation.TimeInterpolation_Freeze);
-			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 1 }, ti == TimeInterpolation.TimeInterpolation_Freeze);
+			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 0 }, ti != TimeInterpolation.linear);
+			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 1 }, ti == TimeInterpolation.linear);
 		}
 
 		private List<int> GetPathIds()
@@ -250,7 +246,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
 		public static TimeInterpolation GetTimeInterpolation(DependencyObject obj)
 		{
-			return (obj == null) ? TimeInterpolation.TimeInterpolation_Sharp : (TimeInterpolation)obj.GetValue(TimeInterpolationProperty);
+			return (obj == null) ? TimeInterpolation.linear : (TimeInterpolation)obj.GetValue(TimeInterpolationProperty);
 		}
 
 		public static void SetTimeInterpolation(DependencyObject obj, TimeInterpolation value)

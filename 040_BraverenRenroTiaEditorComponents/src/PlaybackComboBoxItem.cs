@@ -11,8 +11,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
     public class PlaybackComboBoxItem : DescriptionComboBoxItem
     {
         ////custom dp
-        public static readonly DependencyProperty PlaybackModeProperty = DependencyProperty.Register("PlaybackMode", typeof(PlaybackDisplayMode), typeof(PlaybackComboBoxItem), new PropertyMetadata(PlaybackDisplayMode.DEFAULT));
-        public static readonly DependencyProperty DefaultPlaybackModeProperty = DependencyProperty.Register("DefaultPlaybackMode", typeof(PlaybackDisplayMode), typeof(PlaybackComboBoxItem), new PropertyMetadata(PlaybackDisplayMode.DEFAULT, new PropertyChangedCallback(DefaultPlaybackModeChanged)));
+        public static readonly DependencyProperty PlaybackModeProperty = DependencyProperty.Register("PlaybackMode", typeof(PlaybackDisplayMode), typeof(PlaybackComboBoxItem), new PropertyMetadata(PlaybackDisplayMode.PS_Default));
+        public static readonly DependencyProperty DefaultPlaybackModeProperty = DependencyProperty.Register("DefaultPlaybackMode", typeof(PlaybackDisplayMode), typeof(PlaybackComboBoxItem), new PropertyMetadata(PlaybackDisplayMode.PS_Default, new PropertyChangedCallback(DefaultPlaybackModeChanged)));
 
         public PlaybackDisplayMode PlaybackMode
         {

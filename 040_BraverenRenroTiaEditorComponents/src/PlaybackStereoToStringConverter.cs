@@ -32,7 +32,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     switch (mode)
                     {
-                        case PlaybackDisplayMode.None:
+                        case PlaybackDisplayMode.PS_Default:
                             stringList.Add(StringTranslator.GetString("Effect_Default"));
                             break;
 
@@ -40,38 +40,38 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.LeftEye"));
                             break;
 
-                        case PlaybackDisplayMode.RightView:
+                        case PlaybackDisplayMode.PS_Stereo_RightEye:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.RightEye"));
                             break;
 
-                        case PlaybackDisplayMode.SideBySide:
+                        case PlaybackDisplayMode.PS_Stereo_SBS100:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.SideBySide"));
                             break;
 
-                        case PlaybackDisplayMode.Difference:
+                        case PlaybackDisplayMode.PS_Stereo_Difference:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.Difference"));
                             break;
 
-                        case PlaybackDisplayMode.Checkerboard:
+                        case PlaybackDisplayMode.PS_Stereo_Checkerboard:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.Checkerboard"));
                             break;
 
-                        case PlaybackDisplayMode.Interlaced:
+                        case PlaybackDisplayMode.PS_Stereo_SBS50:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.3DSideBySide"));
                             break;
 
-                        case PlaybackDisplayMode.Anaglyph:
+                        case PlaybackDisplayMode.PS_Stereo_Anaglyph:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.Anaglyph"));
                             break;
 
-                        case PlaybackDisplayMode.Side3DVision:
+                        case PlaybackDisplayMode.PS_Stereo_Hardware:
                             stringList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.3DVision"));
                             break;
 
                         // These modes, and any value not listed in the switch, add no entry, so
                         // the output can be shorter than the input and positions need not line up.
-                        case PlaybackDisplayMode.OverUnder:
-                        case PlaybackDisplayMode.Animation:
+                        case PlaybackDisplayMode.PS_Stereo_TAB100:
+                        case PlaybackDisplayMode.PS_Stereo_TAB50:
                             break;
                     }
                 }

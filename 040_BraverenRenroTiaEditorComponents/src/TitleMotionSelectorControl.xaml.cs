@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.Title.Interfaces;
 using Braveren.TaltaNia;
 using System.Windows.Input;
 

@@ -112,7 +112,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                         break;
                     case Motion3DSelectType.Word:
-                    case Motion3DSelectType.Row:
+                    case Motion3DSelectType.Line:
                         if (StringValue == "")
                         {
                             return Visibility.Collapsed;

@@ -144,7 +144,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 switch (this.SelectType)
                 {
                     case Motion3DSelectType.Character:
-                    case Motion3DSelectType.Row:
+                    case Motion3DSelectType.Line:
                     case Motion3DSelectType.Word:
                         {
                             // Character, Word and Row all split into lines first; with None, a
@@ -157,7 +157,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             }
                         }
                         break;
-                    case Motion3DSelectType.All:
+                    case Motion3DSelectType.Layer:
                         cs.Add(Text);
                         break;
                 }

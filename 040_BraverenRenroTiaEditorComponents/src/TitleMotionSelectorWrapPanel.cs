@@ -179,18 +179,18 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             }
                         }
                         break;
-                    case Motion3DSelectType.Row:
+                    case Motion3DSelectType.Line:
                         {
                             string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n" }, System.StringSplitOptions.None);
                             for (int i = 0; i < strs.Length; i++)
                             {
-                                cs.Add(new TitleMotionSelectorItem() { StringValue = strs[i], Index = i, IsSelected = SelectedIndexs.Contains(i + StartIndex), SelectType = Motion3DSelectType.Row });
+                                cs.Add(new TitleMotionSelectorItem() { StringValue = strs[i], Index = i, IsSelected = SelectedIndexs.Contains(i + StartIndex), SelectType = Motion3DSelectType.Line });
                             }
                         }
                         break;
-                    case Motion3DSelectType.All:
+                    case Motion3DSelectType.Layer:
                         // Checks position 0 directly, ignoring StartIndex.
-                        cs.Add(new TitleMotionSelectorItem() { StringValue = Text, Index = 0, IsSelected = SelectedIndexs.Contains(0), SelectType = Motion3DSelectType.All });
+                        cs.Add(new TitleMotionSelectorItem() { StringValue = Text, Index = 0, IsSelected = SelectedIndexs.Contains(0), SelectType = Motion3DSelectType.Layer });
                         break;
                 }
                 return cs;
@@ -221,12 +221,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n", " ", "\t" }, System.StringSplitOptions.RemoveEmptyEntries);
                             return strs.Length;
                         }
-                    case Motion3DSelectType.Row:
+                    case Motion3DSelectType.Line:
                         {
                             string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n" }, System.StringSplitOptions.None);
                             return strs.Length;
                         }
-                    case Motion3DSelectType.All:
+                    case Motion3DSelectType.Layer:
                         return 1;
                     default:
                         return c;

@@ -6,8 +6,6 @@ namespace Braveren.RenroTia.EditorComponents.Util
 {
     using System.Windows.Controls;
     using Braveren.AppFramework.WPF;
-    using Braveren.RenroTia.EditorComponents.Title.Interfaces;
-    using Braveren.RenroTia.EditorComponents.Title;
 
 	[TemplatePart(Name = PART_Timelinepanel , Type = typeof(TimelinePanel))]
 	[TemplatePart(Name = PART_BodyLayout, Type = typeof(TimelineItem))]

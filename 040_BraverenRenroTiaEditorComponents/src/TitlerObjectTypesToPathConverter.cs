@@ -25,11 +25,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
       // The value is unboxed directly, so null or a value of another type throws. Unlisted object
       // types get the help geometry.
       switch ((TitlerObjectTypes)value) {
-        case TitlerObjectTypes.TitlerObjectText:
+        case TitlerObjectTypes.Text:
           return Application.Current.Resources["Skin02_TextTool2_Geometry"];
-        case TitlerObjectTypes.TitlerObjectVideo:
+        case TitlerObjectTypes.Media:
           return Application.Current.Resources["Skin_Video_Geometry"];
-        case TitlerObjectTypes.TitlerObjectRectangle:
+        case TitlerObjectTypes.Shape:
           return Application.Current.Resources["Skin_Shape_Geometry"];
         default:
           return Application.Current.Resources["Skin_Help_Geometry"];

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Keyframe;
-using AfWPF.AfBaseToolsWPF;
-using Braveren.AppFramework.Effects;
 
 namespace Braveren.RenroTia.EditorComponents.Util
 {

@@ -11,6 +11,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     using Braveren.AppFramework;
     using Braveren.AppFramework.WPF;
     using Braveren.RenroTia.Api;
+    using ICommand = System.Windows.Input.ICommand;
 
     public class BasePlayerModel : Model, IBasePlayerModel
     {
@@ -510,9 +511,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         if (mediaManager != null)
                         {
                             SourceCategories category = mediaManager.QueryFilename(_Filename);
-                            if (category == SourceCategories.File)
+                            if (category == SourceCategories.Video)
                             {
-                                IMediaObject fileObject = mediaManager.GetMediaObject(_Filename, SourceCategories.File);
+                                IMediaObject fileObject = mediaManager.GetMediaObject(_Filename, SourceCategories.Video);
                                 if (fileObject != null)
                                 {
                                     // A file whose duration is positive infinity is treated as not
@@ -616,7 +617,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         IMediaExtern mediaExtern = baseclip.As<IMediaExtern>();
                         if (mediaExtern != null)
                         {
-                            IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                            IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                             if (mediaObject != null)
                             {
                                 _iSource = mediaObject.As<IImageSource>();
@@ -700,7 +701,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     IMediaExtern mediaExtern = _iClip.As<IMediaExtern>();
                     if (mediaExtern != null)
                     {
-                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                         if (mediaObject != null)
                         {
                             _iSource = mediaObject.As<IImageSource>();
@@ -845,7 +846,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     IMediaExtern mediaExtern = _iClip.As<IMediaExtern>();
                     if (mediaExtern != null)
                     {
-                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                         if (mediaObject != null)
                         {
                             _iSource = mediaObject.As<IImageSource>();
@@ -958,7 +959,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     IMediaExtern mediaExtern = _iClip.As<IMediaExtern>();
                     if (mediaExtern != null)
                     {
-                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                         if (mediaObject != null)
                         {
                             _iSource = mediaObject.As<IImageSource>();
@@ -1028,7 +1029,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     IMediaExtern mediaExtern = _iClip.As<IMediaExtern>();
                     if (mediaExtern != null)
                     {
-                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                         if (mediaObject != null)
                         {
                             _iSource = mediaObject.As<IImageSource>();
@@ -1089,7 +1090,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     IMediaExtern mediaExtern = _iClip.As<IMediaExtern>();
                     if (mediaExtern != null)
                     {
-                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.File);
+                        IMediaObject mediaObject = mediaExtern.GetMediaObject(SourceCategories.Video);
                         if (mediaObject != null)
                         {
                             _iSource = mediaObject.As<IImageSource>();
@@ -1280,7 +1281,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 if (categories != null)
                 {
                     // A clip counts as video when its categories include the File flag.
-                    bIsVideo = (categories.Categories & SourceCategories.File) != 0;
+                    bIsVideo = (categories.Categories & SourceCategories.Video) != 0;
                 }
             }
 
@@ -1298,7 +1299,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 if (categories != null)
                 {
                     // A clip counts as having audio when its categories include the SoundBed flag.
-                    bHasAudio = (categories.Categories & SourceCategories.SoundBed) != 0;
+                    bHasAudio = (categories.Categories & SourceCategories.Audio) != 0;
                 }
             }
 

@@ -42,23 +42,23 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // returned.
             switch (cat)
             {
-                case EffectUsage.PropertyOverrideEffects:
+                case EffectUsage.PropertyOverrides:
                     ICorrections corr3 = source.As<ICorrections>();
                     if (corr3 != null)
                     {
                         return corr3.PropertyOverrides;
                     }
                     break;
-                case EffectUsage.SourceEffects:
+                case EffectUsage.Effects:
                     return source.SourceEffects;
-                case EffectUsage.CorrectionEffects:
+                case EffectUsage.Corrections:
                     ICorrections corr = source.As<ICorrections>();
                     if (corr != null)
                     {
                         return corr.Corrections;
                     }
                     break;
-                case EffectUsage.ColorEffects:
+                case EffectUsage.Colors:
                     IColors colors = source.As<IColors>();
                     if (colors != null)
                     {
@@ -103,7 +103,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         public static int FindCorrectionPos(ISource source, OperatorId effectID, SourceCategories cat)
         {
             // Searches for the first occurrence only, with Idx 0.
-            return FindOperatorPos(source, effectID, 0, EffectUsage.CorrectionEffects, cat);
+            return FindOperatorPos(source, effectID, 0, EffectUsage.Corrections, cat);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// <returns>the effect index from the correction list</returns>
         public static int FindColorPos(ISource source, OperatorId effectID, SourceCategories cat)
         {
-            return FindOperatorPos(source, effectID, 0, EffectUsage.ColorEffects, cat);
+            return FindOperatorPos(source, effectID, 0, EffectUsage.Colors, cat);
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// <returns>the effect index from the property override list</returns>
         public static int FindPropertyOverridesPos(ISource source, OperatorId effectID, SourceCategories cat)
         {
-            return FindOperatorPos(source, effectID, 0, EffectUsage.PropertyOverrideEffects, cat);
+            return FindOperatorPos(source, effectID, 0, EffectUsage.PropertyOverrides, cat);
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// <returns>the effect index from the source effect list</returns>
         public static int FindSourceEffectPos(ISource source, OperatorId effectID, SourceCategories cat)
         {
-            return FindOperatorPos(source, effectID, 0, EffectUsage.SourceEffects, cat);
+            return FindOperatorPos(source, effectID, 0, EffectUsage.Effects, cat);
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // Only SourceEffects is looked up in its own list. Every other usage is looked up in
             // the correction list, while the delete still uses the caller's usage as ListType. If
             // the effect is not found, the position is -1 and the call returns false.
-            if (use == EffectUsage.SourceEffects)
+            if (use == EffectUsage.Effects)
             {
                 iPos = FindSourceEffectPos(source, effectID, cat);
             }

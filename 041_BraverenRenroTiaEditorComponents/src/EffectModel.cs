@@ -20,6 +20,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
   using Braveren.RenroTia.ElromexTools;
   using Braveren.TaltaNia;
   using Braveren.TaltaNia.Commands.Sequence;
+  using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
   public class EffectModel : EffectPropertyModel, IEffectModel
   {
@@ -175,10 +176,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
           // Any effect flagged with the Clip category is edited as a clip effect, otherwise as a
           // source effect.
-          if ((iE.Categories & SourceCategories.Clip) == 0)
+          if ((iE.Categories & SourceCategories.Effect) == 0)
             return SourceCategories.Source;
           else
-            return SourceCategories.Clip;
+            return SourceCategories.Effect;
         }
         // With no effect the result is 0, which is neither category.
         return 0;
@@ -898,7 +899,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
       {
         for (int index = 0; index < coll.Count; index++)
         {
-          var prop = coll[index].GetProperty(SourceCategories.Clip);
+          var prop = coll[index].GetProperty(SourceCategories.Effect);
           // A correction is matched to this editor by operator ID. The first match wins.
           if (prop != null && prop.ID == this._iEP.ID)
           {
@@ -931,7 +932,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
       {
         for (int index = 0; index < coll.Count; index++)
         {
-          var prop = coll[index].GetProperty(SourceCategories.Clip);
+          var prop = coll[index].GetProperty(SourceCategories.Effect);
           if (prop != null && prop.ID == this._iEP.ID)
           {
             effect = coll[index];
@@ -1226,11 +1227,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
                 tempAction.type = OperatorInterpolationActionType.SetValue;
                 tempAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID;
-                tempAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, name), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+                tempAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, name), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.linear);
                 actions.Add(tempAction);
                 shapeOP = opHelper.ModifyOperator(shapeOP, actions.ToArray(), MTime.Zero);
                 defaultMaskShape.Add(shapeOP);
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OperatorPropertySet, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OperatorPropertySet, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 eventArguments = new OperatorInterpolationAction[] { action };
               }
@@ -2510,7 +2511,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
               actions.Add(action);
             }
             break;
@@ -2520,7 +2521,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
               actions.Add(action);
 
             }
@@ -2531,7 +2532,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, new byte[0]), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, new byte[0]), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
               actions.Add(action);
 
             }
@@ -2593,7 +2594,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             actions.Add(action);
           }
           else if (node.Attributes["type"].Value == "Double")
@@ -2603,7 +2604,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             actions.Add(action);
           }
           else if (node.Attributes["type"].Value == "Binary")
@@ -2614,7 +2615,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, arr), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, arr), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             actions.Add(action);
           }
         }

@@ -30,7 +30,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			get
 			{
-				return EffectCollectionHandler.GetCollection(_Source, EffectUsage.Color);
+				return EffectCollectionHandler.GetCollection(_Source, EffectUsage.Colors);
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			get
 			{
-				return EffectCollectionHandler.GetCollection(_Source, EffectUsage.SourceEffect);
+				return EffectCollectionHandler.GetCollection(_Source, EffectUsage.Effects);
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			set
 			{
 				if (SourceEffects != null && SourceEffects.IsActive() != value)
-					EffectCollectionHandler.ActivateAllEffects(_Source, value, EffectUsage.SourceEffect, _CommandSequence);
+					EffectCollectionHandler.ActivateAllEffects(_Source, value, EffectUsage.Effects, _CommandSequence);
 			}
 		}
 
@@ -148,7 +148,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 					{
 						// A correction that has any Vision bit is matched by its Vision property;
 						// otherwise the Audio property is used.
-						SourceCategories EffectCategory = (clip_Corrections[i].Categories & SourceCategories.Vision) != 0 ? SourceCategories.Vision : SourceCategories.Audio;
+						SourceCategories EffectCategory = (clip_Corrections[i].Categories & SourceCategories.Video) != 0 ? SourceCategories.Video : SourceCategories.Audio;
 						IOperatorProperty effectp = clip_Corrections[i].GetProperty(EffectCategory);
 						bNeedInsertEffect = effectp != null && effectp.ID != StaticCorrections[i];
 					}
@@ -164,7 +164,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			}
 
 			clip_Corrections = EffectCollectionHandler.GetCollection(Source, EffectUsage.Correction);
-			var clip_SourceEffects = EffectCollectionHandler.GetCollection(Source, EffectUsage.SourceEffect);
+			var clip_SourceEffects = EffectCollectionHandler.GetCollection(Source, EffectUsage.Effects);
 
 			// Returns how many leading correction slots are reserved for static corrections, 0
 			// when none are defined.
@@ -376,7 +376,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				if (index >= 0)
 				{
 					if (bActivate != Colors.IsActive(index))
-						EffectCollectionHandler.SetEffectActive(_Source, index, bActivate, EffectUsage.Color, _CommandSequence, bSubCommand);
+						EffectCollectionHandler.SetEffectActive(_Source, index, bActivate, EffectUsage.Colors, _CommandSequence, bSubCommand);
 				}
 			}
 		}
@@ -455,7 +455,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		public void Add_Color(OperatorId effid, int iIndex, int iPresetID, bool commit = true, OperatorInterpolationAction[] actions = null)
 		{
 			// This is not part of a common command!
-			EffectCollectionHandler.AddEffect(_Source, effid, iPresetID, iIndex, EffectUsage.Color, _CommandSequence, !commit,actions);
+			EffectCollectionHandler.AddEffect(_Source, effid, iPresetID, iIndex, EffectUsage.Colors, _CommandSequence, !commit,actions);
 		}
 
 		public void Remove_Correction(int iIndex)
@@ -519,7 +519,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				if (index >= 0)
 				{
 					if (bActivate != SourceEffects.IsActive(index))
-						EffectCollectionHandler.SetEffectActive(_Source, index, bActivate, EffectUsage.SourceEffect, _CommandSequence, SubCommand);
+						EffectCollectionHandler.SetEffectActive(_Source, index, bActivate, EffectUsage.Effects, _CommandSequence, SubCommand);
 				}
 			}
 		}
@@ -685,7 +685,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			{
 				index = SourceEffects.Count;
 			}
-			return EffectCollectionHandler.AddEffect(_Source, effectId, presetid, index, EffectUsage.SourceEffect, _CommandSequence,
+			return EffectCollectionHandler.AddEffect(_Source, effectId, presetid, index, EffectUsage.Effects, _CommandSequence,
 			                                         !bCommit, null);
 		}
 		#endregion Add effect
@@ -711,8 +711,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		public bool Move_SourceEffect(OperatorId eff_id1, int eff_idx1, SourceCategories eff_cat1, OperatorId eff_id2, int eff_idx2,
 									  SourceCategories eff_cat2)
 		{
-			int pos1 = EffectCollectionHandler.FindOperatorPos(_Source, eff_id1, eff_idx1, EffectUsage.SourceEffect, eff_cat1);
-			int pos2 = EffectCollectionHandler.FindOperatorPos(_Source, eff_id2, eff_idx2, EffectUsage.SourceEffect, eff_cat2);
+			int pos1 = EffectCollectionHandler.FindOperatorPos(_Source, eff_id1, eff_idx1, EffectUsage.Effects, eff_cat1);
+			int pos2 = EffectCollectionHandler.FindOperatorPos(_Source, eff_id2, eff_idx2, EffectUsage.Effects, eff_cat2);
 			IEffectCollection iefcoll = SourceEffects;
 			return pos1 >= 0 && iefcoll.Count > pos1 &&
 				   pos2 >= 0 && iefcoll.Count > pos2 &&

@@ -6,9 +6,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     {
         public ImageCorrection() : base()
         {
-            _RTFxID = new Braveren.TaltaNia.OperatorId(Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.ImageCorrectionID.Engine,
-                                                           Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.ImageCorrectionID.Operator,
-                                                           Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.ImageCorrectionID.UI);
+            _RTFxID = new Braveren.TaltaNia.OperatorId(Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.ImageCorrectionID.Engine,
+                                                           Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.ImageCorrectionID.Operator,
+                                                           Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.ImageCorrectionID.UI);
             _MD = Braveren.TaltaNia.ModuleDef.ImageCorrection;
         }
 

@@ -359,7 +359,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     ia[0].key = new Keyframe(
                         new ParameterPoint(para, pos),
                         null,
-                        InterpolationTypes.Smooth,
+                        InterpolationTypes.spline,
                         TimeInterpolation.Linear
                         );
                     ExecuteModifyKeyframesCommand(ia, true);
@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     ia[i].key = new Keyframe(
                         new ParameterPoint(para, pos),
                         null,
-                        InterpolationTypes.Smooth,
+                        InterpolationTypes.spline,
                         TimeInterpolation.Linear
                         );
                     anykeyadded = true;
@@ -723,7 +723,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             return new OperatorInterpolationAction()
             {
-                type = OperatorInterpolationActionType.SetValueForKeyframeAndAdjustNeighbour,
+                type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = paraId,
                 key = new Keyframe(
                 new ParameterPoint(

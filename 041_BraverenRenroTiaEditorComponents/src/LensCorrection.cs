@@ -6,9 +6,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     {
         public LensCorrection() : base()
         {
-            _RTFxID = new Braveren.TaltaNia.OperatorId(Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.LensCorrectionID.Engine,
-                                                           Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.LensCorrectionID.Operator,
-                                                           Braveren.RenroTia.EditorComponents.ClipEditor.ImageOperator.LensCorrectionID.UI);
+            _RTFxID = new Braveren.TaltaNia.OperatorId(Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.LensCorrectionID.Engine,
+                                                           Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.LensCorrectionID.Operator,
+                                                           Braveren.RenroTia.EditorComponents.ClipEditorComponents.ImageOperator.LensCorrectionID.UI);
             _MD = Braveren.TaltaNia.ModuleDef.LensCorrection;
         }
 

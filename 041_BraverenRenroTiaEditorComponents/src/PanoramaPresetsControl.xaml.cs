@@ -186,10 +186,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                                 intType = Braveren.TaltaNia.InterpolationTypes.Hold;
                                 break;
                             case "Linear":
-                                intType = Braveren.TaltaNia.InterpolationTypes.Kink;
+                                intType = Braveren.TaltaNia.InterpolationTypes.linear;
                                 break;
                             case "Bezier":
-                                intType = Braveren.TaltaNia.InterpolationTypes.Smooth;
+                                intType = Braveren.TaltaNia.InterpolationTypes.spline;
                                 break;
                         }
 
@@ -662,7 +662,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 ParameterID = id,
                 key = new Braveren.TaltaNia.Keyframe(new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<double>(Braveren.TaltaNia.ParameterType.Real, value), new Braveren.TaltaNia.MTime(0)),
                                                     null,
-                                                    Braveren.TaltaNia.InterpolationTypes.Kink)
+                                                    Braveren.TaltaNia.InterpolationTypes.linear)
             };
         }
 
@@ -774,10 +774,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                                     intType = Braveren.TaltaNia.InterpolationTypes.Hold;
                                     break;
                                 case "Linear":
-                                    intType = Braveren.TaltaNia.InterpolationTypes.Kink;
+                                    intType = Braveren.TaltaNia.InterpolationTypes.linear;
                                     break;
                                 case "Bezier":
-                                    intType = Braveren.TaltaNia.InterpolationTypes.Smooth;
+                                    intType = Braveren.TaltaNia.InterpolationTypes.spline;
                                     break;
                             }
 

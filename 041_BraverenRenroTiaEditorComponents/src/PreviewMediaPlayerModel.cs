@@ -130,7 +130,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 // kind alone.
                 if (M_Player.IsVideo && M_Player.HasAudio)
                 {
-                    SourceCategoryMode = SourceCategories.Any;
+                    SourceCategoryMode = SourceCategories.AV;
                 }
                 else if (M_Player.IsVideo)
                 {
@@ -142,7 +142,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 }
                 else
                 {
-                    SourceCategoryMode = SourceCategories.Any;
+                    SourceCategoryMode = SourceCategories.AV;
                 }
             }
         }
@@ -900,7 +900,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         IWaveData _wavData;
 
-        private SourceCategories _sourceCategoryMode = SourceCategories.Any;
+        private SourceCategories _sourceCategoryMode = SourceCategories.AV;
 
         private bool _enableWavePreviewScrubZoom;
 
@@ -1466,7 +1466,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     // SourceCategoryMode only reacts to a change of value. Setting Unknown first
                     // forces the stored category through the setter, and its update and
                     // notification, even when it already equals the current mode.
-                    SourceCategoryMode = SourceCategories.Unknown;
+                    SourceCategoryMode = SourceCategories.None;
                     SourceCategoryMode = sourceCategory;
 
                     //Restore

@@ -153,11 +153,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 // Video_FX and none reports NONE_ENUM.
                 if ( iE != null )
                 {
-                    return SourceCategories.Video_FX;
+                    return SourceCategories.Video;
                 }
                 else
                 {
-                    return SourceCategories.NONE_ENUM;
+                    return SourceCategories.None;
                 }
             }
         }
@@ -254,7 +254,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         {
                             foreach (IParameter param in this._iEP.Parameters)
                             {
-                                if (param.SupportedInterpolationTypes != InterpolationTypes.UNKNOWN)
+                                if (param.SupportedInterpolationTypes != InterpolationTypes.none)
                                 {
                                     this._EffectHasKeyframableParameters = true;
                                     break;
@@ -777,7 +777,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                             case InterpolationTypes.LINEAR:
                                 keyframe.SetAttribute(OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation, "Linear");
                                 break;
-                            case InterpolationTypes.BEZIER:
+                            case InterpolationTypes.bezier:
                                 keyframe.SetAttribute(OperatorXMLTags.UIDesc_Preset_Keyframe_Interpolation, "Bezier");
                                 break;
                         }

@@ -202,7 +202,7 @@ namespace Braveren.RenroTia
                 watcher.AddToIgnoredFiles(_currentImportFile);
             }
 
-            NotifyProgress(FileImportStatus.Thumbnailing);
+            NotifyProgress(FileImportStatus.Started);
         }
 
         public void ReportProgress(long fileBytesTransferred)
@@ -210,7 +210,7 @@ namespace Braveren.RenroTia
 			CheckImportJobRunning();
 			_currentJobBytesTransferred = _jobBytesTransferredBeforeFile + fileBytesTransferred;
 			_fileBytesTransferred = fileBytesTransferred;
-			NotifyProgress(FileImportStatus.Importing);
+			NotifyProgress(FileImportStatus.Running);
 		}
 
 		MediaImportFileMetaData _currentImportFileMetaData;
@@ -290,7 +290,7 @@ namespace Braveren.RenroTia
                 watcher.RemoveFromIgnoredFiles(_currentImportFile);
             }
 
-            NotifyProgress(FileImportStatus.DoneImport);
+            NotifyProgress(FileImportStatus.Finished);
 
             if ( ! success)
             {
@@ -328,7 +328,7 @@ namespace Braveren.RenroTia
 
         public bool IsMediaImportedFullCrcCheck(IMediaObject fileMediaObject)
         {
-            return (_importer.IsFileImportedFullCrcCheck(fileMediaObject.Crc, false) & AssetDbImportCheckResult.FullCrcExists) != 0;
+            return (_importer.IsFileImportedFullCrcCheck(fileMediaObject.Crc, false) & AssetDbImportCheckResult.DbEntryExists) != 0;
         }
 
         public FileImportCheckResult IsMediaImportedFullCrcAndFileCheck(IMediaObject fileMediaObject)
@@ -354,14 +354,14 @@ namespace Braveren.RenroTia
             catch
             {
                 //fail silently if there is an error
-                importResult = AssetDbImportCheckResult.None;
+                importResult = AssetDbImportCheckResult.NotImported;
             }
 
-            if ((importResult & (AssetDbImportCheckResult.FileExists | AssetDbImportCheckResult.FileAvailable)) == (AssetDbImportCheckResult.FileExists|AssetDbImportCheckResult.FileAvailable))
+            if ((importResult & (AssetDbImportCheckResult.FileExists | AssetDbImportCheckResult.DbEntryExists)) == (AssetDbImportCheckResult.FileExists|AssetDbImportCheckResult.DbEntryExists))
             {
                 result |= FileImportCheckResult.ALREADY_IMPORTED;
             }
-            if ((importResult & AssetDbImportCheckResult.FileParameters) != 0)
+            if ((importResult & AssetDbImportCheckResult.DuplicateDbEntryExists) != 0)
             {
                 result |= FileImportCheckResult.POSSIBLE_DUPLICATE;
             }
@@ -389,7 +389,7 @@ namespace Braveren.RenroTia
         {
             IMediaObject mo = _mediaManager.GetMediaObject(NormalizedPath(filePath), SourceCategories.Video);
             if (mo == null)
-                mo = _mediaManager.GetMediaObject(NormalizedPath(filePath), SourceCategories.AudioSource);
+                mo = _mediaManager.GetMediaObject(NormalizedPath(filePath), SourceCategories.Audio);
             return mo;
         }
 
@@ -454,16 +454,16 @@ namespace Braveren.RenroTia
 
             if ((fileType & AssetImportFileType.AudioMixdown) != 0)
             {
-                exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.AudioSource, FileSupportTypes.Supported));
+                exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.Audio, FileSupportTypes.Both));
             }
             if ((fileType & AssetImportFileType.Video) != 0)
             {
-                exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.Supported));
+                exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.Both));
             }
             else
             {
                 // Filter out video formats if video isn't requested
-                var videoFormats = _mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.Supported);
+                var videoFormats = _mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.Both);
                 exts.RemoveWhere(s => videoFormats.Contains(s));
             }
             if ((fileType & AssetImportFileType.AudioObject) != 0)
@@ -571,7 +571,7 @@ namespace Braveren.RenroTia
                 return;
             }
 
-            if (_mediaManager.GetMediaObject(NormalizedPath(recode.FullPath), SourceCategories.AudioSource) == null)
+            if (_mediaManager.GetMediaObject(NormalizedPath(recode.FullPath), SourceCategories.Audio) == null)
             {
                 UEIPVideo[] vedioinfo = new UEIPVideo[1];
                 vedioinfo[0] = new UEIPVideo();
@@ -593,7 +593,7 @@ namespace Braveren.RenroTia
             }
 
             //get audio info
-            if (_mediaManager.GetMediaObject(NormalizedPath(recode.FullPath), SourceCategories.AudioSource) == null)
+            if (_mediaManager.GetMediaObject(NormalizedPath(recode.FullPath), SourceCategories.Audio) == null)
             {
                 UEIPAudio[] audioinfo = new UEIPAudio[1];
                 audioinfo[0] = new UEIPAudio();
@@ -674,7 +674,7 @@ namespace Braveren.RenroTia
         private FileImportCheckResult ConvertCheckResult(AssetDbImportCheckResult result)
         {
             FileImportCheckResult converted = FileImportCheckResult.NONE;
-            if ((result & AssetDbImportCheckResult.FullCrcExists) != 0)
+            if ((result & AssetDbImportCheckResult.DbEntryExists) != 0)
             {
                 converted |= FileImportCheckResult.POSSIBLE_DUPLICATE;
             }

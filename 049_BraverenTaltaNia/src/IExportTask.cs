@@ -12,7 +12,8 @@ namespace Braveren.TaltaNia
         Ready = 0,
         Stopped,
         Exported,
-        Exporting
+        Exporting,
+        Error
     }
 
     /// <summary>

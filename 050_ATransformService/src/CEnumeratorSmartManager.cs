@@ -6,7 +6,6 @@ using Braveren.TaltaNia.AssetDb;
 using System.Windows;
 using SmartInterfaces.Job;
 using SmartInterfaces;
-using SmartInterfaces2;
 
 
 public partial class CEnumeratorSmartManager : BaseTransformerEnumerator, IJobProgress

@@ -6,7 +6,6 @@ using Braveren.TaltaNia.AssetDb;
 using System.Windows;
 using SmartInterfaces;
 using IST = Braveren.TaltaNia;
-using SmartInterfaces2;
 /// <summary>
 /// Part of CEnumeratorSmartManager class. Contains all methods for transformation.
 /// </summary>

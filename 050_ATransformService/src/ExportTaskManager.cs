@@ -259,7 +259,7 @@ public partial class ExportTaskManager : IExportTaskManager
 		// kept.
 		for (int i = _taskList.Count - 1; i >= 0; i--)
 		{
-			if (_taskList[i].State != TaskState.Working)
+			if (_taskList[i].State != TaskState.Exporting)
 			{
 				Guid guid = _taskList[i].ID;
 				if (DeleteTask(guid) == false)
@@ -281,7 +281,7 @@ public partial class ExportTaskManager : IExportTaskManager
 			{
 				// Back in StandBy, the task is exported again on a later run, since ExcuteTask
 				// only starts StandBy tasks.
-				_taskList[i].State = TaskState.StandBy;
+				_taskList[i].State = TaskState.Ready;
 				NotifyTaskChanged(_taskList[i],ExportTaskChangedEventArgs.ChangeType.Reset,string.Empty);
 				return true;
 			}
@@ -618,7 +618,7 @@ public partial class ExportTaskManager : IExportTaskManager
 		{
             _curTaskId = this.GetNextTaskGuid(_curTaskId);
 		}
-		else if(task.IsChecked==true && task.State==TaskState.StandBy )
+		else if(task.IsChecked==true && task.State==TaskState.Ready )
         {
             uint docId = _transformerService.Load(task.Data);
             _curDocId = docId;
@@ -635,7 +635,7 @@ public partial class ExportTaskManager : IExportTaskManager
                 }
                 else
                 {
-                    task.State = TaskState.Working;
+                    task.State = TaskState.Exporting;
                     NotifyTaskChanged(task, ExportTaskChangedEventArgs.ChangeType.Reset, "State");
                     _waitForTransformer = true;
                 }
@@ -678,6 +678,39 @@ public partial class ExportTaskManager : IExportTaskManager
     #region OnTransformerServiceCallBack
     private void OnTransformerServiceTransformationStarted(object sender, EventArgs e)
 	{
+    }
+
+    /// <summary>
+    /// The service ended the running task: it is marked by its outcome and its document closed.
+    /// A stop asked for meanwhile ends the run; otherwise the work thread goes on with the next
+    /// task once _waitForTransformer is cleared, which Stop also waits for.
+    /// </summary>
+    private void OnTransformerServiceTransformationFinished(object sender, TransformationFinishedEventArgs e)
+    {
+        if (!_waitForTransformer)
+            return;
+
+        IExportTask task = GetTaskByID(_curTaskId);
+        if (task != null)
+        {
+            task.State = _tryStopExport ? TaskState.Stopped : (e.IsSucceed ? TaskState.Exported : TaskState.Error);
+            NotifyTaskChanged(task, ExportTaskChangedEventArgs.ChangeType.Reset, "State");
+        }
+        CloseDocument();
+
+        if (_tryStopExport)
+        {
+            _tryStopExport = false;
+            _isProccessing = false;
+            _curTaskId = Guid.Empty;
+            _taskPathAndBinInfoList.Clear();
+            NotifyPropertyChanged("IsProccessing");
+        }
+        else
+        {
+            _curTaskId = this.GetNextTaskGuid(_curTaskId);
+        }
+        _waitForTransformer = false;
     }
 
 	//导出文件单帧渲染进度回調，用于判断是否終端導出

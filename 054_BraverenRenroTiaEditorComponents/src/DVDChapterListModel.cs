@@ -1182,7 +1182,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
 			// Changes that mark the start or end of a simulation are treated as simulated updates,
 			// so the list is refreshed but the selection and command states are left alone.
-			bool sim = (changedArgs.ChangeType == DocumentChangeType.SimulationStart || changedArgs.ChangeType == DocumentChangeType.SimulationEnd);
+			bool sim = (changedArgs.ChangeType == DocumentChangeType.Simulate_Start || changedArgs.ChangeType == DocumentChangeType.Simulate_End);
 
 			DocumentUpdate(sim);
 		}
@@ -1308,7 +1308,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             newSelectionCmd.DVDProjectId = Document.RootObjectId;
             // The document selection is replaced rather than extended. Ghost items are selected as
             // anchors, and other items as program chains, with a flag marking chapters.
-            newSelectionCmd.AnchorSelectionType = Braveren.TaltaNia.SelectionType.SELECT_REPLACE;
+            newSelectionCmd.AnchorSelectionType = Braveren.TaltaNia.SelectionType.Replace;
 
             foreach (IChapterListItem item in ChapterSelectionModel.SelectedItems)
             {
@@ -1413,7 +1413,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 					if (double.IsInfinity(thisTime))
 						continue;
 
-					if (anchorList[i].AnchorType == eAnchorType.eChapterEnd)
+					if (anchorList[i].AnchorType == eAnchorType.Chapter)
 					{
 						ChapterListItem item = new ChapterListItem(this);
 						item.UID = anchorList[i].AnchorUID;
@@ -1439,7 +1439,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
 						UpdateSelectedItemPosition(item, ref selectedPos);
 					}
-					else if (anchorList[i].AnchorType == eAnchorType.eReturnEnd)
+					else if (anchorList[i].AnchorType == eAnchorType.Return)
 					{
 						ChapterListItem item = new ChapterListItem(this);
 						item.UID = anchorList[i].AnchorUID;

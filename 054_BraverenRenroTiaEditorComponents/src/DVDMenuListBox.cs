@@ -16,7 +16,6 @@ using Timer = System.Timers.Timer;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Automation;
-using Braveren.RenroTia.UILocalizationStrings;
 using Braveren.AppFramework;
 
 
@@ -182,7 +181,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
             Style dropFeedbackStyle = FindResource("DropFeedbackControlStyleWithOffset") as Style;
 
-            DropFeedBackStyle = dropFeedbackStyle;
+            DropFeedbackStyle = dropFeedbackStyle;
 
             DragManager.DragEnded += new DraggingEventHandler(OnDragManagerDragEnded);
 

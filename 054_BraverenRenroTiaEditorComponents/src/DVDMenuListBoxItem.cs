@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
-using Braveren.RenroTia.UILocalizationStrings;
 using Braveren.AppFramework;
 
 namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents

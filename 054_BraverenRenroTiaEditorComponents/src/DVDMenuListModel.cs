@@ -9,11 +9,10 @@ using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Braveren.RenroTia.Api;
-using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.AssetDb;
-using Braveren.ElrenoServices.Commands;
-using Braveren.ElrenoServices.Commands.DVD;
-using Braveren.ElrenoServices.Commands.Sequence;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.AssetDb;
+using Braveren.TaltaNia.Commands;
+using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
@@ -384,7 +383,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
                 cmd.DVDProjectId = Project.ObjectId;
                 // The project selection is replaced by exactly the items selected in the list.
-                cmd.MenuSelectionType = SelectionType.SelectNoOthers;
+                cmd.MenuSelectionType = SelectionType.Exclusive;
 
                 foreach (IMenuListItem menuListItem in MenuSelectionModel.SelectedItems)
                 {
@@ -894,9 +893,9 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
                 for (uint i = 0; i < count; i++)
                 {
                     eMenuButtonType type = buttons.Type(i);
-                    if (type == eMenuButtonType.eSceneChapterButton)
+                    if (type == eMenuButtonType.Regular)
                         hasSceneChapters = true;
-                    else if (type == eMenuButtonType.eReturnButton)
+                    else if (type == eMenuButtonType.Root)
                         hasReturns = true;
                     // The menu qualifies as soon as both a scene-chapter button and a return
                     // button are found, so the loop ends early.
@@ -1065,7 +1064,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             modifyMenuModel.IsAnySelectedItem = hasSelectedClips;
             modifyMenuModel.IsAnyMarker = seq.GetNumberOfMarkers() != 0;
             Window dlgWindow = new ViewDlgWindow(ModelViewManager.GetView(modifyMenuModel), StringTranslator.GetString("DVDEditorComponents.ModifySceneSelMenuDialogTitle") + " - " + menu.Name,
-                ViewDlgWindowButtons.OK | ViewDlgWindowButtons.Cancel, new Size(510.0, 100.0), ViewDlgWindowDefaultButton.OK);
+                ViewDlgWindowButtons.Ok | ViewDlgWindowButtons.Cancel, new Size(510.0, 100.0), ViewDlgWindowDefaultButton.Ok);
             dlgWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             dlgWindow.SizeToContent = SizeToContent.WidthAndHeight;
             // The populate command is built only when the dialog is confirmed with OK. Cancel
@@ -1403,7 +1402,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             private void ToggleGroupLinkLeftCommandExecute(object Parameter)
             {
                 // When this item's next link is unlinked, the command requests connected = false.
-                bool isNormalCopyState = NextButtonState != eNextPreviousButtonState.UnLinked;
+                bool isNormalCopyState = NextButtonState != eNextPreviousButtonState.Inactive;
                 int leftMenuIndex = _model.MenuList.IndexOf(this) - 1;
                 if (leftMenuIndex >= 0)
                 {
@@ -1419,7 +1418,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
             private void ToggleGroupLinkRightCommandExecute(object Parameter)
             {
-                bool isNormalCopyState = NextButtonState != eNextPreviousButtonState.UnLinked;
+                bool isNormalCopyState = NextButtonState != eNextPreviousButtonState.Inactive;
                 int rightMenuIndex = _model.MenuList.IndexOf(this) + 1;
                 if (_model.MenuList.Count > rightMenuIndex)
                 {

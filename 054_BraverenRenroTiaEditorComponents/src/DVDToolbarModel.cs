@@ -5,11 +5,11 @@ using System.Text;
 using System.Windows.Input;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Collections.TypeInfoModel;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using JT = Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 {
@@ -543,7 +543,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             for (uint i = 0; i < nButtons; i++)
             {
                 uint uid = menu.Page_GetLinkUID(GetPageIndex, i);
-                if (Project.Link_GetType(uid) == eMenuButtonType.Button)
+                if (Project.Link_GetType(uid) == eMenuButtonType.Regular)
                 {
                     list.Add(uid);
                 }
@@ -764,7 +764,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             // Refresh and TransformationApplied changes are skipped; every other change type pulls
             // the object changes from the document.
             if (ChangedArgs.ChangeType == DocumentChangeType.Refresh
-                || ChangedArgs.ChangeType == DocumentChangeType.TransformationApplied)
+                || ChangedArgs.ChangeType == DocumentChangeType.Modified)
             {
                 return;
             }
@@ -785,7 +785,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
                 switch (info.ChangeType)
                 {
                     case ObjectChangeType.Add:
-                    case ObjectChangeType.Update:
+                    case ObjectChangeType.Modified:
                         {
                             IObjectSnapshot snapshot = Document.GetObject(info.ObjectId);
                             if (snapshot != null && snapshot.Is<IDVDMenu>())
@@ -800,7 +800,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
                             }
                             break;
                         }
-                    case ObjectChangeType.Remove:
+                    case ObjectChangeType.Deleted:
                         {
                             if (_selectedMenu != null
                                 && _selectedMenu.ObjectId == info.ObjectId)

@@ -13,7 +13,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
     public interface IDVDMenuItem
     {
         string Name { get; set; }
-        PinnacleServices.IDVDMenu Menu { get; set; }
+        Braveren.TaltaNia.IDVDMenu Menu { get; set; }
     }
 
     /// <summary>
@@ -33,9 +33,9 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
         bool IsLinked { get; set; }
         string ToolTip { get; set; }
         string LinkedToolTip { get; set; }
-        PinnacleServices.eMenuButtonType ButtonType { get; set; }
+        Braveren.TaltaNia.eMenuButtonType ButtonType { get; set; }
         // Member methods
-        void LinkButtontoMenuCommand(PinnacleServices.IDVDMenu menu);
+        void LinkButtontoMenuCommand(Braveren.TaltaNia.IDVDMenu menu);
         string ButtonName { get; set; }
         int ButtonId { get; set; }
         int ButtonRefId { get; set; }

@@ -322,11 +322,11 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             selectCommand.DVDProjectId = Project.ObjectId;
             selectCommand.MenuIndex = Project.GetMenuIndex(_currSelectedMenu.ObjectId);
             selectCommand.RefID = targetItem.ButtonRefId;
-            selectCommand.ButtonSelectionType = SelectionType.NEW_SELECTED;
+            selectCommand.ButtonSelectionType = SelectionType.Exclusive;
             if ((Keyboard.Modifiers == ModifierKeys.Control) ||
                  (Keyboard.Modifiers == ModifierKeys.Shift))
             {
-                selectCommand.ButtonSelectionType = SelectionType.EXTEND_SELECTION;
+                selectCommand.ButtonSelectionType = SelectionType.Extend;
             }
 
             CommandSequence.Execute(selectCommand);
@@ -388,7 +388,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             /// Items start as linked; Refresh sets the true state before the item is shown.
             /// </summary>
             private bool _isLinked = true;
-            private eMenuButtonType _buttonType = eMenuButtonType.MENATION_MENU_BUTTON_TYPE_VIDEO_BTN;
+            private eMenuButtonType _buttonType = eMenuButtonType.Regular;
             private Cursor _cursor;
             private IMenuOverlayModel _myModel;
             #region Constructor
@@ -813,8 +813,8 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             base.OnDocumentChangedUIThread(SenderDocument, ChangedArgs);
 
             // Closed documents and deleted objects do not trigger a refresh pull here.
-            if (ChangedArgs.ChangeType == DocumentChangeType.DOCUMENT_CLOSED ||
-                ChangedArgs.ChangeType == DocumentChangeType.OBJECT_DELETED)
+            if (ChangedArgs.ChangeType == DocumentChangeType.Close ||
+                ChangedArgs.ChangeType == DocumentChangeType.Modified)
             {
                 return;
             }
@@ -901,7 +901,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             foreach (ObjectChangedInfo info in changes)
             {
                 #region Object Changed
-                if (info.ChangeType == ObjectChangeType.CHANGED)
+                if (info.ChangeType == ObjectChangeType.Modified)
                 {
                     IObjectSnapshot changedObject = Document.GetObject(info.ObjectId);
                     if (changedObject != null)
@@ -1004,7 +1004,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
                     if (!Project.MenuRenderID_GetLink(menuIndex, (uint)button.RefId, out menderLinkUid, out nextLinkUid))
                         continue;
                     eMenuButtonType type = Project.Link_GetType(menderLinkUid);
-                    if (type != eMenuButtonType.MENATION_MENU_BUTTON_TYPE_VIDEO_BTN)
+                    if (type != eMenuButtonType.Regular)
                         continue;
 
                     bool addNew = false;

@@ -58,7 +58,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
             _previewModel.Initialize(new MVCInfo());
             _previewModel.M_Player.EnableDoubleClick = true;
-            _previewModel.SetDocument(source, new CustomPlayerInfo(PlayerType.DVDPlayer));
+            _previewModel.SetDocument(source, new CustomPlayerInfo(PlayerType.DVD));
 
             _previewView = ModelViewManager.GetView(_previewModel, new MvViewHint(MvExpertLevel.Expert, "Inlay"));
             _previewView.Initialize(new MVCInfo());

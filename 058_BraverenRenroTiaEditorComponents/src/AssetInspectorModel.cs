@@ -1,5 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.AssetInspectorHelper;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;

@@ -7,11 +7,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia;
-using Braveren.RenroTia.Static;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.RenroTia.Services;
-using Braveren.RenroTia.WPF;
-using Braveren.RenroTia.AssetWatcherService;
 using Braveren.AppFramework;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser

@@ -4,19 +4,11 @@ using System.Windows.Markup;
 using Braveren.AppFramework; 
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.AppFramework.NGAppContainer;
 using Braveren.TaltaNia.AssetDb;
 using IEditInterface = Braveren.AppFramework.IEditCommands.IEditCommands;
-using Braveren.AppFramework.IEditCommands;
-using Braveren.RenroTia.X_ClipEditorComponents;
-using X_Util.XHelperFunctions;
 using X_LibraryComponent = X_MediaBrowserComponents.X_Library.X_LibraryComponent;
 using X_LibraryModel = X_MediaBrowserComponents.X_LibraryModel;
-using X_MediaRetrievalEvents;
-using AppTypes;
 using Braveren.TaltaNia.AssetWatcherService;
-using Braveren.TaltaNia.AssetWatcherService.AssetDb;
-using X_ElromexTools.XUtil;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

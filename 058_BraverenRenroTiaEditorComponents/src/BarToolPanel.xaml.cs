@@ -6,10 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia;
-using Braveren.RenroTia.Static;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.RenroTia.Services;
-using Braveren.RenroTia.AssetWatcherService;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

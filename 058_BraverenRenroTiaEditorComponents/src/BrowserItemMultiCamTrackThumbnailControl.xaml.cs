@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Util.ComplexCommands;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MediaBrowser.ThumbnailView;
 

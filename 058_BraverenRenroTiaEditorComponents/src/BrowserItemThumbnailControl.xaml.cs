@@ -8,13 +8,11 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.Adapters;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MediaBrowser.ThumbnailView;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.MediaBrowser.Resources;
 using Braveren.AppFramework;
-using Braveren.RenroTia.EditorComponents.MediaBrowser.LibrarySource;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

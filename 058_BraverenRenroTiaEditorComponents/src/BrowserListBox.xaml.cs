@@ -17,7 +17,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.PinnacleResource;
 using Braveren.TaltaNia.AssetDb;
 using ID = Braveren.TaltaNia.AssetDb.DbRecord;
 

@@ -6,15 +6,9 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetDb;
 
-using Braveren.TaltaNia.Framework;
 using Braveren.RenroTia.Api;
-using Braveren.AppFramework.VirtualizingGridView;
-using Braveren.AppFramework.WPF.VirtualizingTilePanel;
 using eS = Braveren.RenroTia.EditorComponentsUtil.Skin.EditorSkin;
-using Braveren.AssetWatcherService;
-using Braveren.TaltaNia.AssetReferenceUtilLib;
 using System.Windows.Media.Animation;
-using Braveren.RenroTia.Api.EssProject;
 using IAssetDbBraveren = Braveren.AssetDbServices.Api.IAssetDb;
 using Braveren.RenroTia.ElromexTools;
 

@@ -5,8 +5,6 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
-using Braveren.TaltaNia.MediaWatcherService;
-using Braveren.TaltaNia.Tasking;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,7 +13,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using X_ClipEditorComponents.WatchFolders;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

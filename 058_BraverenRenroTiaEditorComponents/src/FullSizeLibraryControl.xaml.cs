@@ -17,10 +17,6 @@ using Braveren.TaltaNia.AssetWatcherService;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.ViewModel.MediaManager;
-using Braveren.RenroTia.ViewModel.Tagging;
-using Braveren.RenroTia.ViewModel.TaggingEditor;
-using Braveren.RenroTia.Core;
 using Braveren.RenroTia.ElromexTools;
 using AbstractAssetModel = Braveren.RenroTia.EditorComponents.Util.AbstractAssetModel;
 using IMediaBin = Braveren.RenroTia.Api.IMediaBin;

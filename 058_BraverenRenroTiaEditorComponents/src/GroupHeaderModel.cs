@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
-using Braveren.AppFramework.VirtualizingGridView;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;

@@ -18,7 +18,6 @@ using Microsoft.Win32;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.JalreVia;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

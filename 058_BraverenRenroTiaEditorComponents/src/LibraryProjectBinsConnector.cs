@@ -10,7 +10,6 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using System.Windows.Threading;
 using System.Windows.Input;
-using Braveren.TaltaNia.Common;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

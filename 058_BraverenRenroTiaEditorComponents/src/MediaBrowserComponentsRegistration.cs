@@ -5,8 +5,6 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
-using Braveren.TaltaNia.IpcMessages;
-using Braveren.TaltaNia.Utils;
 using System;
 using System.Collections.Generic;
 using System.Windows;

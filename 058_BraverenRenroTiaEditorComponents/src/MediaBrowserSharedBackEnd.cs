@@ -5,7 +5,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetDb;
 using Microsoft.Win32;
-using Braveren.AppFramework.AssetDbQueryExtensions;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

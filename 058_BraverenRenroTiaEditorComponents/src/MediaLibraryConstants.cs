@@ -1,4 +1,3 @@
-using Braveren.AppFramework.WPF.Extensions;
 using System;
 using System.Collections.Generic;
 
@@ -37,7 +36,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     /// <summary>
     /// Ok is zero; every other value names the reason a tag name was rejected.
     /// </summary>
-    public enum TagValidationResult { Ok = 0, EmptyName, InvalidName, NameAlreadyExists, TooLongName }
+    public enum TagValidationResult { Ok = 0, EmptyName, InvalidName, NameAlreadyExists, TooLongName, Valid = Ok }
 
     public struct StringPair
     {
@@ -51,7 +50,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
     interface IMissingMediaProcessor
     {
-        IDictionary<PinnacleServices.AssetDb.DbRecord, string> Execute(IEnumerable<PinnacleServices.AssetDb.IDbObject> objects);
+        IDictionary<Braveren.TaltaNia.AssetDb.DbRecord, string> Execute(IEnumerable<Braveren.TaltaNia.AssetDb.IDbObject> objects);
     }
 
     internal enum DetectionEndedReason { None = 0, Canceled, FileSucceeded, AllSucceeded, Failed }

@@ -24,7 +24,6 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using System.Linq.Expressions;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Xml.Linq;
-using UEIPCS.Foundation;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

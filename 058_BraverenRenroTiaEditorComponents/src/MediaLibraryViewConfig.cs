@@ -1,5 +1,4 @@
 using Braveren.AppFramework;
-using Braveren.AssetDbServices.Api;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;

@@ -5,6 +5,7 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia.AssetDb;
+using Braveren.TaltaNia;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.RenroTia.ElromexTools;

@@ -3,8 +3,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.AppFramework;
-using Braveren.AppFramework.ExtensionMethods;
-using Braveren.RenroTia.Api.ExtensionMethods;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

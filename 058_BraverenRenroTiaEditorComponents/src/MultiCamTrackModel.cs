@@ -3,33 +3,15 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using System.Diagnostics.CodeAnalysis;
-using Braveren.MediaManager.Api;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.AppFramework.ExtensionMethods;
-using Braveren.RenroTia.Api.ExtensionMethods;
 using Braveren.RenroTia.ElromexTools;
 using System.Windows.Threading;
-using Braveren.RenroTia.PlaybackEngine.Asset;
 using Braveren.AppFramework.WPF.Controls;
-using Braveren.RenroTia.EditorComponents.EmButtons;
-using Braveren.AppFramework.BraverenInput;
 using Braveren.TaltaNia;
-using Braveren.AppFramework.Media;
-using Braveren.RenroTia.Api.MediaLibrary;
 using Braveren.RenroTia.EditorComponents.Util;
 using System.ComponentModel;
-using Braveren.RenroTia.MediaManager.Api;
-using Braveren.RenroTia.PlaybackEngine;
 using System.Windows.Controls;
-using Braveren.RenroTia.PlaybackEngine.Timeline;
-using Braveren.RenroTia.VideoEngine.Utils;
-using Braveren.RenroTia.MediaManager.Media;
-using Braveren.RenroTia.VideoEngine.Opi;
-using Braveren.RenroTia.VideoEngine.Implementation;
-using Braveren.RenroTia.EditorComponents.Util.PeakMeter;
-using Braveren.RenroTia.EditorComponents.GroupingTool;
 using System.Windows.Automation.Peers;
-using Braveren.CS.PlaybackEngine.Settings.Util;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

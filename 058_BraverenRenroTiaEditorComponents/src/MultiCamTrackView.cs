@@ -4,12 +4,8 @@ using System.Windows.Controls;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.PlaybackEngine;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.RenroTia.PlaybackEngine.Utils;
-using Braveren.RenroTia.PlaybackEngine.View;
-using Braveren.CS.PlaybackEngine.Settings.Util;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

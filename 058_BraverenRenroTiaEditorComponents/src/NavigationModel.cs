@@ -455,7 +455,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     if (lastSeenVersion == 0)
                     {
                         string dir;
-                        if(!RestoreSymbolicPath("?{AppDir}" + "RalveTia.exe", out dir))
+                        if(!RestoreSymbolicPath("?{AppDir}" + "RenroTia.exe", out dir))
                         {
                             return;
                         }

@@ -11,6 +11,7 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.Import;
 using Braveren.TaltaNia.AssetDb;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

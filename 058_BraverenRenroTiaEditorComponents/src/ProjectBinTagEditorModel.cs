@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using Braveren.TaltaNia.Assets;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.AssetSearchOperators;
 using Braveren.RenroTia.EditorComponents.Util;
 
 using Braveren.AppFramework;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.TaltaNia.AssetSearchOperators;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

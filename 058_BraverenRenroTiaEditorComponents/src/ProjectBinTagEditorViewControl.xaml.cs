@@ -6,12 +6,12 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 
 using Braveren.AppFramework;
-using Braveren.AppFramework.Localization;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

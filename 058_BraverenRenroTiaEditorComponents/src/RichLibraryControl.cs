@@ -3,7 +3,6 @@ using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using X_EditorComponentsUtil;
 using System.ComponentModel;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;

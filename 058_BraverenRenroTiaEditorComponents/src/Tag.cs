@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.Interop.PinnacleServices.ServerConfiguration;
-using Braveren.MediaInterface;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Util.Configuration;
-using Braveren.RenroTia.EditorComponents.Util.Media;
-using Braveren.RenroTia.IAPI;
 using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser

@@ -11,6 +11,7 @@ using Braveren.AppFramework.WPF.Controls.FloatingWindow;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

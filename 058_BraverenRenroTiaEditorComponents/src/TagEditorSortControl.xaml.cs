@@ -79,7 +79,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             // Alphabetical order does not depend on match counts, so only the relevance sort needs
             // re-applying when counts change.
-            if (TagEditorModel.ActiveSortOrder != TagListSortOrder.AbcSortOrder)
+            if (TagEditorModel.ActiveSortOrder != TagListSortOrder.Abc)
             {
                 SortView(TagEditorModel.ActiveSortOrder);
             }
@@ -101,13 +101,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             sortedView.SortDescriptions.Clear();
             switch (order)
             {
-                case TagListSortOrder.AbcSortOrder:
+                case TagListSortOrder.Abc:
                     {
                         sortedView.SortDescriptions.Add(new SortDescription("Label", ListSortDirection.Ascending));
                     }
                     break;
 
-                case TagListSortOrder.MatchSortOrder:
+                case TagListSortOrder.Elastic:
                     {
                         // Ties on MatchingCount fall back to Label, so tags carried by equally
                         // many items stay alphabetical.
@@ -131,15 +131,15 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             switch (sortCombo.SelectedIndex)
             {
-                case (int)TagListSortOrder.AbcSortOrder:
+                case (int)TagListSortOrder.Abc:
                     {
-                        SortView(TagListSortOrder.AbcSortOrder);
+                        SortView(TagListSortOrder.Abc);
                     }
                     break;
 
-                case (int)TagListSortOrder.MatchSortOrder:
+                case (int)TagListSortOrder.Elastic:
                     {
-                        SortView(TagListSortOrder.MatchSortOrder);
+                        SortView(TagListSortOrder.Elastic);
                     }
                     break;
 

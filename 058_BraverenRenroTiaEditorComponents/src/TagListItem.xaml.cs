@@ -163,7 +163,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // ValidateTagName takes the name by ref and may rewrite it, so newName after this
                 // call is the text that is used to rename.
                 TagValidationResult validationResult = MediaBrowser.Tag.ValidateTagName(ref newName);
-                if (validationResult == TagValidationResult.Success)
+                if (validationResult == TagValidationResult.Ok)
                 {
                     // CheckExisting makes the rename fail instead of merging when a tag with that
                     // name already exists.

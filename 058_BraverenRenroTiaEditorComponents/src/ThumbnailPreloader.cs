@@ -3,7 +3,7 @@ using System.Threading;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Caches;
+using static Braveren.AppFramework.Caches;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.ElromexTools;

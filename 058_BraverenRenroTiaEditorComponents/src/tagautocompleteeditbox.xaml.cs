@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.IAPI;
 using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
@@ -269,7 +268,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private TagValidationResult Validate(ref string text)
         {
-            TagValidationResult result = Tag.ValidateTagName(ref text);
+            TagValidationResult result = MediaBrowser.Tag.ValidateTagName(ref text);
             if (result != TagValidationResult.Ok)
             {
                 return result;

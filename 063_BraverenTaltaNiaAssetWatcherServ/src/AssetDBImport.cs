@@ -904,7 +904,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             {
                 // Only the format at time zero is checked, so stereo content that starts later is
                 // not detected here.
-                stereo = sourceInfo.VideoFormat.StereoscopicType != StereoscopicType.Monoscopic;
+                stereo = sourceInfo.VideoFormat.StereoscopicType != StereoscopicType.None;
             }
             return true;
         }
@@ -1056,7 +1056,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             IMediaMetaData metaData = mediaObject.As<IMediaMetaData>();
             if (metaData != null)
             {
-                var node = metaData.GetInfo(MediaMetaDataCategory.Style);
+                var node = metaData.GetInfo(MediaMetaDataCategory.Resolution);
                 var doc = new XmlDocument();
                 // LoadXml throws on an empty or malformed style string, and nothing here catches
                 // it, so the import fails with an exception.
@@ -1070,7 +1070,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
                     // This path only ever adds the stereo tag; removal is left to
                     // UpdateRecordFromDocument.
-                    if (GetStereoscopicTypeFromXML(resolutionNode) != StereoscopicType.Monoscopic)
+                    if (GetStereoscopicTypeFromXML(resolutionNode) != StereoscopicType.None)
                     {
                         rec.GetSystemTagList(SystemTagsClass.SysCollection).Add(SystemTags.Stereoscopic);
                     }
@@ -1178,19 +1178,19 @@ namespace Braveren.TaltaNia.AssetWatcherService
             switch (stereoscopicType)
             {
                 case 0:
-                    return StereoscopicType.Monoscopic;
+                    return StereoscopicType.None;
                 case 1:
-                    return StereoscopicType.Above_And_Below;
+                    return StereoscopicType.TAB_100;
                 case 2:
-                    return StereoscopicType.Side_By_Side;
+                    return StereoscopicType.SBS_100;
                 case 3:
-                    return StereoscopicType.Frame_Sequential;
+                    return StereoscopicType.Field_50;
                 case 4:
                     return StereoscopicType.Anaglyph;
                 case 5:
-                    return StereoscopicType.Separate;
+                    return StereoscopicType.MultiStream;
                 default:
-                    return StereoscopicType.Monoscopic;
+                    return StereoscopicType.None;
             }
         }
 
@@ -1241,7 +1241,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
                 _analysisService = Braveren.AppFramework.PublicInterface.Get<IContentAnalysisService>();
                 if (_analysisService != null)
                 {
-                    _videoSceneDetector = _analysisService.GetAnalyzer(ContentAnalyzerIdentifier.VideoScene) as IVideoSceneDetector;
+                    _videoSceneDetector = _analysisService.GetAnalyzer(ContentAnalyzerIdentifier.VideoSceneDetector) as IVideoSceneDetector;
                 }
             }
 
@@ -1251,7 +1251,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             }
 
             _videoSceneDetector.SetContent(rec.Guid);
-            _videoSceneDetector.SceneType = SceneDetectionType.Scenes;
+            _videoSceneDetector.SceneType = SceneDetectionType.Content;
 
             bool hasScenes = _videoSceneDetector.IsMetadataAvailable;
             if (hasScenes)
@@ -1477,7 +1477,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             // extensions is queried again on every call.
             if (_stillVideoExtensions == null || _stillVideoExtensions.Count == 0)
             {
-                var extensions = new List<string>(_mediaManager.GetExtensions(SourceCategories.Still, FileSupportTypes.StillVideo));
+                var extensions = new List<string>(_mediaManager.GetExtensions(SourceCategories.Still, FileSupportTypes.Still));
                 _stillVideoExtensions = extensions.ConvertAll(s => s.ToLower());
                 //gif is handled as a stream video type, so remove it from the still_video list.
                 _stillVideoExtensions.Remove(@".gif");
@@ -1494,7 +1494,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
         {
             if (_streamVideoExtensions == null || _streamVideoExtensions.Count == 0)
             {
-                var extensions = new List<string>(_mediaManager.GetExtensions(SourceCategories.Still, FileSupportTypes.StreamVideo));
+                var extensions = new List<string>(_mediaManager.GetExtensions(SourceCategories.Still, FileSupportTypes.Stream));
                 _streamVideoExtensions = extensions.ConvertAll(s => s.ToLower());
                 //gif is always treated as a stream video type.
                 _streamVideoExtensions.Add(@".gif");

@@ -42,7 +42,7 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
             // Merged at application level so the resources are available to every window.
             Application.Current.Resources.MergedDictionaries.Add(rd);
 
-            ClassTypeImplementingInterface.Publish<IMontageEditorModel>(typeof(MultiCamEditorModel));
+            ClassTypeImplementingInterface.Publish<IMultiCamEditorModel>(typeof(MultiCamEditorModel));
 
             IEditorModelManager manager = PublicInterface.Get<IEditorModelManager>();
 

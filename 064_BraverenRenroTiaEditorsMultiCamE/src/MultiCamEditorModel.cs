@@ -128,7 +128,7 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
             return ExecuteSaveLogic(false);
         }
 
-        private ID _sourceID = 0;
+        private ID _sourceID = ID.InvalidId;
 
         private ID SourceID
         {

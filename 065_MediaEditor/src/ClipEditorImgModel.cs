@@ -596,7 +596,7 @@ namespace MediaEditor
                                                       objectID: correctionsIn[i].ObjectId,
                                                       cseq: CommandSequence,
                                                       effectID: iep.ID,
-                                                      category: EffectUsage.Client,
+                                                      category: EffectUsage.Corrections,
                                                       category2: category,
                                                       effectname: iie.OperatorName,
                                                       IsActive: (correctionsIn.IsActive(i)),
@@ -621,7 +621,7 @@ namespace MediaEditor
                                                       objectID: correctionsIn[i].ObjectId,
                                                       cseq: CommandSequence,
                                                       effectID: iep.ID,
-                                                      category: EffectUsage.Client,
+                                                      category: EffectUsage.Corrections,
                                                       category2: category,
                                                       effectname: iie.OperatorName,
                                                       IsActive: (correctionsIn.IsActive(i)),
@@ -646,7 +646,7 @@ namespace MediaEditor
                                                       objectID: correctionsIn[i].ObjectId,
                                                       cseq: CommandSequence,
                                                       effectID: iep.ID,
-                                                      category: EffectUsage.Client,
+                                                      category: EffectUsage.Corrections,
                                                       category2: category,
                                                       effectname: iie.OperatorName,
                                                       IsActive: (correctionsIn.IsActive(i)),
@@ -718,13 +718,13 @@ namespace MediaEditor
             if (bCommit)
             {
                 EffectCollectionHandler.AddEffect(Source, effectId, presetid, 
-                    (SourceEffects==null) ? 0 : SourceEffects.Count, EffectUsage.Default, CommandSequence, 
+                    (SourceEffects==null) ? 0 : SourceEffects.Count, EffectUsage.Effects, CommandSequence, 
                     false, null);
             }
             else
             {
                 EffectCollectionHandler.AddEffect(Source, effectId, presetid, 
-                    (SourceEffects==null) ? 0 : SourceEffects.Count, EffectUsage.Default, CommandSequence, 
+                    (SourceEffects==null) ? 0 : SourceEffects.Count, EffectUsage.Effects, CommandSequence, 
                     true, null);
             }
         }
@@ -800,11 +800,11 @@ namespace MediaEditor
                         return;
                     }
                     OperatorId opId = geoOp.RTFxID;
-                    EffectCollectionHandler.SetEffectProperty(Source, geoOp.EffectProperty, EffectUsage.Client, SourceCategories.Video, _CommandSequence);
+                    EffectCollectionHandler.SetEffectProperty(Source, geoOp.EffectProperty, EffectUsage.Corrections, SourceCategories.Video, _CommandSequence);
                     break;
 
                 case "ResetAll":
-                    EffectCollectionHandler.ResetAllEffects(Source, EffectUsage.Client, _CommandSequence);
+                    EffectCollectionHandler.ResetAllEffects(Source, EffectUsage.Corrections, _CommandSequence);
                     break;
             }
         }
@@ -1235,7 +1235,7 @@ namespace MediaEditor
             // CurrentUserOperations.
             CheckCloseCurrentUserOperations();
 
-            IEffectCollection ec = EffectCollectionHandler.GetCollection(Source, EffectUsage.Client);
+            IEffectCollection ec = EffectCollectionHandler.GetCollection(Source, EffectUsage.Corrections);
 
             // Deactivate inactive imaging operations on the way out.
             // This is only to clear up image manager messes.
@@ -1265,7 +1265,7 @@ namespace MediaEditor
                         // entry on.
                         if ((c==null || !c.IsActive) && (r == null || !r.IsActive) && (s == null || !s.IsActive))
                         {
-                            EffectCollectionHandler.SetEffectActive(Source, i, false, EffectUsage.Client, CommandSequence);
+                            EffectCollectionHandler.SetEffectActive(Source, i, false, EffectUsage.Corrections, CommandSequence);
                         }
                     }
                     else
@@ -1275,7 +1275,7 @@ namespace MediaEditor
                         // and is switched off.
                         if (o == null || (o != null && !o.IsActive))
                         {
-                            EffectCollectionHandler.SetEffectActive(Source, i, false, EffectUsage.Client, CommandSequence);
+                            EffectCollectionHandler.SetEffectActive(Source, i, false, EffectUsage.Corrections, CommandSequence);
                         }
                     }
                     i++;
@@ -1533,12 +1533,12 @@ namespace MediaEditor
                 {
                     return;
                 }
-                EffectCollectionHandler.SetEffectProperty(Source, geoOp.EffectProperty, EffectUsage.Client, SourceCategories.Video, _CommandSequence);
+                EffectCollectionHandler.SetEffectProperty(Source, geoOp.EffectProperty, EffectUsage.Corrections, SourceCategories.Video, _CommandSequence);
             }
             else if (op is RTFxImageOperator && !(op is ImageCorrection) && !(op is LensCorrection))
             {
                 RTFxImageOperator rtfxOp = op as RTFxImageOperator;
-                EffectCollectionHandler.SetEffectProperty(Source, rtfxOp.EffectProperty, EffectUsage.Client, SourceCategories.Video, _CommandSequence);
+                EffectCollectionHandler.SetEffectProperty(Source, rtfxOp.EffectProperty, EffectUsage.Corrections, SourceCategories.Video, _CommandSequence);
             }
         }
 
@@ -2055,7 +2055,7 @@ namespace MediaEditor
                     // Add the real geo operator if it doesn't exist
                     EffectCollectionHandler.AddEffect(
                         Source, ImageOperator.Image2dID, 0, 0,
-                        EffectUsage.Client, _CommandSequence, false, null);
+                        EffectUsage.Corrections, _CommandSequence, false, null);
                 }
             }
 
@@ -2071,7 +2071,7 @@ namespace MediaEditor
                     // Add the real effect if it doesn't exist
                     EffectCollectionHandler.AddEffect(
                          Source, opId, 0, GetEffectInsertPos(newOp.ID),
-                         EffectUsage.Client, _CommandSequence, false, null);
+                         EffectUsage.Corrections, _CommandSequence, false, null);
                 }
             }
         }

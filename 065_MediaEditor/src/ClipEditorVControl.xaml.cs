@@ -20,7 +20,6 @@ using System.Windows.Media;
 
 using MediaEditor;
 
-using ITrackOperatorTypes = Braveren.ElrenoServices.ITrackOperatorTypes;
 using Braveren;
 
 namespace MediaEditor

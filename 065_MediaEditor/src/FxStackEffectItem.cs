@@ -731,7 +731,7 @@ namespace MediaEditor
             id = OperatorId.Empty;
             idx = -1;
             usage = 0;
-            cat = SourceCategories.VideoTrack;
+            cat = SourceCategories.Video;
             if (iIndex < 0 || iIndex >= this.Count)
                 return false;
             id = this[iIndex].EffectId;

@@ -1,6 +1,5 @@
 using System;
 using _PS = Braveren.TaltaNia;
-using _PSU = Braveren.TaltaNia.Util;
 using _MEC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
 using Braveren.AppFramework.WPF;

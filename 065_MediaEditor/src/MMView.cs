@@ -1,7 +1,5 @@
 using System;
 using _PS = Braveren.TaltaNia;
-using _PSU = Braveren.TaltaNia.Util;
-using _AFU = Braveren.AppFramework.Util;
 using _CE = Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using _MEC = Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using _NGAP = Braveren.RenroTia.Api;

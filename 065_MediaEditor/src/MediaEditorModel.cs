@@ -24,7 +24,7 @@ using System.Windows;
 namespace MediaEditor
 {
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-	public class MediaEditorModel : Braveren.RenroTia.ElromexTools.EditorModel, IMediaEditorModel
+	public class MediaEditorModel : Braveren.RenroTia.ElromexTools.EditorModel, IMediaEditorModel, IFeatureService
 	{
 		private IEditorBottomBarModel _editorBottomBarModel;                   
                                              
@@ -415,7 +415,7 @@ namespace MediaEditor
 
 									// determine other flags by proper categories
 									bIsVideo = (ctr.Categories & SourceCategories.Video) != 0;
-									bIsAudio = (ctr.Categories == SourceCategories.Music);
+									bIsAudio = (ctr.Categories == SourceCategories.Audio);
 
 									// get the media, this is basically the file-ref into the asset-db
 									IMediaExtern extern1 = foo.As<IMediaExtern>();
@@ -695,7 +695,7 @@ namespace MediaEditor
 							bool bFxTimeline = false;
 							if (effect != null)
 							{
-								bFxTimeline = (effect.Categories & SourceCategories.Music) == SourceCategories.Music;
+								bFxTimeline = (effect.Categories & SourceCategories.Audio) == SourceCategories.Audio;
 							}
 							(SubEditorModel as ClipEditorAVModel).SwitchMode(!(bIsAudio || bFxTimeline));
 						}
@@ -754,7 +754,7 @@ namespace MediaEditor
 			if (Source != null)
 			{
 				Routings availableVideoMuxRoutings = Source.GetAllowedRoutings(SourceCategories.Video);
-				Routings availableAudioMuxRoutings = Source.GetAllowedRoutings(SourceCategories.Music);
+				Routings availableAudioMuxRoutings = Source.GetAllowedRoutings(SourceCategories.Audio);
 
 				// enumerate all bitmasks        
 				foreach (Routings bitmask in Enum.GetValues(typeof(Routings)))
@@ -774,7 +774,7 @@ namespace MediaEditor
 					CurrentVideoStreamIndex = _videoMultistreamComboBoxItem.IndexOf(currentVideoMask);
 				}
 
-				Routings currentAudioMask = Source.GetRoutings(SourceCategories.Music);
+				Routings currentAudioMask = Source.GetRoutings(SourceCategories.Audio);
 				if (currentAudioMask != Routings.None)
 				{
 					CurrentAudioStreamIndex = _audioMultistreamComboBoxItem.IndexOf(currentAudioMask);

@@ -21,8 +21,6 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.Api;
 using ICommand = System.Windows.Input.ICommand;
-using NotifyPropertyAttribute = Braveren.AppFramework.WPF.NotifyPropertyAttribute;
-using RibbonCommandAttribute = Braveren.AppFramework.WPF.RibbonCommandAttribute;
 
 namespace MediaEditor
 {
@@ -3277,7 +3275,7 @@ namespace MediaEditor
             OperatorInterpolationAction[] actions = new OperatorInterpolationAction[3];
             for (int i = 0; i < 3; i++)
             {
-                actions[i].type = OperatorInterpolationActionType.Replace;
+                actions[i].type = OperatorInterpolationActionType.InsertKeyFrame;
             }
 
             var pos = GetCurrentPlayerPos();

@@ -1579,7 +1579,7 @@ namespace MediaEditor
             // become an anchor at the playhead.
             if (PositionAtStartOrEnd)
             {
-                InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.AssignKeyframe, PZParaCopy, GetCurTimeInterpolation());
+                InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.InsertKeyFrame, PZParaCopy, GetCurTimeInterpolation());
             }
             else
             {
@@ -2057,7 +2057,7 @@ namespace MediaEditor
                 {
                     _mode = FormatterInterpolationMode.KeyframesStartEnd;
                 }
-                else if (Keyframes[0].Interpolation == InterpolationTypes.Flat)
+                else if (Keyframes[0].Interpolation == InterpolationTypes.hold)
                 {
                     _mode = FormatterInterpolationMode.Keyframed;
                     if (_FormatterProperty.GetParameter(3) == null)
@@ -2214,7 +2214,7 @@ namespace MediaEditor
             // are ignored.
             if (_mode == FormatterInterpolationMode.Static && PZFrameModel == _staticFrameModel)
             {
-                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.GrowKeyframe, PZFrameModel.Parameters, TimeInterpolation.LINEAR);
+                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.SetConstantValue, PZFrameModel.Parameters, TimeInterpolation.LINEAR);
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
@@ -2226,7 +2226,7 @@ namespace MediaEditor
                 {
                     _TransportModel.Position = _player.Start;
                 }
-                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.AssignKeyframe, PZFrameModel.Parameters, GetCurTimeInterpolation());
+                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.InsertKeyFrame, PZFrameModel.Parameters, GetCurTimeInterpolation());
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
@@ -2236,7 +2236,7 @@ namespace MediaEditor
                 {
                     _TransportModel.Position = _player.End;
                 }
-                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.AssignKeyframe, PZFrameModel.Parameters, TimeInterpolation.LINEAR);
+                OperatorInterpolationAction[] InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.InsertKeyFrame, PZFrameModel.Parameters, TimeInterpolation.LINEAR);
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
@@ -2249,7 +2249,7 @@ namespace MediaEditor
                 // added or updated at the playhead.
                 if (PositionAtStartOrEnd)
                 {
-                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.AssignKeyframe, PZFrameModel.Parameters, SelectedInterpolation);
+                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.InsertKeyFrame, PZFrameModel.Parameters, SelectedInterpolation);
                 }
                 else
                 {
@@ -2269,7 +2269,7 @@ namespace MediaEditor
 
             for (int i = 0; i < InterpolationActions.Length; i++)
             {
-                InterpolationActions[i].type = OperatorInterpolationActionType.AssignKeyframe;
+                InterpolationActions[i].type = OperatorInterpolationActionType.InsertKeyFrame;
             }
 
             for (int i = 0; i < InterpolationActions.Length; i++)
@@ -2286,7 +2286,7 @@ namespace MediaEditor
                     AnchorPoints = parameter.Keyframes[0].AnchorPoints;
                 }
                 AlignAnchors(time, ref AnchorPoints);
-                InterpolationActions[i].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, values[i]), time), AnchorPoints, InterpolationTypes.Flat, ti);
+                InterpolationActions[i].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, values[i]), time), AnchorPoints, InterpolationTypes.hold, ti);
             }
             return InterpolationActions;
         }
@@ -2509,7 +2509,7 @@ namespace MediaEditor
                             }
                         }
                     }
-                    InterpolationActions[i].type = OperatorInterpolationActionType.Modify;
+                    InterpolationActions[i].type = OperatorInterpolationActionType.ModifyKeyframe;
                     InterpolationActions[i].key = key;
                     InterpolationActions[i].ModifiedKey = new Keyframe(key.key, newpoints.ToArray(), key.Interpolation, key.TimeInterpolation);
                     InterpolationActions[i].ParameterID = i;
@@ -2586,7 +2586,7 @@ namespace MediaEditor
                 }
                 else
                 {
-                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.AssignKeyframe, PZParaCopy, GetCurTimeInterpolation());
+                    InterpolationActions = CreateKeyframeActions(OperatorInterpolationActionType.InsertKeyFrame, PZParaCopy, GetCurTimeInterpolation());
                 }
             }
         }
@@ -2616,7 +2616,7 @@ namespace MediaEditor
                     }
                 }
                 AlignAnchors(time, ref points);
-                InterpolationActions[i].type = OperatorInterpolationActionType.Modify;
+                InterpolationActions[i].type = OperatorInterpolationActionType.ModifyKeyframe;
                 InterpolationActions[i].key = key;
                 InterpolationActions[i].ModifiedKey = new Keyframe(key.key, points.ToArray(), key.Interpolation, key.TimeInterpolation);
                 InterpolationActions[i].ParameterID = i;
@@ -2681,7 +2681,7 @@ namespace MediaEditor
             }
             AlignAnchors(time, ref AnchorPoints);
 
-            action.type = OperatorInterpolationActionType.Modify;
+            action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.key = key;
             action.ModifiedKey = new Keyframe(key.key, AnchorPoints.ToArray(), key.Interpolation, key.TimeInterpolation);
             action.ParameterID = ParameterID;
@@ -2762,19 +2762,19 @@ namespace MediaEditor
             switch (VelocitySelectIndex)
             {
                 case 0:
-                    return TimeInterpolation.EASE_OUT;
+                    return TimeInterpolation.EaseOut;
 
                 case 1:
-                    return TimeInterpolation.EASE_IN;
+                    return TimeInterpolation.EaseIn;
 
                 // The smooth entry means SMOOTH in start/end mode and BEZIER in the other modes.
                 case 2:
                     {
                         if (_mode == FormatterInterpolationMode.KeyframesStartEnd)
                         {
-                            return TimeInterpolation.SMOOTH;
+                            return TimeInterpolation.EaseInOutAtKey;
                         }
-                        return TimeInterpolation.BEZIER;
+                        return TimeInterpolation.EaseInOutAtKey;
                     }
 
                 case 3:
@@ -2808,7 +2808,7 @@ namespace MediaEditor
                                 Keyframe key = param.Keyframes[0];
                                 action.key = key;
                                 action.ModifiedKey = new Keyframe(key.key, key.AnchorPoints, key.Interpolation, SelectedInterpolation);
-                                action.type = OperatorInterpolationActionType.Modify;
+                                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                                 InterpolationActions.Add(action);
                             }
                         }
@@ -2838,17 +2838,17 @@ namespace MediaEditor
             // so no edit is issued.
             switch (Keyframes[0].TimeInterpolation)
             {
-                case TimeInterpolation.EASE_OUT:
+                case TimeInterpolation.EaseOut:
                     VelocitySelectIndex = 0;
                     break;
 
-                case TimeInterpolation.EASE_IN:
+                case TimeInterpolation.EaseIn:
                     VelocitySelectIndex = 1;
                     break;
 
                 // Both BEZIER and SMOOTH show as the single smooth entry.
-                case TimeInterpolation.BEZIER:
-                case TimeInterpolation.SMOOTH:
+                case TimeInterpolation.EaseInOutAtKey:
+                case TimeInterpolation.EaseInOutAtKey:
                     VelocitySelectIndex = 2;
                     break;
 

@@ -550,7 +550,7 @@ namespace MediaEditor
                         (
                             new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, value), (double)(_TransportModel.Position - (MTime)VisibleStartTime).Align(_SequenceVideoFormat.FrameLength)),
                             null,
-                            InterpolationTypes.BSpline,
+                            InterpolationTypes.spline,
                             ti
                         )
                 };

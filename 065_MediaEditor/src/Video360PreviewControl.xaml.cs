@@ -11,7 +11,6 @@ using _NGAP = Braveren.RenroTia.Api;
 using _PS = Braveren.TaltaNia;
 using System.Windows.Media;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using _AFU = Braveren.AppFramework.Util;
 using Braveren.TaltaNia;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Drawing;

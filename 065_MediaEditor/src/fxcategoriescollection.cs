@@ -193,7 +193,7 @@ namespace MediaEditor
         /// the popup entry (Path "") a group "Blur" gets Path "Blur", and its child "Soft" gets
         /// "Blur/Soft".
         /// </summary>
-        private static void AddExpandFxCategory(Braveren.ElrenoServices.AssetDb.DbEffectTypeFlags flags, uint assetType, EffectCategory parent_category, Collection<EffectCategory> parent_collection, string gr)
+        private static void AddExpandFxCategory(Braveren.TaltaNia.AssetDb.DbEffectTypeFlags flags, uint assetType, EffectCategory parent_category, Collection<EffectCategory> parent_collection, string gr)
         {
             EffectCategory c1 = new EffectCategory();
             c1.Parent = parent_category;
@@ -244,7 +244,7 @@ namespace MediaEditor
         /// go under one popup entry named by the first addon item. Each inner ArrayList holds a
         /// name, then an optional tooltip text and an optional tooltip caption.
         /// </summary>
-        public static FxCategoriesCollection GetCategories(Braveren.ElrenoServices.AssetDb.DbEffectTypeFlags flags, uint assetType, 
+        public static FxCategoriesCollection GetCategories(Braveren.TaltaNia.AssetDb.DbEffectTypeFlags flags, uint assetType, 
             ICommand cmd, ArrayList FxCategoriesList, ArrayList FxCategoriesAddon)
         {
             FxCategoriesCollection cc = new FxCategoriesCollection(cmd);

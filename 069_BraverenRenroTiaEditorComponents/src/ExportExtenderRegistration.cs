@@ -218,7 +218,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
 
         #region Private
 
-        private ElrenoServices.IExportSettingsManager _exportSettingsManager;
+        private TaltaNia.IExportSettingsManager _exportSettingsManager;
         private ExternalInterface.ExportTool _exportTool;
         private ExportPlugin _exportPlugin;
 

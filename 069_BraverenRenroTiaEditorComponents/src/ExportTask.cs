@@ -107,13 +107,13 @@ namespace Braveren.RenroTia.EditorComponents.Export
                 }
                 switch (task.State)
                 {
-                    case TaskState.TASK_READY:
+                    case TaskState.Ready:
                         return StringTranslator.GetString("ExportEditor.TaskState.Ready");
-                    case TaskState.TASK_STOP:
+                    case TaskState.Stopped:
                         return StringTranslator.GetString("ExportEditor.TaskState.Stopped");
-                    case TaskState.TASK_EXPORTED:
+                    case TaskState.Exported:
                         return StringTranslator.GetString("ExportEditor.TaskState.Exported");
-                    case TaskState.TASK_EXPORTING:
+                    case TaskState.Exporting:
                         return StringTranslator.GetString("ExportEditor.TaskState.Exporting");
                 }
                 return string.Empty;
@@ -153,13 +153,13 @@ namespace Braveren.RenroTia.EditorComponents.Export
                 }
                 switch (task.State)
                 {
-                    case TaskState.TASK_READY:
+                    case TaskState.Ready:
                         return  Application.Current.FindResource("Skin05_TextColor_Normal") as SolidColorBrush;
-                    case TaskState.TASK_STOP:
+                    case TaskState.Stopped:
                         return new SolidColorBrush(Colors.Red);
-                    case TaskState.TASK_EXPORTED:
+                    case TaskState.Exported:
                         return new SolidColorBrush(Colors.Green);
-                    case TaskState.TASK_EXPORTING:
+                    case TaskState.Exporting:
                         return Application.Current.FindResource("Skin05_TextColor_Normal") as SolidColorBrush;
                 }
                 return new SolidColorBrush(Colors.White);
@@ -190,7 +190,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
             get
             {
                 var task = Task;
-                return (task != null && task.State == TaskState.TASK_READY);
+                return (task != null && task.State == TaskState.Ready);
             }
         }
 
@@ -199,7 +199,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
             get
             {
                 var task = Task;
-                return task != null && task.State == TaskState.TASK_EXPORTED;
+                return task != null && task.State == TaskState.Exported;
             }
         }
 

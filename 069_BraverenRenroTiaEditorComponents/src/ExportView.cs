@@ -832,7 +832,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     {
                         RateManager.SetIsExport(true);
                     }
-                    else if (_exportStateManager.State == ExportState.Stopped && _exportStateManager.LastExportResult == LastExportResult.Fail)
+                    else if (_exportStateManager.State == ExportState.Stopped && _exportStateManager.LastExportResult == LastExportResult.Failed)
                     {
                         RateManager.SetIsExport(false);
                         RateManager.SetAppStartCount(-1);
@@ -1259,7 +1259,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
         {
             if (e.ChangedProperty == "State")
             {
-                if (e.ChangedTask.State == TaskState.Finished)
+                if (e.ChangedTask.State == TaskState.Exported)
                 {
                     queueExportNumber--;
                 }

@@ -19,13 +19,6 @@ namespace Braveren.RenroTia.EditorComponents.Export
   using Braveren.AppFramework.WPF;
 
 
-  public enum ExportState
-  {
-    Running,
-    Stopped,
-    Cancelling
-  }
-
   public enum ExportFileStreams
   {
     VideoAndAudio,

@@ -32,12 +32,4 @@ namespace Braveren.RenroTia.EditorComponents.Export
         /// </summary>
         event EventHandler ExportStarted;
     }
-
-    public enum LastExportResult
-    {
-        None,
-        Success,
-        Fail,
-        Cancel,
-    }
 }

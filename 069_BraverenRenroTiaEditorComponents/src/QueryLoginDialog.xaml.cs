@@ -237,7 +237,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                 // The password is read from the control at this point; it is not kept in a
                 // dependency property.
                 UploadLoginResult result =  _uploadLogin.DoLogin(Url, UserName, Password);
-                ShowLoginFailed = result != UploadLoginResult.Success;
+                ShowLoginFailed = result != UploadLoginResult.Login_OK;
                 if( ShowLoginFailed == false )
                     DialogResult = true;
             }

@@ -246,7 +246,7 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 
 	/// <summary>
 	/// Custom interpolation maps to no managed types at all, regardless of other bits. Example: 1|2
-	/// gives kLinear|kEaseIn; 32|1 gives 0.
+	/// gives kLinear|easeIn; 32|1 gives 0.
 	/// </summary>
 	public static InterpolationTypes InterpolationTypeToInterpolationTypes(uint RT)
 	{
@@ -258,15 +258,15 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 		man = ((RT & RT_LINEAR) != 0) ? (InterpolationTypes.kLinear) : ((InterpolationTypes)man);
 		if ((RT & RT_EASEIN) != 0)
 		{
-			man |= InterpolationTypes.kEaseIn;
+			man |= InterpolationTypes.easeIn;
 		}
 		if ((RT & RT_EASEOUT) != 0)
 		{
-			man |= InterpolationTypes.kEaseOut;
+			man |= InterpolationTypes.easeOut;
 		}
 		if ((RT & RT_BSPLINE) != 0)
 		{
-			man |= InterpolationTypes.kBSpline;
+			man |= InterpolationTypes.spline;
 		}
 		return man;
 	}
@@ -275,15 +275,15 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 	{
 		uint RT = 0;
 		RT = (man & InterpolationTypes.kLinear) != 0 ? RT_LINEAR : RT;
-		if ((man & InterpolationTypes.kEaseIn) != 0)
+		if ((man & InterpolationTypes.easeIn) != 0)
 		{
 			RT |= RT_EASEIN;
 		}
-		if ((man & InterpolationTypes.kEaseOut) != 0)
+		if ((man & InterpolationTypes.easeOut) != 0)
 		{
 			RT |= RT_EASEOUT;
 		}
-		if ((man & InterpolationTypes.kBSpline) != 0)
+		if ((man & InterpolationTypes.spline) != 0)
 		{
 			RT |= RT_BSPLINE;
 		}
@@ -803,7 +803,7 @@ partial class CXMLEffectProperty : IOperatorProperty, ISerializable, IDisposable
 
 	/// <summary>
 	/// Static means no parameter can change over time: none has custom interpolation or enabled,
-	/// non-empty keyframes. Parameters with kLinearNone are skipped even if they have keyframes.
+	/// non-empty keyframes. Parameters with none are skipped even if they have keyframes.
 	/// </summary>
 	public virtual bool IsStatic
 	{
@@ -817,7 +817,7 @@ partial class CXMLEffectProperty : IOperatorProperty, ISerializable, IDisposable
 				if (t != null)
 				{
 					if (t.HasCustomInterpolation == true) return false;
-					if (t.SupportedInterpolationTypes == InterpolationTypes.kLinearNone) continue;
+					if (t.SupportedInterpolationTypes == InterpolationTypes.none) continue;
 					if (t.KeyframesEnabled == true && t.Keyframes.Count != 0)
 					{
 						return false;

@@ -27,7 +27,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
     /// </summary>
     public static ConflictResolution ResolveSyncConflict(IAssetDbImport importer, DbRecord record, string propertyName, object externalValue, object dbValue)
     {
-      return ConflictResolution.OverrideDatabase;
+      return ConflictResolution.OverrideDbEntry;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 
       // Create view
       IView view = Braveren.AppFramework.WPF.ModelViewManager.GetView(syncConflictModel);
-      ViewDlgWindow viewDlgWindow = new ViewDlgWindow(view, "External data change detected", ViewDlgWindowButtons.OK, ViewDlgWindowDefaultButton.OK);
+      ViewDlgWindow viewDlgWindow = new ViewDlgWindow(view, "External data change detected", ViewDlgWindowButtons.Ok, ViewDlgWindowDefaultButton.Ok);
       Window window = (Window)viewDlgWindow;
       window.Topmost = true;
       window.WindowStartupLocation = WindowStartupLocation.CenterOwner;

@@ -44,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
       _externalValue = externalValue;
       _dbValue = dbValue;
       // Stays None until the view writes a choice, which happens on its Loaded event.
-      _resolution = ConflictResolution.None;
+      _resolution = ConflictResolution.Unspecified;
     }
 
   }

@@ -43,11 +43,11 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
       // flag.
       if (this.overrideDb.IsChecked == true)
       {
-        model.Resolution = ConflictResolution.OverrideDatabase;
+        model.Resolution = ConflictResolution.OverrideDbEntry;
       }
       else if (this.overrideFile.IsChecked == true)
       {
-        model.Resolution = ConflictResolution.OverrideFile;
+        model.Resolution = ConflictResolution.OverrideExternal;
       }
 
       // Logic. Default = None

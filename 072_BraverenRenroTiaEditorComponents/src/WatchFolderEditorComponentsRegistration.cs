@@ -5,6 +5,7 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
+using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 
 namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 {
@@ -51,7 +52,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
       // The model is registered before Initialize is called, so the panel already holds it when it
       // loads its data.
       controlPanel.Register(ControlPanel.SortType.SystemPreferences, groupName, groupName, 100, _model, string.Empty, uiInterface);
-      _model.Initialize();
+      _model.Initialize(new MVCInfo());
       IAssetWatcherService iAssetWatcherService = PublicInterface.Get<IAssetWatcherService>();
       // Without the watcher service no conflict callback is installed and the page still works.
       if (iAssetWatcherService != null)

@@ -348,14 +348,14 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
                 // DontAddItemsToDatabase. Every other folder is added with that flag, so the
                 // watcher does not insert its items into the database.
                 if (pixie.IsFeatureEnabled(PixieFeatureenum.Pixie_Feature_RestrictTransferManagerWatchFolderSettingsTarget) == false &&
-                    folder.Options == FolderWatcherOptions.NotAssigned)
+                    folder.Options == FolderWatcherOptions.None)
                 {
                     error = _folderWatcher.AddFolder(folder.Path, folder.Options);
 
                     //mark the folder that just becomes unassigned to be removed from the database
                     UiWatchFolder currentWFolder = folder;
                     UiWatchFolder formerWFolder = currentUiFolders.FirstOrDefault(p => p.Path == currentWFolder.Path);
-                    if (formerWFolder != null && formerWFolder.Options != FolderWatcherOptions.NotAssigned)
+                    if (formerWFolder != null && formerWFolder.Options != FolderWatcherOptions.None)
                     {
                         // The path is added a second time so that one copy is still left after the
                         // IndexOf removal at the end of this loop, which keeps the folder in the
@@ -370,20 +370,20 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 
                 switch (error)
                 {
-                    case FolderWatcherError.FolderExists:
+                    case FolderWatcherError.CantAddExistingFolder:
                         SetError(
                             String.Format(StringTranslator.GetString("Braveren.RenroTia.EditorComponents.WatchFolderEditor.CantAddExistingErrorMessage"), folder.Path),
                             Error.CantAddFolder);
                         _folderWatcher.ReadFoldersFromStorage();
                         return false;
 
-                    case FolderWatcherError.SubFolderExists:
+                    case FolderWatcherError.CantAddSubFolder:
                         SetError(String.Format(StringTranslator.GetString("Braveren.RenroTia.EditorComponents.WatchFolderEditor.CantAddSubFolderErrorMessage"), folder.Path),
                             Error.CantAddFolder);
                         _folderWatcher.ReadFoldersFromStorage();
                         return false;
 
-                    case FolderWatcherError.Ok:
+                    case FolderWatcherError.None:
                         break;
 
                     default:

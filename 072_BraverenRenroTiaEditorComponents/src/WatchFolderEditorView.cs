@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
                 var folder = new WatchFolder
                 {
                     Path = folderBrowser.SelectedPath,
-                    Options = FolderWatcherOptions.MediaExtensions
+                    Options = FolderWatcherOptions.WatchAllMediaFiles
                 };
                 // IsRemove is set before the add, so the CollectionChanged handler reports the
                 // change even when the lists would compare equal.
@@ -292,17 +292,17 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            switch ((FolderWatcherOptions)value & FolderWatcherOptions.MediaExtensions)
+            switch ((FolderWatcherOptions)value & FolderWatcherOptions.WatchAllMediaFiles)
             {
-                case FolderWatcherOptions.AudioExtensions:
+                case FolderWatcherOptions.WatchAudioFiles:
                     return 0;
-                case FolderWatcherOptions.PictureExtensions:
+                case FolderWatcherOptions.WatchPictureFiles:
                     return 1;
-                case FolderWatcherOptions.VideoExtensions:
+                case FolderWatcherOptions.WatchVideoFiles:
                     return 2;
-                case FolderWatcherOptions.MediaExtensions:
+                case FolderWatcherOptions.WatchAllMediaFiles:
                     return 3;
-                case FolderWatcherOptions.NotAssigned:
+                case FolderWatcherOptions.None:
                     return 4;
             }
             return Binding.DoNothing;
@@ -313,15 +313,15 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
             switch ((int)value)
             {
                 case 0:
-                    return FolderWatcherOptions.AudioExtensions;
+                    return FolderWatcherOptions.WatchAudioFiles;
                 case 1:
-                    return FolderWatcherOptions.PictureExtensions;
+                    return FolderWatcherOptions.WatchPictureFiles;
                 case 2:
-                    return FolderWatcherOptions.VideoExtensions;
+                    return FolderWatcherOptions.WatchVideoFiles;
                 case 3:
-                    return FolderWatcherOptions.MediaExtensions;
+                    return FolderWatcherOptions.WatchAllMediaFiles;
                 case 4:
-                    return FolderWatcherOptions.NotAssigned;
+                    return FolderWatcherOptions.None;
             }
             return Binding.DoNothing;
         }

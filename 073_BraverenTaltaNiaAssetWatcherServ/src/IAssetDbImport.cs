@@ -20,6 +20,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
         AddingToDatabase = Adding,
         MarkImportComplete = Updating,
         Completed = Finished,
+        ImportComplete = Finished,
     }
 
     /// <summary>

@@ -13,6 +13,12 @@ namespace Braveren.TaltaNia.AssetWatcherService
         ImportProjectBins,  // Not Supported
         ProjectBins,        // Not Supported
         Collections,        // Not Supported
+        StatusMessage,      // A status text for the watched-media display.
+        AssetsChanged,      // The assets' settings changed, e.g. "MontageScalingChanged".
+        AssetDbMsg,         // A message for the asset database's side, e.g. "AddMedia".
+
+        // Names the callers use for the values above.
+        SystemNotitfication = AssetsChanged,
     }
 
     /// <summary>

@@ -18,6 +18,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
         // Names the watchers use for the modes above.
         Quick = Normal,
         Rebuild = ForceRebuild,
+        // A restart after the folder list, the mounted drives or the settings changed: every
+        // folder is scanned again, as on a normal start.
+        ScheduleScanAll = Normal,
+        MountAndSettingsChanged = Normal,
     }
 
     public enum AssetWatcherActivity
@@ -39,6 +43,17 @@ namespace Braveren.TaltaNia.AssetWatcherService
         Imported = AssetAdded,
         Removed = AssetRemoved,
         InitializationCompleted = InitialUpdateCompleted,
+        InitCompleted = InitialUpdateCompleted,
+        Processing = ProcessingAsset,
+
+        // The effect watcher's update of the effect records is done (at start and after each
+        // reload of the operators).
+        CompleteRefreshActivity = InitialUpdateCompleted,
+        EffectsRefreshed = InitialUpdateCompleted,
+        Refreshed = InitialUpdateCompleted,
+        // The db entry watcher has checked every record's file; with FoldersOffline some drives
+        // holding them are missing.
+        FolderWatcherStatusChanged = DbWatchEnd,
     }
 
     public enum AssetWatcherError
@@ -46,6 +61,9 @@ namespace Braveren.TaltaNia.AssetWatcherService
         None,
         RootPathsMissing,
         Warning,
+
+        // Names the callers use for the errors above.
+        FoldersOffline = Warning,
     }
 
     /// <summary>

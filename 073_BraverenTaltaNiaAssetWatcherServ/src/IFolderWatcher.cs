@@ -23,6 +23,14 @@ namespace Braveren.TaltaNia.AssetWatcherService
         RequireUniqueCrc = 0x100,
         RequireStillVideoFormat = 0x200,
         RequireStreamVideoFormat = 0x400,
+        /// <summary>
+        /// Kept by the watch-folder editor on its stored folders; the watcher does not read it.
+        /// </summary>
+        Preserve = 0x800,
+        /// <summary>
+        /// Set by the watch-folder editor on the folders it assigns; the watcher does not read it.
+        /// </summary>
+        DontAddItemsToDatabase = 0x1000,
 
         // Names the watchers use for the options above.
         ScanRecursive = Recursive,
@@ -30,6 +38,8 @@ namespace Braveren.TaltaNia.AssetWatcherService
         Audio = WatchAudioFiles,
         Image = WatchPictureFiles,
         Video = WatchVideoFiles,
+        // A folder watched for new media from now on, with no initial scan.
+        Monitor = WatchAllMediaFiles,
     }
 
     [Flags]
@@ -44,8 +54,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
         FolderDelete = 0x20,
         FolderRename = 0x40,
         /// <summary>
-        /// 0xFF also sets bit 0x80, which names no event, so it matches every defined event.
+        /// Files are handed on only once their writer has let go of them; the folder watcher
+        /// always waits for that, so the flag only says so.
         /// </summary>
+        Stable = 0x80,
         All = 0xFF,
 
         // Names the folder watcher uses for the events above.

@@ -94,4 +94,97 @@ internal partial class Module1
 	{
 		return DebugUtilFx.Core.CRC32.CalcCRC32((int)value, crc);
 	}
+
+	// Continues a command's checksum over one of its values.
+	internal static uint mfj(uint value, uint crc)
+	{
+		return DebugUtilFx.Core.CRC32.CalcCRC32((int)value, crc);
+	}
+
+	// The multicam plug-in is a separate program that this build does not ship: its library is reported missing.
+	internal static Braveren.TaltaNia.Commands.MultiCamSDK.MULTICAM_DB_PARAM OpenMultiCamSDK(Braveren.TaltaNia.Commands.MultiCamSDK.MULTICAM_DB_PARAM param)
+	{
+		param.szOutputXMLFiles = new List<string>();
+		param.result = Braveren.TaltaNia.Commands.MultiCamSDK.MultiCamResult.LibraryIsNull;
+		return param;
+	}
+
+	// The engine's static sources (mask shapes and the like); the stand-in engine keeps none.
+	internal static byte[] GetStaticSource(Guid id)
+	{
+		return null;
+	}
+
+	// The split-screen shapes and picture-in-picture values the engine keeps per sequence track; the stand-in keeps one state, not one per time.
+	private static readonly Dictionary<string, Braveren.TaltaNia.SplitGraph> _splitGraphs = new Dictionary<string, Braveren.TaltaNia.SplitGraph>();
+	private static readonly Dictionary<string, Dictionary<int, double>> _pipValues = new Dictionary<string, Dictionary<int, double>>();
+
+	internal static unsafe bool SetSplitGraph(vfcore.SequenceHandle* sequence, uint track, Braveren.TaltaNia.SplitGraph graph, Braveren.TaltaNia.MTime time)
+	{
+		if (sequence == null || graph == null)
+			return false;
+		lock (_splitGraphs)
+		{
+			_splitGraphs[(long)sequence + "/" + track + "/" + graph.GraphID] = graph.Copy();
+		}
+		return true;
+	}
+
+	internal static unsafe Braveren.TaltaNia.SplitGraph GetSplitGraph(vfcore.SequenceHandle* sequence, uint track, int graphID, Braveren.TaltaNia.MTime time)
+	{
+		Braveren.TaltaNia.SplitGraph graph;
+		lock (_splitGraphs)
+		{
+			return _splitGraphs.TryGetValue((long)sequence + "/" + track + "/" + graphID, out graph) ? graph.Copy() : null;
+		}
+	}
+
+	internal static unsafe bool SetPipValues(vfcore.SequenceHandle* sequence, uint track, uint clip, Dictionary<int, double> values, Braveren.TaltaNia.MTime time)
+	{
+		if (sequence == null || values == null)
+			return false;
+		lock (_pipValues)
+		{
+			_pipValues[(long)sequence + "/" + track + "/" + clip] = new Dictionary<int, double>(values);
+		}
+		return true;
+	}
+
+	internal static unsafe Dictionary<int, double> GetPipValues(vfcore.SequenceHandle* sequence, uint track, uint clip, Braveren.TaltaNia.MTime time)
+	{
+		Dictionary<int, double> values;
+		lock (_pipValues)
+		{
+			return _pipValues.TryGetValue((long)sequence + "/" + track + "/" + clip, out values) ? new Dictionary<int, double>(values) : null;
+		}
+	}
+
+	// Fitting a picture-in-picture to a shape is the renderer's work, which the stand-in engine does not do.
+	internal static unsafe Dictionary<int, double> GetPipValuesForShape(vfcore.SequenceHandle* sequence, uint track, Braveren.TaltaNia.MTime time, Braveren.TaltaNia.SplitGraph graph)
+	{
+		return null;
+	}
+
+	// A smart collection's theme (an operator) and the properties written into it; the stand-in engine starts a collection with no theme.
+	private static readonly Dictionary<long, Braveren.TaltaNia.IOperatorProperty> _collectionProperties = new Dictionary<long, Braveren.TaltaNia.IOperatorProperty>();
+
+	internal static unsafe Braveren.TaltaNia.OperatorId GetCurrentTheme(vfcore.MetricPair* collection)
+	{
+		Braveren.TaltaNia.IOperatorProperty property;
+		lock (_collectionProperties)
+		{
+			return _collectionProperties.TryGetValue((long)collection, out property) ? property.ID : Braveren.TaltaNia.OperatorId.Empty;
+		}
+	}
+
+	internal static unsafe bool RewriteProperty(vfcore.MetricPair* collection, Braveren.TaltaNia.IOperatorProperty property)
+	{
+		if (collection == null || property == null)
+			return false;
+		lock (_collectionProperties)
+		{
+			_collectionProperties[(long)collection] = property;
+		}
+		return true;
+	}
 }

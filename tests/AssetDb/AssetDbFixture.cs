@@ -14,6 +14,7 @@ namespace Tests.AssetDb
 	{
 		public readonly string DataFolder;
 		public readonly ExtenderManager Extenders;
+		private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
 		public AssetDbFixture()
 		{
@@ -51,6 +52,7 @@ namespace Tests.AssetDb
 		public void Dispose()
 		{
 			Extenders.Shutdown();
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
 			Directory.Delete(DataFolder, true);
 		}
 	}

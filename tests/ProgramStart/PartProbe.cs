@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Braveren.AppFramework;
@@ -20,8 +21,20 @@ namespace Tests.ProgramStart
             // As on a customer's machine: a part that cannot start here (one that needs WPF) is
             // traced and skipped instead of stopping the start.
             manager.bCustomerReleaseBuild = true;
-            manager.Initialize(true);
-            return new string[] { manager.LoadTiming, manager.InitTiming };
+            // What the manager traces: a part whose GetDependencies cannot run here shows there.
+            StringWriter trace = new StringWriter();
+            TextWriterTraceListener listener = new TextWriterTraceListener(trace);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                manager.Initialize(true);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+                listener.Flush();
+            }
+            return new string[] { manager.LoadTiming, manager.InitTiming, trace.ToString() };
         }
 
         public string[] Registrations(string pattern)

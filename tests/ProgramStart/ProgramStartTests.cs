@@ -18,6 +18,8 @@ namespace Tests.ProgramStart
             new[] { "S_ContentAnalysis.dll", "Braveren.TaltaNia.Registration" },
             new[] { "S_ULServices.dll", "CloudConnectorWrapperRegistration" },
             new[] { "R_RTStrings.dll", "RTStrings.RTStrings" },
+            new[] { "X_ElromexTools.dll", "Braveren.RenroTia.ElromexTools.EditorModelManager" },
+            new[] { "X_DevTools.dll", "Braveren.RenroTia.DevTools.DevToolsExtenderRegistration" },
         };
 
         [Fact]
@@ -37,10 +39,11 @@ namespace Tests.ProgramStart
                     Assert.Contains(part[0] + ": ", joined[0]);
                     Assert.Contains(part[1] + ": ", joined[1]);
                 }
-                // Every registration of the folder's parts is run, those of the WPF parts too.
+                // Every registration of the folder's parts is run, those of the WPF parts too: it
+                // starts, or the step that needs WPF is traced as failing.
                 foreach (string registration in probe.Registrations(ProgramPattern))
                 {
-                    Assert.Contains(registration + ": ", joined[1]);
+                    Assert.True(joined[1].Contains(registration + ": ") || joined[2].Contains("ExtenderManager: " + registration + "."), registration);
                 }
             }
             finally

@@ -80,5 +80,10 @@ namespace NGE
         {
             set { _newTargetPosition = value; }
         }
+
+        public virtual ID NewTargetBucketId
+        {
+            set { _newTargetBucket = value; }
+        }
     }
 }

@@ -79,5 +79,10 @@ namespace NGE
         {
             set { _targetPosition = value; }
         }
+
+        public virtual ID TargetBucketId
+        {
+            set { _targetBucket = value; }
+        }
     }
 }

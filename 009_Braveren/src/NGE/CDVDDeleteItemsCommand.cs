@@ -59,11 +59,11 @@ namespace NGE
         }
 
         /// <summary>
-        /// Delegates to IsInitialized so both entry points apply the same rule.
+        /// Ready once there is at least one item to delete; IsInitialized adds the base checks.
         /// </summary>
         public override bool OnIsInitialized()
         {
-            return IsInitialized;
+            return _idList.Count > 0;
         }
         #endregion        
 
@@ -87,6 +87,19 @@ namespace NGE
         public virtual int InstanceID
         {
             set { _instanceID = value; }
+        }
+
+        /// <summary>
+        /// The items to delete; each replaces the earlier list.
+        /// </summary>
+        public virtual IList<ID> ItemId
+        {
+            set
+            {
+                _idList.Clear();
+                foreach (ID id in value)
+                    _idList.Add(id as NGID);
+            }
         }
     }
 }

@@ -18,5 +18,15 @@ namespace Braveren.TaltaNia
 		Title,
 		Montage,
 		Soundstage,
+		VideoBlendFx,
+		VideoCPUFx,
+		AudioBlendFx,
+		AudioCPUFx,
+		AudioRouterFx,
+
+		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		Unknown = NGObject,
+		Clip = AV_Clip,
+		VideoClip = Video_Clip
 	}
 }

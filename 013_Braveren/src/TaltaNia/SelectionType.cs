@@ -7,6 +7,10 @@ namespace Braveren.TaltaNia
 	{
 		Exclusive,
 		Toggle,
-		Extend
+		Extend,
+
+		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		Select = Exclusive,
+		Replace = Exclusive
 	}
 }

@@ -16,5 +16,11 @@ namespace Braveren.TaltaNia
 		Alternate_Trim, //7
 		Overwrite_Trim, //8
 		Ripple_Trim, //9
+		CameraSelect, //10
+
+		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		Normal = None,
+		Insert = Ripple,
+		OVERWRITE = Overwrite
 	}
 }

@@ -17,6 +17,12 @@ namespace Braveren.TaltaNia
     TransientFile = 1 << 5,
     TransientFileOnly = 1 << 6,
     // Hands on the samples that are ready so far instead of waiting for the whole range.
-    REQUEST_PARTIAL = 1 << 7
+    REQUEST_PARTIAL = 1 << 7,
+    SquarePixels = 1 << 8,
+    SquareScalePixels = 1 << 9,
+    ExtendedIcon = 1 << 10,
+    NoAspectCorrection = 1 << 11,
+    NoAspectCorrectionIncreasingHeight = 1 << 12,
+    Cache = 1 << 13
   }
 }

@@ -9,6 +9,10 @@ namespace Braveren.TaltaNia
 		Slip,
 		Slide,
 		Rolling,
-		Stretch
+		Stretch,
+		// The ripple trim tool, and dropping a transition in insert or overwrite mode.
+		Trim,
+		TransitionInsert,
+		TransitionOverWrite
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
+using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
 
 namespace Motion3DTrackEditor.DrawTools
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
 
 namespace Motion3DTrackEditor.DrawTools
 {

@@ -20,5 +20,6 @@ namespace Braveren.TaltaNia
 		Binary,
 		SubProp,
         MaskColor,
+        Label,
 	};
 }

@@ -7,6 +7,10 @@ namespace Braveren.TaltaNia
 	{
 		Alpha,    
 		Box,
-		Underline
+		Underline,
+		// How much of the button the highlight covers.
+		portion,
+		plus,
+		full
 	};
 }

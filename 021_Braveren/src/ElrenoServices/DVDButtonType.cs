@@ -13,7 +13,14 @@ namespace Braveren.TaltaNia
 		Thumbnail,						
 		Previous,
 		Next,
-		Root
+		Root,
+		// The kinds a title object can be made into as a menu button.
+		basicButton,
+		imageButton,
+		alphaInsensitiveButton,
+		buttonWithSelector,
+		fullSelectorButton,
+		imageSelectorButton
 	};
 
 }

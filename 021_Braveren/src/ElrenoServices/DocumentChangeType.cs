@@ -42,6 +42,24 @@ namespace Braveren.TaltaNia
 
         Failed = 9,
 
-        Subcommand = 10
+        Subcommand = 10,
+
+        Opened = 11,
+
+        ChildMoved = 12,
+
+        SegmentInserted = 13,
+
+        SelectionChanged = 14,
+
+        Refresh = 15,
+
+        Reloaded = 16,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Undo = UndoRedo,
+        Redo = UndoRedo,
+        Undone = UndoRedo,
+        Redone = UndoRedo
     };
 }

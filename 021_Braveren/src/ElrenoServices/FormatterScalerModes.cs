@@ -31,6 +31,7 @@ namespace Braveren.TaltaNia
 		/// Fit the image to the texture ignoring the aspect ratio
 		/// </summary>
 		Fit = 0x05,
+		DynamicPanZoom = 0x06,
         /// <summary>
         /// If mixing modes (see \Scale), add this flag to the custom mode. (NEVER use Custom value for scaling mode)
         /// </summary>

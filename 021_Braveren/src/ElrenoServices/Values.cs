@@ -225,6 +225,24 @@ namespace Braveren.TaltaNia
             _easeAnchorPoints = null;
 		}
 
+		/// <summary>
+		/// Linear in value and time unless given.
+		/// </summary>
+		public Keyframe(ParameterPoint Key)
+			: this(Key, null)
+		{
+		}
+
+		public Keyframe(ParameterPoint Key, ParameterPoint[] AnchorPoints)
+			: this(Key, AnchorPoints, InterpolationTypes.linear, TimeInterpolation.linear)
+		{
+		}
+
+		public Keyframe(ParameterPoint Key, ParameterPoint[] AnchorPoints, InterpolationTypes InterpolationType)
+			: this(Key, AnchorPoints, InterpolationType, TimeInterpolation.linear)
+		{
+		}
+
         public KeyframeDirection Direction
         {
             get { return _direction; }

@@ -18,5 +18,14 @@ namespace Braveren.TaltaNia
         public bool IgnoreTrackEffect { get; set; }
         public bool NoTopFilter { get; set; }
         public GrabOptions GrabOptions { get; set; }
+
+        private MTime _markIn = MTime.Unassigned;
+        private MTime _markOut = MTime.Unassigned;
+
+        /// <summary>
+        /// The marked range of the source the image is taken from; Unassigned when none is set.
+        /// </summary>
+        public MTime MarkIn { get { return _markIn; } set { _markIn = value; } }
+        public MTime MarkOut { get { return _markOut; } set { _markOut = value; } }
     }
 }

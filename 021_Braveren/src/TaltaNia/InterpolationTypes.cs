@@ -12,6 +12,21 @@ namespace Braveren.TaltaNia
         hold = 1,
         linear = 2,
         bezier = 4,
-        spline = 8
+        spline = 8,
+        easeIn = 16,
+        easeOut = 32,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        None = none,
+        Unassigned = none,
+        Hold = hold,
+        Step = hold,
+        STEP = hold,
+        Constant = hold,
+        Linear = linear,
+        LINEAR = linear,
+        kLinear = linear,
+        Default = linear,
+        Bezier = bezier
     }
 }

@@ -9,6 +9,9 @@ namespace Braveren.TaltaNia
         Line,
         Word,
         Letter,
-        None
+        None,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Character = Letter
     }
 }

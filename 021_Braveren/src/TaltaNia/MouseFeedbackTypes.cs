@@ -26,6 +26,9 @@ namespace Braveren.TaltaNia
         Handle_ScaleCC,
         Handle_MovePivot,
         Handle_Shear,
-        Input
+        Input,
+        // Over text that a click makes bold (hand cursor), and where a drag creates a box (cross cursor).
+        Bold,
+        CreateBox
     }
 }

@@ -9,6 +9,10 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// Used when an object changes because something it depends on changed.
         /// </summary>
-        DependentModified
+        DependentModified,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Add = Added,
+        Removed = Deleted
     }
 }

@@ -19,6 +19,21 @@ namespace Braveren.TaltaNia
         EnableKeyframe,
         DisableKeyframe,
         SetValueAndInterpolation,
-        CopyFont
+        CopyFont,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        None = none,
+        Add = AddKeyframe,
+        Remove = RemoveKeyframe,
+        Delete = RemoveKeyframe,
+        DeleteKeyframe = RemoveKeyframe,
+        ModifyKeyframe = MofifyKeyframe,
+        Change = MofifyKeyframe,
+        SetKeyframe = InsertKeyFrame,
+        SetKey = InsertKeyFrame,
+        Key = InsertKeyFrame,
+        Keyframe = InsertKeyFrame,
+        Set = SetValue,
+        DeleteAllKeyframes = RemoveAllKeyframe
     }
 }

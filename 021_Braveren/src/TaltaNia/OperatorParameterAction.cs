@@ -20,6 +20,9 @@ namespace Braveren.TaltaNia
         DisableEaseInOut,
         SetLockTime,
         SetCurTime,
-        ResetLockTime
+        ResetLockTime,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        None = none
     }
 }

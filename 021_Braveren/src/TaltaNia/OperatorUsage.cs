@@ -10,6 +10,8 @@ namespace Braveren.TaltaNia
         Transition,
         Transformer,
         Preset,
-        Formatter
+        Formatter,
+        Single,
+        Multi
     }
 }

@@ -16,6 +16,19 @@ namespace Braveren.TaltaNia
         Enumeration,
         String,
         Binary,
-        SubProp
+        SubProp,
+        Distribute,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Bool = Boolean,
+        ByteArray = Binary,
+        Int = Int32,
+        INT = Int32,
+        Integer = Int32,
+        INTEGER = Int32,
+        Float = Double,
+        Real = Double,
+        DOUBLE = Double,
+        STRING = String
     }
 }

@@ -20,6 +20,11 @@ namespace Braveren.TaltaNia
         PS_Stereo_Anaglyph,
         PS_Stereo_Difference,
         PS_Stereo_Checkerboard,
-        PS_AlphaChannel = 32
+        PS_AlphaChannel = 32,
+        PS_PreferEffectBusOutput = 64,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Auto = PS_Default,
+        LeftView = PS_Stereo_LeftEye
     }
 }

@@ -14,6 +14,9 @@ namespace Braveren.TaltaNia
         /// Editing | Render is 3 and Bypass | Editing is 6; Preview is 0 and cannot be combined.
         /// </summary>
         PQ_EditRender = PQ_Editing | PQ_Render,
-        PQ_BypassEditing = PQ_Bypass | PQ_Editing
+        PQ_BypassEditing = PQ_Bypass | PQ_Editing,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Best = PQ_Render
     }
 }

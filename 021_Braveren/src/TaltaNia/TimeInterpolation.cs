@@ -16,6 +16,12 @@ namespace Braveren.TaltaNia
         EaseOut = 8,
         AnchorEaseIn = 16,
         AnchorEaseOut = 32,
-        AnchorEaseInOut = 64
+        AnchorEaseInOut = 64,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Linear = linear,
+        LINEAR = linear,
+        Ease = EaseInOutAtKey,
+        Smooth = EaseInOutAtKey
     }
 }

@@ -34,6 +34,10 @@ namespace Braveren.TaltaNia
         BackgroundAudioChanged,
         ObjectsCreated,
         /// <summary>
+        /// An object's layer list changed.
+        /// </summary>
+        LayersChange,
+        /// <summary>
         /// Unknown is the highest value, not zero, unlike in TitlerObjectTypes.
         /// </summary>
         Unknown

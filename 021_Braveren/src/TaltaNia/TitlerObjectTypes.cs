@@ -12,6 +12,9 @@ namespace Braveren.TaltaNia
         Shape,
         Font,
         Detail,
-        Background
+        Background,
+        LeaderString,
+        Roll,
+        Crawl
     }
 }

@@ -6,6 +6,7 @@ namespace Braveren.TaltaNia
         /// Default, zero, is Normal.
         /// </summary>
         Normal,
-        Effect
+        Effect,
+        Mask
     }
 }

@@ -7,6 +7,9 @@ namespace Braveren.TaltaNia
         /// </summary>
         NTSC,
         PAL,
-        SECAM
+        SECAM,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Default = NTSC
     }
 }

@@ -7,6 +7,10 @@ namespace Braveren.TaltaNia
         /// </summary>
         Chapter,
         Return,
-        Mark
+        Mark,
+        /// <summary>
+        /// The disc's main entry (play all); a project with menus needs one.
+        /// </summary>
+        PlayAll
     }
 }

@@ -28,6 +28,9 @@ namespace Braveren.TaltaNia
         /// Test with a mask of 0x10000 before comparing the low bits, for example SM_Move |
         /// SM_SeekAudio is 0x10009.
         /// </summary>
-        SM_SeekAudio = 0x10000
+        SM_SeekAudio = 0x10000,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Timeline = SM_Default
     }
 }

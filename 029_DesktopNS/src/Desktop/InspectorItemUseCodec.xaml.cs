@@ -25,7 +25,7 @@ namespace Desktop
                     VideoFormat VideoFormat = P.VideoSourceInfo.VideoFormat;
                     // Only presets whose stereoscopic type is known to be none count as 2D. A null
                     // type counts as not 2D.
-                    bool Use2DCodec = (VideoFormat.StereoscopicType.HasValue && (VideoFormat.StereoscopicType == StereoscopicType.StereoscopicTypeNone));
+                    bool Use2DCodec = (VideoFormat.StereoscopicType.HasValue && (VideoFormat.StereoscopicType == StereoscopicType.None));
                     // Stereoscopic presets and presets of unknown type are listed only when the
                     // custom project format feature is enabled.
                     if (Use2DCodec || CustomEnabled)

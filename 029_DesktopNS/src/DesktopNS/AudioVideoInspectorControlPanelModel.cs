@@ -7,7 +7,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
-using Braveren.TaltaNia.AudioMixerServices;
 using Desktop;
 using CyriRel;
 

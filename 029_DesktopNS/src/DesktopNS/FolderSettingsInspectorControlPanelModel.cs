@@ -10,7 +10,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.PinnacleServicesTypes;
 using Braveren.TaltaNia;
 using Desktop;
 #endregion

@@ -7,7 +7,6 @@ using SHFolder;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Braveren.AppFramework;
-using Braveren.AppFramework.ControlEvents;
 using Braveren.AppFramework.WPF;
 using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 using PropertyChangedEventHandler = System.ComponentModel.PropertyChangedEventHandler;

@@ -4,7 +4,6 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Api.Import;
-using Braveren.RenroTia.Api.Import.FileImport;
 using Braveren.RenroTia.Api.Import.DeviceManagement;
 using Braveren.RenroTia.Api.Import.ImportManagement;
 using Braveren.RenroTia.Api.CyriRel;
@@ -164,7 +163,7 @@ internal class ImporterInvisibleControlPanelModel : InspectorControlPanelModel, 
 			}
 			else
 			{
-				return FilenameType.Standard;
+				return FilenameType.Original;
 			}
 
 		}

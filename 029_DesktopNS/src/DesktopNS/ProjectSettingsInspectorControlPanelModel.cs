@@ -7,11 +7,10 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.ImportComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
 using Braveren.ElrenoServices.AssetDb;
-using Braveren.ElrenoServices.AssetWatcherService;
+using Braveren.TaltaNia.AssetWatcherService;
 
 using Desktop;
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 
-using Braveren . ElrenoServices;
+using Braveren . TaltaNia;
 using Braveren . RenroTia . Api;
 using Braveren . RenroTia . ElromexTools;
 using Braveren . RenroTia . EditorComponents . ControlPanelComponents;

@@ -106,7 +106,7 @@ namespace DesktopNS
             }
 
             // configure the branch for "All" or "System" plug-ins.
-            OperatorLoadingPriority prio = (bOnlySystemEffects) ? OperatorLoadingPriority.System : OperatorLoadingPriority.All;
+            OperatorLoadingPriority prio = (bOnlySystemEffects) ? OperatorLoadingPriority.System : OperatorLoadingPriority.Content;
 
             // pre-check if the thread is finished (for example coming from a Unit Test, there is no hurry to load that much plug-ins) 
             for (int i = 0; i < 10; ++i)

@@ -12,7 +12,6 @@ using Braveren.AppFramework;
 using Braveren.LocalizationTools;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.Types;
 using System.Windows.Threading;
 
 namespace Braveren.RenroTia.EditorComponents.Smart.Controls

@@ -8,8 +8,6 @@ using System.Windows.Media;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.TaltaNia.MediaAssetManager;
-using Braveren.TaltaNia.MediaManager;
 
 namespace Braveren.RenroTia.EditorComponents.Smart.Controls
 {

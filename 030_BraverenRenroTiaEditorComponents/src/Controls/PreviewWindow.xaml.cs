@@ -56,7 +56,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
         /// Gets the currently loaded IPlayer.
         /// </summary>
         /// <value>The player.</value>
-        private PinnacleServices.IPlayer Player => 
+        private Braveren.TaltaNia.IPlayer Player => 
             PreviewModel == null || PreviewModel.M_Player == null ? null : PreviewModel.M_Player.Player;
 
         #endregion
@@ -215,7 +215,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
                 {
                     // Requested before any content is set so the player reports background
                     // rendering from the start.
-                    PreviewModel.M_Player.PlaybackQualityMode = PinnacleServices.PlaybackQuality.Both;
+                    PreviewModel.M_Player.PlaybackQualityMode = Braveren.TaltaNia.PlaybackQuality.Both;
                 }
             }
 
@@ -240,9 +240,9 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
                 }
                 PreviewModel.SetFile(file);
             }
-            else if (obj is PinnacleServices.IBaseClip)
+            else if (obj is Braveren.TaltaNia.IBaseClip)
             {
-                var clip = obj as PinnacleServices.IBaseClip;
+                var clip = obj as Braveren.TaltaNia.IBaseClip;
                 // Unreachable after the type test, since an as cast on an object that passed is
                 // never null.
                 if (clip == null)
@@ -322,9 +322,9 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
         /// </summary>
         /// <param name="docId">The document id.</param>
         /// <returns></returns>
-        private PinnacleServices.IDocument GetTimelineDocument(uint docId)
+        private Braveren.TaltaNia.IDocument GetTimelineDocument(uint docId)
         {
-            var documentManager = AppFramework.PublicInterface.Get<PinnacleServices.IDocumentManager>();
+            var documentManager = AppFramework.PublicInterface.Get<Braveren.TaltaNia.IDocumentManager>();
             var document = documentManager.GetDocument(docId);
             if (document == null)
             {
@@ -332,7 +332,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
             }
             // The document is accepted only when its root object is a sequence; other documents
             // yield null.
-            PinnacleServices.ISequence sequence = document.GetObject(document.RootObjectId).As<PinnacleServices.ISequence>();
+            Braveren.TaltaNia.ISequence sequence = document.GetObject(document.RootObjectId).As<Braveren.TaltaNia.ISequence>();
             if (sequence == null)
             {
                 return null;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.MediaManager;
 
 namespace Braveren.RenroTia.EditorComponents.Smart.Controls
 {

@@ -59,6 +59,11 @@ namespace Braveren.TaltaNia.Commands.Sequence
         /// Effect
         /// </summary>
         Effect                 = 1 << 6,
+
+        /// <summary>
+        /// Every category
+        /// </summary>
+        ITEMCAT_ALL            = Video | Audio | Image | Title | Transition | Encapsulator | Effect,
     }
     /// <summary>
     /// Defines the sequence insert command interface.

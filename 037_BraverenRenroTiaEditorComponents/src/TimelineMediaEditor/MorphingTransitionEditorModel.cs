@@ -19,6 +19,7 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.ComponentModel;
 
 using Braveren.TaltaNia.Commands.Sequence;
+using PinnacleServices = Braveren.TaltaNia;
 
 
 

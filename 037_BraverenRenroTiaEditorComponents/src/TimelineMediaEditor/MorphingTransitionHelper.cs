@@ -82,7 +82,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			segPointsInterpolationCmd.Simulate = false;
 			segPointsInterpolationCmd.SubCommand = false;
 			segPointsInterpolationCmd.SyncKeyframes = false;
-			IOperatorProperty CatProperty0 = transition.GetProperty(SourceCategories.eCompositingMode);
+			IOperatorProperty CatProperty0 = transition.GetProperty(SourceCategories.Transition);
 			if (CatProperty0 != null)
 			{
 				segPointsInterpolationCmd.EffectDuration = CatProperty0.Duration;
@@ -96,13 +96,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 				actions = new List<OperatorInterpolationAction>();
 			}
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
-			action.type = OperatorInterpolationActionType.ePIAT_DeleteKey;
+			action.type = OperatorInterpolationActionType.RemoveKeyframe;
 			// The value of a delete key is not used, so 0.0 is passed; only time and parameter
 			// pick the key.
 			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.eTypeDouble, 0.0), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
 							null,
-							InterpolationTypes.eLinear,
-							TimeInterpolation.eFrame);
+							InterpolationTypes.linear,
+							TimeInterpolation.linear);
 			action.ParameterID = parameterID;
 			actions.Add(action);
 		}
@@ -113,11 +113,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 				actions = new List<OperatorInterpolationAction>();
 			}
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
-			action.type = OperatorInterpolationActionType.ePIAT_NewKey;
+			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.eTypeDouble, value), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
 							null,
-							InterpolationTypes.eLinear,
-							TimeInterpolation.eFrame);
+							InterpolationTypes.linear,
+							TimeInterpolation.linear);
 			action.ParameterID = parameterID;
 			actions.Add(action);
 		}
@@ -136,7 +136,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			}
 			// CatProperty0 is dereferenced without a check, so the transition must expose the
 			// compositing property here.
-			IOperatorProperty CatProperty0 = transition.GetProperty(SourceCategories.eCompositingMode);
+			IOperatorProperty CatProperty0 = transition.GetProperty(SourceCategories.Transition);
 			int keysPointXCount = CatProperty0.GetParameter(parameterIDX).Keyframes.Count;
 			int keysPointYCount = CatProperty0.GetParameter(parameterIDY).Keyframes.Count;
 			int maxKeyPointCount = Math.Max(keysPointXCount, keysPointYCount);

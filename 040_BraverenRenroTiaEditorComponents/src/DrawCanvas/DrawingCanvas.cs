@@ -29,10 +29,10 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
         private bool _shapeButtonEnable;
 
         /// <summary>
-        /// Indexed by ShapeToolType cast to int and sized by ToolCount. A slot left unfilled stays
+        /// Indexed by ShapeToolType cast to int and sized by Max. A slot left unfilled stays
         /// null, and the mouse handlers return early for a null entry.
         /// </summary>
-        protected Tool[] tools = new Tool[(int)ShapeToolType.ToolCount];
+        protected Tool[] tools = new Tool[(int)ShapeToolType.Max];
         protected ToolPointer toolPointer = new ToolPointer();
         public static readonly RoutedEvent IsDirtyChangedEvent;
 
@@ -48,7 +48,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
 
             // Create the tools
             tools[(int)ShapeToolType.Pointer] = toolPointer;
-            tools[(int)ShapeToolType.Rect] = new ToolRectangle();
+            tools[(int)ShapeToolType.Rectangle] = new ToolRectangle();
             tools[(int)ShapeToolType.Ellipse] = new ToolEllipse();
             tools[(int)ShapeToolType.Line] = new ToolLine();
             	
@@ -151,9 +151,9 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             set
             {
 
-                // Values outside 0..ToolCount-1 are ignored silently. This keeps the tools[]
+                // Values outside 0..Max-1 are ignored silently. This keeps the tools[]
                 // indexing below in range.
-                if ((int)value >= 0 && (int)value < (int)ShapeToolType.ToolCount)
+                if ((int)value >= 0 && (int)value < (int)ShapeToolType.Max)
                 {
 
                     SetValue(ToolProperty, value);
@@ -579,7 +579,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             if (
                 Tool != ShapeToolType.Pointer
                 && Tool > ShapeToolType.Pointer
-                && Tool < ShapeToolType.ToolCount)
+                && Tool < ShapeToolType.Max)
             {
                 if (GraphicsObject != null)
                 {

@@ -531,12 +531,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
 
                 if (recCanvas.Contains(ps[0]) && recCanvas.Contains(ps[1]))
                 {
-                    if (ld == LineDirection.rightdown || ld == LineDirection.rightup)
+                    if (ld == LineDirection.RIGHTUP || ld == LineDirection.RIGHTDOWN)
                     {
                         p1 = ps[0];
                         p2 = ps[1];
                     }
-                    else if (ld == LineDirection.lefttop || ld == LineDirection.rightbottom)
+                    else if (ld == LineDirection.LEFTUP || ld == LineDirection.LEFTDOWN)
                     {
                         p1 = ps[1];
                         p2 = ps[0];
@@ -544,12 +544,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 }
                 else if (recCanvas.Contains(ps[0]) && recCanvas.Contains(ps[2]))
                 {
-                    if (ld == LineDirection.rightbottom)
+                    if (ld == LineDirection.LEFTDOWN)
                     {
                         p1 = ps[2];
                         p2 = ps[0];
                     }
-                    else if (ld == LineDirection.rightdown)
+                    else if (ld == LineDirection.RIGHTUP)
                     {
                         p1 = ps[0];
                         p2 = ps[2];
@@ -557,12 +557,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 }
                 else if (recCanvas.Contains(ps[0]) && recCanvas.Contains(ps[3]))
                 {
-                    if (ld == LineDirection.rightup)
+                    if (ld == LineDirection.RIGHTDOWN)
                     {
                         p1 = ps[0];
                         p2 = ps[3];
                     }
-                    else if (ld == LineDirection.lefttop)
+                    else if (ld == LineDirection.LEFTUP)
                     {
                         p1 = ps[3];
                         p2 = ps[0];
@@ -570,12 +570,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 }
                 else if (recCanvas.Contains(ps[1]) && recCanvas.Contains(ps[2]))
                 {
-                    if (ld == LineDirection.rightup)
+                    if (ld == LineDirection.RIGHTDOWN)
                     {
                         p1 = ps[2];
                         p2 = ps[1];
                     }
-                    else if (ld == LineDirection.lefttop)
+                    else if (ld == LineDirection.LEFTUP)
                     {
                         p1 = ps[1];
                         p2 = ps[2];
@@ -583,12 +583,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 }
                 else if (recCanvas.Contains(ps[1]) && recCanvas.Contains(ps[3]))
                 {
-                    if (ld == LineDirection.rightbottom)
+                    if (ld == LineDirection.LEFTDOWN)
                     {
                         p1 = ps[1];
                         p2 = ps[3];
                     }
-                    else if (ld == LineDirection.rightdown)
+                    else if (ld == LineDirection.RIGHTUP)
                     {
                         p1 = ps[3];
                         p2 = ps[1];
@@ -596,12 +596,12 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 }
                 else if (recCanvas.Contains(ps[2]) && recCanvas.Contains(ps[3]))
                 {
-                    if (ld == LineDirection.rightbottom || ld == LineDirection.rightup)
+                    if (ld == LineDirection.LEFTDOWN || ld == LineDirection.RIGHTDOWN)
                     {
                         p1 = ps[2];
                         p2 = ps[3];
                     }
-                    else if (ld == LineDirection.lefttop || ld == LineDirection.rightdown)
+                    else if (ld == LineDirection.LEFTUP || ld == LineDirection.RIGHTUP)
                     {
                         p1 = ps[3];
                         p2 = ps[2];

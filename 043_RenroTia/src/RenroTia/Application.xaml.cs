@@ -836,6 +836,8 @@ namespace RenroTia
             // StudioLoaded is published before the extenders load, so extenders that subscribe
             // during Initialize receive the event that Start executes later.
             PublicEvent.Publish<StudioLoaded>(_PEStudioLoaded);
+            // The usage statistics the watchers, the asset database and the timeline read.
+            PublicInterface.Publish<IStatistics>(new Statistics());
 
             // Bug 71614 - Move Extender Manager to Application
             _ExtenderManager = new ExtenderManager();
@@ -1233,10 +1235,10 @@ namespace RenroTia
                                                     "<SELECT FIELD=\"DataType\" CONDITION=\"EQU\">" + audioType.ToString() + "</SELECT>" +
                                                     "<SELECT FIELD=\"DataType\" CONDITION=\"EQU\">" + videoType.ToString() + "</SELECT>" +
                                                     "</OR>",
-                                                    DbRecordSortKey.eName,
-                                                    DbRecordSortOrder.eAscending,
-                                                    DbRecordSortKey.eNone,
-                                                    DbRecordSortOrder.eAscending,
+                                                    DbRecordSortKey.DisplayName,
+                                                    DbRecordSortOrder.Ascending,
+                                                    DbRecordSortKey.None,
+                                                    DbRecordSortOrder.Ascending,
                                                     -1);
 
                 if (mediaIndex == null || mediaIndex.Count == 0)
@@ -1269,13 +1271,13 @@ namespace RenroTia
                         // The same file is looked up twice: the intrinsic source gives the video
                         // codec, and the second source category gives the audio codec. Either
                         // lookup may return null, which leaves that codec field unset.
-                        var videoMediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Intrinsic);
+                        var videoMediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Video);
                         if (videoMediaObj != null)
                         {
                             video.videoCodec = videoMediaObj.CodecName;
                         }
 
-                        var audioMediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Braveren);
+                        var audioMediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Audio);
                         if (audioMediaObj != null)
                         {
                             video.audioCodec = audioMediaObj.CodecName;
@@ -1293,7 +1295,7 @@ namespace RenroTia
                             UEIPAudio audio = new UEIPAudio();
                             audio.format = record.FileExtension;
 
-                            var mediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Braveren);
+                            var mediaObj = mediaManager.GetMediaObject(NormalizedPath(record.FullPath), SourceCategories.Audio);
                             if (mediaObj != null)
                             {
                                 audio.audioCodec = mediaObj.CodecName;
@@ -1375,10 +1377,10 @@ namespace RenroTia
                                                     "<SELECT FIELD=\"Rating\" CONDITION=\"GTE\">" + "0" + "</SELECT>" +
                                                     "<SELECT FIELD=\"Status\" CONDITION=\"TNT\">" + "00000002" + "</SELECT>" +
                                                 "</AND>",
-                                                DbRecordSortKey.eName,
-                                                DbRecordSortOrder.eAscending,
-                                                DbRecordSortKey.eNone,
-                                                DbRecordSortOrder.eAscending,
+                                                DbRecordSortKey.DisplayName,
+                                                DbRecordSortOrder.Ascending,
+                                                DbRecordSortKey.None,
+                                                DbRecordSortOrder.Ascending,
                                                 -1);
 
             foreach (uint index in mediaIndex)
@@ -1769,7 +1771,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{UserMusic}");
@@ -1777,7 +1779,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Audio | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{UserPictures}");
@@ -1785,7 +1787,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU) // Do not add to watcher folder from Settings.xml for Onetouch Release builds.
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Image | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllPictures}");
@@ -1793,7 +1795,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Image | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllVideo}");
@@ -1801,7 +1803,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllMusic}");
@@ -1809,7 +1811,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Audio | FolderWatcherOptions.DeleteNonExistent);
                             }
 
                             fWatcher.WriteFoldersToStorage();

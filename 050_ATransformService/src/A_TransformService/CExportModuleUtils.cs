@@ -728,6 +728,20 @@ public partial class CExportModuleUtils
 
 				return IsFrameRateADropRate;
 		}
+
+		/// <summary>
+		/// Whether the Dolby encoder for the channel count (2, or 6 for 5.1) is unlocked; the
+		/// feature licence decides.
+		/// </summary>
+		private static bool IsDolbySupport(int channels)
+		{
+				Braveren.Pixie.CPixie pixie = new Braveren.Pixie.CPixie();
+				if (channels == 2)
+						return pixie.IsFeatureDolby2(false);
+				if (channels == 6)
+						return pixie.IsFeatureDolby51(false);
+				return false;
+		}
 	#endregion
 
 }

@@ -107,7 +107,7 @@ namespace S_TransformService
             // The base enumerator reports that pre-processing is not allowed. SetExportMode below
             // ignores its argument, so this value stays the same unless a derived class overrides
             // both methods.
-            return PreProcessingType.ePreProcess_NotAllowed;
+            return PreProcessingType.Off;
 
         }
 

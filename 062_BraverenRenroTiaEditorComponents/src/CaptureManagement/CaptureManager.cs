@@ -173,12 +173,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
 
                 switch(type)
                 {
-                    case SubfolderType.None:
+                    case SubfolderType.NoSubfolder:
                     {
                         destination = path;
                         break;
                     }    
-                    case SubfolderType.Manual:
+                    case SubfolderType.Custom:
                     {
                         if(!string.IsNullOrEmpty(subfolder))
                         {
@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
 
                         break;
                     }
-                    case SubfolderType.Daily:
+                    case SubfolderType.Today:
                     case SubfolderType.DailyHD:
                     {
                         DateTime date = DateTime.Today;
@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
                         destination = Path.Combine(path, subpath);
                         break;
                     }
-                    case SubfolderType.Monthly:
+                    case SubfolderType.ThisMonth:
                     {
                         DateTime date = DateTime.Today;
                         // The format indexes swap the arguments so the year comes first, for

@@ -38,14 +38,14 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
             if (_supportedMethods.Contains(method))
                 return method;
 
-            return _supportedMethods.Count > 0 ? _supportedMethods[0] : SceneDetectMethod.MethodDefault;
+            return _supportedMethods.Count > 0 ? _supportedMethods[0] : SceneDetectMethod.None;
         }
 
         public SceneDetectMethod DefaultMethod
         {
             get
             {
-                return _supportedMethods.Count > 0 ? _supportedMethods[0] : SceneDetectMethod.MethodDefault;
+                return _supportedMethods.Count > 0 ? _supportedMethods[0] : SceneDetectMethod.None;
             }
         }
     }

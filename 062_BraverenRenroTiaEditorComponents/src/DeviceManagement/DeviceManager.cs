@@ -5,7 +5,6 @@ using System.Windows.Interop;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.CancelAutoplay;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
-using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.FrameGrabber;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Hook;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Wpd;
 using Braveren.AppFramework;

@@ -86,8 +86,8 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             Boolean identicalInDuplicationDB = false;
             if (DuplicationDBCheck == true)
             {
-                MediaImportFileFlags importFlags = _mediaImportAccess.IsFileAlreadyImported(_fileInfo.FullName, true);
-                identicalInDuplicationDB = ((importFlags & (MediaImportFileFlags.NoFileOrContentChange | MediaImportFileFlags.ContentSameNameChanged)) != 0);
+                FileImportCheckResult importFlags = _mediaImportAccess.IsFileAlreadyImported(_fileInfo.FullName, true);
+                identicalInDuplicationDB = ((importFlags & (FileImportCheckResult.FileExists | FileImportCheckResult.DuplicateExists)) != 0);
             }
 
             if (DuplicationContainerCheck == true)

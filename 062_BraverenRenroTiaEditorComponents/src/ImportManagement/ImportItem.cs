@@ -14,6 +14,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
     using Braveren.RenroTia.ElromexTools;
     using Braveren.TaltaNia;
     using Braveren.TaltaNia.AssetDb;
+    using DebugLog = Braveren.RenroTia.EditorComponents.Import.DebugLog;
 
     /// <summary>
     /// Base for one importable item. PerformImport drives the whole sequence: resolve the
@@ -278,7 +279,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             metaData = null;
 
             // Disc titles have no file to reference in place, so they are always copied.
-            if (_importSettings.ItemAction == ItemActions.Copy || _device.Type == DeviceType.DVD || _device.Type == DeviceType.BluRay)
+            if (_importSettings.ItemAction == ItemActions.COPY || _device.Type == DeviceType.DVD || _device.Type == DeviceType.BluRay)
             {
                 try
                 {
@@ -305,7 +306,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                 {
                     RemoveFile(destFilePath);
                 }
-                else if (_importSettings.DeleteOriginal == DeleteOriginalType.Delete)
+                else if (_importSettings.DeleteOriginal == DeleteOriginalType.YES)
                 {
                     RemoveDeviceItem();
                 }
@@ -327,7 +328,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             {
                 if (Settings.DateCorrectionSettings != null)
                 {
-                    if (Settings.DateCorrectionSettings.DateCorrectionType == DateCorrectionType.CreationDate)
+                    if (Settings.DateCorrectionSettings.DateCorrectionType == DateCorrectionType.CorrectTimeZone)
                     {
                         // Date correction targets destFilePath in both modes.
                         FileDateCorrection.CorrectFileDate(destFilePath, CreationTime, Settings.DateCorrectionSettings.CorrectTimeZone);
@@ -351,7 +352,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 
                 // Recorded only after a successful registration, so cancelled items are never
                 // marked as imported.
-                if (Settings.IgnoreDuplication == IgnoreDuplicationMode.IgnoreDuplicates)
+                if (Settings.IgnoreDuplication == IgnoreDuplicationMode.YES)
                 {
                     AddIgnoreDuplicateItem();
                 }
@@ -396,7 +397,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                         case FilePrefixType.None:
                             fileName = Path.GetFileNameWithoutExtension(Settings.Filename);
                             break;
-                        case FilePrefixType.CreationTime:
+                        case FilePrefixType.Shotdate:
                             {
                                 DateTime creationTime = CreationTime;
                                 // E.g. Filename "Trip" and a time of 14:05:09 gives
@@ -405,7 +406,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                                 fileName = String.Format("{0}_{1}", Settings.Filename, timeSuffix);
                             }
                             break;
-                        case FilePrefixType.CurrentTime:
+                        case FilePrefixType.TimeOfDay:
                             {
                                 DateTime now = DateTime.Now;
                                 String timeSuffix = String.Format("{0:D2}-{1:D2}-{2:D2}", now.TimeOfDay.Hours, now.TimeOfDay.Minutes, now.TimeOfDay.Seconds);
@@ -541,14 +542,14 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                             directory = Path.Combine(folder, dateFolder);
                         }
                         break;
-                    case SubfolderType.CreationDate:
+                    case SubfolderType.Shotdate:
                         {
                             DateTime creationTime = CreationTime;
                             String dateFolder = String.Format("{0:d4}-{1:d2}-{2:d2}", creationTime.Year, creationTime.Month, creationTime.Day);
                             directory = Path.Combine(folder, dateFolder);
                         }
                         break;
-                    case SubfolderType.CurrentMonth:
+                    case SubfolderType.ThisMonth:
                         {
                             DateTime today = DateTime.Today;
                             String monthFolder = String.Format("{0:d4}-{1:d2}", today.Year, today.Month);

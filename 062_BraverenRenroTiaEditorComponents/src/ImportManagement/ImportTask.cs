@@ -395,7 +395,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                 // Assumes FileItem holds the Settings object that was passed in; if it is shared
                 // with firstItem, these changes also apply to that frame.
                 iti.Settings.ItemAction = ItemActions.Animate;
-                iti.Settings.DeleteOriginal = DeleteOriginalType.NoDelete;
+                iti.Settings.DeleteOriginal = DeleteOriginalType.NO;
                 result.Add(iti);
             }
 

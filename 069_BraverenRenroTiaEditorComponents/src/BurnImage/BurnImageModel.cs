@@ -107,9 +107,9 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 			{
 				switch (BurnImageType)
 				{
-					case BurnImageType.FilesAndFolders: return _dataDiskSourceList;
-					case BurnImageType.VIDEO_TS: return _videoTsSourceList;
-					case BurnImageType.ISOImage: return _isoSourceList;
+					case BurnImageType.DataDisk: return _dataDiskSourceList;
+					case BurnImageType.VideoTs: return _videoTsSourceList;
+					case BurnImageType.Iso: return _isoSourceList;
 					// An undefined type gives null. Members that use ActiveSourceList directly
 					// would throw on it.
 					default: return null;
@@ -347,7 +347,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 				var si = new SourceItem(path, ActiveSourceList);
 				if (!String.IsNullOrEmpty(path))
 				{
-					if (BurnImageType == BurnImageType.VIDEO_TS || BurnImageType == BurnImageType.ISOImage)
+					if (BurnImageType == BurnImageType.VideoTs || BurnImageType == BurnImageType.Iso)
 						ActiveSourceList.Clear();
 					// The duplicate check relies on SourceItem equality. The size is read from
 					// disk only for new items.
@@ -426,11 +426,11 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 			{
 				switch (BurnImageType)
 				{
-					case BurnImageType.FilesAndFolders:
+					case BurnImageType.DataDisk:
 						if(ActiveSourceList.Count > 0 && GetSpaceIsEnough(writer))
 							result = writer.WriteData(ActiveSourceList.Select(si => si.FullPath).ToList(), String.IsNullOrEmpty(BurntDiskName) ? DefaultDiskName : BurntDiskName, IsEjectAfterBurningRequired);
 						break;
-					case BurnImageType.VIDEO_TS:
+					case BurnImageType.VideoTs:
 						if (CheckActiveSourceListContainsSingleElement() && GetSpaceIsEnough(writer))
 						{
 							// In a 64-bit process the parent folder of the selected path is
@@ -447,7 +447,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 							}
 						}
 						break;
-					case BurnImageType.ISOImage:
+					case BurnImageType.Iso:
 						if (CheckActiveSourceListContainsSingleElement() && GetSpaceIsEnough(writer))
 							result = writer.WriteImage(ActiveSourceList.Select(si => si.FullPath).Single(), IsEjectAfterBurningRequired);
 						break;
@@ -591,8 +591,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 					// Permille becomes a percentage: 455 becomes 45.5.
 					ProgressBurningDisk = (double) e.Permille/10;
 					ProgressStatus = e.Text;
-					ProgressBlinking = (e.Stage == UpdateEventArgs.UpdateEventArgsStage.kStageTypeFatalError ||
-										e.Stage == UpdateEventArgs.UpdateEventArgsStage.kStageTypeNonFatalError);
+					ProgressBlinking = (e.Stage == UpdateEventArgs.UpdateEventArgsStage.DiscStatus_Error);
 				}));
 			}
 			else
@@ -620,7 +619,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage
 
 		private bool PathValidation(List<string> pathes)
 		{
-			if (BurnImageType == BurnImageType.VIDEO_TS)
+			if (BurnImageType == BurnImageType.VideoTs)
 			{
 				bool validationResult = false;
 				if (pathes != null && pathes.Count > 0)

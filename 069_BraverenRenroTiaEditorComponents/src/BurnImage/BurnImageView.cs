@@ -73,7 +73,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage {
     /// The disc name is editable only while Ready and only for kinds other than IsoImage.
     /// </summary>
     public bool DiscNameEnabled {
-      get { return this.BurnImageModel.BurnImageType != BurnImageType.IsoImage && this.BurnImageModel.State == BurnImageState.Ready; }
+      get { return this.BurnImageModel.BurnImageType != BurnImageType.Iso && this.BurnImageModel.State == BurnImageState.Ready; }
     }
 
     public IEnumerable<SourceItemView> ActiveSourceList {
@@ -367,7 +367,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage {
     /// </summary>
     private void BurnImageModel_PathRequest(object sender, PathRequestEventArgs e) {
       switch (e.BurnImageType) {
-        case BurnImageType.Data: {
+        case BurnImageType.DataDisk: {
           OpenFileDialog dialog = new OpenFileDialog();
           dialog.Title = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.BurnImage.OpenDataFileDialog.Title");
           dialog.Multiselect = true;
@@ -379,7 +379,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage {
           }
           break;
         }
-        case BurnImageType.MovieDvd: {
+        case BurnImageType.VideoTs: {
           FolderBrowserDialog dialog = new FolderBrowserDialog();
           dialog.Description = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.BurnImage.VideoTSFolderBrowserDialog.Description");
 
@@ -389,7 +389,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage {
           }
           break;
         }
-        case BurnImageType.IsoImage: {
+        case BurnImageType.Iso: {
           OpenFileDialog dialog = new OpenFileDialog();
           dialog.Title = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.BurnImage.OpenIsoFileDialog.Title");
           dialog.Multiselect = false;

@@ -88,7 +88,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.BurnImage {
         {
           if(Update != null)
             Update(this, new UpdateEventArgs(
-              UpdateEventArgs.UpdateEventArgsStage.ufWriterStatus, 
+              UpdateEventArgs.UpdateEventArgsStage.WritingDisc, 
               "some text",
               (uint)(100 * (TimerLeftMax-_timerLeft)),
               (uint)(TimerLeftMax-_timerLeft),

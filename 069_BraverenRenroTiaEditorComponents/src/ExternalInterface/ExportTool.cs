@@ -366,7 +366,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExternalInterface
 			project.AnchorList_GetInfo(out AnchorInfos);
 			foreach (IAnchorInfo inf in AnchorInfos)
 			{
-				if (inf.AnchorType == eAnchorType.ioPlayAll)
+				if (inf.AnchorType == eAnchorType.PlayAll)
 				{
 					isValid = true;
 					break;

@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.FileUpload
                             // is sent once.
                             string filename = System.IO.Path.GetFullPath(frec.FullPath);
 
-                            detail.State = (assetdetails.Exists((a) => filename == a.FileName)) ? AssetUploadState.duplicate : AssetUploadState.none;
+                            detail.State = (assetdetails.Exists((a) => filename == a.FileName)) ? AssetUploadState.dulplicate : AssetUploadState.pending;
 
                             detail.FileName = filename;
                             detail.FileDescription = frec.Comment;
@@ -256,7 +256,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.FileUpload
             {
                 // If it is not OK to upload when initializing, wind up before preparing the session.
                 //
-                if (detail.State != AssetUploadState.none)
+                if (detail.State != AssetUploadState.pending)
                     continue;
 
                 int itemindex = itemlist.AddFileTransferItem(detail.FileName);

@@ -36,6 +36,12 @@ namespace Braveren.ElrenoServices
 			}
 		}
 		
+		// The montage object is the target of the edit.
+		public new virtual ID TargetObjectId
+		{
+			set { _idTargetObject = value as NGID; }
+		}
+
 		public  override Boolean OnIsSimulateAbsolute()
 		{
 			// Montage commands always report absolute simulation.

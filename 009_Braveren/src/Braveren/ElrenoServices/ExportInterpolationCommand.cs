@@ -16,8 +16,7 @@ namespace Braveren.ElrenoServices
 		/// </summary>
 		private MTime _duration;
 		/// <summary>
-		/// Starts empty and this class never adds actions, so OnIsInitialized reports false unless
-		/// actions are set elsewhere.
+		/// Starts empty, so OnIsInitialized reports false until SetActions is called.
 		/// </summary>
 		private OperatorInterpolationAction[] _actions = new OperatorInterpolationAction[0];
 
@@ -43,6 +42,12 @@ namespace Braveren.ElrenoServices
 			  _duration = value;
 			}
 		}
+		public virtual Boolean SetActions(OperatorInterpolationAction[] actions)
+		{
+			_actions = actions;
+			return true;
+		}
+
 		public override Boolean OnIsInitialized()
 		{
 			if ( 0 == _actions.Length)

@@ -87,8 +87,8 @@ namespace Braveren.ElrenoServices
         _position = MTime.Unassigned;
         _insertInfo = null;
         _snapFrames = 0;
-        // SC_None is the default when no source categories are set.
-        _sourceCategories = SourceCategories.SC_None;
+        // None is the default when no source categories are set.
+        _sourceCategories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.None;
       }
       public virtual int SnapFrames
       {

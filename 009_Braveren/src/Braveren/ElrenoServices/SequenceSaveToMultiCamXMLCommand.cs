@@ -88,6 +88,14 @@ namespace Braveren.ElrenoServices
         _savePath = path;
       }
 
+      /// <summary>
+      /// Saves to a temporary XML file named after the multicam project instead of a chosen path.
+      /// </summary>
+      public virtual void SaveTempXml(string MCAMPath)
+      {
+        _savePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetFileNameWithoutExtension(MCAMPath) + ".xml");
+      }
+
       [return: MarshalAs(UnmanagedType.U1)]
       public override unsafe bool OnCanDoEditSequence(SequenceHandle* iSequence)
       {

@@ -15,8 +15,7 @@ namespace Braveren.ElrenoServices
 	{
 		private MTime _duration;
 		/// <summary>
-		/// Starts empty, and this class never adds to it, so OnIsInitialized reports false unless a
-		/// subclass or the base fills it.
+		/// Starts empty, so OnIsInitialized reports false until SetActions is called.
 		/// </summary>
 		private OperatorInterpolationAction[] _actions = new OperatorInterpolationAction[0];
 
@@ -41,6 +40,12 @@ namespace Braveren.ElrenoServices
 			{
 			  _duration = value;
 			}
+		}
+
+		public virtual Boolean SetActions(OperatorInterpolationAction[] actions)
+		{
+			_actions = actions;
+			return true;
 		}
 
 		public override Boolean OnIsInitialized()
@@ -115,7 +120,7 @@ namespace Braveren.ElrenoServices
 						Keyframe keyFrame = new Keyframe(new ParameterPoint(localParam.InterpolatedValue(0), 0), null);
 						action.key = keyFrame;
 						action.ParameterID = localParam.ID;
-						action.type = OperatorInterpolationActionType.InterpolateParameter;
+						action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
 						actionsList.Add(action);
 					}
 				}

@@ -14,8 +14,7 @@ namespace Braveren.ElrenoServices
 		private MTime _duration;
 		private OperatorParameterAction _action;
 		/// <summary>
-		/// Starts empty and nothing in this class fills it, so OnIsInitialized stays false unless
-		/// the base or a subclass sets IDs.
+		/// Starts empty, so OnIsInitialized stays false until SetParameterIDs is called.
 		/// </summary>
 		private Int32[]  _IDs;
 		/// <summary>
@@ -36,9 +35,9 @@ namespace Braveren.ElrenoServices
 
 		public SmartParameterCommand() : base()
 		{
-			// Disable is the initial action and also counts as not set, so a real action must be
-			// chosen through SetAction.
-			_action = OperatorParameterAction.Disable;
+			// No action is the initial one and counts as not set, so a real action must be chosen
+			// through SetAction.
+			_action = OperatorParameterAction.none;
 			_IDs    = new Int32[0];
 		}
 		
@@ -61,11 +60,17 @@ namespace Braveren.ElrenoServices
 			_pos = pos;
 			return true;
 		}
+
+		public virtual Boolean SetParameterIDs(Int32[] IDs)
+		{
+			_IDs = IDs;
+			return true;
+		}
 	
 		public override Boolean OnIsInitialized()
 		{
-			// Needs at least one parameter ID and an action other than Disable.
-			if ( 0 == _IDs.Length || (_action == OperatorParameterAction.Disable))
+			// Needs at least one parameter ID and an action other than none.
+			if ( 0 == _IDs.Length || (_action == OperatorParameterAction.none))
 				return (false);
 			return true;
 		}

@@ -23,7 +23,7 @@ namespace Braveren.TaltaNia {
         /// <summary>
         /// The initialization check below also requires this list to contain entries.
         /// </summary>
-        List<Object> _insertInfos;
+        List<Object> _insertInfos = new List<Object>();
 
         public override Boolean ProvidesProgress { get { return false; } }
 
@@ -130,6 +130,18 @@ namespace Braveren.TaltaNia {
         }
 
         #endregion
+
+        public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
+
+        public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.SceneInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
     }
 
 	#endregion

@@ -28,6 +28,33 @@ namespace Braveren.RenroTia.Api.Import.DeviceManagement
         /// </summary>
         StopMotion,
         GrabFrame,
-        MCLiveCapture
+        MCLiveCapture,
+        VHS,
+        SonyRicoh,
+        Panasonic,
+        DVD,
+        BluRay,
+        iPod,
+        TransferFrom,
+
+        // Names the device detectors and devices use for the values above.
+        HottoImport = HDD,
+        HardDrive = HDD,
+        HardDriveOnly = FileSystem,
+        FileSystemRoot = FileSystem,
+        File = FileSystem,
+        RemovableVolume = Volume,
+        DVD_BD = DVDBD,
+        DVDBluRayRoot = DVDBD,
+        MobileDevice = Wpd,
+        WpdDevice = Wpd,
+        ImportFromMedia = ScanForMedia,
+        CloudDevice = Cloud,
+        GrabFrameDevice = GrabFrame,
+        MCLiveCaptureDevice = MCLiveCapture,
+        CaptureDevice = Pinnacle,
+        GALROZA = Pinnacle,
+        WebCamera = Webcam,
+        WebCamDevice = Webcam
     }
 }

@@ -10,5 +10,13 @@ namespace Braveren.RenroTia.Api.Import.DeviceManagement
         COPY = 1,
 
         LINK = 2,
+
+        Import = 0x4,
+        Delete = 0x8,
+        MediaCreation = 0x10,
+        IgnoreDuplicate = 0x20,
+        Animate = 0x40,
+        Bin = 0x80,
+        Log = 0x100,
     }
 }

@@ -12,7 +12,11 @@ namespace Braveren.RenroTia.Api.Import.ImportManagement
 
         Shotdate,
 
-        TimeOfDay
+        TimeOfDay,
+
+        None,
+
+        Date
     }
 
 }

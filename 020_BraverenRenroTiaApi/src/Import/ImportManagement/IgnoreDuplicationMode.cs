@@ -8,6 +8,7 @@ namespace Braveren.RenroTia.Api.Import.ImportManagement
         /// YES is 0, so the default ignores duplicates.
         /// </summary>
         YES = 0,
-        NO = 1
+        NO = 1,
+        AskAllways = 2
     }
 }

@@ -9,6 +9,7 @@ namespace Braveren.RenroTia.Api.Import.ImportManagement
         /// YES is 0, so the default imports as animation.
         /// </summary>
         YES = 0,
-        NO = 1
+        NO = 1,
+        SpeedRamp = 2
     }
 }

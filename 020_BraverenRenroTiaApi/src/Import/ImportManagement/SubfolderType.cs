@@ -16,6 +16,16 @@ namespace Braveren.RenroTia.Api.Import.ImportManagement
         
         Shotdate,
         
-        ThisMonth
+        ThisMonth,
+
+        Default,
+
+        DailyHD,
+
+        DateDDMMYYYY,
+
+        DateMMDDYYYY,
+
+        DateMMYYYY
     }
 }

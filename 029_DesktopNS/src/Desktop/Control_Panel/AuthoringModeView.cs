@@ -1,4 +1,5 @@
 using System.Windows;
+using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 

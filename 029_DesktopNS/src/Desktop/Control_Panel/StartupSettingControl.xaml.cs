@@ -48,7 +48,7 @@ namespace Desktop.Control_Panel
                 }
                 else if ((sender as CheckBox).Name == auto_checkBox.Name)
                 {
-                    StartupPageSettingModel.StartUpPageType = StartUpPageType.AutoSelection;
+                    StartupPageSettingModel.StartUpPageType = StartUpPageType.Auto;
                 }
             }
         }

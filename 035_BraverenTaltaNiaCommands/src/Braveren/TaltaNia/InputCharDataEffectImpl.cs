@@ -37,7 +37,12 @@ namespace Braveren.TaltaNia
         Effects = 0,
         Corrections,
         PropertyOverrides,
-        Colors
+        Colors,
+
+        // Spellings used by several parts.
+        Correction = Corrections,
+        PropertyOverride = PropertyOverrides,
+        Normal = Effects
     }
 
     public enum FormatterInterpolationMode

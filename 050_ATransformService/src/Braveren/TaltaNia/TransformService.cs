@@ -274,10 +274,11 @@ namespace Braveren.TaltaNia
             }
         }
         /// <summary>
-        /// Returns false when no plug-in is selected; pluginInfo is then left untouched.
+        /// Returns false when no plug-in is selected; pluginInfo is then left empty.
         /// </summary>
-        public virtual bool CanDo(ref PluginMediaInfo pluginInfo)
+        public virtual bool CanDo(out PluginMediaInfo pluginInfo)
         {
+            pluginInfo = new PluginMediaInfo();
             lock (this)
             {
                 var enumerator = _selectedTransformerEnumerator;

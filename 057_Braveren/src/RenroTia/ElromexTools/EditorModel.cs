@@ -306,7 +306,7 @@ namespace Braveren.RenroTia.ElromexTools
 
         //Original Commandsequence for Editor
         //If you are in Editor-Stack and Commandsequence is set - we will create a SubCommandSequence
-        public virtual void CreateCommandSequence(string strCommandSeqName, ICommandSequence _ParentCommandSequence)
+        public virtual void CreateCommandSequence(string strCommandSeqName, ICommandSequence _ParentCommandSequence = null)
         {
             // With a parent sequence this editor's commands become a sub-sequence of the parent's
             // undo history; without one it gets its own sequence.
@@ -349,7 +349,7 @@ namespace Braveren.RenroTia.ElromexTools
             if (bAskToSave == true)
             {
                 IDesktop desktop = PublicInterface.Get<IDesktop>();
-                SaveDialog dialog = new SaveDialog(bAskToSave, Name);
+                SaveDialog dialog = new SaveDialog(bAskToSave, Name, false);
 
                 dialog.ShowDialog();
 

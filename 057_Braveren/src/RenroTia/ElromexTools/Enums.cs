@@ -26,7 +26,8 @@ namespace Braveren.RenroTia.ElromexTools
         HD,
         Plus,
         Ultimate,
-        Trial
+        Trial,
+        Express
     }
 
     [Flags]
@@ -48,7 +49,11 @@ namespace Braveren.RenroTia.ElromexTools
         /// against the offered buttons.
         /// </summary>
         Ok = 0x1,
-        Cancel = 0x2
+        Cancel = 0x2,
+        /// <summary>
+        /// The first button offered, which is Ok.
+        /// </summary>
+        First = Ok
     }
 
     struct WindowInfo

@@ -35,8 +35,8 @@ namespace Braveren.RenroTia.ElromexTools
 		public static string JalreViaAppName = @"RalveTia 25"; // RalveTia 25;
         /// Process name for the splash screen
         public static string JalreViaExeName = "Splash";  // Splash;
-        /// Process name for RalveTia.exe
-        public static string JalreViaNGExeName = "RalveTia";  // RalveTia;
+        /// Process name for RenroTia.exe
+        public static string JalreViaNGExeName = "RenroTia";
         /// Registry "Studio Content" entry
         public static string JalreViaContentRegPath = @"Braveren\Studio Content 25";
 
@@ -1472,6 +1472,21 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 p.Value.CallBack(p);
             }
+        }
+
+        /// <summary>
+        /// The library the user works with now: the library of the current movie editor, else the
+        /// main library; null when neither is there.
+        /// </summary>
+        public static IRichLibraryModel GetCurrentRichLibraryModel()
+        {
+            IDesktop desktop = PublicInterface.Get<IDesktop>();
+            IMovieEditorModel movieEditor = (desktop != null) ? desktop.CurrentEditor as IMovieEditorModel : null;
+            if (movieEditor != null && movieEditor.BrowserModel != null)
+            {
+                return movieEditor.BrowserModel;
+            }
+            return PublicInterface.Get<IRichLibraryModel>();
         }
 
         public static bool IsMaskShapeOperator(IOperatorProperty iop)

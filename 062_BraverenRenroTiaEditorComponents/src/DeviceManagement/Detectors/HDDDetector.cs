@@ -14,6 +14,7 @@ using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Hook;
 using Braveren.RenroTia.EditorComponents.Import.Win32DllImport;
 using Braveren.RenroTia.Api.Import.DeviceManagement;
+using DriveType = System.IO.DriveType;
 
 
 namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors

@@ -3,10 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Braveren.ULServices;
 using System.Windows.Interop;
-using AafsTypes;
 using Braveren.RenroTia.Api.Import.DeviceManagement;
-using Braveren.ULServices.AFClient.Files;
-using Braveren.ULServices.AFClient.Images;
 using Braveren.AppFramework;
 
 namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices

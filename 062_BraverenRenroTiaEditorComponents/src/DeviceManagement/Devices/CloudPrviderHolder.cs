@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Braveren.RenroTia.Api.Import.DeviceManagement;
-using Braveren.ULServices.AFClient.Files;
-using Braveren.ULServices.AFClient.Images;
 using Braveren.ULServices;
-using Braveren.ULServices.SecurityToken;
-using X_LocalizationTools;
 
 namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
 {

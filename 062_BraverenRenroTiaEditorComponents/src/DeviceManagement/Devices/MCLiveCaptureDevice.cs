@@ -33,7 +33,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
         /// </summary>
         public override ItemActions[] ItemActions
         {
-            get { return new ItemActions[] { Api.Import.DeviceManagement.ItemActions.Copy, Api.Import.DeviceManagement.ItemActions.Delete }; }
+            get { return new ItemActions[] { Api.Import.DeviceManagement.ItemActions.COPY, Api.Import.DeviceManagement.ItemActions.Delete }; }
         }
 
         public override bool OnlyItemsWorkable

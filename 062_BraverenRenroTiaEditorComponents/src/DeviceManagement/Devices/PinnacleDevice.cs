@@ -1601,7 +1601,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                         SceneDetectMethod sceneMethod = (SceneDetectMethod)method;
                         // NONE is excluded, so CanDetectScenes is true only when a real method
                         // exists.
-                        if (sceneMethod != SceneDetectMethod.SCENEMETHOD_NONE)
+                        if (sceneMethod != SceneDetectMethod.None)
                         {
                             this._sceneDetectionMethods.Add(sceneMethod);
                         }
@@ -1774,7 +1774,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                         Braveren.RenroTia.Api.IImporterControlPanelModel controlPanelModel = Braveren.AppFramework.PublicInterface.Get<IImporterControlPanelModel>();
                         // Scene detection starts only when the importer panel selects a method
                         // other than NONE.
-                        if ( controlPanelModel != null && controlPanelModel.SceneDetectMethod != SceneDetectMethod.SCENEMETHOD_NONE )
+                        if ( controlPanelModel != null && controlPanelModel.SceneDetectMethod != SceneDetectMethod.None )
                         {
                             this.StartSceneDetection();
                         }
@@ -1846,7 +1846,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                 if (this._deviceState == DeviceState.Capturing)
                 {
                     // Manual scene breaks apply only to the time-based method during capture.
-                    if (this.PinnacleCaptureControl.SceneDetectionMethod == (int)SceneDetectMethod.SCENEMETHOD_TIME)
+                    if (this.PinnacleCaptureControl.SceneDetectionMethod == (int)SceneDetectMethod.Timestamp)
                     {
                         this._sceneDetector.ForceNextScene();
                     }

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Braveren.TaltaNia;
+using BitmapData = System.Drawing.Imaging.BitmapData;
 
 namespace Braveren.RenroTia.EditorComponents.Import.ThumbnailGenerator.Wpd
 {

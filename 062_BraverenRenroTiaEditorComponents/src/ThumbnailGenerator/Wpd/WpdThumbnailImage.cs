@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Braveren.TaltaNia;
 using System.IO;
-using AME = Braveren.TaltaNia.AssetMetaData;
 using System.Drawing.Imaging;
 using Braveren.AppFramework;
 

@@ -69,9 +69,11 @@ namespace Braveren.AppFramework
             set { _protectDocumentVesion = value; }
         }
 
+        /// <summary>Data a caller hands a command; the base keeps none.</summary>
         public virtual object UserData
         {
             get { return null; }
+            set { }
         }
 
         /// <summary>The command that undoes a simulation of this one, if any.</summary>

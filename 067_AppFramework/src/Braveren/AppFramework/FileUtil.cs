@@ -20,6 +20,15 @@ namespace Braveren.AppFramework
         /// </summary>
         public static string AutonameFile(string path, bool rememberPathAsUsed = false)
         {
+            return AutonameFile(path, " ({0})", rememberPathAsUsed);
+        }
+
+        /// <summary>
+        /// As AutonameFile, the number written after the name by the format, e.g. "({0})" for
+        /// "name(1).ext".
+        /// </summary>
+        public static string AutonameFile(string path, string numberFormat, bool rememberPathAsUsed = false)
+        {
             string folder = Path.GetDirectoryName(path) ?? string.Empty;
             string name = Path.GetFileNameWithoutExtension(path);
             string extension = Path.GetExtension(path);
@@ -28,7 +37,7 @@ namespace Braveren.AppFramework
             {
                 for (int n = 1; File.Exists(candidate) || Directory.Exists(candidate) || _usedPaths.Contains(candidate); n++)
                 {
-                    candidate = Path.Combine(folder, name + " (" + n + ")" + extension);
+                    candidate = Path.Combine(folder, name + string.Format(numberFormat, n) + extension);
                 }
                 if (rememberPathAsUsed)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 
@@ -9,7 +10,7 @@ namespace Braveren.AppFramework
     /// bag, and any operator it asks for, is passed on to the bag's subscribers. Bags nest.
     /// </summary>
     [Serializable]
-    public class ValuePropertyBag : ValuePropertyBase
+    public class ValuePropertyBag : ValuePropertyBase, IEnumerable<ValuePropertyBase>
     {
         private const string BagElement = "ValuePropertyBag";
         private const string PropertyElement = "ValueProperty";
@@ -64,6 +65,22 @@ namespace Braveren.AppFramework
             get { return _properties.Count; }
         }
 
+        /// <summary>The property at this place in the bag.</summary>
+        public ValuePropertyBase this[int index]
+        {
+            get { return _properties[index]; }
+        }
+
+        public IEnumerator<ValuePropertyBase> GetEnumerator()
+        {
+            return _properties.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
         public bool IsEmpty
         {
             get { return _properties.Count == 0; }
@@ -85,6 +102,15 @@ namespace Braveren.AppFramework
             property.Parent = this;
             property.ChangeEvent += OnPropertyChange;
             property.DoOperatorEvent += OnPropertyDoOperator;
+        }
+
+        /// <summary>
+        /// Inserts the property into the lock group lockID (-1: none).
+        /// </summary>
+        public void InsertProperty(ValuePropertyBase property, int index, int lockID)
+        {
+            property.LockID = lockID;
+            InsertProperty(property, index);
         }
 
         public void RemoveProperty(ValuePropertyBase property)

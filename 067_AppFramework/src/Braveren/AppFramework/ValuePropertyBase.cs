@@ -44,7 +44,7 @@ namespace Braveren.AppFramework
         private string _margin;
         private bool _nameVisible = true;
         private string _unit;
-        private int _tooltipInitDelay;
+        private int? _tooltipInitDelay;
         private bool _hasUpDownButton;
         private bool _isForceGranularity;
         private bool _isKeyframeExpand;
@@ -55,6 +55,7 @@ namespace Braveren.AppFramework
         private bool _isReplaceButtonVis;
         private bool _isSetVisibleByDefaultCondition;
         private bool _isHeaderSection;
+        private bool _resetButtonVis;
 
         [NonSerialized]
         private ValuePropertyLocking _propertyLocking;
@@ -192,7 +193,7 @@ namespace Braveren.AppFramework
             set { SetField(ref _unit, value, "Unit"); }
         }
 
-        public int TooltipInitDelay
+        public int? TooltipInitDelay
         {
             get { return _tooltipInitDelay; }
             set { SetField(ref _tooltipInitDelay, value, "TooltipInitDelay"); }
@@ -257,6 +258,13 @@ namespace Braveren.AppFramework
         {
             get { return _isHeaderSection; }
             set { SetField(ref _isHeaderSection, value, "IsHeaderSection"); }
+        }
+
+        /// <summary>Whether the property's control offers a button that resets it.</summary>
+        public bool ResetButtonVis
+        {
+            get { return _resetButtonVis; }
+            set { SetField(ref _resetButtonVis, value, "ResetButtonVis"); }
         }
 
         /// <summary>Whether the value is its default.</summary>

@@ -19,57 +19,6 @@ using TimerEvent = System.Timers.ElapsedEventArgs;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 {
-    public interface IViewEnableState
-    {
-        bool IsViewEnabled
-        {
-            get;
-            set;
-        }
-
-        bool IsMyDVDViewEnabled
-        {
-            get;
-            set;
-        }
-    }
-
-    /// <summary>
-    /// Raised before an existing file is replaced. Handlers set Overwrite to reuse the name, or
-    /// IsClosed to cancel the export.
-    /// </summary>
-    public class FileAlreadyExistEventArgs : EventArgs
-    {
-        public FileAlreadyExistEventArgs(string name)
-        {
-            m_FileName = name;
-        }
-
-        public string FileName
-        {
-            get { return m_FileName; }
-        }
-
-        public bool Overwrite
-        {
-            get { return m_Overwrite; }
-            set { m_Overwrite = value; }
-        }
-
-        /// <summary>
-        /// IsClosed is stored as cancellation; true aborts the export.
-        /// </summary>
-        public bool IsClosed
-        {
-            get { return m_Canceled; }
-            set { m_Canceled = value; }
-        }
-
-        private string m_FileName;
-        private bool m_Overwrite = false;
-        private bool m_Canceled = false;
-    }
-
     /// <summary>
     /// Model for the export destination: tracks drive space for the target folder, answers the
     /// transformer service's path and folder queries, and holds the disc-project export state.

@@ -155,7 +155,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction
             // 当任务完成后，对需要入库的任务进行入库处理.
             else if (e.ChangedProperty == "State")
             {
-                if (e.ChangedTask.State == TaskState.Finished)
+                if (e.ChangedTask.State == TaskState.Exported)
                 {
                     if (!string.IsNullOrEmpty(e.ChangedTask.ExportProjectBin))
                         AddObjectIntoDatabase(e.ChangedTask.ExportFileFullName, e.ChangedTask.ExportProjectBin);

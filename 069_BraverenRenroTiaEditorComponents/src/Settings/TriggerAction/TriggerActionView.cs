@@ -6,6 +6,7 @@ using Braveren.RenroTia.EditorComponents.Export.Controls;
 using Braveren.AppFramework;
 using System.ComponentModel;
 using Braveren.RenroTia.ElromexTools;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction
 {

@@ -58,7 +58,7 @@ namespace Braveren.TaltaNia
                     {
                         var action = new OperatorInterpolationAction();
                         action.ParameterID = i;
-                        action.type = OperatorInterpolationActionType.oiaRemoveKeyframe;
+                        action.type = OperatorInterpolationActionType.RemoveKeyframe;
                         action.key = param.Keyframes[0];
                         actionList.Add( action );
                     }
@@ -70,7 +70,7 @@ namespace Braveren.TaltaNia
                 foreach ( var action in actions )
                 {
                     param = getParameter( action.ParameterID );
-                    if ( param != null && action.type != OperatorInterpolationActionType.oiaRemoveKeyframe )
+                    if ( param != null && action.type != OperatorInterpolationActionType.RemoveKeyframe )
                     {
                         _rt.Parameter_ModifyKeyframe( param, action.key, action.ModifiedKey );
                     }
@@ -209,7 +209,7 @@ namespace Braveren.TaltaNia
                             {
                                 var action = new OperatorInterpolationAction();
                                 action.ParameterID = i;
-                                action.type = OperatorInterpolationActionType.oiaMoveKeyframe;
+                                action.type = OperatorInterpolationActionType.ModifyKeyframe;
                                 action.key = param.Keyframes[ j ];
                                 action.ModifiedKey = paramKey;
                                 actionList.Add( action );
@@ -441,7 +441,7 @@ namespace Braveren.TaltaNia
                 {
                     // Steady keyframes set the parameter value directly, and every other action
                     // modifies an existing keyframe.
-                    if ( action.type == OperatorInterpolationActionType.oiaSetSteadyKeyframe )
+                    if ( action.type == OperatorInterpolationActionType.SetConstantValue )
                     {
                         _rt.Parameter_SetValue( param, action.key );
                     }
@@ -473,7 +473,7 @@ namespace Braveren.TaltaNia
 
             OperatorInterpolationAction actionSet = new OperatorInterpolationAction();
             actionSet.key = key;
-            actionSet.type = OperatorInterpolationActionType.oiaSetSteadyKeyframe;
+            actionSet.type = OperatorInterpolationActionType.SetConstantValue;
             // The parameter's own ID is used rather than the index passed in. ExecuteCommand looks
             // it up again through getParameter, which only knows 0 to 3.
             actionSet.ParameterID = param.ID;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows.Media.Imaging;
 using System.Xml;
 
 namespace Braveren.TaltaNia
@@ -47,11 +48,16 @@ namespace Braveren.TaltaNia
 				yield return e;
 		}
 
-		public void Properties_SetWritable(IOperatorProperty prop, bool bWritable)
+		/// <summary>
+		/// False for a property the engine does not hold.
+		/// </summary>
+		public bool Properties_SetWritable(IOperatorProperty prop, bool bWritable)
 		{
 			CXMLEffectProperty p = prop as CXMLEffectProperty;
-			if (p != null)
-				p.SetWritable(bWritable);
+			if (p == null)
+				return false;
+			p.SetWritable(bWritable);
+			return true;
 		}
 
 		public bool Properties_ApplyPreset(IOperatorProperty prop, IOperatorPreset preset)
@@ -95,6 +101,68 @@ namespace Braveren.TaltaNia
 		{
 			CXMLEffectParameter p = param as CXMLEffectParameter;
 			return p != null && p.SetValue(key, false);
+		}
+
+		/// <summary>
+		/// Sets the parameter to one value, without keyframes; false when it cannot be set.
+		/// </summary>
+		public bool Parameter_SetStaticValue(IParameter param, ParameterValue value)
+		{
+			CXMLEffectParameter p = param as CXMLEffectParameter;
+			if (p == null || !p.SetConstantValue(value))
+				return false;
+			p.EnableKeyframes(false);
+			return true;
+		}
+
+		private static readonly List<ModuleDef> _registered = new List<ModuleDef>();
+		private List<ModuleDef> _job;
+
+		/// <summary>
+		/// Makes a module known to the engine once for the whole program.
+		/// </summary>
+		public void RegisterEffect(ModuleDef module)
+		{
+			lock (_registered)
+			{
+				if (module != null && !_registered.Contains(module))
+					_registered.Add(module);
+			}
+		}
+
+		public void InitJob()
+		{
+			_job = new List<ModuleDef>();
+		}
+
+		public void AddEffectToJob(ModuleDef module)
+		{
+			if (_job == null)
+				InitJob();
+			if (module != null)
+				_job.Add(module);
+		}
+
+		/// <summary>
+		/// Runs the job's modules over source into result. An empty job gives source itself. The
+		/// native still-image renderer is a stand-in (stubs/vfcore) that renders no module, so a job
+		/// with modules fails and leaves result as it was.
+		/// </summary>
+		public bool RunJob(BitmapSource source, ref BitmapSource result)
+		{
+			if (source == null)
+				return false;
+			if (_job == null || _job.Count == 0)
+			{
+				result = source;
+				return true;
+			}
+			return false;
+		}
+
+		public void CleanJob()
+		{
+			_job = null;
 		}
 	}
 }

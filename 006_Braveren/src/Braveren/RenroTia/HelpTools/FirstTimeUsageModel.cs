@@ -305,11 +305,11 @@ namespace Braveren.RenroTia.HelpTools
                 // This must run before the watcher starts tracking, so sample movie files that are
                 // on disk but not yet in the database get listed in SampleFiles first.
                 AnalysisSampleMovie();
-                imageWatcher.TrackedEvents = SVCFWWCH.FolderWatcherEvents.Stable | SVCFWWCH.FolderWatcherEvents.Add | SVCFWWCH.FolderWatcherEvents.Remove;
+                imageWatcher.TrackedEvents = SVCFWWCH.FolderWatcherEvents.Stable | SVCFWWCH.FolderWatcherEvents.FileAdd | SVCFWWCH.FolderWatcherEvents.FileDelete;
 
                 // add precorrect collection sysTag and aplly to relevant files
                 string path = string.Empty;
-                if (!RestoreSymbolicPath(settings, "?{AppDir}RalveTia.exe", out path))
+                if (!RestoreSymbolicPath(settings, "?{AppDir}RenroTia.exe", out path))
                 {
                     return;
                 }
@@ -570,7 +570,7 @@ namespace Braveren.RenroTia.HelpTools
             SVCFWWCH.IFolderWatcher imageWatcher = watcherService.Watchers.OfType<SVCFWWCH.IFolderWatcher>().Where(w => w.Name == "watchfolders").FirstOrDefault();
             if (imageWatcher != null)
             {
-                imageWatcher.TrackedEvents = SVCFWWCH.FolderWatcherEvents.Stable | SVCFWWCH.FolderWatcherEvents.Add | SVCFWWCH.FolderWatcherEvents.Remove;
+                imageWatcher.TrackedEvents = SVCFWWCH.FolderWatcherEvents.Stable | SVCFWWCH.FolderWatcherEvents.FileAdd | SVCFWWCH.FolderWatcherEvents.FileDelete;
 
                 string sDir;
                 foreach (SVCFWWCH.WatchFolder watcher in imageWatcher.Folders)
@@ -613,7 +613,7 @@ namespace Braveren.RenroTia.HelpTools
             }
 
             string path = string.Empty;
-            if (!RestoreSymbolicPath(settings, "?{AppDir}RalveTia.exe", out path))
+            if (!RestoreSymbolicPath(settings, "?{AppDir}RenroTia.exe", out path))
             {
                 return;
             }

@@ -318,7 +318,7 @@ namespace Braveren.RenroTia.HelpTools
 
                     // Upgrade messages are shown only when updates were asked for. All other
                     // message types are always shown.
-                    if (_show_updates || current.Type != MessageType.Upgrade)
+                    if (_show_updates || current.Type != MessageType.Update)
                     {
                         SmartMessageDialog smart_message = new SmartMessageDialog(current.MessageURL);
                         // If a dialog fails, that message is treated as ignored and the loop goes
@@ -344,7 +344,7 @@ namespace Braveren.RenroTia.HelpTools
                         // messages after it are not shown this time.
                         if (disposition == MessageDisposition.ClickThrough)
                         {
-                            if (current.Type == MessageType.Upgrade)
+                            if (current.Type == MessageType.Update)
                             {
                                 HelpToolsCommands.OpenLinkInDefaultBrowser(current.PageURL);
                             }

@@ -163,7 +163,7 @@ namespace Braveren.TaltaNia.Commands
           {
             // A nested operator array is rebuilt as a whole and written back as one value at time
             // zero, not moved keyframe by keyframe.
-            if (ipara.ValueType == ParameterType.OperatorArray)//嵌套的算子
+            if (ipara.ValueType == ParameterType.SubProp)//嵌套的算子
             {
               // The array is read at time zero, so only the nested operators present there are
               // adjusted.
@@ -179,7 +179,7 @@ namespace Braveren.TaltaNia.Commands
                   subP = AdjsutAbsoluteKeyFrameTime(subP, shiftTime);
                   vfxOps.Add(subP);
                 }
-                var add_ipData = new TypedParameterValue<IOperatorProperty[]>(ParameterType.OperatorArray, vfxOps.ToArray());
+                var add_ipData = new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, vfxOps.ToArray());
                 OperatorInterpolationAction ppAction = new OperatorInterpolationAction();
                 ppAction.type = OperatorInterpolationActionType.SetValue;
                 ppAction.ParameterID = ipara.ID;
@@ -207,7 +207,7 @@ namespace Braveren.TaltaNia.Commands
                   var ptNew = new ParameterPoint(kf.key.Value, modifyTime);
                   // The new time is marked as program-clock time, so it is taken as an absolute
                   // position rather than relative to the clip.
-                  ptNew.ParameterPointTimeType = ParameterPointTimeTypes.ProgramClock;
+                  ptNew.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE;
                   mkf = new Braveren.TaltaNia.Keyframe(ptNew, kf.AnchorPoints, kf.Interpolation, kf.TimeInterpolation);
                   ppAction.ModifiedKey = mkf;
 

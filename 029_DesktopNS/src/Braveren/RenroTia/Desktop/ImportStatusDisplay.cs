@@ -27,7 +27,7 @@ namespace Braveren.RenroTia.Desktop
         /// </summary>
         void OnImportStatusChanged(object sender, ImportFileStatusEventArgs e)
         {
-            if (e.Stage == ImportFileStage.StartSceneDetection)
+            if (e.Stage == ImportFileStage.DetectingScenes)
             {
                 string caption = StringTranslator.GetString("Desktop.Background.SceneDetection");
                 int jobId = _bgDisplay.StartBackgroundJob(caption, "bgscenedetect", BackgroundJobOptions.UserCanRemove);
@@ -35,7 +35,7 @@ namespace Braveren.RenroTia.Desktop
                 _displayJobIds.Add(e.Record.Id, jobId);
                 _bgDisplay.SetProgressText(jobId, e.Record.DisplayName);
             }
-            else if (e.Stage == ImportFileStage.Complete)
+            else if (e.Stage == ImportFileStage.Completed)
             {
                 string endedBy = StringTranslator.GetString("Desktop.Background.Completed");
                 // The indexer throws for a record that never started scene detection here.

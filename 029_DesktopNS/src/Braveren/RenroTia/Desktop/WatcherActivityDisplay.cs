@@ -38,7 +38,7 @@ namespace Braveren.RenroTia.Desktop
         {
             switch (e.Activity)
             {
-                case AssetWatcherActivity.Processing:
+                case AssetWatcherActivity.ProcessingAsset:
                     _isProcessingAsset = true;
                     break;
                 default:

@@ -122,7 +122,7 @@ DebugLog.Traceln(6, 12, "   DbObjectThumbnailGenerator::UpdateCacheData(): call 
                 if ((subRecord != null) && (superRecord.GetType() != typeof(DbFxRecord)))
                 {
                     Guid mediaGuid = superRecord.Guid;
-                    SubIDPath subIDPath = subRecord.SubIdPath;
+                    int[] subIDPath = subRecord.SubIdPath;
                     imageSource = iImageSource.GetImageSource(mediaGuid, subIDPath);
                 }
                 else

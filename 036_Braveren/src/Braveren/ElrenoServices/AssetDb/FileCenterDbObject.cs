@@ -87,12 +87,12 @@ namespace Braveren.ElrenoServices.AssetDb
             if (parameters.MarkOut.IsAssigned)
                 markOut = (double)parameters.MarkOut;
 
-            // ImmediateReturn makes the request asynchronous; VeryHighPriority raises it to high
+            // Asynchronous makes the request asynchronous; HighPriority raises it to high
             // priority only in that case.
-            if ((options & ThumbnailRequestOptions.ImmediateReturn) == ThumbnailRequestOptions.ImmediateReturn)
+            if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
             {
                 CacheRequestPriority prio = CacheRequestPriority.Normal;
-                if( ( options & ThumbnailRequestOptions.VeryHighPriority ) == ThumbnailRequestOptions.VeryHighPriority )
+                if( ( options & ThumbnailRequestOptions.HighPriority ) == ThumbnailRequestOptions.HighPriority )
                 {
                     prio = CacheRequestPriority.High;
                 }

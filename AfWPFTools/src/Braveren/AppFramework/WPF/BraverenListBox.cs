@@ -33,6 +33,11 @@ namespace Braveren.AppFramework.WPF
             _dropManager.Dropped += OnDropped;
         }
 
+        /// <summary>
+        /// The data format of the dragged items.
+        /// </summary>
+        public string DragDataFormat { get; set; }
+
         public event CanDragEventHandler CanDrag;
 
         public event DraggingEventHandler BeginDrag;

@@ -93,15 +93,70 @@ namespace Braveren.AppFramework.WPF
             return MessageBox.Show(owner, message, caption, button, image, defaultResult);
         }
 
+        public static MessageBoxResult Show(string message, string caption, MessageBoxButton button)
+        {
+            return Show(message, caption, button, MessageBoxImage.None, MessageBoxResult.None);
+        }
+
+        public static MessageBoxResult Show(string message, string caption, MessageBoxButton button, MessageBoxImage image)
+        {
+            return Show(message, caption, button, image, MessageBoxResult.None);
+        }
+
         public static MessageBoxResult Show(string message, string caption, MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult)
         {
             return Show(GetActiveWindow(), message, caption, button, image, defaultResult);
+        }
+
+        public static MessageBoxResult Show(string message, string caption)
+        {
+            return Show(GetActiveWindow(), message, caption);
+        }
+
+        /// <summary>
+        /// A box over the active window whose (first) button reads the given text.
+        /// </summary>
+        public static MessageBoxResult Show(string message, string caption, MessageBoxButton button, string buttonText)
+        {
+            return ShowText(GetActiveWindow(), message, caption, button, MessageBoxResult.None, new string[] { buttonText });
+        }
+
+        /// <summary>
+        /// A box with two buttons of the given texts: button1Text names the button of the negative
+        /// answer (Cancel or No), button2Text the positive one. A box asked with a "don't ask again"
+        /// id returns the stored answer instead.
+        /// </summary>
+        public static MessageBoxResult Show(string dontAskAgainId, Window owner, string message, string caption, MessageBoxButton button,
+            MessageBoxResult defaultResult, string button1Text, string button2Text)
+        {
+            MessageBoxResult stored = GetDontAskAgain(dontAskAgainId);
+            if (stored != MessageBoxResult.None)
+            {
+                return stored;
+            }
+            return ShowText(owner, message, caption, button, defaultResult, new string[] { button2Text, button1Text });
+        }
+
+        private static MessageBoxResult ShowText(Window owner, string message, string caption, MessageBoxButton button, MessageBoxResult defaultResult, string[] buttonTexts)
+        {
+            TextBlock textBlock = new TextBlock();
+            textBlock.Text = message;
+            textBlock.Margin = new Thickness(8);
+            return Show(owner, textBlock, caption, button, defaultResult, owner != null, false, buttonTexts);
         }
 
         /// <summary>
         /// A box that shows an element as its message, with the buttons under it.
         /// </summary>
         public static MessageBoxResult Show(Window owner, UIElement content, string caption, MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult, bool centerOwner, bool topmost)
+        {
+            return Show(owner, content, caption, button, defaultResult, centerOwner, topmost, null);
+        }
+
+        /// <summary>
+        /// The buttons read the answers' names, or the given texts in the order of the answers.
+        /// </summary>
+        private static MessageBoxResult Show(Window owner, UIElement content, string caption, MessageBoxButton button, MessageBoxResult defaultResult, bool centerOwner, bool topmost, string[] buttonTexts)
         {
             Window window = new Window();
             window.Title = caption;
@@ -118,10 +173,12 @@ namespace Braveren.AppFramework.WPF
             StackPanel buttons = new StackPanel();
             buttons.Orientation = Orientation.Horizontal;
             buttons.HorizontalAlignment = HorizontalAlignment.Right;
+            int index = 0;
             foreach (MessageBoxResult answer in Answers(button))
             {
                 Button b = new Button();
-                b.Content = answer.ToString();
+                b.Content = buttonTexts != null && index < buttonTexts.Length && buttonTexts[index] != null ? buttonTexts[index] : answer.ToString();
+                index++;
                 b.MinWidth = 75;
                 b.Margin = new Thickness(4);
                 b.IsDefault = answer == defaultResult;

@@ -59,7 +59,7 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         public static FrameworkElement DragFeedbackOverride { get; set; }
 
-        public static Point DragFeedbackOverrideOffset { get; set; }
+        public static Point? DragFeedbackOverrideOffset { get; set; }
 
         public double DragFeedbackOpacity { get; set; }
 

@@ -43,6 +43,12 @@ namespace Braveren.AppFramework.WPF
             get { return _mvcInfo; }
         }
 
+        /// <summary>Initializes the model without MVC information.</summary>
+        public void Initialize()
+        {
+            Initialize(null);
+        }
+
         public virtual void Initialize(MVCInfo info)
         {
             _mvcInfo = info;
@@ -53,11 +59,7 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         public virtual bool Shutdown()
         {
-            ModelShuttingDownEventHandler handler = ShuttingDown;
-            if (handler != null)
-            {
-                handler(this, new ModelShuttingDownEventArgs());
-            }
+            RaiseShuttingDownEvent(new ModelShuttingDownEventArgs());
             bool result = true;
             foreach (IModel model in _nestedModels.ToArray())
             {
@@ -67,6 +69,19 @@ namespace Braveren.AppFramework.WPF
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Tells the ShuttingDown listeners, with arguments a derived model may read back after
+        /// they ran.
+        /// </summary>
+        protected void RaiseShuttingDownEvent(ModelShuttingDownEventArgs args)
+        {
+            ModelShuttingDownEventHandler handler = ShuttingDown;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
         }
 
         public virtual void AddNestedModel(IModel model)

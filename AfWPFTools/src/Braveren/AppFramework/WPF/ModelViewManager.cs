@@ -23,6 +23,14 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
+        /// The view for the model when no particular kind is asked for: the empty hint.
+        /// </summary>
+        public static IView GetView(IModel model)
+        {
+            return GetView(model, new MvViewHint());
+        }
+
+        /// <summary>
         /// The first registered factory wins among equal rankings; null when none can show the
         /// model. The created view gets the model and the hint it was made for.
         /// </summary>

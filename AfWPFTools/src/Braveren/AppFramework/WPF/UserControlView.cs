@@ -45,6 +45,12 @@ namespace Braveren.AppFramework.WPF
             get { return _mvViewHint; }
         }
 
+        /// <summary>Initializes the view without MVC information.</summary>
+        public void Initialize()
+        {
+            Initialize(null);
+        }
+
         public virtual void Initialize(MVCInfo info)
         {
             _mvcInfo = info;

@@ -116,6 +116,12 @@ namespace Braveren.AppFramework.WPF
             }
         }
 
+        /// <summary>Initializes the view without MVC information.</summary>
+        public void Initialize()
+        {
+            Initialize(null);
+        }
+
         /// <summary>
         /// Keeps the info, creates the child views and initializes them with the same info.
         /// </summary>

@@ -26,7 +26,7 @@ namespace Braveren.AppFramework.WPF
         /// <summary>
         /// The nearest element above the given one (not itself) that is a T.
         /// </summary>
-        public static T FindParent<T>(DependencyObject element) where T : DependencyObject
+        public static T FindParent<T>(this DependencyObject element) where T : DependencyObject
         {
             return FindParent(element, typeof(T)) as T;
         }
@@ -47,6 +47,11 @@ namespace Braveren.AppFramework.WPF
         /// The element itself or the nearest element above it that is of the type (a class or an
         /// interface).
         /// </summary>
+        public static T FindAssignableParent<T>(DependencyObject element) where T : class
+        {
+            return FindAssignableParent(element, typeof(T)) as T;
+        }
+
         public static object FindAssignableParent(DependencyObject element, Type type)
         {
             for (DependencyObject current = element; current != null; current = GetParent(current))
@@ -132,7 +137,7 @@ namespace Braveren.AppFramework.WPF
         /// <summary>
         /// The first element below the given one that is a T, searched breadth first.
         /// </summary>
-        public static T FindChild<T>(DependencyObject element) where T : DependencyObject
+        public static T FindChild<T>(this DependencyObject element) where T : DependencyObject
         {
             foreach (DependencyObject child in Descendants(element))
             {
@@ -143,6 +148,32 @@ namespace Braveren.AppFramework.WPF
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// As FindChild, or among the direct children only when not recursive.
+        /// </summary>
+        public static T FindChild<T>(this DependencyObject element, bool recursive) where T : DependencyObject
+        {
+            if (recursive)
+            {
+                return FindChild<T>(element);
+            }
+            int count = VisualTreeHelper.GetChildrenCount(element);
+            for (int i = 0; i < count; i++)
+            {
+                T found = VisualTreeHelper.GetChild(element, i) as T;
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        public static T FindAssignableChild<T>(DependencyObject element) where T : DependencyObject
+        {
+            return FindAssignableChild(element, typeof(T)) as T;
         }
 
         public static DependencyObject FindAssignableChild(DependencyObject element, Type type)

@@ -105,5 +105,10 @@ namespace Braveren.TaltaNia.Commands.Sequence
     	{
     		set { _trackIndex = value; }
     	}
+
+    	public virtual void AddTrackIndex(uint index)
+    	{
+    		_indices.Add(index);
+    	}
     }
 }

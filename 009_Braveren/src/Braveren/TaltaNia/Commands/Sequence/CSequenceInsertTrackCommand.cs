@@ -91,6 +91,14 @@ namespace Braveren.TaltaNia.Commands.Sequence
 			}
 		}
 
+		public virtual string TrackName 
+		{
+			set
+			{
+				_name = value;
+			}
+		}
+
         #endregion
 
 		/// <summary>

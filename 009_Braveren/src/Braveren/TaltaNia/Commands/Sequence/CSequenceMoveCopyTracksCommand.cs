@@ -100,5 +100,10 @@ namespace Braveren.TaltaNia.Commands.Sequence
     	{
     		set { _targetIndex = value; }
     	}
+
+    	public virtual uint TrackIndex
+    	{
+    		set { _trackIndex = value; }
+    	}
     }
 }

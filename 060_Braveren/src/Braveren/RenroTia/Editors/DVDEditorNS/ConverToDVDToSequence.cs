@@ -1,17 +1,11 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using EditCommands;
 using System;
-using Braveren.RenroTia.DisplaySettings.DM;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
-using Braveren.RenroTia.UI;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.DM.Settings;
-using Braveren.TaltaNia.DM;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Commands.Media;
 using Braveren.TaltaNia.Commands.Documents;
 using System.IO;
 

@@ -1,33 +1,13 @@
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.EditorComponents;
-using Braveren.ManagedInterplayServices;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.NestedSequences;
-using Braveren.RenroTia.UI;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Documents;
-using Braveren.TaltaNia.Commands.Media;
-using Braveren.TaltaNia.Commands.Titler;
-using Braveren.TaltaNia.Commands.VideoEngine;
-using Braveren.TaltaNia.Events;
-using Braveren.TaltaNia.MediaManager;
-using Braveren.TaltaNia.TypeInterop;
-using Braveren.TaltaNia.UI;
-using Braveren.TaltaNia.Utilities;
-using DVDEditorComponents;
-using DVDEditorComponents.DM;
-using DVDEditorComponents.Menu;
-using DVDEditorComponents.NestedSequences;
-using DVDEditorComponents.Util;
-using EditCommands;
-using ElromexTools;
 using Microsoft.Win32;
-using MovieEditor.matchFrame;
 using MovieEditorNS;
 using System;
 using System.Windows;
@@ -36,8 +16,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using UserEventInterfaces;
-using UserEventInterfaces.PerformanceEvent;
 
 namespace Braveren.RenroTia.Editors.DVDEditorNS
 {

@@ -67,7 +67,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             // exist even when the DVD feature is disabled; everything after it is skipped and Init
             // still reports success.
             var pixieHandler = PublicInterface.Get<IPixieHandler>();
-            if (!pixieHandler.IsFeatureEnabled(PixieFeatureenum.DVD))
+            if (!pixieHandler.IsFeatureEnabled(PixieFeatureenum.DVD_Editor))
             {
                 //  DVD feature is disabled so don't init anything.
                 return Error.None;

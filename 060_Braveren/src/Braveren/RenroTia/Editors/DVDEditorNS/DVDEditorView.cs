@@ -16,7 +16,7 @@ using Braveren.TaltaNia;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.Util.FloatWindow;
 using System.Collections;
-using Braveren.RenroTia.Editors.MovieEditorNS;
+using MovieEditorNS;
 using System.ComponentModel;
 using System.Linq;
 

@@ -115,6 +115,17 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
                 _bRippleSelection = value;
             }
         }
+
+        // An effect is kept either as its operator and preset or as the database guid of a copied composition.
+        public virtual void AddInsertInfo(OperatorId operatorId, int presetId)
+        {
+            _effectList.Add(new EffectDescription(operatorId, presetId));
+        }
+
+        public virtual void AddInsertInfo(Guid dbEffectCompositionGuid)
+        {
+            _effectList.Add(dbEffectCompositionGuid);
+        }
         #endregion
     }
 }

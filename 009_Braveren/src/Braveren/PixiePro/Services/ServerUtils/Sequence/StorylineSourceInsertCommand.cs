@@ -125,5 +125,23 @@ namespace Braveren.PixiePro.Services.ServerUtils.Sequence
             // have been added.
             return _insertInfos.Count > 0 && _uInsertGridIndex.HasValue;
         }
+
+        public virtual bool AddInsertInfo(IDInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
+
+        public virtual bool AddInsertInfo(RecordInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
+
+        public virtual bool AddInsertInfo(SceneInsertInfo info)
+        {
+            _insertInfos.Add(info);
+            return true;
+        }
     }
 }

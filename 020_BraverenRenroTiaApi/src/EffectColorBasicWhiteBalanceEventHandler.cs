@@ -1,0 +1,4 @@
+namespace Braveren.RenroTia.Api
+{
+    public delegate void EffectColorBasicWhiteBalanceEventHandler(object sender, EffectColorBasicWhiteBalanceEventArgs e);
+}

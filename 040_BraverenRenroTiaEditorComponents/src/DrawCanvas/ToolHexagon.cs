@@ -1,0 +1,17 @@
+using System.Windows.Input;
+
+namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
+{
+    /// <summary>
+    /// Draws a new hexagon.
+    /// </summary>
+    public class ToolHexagon : ToolObject
+    {
+        public override void OnMouseDown(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
+        {
+            SetMosueDownPoint(drawingCanvas, e);
+            AddNewObject(drawingCanvas, new GraphicsHexagon(m_MouseDownPoint.X, m_MouseDownPoint.Y, m_MouseDownPoint.X + 1, m_MouseDownPoint.Y + 1,
+                drawingCanvas.ActualWidth, drawingCanvas.ActualHeight, drawingCanvas.LineWidth, drawingCanvas.ObjectColor, drawingCanvas.ActualScale));
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Braveren.TaltaNia;
+using Xunit;
+
+namespace Tests.Export
+{
+	/// <summary>
+	/// The export service as the program registers its transformer plug-ins: the listed
+	/// transformers follow the target engine and type, and the chosen one gets the export's calls.
+	/// </summary>
+	public class TransformServiceTests
+	{
+		private static readonly Guid Engine = ExporterDefines.EngineGuid;
+		private static readonly Guid DeviceType = new Guid("C636350C-99F2-4A26-A42A-306B91B89712");
+		private static readonly OperatorId Mpeg = new OperatorId(Engine, Guid.NewGuid(), Guid.Empty);
+		private static readonly OperatorId Folder = new OperatorId(Engine, new Guid("3F8E4A0E-5C4D-43CC-85B2-E2573D772744"), Guid.Empty);
+
+		/// <summary>An interface whose members answer from a function of the member's name and arguments.</summary>
+		private class Fake<T> : RealProxy
+		{
+			private readonly Func<string, object[], object> _answer;
+			private Fake(Func<string, object[], object> answer) : base(typeof(T)) { _answer = answer; }
+			public static T Of(Func<string, object[], object> answer) { return (T)new Fake<T>(answer).GetTransparentProxy(); }
+			public override IMessage Invoke(IMessage msg)
+			{
+				IMethodCallMessage call = (IMethodCallMessage)msg;
+				object[] args = call.Args;
+				object result = _answer(call.MethodName, args);
+				return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+			}
+		}
+
+		private static IOperatorTypeDescription Description(OperatorId id)
+		{
+			return Fake<IOperatorTypeDescription>.Of((name, args) => name == "get_ID" ? (object)id : name == "get_Host" ? string.Empty : null);
+		}
+
+		/// <summary>A plug-in offering the given operators, for their engines; it records what it is told.</summary>
+		private static ITransformerEnumerator Plugin(List<string> calls, params OperatorId[] operators)
+		{
+			OperatorId current = OperatorId.Empty;
+			List<IOperatorTypeDescription> descriptions = operators.Select(Description).ToList();
+			return Fake<ITransformerEnumerator>.Of((name, args) =>
+			{
+				calls.Add(name);
+				switch (name)
+				{
+					case "get_CompatibleEngines": return operators.Select(o => o.Engine).Distinct().ToList();
+					case "get_CompatibleTransformers": return descriptions;
+					case "get_CurrentTransformer": return current;
+					case "set_CurrentTransformer": current = (OperatorId)args[0]; return null;
+					case "Init": return true;
+					case "CanDo": args[0] = new PluginMediaInfo(7, null, "10", "10"); return true;
+					case "Do": return true;
+					default: return null;
+				}
+			});
+		}
+
+		[Fact]
+		public void ChoosingATransformerSelectsThePluginThatOffersItAndForwardsTheExportToIt()
+		{
+			TransformService service = TransformService.Instance();
+			try
+			{
+				List<string> fileCalls = new List<string>(), otherCalls = new List<string>();
+				Assert.True(service.RegisterTransformerEnumerator(Plugin(otherCalls, new OperatorId(Guid.NewGuid(), Guid.NewGuid(), Guid.Empty))));
+				ITransformerEnumerator file = Plugin(fileCalls, Mpeg, Folder);
+				Assert.True(service.RegisterTransformerEnumerator(file));
+				Assert.False(service.RegisterTransformerEnumerator(file));
+
+				service.TargetEngine = Engine;
+				Assert.Equal(new[] { Mpeg, Folder }, service.Transformers.Select(d => d.ID));
+				service.TargetType = DeviceType;
+				Assert.Equal(new[] { Folder }, service.Transformers.Select(d => d.ID));
+
+				PluginMediaInfo info;
+				Assert.False(service.CanDo(out info));
+				service.CurrentTransformer = Mpeg;
+				Assert.Equal(Mpeg, service.CurrentTransformer);
+				Assert.True(service.CanDo(out info));
+				Assert.Equal(7, info.MessageId);
+				Assert.True(service.Do(true));
+				Assert.Contains("Do", fileCalls);
+				Assert.DoesNotContain("Do", otherCalls);
+
+				// An operator that no plug-in offers leaves nothing chosen.
+				service.CurrentTransformer = new OperatorId(Engine, Guid.NewGuid(), Guid.Empty);
+				Assert.Equal(OperatorId.Empty, service.CurrentTransformer);
+				Assert.False(service.Do(true));
+			}
+			finally
+			{
+				TransformService.Shutdown();
+			}
+		}
+	}
+}
