@@ -35,12 +35,12 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
 
             // Transition hints are refused first, even if the data would otherwise match.
             if (Hint != null && Hint.Contains("Transition"))
-                return EditorModelRanking.RankForbidden;
+                return EditorModelRanking.NoMatch;
 
             if (Hint == "MultiCam")
             {
                 // You've been selected
-                return EditorModelRanking.RankPerfectMatch;
+                return EditorModelRanking.Perfect;
             }
 
 
@@ -52,11 +52,11 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
                 // qualifies.
                 if (list.Count == 1 && list[0].Record.AssetType == assetTypeRegistry.GetTypeIdByName("MultiCameraProject"))
                 {
-                    return EditorModelRanking.RankGoodMatch;
+                    return EditorModelRanking.Good;
                 }
             }
 
-            return EditorModelRanking.RankForbidden;
+            return EditorModelRanking.NoMatch;
         }
 
         /// <summary>

@@ -156,7 +156,7 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
 
             // Clips are created only when the SDK reports success and produced at least one output
             // file. A cancelled or failed run changes nothing in the library.
-            if (command.Param.result == MultiCamResult.FinishedSucessfully && command.Param.szOutputXMLFiles.Count > 0)
+            if (command.Param.result == MultiCamResult.ExeOk && command.Param.szOutputXMLFiles.Count > 0)
             {
                 var am = new MultiCameraConversion();
 

@@ -27,7 +27,11 @@ namespace Braveren.RenroTia.ElromexTools
         Plus,
         Ultimate,
         Trial,
-        Express
+        Express,
+        MXF,
+        MXFPro,
+        ISA,
+        VCH
     }
 
     [Flags]
