@@ -28,10 +28,16 @@ namespace Tests.ProgramStart
             string folder = ProgramFolder();
             Assert.True(File.Exists(Path.Combine(folder, "RenroTia.exe")), folder);
 
+            // The probe is loaded from a copy: under Mono, an assembly file loaded in two domains
+            // keeps the references resolved in the first, and the probe's resolve to the folder's parts.
+            string probeFolder = Path.Combine(Path.GetTempPath(), "RenroTiaProbe" + Guid.NewGuid().ToString("N"));
+            string probeFile = Path.Combine(probeFolder, Path.GetFileName(typeof(PartProbe).Assembly.Location));
+            Directory.CreateDirectory(probeFolder);
+            File.Copy(typeof(PartProbe).Assembly.Location, probeFile);
             AppDomain domain = AppDomain.CreateDomain("RenroTia", null, new AppDomainSetup { ApplicationBase = folder });
             try
             {
-                PartProbe probe = (PartProbe)domain.CreateInstanceFromAndUnwrap(typeof(PartProbe).Assembly.Location, typeof(PartProbe).FullName);
+                PartProbe probe = (PartProbe)domain.CreateInstanceFromAndUnwrap(probeFile, typeof(PartProbe).FullName);
                 string[] joined = probe.Join(ProgramPattern);
 
                 foreach (string[] part in Parts)
@@ -49,6 +55,7 @@ namespace Tests.ProgramStart
             finally
             {
                 AppDomain.Unload(domain);
+                Directory.Delete(probeFolder, true);
             }
         }
 
