@@ -1154,8 +1154,8 @@ public class FolderWatcher : IFolderWatcher
             if (_dbImport == null)
                 throw new ArgumentNullException("PublicInterface.Get<IAssetDbImport>() is null");
         }
-        // Returns false for any path that no longer exists on disk, regardless of options.
-        return File.Exists(fileName) && _dbImport.IsSupportedMediaFile(fileName, options);
+        // Decided by name and options alone: a deleted or renamed file is still one the folder watches.
+        return _dbImport.IsSupportedMediaFile(fileName, options);
     }
 
     protected virtual bool ImportFile(string filename, bool alwaysUpdate, ref DbFileRecord newDbRecord)

@@ -39,7 +39,7 @@ namespace Tests.AssetWatchers
 		}
 
 		[Fact]
-		public void FileAppearingInWatchedFolderReachesTheDb()
+		public void FileAppearingInWatchedFolderReachesTheDbAndGoesOfflineWhenRemoved()
 		{
 			PublicInterface.Get<IAssetTypeRegistry>().RegisterAssetType("WatchedClip", AssetTypeOption.Media, name => name.EndsWith(".wclip"));
 			string folder = Path.Combine(_fixture.DataFolder, "Watched");
@@ -61,6 +61,12 @@ namespace Tests.AssetWatchers
 			DbFileRecord record = (DbFileRecord)_fixture.Query.GetDbObject(found[0]).Record;
 			Assert.Equal(file, record.FullPath);
 			Assert.Equal(0, (int)(record.StatusFlags & (DbRecordStatusFlags.ImportPending | DbRecordStatusFlags.FileMetadataPending)));
+
+			// Removed from the folder: the record stays, marked offline.
+			File.Delete(file);
+			for (Stopwatch wait = Stopwatch.StartNew(); (record.StatusFlags & DbRecordStatusFlags.IsOffline) == 0 && wait.ElapsedMilliseconds < 20000; Thread.Sleep(200))
+				record = (DbFileRecord)_fixture.Query.GetDbObject(found[0]).Record;
+			Assert.NotEqual(0, (int)(record.StatusFlags & DbRecordStatusFlags.IsOffline));
 		}
 
 		public void Dispose()
