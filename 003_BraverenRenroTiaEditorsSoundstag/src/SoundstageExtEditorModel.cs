@@ -330,7 +330,7 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 
             // Sequence related data
             cmd.SetSequence(dstSequenceId);
-            cmd.SetEditMode(SequenceEditMode.Clips);
+            cmd.SetEditMode(SequenceEditMode.Replace);
 
             // Variation related data
             Log.Trace(false, "Soundstage ExtEditor: Organization: " + Provider.Organization);
@@ -707,7 +707,7 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 
                 // Before the provider is set up, the prompt says whether it edits or selects;
                 // after that, it shows the message for the provider state.
-                if (Provider.State == SoundstageProviderState.eProviderStateUninitialised)
+                if (Provider.State == SoundstageProviderState.OK)
                 {
                     string strType;
                     if (_pendingOperation == PendingOperation.ModifyClip)
@@ -725,22 +725,22 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
                     string strTemplate;
                     switch (Provider.State)
                     {
-                        case SoundstageProviderState.eProviderStateInitFailed:
+                        case SoundstageProviderState.InitFailed:
                             strTemplate = "SoundStage.ExtUi.InitFailed";
                             break;
-                        case SoundstageProviderState.eProviderStateAppNotValid:
+                        case SoundstageProviderState.ExtUiAppNotValid:
                             strTemplate = "SoundStage.ExtUi.AppNotValid";
                             break;
-                        case SoundstageProviderState.eProviderStatePluginNotValid:
+                        case SoundstageProviderState.ExtUiPluginNotValid:
                             strTemplate = "SoundStage.ExtUi.PluginNotValid";
                             break;
-                        case SoundstageProviderState.eProviderStateAppCannotStart:
+                        case SoundstageProviderState.ExtUiAppCannotStart:
                             strTemplate = "SoundStage.ExtUi.AppCannotStart";
                             break;
-                        case SoundstageProviderState.eProviderStateBadDataFromPlugin:
+                        case SoundstageProviderState.ExtUiActivationBadData:
                             strTemplate = "SoundStage.ExtUi.ActivationBadData";
                             break;
-                        case SoundstageProviderState.eProviderStateActivationFailed:
+                        case SoundstageProviderState.ExtUiActivationFailed:
                         // Any state not listed falls back to the activation-failed message.
                         default:
                             strTemplate = "SoundStage.ExtUi.ActivationFailed";

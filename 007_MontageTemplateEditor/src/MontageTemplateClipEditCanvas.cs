@@ -89,7 +89,7 @@ namespace MontageTemplateEditor
         ///
         /// <param name="clipPipInfo">输入参数，
         ///                           给定的片段名称如果是空串，表示清除编辑目标片段</param>
-        public void SetPipInfo(Braveren.RenroTia.Api.PipInfo clipPipInfo, Braveren.TaltaNia.ISequence sequecne)
+        public void SetPipInfo(Braveren.RenroTia.EditorComponents.MovieEditorComponents.PipInfo clipPipInfo, Braveren.TaltaNia.ISequence sequecne)
         {
             Braveren.RenroTia.Api.PropertyParam clipPipPropertyParam = null;
             Braveren.RenroTia.Api.PipRectParam clipPipRectParam = null;

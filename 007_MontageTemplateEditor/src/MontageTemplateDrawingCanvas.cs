@@ -8,11 +8,11 @@ using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using System.Windows.Media;
 using System.Collections.Generic;
-using Braveren.RenroTia.Editors;
 using Braveren.AppFramework.WPF;
 using Braveren.AppFramework;
 using System.ComponentModel;
 using Braveren.RenroTia.ElromexTools;
+using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
 
 namespace MontageTemplateEditor

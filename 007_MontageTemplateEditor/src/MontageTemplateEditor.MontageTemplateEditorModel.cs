@@ -14,15 +14,11 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.RenroTia.EditorComponents.SequenceUtil;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.ObjectWrappers;
-using Braveren.TaltaNia.ObjectWrappers.Timeline;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
-using Braveren.TaltaNia.Commands.Document;
 using VideoHardwareNode = Braveren.TaltaNia.ObjectWrappers.VideoHardwareNode;
 using System.Reflection;
 

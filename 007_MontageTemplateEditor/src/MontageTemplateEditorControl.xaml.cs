@@ -7,9 +7,6 @@ using Braveren.TaltaNia;
 using System.Collections.Generic;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
 using Braveren.AppFramework;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Animation;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Geometry;
-using MontageTemplateEditor.DrawCanvasMontage;
 using System.Windows.Media.Media3D;
 
 namespace MontageTemplateEditor

@@ -14,7 +14,6 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.JalreVia;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using EditorModel = Braveren.RenroTia.ElromexTools.EditorModel;

@@ -7,7 +7,6 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 
 using Braveren.RenroTia.EditorComponents;
-using Braveren.RenroTia.ElromexTools.JalreVia;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
@@ -264,7 +263,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             e.Handled = true;
         }
 
-        public Braveren.RenroTia.Api.PipInfo ClipPipInfo
+        public Braveren.RenroTia.EditorComponents.MovieEditorComponents.PipInfo ClipPipInfo
         {
             get
             {
@@ -290,7 +289,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             if (Document == null || Sequence == null)
                 return;
 
-            Braveren.RenroTia.Api.PipInfo clipPipInfo = null;
+            Braveren.RenroTia.EditorComponents.MovieEditorComponents.PipInfo clipPipInfo = null;
 
             uint trackIndex = (uint)GetSelectedTrackIndex();
 
@@ -306,7 +305,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                     if ((this.PreviewModel.Position < track.GetRecIn(0) + track.GetDuration(0)))
                     {
                         // The timeline position is converted to clip-local time for the PIP info.
-                        clipPipInfo = new Braveren.RenroTia.Api.PipInfo(trackIndex, 0, SequenceHelper.TimelineTimeToClipTime(this.PreviewModel.Position, track, 0), _curEditMode);
+                        clipPipInfo = new Braveren.RenroTia.EditorComponents.MovieEditorComponents.PipInfo(trackIndex, 0, SequenceHelper.TimelineTimeToClipTime(this.PreviewModel.Position, track, 0), _curEditMode);
                     }
                 }
             }

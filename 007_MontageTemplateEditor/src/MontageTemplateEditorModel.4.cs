@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 
-using Braveren.Specialized.QAS.Common;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands;
-using Braveren.TaltaNia.Operators;
-using Braveren.TaltaNia.Texts;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
@@ -18,15 +15,8 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Runtime.InteropServices;
 
 using System.Linq;
-using Braveren.AppFramework.Windows.Native;
 using System.Threading;
 using System.Windows.Threading;
-using Braveren.TaltaNia.TransformFrameRate;
-using Braveren.Support.Software.Common.Api;
-using Braveren.RenroTia.Editors.Api;
-using Braveren.RenroTia.Manager.Api;
-using Braveren.Specialized.QAS.RenroTia.Window;
-using Braveren.TaltaNia.Audio;
 
 namespace MontageTemplateEditor
 {

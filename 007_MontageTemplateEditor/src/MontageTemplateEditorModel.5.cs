@@ -6,13 +6,9 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.EditorComponents.Icons;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.Controls;
 using Braveren.ElrenoServices;
-using Braveren.ElrenoServices.Commands;
-using Braveren.ElrenoServices.Commands.Sequence;
-using Braveren.ElrenoServices.Commands.SplitGraph;
+using Braveren.TaltaNia;
 using JalreVia = Braveren.RenroTia.ElromexTools.JalreVia;
 using System.IO;
 using System.Drawing;
@@ -27,6 +23,8 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
+using Braveren.TaltaNia.Commands;
+using Braveren.TaltaNia.Commands.Sequence;
 
 namespace MontageTemplateEditor
 {

@@ -285,7 +285,7 @@ namespace MontageTemplateEditor
                 if (propListIndex == _inputPropList.Count)
                 {
                     valueproperty = new InputValueproperty(String.Empty, String.Empty, String.Empty, null, true,true, false, "DropZone", InputsChanged,null,true);
-                    valueproperty.AllowedMedia = DropZoneControlMedia.Video | DropZoneControlMedia.Audio | DropZoneControlMedia.Picture;
+                    valueproperty.AllowedMedia = DropZoneControlMedia.Video | DropZoneControlMedia.Audio | DropZoneControlMedia.Still;
                     // Track 0 of a diamond or scrapbook template accepts video and audio only, not
                     // pictures.
                     if (input_trackIndex == 0 && show_ignore_check_box)

@@ -14,9 +14,7 @@ using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
 using IMedia = Braveren.RenroTia.api.IMedia;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.TaltaNia.VideoEngine;
 using System.Windows.Media.Media3D;
-using Braveren.RenroTia.EditorComponents.Util.Colors;
 
 namespace MontageTemplateEditor
 {

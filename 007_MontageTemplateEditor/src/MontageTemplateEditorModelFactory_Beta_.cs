@@ -7,7 +7,6 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Properties;
 using Braveren.TaltaNia.AssetDb;
 
 using Braveren.RenroTia.Api;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 
 namespace MontageTemplateEditor
 {

@@ -1,9 +1,6 @@
 using System.Windows.Media;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Animation;
 using System.Windows;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Geometry;
-using MontageTemplateEditor.DrawCanvasMontage;
 using System.Windows.Media.Media3D;
 
 

@@ -58,7 +58,7 @@ namespace MontageTemplateEditor
             }
         }
 
-        public override void SetClipPipInfo(Braveren.RenroTia.Api.PipInfo clipPipInfo, Braveren.ElrenoServices.ISequence sequence, Braveren.RenroTia.Api.PropertyParam propertyParam, Braveren.RenroTia.Api.PipRectParam pipRectParam)
+        public override void SetClipPipInfo(Braveren.RenroTia.EditorComponents.MovieEditorComponents.PipInfo clipPipInfo, Braveren.TaltaNia.ISequence sequence, Braveren.RenroTia.Api.PropertyParam propertyParam, Braveren.RenroTia.Api.PipRectParam pipRectParam)
         {
             // The previous clip identity is captured before the base call replaces mClipPipInfo,
             // so the change can be detected afterwards.

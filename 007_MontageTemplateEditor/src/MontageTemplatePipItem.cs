@@ -13,7 +13,6 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using System.Linq;
-using Braveren.IAssetDb;
 
 namespace MontageTemplateEditor
 {

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Animation;
-using MontageTemplateEditor.DrawCanvasMontage;
 
 namespace MontageTemplateEditor
 {

@@ -1,8 +1,6 @@
 using System.Windows;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents.Animation;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
-using Braveren.RenroTia.EditorComponents.Util.DrawCanvas.Geometry;
 
 namespace MontageTemplateEditor
 {

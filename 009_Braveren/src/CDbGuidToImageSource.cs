@@ -28,6 +28,34 @@ public partial class CDbGuidToImageSource : IDbGuidToImageSource
     {
         return GetImageSource(dbGuid, (int[])null);
     }
+
+    /// <summary>
+    /// Gets an image source to the image of a clip inside a db record.
+    /// </summary>
+    /// <param name="superDbGuid">guid of the record that holds the clip</param>
+    /// <param name="subIdPath">sub id path of the clip; null for the record itself</param>
+    /// <returns>The image source. Null if there is no such clip or it has no image.</returns>
+    public virtual IImageSource GetImageSource(Guid superDbGuid, int[] subIdPath)
+    {
+        if (_mediaManager == null)
+            return null;
+        if (subIdPath == null || subIdPath.Length == 0)
+            return _mediaManager.GetImageSource(superDbGuid);
+        if (_DBQuery == null)
+            return null;
+
+        IDbObject superObject = _DBQuery.GetDbObject(superDbGuid);
+        if (superObject == null)
+            return null;
+        foreach (uint subId in _DBQuery.FindSubRecords(superObject.Record.Id))
+        {
+            IDbObject subObject = _DBQuery.GetDbObject(subId);
+            DbSubRecord subRecord = subObject == null ? null : subObject.Record as DbSubRecord;
+            if (subRecord != null && System.Linq.Enumerable.SequenceEqual(subRecord.SubIdPath, subIdPath))
+                return _mediaManager.GetImageSource(subRecord.Guid);
+        }
+        return null;
+    }
     public virtual string Description => "IDbRecordToImageSource";
 
     /// <summary>

@@ -377,14 +377,14 @@ class CXMLOperatorEditorConditionDescription
 
                 switch (tmpParameterValue.ValueType)
                 {
-                    case ParameterType.PT_Boolean: dValue = ((Braveren.TaltaNia.TypedParameterValue<Boolean>)tmpParameterValue).Value ? 1.0 : 0.0; break;
-                    case ParameterType.PT_Byte: dValue = ((Braveren.TaltaNia.TypedParameterValue<Byte>)tmpParameterValue).Value; break;
-                    case ParameterType.PT_Int32: dValue = ((Braveren.TaltaNia.TypedParameterValue<int>)tmpParameterValue).Value; break;
-                    case ParameterType.PT_Enumeration: dValue = ((Braveren.TaltaNia.TypedParameterValue<int>)tmpParameterValue).Value; break;
-                    case ParameterType.PT_Double: dValue = ((Braveren.TaltaNia.TypedParameterValue<double>)tmpParameterValue).Value; break;
+                    case ParameterType.Boolean: dValue = ((Braveren.TaltaNia.TypedParameterValue<Boolean>)tmpParameterValue).Value ? 1.0 : 0.0; break;
+                    case ParameterType.Byte: dValue = ((Braveren.TaltaNia.TypedParameterValue<Byte>)tmpParameterValue).Value; break;
+                    case ParameterType.Int32: dValue = ((Braveren.TaltaNia.TypedParameterValue<int>)tmpParameterValue).Value; break;
+                    case ParameterType.Enumeration: dValue = ((Braveren.TaltaNia.TypedParameterValue<int>)tmpParameterValue).Value; break;
+                    case ParameterType.Double: dValue = ((Braveren.TaltaNia.TypedParameterValue<double>)tmpParameterValue).Value; break;
                     // Strings are compared directly and return here, bypassing the numeric
                     // comparison and the sub conditions.
-                    case ParameterType.PT_String:
+                    case ParameterType.String:
                     {
                         string thisValue = ((Braveren.TaltaNia.TypedParameterValue<string>)tmpParameterValue).Value;
 
@@ -413,11 +413,11 @@ class CXMLOperatorEditorConditionDescription
 
                 switch (p.ValueType)
                 {
-                    case ParameterType.PT_Boolean:
-                    case ParameterType.PT_Byte:
-                    case ParameterType.PT_Int32:
-                    case ParameterType.PT_Double:
-                    case ParameterType.PT_Enumeration:
+                    case ParameterType.Boolean:
+                    case ParameterType.Byte:
+                    case ParameterType.Int32:
+                    case ParameterType.Double:
+                    case ParameterType.Enumeration:
                     {
                         double dDefault, dMinimum, dMaximum, dDelta;
                         if (!iOP.GetNumericParameterInfo(_ParamID, out dDefault, out dMinimum, out dMaximum, out dDelta))
@@ -432,7 +432,7 @@ class CXMLOperatorEditorConditionDescription
                     }
                     break;
 
-                    case ParameterType.PT_String:
+                    case ParameterType.String:
                     default:
                         return false;
                 }
@@ -446,7 +446,7 @@ class CXMLOperatorEditorConditionDescription
                     // 0.0 otherwise, and InitEnv sets the target to 1.0 for platform, product and
                     // system. With EQUAL, the condition holds only when the lowercased value is
                     // contained; with NOTEQUAL, only when it is absent.
-                    case EnvironmentType.ET_STEREO: if (env.Stereoscopic != StereoscopicType.Off) { dValue = 1.0; } else { dValue = 0.0; } break;
+                    case EnvironmentType.ET_STEREO: if (env.Stereoscopic != StereoscopicType.None) { dValue = 1.0; } else { dValue = 0.0; } break;
                     // The value is lowercased before the lookup, so the environment collections
                     // are expected to hold lowercase entries.
                     case EnvironmentType.ET_PLATFORM: dValue = env.FeatureMatrix.Contains(_StringParameterValue.ToLowerInvariant()) ? 1.0 : 0.0; break;
@@ -600,7 +600,7 @@ class CXMLOperatorEditorConditionDescription
             {
                 switch (parameter.ValueType)
                 {
-                    case ParameterType.PT_Boolean:
+                    case ParameterType.Boolean:
                     {
                         bool bVal = false;
                         // Case-insensitive; anything other than true or false fails the
@@ -623,35 +623,35 @@ class CXMLOperatorEditorConditionDescription
                         }
 
                         _NumericParameterValue = bVal ? 1.0 : 0.0;
-                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.PT_Boolean, bVal);
+                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.Boolean, bVal);
                     }
                     break;
 
-                    case ParameterType.PT_Byte:
+                    case ParameterType.Byte:
                     {
                         // XmlConvert uses invariant XML number formats, so "2.5" parses regardless
                         // of culture, while "2,5" throws and is caught below.
                         Byte bVal = XmlConvert.ToByte(_StringParameterValue);
                         _NumericParameterValue = bVal;
-                        _ParameterValue = new TypedParameterValue<Byte>(ParameterType.PT_Byte, bVal);
+                        _ParameterValue = new TypedParameterValue<Byte>(ParameterType.Byte, bVal);
                     }
                     break;
-                    case ParameterType.PT_Enumeration :
-                    case ParameterType.PT_Int32 :
+                    case ParameterType.Enumeration :
+                    case ParameterType.Int32 :
                     {
                         int iVal = XmlConvert.ToInt32(_StringParameterValue);
                         _NumericParameterValue = iVal;
-                        _ParameterValue = new TypedParameterValue<int>(ParameterType.PT_Int32, iVal);
+                        _ParameterValue = new TypedParameterValue<int>(ParameterType.Int32, iVal);
                     }
                     break;
-                    case ParameterType.PT_Double :
+                    case ParameterType.Double :
                     {
                         double dVal = XmlConvert.ToDouble(_StringParameterValue);
                         _NumericParameterValue = dVal;
-                        _ParameterValue = new TypedParameterValue<double>(ParameterType.PT_Double, dVal);
+                        _ParameterValue = new TypedParameterValue<double>(ParameterType.Double, dVal);
                     }
                     break;
-                    case ParameterType.PT_String :
+                    case ParameterType.String :
                     {
                         switch (_Relation)
                         {
@@ -668,7 +668,7 @@ class CXMLOperatorEditorConditionDescription
                     break;
 
                     // no condition allowed on binary parameter: can't compare binary objects
-                    case ParameterType.PT_Binary:
+                    case ParameterType.Binary:
                     {
                         ResDebug.wPrintf(DebugMask, DebugLevel,
                             "*** " + CustomType + "::InitParam" +
@@ -718,12 +718,12 @@ class CXMLOperatorEditorConditionDescription
                     if (String.Compare(_StringParameterValue.ToUpper(), "TRUE") == 0)
                     {
                         _NumericParameterValue = 1.0;
-                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.PT_Boolean, true);
+                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.Boolean, true);
                     }
                     else if (String.Compare(_StringParameterValue.ToUpper(), "FALSE") == 0)
                     {
                         _NumericParameterValue = 0.0;
-                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.PT_Boolean, false);
+                        _ParameterValue = new TypedParameterValue<bool>(ParameterType.Boolean, false);
                     }
                     else
                     {

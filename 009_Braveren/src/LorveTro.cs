@@ -95,6 +95,13 @@ public partial class GetDescriptionHandle : CDisposableInstance, System.IDisposa
     }
 }
 public partial class GetDescriptionWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly GetDescriptionHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -181,6 +188,13 @@ public partial class MotionTrackHandle : CDisposableInstance, System.IDisposable
     }
 }
 public partial class MotionTrackWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly MotionTrackHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -256,6 +270,13 @@ public partial class PlaceHolderHandle : CDisposableInstance, System.IDisposable
     }
 }
 public partial class PlaceHolderWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly PlaceHolderHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -335,6 +356,13 @@ public partial class SpeedHandle : CDisposableInstance, System.IDisposable {
     }
 }
 public partial class SpeedWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly SpeedHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -410,6 +438,13 @@ public partial class ColorsHandle : CDisposableInstance, System.IDisposable {
     }
 }
 public partial class ColorsWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly ColorsHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -477,6 +512,13 @@ public partial class FilterSourceHandle : CDisposableInstance, System.IDisposabl
     }
 }
 public partial class FilterSourceWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly FilterSourceHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -540,6 +582,13 @@ public partial class PanelSourceHandle : CDisposableInstance, System.IDisposable
     }
 }
 public partial class PanelSourceWrapper : IRTObjectWrapper, System.IDisposable {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly PanelSourceHandle _pInterface;
     protected int _threadId;
     public virtual unsafe void SetObject(vfcore.ChannelHandle* pObj) {
@@ -644,9 +693,19 @@ public abstract class CExternalInterface : System.IDisposable {
         return _threadId;
     }
     /// <summary>
+    /// Public calls check this first: an invalidated interface refuses them.
+    /// </summary>
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    protected virtual bool CheckState() {
+        if (_invalid) {
+            throw new System.ObjectDisposedException(GetType().FullName);
+        }
+        return true;
+    }
+    /// <summary>
     /// False after Invalidate; the flag is never cleared again, since nothing shown sets it back.
     /// </summary>
-    protected virtual bool Valid {
+    public virtual bool Valid {
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         get {
             return !_invalid;

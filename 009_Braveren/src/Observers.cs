@@ -531,6 +531,51 @@ public class
 
 
   /// <summary>
+  /// Looks in the order of Is: the snapshot itself, a custom cast, a cached proxy, and last a new
+  /// proxy from the factory (default when none is registered).
+  /// </summary>
+  public override
+  T
+                  As<T>()
+  {
+    CheckState();
+
+    System.Type type = typeof(T);
+
+    if (type.IsAssignableFrom(GetType()))
+      return (T)(object)this;
+
+    object custom = OnCustomCast(type);
+    if (custom != null)
+      return (T)custom;
+
+    WeakListenerByKeyInvoker<System.Type,CObjectChangedArgs>.IWeakListener existing = null;
+    if (_activeInterfaces.TryGetKeyHandler(type,ref existing))
+      return (T)existing;
+
+    return CreateInterface<T>();
+  } //<< CMasterObjectSnapshot::As
+
+
+
+  /// <summary>
+  /// The object's wrapper reports a change: every live proxy hears it, then the master itself.
+  /// </summary>
+  public virtual
+  void
+                  OnWeakEvent(object sender, RTObjectWrapperEventArgs args)
+  {
+    _activeInterfaces.InvokeAll(new CObjectChangedArgs(args.ChangeType));
+
+    if ((Braveren.TaltaNia.ObjectChangeType)args.ChangeType == Braveren.TaltaNia.ObjectChangeType.Deleted)
+      OnNGObjectDeleted();
+    else
+      OnNGObjectChanged();
+  } //<< CMasterObjectSnapshot::OnWeakEvent
+
+
+
+  /// <summary>
   /// Checks run from cheapest to most expensive: the snapshot's own type, then a custom cast, then
   /// an interface already cached, and last a test-only call to the factory.
   /// </summary>
@@ -1099,6 +1144,21 @@ public abstract class
                   OnNGObjectDeleted()
   {
   } //<< OnNGObjectDeleted
+
+
+
+  /// <summary>
+  /// The master passes on its object's change: a deletion or any other change.
+  /// </summary>
+  public virtual
+  void
+                  OnWeakNotification(CObjectChangedArgs args)
+  {
+    if ((Braveren.TaltaNia.ObjectChangeType)args.ObjectChangeType == Braveren.TaltaNia.ObjectChangeType.Deleted)
+      OnNGObjectDeleted();
+    else
+      OnNGObjectChanged();
+  } //<< OnWeakNotification
 
 
 

@@ -51,6 +51,13 @@ public unsafe partial class CompileHandle : CDisposableInstance, IDisposable
 
 public unsafe partial class CompileWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     /// <summary>
     /// The handle is created once and kept for the wrapper's lifetime; only the object it points to
     /// changes.
@@ -256,6 +263,13 @@ public unsafe partial class CorrectionsUIHandle : CDisposableInstance, IDisposab
 
 public unsafe partial class CorrectionsUIWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly CorrectionsUIHandle _pInterface;
     protected int _threadId;
 
@@ -347,6 +361,13 @@ public unsafe partial class FilterHandle : CDisposableInstance, IDisposable
 
 public unsafe partial class FilterWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly FilterHandle _pInterface;
     protected int _threadId;
 
@@ -442,6 +463,13 @@ public unsafe partial class ExternalMediaHandle : CDisposableInstance, IDisposab
 
 public unsafe partial class ExternalMediaWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly ExternalMediaHandle _pInterface;
     protected int _threadId;
 
@@ -532,6 +560,13 @@ public unsafe partial class MultiCamExternalMediaHandle : CDisposableInstance, I
 
 public unsafe partial class MultiCamExternalMediaWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly MultiCamExternalMediaHandle _pInterface;
     protected int _threadId;
 
@@ -623,6 +658,13 @@ public unsafe partial class CategoriesHandle : CDisposableInstance, IDisposable
 
 public unsafe partial class CategoriesWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly CategoriesHandle _pInterface;
     protected int _threadId;
 
@@ -718,6 +760,13 @@ public unsafe partial class ResolutionHandle : CDisposableInstance, IDisposable
 
 public unsafe partial class ResolutionWrapper : IRTObjectWrapper, IDisposable
 {
+    // The engine hands a wrapper only objects of its kind.
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
+    {
+        return pObj != null;
+    }
+
     protected readonly ResolutionHandle _pInterface;
     protected int _threadId;
 

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.LogicConstantsKey;
 using MediaEditor;
 using Motion3DTrackEditor;
 using Motion3DTrackEditor.DrawTools;

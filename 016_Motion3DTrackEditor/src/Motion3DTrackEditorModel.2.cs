@@ -6,15 +6,11 @@ using System.Windows;
 
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Application;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.EditorComponents.Commands;
 using Braveren.RenroTia.ElromexTools;
 
-using Braveren.TaltaNia.Util;
 using Braveren.TaltaNia;
-using Braveren.RenroTia.UIComponents.Controls;
 
 using System.Windows.Threading;
 using System.Windows.Controls;

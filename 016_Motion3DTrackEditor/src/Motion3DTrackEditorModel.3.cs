@@ -3,7 +3,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using Braveren.RenroTia.ElromexTools.TrackView;
 using Braveren.TaltaNia;
 using MediaEditor;
 using Motion3DTrackEditor.DrawTools;

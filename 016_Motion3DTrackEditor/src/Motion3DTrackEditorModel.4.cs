@@ -12,7 +12,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Shapes;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Validation;
 
 
 

@@ -13,7 +13,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.Serialization;
 using Braveren.LocalizationTools;
 using MediaEditor;
 

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Collections;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents;
@@ -15,7 +14,6 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Motion3DTrackEditor.DrawTools;
-using Braveren.RenroTia.MediaEditor;
 using System.Timers;
 using UEIPCS;
 namespace Motion3DTrackEditor

@@ -4,10 +4,8 @@ using System.ComponentModel;
 using Braveren.AppFramework;
 
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.MediaLibrary;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
-using Braveren.RenroTia.EditCommands;
 
 using Braveren.RenroTia.ElromexTools;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.ComponentModel;
 
-using Braveren.AppFramework.Workspaces;
 using Braveren.AppFramework.WPF;
 
 namespace Motion3DTrackEditor

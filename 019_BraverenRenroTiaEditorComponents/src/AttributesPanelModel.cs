@@ -401,8 +401,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
         }
 
-        private PinnacleServices.ID _id;
-        private Dictionary<PinnacleServices.ID, ExpandState> _clipEditStateDictonary;
+        private Braveren.TaltaNia.ID _id;
+        private Dictionary<Braveren.TaltaNia.ID, ExpandState> _clipEditStateDictonary;
         /// <summary>
         /// Expander flags are set while _id is still null, so CacheState stores nothing during
         /// construction. Document and Adapter are normally still unset here; OnDocumentSet and

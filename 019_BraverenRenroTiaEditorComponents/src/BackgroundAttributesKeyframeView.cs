@@ -7,13 +7,11 @@ using System.Windows.Data;
 using System.Windows;
 using System.Windows.Media;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Commands;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.Util;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {

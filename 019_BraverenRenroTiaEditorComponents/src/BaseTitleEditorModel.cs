@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Threading;   // Dispatcher
 
-using Braveren.RenroTia.Util;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;

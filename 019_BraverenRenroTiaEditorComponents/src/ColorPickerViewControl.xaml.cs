@@ -157,7 +157,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 linearGradientBrushParameterValue.Angle = 0;
 
-                linearGradientBrushParameterValue.FillSpreadType = Braveren.TaltaNia.FillSpreadTypes.Pad;
+                linearGradientBrushParameterValue.FillSpreadType = Braveren.TaltaNia.FillSpreadTypes.None;
 
                 var firstSolidColorBrushParameterValue = AppFramework.ClassTypeImplementingInterface.CreateInstance<ISolidColorBrushParameterValue>();
                 firstSolidColorBrushParameterValue.ColorA = 255;
@@ -284,7 +284,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         /// </summary>
         public void UpdateColorPickerValueCommand ( IBrushParameterValue value )
         {
-            if (value.Type == ParameterTypes.SolidColorBrushParameterType)
+            if (value.Type == ParameterTypes.SolidColorBrush)
             {
                 if (_colorChangedCallBack != null)
                 {
@@ -293,7 +293,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 _colorPickerValue = value;
             }
-            else if (value.Type == ParameterTypes.LinearGradientBrushParameterType)
+            else if (value.Type == ParameterTypes.LinearGradientBrush)
             {
                 if (_gradientChangedCallBack != null)
                 {

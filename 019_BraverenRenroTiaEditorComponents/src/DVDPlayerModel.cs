@@ -5,7 +5,6 @@ using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using System.Collections.Generic;
 using Braveren.TaltaNia.AssetDb;
-using Braveren.RenroTia.PinnacleTools;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {

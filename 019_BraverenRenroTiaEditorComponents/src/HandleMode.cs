@@ -107,8 +107,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         /// <summary>
         /// Several bounding box handles share one handle type, e.g. top, top-left and top-right all
-        /// map to Up, while bottom-right has its own DownRight. Anything unmapped, including the
-        /// text layer center handle, is logged and returns Unknown.
+        /// map to ScaleCT, while bottom-right has its own ScaleRB. Anything unmapped is logged and
+        /// returns Unknown.
         /// </summary>
         HandleTypes ConvertMouseFeedToHandleType(MouseFeedbackTypes MouseFeedBack)
         {
@@ -117,46 +117,30 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             HandleTypes ht = HandleTypes.Unknown;
             switch (MouseFeedBack)
             {
-                case MouseFeedbackTypes.BoundingBoxTop:
-                case MouseFeedbackTypes.BoundingBoxTopLeft:
-                case MouseFeedbackTypes.BoundingBoxTopRight:
-                    ht = HandleTypes.Up;
+                case MouseFeedbackTypes.Handle_ScaleCT:
+                case MouseFeedbackTypes.Handle_ScaleLT:
+                case MouseFeedbackTypes.Handle_ScaleRT:
+                    ht = HandleTypes.ScaleCT;
                     break;
-                case MouseFeedbackTypes.BoundingBoxBottom:
-                case MouseFeedbackTypes.BoundingBoxBottomLeft:
-                    ht = HandleTypes.Down;
+                case MouseFeedbackTypes.Handle_ScaleCB:
+                case MouseFeedbackTypes.Handle_ScaleLB:
+                    ht = HandleTypes.ScaleCB;
                     break;
-                case MouseFeedbackTypes.BoundingBoxLeft:
-                    ht = HandleTypes.Left;
+                case MouseFeedbackTypes.Handle_ScaleLC:
+                    ht = HandleTypes.ScaleLC;
                     break;
-                case MouseFeedbackTypes.BoundingBoxRight:
-                    ht = HandleTypes.Right;
+                case MouseFeedbackTypes.Handle_ScaleRC:
+                    ht = HandleTypes.ScaleRC;
                     break;
-                case MouseFeedbackTypes.BoundingBoxBottomRight:
-                    ht = HandleTypes.DownRight;
+                case MouseFeedbackTypes.Handle_ScaleRB:
+                    ht = HandleTypes.ScaleRB;
                     break;
-                case MouseFeedbackTypes.CenterHandle:
+                case MouseFeedbackTypes.Handle_ScaleCC:
                     ht = HandleTypes.Move;
                     break;
-                case MouseFeedbackTypes.InnerHandleBottom:
-                    ht = HandleTypes.Circle7;
+                case MouseFeedbackTypes.Handle_MovePivot:
+                    ht = HandleTypes.MovePivot;
                     break;
-                case MouseFeedbackTypes.InnerHandleBottomLeft:
-                    ht = HandleTypes.Circle8;
-                    break;
-                case MouseFeedbackTypes.InnerHandleBottomRight:
-                    ht = HandleTypes.Circle0;
-                    break;
-                case MouseFeedbackTypes.InnerHandleLeft:
-                    ht = HandleTypes.Circle3;
-                    break;
-                case MouseFeedbackTypes.InnerHandleRight:
-                    ht = HandleTypes.Circle4;
-                    break;
-                case MouseFeedbackTypes.ReferenceHandle:
-                    ht = HandleTypes.RefHandle;
-                    break;
-                case MouseFeedbackTypes.TextLayerCenterHandle:
                 default:
                     string msg = "unexpected handle type received: " + MouseFeedBack.ToString();
                     ResDebug.wPrintf(RD.User, RD.Error, msg + "\n");

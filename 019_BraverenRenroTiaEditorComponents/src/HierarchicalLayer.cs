@@ -208,7 +208,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 // Object is the fallback type when there is no titler to ask.
                 if (_myModel == null || _myModel.Adapter == null)
-                    return TitlerObjectTypes.Object;
+                    return TitlerObjectTypes.Unknown;
 
                 return _myModel.Adapter.Titler.GetObjectType(ID);
             }
@@ -573,7 +573,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.OpenMotion);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Enter);
             }
         }
 
@@ -633,7 +633,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.BodyMotion);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Emphasis);
             }
         }
 
@@ -661,7 +661,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             if (_myModel != null)
             {
-                _myModel.DeleteMotionCommand(ID, MotionTypes.CloseMotion);
+                _myModel.DeleteMotionCommand(ID, MotionTypes.Exit);
             }
         }
 
@@ -694,15 +694,15 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 MotionTypes motionTypeToDelete = MotionTypes.None;
                 if (HasOpenMotion)
                 {
-                    motionTypeToDelete |= MotionTypes.OpenMotion; 
+                    motionTypeToDelete |= MotionTypes.Enter; 
                 }
                 if (HasBodyMotion)
                 {
-                    motionTypeToDelete |= MotionTypes.BodyMotion;
+                    motionTypeToDelete |= MotionTypes.Emphasis;
                 }
                 if(HasCloseMotion)
                 {
-                    motionTypeToDelete |= MotionTypes.CloseMotion;
+                    motionTypeToDelete |= MotionTypes.Exit;
                 }
                 _myModel.DeleteMotionCommand(ID, motionTypeToDelete);
             }

@@ -16,6 +16,7 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.Commands;
 using ICommand = System.Windows.Input.ICommand;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
@@ -23,7 +24,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 	/// <summary>
 	/// Implements the IMG player.
 	/// </summary>
-	public abstract class IMGPlayerModel : BaseTitleEditorModel, IIMGPlayerModel, IResolutionSettings, IIMGPlayerModelHandle
+	public abstract class IMGPlayerModel : BaseTitleEditorModel, IIMGPlayerModel, IResolutionSettings, IIMGPlayerModelHandle, IModeManger
 	{
 		private int _inClipboardLayersCount;
 
@@ -480,9 +481,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 ResDebug.wPrintf(RD.User, RD.Error, ("Player is null after loading from BasePlayer!\n"));
                 return false;
             }
-            Player.SimulateMode = eSimulateMode.eSimulate_AllowReDrawOnEveryCommit;
+            Player.SimulateMode = eSimulateMode.SM_ReSeekOnly;
             OutputSettings os = new OutputSettings();
-            os.eInterlace = VInterlace.Prog;
+            os.eInterlace = VInterlace.Progressive;
             Player.OutputSettings = os;
 
             //Need to set Renderer to desired Modes (for DVD, MOV)
@@ -557,7 +558,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     // the else branch and reports the player as disconnected.
                     if (!_soloFallbackID.IsInvalid() && _soloID.IsInvalid())
                     {
-                        SetSolo(_soloFallbackID, ID.InvalidId, SoloContextMode.DirectQuery);
+                        SetSolo(_soloFallbackID, ID.InvalidId, SoloContextMode.Solo);
 
                         _soloID = _soloFallbackID;
 
@@ -617,7 +618,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
 
             // In DirectQuery mode the video node is not passed on; the invalid id is sent instead.
-            ID effectiveVideoID = (mode == SoloContextMode.DirectQuery) ? ID.InvalidId : VideoNode;
+            ID effectiveVideoID = (mode == SoloContextMode.Solo) ? ID.InvalidId : VideoNode;
 
             return Player.SetSolo(effectiveVideoID, AudioNode, mode, true);
         }
@@ -690,7 +691,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         #endregion player open close interface
 
 		#region IInlayModel Members
-		private PlayerType _playerType = PlayerType.EditorComponents;
+		private PlayerType _playerType = PlayerType.Title;
 
 		public PlayerType PlayerType
 		{
@@ -1214,7 +1215,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			{
 				((TextMode)Mode).TextChanged();
 			}
-			Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.eTextDeleteSelect);
+			Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Selected);
 			// When the call comes with clipboard event arguments, the data is handed back through
 			// them; otherwise it goes to the system clipboard.
 			ClipboardEventArgs clipboardEventArgs = Parameter as ClipboardEventArgs;
@@ -1453,11 +1454,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				((TextMode)Mode).TextChanged();
 				if (Adapter.Titler.TextLayer_GetSelectCount() > 0)
 				{
-					Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.eTextDeleteSelect);
+					Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Selected);
 				}
 				else
 				{
-					Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.eTextDeleteChar);
+					Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Right);
 				}
 			}
 		}
@@ -2128,7 +2129,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			{
 				return;
 			}
-			Adapter.Titler.ShowSafeAreas(SafeAreaType.eSafeAreaDisplay);
+			Adapter.Titler.ShowSafeAreas(SafeAreaType.All);
 		}
 
 		public void CommitTextCommand()
@@ -2265,12 +2266,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			// Above 1280 pixels wide, display is forced off unless the runtime is at full display
 			// quality with processing off. For example, 1920 with reduced runtime quality turns
 			// display off, while 1280 always gets Full.
-			if (rt != null && resolutionX > 1280 && (rt.DisplayQuality != RTDisplayQuality.Full || rt.ProcessingQuality != RTProcessingQuality.Off))
+			if (rt != null && resolutionX > 1280 && (rt.DisplayQuality != RTDisplayQuality.DQ_Full || rt.ProcessingQuality != RTProcessingQuality.PQ_High))
 			{
-				Player.ForceDisplayQuality = RTDisplayQuality.Off;
+				Player.ForceDisplayQuality = RTDisplayQuality.DQ_Auto;
 				return;
 			}
-			Player.ForceDisplayQuality = RTDisplayQuality.Full;
+			Player.ForceDisplayQuality = RTDisplayQuality.DQ_Full;
 		}
 
 		public double FrameRate
@@ -2467,7 +2468,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			_resolutionCommand = new ModelCommand(ExecuteResolution, null);
 			// A selection mode always exists from construction, and input handlers call Mode
 			// without a null check.
-			Mode = new SelectionMode(this, new Point(0.0, 0.0), -1, MouseFeedbackTypes.eNone);
+			Mode = new SelectionMode(this, new Point(0.0, 0.0), -1, MouseFeedbackTypes.None);
 
 			ISettings settings = PublicInterface.Get<ISettings>();
 			if (settings != null)
@@ -2695,11 +2696,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			{
 				switch (ts.type)
 				{
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationScene: // something happened to the input
+					case Braveren.TaltaNia.TitlerNotificationTypes.SceneChange: // something happened to the input
 						InitializeModel();
 						break;
 
-                    case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationObject:
+                    case Braveren.TaltaNia.TitlerNotificationTypes.ParameterChange:
 						if (IsObjectLayerType(ts.ObjectId1))
 						{
 							refreshSelectedLayers = true;
@@ -2708,7 +2709,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         UpdateTextSelected();
                         break;
 
-                    case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationObjectSelection:
+                    case Braveren.TaltaNia.TitlerNotificationTypes.SelectSet:
 						// Selection changes inside a text input leave the layer selection
 						// unchanged but may still change the text mode.
 						if (ts.Parameter != "input")
@@ -2719,38 +2720,38 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         UpdateTextSelected();
                         break;
 
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationObjectNew:
+					case Braveren.TaltaNia.TitlerNotificationTypes.ObjectAdded:
 						if (IsObjectLayerType(ts.ObjectId1))
 						{
 							refreshLayerList = true;
 						}
 						break;
 
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationSelectionInputChanged:
+					case Braveren.TaltaNia.TitlerNotificationTypes.LayersChange:
 						if (ts.Parameter == "layers") // Something happens only in the layers.
 						{
 							refreshLayerList = true;
 						}
 						break;
 
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationObjectAllNamesChanged:
+					case Braveren.TaltaNia.TitlerNotificationTypes.ObjectsCreated:
 						refreshLayerList = true;
 						break;
 
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationSafeAreaStatusChanged:
+					case Braveren.TaltaNia.TitlerNotificationTypes.ShowSafeAreas:
 						// A non-zero first object id means the safe areas are shown.
 						IsSafeAreaShown = (ts.ObjectId1 != 0);
 						break;
 
-                    case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationRTLookChanged:
+                    case Braveren.TaltaNia.TitlerNotificationTypes.LookCurrent:
                         break;
 
-                    case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationRTTextChanged:
+                    case Braveren.TaltaNia.TitlerNotificationTypes.TextChange:
                         break;
 
-                    case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationRTTextShapeSelected:
+                    case Braveren.TaltaNia.TitlerNotificationTypes.FontCurrent:
                         break;
-					case Braveren.TaltaNia.TitlerNotificationTypes.eTitlerNotificationRTObjectImageChanged:
+					case Braveren.TaltaNia.TitlerNotificationTypes.BackgroundChange:
 						break;
 				}
 			}
@@ -2780,14 +2781,14 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				if ((Mode is TextMode) && (textLayerId == -1))
 				{
 					ExitMode();
-					Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.eNone);
+					Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.None);
 				}
 				else if (textLayerId != -1 && refreshSelectedLayers)
 				{
 					if ((!(Mode is TextMode)) || (Mode is TextMode) && textLayerId != Mode.ID)
 					{
 						ExitMode();
-						Mode = new TextMode(this, _lastNormPoint, textLayerId, MouseFeedbackTypes.eCursorTextCursor, true);
+						Mode = new TextMode(this, _lastNormPoint, textLayerId, MouseFeedbackTypes.Input, true);
 					}
 				}
 			}
@@ -2802,7 +2803,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			}
 			InlayHasKeyboardFocus = false;
 			ExitMode();
-			Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.eNone);
+			Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.None);
 		}
 
 		public override void InitializeModel()
@@ -2834,7 +2835,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					if (Adapter.Titler.GetObjectType(layerId) == TitlerObjectTypes.Text)
 					{
 						ExitMode();
-						Mode = new TextMode(this, new Point(0.0, 0.0), layerId, MouseFeedbackTypes.eCursorTextCursor, true);
+						Mode = new TextMode(this, new Point(0.0, 0.0), layerId, MouseFeedbackTypes.Input, true);
 						InlayHasKeyboardFocus = true;
 						break;
 					}
@@ -2851,17 +2852,17 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					ExitMode();
 					if (selInputId != -1)
 					{
-						Mode = new TextMode(this, _lastNormPoint, selInputId, MouseFeedbackTypes.eCursorTextCursor, true);
+						Mode = new TextMode(this, _lastNormPoint, selInputId, MouseFeedbackTypes.Input, true);
 						InlayHasKeyboardFocus = true;
 					}
 					else
 					{
-						Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.eNone);
+						Mode = new SelectionMode(this, _lastNormPoint, -1, MouseFeedbackTypes.None);
 					}
 				}
 			}
 
-			IsSafeAreaShown = (Adapter.Titler.AreSafeAreasShown() != SafeAreaType.eSafeAreaOff);
+			IsSafeAreaShown = (Adapter.Titler.AreSafeAreasShown() != (SafeAreaType)0);
 			_sourceID = Adapter.SourceID;
 			_docInitialized = true;
         }
@@ -2881,8 +2882,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			base.OnDocumentChangedUIThread(NewDocument, changedArgs);
 			// Resolution and frame-rate changes are ignored here; the resolution is re-read in
 			// UpdateDocument only when it concerns this source.
-			if (changedArgs.ChangeType == DocumentChangeType.OBJECT_RESOLUTION_CHANGED ||
-                    changedArgs.ChangeType == DocumentChangeType.OBJECT_VIDEO_FRAME_RATE_CHANGED)
+			if (changedArgs.ChangeType == DocumentChangeType.Modified ||
+                    changedArgs.ChangeType == DocumentChangeType.Metadata)
 			{ // this change doesn't apply because the title is being edited through a different object
 				return;
 			}
@@ -2901,7 +2902,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					{
 						// Only the first resolution change for this source matters, since the
 						// format is re-read once.
-						if (ob.ChangeType == ObjectChangeType.eOCT_OBJECT_RESOLUTION_CHANGED && ob.ObjectId == Adapter.SourceID)
+						if (ob.ChangeType == ObjectChangeType.Modified && ob.ObjectId == Adapter.SourceID)
 						{
 							OnGetVideoFormat();
 							break;
@@ -2959,33 +2960,30 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				_isModeDirty = false;
 				switch (mouseFeedbackType)
 				{
-					case MouseFeedbackTypes.eCursorShapeHandle0:
-					case MouseFeedbackTypes.eCursorShapeHandle1:
-					case MouseFeedbackTypes.eCursorShapeHandle2:
-					case MouseFeedbackTypes.eCursorShapeHandle3:
-					case MouseFeedbackTypes.eCursorShapeHandle4:
-					case MouseFeedbackTypes.eCursorShapeHandle5:
-					case MouseFeedbackTypes.eCursorShapeHandle6:
-					case MouseFeedbackTypes.eCursorShapeHandle7:
-					case MouseFeedbackTypes.eCursorShapeHandleTop:
-					case MouseFeedbackTypes.eCursorShapeHandleBottom:
-					case MouseFeedbackTypes.eCursorShapeRotateTopLeft:
+					case MouseFeedbackTypes.Handle_ScaleLT:
+					case MouseFeedbackTypes.Handle_ScaleCT:
+					case MouseFeedbackTypes.Handle_ScaleRT:
+					case MouseFeedbackTypes.Handle_ScaleRC:
+					case MouseFeedbackTypes.Handle_ScaleRB:
+					case MouseFeedbackTypes.Handle_ScaleCB:
+					case MouseFeedbackTypes.Handle_ScaleLB:
+					case MouseFeedbackTypes.Handle_ScaleLC:
+					case MouseFeedbackTypes.Handle_Rotate:
 						{
 							Mode = new HandleMode(this, false, AltAdjustMode, _lastNormPoint, objId, mouseFeedbackType, time);
 							break;
 						}
-					case MouseFeedbackTypes.eCursorShapeCurveLeft:
-					case MouseFeedbackTypes.eCursorShapeCurveRight:
+					case MouseFeedbackTypes.Handle_Shear:
 						{
 							Mode = new HandleMode(this, true, AltAdjustMode, _lastNormPoint, objId, mouseFeedbackType, time);
 							break;
 						}
-					case MouseFeedbackTypes.eCursorTextCursor:
+					case MouseFeedbackTypes.Input:
 						{
 							Mode = new TextMode(this, _lastNormPoint, objId, mouseFeedbackType, false);
 							break;
 						}
-					case MouseFeedbackTypes.eNone:
+					case MouseFeedbackTypes.None:
 						{
 							Mode = new SelectionMode(this, _lastNormPoint, objId, mouseFeedbackType);
 							break;
@@ -2994,7 +2992,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						{
 							string MSG = "TitlePlayerModel::MouseMove - unsupported mouse feed back type encountered: " + mouseFeedbackType.ToString();
 							ResDebug.wPrintf(RD.User, RD.Error, MSG + "\n");
-							Mode = new SelectionMode(this, _lastNormPoint, objId, MouseFeedbackTypes.eNone);
+							Mode = new SelectionMode(this, _lastNormPoint, objId, MouseFeedbackTypes.None);
 							break;
 						}
 				}
@@ -3202,7 +3200,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		{
 			if (type == Braveren.TaltaNia.TitlerObjectTypes.Group ||
 				type == Braveren.TaltaNia.TitlerObjectTypes.Shape ||
-				type == Braveren.TaltaNia.TitlerObjectTypes.Image ||
+				type == Braveren.TaltaNia.TitlerObjectTypes.Media ||
 				type == Braveren.TaltaNia.TitlerObjectTypes.Text)
 			{
 				return true;
@@ -3370,7 +3368,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						SourceCategories ret = PublicInterface.Get<IMediaManager>().QueryFilename(DbFile.FullPath);
 						if (DbAssetType == this._videoAssetType && ret == SourceCategories.Video)
 							return currIndex;
-						else if (DbAssetType == this._pictureAssetType && ret == SourceCategories.Picture)
+						else if (DbAssetType == this._pictureAssetType && ret == SourceCategories.Still)
 							return currIndex;
 					}
 
@@ -3396,7 +3394,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						SourceCategories ret = PublicInterface.Get<IMediaManager>().QueryFilename(DbFile.FullPath);
 						if (DbAssetType == this._videoAssetType && ret == SourceCategories.Video)
 							return true;
-						else if (DbAssetType == this._pictureAssetType && ret == SourceCategories.Picture)
+						else if (DbAssetType == this._pictureAssetType && ret == SourceCategories.Still)
 							return true;
 					}
 
@@ -3462,20 +3460,20 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // opens.
             if (simulate)
             {
-                if (Player.SeekMonitor != eSeekMonitor.eSeekMonitor_OnByRespectComputer)
+                if (Player.SeekMonitor != eSeekMonitor.SM_Default)
                 {
-                    Player.SeekMonitor = eSeekMonitor.eSeekMonitor_OnByRespectComputer;
+                    Player.SeekMonitor = eSeekMonitor.SM_Default;
                 }
-                if (Player.SimulateMode != eSimulateMode.eSimulate_VideoOnly)
+                if (Player.SimulateMode != eSimulateMode.SM_Compile)
                 {
-                    Player.SimulateMode = eSimulateMode.eSimulate_VideoOnly;
+                    Player.SimulateMode = eSimulateMode.SM_Compile;
                 }
 
             }
             else
             {
-                Player.SeekMonitor = eSeekMonitor.eSeekMonitor_Off;
-                Player.SimulateMode = Braveren.TaltaNia.eSimulateMode.eSimulate_AllowReDrawOnEveryCommit;
+                Player.SeekMonitor = eSeekMonitor.SM_NoSeek;
+                Player.SimulateMode = Braveren.TaltaNia.eSimulateMode.SM_ReSeekOnly;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 _tt.IsOpen = true;
         }
 
-        public void ShowToolTip (object TTContent,object TTCaption)
+        public void ShowToolTip (object TTContent,object TTCaption = null)
         {
             // Cancels any pending or open tooltip so a new request restarts the full delay.
             HideToolTip ();
@@ -104,7 +104,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 ToolTipService.SetBetweenShowDelay (_target, int.MaxValue);
             }
 
-            CustomToolTipService.SetCaption (_target,TTCaption);
+            CustomToolTipService.SetCaption (_target,TTCaption as string);
             CustomToolTipService.SetContent (_target,TTContent);
         }
         

@@ -1,6 +1,5 @@
 using System.Windows;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Titler;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 

@@ -4,18 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Logging;
 using Braveren.AppFramework.WPF;
-using Braveren.RenroTia.EditorComponents.Undo;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
-using Braveren.TaltaNia.EditorComponents;
-using Braveren.TaltaNia.EditorComponents.AssetDb;
-using PinnacleServices.Common;
 
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {

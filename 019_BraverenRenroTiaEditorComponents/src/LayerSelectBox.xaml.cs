@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Braveren;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
+using Braveren.RenroTia.EditorComponents.Util;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {

@@ -271,7 +271,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         /// simulation is cancelled. WARNING!! THIS CALL ISSUES
         /// A COMMAND TO A TITLER PLUGIN!!
         /// </summary>
-        public void ApplyMotion(PinnacleServices.AssetDb.IDbObject obj, bool isSimulate)
+        public void ApplyMotion(Braveren.TaltaNia.AssetDb.IDbObject obj, bool isSimulate)
         {
             if (obj == null)
             {

@@ -1107,7 +1107,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				LookName = GetObjectName(ObjectID);
 				return;
 			}
-			if (Adapter != null && Adapter.Titler.GetObjectType(ObjectID) == TitlerObjectTypes.TITLER_OT_LOOK_DETAIL)
+			if (Adapter != null && Adapter.Titler.GetObjectType(ObjectID) == TitlerObjectTypes.Detail)
 			{
 				Detail detail = FindDetail(ObjectID);
 				if (detail != null)
@@ -1172,7 +1172,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
 		private void UpdateDetailVisibility(int ID)
 		{
-			if (Adapter != null && Adapter.Titler.GetObjectType(ID) == TitlerObjectTypes.TITLER_OT_LOOK_DETAIL)
+			if (Adapter != null && Adapter.Titler.GetObjectType(ID) == TitlerObjectTypes.Detail)
 			{
 				Detail detail = FindDetail(ID);
 				if (detail != null)
@@ -1269,7 +1269,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			for (uint i = 0; i < count; i++)
 			{
 				int ObjectID = Adapter.Titler.GetSelectedObject(i);
-				if (Adapter.Titler.GetObjectType(ObjectID) == TitlerObjectTypes.TITLER_OT_GROUP)
+				if (Adapter.Titler.GetObjectType(ObjectID) == TitlerObjectTypes.Group)
 				{
 					return true;
 				}
@@ -1387,7 +1387,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				//the oroperty is supposed to be applied to
 				ValuePropertyBase property = null;
 				string CustomizedControlType = "PropertyFill";
-				if (detailParamValue.ValueType == TitlerValueType.TITLER_VT_COLOR)
+				if (detailParamValue.ValueType == TitlerValueType.Color)
 				{
 					if (ignoreFill)
 						continue;
@@ -1402,7 +1402,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 													  fillColor1, true, true, false,
 													  "InspectorItemFill", OnFillChangeEvent);
 				}
-				if (detailParamValue.ValueType == TitlerValueType.TITLER_VT_IMG_SOURCE)
+				if (detailParamValue.ValueType == TitlerValueType.IMGSource)
 				{
 					if (ignoreFill)
 						continue;
@@ -1424,7 +1424,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
 					((ValuePropertyFill)property).Value.FillSpreadTypes = source.FillSpread;
 				}
-				if (detailParamValue.ValueType == TitlerValueType.TITLER_VT_GRADIENT)
+				if (detailParamValue.ValueType == TitlerValueType.GradientBrush)
 				{
 					if (ignoreFill)
 						continue;
@@ -1443,7 +1443,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					((ValuePropertyFill)property).Value.FillSpreadTypes = gradient.FillSpreadType;
 				}
 
-				if (detailParamValue.ValueType == TitlerValueType.TITLER_VT_DOUBLE)
+				if (detailParamValue.ValueType == TitlerValueType.Double)
 				{
 					CustomizedControlType = string.Empty;
 					var displayName = TranslateDetailParameterName(detailParamValue.Name);
@@ -2887,7 +2887,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			for (uint i = 0; i < Adapter.Titler.GetSelectedObjectCount(); i++)
 			{
 				int objectID = Adapter.Titler.GetSelectedObject(i);
-				if (Adapter.Titler.GetObjectType(objectID) == TitlerObjectTypes.TITLER_OT_TEXT)
+				if (Adapter.Titler.GetObjectType(objectID) == TitlerObjectTypes.Text)
 					return true;
 			}
 			return false;

@@ -96,7 +96,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // ITitleEditorParent, the request is dropped silently.
             if(e.PropertyName == "MediaRequire")
             {
-                DependencyObject Editor = VisualTree.FindParentInterface(_UserControl, typeof(ITitleEditorParent));
+                DependencyObject Editor = VisualTree.FindParentInterface(_UserControl, typeof(ITitleEditorParent)) as DependencyObject;
 
                 if(Editor != null)
                 {

@@ -43,41 +43,34 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
       {
         switch (changedInfo.type)
         {
-          case TitlerNotificationTypes.kTitleNotificationTitleCleared:
+          case TitlerNotificationTypes.SceneChange:
             // Clearing the ID before the update makes UpdateButtonInfo see -1 and hide the colour
             // picker, even if one object ends up selected afterwards.
             CurrentObjectID = -1;
             update = true;
             break;
 
-          case TitlerNotificationTypes.kTitleNotificationObjectCreated:
-          case TitlerNotificationTypes.kTitleNotificationObjectDeleted:
+          case TitlerNotificationTypes.ObjectAdded:
+          case TitlerNotificationTypes.ObjectDeleted:
           update = true;
             break;
 
-          case TitlerNotificationTypes.kTitleNotificationObjectChanged:
+          case TitlerNotificationTypes.ParameterChange:
             update = true;
             break;
 
-          case TitlerNotificationTypes.kTitleNotificationSelectionCleared:
+          case TitlerNotificationTypes.SelectClear:
             update = true;
             break;
 
-          case TitlerNotificationTypes.kTitleNotificationSelectionChanged:
+          case TitlerNotificationTypes.SelectSet:
             update = true;
             break;
 
-          case TitlerNotificationTypes.kTitleNotificationUnknown:
+          case TitlerNotificationTypes.Unknown:
             update = true;
             break;
 
-          // Multiple-change brackets and unlocked-change notices do not trigger a refresh on their
-          // own.
-          case TitlerNotificationTypes.kTitleNotificationStartMultipleChanges:
-          case TitlerNotificationTypes.kTitleNotificationEndMultipleChanges:
-          case TitlerNotificationTypes.kTitleNotificationApplyUnlockedChange:
-            // nothing to do here
-            break;
           default:
             break;
         }
@@ -107,10 +100,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
       // The Document property is passed here rather than the document argument.
       base.OnDocumentChangedUIThread(Document, changedArgs);
       
-      // Series, episode and instance selection changes leave the button panel as it is.
-      if(changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectSeries ||
-        changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectEpisode ||
-        changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectInstance)
+      // Selection changes (of series, episode or instance) leave the button panel as it is.
+      if(changedArgs.ChangeType == DocumentChangeType.SelectionChanged)
       {
         return;
       }
@@ -244,7 +235,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         // The remaining button properties are refreshed only for buttons. For other objects they
         // keep their last values, and only the thumbnail flag is cleared.
-        IsDVDThumbnailButton = Adapter.Titler.GetDVDButtonType(CurrentObjectID) == DVDButtonType.DVDBTNThumbnail;
+        IsDVDThumbnailButton = Adapter.Titler.GetDVDButtonType(CurrentObjectID) == DVDButtonType.Thumbnail;
       }
       else
       {
@@ -272,10 +263,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
       if (Adapter == null) return;
 
       ButtonType = Adapter.Titler.GetDVDButtonType(CurrentObjectID);
-      if (IsDVDButton && (ButtonType == DVDButtonType.DVDBTNNone))
+      if (IsDVDButton && (ButtonType == DVDButtonType.None))
       {
         // Basic button type isnt stored so we need to treat it a little special
-        ButtonType = DVDButtonType.DVDBTNBasic;
+        ButtonType = DVDButtonType.basicButton;
       }
     }
 

@@ -137,22 +137,22 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			
 			switch(_menuButtonModel.ButtonType)
 			{
-				case DVDButtonType.kDVDButton_NotAButtonObject:
+				case DVDButtonType.None:
 					index = 0;
 					break;
-				case DVDButtonType.kDVDButton_Rectangle:
+				case DVDButtonType.basicButton:
 					index = 1;
 					break;
-				case DVDButtonType.kDVDButton_Ellipse:
+				case DVDButtonType.imageButton:
 					index = 2;
 					break;
-				case DVDButtonType.kDVDButton_Custom:
+				case DVDButtonType.alphaInsensitiveButton:
 					index = 3;
 					break;
-				case DVDButtonType.kDVDButton_ThreeLines:
+				case DVDButtonType.buttonWithSelector:
 					index = 4;
 					break;
-				case DVDButtonType.kDVDButton_LeadingPadding:
+				case DVDButtonType.fullSelectorButton:
 					index = 5;
 					break; 
 			}
@@ -187,27 +187,27 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				return;
 			}
 			
-			DVDButtonType type = DVDButtonType.kDVDButton_NotAButtonObject;
+			DVDButtonType type = DVDButtonType.None;
 			
 			switch (index)
 			{
 				case 0:
-					type = DVDButtonType.kDVDButton_NotAButtonObject;
+					type = DVDButtonType.None;
 					break;
 				case 1:
-					type = DVDButtonType.kDVDButton_Rectangle;
+					type = DVDButtonType.basicButton;
 					break;
 				case 2:
-					type = DVDButtonType.kDVDButton_Ellipse;
+					type = DVDButtonType.imageButton;
 					break;
 				case 3:
-					type = DVDButtonType.kDVDButton_Custom;
+					type = DVDButtonType.alphaInsensitiveButton;
 					break;
 				case 4:
-					type = DVDButtonType.kDVDButton_ThreeLines;
+					type = DVDButtonType.buttonWithSelector;
 					break;
 				case 5:
-					type = DVDButtonType.kDVDButton_LeadingPadding;
+					type = DVDButtonType.fullSelectorButton;
 					break; 
 			}
 			
@@ -218,19 +218,19 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			}
 			
 			// this is a convert layer into button operation
-			if (_menuButtonModel.ButtonType == DVDButtonType.kDVDButton_NotAButtonObject
-				&& type != DVDButtonType.kDVDButton_NotAButtonObject)
+			if (_menuButtonModel.ButtonType == DVDButtonType.None
+				&& type != DVDButtonType.None)
 			{
 				_menuButtonModel.ConvertLayerToButtonCommand.Execute(type);
 			}
 			// this is the button into layer operation
-			else if(_menuButtonModel.ButtonType != DVDButtonType.kDVDButton_NotAButtonObject
-					&& type == DVDButtonType.kDVDButton_NotAButtonObject)
+			else if(_menuButtonModel.ButtonType != DVDButtonType.None
+					&& type == DVDButtonType.None)
 			{
 				_menuButtonModel.ConvertButtonToLayerCommand.Execute(type);
 			}
-			else if (_menuButtonModel.ButtonType != DVDButtonType.kDVDButton_NotAButtonObject
-					&& type != DVDButtonType.kDVDButton_NotAButtonObject)
+			else if (_menuButtonModel.ButtonType != DVDButtonType.None
+					&& type != DVDButtonType.None)
 			{
 				_menuButtonModel.ChangeButtonTypeCommand.Execute(type);
 			}
@@ -251,13 +251,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			
 			switch(_menuButtonModel.ButtonHighlight)
 			{
-				case DVDButtonHighlightType.kDVDHighlight_AnimatedThumb:
+				case DVDButtonHighlightType.full:
 					index = 0;
 					break;
-				case DVDButtonHighlightType.kDVDHighlight_UserDefined:
+				case DVDButtonHighlightType.portion:
 					index = 1;
 					break;
-				case DVDButtonHighlightType.kDVDHighlight_None:
+				case DVDButtonHighlightType.Alpha:
 					index = 2;
 					break;
 			}
@@ -288,18 +288,18 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				return;
 			}
 			
-			DVDButtonHighlightType type = DVDButtonHighlightType.kDVDHighlight_AnimatedThumb;
+			DVDButtonHighlightType type = DVDButtonHighlightType.full;
 			
 			switch (index)
 			{
 				case 0:
-					type = DVDButtonHighlightType.kDVDHighlight_AnimatedThumb;
+					type = DVDButtonHighlightType.full;
 					break;
 				case 1:
-					type = DVDButtonHighlightType.kDVDHighlight_UserDefined;
+					type = DVDButtonHighlightType.portion;
 					break;
 				case 2:
-					type = DVDButtonHighlightType.kDVDHighlight_None;
+					type = DVDButtonHighlightType.Alpha;
 					break;
 			}
 			

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.AppFramework.WPF.Properties;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Impl;
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.AppFramework.WPF.ComponentModel;
 using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents

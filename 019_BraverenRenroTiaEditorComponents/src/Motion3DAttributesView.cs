@@ -1,11 +1,8 @@
 using Braveren.TaltaNia;
-using Braveren.TaltaNia.Impl;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.AppFramework.WPF.Properties;
-using Braveren.AppFramework.WPF.ComponentModel;
 using System.Windows.Data;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents

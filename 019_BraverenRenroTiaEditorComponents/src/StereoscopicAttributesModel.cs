@@ -5,9 +5,6 @@ using System.ComponentModel;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-using Braveren.RenroTia.Api.Adapters;
-using Braveren.RenroTia.Api.Engines;
-using Braveren.RenroTia.Api.Environment;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;
 
@@ -242,13 +239,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 switch (tci.type)
                 {
-                    case TitlerNotificationTypes.TitleNtfSelChanged:
+                    case TitlerNotificationTypes.SelectSet:
                     {
                         UpdateDepthVisibility();
                         break;
                     }
 
-                    case TitlerNotificationTypes.TitleNtfActionEnd:
+                    case TitlerNotificationTypes.ParameterChange:
                     {
                         // Cleared first; UpdateDepthVisibility then recomputes it from the current
                         // selection.

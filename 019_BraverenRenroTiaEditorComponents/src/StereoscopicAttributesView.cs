@@ -4,11 +4,9 @@ using System.Diagnostics.CodeAnalysis;
 
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.LayoutFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.TitleEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
-using Braveren.RenroTia.Api.Widgets;
 
 #endregion
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Braveren.AppFramework.WPF;
-using Braveren.AppFramework.WPF.LayoutFramework;
 
 #endregion
 

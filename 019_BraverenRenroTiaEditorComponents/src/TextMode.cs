@@ -114,7 +114,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // In edit mode a press places the cursor at the mouse position; with Ctrl or Shift
                 // it extends the selection instead.
                 curCmd.DoSelect = toggleSel;
-                curCmd.CursorMoveType = CursorMoveTypes.Byposition;
+                curCmd.CursorMoveType = CursorMoveTypes.MousePosition;
                 ModeManager.CommandSequence.Execute(curCmd);
             }
             else
@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     ModeManager.CommandSequence.Execute(selectCmd);
                 }
-                else if (objId != -1 && ModeManager.Adapter.Titler.GetObjectType(objId) == TitlerObjectTypes.TextLayer)
+                else if (objId != -1 && ModeManager.Adapter.Titler.GetObjectType(objId) == TitlerObjectTypes.Text)
                 {
                     // Outside edit mode a plain press on a text layer starts editing that layer;
                     // other objects are ignored.
@@ -175,7 +175,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 }
 
                 MouseFeedbackTypes mouseFeed = ModeManager.Adapter.Titler.GetMouseFeedbackType(_mouseDown.X, _mouseDown.Y, width, height);
-                if (mouseFeed == MouseFeedbackTypes.TextLayerCenterHandle)
+                if (mouseFeed == MouseFeedbackTypes.Handle_None)
                 {
                     // The titler reports a signed selection count; a negative count means the
                     // selection runs backwards from start. E.g. start 8, count -3 becomes start 5,
@@ -275,41 +275,41 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 if (Key == Key.Up)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.Up;
+                    curCmd.CursorMoveType = CursorMoveTypes.UpLine;
                 }
                 else if (Key == Key.Down)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.Down;
+                    curCmd.CursorMoveType = CursorMoveTypes.DownLine;
                 }
                 else if (Key == Key.Left)
                 {
                     if (ctrl)
                     {
-                        curCmd.CursorMoveType = CursorMoveTypes.Previousword;
+                        curCmd.CursorMoveType = CursorMoveTypes.LeftWord;
                     }
                     else
                     {
-                        curCmd.CursorMoveType = CursorMoveTypes.Previouscharacter;
+                        curCmd.CursorMoveType = CursorMoveTypes.LeftLetter;
                     }
                 }
                 else if (Key == Key.Right)
                 {
                     if (ctrl)
                     {
-                        curCmd.CursorMoveType = CursorMoveTypes.Nextword;
+                        curCmd.CursorMoveType = CursorMoveTypes.RightWord;
                     }
                     else
                     {
-                        curCmd.CursorMoveType = CursorMoveTypes.Nextcharacter;
+                        curCmd.CursorMoveType = CursorMoveTypes.RightLetter;
                     }
                 }
                 else if (Key == Key.End)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.EndOfLine;
+                    curCmd.CursorMoveType = CursorMoveTypes.EndLayer;
                 }
                 else if (Key == Key.Home)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.StartOfLine;
+                    curCmd.CursorMoveType = CursorMoveTypes.StartLayer;
                 }
                 else
                 {
@@ -328,15 +328,15 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // before the cursor and Delete after it.
                 if (ModeManager.Adapter.Titler.TextLayer_GetSelectCount() > 0)
                 {
-                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.KeyOther);
+                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Selected);
                 }
                 else if (Key == Key.Back)
                 {
-                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.KeyBack);
+                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Left);
                 }
                 else
                 {
-                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.KeyDelete);
+                    ModeManager.Adapter.Titler.TextLayer_DeleteText(TextDeleteTypes.Right);
                 }
             }
             else if (Key == Key.Escape)

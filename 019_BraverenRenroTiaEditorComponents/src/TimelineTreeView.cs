@@ -5,12 +5,6 @@ using System.Windows.Input;
 
 using Braveren.AppFramework.WPF;
 
-using Braveren.Video.IVideoEngineOperators;
-using Braveren.TaltaNia.Api;
-using Braveren.Video.IVideoEngine;
-using Braveren.TaltaNia.PinnacleServicesTypes;
-using Braveren.RenroTia.AppFramework.WPFCommon;
-using Braveren.RenroTia.AppFramework.AppCommandSystem;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents

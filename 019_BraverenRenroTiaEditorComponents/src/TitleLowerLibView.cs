@@ -5,7 +5,6 @@ using Braveren.RenroTia.Api;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Braveren.RenroTia.PinnacleTools;
 using Braveren.TaltaNia;
 using System.Windows.Input;
 using System.Collections;

@@ -68,7 +68,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
 			int existingObjectId = MyModel.GetObjectIdAtPosition(position);
 
-			List<PinnacleServices.AssetDb.IDbObject> list = DataObjectHelper.GetData(e.DragEventArgs.Data, Api.DragDropFormats.DbObjectList) as List<PinnacleServices.AssetDb.IDbObject>;
+			List<Braveren.TaltaNia.AssetDb.IDbObject> list = DataObjectHelper.GetData(e.DragEventArgs.Data, Api.DragDropFormats.DbObjectList) as List<Braveren.TaltaNia.AssetDb.IDbObject>;
 			// The result of the "as" cast is used without a null check, so the payload must really
 			// be a List of IDbObject.
 			if (list.Count > 0)
@@ -81,7 +81,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				}
 				else
 				{
-					PinnacleServices.TitlerObjectTypes layerType = MyModel.GetObjectTypeFromId(existingObjectId);
+					Braveren.TaltaNia.TitlerObjectTypes layerType = MyModel.GetObjectTypeFromId(existingObjectId);
 					if (MyModel.DbObjectsContains(_titleMotionAssetType, list) && MyModel.DoesTypeAcceptMotion(layerType))
 					{
 						return true;
@@ -92,7 +92,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						{
 							return true;
 						}
-						else if (layerType == PinnacleServices.TitlerObjectTypes.TitlerBackgroundType)
+						else if (layerType == Braveren.TaltaNia.TitlerObjectTypes.Background)
 						{
 							return true;
 						}
@@ -113,7 +113,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		{
 			if (e.DragEventArgs.Data.GetDataPresent(Api.DragDropFormats.DbObjectList))
 			{
-				List<PinnacleServices.AssetDb.IDbObject> list = DataObjectHelper.GetData(e.DragEventArgs.Data, Api.DragDropFormats.DbObjectList) as List<PinnacleServices.AssetDb.IDbObject>;
+				List<Braveren.TaltaNia.AssetDb.IDbObject> list = DataObjectHelper.GetData(e.DragEventArgs.Data, Api.DragDropFormats.DbObjectList) as List<Braveren.TaltaNia.AssetDb.IDbObject>;
 
 				Point position = MouseUtil.GetPosition(InlayPreview);
 				// This is to deal with the Picture Wipe Component to Add video at mouse over position.
@@ -161,11 +161,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			else if (MyModel.SelectedLayers.Count == 1)
 			{
 				int selectedLayer = MyModel.SelectedLayers[0];
-				PinnacleServices.TitlerObjectTypes objectType = this.MyModel.Adapter.Titler.GetObjectType(selectedLayer);
+				Braveren.TaltaNia.TitlerObjectTypes objectType = this.MyModel.Adapter.Titler.GetObjectType(selectedLayer);
 
 				switch (objectType)
 				{
-					case PinnacleServices.TitlerObjectTypes.TitlerTextType:
+					case Braveren.TaltaNia.TitlerObjectTypes.Text:
 						// A text layer gets the edit menu only while text mode is active on that
 						// same layer.
 						if (MyModel.Mode is Api.ITextMode && MyModel.Mode.ID == selectedLayer)
@@ -178,19 +178,16 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						}
 						break;
 
-					case PinnacleServices.TitlerObjectTypes.TitlerPrimitiveType:
+					case Braveren.TaltaNia.TitlerObjectTypes.Shape:
 						contextMenuType = "GenericContextMenu";
 						break;
 
-					case PinnacleServices.TitlerObjectTypes.TitlerPictureType:
+					case Braveren.TaltaNia.TitlerObjectTypes.Media:
 						contextMenuType = "GenericContextMenu";
 						break;
 
-					case PinnacleServices.TitlerObjectTypes.TitlerVideoType:
-						contextMenuType = "GenericContextMenu";
-						break;
 
-					case PinnacleServices.TitlerObjectTypes.TitlerBackgroundType:
+					case Braveren.TaltaNia.TitlerObjectTypes.Background:
 					default:
 						contextMenuType = "GenericContextMenu";
 						break;
@@ -250,7 +247,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				Point normalizedPoint = MyModel.NormalizeXY(point, NormalizeTypes.screen);
 
 				// Coordinates are normalized to screen space before the titler hit-tests them.
-				PinnacleServices.MouseFeedbackTypes feedbackType
+				Braveren.TaltaNia.MouseFeedbackTypes feedbackType
 					= MyModel.Adapter.Titler.GetMouseFeedbackType(normalizedPoint.X, normalizedPoint.Y, 0.0f, 0.0f);
 
 				// The tooltip is only updated when the feedback type changes, so it does not
@@ -259,7 +256,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				{
 					switch (feedbackType)
 					{
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackNone:
+						case Braveren.TaltaNia.MouseFeedbackTypes.None:
 							// With no handle under the mouse, a visible tooltip is hidden; the pan
 							// hint is never shown because IsPanScreenSupported always returns
 							// false.
@@ -269,23 +266,23 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 								_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.NoneToolTip"));
 							break;
 
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackRotate:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_Rotate:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Rotate"));
 							break;
 
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackMoveHandle:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackMove:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_Move:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Object:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Move"));
 							break;
 
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackResize:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackResizeLeft:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackSkew:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackSkewLeft:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackResizeVert:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackResizeHoriz:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackTrueSkew:
-						case PinnacleServices.MouseFeedbackTypes.TitlerMouseFeedbackTrueSkewLeft:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleRB:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleLB:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_Shear:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleLT:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleCT:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleRC:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleRT:
+						case Braveren.TaltaNia.MouseFeedbackTypes.Handle_ScaleLC:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Resize"));
 							break;
 
@@ -313,7 +310,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		private uint _videoAssetType;
 
 		private InlayToolTip _tt;
-		private PinnacleServices.MouseFeedbackTypes? _lastFeedback;
+		private Braveren.TaltaNia.MouseFeedbackTypes? _lastFeedback;
 		private MenuItem _selectLayerMenu = new MenuItem();
 		#endregion
 	}

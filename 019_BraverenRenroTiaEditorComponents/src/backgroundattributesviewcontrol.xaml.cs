@@ -556,7 +556,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         /// </summary>
         private void OnDropZoneMouseLeftButtonDown(Object sender, MouseButtonEventArgs e)
         {
-            DependencyObject element = VisualTree.FindParentInterface(this, typeof(ITitleEditorParent));
+            DependencyObject element = VisualTree.FindParentInterface(this, typeof(ITitleEditorParent)) as DependencyObject;
 
             if (element != null)
             {

@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						return true;
 					}
 
-					if (type == TitlerObjectTypes.Undefined)
+					if (type == TitlerObjectTypes.Unknown)
 					{
 						// ok to drop media on blank/unused background layer
 						return true;
@@ -207,19 +207,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						menuName = "GenericContextMenu";
 						break;
 
-					case TitlerObjectTypes.Spline:
+					case TitlerObjectTypes.Shape:
 						menuName = "GenericContextMenu";
 						break;
 
-					case TitlerObjectTypes.Ellipse:
-						menuName = "GenericContextMenu";
-						break;
-
-					case TitlerObjectTypes.Rectangle:
-						menuName = "GenericContextMenu";
-						break;
-
-					case TitlerObjectTypes.Undefined:
+					case TitlerObjectTypes.Unknown:
 					default:
 						menuName = "GenericContextMenu";
 						break;
@@ -295,22 +287,22 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 							}
 							break;
 
-						case MouseFeedbackTypes.Rotate:
+						case MouseFeedbackTypes.Handle_Rotate:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Rotate"));
 							break;
 
-						case MouseFeedbackTypes.Move:
+						case MouseFeedbackTypes.Handle_Move:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Move"));
 							break;
 
-						case MouseFeedbackTypes.ResizeTopLeft:
-						case MouseFeedbackTypes.ResizeTop:
-						case MouseFeedbackTypes.ResizeTopRight:
-						case MouseFeedbackTypes.ResizeLeft:
-						case MouseFeedbackTypes.ResizeRight:
-						case MouseFeedbackTypes.ResizeBottomLeft:
-						case MouseFeedbackTypes.ResizeBottom:
-						case MouseFeedbackTypes.ResizeBottomRight:
+						case MouseFeedbackTypes.Handle_ScaleLT:
+						case MouseFeedbackTypes.Handle_ScaleCT:
+						case MouseFeedbackTypes.Handle_ScaleRT:
+						case MouseFeedbackTypes.Handle_ScaleLC:
+						case MouseFeedbackTypes.Handle_ScaleRC:
+						case MouseFeedbackTypes.Handle_ScaleLB:
+						case MouseFeedbackTypes.Handle_ScaleCB:
+						case MouseFeedbackTypes.Handle_ScaleRB:
 							_tt.ShowToolTip(StringTranslator.GetString("Titler.Player.Resize"));
 							break;
 

@@ -339,7 +339,10 @@ namespace Braveren.RenroTia.Api
         public enum EaseOperatorType
         {
             AddEase,
-            EditEase
+            EditEase,
+            // Opens the path editor only; computes the actions and tells the view too.
+            EditPath,
+            Preview
         };
 
         public EaseOperatorParameter()

@@ -128,6 +128,20 @@ namespace Braveren.RenroTia.Api
         /// Reports whether undo is available for this editor.
         /// </summary>
         bool IsUndoEnable();
+
+        /// <summary>
+        /// Raised when a model is added to or removed from this editor's nested models, or from
+        /// those of an editor nested in it at any depth.
+        /// </summary>
+        event NestedModelAddedEventHandler NestedModelAdded;
+
+        /// <summary>
+        /// True once the editor was initialized (Initialize, with or without MVC information).
+        /// </summary>
+        bool IsInitialized { get; }
+        void Initialize();
+
+        event NestedModelRemovedEventHandler NestedModelRemoved;
     }
 
     /// <summary>

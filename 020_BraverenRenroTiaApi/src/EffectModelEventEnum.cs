@@ -8,5 +8,9 @@ namespace Braveren.RenroTia.Api
         EditPath,
         EnablePath,
         EditEase,
+        /// <summary>
+        /// The view reloads its keyframe graph.
+        /// </summary>
+        ReloadGraphView,
     }
 }

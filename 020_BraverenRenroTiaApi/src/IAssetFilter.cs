@@ -33,7 +33,9 @@ namespace Braveren.RenroTia.Api
         CreateDate,
         DateEntered,
         ExpireDate,
-        ObjectDate
+        ObjectDate,
+
+        Created = CreateDate
     }
 
     /// <summary>

@@ -13,5 +13,9 @@ namespace Braveren.RenroTia.Api
     {
         IView OverlayControlView { set; }
         void ResetInlay(UIElement element);
+        /// <summary>
+        /// The named element of the player's UI, or null.
+        /// </summary>
+        FrameworkElement GetElementByName(string name);
     }
 }

@@ -13,6 +13,14 @@ namespace Braveren.RenroTia.Api
         Overlay,
         Content,
         Number,
+        // The tool's place on the thumbnail: the inner area, its side slots and the border corners.
+        Center,
+        TopLeft,
+        TopRight,
+        Left,
+        Right,
+        BottomLeft,
+        BottomRight,
     };
 
     /// <summary>

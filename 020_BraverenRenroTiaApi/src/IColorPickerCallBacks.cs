@@ -2,7 +2,7 @@ using System.Windows.Media;
 
 namespace Braveren.RenroTia.Api
 {
-    public delegate void ColorChangedHandler(Color NewColor);
+    public delegate void ColorChangedHandler(Braveren.TaltaNia.ISolidColorBrushParameterValue NewColor);
     public delegate void GradientChangeHandler(Braveren.TaltaNia.ILinearGradientBrushParameterValue NewGradient);
     /// <summary>
     /// Callbacks the color picker calls when a solid color or a gradient changes.

@@ -21,6 +21,12 @@ namespace Braveren.RenroTia.Api
         /// Keyframe changes are thrown away.
         /// </summary>
         DiscardChanges,
+        /// <summary>
+        /// Keyframes are offered; the user switches them on.
+        /// </summary>
+        Optional,
+
+        On = Optional,
     };
 
     /// <summary>

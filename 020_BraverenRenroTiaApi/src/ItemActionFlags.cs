@@ -97,6 +97,14 @@ namespace Braveren.RenroTia.Api
         /// <summary>
         /// Preset for media not used in the project: caption editing, delete, info and relink only.
         /// </summary>
-        NotUsedMediaItems =              EditCaption | DeleteSelected | DisplayInformation | RelinkMedia
+        NotUsedMediaItems =              EditCaption | DeleteSelected | DisplayInformation | RelinkMedia,
+        /// <summary>
+        /// Whether the action can run depends on the records it would act on.
+        /// </summary>
+        CanExecuteDependsOnDbRecords =  0x10000,
+        /// <summary>
+        /// The action works on every selected item, not only the clicked one.
+        /// </summary>
+        HandlesSelectedItems =          0x20000,
     }
 }

@@ -18,5 +18,9 @@ namespace Braveren.RenroTia.Api
         /// The is global.
         /// </summary>
         IsGlobal =                      0x0001,
+        /// <summary>
+        /// The action is kept in the list that every library model shares.
+        /// </summary>
+        Static =                        0x0002,
     }
 }

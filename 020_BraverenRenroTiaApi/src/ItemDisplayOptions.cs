@@ -32,5 +32,25 @@ namespace Braveren.RenroTia.Api
         /// 0x80 stands apart from the low display bits.
         /// </summary>
         Plain = 0x80,
+
+        /// <summary>
+        /// No hover preview or play of the items.
+        /// </summary>
+        PreviewDisabled = 0x08,
+        /// <summary>
+        /// The items show as thumbnails.
+        /// </summary>
+        ThumbnailView = 0x10,
+        /// <summary>
+        /// Only these kinds of items are listed: compositions, effects, pictures, titles.
+        /// </summary>
+        OnlyCompositions = 0x20,
+        OnlyEffects = 0x40,
+        Pictures = 0x100,
+        Titles = 0x200,
+
+        // Spellings the library's callers use.
+        HideMissingMedia = HideOffline,
+        ShowFileExtensions = Filename,
     }
 }

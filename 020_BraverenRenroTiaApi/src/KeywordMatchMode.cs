@@ -19,5 +19,8 @@ namespace Braveren.RenroTia.Api
         /// keyword must match at the beginning of a word.
         /// </summary>
         StartsWith = 2,
+
+        Contains = Partial,
+        Starts = StartsWith,
     }
 }

@@ -48,5 +48,17 @@ namespace Braveren.RenroTia.Api
         /// All the blocks
         /// </summary>
         All = 0xFF,
+
+        // Spellings the library's callers use (see DECISIONS.md of the api).
+        Display = CurrentPreset,
+        Filter = CurrentPreset,
+        ViewFilter = CurrentPreset,
+        View = CurrentPreset,
+        Filters = PresetLabels,
+        Presets = AllPresets,
+        ViewPresets = AllPresets,
+        ItemTools = ItemToolStates,
+        ThumbnailView = ThumbnailsView,
+        ColumnHeaders = Columns,
     }
 }

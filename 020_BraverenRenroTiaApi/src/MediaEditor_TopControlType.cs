@@ -41,5 +41,9 @@ namespace Braveren.RenroTia.Api
 
         /// <summary> Only show the searchbox of the TopControl. It is for fit the pan zoom mode.</summary>
         OnlySearchBox = 16,
+        /// <summary>
+        /// The locator and direction controls.
+        /// </summary>
+        IsLocatorAndDirection = 32,
     };
 }

@@ -8,5 +8,7 @@ namespace Braveren.RenroTia.Api
         None,
         Scale,
         Corp,
+        // The picture-in-picture is edited through its effect.
+        EffectEdit,
     }
 }

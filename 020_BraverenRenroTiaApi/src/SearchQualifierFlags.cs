@@ -113,5 +113,16 @@ namespace Braveren.RenroTia.Api
         /// Query only for video frames.
         /// </summary>
         FramesPerSecond = 524288,
+
+        // Spellings the library's search tokens use.
+        Folder = FolderName,
+        TagName = Tag,
+        CollectionName = Collection,
+        ProjectBinName = ProjectBin,
+        SysCollectionName = SysCollection,
+        FileExt = FileExtension,
+        MatchExact = Exact,
+        MatchStarts = StartsWith,
+        Qualifier = Hidden,
     }
 }

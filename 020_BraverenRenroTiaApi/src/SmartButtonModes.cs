@@ -10,6 +10,12 @@ namespace Braveren.RenroTia.Api
         Insert, 
         Overwrite, 
         Replace, 
-        ThreeOrFourPoints
+        ThreeOrFourPoints,
+        // The trim modes of the smart button; Disabled is never stored (setting it keeps the mode).
+        TrimIn,
+        TrimOut,
+        Specific,
+        Start,
+        Disabled
     }
 }

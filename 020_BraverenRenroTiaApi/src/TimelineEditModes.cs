@@ -17,6 +17,14 @@ namespace Braveren.RenroTia.Api
 
         clipSelecting,
 
-        trimPointSelecting
+        trimPointSelecting,
+
+        // A command changes the timeline.
+        command,
+
+        // The trim arrows move the trim point, or roll it between two clips.
+        trimMove,
+
+        trimRoll
     };
 }

@@ -8,5 +8,7 @@ namespace Braveren.RenroTia.Api
         Timeline = 0,
         Title = 1,
         ImgCrop = 2,
+        // The preview of a clip's media while it is ingested.
+        ClipMediaIngest = 3,
     }
 }

@@ -10,5 +10,8 @@ namespace Braveren.RenroTia.Api
         Motion = 2,
         Motion3D = 3,
         LagacyPresets = 4,
+        // The editors of rolling/crawling titles and of overtime titles.
+        RollCrawlEditor = 5,
+        OvertimeTitleEditor = 6,
     }
 }

@@ -248,7 +248,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
                 // In slide mode, sources rejected here but usable by the movie tool get their own
                 // message; otherwise the model supplies the generic wrong-sources text.
-                if (SmartModel.Mode == SmartDocumetState.Slide)
+                if (SmartModel.Mode == Mode.SmartSlide)
                 {
                     isAcceptedWithSmartMovie = SmartModel.IsAcceptedWithSmartMovie(dbObjects);
                 }

@@ -394,9 +394,9 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
       // Audio only when audio is the sole category. A clip flagged both audio and video goes on to
       // the video checks.
-      IsAudio = categories.Categories == SourceCategories.audio;
+      IsAudio = categories.Categories == SourceCategories.Audio;
 
-      if ((categories.Categories & SourceCategories.video) == 0)
+      if ((categories.Categories & SourceCategories.Video) == 0)
         return;
 
       // An infinite clip duration marks a still image.
@@ -421,7 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
       if (externalMedia == null)
         return;
 
-      MediaObject = externalMedia.GetMediaObject(IsAudio ? SourceCategories.audio : SourceCategories.video);
+      MediaObject = externalMedia.GetMediaObject(IsAudio ? SourceCategories.Audio : SourceCategories.Video);
       if (MediaObject != null)
       {
         MediaObject.IsLocked(true);
@@ -514,7 +514,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         IMediaMetaData metaData = MediaObject.As<IMediaMetaData>();
         if (metaData != null)
         {
-          return metaData.GetInfo(MediaMetaDataCategory.commonClip);
+          return metaData.GetInfo(MediaMetaDataCategory.StreamInfo);
         }
       }
 

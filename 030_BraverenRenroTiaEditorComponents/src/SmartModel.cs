@@ -1078,7 +1078,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 }
                 if (isFound)
                 {
-                    if (objectChangedInfo.ChangeType == ObjectChangeType.Inserted)
+                    if (objectChangedInfo.ChangeType == ObjectChangeType.Added)
                     {
                         return isMoved ? MediaObjectsChangedState.Moved : MediaObjectsChangedState.None;
                     }
@@ -1100,7 +1100,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         {
             // Inserted object ids are mapped to their positions in the list. Ids not found (index
             // -1) are skipped.
-            return changes.Where(t => t.ChangeType == ObjectChangeType.Inserted).Select(t => MediaList.FindIndex(mediaItem => mediaItem.ClipId == t.ObjectId)).Where(index => index > -1).Select(index => (uint)index).ToList();
+            return changes.Where(t => t.ChangeType == ObjectChangeType.Added).Select(t => MediaList.FindIndex(mediaItem => mediaItem.ClipId == t.ObjectId)).Where(index => index > -1).Select(index => (uint)index).ToList();
         }
 
         #endregion
@@ -1529,7 +1529,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             CreateSmartGBMess(ref _totalTransformation, "Smart: total transformation", "Smart_TotalTransformation");
             CreateSmartGBMess(ref _analyzingMedia, "Smart: analyze media", "Smart_AnalyzeMedia");
 
-            _currentTransformationStage = UpdateEventArgs.SMARTStage.Begin;
+            _currentTransformationStage = UpdateEventArgs.SMARTStage.Transforming;
             TransformerService.Do(isRecompilationNeed);
         }
 
@@ -1554,7 +1554,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         {
             DisposeGBMess(_movieCreation);
             DisposeGBMess(_totalTransformation);
-            _currentTransformationStage = UpdateEventArgs.SMARTStage.FinishTransformation;
+            _currentTransformationStage = UpdateEventArgs.SMARTStage.Completed;
             UnSubscribeTransformerServiceEvents();
             TransformationResult transformationResult = TransformationResult.Success;
 
@@ -1600,7 +1600,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         {
             DisposeGBMess(_movieCreation);
             DisposeGBMess(_totalTransformation);
-            _currentTransformationStage = UpdateEventArgs.SMARTStage.TransformationError;
+            _currentTransformationStage = UpdateEventArgs.SMARTStage.Failure;
 
             StopProgress();
             UnSubscribeTransformerServiceEvents();
@@ -1612,15 +1612,15 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             string message = string.Empty;
             switch (e.ErrorType)
             {
-                case DisplayErrorType.UndefinedError:
+                case DisplayErrorType.Unknown:
                     GenericErrorMessage = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Smart.TransformationError");
                     return;
 
-                case DisplayErrorType.PluginLoadingFailed:
+                case DisplayErrorType.Smart_PluginLoadingFailed:
                     message = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Smart.PluginLoadingFailed");
                     break;
 
-                case DisplayErrorType.PluginInitializationFailed:
+                case DisplayErrorType.Smart_PluginInitializationFailed:
                     message = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Smart.PluginInitializationFailed");
                     break;
             }
@@ -1636,12 +1636,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             {
                 switch (e.SmartStage)
                 {
-                    case UpdateEventArgs.SMARTStage.ThemeAlgoProcessing:
+                    case UpdateEventArgs.SMARTStage.AnalyzingMedia:
                         DisposeGBMess(_analyzingMedia);
                         CreateSmartGBMess(ref _themeAlgoProcessing, "Smart: theme algo processing", "Smart_ThemeAlgoProcessing");
                         break;
 
-                    case UpdateEventArgs.SMARTStage.CreateMovie:
+                    case UpdateEventArgs.SMARTStage.EDLCreation:
                         DisposeGBMess(_themeAlgoProcessing);
                         CreateSmartGBMess(ref _movieCreation, "Smart: movie creation", "Smart_MovieCreation");
                         break;
@@ -2496,12 +2496,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             switch (mediaInfo.MessageId)
             {
                 // No messages
-                case (UInt32)SMARTInfoMsgID.NoMessages:
+                case (int)SMARTInfoMsgID.NoMessages:
                     InfoText = TransformerMessage00;
                     break;
 
                 // Need any video or audio
-                case (UInt32)SMARTInfoMsgID.NeedAnyVideoOrAudi:
+                case (int)SMARTInfoMsgID.NeedAnyVideoOrAudi:
                     if (mediaInfo.MessageParams.Count > 1)
                     {
                         string param1 = GetFormattedDurationStr(Convert.ToInt32(mediaInfo.MessageParams[0], CultureInfo.InvariantCulture), false);
@@ -2512,7 +2512,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // Need video
-                case (UInt32)SMARTInfoMsgID.NeedVideo:
+                case (int)SMARTInfoMsgID.NeedVideo:
                     if (mediaInfo.MessageParams.Count > 1)
                     {
                         InfoText = String.Format(TransformerMessage02, mediaInfo.MessageParams[0], mediaInfo.MessageParams[1]);
@@ -2520,12 +2520,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // Need audio
-                case (UInt32)SMARTInfoMsgID.NeedAudio:
+                case (int)SMARTInfoMsgID.NeedAudio:
                     InfoText = TransformerMessage03;
                     break;
 
                 // Video min duration
-                case (UInt32)SMARTInfoMsgID.FootageMinDurationACHIEVED:
+                case (int)SMARTInfoMsgID.FootageMinDurationACHIEVED:
                     if (mediaInfo.MessageParams.Count == 1)
                     {
                         SetReadyToGoInfo(TransformerMessage04, mediaInfo.MessageParams[0]);
@@ -2533,7 +2533,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // Video max duration
-                case (UInt32)SMARTInfoMsgID.FootageMaxDurationHIT:
+                case (int)SMARTInfoMsgID.FootageMaxDurationHIT:
                     if (mediaInfo.MessageParams.Count > 0)
                     {
                         InfoText = String.Format(TransformerMessage05, mediaInfo.MessageParams[0]);
@@ -2541,12 +2541,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // Audio min duration
-                case (UInt32)SMARTInfoMsgID.AudioMinDurationACHIEVED:
+                case (int)SMARTInfoMsgID.AudioMinDurationACHIEVED:
                     InfoText = TransformerMessage06;
                     break;
 
                 // Audio max duration
-                case (UInt32)SMARTInfoMsgID.AudioMaxDurationHIT:
+                case (int)SMARTInfoMsgID.AudioMaxDurationHIT:
                     if (mediaInfo.MessageParams.Count == 1)
                     {
                         SetReadyToGoInfo(TransformerMessage07, mediaInfo.MessageParams[0]);
@@ -2554,12 +2554,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // Body interval
-                case (UInt32)SMARTInfoMsgID.SMBodyIntervalChanged:
+                case (int)SMARTInfoMsgID.SMBodyIntervalChanged:
                     InfoText = TransformerMessage08;
                     break;
 
                 // Remainder
-                case (UInt32)SMARTInfoMsgID.NonEmptyRemainder:
+                case (int)SMARTInfoMsgID.NonEmptyRemainder:
                     if (mediaInfo.MessageParams.Count == 1)
                     {
                         string remainder = GetFormattedDurationStr(Convert.ToInt32(mediaInfo.MessageParams[0], CultureInfo.InvariantCulture), true);
@@ -2568,7 +2568,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     break;
 
                 // NonEmptyRemainderIgnored
-                case (UInt32)SMARTInfoMsgID.NonEmptyRemainderIgnored:
+                case (int)SMARTInfoMsgID.NonEmptyRemainderIgnored:
                     if (mediaInfo.MessageParams.Count == 1)
                     {
                         string remainder = GetFormattedDurationStr(Convert.ToInt32(mediaInfo.MessageParams[0], CultureInfo.InvariantCulture), true);

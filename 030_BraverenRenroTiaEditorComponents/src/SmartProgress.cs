@@ -68,13 +68,13 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 case SMARTStage.AnalyzingMedia:
                     return Stage.AnalyzingMedia;
 
-                case SMARTStage.CreatingMovie:
+                case SMARTStage.EDLCreation:
                 // The final movie step is shown as the same stage as creating the movie, so
                 // progress does not show a separate step for it.
-                case SMARTStage.SteleFinalMovie:
+                case SMARTStage.EDLCompilation:
                     return Stage.CreatingMovie;
 
-                case SMARTStage.Finished:
+                case SMARTStage.Completed:
                     return Stage.Completed;
                 
                 case SMARTStage.Canceled:

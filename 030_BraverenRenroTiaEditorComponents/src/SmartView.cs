@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 return;
             }
 
-            if (args.SelectorType == MediaSelectorType.Video)
+            if (args.SelectorType == MediaSelectorType.Media)
             {
                 SmartModel.TryToEditMediaSource(false);
             }

@@ -25,12 +25,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             switch ((Visibility)value)
             {
                 case Visibility.Visible:
-                    return ButtonState.Pushed;
+                    return StateButton.ButtonState.Down;
                 // Collapsed and Hidden both map to Unpushed, so the button state cannot tell
                 // whether the element still takes layout space.
                 case Visibility.Collapsed:
                 case Visibility.Hidden:
-                    return ButtonState.Unpushed;
+                    return StateButton.ButtonState.Up;
                 default:
                     // Reached only for an integer outside the defined Visibility members.
                     return null;

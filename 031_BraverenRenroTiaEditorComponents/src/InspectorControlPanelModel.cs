@@ -49,6 +49,14 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
       }
     }
 
+    /// <summary>
+    /// The property of this ID in the PropertyBag, or null when it is missing or of another type.
+    /// </summary>
+    protected T GetBagProperty<T>(string id) where T : ValuePropertyBase
+    {
+      return _propertyBag == null ? null : _propertyBag.GetProperty<T>(id);
+    }
+
     // ************************************
     // Client API
     // ************************************

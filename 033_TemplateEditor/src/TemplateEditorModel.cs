@@ -130,7 +130,7 @@ namespace TemplateEditor
 
         void InitActiveTimelinePreviewModel()
         {
-            ActiveTimelinePreviewModel.PlaybackQualityMode = PlaybackQuality.FullNop;
+            ActiveTimelinePreviewModel.PlaybackQualityMode = PlaybackQuality.PQ_Render;
             OpenPlayerWithDocument(ActiveTimelinePreviewModel, Document);
             InitPlayer(ActiveTimelinePreviewModel);
 

@@ -162,8 +162,8 @@ namespace TemplateEditor
                 // these flags.
                 _tabsList = new List<TabItemDataView>
                                    {
-                                       new TabItemDataView(PlayerBarViewModes.ViewerMode, true),
-                                       new TabItemDataView(PlayerBarViewModes.TimelineMode, false),
+                                       new TabItemDataView(PlayerBarViewModes.Source, true),
+                                       new TabItemDataView(PlayerBarViewModes.Timeline, false),
                                    };
                 // No model exists yet, so RefreshPreviewSelections returns at once; this call only
                 // fills the tab source and raises the layout notifications.
@@ -279,12 +279,12 @@ namespace TemplateEditor
             {
                 // In dual mode with TimelineMode, the timeline is not the main tab. The main tab
                 // takes SubclipMode, or ViewerMode when no subclip tab exists.
-                if (TemplateEditorModel.ViewerMode == PlayerBarViewModes.TimelineMode)
+                if (TemplateEditorModel.ViewerMode == PlayerBarViewModes.Timeline)
                 {
                     mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.SubclipMode);
                     if (mainTab == null)
                     {
-                        mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.ViewerMode);
+                        mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Source);
                     }
                 }
                 else
@@ -318,7 +318,7 @@ namespace TemplateEditor
             // Only one viewer is active: the mode of the main tab.
             TemplateEditorModel.SetActiveViewers(modes);
 
-            if (mainTab != null && mainTab.TabType == PlayerBarViewModes.TimelineMode)
+            if (mainTab != null && mainTab.TabType == PlayerBarViewModes.Timeline)
             {
                 //If in timelineMode disable the pip
                 (TimelinePreviewView as TimelineEditorPreviewView).PipVis = Visibility.Collapsed;

@@ -436,9 +436,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 if (_dragType != DragRect_34Point.DragRect_34Point_Type.RollingType)
-                    return DurationTypeEnum.Time;
+                    return DurationTypeEnum.RelativeDuration;
                 else
-                    return DurationTypeEnum.Frame;
+                    return DurationTypeEnum.AbsoluteDuration;
             }
         }
 

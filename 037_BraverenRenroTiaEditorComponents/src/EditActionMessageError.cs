@@ -89,7 +89,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case EditActions.ClipAdd:
                 case EditActions.ClipPreviewSequenceToTimeline:
                     {
-                        if (errorType == EditActionErrorTypes.track)
+                        if (errorType == EditActionErrorTypes.LockedTrackError)
                         {
                             ErrorTextKey = "MECNS.LockedTrackError_ClipInsert";
                         }
@@ -98,7 +98,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case EditActions.ClipEffect:
                 case EditActions.ClipApplyEffectForMulticam:
                     {
-                        if (errorType == EditActionErrorTypes.track)
+                        if (errorType == EditActionErrorTypes.LockedTrackError)
                         {
                             ErrorTextKey = "MECNS.LockedTrackError_EffectAdd";
                         }
@@ -122,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public EditActionTransitionInsertMessageError(EditActionErrorTypes errorType)
         {
-            if (errorType == EditActionErrorTypes.track)
+            if (errorType == EditActionErrorTypes.LockedTrackError)
             {
                 ErrorTextKey = "MECNS.LockedTrackError_TransitionAdd";
             }

@@ -281,7 +281,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 _keyframes.PlayerPos = new MTime(CurPosition - Range_Start).Align(TimelineModel.FrameLength);
                 // The scrubber is only moved while not playing; during playback it is left to the
                 // playback path.
-                if (M_Player.Player.State != PlayerStates.Play)
+                if (M_Player.Player.State != PlayerStates.PlayFwd)
                     TimelineModel.ScrubberTime = (double)new MTime(CurPosition).Align(TimelineModel.FrameLength);
                 // A selected keyframe at clip time 0 cannot be deleted, so the delete button is
                 // hidden and the toggle is disabled for it.

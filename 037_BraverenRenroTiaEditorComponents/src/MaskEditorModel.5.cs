@@ -548,7 +548,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             operatorProperty.IgnoreSetValue = false;
                             // The move is applied once at drag end, with the final position,
                             // instead of once for each delta.
-                            operatorProperty.CreateMunipulator(PageType.Mask_Shape).Move(v, out param1);
+                            operatorProperty.CreateMunipulator(PageType.Mask).Move(v, out param1);
                             if (param1 is OperatorInterpolationAction[])
                             {
                                 On3DPropertyEffectParametersChanged(original3DProperty, (OperatorInterpolationAction[])param1, !v.Changing);
@@ -556,11 +556,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             break;
                         }
                     case "CopyKeyframe":
-                        operatorProperty.CreateMunipulator(PageType.Mask_Shape).Copy(v);
+                        operatorProperty.CreateMunipulator(PageType.Mask).Copy(v);
                         break;
                     case "PasteKeyframe":
                     case "PasteBlankKeyframe":
-                        operatorProperty.CreateMunipulator(PageType.Mask_Shape).Paste(v, out param1, propertyName == "PasteBlankKeyframe");
+                        operatorProperty.CreateMunipulator(PageType.Mask).Paste(v, out param1, propertyName == "PasteBlankKeyframe");
                         UnSelectAllKeyframeControl();
                         if (param1 is OperatorInterpolationAction[])
                         {
@@ -570,27 +570,27 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // The CanPaste and CanDelete queries only set flags on the sender and never
                     // change the effect.
                     case "CanPasteKeyframe":
-                        v.CanPasteKeyframe = operatorProperty.CreateMunipulator(PageType.Mask_Shape).CanPaste(v);
+                        v.CanPasteKeyframe = operatorProperty.CreateMunipulator(PageType.Mask).CanPaste(v);
                         break;
                     case "CanDeleteKeyframe":
-                        v.CanDeleteKeyframe = operatorProperty.CreateMunipulator(PageType.Mask_Shape).CanDelete(v);
+                        v.CanDeleteKeyframe = operatorProperty.CreateMunipulator(PageType.Mask).CanDelete(v);
                         break;
                     case "DeleteKeyframe":
-                        operatorProperty.CreateMunipulator(PageType.Mask_Shape).Delete(v, out param1);
+                        operatorProperty.CreateMunipulator(PageType.Mask).Delete(v, out param1);
                         if (param1 is OperatorInterpolationAction[])
                         {
                             On3DPropertyEffectParametersChanged(original3DProperty, (OperatorInterpolationAction[])param1, !v.Changing);
                         }
                         break;
                     case "GroupSelectedKeyframes":
-                        operatorProperty.CreateMunipulator(PageType.Mask_Shape).Group(v, out param1);
+                        operatorProperty.CreateMunipulator(PageType.Mask).Group(v, out param1);
                         if (param1 is OperatorInterpolationAction[])
                         {
                             On3DPropertyEffectParametersChanged(original3DProperty, (OperatorInterpolationAction[])param1, !v.Changing);
                         }
                         break;
                     case "UnGroupSelectedKeyframes":
-                        operatorProperty.CreateMunipulator(PageType.Mask_Shape).UnGroup(v, out param1);
+                        operatorProperty.CreateMunipulator(PageType.Mask).UnGroup(v, out param1);
                         if (param1 is OperatorInterpolationAction[])
                         {
                             On3DPropertyEffectParametersChanged(original3DProperty, (OperatorInterpolationAction[])param1, !v.Changing);

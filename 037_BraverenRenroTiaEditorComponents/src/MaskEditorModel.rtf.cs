@@ -429,7 +429,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         break;
                     case "CanDeleteKeyframe":
-                        prop.CanDeleteKeyframe = EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.MaskOp).CanDelete(prop);
+                        prop.CanDeleteKeyframe = EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.Mask).CanDelete(prop);
                         break;
                     case "DeleteKeyframe":
                         {
@@ -479,7 +479,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     case "GroupSelectedKeyframes":
                         object actiongroup;
-                        EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.MaskOp).Group(prop, out actiongroup);
+                        EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.Mask).Group(prop, out actiongroup);
                         var actions_ = actiongroup as OperatorInterpolationAction[];
                         // An empty group or ungroup result sends no command.
                         if(actions_ != null && actions_.Length > 0)
@@ -487,7 +487,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     case "UnGroupSelectedKeyframes":
                         object actionungroup;
-                        EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.MaskOp).UnGroup(prop, out actionungroup);
+                        EffectEditor.EffectPropertyBag.CreateMunipulator(PageType.Mask).UnGroup(prop, out actionungroup);
                         var actions__ = actionungroup as OperatorInterpolationAction[];
                         if (actions__ != null && actions__.Length > 0)
                             this.OnEffectParametersChanged(actions__, !prop.Changing);

@@ -138,10 +138,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// <returns></returns>
         public static double GetAspectRatio(ShapeAspect shapeAspect)
         {
-            // Aspect_None and any value not listed below both give 0, which GetAspectPoint treats
+            // Aspect_Free (no fixed ratio) and any value not listed below both give 0, which GetAspectPoint treats
             // as no fixed ratio.
             double ratio = 0;
-            if (shapeAspect == ShapeAspect.Aspect_None)
+            if (shapeAspect == ShapeAspect.Aspect_Free)
             {
                 return ratio;
             }

@@ -17,6 +17,7 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.TaltaNia.Commands.Sequence;
 using PinnacleServices = Braveren.TaltaNia;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -420,7 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // bChanging runs the duration change as a simulation while dragging. A final call with
             // false commits it.
             cmd.Simulate = bChanging;
-            cmd.SetEditMode(SequenceEditMode.WILDTRACK);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(sequence.ObjectId);
 
             CommandSequence.Execute(cmd);
@@ -780,7 +781,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                             insertCmd.ReplaceExistingClip = false;
                                             insertCmd.Position = (MTime)track.GetClipTime(excuteParam.Value.ClipIndex.Value, (uint)TimePropertyType.Out);
                                             insertCmd.InsertNewTrack = false;
-                                            insertCmd.Categories = SourceCategories.Both;
+                                            insertCmd.Categories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.Video | Braveren.TaltaNia.Commands.Sequence.SourceCategories.Audio;
                                             insertCmd.NewTrackName = string.Empty;
                                             insertCmd.TrackIndex = excuteParam.Value.TrackIndex.Value;
                                             insertCmd.SnapFrames = 0;
@@ -1160,7 +1161,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IBaseClip clip = track == null ? null : track.GetClip(selectedClip.ClipIndex);
                 if (clip != null)
                 {
-                    if (clip.ObjectType == ObjectType.VideoClip || clip.ObjectType == ObjectType.StillImageClip || clip.ObjectType == ObjectType.DocumentClip)
+                    if (clip.ObjectType == ObjectType.VideoClip || clip.ObjectType == ObjectType.Still || clip.ObjectType == ObjectType.Sequence)
                         objectsForMatchColor.Add(clip.ObjectId);
                 }
             }
@@ -1312,7 +1313,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             ObjectChangeType changeType = info.ChangeType;
-            if (changeType == ObjectChangeType.SequenceProperties)
+            if (changeType == ObjectChangeType.Modified)
             {
                 // A format change caused by sequence properties queues a full view refresh, which
                 // runs after the current change pass.
@@ -1334,8 +1335,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (changeInfo.ChangeType)
             {
-                case ListElementChangeType.Add:
-                case ListElementChangeType.Delete:
+                case ListElementChangeType.Added:
+                case ListElementChangeType.Removed:
                     // Adds and deletes only change the extent when they carry child list changes,
                     // and they do not count as a structural change.
                     if (changeInfo.ChildListChanges != null)
@@ -1343,9 +1344,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         UpdateSequenceStartEnd();
                     }
                     break;
-                case ListElementChangeType.Modify:
-                case ListElementChangeType.MoveTo:
-                case ListElementChangeType.Swap:
+                case ListElementChangeType.Modified:
+                case ListElementChangeType.Moved:
+                case ListElementChangeType.MovedModified:
                     return true;
             }
             return false;
@@ -1580,11 +1581,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (Sequence == null || Document == null)
                     return;
 
-                DocumentChangeType changeType = changedArgs == null ? DocumentChangeType.DocumentNone : changedArgs.ChangeType;
+                DocumentChangeType changeType = changedArgs == null ? DocumentChangeType.None : changedArgs.ChangeType;
 
                 // With IsListenToSimulation off, sequence and effect simulation changes are
                 // ignored completely, and views stay on the committed state.
-                if (!IsListenToSimulation && (changeType == DocumentChangeType.SequenceSimulation || changeType == DocumentChangeType.EffectSimulation))
+                if (!IsListenToSimulation && (changeType == DocumentChangeType.Simulate_Start || changeType == DocumentChangeType.Modifed_Simulate))
                     return;
 
                 bool bForceRefresh = false;
@@ -1633,7 +1634,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void BeginDocumentChangesProcessing(DocumentChangeType changeType, IList<ObjectChangedInfo> changedInfos)
         {
-            if (changeType == DocumentChangeType.SequenceSimulation || changeType == DocumentChangeType.EffectSimulation)
+            if (changeType == DocumentChangeType.Simulate_Start || changeType == DocumentChangeType.Modifed_Simulate)
             {
                 IsDocumentSimulating = true;
             }
@@ -1686,13 +1687,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ViewChangeStates viewChangeStates;
             switch (changeType)
             {
-                case DocumentChangeType.EffectSimulation:
+                case DocumentChangeType.Modifed_Simulate:
                     viewChangeStates = ViewChangeStates.Simulation;
                     break;
-                case DocumentChangeType.SequenceSimulation:
+                case DocumentChangeType.Simulate_Start:
                     viewChangeStates = ViewChangeStates.Transition;
                     break;
-                case DocumentChangeType.ViewRefresh:
+                case DocumentChangeType.Refresh:
                     viewChangeStates = ViewChangeStates.ViewOnly;
                     break;
                 default:
@@ -1702,7 +1703,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Views are refreshed only when something changed, or for a version change or an
             // explicit ViewRefresh. An empty commit with no changes refreshes nothing.
-            if (changedInfos.Count > 0 || changeType == DocumentChangeType.Version || changeType == DocumentChangeType.ViewRefresh)
+            if (changedInfos.Count > 0 || changeType == DocumentChangeType.Modified || changeType == DocumentChangeType.Refresh)
             {
                 OnRefreshView(changedInfos, viewChangeStates, bForceRefresh);
                 OnGlobalRefreshView(changedInfos, viewChangeStates, bForceRefresh);
@@ -1711,7 +1712,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Only sequence simulations get the extra simulate refresh. Effect simulations go
             // through the normal refresh with the Simulation state.
-            if (changeType == DocumentChangeType.SequenceSimulation)
+            if (changeType == DocumentChangeType.Simulate_Start)
             {
                 OnSimulateRefreshView(changedInfos, viewChangeStates, bForceRefresh);
             }
@@ -1893,7 +1894,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public virtual SequenceEditMode EditMode
         {
-            get { return SequenceEditMode.RIPPLE; }
+            get { return SequenceEditMode.Ripple; }
         }
 
         public bool CanEditClip(uint trackIndex, uint clipIndex)
@@ -1920,7 +1921,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A video or combined clip on an audio-only or category-less track cannot be edited.
             if (trackCategory == SourceCategories.Audio || trackCategory == SourceCategories.None)
             {
-                if (clipCategories.Categories == SourceCategories.Both || clipCategories.Categories == SourceCategories.Video)
+                if (clipCategories.Categories == SourceCategories.AV || clipCategories.Categories == SourceCategories.Video)
                 {
                     // if clip is video or both and track is not a video track, then do not activate the clip
                     return false;
@@ -2485,7 +2486,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         if (track.IsSelected(clipIndex))
                         {
-                            selectedClipList.Add(new PipInfo(trackIndex, clipIndex, (double)SequenceHelper.TimelineTimeToClipTime((MTime)ScrubberTime, track, clipIndex), pipInfo == null ? PipEditMode.BASIC : pipInfo.PipEditMode));
+                            selectedClipList.Add(new PipInfo(trackIndex, clipIndex, (double)SequenceHelper.TimelineTimeToClipTime((MTime)ScrubberTime, track, clipIndex), pipInfo == null ? PipEditMode.None : pipInfo.PipEditMode));
                         }
                     }
                 }

@@ -434,7 +434,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // values, so the focus has a keyframe to attach to.
                 if (IsOverKeyFrame(timePosition) == false)
                 {
-                    TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.Add, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
+                    TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddKey, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
 
                 }
                 TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddFocus, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
@@ -467,7 +467,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Tells the edit action whether the keyframe is new or an existing one that is
                 // only being updated.
                 bool createKeyFrame = !IsOverKeyFrame(timePosition);
-                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, actionType, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.Add, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition), createKeyFrame));
+                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, actionType, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddKey, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition), createKeyFrame));
             }
         }
 
@@ -484,7 +484,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The existing keyframe's own position is deleted, not the click time, because the
                 // click may be up to one frame away.
                 if (IsOverKeyFrame(timePosition, out existingKeyframe))
-                    TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.Delete, existingKeyframe.Position, new MTime(0.0), 0.0, TrackIndex, clipIndex, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
+                    TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.DeleteKey, existingKeyframe.Position, new MTime(0.0), 0.0, TrackIndex, clipIndex, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
             }
         }
 
@@ -497,7 +497,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // DeleteAll ignores the position. The zero panning values are placeholders in the
                 // action's parameters.
-                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.DeleteAll, new MTime(0.0), new MTime(0.0), 0.0, TrackIndex, clipStart, 0.0, 0.0, 0.0, LFE, 0.0, 0.0, false, Focus, _getKeyframeSnapRange(timePosition)));
+                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.DeleteAllKeys, new MTime(0.0), new MTime(0.0), 0.0, TrackIndex, clipStart, 0.0, 0.0, 0.0, LFE, 0.0, 0.0, false, Focus, _getKeyframeSnapRange(timePosition)));
             }
         }
 

@@ -772,7 +772,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void OnDocumentChangedUIThread(IDocument Document, DocumentChangedEventArgs e)
         {
             // A null argument is handled as a version change.
-            DocumentChangeType changeType = (e != null) ? e.ChangeType : DocumentChangeType.Version;
+            DocumentChangeType changeType = (e != null) ? e.ChangeType : DocumentChangeType.Modified;
 
             // if the doc is null or invalid then there is nothing to refresh
             if (Document == null || !Document.IsValid)
@@ -784,7 +784,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             Document.Refresh();
 
             // if the version changed then update
-            if (changeType == DocumentChangeType.Version || changeType == DocumentChangeType.ClipIndex)
+            if (changeType == DocumentChangeType.Modified || changeType == DocumentChangeType.ClipIndex)
             {
                 Update();
             }

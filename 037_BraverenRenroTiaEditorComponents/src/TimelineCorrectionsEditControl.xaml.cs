@@ -314,9 +314,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return;
 			}
 			if (bt.Name == "bnRuler")
-				Model.GridMode = EditorComponents.ClipEditorComponents.StraightenFrameGridMode.RULER;
+				Model.GridMode = EditorComponents.ClipEditorComponents.StraightenFrameGridMode.Ruler;
 			else if (bt.Name == "bnGrid")
-				Model.GridMode = EditorComponents.ClipEditorComponents.StraightenFrameGridMode.GRID;
+				Model.GridMode = EditorComponents.ClipEditorComponents.StraightenFrameGridMode.Grid;
 		}
 
 		private void UpDown_Click(object sender, RoutedEventArgs e)

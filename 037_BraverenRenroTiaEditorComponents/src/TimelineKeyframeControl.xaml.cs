@@ -580,7 +580,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // the 19-pixel keyframe style.
                 timelineItem.SetValue(TimelinePanel.DurationProperty, 19.0);
                 timelineItem.SetValue(TimelinePanel.StartTimeProperty, time);
-                timelineItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.Time);
+                timelineItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.AbsoluteDuration);
                 timelineItem.IsLeftThumbVisible = false;
                 timelineItem.IsRightThumbVisible = false;
                 timelineItem.AllowMove = false;
@@ -722,7 +722,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // the keyframe items.
                 timelineItem.SetValue(TimelinePanel.DurationProperty, 21.0);
                 timelineItem.SetValue(TimelinePanel.StartTimeProperty, time);
-                timelineItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.Time);
+                timelineItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.AbsoluteDuration);
                 timelineItem.IsLeftThumbVisible = false;
                 timelineItem.IsRightThumbVisible = false;
                 timelineItem.AllowMove = false;

@@ -623,7 +623,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                         break;
                     case "GroupSelectedKeyframes":
-                        _formatOpBag.CreateMunipulator(PageType.MovieEditor).Group(pro, out action);
+                        _formatOpBag.CreateMunipulator(PageType.Base).Group(pro, out action);
                         OperatorInterpolationAction[] actions1 = action as OperatorInterpolationAction[];
                         if (actions1 != null && actions1.Length > 0)
                         {
@@ -632,7 +632,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                         break;
                     case "UnGroupSelectedKeyframes":
-                        _formatOpBag.CreateMunipulator(PageType.MovieEditor).UnGroup(pro, out action);
+                        _formatOpBag.CreateMunipulator(PageType.Base).UnGroup(pro, out action);
                         OperatorInterpolationAction[] actions2 = action as OperatorInterpolationAction[];
                         if (actions2 != null && actions2.Length > 0)
                         {
@@ -646,7 +646,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // otherwise. Delete always deletes.
                         if (propertyName == "DeleteKeyframe" || pro.IsCurpositionHasKeyframe())
                         {
-                            _formatOpBag.CreateMunipulator(PageType.MovieEditor).Delete(pro, out action);
+                            _formatOpBag.CreateMunipulator(PageType.Base).Delete(pro, out action);
                             UnSelectAllKeyframeControl();
                             OperatorInterpolationAction[] actions3 = action as OperatorInterpolationAction[];
                             if (actions3 != null && actions3.Length > 0)
@@ -682,7 +682,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     case "EndDragKeyframe":
                         _formatOpBag.IgnoreSetValue = false;
-                        _formatOpBag.CreateMunipulator(PageType.MovieEditor).Move(pro, out action);
+                        _formatOpBag.CreateMunipulator(PageType.Base).Move(pro, out action);
                         OperatorInterpolationAction[] actions4 = action as OperatorInterpolationAction[];
                         if (actions4 != null && actions4.Length > 0)
                         {
@@ -690,12 +690,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         break;
                     case "CopyKeyframe":
-                        _formatOpBag.CreateMunipulator(PageType.MovieEditor).Copy(pro);
+                        _formatOpBag.CreateMunipulator(PageType.Base).Copy(pro);
                         break;
                     case "PasteKeyframe":
                     case "PasteBlankKeyframe":
                         UnSelectAllKeyframeControl();
-                        _formatOpBag.CreateMunipulator(PageType.MovieEditor).Paste(pro, out action,
+                        _formatOpBag.CreateMunipulator(PageType.Base).Paste(pro, out action,
                                                                                propertyName == "PasteBlankKeyframe");
                         OperatorInterpolationAction[] actions5 = action as OperatorInterpolationAction[];
                         if (actions5 != null && actions5.Length > 0)
@@ -705,13 +705,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     case "CanPasteKeyframe":
                         (sender as ExtendedParameterValueProperty).CanPasteKeyframe =
-                            _formatOpBag.CreateMunipulator(PageType.MovieEditor).CanPaste(pro);
+                            _formatOpBag.CreateMunipulator(PageType.Base).CanPaste(pro);
                         break;
                     case "CanCutKeyframe":
-                        pro.CanCutKeyframe = _formatOpBag.CreateMunipulator(PageType.MovieEditor).CanCut(pro);
+                        pro.CanCutKeyframe = _formatOpBag.CreateMunipulator(PageType.Base).CanCut(pro);
                         break;
                     case "CanDeleteKeyframe":
-                        pro.CanDeleteKeyframe = _formatOpBag.CreateMunipulator(PageType.MovieEditor).CanDelete(pro);
+                        pro.CanDeleteKeyframe = _formatOpBag.CreateMunipulator(PageType.Base).CanDelete(pro);
                         break;
                     default:
                         _formatOpBag.GetActionsForModifiedProperty(sender, out action, out extraData);

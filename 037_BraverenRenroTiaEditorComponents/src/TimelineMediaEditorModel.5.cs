@@ -44,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             bool hasAudio = (t == ObjectType.Clip
                           || t == ObjectType.NestedSequence
                           || t == ObjectType.ContainerClip
-                          || t == ObjectType.AudioClip);
+                          || t == ObjectType.Audio_Clip);
 
             VideoVisible = isClip;
             AudioVisible = hasAudio;
@@ -354,7 +354,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _cmd.DefaultDuration = defaultDuration.Aligned(FrameLength);
             // A hover preview runs as a simulation. Committing runs the same command for real.
             _cmd.Simulate = !bCommit;
-            _cmd.SetEditMode(SequenceEditMode.Overlay);
+            _cmd.SetEditMode(SequenceEditMode.Overwrite);
             _cmd.SetSequence(_seq.ObjectId);
 
             // Exceptions from applying a transition are swallowed, so a failed preview or apply
@@ -746,7 +746,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // While dragging, bChanging makes the update a simulation. The final value is sent
             // with bChanging false to commit.
             cmd.Simulate = bChanging;
-            cmd.SetEditMode(SequenceEditMode.Overlay);
+            cmd.SetEditMode(SequenceEditMode.Overwrite);
             cmd.SetSequence(_seq.ObjectId);
 
             CommandSequence.Execute(cmd);

@@ -289,7 +289,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			switch (CurEditEffect)
 			{
 			case TimelineMediaEditorModel.CurEditEffectType.PanAndZoom:
-				return this._formatOpBag.CreateMunipulator(PageType.PanAndZoomPage);
+				return this._formatOpBag.CreateMunipulator(PageType.PanAndZoom);
 			default:
 				return CurrentEffectModel.GetKeyframeMunipulator() as Braveren.RenroTia.EditorComponents.Util.KeyframeMunipulatorBase;
 			}
@@ -336,7 +336,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// position; without any, it replaces the clip's single level.
 				EditActions action = hasKey ? EditActions.eEAChangeAudioLevelEffectKeyframePosition : EditActions.eEAChangeAudioLevelEffectPosition;
 				EditActionType acitonType = sender.Changing ? EditActionType.eEdit : EditActionType.eComplete;
-				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.Insert : ViewKeyFrameListAction.Replace;
+				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.AddKey : ViewKeyFrameListAction.Replace;
 
 				// Converts the timeline position into the clip's source time: subtract the clip's
 				// RecIn, add its MarkIn. For example, position 12, RecIn 10, MarkIn 3 gives 5.

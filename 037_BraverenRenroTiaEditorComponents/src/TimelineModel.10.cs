@@ -40,7 +40,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if( actionType == EditActionType.Hover )
             {
-                TimelineEditModes = TimelineEditModes.None;
+                TimelineEditModes = TimelineEditModes.none;
                 _curAdjustClipIndex = uint.MaxValue;
                 return EditActionResultBase.SuccessResult;
             }
@@ -114,7 +114,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         else if( dlg.PanAndZoomAskRemoveKeyframeMode == PanAndZoomAskRemoveKeyframeEnum.Cancel )
                         {
-                            TimelineEditModes = TimelineEditModes.None;
+                            TimelineEditModes = TimelineEditModes.none;
                             return EditActionResultBase.ErrorResult;
                         }
                     }
@@ -144,7 +144,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if( !testOnly )
             {
-                TimelineEditModes = TimelineEditModes.Adjust;
+                TimelineEditModes = TimelineEditModes.clipAdjusting;
             }
 
             retVal.CanDo = ExecuteCommand( cmd, (actionType == EditActionType.Do), testOnly );
@@ -153,7 +153,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // After a Do the timeline stays in Adjust mode. After a Preview it drops back to
                 // None, so the preview does not leave the timeline in an editing state.
-                TimelineEditModes = ( actionType == EditActionType.Do ) ? TimelineEditModes.Adjust : TimelineEditModes.None;
+                TimelineEditModes = ( actionType == EditActionType.Do ) ? TimelineEditModes.clipAdjusting : TimelineEditModes.none;
             }
 
             return retVal;
@@ -180,7 +180,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // TransitionAdjust mode is kept only for Do. For a Preview the mode is reset to
                 // None before the command runs.
-                TimelineEditModes = ( actionType == EditActionType.Do ) ? TimelineEditModes.TransitionAdjust : TimelineEditModes.None;
+                TimelineEditModes = ( actionType == EditActionType.Do ) ? TimelineEditModes.fadeAdjusting : TimelineEditModes.none;
             }
 
             cmd.Position = new MTime( p.Position );
@@ -413,14 +413,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             cmd.SetEditMode( EditMode );
             // The region covers a single point in time on a single track, from curTime up to
             // VariedUp() of it. With Add, each call adds one more clip to the selection.
-            cmd.SetRegion( curTrack, curTrack, new MTime( curTime ), new MTime( curTime ).VariedUp(), SelectionType.Add, false );
+            cmd.SetRegion( curTrack, curTrack, new MTime( curTime ), new MTime( curTime ).VariedUp(), SelectionType.Extend, false );
             if( IsFeatureEnabled[ PixieFeatureenum.FeatureSmartMode.ToString() ] )
             {
                 // In smart mode, holding Shift and Control together also selects the clips that
                 // come after it.
                 cmd.bSelectAfter = ( KeyboardModeShift && KeyboardModeControl );
             }
-            TimelineEditModes = TimelineEditModes.Command;
+            TimelineEditModes = TimelineEditModes.command;
             retVal.CanDo = ExecuteCommand( cmd );
 
             return true;
@@ -676,7 +676,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 cmd.bSelectAfter = ( KeyboardModeShift && KeyboardModeControl );
             }
-			TimelineEditModes = TimelineEditModes.Command;
+			TimelineEditModes = TimelineEditModes.command;
 
 			bool canDo = ExecuteCommand(cmd);
 
@@ -755,7 +755,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 SelectAllGroupClip(param);
             }
-			else if( param.SelectionType == SelectionType.Add )
+			else if( param.SelectionType == SelectionType.Extend )
             {
                 SelectAllGroupClip(param);
             }

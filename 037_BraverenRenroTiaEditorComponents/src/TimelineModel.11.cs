@@ -185,14 +185,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint group = hTrack.GetGroup(nClipIndexEnd);    //要求选中的clip是否属于任意板块
             // A click on a clip that belongs to a known group, outside ADD mode, only moves the
             // cursor to that clip. The group's selection is left as it is.
-            if (group != 0 && _arrayGroup.Contains(group) && paramSelect.SelectionType != Braveren.TaltaNia.SelectionType.ADD)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
+            if (group != 0 && _arrayGroup.Contains(group) && paramSelect.SelectionType != Braveren.TaltaNia.SelectionType.Extend)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
             {
                 ClickClipCursor(paramSelect);
 
                 return error;
             }
             
-            if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.REPLACE)        //Replace 替换已经存在的Selections
+            if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.Replace)        //Replace 替换已经存在的Selections
             {
                 ClipInfo clip = new ClipInfo();
                 clip.trackIndex = paramSelect.StartTrack;
@@ -234,7 +234,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         error.CanDo = AllClipsSelectCommand();
                 }
             }
-            else if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.ADD)//第一次一组CLIP添加
+            else if (paramSelect.SelectionType == Braveren.TaltaNia.SelectionType.Extend)//第一次一组CLIP添加
             {
                 ClipInfo clip = new ClipInfo();
                 clip.trackIndex = paramSelect.StartTrack;

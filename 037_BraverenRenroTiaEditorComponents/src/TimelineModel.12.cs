@@ -236,7 +236,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The requested duration is aligned to the frame length before any ripple correction.
             double pos = new MTime(param.Duration).Align(VideoFormat.FrameLength);
 
-            if (EditMode == SequenceEditMode.RIPPLE)/*当回溯到freeze段中间继续插入时候，6s*/
+            if (EditMode == SequenceEditMode.Ripple)/*当回溯到freeze段中间继续插入时候，6s*/
             {
                 for(int m = 0; m < timeFreezes.Length; m++ )
                 {
@@ -307,7 +307,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (actionType == EditActionType.DO_NOT_USE)
             {
-                TimelineEditModes = TimelineEditModes.NONE;
+                TimelineEditModes = TimelineEditModes.none;
                 return EditActionResultBase.SuccessResult;
             }
 
@@ -343,7 +343,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             // Both transition tools force ripple mode; every other tool uses the current EditMode.
             if (TimelineEditTool == TimelineEditTools.TransitionInsert || TimelineEditTool == TimelineEditTools.TransitionOverWrite)//转场需求老版本为过程
-                command.SetEditMode(SequenceEditMode.RIPPLE);
+                command.SetEditMode(SequenceEditMode.Ripple);
             else
                 command.SetEditMode(EditMode);
             command.SetSequence(GetSequence());
@@ -372,7 +372,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             // Drag mode is shown only while the action is DO; every other action type clears it.
-            TimelineEditModes = actionType == EditActionType.DO ? TimelineEditModes.DRAG : TimelineEditModes.NONE;
+            TimelineEditModes = actionType == EditActionType.DO ? TimelineEditModes.clipMoving : TimelineEditModes.none;
 
             result.CanDo = ExecuteCommand(command, actionType == EditActionType.DO, testOnly);
             return result;
@@ -428,7 +428,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 trackList.Add(closeGapClipListInTrack);
                 ISequenceCloseGapsCommand closeCommand = CreateCommand<ISequenceCloseGapsCommand>();
                 closeCommand.SetSequence(GetSequence());
-                closeCommand.SetEditMode(SequenceEditMode.RIPPLE);
+                closeCommand.SetEditMode(SequenceEditMode.Ripple);
                 closeCommand.TrackList = trackList;
                 result.CanDo = ExecuteCommand(closeCommand, false, testOnly);
                 return result;
@@ -449,7 +449,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     trackList.Add(closeGapClipListInTrack);
                     ISequenceCloseGapsCommand closeCommand = CreateCommand<ISequenceCloseGapsCommand>();
                     closeCommand.SetSequence(GetSequence());
-                    closeCommand.SetEditMode(SequenceEditMode.RIPPLE);
+                    closeCommand.SetEditMode(SequenceEditMode.Ripple);
                     closeCommand.TrackList = trackList;
                     result.CanDo = ExecuteCommand(closeCommand, false, testOnly);
                     break;
@@ -495,7 +495,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ISequenceCloseGapsCommand closeCommand = CreateCommand<ISequenceCloseGapsCommand>();
             closeCommand.TrackList = trackList;
             closeCommand.SetSequence(GetSequence());
-            closeCommand.SetEditMode(SequenceEditMode.RIPPLE);
+            closeCommand.SetEditMode(SequenceEditMode.Ripple);
             ExecuteCommand(closeCommand, false, false);
         }
 
@@ -613,7 +613,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.VirtualTrackName = virtualTrackName;
             command.SetSequence(GetSequence());
             // Replacement always ripples, whatever the current edit mode.
-            command.SetEditMode(SequenceEditMode.RIPPLE);    
+            command.SetEditMode(SequenceEditMode.Ripple);    
 
             result.CanDo = ExecuteCommand(command, actionType == EditActionType.DO, testOnly);
             return result;

@@ -480,7 +480,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // simulation, and the same flag goes to ExecuteCommand.
             propertyChangedCommand.Simulate = !flag;
             propertyChangedCommand.EffectId = editActionPropertyParameterChange.Effect.ObjectId;
-            propertyChangedCommand.SetAction(editActionPropertyParameterChange.EnableKeyframe ? OperatorParameterAction.ENABLE_KEYFRAME : OperatorParameterAction.DISABLE_KEYFRAME);
+            propertyChangedCommand.SetAction(editActionPropertyParameterChange.EnableKeyframe ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes);
             propertyChangedCommand.SetParameterIDs(list.ToArray());
             propertyChangedCommand.EffectDuration = track.GetDuration(editActionPropertyParameterChange.ClipIndex);
             // The scrubber time is converted to time inside the clip and aligned to a frame, so
@@ -519,7 +519,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             switch (editActionParameterVolumeKeyFrame.Action)
             {
-                case ViewKeyFrameListAction.ChangeValue:
+                case ViewKeyFrameListAction.Set:
                     {
                         ViewKeyFrameListAction transparencyEffectKey = SequenceHelper.GetTransparencyEffectKey(Sequence, editActionParameterVolumeKeyFrame.TrackIndex, editActionParameterVolumeKeyFrame.ClipIndex, editActionParameterVolumeKeyFrame.Position);
                         // The path depends on what sits at the position. Level edits the existing
@@ -527,7 +527,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // does nothing.
                         if (transparencyEffectKey != ViewKeyFrameListAction.Level)
                         {
-                            if (transparencyEffectKey != ViewKeyFrameListAction.Create)
+                            if (transparencyEffectKey != ViewKeyFrameListAction.AddKey)
                             {
                                 break;
                             }
@@ -554,11 +554,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case ViewKeyFrameListAction.Slip:
                     EffectKeyframeAction_Slip(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), actionType, editActionParameterVolumeKeyFrame, testOnly);
                     break;
-                case ViewKeyFrameListAction.Add:
-                case ViewKeyFrameListAction.Insert:
+                case ViewKeyFrameListAction.AddKey:
                     EffectKeyframeAction_Add(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), actionType, editActionParameterVolumeKeyFrame, testOnly);
                     break;
-                case ViewKeyFrameListAction.Delete:
+                case ViewKeyFrameListAction.DeleteKey:
                     {
                         IOperatorProperty property = effect.GetProperty(effect.Categories);
                         if (property == null)
@@ -578,7 +577,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         DeletePropertyKeyframes(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), editActionParameterVolumeKeyFrame.Position, actionType, PropertyType.Level);
                         break;
                     }
-                case ViewKeyFrameListAction.DeleteAllKeyframes:
+                case ViewKeyFrameListAction.DeleteAllKeys:
                     EffectKeyframeAction_DeleteAllKey(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), actionType, editActionParameterVolumeKeyFrame, testOnly);
                     break;
             }

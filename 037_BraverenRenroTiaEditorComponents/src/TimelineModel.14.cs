@@ -202,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // assign input parameters           
             command.Simulate = !bSimulateOnly;
             command.EffectId = property.ObjectId;
-            command.SetAction(OperatorParameterAction.InitAllKeyframes);
+            command.SetAction(OperatorParameterAction.ResetToDefault);
             command.SetParameterIDs(paramsID.ToArray());
             command.EffectDuration = ClipDuration;
             // The command position is 0 for this reset, not the clicked position.
@@ -444,13 +444,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // such as Adjust, returns the error result without running a command.
             switch (param.Action)
             {
-                case ViewKeyFrameListAction.DeleteAll:
+                case ViewKeyFrameListAction.DeleteAllKeys:
                     cmdBase.Action = SequenceVolumeKeyframeAction.DeleteAll;
                     break;
-                case ViewKeyFrameListAction.Add:
+                case ViewKeyFrameListAction.AddKey:
                     cmdBase.Action = SequenceVolumeKeyframeAction.Add;
                     break;
-                case ViewKeyFrameListAction.Delete:
+                case ViewKeyFrameListAction.DeleteKey:
                     cmdBase.Action = SequenceVolumeKeyframeAction.Delete;
                     break;
                 case ViewKeyFrameListAction.Move:
@@ -533,7 +533,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // default branch, which sends the full pan state.
             switch (param.Action)
             {
-                case ViewKeyFrameListAction.DeleteAll:
+                case ViewKeyFrameListAction.DeleteAllKeys:
                     {
                         ISequenceTrackPanningDeleteAllCommand cmdSeqTpda = CreateCommand<ISequenceTrackPanningDeleteAllCommand>();
                         cmdSeqTpda.SetSequence(GetSequence());
@@ -543,7 +543,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         cmdBase = cmdSeqTpda;
                         break;
                     }
-                case ViewKeyFrameListAction.Delete:
+                case ViewKeyFrameListAction.DeleteKey:
                     {
                         ISequenceTrackPanningDeleteCommand cmdSeqTrackPanDel = CreateCommand<ISequenceTrackPanningDeleteCommand>();
                         cmdSeqTrackPanDel.SetSequence(GetSequence());
@@ -554,7 +554,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         cmdBase = cmdSeqTrackPanDel;
                         break;
                     }
-                case ViewKeyFrameListAction.Adjust:
+                case ViewKeyFrameListAction.AdjustKey:
                     {
                         ISequenceTrackPanKnobCommand cmdSeq = CreateCommand<ISequenceTrackPanKnobCommand>();
                         cmdSeq.SetSequence(GetSequence());

@@ -396,7 +396,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ObjectChangeType changeType = info.ChangeType;
             switch (changeType)
             {
-                case ObjectChangeType.AddDeleteChildObject:
+                case ObjectChangeType.DependentModified:
                     // The marker list is rebuilt only when child objects were added or deleted.
                     Marker_Update();
                     break;
@@ -521,7 +521,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // by this check. No seek happens during playback.
                 if (!IsScrubbing)
                 {
-                    if (TimelinePlayer == null || TimelinePlayer.State != PlayerStates.Play)
+                    if (TimelinePlayer == null || TimelinePlayer.State != PlayerStates.PlayFwd)
                     {
                         IsScrubbing = true;
                         {
@@ -716,7 +716,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            IsTrimModeAllowed = CanDoEditAction(EditActions.AddRemoveTrim, EditActionType.CommitChange, new EditActionParameterSetTrimPoint(this.TimelineStart, 0, false, false, TrimSelectType.SelectAll)).CanDo;
+            IsTrimModeAllowed = CanDoEditAction(EditActions.AddRemoveTrim, EditActionType.CommitChange, new EditActionParameterSetTrimPoint(this.TimelineStart, 0, false, false, TrimSelectType.ClosestAll)).CanDo;
             if (FindClipNum() > 0)
             {
                 // As long as there are clips in the sequence, IsMarkInOutEdit should be enabled.
@@ -896,7 +896,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IRuntime runtime = PublicInterface.Get<IRuntime>();
 
                     if (runtime != null)
-                        runtime.PauseBR(value == PipEditMode.Off ? false : true);
+                        runtime.PauseBR(value == PipEditMode.None ? false : true);
 
                     _pipEditMode = value;
                     OnPropertyChanged("PipEditMode");
@@ -1194,7 +1194,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             return (IsStaticTrimMode ? SequenceEditMode.StaticSpecific : SequenceEditMode.Specific);
                         }
-                    case SmartButtonModes.Unknown:
+                    case SmartButtonModes.Undefined:
                     case SmartButtonModes.Specific:
                         if (!AltMode && !InsMode)
                         {

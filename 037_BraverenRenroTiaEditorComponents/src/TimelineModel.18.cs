@@ -42,7 +42,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         _smartEditingMode = value;
                         // The four-point mode also switches the parent movie editor into dual
                         // mode. Leaving that mode does not switch dual mode back off.
-                        if (_smartEditingMode == SmartButtonModes.Mark4Pt)
+                        if (_smartEditingMode == SmartButtonModes.ThreeOrFourPoints)
                         {
                             IMovieEditorModel movieEditorModel =
                                 FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
@@ -69,7 +69,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (_smartEditingMode == SmartButtonModes.Mark4Pt)
+                if (_smartEditingMode == SmartButtonModes.ThreeOrFourPoints)
                     return true;
                 return false;
             }
@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (isScrubbing)
 			{
 				// disable direct manipulation
-				TimelineEditModes = TimelineEditModes.None;
+				TimelineEditModes = TimelineEditModes.none;
 			}
 		}
 
@@ -247,22 +247,22 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// The start side is marked as a left-side trim (true) and the end side as a
 				// right-side trim (false). A mark-out start trims at the clip's end, while a
 				// mark-out end trims at its start.
-				if (startTrimType == TrimType.TT_MarkOut)
+				if (startTrimType == TrimType.Rec)
 					trimPoints.Add(new KeyValuePair<double, bool>(
 						track.GetRecIn(start) + track.GetDuration(start), true));
-				else if (startTrimType == TrimType.TT_FadeIn)
+				else if (startTrimType == TrimType.Fade)
 					trimPoints.Add(
 						new KeyValuePair<double, bool>(track.GetRecFadeIn(start), true));
-				else if (startTrimType != TrimType.TT_NoTrim)
+				else if (startTrimType != TrimType.None)
 					trimPoints.Add(
 						new KeyValuePair<double, bool>(track.GetRecIn(start), true));
 
-				if (endTrimType == TrimType.TT_FadeOut)
+				if (endTrimType == TrimType.Fade)
 					trimPoints.Add(
 						new KeyValuePair<double, bool>(track.GetRecFadeOut(end), false));
-				else if (endTrimType == TrimType.TT_MarkOut)
+				else if (endTrimType == TrimType.Rec)
 					trimPoints.Add(new KeyValuePair<double, bool>(track.GetRecIn(end), false));
-				else if (endTrimType != TrimType.TT_NoTrim)
+				else if (endTrimType != TrimType.None)
 					trimPoints.Add(new KeyValuePair<double, bool>(
 						track.GetRecIn(end) + track.GetDuration(end), false));
 			}
@@ -315,10 +315,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (track.Trim_GetSelection(out start, out startTrimType, out end, out endTrimType))
 			{
 				// Only mark-out trims produce gap trim points. Other trim types add nothing.
-				if (startTrimType == TrimType.TT_MarkOut)
+				if (startTrimType == TrimType.Rec)
 					trimPoints.Add(new KeyValuePair<double, bool>(
 						track.GetRecIn(start) + track.GetDuration(start), true));
-				if (endTrimType == TrimType.TT_MarkOut)
+				if (endTrimType == TrimType.Rec)
 					trimPoints.Add(new KeyValuePair<double, bool>(track.GetRecIn(end), false));
 			}
 			return trimPoints;
@@ -398,7 +398,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					
                     if (Sequence.GetTrackAndIndex(position, out trackIndex, out clipIndex))
 					{						
-                        bool isTitle = (obj.ObjectType == ObjectType.OT_UniqueMob);
+                        bool isTitle = (obj.ObjectType == ObjectType.Title);
 						var args = new ClipInsertedEventArgs(IsDocumentSimulating, isFirst, isTitle, position, trackIndex, clipIndex);
 						ClipInserted(this, args);
 						if (args.Handled)

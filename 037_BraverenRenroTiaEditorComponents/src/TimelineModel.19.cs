@@ -534,11 +534,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (isMarkIn)
             {
-                return (MarkInState == false) ? MarkType.NewMark : MarkType.ExistingMark;
+                return (MarkInState == false) ? MarkType.Soft : MarkType.Hard;
             }
             else
             {
-                return (MarkOutState == false) ? MarkType.NewMark : MarkType.ExistingMark;
+                return (MarkOutState == false) ? MarkType.Soft : MarkType.Hard;
             }
         }
 

@@ -16,6 +16,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Linq;
     using Braveren.TaltaNia;
     using Braveren.RenroTia.Api;
+    using Braveren.AppFramework;
+    using Braveren.AppFramework.WPF;
+    using Braveren.TaltaNia.AssetDb;
+    using Braveren.TaltaNia.AssetWatcherService;
+    using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
     #endregion Using directives
 
@@ -39,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// A value of -1 means no scroll is pending for the next refresh.
         /// </summary>
         private int _scrollToTrackIndexOnRefresh = -1;
-        private SoloContextMode _soloMode = SoloContextMode.Off;
+        private SoloContextMode _soloMode = SoloContextMode.All;
         private int _AudioDuckingLastMasterTrack = -1;
 
         // Zoom and selection related
@@ -54,7 +59,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private int _stopMotionImageDuration = 2;
 
         // Smart editing button mode
-        private SmartButtonModes _smartEditingMode = SmartButtonModes.SblueMode;
+        private SmartButtonModes _smartEditingMode = SmartButtonModes.SmartEditing;
 
         // Audio meter
         private AudioMeterLevels _masterAudioLevels = new AudioMeterLevels(new double[1]);
@@ -434,7 +439,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch (changeInfo.ChangeType)
             {
-                case ListElementChangeType.LECT_Add:
+                case ListElementChangeType.Added:
                     _isTrackAdded = true;
                     _nTrackChangedIndex = (int)changeInfo.NewIndex;
                     // After an add, the next view refresh scrolls to the new track, so a track
@@ -442,7 +447,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     _scrollToTrackIndexOnRefresh = (int)changeInfo.NewIndex;
                     break;
 
-                case ListElementChangeType.LECT_Remove:
+                case ListElementChangeType.Removed:
                     _isTrackRemoved = true;
                     _nTrackChangedIndex = (int)changeInfo.OldIndex;
                     // On removal the removed index may no longer exist, so the view scrolls to the

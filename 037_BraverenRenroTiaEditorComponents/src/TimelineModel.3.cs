@@ -96,7 +96,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (_smartEditingMode != SmartButtonModes.ThreePointMode)
+                if (_smartEditingMode != SmartButtonModes.ThreeOrFourPoints)
                 {
                     return false;
                 }
@@ -239,7 +239,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (_smartEditingMode != SmartButtonModes.ThreePointMode)
+                if (_smartEditingMode != SmartButtonModes.ThreeOrFourPoints)
                 {
                     return false;
                 }
@@ -589,7 +589,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     MTime recIn = track.GetRecIn(clipIndex);
                     MoveView(recIn);
                     if (SelectionChanged != null)
-                        SelectionChanged(SelectionType._CLIP, trackIndex, recIn);
+                        SelectionChanged(SelectionType.Exclusive, trackIndex, recIn);
                     break;
                 }
             }
@@ -723,7 +723,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // Template and split-screen documents are always forced into
                     // three-or-four-point mode, whatever mode was saved.
                     if (IsEditingTemplateDocument())
-                        SmartEditingMode = SmartButtonModes.ThreeOrFourPointMode;
+                        SmartEditingMode = SmartButtonModes.ThreeOrFourPoints;
                     else
                         SmartEditingMode = (SmartButtonModes)(((metaDataBag.GetProperty("EditingMode") as ValuePropertyInt) as ValueProperty<int>).Value);
 
@@ -753,7 +753,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IsScrubbing = false;
 
                     if (IsEditingTemplateDocument())
-                        SmartEditingMode = SmartButtonModes.ThreeOrFourPointMode;
+                        SmartEditingMode = SmartButtonModes.ThreeOrFourPoints;
                 }
             }
 

@@ -188,12 +188,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (uint i = range.StartClipIndex; i <= range.EndClipIndex; i++)
             {
                  MTime clickTime = new MTime(GetClickClipTime(track, i));
-                 cmd.SetRegion(trackIndex, trackIndex, clickTime, clickTime.VariedUp(), SelectionType.SELECT_NORMAL, false);
+                 cmd.SetRegion(trackIndex, trackIndex, clickTime, clickTime.VariedUp(), SelectionType.Exclusive, false);
             }
 
             // Set before the command runs so the timeline is in Extend mode while the range is
             // selected.
-            TimelineEditModes = TimelineEditModes.Extend;
+            TimelineEditModes = TimelineEditModes.clipTrimming;
             return ExecuteCommand(cmd);
         }
 
@@ -1025,7 +1025,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return false;
             }
-            return ((clip.ObjectType == ObjectType.MasterClip) || (clip.ObjectType == ObjectType.IndirectClip));
+            return ((clip.ObjectType == ObjectType.AV_Clip) || (clip.ObjectType == ObjectType.AV_Clip));
         }
 
         public bool IsMatchColorEditEnable
@@ -1049,7 +1049,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ITrack track = Sequence.GetTrack(pipInfo.TrackIndex);
                 IBaseClip clip = track == null ? null : track.GetClip(pipInfo.ClipIndex);
-                if (clip == null || (clip.ObjectType != ObjectType.MasterClip && clip.ObjectType != ObjectType.Title && clip.ObjectType != ObjectType.IndirectClip))
+                if (clip == null || (clip.ObjectType != ObjectType.AV_Clip && clip.ObjectType != ObjectType.Title && clip.ObjectType != ObjectType.AV_Clip))
                 {
                     return false;
                 }
@@ -1126,10 +1126,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             IBaseClip tmpClip = Sequence.GetTrack(i).GetClip(j);
                             ObjectType tmpClipType = tmpClip.ObjectType;
-                            if (tmpClipType == ObjectType.IndirectClip ||
-                                tmpClipType == ObjectType.MasterClip ||
-                                tmpClipType == ObjectType.RenderedClip ||
-                                tmpClipType == ObjectType.RenderedCrossDissolve
+                            if (tmpClipType == ObjectType.AV_Clip ||
+                                tmpClipType == ObjectType.AV_Clip ||
+                                tmpClipType == ObjectType.AV_Clip ||
+                                tmpClipType == ObjectType.Transition
                                 )
                                 {
                                 tmpTargetIndex = i;

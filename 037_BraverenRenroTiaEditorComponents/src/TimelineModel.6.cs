@@ -706,7 +706,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var effect = edit.Effect;
                 IOperatorProperty op = effect.GetProperty(effect.Categories); //Get Property
-                OperatorParameterAction action = edit.EnableKeyframe ? OperatorParameterAction.Animate : OperatorParameterAction.Static;
+                OperatorParameterAction action = edit.EnableKeyframe ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
                 int[] parameterids = new int[op.Parameters.Count];
                 for (int i = 0; i < op.Parameters.Count; ++i)
                 {

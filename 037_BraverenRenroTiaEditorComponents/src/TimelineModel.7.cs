@@ -176,7 +176,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Switching to InsertClip mode here makes the explicit Position above take effect
             // instead of the track's current edit mode.
-            cmd.SetEditMode(SequenceEditMode.InsertClip);
+            cmd.SetEditMode(SequenceEditMode.Ripple);
             cmd.Position = position;
           }
 
@@ -367,7 +367,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           for (uint c = 0; c < track.GetTrackLength(); c++)
           {
             IBaseClip clip = track.GetClip(c);
-            if (track.IsSelected(c) && (clip.ObjectType == ObjectType.VideoClip || clip.ObjectType == ObjectType.AudioClip || clip.ObjectType == ObjectType.GraphicsClip))
+            if (track.IsSelected(c) && (clip.ObjectType == ObjectType.VideoClip || clip.ObjectType == ObjectType.Audio_Clip || clip.ObjectType == ObjectType.Still))
             {
               IClipSpeedDeleteCommand command = CreateCommand<IClipSpeedDeleteCommand>();
 
@@ -560,13 +560,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       MTime endFramePosition = (MTime)0;
       ID fxId = null;
       TransitionType transitionType =
-        TransitionType.POINT_ADJUST_TRANSITION_TYPE_FADE_IN;
+        TransitionType.FadeIn;
       ITransition transition = track.GetFadeIn(clipIndex);
       // The halfway test adds in and out, then halves; for in 10 s and out 20 s, drops at 15 s or
       // later use the fade-out side.
       if (position >= (clipRecIn + clipRecOut) / 2)
       {
-        transitionType = TransitionType.POINT_ADJUST_TRANSITION_TYPE_FADE_OUT;
+        transitionType = TransitionType.FadeOut;
         transition = track.GetFadeOut(clipIndex);
       }
       MorphingTransitionHelper.GetStartFrameAndEndFramePosition(

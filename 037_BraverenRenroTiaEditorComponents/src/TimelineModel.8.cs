@@ -48,12 +48,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             SourceCategories categories = ssParam.SourceCategory;
             // Both timeline marks are set explicitly, so they are used as given and never
             // adjusted.
-            if ((tlinMarktype == MarkType.Mark) && (tlOutMarktype == MarkType.Mark)) //out,in已经打点，不可以修改
+            if ((tlinMarktype == MarkType.Hard) && (tlOutMarktype == MarkType.Hard)) //out,in已经打点，不可以修改
             {
                 insertIn = MarkIn;
                 insertOut = MarkOut;
             }
-            else if (tlOutMarktype == MarkType.Mark) //out已经打点,in没有打，可以修改，长素材按照out
+            else if (tlOutMarktype == MarkType.Hard) //out已经打点,in没有打，可以修改，长素材按照out
             {
                 // Only mark out is set. The in point starts at 0 and is pulled up to the end of
                 // the clip that precedes the out point, so the insert does not reach back over
@@ -71,7 +71,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // It never starts before the aligned timeline mark in.
                 insertIn = Math.Max((double)tlIn, insertIn);
             }
-            else if (tlinMarktype == MarkType.Mark) //进点打点，出点未打点,in <---> out
+            else if (tlinMarktype == MarkType.Hard) //进点打点，出点未打点,in <---> out
             {
                 insertIn = (double)tlIn;
                 // Only mark in is set. The out point defaults to the end of the last clip on the
@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             var insertParam = new EditActionParameterMarkInsert();
             //edit mode triming to over overlay
-            insertParam.EditMode = EditMode == SequenceEditMode.Trim ? SequenceEditMode.Overlay : EditMode;
+            insertParam.EditMode = EditMode == SequenceEditMode.Overwrite_Trim ? SequenceEditMode.Overwrite : EditMode;
             insertParam.InsertIn = insertIn;
             insertParam.InsertOut = insertOut;
             insertParam.SourceIn = (double)inTime;
@@ -261,8 +261,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void SliceAndRippleSequence(EditActionType actionType, EditActionParameterMarkInsert para, bool testOnly)
         {
             // Overlay and trim never open space, so there is nothing to slice.
-            if (para.EditMode == SequenceEditMode.Overlay ||
-                para.EditMode == SequenceEditMode.Trim)
+            if (para.EditMode == SequenceEditMode.Overwrite ||
+                para.EditMode == SequenceEditMode.Overwrite_Trim)
             {
                 return;
             }
@@ -393,7 +393,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             icmd.ReplaceExistingClip = false;
 
-            if (EditMode == SequenceEditMode.Trim || EditMode == SequenceEditMode.Overlay)
+            if (EditMode == SequenceEditMode.Overwrite_Trim || EditMode == SequenceEditMode.Overwrite)
             {
                 // Overlay and trim always place the clip at InsertIn. The other modes use in or
                 // out depending on IsAlignIn.
@@ -480,7 +480,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 MTime tlLength = new MTime(para.InsertOut - para.InsertIn);
                 uint serialIndex;
                 uint inIndex;
-                if (this.EditMode == SequenceEditMode.Splice ||
+                if (this.EditMode == SequenceEditMode.Ripple ||
                     this.EditMode == SequenceEditMode.Insert)
                 {
                     // Only the part not covered by the first insert is rippled open. For example,
@@ -494,7 +494,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     Document.Refresh();
                     // After the slice, the re-insert must overlay into the opened space and not
                     // ripple a second time.
-                    para.EditMode = SequenceEditMode.Overlay;
+                    para.EditMode = SequenceEditMode.Overwrite;
 
                     if (false == MarkClipInsert_Equal(actionType, param, testOnly, para, true).CanDo)
                     {
@@ -509,7 +509,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // In splice mode every other track is rippled by the same amount so the tracks
                     // stay in sync. The track index is borrowed for the loop and restored
                     // afterwards.
-                    if (this.EditMode == SequenceEditMode.Splice)
+                    if (this.EditMode == SequenceEditMode.Ripple)
                     {
                         uint inserted_track = para.param.ToTrackIndex;
                         para.EditMode = SequenceEditMode.Insert;
@@ -529,7 +529,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 var cmds = new List<SpeedSetCommandBase>();
                 var type = new SpeedSetCommandSpeedTypesSet();
-                type.value = SpeedTypes.SpeedTimewarp;
+                type.value = SpeedTypes.Keyframe;
                 cmds.Add(type);
                 var speed = new SpeedSetCommandDoubleSet();
                 speed.Type = SpeedDoubleSetType.SpeedTimewarpValue;
@@ -631,7 +631,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 this.Sequence.GetRange(param.ToTrackIndex, (MTime)para.InsertIn, (MTime)para.InsertIn, out serialIndex, out inIndex);
                 var cmds = new List<SpeedSetCommandBase>();
                 var type = new SpeedSetCommandSpeedTypesSet();
-                type.value = SpeedTypes.SpeedTimewarp;
+                type.value = SpeedTypes.Keyframe;
                 cmds.Add(type);
                 var speed = new SpeedSetCommandOrigionMarkSet();
                 speed.MarkIn = (double)(new MTime(oldin)).Align(this.FrameLength);

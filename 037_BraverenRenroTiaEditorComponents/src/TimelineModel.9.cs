@@ -587,7 +587,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var cmdSequenceIntegration = CreateCommand<IReSetNumberStateCommand>();
 
                 cmdSequenceIntegration.SetSequence(GetSequence());
-                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.Undefined);
+                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.None);
 
                 if (isProjectTemplate)
                 {
@@ -657,25 +657,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // An explicit select type wins. Otherwise Ctrl gives AddTrack, Ctrl+Shift gives
             // AddClip, Shift gives AddRange, and no key gives AddPoint.
-            TrimSelectType selectType = TrimSelectType.AddPoint;
+            TrimSelectType selectType = TrimSelectType.Add;
             if (parameterTrim.SelectType.HasValue)
             {
                 selectType = parameterTrim.SelectType.Value;
             }
             else if (KeyboardModeControl)
             {
-                selectType = KeyboardModeShift ? TrimSelectType.AddClip : TrimSelectType.AddTrack;
+                selectType = KeyboardModeShift ? TrimSelectType.Add : TrimSelectType.Add;
             }
             else if (KeyboardModeShift)
             {
-                selectType = TrimSelectType.AddRange;
+                selectType = TrimSelectType.Add;
             }
 
             command.SelectType = selectType;
 
             if (!testOnly)
             {
-                TimelineEditModes = TimelineEditModes.TrimPoint;
+                TimelineEditModes = TimelineEditModes.trimPointSelecting;
             }
 
             if(IsFeatureEnabled[PixieFeatureenum.SoundStageAnchorPoints.ToString()] == false)
@@ -685,7 +685,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 if(GetTrimPoints(track).Count >= 1)
                 {
-                    command.SelectType = TrimSelectType.AddPoint;
+                    command.SelectType = TrimSelectType.Add;
                 }
             }
 
@@ -798,7 +798,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             #endregion
             if (!testOnly)
             {
-                TimelineEditModes = TimelineEditModes.Trim;
+                TimelineEditModes = TimelineEditModes.clipTrimming;
             }
 
             command.TrimTime = time;

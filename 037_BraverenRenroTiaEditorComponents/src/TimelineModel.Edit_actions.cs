@@ -34,7 +34,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			{
 				IClipboardObject clipboardObject;
 				// Any type other than Fade_In, All included, copies the fade-out.
-				if (param.TransitionType == TransitionType.Fade_In)
+				if (param.TransitionType == TransitionType.FadeIn)
 				{
 					clipboardObject = track.GetFadeInClipboard(param.ClipIndex);
 				}
@@ -77,25 +77,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				if (track.GetFadeIn(param.ClipIndex) != null)
 				{
 					clipIndex = param.ClipIndex;
-					type = TransitionType.Fade_In;
+					type = TransitionType.FadeIn;
 				}
 				else if (track.GetFadeOut(param.ClipIndex) != null)
 				{
 					clipIndex = param.ClipIndex;
-					type = TransitionType.Fade_Out;
+					type = TransitionType.FadeOut;
 				}
 				else if (param.ClipIndex + 1 < track.GetClipCount() && track.GetFadeIn(param.ClipIndex + 1) != null)
 				{
 					clipIndex = param.ClipIndex + 1;
-					type = TransitionType.Fade_In;
+					type = TransitionType.FadeIn;
 				}
 				else if (param.ClipIndex > 0 && track.GetFadeOut(param.ClipIndex - 1) != null)
 				{
 					clipIndex = param.ClipIndex - 1;
-					type = TransitionType.Fade_Out;
+					type = TransitionType.FadeOut;
 				}
 			}
-			else if (type == TransitionType.Fade_In)
+			else if (type == TransitionType.FadeIn)
 			{
 				// A requested fade-in that is absent falls back to the previous clip's fade-out,
 				// since both sit on the same boundary.
@@ -103,17 +103,17 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					&& param.ClipIndex > 0 && track.GetFadeOut(param.ClipIndex - 1) != null)
 				{
 					clipIndex = param.ClipIndex - 1;
-					type = TransitionType.Fade_Out;
+					type = TransitionType.FadeOut;
 				}
 			}
-			else if (type == TransitionType.Fade_Out)
+			else if (type == TransitionType.FadeOut)
 			{
 				// Likewise, a missing fade-out falls back to the next clip's fade-in.
 				if ((track.GetFadeOut(param.ClipIndex) == null)
 					&& param.ClipIndex + 1 < track.GetClipCount() && track.GetFadeIn(param.ClipIndex + 1) != null)
 				{
 					clipIndex = param.ClipIndex + 1;
-					type = TransitionType.Fade_In;
+					type = TransitionType.FadeIn;
 				}
 			}
 
@@ -286,7 +286,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 			List<SpeedSetCommandBase> speedCommandList = new List<SpeedSetCommandBase>();
 			SpeedSetCommandSpeedTypesSet stSet = new SpeedSetCommandSpeedTypesSet();
-			stSet.value = SpeedTypes.Duration_Speed;
+			stSet.value = SpeedTypes.FitToFill;
 			speedCommandList.Add(stSet);
 			SpeedSetCommandDoubleSet shiftSet = new SpeedSetCommandDoubleSet();
 			// RollingType 0 sets the duration, any other value sets the duration end. Which edge
@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			command.Duration = 0;
 			command.Position = 0;
 			command.SetSequence(GetSequence());
-			command.SetEditMode(SequenceEditMode.CorrectClip);
+			command.SetEditMode(SequenceEditMode.None);
 			result.CanDo = ExecuteCommand(command, actionType == EditActionType.Do, testOnly);
 
 			return result;
@@ -321,7 +321,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 			ISequenceClipRollingCommand command = CreateCommand<ISequenceClipRollingCommand>();
 			command.SetSequence(GetSequence());
-			command.SetEditMode(SequenceEditMode.CorrectClip);
+			command.SetEditMode(SequenceEditMode.None);
 
 			command.TrackIndex = param.TrackIndex;
 			command.ClipIndex = param.ClipIndex;

@@ -73,7 +73,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 model.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnModelPropertyChanged);
             }
-            AnchorItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.TotalTime);
+            AnchorItem.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.AbsoluteDuration);
             AnchorTimelinePanel.InvalidateVisual();
             RefreshKeyframeTimelinePanel();
         }
@@ -203,7 +203,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A fixed width of 20 is also what the hit tests use to work out their time tolerance.
             item.SetValue(TimelinePanel.DurationProperty, 20.0d);
             item.SetValue(TimelinePanel.StartTimeProperty, time);
-            item.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.TotalTime);
+            item.SetValue(TimelinePanel.DurationTypeProperty, DurationTypeEnum.AbsoluteDuration);
             item.IsLeftThumbVisible = false;
             item.IsRightThumbVisible = false;
             item.AllowMove = false;

@@ -9,6 +9,7 @@ using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
 
 using System.Windows.Threading;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -201,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteEditTransition(object param)
         {
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(this);
-            ID effectID = _transitionType == TransitionType.Fade_In
+            ID effectID = _transitionType == TransitionType.FadeIn
                 ? _track.GetFadeInId(_clipIndex)
                 : _track.GetFadeOutId(_clipIndex);
             IOperatorProperty property = _player.EditModal(effectID, _property.ID, windowInteropHelper.Handle);
@@ -276,7 +277,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             bool revertTransition = RevertTransition;
             interpolationCommand.EffectDuration = TransitionDuration;
-            interpolationCommand.EffectId = _transitionType == TransitionType.Fade_In
+            interpolationCommand.EffectId = _transitionType == TransitionType.FadeIn
                 ? _track.GetFadeInId(_clipIndex)
                 : _track.GetFadeOutId(_clipIndex);
 
@@ -328,16 +329,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // GetRecIn/GetRecOut include any trim actions already applied to the clip,
             // so want to query transition boundary, then compare to in/out point to
             // determine duration.
-            MTime boundaryPoint = (_transitionType == TransitionType.Fade_In)
+            MTime boundaryPoint = (_transitionType == TransitionType.FadeIn)
                 ? _track.GetRecFadeIn(_clipIndex)
                 : _track.GetRecFadeOut(_clipIndex);
 
-            MTime durationChange = (_transitionType == TransitionType.Fade_In)
+            MTime durationChange = (_transitionType == TransitionType.FadeIn)
                 ? (boundaryPoint - _track.GetRecIn(_clipIndex))
                 : (_track.GetRecIn(_clipIndex) + _track.GetDuration(_clipIndex) - boundaryPoint);
 
             // Calculate delta via |newDuration - oldDuration| to make Undo Clip Adjust work properly.
-            durationChange = (_transitionType == TransitionType.Fade_In)
+            durationChange = (_transitionType == TransitionType.FadeIn)
                 ? (this.TransitionDuration - durationChange)
                 : (durationChange - this.TransitionDuration);
 
@@ -469,7 +470,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (_document != null && _document == Document)
             {
                 Document.Refresh();
-                ID transitionItemID = (_transitionType == TransitionType.Fade_In) ? (_track.GetFadeInId(_clipIndex)) : (_track.GetFadeOutId(_clipIndex));
+                ID transitionItemID = (_transitionType == TransitionType.FadeIn) ? (_track.GetFadeInId(_clipIndex)) : (_track.GetFadeOutId(_clipIndex));
                 ID trackItemID = _track.ObjectId;
 
                 foreach (ObjectChangedInfo changedObject in changedArgs.ChangedObjectIds)
@@ -533,13 +534,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // is clip end minus the boundary: in 10 s, length 5 s, boundary 13.5 s gives 1.5 s.
             // Any other type leaves TransitionDuration unchanged. The maximum is always the clip
             // length.
-            if (_transitionType == TransitionType.Fade_In)
+            if (_transitionType == TransitionType.FadeIn)
             {
                 double startTimeOfFade = (double)_track.GetRecFadeIn(_clipIndex);
                 double beginTimeOfClip = (double)_track.GetRecIn(_clipIndex);
                 TransitionDuration = new MTime(startTimeOfFade - beginTimeOfClip);
             }
-            else if (_transitionType == TransitionType.Fade_Out)
+            else if (_transitionType == TransitionType.FadeOut)
             {
                 double startTimeOfFade = (double)_track.GetRecFadeOut(_clipIndex);
                 double beginTimeOfClip = (double)_track.GetRecIn(_clipIndex);
@@ -554,11 +555,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void UpdateSource()
         {
             // Types other than fade in and fade out leave TransitionSource unchanged.
-            if (_transitionType == TransitionType.Fade_In)
+            if (_transitionType == TransitionType.FadeIn)
             {
                 TransitionSource = _track.GetFadeIn(_clipIndex);
             }
-            else if (_transitionType == TransitionType.Fade_Out)
+            else if (_transitionType == TransitionType.FadeOut)
             {
                 TransitionSource = _track.GetFadeOut(_clipIndex);
             }
@@ -646,7 +647,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return retVal;
             }
 
-            if (transitionType == TransitionType.NoTransition)
+            if (transitionType == TransitionType.None)
             {
                 return retVal;
             }
@@ -659,7 +660,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             // Make sure there is a fade
-            ITransition fadeObject = (transitionType == TransitionType.Fade_In)
+            ITransition fadeObject = (transitionType == TransitionType.FadeIn)
                 ? dialog._track.GetFadeIn(dialog._clipIndex)
                 : dialog._track.GetFadeOut(dialog._clipIndex);
             if (fadeObject == null)

@@ -369,7 +369,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
       _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
       _previewModel.Initialize(default(MVCInfo));
       _previewModel.M_Player.EnableDoubleClick = true;
-      _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Draft;
+      _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
       // Force2D is applied only when the model is created.
       if (_Force2D)
       {

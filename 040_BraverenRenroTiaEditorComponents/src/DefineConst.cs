@@ -372,6 +372,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
     public enum DropZoneControlMedia
     {
         /// <summary>
+        /// No media.
+        /// </summary>
+        None = 0,
+        /// <summary>
         /// Video.
         /// </summary>
         Video = 1,

@@ -854,7 +854,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (sequence != null)
                 {
                     VideoFormat videoFormat = new VideoFormat();
-                    bool bGetFormat = sequence.GetVideoFormat(ref videoFormat);
+                    bool bGetFormat = sequence.GetVideoFormat(out videoFormat);
                     // GetClip is called from many places, so every call also refreshes the
                     // player's drop-zone video format from the current sequence. The frame
                     // alignment in SetObjInDocument depends on that happening first.
@@ -953,7 +953,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         // The drop-zone preview is small, so it is forced to CPU display at the
                         // lowest display quality.
                         _previewModel.M_Player.ForceCPUDisplay = true;
-                        _previewModel.M_Player.ForceDisplayQuality = RTDisplayQuality.Poolest;
+                        _previewModel.M_Player.ForceDisplayQuality = RTDisplayQuality.DQ_Quarter;
                         _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Best;
                         _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Auto;
                     }

@@ -29,13 +29,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             if (IsAsync)
             {
-                requestOptions |= ThumbnailRequestOptions.IsAsync;
+                requestOptions |= ThumbnailRequestOptions.Asynchronous;
             }
             else
             {
                 // Clearing the flag is needed as well as setting it, since requestOptions may
                 // arrive with IsAsync already set.
-                requestOptions &= ~ThumbnailRequestOptions.IsAsync;
+                requestOptions &= ~ThumbnailRequestOptions.Asynchronous;
             }
 
         }

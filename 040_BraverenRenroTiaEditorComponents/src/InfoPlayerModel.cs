@@ -305,7 +305,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 IDbObject dbObj = CurrentItem as IDbObject;
                 // Only database objects can be locked. Items from the navigation model never count
                 // as locked.
-                if( dbObj != null && (((int)dbObj.Record.StatusFlags & (int)eDbStatusFlags.Locked) != 0))
+                if( dbObj != null && (((int)dbObj.Record.StatusFlags & (int)DbRecordStatusFlags.ContentLocked) != 0))
                     return true;
                 return false;
             }
@@ -640,7 +640,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (LibraryModel != null && dbObj != null)
             {
                 var dbSubRecord = dbObj.Record as DbSubRecord;
-                isScene = dbSubRecord == null ? false : (dbObj.Record.StatusFlags & eDbStatusFlags.Is_Virtual_Segment) != 0;
+                isScene = dbSubRecord == null ? false : (dbObj.Record.StatusFlags & DbRecordStatusFlags.Virtual) != 0;
             }
             IsCurrentItemScene = isScene;
 

@@ -59,6 +59,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
             typeof (TimeControl),
             new PropertyMetadata(0d, (d, e) => ((TimeControl) d).FrameRatePropertyChanged(e)));
 
+        public static readonly DependencyProperty ValidationErrorProperty = DependencyProperty.Register(
+            "ValidationError",
+            typeof (TimeControlValidationError),
+            typeof (TimeControl),
+            new PropertyMetadata(TimeControlValidationError.Valid));
+
         /// <summary>
         /// When set, a committed time is sent here as its seconds in string form instead of being
         /// written to Time.
@@ -582,6 +588,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             get { return (MTime)GetValue(MaxTimeProperty); }
             set { SetValue(MaxTimeProperty, value); }
+        }
+
+        /// <summary>The validation state of the shown time, for the skin to show.</summary>
+        public TimeControlValidationError ValidationError
+        {
+            get { return (TimeControlValidationError)GetValue(ValidationErrorProperty); }
+            set { SetValue(ValidationErrorProperty, value); }
         }
         #endregion
 

@@ -157,7 +157,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
           _EditorDescriptorID = value;
           // Changing the descriptor rebuilds the editor for the current effect. If that fails the
           // effect is dropped.
-          if (iE != null && !Init(this.TheEffectProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Yes))
+          if (iE != null && !Init(this.TheEffectProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Allow))
           {
             this.TheEffect = null;
           }
@@ -371,7 +371,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
           // Clearing the cache makes TheEffectProperty reload from the effect before Init sees it.
           this._iEP = null;
 
-          if (!Init(this.TheEffectProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Yes))
+          if (!Init(this.TheEffectProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Allow))
           {
             // If the editor cannot be built for this property, the model drops the effect rather
             // than show a half-initialised editor.
@@ -1231,7 +1231,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 actions.Add(tempAction);
                 shapeOP = opHelper.ModifyOperator(shapeOP, actions.ToArray(), MTime.Zero);
                 defaultMaskShape.Add(shapeOP);
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OperatorPropertySet, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 eventArguments = new OperatorInterpolationAction[] { action };
               }
@@ -1710,7 +1710,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             return (val as TypedParameterValue<double>).Value.ToString("F", CultureInfo.InvariantCulture);
           }
           return (val as TypedParameterValue<double>).Value.ToString(CultureInfo.InvariantCulture);
-        case ParameterType.Long:
+        case ParameterType.Int64:
           return (val as TypedParameterValue<Int64>).Value.ToString();
         case ParameterType.Int:
           return (val as TypedParameterValue<int>).Value.ToString();
@@ -1764,7 +1764,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
       {
         if (!para.IsActivated ||
            para.ValueType == ParameterType.Binary ||
-           para.ValueType == ParameterType.Unassigned)
+           para.ValueType == ParameterType.Unknown)
         {
           continue;
         }
@@ -2038,7 +2038,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     #endregion
     public virtual object GetKeyframeMunipulator()
     {
-      return _EffectPropertyBag.CreateMunipulator(PageType.KeyFrame);
+      return _EffectPropertyBag.CreateMunipulator(PageType.Base);
     }
 
     #region  Preset

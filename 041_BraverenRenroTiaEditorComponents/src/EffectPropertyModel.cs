@@ -213,10 +213,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 {
                     foreach (var p in presets)
                     {
-                        // Only presets whose conditions evaluate to Show, checked at time zero
+                        // Only presets whose conditions ask for no action (shown), checked at time zero
                         // with a fresh environment, are listed. The filter is applied after this
                         // check.
-                        if (p.CheckConditions(null, MTime.Zero, env) == ConditionAction.Show)
+                        if (p.CheckConditions(null, MTime.Zero, env) == ConditionAction.None)
                         {
                             // A null filter means no filtering. An empty list shows no bag presets
                             // at all, only the fixed entries.
@@ -676,7 +676,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     }
                     return;
                 }
-                this._EffectPropertyBag.GetActionsForPathEaseOperator(sender, operatorParameter, ref theObj);
+                this._EffectPropertyBag.GetActionsForPathEaseOperator(sender, operatorParameter, out theObj);
                 // A preview both computes actions and notifies the view.
                 if (easeOperatorParameter != null && easeOperatorParameter.OperatorType == EaseOperatorParameter.EaseOperatorType.Preview)
                 {
@@ -796,7 +796,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         break;
                     case "DeleteKeyframe":
                         {
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).Delete(_bagProperty,out theObj);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).Delete(_bagProperty,out theObj);
                             UnSelectAllKeyframe();
                             if (theObj is OperatorInterpolationAction[])
                             {
@@ -807,14 +807,14 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
                     case "CopyKeyframe":
                         {
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).Copy(_bagProperty);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).Copy(_bagProperty);
                         }
                         break;
                     case "PasteKeyframe":
                     case "PasteBlankKeyframe":
                         {
                             UnSelectAllKeyframe();
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).Paste(_bagProperty, out theObj, (propertyName == "PasteBlankKeyframe")? true : false);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).Paste(_bagProperty, out theObj, (propertyName == "PasteBlankKeyframe")? true : false);
                              if (theObj is OperatorInterpolationAction[])
                             {
                                 OnEffectParametersChanged(theObj as OperatorInterpolationAction[], !sender.Changing);
@@ -823,17 +823,17 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         break;
                     case "CanPasteKeyframe":
                         {
-                            _bagProperty.CanPasteKeyframe=_EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).CanPaste(_bagProperty);
+                            _bagProperty.CanPasteKeyframe=_EffectPropertyBag.CreateMunipulator(PageType.Base).CanPaste(_bagProperty);
                         }
                         break;
                     case "CanDeleteKeyframe":
                         {
-                            _bagProperty.CanDeleteKeyframe=_EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).CanDelete(_bagProperty);
+                            _bagProperty.CanDeleteKeyframe=_EffectPropertyBag.CreateMunipulator(PageType.Base).CanDelete(_bagProperty);
                         }
                         break;
                     case "GroupSelectedKeyframes":
                         {
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).Group(_bagProperty, out theObj);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).Group(_bagProperty, out theObj);
                             var tmpActions = theObj as OperatorInterpolationAction[];
                             if (tmpActions != null && tmpActions.Length > 0)
                             {
@@ -843,7 +843,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         break;
                     case "UnGroupSelectedKeyframes":
                         {
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).UnGroup(_bagProperty, out theObj);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).UnGroup(_bagProperty, out theObj);
                             var tmpActions = theObj as OperatorInterpolationAction[];
                             if (tmpActions != null && tmpActions.Length > 0)
                             {
@@ -871,7 +871,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     case "EndDragKeyframe":
                         {
                             _EffectPropertyBag.IgnoreSetValue = false;
-                            _EffectPropertyBag.CreateMunipulator(PageType.EffectPageType).Move(_bagProperty,out theObj);
+                            _EffectPropertyBag.CreateMunipulator(PageType.Base).Move(_bagProperty,out theObj);
                             
                             if (theObj is OperatorInterpolationAction[])
                             {
@@ -1137,7 +1137,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 // before.
                 if (value == true)
                 {
-                    this._EffectPropertyBag.ParameterPointTimeType = ParameterPointTimeTypes.PointIsInSourceEffectInstructionTimelinePosition;
+                    this._EffectPropertyBag.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 }
             }
         }

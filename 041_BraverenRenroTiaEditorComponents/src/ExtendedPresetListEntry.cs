@@ -14,6 +14,12 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             PresetGroupName = groupName;
             Preset = iOP;
         }
+        /// <summary>
+        /// A preset known by its name only (no group, no preset object).
+        /// </summary>
+        public ExtendedPresetListEntry(string presetName) : this(presetName, "", null)
+        {
+        }
         public string PresetName { get; set; }
         /// <summary>
         /// WPF lists and drop-downs show an item's ToString() when no template is set, so this

@@ -84,6 +84,7 @@ public interface IImageOperatorParameters
   [Flags]
   public enum ImageOperatorEditFlags
   {
+    None = 0,
     /// <summary> If set, the renderer optimzes the preview speed by rendering at half of preview resolution </summary>
     OptimzePreviewForSpeed = 0x1,
     /// <summary>If set, the op is not threadable</summary>

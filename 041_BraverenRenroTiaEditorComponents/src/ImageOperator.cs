@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
+using Braveren.AppFramework;
 using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
@@ -58,6 +59,41 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         public virtual string Description
         {
             get { return OperatorName; }
+        }
+
+        /// <summary>
+        /// Shows a value in the operator's parameter bag: the double parameter of that name
+        /// (also one wrapped in a sub-bag) takes it.
+        /// </summary>
+        protected void SetDoubleParameter(ref ValuePropertyBag parameters, string name, double value)
+        {
+            ValueProperty<double> p = FindParameter(parameters, name) as ValueProperty<double>;
+            if (p != null && p.Value != value)
+                p.Value = value;
+        }
+
+        /// <summary>
+        /// Selects the item of that index in the item list parameter of that name.
+        /// </summary>
+        protected void SetItemListParameter(ref ValuePropertyBag parameters, string name, int index)
+        {
+            ValuePropertyItemList p = FindParameter(parameters, name) as ValuePropertyItemList;
+            if (p != null && p.SelectedItem != index)
+                p.SelectedItem = index;
+        }
+
+        private static ValuePropertyBase FindParameter(ValuePropertyBag bag, string name)
+        {
+            if (bag == null)
+                return null;
+            foreach (ValuePropertyBase p in bag)
+            {
+                ValuePropertyBag sub = p as ValuePropertyBag;
+                ValuePropertyBase found = sub != null ? FindParameter(sub, name) : (p.Name == name ? p : null);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

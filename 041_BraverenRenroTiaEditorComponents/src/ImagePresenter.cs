@@ -571,8 +571,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				// the timer again.
 				if( DblClickTimer.IsEnabled )
 				{
-					if( _MyModel.PnZ.ZoomMode != ZoomModes.ZM_Fit )
-						_MyModel.PnZ.ZoomMode = ZoomModes.ZM_Fit;
+					if( _MyModel.PnZ.ZoomMode != ZoomModes.Fit )
+						_MyModel.PnZ.ZoomMode = ZoomModes.Fit;
 					else
 						_MyModel.PnZ.PopState();
 				}

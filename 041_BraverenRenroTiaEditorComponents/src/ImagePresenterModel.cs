@@ -714,7 +714,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             // When a staged operator changed again, the user operations result is already current,
             // so rendering can start at the staged operations instead of from the source image.
-            ImageViewerStartPoint DoPreview = WantOptimizedPreview() && _bCurrentUserOperationsPropertyChanged ? ImageViewerStartPoint.AtStagedOperations : ImageViewerStartPoint.StartAtUserOperations; // this is a bit of opimization: if we know that full sized image has changed, ther is no need to want that from source - we just put in the extra effects
+            ImageViewerStartPoint DoPreview = WantOptimizedPreview() && _bCurrentUserOperationsPropertyChanged ? ImageViewerStartPoint.StartAtCurrentUserOperations : ImageViewerStartPoint.StartAtUserOperations; // this is a bit of opimization: if we know that full sized image has changed, ther is no need to want that from source - we just put in the extra effects
             bool b = true;
             if (sender is IImageOperatorOverlay)
             {
@@ -1076,7 +1076,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     }
                     // The scaled preview image is only valid for requests that started at or
                     // before the preview stage.
-                    if (i.StartPoint <= ImageViewerStartPoint.StartAtPreviewImage )
+                    if (i.StartPoint <= ImageViewerStartPoint.StartAtPreviewScaling )
                     {
                         _PreviewSizedImage = i.PreviewImage;
                     }

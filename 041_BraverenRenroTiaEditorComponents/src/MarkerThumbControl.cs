@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 MarkersListItem markersItem = item as MarkersListItem;
                 DataTemplate dataTemplate;
 
-                if (markersItem.parent.MarkerType == Api.MarkerTypes.mtNormal)
+                if (markersItem.parent.MarkerType == Api.MarkerTypes.Normal)
                 {
                     dataTemplate = NormalMarkerTemplate;
                 }

@@ -99,7 +99,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             // Only chapter markers can be dragged. Before a MarkerList source is set, the type is
             // null and dragging is refused.
-            e.CanDrag = (_markerType.HasValue && _markerType == MarkerTypes.ChapterMarker) ? true : false;
+            e.CanDrag = (_markerType.HasValue && _markerType == MarkerTypes.Chapter) ? true : false;
         }
 
         #endregion
@@ -441,7 +441,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // Thumb size comes from this control's resources keyed by marker type. Every type
             // other than NormalMarker uses the chapter values, and a missing key makes the
             // unboxing cast throw.
-            if (NewMarkerType == MarkerTypes.NormalMarker)
+            if (NewMarkerType == MarkerTypes.Normal)
             {
                 ThumbWidth = (double)Resources["NormalMarkerThumbWidth"];
                 ThumbOffset = (double)Resources["NormalMarkerThumbOffset"];

@@ -84,6 +84,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
   [Flags]
   public enum ImageOperatorOverlayFlags : int
   {
+    None = 0,
     /// <summary>
     /// if set the image opertor should not input this operator into the operation chain for the engine
     /// </summary>
@@ -108,7 +109,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     /// <summary>
     /// rule is displayed allong the top and the side
     /// </summary>
-    StraightenFrameRuler
+    StraightenFrameRuler,
+    Grid = StraightenFrameGrid,
+    Ruler = StraightenFrameRuler
   }
 
   /// <summary>

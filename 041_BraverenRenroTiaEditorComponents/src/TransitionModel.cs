@@ -133,7 +133,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     this._EditorDescriptorID = value;
                     if (this.iE != null)
                     {
-                        if (!Init(TheTransitionProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Always))
+                        if (!Init(TheTransitionProperty, this.EditorDescriptorID, this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Allow))
                         {
                             this.TheTransition = null;
                         }
@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     {
                         // after the effect is initialized, it will get a new _iEP
                         if (!this.Init(this.TheTransitionProperty, this.EditorDescriptorID, 
-                            this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Always))
+                            this.ExtendedParameters, this.AllowKeyframes == EffectModelKeyframeMode.Allow))
                         {
                             // A failed Init clears the transition through this setter again, which
                             // takes the null branch and calls Deinit.
@@ -661,13 +661,13 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             switch (val.ValueType)
             {
-                case ParameterType.BOOLEAN:
+                case ParameterType.Boolean:
                     return ((TypedParameterValue<bool>)val).Value.ToString();
-                case ParameterType.BYTE:
+                case ParameterType.Byte:
                     return ((TypedParameterValue<byte>)val).Value.ToString();
                 case ParameterType.DOUBLE:
                     return ((TypedParameterValue<double>)val).Value.ToString("F", CultureInfo.InvariantCulture);
-                case ParameterType.INT64:
+                case ParameterType.Int64:
                     return ((TypedParameterValue<long>)val).Value.ToString();
                 case ParameterType.INTEGER:
                     return ((TypedParameterValue<int>)val).Value.ToString();
@@ -713,8 +713,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             foreach (IParameter opParam in opParams)
             {
                 if (opParam.IsActivated && 
-                    opParam.ValueType != ParameterType.HANDLE && 
-                    opParam.ValueType != ParameterType.NONE)
+                    opParam.ValueType != ParameterType.Handle && 
+                    opParam.ValueType != ParameterType.Unknown)
                 {
                     IParameter sysParam = currentSysProp.GetParameter(opParam.ID);
                     // Parameters with no default or a different value type are left out of the

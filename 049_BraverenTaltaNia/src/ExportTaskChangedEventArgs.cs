@@ -17,6 +17,8 @@ namespace Braveren.TaltaNia
             Added,
             Removed,
             Reset,
+            // A task's selection in the queue changed.
+            Selected,
             TaskAdded = Added,
             TaskRemoved = Removed,
             TaskUpdated = Reset,

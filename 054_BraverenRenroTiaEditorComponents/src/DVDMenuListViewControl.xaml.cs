@@ -10,6 +10,7 @@ using System.Windows.Input;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
+using AssetDb = Braveren.TaltaNia.AssetDb;
 
 
 namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents

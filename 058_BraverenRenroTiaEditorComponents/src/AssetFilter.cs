@@ -376,7 +376,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         {
                             _isSoundEffectSearch = true;
                         }
-                        else if (_requiredStatusFlags == DbRecordStatusFlags.DigitalMusic)
+                        else if (_requiredStatusFlags == DbRecordStatusFlags.TripleScoopMusic)
                         {
                             _isTripleScoopMusicSearch = true;
                         }

@@ -5,9 +5,6 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia.AssetDb;
-using IEditInterface = Braveren.AppFramework.IEditCommands.IEditCommands;
-using X_LibraryComponent = X_MediaBrowserComponents.X_Library.X_LibraryComponent;
-using X_LibraryModel = X_MediaBrowserComponents.X_LibraryModel;
 using Braveren.TaltaNia.AssetWatcherService;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser

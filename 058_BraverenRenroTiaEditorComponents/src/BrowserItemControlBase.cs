@@ -13,7 +13,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
-using HelpProvider = Braveren.AppFramework.WPF.HelpProvider;
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {
 	public class BrowserItemPlayRoutedEventArgs:RoutedEventArgs

@@ -7,9 +7,7 @@ using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia.AssetDb;
 
 using Braveren.RenroTia.Api;
-using eS = Braveren.RenroTia.EditorComponentsUtil.Skin.EditorSkin;
 using System.Windows.Media.Animation;
-using IAssetDbBraveren = Braveren.AssetDbServices.Api.IAssetDb;
 using Braveren.RenroTia.ElromexTools;
 
 

@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 				// If the object or any object in the dbObjects list is offline 
 				// unable to open in tools like metadata editor and 
 				// inform the user about relinking
-				var offlineDbObj = dbObjects.FirstOrDefault(obj => obj.Record.StatusFlags.HasFlag(DbStatusFlags.IsOffline));
+				var offlineDbObj = dbObjects.FirstOrDefault(obj => obj.Record.StatusFlags.HasFlag(DbRecordStatusFlags.IsOffline));
 				// Any single offline object rejects the whole drop, and the relink offer receives
 				// the full list, not just the offline items.
 				if (offlineDbObj != null)

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Media;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
@@ -86,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private void OnMessageReceiveActivity(object sender, AssetMessageActivityEventArgs e)
         {
-            if (e.MessageType == AssetMessageType.Action)
+            if (e.MessageType == AssetMessageType.ProjectBins)
             {
                 // This action only clears the cached active tag. It leaves the selection model
                 // untouched until its next SelectionChanged.

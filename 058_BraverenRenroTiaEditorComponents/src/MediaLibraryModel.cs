@@ -22,7 +22,6 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using System.Linq.Expressions;
-using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using System.Xml.Linq;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser

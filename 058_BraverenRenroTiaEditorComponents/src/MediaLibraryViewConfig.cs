@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			if ((statusFlag & DbRecordStatusFlags.MusicFlag_IsTripleScoop) != 0) {
 				return Application.Current.FindResource("Skin02_LibThumbTripleScoopMusic_Image") as ImageSource;
 			}
-			if ((statusFlag & DbRecordStatusFlags.MusicFlag_IsPremiumSuite) != 0) {
+			if ((statusFlag & DbRecordStatusFlags.IsMuserk) != 0) {
 				return Application.Current.FindResource("Skin02_LibThumbMuserkMusic_Image") as ImageSource;
 			}
 			return GetThumbnailPlaceholder(assetType);

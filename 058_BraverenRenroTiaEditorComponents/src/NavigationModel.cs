@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         }
 
         /// <summary>
-        /// Only Trace messages with these two descriptions act. Visibility is set to the inverse of
+        /// Only status messages with these two descriptions act. Visibility is set to the inverse of
         /// the watcher's IsEnable, and the watcher is looked up by name on every message.
         /// </summary>
         private void OnMessageReceiveActivity(object sender, AssetMessageActivityEventArgs e)
@@ -204,7 +204,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if(_watcherService != null)
             {
                 var watchFolder = _watcherService.GetWatcherByName("watchfolders") as IFolderWatcher;
-                if (watchFolder != null && e.MessageType == AssetMessageType.Trace)
+                if (watchFolder != null && e.MessageType == AssetMessageType.StatusMessage)
                     {
                         if (e.Description == "WatchedMediaVisible" || e.Description == "WatchedMediaCollapsed")
                         {

@@ -91,8 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             e.DataObject.SetData(DragDropFormats.TagList, dragTaglist);
 
-            // Assumes the list box supplied an offset; Value throws if it is null.
-            Point dragFeedbackOffset = e.DragFeedbackOffset.Value;
+            Point dragFeedbackOffset = e.DragFeedbackOffset;
             e.DragFeedback = CreateDragFeedbackControl(_tagEditorModel.HoverTag, ref dragFeedbackOffset);
             e.DragFeedbackOffset = dragFeedbackOffset;
         }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
+using Braveren.RenroTia.ElromexTools;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

@@ -38,4 +38,25 @@ public static class NativeModule
 	{
 		return ((long)obj).ToString("X");
 	}
+
+	// The volume curve: a gain (1 = unchanged) maps to a slider place in 0..1 on a decibel scale
+	// from -60 dB to +6 dB; silence and gains below the scale are 0, gains above it 1.
+	private const double VolMinDb = -60.0;
+	private const double VolMaxDb = 6.0;
+
+	public static double VolMapTo(double v)
+	{
+		if (v <= 0.0)
+			return 0.0;
+		double place = (20.0 * System.Math.Log10(v) - VolMinDb) / (VolMaxDb - VolMinDb);
+		return System.Math.Max(0.0, System.Math.Min(1.0, place));
+	}
+
+	public static double VolMapFrom(double v)
+	{
+		if (v <= 0.0)
+			return 0.0;
+		double place = System.Math.Min(1.0, v);
+		return System.Math.Pow(10.0, (VolMinDb + place * (VolMaxDb - VolMinDb)) / 20.0);
+	}
 }

@@ -10,6 +10,10 @@ namespace Tests.AfWPFTools
         {
         }
 
+        private class Top : Model
+        {
+        }
+
         private class Refusing : Model
         {
             public override bool Shutdown()
@@ -22,11 +26,14 @@ namespace Tests.AfWPFTools
         [Fact]
         public void NestedModelsAreFoundDownAndTheRootUp()
         {
-            Model root = new Model();
+            Model root = new Top();
             Model middle = new Model();
             Leaf leaf = new Leaf();
             root.AddNestedModel(middle);
             middle.AddNestedModel(leaf);
+
+            Assert.Same(root, leaf.FindParentModel(typeof(Top)));
+            Assert.Null(((IModel)leaf).FindParentModel(typeof(Top), false));
 
             Assert.Null(root.FindModel(typeof(Leaf), false));
             Assert.Same(leaf, root.FindModel(typeof(Leaf), true));

@@ -46,10 +46,11 @@ namespace Tests.ProgramStart
                     Assert.Contains(part[1] + ": ", joined[1]);
                 }
                 // Every registration of the folder's parts is run, those of the WPF parts too: it
-                // starts, or the step that needs WPF is traced as failing.
+                // starts, or the step that needs WPF (its making, too) is traced as failing.
                 foreach (string registration in probe.Registrations(ProgramPattern))
                 {
-                    Assert.True(joined[1].Contains(registration + ": ") || joined[2].Contains("ExtenderManager: " + registration + "."), registration);
+                    Assert.True(joined[1].Contains(registration + ": ") || joined[2].Contains("ExtenderManager: " + registration + ".")
+                        || joined[2].Contains("ExtenderManager: cannot make " + registration + " "), registration);
                 }
             }
             finally

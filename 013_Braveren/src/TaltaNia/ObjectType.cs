@@ -23,6 +23,9 @@ namespace Braveren.TaltaNia
 		AudioBlendFx,
 		AudioCPUFx,
 		AudioRouterFx,
+		// The list of inputs a player plays from, and the gap object between clips.
+		InputList,
+		Filler,
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
 		Unknown = NGObject,

@@ -17,6 +17,17 @@ namespace Braveren.TaltaNia
 		Overwrite_Trim, //8
 		Ripple_Trim, //9
 		CameraSelect, //10
+		// The trim modes of the timeline's smart button, each with a static variant that keeps
+		// the neighbours in place.
+		In, //11
+		Out, //12
+		Up, //13
+		Specific, //14
+		Start, //15
+		StaticInTrim, //16
+		StaticOutTrim, //17
+		StaticUp, //18
+		StaticSpecific, //19
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
 		Normal = None,

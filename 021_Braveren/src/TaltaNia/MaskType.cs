@@ -11,6 +11,17 @@ namespace Braveren.TaltaNia
 
         Panel,
 
-        Obj
+        Obj,
+        // The mask of an audio source.
+        Audio,
+        // The mask kinds of the mask editor: an effect's mask, a video mask, a text colour mask,
+        // an image-based mask, a custom one, a stereoscopic one and a 3D one.
+        Effect,
+        Video,
+        TextColor,
+        IBMask,
+        CustomER,
+        Stereoscopic,
+        Type3D
     }
 }

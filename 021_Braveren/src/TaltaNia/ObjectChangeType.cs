@@ -10,6 +10,8 @@ namespace Braveren.TaltaNia
         /// Used when an object changes because something it depends on changed.
         /// </summary>
         DependentModified,
+        // Opens or closes the block of a collection's child changes in a change list.
+        ChildParentModification,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Add = Added,

@@ -21,6 +21,8 @@ namespace Braveren.TaltaNia
         SetLockTime,
         SetCurTime,
         ResetLockTime,
+        // Links the parameter with the ganged ones, so a change moves them together.
+        Gang,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         None = none

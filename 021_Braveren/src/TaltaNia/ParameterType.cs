@@ -18,6 +18,9 @@ namespace Braveren.TaltaNia
         Binary,
         SubProp,
         Distribute,
+        // A 64-bit integer value, and a native handle (never kept in presets).
+        Int64,
+        Handle,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Bool = Boolean,

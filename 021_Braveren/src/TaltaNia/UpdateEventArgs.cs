@@ -143,7 +143,12 @@ namespace Braveren.TaltaNia
             /// <summary>
             /// Upload is finished.
             /// </summary>
-            UploadCompleted
+            UploadCompleted,
+
+            /// <summary>
+            /// The upload hands the watch link of the uploaded video.
+            /// </summary>
+            LinkToUploadVideo
         }
 
         /// <summary>

@@ -9,6 +9,8 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Desktop;
 using CyriRel;
+using AudioMixer;
+using DebugLog = CyriRel.DebugLog;
 
 namespace DesktopNS
 {

@@ -3,6 +3,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.RenroTia.ElromexTools.ArchiveRestore;
 using Desktop;
 using Desktop.Control_Panel;

@@ -16,6 +16,7 @@ using Braveren.RenroTia.ElromexTools;
 using Desktop;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Braveren.RenroTia.Api.Import;
+using ImportManagement = Braveren.RenroTia.Api.Import.ImportManagement;
 using Braveren.RenroTia.Api.CyriRel;
 
 
@@ -556,7 +557,7 @@ namespace DesktopNS
                             stopMotionProjectFullFolder = System.IO.Path.Combine(stopMotionProjectFullFolder, date);
                         }
                         break;
-                    case ImportManagement.SubfolderType.NoFolder:
+                    case ImportManagement.SubfolderType.NoSubfolder:
                         {
                             // do nothing
                         }
@@ -607,7 +608,7 @@ namespace DesktopNS
                 ValuePropertyItemList prop = GetBagProperty<ValuePropertyItemList>(_snapshotFormatId);
                 // Returns the enum name at the selected index, so the list order must match the
                 // SnapshotFormats declaration order.
-                String defaultSnapshotFormat = Enum.GetName(typeof(SnapshotFormats), SnapshotFormats.PNG);
+                String defaultSnapshotFormat = Enum.GetName(typeof(SnapshotFormats), SnapshotFormats.png);
                 String currentSnapshotFormat = Enum.GetName(typeof(SnapshotFormats), prop.SelectedItem);
                 if (prop != null)
                 {
@@ -868,7 +869,7 @@ namespace DesktopNS
             videoFolderPath = String.Empty;
             // A result of 0 means success. On any other result the path stays empty, and the check
             // below replaces it with the system drive root.
-            int hr = SHFolder.SHFolder.SHGetFolderPath(IntPtr.Zero, (Int32)CSIDL.CSIDL_MYVIDEO, IntPtr.Zero, (UInt32)0, pszPath);
+            int hr = SHFolder.SHFolder.SHGetFolderPath(IntPtr.Zero, (Int32)Braveren.AppFramework.WPF.Shell.ShellAPI.CSIDL.MYVIDEO, IntPtr.Zero, 0, pszPath);
             if (hr == 0)
             {
                 videoFolderPath = pszPath.ToString();

@@ -563,18 +563,18 @@ internal class ImporterInvisibleControlPanelModel : InspectorControlPanelModel, 
 			{
 				// The stored bool means "record audio": true maps to AudioVideo and false to
 				// VideoOnly.
-				return (captureAudio.Value) ? CaptureMode.AudioVideo : CaptureMode.VideoOnly;
+				return (captureAudio.Value) ? CaptureMode.VideoAudio : CaptureMode.VideoOnly;
 			}
 			else
 			{
-				return CaptureMode.AudioVideo;
+				return CaptureMode.VideoAudio;
 			}
 		}
 		set
 		{
 			ValuePropertyBool captureAudio = this.PropertyBag.GetProperty(_captureMode) as ValuePropertyBool;
 			// Any mode other than AudioVideo is stored as false.
-			bool val = (value == CaptureMode.AudioVideo);
+			bool val = (value == CaptureMode.VideoAudio);
 			if (captureAudio.Value != val)
 			{
 				captureAudio.Value = val;
@@ -593,11 +593,11 @@ internal class ImporterInvisibleControlPanelModel : InspectorControlPanelModel, 
 			{
 				// The bool's default is read here, which is true from the constructor, so this
 				// gives AudioVideo.
-				return (captureAudio.Default) ? CaptureMode.AudioVideo : CaptureMode.VideoOnly;
+				return (captureAudio.Default) ? CaptureMode.VideoAudio : CaptureMode.VideoOnly;
 			}
 			else
 			{
-				return CaptureMode.AudioVideo;
+				return CaptureMode.VideoAudio;
 			}
 		}
 	}
@@ -671,7 +671,7 @@ internal class ImporterInvisibleControlPanelModel : InspectorControlPanelModel, 
 			}
 			else
 			{
-				return DeleteOriginalType.Delete;
+				return DeleteOriginalType.YES;
 			}
 		}
 		set
@@ -955,7 +955,7 @@ internal class ImporterInvisibleControlPanelModel : InspectorControlPanelModel, 
 		}
 		// The initial selection is Ignore, while the getter falls back to AskAllways only when the
 		// setting is missing.
-		ignoreDuplication.SelectedItem = (int)IgnoreDuplicationMode.Ignore;
+		ignoreDuplication.SelectedItem = (int)IgnoreDuplicationMode.YES;
 		pb.AddProperty(ignoreDuplication);
 
 		ValuePropertyItemList itemAction = new ValuePropertyItemList(_targetItemActionId, "Item Action Mode", "Hint", true, true);

@@ -9,6 +9,7 @@ using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
+using Braveren.TaltaNia;
 using Braveren.ElrenoServices.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 
@@ -160,7 +161,7 @@ namespace DesktopNS
             propertyBag.Add(transitionDuration);
 
             // Masks Default Duration
-            if (pixieHandler.SKU == PixieSKUCode.PixieSKUCode_Title)
+            if (pixieHandler.SKU == PixieSKUCode.Ultimate)
             {
                 ValuePropertyNumericalTextBox maskDuration = new ValuePropertyNumericalTextBox(ValuePropertyMaskDurationId, String.Empty, String.Empty,
                                                                                                true, true, true, typeof(InspectorItemMaskedTextBox).AssemblyQualifiedName);
@@ -249,12 +250,12 @@ namespace DesktopNS
             // Each duration is read as MTime seconds and narrowed to float for the global store.
             // The casts assume these properties exist and are of these exact types, otherwise they
             // throw.
-            globalSettings.Set (GlobalSetting.StillDuration,       (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyStillDurationId)).Value.Duration.Seconds);
-            globalSettings.Set (GlobalSetting.TransitionDuration,  (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyTransitionDurationId)).Value.Duration.Seconds);
-            globalSettings.Set (GlobalSetting.TitleDuration,       (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyTitleDurationId)).Value.Duration.Seconds);
+            globalSettings.Set (GlobalSetting.GS_StillDuration,       (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyStillDurationId)).Value.Duration.Seconds);
+            globalSettings.Set (GlobalSetting.GS_TransitionDuration,  (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyTransitionDurationId)).Value.Duration.Seconds);
+            globalSettings.Set (GlobalSetting.GS_SEWPDuration,       (float) ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty (ValuePropertyTitleDurationId)).Value.Duration.Seconds);
             // The stored value is the raw list index (0 None, 1 Fit, 2 Crop), or -1 if Activate
             // has not yet forced a default.
-            globalSettings.Set (GlobalSetting.MontageScaling, ((ValuePropertyItemList)PropertyBag.GetProperty (ValuePropertyMontageScalingId)).SelectedItem);
+            globalSettings.Set (GlobalSetting.GS_SEWPMontageScaling, ((ValuePropertyItemList)PropertyBag.GetProperty (ValuePropertyMontageScalingId)).SelectedItem);
         }
 
         private void RefreshAllTracks()

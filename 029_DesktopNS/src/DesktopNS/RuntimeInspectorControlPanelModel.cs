@@ -348,8 +348,8 @@ namespace DesktopNS
 
             // Any quality other than Best or OK, including Draft, shows as "Fastest playback" (2).
             PropertyItem.SelectedItem = 
-                ( rt.ProcessingQuality == RTProcessingQuality.RTProcessingQualityBest ) 
-                ? 0 : (( rt.ProcessingQuality == RTProcessingQuality.RTProcessingQualityOK ) ? 1 : 2);
+                ( rt.ProcessingQuality == RTProcessingQuality.PQ_High ) 
+                ? 0 : (( rt.ProcessingQuality == RTProcessingQuality.PQ_Mid ) ? 1 : 2);
 
             #endregion
 
@@ -373,7 +373,7 @@ namespace DesktopNS
 
             // Any standard other than PAL shows as NTSC (1). Entry order must match OnClose.
             PropertyItem.SelectedItem =
-                ( rt.HWOutStandard == RTHWOutStandard.RTHWOutStandardPAL ) 
+                ( rt.HWOutStandard == RTHWOutStandard.PAL ) 
                 ? 0 : 1;
             #endregion //HW Out Standard
             #endregion   //Hardware out
@@ -435,13 +435,13 @@ namespace DesktopNS
 
             // The eighth entry (index 7) exists only with 3D Vision hardware.
             // StereoscopicSectionSelect and OnClose rely on this index.
-            if ( rt.StereoHardware == RTStereoHardware.RTStereoHardware3DVision)
+            if ( rt.StereoHardware == RTStereoHardware.StereoAvailable)
                 PropertyItem.Value.ItemList.Add(StringTranslator.GetString("Desktop.RuntimeSettings.3DVision"));
             
             PropertyBag.Add(PropertyItem);
             #endregion //Viewing Mode
 
-            if ( rt.StereoHardware == RTStereoHardware.RTStereoHardware3DVision)
+            if ( rt.StereoHardware == RTStereoHardware.StereoAvailable)
             {
                 tooltip = StringTranslator.GetString("Desktop.RuntimeSettings.DefaultViewingStereoHardwareAlwaysOn.ToolTip");
 
@@ -472,31 +472,31 @@ namespace DesktopNS
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(DefaultViewingModeId);
             switch (rt.DefaultViewingMode)
             {
-                case PlaybackDisplayMode.RTPlayModeLeftEye:
+                case PlaybackDisplayMode.PS_Stereo_LeftEye:
                     PropertyItem.SelectedItem = 0;
                     break;
-                case PlaybackDisplayMode.RTPlayModeRightEye:
+                case PlaybackDisplayMode.PS_Stereo_RightEye:
                     PropertyItem.SelectedItem = 1;
                     break;
-                case PlaybackDisplayMode.RTPlayModeSBSHalfWidth:
+                case PlaybackDisplayMode.PS_Stereo_SBS50:
                     PropertyItem.SelectedItem = 2;
                     break;
-                case PlaybackDisplayMode.RTPlayModeStereoDifference:
+                case PlaybackDisplayMode.PS_Stereo_Difference:
                     PropertyItem.SelectedItem = 3;
                     break;
-                case PlaybackDisplayMode.RTPlayModeCheckerboard:
+                case PlaybackDisplayMode.PS_Stereo_Checkerboard:
                     PropertyItem.SelectedItem = 4;
                     break;
-                case PlaybackDisplayMode.RTPlayModeSBSFull:
+                case PlaybackDisplayMode.PS_Stereo_SBS100:
                     PropertyItem.SelectedItem = 5;
                     break;
-                case PlaybackDisplayMode.RTPlayModeStereoAnaglyph:
+                case PlaybackDisplayMode.PS_Stereo_Anaglyph:
                     PropertyItem.SelectedItem = 6;
                     break;
-                case PlaybackDisplayMode.RTPlayModeStereo3DVision:
+                case PlaybackDisplayMode.PS_Stereo_Hardware:
                     // Without 3D Vision hardware index 7 does not exist, so Anaglyph (6) is shown
                     // instead. Applying then writes Anaglyph back as the default mode.
-                    PropertyItem.SelectedItem = rt.StereoHardware == RTStereoHardware.RTStereoHardware3DVision ? 7:6;
+                    PropertyItem.SelectedItem = rt.StereoHardware == RTStereoHardware.StereoAvailable ? 7:6;
                     break;
                 default:
                     // Unknown modes display as Anaglyph, and applying stores Anaglyph.
@@ -506,7 +506,7 @@ namespace DesktopNS
             }
             #endregion //Default Viewing Mode
 
-            if ( rt.StereoHardware == RTStereoHardware.RTStereoHardware3DVision)
+            if ( rt.StereoHardware == RTStereoHardware.StereoAvailable)
             {
                 #region Viewing Mode stereo hardware is always on
                 PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(DefaultViewingStereoHardwareAlwaysOnID);
@@ -598,8 +598,8 @@ namespace DesktopNS
             #region Render While Play
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(RenderWhilePlayId);
 
-            PropertyItem.SelectedItem = (rt.BGRenderWhilePlay == RTBGRenderWhilePlay.RTBGRenderWhilePlayAlways )
-                ? 0 : ((rt.BGRenderWhilePlay == RTBGRenderWhilePlay.RTBGRenderWhilePlayNever ) ? 1 : 2);
+            PropertyItem.SelectedItem = (rt.BGRenderWhilePlay == RTBGRenderWhilePlay.BGR_Play_On )
+                ? 0 : ((rt.BGRenderWhilePlay == RTBGRenderWhilePlay.BGR_Play_Off ) ? 1 : 2);
 
             #endregion //Render While Play
         }
@@ -678,11 +678,11 @@ namespace DesktopNS
                 // Entry order CUDA, Intel, AMD, None must match HWAccSectionCreateItems and the
                 // mapping in OnClose. Any other value shows as None.
                 HWAccProperty.SelectedItem = 
-                ( rt.HardwareAcceleration == RTHardwareAcceleration.RTHardwareAccelerationCUDA ) 
+                ( rt.HardwareAcceleration == RTHardwareAcceleration.Cuda ) 
                 ? 0 : 
-                ( rt.HardwareAcceleration == RTHardwareAcceleration.RTHardwareAccelerationIntel ) 
+                ( rt.HardwareAcceleration == RTHardwareAcceleration.Intel ) 
                 ? 1 : 
-                ( rt.HardwareAcceleration == RTHardwareAcceleration.RTHardwareAccelerationAMD ) 
+                ( rt.HardwareAcceleration == RTHardwareAcceleration.AMD ) 
                 ? 2 : 3;
             }
             #endregion //HW Preview
@@ -709,11 +709,11 @@ namespace DesktopNS
                     if (PropertyItem != null)
                     {
                         PropertyItem.SelectedItem =
-                            (HA == RTHardwareAcceleration.RTHardwareAccelerationIntel)
+                            (HA == RTHardwareAcceleration.Intel)
                             ? 1 :
-                            (HA == RTHardwareAcceleration.RTHardwareAccelerationAMD)
+                            (HA == RTHardwareAcceleration.AMD)
                             ? 2 :
-                            (HA == RTHardwareAcceleration.RTHardwareAccelerationCUDA)
+                            (HA == RTHardwareAcceleration.Cuda)
                             ? 0 : 3;
                     }
                 }
@@ -767,11 +767,11 @@ namespace DesktopNS
             }
             // Any value other than Default, Upper or Lower shows as Both (3).
             PropertyItem.SelectedItem =
-              (rt.StillFieldDisplay == RTStillFieldDisplay.RTStillFieldDisplayDefault)
+              (rt.StillFieldDisplay == RTStillFieldDisplay.SFD_Default)
               ? 0 : 
-              ( rt.StillFieldDisplay == RTStillFieldDisplay.RTStillFieldDisplayUpperOnly)
+              ( rt.StillFieldDisplay == RTStillFieldDisplay.SFD_Upper)
               ? 1 :
-              ( rt.StillFieldDisplay == RTStillFieldDisplay.RTStillFieldDisplayLowerOnly)
+              ( rt.StillFieldDisplay == RTStillFieldDisplay.SFD_Lower)
               ? 2 : 3; 
             #endregion
 
@@ -948,13 +948,13 @@ namespace DesktopNS
             if ( StoredMode == StringTranslator.GetString("Desktop.VideoPreview.SameAsApp") )
                 return ShowVideoPreviewMode.SameAsApp;
             if ( StoredMode == StringTranslator.GetString("Desktop.VideoPreview.OtherThanApp") )
-                return ShowVideoPreviewMode.OnOtherMonitor;
+                return ShowVideoPreviewMode.OtherThanApp;
             if ( StoredMode == StringTranslator.GetString("Desktop.VideoPreview.SecondMonitor") )
-                return ShowVideoPreviewMode.OnSecondMonitor;
+                return ShowVideoPreviewMode.SecondMonitor;
             if ( StoredMode == StringTranslator.GetString("Desktop.VideoPreview.ThirdMonitor") )
-                return ShowVideoPreviewMode.OnThirdMonitor;
+                return ShowVideoPreviewMode.ThirdMonitor;
             if ( StoredMode == StringTranslator.GetString("Desktop.VideoPreview.FourthMonitor") )
-                return ShowVideoPreviewMode.OnFourthMonitor;
+                return ShowVideoPreviewMode.FourthMonitor;
 
             return ShowVideoPreviewMode.MainMonitor;
         }
@@ -1009,20 +1009,20 @@ namespace DesktopNS
                 {
                     case 0:
                     {
-                        rt.ProcessingQuality = RTProcessingQuality.RTProcessingQualityBest;
-                        rt.DisplayQuality = RTDisplayQuality.RTDisplayQualityBest;
+                        rt.ProcessingQuality = RTProcessingQuality.PQ_High;
+                        rt.DisplayQuality = RTDisplayQuality.DQ_Full;
                         break;
                     }
                     case 1:
                     {
-                        rt.ProcessingQuality = RTProcessingQuality.RTProcessingQualityOK;
-                        rt.DisplayQuality = RTDisplayQuality.RTDisplayQualityBalanced;
+                        rt.ProcessingQuality = RTProcessingQuality.PQ_Mid;
+                        rt.DisplayQuality = RTDisplayQuality.DQ_Auto;
                         break;
                     }
                     case 2:
                     {
-                        rt.ProcessingQuality = RTProcessingQuality.RTProcessingQualityDraft;
-                        rt.DisplayQuality = RTDisplayQuality.RTDisplayQualityDraft;
+                        rt.ProcessingQuality = RTProcessingQuality.PQ_Low;
+                        rt.DisplayQuality = RTDisplayQuality.DQ_Quarter;
                         break;
                     }
                 }
@@ -1036,28 +1036,28 @@ namespace DesktopNS
                 switch (PropertyItem.SelectedItem)
                 {
                     case 0:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeLeftEye  ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_LeftEye  ;
                         break;
                     case 1:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeRightEye ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_RightEye ;
                         break;
                     case 2:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeSBSHalfWidth ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_SBS50 ;
                         break;
                     case 3:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeStereoDifference ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_Difference ;
                         break;
                     case 4:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeCheckerboard ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_Checkerboard ;
                         break;
                     case 5:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeSBSFull ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_SBS100 ;
                         break;
                     case 6:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeStereoAnaglyph ;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_Anaglyph ;
                         break;
                     case 7:
-                        rt.DefaultViewingMode = PlaybackDisplayMode.RTPlayModeStereo3DVision;
+                        rt.DefaultViewingMode = PlaybackDisplayMode.PS_Stereo_Hardware;
                         break;
                 }
             }
@@ -1080,7 +1080,7 @@ namespace DesktopNS
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(RenderWhilePlayId);
             if ( PropertyItem != null )
             {
-                rt.BGRenderWhilePlay = (PropertyItem.SelectedItem == 0) ? RTBGRenderWhilePlay.RTBGRenderWhilePlayAlways : (PropertyItem.SelectedItem == 1) ? RTBGRenderWhilePlay.RTBGRenderWhilePlayNever : RTBGRenderWhilePlay.RTBGRenderWhilePlayAuto;
+                rt.BGRenderWhilePlay = (PropertyItem.SelectedItem == 0) ? RTBGRenderWhilePlay.BGR_Play_On : (PropertyItem.SelectedItem == 1) ? RTBGRenderWhilePlay.BGR_Play_Off : RTBGRenderWhilePlay.BGR_Play_Auto;
             }
             #endregion //Render While Play
             #region Hardware Outputs selection
@@ -1106,7 +1106,7 @@ namespace DesktopNS
 
                 if (PropertyItem != null)
                 {
-                    rt.HWOutStandard = ( PropertyItem.SelectedItem == 0) ? RTHWOutStandard.RTHWOutStandardPAL : RTHWOutStandard.RTHWOutStandardNTSC ;
+                    rt.HWOutStandard = ( PropertyItem.SelectedItem == 0) ? RTHWOutStandard.PAL : RTHWOutStandard.NTSC ;
                 }
                 #endregion //HW Out Standard
             }
@@ -1131,19 +1131,19 @@ namespace DesktopNS
             #region HW Acceleration
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(HardwareAccelerationId);
             if (PropertyItem != null)
-                rt.HardwareAcceleration = (PropertyItem.SelectedItem == 0) ? RTHardwareAcceleration.RTHardwareAccelerationCUDA :
-                 (PropertyItem.SelectedItem == 1) ? RTHardwareAcceleration.RTHardwareAccelerationIntel
-                : (PropertyItem.SelectedItem == 2) ? RTHardwareAcceleration.RTHardwareAccelerationAMD :
-                RTHardwareAcceleration.RTHardwareAccelerationNone;
+                rt.HardwareAcceleration = (PropertyItem.SelectedItem == 0) ? RTHardwareAcceleration.Cuda :
+                 (PropertyItem.SelectedItem == 1) ? RTHardwareAcceleration.Intel
+                : (PropertyItem.SelectedItem == 2) ? RTHardwareAcceleration.AMD :
+                RTHardwareAcceleration.None;
             #endregion  
 
             #region Still Field
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(StillFieldId);
             if (PropertyItem != null)
-                rt.StillFieldDisplay = (PropertyItem.SelectedItem == 0) ? RTStillFieldDisplay.RTStillFieldDisplayDefault : 
-                (PropertyItem.SelectedItem == 1) ? RTStillFieldDisplay.RTStillFieldDisplayUpperOnly: 
-                (PropertyItem.SelectedItem == 2) ? RTStillFieldDisplay.RTStillFieldDisplayLowerOnly : 
-                RTStillFieldDisplay.RTStillFieldDisplayBoth;
+                rt.StillFieldDisplay = (PropertyItem.SelectedItem == 0) ? RTStillFieldDisplay.SFD_Default : 
+                (PropertyItem.SelectedItem == 1) ? RTStillFieldDisplay.SFD_Upper: 
+                (PropertyItem.SelectedItem == 2) ? RTStillFieldDisplay.SFD_Lower : 
+                RTStillFieldDisplay.SFD_Both;
             #endregion 
 
             #region "Background rendering"
@@ -1158,15 +1158,15 @@ namespace DesktopNS
             FullScreenStorageIDs StorePreviewMode = FullScreenStorageIDs.Unknown;
             if ( this.GetVideoPreviewMode()== ShowVideoPreviewMode.SameAsApp )
                 StorePreviewMode = FullScreenStorageIDs.SameAsApp;
-            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.OnOtherMonitor)
+            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.OtherThanApp)
                 StorePreviewMode = FullScreenStorageIDs.OtherThanApp;
             else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.MainMonitor)
                 StorePreviewMode = FullScreenStorageIDs.MainMonitor;
-            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.OnSecondMonitor)
+            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.SecondMonitor)
                 StorePreviewMode = FullScreenStorageIDs.SecondMonitor;
-            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.OnThirdMonitor)
+            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.ThirdMonitor)
                 StorePreviewMode = FullScreenStorageIDs.ThirdMonitor;
-            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.OnFourthMonitor)
+            else if (this.GetVideoPreviewMode() == ShowVideoPreviewMode.FourthMonitor)
                 StorePreviewMode = FullScreenStorageIDs.FourthMonitor;
 
             ISettings Settings = PublicInterface.Get<ISettings>();
@@ -1182,7 +1182,7 @@ namespace DesktopNS
             {
                 // Entry 0 is HDTV and every other selection is stored as Mobile_Device, matching
                 // the read in PreviewSectionSelect.
-                int titleSafe = (PropertyItem.SelectedItem == 0) ? (int)SafeAreaType.HDTV : (int)SafeAreaType.Mobile_Device;
+                int titleSafe = (PropertyItem.SelectedItem == 0) ? (int)SafeAreaType.HDTV : (int)SafeAreaType.MobileDevice;
                 Settings.WriteSettingInt("Runtime", "TitleSafe", titleSafe);
             }
             #endregion

@@ -218,7 +218,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
 			{
 				// Subscribed outside the adorner check, so each call adds another handler even
 				// when the adorner already exists.
-				SelectionModel.SelectedItems.PropertyChanged += OnSelectionModelPropertyChanged;
+				((INotifyPropertyChanged)SelectionModel.SelectedItems).PropertyChanged += OnSelectionModelPropertyChanged;
 				if (_selectionAdorner == null)
 				{
 					_selectionAdorner = new SelectionAdorner<FrameworkElement, UInt32>(ScrollViwer, this, SelectionModel);
@@ -245,7 +245,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
 				_selectionAdorner = null;
 				// Unhooked only when an adorner exists, so the subscription must be undone while
 				// the same SelectionModel is still current.
-				SelectionModel.SelectedItems.PropertyChanged -= OnSelectionModelPropertyChanged;
+				((INotifyPropertyChanged)SelectionModel.SelectedItems).PropertyChanged -= OnSelectionModelPropertyChanged;
 			}
 		}
 		protected SelectionAdorner<FrameworkElement, UInt32> _selectionAdorner = null;

@@ -45,7 +45,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
         public void Opening()
         {
             // Any mode other than Slide shows the Movie header; a null DataContext throws here.
-            if (SmartModel.Mode == SmartEditingMode.Slide)
+            if (SmartModel.Mode == BarTool.Mode.SmartSlide)
             {
                 headerTextBlock1.Text = _smartHeader;
                 headerTextBlock2.Text = _smartSlideHeader;

@@ -155,9 +155,9 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
         {
             _smartDocumetState = smartDocumetState;
 
-            // Only Ok takes the stored state as given; any other result overrides it with NotReady
+            // Only Success takes the stored state as given; any other result overrides it with NotReady
             // just below.
-            if (transformationResult == TransformationResult.Ok)
+            if (transformationResult == TransformationResult.Success)
             {
                 UpdatePreview();
                 return;
@@ -215,7 +215,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
                 {
                     // Requested before any content is set so the player reports background
                     // rendering from the start.
-                    PreviewModel.M_Player.PlaybackQualityMode = Braveren.TaltaNia.PlaybackQuality.Both;
+                    PreviewModel.M_Player.PlaybackQualityMode = Braveren.TaltaNia.PlaybackQuality.PQ_EditRender;
                 }
             }
 
@@ -288,11 +288,11 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
                     {
                         if (pixieHandler.IsFeatureEnabled(ElromexTools.PixieFeatureenum.PXF_NLETiming))
                         {
-                            transportView.Elements = TransportElements.TimeCode | TransportElements.Transcode | TransportElements.ShuttleButtons | TransportElements.PlayInToOut;
+                            transportView.Elements = TransportElements.ShowTimeDisplay | TransportElements.TimecodeMode | TransportElements.JogShuttle | TransportElements.Range;
                         }
                         else
                         {
-                            transportView.Elements = TransportElements.TimeCode | TransportElements.ShuttleButtons | TransportElements.PlayInToOut;                            
+                            transportView.Elements = TransportElements.ShowTimeDisplay | TransportElements.JogShuttle | TransportElements.Range;                            
                         }
                     }
                 }

@@ -123,6 +123,8 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
         {
             DefaultStyle = 0,
             BulueStyle = 1,
+            Open = 2,
+            Rectangle = 3,
 
 
         }

@@ -207,19 +207,19 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
       string importFolder = Settings.VideoFolder;
       switch ( fileType )
       {
-        case MediaType.picture:
+        case Braveren.ULServices.MediaType.Photo:
           importFolder = Settings.PictureFolder;
           break;
 
-        case MediaType.audio:
+        case Braveren.ULServices.MediaType.Audio:
           importFolder = Settings.AudioFolder;
           break;
 
-        case MediaType.file:
+        case Braveren.ULServices.MediaType.Project:
           importFolder = Settings.ProjectFolder;
           break;
 
-        case MediaType.tv:
+        case Braveren.ULServices.MediaType.Video:
           importFolder = Settings.VideoFolder;
           break;
       }

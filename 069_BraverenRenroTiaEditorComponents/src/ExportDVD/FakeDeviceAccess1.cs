@@ -87,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportDVD
         public DriveMediaInfo GetMediaInfo()
         {
             DriveMediaInfo info = new DriveMediaInfo();
-            info.DriveType = DriveMediaType.R3D;
+            info.DriveType = DriveMediaType.Media_BD_R;
             info.IsErasable = false;
             info.IsWritable = true;
             info.TypeName = "Samsung BD - R";

@@ -87,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportDVD
         public Braveren.TaltaNia.DriveMediaInfo GetMediaInfo()
         {
             Braveren.TaltaNia.DriveMediaInfo info = new Braveren.TaltaNia.DriveMediaInfo();
-            info.DriveType = Braveren.TaltaNia.DriveMediaType.CD_RW;
+            info.DriveType = Braveren.TaltaNia.DriveMediaType.Media_CD_RW;
             info.IsErasable = true;
             info.IsWritable = false;
             info.TypeName = "Toshiba CD - RW";

@@ -405,7 +405,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExternalInterface
 					{
 						DbFileRecord frec = dbObj.Record as DbFileRecord;
 						// The first file record with bit 0 of StatusFlags set ends the search.
-						if (frec != null && ((frec.StatusFlags & 1) != 0))
+						if (frec != null && ((frec.StatusFlags & DbRecordStatusFlags.Offline) != 0))
 							return true;
 					}
 				}

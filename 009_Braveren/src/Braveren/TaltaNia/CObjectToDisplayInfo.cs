@@ -171,6 +171,35 @@ namespace Braveren.TaltaNia
         }
         public string Description { get { return "IObjectToDisplayInfo"; } }
 
+        /// <summary>
+        /// The info of an asset (an IDbObject) as one Info element: a document asset's description,
+        /// else its media's video and audio info. Any other object gives an empty Info element.
+        /// </summary>
+        public string GetDisplayInfoXml(object obj, DisplayInfoDetailLevel level)
+        {
+            _xmlBuilder = new StringBuilder();
+            _xmlBuilder.Append("<Info>");
+
+            IDbObject dbObject = obj as IDbObject;
+            DbRecord record = dbObject == null ? null : dbObject.Record;
+            if (record != null)
+            {
+                if (_assetTypeRegistry != null && _assetTypeRegistry.IsDocumentAsset(record.AssetType))
+                {
+                    AddMediaSourceInfo(level, SourceCategories.Video, record.Guid);
+                    AddMediaSourceInfo(level, SourceCategories.Audio, record.Guid);
+                }
+                else if (_mediaManager != null)
+                {
+                    AddMediaObjectInfo(level, _mediaManager.GetMediaObject(record.Guid, SourceCategories.Video));
+                    AddMediaObjectInfo(level, _mediaManager.GetMediaObject(record.Guid, SourceCategories.Audio));
+                }
+            }
+
+            _xmlBuilder.Append("</Info>");
+            return _xmlBuilder.ToString();
+        }
+
         private void AddHeader(string header)
         {
             _xmlBuilder.Append("<Header>");

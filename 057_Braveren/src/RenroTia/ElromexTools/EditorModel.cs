@@ -614,5 +614,47 @@ namespace Braveren.RenroTia.ElromexTools
         {
             return true;
         }
+
+        public bool IsInitialized { get; private set; }
+
+        public override void Initialize(MVCInfo info)
+        {
+            base.Initialize(info);
+            IsInitialized = true;
+        }
+
+        public event NestedModelAddedEventHandler NestedModelAdded;
+        public event NestedModelRemovedEventHandler NestedModelRemoved;
+
+        /// <summary>
+        /// This editor and every editor above it hear of the added model.
+        /// </summary>
+        public override void AddNestedModel(IModel model)
+        {
+            bool added = model != null && !NestedModels.Contains(model);
+            base.AddNestedModel(model);
+            if (!added)
+                return;
+            for (IModel m = this; m != null; m = m.ParentModel)
+            {
+                EditorModel editor = m as EditorModel;
+                if (editor != null && editor.NestedModelAdded != null)
+                    editor.NestedModelAdded(model);
+            }
+        }
+
+        public override void RemoveNestedModel(IModel model)
+        {
+            bool removed = NestedModels.Contains(model);
+            base.RemoveNestedModel(model);
+            if (!removed)
+                return;
+            for (IModel m = this; m != null; m = m.ParentModel)
+            {
+                EditorModel editor = m as EditorModel;
+                if (editor != null && editor.NestedModelRemoved != null)
+                    editor.NestedModelRemoved(model);
+            }
+        }
     }
 }

@@ -42,7 +42,11 @@ namespace Braveren.RenroTia.ElromexTools
         /// <summary>
         /// OkCancel combines both flags, so test a single button with HasFlag rather than equality.
         /// </summary>
-        OkCancel = Ok | Cancel
+        OkCancel = Ok | Cancel,
+        /// <summary>
+        /// The OK button continues: the same buttons as OkCancel.
+        /// </summary>
+        ContinueCancel = OkCancel
     }
 
     [Flags]

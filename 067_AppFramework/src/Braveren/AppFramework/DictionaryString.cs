@@ -35,6 +35,14 @@ namespace Braveren.AppFramework
         }
 
         /// <summary>
+        /// An empty dictionary of the given format version.
+        /// </summary>
+        public DictionaryString(int version)
+            : this(null, version)
+        {
+        }
+
+        /// <summary>
         /// Reads text written in the given format version; this is version 1.
         /// </summary>
         public DictionaryString(string text, int version)

@@ -37,6 +37,12 @@ namespace Braveren.AppFramework
             get { return Value.ItemList.Count; }
         }
 
+        /// <summary>The text of the item at index.</summary>
+        public string this[int index]
+        {
+            get { return Value.ItemList[index]; }
+        }
+
         public int MinRange { get; set; }
 
         public int MaxRange { get; set; }

@@ -105,12 +105,12 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 			string name = e.NewText;
 			// Passed by ref so the validated, possibly adjusted name is the one tested and
 			// applied.
-			TagValidationResult result = Tag.ValidateTagName(ref name);
+			TagValidationResult result = MediaBrowser.Tag.ValidateTagName(ref name);
 			if (result == TagValidationResult.Valid)
 			{
-				// A dry run first; a false result means the name clashes, so the user is asked
-				// before merging into the existing tag.
-				bool possible = tag.RenameShortLabel(name, TagRenameOptions.TestOnly);
+				// Renames unless the name clashes; a false result means it clashes, so the user is
+				// asked before merging into the existing tag.
+				bool possible = tag.RenameShortLabel(name, TagRenameOptions.CheckExisting);
 				if (!possible)
 				{
 					MessageBoxResult response = BraverenMessageBox.Show(Window.GetWindow(this),
@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 						 MessageBoxImage.Exclamation);
 					if (response == MessageBoxResult.OK)
 					{
-						tag.RenameShortLabel(name, TagRenameOptions.ForceRename);
+						tag.RenameShortLabel(name, TagRenameOptions.None);
 					}
 				}
 				// Editing ends on valid names even when the merge is cancelled; invalid names keep

@@ -520,8 +520,8 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 				{
 					// Both estimations are requested before switching to the dispatcher so the
 					// slow estimation work stays off the UI thread.
-					var spaceMainVideo = _transformerService.EstimateDiskSpace(DiscSpaceEstimationType.MainVideoEstimation);
-					var spaceRenderVideo = _transformerService.EstimateDiskSpace(DiscSpaceEstimationType.RenderVideoEstimation);
+					var spaceMainVideo = _transformerService.EstimateDiskSpace(DiscSpaceEstimationType.ExportFiles);
+					var spaceRenderVideo = _transformerService.EstimateDiskSpace(DiscSpaceEstimationType.RenderFiles);
 					_dispatcher.Invoke(new Action(() => 
 						{
 							OnPropertyChanged("CurrentDirectory");
@@ -618,7 +618,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
         /// </summary>
         private void OntransformerServiceQueryPathname(object sender, QueryPathnameEventArgs e)
         {
-            ExportModel exportModel = ParentModel as ExportModel;
+            IExportModel exportModel = ParentModel as IExportModel;
             bool isExportInQueue = exportModel != null && exportModel.IsStartQueue;
 
             if (isExportInQueue)
@@ -639,7 +639,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
         /// </summary>
         private void OnTransformerServiceQueryFolder(object sender, QueryFolderEventArgs e)
         {
-            ExportModel exportModel = ParentModel as ExportModel;
+            IExportModel exportModel = ParentModel as IExportModel;
             bool isExportInQueue = exportModel != null && exportModel.IsStartQueue;
 
             if (isExportInQueue)

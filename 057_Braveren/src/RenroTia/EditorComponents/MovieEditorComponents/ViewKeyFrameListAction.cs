@@ -97,5 +97,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// Delete all clip key
         /// </summary>
         DeleteAllClipKey,
+
+        /// <summary>
+        /// The volume keyframe actions of the same names (SequenceVolumeKeyframeAction): moving
+        /// among the keyframes, and Reset.
+        /// </summary>
+        GoTo,
+        Back,
+        Previous,
+        Next,
+        Reset,
     }
 }

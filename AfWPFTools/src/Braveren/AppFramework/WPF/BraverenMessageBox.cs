@@ -212,7 +212,13 @@ namespace Braveren.AppFramework.WPF
         public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, Window owner, string message, string caption,
             MessageBoxButton button, MessageBoxResult defaultResult)
         {
-            return Show(dontAskAgainId, dontAskAgainResult, owner, message, caption, button, MessageBoxImage.None, defaultResult, true,
+            return Show(dontAskAgainId, dontAskAgainResult, owner, message, caption, button, MessageBoxImage.None, defaultResult);
+        }
+
+        public static MessageBoxResult Show(string dontAskAgainId, MessageBoxResult dontAskAgainResult, Window owner, string message, string caption,
+            MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult)
+        {
+            return Show(dontAskAgainId, dontAskAgainResult, owner, message, caption, button, image, defaultResult, true,
                 string.Empty, StringTranslator.GetString("BraverenMessageBox.DontAskAgain"));
         }
 

@@ -33,6 +33,16 @@ namespace Braveren.AppFramework.WPF
             element.SetValue(ContentProperty, value);
         }
 
+        /// <summary>The text the element's tool tip shows (see OnChanged), or null.</summary>
+        internal static object Shown(DependencyObject d)
+        {
+            string caption = GetCaption(d);
+            object content = GetContent(d);
+            bool noContent = content == null || content as string == string.Empty;
+            return string.IsNullOrEmpty(caption) ? (noContent ? null : content)
+                : (noContent ? (object)caption : caption + "\n" + content);
+        }
+
         /// <summary>
         /// The tool tip shows the caption over the content; without both, only the one given,
         /// and none without either.
@@ -44,11 +54,7 @@ namespace Braveren.AppFramework.WPF
             {
                 return;
             }
-            string caption = GetCaption(d);
-            object content = GetContent(d);
-            bool noContent = content == null || content as string == string.Empty;
-            object shown = string.IsNullOrEmpty(caption) ? (noContent ? null : content)
-                : (noContent ? (object)caption : caption + "\n" + content);
+            object shown = Shown(d);
             if (shown == null)
             {
                 element.ToolTip = null;

@@ -18,13 +18,19 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         public const int PreferredMaximumNumberOfUIElements = 5;
 
-        public DragFeedbackControl(FrameworkElement element)
+        public DragFeedbackControl(UIElement element)
             : this(element, true)
         {
         }
 
-        public DragFeedbackControl(FrameworkElement element, bool live)
+        public DragFeedbackControl(UIElement element, bool live)
             : this(new UIElement[] { element }, 0, live)
+        {
+        }
+
+        /// <summary>Pictures of the elements, each taken once.</summary>
+        public DragFeedbackControl(IList<UIElement> elements, int offset)
+            : this(elements, offset, false)
         {
         }
 

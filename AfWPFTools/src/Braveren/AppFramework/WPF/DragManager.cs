@@ -52,12 +52,12 @@ namespace Braveren.AppFramework.WPF
         /// <summary>
         /// The feedback element of the drag that runs now.
         /// </summary>
-        public static FrameworkElement AttachedDragFeedback { get; private set; }
+        public static UIElement AttachedDragFeedback { get; private set; }
 
         /// <summary>
         /// When set, shown instead of the feedback that the BeginDrag handlers give.
         /// </summary>
-        public static FrameworkElement DragFeedbackOverride { get; set; }
+        public static UIElement DragFeedbackOverride { get; set; }
 
         public static Point? DragFeedbackOverrideOffset { get; set; }
 

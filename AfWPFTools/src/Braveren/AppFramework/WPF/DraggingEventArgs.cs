@@ -46,7 +46,7 @@ namespace Braveren.AppFramework.WPF
 
         public DragDropEffects Effects { get; set; }
 
-        public FrameworkElement DragFeedback { get; set; }
+        public UIElement DragFeedback { get; set; }
 
         public Point DragFeedbackOffset { get; set; }
 

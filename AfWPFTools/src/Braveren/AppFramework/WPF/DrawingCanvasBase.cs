@@ -37,6 +37,18 @@ namespace Braveren.AppFramework.WPF
             graph.RefreshDrawing();
         }
 
+        /// <summary>
+        /// Puts the graph among the canvas's graphs at the index (drawn over those before it);
+        /// the selection stays on the same graph.
+        /// </summary>
+        public void InsertGraph(GraphBase graph, int index)
+        {
+            GraphBase selected = GetGraph(_selectedIndex);
+            _graphicsList.Insert(index, graph);
+            graph.RefreshDrawing();
+            _selectedIndex = selected != null ? _graphicsList.IndexOf(selected) : -1;
+        }
+
         public void DeleteGraph(int index)
         {
             GraphBase graph = GetGraph(index);

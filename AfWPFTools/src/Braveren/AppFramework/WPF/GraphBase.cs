@@ -52,6 +52,21 @@ namespace Braveren.AppFramework.WPF
             return result;
         }
 
+        /// <summary>
+        /// Whether the point lies on the graph; none unless the graph says so.
+        /// </summary>
+        public virtual bool Contains(Point point)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Moves the whole graph by the distances; a graph that cannot be moved stays.
+        /// </summary>
+        public virtual void Move(double deltaX, double deltaY)
+        {
+        }
+
         public virtual Point GetHandle(int handleNumber)
         {
             return new Point();

@@ -160,6 +160,15 @@ namespace Braveren.AppFramework.WPF
             return start.FindModel(type, recursive);
         }
 
+        /// <summary>
+        /// The nearest ancestor model of the given type (only the parent when not recursive), or
+        /// null.
+        /// </summary>
+        public IModel FindParentModel(Type type, bool recursive = true)
+        {
+            return ModelExtensions.FindParentModel(this, type, recursive);
+        }
+
         public IModel FindRootModel()
         {
             IModel root = this;

@@ -230,6 +230,23 @@ namespace Braveren.AppFramework.WPF
             return _parentView;
         }
 
+        /// <summary>
+        /// The nearest ancestor view of the given type, or null.
+        /// </summary>
+        public View FindParentView(System.Type type)
+        {
+            View view = _parentView as View;
+            while (view != null)
+            {
+                if (type.IsInstanceOfType(view))
+                {
+                    return view;
+                }
+                view = view._parentView as View;
+            }
+            return null;
+        }
+
         public View FindRootView()
         {
             View root = this;

@@ -71,6 +71,12 @@ namespace Braveren.AppFramework.WPF
             }
         }
 
+        /// <summary>
+        /// Where the panel puts the containers it no longer needs and takes containers from before
+        /// it makes new ones; null: none is kept.
+        /// </summary>
+        public IFrameworkElementPool FrameworkElementPool { get; set; }
+
         public Size ChildSize
         {
             get { return _childSize; }
@@ -126,12 +132,20 @@ namespace Braveren.AppFramework.WPF
                 SetItem(container, null);
                 _containers.RemoveAt(_containers.Count - 1);
                 RemoveInternalChildRange(InternalChildren.Count - 1, 1);
+                if (FrameworkElementPool != null)
+                {
+                    FrameworkElementPool.AddElement(container);
+                }
             }
             for (int i = 0; i < count; i++)
             {
                 if (i == _containers.Count)
                 {
-                    FrameworkElement container = CreateContainerFromItemOverride(_items[i]);
+                    FrameworkElement container = FrameworkElementPool != null ? FrameworkElementPool.NextElement : null;
+                    if (container == null)
+                    {
+                        container = CreateContainerFromItemOverride(_items[i]);
+                    }
                     _containers.Add(container);
                     AddInternalChild(container);
                 }

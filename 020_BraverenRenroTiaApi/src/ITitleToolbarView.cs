@@ -1,0 +1,11 @@
+using Braveren.AppFramework.WPF;
+
+namespace Braveren.RenroTia.Api
+{
+    /// <summary>
+    /// The title editor view TitleToolbarView; a view factory hands it out by this type.
+    /// </summary>
+    public interface ITitleToolbarView : IView
+    {
+    }
+}
