@@ -125,6 +125,18 @@ namespace Braveren.TaltaNia.AssetDb
 		ThirdParty2					= 0x10000000000,
 		Temporary					= 0x20000000000,
 		Protected					= 0x40000000000,
+		// The record stands in for another one's media (a proxy file).
+		eIsProxyRecord				= 0x80000000000,
+		// The file is a performance file: neither played nor previewed.
+		Performance_File			= 0x100000000000,
+		// The record's file is not on the disk; the library's queries leave such records out.
+		OnDisk						= 0x200000000000,
+		// The import found the file's audio stream missing.
+		AudioMediaMissing			= 0x400000000000,
+		// The import errors of the record are not to be shown to the user again.
+		DoNotShowErrorDialog		= 0x800000000000,
+		// The record is a variation of another record.
+		Variation					= 0x1000000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,
@@ -141,6 +153,8 @@ namespace Braveren.TaltaNia.AssetDb
 		IsTripleScoop				= TripleScoopMusic,
 		MusicFlag_IsTripleScoop		= TripleScoopMusic,
 		IsMuserk					= MuserkMusic,
+		// The bits that tell of an import error.
+		ErrorFlagsMask				= Damaged,
 	}
 
 	#endregion

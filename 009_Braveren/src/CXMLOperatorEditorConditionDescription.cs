@@ -53,7 +53,7 @@ class CXMLOperatorEditorConditionDescription
             return;
         }
 
-        if (!XMLParseUtils.ParseInt(ref _ID, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_ID))
+        if (!Module1.ParseInt(ref _ID, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_ID))
         {
             ResDebug.wPrintf(DebugMask, DebugLevel,
                              "*** " + CustomType + "::" + CustomType +
@@ -65,7 +65,7 @@ class CXMLOperatorEditorConditionDescription
 
         if (pConditionElement.HasAttribute(OperatorXMLTags.UIDesc_Editor_Condition_ParamID))
         {
-            if (!XMLParseUtils.ParseInt(ref _ParamID, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_ParamID))
+            if (!Module1.ParseInt(ref _ParamID, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_ParamID))
             {
                 ResDebug.wPrintf(DebugMask, DebugLevel,
                                  "*** " + CustomType + "::" + CustomType +
@@ -259,11 +259,11 @@ class CXMLOperatorEditorConditionDescription
         // The action list order fixes the mapping: first activate, then deactivate.
         if (sConditionAction == sTestConditionAction[0])
         {
-            _Action = ConditionAction.CA_ACTIVATE;
+            _Action = ConditionAction.None;
         }
         else if (sConditionAction == sTestConditionAction[1])
         {
-            _Action = ConditionAction.CA_DEACTIVATE;
+            _Action = ConditionAction.Disable;
         }
         else
         {
@@ -280,7 +280,7 @@ class CXMLOperatorEditorConditionDescription
 
         if (pConditionElement.HasAttribute(OperatorXMLTags.UIDesc_Editor_Condition_SubConditions))
         {
-            if (!XMLParseUtils.ParseIntList(_DependencyIDs, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_SubConditions))
+            if (!Module1.ParseIntList(_DependencyIDs, pConditionElement, OperatorXMLTags.UIDesc_Editor_Condition_SubConditions))
             {
                 ResDebug.wPrintf(DebugMask, DebugLevel,
                                  "*** " + CustomType + "::" + CustomType +

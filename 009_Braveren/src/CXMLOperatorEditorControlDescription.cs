@@ -210,7 +210,7 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
 	/// </summary>
 	public virtual ConditionAction CheckConditions(IOperatorProperty iOP, MTime pos, IConditionEnvironment env)
 	{
-        ConditionAction condActionToReturn = ConditionAction.e_show;
+        ConditionAction condActionToReturn = ConditionAction.None;
 
         List<CXMLOperatorEditorConditionDescription> list = _conditions;
         if (list != null && list.Count != 0)
@@ -221,7 +221,7 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
             if (!condition.IsKeyCondition)
             {
               condActionToReturn = condition.Check(iOP, pos, env);
-              if (condActionToReturn != ConditionAction.e_show)
+              if (condActionToReturn != ConditionAction.None)
               {
                 return condActionToReturn;
               }
@@ -234,15 +234,15 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
             if (condition.IsKeyCondition)
             {
               condActionToReturn = condition.Check(iOP, pos, env);
-              if (condActionToReturn == ConditionAction.e_show)
+              if (condActionToReturn == ConditionAction.None)
               {
-                return ConditionAction.e_show;
+                return ConditionAction.None;
               }
             }
           }
           return condActionToReturn;
         }
-        return ConditionAction.e_show;
+        return ConditionAction.None;
 	}
 
 	public bool IsValid

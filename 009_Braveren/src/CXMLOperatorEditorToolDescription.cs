@@ -181,14 +181,14 @@ class CXMLOperatorEditorToolDescription : IOperatorEditorToolDescription
           foreach (CXMLOperatorEditorConditionDescription condition in _conditions)
           {
             ConditionAction result;
-            if ((result = condition.Check(iOP, pos, env)) != ConditionAction.e_show)
+            if ((result = condition.Check(iOP, pos, env)) != ConditionAction.None)
             {
               return result;
             }
           }
-          return ConditionAction.e_show;
+          return ConditionAction.None;
         }
-        return ConditionAction.e_show;
+        return ConditionAction.None;
 	}
 
 	public bool IsValid

@@ -75,12 +75,12 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 						}
 						else
 						{
-							_importModel.ActiveMode = Api.Import.ImportMode.Video;
+							_importModel.ActiveMode = Api.Import.ImportMode.AnalogCapture;
 						}
 				}
 					else
 					{
-						_importModel.ActiveMode = Api.Import.ImportMode.Video;
+						_importModel.ActiveMode = Api.Import.ImportMode.AnalogCapture;
 					}
 				}
 

@@ -43,7 +43,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 				importView.ElromexUIMode = true;
 				(model as EditorComponents.Import.ImportModel).ElromexUIMode = true;
 				importView.Initialize(new MVCInfo());
-				importView.SetCurrentImport(Api.Import.ImportMode.Files);
+				importView.SetCurrentImport(Api.Import.ImportMode.Import);
 
 				_uiElement.MainContent.Content = _view.UIElement;
 				// Autoplay settings go to the published import model, which need not be the same

@@ -843,7 +843,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     // Sequence, score fitter, title and montage clips cannot be stretched.
                     if (ObjectType.Sequence == BaseClip.ObjectType ||
-                        ObjectType.Scorefitter == BaseClip.ObjectType ||
+                        ObjectType.Audio_Clip == BaseClip.ObjectType ||
                         ObjectType.Title == BaseClip.ObjectType ||
                         ObjectType.Montage == BaseClip.ObjectType)
                     {
@@ -1630,7 +1630,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void Refresh_IsSpeedAssigned()
         {
-            IsSpeedAssigned = Track.GetSpeedMode(this.ClipIndex) != SpeedMode.SpeedMode_Normal;
+            IsSpeedAssigned = Track.GetSpeedMode(this.ClipIndex) != SpeedMode.None;
         }
 
         public bool IsSpeedAssigned
@@ -1775,7 +1775,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             SpeedMode speedMode = Track.GetSpeedMode(this.ClipIndex);
             // Only constant and ramp speeds show the speed overlay. Ramp speeds also copy the
             // keyframes.
-            bool showSpeedOverlayData = speedMode == SpeedMode.SpeedMode_Constant || speedMode == SpeedMode.SpeedMode_Ramp;
+            bool showSpeedOverlayData = speedMode == SpeedMode.Constant || speedMode == SpeedMode.Keyframe;
             bool isSpeedKeyFrameValid = false;
             double speedValue = 1.0;
             double speedAnchor = 0.0;
@@ -1786,11 +1786,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ISpeed speed = Track.GetClipSpeed(this.ClipIndex);
                 speedAnchor = speed.Anchor;
                 speedValue = Track.GetSpeedValue(this.ClipIndex);
-                if (speedMode == SpeedMode.SpeedMode_Constant)
+                if (speedMode == SpeedMode.Constant)
                 {
                     isSpeedKeyFrameValid = false;
                 }
-                else if (speedMode == SpeedMode.SpeedMode_Ramp)
+                else if (speedMode == SpeedMode.Keyframe)
                 {
                     isSpeedKeyFrameValid = true;
                     foreach (ISpeedKeyframe speedKeyFrame in speed.Keyframes)
@@ -2780,7 +2780,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 double markInPos = GetMarkIn();
                 // While the player is paused, the list is left unchanged.
-                if (model.TimelinePlayer.State == PlayerStates.PLAY_STATE_PAUSE)
+                if (model.TimelinePlayer.State == PlayerStates.Pause)
                     return;
 
                 IParameter parameter = GetTranspanrency();
@@ -2897,7 +2897,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (Track == null)
             {
-                return ViewKeyFrameListAction.VKA_NONE;
+                return ViewKeyFrameListAction.None;
             }
 
             IFaderKeyFrameList keyl = Track.GetFaderKeys(this.ClipIndex);
@@ -2908,15 +2908,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // action.
                 switch (keyl.GetType(ref position, (MTime)snap))
                 {
-                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_MultipleTypes:
-                        return ViewKeyFrameListAction.VKA_GLOB;
-                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_Standard:
-                        return ViewKeyFrameListAction.VKA_NONE;
-                    case Braveren.TaltaNia.FaderKeyType.FaderKeyType_Volume:
-                        return ViewKeyFrameListAction.VKA_GLOB;
+                    case Braveren.TaltaNia.FaderKeyType.KeyOut:
+                        return ViewKeyFrameListAction.LevelAll;
+                    case Braveren.TaltaNia.FaderKeyType.Value:
+                        return ViewKeyFrameListAction.None;
+                    case Braveren.TaltaNia.FaderKeyType.KeyIn:
+                        return ViewKeyFrameListAction.LevelAll;
                 }
             }
-            return ViewKeyFrameListAction.VKA_NONE;
+            return ViewKeyFrameListAction.None;
         }
 
         #endregion
@@ -3379,7 +3379,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (IsVideoVisible && tm != null)
             {
                 // During a relocate, thumbnails are refreshed only when PiP editing is off.
-                if (tm.PipEditMode == PipEditMode.PipCommands_PinPOff || viewChangeState != ViewChangeStates.VCS_RECLOCATE)
+                if (tm.PipEditMode == PipEditMode.None || viewChangeState != ViewChangeStates.VCS_RECLOCATE)
                 {
                     Refresh_ThumbnailMarkInOut();
                     Refresh_ThumbnailSource();
@@ -4264,7 +4264,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (this.BaseClip.ObjectType)
             {
-                case ObjectType.Audio:
+                case ObjectType.Audio_Clip:
                     this.ClipType = "Audio";
                     break;
                 case ObjectType.Sequence:
@@ -4283,8 +4283,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     this.ClipType = "Still";
                     break;
                 // Fx clips are shown as video.
-                case ObjectType.Fx://The clip type of VideoFx is SourceCategories_Effect.  
-                case ObjectType.Resolve:
+                case ObjectType.Filter://The clip type of VideoFx is SourceCategories_Effect.  
+                case ObjectType.AV_Clip:
                     this.ClipType = "Video";
                     break;
                 default:
@@ -4401,7 +4401,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     switch (clip.ObjectType)
                     {
-                        case ObjectType.Audio:
+                        case ObjectType.Audio_Clip:
                             return _clipTypeAudioBrush;
                 case ObjectType.Sequence:
                    return _clipSequenceBrush;
@@ -4427,7 +4427,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (objectType)
             {
-                case ObjectType.Audio:
+                case ObjectType.Audio_Clip:
                     return _clipTypeAudioTransitionBrush;
                 case ObjectType.Sequence:
                     return _clipSequenceTransitionBrush;

@@ -412,7 +412,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					Sequence.GetRange(trackIndex, time, time, out selectBegin, out selectEnd);
 
 					SequenceModel.DoEditAction(EditActions.Select, EditActionType.Perform,
-						new EditActionParameterSelect(trackIndex, trackIndex, time, time, SelectionType.MakeSelectionAbsolute, true));
+						new EditActionParameterSelect(trackIndex, trackIndex, time, time, SelectionType.Exclusive, true));
 
 					if (selectEnd - selectBegin > 0)
 					{

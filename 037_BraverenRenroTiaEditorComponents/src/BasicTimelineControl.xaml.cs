@@ -677,8 +677,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
     void cm_Opened(object sender, RoutedEventArgs e)
     {
-      SoloComposite.IsChecked = (MyModel.SoloMode == SoloContextMode.SOLO_COMPOSITE);
-      Solo.IsChecked = (MyModel.SoloMode == SoloContextMode.SOLO_ALL_ENABLED);
+      SoloComposite.IsChecked = (MyModel.SoloMode == SoloContextMode.SourceAndBackground);
+      Solo.IsChecked = (MyModel.SoloMode == SoloContextMode.All);
       cm.PlacementTarget = btn;
       cm.Placement = PlacementMode.Bottom;
     }
@@ -694,14 +694,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     {
       if (sender == SoloComposite)
       {
-        MyModel.SoloMode = SoloContextMode.SOLO_COMPOSITE;
+        MyModel.SoloMode = SoloContextMode.SourceAndBackground;
         MyModel.SoloModeEnabled = true;
         return;
       }
 
       if (sender == Solo)
       {
-        MyModel.SoloMode = SoloContextMode.SOLO_ALL_ENABLED;
+        MyModel.SoloMode = SoloContextMode.All;
         MyModel.SoloModeEnabled = true;
       }
     }
@@ -1438,7 +1438,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
         if (((startClipIndex <= trimTrackIndex) && (trimTrackIndex < endClipIndex) && (trimTrackIndex != clipIndex)) ||
           ((startClipIndex <= trimClipIndex) && (trimClipIndex < endClipIndex) && (trimClipIndex != clipIndex)) ||
-          (trimCodeFlags == Braveren.TaltaNia.TrimCode.TF_TRIMR || trimCodeFlags == Braveren.TaltaNia.TrimCode.TF_ROLL))
+          (trimCodeFlags == Braveren.TaltaNia.TrimCode.TC___ROTC || trimCodeFlags == Braveren.TaltaNia.TrimCode.TC_RI_ROTC))
         {
           if (leftTransitionWidth != 0)
           {
@@ -1448,7 +1448,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           return false;
         }
         else
-          return trimCodeFlags == Braveren.TaltaNia.TrimCode.TF_TRIML;
+          return trimCodeFlags == Braveren.TaltaNia.TrimCode.TC_RI__TC;
       }
       else
       {
@@ -1461,7 +1461,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         // TF_TRIMR.
         if (((startClipIndex <= trimTrackIndex) && (trimTrackIndex < endClipIndex) && (trimTrackIndex != clipIndex)) ||
           ((startClipIndex <= trimClipIndex) && (trimClipIndex < endClipIndex) && (trimClipIndex != clipIndex)) ||
-          (trimCodeFlags == Braveren.TaltaNia.TrimCode.TF_TRIML || trimCodeFlags == (Braveren.TaltaNia.TrimCode.TF_ROLL | Braveren.TaltaNia.TrimCode.TF_TRIML)))
+          (trimCodeFlags == Braveren.TaltaNia.TrimCode.TC_RI__TC || trimCodeFlags == (Braveren.TaltaNia.TrimCode.TC_RI_ROTC | Braveren.TaltaNia.TrimCode.TC_RI__TC)))
         {
           if (rightTransitionWidth != 0)
           {
@@ -1471,7 +1471,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           return false;
         }
         else
-          return trimCodeFlags == Braveren.TaltaNia.TrimCode.TF_TRIMR;
+          return trimCodeFlags == Braveren.TaltaNia.TrimCode.TC___ROTC;
       }
     }
 
@@ -2655,7 +2655,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
               if (isOverFadeArea)
               {
                 Braveren.TaltaNia.TrimCode tc = Sequence.GetTrimCode(trackIndex);
-                if (tc != Braveren.TaltaNia.TrimCode.TF_NONE && (tc == Braveren.TaltaNia.TrimCode.TF_TRIMR || tc == Braveren.TaltaNia.TrimCode.TF_TRIML))
+                if (tc != Braveren.TaltaNia.TrimCode.Unknown && (tc == Braveren.TaltaNia.TrimCode.TC___ROTC || tc == Braveren.TaltaNia.TrimCode.TC_RI__TC))
                 {
                   DoClipTrim(e, Braveren.RenroTia.Api.EditActionType.Hover, false, true);
                   _adjustTransition = true;
@@ -2693,7 +2693,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
               if (isOverFadeArea)
               {
                 Braveren.TaltaNia.TrimCode tc = Sequence.GetTrimCode(trackIndex);
-                if (tc != Braveren.TaltaNia.TrimCode.TF_NONE && (tc == Braveren.TaltaNia.TrimCode.TF_TRIMR || tc == Braveren.TaltaNia.TrimCode.TF_TRIML))
+                if (tc != Braveren.TaltaNia.TrimCode.Unknown && (tc == Braveren.TaltaNia.TrimCode.TC___ROTC || tc == Braveren.TaltaNia.TrimCode.TC_RI__TC))
                   // over IN side, setting try on OUT side, this is a no-op
                   isOverFadeArea = false;
 
@@ -2809,7 +2809,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 bool canOpen = true;
                 // A title clip opens only when the NRT_MTBIPOLAR feature is on. This test happens
                 // before any editor is chosen.
-                if (item.ObjectType == ObjectType.TitleClip && null != this.FeatureServiceHelper)
+                if (item.ObjectType == ObjectType.Title && null != this.FeatureServiceHelper)
                 {
                   if (!this.FeatureServiceHelper.IsFeatureEnabled[PixieFeatureenum.NRT_MTBIPOLAR.ToString()])
                   {
@@ -4360,7 +4360,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         // Headers are hidden by collapsing the header tree and expander and zeroing the scrubber
         // header column.
-        if ((features & TimelineFeatures.NoTrackHeaders) != 0)
+        if ((features & TimelineFeatures.HideTrackHeader) != 0)
           DisableTrackHeaders();
 
         // Turn on/off droppable state?

@@ -1176,7 +1176,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var clip = Track == null ? null : Track.GetClip(ClipIndex);
                 if (clip != null)
                 {
-                    if (clip.ObjectType == Braveren.TaltaNia.ObjectType.TitleClip)
+                    if (clip.ObjectType == Braveren.TaltaNia.ObjectType.Title)
                     {
                         EditorHintText = StringTranslator.GetString("TimelineView.BasicTrackControl.EditingInTitleEditor");
                     }

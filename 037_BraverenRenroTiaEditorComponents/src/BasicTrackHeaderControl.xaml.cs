@@ -407,7 +407,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Keyframe-related bindings are refreshed only when a player exists and is not idle.
             if (TlModel != null && TlModel.TimelinePlayer != null &&
-               TlModel.TimelinePlayer.State != PlayerStates.Idle)
+               TlModel.TimelinePlayer.State != PlayerStates.Stop)
             {
                 OnPropertyChanged("KeyframesSwitchButtonTooltip");
                 OnPropertyChanged("IsKeyframeEnable");
@@ -1849,14 +1849,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (sender.Changing)
                 {
-                    DoFadeKeyframeAction(EditActions.VolKeyFrameSet, ViewKeyFrameListAction.SetToValue, EditActionType.Simulation, SequenceModel.ScrubberTime, 0, _curKeyframeLevel.Value);
+                    DoFadeKeyframeAction(EditActions.VolKeyFrameSet, ViewKeyFrameListAction.Set, EditActionType.Simulation, SequenceModel.ScrubberTime, 0, _curKeyframeLevel.Value);
                 }
                 else
                 {
                     // In order to update UI first, use BeginInvoke
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                     {
-                        DoFadeKeyframeAction(EditActions.VolKeyFrameSet, ViewKeyFrameListAction.SetToValue, EditActionType.Execute, SequenceModel.ScrubberTime, 0, _curKeyframeLevel.Value);
+                        DoFadeKeyframeAction(EditActions.VolKeyFrameSet, ViewKeyFrameListAction.Set, EditActionType.Execute, SequenceModel.ScrubberTime, 0, _curKeyframeLevel.Value);
                     }));
                 }
             }
@@ -1945,13 +1945,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 for (uint i = 0; i < ClipCount; i++)
                 {
                     SequenceModel.DoEditAction(EditActions.ViewKeyFrameAction, EditActionType.Execute,
-                            new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteAllKeyFrame, 0, 0,
+                            new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteAllKeys, 0, 0,
                                 0, TrackStructure.TrackIndex, i, 0));
                 }
             }
             else if (SequenceModel.IsAudioMixerExpanded)
             {
-                DoFadeKeyframeAction(EditActions.VolKeyFrameAction, ViewKeyFrameListAction.DeleteAllKeyFrame, EditActionType.Execute, SequenceModel.ScrubberTime, 0,
+                DoFadeKeyframeAction(EditActions.VolKeyFrameAction, ViewKeyFrameListAction.DeleteAllKeys, EditActionType.Execute, SequenceModel.ScrubberTime, 0,
                 _curKeyframeLevel.Value);
             }
         }
@@ -1965,7 +1965,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (FindKeyframe(ref ClipIndex, ref Position))
                 {
                     SequenceModel.DoEditAction(EditActions.ViewKeyFrameAction, EditActionType.Execute,
-                            new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteKeyFrame, Position, 0,
+                            new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteKey, Position, 0,
                                 0, TrackStructure.TrackIndex, ClipIndex, 0));
                 }
             }
@@ -1975,7 +1975,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 MTime Position = 0;
                 if (FindVolumeKeyframe(ref ClipIndex, ref Position))
                 {
-                    DoFadeKeyframeAction(EditActions.VolKeyFrameAction, ViewKeyFrameListAction.DeleteKeyFrame, EditActionType.Execute, Position, 0,
+                    DoFadeKeyframeAction(EditActions.VolKeyFrameAction, ViewKeyFrameListAction.DeleteKey, EditActionType.Execute, Position, 0,
                     _curKeyframeLevel.Value);
                 }
             }
@@ -2039,7 +2039,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The control's 0..100 range is scaled to 0..1 for the key frame. Simulation is
                 // used while the slider is being dragged, and Execute once it is released.
                 this.SequenceModel.DoEditAction(EditActions.ViewKeyFrameSet, sender.Changing ? EditActionType.Simulation : EditActionType.Execute,
-                    new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.SetToValue, timePos, 0, CurTransparencyProperty.Value / 100, TrackStructure.TrackIndex, index1, 0));
+                    new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.Set, timePos, 0, CurTransparencyProperty.Value / 100, TrackStructure.TrackIndex, index1, 0));
                 // The reset button is enabled whenever the track is not fully opaque.
                 if (CurTransparencyProperty.Value < 100.0)
                 {
@@ -2074,7 +2074,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (uint i = 0; i < ClipCount; i++)
             {
                 this.SequenceModel.DoEditAction(EditActions.ViewKeyFrameAction, EditActionType.Execute,
-                        new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteAllKeyFrame, 0, 0,
+                        new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteAllKeys, 0, 0,
                             0, TrackStructure.TrackIndex, i, 0));
             }
             TransparencyResetEnable = true;
@@ -2095,7 +2095,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Deletes the key frame at the scrubber in the clip under it. The value 1 corresponds
             // to full opacity.
             this.SequenceModel.DoEditAction(EditActions.ViewKeyFrameSet, EditActionType.Execute,
-                    new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteKeyFrame, timePos, 0,
+                    new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.DeleteKey, timePos, 0,
                         1, TrackStructure.TrackIndex, index1, 0));
             TransparencyResetEnable = false;
         }
@@ -2163,7 +2163,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 double timePos = this.SequenceModel.ScrubberTime - Track.GetRecIn(index1) + Track.GetMarkIn(index1);
                 // The pasted 0..100 value is scaled to 0..1 in the same way as the slider edit.
                 this.SequenceModel.DoEditAction(EditActions.ViewKeyFrameSet, EditActionType.Execute,
-                        new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.SetToValue, timePos, 0, value / 100, TrackStructure.TrackIndex, index1, 0));
+                        new EditActionParameterVolumeKeyFrame(ViewKeyFrameListAction.Set, timePos, 0, value / 100, TrackStructure.TrackIndex, index1, 0));
             }
         }
 
@@ -2242,7 +2242,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             // Nothing is read while the player is idle. RefreshKeyframes uses the same guard.
-            if (TlModel.TimelinePlayer.State == PlayerStates.Idle)
+            if (TlModel.TimelinePlayer.State == PlayerStates.Stop)
             {
                 return;
             }

@@ -406,7 +406,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -424,7 +424,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -442,7 +442,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -460,7 +460,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -493,10 +493,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType clipType = ClipModel.BaseClip.ObjectType;
 
-                return (clipType != ObjectType.OT_INTERNAL_CLIP 
-                    && clipType != ObjectType.OT_RESREF_CLIP 
-                    && clipType != ObjectType.OT_EXTERN_CLIP 
-                    && clipType != ObjectType.OT_PICTURE_CLIP);
+                return (clipType != ObjectType.AV_Clip 
+                    && clipType != ObjectType.AV_Clip 
+                    && clipType != ObjectType.AV_Clip 
+                    && clipType != ObjectType.Still);
               
             }
         }
@@ -649,9 +649,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
 
-                return (type == ObjectType.OT_INTERNAL_CLIP
-                    || type == ObjectType.OT_RESREF_CLIP
-                    || type == ObjectType.OT_TITLE2D_CLIP);
+                return (type == ObjectType.AV_Clip
+                    || type == ObjectType.AV_Clip
+                    || type == ObjectType.Title);
             }
         }
 
@@ -670,9 +670,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
 
-                return (type == ObjectType.OT_INTERNAL_CLIP
-                    || type == ObjectType.OT_RESREF_CLIP
-                    || type == ObjectType.OT_TITLE2D_CLIP);
+                return (type == ObjectType.AV_Clip
+                    || type == ObjectType.AV_Clip
+                    || type == ObjectType.Title);
             }
         }
 
@@ -686,7 +686,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return type == ObjectType.OT_PICTURE_CLIP;
+                return type == ObjectType.Still;
             }
         }
 
@@ -733,12 +733,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;                
                 
-                return (type == ObjectType.OT_INTERNAL_CLIP 
-                || type == ObjectType.OT_RESREF_CLIP 
-                || type == ObjectType.OT_TITLE2D_CLIP
-                || type == ObjectType.OT_PICTURE_CLIP
-                || type == ObjectType.OT_PROJECT_SEQUENCE
-                || type == ObjectType.OT_PHOTO360);
+                return (type == ObjectType.AV_Clip 
+                || type == ObjectType.AV_Clip 
+                || type == ObjectType.Title
+                || type == ObjectType.Still
+                || type == ObjectType.Sequence
+                || type == ObjectType.Still);
             }
         }
 
@@ -755,9 +755,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // In multi-camera view only extern clips offer speed.
                 if (JalreVia.IsMultiCameraView)
-                    return type == ObjectType.OT_EXTERN_CLIP;
+                    return type == ObjectType.AV_Clip;
                     
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_EXTERN_CLIP);                
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);                
             }
         }
 
@@ -780,7 +780,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var pixieHandler = PublicInterface.Get<IPixieHandler>();
 
                 return pixieHandler.IsFeatureEnabled(PixieFeatureenum.eAudioDuckingShowContextMenuItem) &&
-                    (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_EXTERN_CLIP || type == ObjectType.OT_TITLE2D_CLIP);
+                    (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Title);
             }
         }
 
@@ -801,7 +801,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                                        EditActionType.Default,
                                                                        new EditActionParameterSelectIndex(ClipModel.TrackIndex,
                                                                                                           ClipModel.ClipIndex,
-                                                                                                          SelectionType.ST_TIMELINE));
+                                                                                                          SelectionType.Exclusive));
 
                 return result.CanDo;
             }
@@ -820,7 +820,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -837,8 +837,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 ObjectType clipType = ClipModel.BaseClip.ObjectType;
-                return (!IsClipModelValid || clipType == ObjectType.OT_EXTERN_CLIP || clipType == ObjectType.OT_INTERNAL_CLIP ||
-                        clipType == ObjectType.OT_PICTURE_CLIP || clipType == ObjectType.OT_RESREF_CLIP);
+                return (!IsClipModelValid || clipType == ObjectType.AV_Clip || clipType == ObjectType.AV_Clip ||
+                        clipType == ObjectType.Still || clipType == ObjectType.AV_Clip);
             }
         }
 
@@ -852,7 +852,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_PICTURE_CLIP);
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still);
             }
         }
 
@@ -866,7 +866,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_PICTURE_CLIP);
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still);
             }
         }
 
@@ -882,7 +882,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 bool isFadeInOut = ClipModel.SequenceModel.DoEditAction(EditActions.BackgroundTwirler, new EditActionParameterCopyTransition(ClipModel.ClipIndex, ClipModel.TrackIndex, TransitionType.None)).CanDo;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_PICTURE_CLIP) && isFadeInOut;
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still) && isFadeInOut;
             }
         }
 
@@ -896,7 +896,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_PICTURE_CLIP);
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still);
             }
         }
 
@@ -910,7 +910,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type != ObjectType.OT_PROJECT_SEQUENCE && type != ObjectType.OT_COLORMATTE_CLIP && type != ObjectType.OT_PHOTO360);
+                return (type != ObjectType.Sequence && type != ObjectType.Still && type != ObjectType.Still);
             }
         }
 
@@ -948,7 +948,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return false;
                 }
 
-                return (type != ObjectType.OT_PROJECT_SEQUENCE && type != ObjectType.OT_PICTURE_CLIP && type != ObjectType.OT_COLORMATTE_CLIP && type != ObjectType.OT_PHOTO360);
+                return (type != ObjectType.Sequence && type != ObjectType.Still && type != ObjectType.Still && type != ObjectType.Still);
             }
         }
 
@@ -995,8 +995,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
 
-                return JalreVia.IsMultiCameraView && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex) && (type == ObjectType.OT_INTERNAL_CLIP
-                    || type == ObjectType.OT_RESREF_CLIP);
+                return JalreVia.IsMultiCameraView && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex) && (type == ObjectType.AV_Clip
+                    || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1317,7 +1317,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1378,7 +1378,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1395,7 +1395,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1413,8 +1413,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
                 return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects))
-                    && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP
-                    || type == ObjectType.OT_PICTURE_CLIP || type == ObjectType.OT_PHOTO360);
+                    && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip
+                    || type == ObjectType.Still || type == ObjectType.Still);
             }
         }
         
@@ -1431,7 +1431,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);
             }
         }
 
@@ -1448,7 +1448,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.OT_INTERNAL_CLIP || type == ObjectType.OT_RESREF_CLIP || type == ObjectType.OT_PHOTO360 || type == ObjectType.OT_PICTURE_CLIP);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still || type == ObjectType.Still);
             }
         }
 
@@ -1874,7 +1874,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool CanExecuteOpenMotionTrackEditor(object parameter)
         {
             return ClipModel.SequenceModel.DoEditAction(EditActions.SetScalerEffectAction, new EditActionParameterSelectIndex
-                (ClipModel.TrackIndex, ClipModel.ClipIndex, SelectionType.ST_SELECTED)).CanDo;
+                (ClipModel.TrackIndex, ClipModel.ClipIndex, SelectionType.Exclusive)).CanDo;
         }
         #endregion
 
@@ -1893,7 +1893,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool CanExecuteOpenMotion3DTrackEditor(object parameter)
         {
             return ClipModel.SequenceModel.DoEditAction(EditActions.SetScalerEffectAction, new EditActionParameterSelectIndex
-                (ClipModel.TrackIndex, ClipModel.ClipIndex, SelectionType.ST_SELECTED)).CanDo;
+                (ClipModel.TrackIndex, ClipModel.ClipIndex, SelectionType.Exclusive)).CanDo;
         }
         #endregion
       
@@ -1999,7 +1999,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                  EditActionType.Default,
                                                  new EditActionParameterSelectIndex(ClipModel.TrackIndex,
                                                                                     ClipModel.ClipIndex,
-                                                                                    SelectionType.ST_TIMELINE));
+                                                                                    SelectionType.Exclusive));
         }
 
         private bool CanExecuteResetVolume(object parameter)
@@ -2108,7 +2108,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteSetFitScaling(object parameter)
         {
-            SetScalingCore(SequenceHelper.GetClipCurrentFormatterAlphaMode(ClipModel.Track, ClipModel.ClipIndex), FormatterScalerModes.FSM_FIT);
+            SetScalingCore(SequenceHelper.GetClipCurrentFormatterAlphaMode(ClipModel.Track, ClipModel.ClipIndex), FormatterScalerModes.FitAspect);
         }
 
         private bool CanExecuteSetFitScaling(object parameter)
@@ -2126,7 +2126,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteSetFillScaling(object parameter)
         {
-            SetScalingCore(SequenceHelper.GetClipCurrentFormatterAlphaMode(ClipModel.Track, ClipModel.ClipIndex), FormatterScalerModes.FSM_FILL);
+            SetScalingCore(SequenceHelper.GetClipCurrentFormatterAlphaMode(ClipModel.Track, ClipModel.ClipIndex), FormatterScalerModes.FitAspectCrop);
         }
 
         private bool CanExecuteSetFillScaling(object parameter)
@@ -2144,7 +2144,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteKeepAlphaScaling(object parameter)
         {
-            SetScalingCore(FormatterAlphaModes.FAM_KEEP, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
+            SetScalingCore(FormatterAlphaModes.Keep, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
         }
 
         private bool CanExecuteKeepAlphaScaling(object parameter)
@@ -2162,7 +2162,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteRemoveAlphaScaling(object parameter)
         {
-            SetScalingCore(FormatterAlphaModes.FAM_DROP, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
+            SetScalingCore(FormatterAlphaModes.Remove, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
         }
 
         private bool CanExecuteRemoveAlphaScaling(object parameter)
@@ -2180,7 +2180,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteGenerateAlphaScaling(object parameter)
         {
-            SetScalingCore(FormatterAlphaModes.FAM_GENERATE, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
+            SetScalingCore(FormatterAlphaModes.Generate, SequenceHelper.GetClipCurrentFormatterScalerModes(ClipModel.Track, ClipModel.ClipIndex));
         }
 
         private bool CanExecuteGenerateAlphaScaling(object parameter)
@@ -2332,7 +2332,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool CanExecuteFindSourceCommand(object parameter)
         {
-            return (IsClipModelValid && ClipModel.BaseClip.ObjectType != ObjectType.OT_COLORMATTE_CLIP)
+            return (IsClipModelValid && ClipModel.BaseClip.ObjectType != ObjectType.Still)
                 || SequenceHelper.GetClipMediaGuid(ClipModel.Track, ClipModel.ClipIndex) != System.Guid.Empty;
         }
         #endregion
@@ -2407,12 +2407,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool ClipHasVideo(ObjectType clipType)
         {
-            bool ret = (clipType == ObjectType.OT_INTERNAL_CLIP ||
-                            clipType == ObjectType.OT_RESREF_CLIP ||
-                            clipType == ObjectType.OT_TITLE2D_CLIP ||
-                            clipType == ObjectType.OT_PICTURE_CLIP ||
-                            clipType == ObjectType.OT_PROJECT_SEQUENCE ||
-                            clipType == ObjectType.OT_PHOTO360
+            bool ret = (clipType == ObjectType.AV_Clip ||
+                            clipType == ObjectType.AV_Clip ||
+                            clipType == ObjectType.Title ||
+                            clipType == ObjectType.Still ||
+                            clipType == ObjectType.Sequence ||
+                            clipType == ObjectType.Still
                        );
             return ret;
         }
@@ -2737,7 +2737,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     if (track != null)
                     {
                         IBaseClip clip = track.GetClip(ClipIndex);
-                        if (clip.ObjectType == ObjectType.OT_RESREF_CLIP || clip.ObjectType == ObjectType.OT_INTERNAL_CLIP || clip.ObjectType == ObjectType.OT_PICTURE_CLIP)
+                        if (clip.ObjectType == ObjectType.AV_Clip || clip.ObjectType == ObjectType.AV_Clip || clip.ObjectType == ObjectType.Still)
                         {
                             EffectRotate(rightAndLeft ? 1 : -1, track, ClipIndex, trackIndex);
                         }
@@ -2774,7 +2774,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (track != null)
                 {
                     IBaseClip clip = track.GetClip(ClipIndex);
-                    if (clip.ObjectType == ObjectType.OT_RESREF_CLIP || clip.ObjectType == ObjectType.OT_INTERNAL_CLIP || clip.ObjectType == ObjectType.OT_PICTURE_CLIP)
+                    if (clip.ObjectType == ObjectType.AV_Clip || clip.ObjectType == ObjectType.AV_Clip || clip.ObjectType == ObjectType.Still)
                     {
                         EffectRotate(rightOrLeft ? 1 : -1, track, ClipIndex, trackIndex, true, subCommand);
                     }
@@ -2788,7 +2788,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             IBaseClip clipM = trackM.GetClip(ClipModel.ClipIndex);
-            if (clipM.ObjectType == ObjectType.OT_RESREF_CLIP || clipM.ObjectType == ObjectType.OT_INTERNAL_CLIP || clipM.ObjectType == ObjectType.OT_PICTURE_CLIP)
+            if (clipM.ObjectType == ObjectType.AV_Clip || clipM.ObjectType == ObjectType.AV_Clip || clipM.ObjectType == ObjectType.Still)
             {
                 EffectRotate(rightOrLeft ? 1 : -1, trackM, ClipModel.ClipIndex, ClipModel.TrackIndex, false, subCommand);
             }
@@ -2925,7 +2925,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IList<ParameterValue> _values = new List<ParameterValue>();
             ParameterValue value = null;
             double clrValue = Value; // parameter is double
-            value = new TypedParameterValue<double>(ParameterType.PT_DOUBLE, clrValue);
+            value = new TypedParameterValue<double>(ParameterType.Double, clrValue);
 
             _values.Add(value);
             List<OperatorInterpolationAction> _actions = new List<OperatorInterpolationAction>();

@@ -366,8 +366,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // final true is passed through to the edit action.
             ClipModel.SequenceModel.DoEditAction(EditActions.SetFormatterAttributes, EditActionType.Standalone,
                 new EditActionParameterClipSetFormatter
-                (FormatterAlphaModes.SCALER_ALPHA_ALLOW_INPUT_STD_DEVIATION,
-                 FormatterScalerModes.FORMATTER_MODE_FILL, new List<uint>() { ClipModel.TrackIndex },
+                (FormatterAlphaModes.Keep,
+                 FormatterScalerModes.FitAspectCrop, new List<uint>() { ClipModel.TrackIndex },
                  new List<uint>() { ClipModel.ClipIndex }, true));
         }
         bool CanExecutePanAndZoomDelete(object parameter)

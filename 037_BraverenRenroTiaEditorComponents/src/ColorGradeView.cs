@@ -236,9 +236,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var mp = tm.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 // 播放状态下无法调色
-                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.ePBV_Play)))
+                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.Timeline)))
                 {
-                    mp.ViewerMode = PlayerBarViewModes.ePBV_ColorGrading;
+                    mp.ViewerMode = PlayerBarViewModes.ColorGrade;
 
                     // The value is stored before the flag is set so handlers of the property
                     // change see the current white balance value.
@@ -280,11 +280,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var mp = tm.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 // 播放状态下无法调色
-                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.ePBV_Play)))
+                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.Timeline)))
                 {
                     // The sender is kept as the effect property model so the picked colour can be
                     // applied to that effect.
-                    mp.ViewerMode = PlayerBarViewModes.ePBV_ColorGrading;
+                    mp.ViewerMode = PlayerBarViewModes.ColorGrade;
                     HSLValue = args.Value;
                     EffectPropertyModel = sender as IEffectPropertyModel;
                     IsHSLAdjust = true;

@@ -154,7 +154,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 M_Lib.UseStoredSettings = false;
                 M_Lib.GroupKey = BrowserSortKey.Date;
-                M_Lib.ItemDisplay = ItemDisplayStyle.Thumbnails;
+                M_Lib.ItemDisplay = ItemDisplayStyle.Thumbnail;
                 M_Lib.ItemDisplaySize = 64.0;
                 M_Lib.IsItemPlayEnabled = false;
 
@@ -216,8 +216,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ucAssetLib.Child = M_LibHorView.UIElement;
                 M_Lib.GroupKey = BrowserSortKey.None;
                 M_Lib.SortKey = BrowserSortKey.Name;
-                M_Lib.ItemDisplay = ItemDisplayStyle.Tiles;
-                M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
+                M_Lib.ItemDisplay = ItemDisplayStyle.Grid;
+                M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
 
                 // Only TitleMotion and TitleLooksPreset reach here with a type id; GetAssetType
                 // returns null for any other value and .Value would throw.
@@ -563,7 +563,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             M_Lib.CurMaskSelectProjectBin = projectBin;
             M_Lib.CurrentViewFilter.ExtendPattern = dbStatusFilter;
             M_Lib.CurrentViewFilter.SearchPattern = string.Empty;
-            M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
+            M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
             M_Lib.SortKey = BrowserSortKey.Name;
             M_Lib.CurrentViewFilter.MediaTypeMask = assetFilter;
             M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
@@ -622,7 +622,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         M_Lib.CurrentViewFilter.SearchPattern = categoryFilter;
 
-                        M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
+                        M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
                         M_Lib.SortKey = BrowserSortKey.Name;
                         M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
                         M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Visible;
@@ -645,7 +645,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         M_Lib.CurrentViewFilter.SearchPattern = categoryFilter;
                     }
 
-                    M_Lib.ItemDisplayOptions = ItemDisplayOptions.Thumbnails;
+                    M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
                     M_Lib.SortKey = BrowserSortKey.None;
                     M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(AssetDbHelper.GetTypeId(TitleEditorAssetTypes.TitleMotion));
                     M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
@@ -663,7 +663,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         M_Lib.CurrentViewFilter.SearchPattern = categoryFilter;
                     }
 
-                    M_Lib.ItemDisplayOptions = ItemDisplayOptions.Thumbnails;
+                    M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
                     M_Lib.SortKey = BrowserSortKey.None;
                     M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(AssetDbHelper.GetTypeId(TitleEditorAssetTypes.TitleLook));
                     M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;

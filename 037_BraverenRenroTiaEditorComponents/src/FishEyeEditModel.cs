@@ -54,7 +54,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // With a zero margin and Any_Fit, the preview fits the whole frame into the view
                 // with no border.
                 M_PanZoomModel.PnZCal.FitMargin = new Thickness(0);
-                M_PanZoomModel.PnZCal.ZoomMode = ZoomModes.Any_Fit;
+                M_PanZoomModel.PnZCal.ZoomMode = ZoomModes.Fit;
 
                 _cmdRegistry = PublicInterface.Get<ICommandRegistry>();
 

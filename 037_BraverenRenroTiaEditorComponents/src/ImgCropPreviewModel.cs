@@ -24,13 +24,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 		private ISource _source = null;
 
-		private ImgCorrectionEditType _editType = ImgCorrectionEditType.EditerType_ImgCrop;
+		private ImgCorrectionEditType _editType = ImgCorrectionEditType.ImgCrop;
 		private bool _showFrameGrid = true;
 		#region Constructor
 		public ImgCropPreviewModel()
 		{
 			_panZoomModel = ClassTypeImplementingInterface.CreateInstance<IPanZoomModel>();
-			M_PanZoomModel.PnZCal.ZoomMode = ZoomModes.ZoomToFit;
+			M_PanZoomModel.PnZCal.ZoomMode = ZoomModes.Fit;
 			M_PanZoomModel.PnZCal.FitMargin = new Thickness(0);
 			AddNestedModel(_panZoomModel);
 
@@ -87,9 +87,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             imageParameters.NoTopFilter = true;
             var iCacheRequest = imageSource.GetImage(iCacheDataTarget,
                                                     imageParameters,
-                                        ThumbnailRequestOptions.StillImageHint
-                                      | ThumbnailRequestOptions.DisableShortcuts
-                                      | ThumbnailRequestOptions.UseMaximumSize,
+                                        ThumbnailRequestOptions.None
+                                      | ThumbnailRequestOptions.NoCaching
+                                      | ThumbnailRequestOptions.None,
                                                     null);
             // Only a request already Done fills the presenter; a pending or null request leaves
             // OriginalImage as it was, and the later SyncProperty reads its pixel size.
@@ -177,12 +177,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ImageOperations operations = new ImageOperations();
                 switch (_editType)
                 {
-                    case ImgCorrectionEditType.EditerType_ImgCrop:
+                    case ImgCorrectionEditType.ImgCrop:
                         operations.Add(sourceRotate);
                         operations.Add(sourceStraighten);
                         operations.Add(defaultCrop);
                         break;
-                    case ImgCorrectionEditType.EditerType_Straighten:
+                    case ImgCorrectionEditType.Straighten:
                         operations.Add(sourceRotate);
                         operations.Add(defaultStraighten);
                         operations.Add(sourceCrop);
@@ -242,9 +242,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 switch (_editType)
                 {
-                    case ImgCorrectionEditType.EditerType_ImgCrop:
+                    case ImgCorrectionEditType.ImgCrop:
                         return ImgCropParameter;
-                    case ImgCorrectionEditType.EditerType_Straighten:
+                    case ImgCorrectionEditType.Straighten:
                         return StraightenParameter;
                 }
 
@@ -417,10 +417,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (_editType)
             {
-                case ImgCorrectionEditType.EditerType_ImgCrop:
+                case ImgCorrectionEditType.ImgCrop:
                     SetCurrentUserOperations<ImageCrop>();
                     break;
-                case ImgCorrectionEditType.EditerType_Straighten:
+                case ImgCorrectionEditType.Straighten:
                     SetCurrentUserOperations<ImageStraighten>();
                     break;
             }

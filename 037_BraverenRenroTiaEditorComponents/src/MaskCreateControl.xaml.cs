@@ -131,7 +131,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 command.ClipIndex = clipIndex;
                 command.TrackIndex = trackIndex;
-                command.MaskType = (uint)MaskType.Standard;
+                command.MaskType = (uint)MaskType.Mask;
                 command.IsCreate = true;
 
                 // Running the command through the timeline's command sequence keeps it inside the
@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void CreateStandardMask()
         {
-            AddMask(MaskType.Standard);
+            AddMask(MaskType.Mask);
         }
 
         private void AddMask(MaskType type)

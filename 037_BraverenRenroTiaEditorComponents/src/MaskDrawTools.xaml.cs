@@ -468,7 +468,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // A multipolygon is edited with the tool it was made with: raster origin gets
                 // Brush and freehand origin gets Freehand. The group button icon is switched to
                 // match.
-                if ((int)MultiPolygonGraphType.OrignalRaster == multiPolygon.OrignalGraphType)
+                if ((int)MultiPolygonGraphType.Brush == multiPolygon.OrignalGraphType)
                 {
                     if (!IsRasterTool(Model.ToolSelector))
                     {
@@ -476,7 +476,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                        InitToolSelector(MaskShapeToolType.Brush);
                     }
                 }
-                else if ((int)MultiPolygonGraphType.OrignalFreehand == multiPolygon.OrignalGraphType)
+                else if ((int)MultiPolygonGraphType.Freehand == multiPolygon.OrignalGraphType)
                 {
                     if (!IsRasterTool(Model.ToolSelector))
                     {
@@ -640,9 +640,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     curSelGraph is MaskGraphBrush ||
                     curSelGraph is MaskGraphFace ||
                     (curSelGraph is MaskGraphMultiPolygon &&
-                    ((MaskGraphMultiPolygon)curSelGraph).OrignalGraphType == (int)MultiPolygonGraphType.OrignalRaster) ||
+                    ((MaskGraphMultiPolygon)curSelGraph).OrignalGraphType == (int)MultiPolygonGraphType.Brush) ||
                     (curSelGraph is MaskGraphMultiPolygon &&
-                    ((MaskGraphMultiPolygon)curSelGraph).OrignalGraphType == (int)MultiPolygonGraphType.OrignalFreehand))
+                    ((MaskGraphMultiPolygon)curSelGraph).OrignalGraphType == (int)MultiPolygonGraphType.Freehand))
                 {
                     Model.IsEraserEnable = true;
                     if (Model.ToolSelector == MaskShapeToolType.Face && Model.GetIsModifyProperty())
@@ -1028,9 +1028,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // This range check relies on MultiPolygonGraphType listing the convertible origins
                 // from 0 up to OrignalVector. Raster and freehand origins lie outside it and are
                 // left alone.
-                if (type >= 0 && type <= MultiPolygonGraphType.OrignalVector)
+                if (type >= 0 && type <= MultiPolygonGraphType.Vector)
                 {
-                    multiPolygon.OrignalGraphType = (int)MultiPolygonGraphType.OrignalRaster;
+                    multiPolygon.OrignalGraphType = (int)MultiPolygonGraphType.Brush;
    
                     multiPolygon.IsDrawRectOnPoint = false;
                     // After the origin type changes, the graph's properties are resynced and
@@ -1508,7 +1508,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.ClipIndex = Model.ClipIndex;
             command.SubCommand = true;
             command.SetSequence(Model.Sequence.ObjectId);
-            command.SetEditMode(SequenceEditMode.SyncClips);
+            command.SetEditMode(SequenceEditMode.None);
             Model.TimelineModel.CommandSequence.Execute(command);
             Model.Document.Refresh();
         }
@@ -1663,7 +1663,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // No tool is set for NoMask. Otherwise a tool is chosen only when resetting or when
             // none is active: Rectangle for a panel mask, Brush for any other, with the group
             // button icon updated to match.
-            if (Model.CurMaskType != MaskType.NoMask)
+            if (Model.CurMaskType != MaskType.None)
             {
                 if (isReset || Model.ToolSelector == MaskShapeToolType.None)
                 {
@@ -1757,7 +1757,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // The finished path becomes a multipolygon with motion tracking enabled. It is
                     // marked as vector-origin, which keeps it eligible for OnRaterisation.
                     MaskGraphMultiPolygon multi = new MaskGraphMultiPolygon(canvas, prop, canvas.EffectPosition, canvas.EffectDuraiont, true);
-                    multi.OrignalGraphType = (int)MultiPolygonGraphType.OrignalVector;
+                    multi.OrignalGraphType = (int)MultiPolygonGraphType.Vector;
                     multi.IsDrawRectOnPoint = true;
                     multi.AddGraphics(vectorGraph.ActualVectorPointList);
 

@@ -238,7 +238,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // The payload is a one-element IOperatorProperty array passed as Bytes_Ptr at time 0
             // with STEP interpolation, so the value holds as-is with no blending.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Binary, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }
@@ -439,7 +439,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (enableKeyframeArray.Count > 0)
             {
                 var phelper = PublicInterface.Get<IOperatorPropertyHelper>();
-                property3d = phelper.ModifyOperator(property3d, OperatorParameterAction.EnableKeyframes, enableKeyframeArray.ToArray(), EffectPosition, ParameterPointTimeTypes.ABSOLUTE);
+                property3d = phelper.ModifyOperator(property3d, OperatorParameterAction.EnableKeyframes, enableKeyframeArray.ToArray(), EffectPosition, ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE);
             }
 
             return property3d;
@@ -494,7 +494,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
 
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Binary, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }
@@ -839,9 +839,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public InlaySample GetSample(IBasePlayerModel _M_Player, System.Windows.Threading.Dispatcher dispatcher, IBaseClip clip)
         {
             _M_Player.ForceCPUDisplay = true;
-            _M_Player.PlaybackDisplayMode = PlaybackDisplayMode.STILL;
-            _M_Player.PlaybackQualityMode = PlaybackQuality.PLAYBACK_GOOD;
-            _M_Player.ForceDisplayQuality = RTDisplayQuality.DISPLAY_HIGH;
+            _M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
+            _M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Editing;
+            _M_Player.ForceDisplayQuality = RTDisplayQuality.DQ_Full;
 
             // SetClip goes through the dispatcher (UI thread). Seek and the sample polling run on
             // the calling thread.
@@ -876,9 +876,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public InlaySample GetSample(IBasePlayerModel _M_Player, IBaseClip clip)
         {
             _M_Player.ForceCPUDisplay = true;
-            _M_Player.PlaybackDisplayMode = PlaybackDisplayMode.STILL;
-            _M_Player.PlaybackQualityMode = PlaybackQuality.PLAYBACK_GOOD;
-            _M_Player.ForceDisplayQuality = RTDisplayQuality.DISPLAY_HIGH;
+            _M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
+            _M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Editing;
+            _M_Player.ForceDisplayQuality = RTDisplayQuality.DQ_Full;
 
             _M_Player.Player.Seek(GetPosInClip(this.Position), false, CutEditEffect.None, true);
 

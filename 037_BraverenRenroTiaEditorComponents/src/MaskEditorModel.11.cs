@@ -165,11 +165,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch ((MaskType)value)
             {
-                case MaskType.Shape:
+                case MaskType.Mask:
                     return StringTranslator.GetString("MaskEditor.Shape");
                 case MaskType.Panel:
                     return StringTranslator.GetString("MaskEditor.Panel");
-                case MaskType.Object:
+                case MaskType.Obj:
                     return StringTranslator.GetString("MaskEditor.Object");
                 default:
                     // MaskType values not listed here display as an empty string.

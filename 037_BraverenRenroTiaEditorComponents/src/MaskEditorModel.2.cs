@@ -1014,7 +1014,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (_curMaskType == MaskType.Shape)
+                if (_curMaskType == MaskType.Mask)
                 {
                     return StringTranslator.GetString("MaskEditor.MaskType.DeleteShape");
                 }

@@ -127,14 +127,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 PanelVis = Visibility.Collapsed;
                 Property3DVis = Visibility.Collapsed;
                 CurMaskTab = CurMaskTabType.Create;
-                CurMaskType = MaskType.MaskTypeShape;
+                CurMaskType = MaskType.Mask;
                 OnPropertyChanged("IsEffectAssetEnable");
                 OnPropertyChanged("IsVideoAssetEnable");
                 return;
             }
             switch (effectSource.MaskType)
             {
-                case MaskType.MaskTypeShape:
+                case MaskType.Mask:
                     {
                         CreateVis = Visibility.Collapsed;
                         SetMaskTypeVis = Visibility.Visible;
@@ -143,10 +143,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         PanelVis = Visibility.Collapsed;
                         Property3DVis = Visibility.Collapsed;
                         CurMaskTab = CurMaskTabType.MaskType;
-                        CurMaskType = MaskType.MaskTypeShape;
+                        CurMaskType = MaskType.Mask;
                         break;
                     }
-                case MaskType.MaskTypeEffect:
+                case MaskType.Effect:
                     {
                         CreateVis = Visibility.Collapsed;
                         SetMaskTypeVis = Visibility.Visible;
@@ -160,11 +160,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             CurMaskTab = CurMaskTabType.Shape;
                         }
-                        CurMaskType = MaskType.MaskTypeEffect;
+                        CurMaskType = MaskType.Effect;
                         _isEffectAssetEnable = true;
                     }
                     break;
-                case MaskType.MaskTypeVideo:
+                case MaskType.Video:
                     {
                         CreateVis = Visibility.Collapsed;
                         SetMaskTypeVis = Visibility.Visible;
@@ -178,16 +178,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             CurMaskTab = CurMaskTabType.Shape;
                         }
-                        CurMaskType = MaskType.MaskTypeVideo;
+                        CurMaskType = MaskType.Video;
                         _isVideoAssetEnable = true;
                     }
                     break;
 
                 // A text colour mask only records the mask type and leaves every visibility and
                 // the current tab as they were.
-                case MaskType.MaskTypeTextColor:
+                case MaskType.TextColor:
                     {
-                        CurMaskType = MaskType.MaskTypeTextColor;
+                        CurMaskType = MaskType.TextColor;
                     }
                     break;
                 default:
@@ -621,7 +621,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A pixel aspect that is not reported is treated as square (1.0).
             pixelAspect = info.VideoFormat.PixelAspect.HasValue ? info.VideoFormat.PixelAspect.GetValueOrDefault() : 1.0;
             ImageParameters ip = new ImageParameters() { TrackIndex = _trackIndex, Position = _position, IgnoreTrackEffect = true };
-            ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.ApplyPostEffects | ThumbnailRequestOptions.GetImageFromTargetVideoFormat | ThumbnailRequestOptions.PasteItemMask, null); ;
+            ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null); ;
             // An image is returned only if the request finished right away; otherwise the result
             // is null.
             if (cr.State == CacheRequestState.Finished)
@@ -665,7 +665,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				}
 			}
 			ImageParameters ip = new ImageParameters() { TrackIndex = track, Position = _position, IgnoreTrackEffect = true };
-			ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.ApplyPostEffects | ThumbnailRequestOptions.GetImageFromTargetVideoFormat | ThumbnailRequestOptions.PasteItemMask, null); ;
+			ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null); ;
 			if (cr.State == CacheRequestState.Finished)
 			{
 				img = _ict.BitmapSource;
@@ -770,7 +770,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             ObjectChangeType cType = changed.ChangeType;
                             switch (cType)
                             {
-                                case ObjectChangeType.ChangedObject:
+                                case ObjectChangeType.Modified:
                                     {
                                         TryUpdate();
                                         break;
@@ -850,18 +850,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else if ((DateTime.Now - _time).TotalMilliseconds > 500)
             {
                 _time = DateTime.Now;
-                if (CurMaskTab == CurMaskTabType.Shape && CurMaskType == MaskType.MaskTypeEffect)
+                if (CurMaskTab == CurMaskTabType.Shape && CurMaskType == MaskType.Effect)
                 {
                     EffectEditor.CurrentPos = _position - RecIn;
                 }
-                else if (CurMaskTab == CurMaskTabType.Effect && CurMaskType == MaskType.MaskTypeEffect)
+                else if (CurMaskTab == CurMaskTabType.Effect && CurMaskType == MaskType.Effect)
                 {
                     ToMaskFilterEditor.CurrentPos = _position - RecIn;
                     BgMaskFilterEditor.CurrentPos = _position - RecIn;
                 }
                 if (CurMaskTab == CurMaskTabType.Shape || CurMaskTab == CurMaskTabType.Content)
 				{
-					if (CurMaskType == MaskType.MaskTypeVideo)
+					if (CurMaskType == MaskType.Video)
 					{
 						EffectEditor.CurrentPos = _position - RecIn;
 						if (_operatorProperty != null)
@@ -991,7 +991,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			}
 			// Only a property-array parameter can hold the group's shapes; any other type yields
 			// null.
-			if (param.ValueType != ParameterType.PropertyArrayParameter)
+			if (param.ValueType != ParameterType.SubProp)
 			{
 				return null;
 			}

@@ -444,7 +444,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return null;
             }
 
-            if (shapeParam.ValueType != ParameterType.IOP_ARRAY)
+            if (shapeParam.ValueType != ParameterType.SubProp)
             {
                 return null;
             }
@@ -487,7 +487,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return (T)Convert.ChangeType(((TypedParameterValue<int>)value).Value, typeof(T));
                 case ParameterType.DOUBLE:
                     return (T)Convert.ChangeType(((TypedParameterValue<double>)value).Value, typeof(T));
-                case ParameterType.BYTESA:
+                case ParameterType.Binary:
                     return (T)Convert.ChangeType(((TypedParameterValue<byte[]>)value).Value, typeof(T));
                 default:
                     return defaultV;
@@ -778,7 +778,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
         }
 
-        public bool IsPanelMask => CurMaskType == MaskType.PANEL_MASK;
+        public bool IsPanelMask => CurMaskType == MaskType.Panel;
 
 
         /// <summary>
@@ -911,7 +911,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskParameterID_Shapes,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOP_ARRAY, curShapes.ToArray()), 0), null, InterpolationTypes.LINEAR)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, curShapes.ToArray()), 0), null, InterpolationTypes.LINEAR)
             };
             return true;
         }

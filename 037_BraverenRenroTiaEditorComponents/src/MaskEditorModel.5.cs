@@ -367,7 +367,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void New3DOperatorProperty()
         {
             _operatorProperty = new OperatorPropertyBag();
-            _operatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.KeyfameTimeRelativToClip;
+            _operatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             _operatorProperty.BagChanged += On3DPropertyChanged;
             _operatorProperty.CurrentPos = Position;
         }
@@ -508,8 +508,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             ValuePropertyBase vpb = v.ValueProperty;
                             OperatorParameterAction action = v.KeyframesEnabled
-                                ? OperatorParameterAction.SetKeyframesEnabled
-                                : OperatorParameterAction.SetKeyframesDisabled;
+                                ? OperatorParameterAction.EnableKeyframes
+                                : OperatorParameterAction.DisableKeyframes;
                             int[] locks = operatorProperty.GetLocksIDS(v).ToArray();
                             On3DPropertyEffectParametersChanged2(original3DProperty, action, operatorProperty.CurrentPos, locks.ToArray());
                             break;
@@ -625,7 +625,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The mirroring applies only to feather masks whose shape and asset panels show the
             // same object and whose size, position and rotation are not keyframed. Otherwise the
             // array is returned as it came, which may be null.
-            if(IsMaskObjectAndAssetSame && copiedActions!=null && CurMaskType == MaskType.Feather)
+            if(IsMaskObjectAndAssetSame && copiedActions!=null && CurMaskType == MaskType.Mask)
             {
                 for(int i = 0;i< copiedActions.Length;i++)
                 {
@@ -723,7 +723,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorPropertyHelper opHelper = PublicInterface.Get<IOperatorPropertyHelper>();
             // Enabling or disabling keyframes acts on the listed parameter IDs at the current
             // position. A null result means nothing changed, and then nothing is written.
-            IOperatorProperty modifiedProperty = opHelper.ModifyOperator(original3DProperty, action, parameter_ids, cur_pos, ParameterPointTimeTypes.KeyfameTimeRelativToClip);
+            IOperatorProperty modifiedProperty = opHelper.ModifyOperator(original3DProperty, action, parameter_ids, cur_pos, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
             if (modifiedProperty == null)
             {
                 return;
@@ -758,7 +758,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 OperatorInterpolationAction p = new OperatorInterpolationAction();
                 p.ParameterID = OperatorIDs.Mask3DParameterID_PivotType;
                 p.type = OperatorInterpolationActionType.SetConstantValue;
-                p.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT32, v), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
+                p.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, v), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
                 list.Add(p);
                 actions = list.ToArray();
             }
@@ -784,7 +784,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetConstantValue;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OPARRAY, p), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, p), 0), null, InterpolationTypes.None, TimeInterpolation.linear);
             OnEffectParametersChanged(new OperatorInterpolationAction[] { action }, commit);
         }
 

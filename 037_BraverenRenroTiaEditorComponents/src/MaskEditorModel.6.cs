@@ -510,9 +510,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 interpolation.type = OperatorInterpolationActionType.AddKeyframe;
                 interpolation.ParameterID = type2;
                 interpolation.key = new Keyframe(
-                    new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.kParameterInt, Convert.ToInt32(1)), new MTime(_position))
+                    new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(1)), new MTime(_position))
                     {
-                        ParameterPointTimeType = ParameterPointTimeTypes.kParameterPointTimeFieldRelative,
+                        ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                     },
                     null,
                     InterpolationTypes.hold,
@@ -547,7 +547,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 maskFunctionCommand.ClipMaskIndex = GetSelectedClipMaskListIndex();
                 maskFunctionCommand.OperatorProperty = prop2;
                 maskFunctionCommand.Simulate = false;
-                maskFunctionCommand.SetEditMode(SequenceEditMode.kEditAttachMode);
+                maskFunctionCommand.SetEditMode(SequenceEditMode.None);
                 TimelineModel.CommandSequence.Execute(maskFunctionCommand);
             }
             else
@@ -586,7 +586,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         maskFunctionCommand.OperatorProperty = prop;
                         maskFunctionCommand.Simulate = false;
                         maskFunctionCommand.Subcommand = true;
-                        maskFunctionCommand.SetEditMode(SequenceEditMode.kEditAttachMode);
+                        maskFunctionCommand.SetEditMode(SequenceEditMode.None);
                         TimelineModel.CommandSequence.Execute(maskFunctionCommand);
                     }
 
@@ -608,7 +608,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     interpolation.type = OperatorInterpolationActionType.AddKeyframe;
                     interpolation.ParameterID = 0;
                     interpolation.key = new Keyframe(
-                        new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.kParameterInt, intItm), new MTime(0.0)),
+                        new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.Int32, intItm), new MTime(0.0)),
                         null,
                         InterpolationTypes.kLinear,
                         TimeInterpolation.linear);

@@ -34,7 +34,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 _panelContentOperatorProperty = new OperatorPropertyBag();
                 // Keyframe times are relative to the effect start and are clamped.
-                _panelContentOperatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.RelativeStartClamp;
+                _panelContentOperatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 _panelContentOperatorProperty.BagChanged += OnPanelContent3DPropertyChanged;
                 _panelContentOperatorProperty.GetShapeDynamicName += GetShapeDynamicName;
                 _panelContentOperatorBagProperty = newProperty;
@@ -289,7 +289,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             M_EffectLib.CurMaskSelectProjectBin = projectBinName;
             M_EffectLib.CurrentViewFilter.ExtendPattern = xmlFilter;
             M_EffectLib.CurrentViewFilter.SearchPattern = String.Empty;
-            M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.Thumbnail;
+            M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
             M_EffectLib.SortKey = BrowserSortKey.ByName;
             M_EffectLib.CurrentViewFilter.MediaTypeMask = typeSet;
             M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
@@ -310,7 +310,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             IEffectSource effectSource = _source.As<IEffectSource>();
-            if (effectSource == null || effectSource.MaskType != MaskType.MaskTypeIBMask)
+            if (effectSource == null || effectSource.MaskType != MaskType.IBMask)
             {
                 return false;
             }
@@ -682,7 +682,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             IEffectSource effectSource = _source.As<IEffectSource>();
             // Only IB and custom ER masks have panel sources; other mask types give null.
-            if (effectSource == null || (effectSource.MaskType != MaskType.MaskTypeIBMask && effectSource.MaskType != MaskType.MaskTypeCustomER))
+            if (effectSource == null || (effectSource.MaskType != MaskType.IBMask && effectSource.MaskType != MaskType.CustomER))
             {
                 return null;
             }

@@ -40,7 +40,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         type = OperatorInterpolationActionType.SetKey,
         ParameterID = _maskShapeId,
         key = new Keyframe(new ParameterPoint(
-        new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT_ARRAY, shapes),
+        new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, shapes),
         MTime.Zero),
         null,
         InterpolationTypes.linear,
@@ -111,7 +111,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         type = OperatorInterpolationActionType.SetKey,
         ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID,
         key = new Keyframe(
-             new ParameterPoint(new TypedParameterValue<string>(ParameterType.TEXT, name),
+             new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, name),
                                 new MTime(0)),
                                 null,
                                 InterpolationTypes.linear,
@@ -139,7 +139,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         type = OperatorInterpolationActionType.SetKey,
         ParameterID = OperatorIDs.MaskShapeGroupID_Shapes,
         key = new Keyframe(
-             new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.OBJECT_ARRAY, ShapeIOPList.ToArray()),
+             new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, ShapeIOPList.ToArray()),
                                 new MTime(0d)),
                                 null,
                                 InterpolationTypes.linear,
@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
              new ParameterPoint(new TypedParameterValue<double>(ParameterType.DOUBLE, value),
                                 EffectPosition)
              {
-               ParameterPointTimeType = ParameterPointTimeTypes.Relative
+               ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
              },
                                 null,
                                 InterpolationTypes.linear,
@@ -591,7 +591,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       // The editor position is relative to the clip, so the record-in point is subtracted from the
       // timeline position.
       EffectEditor.CurrentPos = (MTime)(_position - _recIn);
-      EffectEditor.AllowKeyframes = enableKeyframe ? EffectModelKeyframeMode.KeyframesOnEffect : EffectModelKeyframeMode.Disabled;
+      EffectEditor.AllowKeyframes = enableKeyframe ? EffectModelKeyframeMode.Allow : EffectModelKeyframeMode.IgnoreChanges;
       if (setVirtualFirst)
         EffectEditor.IsVirtual = false;
       EffectEditor.TheEffect = effect;

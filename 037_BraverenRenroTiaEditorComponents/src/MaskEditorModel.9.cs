@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             actionEnd.type = OperatorInterpolationActionType.InsertKeyFrame;
             actionEnd.ParameterID = OperatorIDs.MaskParameterID_Shapes;
             actionEnd.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(
-                ParameterType.GENERICINTERPOLATED, shape.ToArray()),
+                ParameterType.Double, shape.ToArray()),
                 new MTime(0)), null, InterpolationTypes.Bezier, TimeInterpolation.Linear);
             OperatorInterpolationAction[] actions = new OperatorInterpolationAction[] {actionEnd};
             OnEffectParametersChanged(actions, true);
@@ -827,7 +827,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (_shapeObjectOperatorProperty == null)
             {
                 _shapeObjectOperatorProperty = new OperatorPropertyBag();
-                _shapeObjectOperatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.TRACK_TIME;
+                _shapeObjectOperatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE;
                 _shapeObjectOperatorProperty.BagChanged += OnShape3DPropertyChanged;
                 _shapeObjectOperatorBagProperty = maskObjectBagProperty;
                 _shapeObjectOperatorProperty.InitBySubProp(

@@ -357,7 +357,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _toMaskFilterEditor.SyncKeyframes = false;
             // Both filter editors share the keyframe unselect and change callbacks, so selection
             // stays consistent across inside-mask and outside-mask effects.
-            _toMaskFilterEditor.SetParameterPointTimeType(ParameterPointTimeTypes.Point_InTime);
+            _toMaskFilterEditor.SetParameterPointTimeType(ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
             _toMaskFilterEditor.UnselectAll = UnSelectAllKeyframeControl;
             _toMaskFilterEditor.SetNeedSelectChanged = SetNeedSelectChangedKeyframe;
             _toMaskFilterEditor.MaskColorSelectStraw += EffectEditor_MaskColorSelectStraw;
@@ -366,7 +366,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             AddNestedModel(_bgMaskFilterEditor);
             _bgMaskFilterEditor.PropertyChanged += OnEffectEditorPropertyChanged;
             _bgMaskFilterEditor.SyncKeyframes = false;
-            _bgMaskFilterEditor.SetParameterPointTimeType(ParameterPointTimeTypes.Point_InTime);
+            _bgMaskFilterEditor.SetParameterPointTimeType(ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
             _bgMaskFilterEditor.UnselectAll = UnSelectAllKeyframeControl;
             _bgMaskFilterEditor.SetNeedSelectChanged = SetNeedSelectChangedKeyframe;
             _bgMaskFilterEditor.MaskColorSelectStraw += EffectEditor_MaskColorSelectStraw;
@@ -394,8 +394,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (M_EffectLib != null)
             {
                 M_EffectLib.UseStoredSettings = false;
-                M_EffectLib.GroupKey = BrowserSortKey.Index;
-                M_EffectLib.ItemDisplay = ItemDisplayStyle.ThumbsDefaultSize;
+                M_EffectLib.GroupKey = BrowserSortKey.None;
+                M_EffectLib.ItemDisplay = ItemDisplayStyle.Thumbnail;
                 M_EffectLib.ItemDisplaySize = 64;
                 M_EffectLib.IsItemPlayEnabled = false;
                 // Only transitions and filters that are fully online appear in the library.

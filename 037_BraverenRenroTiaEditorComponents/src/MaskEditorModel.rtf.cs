@@ -74,12 +74,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                     {
                                         IBaseClip matte = track.GetClip(i);
                                         ObjectType type = ((IObjectSnapshot)matte).ObjectType;
-                                        if (type == ObjectType.SourceClip
-                                            || type == ObjectType.AdaptedClip
-                                            || type == ObjectType.ClipGroup
-                                            || type == ObjectType.EffectClip
-                                            || type == ObjectType.TrackedEffectClip
-                                            || type == ObjectType.TrackedKeyframesClip)
+                                        if (type == ObjectType.AV_Clip
+                                            || type == ObjectType.AV_Clip
+                                            || type == ObjectType.AV_Clip
+                                            || type == ObjectType.AV_Clip
+                                            || type == ObjectType.AV_Clip
+                                            || type == ObjectType.AV_Clip)
                                         {
                                             bNotTracking = false;
                                         }
@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                     M_EffectLib.CurrentViewFilter.SearchPattern = expression;
                     M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.Pictures;
-                    M_EffectLib.SortKey = BrowserSortKey.Title;
+                    M_EffectLib.SortKey = BrowserSortKey.Name;
                     // The type mask is set to Filter even when the category is a Transition, so
                     // only filter records are listed under either category type.
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
@@ -370,7 +370,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         // When enabling, the current position is passed so a keyframe can be
                         // placed there; see OnEffectParametersChanged2.
-                        OperatorParameterAction action = value ? OperatorParameterAction.EnableKeyframingInclTimeMarkers : OperatorParameterAction.DisableKeyframing;
+                        OperatorParameterAction action = value ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
                         int[] parameterIDS = new[]
                         {
                             OperatorIDs.Mask3DParameterID_SizeX,
@@ -409,7 +409,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 switch (propertyName)
                 {
                     case "KeyframesEnabled":
-                        OperatorParameterAction action = prop.KeyframesEnabled ? OperatorParameterAction.EnableKeyframingInclTimeMarkers : OperatorParameterAction.DisableKeyframing;
+                        OperatorParameterAction action = prop.KeyframesEnabled ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
                         int[] ids = EffectEditor.EffectPropertyBag.GetLocksIDS(prop);
                         this.OnEffectParametersChanged2(action, EffectEditor.CurrentPos, ids.ToArray());
                         break;
@@ -568,10 +568,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 commandFx.EffectDuration = EffectDuration;
                 commandFx.SyncKeyframes = false;
 
-                commandFx.SetParameterPointTimeType(ParameterPointTimeTypes.ClipTime);
+                commandFx.SetParameterPointTimeType(ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
                 // Only enabling keyframing needs a position; it is given in clip time, per the
                 // time type set above.
-                if (action == OperatorParameterAction.EnableKeyframingInclTimeMarkers)
+                if (action == OperatorParameterAction.EnableKeyframes)
                 {
                     commandFx.SetPosition(cur_pos);
                 }

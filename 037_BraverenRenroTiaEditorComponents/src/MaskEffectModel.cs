@@ -44,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 throw new ArgumentException(); //Constructor fails
             }
-            _EffectPropertyBag.ParameterPointTimeType = ParameterPointTimeTypes.Percent;
+            _EffectPropertyBag.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
 
             _groupPropertyLinkParameterDictionary = new Dictionary<int, int>();
             _shapePropertyLinkParameterDictionary = new Dictionary<int, int>();
@@ -86,7 +86,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                     // The graph type is read at time 0. It is treated as constant across the clip.
                     MultiPolygonGraphType graphType = (MultiPolygonGraphType)shape.IEP.InterpolatePositions<int>(OperatorIDs.MaskGraphCommonID_GraphType, new Braveren.TaltaNia.MTime(0), 1000);
-                    if (graphType != MultiPolygonGraphType.Graph_Objects)
+                    if (graphType != MultiPolygonGraphType.Objects)
                     {
                         return;
                     }
@@ -952,35 +952,35 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.type = OperatorInterpolationActionType.ModifyKeyframe;
                 // Constant interpolation keeps each tracked frame's box and path until the next
                 // keyframe, with no blending between tracked shapes.
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, x), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, x), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                 action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
 
                 var actionList = new List<OperatorInterpolationAction>() { action };
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, y), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, y), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, w), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, w), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, h), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, h), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
                 }
                 actionList.Add(action);
                 {
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.ModifyKeyframe;
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, array), time) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, array), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                     action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 }
                 actionList.Add(action);
@@ -997,7 +997,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             // The whole shape array is replaced at time 0. Callers must pass every shape of the
             // group, not only the changed one.
-            ParameterPoint price = new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOPArray, iopList.ToArray()), MTime.Zero);
+            ParameterPoint price = new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, iopList.ToArray()), MTime.Zero);
             action.key = new Keyframe(price);
             action.ParameterID = OperatorIDs.MaskShapeGroupID_Shapes;
             var actionList = new List<OperatorInterpolationAction>() { action };
@@ -1034,7 +1034,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // Before object tracking, the target shape gets the draw-rect-on-point
                             // flag and path keyframing. The rest of the group is copied through
                             // unchanged.
-                            shapeAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                            shapeAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
                             shapeAction.ParameterID = OperatorIDs.MaskGraphCommonID_IsDrawRectOnPoint;
                             var actionList = new List<OperatorInterpolationAction>() { shapeAction };
 
@@ -1042,7 +1042,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             shapeList[i].IEP = iopHelper.ModifyOperator(shapeList[i].IEP, actionList.ToArray(), MTime.Zero, true);
 
                             List<int> parameterIdList = new List<int>() { EffectGuidParameterIDs.MaskParameterID_PathID };
-                            shapeList[i].IEP = iopHelper.ModifyOperator(shapeList[i].IEP, OperatorParameterAction.EnableKeyframes, parameterIdList.ToArray(), shapeList[i].CurrentPos, ParameterPointTimeTypes.Percent);
+                            shapeList[i].IEP = iopHelper.ModifyOperator(shapeList[i].IEP, OperatorParameterAction.EnableKeyframes, parameterIdList.ToArray(), shapeList[i].CurrentPos, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
                         }
                         iopList.Add(shapeList[i].IEP);
                     }
@@ -1432,7 +1432,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The path parameter holds only the id of the static source. Position and size are
             // reset to 0 and 100 percent, so the tracked mask data is drawn untransformed.
             ParameterPoint pp = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, id.ToByteArray()), 0);
-            pp.ParameterPointTimeType = ParameterPointTimeTypes.Percent;
+            pp.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
@@ -1481,7 +1481,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             int[] ids = new int[] { EffectGuidParameterIDs.MaskParameterID_PathID };
             // Path keyframes are enabled after the value is set, so later edits of the path become
             // keyframed.
-            bag.IEP = iopHelper.ModifyOperator(bag.IEP, action2, ids, MTime.Zero, ParameterPointTimeTypes.Percent);
+            bag.IEP = iopHelper.ModifyOperator(bag.IEP, action2, ids, MTime.Zero, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
             return bag;
         }
 
@@ -1493,7 +1493,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, arr), 0) { ParameterPointTimeType = ParameterPointTimeTypes.Percent }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, arr), 0) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Constant, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ExtraTrackSourcePathID;
 
             actions.Add(action);
@@ -1745,7 +1745,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
             ParameterPoint pp = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, id.ToByteArray()), 0);
-            pp.ParameterPointTimeType = ParameterPointTimeTypes.Percent;
+            pp.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.key = new Keyframe(pp, null, InterpolationTypes.Linear, TimeInterpolation.linear);
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
@@ -1770,7 +1770,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OperatorParameterAction action2 = OperatorParameterAction.EnableKeyframes;
             int[] ids = new int[] { EffectGuidParameterIDs.MaskParameterID_PathID };
-            bag.IEP = iopHelper.ModifyOperator(bag.IEP, action2, ids, MTime.Zero, ParameterPointTimeTypes.Percent);
+            bag.IEP = iopHelper.ModifyOperator(bag.IEP, action2, ids, MTime.Zero, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
 
             return bag;
         }
@@ -1930,7 +1930,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Only a single shapes-array change on a Graph mask is extended with linked-asset
             // actions. These are appended after the original action so both run in one command.
-            if (actions.Length == 1 && actions[0].ParameterID == Braveren.TaltaNia.OperatorIDs.MaskParameterID_Shapes && _MaskEditorModel.CurMaskType == Braveren.TaltaNia.MaskType.Graph)
+            if (actions.Length == 1 && actions[0].ParameterID == Braveren.TaltaNia.OperatorIDs.MaskParameterID_Shapes && _MaskEditorModel.CurMaskType == Braveren.TaltaNia.MaskType.Mask)
             {
                 List<Braveren.TaltaNia.OperatorInterpolationAction> moifyActions = new List<OperatorInterpolationAction>();
                 if (GetModifyLinkAssetAction(actions[0], ref moifyActions))
@@ -2607,7 +2607,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.IOPArray, property3ds), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, property3ds), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.linear);
             return true;
         }
 

@@ -447,7 +447,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return (T)Convert.ChangeType((pv as TypedParameterValue<int>).Value, typeof(T));
                 case ParameterType.Double:
                     return (T)Convert.ChangeType((pv as TypedParameterValue<double>).Value, typeof(T));
-                case ParameterType.ShortArray:
+                case ParameterType.Binary:
                     return (T)Convert.ChangeType((pv as TypedParameterValue<byte[]>).Value, typeof(T));
             }
 
@@ -473,7 +473,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             // The keyframe uses step interpolation at the cached position, so the value holds
             // without blending until the next key.
-            action.key = new Keyframe(new ParameterPoint(pv, new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.AbsoluteInComposition }
+            action.key = new Keyframe(new ParameterPoint(pv, new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }
                 , null, InterpolationTypes.Step);
             return action;
         }

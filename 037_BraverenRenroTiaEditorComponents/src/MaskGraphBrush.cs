@@ -971,7 +971,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 OperatorInterpolationAction pathSY = new OperatorInterpolationAction();
                 pathSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
                 pathSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
-                ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathPointList, _brushAxisXPercentList, _brushAxisYPercentList, true)), new MTime(_position));
+                ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray(_pathPointList, _brushAxisXPercentList, _brushAxisYPercentList, true)), new MTime(_position));
                 pathPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
                 pathSY.key = new Keyframe(pathPoint, null);
                 operatorInterpolationActions.Add(pathSY);
@@ -982,7 +982,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 pathSY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
                 pathSY.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 // The smart brush stores boundary contours in place of strokes and radii.
-                ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathBoundaryPointList, false)), new MTime(_position));
+                ParameterPoint pathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray(_pathBoundaryPointList, false)), new MTime(_position));
                 pathPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
                 pathSY.key = new Keyframe(pathPoint, null);
                 operatorInterpolationActions.Add(pathSY);
@@ -1015,7 +1015,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction eraserPathY = new OperatorInterpolationAction();
             eraserPathY.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             eraserPathY.ParameterID = OperatorIDs.MaskGraphCommonID_EraserPath;
-            ParameterPoint eraserPathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Data, PathToArray(_pathEraserPointList, _eraserAxisXPercentList, _eraserAxisYPercentList, false)), new MTime(_position));
+            ParameterPoint eraserPathPoint = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray(_pathEraserPointList, _eraserAxisXPercentList, _eraserAxisYPercentList, false)), new MTime(_position));
             eraserPathPoint.ParameterPointTimeType = ParameterPointTimeTypes.FrameAligned;
             eraserPathY.key = new Keyframe(eraserPathPoint, null);
             operatorInterpolationActions.Add(eraserPathY);

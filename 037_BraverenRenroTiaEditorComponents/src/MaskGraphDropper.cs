@@ -332,7 +332,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // interpolation.
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(_tolerance)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -341,16 +341,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             if (discard)
             {
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RAWData, _discardArray), new MTime((double)_position))
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, _discardArray), new MTime((double)_position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
                 }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             }
             else
             {
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RAWData, PathToArray()), new MTime((double)_position))
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()), new MTime((double)_position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
                 }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             }
             actionList.Add(action);
@@ -360,7 +360,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsCompleteGraph)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -369,7 +369,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsDisplayEffect)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -378,7 +378,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_PositionX;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imagePositionX * 100), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -389,7 +389,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Change both sides together, or the mask will flip vertically after a round trip.
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_imagePositionY * 100), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -398,7 +398,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_ImageGroupX;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imageGroupX * 100), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -407,7 +407,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_ImageGroupY;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _imageGroupY * 100), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.linear, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -416,7 +416,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInReplaceMode)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -425,7 +425,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInModifyMode)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 
@@ -434,7 +434,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInAutoAdvanceMode;
             action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsInAutoAdvanceMode)), new MTime((double)_position))
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimingType_CompositionUnits,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.hold, TimeInterpolation.linear);
             actionList.Add(action);
 

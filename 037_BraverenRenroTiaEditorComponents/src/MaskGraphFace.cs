@@ -355,11 +355,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // falls back to the default.
             switch (v.ValueType)
             {
-                case ParameterType.TYPE_INT64:
+                case ParameterType.Int64:
                     return (T)Convert.ChangeType((v as TypedParameterValue<int>).Value, typeof(T));
-                case ParameterType.TYPE_DOUBLE:
+                case ParameterType.Double:
                     return (T)Convert.ChangeType((v as TypedParameterValue<double>).Value, typeof(T));
-                case ParameterType.TYPE_BINARY:
+                case ParameterType.Binary:
                     return (T)Convert.ChangeType((v as TypedParameterValue<byte[]>).Value, typeof(T));
             }
             return defaultV;
@@ -506,14 +506,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-            ParameterPoint p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, IsCompleteGraph ? 1 : 0), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            ParameterPoint p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, IsCompleteGraph ? 1 : 0), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.hold, default(TimeInterpolation));
+            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             // Each write replaces the static source. The old blob is deleted, a fresh id is
@@ -524,8 +524,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
-            p = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.TYPE_BINARY, _Guid.ToByteArray()), new MTime(0));
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, _Guid.ToByteArray()), new MTime(0));
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             // The blob is stored under the new id before ModifyOperator is called, so the id
@@ -535,16 +535,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
-            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInModifyMode)), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsInModifyMode)), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
-            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInReplaceMode)), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsInReplaceMode)), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
@@ -555,8 +555,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 act = new OperatorInterpolationAction();
                 act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
-                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgHeight)), (MTime)_position);
-                p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(_TrackImgHeight)), (MTime)_position);
+                p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);
             }
@@ -565,8 +565,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 act = new OperatorInterpolationAction();
                 act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
-                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgWidth)), (MTime)_position);
-                p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(_TrackImgWidth)), (MTime)_position);
+                p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);
             }
@@ -576,24 +576,24 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionXID;
             // The image position is stored back as a percentage by multiplying by 100. Y is
             // negated again here, which reverses the negation in GetParamFromImagePropertyIOP.
-            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, _image_positionX * 100), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _image_positionX * 100), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionYID;
-            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, -_image_positionY * 100), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_image_positionY * 100), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionZID;
-            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.TYPE_DOUBLE, _image_positionZ * 100), (MTime)_position);
-            p.ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative;
+            p = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _image_positionZ * 100), (MTime)_position);
+            p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             _iop = helper.ModifyOperator(IOP, actionList.ToArray(), MTime.Zero, true);
@@ -650,8 +650,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
-            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.TYPE_BINARY, guid.ToByteArray()), new MTime(0))
-            { ParameterPointTimeType = ParameterPointTimeTypes.TimeRelative }, null, InterpolationTypes.hold, default(TimeInterpolation));
+            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, guid.ToByteArray()), new MTime(0))
+            { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             _iop = helper.ModifyOperator(IOP, actionList.ToArray(), MTime.Zero);

@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._positionX * 100), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -181,7 +181,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -this._positionY * 100), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -194,7 +194,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._sizeX * 100), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -207,7 +207,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, this._sizeY * 100), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -220,7 +220,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -this._rotate), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -233,7 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this._feather)), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -244,9 +244,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.type = OperatorInterpolationActionType.ModifyKeyframe;
             interpolationAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             interpolationAction.key = new Keyframe(
-                new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Blob, PathToArray()), new MTime((double)this._position))
+                new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -259,7 +259,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this.IsCompleteGraph)), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,
@@ -273,7 +273,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             interpolationAction.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(this.IsDisplayEffect)), new MTime((double)this._position))
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.MEditTime,
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE,
                 },
                 null,
                 InterpolationTypes.Linear,

@@ -92,7 +92,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
             //positionY
@@ -103,7 +103,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 
@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _sizeX*100),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
             //SizeY
@@ -126,7 +126,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 
@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<double>(ParameterType.Double, -_rotate),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 
@@ -148,9 +148,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<byte[]>(ParameterType.Blob, PathToArray()),
+                ParameterValue = new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 
@@ -162,7 +162,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsCompleteGraph)),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 
@@ -174,7 +174,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ParameterValue = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsDisplayEffect)),
                 time = new MTime(_position),
-                ParameterPointTimeType = ParameterPointTimeTypes.Composition,
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
 

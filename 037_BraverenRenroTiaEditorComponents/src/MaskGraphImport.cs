@@ -107,8 +107,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keyPathID.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
 
                 keyPathID.key = new Keyframe(new ParameterPoint(
-                        new TypedParameterValue<byte[]>(ParameterType.Data, _dataId.ToByteArray()),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                        new TypedParameterValue<byte[]>(ParameterType.Binary, _dataId.ToByteArray()),
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPathID);
@@ -121,7 +121,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 KeyGroupType.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(_assertType)),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(KeyGroupType);
@@ -134,7 +134,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 keyPositionX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _positionX*100),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPositionX);
@@ -147,7 +147,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 keyPositionY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, -_positionY*100),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keyPositionY);
@@ -160,7 +160,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 keySizeX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeX*100),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keySizeX);
@@ -173,7 +173,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 keySizeY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeY*100),
-                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParentTime }
+                    new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
                         , null, InterpolationTypes.Linear, TimeInterpolation.linear);
 
                 k.Add(keySizeY);

@@ -483,7 +483,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
                 // Re-adding a keyframe at the same absolute time replaces that keyframe's value.
                 action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, pathByteList.ToArray()), path.Keyframes[i].key.Time)
-                { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+                { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
 
                 actionList.Add(action);
             }
@@ -544,7 +544,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             // Position and size are stored as percentages. Example: _positionX 0.125 is stored as
             // 12.5.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, _positionX * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
@@ -552,25 +552,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             // Y and rotation are stored with their sign flipped. GetParameterFromIOP flips them
             // back when reading.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, -_positionY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, _sizeX* 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX* 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, _sizeY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
@@ -578,7 +578,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             // Feather is stored as an integer, so any fractional part is rounded by
             // Convert.ToInt32.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
@@ -591,7 +591,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // with stale corrections.
                 DeleteModifyPath(actionList, keyFrameType);
                 _discardArray = GetValue<byte[]>(OperatorIDs.MaskParameterID_DiscardArrayID);
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _discardArray), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _discardArray), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
                 _Modify_faces.Clear();
             }
             else if (_IsSegmentationTrackEnable == 1 && _IsSegmentationFinished == 1 && !isReplaceFaces)
@@ -606,7 +606,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     guidBytes = _Guid.ToByteArray();
                     // The GUID keyframe sits at time 0, because one static source covers every
                     // frame.
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), 0) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), 0) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
                     // Tracked faces and user corrections are merged into one source. The
                     // corrections are then cleared, since they now live in that merged source.
                     MaskCanvas.PreviewView.MaskModel.SetStaticSource(_Guid, GraphFaceHelper.ConvertMontionFaceInfosToArray(GraphFaceHelper.MergeMontionFaceInfos(_faces, _Modify_faces),MaskCanvas.PreviewView.MaskModel.FrameLength));
@@ -620,13 +620,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
 
                     guidBytes = _Guid.ToByteArray();
-                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), 0) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+                    action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), 0) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
                 }
             }
             else
             {
                 guidBytes = PathToArray();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, guidBytes), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             }
 
             // guidBytes holds whatever was written to the path parameter above. In the discard
@@ -641,67 +641,67 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_HoleID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, HoleToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, HoleToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDrawRectOnPoint;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsDrawRectOnPoint)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsDrawRectOnPoint)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_GraphType;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(OrignalGraphType)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(OrignalGraphType)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInReplaceMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInReplaceMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInModifyMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInModifyMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsInAutoAdvanceMode;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInAutoAdvanceMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, InterpolationTypes.Linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Integer, Convert.ToInt32(IsInAutoAdvanceMode)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, InterpolationTypes.Linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionXID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, _image_positionX * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _image_positionX * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionYID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, -_image_positionY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_image_positionY * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.AddKeyframe;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_ImageProperty_PsitionZID;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Fixed, _image_positionZ * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _image_positionZ * 100.0), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
             actionList.Add(action);
 
             if (isSetDiscardArray)
@@ -709,7 +709,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action = new OperatorInterpolationAction();
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 action.ParameterID = OperatorIDs.MaskParameterID_DiscardArrayID;
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _discardArray), _position) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, keyFrameType);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _discardArray), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, keyFrameType);
                 actionList.Add(action);
             }
 
@@ -2628,7 +2628,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 MaskCanvas.PreviewView.MaskModel.DeleteStaticSource(_Modify_Guid);
             }
             _Modify_Guid = Guid.Empty;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _Modify_Guid.ToByteArray()), 0) { ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime }, null, interpolation);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _Modify_Guid.ToByteArray()), 0) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null, interpolation);
             list.Add(action);
         }
 
@@ -2645,7 +2645,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _Modify_Guid = Guid.NewGuid();
             var guidBytes = new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.ByteArray, _Modify_Guid.ToByteArray()), 0);
             MaskCanvas.PreviewView.MaskModel.SetStaticSource(_Modify_Guid, GraphFaceHelper.ConvertMontionFaceInfosToArray(_Modify_faces, MaskCanvas.PreviewView.MaskModel.FrameLength));
-            guidBytes.ParameterPointTimeType = ParameterPointTimeTypes.UseAbsoluteTime ;
+            guidBytes.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE ;
             action.key = new Keyframe(guidBytes, null, interpolation);
             list.Add(action);
         }

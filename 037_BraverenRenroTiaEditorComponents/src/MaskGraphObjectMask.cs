@@ -124,7 +124,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _positionX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -133,7 +133,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_positionY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -142,7 +142,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -151,7 +151,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _sizeY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -160,7 +160,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -169,7 +169,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -178,7 +178,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.BinaryObject, PathToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -222,7 +222,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskType,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -230,7 +230,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskStyle,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -238,7 +238,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskSize,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectSize), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _objectSize), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -246,7 +246,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBlur,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -254,7 +254,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskOpacity,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _objectOpacity), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _objectOpacity), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -262,7 +262,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -278,7 +278,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -286,7 +286,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderWidth,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.FixedPoint1, _borderWidth), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _borderWidth), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -294,7 +294,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -310,7 +310,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -318,7 +318,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderSoftness,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.Local }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 

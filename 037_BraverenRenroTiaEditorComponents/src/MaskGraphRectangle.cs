@@ -111,48 +111,48 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // position of 0.125 is stored as 12.5. Y and rotation are negated, so the stored axes
             // point the other way from canvas Y and WPF rotation. GetParameterFromIOP undoes each
             // conversion; both sides must change together.
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float_Double, _positionX * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float_Double, -_positionY * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float_Double, _sizeX * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float_Double, _sizeY * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float_Double, -_rotate), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             // Feather is rounded to an integer when stored, so any fractional part is lost.
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.U2_Int32, Convert.ToInt32(_feather)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int32, Convert.ToInt32(_feather)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Array_U2, PathToArray()), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.U2_Int32, Convert.ToInt32(IsCompleteGraph)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int32, Convert.ToInt32(IsCompleteGraph)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             oia = new OperatorInterpolationAction();
             oia.type = OperatorInterpolationActionType.Key;
             oia.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.U2_Int32, Convert.ToInt32(IsDisplayEffect)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.UIInTime }, null, InterpolationTypes.None, TimeInterpolation.Linear);
+            oia.key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Int32, Convert.ToInt32(IsDisplayEffect)), (MTime)_position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.None, TimeInterpolation.Linear);
             updateoia.Add(oia);
             // Every parameter is written as a key at _position. The returned operator replaces
             // _iop, and later reads use it.

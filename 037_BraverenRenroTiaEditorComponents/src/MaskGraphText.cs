@@ -514,7 +514,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none, TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
@@ -524,7 +524,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
 
@@ -535,7 +535,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -545,7 +545,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -555,7 +555,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _size),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -565,7 +565,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             iopAction.key = new Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -574,8 +574,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.type = OperatorInterpolationActionType.InsertKeyFrame;
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             iopAction.key = new Keyframe(
-                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.RawData, PathToArray()),
-                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                new Braveren.TaltaNia.ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()),
+                new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, InterpolationTypes.none,
                 TimeInterpolation.Linear);
             iopActions.Add(iopAction);
@@ -587,7 +587,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // the stored fractions be related back to the view they were measured against.
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                 new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Width),
-                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                    new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                 null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
@@ -596,7 +596,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32, (int)size.Height),
-                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
 
             iopActions.Add(iopAction);
@@ -607,7 +607,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsCompleteGraph)),
-                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
 
@@ -617,7 +617,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             iopAction.key = new Braveren.TaltaNia.Keyframe(
                new Braveren.TaltaNia.ParameterPoint(new Braveren.TaltaNia.TypedParameterValue<int>(Braveren.TaltaNia.ParameterType.Int32,
                Convert.ToInt32(this.IsDisplayEffect)),
-                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.Position },
+                   new MTime(_position)) { ParameterPointTimeType = Braveren.TaltaNia.ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
                null, Braveren.TaltaNia.InterpolationTypes.none, Braveren.TaltaNia.TimeInterpolation.Linear);
             iopActions.Add(iopAction);
             // All keyframes are committed at _position. The returned operator replaces _iop, so

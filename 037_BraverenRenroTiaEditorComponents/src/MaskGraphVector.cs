@@ -98,40 +98,40 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<double>(ParameterType.Parameter_Double, _positionX * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<double>(ParameterType.Parameter_Double, -_positionY * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<double>(ParameterType.Parameter_Double, _sizeX * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<double>(ParameterType.Parameter_Double, _sizeY * 100),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<double>(ParameterType.Parameter_Double, -_rotate),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<double>(ParameterType.Double, -_rotate),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
@@ -139,32 +139,32 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Feather is stored as Int32, so any fractional part is rounded away here.
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(_feather)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(_feather)),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<byte[]>(ParameterType.Parameter_Binary, PathToArray()),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(this.IsCompleteGraph)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(this.IsCompleteGraph)),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.InsertKeyFrame;
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint(
-                new TypedParameterValue<int>(ParameterType.Parameter_Int32, Convert.ToInt32(this.IsDisplayEffect)),
-                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.ParameterPointTimeType_Relative }, null, InterpolationTypes.linear);
+                new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(this.IsDisplayEffect)),
+                new MTime((double)this._position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.linear);
             actionList.Add(action);
 
             // The modified operator is kept so that later reads and writes act on the updated

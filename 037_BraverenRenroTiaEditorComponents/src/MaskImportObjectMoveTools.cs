@@ -581,7 +581,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return (T)System.Convert.ChangeType(((TypedParameterValue<int>)pv).Value, typeof(T));
                 case ParameterType.Double:
                     return (T)System.Convert.ChangeType(((TypedParameterValue<double>)pv).Value, typeof(T));
-                case ParameterType.Vector:
+                case ParameterType.Binary:
                     return (T)System.Convert.ChangeType(((TypedParameterValue<byte[]>)pv).Value, typeof(T));
                 default:
                     break;
@@ -604,23 +604,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapePositionX;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapePosX * 100), new MTime((double)model.EffectPosition)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapePosX * 100), new MTime((double)model.EffectPosition)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapePositionY;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapePosY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapePosY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeSizeX;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeX * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeX * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeSizeY;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _shapeSizeY * 100), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             action.ParameterID = OperatorIDs.Mask3DParameterID_ShapeRotate;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapeRotate), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.Relative }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_shapeRotate), model.EffectPosition) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Bezier, TimeInterpolation.linear);
             actionsPositionCenter.Add(action);
 
             IOperatorProperty iop = model.Get3DProeprty();

@@ -507,10 +507,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 int i = 0;
                 switch (graphType)
                 {
-                    case MultiPolygonGraphType.Graph_MagicWand:
+                    case MultiPolygonGraphType.MagicWand:
                         i = 0;
                         break;
-                    case MultiPolygonGraphType.Graph_Eraser:
+                    case MultiPolygonGraphType.Eraser:
                         i = 1;
                         break;
                 }

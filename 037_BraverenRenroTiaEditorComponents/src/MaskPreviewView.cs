@@ -954,7 +954,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ip.Position = PlayerModel.Position;
             // The request is synchronous. If the cache request has not completed, null is returned
             // instead of the thumbnail's bitmap.
-            var req = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.IsSynchronous | ThumbnailRequestOptions.IfReadyViewBehind, null);
+            var req = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.None | ThumbnailRequestOptions.GetCachedOnly, null);
             if (req.State != CacheRequestState.Complete)
             {
                 return null;

@@ -32,15 +32,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (button.Name == "createShape")
             {
-                SetMaskType(MaskType.kMaskTypeShape);
+                SetMaskType(MaskType.Mask);
             }
             else if (button.Name == "createPanel")
             {
-                SetMaskType(MaskType.kMaskTypePanel);
+                SetMaskType(MaskType.Panel);
             }
             else if (button.Name == "createObj")
             {
-                SetMaskType(MaskType.kMaskTypeObj);
+                SetMaskType(MaskType.Obj);
             }
         }
 
@@ -50,7 +50,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void OnDeleteButtonClick(object sender, RoutedEventArgs e)
         {
-            SetMaskType(MaskType.kMaskTypeNone);
+            SetMaskType(MaskType.None);
         }
 
         private void OnSaveButtonClick(object sender, RoutedEventArgs e)
@@ -108,13 +108,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Any other type leaves the tool and the tab as they were.
                 switch (type)
                 {
-                    case MaskType.kMaskTypeShape:
+                    case MaskType.Mask:
                         {
                             viewModel.ToolSelector = MaskShapeToolType.None;
                             viewModel.SwitchToTagOnly(CurMaskTabType.Shape);
                             break;
                         }
-                    case MaskType.kMaskTypePanel:
+                    case MaskType.Panel:
                         {
                             viewModel.ToolSelector = MaskShapeToolType.None;
                             viewModel.SwitchToTagOnly(CurMaskTabType.Shape);

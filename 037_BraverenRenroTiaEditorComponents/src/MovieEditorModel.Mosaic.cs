@@ -37,7 +37,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 CurPanorama = type;
                 var panCmd = _cmdRegistry.CreateCommand<IPanoramaAddEffect>();
-                panCmd.SetEditMode(SequenceEditMode.Editor);
+                panCmd.SetEditMode(SequenceEditMode.None);
                 panCmd.SetSequence(_seq.ObjectId);
                 panCmd.TrackIndex = TrackIndex;
                 panCmd.ClipIndex = ClipIndex;
@@ -280,7 +280,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     _isReverse = value;
 
                     SpeedSetCommandBoolSet command = new SpeedSetCommandBoolSet();
-                    command.Type = SpeedBoolSetType.IsReverse;
+                    command.Type = SpeedBoolSetType.Reverse;
                     command.value = value;
                     ExcuteSpeedCommand(command, true);
 
@@ -342,15 +342,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     SpeedSetCommandSpeedTypesSet command = new SpeedSetCommandSpeedTypesSet();
                     if (value)
                     {
-                        command.value = SpeedTypes.Stretch;
+                        command.value = SpeedTypes.FitToFill;
                     }
                     else if (_speed != null && _speed.Keyframes != null && _speed.Keyframes.Count > 0)
                     {
-                        command.value = SpeedTypes.Keyframes;
+                        command.value = SpeedTypes.Keyframe;
                     }
                     else
                     {
-                        command.value = SpeedTypes.None;
+                        command.value = SpeedTypes.Constant;
                     }
                     ExcuteSpeedCommand(command, true);
                     // BasedOnOriginalFrame is derived from IsStretch, so it is notified here as
@@ -586,7 +586,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // On drag release the last anchor value is sent once more with true, so
                         // the whole drag is finalised by a single command.
                         SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
-                        command.Type = SpeedDoubleSetType.AnchorPosition;
+                        command.Type = SpeedDoubleSetType.Anchor;
                         command.value = _anchorPosition;
                         ExcuteSpeedCommand(command, !_isAnchorDragging);
                     }
@@ -612,7 +612,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     _anchorPosition = value;
                     SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
-                    command.Type = SpeedDoubleSetType.AnchorPosition;
+                    command.Type = SpeedDoubleSetType.Anchor;
                     command.value = value;
                     // While dragging, the command is sent with the second argument false;
                     // releasing the drag sends the final anchor again with true.
@@ -673,7 +673,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExcuteFirstFrame(object parameter)
         {
             SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
-            command.Type = SpeedDoubleSetType.AnchorPosition;
+            command.Type = SpeedDoubleSetType.Anchor;
             command.value = _markIn;
             ExcuteSpeedCommand(command, true);
         }
@@ -686,7 +686,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExcuteCurFrame(object parameter)
         {
             SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
-            command.Type = SpeedDoubleSetType.AnchorPosition;
+            command.Type = SpeedDoubleSetType.Anchor;
             if (_speed == null)
             {
                 // Without speed data the position is moved back by RecIn minus MarkIn so the
@@ -708,7 +708,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ExcuteLastFrame(object parameter)
         {
             SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
-            command.Type = SpeedDoubleSetType.AnchorPosition;
+            command.Type = SpeedDoubleSetType.Anchor;
             command.value = _markOut;
             ExcuteSpeedCommand(command, true);
         }
@@ -910,7 +910,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 cmds.Add(cmd);
 
                 SpeedSetCommandSpeedTypesSet cmd1 = new SpeedSetCommandSpeedTypesSet();
-                cmd1.value = SpeedTypes.Keyframes;
+                cmd1.value = SpeedTypes.Keyframe;
                 cmds.Add(cmd1);
 
                 ISpeedKeyframe key = ClassTypeImplementingInterface.CreateInstance<ISpeedKeyframe>();
@@ -920,7 +920,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The key at position zero, made with speed 1 by the reset, is changed to the
                 // current speed so enabling keyframes keeps the clip's present speed.
                 SpeedSetCommandKeyframeSet cmd2 = new SpeedSetCommandKeyframeSet();
-                cmd2.action = KeyframeSetAction.ModifyKey;
+                cmd2.action = KeyframeSetAction.Modify;
                 cmd2.Key = key;
 
                 key = ClassTypeImplementingInterface.CreateInstance<ISpeedKeyframe>();
@@ -948,7 +948,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else
             {
                 SpeedSetCommandSpeedTypesSet cmd = new SpeedSetCommandSpeedTypesSet();
-                cmd.value = SpeedTypes.None;
+                cmd.value = SpeedTypes.Constant;
                 ExcuteSpeedCommand(cmd, true);
             }
         }

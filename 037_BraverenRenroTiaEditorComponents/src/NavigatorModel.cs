@@ -9,7 +9,7 @@ using ICommand = System.Windows.Input.ICommand;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
-    public class NavigatorModel : Model, INavigatorModel
+    public class NavigatorModel : Model, INavigatorModel, IContextNavigationModel
     {
         #region -------Private Fields-------
 

@@ -44,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             MTime duration = iop.Duration;
             // Nothing changes when editing is off or the position is the clip's end.
-            if (mode == PanAndZoomEditMode.Off || position == duration)
+            if (mode == PanAndZoomEditMode.Static || position == duration)
             {
                 return;
             }

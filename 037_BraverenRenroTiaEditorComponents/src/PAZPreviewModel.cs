@@ -750,7 +750,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                               info.VideoFormat.PixelAspect.Value,
                               info.VideoFormat.PixelX.Value * info.VideoFormat.PixelAspect.Value,
                               (double)info.VideoFormat.PixelY.Value,
-                              FormatterScalerModes.eMAINTAIN_ASPECT);
+                              FormatterScalerModes.FitAspect);
                 }
 
                 if (!_isViewMode)

@@ -55,9 +55,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (bag.Type)
             {
-            case GroupPathType.Line:
+            case GroupPathType.linear:
                 return typeof(PathGraphLine);
-            case GroupPathType.Bezier:
+            case GroupPathType.bezier:
                 return typeof(PathGraphBezier);
             default:
                 return null;

@@ -48,8 +48,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             PathFigure pthFig = new PathFigure();
             // The first keyframe's direction sets the sign for the whole path: In gives +1 and
             // anything else gives -1. Values are percentages, so X 50 with In becomes 0.5.
-            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
-            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
+            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
+            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
             Point pt = DataPointToScreenPoint(new Point(
                 midX * _bag.Bags[0].Keyframes[0].Value.Value / 100,
                 midY * _bag.Bags[1].Keyframes[0].Value.Value / 100));
@@ -96,8 +96,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             if (_parentDrawingCanvas.ActualWidth == 0 || _parentDrawingCanvas.ActualHeight == 0)
                 return;
-            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
-            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
+            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
+            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
             Pen pen = new Pen(_internalBrush, 1.0);
             for (int i = 0; i < _bag.Bags[0].Keyframes.Count - 1; i++)
             {

@@ -52,8 +52,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             PathFigure pthFig = new PathFigure();
             // Uses the same sign rule as the Bezier graph: the first keyframe's direction flips
             // the whole axis, and values are percentages divided by 100.
-            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
-            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.In ? 1.0 : -1.0;
+            double midX = _bag.Bags[0].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
+            double midY = _bag.Bags[1].Keyframes[0].Direction == KeyframeDirection.negative ? 1.0 : -1.0;
             Point pt = DataPointToScreenPoint(new Point(
                 midX * _bag.Bags[0].Keyframes[0].Value.Value / 100,
                 midY * _bag.Bags[1].Keyframes[0].Value.Value / 100));

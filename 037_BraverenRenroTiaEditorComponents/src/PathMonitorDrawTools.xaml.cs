@@ -28,7 +28,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _tools.Add(new PathDrawToolFreehand());
             _tools.Add(new PathDrawToolCurveType()
             {
-                PathType = Braveren.TaltaNia.GroupPathType.Linear
+                PathType = Braveren.TaltaNia.GroupPathType.linear
             });
             _curToolIndex = 0;
         }

@@ -72,7 +72,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 GroupPathType hor = _pointList.GetPathType(i, _horizontalID);
                 GroupPathType ver = _pointList.GetPathType(i, _verticalID);
 
-                if (hor == GroupPathType.Bezier || ver == GroupPathType.Bezier)
+                if (hor == GroupPathType.bezier || ver == GroupPathType.bezier)
                 {
                     if (nCurrent == handleNumber)
                     {
@@ -118,7 +118,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     GroupPathType hor = _pointList.GetPathType(i, _horizontalID);
                     GroupPathType ver = _pointList.GetPathType(i, _verticalID);
 
-                    if (hor == GroupPathType.Bezier || ver == GroupPathType.Bezier)
+                    if (hor == GroupPathType.bezier || ver == GroupPathType.bezier)
                     {
                         nCurrent += 2;
                     }
@@ -191,7 +191,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 GroupPathType hor = _pointList.GetPathType(i, _horizontalID);
                 GroupPathType ver = _pointList.GetPathType(i, _verticalID);
 
-                if (hor == GroupPathType.Bezier || ver == GroupPathType.Bezier)
+                if (hor == GroupPathType.bezier || ver == GroupPathType.bezier)
                 {
                     if (nCurrent == handleNumber)
                     {
@@ -256,7 +256,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 GroupPathType hor = _pointList.GetPathType(i, _horizontalID);
                 GroupPathType ver = _pointList.GetPathType(i, _verticalID);
 
-                if (hor == GroupPathType.Bezier || ver == GroupPathType.Bezier)
+                if (hor == GroupPathType.bezier || ver == GroupPathType.bezier)
                 {
                     Point p1 = new Point(GetPosition(i, true), GetPosition(i, false));
                     Point p2 = new Point(GetAnchorPosition(i, 0, true), GetAnchorPosition(i, 0, false));
@@ -325,7 +325,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 GroupPathType hor = _pointList.GetPathType(i - 1, _horizontalID);
                 GroupPathType ver = _pointList.GetPathType(i - 1, _verticalID);
 
-                if (hor == GroupPathType.Bezier || ver == GroupPathType.Bezier)
+                if (hor == GroupPathType.bezier || ver == GroupPathType.bezier)
                 {
                     Point p1 = new Point(GetAnchorPosition(i - 1, 0, true), GetAnchorPosition(i - 1, 0, false));
                     Point p2 = new Point(GetAnchorPosition(i - 1, 1, true), GetAnchorPosition(i - 1, 1, false));

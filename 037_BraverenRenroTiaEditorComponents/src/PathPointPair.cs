@@ -178,7 +178,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return pv.Type;
             }
-            return GroupPathType.GPT_CURVE;
+            return GroupPathType.bezier;
         }
         public void ResetPointName()
         {
@@ -382,13 +382,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (id == -1)
             {
-                return GroupPathType.GPT_CURVE;
+                return GroupPathType.bezier;
             }
             if (this.Count > nIndex)
             {
                 return this[nIndex].GetPathType(id);
             }
-            return GroupPathType.GPT_CURVE;
+            return GroupPathType.bezier;
         }
         public void SetRange(double minV, double maxV)
         {

@@ -222,7 +222,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private KeyframeDirection GetDirection(int pId)
         {
-            KeyframeDirection dir = KeyframeDirection.Unspecified;
+            KeyframeDirection dir = KeyframeDirection.positive;
             IEffectManager em = PublicInterface.Get<IEffectManager>();
             IOperatorEditorDescription ged = em.GetEditorDescription(_iop.ID);
             if (ged == null || ged.PathPresets == null)

@@ -73,7 +73,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public void ResetPointName()
         {
-            if (Type == GroupPathType.Bezier)
+            if (Type == GroupPathType.bezier)
             {
                 string format = StringTranslator.GetString("PathEditor.PresetControlPointNameFormat");
                 for (int i = 0; i < Anchors.Count; ++i)
@@ -112,7 +112,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             set { if (_value != value) { _value = value; OnPropertyChanged("Value"); } }
         }
 
-        private GroupPathType _type = GroupPathType.Linear;
+        private GroupPathType _type = GroupPathType.linear;
         public GroupPathType Type
         {
             get { return _type; }

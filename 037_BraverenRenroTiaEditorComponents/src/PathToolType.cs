@@ -13,5 +13,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// The path is created by drawing a Cardinal Spline
         /// </summary>
         Curve,
+        /// <summary>
+        /// No drawing tool: the points of the path are selected and moved.
+        /// </summary>
+        Selection,
     }
 }

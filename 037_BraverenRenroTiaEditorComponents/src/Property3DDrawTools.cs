@@ -331,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         pt: model.EffectPosition
                     )
                     {
-                        ParameterPointTimeType = ParameterPointTimeTypes.Length
+                        ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
                     },
                     previousControlPoint: null,
                     next: InterpolationTypes.hold,
@@ -344,7 +344,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         pt: model.EffectPosition
                     )
                     {
-                        ParameterPointTimeType = ParameterPointTimeTypes.Length
+                        ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
                     },
                     previousControlPoint: null,
                         next: InterpolationTypes.hold,

@@ -66,7 +66,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // If the format asks for 3D but only the 2D entry exists, Items[1] would be out of
                 // range.
-                if (selectedVF.StereoscopicType.HasValue && selectedVF.StereoscopicType.Value == StereoscopicType.Stereoscopic3D)
+                if (selectedVF.StereoscopicType.HasValue && selectedVF.StereoscopicType.Value == StereoscopicType.SBS_100)
                 {
                     stereoscopicComboBox.SelectedItem = stereoscopicComboBox.Items[1];
                 }
@@ -164,11 +164,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Index 1 is the 3D entry whenever that entry exists.
             if (stereoscopicComboBox.SelectedIndex == 1)
             {
-                selectedVF.StereoscopicType = StereoscopicType.Stereoscopic3D;
+                selectedVF.StereoscopicType = StereoscopicType.SBS_100;
             }
             else
             {
-                selectedVF.StereoscopicType = StereoscopicType.Normal;
+                selectedVF.StereoscopicType = StereoscopicType.None;
             }
 
             // Framerates are refilled from the current format before the size list changes, and

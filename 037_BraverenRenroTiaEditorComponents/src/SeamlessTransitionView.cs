@@ -116,7 +116,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // caller relies on this when copying into buffers of width * height * 4 bytes.
                 param.DontKeepAspect = true;
                 var evt = new GrabImage();
-                var request = imgSource.GetImage(evt, param, ThumbnailRequestOptions.GeneralPersistent, null);
+                var request = imgSource.GetImage(evt, param, ThumbnailRequestOptions.Cache, null);
                 // Only a request already finished when GetImage returns yields a frame. Anything
                 // else returns null, and the caller substitutes black.
                 if (request.State == CacheRequestState.Finished)

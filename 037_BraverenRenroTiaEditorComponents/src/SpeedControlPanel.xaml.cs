@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Keep-current-anchor appears only when the clip is already in constant mode. It is
             // then checked, overriding any first-frame choice made above.
-            if (this.SequenceModel != null && Sequence.GetTrack((uint)TrackIndex).GetSpeedMode((uint)ClipIndex) == SpeedMode.ConstantSpeed)
+            if (this.SequenceModel != null && Sequence.GetTrack((uint)TrackIndex).GetSpeedMode((uint)ClipIndex) == SpeedMode.Constant)
             {
                 rbKeepCurrentAnchor.Visibility = Visibility.Visible;
                 rbKeepCurrentAnchor.IsChecked = true;
@@ -217,7 +217,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         #region Public Methods
         public void ApplySpeedEffect(EditActionType editaction)
         {
-            var mode = rbConstant.IsChecked == true ? SpeedMode.ConstantSpeed : SpeedMode.VariableSpeed;
+            var mode = rbConstant.IsChecked == true ? SpeedMode.Constant : SpeedMode.Keyframe;
 
             if (this.SequenceModel != null && Sequence != null)
             {
@@ -252,7 +252,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
         public void SetMode(EditActionType editaction)
         {
-            var mode = rbConstant.IsChecked == true ? SpeedMode.ConstantSpeed : SpeedMode.VariableSpeed;
+            var mode = rbConstant.IsChecked == true ? SpeedMode.Constant : SpeedMode.Keyframe;
             if (this.SequenceModel != null && Sequence != null)
             {
                 _setModeInSiumation = editaction == EditActionType.LiveSimulation;
@@ -299,7 +299,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (this.SequenceModel != null && Sequence != null)
             {
                 this.SequenceModel.DoEditAction(EditActions.DeleteSpeedAttriute, EditActionType.Normal,
-                    new EditActionParameterTrackClipIndex((uint)ClipIndex, (uint)TrackIndex, EffectCopyType.ET_HammerIdea));
+                    new EditActionParameterTrackClipIndex((uint)ClipIndex, (uint)TrackIndex, EffectCopyType.CopyAll));
             }
         }
         /// <summary>
@@ -358,9 +358,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             this.rbStretch.IsChecked = speed != null && speed.Stretch;
             // Hold pitch and smooth motion are bit flags packed in SpeedOption.
-            this.cbHoldPitch.IsChecked = speed != null && (((speed.SpeedOption & (uint)SpeedOptions.SO_HoldPitch) != 0));
+            this.cbHoldPitch.IsChecked = speed != null && (((speed.SpeedOption & (uint)SpeedOptions.HoldPitch) != 0));
             this.cbReverse.IsChecked = speed != null && speed.Reverse;
-            this.cbSmoothMotion.IsChecked = speed != null && ((speed.SpeedOption & (uint)SpeedOptions.SO_SmoothMotion) != 0);
+            this.cbSmoothMotion.IsChecked = speed != null && ((speed.SpeedOption & (uint)SpeedOptions.Smooth) != 0);
         }
         #endregion
 

@@ -248,7 +248,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             switch (info.ChangeType)
             {
-                case ObjectChangeType.Property:
+                case ObjectChangeType.Modified:
                     // A video format change needs a view redraw; it is posted so it runs after the
                     // current document change processing ends.
                     if (UpdateGetVideoFormat())
@@ -587,7 +587,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void UpdateOnSelectionChanged(SelectionType selectionType, uint trackIndex, MTime position)
         {
-            if (selectionType == SelectionType.Focus && trackIndex == TrackIndex)
+            if (selectionType == SelectionType.Exclusive && trackIndex == TrackIndex)
             {
                 MoveView(position, true);
             }
@@ -720,27 +720,27 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     case SmartButtonModes.Overwrite:
                         if (isTrimMode)
                         {
-                            return SequenceEditMode.OverwriteTrimMode;
+                            return SequenceEditMode.Overwrite_Trim;
                         }
                         else
                         {
                             return SequenceEditMode.Overwrite;
                         }
 
-                    case SmartButtonModes.SmartTrim:
+                    case SmartButtonModes.SmartEditing:
                         if (isTrimMode)
                         {
-                            return SequenceEditMode.SmartTrimTrimMode;
+                            return SequenceEditMode.Smart_Trim;
                         }
                         else
                         {
-                            return SequenceEditMode.SmartTrim;
+                            return SequenceEditMode.Smart_Trim;
                         }
 
                     case SmartButtonModes.Insert:
                         if (isTrimMode)
                         {
-                            return SequenceEditMode.InsertTrimMode;
+                            return SequenceEditMode.Ripple_Trim;
                         }
                         else
                         {
@@ -1243,7 +1243,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (SelectionChanged != null)
             {
-                SelectionChanged(SelectionType.Focus, TrackIndex, GetFirstSelectedClipStart(TrackIndex));
+                SelectionChanged(SelectionType.Exclusive, TrackIndex, GetFirstSelectedClipStart(TrackIndex));
             }
 
             if (FocusChanged != null)
@@ -2235,7 +2235,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // replaces the selection. Both use the same single-item range.
                 if (KeyboardModeShift)
                 {
-                    selectType = Braveren.TaltaNia.SelectionType.Delta;
+                    selectType = Braveren.TaltaNia.SelectionType.Toggle;
                     selectStartIndex = newIndex;
                     selectEndIndex = newIndex;
                 }

@@ -16,7 +16,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // No context menu, no nested editors and no drag and drop keep the strip a navigation
             // aid rather than an editor.
-            SmartEditingMode = SmartButtonModes.Spot;
+            SmartEditingMode = SmartButtonModes.Specific;
             IsListenToSimulation = false;
             IsDragDropAllowed = false;
             IsActive = true;
@@ -97,7 +97,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Only plain selection with NoChange is accepted; adding to or toggling a selection
             // would leave more than one clip picked.
-            if (selectionParam.SelectionType != SelectionType.NoChange)
+            if (selectionParam.SelectionType != SelectionType.Extend)
             {
                 return false;
             }

@@ -234,7 +234,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                         new EditActionStorylineSelectionSetParameter(storylineClipIndex,
                                                                                                      storylineClipIndex,
                                                                                                      storylineClipIndex,
-                                                                                                     SelectionType.None));
+                                                                                                     SelectionType.Extend));
                         }
                     }
                     break;
@@ -1045,7 +1045,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                             new EditActionStorylineSelectionSetParameter(storylineClipIndex,
                                                                                          storylineClipIndex,
                                                                                          storylineClipIndex,
-                                                                                         SelectionType.None));
+                                                                                         SelectionType.Extend));
                 dragFeedback = CreateDragFeedback(1);
             }
             else

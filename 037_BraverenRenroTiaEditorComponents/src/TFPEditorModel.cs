@@ -882,7 +882,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void UpdateSoloState()
         {
-            SoloContextMode soloContextMode = IsSoloMode ? SoloContextMode.NotifyTrack : SoloContextMode.Normal;
+            SoloContextMode soloContextMode = IsSoloMode ? SoloContextMode.Track : SoloContextMode.All;
             LeftPreviewModel.Player.SetSolo(CurTrackID, CurTrackID, soloContextMode, true);
             RightPreviewModel.Player.SetSolo(CurTrackID, CurTrackID, soloContextMode, true);
         }
@@ -1077,7 +1077,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // prime side.
                 if (trimmedIDSecond != ID.InvalidId && trimTypeSecond == TrimType.Omit)
                 {
-                    TrimPosition oppositeTrimPosition = (trimPositionPrime == TrimPosition.Incoming) ? TrimPosition.Outgoing : TrimPosition.Incoming;
+                    TrimPosition oppositeTrimPosition = (trimPositionPrime == TrimPosition.In) ? TrimPosition.Out : TrimPosition.In;
                     trimmedTimeSecond = GetTrimmedAmount(trimmedIDSecond, TrimType.Ripple, oppositeTrimPosition);
                 }
                 else
@@ -1119,12 +1119,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (trimType)
             {
                 case TrimType.Ripple:
-                case TrimType.WorkspaceStop:
-                    return trimPosition == TrimPosition.Incoming ? startTrimRippleAmount : endTrimRippleAmount;
+                case TrimType.Ripple:
+                    return trimPosition == TrimPosition.In ? startTrimRippleAmount : endTrimRippleAmount;
                 case TrimType.Slip:
-                    return trimPosition == TrimPosition.Incoming ? startTrimSlipAmount : endTrimSlipAmount;
+                    return trimPosition == TrimPosition.In ? startTrimSlipAmount : endTrimSlipAmount;
                 case TrimType.Roll:
-                    return trimPosition == TrimPosition.Outgoing ? endTrimRollAmount : startTrimRollAmount;
+                    return trimPosition == TrimPosition.Out ? endTrimRollAmount : startTrimRollAmount;
                 default:
                     return new MTime(0.0);
             }
@@ -1227,7 +1227,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                return _trimEditorTransportModel.PlaybackDisplayMode == Braveren.TaltaNia.PlaybackDisplayMode.HardwareM;
+                return _trimEditorTransportModel.PlaybackDisplayMode == Braveren.TaltaNia.PlaybackDisplayMode.PS_Default;
             }
         }
 

@@ -331,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IsCorrectionsAssigned = SequenceHelper.IsClipCorrectionsAssignedExceptDefaultcorrections(BaseClip);
             IsColorAssigned = SequenceHelper.IsClipColorAssignedExceptDefaultColor(BaseClip);
             // Any speed mode other than NormalSpeed counts as assigned.
-            IsSpeedAssigned = (Track.GetSpeedMode(ClipIndex) != SpeedMode.NormalSpeed);
+            IsSpeedAssigned = (Track.GetSpeedMode(ClipIndex) != SpeedMode.None);
             LeftTransitionSource = Track.GetFadeIn(ClipIndex);
             RightTransitionSource = Track.GetFadeOut(ClipIndex);
         }

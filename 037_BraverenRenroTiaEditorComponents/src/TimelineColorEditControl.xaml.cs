@@ -134,7 +134,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 switch (ip.ValueType)
                 {
-                    case ParameterType.DoubleType:
+                    case ParameterType.Double:
                         p.SetAttribute("type", "Double");
                         {
                             ParameterValue pv = ip.InterpolatedValue((model.CurrentEffectModel as EffectPropertyModel).CurrentPos);
@@ -148,7 +148,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             p.SetAttribute("value", dpv.Value.ToString());
                         }
                         break;
-                    case ParameterType.LongType:
+                    case ParameterType.Int64:
                         p.SetAttribute("type", "Long");
                         {
                             ParameterValue pv = ip.InterpolatedValue((model.CurrentEffectModel as EffectPropertyModel).CurrentPos);
@@ -161,7 +161,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             p.SetAttribute("value", dpv.Value.ToString());
                         }
                         break;
-                    case ParameterType.BinaryType:
+                    case ParameterType.Binary:
                         p.SetAttribute("type", "Binary");
                         {
                             ParameterValue pv = ip.InterpolatedValue((model.CurrentEffectModel as EffectPropertyModel).CurrentPos);

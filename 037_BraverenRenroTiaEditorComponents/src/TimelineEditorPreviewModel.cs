@@ -76,7 +76,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 switch (info.type)
                 {
-                    case TitlerNotificationTypes.TitleTitlerNotificationType_SceneDataChanged:
+                    case TitlerNotificationTypes.SceneChange:
                         if (Titler != null)
                         {
                             // Only a scene-data change resizes the title player; every
@@ -216,7 +216,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 //  We may have an invalid or not open view and source, so we explicitly check for that case.
                 if (_titleDoc != null || _viewID != Braveren.TaltaNia.ID.InvalidId || _sourceID != Braveren.TaltaNia.ID.InvalidId
-                    || _titlePlayerModel.Document != null || TimelineEditType == TimelinePreviewType.TitleEditor)
+                    || _titlePlayerModel.Document != null || TimelineEditType == TimelinePreviewType.Title)
                 {
                     _titleDoc = null;
                     _viewID = Braveren.TaltaNia.ID.InvalidId; ;
@@ -226,12 +226,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                     _titlePlayerModel.ClosePlayer();
 
-                    TimelineEditType = TimelinePreviewType.Normal;
+                    TimelineEditType = TimelinePreviewType.Timeline;
 
                     RefreshTitleSafe();
                     RefreshIsCurDivisionFlat();
 
-                    TimelinePreviewType = TimelinePreviewType.Normal;
+                    TimelinePreviewType = TimelinePreviewType.Timeline;
 
                     if (_M_Player != null && _M_Player.Player != null)
                     {
@@ -282,8 +282,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             _titlePlayerModel.OpenPlayer(EditID, ViewID, SoloNodeID, defaultMode, Mode, _titleStart, _titleEnd, Position);
 
-            TimelineEditType = TimelinePreviewType.TitleEditor;
-            TimelinePreviewType = TimelinePreviewType.TitleEditor;
+            TimelineEditType = TimelinePreviewType.Title;
+            TimelinePreviewType = TimelinePreviewType.Title;
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void DealTitlePlay(object sender, RoutedEventArgs e)
         {
-            TimelinePreviewType = TimelinePreviewType.Normal;
+            TimelinePreviewType = TimelinePreviewType.Timeline;
         }
 
         protected override void PlayerPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -315,7 +315,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         tempPosition = _M_Player.Position;
                     }
-                    if (TimelineEditType == TimelinePreviewType.TitleEditor && TimelinePreviewType == TimelinePreviewType.TitleEditor)
+                    if (TimelineEditType == TimelinePreviewType.Title && TimelinePreviewType == TimelinePreviewType.Title)
                     {
                         TitlePlayerModel.Seek(tempPosition);
                     }
@@ -331,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     PreviewPosition = new MTime(adjustScroll);
                 }
 
-                if (TimelineEditType != TimelinePreviewType.TitleEditor)
+                if (TimelineEditType != TimelinePreviewType.Title)
                 {
                     return;
                 }
@@ -340,14 +340,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // When playback stops during title editing, the title player is reopened at the
                 // stopped position and the title view is shown again.
-                if (TimelineEditType == TimelinePreviewType.TitleEditor && TimelinePreviewType == TimelinePreviewType.Normal && !_M_Player.IsPlaying)
+                if (TimelineEditType == TimelinePreviewType.Title && TimelinePreviewType == TimelinePreviewType.Timeline && !_M_Player.IsPlaying)
                 {
                     OnPropertyChanged("ResetTitleInlay");
 
-                    _titlePlayerModel.OpenPlayer(_sourceID, ViewID, _sourceID, SoloContextMode.AutoPosition, _mode, _titleStart, _titleEnd, Player.Position);
-                    TimelinePreviewType = TimelinePreviewType.TitleEditor;
+                    _titlePlayerModel.OpenPlayer(_sourceID, ViewID, _sourceID, SoloContextMode.All, _mode, _titleStart, _titleEnd, Player.Position);
+                    TimelinePreviewType = TimelinePreviewType.Title;
                 }
-                if (TimelineEditType == TimelinePreviewType.ClipMediaIngest && TimelinePreviewType == TimelinePreviewType.Normal && !_M_Player.IsPlaying)
+                if (TimelineEditType == TimelinePreviewType.ClipMediaIngest && TimelinePreviewType == TimelinePreviewType.Timeline && !_M_Player.IsPlaying)
                 {
                     TimelinePreviewType = TimelinePreviewType.ClipMediaIngest;
                 }
@@ -382,7 +382,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return;
             }
-            _titlePlayerModel.OpenPlayer(_sourceID, _viewID, _sourceID, SoloContextMode.AutoPosition, _mode);
+            _titlePlayerModel.OpenPlayer(_sourceID, _viewID, _sourceID, SoloContextMode.All, _mode);
         }
         /// <summary>
         /// Applies the safe-area setting stored under Runtime/TitleSafe to the titler, defaulting
@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (setting != null && Titler != null)
             {
                 //SafeAreaType 1, Title Safe, ActionSafe=2; 3, Graphics Safe;4, Center Cut
-                SafeAreaType savedSafeType = (SafeAreaType)setting.ReadSettingInt("Runtime", "TitleSafe", (int)SafeAreaType.TitleSafe);
+                SafeAreaType savedSafeType = (SafeAreaType)setting.ReadSettingInt("Runtime", "TitleSafe", (int)SafeAreaType.HDTV);
                 SafeAreaType oldSafeType = Titler.AreSafeAreasShown();
                 if (savedSafeType != oldSafeType)
                 {
@@ -411,8 +411,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The flag is true only in text-title editing with a selected text layer; otherwise it
             // resets to false.
             bool isFlat = false;
-            if (_titleEditType == TitleEditorType.TextEditor &&
-                TimelineEditType == TimelinePreviewType.TitleEditor &&
+            if (_titleEditType == TitleEditorType.Create &&
+                TimelineEditType == TimelinePreviewType.Title &&
                 Titler != null)
             {
                 int selectLayer = SequenceHelper.GetSelectTextLayer(this);
@@ -432,7 +432,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public override void Seek(MTime pos)
         {
             // To prevent jerky scrubbing.
-            if (TimelineEditType == TimelinePreviewType.TitleEditor && TimelinePreviewType == TimelinePreviewType.TitleEditor)
+            if (TimelineEditType == TimelinePreviewType.Title && TimelinePreviewType == TimelinePreviewType.Title)
             {
                 if (_titlePlayerModel.IsPlayerOpen && !_titlePlayerModel.IsPlayerOpening)
                 {
@@ -441,7 +441,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 else
                 {
                     // Reopen the player and see.
-                    _titlePlayerModel.OpenPlayer(_sourceID, _viewID, _sourceID, SoloContextMode.AutoPosition, _mode, _titleStart, _titleEnd, pos);
+                    _titlePlayerModel.OpenPlayer(_sourceID, _viewID, _sourceID, SoloContextMode.All, _mode, _titleStart, _titleEnd, pos);
                 }
             }
 
@@ -462,8 +462,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (p == null)
             {
                 ret = _imgCropModel.RefreshClip();
-                this.TimelinePreviewType = TimelinePreviewType.Normal;
-                this.TimelineEditType = TimelinePreviewType.Normal;
+                this.TimelinePreviewType = TimelinePreviewType.Timeline;
+                this.TimelineEditType = TimelinePreviewType.Timeline;
                 M_Player.ForceUpdateOneFrame();
             }
             else
@@ -568,9 +568,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     // With a player present, the open state counts as playing as well as playing
                     // and recording.
-                    return this.Player.State == PlayerStates.CPS_STATE_OPEN
-                        || this.Player.State == PlayerStates.CPS_STATE_PLAYING
-                        || this.Player.State == PlayerStates.CPS_STATE_RECORDING;
+                    return this.Player.State == PlayerStates.Loaded
+                        || this.Player.State == PlayerStates.PlayFwd
+                        || this.Player.State == PlayerStates.Recording;
                 }
                 return base.IsPlaying;
             }
@@ -591,7 +591,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // While title editing, the title transport follows the position so both players
                 // stay in step.
-                if (TimelineEditType == TimelinePreviewType.TitleEditor && TimelinePreviewType == TimelinePreviewType.TitleEditor && _titleTransportModel != null)
+                if (TimelineEditType == TimelinePreviewType.Title && TimelinePreviewType == TimelinePreviewType.Title && _titleTransportModel != null)
                 {
                     _titleTransportModel.Position = value;
                 }

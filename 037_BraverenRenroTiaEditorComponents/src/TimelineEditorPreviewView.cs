@@ -248,7 +248,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         case TimelinePreviewType.Title:
                             _userControl.previewContentControl.Content = _titleView.UIElement;
                             break;
-                        case TimelinePreviewType.ImaCrop:
+                        case TimelinePreviewType.ImgCrop:
                             _userControl.previewContentControl.Content = _imgCropView.UIElement;
                             break;
                     }
@@ -1256,10 +1256,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.PropertyID_PivotX;
             // A constant-interpolation keyframe at the current clip-relative time holds the pivot
             // at this value from this point on.
-            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, px), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
+            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, px), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
             actions.Add(action);
             action.ParameterID = OperatorIDs.PropertyID_PivotY;
-            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Physical, py), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
+            action.key = new Braveren.TaltaNia.Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, py), pos), null, InterpolationTypes.Constant, TimeInterpolation.linear);
             actions.Add(action);
             return actions;
         }

@@ -720,7 +720,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         var effectModel = this.EffectEditor as EffectModel;
                         if (effectModel != null)
                         {
-                            effectModel.SetEffectLockTime(value?OperatorParameterAction.LockTime:OperatorParameterAction.UnlockTime,(MTime)recordTime);
+                            effectModel.SetEffectLockTime(value?OperatorParameterAction.SetLockTime:OperatorParameterAction.ResetLockTime,(MTime)recordTime);
                         }
                     }
                 }

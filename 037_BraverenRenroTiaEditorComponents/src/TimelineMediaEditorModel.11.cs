@@ -669,7 +669,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 intrState.key = (new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, cropInfos[0]),
                     (MTime)0.0)
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.Relative
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Top;
@@ -680,7 +680,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 intrState.key = (new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, cropInfos[1]),
                    (MTime)0.0)
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.Relative
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Bottom;
@@ -691,7 +691,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 intrState.key = (new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, cropInfos[2]),
                    (MTime)0.0)
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.Relative
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Left;
@@ -702,7 +702,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 intrState.key = (new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, cropInfos[3]),
                    (MTime)0.0)
                 {
-                    ParameterPointTimeType = ParameterPointTimeTypes.Relative
+                    ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
                 }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
                 intrState.ParameterID = OperatorIDs.Image2D_Right;
@@ -714,7 +714,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             intrState.key = (new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, rotate),
                 (MTime)0.0)
             {
-                ParameterPointTimeType = ParameterPointTimeTypes.Relative
+                ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE
             }, null, InterpolationTypes.Linear, default(TimeInterpolation)));
 
             intrState.ParameterID = OperatorIDs.Image2D_RotationZ;

@@ -39,25 +39,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (int i = 0; i < MaxRect; i++)
             {
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].X), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].X), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
                 action.ParameterID = interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action = new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Y), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Y), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
                 action.ParameterID = interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Width), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Width), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
                 action.ParameterID =interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, _rects[i].Height), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Height), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
                 action.ParameterID =interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
@@ -91,7 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// instead of being added to an existing rotation.
 				List<OperatorInterpolationAction> actions=new List<OperatorInterpolationAction>();
 				OperatorInterpolationAction action=new OperatorInterpolationAction();
-				action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.pDouble, r), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
+				action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, r), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
 				action.ParameterID =OperatorIDs.Image2D_RotationZ;
 				action.type=OperatorInterpolationActionType.AddKeyframe;
 				actions.Add(action);
@@ -198,7 +198,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			Value+=index*90;
 		    IList<ParameterValue> pvList = new List<ParameterValue>();
 			ParameterValue pv = null;
-			pv = new TypedParameterValue<double>(ParameterType.pDouble, Value);
+			pv = new TypedParameterValue<double>(ParameterType.Double, Value);
 			pvList.Add(pv);
 
 		    List<OperatorInterpolationAction> intActions = new List<OperatorInterpolationAction>(); //Create List For Conversion
@@ -361,7 +361,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			const int NOT_ANIMATED_PARAMETER_TIME = 0;
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
-			ParameterValue newPV = new TypedParameterValue<int>(ParameterType.pInt16, index);
+			ParameterValue newPV = new TypedParameterValue<int>(ParameterType.Int32, index);
 			// Time zero marks the index as a single non-animated value, written with
 			// ParameterModify instead of adding a keyframe.
 			ParameterPoint newPP = new ParameterPoint(newPV, new MTime(NOT_ANIMATED_PARAMETER_TIME));
@@ -604,7 +604,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			OnPropertyChanged("TheFormatBag");
 			// Called before the per-mode switch so the on-the-fly state is set before the matching
 			// format is applied.
-			IsOnTheFlyEditMode(_editMode == PanAndZoomEditMode.OnTheFly);
+			IsOnTheFlyEditMode(_editMode == PanAndZoomEditMode.Fly);
 			switch (_editMode)
 			{
 				case PanAndZoomEditMode.Static:
@@ -627,7 +627,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					PresetSizeVis = Visibility.Collapsed;
 					IsPAZCountDownOn = true;
 					break;
-				case PanAndZoomEditMode.OnTheFly:
+				case PanAndZoomEditMode.Fly:
 					if (isSetProperty)
 					{
 						SetPropertyGALROZA(_onTheFlyFormat);
@@ -649,7 +649,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// entry each time it is read.
 				if (_formatOpBag.TheBag != null && _formatOpBag.TheBag.Count > 0)
 				{
-					if (_editMode == PanAndZoomEditMode.OnTheFly)
+					if (_editMode == PanAndZoomEditMode.Fly)
 						_formatOpBag.TheBag[0].Visible = false;
 					else
 						_formatOpBag.TheBag[0].Visible = true;
@@ -721,7 +721,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					videoformat.PixelAspect.Value,
 					(videoformat.PixelX.Value * videoformat.PixelAspect.Value),
 					videoformat.PixelY.Value,
-					FormatterScalerModes.SquareOuter);
+					FormatterScalerModes.FitAspectCrop);
 			}
 		}
 		private bool SetPropertyGALROZA(IOperatorProperty NewProp, bool bSimulate = false)
@@ -740,7 +740,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (cmd == null)
 				return false;
 
-			cmd.SetEditMode((SequenceEditMode)SequenceEditMode.SEQ_EDIT_MODE_EFFECTS);
+			cmd.SetEditMode((SequenceEditMode)SequenceEditMode.Overwrite);
 			cmd.SetSequence(_seq.ObjectId);
 			cmd.TrackIndex = _trackIndex;
 			cmd.ClipIndex = _clipIndex;
@@ -774,7 +774,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (cmd == null)
 				return false;
 
-			cmd.SetEditMode(SequenceEditMode.SEQ_EDIT_MODE_EFFECTS);
+			cmd.SetEditMode(SequenceEditMode.Overwrite);
 			cmd.SetSequence(_seq.ObjectId);
 			cmd.TrackIndex = _trackIndex;
 			cmd.ClipIndex = _clipIndex;
@@ -799,7 +799,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			// otherwise.
 			if (_presetSizeVis == Visibility.Visible)
 			{
-				_editMode = PanAndZoomEditMode.OnTheFly;
+				_editMode = PanAndZoomEditMode.Fly;
 			}
 			else
 			{

@@ -153,10 +153,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (IsIOPkefyrameEnable(cur_iop))
             {
                 //动画模式
-                if (_editMode != PanAndZoomEditMode.On_The_Fly)
+                if (_editMode != PanAndZoomEditMode.Fly)
                 {
                     _animatedFormat = cur_iop;
-                    _editMode = PanAndZoomEditMode.Animation;
+                    _editMode = PanAndZoomEditMode.Animated;
                     LoadCurrentAnimationPresetIndex(cur_iop);
                 }
                 else
@@ -462,10 +462,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case PanAndZoomEditMode.Static:
                     FormatterProperty = _staticFormat;
                     break;
-                case PanAndZoomEditMode.Animation:
+                case PanAndZoomEditMode.Animated:
                     FormatterProperty = _animatedFormat;
                     break;
-                case PanAndZoomEditMode.On_The_Fly:
+                case PanAndZoomEditMode.Fly:
                     FormatterProperty = _onTheFlyFormat;
                     break;
             }
@@ -569,12 +569,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return;
                 }
 
-                command.SetEditMode(SequenceEditMode.Commit);
+                command.SetEditMode(SequenceEditMode.None);
                 command.SetSequence(_seq.ObjectId);
                 command.TrackIndex = _trackIndex;
                 command.ClipIndex = _clipIndex;
                 command.Simulate = false;
-                command.ScalerMode = FormatterScalerModes.PZMExpandingScalerMode;
+                command.ScalerMode = FormatterScalerModes.DynamicPanZoom;
 
                 CommandSequence.Execute(command);
 

@@ -159,10 +159,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // theirs.
             switch (_editMode)
             {
-                case PanAndZoomEditMode.STATIC:
+                case PanAndZoomEditMode.Static:
                     _currentStaticPreset = null;
                     break;
-                case PanAndZoomEditMode.ANIMATION:
+                case PanAndZoomEditMode.Animated:
                     _currentAnimationPreset = null;
                     break;
                 default:
@@ -185,14 +185,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Last-keyframe synchronization applies only in keyframe mode, and callers can opt
             // out.
-            if(isSynchronizeLastkeyframe && EditMode == PanAndZoomEditMode.KEYFRAMES)
+            if(isSynchronizeLastkeyframe && EditMode == PanAndZoomEditMode.Animated)
                 actions = SynchronizeLastkeyframe(actions);
 
             IFormatterInterpolationCommand command = _cmdRegistry.CreateCommand<IFormatterInterpolationCommand>();
             if (command == null)
                 return false;
 
-            command.SetEditMode(SequenceEditMode.ModifiedShared);
+            command.SetEditMode(SequenceEditMode.None);
             command.SetSequence(_seq.ObjectId);
             command.TrackIndex = track;
             command.ClipIndex = index;
@@ -228,7 +228,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case 2:
                     // In static mode the "slow out" choice maps to FAST_IN_AND_OUT instead of
                     // SLOW_OUT.
-                    return _editMode != PanAndZoomEditMode.STATIC ? TimeInterpolation.EaseOut : TimeInterpolation.EaseInOutAtKey;
+                    return _editMode != PanAndZoomEditMode.Static ? TimeInterpolation.EaseOut : TimeInterpolation.EaseInOutAtKey;
                 //linear
                 case 3:
                     return TimeInterpolation.LINEAR;
@@ -359,9 +359,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.type = OperatorInterpolationActionType.None;
                 ParameterValue parameterValue;
                 if (i == 0)
-                    parameterValue = new TypedParameterValue<double>(ParameterType.PIXELS, zoomDelta);
+                    parameterValue = new TypedParameterValue<double>(ParameterType.Binary, zoomDelta);
                 else
-                    parameterValue = new TypedParameterValue<double>(ParameterType.PIXELS, 0);
+                    parameterValue = new TypedParameterValue<double>(ParameterType.Binary, 0);
                 // Keyframe time is relative to the clip start, so RecIn is subtracted from the
                 // timeline position.
                 ParameterPoint point = new ParameterPoint(parameterValue, (MTime)(Position - RecIn));
@@ -395,14 +395,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // synchronization and preset tagging.
             helper.ChangeOperatorInterpolationActionsForKeyframsMode(EditMode, (MTime)(Position - RecIn),
                 _FormatterParameter, _FormatterProperty, GetCurTimeInterpolation(), (MTime)FrameLength, ref actions);
-            if (EditMode == PanAndZoomEditMode.KEYFRAMES)
+            if (EditMode == PanAndZoomEditMode.Animated)
                 actions = SynchronizeLastkeyframe(actions);
             // Both mode presets are cleared here, unlike the mode-specific reset used elsewhere.
             _currentStaticPreset = null;
             _currentAnimationPreset = null;
             actions = AddSavePresetIndexActionToActions(actions);
             IFormatterInterpolationCommand command = _cmdRegistry.CreateCommand<IFormatterInterpolationCommand>();
-            ((ISequenceEditCommand)command).SetEditMode(SequenceEditMode.ModifiedShared);
+            ((ISequenceEditCommand)command).SetEditMode(SequenceEditMode.None);
             ((ISequenceEditCommand)command).SetSequence(_seq.ObjectId);
             command.TrackIndex = _trackIndex;
             command.ClipIndex = _clipIndex;
@@ -574,8 +574,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.IVideoClip:
-                        case ObjectType.IVideoClipExt:
+                        case ObjectType.Video_Clip:
+                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -602,8 +602,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.IVideoClip:
-                        case ObjectType.IVideoClipExt:
+                        case ObjectType.Video_Clip:
+                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -630,8 +630,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.IVideoClip:
-                        case ObjectType.IVideoClipExt:
+                        case ObjectType.Video_Clip:
+                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -658,8 +658,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.IVideoClip:
-                        case ObjectType.IVideoClipExt:
+                        case ObjectType.Video_Clip:
+                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -686,8 +686,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.IVideoClip:
-                        case ObjectType.IVideoClipExt:
+                        case ObjectType.Video_Clip:
+                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;

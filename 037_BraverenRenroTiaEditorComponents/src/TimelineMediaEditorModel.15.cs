@@ -34,14 +34,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // early. Writing to the panel properties below therefore does not send speed commands
             // back to the clip. The increment and decrement must stay paired.
             _updateSpeedCount++;
-            IsStretch = _speed.SpeedType == SpeedTypes.kStretch;
-            SpeedKeyframesEnabled = _speed.SpeedType == SpeedTypes.kKeyframes;
+            IsStretch = _speed.SpeedType == SpeedTypes.FitToFill;
+            SpeedKeyframesEnabled = _speed.SpeedType == SpeedTypes.Keyframe;
             AnchorPosition = _speed.Anchor;
             IsReverse = _speed.Reverse;
-            IsSmooth = (_speed.SpeedOption & SpeedOptions.kSmooth) != 0;
-            IsHoldPitch = (_speed.SpeedOption & SpeedOptions.kHoldPitch) != 0;
+            IsSmooth = (_speed.SpeedOption & SpeedOptions.Smooth) != 0;
+            IsHoldPitch = (_speed.SpeedOption & SpeedOptions.HoldPitch) != 0;
 
-            if (_speed.SpeedType == SpeedTypes.kKeyframes)
+            if (_speed.SpeedType == SpeedTypes.Keyframe)
             {
                 _speedKeyframeList.Clear();
                 foreach (ISpeedKeyframe item in _speed.Keyframes)
@@ -52,7 +52,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     _speedKeyframeList.Add(vitem);
                 }
             }
-            else if (_speed.SpeedType == SpeedTypes.kConstant)
+            else if (_speed.SpeedType == SpeedTypes.Constant)
             {
                 // Set before the list is cleared, and overwritten by GetCurSpeed below, which
                 // returns ConstSpeed for a constant clip.
@@ -60,7 +60,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 _speedKeyframeList.ResetValue = keyvalueToPanelValue(_speed.ConstSpeed);
                 _speedKeyframeList.Clear();
             }
-            else if (_speed.SpeedType == SpeedTypes.kStretch)
+            else if (_speed.SpeedType == SpeedTypes.FitToFill)
             {
                 _speedKeyframeList.ResetValue = keyvalueToPanelValue(_speed.ConstSpeed);
                 _speedKeyframeList.Clear();
@@ -96,7 +96,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             newKeyframe.TLPos = SpeedPosition;
             newKeyframe.Speed = _curSpeedProperty.Value;
             SpeedSetCommandKeyframeSet cmd = new SpeedSetCommandKeyframeSet();
-            cmd.action = KeyframeSetAction.kAddKey;
+            cmd.action = KeyframeSetAction.Add;
             cmd.Key = newKeyframe;
             ExcuteSpeedCommand(cmd, !_curSpeedProperty.Changing);
         }
@@ -111,7 +111,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (_speed.Keyframes.Count == 1)
                 {
                     SpeedSetCommandSpeedTypesSet cmd = new SpeedSetCommandSpeedTypesSet();
-                    cmd.value = SpeedTypes.kConstant;
+                    cmd.value = SpeedTypes.Constant;
                     ExcuteSpeedCommand(cmd, true);
                 }
                 return;
@@ -122,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             removeFrame.TLPos = SpeedPosition;
             removeFrame.Speed = _curSpeedProperty.Value;
             SpeedSetCommandKeyframeSet cmd2 = new SpeedSetCommandKeyframeSet();
-            cmd2.action = KeyframeSetAction.kRemoveKey;
+            cmd2.action = KeyframeSetAction.Remove;
             cmd2.Key = removeFrame;
 
             ExcuteSpeedCommand(cmd2, !_curSpeedProperty.Changing);
@@ -297,7 +297,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                             if (existingKeyframe.TLPos == SpeedPosition)
                             {
-                                cmd.action = KeyframeSetAction.kModifyKey;
+                                cmd.action = KeyframeSetAction.Modify;
                                 cmd.Key = existingKeyframe;
                                 cmd.ModifyKey = newKeyframe;
                                 // Changes made while dragging are simulated and not committed. The
@@ -308,14 +308,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                     }
 
-                    cmd.action = KeyframeSetAction.kAddKey;
+                    cmd.action = KeyframeSetAction.Add;
                     cmd.Key = newKeyframe;
                     ExcuteSpeedCommand(cmd, !_curSpeedProperty.Changing);
                 }
                 else
                 {
                     SpeedSetCommandDoubleSet cmd = new SpeedSetCommandDoubleSet();
-                    cmd.Type = SpeedDoubleSetType.kSetConstant;
+                    cmd.Type = SpeedDoubleSetType.Speed;
                     cmd.value = _curSpeedProperty.Value;
                     ExcuteSpeedCommand(cmd, !_curSpeedProperty.Changing);
                 }
@@ -340,7 +340,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (speadCMD == null)
                 return;
-            speadCMD.SetEditMode(SequenceEditMode.SEM_ORIGINAL);
+            speadCMD.SetEditMode(SequenceEditMode.None);
             speadCMD.SetSequence(_seq.ObjectId);
             speadCMD.TrackIndex = _trackIndex;
             speadCMD.ClipIndex = _clipIndex;
@@ -369,18 +369,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Values from the keyframe view arrive in panel units and are converted to key values
             // once here.
             value = panelValueToKeyValue(value);
-            if (action == ViewKeyFrameListAction.kSet)
+            if (action == ViewKeyFrameListAction.Set)
             {
                 OnVolumeKeyFrameListAction_Set(position, key, value);
             }
-            else if (action == ViewKeyFrameListAction.kShift)
+            else if (action == ViewKeyFrameListAction.Slip)
             {
                 OnVolumeKeyFrameListAction_Move(position, shift, value, actionType);
             }
-            else if (action == ViewKeyFrameListAction.kReset && SpeedKeyframesEnabled == false)
+            else if (action == ViewKeyFrameListAction.Reset && SpeedKeyframesEnabled == false)
             {
                 SpeedSetCommandDoubleSet cmd = new SpeedSetCommandDoubleSet();
-                cmd.Type = SpeedDoubleSetType.kSetConstant;
+                cmd.Type = SpeedDoubleSetType.Speed;
                 cmd.value = value;
                 ExcuteSpeedCommand(cmd, (actionType == EditActionType.Commit) ? true : false);
             }
@@ -402,7 +402,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
 
                 SpeedSetCommandKeyframeSet cmd = new SpeedSetCommandKeyframeSet();
-                cmd.action = KeyframeSetAction.kAddKey;
+                cmd.action = KeyframeSetAction.Add;
                 ISpeedKeyframe newKeyframe = ClassTypeImplementingInterface.CreateInstance<ISpeedKeyframe>();
                 newKeyframe.TLPos = position;
                 newKeyframe.Speed = value;
@@ -413,7 +413,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
 
                 SpeedSetCommandKeyframeSet cmd = new SpeedSetCommandKeyframeSet();
-                cmd.action = KeyframeSetAction.kModifyKey;
+                cmd.action = KeyframeSetAction.Modify;
                 ISpeedKeyframe newKeyframe = ClassTypeImplementingInterface.CreateInstance<ISpeedKeyframe>();
                 newKeyframe.TLPos = position;
                 // The old key's speed is converted back from panel units so the modify command can
@@ -447,9 +447,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
 
             // Adding by clicking on the curve is offered only in keyframe mode.
-            if (_speed == null || _speed.SpeedType != SpeedTypes.kKeyframes)
+            if (_speed == null || _speed.SpeedType != SpeedTypes.Keyframe)
             {
-                return ViewKeyFrameListAction.kReset;
+                return ViewKeyFrameListAction.Reset;
             }
             int leftId = -1;
             int rightId = -1;
@@ -471,9 +471,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 Math.Abs(SpeedKeyframeList[leftId].Time - SpeedKeyframeList[rightId].Time) >= 0.01
                 )
             {
-                return ViewKeyFrameListAction.kAdd;
+                return ViewKeyFrameListAction.AddKey;
             }
-            return ViewKeyFrameListAction.kReset;
+            return ViewKeyFrameListAction.Reset;
         }
 
         #endregion
@@ -521,7 +521,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             endTime = Math.Min(endTime, SpeedRangeEnd);
             double newTime = Math.Min(endTime, Math.Max(begintime, time));
             SpeedSetCommandKeyframeSet cmd = new SpeedSetCommandKeyframeSet();
-            cmd.action = KeyframeSetAction.kModifyKey;
+            cmd.action = KeyframeSetAction.Modify;
             ISpeedKeyframe newKeyframe = ClassTypeImplementingInterface.CreateInstance<ISpeedKeyframe>();
             newKeyframe.TLPos = newTime;
             // With no explicit value the keyframe keeps its speed and only moves.
@@ -623,7 +623,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             newKeyframe.Speed = keyframe.Speed;
 
             SpeedSetCommandKeyframeSet cmd1 = new SpeedSetCommandKeyframeSet();
-            cmd1.action = KeyframeSetAction.kAddKey;
+            cmd1.action = KeyframeSetAction.Add;
             cmd1.Key = newKeyframe;
 
             List<SpeedSetCommandBase> cmdlist = new List<SpeedSetCommandBase>();
@@ -634,7 +634,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (isCut == true)
             {
                 SpeedSetCommandKeyframeSet cmd2 = new SpeedSetCommandKeyframeSet();
-                cmd2.action = KeyframeSetAction.kRemoveKey;
+                cmd2.action = KeyframeSetAction.Remove;
                 cmd2.Key = keyframe;
                 cmdlist.Add(cmd2);
 

@@ -199,8 +199,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       SpeedMode speedMode = _track.GetSpeedMode(_clipIndex);
       // Only the two varispeed modes count as variable speed; any other mode keeps speed 1.0,
       // anchor 0 and no keyframes.
-      bool isVariableSpeed = (speedMode == SpeedMode.VarispeedFixedDuration ||
-                               speedMode == SpeedMode.VarispeedVaryingDuration);
+      bool isVariableSpeed = (speedMode == SpeedMode.Stretch ||
+                               speedMode == SpeedMode.Keyframe);
 
       // Initialize SpeedData.
       bool shouldOverrideDuration = false;
@@ -216,11 +216,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         speed = _track.GetSpeedValue(_clipIndex);
         // With fixed duration the clip length stays the same whatever the speed, so only the
         // varying-duration mode overrides the duration and copies the speed keyframes.
-        if (speedMode == SpeedMode.VarispeedFixedDuration)
+        if (speedMode == SpeedMode.Stretch)
         {
           shouldOverrideDuration = false;
         }
-        else if (speedMode == SpeedMode.VarispeedVaryingDuration)
+        else if (speedMode == SpeedMode.Keyframe)
         {
           shouldOverrideDuration = true;
 
@@ -637,12 +637,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                   // Any one overlapping media clip of these types is enough to turn
                   // bAllowMotionFollow off.
-                  if (clipType == ObjectType.Audio ||
-                    clipType == ObjectType.Source ||
-                    clipType == ObjectType.Span ||
-                    clipType == ObjectType.LiveMedia ||
-                    clipType == ObjectType.NestedSequence ||
-                    clipType == ObjectType.Encapsulation
+                  if (clipType == ObjectType.Audio_Clip ||
+                    clipType == ObjectType.AV_Clip ||
+                    clipType == ObjectType.AV_Clip ||
+                    clipType == ObjectType.AV_Clip ||
+                    clipType == ObjectType.Sequence ||
+                    clipType == ObjectType.AV_Clip
                     )
                   {
                     if (bAllowMotionFollow)
@@ -915,18 +915,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
       // Despite its name, this flag includes Audio, and SourceAudio is the only audio type it
       // leaves out.
-      bool clipIsVideo = (objectType == ObjectType.Audio ||
-                        objectType == ObjectType.Source ||
-                        objectType == ObjectType.Span ||
-                        objectType == ObjectType.LiveMedia ||
-                        objectType == ObjectType.NestedSequence ||
-                        objectType == ObjectType.Encapsulation
+      bool clipIsVideo = (objectType == ObjectType.Audio_Clip ||
+                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.Sequence ||
+                        objectType == ObjectType.AV_Clip
                         );
 
-      bool clipIsAudio = (objectType == ObjectType.Audio ||
-                        objectType == ObjectType.Span ||
-                        objectType == ObjectType.NestedSequence ||
-                        objectType == ObjectType.SourceAudio);
+      bool clipIsAudio = (objectType == ObjectType.Audio_Clip ||
+                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.Sequence ||
+                        objectType == ObjectType.Audio_Clip);
 
       // Only a clip that is audio but not in the video set, meaning SourceAudio, switches to the
       // fade-out category.

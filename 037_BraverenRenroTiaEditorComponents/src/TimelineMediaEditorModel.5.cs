@@ -36,14 +36,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // These types carry a video picture. ContainerClip, Clip and NestedSequence count as
             // both video and audio.
             bool isClip = (t == ObjectType.Clip
-                        || t == ObjectType.NestedSequence
-                        || t == ObjectType.ColorMatteGenerator
+                        || t == ObjectType.Sequence
+                        || t == ObjectType.Still
                         || t == ObjectType.Title
-                        || t == ObjectType.StillImage
-                        || t == ObjectType.ContainerClip);
+                        || t == ObjectType.Still
+                        || t == ObjectType.AV_Clip);
             bool hasAudio = (t == ObjectType.Clip
-                          || t == ObjectType.NestedSequence
-                          || t == ObjectType.ContainerClip
+                          || t == ObjectType.Sequence
+                          || t == ObjectType.AV_Clip
                           || t == ObjectType.Audio_Clip);
 
             VideoVisible = isClip;
@@ -54,19 +54,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Time remapping is off for generated, still, nested and container sources, and always
             // off in the library editor.
-            TimeRemappingEnable = (t != ObjectType.NestedSequence
-                                && t != ObjectType.ColorMatteGenerator
-                                && t != ObjectType.FillerGenerator
-                                && t != ObjectType.StillImage
-                                && t != ObjectType.ContainerClip
+            TimeRemappingEnable = (t != ObjectType.Sequence
+                                && t != ObjectType.Still
+                                && t != ObjectType.Filler
+                                && t != ObjectType.Still
+                                && t != ObjectType.AV_Clip
                                 && !bLib);
             IsColorVis = t == ObjectType.Clip 
-                     || t == ObjectType.StillImage
+                     || t == ObjectType.Still
                      || t == ObjectType.Title;
-            IsCorrectionsVis = t != ObjectType.ColorMatteGenerator 
-                            && t != ObjectType.NestedSequence 
-                            && t != ObjectType.FillerGenerator
-                            && t != ObjectType.ContainerClip;
+            IsCorrectionsVis = t != ObjectType.Still 
+                            && t != ObjectType.Sequence 
+                            && t != ObjectType.Filler
+                            && t != ObjectType.AV_Clip;
             CorrectionsText = bLib ?
                 StringTranslator.GetString("TimelineMediaEditorControl.ClipCorrectionString") :
                 StringTranslator.GetString("TimelineMediaEditorControl.CorrectionString");
@@ -96,7 +96,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     _curEditEffect = EffectCategories == SourceCategories.Video ? CurEditEffectType.Property : CurEditEffectType.ChannelMixer;
                 }
-                else if (t == ObjectType.FillerGenerator)
+                else if (t == ObjectType.Filler)
                 {
                     if ((_curEditEffect != CurEditEffectType.TransitionIn) && (_curEditEffect != CurEditEffectType.Effect) && (_curEditEffect != CurEditEffectType.TransitionOut))
                     {
@@ -152,8 +152,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 _clipEditStateDictonary.Add(_curEditID, new Tuple<SourceCategories, CurEditEffectType>(EffectCategories, CurEditEffect));
             }
 
-            IsPropertyVis = (t != ObjectType.FillerGenerator && !bLib);
-            IsChannelMixerVis = (t != ObjectType.FillerGenerator);
+            IsPropertyVis = (t != ObjectType.Filler && !bLib);
+            IsChannelMixerVis = (t != ObjectType.Filler);
             IsEffectVis = !bLib;
             IsTransitionVis = false;
 

@@ -484,7 +484,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             var command = commandRegistry.CreateCommand<ISequenceAdjustTransitionCommand>();
             command.Simulate = isSimulate;
-            command.SetEditMode(SequenceEditMode.DragTransition);
+            command.SetEditMode(SequenceEditMode.Overwrite);
             command.SetSequence(_seq.ObjectId);
             command.TrackIndex = _trackIndex;
             command.ClipIndex = curClipIndex;
@@ -717,7 +717,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         if (IsCurClipEffect(infoModel.ObjectId))
                         {
                             TryUpdate();
-                            if (infoModel.ChangeType == ObjectChangeType.Insert && _fxEffect != null && _fxEffect.Count > 0)
+                            if (infoModel.ChangeType == ObjectChangeType.Added && _fxEffect != null && _fxEffect.Count > 0)
                             {
                                 SelectedEffectIdx = 0;
                             }
@@ -750,7 +750,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                         switch (infoModel.ChangeType)
                         {
-                            case ObjectChangeType.Erase:
+                            case ObjectChangeType.Deleted:
                                 if (_curEditEffect == CurEditEffectType.Effect)
                                 {
                                     TryUpdate();

@@ -78,7 +78,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // record-in 200 gives 50.
             EffectEditor.CurrentPos = (MTime)(_position - _recIn);
 
-            EffectEditor.AllowKeyframes = enableKeyframe ? EffectModelKeyframeMode.AllowKeyframes : EffectModelKeyframeMode.HideTimeCode;
+            EffectEditor.AllowKeyframes = enableKeyframe ? EffectModelKeyframeMode.Allow : EffectModelKeyframeMode.IgnoreChanges;
 
             // The flag only decides whether IsVirtual is cleared before or after TheEffect is
             // assigned. Either way it ends up false, so only the order the editor sees the two
@@ -347,7 +347,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 environment.Stereoscopic = (StereoscopicType)VideoFormat.StereoscopicType;
             }
 
-            M_TransitionEditor.AllowKeyframes = EffectModelKeyframeMode.AllowKeyframes;
+            M_TransitionEditor.AllowKeyframes = EffectModelKeyframeMode.Allow;
             M_TransitionEditor.ExtendedParameters = true;
             M_TransitionEditor.Duration = (MTime)Duration;
 

@@ -37,9 +37,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (e.ValueProperty is WhiteBalanceValueProperty WBP)
 			{
 				e.ValuesList = new List<ParameterValue>();
-				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.tkFloat, WBP.Value.CB));
-				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.tkFloat, WBP.Value.CR));
-				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.tkFloat, WBP.Value.Rotation));
+				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.Double, WBP.Value.CB));
+				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.Double, WBP.Value.CR));
+				e.ValuesList.Add(new TypedParameterValue<double>(ParameterType.Double, WBP.Value.Rotation));
 
 
 				e.Handled = true;
@@ -49,8 +49,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (e.ValueProperty is WhiteBalanceSelectorValueProperty WBSP)
 			{
 				e.ValuesList = new List<ParameterValue>();
-				e.ValuesList.Add(new TypedParameterValue<int>(ParameterType.tkInteger, WBSP.Value.CB));
-				e.ValuesList.Add(new TypedParameterValue<int>(ParameterType.tkInteger, WBSP.Value.CR));
+				e.ValuesList.Add(new TypedParameterValue<int>(ParameterType.Int32, WBSP.Value.CB));
+				e.ValuesList.Add(new TypedParameterValue<int>(ParameterType.Int32, WBSP.Value.CR));
 
 				e.Handled = true;
 				return;
@@ -168,8 +168,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ((EffectPropertyModel)CurrentEffectModel).EffectPropertyBag.GetActionsForAddAnotherColorAndDelete(e.ValueProperty, e.PropertyName, out enableActions, out presetParams, out channelParams);
 
 			//set preset params for their Position at 0
-			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.tkEnabledParameterSet, new MTime(0F), channelParams as int[]);                        
-			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.tkPresetParameterSet, new MTime(0F), presetParams as int[]);
+			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.EnableKeyframes, new MTime(0F), channelParams as int[]);                        
+			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.ResetToDefault, new MTime(0F), presetParams as int[]);
 
 			if (enableActions is OperatorInterpolationAction[])
 			{
@@ -235,7 +235,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				command.SyncKeyframes = false;
 
 				// Only preset sets take a position; other actions leave it unset.
-				if (action == OperatorParameterAction.tkPresetParameterSet)
+				if (action == OperatorParameterAction.ResetToDefault)
 					command.SetPosition(cur_pos);
 
 				if (this.CommandSequence.TryLockContext(command, 0))
@@ -336,7 +336,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// position; without any, it replaces the clip's single level.
 				EditActions action = hasKey ? EditActions.eEAChangeAudioLevelEffectKeyframePosition : EditActions.eEAChangeAudioLevelEffectPosition;
 				EditActionType acitonType = sender.Changing ? EditActionType.eEdit : EditActionType.eComplete;
-				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.AddKey : ViewKeyFrameListAction.Replace;
+				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.AddKey : ViewKeyFrameListAction.Set;
 
 				// Converts the timeline position into the clip's source time: subtract the clip's
 				// RecIn, add its MarkIn. For example, position 12, RecIn 10, MarkIn 3 gives 5.
@@ -419,7 +419,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
             if (ChannelMixer != null && ChannelMixer.TheEffect == null && HasAudio)
 			{				
-				ChannelMixer.AllowKeyframes = EffectModelKeyframeMode.KeyframesOptional;
+				ChannelMixer.AllowKeyframes = EffectModelKeyframeMode.Optional;
 				ChannelMixer.ExtendedParameters = false;
 				ChannelMixer.Duration = Duration;
                 int index = EffectCollectionHandler.FindCorrectionPos(_source, channelMixerID, SourceCategories.AV);
@@ -508,7 +508,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					// through the target, and EndNormalize can be called with the computed level.
 					int WaveFormResolution = SampleCount;
 
-					audioinfo.GetWav(new WaveformCacheDataTarget(this, WaveFormResolution), waveinfo, ThumbnailRequestOptions.tohSampleRangeNormalize, null);
+					audioinfo.GetWav(new WaveformCacheDataTarget(this, WaveFormResolution), waveinfo, ThumbnailRequestOptions.None, null);
 				}
 			}
 		}

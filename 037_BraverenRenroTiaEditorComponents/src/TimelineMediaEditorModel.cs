@@ -126,7 +126,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// <summary>
         /// Indicates the editing clips/track type.
         /// </summary>
-        private SequenceEditMode _SequenceEditMode = SequenceEditMode.Timeline;
+        private SequenceEditMode _SequenceEditMode = SequenceEditMode.None;
 
         /// <summary>
         /// The text lable of current clip type.
@@ -943,8 +943,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Stored browser settings are ignored, so the grouping, icon style and size set
                 // below take effect every time.
                 M_EffectLib.UseStoredSettings = false;
-                M_EffectLib.GroupKey = BrowserSortKey.Category;
-                M_EffectLib.ItemDisplay = ItemDisplayStyle.Iconography;
+                M_EffectLib.GroupKey = BrowserSortKey.Type;
+                M_EffectLib.ItemDisplay = ItemDisplayStyle.IconView;
                 M_EffectLib.ItemDisplaySize = 64;
                 M_EffectLib.IsItemPlayEnabled = false;
 

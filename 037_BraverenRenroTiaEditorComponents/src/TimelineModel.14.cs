@@ -445,13 +445,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (param.Action)
             {
                 case ViewKeyFrameListAction.DeleteAllKeys:
-                    cmdBase.Action = SequenceVolumeKeyframeAction.DeleteAll;
+                    cmdBase.Action = SequenceVolumeKeyframeAction.DeleteAllKeys;
                     break;
                 case ViewKeyFrameListAction.AddKey:
-                    cmdBase.Action = SequenceVolumeKeyframeAction.Add;
+                    cmdBase.Action = SequenceVolumeKeyframeAction.AddKey;
                     break;
                 case ViewKeyFrameListAction.DeleteKey:
-                    cmdBase.Action = SequenceVolumeKeyframeAction.Delete;
+                    cmdBase.Action = SequenceVolumeKeyframeAction.DeleteKey;
                     break;
                 case ViewKeyFrameListAction.Move:
                     cmdBase.Action = SequenceVolumeKeyframeAction.Move;

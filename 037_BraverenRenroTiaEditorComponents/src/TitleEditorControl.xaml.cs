@@ -124,10 +124,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 UEIPAdapter.Trace("TitleEditor", "Motion3D");
                 m.TitleEditorType = TitleEditorType.Motion3D;
 			}
-			else if (b.Name == "titleLegacyPresets" && m.TitleEditorType != TitleEditorType.LegacyPresets)
+			else if (b.Name == "titleLegacyPresets" && m.TitleEditorType != TitleEditorType.LagacyPresets)
 			{
                 UEIPAdapter.Trace("TitleEditor", "Legacy Presets");
-                m.TitleEditorType = TitleEditorType.LegacyPresets;
+                m.TitleEditorType = TitleEditorType.LagacyPresets;
 			}
 		}
 		public void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -182,7 +182,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 						titleEditorContent.Content = FindResource("_looksControl");
 						break;
 					}
-				case TitleEditorType.LegacyPresets:
+				case TitleEditorType.LagacyPresets:
 					{
 						titleEditorContent.Content = FindResource("_looksControl");
 						break;

@@ -68,7 +68,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool _isCreateButtonVisible = true;
 
         private TimelineModel _timelineModel = null;
-        private TitleEditorType _titleEditorType = TitleEditorType.Setting;
+        private TitleEditorType _titleEditorType = TitleEditorType.Create;
 
 
         private Dispatcher _uiDispatcher = null;
@@ -373,9 +373,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (!_modifyRecIn && !_modifyRecOut && !IsMoveClip)
                 {
-                    if (_titleEditorType != TitleEditorType.Text)
+                    if (_titleEditorType != TitleEditorType.Create)
                     {
-                        _titleEditorType = TitleEditorType.Text;
+                        _titleEditorType = TitleEditorType.Create;
 
                         OnPropertyChanged("TitleEditorType");
                     }
@@ -395,7 +395,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IgnoreTextTabChange = null;
             // Typing into the player is allowed only on the Text tab. This needs TitlePlayerModel
             // to be set beforehand.
-            _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Text);
+            _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Create);
         }
 
 
@@ -449,7 +449,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // before the selection is re-read.
                         if ((TitleEditorType == TitleEditorType.Motion) && (!HasMotion()) && (changeType == DocumentChangeType.ObjectAdded))
                         {
-                            TitleEditorType = TitleEditorType.Text;
+                            TitleEditorType = TitleEditorType.Create;
                         }
 
                         bool isModify;
@@ -646,7 +646,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (_source == null)
             {
-                this.TitleEditorType = TitleEditorType.Setting;
+                this.TitleEditorType = TitleEditorType.Create;
 
                 IsCreateEnable = true;
                 IsLooksEnable = false;
@@ -854,7 +854,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OnPropertyChanged("CreateTitle");
 
-            this.TitleEditorType = TitleEditorType.Text;
+            this.TitleEditorType = TitleEditorType.Create;
         }
 
         private void RefreshTime(bool isClipRefresh = false)
@@ -923,7 +923,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // final frame and the other modes stop one frame short, which matches RangeEnd.
             if (VisibleTimespan == 0.0)
             {
-                if (TitleEditorType == TitleEditorType.Background)
+                if (TitleEditorType == TitleEditorType.Looks)
                 {
                     VisibleTimespan = _recOut - _recIn;
                 }
@@ -1582,7 +1582,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public void TryCommitText()
         {
-            if (this.TitleEditorType == Braveren.RenroTia.Api.TitleEditorType.Text)
+            if (this.TitleEditorType == Braveren.RenroTia.Api.TitleEditorType.Create)
             {
                 _fontModel.CommitTextCommand();
             }
@@ -1685,7 +1685,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     _titleEditorType = value;
 
-                    if (_titleEditorType == TitleEditorType.ModifyMotion)
+                    if (_titleEditorType == TitleEditorType.Motion)
                     {
                         TryApplyMotion3D();
                     }
@@ -1698,21 +1698,21 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             Adapter.Titler.SetRenderNaturalPosition(true, true);
                         }
                     }
-                    else if (_titleEditorType == TitleEditorType.Background)
+                    else if (_titleEditorType == TitleEditorType.Looks)
                     {
                         if (Adapter != null && Adapter.Titler != null)
                         {
                             Adapter.Titler.SetRenderNaturalPosition(false, true);
                         }
                     }
-                    else if (_titleEditorType == TitleEditorType.Text)
+                    else if (_titleEditorType == TitleEditorType.Create)
                     {
                         if (Adapter != null && Adapter.Titler != null)
                         {
                             Adapter.Titler.SetRenderNaturalPosition(true, true);
                         }
                     }
-                    else if (_titleEditorType == TitleEditorType.Setting)
+                    else if (_titleEditorType == TitleEditorType.Create)
                     {
                         if (Adapter != null && Adapter.Titler != null)
                         {
@@ -1725,7 +1725,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         _clipEditStateDictonary[_curEditID] = value;
                     }
 
-                    _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Text);
+                    _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Create);
 
                     RefreshTime();
 
@@ -2147,7 +2147,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (TitleEditorType == TitleEditorType.Background)
+                if (TitleEditorType == TitleEditorType.Looks)
                 {
                     return (_recOut);
                 }

@@ -123,25 +123,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var type = model.TitleEditorType;
                 switch (type)
                 {
-                    case TitleEditorType.Classic_Roll:
+                    case TitleEditorType.LagacyPresets:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Classic_Roll_Crawl;
                         }
                         break;
-                    case TitleEditorType.Drop_Shadow_Roll:
+                    case TitleEditorType.LagacyPresets:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Drop_Shadow_Roll_Crawl;
                         }
                         break;
-                    case TitleEditorType.Drop_Shadow:
+                    case TitleEditorType.LagacyPresets:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Drop_Shadow;
                         }
                         break;
-                    case TitleEditorType.Gradient_Background:
+                    case TitleEditorType.Looks:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Gradient_Background;
@@ -184,13 +184,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
+                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_lookKeyframeView != null)
                         return _lookKeyframeView.UIElement;
                     return null;
                 }
-                else if (model.TitleEditorType == TitleEditorType.Drop_Shadow_Roll)
+                else if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_motionKeyframeView != null)
                         return _motionKeyframeView.UIElement;
@@ -209,7 +209,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
+                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_fontKeyframeView != null)
                         return _fontKeyframeView.UIElement;
@@ -225,7 +225,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
+                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_backgroundframeView != null)
                         return _backgroundframeView.UIElement;
@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
+                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_backgroundColorKeyframeView != null)
                         return _backgroundColorKeyframeView.UIElement;
@@ -261,7 +261,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.Drop_Shadow_Roll)
+                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
                 {
                     if (_motionKeyframeGroupView != null)
                         return _motionKeyframeGroupView.UIElement;

@@ -701,7 +701,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IOperatorEditorDescription opEdescriptiotn = opMan.GetEditorDescription(dialog._property.ID);
                     if (opEdescriptiotn != null)
                     {
-                        if (opEdescriptiotn.CustomEditor == CustomEditorType.OptionsEditor)
+                        if (opEdescriptiotn.CustomEditor == CustomEditorType.Modal)
                         {
                             dialog.CanEditTransition = true;
                         }

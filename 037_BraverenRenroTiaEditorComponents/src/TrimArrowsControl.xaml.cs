@@ -156,7 +156,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				TrimPosition position;
 				Sequence.GetTrimFocus(out trackIndex, out clipIndex, out type, out position);
 				if (trackIndex == TrackStructure.TrackIndex
-					&& position == TrimPosition.TrimButt
+					&& position == TrimPosition.In
 					&& (type & typ) > 0)
 				{
 					return _trimHandleTrimFocusBrushLeft;
@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				TrimPosition position;
 				Sequence.GetTrimFocus(out trackIndex, out clipIndex, out type, out position);
 				if (trackIndex == TrackStructure.TrackIndex
-					&& position == TrimPosition.TrimTail
+					&& position == TrimPosition.Out
 					&& (type & typ) > 0)
 				{
 					return _trimHandleTrimFocusBrushRight;
@@ -225,32 +225,32 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		/// </summary>
 		public Brush TrimhandleBrushLeft
 		{
-			get { return GetLeftBrush(TrimType.TrimTypeEdit); }
+			get { return GetLeftBrush(TrimType.Rec); }
 		}
 
 		public Brush TrimhandleFadeBrushLeft
 		{
-			get { return GetLeftBrush(TrimType.TrimTypeFade); }
+			get { return GetLeftBrush(TrimType.Fade); }
 		}
 
 		public Brush TrimhandleGapBrushLeft
 		{
-			get { return GetLeftBrush(TrimType.TrimTypeGap); }
+			get { return GetLeftBrush(TrimType.Gap); }
 		}
 
 		public Brush TrimhandleBrushRight
 		{
-			get { return GetRightBrush(TrimType.TrimTypeEdit); }
+			get { return GetRightBrush(TrimType.Rec); }
 		}
 
 		public Brush TrimhandleFadeBrushRight
 		{
-			get { return GetRightBrush(TrimType.TrimTypeFade); }
+			get { return GetRightBrush(TrimType.Fade); }
 		}
 
 		public Brush TrimhandleGapBrushRight
 		{
-			get { return GetRightBrush(TrimType.TrimTypeGap); }
+			get { return GetRightBrush(TrimType.Gap); }
 		}
 
 		/// <summary>
@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				if (clipIndexBegin <= trimInClipIdx && trimInClipIdx < clipIndexEnd)
 				{
 
-					if ((trimInType & TrimType.TrimTypeFade) > 0) 
+					if ((trimInType & TrimType.Fade) > 0) 
 					{
 						fadeIn = true;
 
@@ -322,7 +322,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 					// Gap takes precedence over Edit when both bits are set; only one of trimIn or
 					// gapIn is ever set.
-					if ((trimInType & TrimType.TrimTypeGap) > 0)
+					if ((trimInType & TrimType.Gap) > 0)
 					{
 						gapIn = true;
 						// A gap on the in side starts where the clip ends, so its position is the
@@ -330,7 +330,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 						trimTimeIn = Track.GetRecIn(trimInClipIdx) + Track.GetDuration(trimInClipIdx);
 						_ignoreTrimIn = Track.IsIgnoreTrimOut(trimInClipIdx);
 					}
-					else if ((trimInType & TrimType.TrimTypeEdit) > 0)
+					else if ((trimInType & TrimType.Rec) > 0)
 					{
 						trimIn = true;
 						trimTimeIn = Track.GetRecIn(trimInClipIdx);
@@ -339,7 +339,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				}
 				if (clipIndexBegin <= trimOutClipIdx && trimOutClipIdx < clipIndexEnd)
 				{
-					if ((trimOutType & TrimType.TrimTypeFade) > 0)
+					if ((trimOutType & TrimType.Fade) > 0)
 					{
 						fadeOut = true;
 
@@ -355,7 +355,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 						}
 					}
 
-					if ((trimOutType & TrimType.TrimTypeGap) > 0)
+					if ((trimOutType & TrimType.Gap) > 0)
 					{
 						gapOut = true;
 						// A gap on the out side ends where the clip begins, so its position is the
@@ -363,7 +363,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 						trimTimeOut = Track.GetRecIn(trimOutClipIdx);
 						_ignoreTrimOut = Track.IsIgnoreTrimIn(trimOutClipIdx);
 					}
-					else if ((trimOutType & TrimType.TrimTypeEdit) > 0)
+					else if ((trimOutType & TrimType.Rec) > 0)
 					{
 						trimOut = true;
 						trimTimeOut = Track.GetRecIn(trimOutClipIdx) + Track.GetDuration(trimOutClipIdx);

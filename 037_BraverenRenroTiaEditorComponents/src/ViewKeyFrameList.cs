@@ -78,7 +78,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (AskForFaderKeyTypeCallback != null)
                 return AskForFaderKeyTypeCallback(ref position, snap);
             else
-                return ViewKeyFrameListAction.AddFader;
+                return ViewKeyFrameListAction.AddKey;
         }
 
         public ViewKeyFrame GetKeyFrameFromTimeAndValue(MTime position, MTime snapTime, double value, double snapValue)

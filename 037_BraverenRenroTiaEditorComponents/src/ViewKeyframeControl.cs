@@ -181,11 +181,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 switch (fdList.GetType(ref position, snap))
                 {
                     case FaderKeyType.KeyIn:
-                        return ViewKeyFrameListAction.Change;
+                        return ViewKeyFrameListAction.AdjustKey;
                     case FaderKeyType.Value:
                         return ViewKeyFrameListAction.None;
                     case FaderKeyType.KeyOut:
-                        return ViewKeyFrameListAction.Change;
+                        return ViewKeyFrameListAction.AdjustKey;
                 }
             }
             return ViewKeyFrameListAction.None;
@@ -331,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return;
                 double MarkInMTime = GetMarkIn();
                 // While the player is busy, nothing is recomputed, not even the visibility.
-                if (pinnModel.TimelinePlayer.State == PlayerStates.Busy)
+                if (pinnModel.TimelinePlayer.State == PlayerStates.Preparing)
                     return;
 
                 TransparencyKeyframeVis = (pinnModel == null) ? System.Windows.Visibility.Collapsed : ((pinnModel.IsTransparencyExpanded && pinnModel.IsShowViewkeyframes) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed);

@@ -131,42 +131,42 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionXID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DoubleType, _positionX * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _positionX * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DoubleType, -_positionY * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DoubleType, _sizeX * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeX * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 			
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DoubleType, _sizeY * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 			
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.DoubleType, -_rotate), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, -_rotate), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.IntType, Convert.ToInt32(_feather)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(_feather)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
@@ -174,21 +174,21 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
 			// Path is the 24-byte blob built by PathToArray. ArrayToPath rejects any other length.
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.AIntType, PathToArray()), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Int32, PathToArray()), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.IntType, Convert.ToInt32(IsCompleteGraph)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsCompleteGraph)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 
 			action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.IntType, Convert.ToInt32(IsDisplayEffect)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.Relative },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int32, Convert.ToInt32(IsDisplayEffect)), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 			// ModifyOperator returns the updated operator, so _iop must be reassigned or later

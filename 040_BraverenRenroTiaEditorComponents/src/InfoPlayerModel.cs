@@ -645,7 +645,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             IsCurrentItemScene = isScene;
 
             // Performance files are never playable or previewable, whatever the library reports.
-            bool currentIsPerfFile = ((dbObj != null) && ((dbObj.Record.StatusFlags & eDbStatusFlags.Performance_File) == eDbStatusFlags.Performance_File));
+            bool currentIsPerfFile = ((dbObj != null) && ((dbObj.Record.StatusFlags & DbRecordStatusFlags.Performance_File) == DbRecordStatusFlags.Performance_File));
 
             bool playable = true;
             if (LibraryModel != null && dbObj != null)

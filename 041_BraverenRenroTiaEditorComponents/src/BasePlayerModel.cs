@@ -421,7 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
                     // If the file-priority effects are not initialized yet, a wait message is
                     // shown so they load before playback starts.
-                    if (!effectManager.IsPrioGroupInitialized(OperatorLoadingPriority.File))
+                    if (!effectManager.IsPrioGroupInitialized(OperatorLoadingPriority.Content))
                     {
                         IDesktop desktopModel = PublicInterface.Get<IDesktop>();
                         desktopModel?.ShowEffectSystemWaitMessage(false, true);
@@ -1637,8 +1637,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     return false;
                 if (Player.Has3DContent() == false)
                     return false;
-                if (Player.Playback_DisplayMode == PlaybackDisplayMode.Normal ||
-                    Player.Playback_DisplayMode == PlaybackDisplayMode.StereoModeNone)
+                if (Player.Playback_DisplayMode == PlaybackDisplayMode.PS_Default ||
+                    Player.Playback_DisplayMode == PlaybackDisplayMode.PS_Stereo_Force2D)
                     return false;
 
                 return true;
@@ -1686,7 +1686,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     {
                         // The stereo display mode of the outgoing player is remembered in pStereo
                         // (unless it is Normal) so the next player can be given the same mode.
-                        if (_iPlayer.Playback_DisplayMode != PlaybackDisplayMode.Normal)
+                        if (_iPlayer.Playback_DisplayMode != PlaybackDisplayMode.PS_Default)
                         {
                             pStereo = _iPlayer.Playback_DisplayMode;
                         }

@@ -1116,7 +1116,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             get
             {
-                return ((M_Transport != null) && (M_Transport.PlaybackDisplayMode == PlaybackDisplayMode.HardwarePlayback));
+                return ((M_Transport != null) && (M_Transport.PlaybackDisplayMode == PlaybackDisplayMode.PS_Stereo_Hardware));
             }
         }
 

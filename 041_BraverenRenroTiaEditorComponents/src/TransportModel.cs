@@ -941,7 +941,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDMenu(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eMenu);
+            Player.RemoteControl(eRCCmd.RCC_MainMenu);
         }
 
         public ICommand DVDReturnCommand
@@ -951,7 +951,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDReturn(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eReturn);
+            Player.RemoteControl(eRCCmd.RCC_Back);
         }
 
         public ICommand DVDEnterCommand
@@ -961,7 +961,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDEnter(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eEnter);
+            Player.RemoteControl(eRCCmd.RCC_OK);
         }
 
         public ICommand DVDLeftCommand
@@ -971,7 +971,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDLeft(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eLeft);
+            Player.RemoteControl(eRCCmd.RCC_Left);
         }
 
         public ICommand DVDRightCommand
@@ -981,7 +981,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDRight(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eRight);
+            Player.RemoteControl(eRCCmd.RCC_Right);
         }
 
         public ICommand DVDUpCommand
@@ -991,7 +991,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDUp(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eUp);
+            Player.RemoteControl(eRCCmd.RCC_Up);
         }
 
         public ICommand DVDDownCommand
@@ -1001,7 +1001,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private void ExecuteDVDDown(object parameter)
         {
-            Player.RemoteControl(eRCCmd.eDown);
+            Player.RemoteControl(eRCCmd.RCC_Down);
         }
 
         public ICommand DVDChaptersCommand
@@ -1017,11 +1017,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             int jumpType = Convert.ToInt32(parameter);
             if (jumpType == 1)
             {
-                Player.RemoteControl(eRCCmd.eGotoNextChapter);
+                Player.RemoteControl(eRCCmd.RCC_Next);
             }
             if (jumpType == -1)
             {
-                Player.RemoteControl(eRCCmd.eGotoPrevChapter);
+                Player.RemoteControl(eRCCmd.RCC_Prev);
             }
         }
 
@@ -1442,7 +1442,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 IDesktop desktop = PublicInterface.Get<IDesktop>();
                 if (desktop != null)
                 {
-                    IList<IEditorModel> openEditors = desktop.GetOpenEditors();
+                    IEnumerable<IEditorModel> openEditors = desktop.GetOpenEditors();
                     foreach (var item in openEditors)
                     {
                         if (item is IMovieEditorModel)
@@ -1977,7 +1977,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 {
                     return Player.Playback_DisplayMode;
                 }
-                return PlaybackDisplayMode._Both;
+                return PlaybackDisplayMode.PS_Default;
             }
             set
             {
@@ -2023,7 +2023,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             get
             {
                 IRuntime runtime = PublicInterface.Get<IRuntime>();
-                return runtime != null && runtime.StereoHardware == RTStereoHardware._3dVision;
+                return runtime != null && runtime.StereoHardware == RTStereoHardware.StereoAvailable;
             }
         }
 

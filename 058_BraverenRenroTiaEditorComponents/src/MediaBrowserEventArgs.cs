@@ -1,4 +1,3 @@
-using PEX = Braveren.TaltaNia.Editorial;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {

@@ -214,10 +214,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// </summary>
         private void CheckUpdatedRecordLogErrors(DbRecord record)
         {
-            if ((record.StatusFlags & RecordStatusFlags.ErrorFlagsMask) != 0 ||
-                (record.StatusFlags & RecordStatusFlags.AudioMediaMissing) != 0)
+            if ((record.StatusFlags & DbRecordStatusFlags.ErrorFlagsMask) != 0 ||
+                (record.StatusFlags & DbRecordStatusFlags.AudioMediaMissing) != 0)
             {
-                if ((record.StatusFlags & RecordStatusFlags.DoNotShowErrorDialog) == 0)
+                if ((record.StatusFlags & DbRecordStatusFlags.DoNotShowErrorDialog) == 0)
                 {
                     if (_errorHandler != null)
                     {
@@ -253,7 +253,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         }
 
                         // Missing audio returns here silently even if error flags are also set.
-                        if ((record.StatusFlags & RecordStatusFlags.AudioMediaMissing) != 0)
+                        if ((record.StatusFlags & DbRecordStatusFlags.AudioMediaMissing) != 0)
                         {
                             // Don't show a dialog if the audio is missing.  This is considered normal operation.
                             return;

@@ -130,7 +130,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     }
 
                     // Don't preload thumbnails for offline or deleted items
-                    if ((item.Record.StatusFlags & 0x3280u) != 0 && !(item.Record is DbFxRecord))
+                    if ((item.Record.StatusFlags & (DbRecordStatusFlags)0x3280) != 0 && !(item.Record is DbFxRecord))
                     {
                         continue;
                     }
@@ -143,7 +143,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 
                     // fix TK749: MediaFile has poster frame time, the time should be used if full video thumbnails are requested
-                    if ((item != null) && (item.Record != null) && (item.Record.ThumbnailTime != MTime.Unassigned) && item.Record.AssetType != AssetDbHelper.GetTypeId(AssetDbTypenames.TitleLook))
+                    if ((item != null) && (item.Record != null) && (item.Record.ThumbnailTime != MTime.Unassigned) && item.Record.AssetType != AssetDbHelper.GetTypeId(TitleEditorAssetTypes.TitleLook))
                     {
                         DbFileRecord fileRecord = item.Record as DbFileRecord;
                         if (fileRecord != null)

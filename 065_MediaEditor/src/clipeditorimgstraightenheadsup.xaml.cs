@@ -32,7 +32,7 @@ namespace MediaEditor
             {
                 // The two buttons act as a radio pair; each one's state mirrors the adorner's
                 // current grid mode.
-                bnGrid.State = _StraightenAdorner.GridMode == StraightenFrameGridMode.Grid3x3 ? 1 : 0;
+                bnGrid.State = _StraightenAdorner.GridMode == StraightenFrameGridMode.Grid ? 1 : 0;
                 bnRuler.State = _StraightenAdorner.GridMode == StraightenFrameGridMode.Ruler ? 1 : 0;
             }
             return true;
@@ -46,7 +46,7 @@ namespace MediaEditor
             {
                 bnGrid.State = 1;
                 bnRuler.State = 0;
-                _StraightenAdorner.GridMode = StraightenFrameGridMode.Grid3x3;
+                _StraightenAdorner.GridMode = StraightenFrameGridMode.Grid;
             }
             else if (sender == bnRuler)
             {

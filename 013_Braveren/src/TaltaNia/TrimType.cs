@@ -9,6 +9,12 @@ namespace Braveren.TaltaNia
 		Rec,
 		Fade,
 		RecAndFade,
-		Gap
+		Gap,
+		// How a trim moves the neighbours (a ripple, slip or roll trim, or an omitted side); bits
+		// of their own, clear of the edge kinds above that the trim arrows test with &.
+		Ripple = 8,
+		Slip = 16,
+		Roll = 32,
+		Omit = 64
 	}
 }

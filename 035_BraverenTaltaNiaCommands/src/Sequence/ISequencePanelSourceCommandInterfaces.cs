@@ -19,6 +19,13 @@ namespace Braveren.TaltaNia.Commands.Sequence
 	{
 		PipProperty,
 		Transparency,
+		// What changed in an effect's property (PropertyChangedCommand.ChangeType): a plain
+		// change, the volume level, a keyframe, some parameters, or all of them.
+		Normal,
+		Level,
+		Keyframe,
+		Parameters,
+		AllParameters,
 	}
 
 	/// <summary>

@@ -35,7 +35,9 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		Speed,
 		Anchor,
 		ClipEndShift,
-		ClipStartShift
+		ClipStartShift,
+		// The duration a keyframed speed adds to the clip: timeline length less source length.
+		SpeedTimewarpValue
 	}
 
 	/// <summary>

@@ -16,7 +16,13 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		LevelAll,
 		SlipAll,
 		Ramp,
-		DeleteAllClipKey
+		DeleteAllClipKey,
+		// Moves between the keys of the volume line rather than editing them.
+		GoTo,
+		Back,
+		Reset,
+		Next,
+		Previous
 	}
 
 	/// <summary>

@@ -9,6 +9,8 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		FadeIn,
 		FadeOut,
 		// Not set yet.
-		Unassigned
+		Unassigned,
+		// Whichever transition the clip has: its fade-in, its fade-out, then its neighbours'.
+		All
 	}
 }

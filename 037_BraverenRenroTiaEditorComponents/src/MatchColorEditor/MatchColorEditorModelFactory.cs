@@ -101,14 +101,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
                     IBaseClip clip = obj == null ? null : obj.As<IBaseClip>();
                     // Every remaining id must resolve to a sub-clip of one of these three types;
                     // one other item rejects the whole selection.
-                    if (clip == null || (clip.ObjectType != ObjectType.AVSubClip && clip.ObjectType != ObjectType.AudioSubClip && clip.ObjectType != ObjectType.ImageSubClip))
+                    if (clip == null || (clip.ObjectType != ObjectType.AV_Clip && clip.ObjectType != ObjectType.Audio_Clip && clip.ObjectType != ObjectType.Still))
                         return EditorModelRanking.Cannot;
 
 
 
                 }
 
-                return EditorModelRanking.Selection;
+                return EditorModelRanking.CanHandle;
 
 
             }

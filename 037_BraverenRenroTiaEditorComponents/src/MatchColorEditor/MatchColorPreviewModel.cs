@@ -54,7 +54,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
             {
                 // The live preview plays at full quality; frame grabs use a separate player at
                 // preview quality.
-                _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Full;
+                _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Render;
                 _previewModel.PropertyChanged += OnPreviewModelChanged;
             }
             // Nested models are registered so they share this model's lifetime and shutdown.
@@ -261,8 +261,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
 
             previewModel.M_Player.ForceCPUDisplay = true;
             previewModel.Initialize(new MVCInfo());
-            previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Preview;
-            previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Alternate;
+            previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
+            previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
             // Invoke at Send priority on the current dispatcher runs the load synchronously before
             // the image source is read.
             Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Send, new System.Action(() => { previewModel.SetClip(dbObject); })); 
@@ -276,7 +276,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
                 // rec-in 10 s and mark-in 3 s give source time 5 s.
                 imageParameters.Position = _previewModel.Position - _clipRecin + _clipMarkin;
                 DelayLoadedMrThumbnail thumbRequest = new DelayLoadedMrThumbnail();
-                ICacheRequest request = clipImageSource.GetImage(thumbRequest, imageParameters, ThumbnailRequestOptions.FullFrame | ThumbnailRequestOptions.Exact, null);
+                ICacheRequest request = clipImageSource.GetImage(thumbRequest, imageParameters, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null);
 
                 BitmapSource bitmap = null;
                 // Only a request that is already finished is used; a pending request yields no

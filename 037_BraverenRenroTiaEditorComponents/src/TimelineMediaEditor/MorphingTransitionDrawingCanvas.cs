@@ -35,7 +35,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
             // The match ignores case; a null or different hint makes this factory unusable.
             if (Hint != null && Hint.ToLower().Equals("morphingtransition"))
                 return EditorModelRanking.Preferred;
-            return EditorModelRanking.Unusable;
+            return EditorModelRanking.NoMatch;
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                 // directly, so a null factory result is skipped here.
                 if (_editorBBModel.PanZoomModel != null)
                 {
-                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.FullImage;
+                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.None;
                 }
                 _editorBBModel.Elements = EditorBottomBarElements.PanZoom | EditorBottomBarElements.ViewModeCluster;
                 AddNestedModel(_editorBBModel);
@@ -106,7 +106,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                 _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
                 if (_previewModel != null)
                 {
-                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Full;
+                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Render;
                     // Only OriginalSize is acted on in the handler. Shutdown detaches this handler
                     // again.
                     _previewModel.PropertyChanged += OnPreviewModelChanged;
@@ -252,8 +252,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                                     PixelX = 0,
                                     PixelY = 0,
                                     PixelAspect = 1.0,
-                                    InterlacedType = Braveren.TaltaNia.InterlacedType.PROGRESSIVE,
-                                    StereoscopicType = Braveren.TaltaNia.StereoscopicType.NORMAL,
+                                    InterlacedType = Braveren.TaltaNia.InterlacedType.Progressive,
+                                    StereoscopicType = Braveren.TaltaNia.StereoscopicType.None,
                                     Bitrate = 0
                                 };
                                 VideoSourceInfo videoSourceInfo;
@@ -405,7 +405,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                     // Only property changes are handled. A changed transition reloads the control
                     // points. A changed track recomputes the time range, and it reloads the frames
                     // only on a topology change.
-                    case ObjectChangeType.PropertyChanged:
+                    case ObjectChangeType.Modified:
                         if (transition != null)
                         {
                             SetAdjustPointListFromTransition();
@@ -932,7 +932,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
             // The command snaps to whole frames (SnapFrames = 1) on this editor's track and parent
             // sequence. Overlap handling follows the project setting, and counts as off when that
             // panel is unavailable.
-            isequenceAdjustFadeCommand.SetEditMode(SequenceEditMode.OVERWRITE_TRANSITION);
+            isequenceAdjustFadeCommand.SetEditMode(SequenceEditMode.Overwrite);
             isequenceAdjustFadeCommand.SetSequence(_parentSequence.ObjectId);
             isequenceAdjustFadeCommand.SnapFrames = 1;
             isequenceAdjustFadeCommand.Simulate = bChanging;

@@ -50,7 +50,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			DelayLoadedMrThumbnail thumbnailLoader = new DelayLoadedMrThumbnail();
 			// Returns null when the request has not yet delivered all data, so callers must handle
 			// a missing frame.
-			ICacheRequest cacheRequest = imagesource.GetImage(thumbnailLoader, imageParams, ThumbnailRequestOptions.hq | ThumbnailRequestOptions.exact | ThumbnailRequestOptions.remote, null);
+			ICacheRequest cacheRequest = imagesource.GetImage(thumbnailLoader, imageParams, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.NoCaching, null);
 
 			BitmapSource bs = null;
 			if (cacheRequest.State == CacheRequestState.AllDataReceived)
@@ -99,7 +99,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			action.type = OperatorInterpolationActionType.RemoveKeyframe;
 			// The value of a delete key is not used, so 0.0 is passed; only time and parameter
 			// pick the key.
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.eTypeDouble, 0.0), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
 							null,
 							InterpolationTypes.linear,
 							TimeInterpolation.linear);
@@ -114,7 +114,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			}
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.eTypeDouble, value), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, value), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
 							null,
 							InterpolationTypes.linear,
 							TimeInterpolation.linear);

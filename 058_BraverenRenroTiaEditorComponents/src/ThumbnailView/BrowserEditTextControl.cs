@@ -48,6 +48,14 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser.ThumbnailView
             }
         }
 
+        /// <summary>
+        /// Ends an edit in progress, keeping the typed text.
+        /// </summary>
+        public void EndEdit()
+        {
+            IsInEditMode = false;
+        }
+
         bool _canEdit;
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)

@@ -573,7 +573,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 				// snapping.
 				double fps = 1 / ExportVideoFormat.FrameLength.Seconds;
 				CorrectFrameRate(ref fps);
-				actions[2].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.RATIONAL, fps), MTime.Zero),
+				actions[2].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, fps), MTime.Zero),
 				   null, InterpolationTypes.Step, TimeInterpolation.Video);
 				actions[2].ParameterID = FPSParameterId;
 				actions[2].type = OperatorInterpolationActionType.AnimationValue;
@@ -684,7 +684,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 							}
 						}
 						else if (curPreset != null && curPreset.Value != -1 && preset.PresetID == curPreset.Value &&
-						preset.CheckConditions(null, MTime.Zero, _env) == ConditionAction.Enable)
+						preset.CheckConditions(null, MTime.Zero, _env) == ConditionAction.None)
 						{
 							defaultPreset = preset;
 							break;
@@ -694,7 +694,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 					{
 						foreach (IOperatorPreset preset in GetPresets())
 						{
-							if (preset.CheckConditions(null, MTime.Zero, _env) == ConditionAction.Enable)
+							if (preset.CheckConditions(null, MTime.Zero, _env) == ConditionAction.None)
 							{
 								if (defaultPreset == null || defaultPreset.Priority < preset.Priority)
 								{

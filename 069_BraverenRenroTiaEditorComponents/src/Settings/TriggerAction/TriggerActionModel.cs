@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
+using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.EditorComponents.Export.ExportControlPanel;
 using System.ComponentModel;
 using Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector;
@@ -200,7 +201,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction
 
                     foreach (IExportTask task in _exportManager.TaskList)
                     {
-                        if (task.IsChecked && task.State == TaskState.Loaded)
+                        if (task.IsChecked && task.State == TaskState.Ready)
                         {
                             queueExportNumber++;
                         }            

@@ -10,6 +10,10 @@ namespace Braveren.AppFramework.WPF
     /// </summary>
     public class DrawingCanvasBase : FrameworkElement, IDrawSource
     {
+        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register(
+            "Background", typeof(Brush), typeof(DrawingCanvasBase),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+
         protected readonly VisualCollection _graphicsList;
         private int _selectedIndex = -1;
 
@@ -19,6 +23,23 @@ namespace Braveren.AppFramework.WPF
             MouseDown += OnMouseDown;
             MouseMove += OnMouseMove;
             MouseUp += OnMouseUp;
+        }
+
+        /// <summary>What the canvas is filled with under its graphs; null: nothing.</summary>
+        public Brush Background
+        {
+            get { return (Brush)GetValue(BackgroundProperty); }
+            set { SetValue(BackgroundProperty, value); }
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            Brush background = Background;
+            if (background != null)
+            {
+                drawingContext.DrawRectangle(background, null, new Rect(RenderSize));
+            }
         }
 
         public int GraphCount

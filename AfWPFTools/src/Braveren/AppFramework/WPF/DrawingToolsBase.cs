@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -11,6 +12,22 @@ namespace Braveren.AppFramework.WPF
     public class DrawingToolsBase : UserControl
     {
         private IDrawSource _drawTarget;
+
+        /// <summary>The tools; _curToolIndex picks the one the mouse events go to.</summary>
+        protected List<DrawToolBase> _tools = new List<DrawToolBase>();
+        protected int _curToolIndex = -1;
+
+        /// <summary>The chosen tool, or null.</summary>
+        public DrawToolBase CurTool
+        {
+            get { return _curToolIndex >= 0 && _curToolIndex < _tools.Count ? _tools[_curToolIndex] : null; }
+        }
+
+        /// <summary>The canvas the tools draw on: the draw target, where it is one.</summary>
+        protected DrawingCanvasBase DrawCanvas
+        {
+            get { return _drawTarget as DrawingCanvasBase; }
+        }
 
         public virtual IDrawSource DrawTarget
         {
@@ -35,16 +52,34 @@ namespace Braveren.AppFramework.WPF
             }
         }
 
+        /// <summary>
+        /// Hands the target's mouse events to the chosen tool, with the canvas it draws on.
+        /// </summary>
         public virtual void OnTargetMouseDown(object sender, MouseButtonEventArgs e)
         {
+            DrawToolBase tool = CurTool;
+            if (tool != null && DrawCanvas != null)
+            {
+                tool.OnMouseDown(DrawCanvas, e);
+            }
         }
 
         public virtual void OnTargetMouseMove(object sender, MouseEventArgs e)
         {
+            DrawToolBase tool = CurTool;
+            if (tool != null && DrawCanvas != null)
+            {
+                tool.OnMouseMove(DrawCanvas, e);
+            }
         }
 
         public virtual void OnTargetMouseUp(object sender, MouseButtonEventArgs e)
         {
+            DrawToolBase tool = CurTool;
+            if (tool != null && DrawCanvas != null)
+            {
+                tool.OnMouseUp(DrawCanvas, e);
+            }
         }
     }
 }

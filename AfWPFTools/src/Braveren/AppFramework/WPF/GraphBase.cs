@@ -15,14 +15,42 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         protected static readonly Brush _internalBrush = CreateInternalBrush();
 
+        /// <summary>
+        /// Fills the middle of the handles, and a handle that is clicked.
+        /// </summary>
+        protected static readonly Brush _middleBrush = CreateBrush(Colors.Gray);
+        protected static readonly Brush _clickBrush = CreateBrush(Colors.Orange);
+
+        /// <summary>
+        /// The width and height of a handle.
+        /// </summary>
+        protected const double HandleSize = 8.0;
+
         private static Brush CreateInternalBrush()
         {
-            SolidColorBrush brush = new SolidColorBrush(Colors.White);
+            return CreateBrush(Colors.White);
+        }
+
+        private static Brush CreateBrush(Color color)
+        {
+            SolidColorBrush brush = new SolidColorBrush(color);
             brush.Freeze();
             return brush;
         }
 
         public bool IsSelected { get; set; }
+
+        /// <summary>A hidden graph is not drawn.</summary>
+        public bool IsHide { get; set; }
+
+        /// <summary>
+        /// The square of HandleSize around the handle's point.
+        /// </summary>
+        public Rect GetHandleRectangle(int handleNumber)
+        {
+            Point point = GetHandle(handleNumber);
+            return new Rect(point.X - HandleSize / 2, point.Y - HandleSize / 2, HandleSize, HandleSize);
+        }
 
         public virtual int HandleCount
         {
@@ -36,7 +64,10 @@ namespace Braveren.AppFramework.WPF
         {
             using (DrawingContext drawingContext = RenderOpen())
             {
-                Draw(drawingContext);
+                if (!IsHide)
+                {
+                    Draw(drawingContext);
+                }
             }
         }
 

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Braveren.AppFramework;
