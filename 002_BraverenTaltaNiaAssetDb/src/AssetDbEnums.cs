@@ -137,6 +137,8 @@ namespace Braveren.TaltaNia.AssetDb
 		DoNotShowErrorDialog		= 0x800000000000,
 		// The record is a variation of another record.
 		Variation					= 0x1000000000000,
+		// The sub-record holds a transcoded copy of its super record's media.
+		Transcoded					= 0x2000000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,

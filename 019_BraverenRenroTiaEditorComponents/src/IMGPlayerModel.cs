@@ -3289,7 +3289,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                             string mediaPath = "Unknown";
                             // Transcoded sub-records are inserted as a scene of their super
                             // record. Any other record is inserted by its own guid.
-                            if (record is DbSubRecord && ((record.StatusFlags & Db.eDbStatusIsTranscoded) == Db.eDbStatusIsTranscoded))
+                            if (record is DbSubRecord && ((record.StatusFlags & DbRecordStatusFlags.Transcoded) == DbRecordStatusFlags.Transcoded))
                             {
                                 //HSV3 Scene item
                                 DbSubRecord subRecord = (DbSubRecord)record;
@@ -3543,7 +3543,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 {
                     RecordInsertInfo rii = null;
                     SceneInsertInfo sii = null;
-                    if (record is DbSubRecord && ((record.StatusFlags & Db.eDbStatusIsTranscoded) == Db.eDbStatusIsTranscoded))
+                    if (record is DbSubRecord && ((record.StatusFlags & DbRecordStatusFlags.Transcoded) == DbRecordStatusFlags.Transcoded))
                     {
                         //HSV3 Scene item
                         DbSubRecord subRecord = (DbSubRecord)record;

@@ -1557,7 +1557,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 case "State":
                     // Preview counts as playing as well, so IsPlaying is true if either flag bit
                     // is set.
-                    if ((p.State & (PlayerState.Playing | PlayerState.Preview)) != 0)
+                    if ((p.State & (PlayerStates.Playing | PlayerStates.Preview)) != 0)
                     {
                         IsPlaying = true;
                     }

@@ -17,6 +17,7 @@ namespace Braveren.TaltaNia
         PQ_BypassEditing = PQ_Bypass | PQ_Editing,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
-        Best = PQ_Render
+        Best = PQ_Render,
+        GeneratedRender = PQ_Render
     }
 }

@@ -7,6 +7,9 @@ namespace Braveren.TaltaNia
         /// </summary>
         None,
         Auto,
-        IgnoreClipInOut
+        IgnoreClipInOut,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        MoreFrames = IgnoreClipInOut
     }
 }

@@ -21,6 +21,9 @@ namespace Braveren.TaltaNia
         Shuttle     = (1 << 6),
         Cueing      = (1 << 7),
         Preparing   = (1 << 8),
+        Preview     = (1 << 9),
+        Loop        = (1 << 10),
+        HighLatency = (1 << 11),
         /// <summary>
         /// 1U is needed because 1 &lt;&lt; 31 in int is negative and cannot sit in a uint enum
         /// without an unchecked cast.
@@ -58,6 +61,10 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// Range marks playback limited to a range on top of PlayFwd.
         /// </summary>
-        PlayRange   = Range | PlayFwd                           // 0x4000000F
+        PlayRange   = Range | PlayFwd,                          // 0x4000000F
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        Seeking     = Searching,
+        Judder      = Dropped
     }
 }

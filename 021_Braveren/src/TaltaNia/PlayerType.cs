@@ -10,6 +10,9 @@ namespace Braveren.TaltaNia
         Timeline = 2,
         DVD = 3,
         Title = 4,
-        SourceViewer = 5
+        SourceViewer = 5,
+
+        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        AssetPlayer = SourceViewer
     }
 }
