@@ -42,7 +42,7 @@ namespace MontageTemplateEditor
             // be dragged.
             if (!m_isValid
                 || dc == null
-                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Real)
+                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Corp)
                 || m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.None)
             {
                 return;
@@ -69,7 +69,7 @@ namespace MontageTemplateEditor
 
             DelayLoadedMrThumbnail loadedMrThumbnaill = new DelayLoadedMrThumbnail();
             Braveren.AppFramework.ICacheRequest request = image.GetImage(loadedMrThumbnaill, imageParam,
-                Braveren.TaltaNia.ThumbnailRequestOptions.NonProgressive, null);
+                Braveren.TaltaNia.ThumbnailRequestOptions.None, null);
 
             System.Windows.Media.ImageSource bitmapSource = null;
             // Only a request that finished at once supplies a bitmap. Otherwise the image is
@@ -133,7 +133,7 @@ namespace MontageTemplateEditor
         public override void OnMouseDown(Canvas parentCanvas, MouseButtonEventArgs e)
         {
             if (e.Handled || m_MouseDown || !m_isValid
-                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Real)
+                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Corp)
                 || m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.None)
             {
                 return;
@@ -159,7 +159,7 @@ namespace MontageTemplateEditor
         public override void OnMouseMove(Canvas parentCanvas, MouseEventArgs e)
         {
             if (e.Handled
-                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Real)
+                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Corp)
                 || m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.None
                 || !m_isValid)
             {
@@ -200,7 +200,7 @@ namespace MontageTemplateEditor
         public override void OnMouseUp(Canvas parentCanvas, MouseButtonEventArgs e)
         {
             if (e.Handled
-                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Real)
+                || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Corp)
                 || m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.None
                 || !m_isValid)
             {
@@ -249,45 +249,45 @@ namespace MontageTemplateEditor
 
             effectActions[0].ParameterID = (ushort)MontageTemplateGraphicsParameterID.POSITION_X;
             ParameterPoint theParameterPoint0 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.PositionX), mClipPipInfo.Position);
-            theParameterPoint0.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.PositionX), mClipPipInfo.Position);
+            theParameterPoint0.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[0].key = new Keyframe(theParameterPoint0);
 
 
             effectActions[1].ParameterID = (ushort)MontageTemplateGraphicsParameterID.POSITION_Y;
             ParameterPoint theParameterPoint1 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.PositionY), mClipPipInfo.Position);
-            theParameterPoint1.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.PositionY), mClipPipInfo.Position);
+            theParameterPoint1.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[1].key = new Keyframe(theParameterPoint1);
 
             effectActions[2].ParameterID = (ushort)MontageTemplateGraphicsParameterID.POSITION_Z;
             ParameterPoint theParameterPoint2 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.PositionZ), mClipPipInfo.Position);
-            theParameterPoint2.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.PositionZ), mClipPipInfo.Position);
+            theParameterPoint2.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[2].key = new Keyframe(theParameterPoint2);
 
             effectActions[3].ParameterID = (ushort)MontageTemplateGraphicsParameterID.CROP_LEFT;
             ParameterPoint theParameterPoint3 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.CorpLeft), mClipPipInfo.Position);
-            theParameterPoint3.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.CorpLeft), mClipPipInfo.Position);
+            theParameterPoint3.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[3].key = new Keyframe(theParameterPoint3);
 
             effectActions[4].ParameterID = (ushort)MontageTemplateGraphicsParameterID.CROP_TOP;
             ParameterPoint theParameterPoint4 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.CorpTop), mClipPipInfo.Position);
-            theParameterPoint4.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.CorpTop), mClipPipInfo.Position);
+            theParameterPoint4.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[4].key = new Keyframe(theParameterPoint4);
 
             effectActions[5].ParameterID = (ushort)MontageTemplateGraphicsParameterID.CROP_RIGHT;
             ParameterPoint theParameterPoint5 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.CorpRight), mClipPipInfo.Position);
-            theParameterPoint5.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.CorpRight), mClipPipInfo.Position);
+            theParameterPoint5.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[5].key = new Keyframe(theParameterPoint5);
 
             effectActions[6].ParameterID = (ushort)MontageTemplateGraphicsParameterID.CROP_BOTTOM;
             ParameterPoint theParameterPoint6 = new ParameterPoint(new TypedParameterValue<double>(
-                ParameterType.TYPE_F64, propertyParam.CorpBottom), mClipPipInfo.Position);
-            theParameterPoint6.ParameterPointTimeType = ParameterPointTimeTypes.Internal;
+                ParameterType.Double, propertyParam.CorpBottom), mClipPipInfo.Position);
+            theParameterPoint6.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             effectActions[6].key = new Keyframe(theParameterPoint6);
 
             return effectActions;

@@ -202,7 +202,7 @@ namespace MontageTemplateEditor
                 if (GraphicsObject.IsSelected && (HandleNumber == 1 || HandleNumber == 2))
                 {
                     (tools[(int)Tool] as ToolPointer).ResizeObject = null;
-                    (tools[(int)Tool] as ToolPointer).SelectMode = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.SelectionMode.MoveHandle;
+                    (tools[(int)Tool] as ToolPointer).SelectMode = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.SelectionMode.Size;
                 }
             }
             // A negative handle number means the press was not on a handle. The point is sent to
@@ -228,7 +228,7 @@ namespace MontageTemplateEditor
                 var model = this.DataContext as IMontageTemplateEditorModel;
                 if (model != null)
                 {
-                    model.OnSelectObjectPathChanged(null, GraphControl.eDeleteNode, false);
+                    model.OnSelectObjectPathChanged(null, GraphControl.Delete, false);
                 }
             }
         }
@@ -296,7 +296,7 @@ namespace MontageTemplateEditor
 
                 tools[(int)Tool].OnMouseUp(this, e);
                 // The shape change is pushed to the model only in shape-property mode.
-                if (m_montageTemplateClipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.ShapePropertyEditMode)
+                if (m_montageTemplateClipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.SplitGraphEditMode)
                 {
                     OnButtonUp();
                 }
@@ -322,13 +322,13 @@ namespace MontageTemplateEditor
                     if (!IsModifyShape)
                     {
                         //界面关闭或切换形状后如果graphicsObject再被改变下面都直接赋值eNoNodeModify
-                        controlType = GraphControl.eNoNodeModify;
+                        controlType = GraphControl.NoModify;
                     }
                     else
                     {
                         if (Wasmove)
                         {
-                            controlType = GraphControl.eNodeMove;
+                            controlType = GraphControl.Move;
                         }
                         else
                         {
@@ -340,7 +340,7 @@ namespace MontageTemplateEditor
                 {
                     if (Wasmove)
                     {
-                        controlType = GraphControl.eNodeMove;
+                        controlType = GraphControl.Move;
                     }
                     else
                     {
@@ -1730,7 +1730,7 @@ namespace MontageTemplateEditor
         {
             set
             {
-                if (value == MontageTemplateEditMode.ShapePropertyEditMode)
+                if (value == MontageTemplateEditMode.SplitGraphEditMode)
                 {
                     // Shape-property mode selects all shapes and clip-property mode clears the
                     // selection. After that, the mode is passed on to the clip-edit canvas.

@@ -19,7 +19,6 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
-using VideoHardwareNode = Braveren.TaltaNia.ObjectWrappers.VideoHardwareNode;
 using System.Reflection;
 
 namespace MontageTemplateEditor
@@ -74,7 +73,7 @@ namespace MontageTemplateEditor
 				// With a real zoom factor, or in standard zoom mode, the canvas grows to at least
 				// the content width so the scroll viewer can reach all of it. In fit mode it stays
 				// the size of the visible area.
-				if (zoomvalue > 0 || PanZoomModel.PnZCal.ZoomMode == ZoomModes.Standard)
+				if (zoomvalue > 0 || PanZoomModel.PnZCal.ZoomMode == ZoomModes.Free)
 				{
 					return (Math.Max(PanZoomModel.PnZCal.ContentRect.Width, _canvasRectWidth));
 				}
@@ -93,7 +92,7 @@ namespace MontageTemplateEditor
                 double zoomvalue = FitZoomEnum2Double((FitZoomEnum)rateSize);
                 // Uses the same rule as PreviewCanvasWidth, so width and height always pick the
                 // same branch.
-                if (zoomvalue > 0 || PanZoomModel.PnZCal.ZoomMode == ZoomModes.Standard)
+                if (zoomvalue > 0 || PanZoomModel.PnZCal.ZoomMode == ZoomModes.Free)
                 {
                     return (Math.Max(PanZoomModel.PnZCal.ContentRect.Height, _canvasRectHeight));
                 }
@@ -200,11 +199,11 @@ namespace MontageTemplateEditor
 						{
 							ISequenceSelectCommand sequenceSelectCommand = CreateCommand<ISequenceSelectCommand>();
 							sequenceSelectCommand.SetSequence(_sequence.ObjectId);
-							sequenceSelectCommand.SetEditMode(SequenceEditMode.ModifyOver);
+							sequenceSelectCommand.SetEditMode(SequenceEditMode.Overwrite);
 							sequenceSelectCommand.SetRegion(uTrackIndex, uTrackIndex,
-								iTrack.GetClipTime(0)  + VideoFormat.FrameLength,
-								iTrack.GetClipTime(0) + VideoFormat.FrameLength,
-								SelectionType.Set, false);
+								iTrack.GetClipTime(0, (int)TimePropertyType.In)  + VideoFormat.FrameLength,
+								iTrack.GetClipTime(0, (int)TimePropertyType.In) + VideoFormat.FrameLength,
+								SelectionType.Exclusive, false);
 							ExecuteCommand(sequenceSelectCommand);
 
 							// The document is refreshed between select and move so that the move
@@ -218,9 +217,9 @@ namespace MontageTemplateEditor
 							sequenceMoveSelectedCmd.TrackShift = 0;
 							sequenceMoveSelectedCmd.Copy = false;
 							sequenceMoveSelectedCmd.SnapFrames = 0;
-							sequenceMoveSelectedCmd.SetEditMode(SequenceEditMode.ModifyOver);
+							sequenceMoveSelectedCmd.SetEditMode(SequenceEditMode.Overwrite);
 							sequenceMoveSelectedCmd.SetSequence(_sequence.ObjectId);
-							sequenceMoveSelectedCmd.EditTool = TimelineEditTools.DragEdit;
+							sequenceMoveSelectedCmd.EditTool = TimelineEditTools.Normal;
 							ExecuteCommand(sequenceMoveSelectedCmd);
 						}
 						else
@@ -241,7 +240,7 @@ namespace MontageTemplateEditor
 			ISetTrackRangeCommand rebaseCommand = CreateCommand<ISetTrackRangeCommand>();
 			if (rebaseCommand == null) return;
 			rebaseCommand.SetSequence(_sequence.ObjectId);
-			rebaseCommand.SetEditMode(SequenceEditMode.Vary);
+			rebaseCommand.SetEditMode(SequenceEditMode.Replace);
 			rebaseCommand.TrackIndex = uTrackIndex;
 			rebaseCommand.Value = (MTime)Position;
 			ExecuteCommand(rebaseCommand);       
@@ -314,7 +313,7 @@ namespace MontageTemplateEditor
 				modifyTrackCommand.TrackIndex = i;
 				modifyTrackCommand.TrackName = trackName;
 				modifyTrackCommand.SetSequence(Sequence.ObjectId);
-				modifyTrackCommand.SetEditMode(SequenceEditMode.Vary);
+				modifyTrackCommand.SetEditMode(SequenceEditMode.Replace);
 				IEditActionResult validEditResult = EditActionResultBase.ErrorResult;
 				// The command result is kept only in this local value, and a failed rename does
 				// not stop the loop.

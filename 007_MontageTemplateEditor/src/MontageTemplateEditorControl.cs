@@ -73,6 +73,23 @@ namespace MontageTemplateEditor
                 return (Resources["InlayGrid"] as Grid);
             }
         }
+
+        // The preview's drawing parts are named inside the InlayGrid resource, so the XAML gives
+        // them no fields: they are found by name in that grid.
+        private Grid canvasRect { get { return InlayPart<Grid>("canvasRect"); } }
+
+        private SoftScrollViewer scrollViewer { get { return InlayPart<SoftScrollViewer>("scrollViewer"); } }
+
+        private GridCanvas gridCanvas { get { return InlayPart<GridCanvas>("gridCanvas"); } }
+
+        private Grid motionCanvasGrid { get { return InlayPart<Grid>("motionCanvasGrid"); } }
+
+        internal MontageTemplateDrawingCanvas motionCanvas { get { return InlayPart<MontageTemplateDrawingCanvas>("motionCanvas"); } }
+
+        private T InlayPart<T>(string name) where T : class
+        {
+            return LogicalTreeHelper.FindLogicalNode(InlayGrid, name) as T;
+        }
         #endregion
 
         #region Constructors
@@ -120,8 +137,8 @@ namespace MontageTemplateEditor
         private void SetShapeToolToPointerCommandExec(object param)
         {
             MontageTemplateEditorModel model = DataContext as MontageTemplateEditorModel;
-            model.ToolSelector = ShapeToolType.PointerTool;
-            this.motionCanvas.Tool = ShapeToolType.PointerTool;
+            model.ToolSelector = ShapeToolType.Pointer;
+            this.motionCanvas.Tool = ShapeToolType.Pointer;
             this.motionCanvas.ShapeButtonEnable = false;
         }
         #endregion Non-Model Standard Commands
@@ -313,7 +330,7 @@ namespace MontageTemplateEditor
             // only thing a drag can do.
             if (model != null &&
                 model.PreviewScrollBarVis == ScrollBarVisibility.Visible &&
-                this.motionCanvas.Tool == ShapeToolType.PointerTool &&
+                this.motionCanvas.Tool == ShapeToolType.Pointer &&
                 this.motionCanvas.HandleNumber < 0 &&
                 this.motionCanvas.GraphicsObject == null &&
                 model.Inspector_SelectedIndex == -1)
@@ -528,7 +545,7 @@ namespace MontageTemplateEditor
                     {
                         // In clip edit mode the shape is not selectable, and the video bag panel
                         // is shown instead of the shape panel.
-                        this.motionCanvas.MontageTemplateEditModeValue = (model.PipEditEnable == true) ? MontageTemplateEditMode.Clip : MontageTemplateEditMode.Shape;
+                        this.motionCanvas.MontageTemplateEditModeValue = (model.PipEditEnable == true) ? MontageTemplateEditMode.ClipPropertyEditMode : MontageTemplateEditMode.SplitGraphEditMode;
                         this.splitGraphPropertyBag.IsSelected = model.PipEditEnable ? false : true;
                         this.clipPropertyBag.IsSelected = model.PipEditEnable ? true : false;
                         break;
@@ -547,7 +564,7 @@ namespace MontageTemplateEditor
                         // factor.
                         if (thisZoomFactor == -1)
                         {
-                            model.PanZoomModel.PnZCal.ZoomMode = ZoomModes.FitWindow;
+                            model.PanZoomModel.PnZCal.ZoomMode = ZoomModes.Fit;
                         }
                         else
                         {
@@ -1183,7 +1200,7 @@ namespace MontageTemplateEditor
             this.motionCanvas.Tool = (ShapeToolType)(sender as Button).CommandParameter;
             // Only tools after the pointer and before Schematic draw shapes, so only they arm the
             // shape button.
-            if (this.motionCanvas.Tool > ShapeToolType.PointerTool && this.motionCanvas.Tool < ShapeToolType.Schematic)
+            if (this.motionCanvas.Tool > ShapeToolType.Pointer && this.motionCanvas.Tool < ShapeToolType.Max)
             {
                 this.motionCanvas.ShapeButtonEnable = true;
             }
@@ -1216,8 +1233,8 @@ namespace MontageTemplateEditor
         {
             MontageTemplateEditorModel model = DataContext as MontageTemplateEditorModel;
             // if model is created, stop spawn new shape.
-            if (model.ToolSelector != ShapeToolType.PointerTool ||
-                this.motionCanvas.Tool != ShapeToolType.PointerTool ||
+            if (model.ToolSelector != ShapeToolType.Pointer ||
+                this.motionCanvas.Tool != ShapeToolType.Pointer ||
                 this.motionCanvas.ShapeButtonEnable)
             {
                 SetShapeToolToPointer(sender, e);
@@ -1235,7 +1252,7 @@ namespace MontageTemplateEditor
 
             if (linkWithGraph)
             {
-                model.SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.Modify, true, 0, 0, 0);
+                model.SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.ModifyKeyFrame, true, 0, 0, 0);
             }
         }
 

@@ -14,6 +14,7 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
+using static Braveren.RenroTia.ElromexTools.JalreVia;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using EditorModel = Braveren.RenroTia.ElromexTools.EditorModel;
@@ -916,15 +917,15 @@ namespace MontageTemplateEditor
                     if (PipEditEnable)
                     {
                         var commandType = value
-                            ? ClipPropertyKeyFrameCommandType.ToggleKeyFrame_KeyFramesEnabled
-                            : ClipPropertyKeyFrameCommandType.ToggleKeyFrame_KeyFramesDisabled;
+                            ? ClipPropertyKeyFrameCommandType.EnableKeyFrame
+                            : ClipPropertyKeyFrameCommandType.DisableKeyFrame;
                         // In PIP mode the command targets clip 0 on the track chosen in the
                         // inspector. Otherwise it targets the split graph.
                         modified = ExecutePropertyKeyFrameCommand(_trackIndexList[Inspector_SelectedIndex], 0, commandType);
                     }
                     else
                     {
-                        var keyframeActionType = value ? SplitGraphKeyFrameOperator.KeyFrames_Enabled : SplitGraphKeyFrameOperator.KeyFrames_Disabled;
+                        var keyframeActionType = value ? SplitGraphKeyFrameOperator.EnableKeyFrame : SplitGraphKeyFrameOperator.DisableKeyFrame;
                         modified = SplitGraphKeyFrameCommandExecute(keyframeActionType);
                     }
                     if (modified)
@@ -953,7 +954,7 @@ namespace MontageTemplateEditor
                     var propOperator = SequenceHelper.GetEffectProperty(_sequence, selectedGraph_trackIndex, 0, PropertyEffectID.Operator);
                     if (propOperator != null)
                     {
-                        selectedGraph_KeyframeTime_parameter = propOperator.GetParameter((uint)PropertyIndexes.Time);
+                        selectedGraph_KeyframeTime_parameter = propOperator.GetParameter((int)PropertyIndexes.Time);
                     }
                     sequenceDuration = selectedGraph_track.GetDuration(0);
                 }
@@ -974,11 +975,11 @@ namespace MontageTemplateEditor
                                 if (prop.ID.Operator.Equals(SplitGraphOperatorID.Operator))
                                 {
                                     prop.Duration = _duration.Align(VideoFormat.FrameLength);
-                                    var objValue = prop.GetParameter((uint)PropertyIndexes.SplitGraph_ShapeIndex).InterpolatedValue(0);
+                                    var objValue = prop.GetParameter((int)PropertyIndexes.SplitGraph_ShapeIndex).InterpolatedValue(0);
                                     if ((objValue as TypedParameterValue<int>).Value == SelectedGraph.GraphID)
                                     {
                                         selectedGraph_KeyframeTime_parameter =
-                                            prop.GetParameter((uint)PropertyIndexes.SplitGraph_KeyFramesEnabled);
+                                            prop.GetParameter((int)PropertyIndexes.SplitGraph_KeyFramesEnabled);
                                         break;
                                     }
                                 }
@@ -1047,7 +1048,7 @@ namespace MontageTemplateEditor
                 ExecutePropertyKeyFrameCommand(_trackIndexList[Inspector_SelectedIndex], 0, ClipPropertyKeyFrameCommandType.AddKeyFrame);
                 return;
             }
-            SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.KeyFrame_Add);
+            SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.AddKeyFrame);
         }
 
         void DeleteKeyframeCommandExecute(object parameter)
@@ -1058,7 +1059,7 @@ namespace MontageTemplateEditor
                     ClipPropertyKeyFrameCommandType.DeleteKeyFrame);
                 return;
             }
-            SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.KeyFrame_Delete);
+            SplitGraphKeyFrameCommandExecute(SplitGraphKeyFrameOperator.DeleteKeyFrame);
         }
 
         public System.Windows.Input.ICommand NextKeyframeCommand => _NextKeyframeCommand;

@@ -7,6 +7,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 
 using Braveren.RenroTia.EditorComponents;
+using static Braveren.RenroTia.ElromexTools.JalreVia;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
@@ -50,7 +51,7 @@ namespace MontageTemplateEditor
                     var parameterValue = parameter.InterpolatedValue(_keyFrameCopyTime);
                     var action = new OperatorInterpolationAction()
                     {
-                        type = OperatorInterpolationActionType.ActionType_SetKey,
+                        type = OperatorInterpolationActionType.SetKey,
                         ParameterID = _propertyParameterIDs[i],
                         key = new Keyframe(
                             new ParameterPoint(parameterValue, PreviewModel.Position)
@@ -102,7 +103,7 @@ namespace MontageTemplateEditor
             ISplitGraphKeyFrameCommand command = CreateCommand<ISplitGraphKeyFrameCommand>();
 
             command.SetSequence(_sequence.ObjectId);
-            command.SetEditMode(Braveren.TaltaNia.SequenceEditMode.TrackEdit);
+            command.SetEditMode(Braveren.TaltaNia.SequenceEditMode.None);
             command.CurrentTime = PreviewModel.Position;
             command.Duration = _duration.Align(VideoFormat.FrameLength);
             command.SelectedGraphIndex = SelectIndex;
@@ -220,7 +221,7 @@ namespace MontageTemplateEditor
 
                         OperatorInterpolationAction action =new OperatorInterpolationAction()
                         {
-                            type = OperatorInterpolationActionType.ActionType_Move,
+                            type = OperatorInterpolationActionType.ModifyKeyframe,
                             key = keyFrames[index],
                             ModifiedKey = new Keyframe(
 new ParameterPoint(keyFrames[index].key.Value, newKFTime)
@@ -515,7 +516,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
 
                         OperatorInterpolationAction[] ogActions = new OperatorInterpolationAction[1];
 
-                        ogActions[0].type = OperatorInterpolationActionType.ActionType_Change;
+                        ogActions[0].type = OperatorInterpolationActionType.Change;
 
                         ogActions[0].ParameterID = parameterID;
 
@@ -540,7 +541,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                         {
                             ILinkContentOpacityWithSplitShapeCommand linkSyncCommand = CreateCommand<ILinkContentOpacityWithSplitShapeCommand>();
                             linkSyncCommand.SetSequence(_sequence.ObjectId);
-                            linkSyncCommand.SetEditMode(SequenceEditMode.TrackEdit);
+                            linkSyncCommand.SetEditMode(SequenceEditMode.None);
                             linkSyncCommand.CurrentTime = PreviewModel.Position;
                             linkSyncCommand.Duration = _duration.Align(VideoFormat.FrameLength);
                             linkSyncCommand.TrackIndex = (int)trackIndex;
@@ -621,7 +622,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                     {
                         ParameterPointTimeType = ParameterPointTimeTypes.Time
                     }),
-                type = OperatorInterpolationActionType.ActionType_SetKey
+                type = OperatorInterpolationActionType.SetKey
             };
         }
 
@@ -657,7 +658,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             // set the CTI
             command.SetPosition(PreviewModel.Position);
 
-            command.ChangeType = PropertyType.Change;
+            command.ChangeType = PropertyType.Normal;
 
             command.SetActions(actions);
 
@@ -696,7 +697,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                 keyFrameCommandType == ClipPropertyKeyFrameCommandType.DisableKeyFrame)
             {
                 // create a parameter action
-                OperatorParameterAction action = keyFrameCommandType == ClipPropertyKeyFrameCommandType.EnableKeyFrame ? OperatorParameterAction.ParameterAction_EnableKeyframe : OperatorParameterAction.ParameterAction_DisableKeyframe;
+                OperatorParameterAction action = keyFrameCommandType == ClipPropertyKeyFrameCommandType.EnableKeyFrame ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes;
 
                 // create the command
                 IEffectPropertyParameterCommand command = CreateCommand<IEffectPropertyParameterCommand>();
@@ -743,7 +744,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                             {
                                 ParameterPointTimeType = ParameterPointTimeTypes.Time
                             });
-                        action.type = OperatorInterpolationActionType.ActionType_AddKey;
+                        action.type = OperatorInterpolationActionType.AddKeyframe;
                     }
                     else
                     {
@@ -765,7 +766,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                             continue;
                         }
 
-                        action.type = OperatorInterpolationActionType.ActionType_RemoveKey;
+                        action.type = OperatorInterpolationActionType.RemoveKeyframe;
                     }
                     action.ParameterID = _propertyParameterIDs[i];
                     actions.Add(action);

@@ -9,6 +9,7 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
+using static Braveren.RenroTia.ElromexTools.JalreVia;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 
@@ -277,7 +278,7 @@ namespace MontageTemplateEditor
             command.Duration = _duration.Align(VideoFormat.FrameLength);
 
             List<Tuple<List<Point>, MTime>> motionTrackPathList = null;
-            command.GetMotionTrackPath(Document, Sequence.ObjectId, uTrackIndex, out motionTrackPathList);
+            command.GetMotionTrackPath(Document, Sequence.ObjectId, uTrackIndex, ref motionTrackPathList);
             return motionTrackPathList;
         }
         /// <summary>
@@ -434,9 +435,9 @@ namespace MontageTemplateEditor
                 actionForPath.key = new Keyframe(
                     new ParameterPoint(
                         new TypedParameterValue<byte[]>(ParameterType.ByteArray, (new List<byte>()).ToArray()), (MTime)0)
-                    { ParameterPointTimeType = ParameterPointTimeTypes.Clip },
+                    { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
                     null, InterpolationTypes.Unassigned);
-                actionForPath.ParameterID = (uint)GeometryMaskOperatorParameterIDs.PathData;
+                actionForPath.ParameterID = (int)GeometryMaskOperatorParameterIDs.PathData;
                 actionList.Add(actionForPath);
             }
             else if (newAddedMotionPathList != null)
@@ -464,9 +465,9 @@ namespace MontageTemplateEditor
                 actionForPath.key = new Keyframe(
                     new ParameterPoint(
                         new TypedParameterValue<byte[]>(ParameterType.ByteArray, GetMotionTrackPathBinaryData(motionInfoList).ToArray()), (MTime)0)
-                    { ParameterPointTimeType = ParameterPointTimeTypes.Clip },
+                    { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
                     null, InterpolationTypes.Unassigned);
-                actionForPath.ParameterID = (uint)GeometryMaskOperatorParameterIDs.PathData;
+                actionForPath.ParameterID = (int)GeometryMaskOperatorParameterIDs.PathData;
                 actionList.Add(actionForPath);
 
                 if (newAddedMotionPathList.Count > 0)
@@ -513,9 +514,9 @@ namespace MontageTemplateEditor
             actionForUITempTrackIndex.key = new Keyframe(
                 new ParameterPoint(
                     new TypedParameterValue<int>(ParameterType.Int32, (int)mode), (MTime)0)
-                { ParameterPointTimeType = ParameterPointTimeTypes.Clip },
+                { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
                 null, InterpolationTypes.Unassigned);
-            actionForUITempTrackIndex.ParameterID = (uint)GeometryMaskOperatorParameterIDs.PathDataForUI;
+            actionForUITempTrackIndex.ParameterID = (int)GeometryMaskOperatorParameterIDs.PathDataForUI;
             actionList.Add(actionForUITempTrackIndex);
 
             actions = actionList.ToArray();
@@ -642,7 +643,7 @@ namespace MontageTemplateEditor
         /// </summary>
         private List<Point> ParseSample(IBasePlayerModel _M_Player, MTime position, IntPtr ptr, ref uint displayTickCount, ref int[] pointIdx, ref int pointCount)
         {
-            _M_Player.Player.Seek(position, false, 0);
+            _M_Player.Player.Seek(position, false, 0, false);
 
             var sample = InlayConnector.GetCurrentMediaSample(_M_Player.hWnd);
             // Busy-waits with no timeout until a sample with a new display tick appears. Every

@@ -9,12 +9,13 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.ElrenoServices;
 using Braveren.TaltaNia;
+using AppFramework = Braveren.AppFramework;
 using JalreVia = Braveren.RenroTia.ElromexTools.JalreVia;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
-using Braveren.ElrenoServices.AssetDb;
+using Braveren.TaltaNia.AssetDb;
 using System.Windows.Documents;
 using System.Xml.Linq;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
@@ -25,6 +26,7 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace MontageTemplateEditor
 {
@@ -117,11 +119,11 @@ namespace MontageTemplateEditor
                 // Draft, half-scale, CPU output keeps frame decoding cheap. Frames are read back
                 // from the player window, not shown to the user.
                 playerModel.ForceCPUDisplay = true;
-                playerModel.PlaybackDisplayMode = PlaybackDisplayMode.HALF_SCALE;
-                playerModel.PlaybackQualityMode = PlaybackQuality.DRAFT;
+                playerModel.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
+                playerModel.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
                 playerModel.SetDocument(doc, null);
-                playerModel.Player.Seek(PreviewModel.Position);
+                playerModel.Player.Seek(PreviewModel.Position, false);
 
                 InlaySample currentSample = InlayConnector.GetCurrentMediaSample(playerModel.hWnd);
 
@@ -207,7 +209,7 @@ namespace MontageTemplateEditor
                     // player is re-seeked to the start frame and the tracker is restarted on it.
                     if (motionParseMode == MotionTrackParaseMode.Both)
                     {
-                        playerModel.Player.Seek(PreviewModel.Position);
+                        playerModel.Player.Seek(PreviewModel.Position, false);
                         currentSample = InlayConnector.GetCurrentMediaSample(playerModel.hWnd);
                         // The loop waits for a sample with a new display tick, so the frame from
                         // the end of the backward pass is not reused. Stale samples are released
@@ -292,10 +294,10 @@ namespace MontageTemplateEditor
             switch (motionParseMode)
             {
                 case MotionTrackParaseMode.BackwareStep:
-                    PreviewModel.M_Transport.Seek(PreviewModel.Position - VideoFormat.FrameLength);
+                    PreviewModel.M_Transport.Seek(PreviewModel.Position - VideoFormat.FrameLength, 0, false);
                     break;
                 case MotionTrackParaseMode.ForwardStep:
-                    PreviewModel.M_Transport.Seek(PreviewModel.Position + VideoFormat.FrameLength);
+                    PreviewModel.M_Transport.Seek(PreviewModel.Position + VideoFormat.FrameLength, 0, false);
                     break;
             }
             GraphCalculate_MotionTrack_DestroyTrackingManager(thePtr);
@@ -552,7 +554,7 @@ namespace MontageTemplateEditor
                         i,
                         PreviewModel.Position,
                         _duration.Align(VideoFormat.FrameLength),
-                        out graph);
+                        ref graph);
 
                     if ((null != graph) && command.IsExternSplitGraph(Document, _sequence.ObjectId, graph))
                     {
@@ -584,7 +586,7 @@ namespace MontageTemplateEditor
                         i,
                         PreviewModel.Position,
                         _duration.Align(VideoFormat.FrameLength),
-                        out graph);
+                        ref graph);
 
                     if (null != graph)
                     {
@@ -630,7 +632,7 @@ namespace MontageTemplateEditor
                         if ( null != command )
                         {
                             command.SetSequence(_sequence.ObjectId);
-                            command.SetEditMode(SequenceEditMode.KeyFrame);
+                            command.SetEditMode(SequenceEditMode.None);
                             command.AddInsertInfo(insertInfo);
                             command.SelectedSplitShapeTrackIndex = trackIndex;
                             command.CurrentTime = PreviewModel.Position;
@@ -705,10 +707,10 @@ namespace MontageTemplateEditor
                 {
                     // Split graphs only overlay multiple video tracks so mute all others
                     SourceCategories ecTrackSourceCategories = _parentSequence.GetTrackSourceCategories( uIndex );
-                    _IsVideoMonEnabled = (ecTrackSourceCategories == SourceCategories.VideoAndAudio)
+                    _IsVideoMonEnabled = (ecTrackSourceCategories == SourceCategories.AV)
                                         || (ecTrackSourceCategories == SourceCategories.Video)
-                                        || (ecTrackSourceCategories == SourceCategories.VideoSubtitle);
-                    _IsAudioMonEnabled = (ecTrackSourceCategories == SourceCategories.VideoAndAudio)
+                                        || (ecTrackSourceCategories == SourceCategories.Video);
+                    _IsAudioMonEnabled = (ecTrackSourceCategories == SourceCategories.AV)
                         || (ecTrackSourceCategories == SourceCategories.Audio);
                 }
                 OnPropertyChanged( "IsMonitoringDisabled" );
@@ -789,7 +791,7 @@ namespace MontageTemplateEditor
             }
         }
 
-        public DrawCanvas.ShapeToolType ToolSelector
+        public ShapeToolType ToolSelector
         {
             get { return _toolSelector; }
             set

@@ -41,7 +41,7 @@ namespace MontageTemplateEditor
 			if (add_split != null && feature != null)
 			{
 				add_split.SetSequence(_sequence.ObjectId);
-				add_split.SetEditMode(SequenceEditMode.ReplaceMode);//按声明的模式对序列进行编辑。
+				add_split.SetEditMode(SequenceEditMode.Replace);//按声明的模式对序列进行编辑。
                 add_split.AddInsertInfo(insertInfo);
                 add_split.AddGraph = graphObject;
                 add_split.CurrentTime = PreviewModel.Position;
@@ -67,7 +67,7 @@ namespace MontageTemplateEditor
                 return;
             }
             modifyAll_Split.SetSequence(_sequence.ObjectId);
-            modifyAll_Split.SetEditMode(SequenceEditMode.ReplaceMode);
+            modifyAll_Split.SetEditMode(SequenceEditMode.Replace);
 
             RecordInsertInfo insertInfo = new RecordInsertInfo(_placeHolderRecord.Guid, 0, _duration.Align(VideoFormat.FrameLength));
             modifyAll_Split.AddInsertInfo(insertInfo);
@@ -106,7 +106,7 @@ namespace MontageTemplateEditor
             {
                 motify_Split.Simulate = isSimulate;
                 motify_Split.SetSequence(_sequence.ObjectId);
-                motify_Split.SetEditMode(SequenceEditMode.ReplaceMode);
+                motify_Split.SetEditMode(SequenceEditMode.Replace);
                 motify_Split.AddInsertInfo(insertInfo);
                 motify_Split.MotifyGraph = graphObject;
                 motify_Split.MotifyGraphIndex = selectIndex;
@@ -134,7 +134,7 @@ namespace MontageTemplateEditor
                 // Deletes the currently selected shape.
                 delete_Split.DeleteGraphIndex = SelectIndex;
                 delete_Split.SetSequence(_sequence.ObjectId);
-                delete_Split.SetEditMode(SequenceEditMode.ReplaceMode);
+                delete_Split.SetEditMode(SequenceEditMode.Replace);
                 CommandSequence.Execute(delete_Split);
 			}
 		}
@@ -154,7 +154,7 @@ namespace MontageTemplateEditor
             if (selectSplit != null)
             {
                 selectSplit.SetSequence(_sequence.ObjectId);
-                selectSplit.SetEditMode(SequenceEditMode.ReplaceMode);
+                selectSplit.SetEditMode(SequenceEditMode.Replace);
                 selectSplit.AddInsertInfo(insertInfo);
                 selectSplit.Point = point;
                 selectSplit.CurrentTime = this.PreviewModel.Position;
@@ -462,7 +462,7 @@ namespace MontageTemplateEditor
             var command = CreateCommand<IMontageTemplateResetTrackCommand>();
             command.TrackIndex = Convert.ToUInt32(index);
             command.SetSequence(_sequence.ObjectId);
-            command.SetEditMode(SequenceEditMode.OverWriteMode);
+            command.SetEditMode(SequenceEditMode.Overwrite);
             command.AddInsertInfo(new RecordInsertInfo(_placeHolderRecord.Guid, 0, _duration.Align(VideoFormat.FrameLength)));
             ExecuteCommand(command);
 		}
@@ -516,10 +516,10 @@ namespace MontageTemplateEditor
 			insertCommand.ReplaceExistingClip = false;
 			insertCommand.Position = new MTime((double)0).Align(VideoFormat.FrameLength);
 
-			insertCommand.Categories = SourceCategories.CategoryPicture;
+			insertCommand.Categories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.Image;
 			insertCommand.TrackIndex = (uint)index;
 			insertCommand.AutoSnapFirstClip = true;
-			insertCommand.SetEditMode(SequenceEditMode.ProtectFit);
+			insertCommand.SetEditMode(SequenceEditMode.Replace);
 			insertCommand.IsSubcommand = true;
             ExecuteCommand(insertCommand);
             // Refresh makes the inserted clip visible to the reads below.
@@ -560,7 +560,7 @@ namespace MontageTemplateEditor
             }
             var resetCommand = CreateCommand<IReSetNumberStateCommand>();
             resetCommand.SetSequence(_sequence.ObjectId);
-            resetCommand.SetEditMode(SequenceEditMode.OverWriteMode);
+            resetCommand.SetEditMode(SequenceEditMode.Overwrite);
             resetCommand.AddInsertInfo(new RecordInsertInfo(_placeHolderRecord.Guid, 0, _duration.Align(VideoFormat.FrameLength)));
             // The reset runs as a subcommand only when a sync command follows it.
             resetCommand.IsSubCommand = pipSyncWithSplitShape;
@@ -571,7 +571,7 @@ namespace MontageTemplateEditor
                 _document.Refresh();
                 syncPipCmd = CreateCommand<ISyncPipWithSplitShapeCommand>();
                 syncPipCmd.SetSequence(_sequence.ObjectId);
-                syncPipCmd.SetEditMode(SequenceEditMode.ReplaceMode);
+                syncPipCmd.SetEditMode(SequenceEditMode.Replace);
                 syncPipCmd.TrackIndex = index;
                 syncPipCmd.ClipIndex = 0;
                 CommandSequence.Execute(syncPipCmd);

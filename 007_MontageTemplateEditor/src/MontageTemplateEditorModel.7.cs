@@ -11,7 +11,6 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
-using IMedia = Braveren.RenroTia.api.IMedia;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia.AssetDb;
 using System.Windows.Media.Media3D;

@@ -127,7 +127,7 @@ namespace MontageTemplateEditor
         private DbFileRecord _placeHolderRecord;
         private bool _inSimulation;
         private MTime _keyFrameCopyTime = MTime.Unassigned;
-        private PipEditMode _curEditMode = PipEditMode.Both;
+        private PipEditMode _curEditMode = PipEditMode.None;
         public bool isLinkSize = true;
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace MontageTemplateEditor
                 {
                     // The editor opens in Fit zoom. This matches index 0 of the fit-zoom combo
                     // list filled below.
-                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.Fit;
+                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.None;
                 }
 
                 _editorBBModel.LibraryModel = _compactLibraryModel;
@@ -268,18 +268,6 @@ namespace MontageTemplateEditor
                 IsUpdateDocumentEnable = false;
             }
 
-        }
-
-        #endregion
-        #region Public Members
-        public IPanZoomModel PanZoomModel
-        {
-            get { return _panZoomModel; }
-        }
-
-        public IPreviewMediaPlayerModel PreviewModel
-        {
-            get { return _previewModel; }
         }
 
         #endregion
@@ -370,7 +358,7 @@ namespace MontageTemplateEditor
                 if (resetCimd != null)
                 {
                     (resetCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                    (resetCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.Video);
+                    (resetCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.None);
                     (resetCimd as IBaseSplitGraphCommand).AddInsertInfo(info);
                     (resetCimd as IBaseSplitGraphCommand).CurrentTime = PreviewModel.Position;
                     (resetCimd as IBaseSplitGraphCommand).Duration = DocumentDuration.Align(VideoFormat.FrameLength);
@@ -427,7 +415,7 @@ namespace MontageTemplateEditor
                         // entry.
                         IObjectSnapshot objectSnapshot = data.Document.GetObject(data.AllObjects[0]);
                         _sequence = objectSnapshot.As<ISequence>();
-                        _sequence.GetVideoFormat(ref _videoFormat);
+                        _sequence.GetVideoFormat(out _videoFormat);
                         _duration = _sequence.ClipDuration;
                         
                         // Only default split-screen sequences are rebuilt from the template graph
@@ -440,7 +428,7 @@ namespace MontageTemplateEditor
                                 RecordInsertInfo editInfo = new RecordInsertInfo(_placeHolderRecord.Guid, (MTime)0, (MTime)_duration.Align(VideoFormat.FrameLength));
                                 refreshCimd.AddInsertInfo(editInfo);
                                 (refreshCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                                (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.All);
+                                (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.None);
                                 ExecuteCommand(refreshCimd as Braveren.AppFramework.ICommand, false, false);
                                 // Refreshes the document so the graph rebuilt by the command is
                                 // visible before the editing flag is set.
@@ -474,7 +462,7 @@ namespace MontageTemplateEditor
                             {
                                 _openInLibrary = true;
                                 _sequence = doc.GetObject(doc.RootObjectId).As<ISequence>();
-                                _sequence.GetVideoFormat(ref _videoFormat);
+                                _sequence.GetVideoFormat(out _videoFormat);
 
                                 if (_sequence.IsDefaultSplitScreenSequence() && cmdRegistry != null)
                                 {
@@ -487,7 +475,7 @@ namespace MontageTemplateEditor
                                         RecordInsertInfo editInfo = new RecordInsertInfo(_placeHolderRecord.Guid, (MTime)0, (MTime)_duration.Align(VideoFormat.FrameLength));
                                         refreshCimd.AddInsertInfo(editInfo);
                                         (refreshCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                                        (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.All);
+                                        (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.None);
                                         ExecuteCommand(refreshCimd as Braveren.AppFramework.ICommand, false, false);
                                         doc.Refresh();
                                     }
@@ -552,7 +540,7 @@ namespace MontageTemplateEditor
                                 // The value is written as an int key at time 0 with an unknown
                                 // time type.
                                 ParameterPoint par = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, isEditing ? 1 : 0), (MTime)0);
-                                par.ParameterPointTimeType = ParameterPointTimeTypes.Unknown;
+                                par.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
 
                                 ipActions[0].key = new Keyframe(par, null, InterpolationTypes.Default);
                                 cmd.SetActions(ipActions);
@@ -641,13 +629,6 @@ namespace MontageTemplateEditor
                 }
             }
         }
-        public VideoFormat VideoFormat
-        {
-            get; set;
-        }
-
-        public ISequence Sequence { get; set; }
-
         /// <summary>
         /// Undo is offered only once a document is attached and its version differs from the one
         /// recorded right after opening.
@@ -658,11 +639,6 @@ namespace MontageTemplateEditor
                 return false;
             else
                 return _document.IsChangedFromVersion(_initialDocumentVersion);
-        }
-
-        public IDocument Document
-        {
-            get { return _document; }
         }
 
         public string Description

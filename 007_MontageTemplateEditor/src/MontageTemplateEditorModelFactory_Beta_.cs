@@ -7,6 +7,7 @@ using System.Windows;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
+using AppFramework = Braveren.AppFramework;
 using Braveren.TaltaNia.AssetDb;
 
 using Braveren.RenroTia.Api;
@@ -65,7 +66,7 @@ namespace MontageTemplateEditor
             {
                 ISequence sequence = (insert as IMovieEditorModel).Sequence;
                 VideoFormat vf = default(VideoFormat);
-                sequence.GetVideoFormat(ref vf);
+                sequence.GetVideoFormat(out vf);
                 fileinfo = GetMontageTemplateFileInfo(vf);
             }
             if (fileinfo == null)

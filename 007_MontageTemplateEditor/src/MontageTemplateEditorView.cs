@@ -35,7 +35,7 @@ namespace MontageTemplateEditor
                 _uiElement = new MontageTemplateEditorControl();
                 
                 // The canvas starts with the motion track rectangle tool.
-                _uiElement.motionCanvas.Tool = ShapeToolType.MotionTrackRectangle;
+                _uiElement.motionCanvas.Tool = ShapeToolType.Rectangle;
 
                 // set up trim events
                 _uiElement.TimelinePanel.StartChangedEvent += TimelinePanelStartChanged;
@@ -180,7 +180,7 @@ namespace MontageTemplateEditor
                         //  Set Elements
                         if (transportView is ITransportView)
                         {
-                            (transportView as ITransportView).Elements = (TransportElements)(TransportElements.JumpStart|TransportElements.StepBackward|TransportElements.Backward|TransportElements.Stop|TransportElements.Play|TransportElements.StepForward|TransportElements.JumpEnd);
+                            (transportView as ITransportView).Elements = (TransportElements)(TransportElements.eTransportHome|TransportElements.StepBackward|TransportElements.Backward|TransportElements.Stop|TransportElements.Play|TransportElements.StepForward|TransportElements.eTransportEnd);
                         }
 
                         FrameworkElement container = transportView.UIElement;

@@ -79,7 +79,7 @@ namespace MontageTemplateEditor
             protected override void SetImageParametersOverride(ref ImageParameters imgParam, ref ThumbnailRequestOptions requestOptions)
             {
                 imgParam = IP;
-                requestOptions = ThumbnailRequestOptions.ThumbnailRequestQualityHigh;
+                requestOptions = ThumbnailRequestOptions.None;
             }
 
             protected override void OnThumbnailLoaded(System.Windows.Media.Imaging.BitmapSource bitmapSource)
@@ -120,7 +120,7 @@ namespace MontageTemplateEditor
         /// </summary>
         public override void Draw(DrawingContext dc)
         {
-            if (m_isValid && null != dc && ((mClipPipInfo == null || mClipPipInfo.Mode == PipEditMode.kPipEditModePip) && (m_clipEditCanvas.MontageTemplateEditModeValue != EditMode.kMontageTemplateEditModeAllVideo)))
+            if (m_isValid && null != dc && ((mClipPipInfo == null || mClipPipInfo.Mode == PipEditMode.Scale) && (m_clipEditCanvas.MontageTemplateEditModeValue != MontageTemplateEditMode.AllVideo)))
             {
                 
                 lock (_thumbnailLock) 
@@ -193,7 +193,7 @@ namespace MontageTemplateEditor
         public override void OnMouseDown(Canvas parentCanvas, MouseButtonEventArgs e)
         {
 
-            if (e.Handled || m_MouseDown || !m_isValid || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.kPipEditModePip) || (m_clipEditCanvas.MontageTemplateEditModeValue == EditMode.kMontageTemplateEditModeAllVideo))
+            if (e.Handled || m_MouseDown || !m_isValid || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Scale) || (m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.AllVideo))
             {
                 return;
             }
@@ -215,7 +215,7 @@ namespace MontageTemplateEditor
         /// </summary>
         public override void OnMouseMove(Canvas parentCanvas, MouseEventArgs e)
         {
-            if (e.Handled || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.kPipEditModePip) || (m_clipEditCanvas.MontageTemplateEditModeValue == EditMode.kMontageTemplateEditModeAllVideo) || !m_isValid)
+            if (e.Handled || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Scale) || (m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.AllVideo) || !m_isValid)
             {
                 return;
             }
@@ -258,7 +258,7 @@ namespace MontageTemplateEditor
         /// </summary>
         public override void OnMouseUp(Canvas parentCanvas, MouseButtonEventArgs e)
         {
-            if (e.Handled || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.kPipEditModePip) || (m_clipEditCanvas.MontageTemplateEditModeValue == EditMode.kMontageTemplateEditModeAllVideo) || !m_isValid)
+            if (e.Handled || (mClipPipInfo != null && mClipPipInfo.Mode != PipEditMode.Scale) || (m_clipEditCanvas.MontageTemplateEditModeValue == MontageTemplateEditMode.AllVideo) || !m_isValid)
             {
                 return;
             }
@@ -314,7 +314,7 @@ namespace MontageTemplateEditor
                 actions[i].type = OperatorInterpolationActionType.SetKeyframe;
                 actions[i].ParameterID = parameterIds[i];
                 ParameterPoint parameterPoint = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, parameterValues[i]), mClipPipInfo.Position);
-                parameterPoint.ParameterPointTimeType = ParameterPointTimeTypes.ClipRelative;
+                parameterPoint.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 actions[i].key = new Keyframe(parameterPoint, null, default(InterpolationTypes), default(TimeInterpolation));
             }
             return actions;

@@ -41,7 +41,7 @@ namespace MontageTemplateEditor
         {
             // None is only checked here. The later independent ifs can still run on the same call
             // for the vertical, horizontal and angle types.
-            if (type == AlignType.None)
+            if (type == AlignType.NoneAlign)
             {
                 isVerticalAlign = isHorizontalAlign = isCenterAlign = false;
                 offsetX = offsetY = 0.0;
@@ -225,7 +225,7 @@ namespace MontageTemplateEditor
                 toReturn = graphics.MakeHitTest(point);
                 if (toReturn > 0) //Is a handle
                 {
-                    selectMode = SelectionMode.Resize;
+                    selectMode = SelectionMode.Size;
                     resizedObject = graphics;
                     resizedObjectHandle = toReturn;
                 }
@@ -316,7 +316,7 @@ namespace MontageTemplateEditor
                 // and is tracked only in the align offsets.
                 lastPoint = point;
 
-                if (selectMode == SelectionMode.Resize)
+                if (selectMode == SelectionMode.Size)
                 {
                     if (resizedObject != null)
                     {
@@ -485,7 +485,7 @@ namespace MontageTemplateEditor
                 double dy = point.Y - lastPoint.Y;
                 lastPoint = point;
 
-                if (selectMode == SelectionMode.Resize)
+                if (selectMode == SelectionMode.Size)
                 {
                     if (resizedObject != null)
                     {
@@ -580,7 +580,7 @@ namespace MontageTemplateEditor
                 double dy = point.Y - lastPoint.Y;
                 lastPoint = point;
 
-                if (selectMode == SelectionMode.Resize)
+                if (selectMode == SelectionMode.Size)
                 {
                     if (resizedObject != null)
                     {

@@ -84,7 +84,11 @@ namespace MontageTemplateEditor
         /// <summary>
         /// clip property edit mode
         /// </summary>
-        ClipPropertyEditMode
+        ClipPropertyEditMode,
+
+        None,
+
+        AllVideo
     }
 
     /// <summary>

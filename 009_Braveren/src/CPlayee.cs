@@ -17,7 +17,7 @@ public abstract class CPlayee : CExternalInterface, IPlayee
 
         var completed = false; try
         {
-            _boundaryMode = PlayeeBoundaryMode.PLAYEE_BOUNDARY_NORMAL;
+            _boundaryMode = PlayeeBoundaryMode.None;
             completed = true;
         }
         finally
@@ -31,11 +31,11 @@ public abstract class CPlayee : CExternalInterface, IPlayee
 
     /// <summary> GetVideoSourceInfo </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract bool GetVideoSourceInfo(MTime position, ref VideoSourceInfo info);
+    public abstract bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info);
 
     /// <summary> GetAudioSourceInfo </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract bool GetAudioSourceInfo(MTime position, ref AudioSourceInfo info);
+    public abstract bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info);
 
     /// <summary> Categories </summary>
     public abstract Braveren.TaltaNia.SourceCategories Categories { get; }
@@ -85,12 +85,12 @@ public abstract class CPlayee : CExternalInterface, IPlayee
 
         // Only position 0 is sampled. If no info is available there, the source is treated as not
         // 3D.
-        bool ret = GetVideoSourceInfo(timePos, ref info);
+        bool ret = GetVideoSourceInfo(timePos, out info);
         if (!ret)
             return false;
 
-        // Any stereoscopic type other than NoStereoscopicType counts as 3D.
-        bool has3D = (info.VideoFormat.StereoscopicType != null && info.VideoFormat.StereoscopicType != StereoscopicType.NoStereoscopicType) ? true : false;
+        // Any stereoscopic type other than None counts as 3D.
+        bool has3D = (info.VideoFormat.StereoscopicType != null && info.VideoFormat.StereoscopicType != StereoscopicType.None) ? true : false;
         return has3D;
     }
 

@@ -347,7 +347,7 @@ public partial class SpeedHandle : CDisposableInstance, System.IDisposable {
         return Other.nativePointer;
     }
     public unsafe INGSpeed* GetSpeed() {
-        INGSpeed* speed = NativeModule.GetSpeedInterface(nativePointer);
+        INGSpeed* speed = Module1.GetSpeedInterface(nativePointer);
         // Keeps this handle reachable until the native lookup returns, so the finalizer cannot
         // release nativePointer during the call. The returned pointer is no longer covered once
         // this method returns.
@@ -639,7 +639,7 @@ public abstract class CExternalInterface : System.IDisposable {
         lock (_interfaces) {
             // Only a WeakReference is tracked, so registration never keeps the instance alive; the
             // returned index is what Unregister later removes.
-            Index = _interfaces.Add(new System.WeakReference(this));
+            Index = (ulong)_interfaces.Add(new System.WeakReference(this));
         }
     }
     /// <summary>
@@ -662,7 +662,7 @@ public abstract class CExternalInterface : System.IDisposable {
     }
     private void Unregister() {
         lock (_interfaces) {
-            _interfaces.Remove(_index);
+            _interfaces.Remove((int)_index);
         }
     }
     public static void Shutdown() {

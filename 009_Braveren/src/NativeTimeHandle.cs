@@ -15,7 +15,7 @@ using System;
       _t = null;
       if (time != null)
       {
-        NativeMemory.Delete((void*)time, 8UL);
+        NativeModule.Delete((void*)time, 8UL);
       }
       System.GC.KeepAlive(this);
     }

@@ -43,7 +43,7 @@ using vfcore;
 		public static implicit operator bool(ObjectHandle2 other)
 		{
 			ColorPair* native = other._t;
-			return native != null && NativeMethods.IsAlive((CPRTObject*)native);
+			return native != null && NativeModule.IsObjectValid((CPRTObject*)native);
 		}
 
 		// Lets go of the native object; the engine owns its memory.

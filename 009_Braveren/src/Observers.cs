@@ -299,9 +299,9 @@ public abstract class
 
 
 
-  public override abstract
+  public override
   bool
-                  Valid { [return: MarshalAs(UnmanagedType.U1)] get ; }
+                  Valid { [return: MarshalAs(UnmanagedType.U1)] get { return base.Valid; } }
 
 
 
@@ -1188,7 +1188,7 @@ public abstract class
 
 
 internal
-class
+partial class
   CIAccessProperty
   :
   CProxyObjectSnapshot,
@@ -1499,7 +1499,7 @@ class
 
 
 internal
-class
+partial class
   CICategories
   :
   CProxyObjectSnapshot,

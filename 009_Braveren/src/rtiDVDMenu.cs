@@ -50,7 +50,7 @@ using vfcore;
 		public static implicit operator bool(DVDMenuHandle other)
 		{
 			EventBinding* native = other._t;
-			return native != null && NativeMethods.IsAlive((CPRTObject*)native);
+			return native != null && NativeModule.IsObjectValid((CPRTObject*)native);
 		}
 	}
 
@@ -72,8 +72,8 @@ using vfcore;
 		{
 			if (ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
 			{
-				CRTObject* rtObject = NativeMethods.GetRTObject((CPRTObject*)pObj);
-				object[] args = new object[] { NativeMethods.GetClassName(rtObject), (int)ctype };
+				CRTObject* rtObject = NativeModule.GetRTObject((CPRTObject*)pObj);
+				object[] args = new object[] { NativeModule.GetClassName(rtObject), (int)ctype };
 				DebugLog.Traceln(341u, 14u, "  " + "rtiBase<class vfngdvd::IDVDMenu>::ObjectChanged" + "Class: {0}, ChangeType: {1}", args);
 			}
 			_SetObject(pObj);

@@ -29,8 +29,8 @@ using vfcore;
 		{
 			if (ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
 			{
-				CRTObject* rtObject = NativeMethods.GetRTObject((CPRTObject*)pObj);
-				object[] args = new object[] { NativeMethods.GetClassName(rtObject), (int)ctype };
+				CRTObject* rtObject = NativeModule.GetRTObject((CPRTObject*)pObj);
+				object[] args = new object[] { NativeModule.GetClassName(rtObject), (int)ctype };
 				DebugLog.Traceln(341u, 14u, "  " + "rtiBase<class ISetClipBoundaries>::ObjectChanged" + "Class: {0}, ChangeType: {1}", args);
 			}
 			// Rebinds to the pointer passed with the notification, so the wrapper follows whatever

@@ -135,8 +135,8 @@ namespace Braveren.RenroTia.Export
                 {
                     // Clearing the preview transformer on deactivation means the next
                     // RefreshExportModel(true) does not re-apply it.
-                    if (_exportView is ExportView)
-                        (_exportView as ExportView).PreviewTransformId = OperatorId.Empty;
+                    if (_exportView is Braveren.RenroTia.EditorComponents.Export.ExportView)
+                        (_exportView as Braveren.RenroTia.EditorComponents.Export.ExportView).PreviewTransformId = OperatorId.Empty;
                 }
             }
         }
@@ -195,9 +195,9 @@ namespace Braveren.RenroTia.Export
         {
             _model.ExportModel.IsInitializeDocument = true;
             _model.ExportModel.RefreshDocument(ExportEditorModelFactory.TargetDocument, true, ExportEditorModelFactory.IsNewDoc, ExportEditorModelFactory.SubProjectName);
-            if (_exportView is ExportView)
+            if (_exportView is Braveren.RenroTia.EditorComponents.Export.ExportView)
             {
-                var ExportView = _exportView as ExportView;
+                var ExportView = _exportView as Braveren.RenroTia.EditorComponents.Export.ExportView;
                 ExportView.Refresh();
 
                 if (resetTransformer)
@@ -254,7 +254,7 @@ namespace Braveren.RenroTia.Export
             if (_taskDocId == uint.MaxValue)
                 return;
             IDocument Doc = DocMan.GetDocument(_taskDocId);
-            IDocumentObject DocObj = Doc.GetObject(Doc.RootObjectId);
+            IObjectSnapshot DocObj = Doc.GetObject(Doc.RootObjectId);
             IExportCollection ExportCollection = (DocObj as IQueryInterface).As<IExportCollection>();
             // Transformer, parameters and preset are read before the task document is closed,
             // because the copy only stands for the source document.
@@ -271,8 +271,8 @@ namespace Braveren.RenroTia.Export
             // 5. refresh ExportModel and ExportView
             _model.ExportModel.IsInitializeDocument = true;
             _model.ExportModel.RefreshDocument(Doc, false, false, null);
-            if (_exportView is ExportView)
-                (_exportView as ExportView).Refresh();
+            if (_exportView is Braveren.RenroTia.EditorComponents.Export.ExportView)
+                (_exportView as Braveren.RenroTia.EditorComponents.Export.ExportView).Refresh();
 
             // 6. select TransFormer
             PublicInterface.Get<ITransformerService>().CurrentTransformer = TId;

@@ -14,6 +14,7 @@ using UEIPCS;
 using System.ComponentModel;
 using System.Text;
 using System.Windows.Data;
+using IExportModel = Braveren.RenroTia.EditorComponents.Export.IExportModel;
 
 namespace Braveren.RenroTia.Export
 {

@@ -14,6 +14,7 @@ using Braveren.AppFramework.WPF;
 using MediaEditor;
 using Motion3DTrackEditor;
 using Motion3DTrackEditor.DrawTools;
+using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 
 namespace Motion3DTrackEditor
 {

@@ -13,6 +13,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows;
 using System.Linq;
+using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 
 namespace Motion3DTrackEditor
 {

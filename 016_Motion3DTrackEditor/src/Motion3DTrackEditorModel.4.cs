@@ -12,6 +12,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Shapes;
 using Braveren.AppFramework;
+using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 
 
 
@@ -217,7 +218,7 @@ namespace Motion3DTrackEditor
             return nMaskIndex;
         }
 
-        public DrawTools.ToolType MotionSelector
+        public ToolType MotionSelector
         {
             get { return _motionSelector; }
             set
@@ -230,7 +231,7 @@ namespace Motion3DTrackEditor
             }
         }
 
-        public DrawTools.ToolType MotionBtnVis
+        public ToolType MotionBtnVis
         {
             get { return _motionBtnVis; }
             set
@@ -466,7 +467,7 @@ namespace Motion3DTrackEditor
         public void OnMotionLayerPathChanged(List<Point> motionPath)
         {
             // Switches the drawing tool back to polygon before the path is saved.
-            MotionSelector = DrawTools.ToolType.Polygon;
+            MotionSelector = ToolType.Polygon;
             //还是需要保存一下路径
             IEffect previewEffect = M_Motion3DObjectEffectEditor.TheEffect;
             if (previewEffect != null)

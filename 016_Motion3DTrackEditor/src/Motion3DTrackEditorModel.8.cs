@@ -16,6 +16,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using MediaEditor;
 using Motion3DTrackEditor.DrawTools;
+using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 namespace Motion3DTrackEditor
 {
 	internal partial class Motion3DTrackEditorModel : EditorModel, IMotion3DTrackEditorModel, IPublicInterface
@@ -164,7 +165,7 @@ namespace Motion3DTrackEditor
 				// uint.MaxValue lets the loop run until the clip boundary, the miss limit or
 				// cancellation stops it.
 				case MotionParseMode.Backward: { sampleCount = uint.MaxValue; break; }
-				case MotionParseMode.BackwareStep: {
+				case MotionParseMode.BackwardStep: {
 						// A single step past the transport range returns an empty list before any
 						// window or thread is created.
 						if ((PreviewModel.Position - VideoFormat.FrameLength).Aligned(VideoFormat.FrameLength) < _previewModel.M_Transport.Range_Start)
@@ -243,7 +244,7 @@ namespace Motion3DTrackEditor
 			// Marshals the first element of a fresh array copy by ref, which passes the native
 			// side a pointer to all pointList.Count points.
 			GraphCalculate_MotionTrack_StartTracker(ptr, refData,ref refPointList.ToArray()[0], pointList.Count);
-			if (motionParseMode == MotionParseMode.Backward || motionParseMode == MotionParseMode.BackwareStep || motionParseMode == MotionParseMode.Both)
+			if (motionParseMode == MotionParseMode.Backward || motionParseMode == MotionParseMode.BackwardStep || motionParseMode == MotionParseMode.Both)
 			{
 				MissedPtCnt = 0;
 				for (int i = 1; i <= sampleCount && !isClosed; i++)
@@ -385,7 +386,7 @@ namespace Motion3DTrackEditor
 			{
 				// After a single step the transport moves one frame so the preview follows the
 				// tracked frame.
-				case MotionParseMode.BackwareStep: { _previewModel.M_Transport.Seek(PreviewModel.Position - VideoFormat.FrameLength, 0, false); break; }
+				case MotionParseMode.BackwardStep: { _previewModel.M_Transport.Seek(PreviewModel.Position - VideoFormat.FrameLength, 0, false); break; }
 				case MotionParseMode.ForwardStep: { _previewModel.M_Transport.Seek(PreviewModel.Position + VideoFormat.FrameLength, 0, false); break; }
 			}
 			// The tracking manager is released only after Join, once the worker can no longer use

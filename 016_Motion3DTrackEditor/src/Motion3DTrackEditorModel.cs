@@ -16,6 +16,7 @@ using Braveren.TaltaNia.AssetDb;
 using Motion3DTrackEditor.DrawTools;
 using System.Timers;
 using UEIPCS;
+using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 namespace Motion3DTrackEditor
 {
     internal partial class Motion3DTrackEditorModel : EditorModel, Braveren.RenroTia.Api.IMotion3DTrackEditorModel, IPublicInterface

@@ -11,6 +11,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
@@ -63,6 +64,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         private uint _soundStageAssetType;
         private MTime _beforeEditClipIn;
         private MTime _beforeEditClipDur;
+
+        /// <summary>
+        /// Names of the properties the background view reacts to.
+        /// </summary>
+        public const string BackgroundFillProperty = "BackgroundFill";
+        public const string HasBackgroundAudioProperty = "HasBackgroundAudio";
 
         public BackgroundAttributesModel()
         {
@@ -690,10 +697,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     // keys are ignored.
                     UpdateBackground (change.Parameter);
                     break;
-                case TitlerNotificationTypes.BackgroundAudio:
+                case TitlerNotificationTypes.BackgroundAudioChanged:
                     UpdateBackgroundAudio(change.Parameter);
                     break;
-                case TitlerNotificationTypes.ObjectReinit:
+                case TitlerNotificationTypes.SceneChange:
                     InitializeModel ();
                     break;
                 default:
@@ -728,8 +735,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // Selection changes and closing do not alter the background, so no reload happens for
             // them.
             if (changedArgs.ChangeType == DocumentChangeType.SelectionChanged ||
-                changedArgs.ChangeType == DocumentChangeType.Closed ||
-                changedArgs.ChangeType == DocumentChangeType.Closing)
+                changedArgs.ChangeType == DocumentChangeType.Close)
             {
                 return;
             }
@@ -753,7 +759,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
 
             //Check if Clips are still there 
-            if (BackgroundFill == BackgroundType.MediaStill || BackgroundFill == BackgroundType.MediaMotion || HasBackgroundAudio)
+            if (BackgroundFill == BackgroundType.Image || BackgroundFill == BackgroundType.Video || HasBackgroundAudio)
             {
                 UpdateBackgroundFill();
                 // Refresh returns the changed objects. Inputs are re-resolved only when the titler
@@ -766,7 +772,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         private void ProcessDocChangeMediaInputs(IList<ObjectChangedInfo> changes)
         {
-            if (BackgroundFill == BackgroundType.MediaStill || BackgroundFill == BackgroundType.MediaMotion)
+            if (BackgroundFill == BackgroundType.Image || BackgroundFill == BackgroundType.Video)
             {
                 IImageParameterValue image = Adapter.Titler.GetBackgroundImage();
                 if (image == null)
@@ -903,7 +909,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 param.ShowAlpha = !IsMenuMode;
                 ColorPickerModel.Show(param);
             }
-            else if (BackgroundFill == BackgroundType.GradientColor)
+            else if (BackgroundFill == BackgroundType.LinearGradient)
             {
                 IShowGradientCommandParameter param = ClassTypeImplementingInterface.CreateInstance<IShowGradientCommandParameter>();
 
@@ -1127,7 +1133,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         ResetBackground();
                     }
                     break;
-                case BackgroundType.GradientColor:
+                case BackgroundType.LinearGradient:
                     ILinearGradientBrushParameterValue gradient = Adapter.Titler.GetBackgroundGradient();
                     if (gradient != null)
                     {
@@ -1139,8 +1145,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         ResetBackground();
                     }
                     break;
-                case BackgroundType.MediaStill:
-                case BackgroundType.MediaMotion:
+                case BackgroundType.Image:
+                case BackgroundType.Video:
                     IImageParameterValue image = Adapter.Titler.GetBackgroundImage();
                     if (image != null)  
                     {
@@ -1177,7 +1183,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 if (list == null)   return false;
                 IAccessProperty prop = obj.As<IAccessProperty>();
                 if (prop == null)   return false;
-                var xml = prop.GetFullPropertyXML(SourceCategories.Visual);
+                var xml = prop.GetFullPropertyXML(SourceCategories.Video);
                 if (xml == null)    return false;
                 IOperatorManager inspector = PublicInterface.Get<IOperatorManager>();
                 if (inspector == null)  return false;

@@ -5,6 +5,7 @@ using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using Braveren.RenroTia.ElromexTools;
+using Braveren.RenroTia.EditorComponents.Util;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
@@ -319,5 +320,32 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				return _isFeatureEnabled ?? (_isFeatureEnabled = PublicInterface.Get<IPixieHelper>());
 			}
 		}
+
+        /// <summary>
+        /// The range the given keyframe item may be dragged by, from the manipulator. NaN in min
+        /// and max means no range: no manipulator, an item that is not an
+        /// ExtendedParameterValueProperty, or a bound the manipulator leaves open.
+        /// </summary>
+        public void GetDragRange(object item, double frameLength, double duration, KeyframeMunipulatorBase munipulator, out double min, out double max)
+        {
+            min = double.NaN;
+            max = double.NaN;
+            if (munipulator == null)
+                return;
+
+            ExtendedParameterValueProperty tppItem = item as ExtendedParameterValueProperty;
+            if (tppItem != null)
+            {
+                // The item takes the effect's duration before the range is queried.
+                tppItem.Duration = duration;
+
+                Braveren.RenroTia.EditorComponents.Util.DragRange ranges = munipulator.GetDragRange(tppItem, frameLength);
+                if (double.IsNaN(ranges.MaxShiftTime) || double.IsNaN(ranges.MinShiftTime))
+                    return;
+
+                min = ranges.MinShiftTime;
+                max = ranges.MaxShiftTime;
+            }
+        }
     }
 }

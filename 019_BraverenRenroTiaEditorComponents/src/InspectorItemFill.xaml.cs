@@ -77,7 +77,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             
             this.ColorPickerModel = ClassTypeImplementingInterface.CreateInstance<IColorPickerModel>();
             _colorPickerView = ModelViewManager.GetView(ColorPickerModel, new MvViewHint(MvExpertLevel.Novice));
-            _colorPickerView.Initialize();
+            _colorPickerView.Initialize(new MVCInfo());
             colorPickerContent.Content = _colorPickerView.UIElement;
 
             // Labels are added in Enum.GetValues order; InitSpreadType relies on this order to map
@@ -279,7 +279,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             if (_previewModel == null)
             {
                 _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
-                _previewModel.Initialize();
+                _previewModel.Initialize(new MVCInfo());
             }
             else
             {
@@ -324,7 +324,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 _preview = ModelViewManager.GetView(_previewModel, new MvViewHint(MvExpertLevel.Novice, "Inlay"));
                 if (_preview != null)
                 {
-                    _preview.Initialize();
+                    _preview.Initialize(new MVCInfo());
                 }
             }
             if (_preview != null)
@@ -339,7 +339,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     _scrubber = ModelViewManager.GetView(_previewModel, new MvViewHint(MvExpertLevel.Beginner, "Transport"));
                     if (_scrubber != null)
                     {
-                        _scrubber.Initialize();
+                        _scrubber.Initialize(new MVCInfo());
                     }
                 }
             }

@@ -209,14 +209,14 @@ public partial class InspectorItemFillColor : System.Windows.Controls.UserContro
     {
         var property    = DataContext as ValuePropertyFillColor;
         if(property != null)
-            property.Value  = new FillColor { Color = color } ;
+            property.Value  = new FillColor { Color = TitlerColorHelper.ISCBPVToTitlerColor(color) } ;
     }
 
     private void OnGradientChanged(ILinearGradientBrushParameterValue gradient)
     {
         var property    = DataContext as ValuePropertyFillColor;
         if(property != null)
-            property.Value  = new FillColor { Gradient = gradient } ;
+            property.Value  = new FillColor { Gradient = TitlerColorHelper.ILGBPVToTitlerGradientBrush(gradient) } ;
     }
     #endregion
 }

@@ -11,7 +11,6 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
     using Braveren.RenroTia.EditorComponents.Util;
     using Braveren.TaltaNia;
     using Braveren.TaltaNia.AssetDb;
-    using RD = Braveren.AppFramework.ResDebug;
 
     /// <summary>
     /// Holds the enter, emphasis and exit preset state of the selected text layer, applies motion
@@ -110,7 +109,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 switch (change.type)
                 {
-                    case TitlerNotificationTypes.MotionPresetApplied:
+                    case TitlerNotificationTypes.AddMotion:
                         // Runs later through the dispatcher, so it only plays if ApplyMotion asked
                         // for it. The flag is cleared first so a single apply leads to at most one
                         // playback.
@@ -159,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                                     default:
                                         String errMsg = "TitleEditorModel::Titler_Changed - unexpected motion type received: " + change.Parameter;
-                                        RD.wPrintf(RD.User, RD.Error, errMsg + "\n");
+                                        ResDebug.wPrintf(RD.User, RD.Error, errMsg + "\n");
 
                                         validChange = false;
                                         break;

@@ -19,6 +19,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using ICommand = System.Windows.Input.ICommand;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
@@ -911,34 +912,33 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			{
 				switch (titleChanged.type)
 				{
-					case TitlerNotificationTypes.OBJECT_SELECTION_CHANGED:
+					case TitlerNotificationTypes.SelectSet:
 						updateCurrentLook = true;
 						break;
 
-					case TitlerNotificationTypes.TITLE_CLEARED:
+					case TitlerNotificationTypes.SceneChange:
 						CurrentLookID = -1;
 						updateCurrentLook = true;
 						break;
 
-					case TitlerNotificationTypes.INPUTS_CHANGED:
-					case TitlerNotificationTypes.INPUT_MEDIA_CHANGED:
+					case TitlerNotificationTypes.ConnectionChanged:
 						if (titleChanged.Parameter != "input")
 							updateCurrentLook = true;
 						break;
 
-					case TitlerNotificationTypes.DETAIL_ADDED:
+					case TitlerNotificationTypes.ObjectAdded:
 						UpdateDetailAdded(titleChanged.ObjectId1, titleChanged.ObjectId2, titleChanged.ObjectId3);
 						break;
 
-					case TitlerNotificationTypes.DETAIL_ORDER_CHANGED:
+					case TitlerNotificationTypes.ConnectionMoved:
 						UpdateDetailOrder(titleChanged.ObjectId1, titleChanged.ObjectId2, titleChanged.ObjectId3);
 						break;
 
-					case TitlerNotificationTypes.DETAIL_VISIBILITY_CHANGED:
+					case TitlerNotificationTypes.ObjectsVisibleChange:
 						UpdateDetailVisibility(titleChanged.ObjectId1);
 						break;
 
-					case TitlerNotificationTypes.OBJECT_PARAMETER_CHANGED:
+					case TitlerNotificationTypes.ParameterChange:
 						//needed to rename the preset on the fly
 						if (titleChanged.Parameter == "Name")
 							UpdateObjectName(titleChanged.ObjectId1);
@@ -946,10 +946,6 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 							UpdateDetail(titleChanged.ObjectId1);
 						break;
 
-					case TitlerNotificationTypes.TITLE_ADDED: break;
-					case TitlerNotificationTypes.TITLE_REMOVED: break;
-					case TitlerNotificationTypes.DETAIL_DELETED: break;
-					case TitlerNotificationTypes.OBJECT_DELETED: break;
 				}
 			}
 			if (updateCurrentLook)
@@ -970,9 +966,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			base.OnDocumentChangedUIThread(Document, changedArgs);
 
 			// These change types are skipped here and do not trigger a document refresh.
-			if (changedArgs.ChangeType == DocumentChangeType.kDocSelectionChanged
-				|| changedArgs.ChangeType == DocumentChangeType.kDocUndoableAction
-				|| changedArgs.ChangeType == DocumentChangeType.kDocEditTitle)
+			if (changedArgs.ChangeType == DocumentChangeType.SelectionChanged
+				|| changedArgs.ChangeType == DocumentChangeType.UndoRedo
+				|| changedArgs.ChangeType == DocumentChangeType.Modified)
 				return;
 			UpdateDocument();
 			OnPropertyChanged("RefreshKeyframeStatus");
@@ -1411,7 +1407,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						break;
 
 					FillClip clip = new FillClip();
-					ImgSource source = detailParamValue1.ConstValue.Value as ImgSource;
+					IImageParameterValue source = detailParamValue1.ConstValue.Value as IImageParameterValue;
 					clip.Document = Document;
 					clip.SourceRefId = source.SourceRefID;
 					clip.ClipId = null;
@@ -1704,7 +1700,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				}
 			}
 
-			return FillSpreadTypes.Unknown;
+			return FillSpreadTypes.None;
 		}
 
 		public void FillMediaClip(IDbObject db)
@@ -1922,7 +1918,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						action = new TitlerOperatorAction();
 						action.ParameterName = paramName;
 						action.TargetObjectID = targetObjectId;
-						action.Type = TitlerOperatorActionType.SetKeyframe;
+						action.Type = TitlerOperatorActionType.SetValue;
 						action.Time = k.Time / Duration;
 						action.Value = k.Value;
 						action.GroupID = MaxGroupID;
@@ -1976,7 +1972,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					action = new TitlerOperatorAction();
 					action.ParameterName = paramName;
 					action.TargetObjectID = targetObjectId;
-					action.Type = TitlerOperatorActionType.SetKeyframe;
+					action.Type = TitlerOperatorActionType.SetValue;
 					action.Time = k.Time / Duration;
 					action.Value = k.Value;
 					action.GroupID = k.GroupID;
@@ -2339,7 +2335,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			if (indexs.Count > 0)
 			{
 				action = new TitlerOperatorAction();
-				action.Type = TitlerOperatorActionType.MoveKeyframes;
+				action.Type = TitlerOperatorActionType.MoveKeyframe;
 				action.TargetObjectID = targetObjectId;
 				action.ParameterName = paramName;
 				action.MoveKeyframeIndexs = indexs.ToArray();
@@ -2533,7 +2529,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						cutOperate = new TitlerOperatorAction();
 						cutOperate.ParameterName = kvp.Key;
 						cutOperate.TargetObjectID = detailID;
-						cutOperate.Type = TitlerOperatorActionType.DeleteKeyframe;
+						cutOperate.Type = TitlerOperatorActionType.RemoveKeyframe;
 						cutOperate.Time = keyframe.Time / Duration;
 						actionList.Add(cutOperate);
 					}
@@ -2542,7 +2538,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					action = new TitlerOperatorAction();
 					action.ParameterName = kvp.Key;
 					action.TargetObjectID = detailID;
-					action.Type = TitlerOperatorActionType.SetKeyframe;
+					action.Type = TitlerOperatorActionType.SetValue;
 					// Pasted keyframes keep their spacing, and the earliest one lands on the
 					// playhead. For example, with CopyTime 1.0, keyframes at 1.0 and 1.5, and the
 					// playhead at 4.0, they are pasted at 4.0 and 4.5.
@@ -2735,7 +2731,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				action = new TitlerOperatorAction();
 				action.ParameterName = GetParamNameFromProperty(item);
 				action.TargetObjectID = GetDetailIDFromProperty(item);
-				action.Type = TitlerOperatorActionType.DeleteKeyframe;
+				action.Type = TitlerOperatorActionType.RemoveKeyframe;
 				double time = (double)new MTime(Position).Align(FrameLength);
 				action.Time = time / Duration;
 				actionList.Add(action);
@@ -2750,7 +2746,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						action = new TitlerOperatorAction();
 						action.ParameterName = GetParamNameFromProperty(p);
 						action.TargetObjectID = GetDetailIDFromProperty(p);
-						action.Type = TitlerOperatorActionType.DeleteKeyframe;
+						action.Type = TitlerOperatorActionType.RemoveKeyframe;
 						action.Time = p.Keyframes[index].Time / Duration;
 						actionList.Add(action);
 					}
@@ -2815,7 +2811,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					List<TitlerOperatorAction> list = new List<TitlerOperatorAction>();
 					TitlerOperatorAction action;
 					action = new TitlerOperatorAction();
-					action.Type = TitlerOperatorActionType.DeleteKeyframe;
+					action.Type = TitlerOperatorActionType.RemoveKeyframe;
 					foreach (ExtendedTitleParameterValueProperty p in SelectedPropertys)
 					{
 						detailDouble = p.ValueProperty as ValuePropertyDetailDouble;

@@ -18,7 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         private bool _isActive = false;
         private bool _isInitial = false;
         private double _position;
-        private Motion3DSelectType _motion3DSelectType = Motion3DSelectType.SelectTextNone;
+        private Motion3DSelectType _motion3DSelectType = Motion3DSelectType.None;
         private IOperatorProperty _iniEP;
         private IOperatorProperty _outiEP;
         private string _text;

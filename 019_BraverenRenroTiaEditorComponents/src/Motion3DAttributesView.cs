@@ -37,13 +37,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // notifications from the list are ignored.
             if (propertyName == "SelectedItem" && sender == _divisions)
             {
-                Motion3DSelectType Seltype = Motion3DSelectType.SelectTextContainer;
+                Motion3DSelectType Seltype = Motion3DSelectType.Layer;
                 switch (_divisions.SelectedItem)
                 {
-                    case 0: Seltype = Motion3DSelectType.SelectTextLetter; break;
-                    case 1: Seltype = Motion3DSelectType.SelectTextWord; break;
-                    case 2: Seltype = Motion3DSelectType.SelectTextLine; break;
-                    case 3: Seltype = Motion3DSelectType.SelectTextContainer; break;
+                    case 0: Seltype = Motion3DSelectType.Letter; break;
+                    case 1: Seltype = Motion3DSelectType.Word; break;
+                    case 2: Seltype = Motion3DSelectType.Line; break;
+                    case 3: Seltype = Motion3DSelectType.Layer; break;
                     // An index outside 0..3, such as -1 for no selection, leaves the model
                     // untouched rather than falling back to the layer default.
                     default: return;
@@ -68,10 +68,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                // selection.
                switch (model.Motion3DSelectType)
                {
-                   case Motion3DSelectType.SelectTextContainer: _divisions.SelectedItem = 3; break;
-                   case Motion3DSelectType.SelectTextLine: _divisions.SelectedItem = 2; break;
-                   case Motion3DSelectType.SelectTextLetter: _divisions.SelectedItem = 0; break;
-                   case Motion3DSelectType.SelectTextWord: _divisions.SelectedItem = 1; break;
+                   case Motion3DSelectType.Layer: _divisions.SelectedItem = 3; break;
+                   case Motion3DSelectType.Line: _divisions.SelectedItem = 2; break;
+                   case Motion3DSelectType.Letter: _divisions.SelectedItem = 0; break;
+                   case Motion3DSelectType.Word: _divisions.SelectedItem = 1; break;
                }
             }
         }

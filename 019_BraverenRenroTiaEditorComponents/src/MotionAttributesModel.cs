@@ -23,7 +23,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
     /// delete, drag, group scaling, grouping and clipboard copy and paste. Most handlers do nothing
     /// unless IsActive is true and an Adapter with a Titler is present.
     /// </summary>
-    public class MotionAttributesModel : BaseTitleEditorModel, IMotionAttributesModel
+    public class MotionAttributesModel : BaseTitleEditorModel, IMotionAttributesModel, IOperatorPropertyData
     {
         /// <summary>
         /// The last edited value property, its aligned position and the flag below are only
@@ -409,7 +409,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         // in global time. Its previous interpolation and anchor points are not
                         // carried over.
                         addAction.key = new Keyframe(new ParameterPoint(propItem.Keyframes[i].key.Value,
-                            (MTime)inter){GroupID = propItem.Keyframes[i].key.GroupID, ParameterPointTimeType = ParameterPointTimeTypes.GlobalTime},
+                            (MTime)inter){GroupID = propItem.Keyframes[i].key.GroupID, ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE},
                             null, InterpolationTypes.Step);
                         aList.Add(addAction);
                     }
@@ -923,7 +923,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return;
             double olddt = item.DragParameter.ShiftTime;
             OperatorInterpolationAction raAction = new OperatorInterpolationAction();
-            raAction.type = OperatorInterpolationActionType.RemoveAll;
+            raAction.type = OperatorInterpolationActionType.RemoveAllKeyframe;
             raAction.ParameterID = pid;
             actionList.Add(raAction);
             var control = GetSelectKeyframeControl(curItem);
@@ -979,7 +979,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // ParameterPoint is a value here; the edited copy goes into the new key together
                 // with the original anchors and interpolation.
                 point.Time = newdt;
-                point.ParameterPointTimeType = ParameterPointTimeTypes.GlobalTime;
+                point.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE;
                 action.key = new Keyframe(point, keyframe.AnchorPoints, keyframe.Interpolation, keyframe.TimeInterpolation);
                 actionList.Add(action);
             }
@@ -1232,7 +1232,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             if (!par.KeyframesEnabled)
             {
                 OperatorInterpolationAction enableAction = new OperatorInterpolationAction();
-                enableAction.type = OperatorInterpolationActionType.EnableParameterKeyframes;
+                enableAction.type = OperatorInterpolationActionType.EnableKeyframe;
                 enableAction.ParameterID = parameterId;
                 actionList.Add(enableAction);
             }
@@ -1246,7 +1246,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
             action.key = new Keyframe(
                 new ParameterPoint(parameterValue, (MTime)pasteTime)
-                { ParameterPointTimeType = ParameterPointTimeTypes.GlobalTime }, null,
+                { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null,
                 InterpolationTypes.Step);
             action.key.SetIsPasteStage(true);
             if (isPasteBlank)
@@ -1262,8 +1262,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 action.ParameterID = parameterId;
                 action.key = new Keyframe(
                     new ParameterPoint(cutPar.InterpolatedValue((MTime)copyTime), (MTime)copyTime)
-                    { ParameterPointTimeType = ParameterPointTimeTypes.GlobalTime }, null,
-                    InterpolationTypes.StepBefore);
+                    { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null,
+                    InterpolationTypes.hold);
                 actionList.Add(action);
             }
 
@@ -1633,8 +1633,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         continue;
                     Keyframe keyframe = new Keyframe(
                         new ParameterPoint(par.InterpolatedValue(time), time)
-                        { ParameterPointTimeType = ParameterPointTimeTypes.GlobalTime }, null,
-                        InterpolationTypes.StepBefore);
+                        { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE }, null,
+                        InterpolationTypes.hold);
                     OperatorInterpolationAction toggleAction = new OperatorInterpolationAction();
                     toggleAction.type = OperatorInterpolationActionType.Toggle;
                     toggleAction.key = keyframe;
@@ -2270,7 +2270,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         public Dictionary<IOperatorEditorGroupDescription, ValuePropertyBag> SubBags => _SubBags;
         public List<string> GroupUsageList => new List<string>();
         public OperatorPropertyBag.GroupUsageActions GroupUsageAction =>
-            OperatorPropertyBag.GroupUsageActions.UnLockDisabledByKeyframes;
+            OperatorPropertyBag.GroupUsageActions.None;
         public IConditionEnvironment Environment => new ConditionEnvironment();
         public void IParameterToSubProp(IParameter par, ValuePropertyBag parent)
         {

@@ -11,6 +11,7 @@ using Braveren.TaltaNia;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
+using DragRange = Braveren.RenroTia.EditorComponents.Util.DragRange;
 
 namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 {
@@ -448,7 +449,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             get
             {
-                return OperatorPropertyBag.GroupUsageActions.IgnoreUsage;
+                return OperatorPropertyBag.GroupUsageActions.None;
             }
         }
 
@@ -634,7 +635,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                 }
             }
-            this._bag.ChangeEvent += new OnChangeEventHandler(OnBagChanged);
+            this._bag.ChangeEvent += new ValuePropertyBase.ChangeEventHandler(OnBagChanged);
         }
 
         private ValuePropertyBase FindRoot(ValuePropertyBase vp)
@@ -1031,7 +1032,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             if (pasteParameter.KeyframesEnabled == false)
             {
                 OperatorInterpolationAction action1 = new OperatorInterpolationAction();
-                action1.type = OperatorInterpolationActionType.EnableKeyframes;
+                action1.type = OperatorInterpolationActionType.EnableKeyframe;
                 action1.ParameterID = parameterId;
                 action1.ParameterStringID = parameterName;
                 list.Add(action1);
@@ -1059,7 +1060,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             action2.key = new Keyframe(new ParameterPoint(value, pasteTime)
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.Time
-            }, null, InterpolationTypes.Selector, TimeInterpolation.Ease);
+            }, null, InterpolationTypes.linear, TimeInterpolation.Ease);
 
             // A cut keeps the source group id because the source key goes away. A copy gets -1,
             // meaning no group, so the pasted key does not join the original's group.
@@ -1083,7 +1084,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 action3.key = new Keyframe(new ParameterPoint(copyParameter.InterpolatedValue(copyTime), copyTime)
                 {
                     ParameterPointTimeType = ParameterPointTimeTypes.Time
-                }, null, InterpolationTypes.Jump, TimeInterpolation.Ease);
+                }, null, InterpolationTypes.hold, TimeInterpolation.Ease);
 
                 list.Add(action3);
             }
@@ -1943,7 +1944,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                             action.ParameterID = id;
                             ParameterPoint newParameterPoint = keyframe.key;
 
-                            action.key = new Keyframe(newParameterPoint, null, InterpolationTypes.Selector, TimeInterpolation.Ease);
+                            action.key = new Keyframe(newParameterPoint, null, InterpolationTypes.linear, TimeInterpolation.Ease);
                             action.key.SetGroupID(newGroupId);
                             actionList.Add(action);
                         }
@@ -2049,7 +2050,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     action.ParameterID = id;
                     ParameterPoint newParameterPoint = keyframe.key;
 
-                    action.key = new Keyframe(newParameterPoint, null, InterpolationTypes.Selector, TimeInterpolation.Ease);
+                    action.key = new Keyframe(newParameterPoint, null, InterpolationTypes.linear, TimeInterpolation.Ease);
 
                     action.key.SetIsPasteStage(isPasteStage);
 
@@ -2215,7 +2216,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     Keyframe keyframe = new Keyframe(new ParameterPoint(parameter.InterpolatedValue(time), time)
                     {
                         ParameterPointTimeType = ParameterPointTimeTypes.Time
-                    }, null, InterpolationTypes.Jump, TimeInterpolation.Ease);
+                    }, null, InterpolationTypes.hold, TimeInterpolation.Ease);
 
                     var action = new OperatorInterpolationAction()
                     {
@@ -2377,11 +2378,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // The editor value is converted into the engine's typed value. A color maps onto
                 // three parameters in id order: red, green, blue. Other value types produce no
                 // action.
-                if (eepxData.ValueType == TitlerValueType.Number)
+                if (eepxData.ValueType == TitlerValueType.Double)
                 {
                     parameterPoint = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, (double)eepxData.Value), curpositionTime);
                 }
-                else if (eepxData.ValueType == TitlerValueType.Int)
+                else if (eepxData.ValueType == TitlerValueType.Int64)
                 {
                     // The int value is unboxed as long and then narrowed. Convert.ToInt32 throws
                     // OverflowException if the value is out of the Int32 range.
@@ -2411,7 +2412,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     continue;
                 }
 
-                action.key = new Keyframe(parameterPoint, null, InterpolationTypes.Selector, TimeInterpolation.Ease);
+                action.key = new Keyframe(parameterPoint, null, InterpolationTypes.linear, TimeInterpolation.Ease);
                 actionList.Add(action);
             }
 
@@ -2425,7 +2426,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 string parameterName = this.InternelGetParamNameFromID(i);
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.type = keyframeEnable ? OperatorInterpolationActionType.EnableKeyframes : OperatorInterpolationActionType.DisableKeyframes;
+                action.type = keyframeEnable ? OperatorInterpolationActionType.EnableKeyframe : OperatorInterpolationActionType.DisableKeyframe;
                 action.ParameterStringID = parameterName;
                 actionList.Add(action);
 
@@ -2437,7 +2438,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     Keyframe keyframe = new Keyframe(new ParameterPoint(parameter.InterpolatedValue(this.Position), this.Position)
                     {
                         ParameterPointTimeType = ParameterPointTimeTypes.Time
-                    }, null, InterpolationTypes.Jump, TimeInterpolation.Ease);
+                    }, null, InterpolationTypes.hold, TimeInterpolation.Ease);
                     action = new OperatorInterpolationAction();
                     action.type = OperatorInterpolationActionType.AddKeyframe;
                     action.key = keyframe;

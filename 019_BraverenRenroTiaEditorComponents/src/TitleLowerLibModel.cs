@@ -154,8 +154,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 _lowerLibraryModel.GroupKey = BrowserSortKey.None;
                 _lowerLibraryModel.SortKey = BrowserSortKey.Name;
-                _lowerLibraryModel.ItemDisplay = ItemDisplayStyle.ExtraLargeIcon;
-                _lowerLibraryModel.ItemDisplayOptions = ItemDisplayOptions.ShowThumbnail;
+                _lowerLibraryModel.ItemDisplay = ItemDisplayStyle.Large;
+                _lowerLibraryModel.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
                 _lowerLibraryModel.ItemDisplaySize = 64;
                 // Built-in item playback stays off because this model plays motion previews
                 // through the title player itself.
@@ -169,7 +169,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // GetAssetType always returns a value for Looks, so .Value cannot throw here.
                 _lowerLibraryModel.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { titleLookTypeInfo.Value });                
                 //Set the Effect Types, Formats and Categories for the Media Library
-                _lowerLibraryModel.CurrentViewFilter.EffectFlags = Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.eEffectTypeStateless | Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.eEffectTypeStateful;
+                _lowerLibraryModel.CurrentViewFilter.EffectFlags = Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.UseAsFilter;
 
                 ((INotifyPropertyChanged)_lowerLibraryModel).PropertyChanged += new PropertyChangedEventHandler(OnLowerLibraryModel_PropertyChanged);
 
@@ -255,7 +255,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
              // Only motion-change notifications matter here. Every other change type is ignored.
              foreach (Braveren.TaltaNia.TitleChangedInfo change in changedArgs.ChangedObjectIds)
              {
-                 if (change.type == TitlerNotificationTypes.eTitlerNotifyMotionChanged)
+                 if (change.type == TitlerNotificationTypes.AddMotion)
                  {
                      // Work is posted to the UI dispatcher at Send priority. The flag check
                      // happens inside the posted call, so a hover that ends before it runs cancels
@@ -383,7 +383,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 // Categories are built only when both a category list and an asset type exist.
                 // Otherwise Categories becomes null.
-                categories = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.eEffectTypeStateless, oType.Value, SelectCategoryCommand, catList, null);
+                categories = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.UseAsFilter, oType.Value, SelectCategoryCommand, catList, null);
             }
 
             // The My Looks category is added only for looks, only when the built collection does

@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 cmd.Duration = new MTime(newDuration);
                 cmd.TitleObjId = Adapter.SourceID;
                 cmd.SetSequence(Adapter.ViewID);
-                cmd.SetEditMode(SequenceEditMode.Single);
+                cmd.SetEditMode(SequenceEditMode.None);
                 CommandSequence.Execute(cmd);
             }
             else
@@ -480,8 +480,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 {
                     // Both selection and deselection trigger a refresh; the refresh runs once per
                     // matching entry in the notification.
-                    case TitlerNotificationTypes.TT_Notify_ObjectSelected:
-                    case TitlerNotificationTypes.TT_Notify_ObjectDeselected:
+                    case TitlerNotificationTypes.SelectSet:
+                    case TitlerNotificationTypes.SelectClear:
                         UpdateButtonSelection();
                         UpdateTextSelected();
                         break;
@@ -530,7 +530,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // selection gives false. Adapter is used without a null check here.
             IsTextLayerSelected = Adapter.Titler.GetSelectedObjectCount() == 1
                 && Adapter.Titler.GetObjectType(Adapter.Titler.GetSelectedObject(0))
-                == TitlerObjectTypes.TT_Object_Text;
+                == TitlerObjectTypes.Text;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 	/// </summary>
 	internal static class TitlerColorHelper
 	{
-		public static Braveren.TaltaNia.ISolidColorBrushParameterValue TitlerColorToISCBPV(Braveren.TaltaNia.TitlerColor color)
+		public static Braveren.TaltaNia.ISolidColorBrushParameterValue TitlerColorToISCBPV(this Braveren.TaltaNia.TitlerColor color)
 		{
 			if (color == null) return null;
 			Braveren.TaltaNia.ISolidColorBrushParameterValue _result = ClassTypeImplementingInterface.CreateInstance<Braveren.TaltaNia.ISolidColorBrushParameterValue>();
@@ -49,7 +49,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			return _result;
 		}
 
-		public static Braveren.TaltaNia.ILinearGradientBrushParameterValue TitlerGradientBrushToILGBPV(Braveren.TaltaNia.TitlerGradientBrush brush)
+		public static Braveren.TaltaNia.ILinearGradientBrushParameterValue TitlerGradientBrushToILGBPV(this Braveren.TaltaNia.TitlerGradientBrush brush)
 		{
 			if (brush == null) return null;
 			Braveren.TaltaNia.ILinearGradientBrushParameterValue _result = ClassTypeImplementingInterface.CreateInstance<Braveren.TaltaNia.ILinearGradientBrushParameterValue>();

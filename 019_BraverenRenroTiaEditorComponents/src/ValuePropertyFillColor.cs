@@ -110,12 +110,12 @@ public class ValuePropertyFillColor : ValueProperty<FillColor>
             return false;
         }
 
-        if (value1.HasColor && value2.HasColor && AreColorsEqual(value1.Color, value2.Color))
+        if (value1.HasColor && value2.HasColor && AreColorsEqual(value1.Color.TitlerColorToISCBPV(), value2.Color.TitlerColorToISCBPV()))
         {
             return true;
         }
 
-        if (value1.HasGradient && value2.HasGradient && AreGradientsEqual(value1.Gradient, value2.Gradient))
+        if (value1.HasGradient && value2.HasGradient && AreGradientsEqual(value1.Gradient.TitlerGradientBrushToILGBPV(), value2.Gradient.TitlerGradientBrushToILGBPV()))
         {
             return true;
         }

@@ -233,7 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
 
             BackgroundType type = _backgroundModel.BackgroundFill;
-            if (type == BackgroundType.BgMedia_Picture || type == BackgroundType.BgMedia_Video)
+            if (type == BackgroundType.Image || type == BackgroundType.Video)
             {
                 if (_previewModel != null && _backgroundModel.ClipID != null)
                 {
@@ -258,7 +258,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             switch (type)
             {
-                case BackgroundType.BgSolid_Color:
+                case BackgroundType.SolidColor:
                     {
                         ClosePreviewModel();
 
@@ -272,7 +272,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     break;
 
-                case BackgroundType.BgGradient_linear:
+                case BackgroundType.LinearGradient:
                     {
                         ClosePreviewModel();
 
@@ -286,7 +286,6 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     break;
 
-                case BackgroundType.BgMedia_Particle:
                 default:
                     {
                         ClosePreviewModel();
@@ -298,8 +297,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     break;
 
-                case BackgroundType.BgMedia_Picture:
-                case BackgroundType.BgMedia_Video:
+                case BackgroundType.Image:
+                case BackgroundType.Video:
                     break;
             }
         }
@@ -343,7 +342,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             BackgroundType type = _backgroundModel.BackgroundFill;
 
-            if (type == BackgroundType.BgMedia_Picture || type == BackgroundType.BgMedia_Video)
+            if (type == BackgroundType.Image || type == BackgroundType.Video)
             {
                 // Check for a background image change...
                 if (_backgroundModel.Document == null || _backgroundModel.ClipID == null || _backgroundModel.ClipID.IsInvalid())
@@ -361,7 +360,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     _previewModel.Initialize(new MVCInfo());
 
                     if (_previewModel.M_Player != null)
-                        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Inlay; // No mouse interactivity, no scrubbing, etc. TT 27543
+                        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Inlay; // No mouse interactivity, no scrubbing, etc. TT 27543
                 }
 
                 IObjectSnapshot snapshot = _backgroundModel.Document.GetObject(_backgroundModel.ClipID);
@@ -407,7 +406,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 // A ratio of 0.0 is passed for fit modes other than Fill; for Fill the scene
                 // ratio, for example 16:9 as 1.777, is used.
-                double sceneAspectRatio = (_backgroundModel.BackgroundFitMode == BackgroundFitModeTypes.BgFit_Fill ? _backgroundModel.SceneAspectRatio : 0.0);
+                double sceneAspectRatio = (_backgroundModel.BackgroundFitMode == BackgroundFitModeTypes.FitMode_Stretch ? _backgroundModel.SceneAspectRatio : 0.0);
 
                 ((_previewModel.M_Player as BasePlayerModel).SpecialAspectRation) = sceneAspectRatio;
 

@@ -7,7 +7,7 @@ namespace Braveren.RenroTia.Api
     /// </summary>
     public class ClipInsertedEventArgs : System.EventArgs
     {
-        public ClipInsertedEventArgs(bool isSimulating, bool isInsertionStart, bool isTitle, MTime position, uint trackIndex, uint clipIndex)
+        public ClipInsertedEventArgs(bool isSimulating, bool isInsertionStart, bool isTitle, ID position, uint trackIndex, uint clipIndex)
         {
             IsSimulating = isSimulating;
             IsInsertionStart = isInsertionStart;
@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.Api
 
         public bool IsTitle { get; private set; }
 
-        public MTime Position { get; private set; }
+        public ID Position { get; private set; }
 
         public uint TrackIndex { get; private set; }
 

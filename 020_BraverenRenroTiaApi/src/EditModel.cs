@@ -1006,6 +1006,11 @@ namespace Braveren.RenroTia.Api
         public static readonly string InsertClipHint = "InsertClipHint";
 
         /// <summary>
+        /// The InsertClipHint value of a new object inserted with its default duration.
+        /// </summary>
+        public static readonly string UseDefaultDurationInsertHint = "UseDefaultDuration";
+
+        /// <summary>
         /// A storyline object in the Braveren.Common.MediaBrowser.ViewModel.MediaAsset format
         /// </summary>
         public static readonly string Storyline = "StorylineDragData";

@@ -6,6 +6,10 @@ namespace Braveren.RenroTia.Api
     /// </summary>
     public enum GraphControl
     {
+        /// <summary>
+        /// The graph changed with no node added, moved or deleted; outside the count.
+        /// </summary>
+        NoModify = -1,
         Add = 0,
         Move = 1,
         Delete = 2,

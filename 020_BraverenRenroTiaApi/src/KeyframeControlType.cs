@@ -10,5 +10,9 @@ namespace Braveren.RenroTia.Api
         FrameOnly,
 
         KF_RENDER,
+        /// <summary>
+        /// The row of a whole layer's motion (its enter, emphasis and exit).
+        /// </summary>
+        Layer,
     }
 }

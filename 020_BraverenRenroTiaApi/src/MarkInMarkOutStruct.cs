@@ -11,5 +11,8 @@ namespace Braveren.RenroTia.Api
         public MTime MarkOut;
         public MTime Duration;
         public SourceCategories SourceCategory;
+        // The kind of each mark, as the source player set it.
+        public MarkType MarkInType;
+        public MarkType MarkOutType;
     }
 }

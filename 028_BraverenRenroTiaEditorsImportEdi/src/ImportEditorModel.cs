@@ -59,15 +59,15 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 					// falls back to video mode.
 					if (objData is uint)
 					{
-						var dbquery = AppFramework.PublicInterface.Get <PinnacleServices.AssetDb.IAssetDbQuery>();
+						var dbquery = AppFramework.PublicInterface.Get <Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
 
 						var assetId = (uint)objData;
 						var dbo = dbquery.GetDbObject(assetId);
 						// A stop-motion path is set only when the asset record is a file record; a
 						// missing object or other record type gives video mode.
-						if (dbo != null && dbo.Record!=null && dbo.Record is PinnacleServices.AssetDb.DbFileRecord)
+						if (dbo != null && dbo.Record!=null && dbo.Record is Braveren.TaltaNia.AssetDb.DbFileRecord)
 						{
-							var dbf = dbo.Record as PinnacleServices.AssetDb.DbFileRecord;
+							var dbf = dbo.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
 							// The path is set before the mode so the import model has it when
 							// stop-motion mode takes effect.
 							_importModel.StopMotionProjectFilePath = dbf.FullPath;

@@ -85,7 +85,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 		{
 			if (Hint == "ImportEditor")
 				return EditorModelRanking.CanHandle;
-			return EditorModelRanking.WontHandle;
+			return EditorModelRanking.NoMatch;
 		}
 
 		public bool CanOpenWhenAdded(object objData, string Hint)
@@ -143,7 +143,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 					desktop.ActivateEditor(_SingleEditorModel);
 					return;
 				}
-				desktop.OpenNewEditor(param, "ImportEditor", false, null, false);
+				desktop.OpenNewEditor(param, "ImportEditor", false, null, false, null);
 			}
 		}
 

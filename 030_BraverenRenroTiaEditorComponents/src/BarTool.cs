@@ -274,7 +274,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
             // A full init runs when the model was never initialized or has no themes; otherwise
             // the existing model is only switched over.
-            if (SmartModel.ModelState == ModelState.NotInit || SmartModel.ThemeItems.Count == 0)
+            if (SmartModel.ModelState == ModelStates.NeedInit || SmartModel.ThemeItems.Count == 0)
                 SmartModel.InitModel();
             else
                 SmartModel.ChangeSmartModel();
@@ -392,7 +392,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         {
             foreach (var dbObject in dbObjects)
             {
-                if ((dbObject.Record.StatusFlags & FileStateValue.FsvFolder) != 0)
+                if ((dbObject.Record.StatusFlags & DbRecordStatusFlags.None) != 0)
                     continue;
                 if (dbObject.Record.AssetType == SmartModel.AudioAssetType ||
                     dbObject.Record.AssetType == SmartModel.SoundStageAssetType)

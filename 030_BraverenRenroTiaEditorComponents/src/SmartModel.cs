@@ -8,6 +8,8 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using IDbObject = Braveren.TaltaNia.AssetDb.IDbObject;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
+using VideoStandard = Braveren.RenroTia.ElromexTools.VideoStandard;
 
 using System;
 using System.Collections.Generic;
@@ -771,7 +773,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                     // If any dropped object is offline, the whole drop is refused. The user is
                     // asked to relink, and no wrong-source message is shown because of the early
                     // return.
-                    IDbObject missingObject = dbObjects.FirstOrDefault(obj => (obj.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) != 0);
+                    IDbObject missingObject = dbObjects.FirstOrDefault(obj => (obj.Record.StatusFlags & DbRecordStatusFlags.Offline) != 0);
                     if (missingObject != null)
                     {
                         IMissingMediaModel missingMediaModel = PublicInterface.Get<IMissingMediaModel>();
@@ -787,7 +789,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                         return;
                     }
                     bool containsAcceptedMedia = dbObjects.Any(dbObject =>
-                        ((dbObject.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0) &&
+                        ((dbObject.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0) &&
                         (GraphicFitWithMode(dbObject) || (dbObject.Record.AssetType == AudioAssetType) || (dbObject.Record.AssetType == SoundStageAssetType)));
 
                     e.DragEventArgs.Effects = containsAcceptedMedia ? DragDropEffects.Copy : DragDropEffects.None;
@@ -830,13 +832,13 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
         public bool IsAcceptedWithSmartMovie(IList<IDbObject> dbObjects)
         {
-            return dbObjects.Any(dbObject => (((dbObject.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0) && (dbObject.Record.AssetType == VideoAssetType || dbObject.Record.AssetType == PictureAssetType
+            return dbObjects.Any(dbObject => (((dbObject.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0) && (dbObject.Record.AssetType == VideoAssetType || dbObject.Record.AssetType == PictureAssetType
                                 || (dbObject.Record.AssetType == AudioAssetType) || (dbObject.Record.AssetType == SoundStageAssetType))));
         }
 
         public bool IsAllMediaMissing(IList<IDbObject> dbObjects)
         {
-            return dbObjects.All(dbObject => (dbObject.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) != 0);
+            return dbObjects.All(dbObject => (dbObject.Record.StatusFlags & DbRecordStatusFlags.Offline) != 0);
         }
 
         public void SeparateMediaObjects(IList<IDbObject> dbObjects, out IList<IDbObject> mediaObjects, out IList<IDbObject> audioObjects)
@@ -855,20 +857,20 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 // scenes of a file, offline but available, or have a video track. Otherwise they
                 // go to the audio list if they have an audio track. Non-graphic online audio or
                 // SoundStage assets go to the audio list.
-                if ((((currentObj.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0) && GraphicFitWithMode(currentObj)))
+                if ((((currentObj.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0) && GraphicFitWithMode(currentObj)))
                 {
                     DbSubRecord subRecord = currentObj.Record as DbSubRecord;
-                    if (((subRecord != null && (subRecord.SuperRecord is DbFileRecord) || (currentObj.Record.StatusFlags & (uint)DbStatusFlags.MediaIsOfflineButAvailable) != 0))
-                        || mediaManager.QueryMediaObject(currentObj.Record.Guid, SourceCategories.VideoTrack1))
+                    if (((subRecord != null && (subRecord.SuperRecord is DbFileRecord) || (currentObj.Record.StatusFlags & DbRecordStatusFlags.HasReplacement) != 0))
+                        || mediaManager.QueryMediaObject(currentObj.Record.Guid, SourceCategories.Video))
                     {
                         mediaObjects.Add(currentObj);
                     }
-                    else if (mediaManager.QueryMediaObject(currentObj.Record.Guid, SourceCategories.AudioTrack1))
+                    else if (mediaManager.QueryMediaObject(currentObj.Record.Guid, SourceCategories.Audio))
                     {
                         audioObjects.Add(currentObj);
                     }
                 }
-                else if ((currentObj.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0)
+                else if ((currentObj.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0)
                 {
                     if (currentObj.Record.AssetType == AudioAssetType || currentObj.Record.AssetType == SoundStageAssetType)
                     {
@@ -880,7 +882,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
         public RecordInsertInfo[] GetAdmissibleVideos(IList<IDbObject> dbObjects)
         {
-            return dbObjects.Where(dbObject => (((dbObject.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0) && GraphicFitWithMode(dbObject))).Select(dbObject => new RecordInsertInfo(dbObject.Record.Guid)).ToArray();
+            return dbObjects.Where(dbObject => (((dbObject.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0) && GraphicFitWithMode(dbObject))).Select(dbObject => new RecordInsertInfo(dbObject.Record.Guid)).ToArray();
         }
 
         public bool GetAdmissibleMedia(IList<IDbObject> dbObjects, out List<RecordInsertInfo> insertInfos, out List<SceneInsertInfo> sceneInfos)
@@ -892,7 +894,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             {
                 // Offline-but-available sub-records are inserted as scenes, by super record and id
                 // path. Every other object is inserted by record GUID.
-                if ((currentObj.Record is DbSubRecord) && ((currentObj.Record.StatusFlags & (uint)DbStatusFlags.MediaIsOfflineButAvailable) == (uint)(DbStatusFlags.MediaIsOfflineButAvailable)))
+                if ((currentObj.Record is DbSubRecord) && ((currentObj.Record.StatusFlags & DbRecordStatusFlags.HasReplacement) == DbRecordStatusFlags.HasReplacement))
                 {
                     DbSubRecord subRecord = (DbSubRecord)currentObj.Record;
                     uint[] idPath = new uint[subRecord.SubIdPath.Length];
@@ -919,8 +921,8 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 return null;
             }
             return dbObjects.Where(dbObject =>
-                (((dbObject.Record.StatusFlags & (uint)DbStatusFlags.MediaIsNotAvailable) == 0) && (dbObject.Record.AssetType == AudioAssetType || dbObject.Record.AssetType == SoundStageAssetType
-                || mediaManager.QueryMediaObject(dbObject.Record.Guid, SourceCategories.AudioTrack1))))
+                (((dbObject.Record.StatusFlags & DbRecordStatusFlags.Offline) == 0) && (dbObject.Record.AssetType == AudioAssetType || dbObject.Record.AssetType == SoundStageAssetType
+                || mediaManager.QueryMediaObject(dbObject.Record.Guid, SourceCategories.Audio))))
                 .Select(dbObject => new RecordInsertInfo(dbObject.Record.Guid)).ToArray();
         }
 
@@ -2362,7 +2364,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 return;
             }
 
-            _settingsBag.Init(optProperty, editorDescription.EditorID);
+            _settingsBag.Init(optProperty, editorDescription.EditorID, false, false);
 
             OnPropertyChanged("TheBag");
         }
@@ -2733,7 +2735,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             if (desktop != null)
             {
                 // Unlike SendToEditor, no command sequence is passed to the editor.
-                IEditorModel newModel = desktop.OpenNewEditor(objData, hint, true, null, false);
+                IEditorModel newModel = desktop.OpenNewEditor(objData, hint, true, null, false, null);
                 if (newModel != null)
                 {
                     AddNestedModel(newModel);

@@ -225,7 +225,7 @@ namespace TemplateEditor
                 _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
                 if (null != _previewModel)
                 {
-                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Premiere;
+                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Render;
                     _previewModel.PropertyChanged += OnPreviewModelChanged;
                     this.AddNestedModel(_previewModel);
                 }
@@ -478,8 +478,8 @@ namespace TemplateEditor
             if (null != docManager)
             {
                 AudioFormat storytoolAudioFormat = new AudioFormat();
-                storytoolAudioFormat.AudioType = AudioType.Auto;
-                storytoolAudioFormat.Channels = Routings.Stereo;
+                storytoolAudioFormat.AudioType = AudioType.None;
+                storytoolAudioFormat.Channels = Routings.Channel0 | Routings.Channel1;
                 storytoolAudioFormat.SamplesPerSecond = 44100;
 
                 IPixieHandler pixieHandler = PublicInterface.Get<IPixieHandler>();
@@ -822,9 +822,9 @@ namespace TemplateEditor
             Document.Refresh();
             NotifyDirtyStateChanged();
             // A null argument is treated as a structural change.
-            switch (changedArgs?.ChangeType ?? DocumentChangeType.Structure)
+            switch (changedArgs?.ChangeType ?? DocumentChangeType.Modified)
             {
-                case DocumentChangeType.Structure:
+                case DocumentChangeType.Modified:
                     break;
                 case DocumentChangeType.Metadata:
                     break;
@@ -912,11 +912,11 @@ namespace TemplateEditor
                     start = (MTime)_timelineModel.MarkIn;
                     end = (MTime)_timelineModel.MarkOut;
                 }
-                else if (true == _timelineModel.GetRange(ref start, ref end))
+                else if (true == _timelineModel.GetRange(out start, out end))
                 {
                     // nothing to do;
                 }
-                else if (true == _timelineModel.GetSelectionStartEnd(ref start, ref end))
+                else if (true == _timelineModel.GetSelectionStartEnd(out start, out end))
                 {
                     // nothing to do
                 }
@@ -977,7 +977,7 @@ namespace TemplateEditor
             if (null != TimelineModel)
             {
                 TimelineModel.Sequence = (null != TimelineModel.Document) ? GetSequence(TimelineModel.Document) : null;
-                TimelineModel.PipEditMode = PipEditMode.Off;
+                TimelineModel.PipEditMode = PipEditMode.None;
             }
 
             if (null != StorylineModel)
@@ -1002,37 +1002,37 @@ namespace TemplateEditor
             if (null == TimelineModel)
                 return;
 
-            eSeekMonitor seekMonitor = eSeekMonitor.Standard;
-            eSimulateMode simulateMode = eSimulateMode.None;
+            eSeekMonitor seekMonitor = eSeekMonitor.SM_Default;
+            eSimulateMode simulateMode = eSimulateMode.SM_NoCompile;
             switch (TimelineModel.TimelineEditModes)
             {
-                case TimelineEditModes.TrimTool:
-                    seekMonitor = eSeekMonitor.TrimTool;
+                case TimelineEditModes.clipTrimming:
+                    seekMonitor = eSeekMonitor.SM_Trim;
                     if (TimelineModel.IsAudioScrubbing)
-                        seekMonitor = eSeekMonitor.TrimTool | eSeekMonitor.AudioScrub;
-                    simulateMode = eSimulateMode.AudioOnly;
+                        seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.TwirlyTool:
-                    seekMonitor = eSeekMonitor.TwirlyTool;
+                case TimelineEditModes.trimRoll:
+                    seekMonitor = eSeekMonitor.SM_TrimAdjust;
                     if (TimelineModel.IsAudioScrubbing)
-                        seekMonitor = eSeekMonitor.TwirlyTool | eSeekMonitor.AudioScrub;
-                    simulateMode = eSimulateMode.AudioOnly;
+                        seekMonitor = eSeekMonitor.SM_TrimAdjust | eSeekMonitor.SM_SeekAudio;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.ScrubTool:
-                    seekMonitor = eSeekMonitor.TrimTool;
+                case TimelineEditModes.trimMove:
+                    seekMonitor = eSeekMonitor.SM_Trim;
                     if (TimelineModel.IsAudioScrubbing)
-                        seekMonitor = eSeekMonitor.TrimTool | eSeekMonitor.AudioScrub;
+                        seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
                     break;
-                case TimelineEditModes.SlideTool:
-                    seekMonitor = eSeekMonitor.SlideTool;
+                case TimelineEditModes.clipMoving:
+                    seekMonitor = eSeekMonitor.SM_Move;
                     if (TimelineModel.IsAudioScrubbing)
-                        seekMonitor = eSeekMonitor.SlideTool | eSeekMonitor.AudioScrub;
-                    simulateMode = eSimulateMode.AudioOnly;
+                        seekMonitor = eSeekMonitor.SM_Move | eSeekMonitor.SM_SeekAudio;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.MultiEffectsTool:
-                    seekMonitor = eSeekMonitor.SlideTool;
+                case TimelineEditModes.clipAdjusting:
+                    seekMonitor = eSeekMonitor.SM_Move;
                     if (TimelineModel.IsAudioScrubbing)
-                        seekMonitor = eSeekMonitor.SlideTool | eSeekMonitor.AudioScrub;
+                        seekMonitor = eSeekMonitor.SM_Move | eSeekMonitor.SM_SeekAudio;
                     break;
                 default:
                     break;
@@ -1161,7 +1161,7 @@ namespace TemplateEditor
                                 {
                                     _oldPreviewMode = SourcePreviewModel.M_Player.PlaybackDisplayMode;
                                 }
-                                SourcePreviewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Error;
+                                SourcePreviewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
                             }
                         }
 

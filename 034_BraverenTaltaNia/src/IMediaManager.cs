@@ -64,6 +64,10 @@ namespace Braveren.TaltaNia
         MediaIn = 0x2000,
         Static = 0x4000,
         MultiCamera = 0x8000,
+        // The inputs that lie behind the others (a montage's background).
+        Background = 0x10000,
+        // The track of a 3D mask's preview.
+        Preview3DMask = 0x20000,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         VideoAudio = AV,

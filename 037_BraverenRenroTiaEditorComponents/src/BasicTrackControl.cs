@@ -689,7 +689,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void SetVirtualTrackClipInfo()
         {
-            AssetDb.IAssetDbQuery objectQuery = PublicInterface.Get<AssetDb.IAssetDbQuery>();
+            IAssetDbQuery objectQuery = PublicInterface.Get<IAssetDbQuery>();
 
             if (Sequence == null || TrackStructure == null || !JalreVia.IsMultiCameraView)
                 return;

@@ -309,7 +309,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     private bool IsMorphingTransition()
     {
       ITransition transition;
-      if (TransitionType == TransitionType.In)
+      if (TransitionType == TransitionType.FadeIn)
       {
         transition = ClipModel.Track.GetFadeIn(ClipModel.ClipIndex);
       }
@@ -326,7 +326,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     }
 
     /// <summary>
-    /// TransitionType.In maps to the clip's left transition and Out to its right one. Any other
+    /// TransitionType.FadeIn maps to the clip's left transition and FadeOut to its right one. Any other
     /// value counts as unassigned.
     /// </summary>
     private bool IsMyTransitionAssigned
@@ -340,9 +340,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         switch (TransitionType)
         {
-          case TransitionType.In:
+          case TransitionType.FadeIn:
             return ClipModel.IsLeftTransitionAssigned;
-          case TransitionType.Out:
+          case TransitionType.FadeOut:
             return ClipModel.IsRightTransitionAssigned;
           default:
             return false;
@@ -462,7 +462,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     private void ExecuteFindSourceTransition(object parameter)
     {
       // Any TransitionType other than In resolves to the fade-out.
-      ITransition transition = TransitionType == TransitionType.In ? ClipModel.Track.GetFadeIn(ClipModel.ClipIndex)
+      ITransition transition = TransitionType == TransitionType.FadeIn ? ClipModel.Track.GetFadeIn(ClipModel.ClipIndex)
                                                                    : ClipModel.Track.GetFadeOut(ClipModel.ClipIndex);
       ClipModel.SequenceModel.OnNavigateToDbGuid(SequenceHelper.GetTransitionGuid(transition), MTime.Unassigned);
     }
@@ -498,7 +498,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       MTime fadeOutEndTime = fadeInStartTime + ClipModel.Track.GetDuration(ClipModel.ClipIndex);
 
       MTime startTime = fadeInStartTime;
-      if (TransitionType == TransitionType.Out)
+      if (TransitionType == TransitionType.FadeOut)
       {
         // A fade-out starts one frame before the clip's end, aligned to the frame length. For
         // example, rec-in 10 + duration 5 gives an end of 15, and with a 0.04 frame length the

@@ -188,7 +188,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     PointValue eValue = point.ValueList[1];
                     action = new OperatorInterpolationAction() { type = OperatorInterpolationActionType.Keyframe, ParameterID = pId };
                     ParameterPoint vp = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, i == 0 ? beginPos : endPos), i == 0 ? _pathFrom : _pathTo);
-                    action.key = new Keyframe(vp, null, InterpolationTypes.Constant, TimeInterpolation.linear);
+                    action.key = new Keyframe(vp, null, InterpolationTypes.Constant, TimeInterpolation.None);
 
                     if (eValue.Anchors != null && eValue.Anchors.Count > 0)
                     {

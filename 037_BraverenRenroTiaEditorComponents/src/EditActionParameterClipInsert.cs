@@ -22,6 +22,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         bool _requireSeek = true;
 
         /// <summary>
+        /// An insert that replaces nothing.
+        /// </summary>
+        public EditActionParameterClipInsert(uint toTrackIndex, object data, double toTime, bool insertTrack, bool forcescrubbing)
+            : this(toTrackIndex, data, toTime, insertTrack, forcescrubbing, false)
+        {
+        }
+
+        /// <summary>
         /// Uses all defaults: magnetic snapping on, speed kept, seek required, and no selection
         /// check.
         /// </summary>

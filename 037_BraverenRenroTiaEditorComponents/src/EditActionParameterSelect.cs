@@ -32,6 +32,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public uint EndTrack { get { return _endTrack; } }
         public SelectionType SelectionType { get { return _selectionType; } }
         public bool IsMouseLeft { get { return _isMouseLeft; } }
+
+        /// <summary>
+        /// Handed on to the select command (a CommandNofifyParameter for a click on a clip).
+        /// </summary>
+        public object UserData { get; set; }
     }
 
 }

@@ -24,6 +24,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         bool _isOverlap;
 
         /// <summary>
+        /// A trim by the time alone: no fade area, focus time or track.
+        /// </summary>
+        public EditActionParameterTrim(double time)
+            : this(time, null, null, null)
+        {
+        }
+
+        /// <summary>
         /// This overload leaves MagneticOff, AdjustTran and IsOverlap false.
         /// </summary>
         public EditActionParameterTrim(double time, bool? fadeArea, double? focusTime, uint? trackIndex)

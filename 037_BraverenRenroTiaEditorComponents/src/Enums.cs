@@ -18,6 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
     public enum CurMaskTabType
     {
+        None = -1,
         Create = 0,
         MaskType = 1,
         Shape = 2,
@@ -98,5 +99,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         Graph_BottomRight = 3,
         Graph_BottomLeft = 4,
         Graph_Rotate = 5,
+        Graph_Middle = 6,
     }
 }

@@ -192,14 +192,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // With Ctrl, a temporary stroke graph is added to the canvas. It is merged
                     // into the polygon on mouse up, and the mouse is captured so the stroke keeps
                     // its events outside the canvas.
-                    if (MultiPolygon.OrignalGraphType == (int)GraphType.Freehand)
+                    if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Freehand)
                     {
                         this._freehand = new MaskGraphFreehand(canvas, point.X, point.Y, helper.GetOperatorByID(MaskShapeGuid.MaskShapeOperatorID_Freehand), canvas.EffectPosition, canvas.EffectDuraiont);
                         canvas.AddGraph(this._freehand);
                         DrawCanvas.CaptureMouse();
                         return;
                     }
-                    else if (MultiPolygon.OrignalGraphType == (int)GraphType.Brush)
+                    else if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Brush)
                     {
                         this._brush = new MaskGraphBrush(canvas, helper.GetOperatorByID(MaskShapeGuid.MaskShapeOperatorID_Brush), canvas.EffectPosition, canvas.EffectDuraiont);
                         // The third argument is the stroke phase used throughout: 0 starts, 1
@@ -378,13 +378,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     if (this._isCtrlKeyDown)
                     {
-                        if (MultiPolygon.OrignalGraphType == (int)GraphType.Freehand && this._freehand!=null)
+                        if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Freehand && this._freehand!=null)
                         {
                             this._freehand.MousePoint = point;
                             this._freehand.AddPoint(point, false);
                             return;
                         }
-                        else if (MultiPolygon.OrignalGraphType == (int)GraphType.Brush && this._brush != null)
+                        else if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Brush && this._brush != null)
                         {
                             this._brush.IsImageFilled = true;
                             this._brush.AddPoint(point, false, 1);
@@ -416,7 +416,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     if (this._isCtrlKeyDown)
                     {
-                        if (MultiPolygon.OrignalGraphType == (int)GraphType.Freehand && this._freehand != null)
+                        if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Freehand && this._freehand != null)
                         {
                             // The final AddPoint reports whether the stroke is usable. The
                             // temporary graph is removed either way, and only a usable stroke's
@@ -432,7 +432,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 canvas.RemoveGraphics(this._freehand);
                             }
                         }
-                        else if (MultiPolygon.OrignalGraphType == (int)GraphType.Brush && this._brush != null)
+                        else if (MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Brush && this._brush != null)
                         {
                             this._brush.AddPoint(Mouse.GetPosition(DrawCanvas), false,2);
                             this._brush.RefreshGraph();
@@ -482,8 +482,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             MaskGraphDropper Dropper = graph as MaskGraphDropper;
             if (MultiPolygon != null)
             {
-                bool isMask = MultiPolygon.OrignalGraphType == (int)GraphType.Freehand;
-                bool isBrush = MultiPolygon.OrignalGraphType == (int)GraphType.Brush;
+                bool isMask = MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Freehand;
+                bool isBrush = MultiPolygon.OrignalGraphType == (int)MultiPolygonGraphType.Brush;
 
                 if (isMask || isBrush)
                 {

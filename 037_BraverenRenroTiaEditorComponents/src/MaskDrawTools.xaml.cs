@@ -2148,7 +2148,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else if (null != dropper && dropper.IsInModifyMode)
             {
-                dropper.ModifyDiscard(resetModifyReplace);
+                dropper.ModifyDiscard(resetModifyReplace, resetModifyReplace);
             }
             else if (null != face && face.IsInModifyMode && resetModifyReplace)
             {

@@ -144,6 +144,30 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
+        /// The indexes of the selected graphs in the graph list, for a tool memento to select
+        /// them again.
+        /// </summary>
+        public List<int> GetSelectedGraph()
+        {
+            List<int> selected = new List<int>();
+            for (int i = 0; i < _graphicsList.Count; i++)
+            {
+                if (((GraphBase)_graphicsList[i]).IsSelected)
+                    selected.Add(i);
+            }
+            return selected;
+        }
+
+        /// <summary>
+        /// Puts the graph in place of the one at the index.
+        /// </summary>
+        public void ReplaceGraph(GraphBase graph, int index)
+        {
+            DeleteGraph(index);
+            InsertGraph(graph, index);
+        }
+
+        /// <summary>
         /// Return the selected graph in the Graph list
         /// </summary>
         /// <returns>Return -1,Hint no selected graph</returns>
@@ -1127,7 +1151,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 double scaleX = 1;
                 double scaleY = 1;
                 double rotate = 0;
-                multiPolygon.GetGraphProperty(ref offsetX, ref offsetY, ref scaleX, ref scaleY, ref rotate);
+                multiPolygon.GetGraphProperty(out offsetX, out offsetY, out scaleX, out scaleY, out rotate);
                 mssProperty = new MaskShapeProperty(offsetX, -offsetY, scaleX, scaleY, rotate);
             }
             else if (g is MaskGraphObjectMask)

@@ -173,7 +173,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 if (property != null && property == dataContext)
                 {
-                    selectedIndexes.AddRange(item.SelectKeyframeByTime(time, out isfind));
+                    selectedIndexes.AddRange(item.SelectKeyframeByTime(time, ref isfind));
                     if (isfind && !list.Contains(item))
                     {
                         list.Add(item);

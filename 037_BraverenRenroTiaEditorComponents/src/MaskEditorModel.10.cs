@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             double seqHei = 0;
             // Both zero checks guard later divisions: seqWid/seqHei divide the positions and
             // clipWid/clipHei divide the fit ratios.
-            if (!SequenceHelper.GetResolutionWidthAndHeight(_seq.As<IResolution>(), out seqWid, out seqHei))
+            if (!SequenceHelper.GetResolutionWidthAndHeight(_seq.As<IResolution>(), ref seqWid, ref seqHei))
             {
                 return null;
             }
@@ -287,7 +287,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             double clipWid = 0;
             double clipHei = 0;
-            if (!SequenceHelper.GetResolutionWidthAndHeight(curClip.As<IResolution>(), out clipWid, out clipHei))
+            if (!SequenceHelper.GetResolutionWidthAndHeight(curClip.As<IResolution>(), ref clipWid, ref clipHei))
             {
                 return null;
             }

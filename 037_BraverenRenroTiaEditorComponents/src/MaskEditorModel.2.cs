@@ -650,7 +650,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 var fm = new VideoFormat();
-                if (_seq == null || !_seq.GetVideoFormat(ref fm))
+                if (_seq == null || !_seq.GetVideoFormat(out fm))
                 {
                     // Without a sequence or a readable video format, a frame length of 0.04
                     // seconds is used.
@@ -887,9 +887,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                // The mask tab is always shown, and other tabs only when the source exposes an
+                // The Create tab is always shown, and other tabs only when the source exposes an
                 // effect source.
-                if (_curMaskTab == MaskLabelType.Mask)
+                if (_curMaskTab == CurMaskTabType.Create)
                 {
                     return true;
                 }
@@ -1202,19 +1202,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public bool IsShowMask => _isShowMask;
 
         //Show / Hide the compositing control panel
-        public delegate void ShowMaskEventHandler(object sender, bool vis, ISequence seq);
         public event ShowMaskEventHandler ShowMask;
 
-        public delegate void DrawEndEventHandler(object sender, EventArgs e);
         public event DrawEndEventHandler DrawEnd;
 
-        public delegate void DiscardEndEventHandler(object sender, EventArgs e);
         public event DiscardEndEventHandler DiscardEnd;
 
-        public delegate void CancelEndEventHandler(object sender, EventArgs e);
         public event CancelEndEventHandler CancelEnd;
 
-        public delegate void InitToolSelectorEventHandler(object sender, EventArgs e);
         public event InitToolSelectorEventHandler InitTool;
 
         public event DiscardEndEventHandler DoRasterisation;

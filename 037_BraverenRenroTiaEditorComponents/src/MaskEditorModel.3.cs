@@ -706,7 +706,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		}
         private void OnDocumentChangedUIThread(DocumentChangedEventArgs e)
         {
-            DocumentChangeType type = e != null ? e.ChangeType : DocumentChangeType.Unknown;
+            DocumentChangeType type = e != null ? e.ChangeType : DocumentChangeType.None;
             if (Document == null)
             {
                 return;
@@ -721,20 +721,20 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ResetEffect();
             switch (type)
             {
-                case DocumentChangeType.ChangeTypeSequenceParent:
+                case DocumentChangeType.Reloaded:
                     {
                         Refresh3DProperty(true);
                         if (RefreshShapeEvent != null)
                             RefreshShapeEvent();
                         break;
                     }
-                case DocumentChangeType.ChangeTypeMultiChange:
-                case DocumentChangeType.ChangeTypeTracksChanged:
-                case DocumentChangeType.ChangeTypeTransactionUndo:
+                case DocumentChangeType.Modified:
+                case DocumentChangeType.SegmentInserted:
+                case DocumentChangeType.UndoRedo:
                     {
                         // Shape listeners get an undo/redo notice before the selection is
                         // re-evaluated.
-                        if (type == DocumentChangeType.ChangeTypeTransactionUndo && UndoRedoRefreshShapeEvent != null)
+                        if (type == DocumentChangeType.UndoRedo && UndoRedoRefreshShapeEvent != null)
                             UndoRedoRefreshShapeEvent();
                         bool temp = false;
                         RefreshCurSelectClip(out temp);

@@ -21,6 +21,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows.Controls.Primitives;
     using System.Windows.Forms;
     using System.IO;
+    using DragRange = Braveren.RenroTia.EditorComponents.Util.DragRange;
 
     /// <summary>
     /// The Model that specifies for mask editor contents.

@@ -248,9 +248,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         void RefreshClipMaskList()
         {
-            // The list is rebuilt only on the Mask tab; on other tabs it keeps its former
-            // contents.
-            if (CurMaskTab != CurMaskTabType.Mask)
+            // The list is rebuilt only on the Create tab, which shows it; on other tabs it keeps
+            // its former contents.
+            if (CurMaskTab != CurMaskTabType.Create)
             {
                 return;
             }
@@ -769,7 +769,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public void RebuildFxCategories()
         {
             uint fxType = AssetDbHelper.GetTypeId("Filter");
-            FxCategoriesCollection Cats = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.kDbEffectTypeFilter, fxType, SelectCategoryCommand, FxCategoriesList, FxCategoriesAddon);
+            FxCategoriesCollection Cats = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.UseAsFilter, fxType, SelectCategoryCommand, FxCategoriesList, FxCategoriesAddon);
 
             Cats.AddMyEffectCompositionsCategory(FxCategoriesMyEffectCompositions);
             Categories = Cats;

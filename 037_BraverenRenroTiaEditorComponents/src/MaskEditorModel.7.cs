@@ -10,6 +10,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using System.Windows.Shell;
     using System.Linq;
     using Braveren.TaltaNia;
+    using Braveren.TaltaNia.AssetDb;
+    using Braveren.RenroTia.Api;
+    using Braveren.RenroTia.ElromexTools;
+    using PublicInterface = Braveren.AppFramework.PublicInterface;
+    using Braveren.AppFramework.WPF;
+    using Braveren.AppFramework;
+    using Braveren.TaltaNia.Commands.Sequence;
+    using Braveren.RenroTia.EditorComponents.Util;
 
     public partial class MaskEditorModel : EditorModel
         , IMediaEditorKeyframeContentModel
@@ -212,7 +220,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorPropertyHelper OPHelper = AppFramework.PublicInterface.Get<IOperatorPropertyHelper>();
             // The first modify call sets the listed parameters to plain values at time zero; the
             // action list below then rewrites their keyframes to the reset transform.
-            OPProperty = OPHelper.ModifyOperator(OPProperty, OperatorParameterAction.SetValue, listID, (MTime)0);          
+            OPProperty = OPHelper.ModifyOperator(OPProperty, OperatorParameterAction.ResetToDefault, listID, (MTime)0);          
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction action;
             action = new OperatorInterpolationAction();

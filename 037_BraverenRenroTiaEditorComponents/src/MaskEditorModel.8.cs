@@ -44,7 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         MTime.Zero),
         null,
         InterpolationTypes.linear,
-        TimeInterpolation.linear())
+        TimeInterpolation.linear)
       };
       OperatorInterpolationAction[] actions = new OperatorInterpolationAction[] { action };
       IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 new MTime(0)),
                                 null,
                                 InterpolationTypes.linear,
-                                TimeInterpolation.linear()),
+                                TimeInterpolation.linear),
       };
       actions = new List<OperatorInterpolationAction>() { action };
       // Naming the template before MaskGraphImport is built makes the graph start out with the
@@ -143,7 +143,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 new MTime(0d)),
                                 null,
                                 InterpolationTypes.linear,
-                                TimeInterpolation.linear()),
+                                TimeInterpolation.linear),
       };
       actions = new List<OperatorInterpolationAction>() { action };
       // This only updates the local copy of the area. The editor state changes only when the
@@ -152,7 +152,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
       // When no select-area action can be built, no command is issued. The canvas already holds
       // the new graph at that point.
-      if (false == GetModifySelectAreaAction(prop, out action))
+      if (false == GetModifySelectAreaAction(prop, ref action))
         return;
       actions = new List<OperatorInterpolationAction>() { action };
       ICommandRegistry cmdRegistry = PublicInterface.Get<ICommandRegistry>();
@@ -218,7 +218,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
              },
                                 null,
                                 InterpolationTypes.linear,
-                                TimeInterpolation.linear()),
+                                TimeInterpolation.linear),
       };
     }
 
@@ -362,7 +362,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 new MTime(0d)),
                                 null,
                                 InterpolationTypes.linear,
-                                TimeInterpolation.linear()),
+                                TimeInterpolation.linear),
       };
       actions.Add(action);
       ICommandRegistry cmdRegistry = PublicInterface.Get<ICommandRegistry>();
@@ -558,7 +558,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       // The first time the library state is unknown, project bins are chosen when any exist. The
       // bin remembered in JalreVia is preferred, otherwise the first bin. With no bins the
       // library falls back to Video.
-      if (CurPanelSourceType == PanelSourceLibraryState.Unknow)
+      if (CurPanelSourceType == PanelSourceLibraryState.None)
       {
         if (_projectBins != null && _projectBins.Count > 0)
         {

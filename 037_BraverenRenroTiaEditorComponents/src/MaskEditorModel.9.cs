@@ -552,7 +552,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         #region ShapeObjectParameter
-        private IPreviewMediaPlayerModel _maskObjectSourcePreviewModel = new PreviewMediaPlayerModel();
         public IGenericPreviewModel MaskObjectSourcePreviewModel => _maskObjectSourcePreviewModel;
         #endregion
 
@@ -590,14 +589,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         #region SetObjectPreviewEnableCommand
         /// <summary>
-        /// The command expects the model itself as its parameter. It toggles the object preview on
-        /// whatever instance is passed in.
+        /// Made in the constructor; it toggles the object preview of this model.
         /// </summary>
-        private ICommand _setObjectPreviewEnableCommand = new DelegateCommand(executeHandler =>
-        {
-            (executeHandler as MaskEditorModel).IsObjectPreviewEnable = !(executeHandler as MaskEditorModel).IsObjectPreviewEnable;
-        });
-
         public ICommand SetObjectPreviewEnableCommand => _setObjectPreviewEnableCommand;
 
         public void SetObjectPreviewEnableCommandExecute(object Parameter)

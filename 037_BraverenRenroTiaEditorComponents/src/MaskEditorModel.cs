@@ -81,24 +81,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private double _lastChangedPosition = -1;
         private bool _needSelectChangedKeyframe;
-        private MTime _maxStartTime = (MTime)0D;
-        private bool _isTrackMaskEditing;
-        private MTime _minEndTime = (MTime)0D;
-        private double _visibleStartTime;
-        private double _VisibleTimespan;
-        private Dispatcher _uiDispatcher;
 
         private IDocument _doc;
         private ISequence _seq;
         private ITrack _track;
         private bool _isEditClip;
         private bool _isUpdated;
-        private Visibility _createMaskVis;
-        private Visibility _setMaskTypeVis;
-        private Visibility _shapeVis;
-        private Visibility _effectVis;
-        private Visibility _panelVis;
-        private Visibility _3dVis;
         private MaskType _curMaskType;
         private bool _isEffectAssetEnable;
         private bool _isVideoAssetEnable;
@@ -107,7 +95,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool _isFreehandEnable = true;
         private int _maskFunCurIndex;
         private int _matFunCurIndex;
-        private ObservableCollection<MaskEffectStruct> _editList = new ObservableCollection<MaskEffectStruct>();
         private bool _isDrawDoneEnable;
         private bool _isDiscardEnable;
         private bool _isShowMask;
@@ -208,15 +195,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public EffectModel EffectEditor;
         public RefreshShapeHandler RefreshShapeEvent;
         public UndoRedoRefreshShapeHandler UndoRedoRefreshShapeEvent;
-        private bool _updateCurGroupPositionIsExpended;
-        private bool _isMaskImportMediaControlVisible;
-        private bool _isInvertMask;
-        private bool _isInAutoAdvanceMode;
-        private bool _isShowCancelButton;
         public bool CanDrawEnd = true;
         private IGenericPreviewModel _maskObjectSourcePreviewModel;
-        private bool _isMaskObjectSetContent;
-        private bool _isObjectPreviewEnable = true;
         private StateModelCommand _setObjectPreviewEnableCommand;
         /// <summary>
         /// One row per mask object parameter: id, value and a third column. The first two rows are
@@ -234,8 +214,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             };
         private IOperatorProperty _shapeObjectOperatorBagProperty;
         private OperatorPropertyBag _shapeObjectOperatorProperty;
-        private bool _isMaskObjectContentBagAccordionItemExpand = true;
-        private bool _isPanelMaskBagAccordionItemExpand = true;
         public IGenericPreviewModel MaskAssetPreviewModel;
         private MaskShapeProperty _previousMaskShapeProperty;
         private MaskShapeProperty _previousMaskGroupProperty;
@@ -398,13 +376,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 M_EffectLib.ItemDisplay = ItemDisplayStyle.Thumbnail;
                 M_EffectLib.ItemDisplaySize = 64;
                 M_EffectLib.IsItemPlayEnabled = false;
-                // Only transitions and filters that are fully online appear in the library.
+                // Only transitions and filters appear in the library.
                 M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new[]
                                                                 {
                                                                     AssetDbHelper.GetTypeId("Transition"),
                                                                     AssetDbHelper.GetTypeId("Filter"),
                                                                 });
-                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.FullyOnline;
+                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
 
                 AddNestedModel(M_EffectLib);
 

@@ -51,8 +51,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         uint index = _clipIndex;
                         uint trackindex = _trackIndex;
-                        MTime startTime = (MTime)_track.GetClipTime(index, ClipTimes.StartTime);
-                        MTime endTime = (MTime)_track.GetClipTime(index, ClipTimes.EndTime);
+                        MTime startTime = (MTime)_track.GetClipTime(index, (int)TimePropertyType.In);
+                        MTime endTime = (MTime)_track.GetClipTime(index, (int)TimePropertyType.Out);
 
                         uint count = _seq.GetTrackCount();
                         uint j;
@@ -121,7 +121,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // The type mask is set to Filter even when the category is a Transition, so
                     // only filter records are listed under either category type.
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Visible;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
                 }
                 else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))
                 {

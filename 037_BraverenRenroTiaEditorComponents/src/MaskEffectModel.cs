@@ -75,7 +75,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 OperatorPropertyBag shape = _MaskEditorModel.GetCurShapePropertyBag();
                 if (shape != null && shape.TheBag != null && shape.IEP != null)
                 {
-                    int shapeType = shape.IEP.ID;
+                    OperatorId shapeType = shape.IEP.ID;
                     shape.TheBag.IsTrackButtonEnable = true;
                     UpdateTrackButtonToolTip(shape.TheBag, true);
 

@@ -13,6 +13,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Application = System.Windows.Application;
 using System.Windows.Threading;
+using PublicInterface = Braveren.AppFramework.PublicInterface;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -1409,7 +1410,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             var resol = MaskCanvas.PreviewView.MaskModel.Sequence.As<IResolution>();
 
-            VideoSourceInfo info = null;
+            VideoSourceInfo info = default(VideoSourceInfo);
             if (resol == null || !resol.GetVideoSourceInfo(0, out info))
             {
                 return size;

@@ -636,7 +636,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IOperatorProperty iopBase = operatorPropertyHelper.GetOperatorByID(MaskShapeGuid.MaskShapeOperatorID_MultiPolygon);
                     iopBase = this.MaskCanvas.AsyncSubPropName(iopBase, true);
                     MaskGraphMultiPolygon pMaskGraphPolygon = new MaskGraphMultiPolygon(this.MaskCanvas, iopBase, this.MaskCanvas.EffectPosition, this.MaskCanvas.EffectDuraiont, true);
-                    pMaskGraphPolygon.OrignalGraphType = (int)MaskOrignalGraphType.Graph_Type_Freehand;
+                    pMaskGraphPolygon.OrignalGraphType = (int)MultiPolygonGraphType.Freehand;
                     pMaskGraphPolygon.AddGraphics(curMaskFreehand.ActualBoundaryPointList);
                     this.MaskCanvas.RemoveGraphics(curMaskFreehand);
                     this.MaskCanvas.AddGraph(pMaskGraphPolygon);

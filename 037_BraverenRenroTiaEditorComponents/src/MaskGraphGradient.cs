@@ -90,8 +90,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // position and rotation are saved negated.
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<double>(ParameterType.Double, _positionX * 100),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -101,8 +101,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PositionYID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<double>(ParameterType.Double, -_positionY * 100),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -113,8 +113,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeXID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _sizeX*100),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<double>(ParameterType.Double, _sizeX*100),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -124,8 +124,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_SizeYID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<double>(ParameterType.Double, _sizeY * 100),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -136,8 +136,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_RotateID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<double>(ParameterType.Double, -_rotate),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<double>(ParameterType.Double, -_rotate),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -148,8 +148,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<byte[]>(ParameterType.Binary, PathToArray()),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -160,8 +160,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsCompleteGraph)),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsCompleteGraph)),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);
@@ -172,8 +172,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
             action.key = new Keyframe(new ParameterPoint
             {
-                ParameterValue = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsDisplayEffect)),
-                time = new MTime(_position),
+                Value = new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(IsDisplayEffect)),
+                Time = new MTime(_position),
                 ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_ABSOLUTE,
             }, null, InterpolationTypes.Step, TimeInterpolation.Linear);
             actions.Add(action);

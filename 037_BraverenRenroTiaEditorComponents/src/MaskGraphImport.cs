@@ -109,7 +109,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keyPathID.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<byte[]>(ParameterType.Binary, _dataId.ToByteArray()),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(keyPathID);
 
@@ -122,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 KeyGroupType.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<int>(ParameterType.Int, Convert.ToInt32(_assertType)),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(KeyGroupType);
 
@@ -135,7 +135,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keyPositionX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _positionX*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(keyPositionX);
 
@@ -148,7 +148,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keyPositionY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, -_positionY*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(keyPositionY);
 
@@ -161,7 +161,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keySizeX.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeX*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(keySizeX);
 
@@ -174,7 +174,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 keySizeY.key = new Keyframe(new ParameterPoint(
                         new TypedParameterValue<double>(ParameterType.Real, _sizeY*100),
                     new MTime(_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }
-                        , null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                        , null, InterpolationTypes.Linear, TimeInterpolation.Hold);
 
                 k.Add(keySizeY);
 

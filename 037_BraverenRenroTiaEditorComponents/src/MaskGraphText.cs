@@ -15,6 +15,7 @@ using System.Xml;
 using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 using System.IO;
+using PublicInterface = Braveren.AppFramework.PublicInterface;
 
 #endregion
 
@@ -39,8 +40,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool _isBold;
         private bool _isItalic;
         private bool _isUnderline;
-        private TextAlign _align = TextAlign.CENTER;
-        private TextFlow _flow = TextFlow.TEXT_AREA;
+        private TextAlignTypes _align = TextAlignTypes.Center;
+        private TextFlowTypes _flow = TextFlowTypes.LeftToRightTopToBottom;
         private string _fontStyle = "Times New Roman";
         private int _fontSize = 72;
         private BitmapSource _textImage;
@@ -422,7 +423,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             _textImage = GetTextImage(false);
             double x = 0, y = 0;
-            GetSelectedGroupPosXY(out x, out y);
+            GetSelectedGroupPosXY(ref x, ref y);
             Size size = GetPreviewContentSize();
             // The full-preview image is placed over the content area and shifted against the
             // selected group offset, so it lines up with the preview.
@@ -706,8 +707,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     this._isBold = Convert.ToBoolean(textNode.GetAttribute("isBold"));
                     this._isItalic = Convert.ToBoolean(textNode.GetAttribute("isItalic"));
                     this._isUnderline = Convert.ToBoolean(textNode.GetAttribute("isUnderline"));
-                    this._align = (TextAlign)Enum.Parse((typeof(TextAlignTypes)), textNode.GetAttribute("align"));
-                    this._flow = (TextFlow)Enum.Parse((typeof(TextFlowTypes)), textNode.GetAttribute("flow"));
+                    this._align = (TextAlignTypes)Enum.Parse((typeof(TextAlignTypes)), textNode.GetAttribute("align"));
+                    this._flow = (TextFlowTypes)Enum.Parse((typeof(TextFlowTypes)), textNode.GetAttribute("flow"));
                     this._fontStyle = textNode.GetAttribute("fontStyle");
                     this._fontSize = Convert.ToInt32(textNode.GetAttribute("fontSize"));
                 }
@@ -818,7 +819,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             array.AddRange(BitConverter.GetBytes(width));
             array.AddRange(BitConverter.GetBytes(height));
             double x = 0, y = 0;
-            GetSelectedGroupPosXY(out x, out y);
+            GetSelectedGroupPosXY(ref x, ref y);
             array.AddRange(BitConverter.GetBytes((float)(x * 100)));
             array.AddRange(BitConverter.GetBytes((float)(y * 100)));
             // This is the length in UTF-16 code units. The native side reads that many 2-byte

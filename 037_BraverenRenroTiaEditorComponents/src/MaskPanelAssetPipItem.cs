@@ -1,9 +1,11 @@
+using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using Braveren.AppFramework.WPF;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -18,6 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		Eraser,
 		Freehand,
 		ObjectMask,
-		Face
+		Face,
+		Pointer
 	}
 }

@@ -123,7 +123,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (this._fxPanorama.Count == 1 && this._fxPanorama[0].EffectId == cat.ID)
                 {
                     this._fxPanorama[0].Update(this._fxPanorama, _source, _seq, _track, _source.As<Braveren.TaltaNia.IBaseClip>(), panoramaEffect.ObjectId,
-                        CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Color, displayName, true, true, false, false, this._fxPanorama[0].EffectEditor);
+                        CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Effect, displayName, true, true, false, false, this._fxPanorama[0].EffectEditor);
                     this._fxPanorama[0].NotifyPropertyChanged("IsActive");
                     // This line runs before the null check on CurrentEffectModel further down.
                     CurrentEffectModel.PanoramaUpdate = true;
@@ -132,7 +132,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     this._fxPanorama.Clear();
                     var item = new TimelineFxItem(_fxColor, _source, _seq, _track, _source.As<Braveren.TaltaNia.IBaseClip>(), panoramaEffect.ObjectId,
-                        CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Color, displayName, true, true, false, false);
+                        CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Effect, displayName, true, true, false, false, null);
                     item.IsKeyframeExpand = IsKeyframeExpand;
                     item.IsExpandEnable = IsExpandEnable;
                     this._fxPanorama.Add(item);
@@ -749,7 +749,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 pos = _position - firstFrameTLPos;
                 // If the speed object cannot report an offset and duration, the speed position is
                 // left unchanged rather than set from a partial result.
-                if (!_speed.GetOffsetAndDuration(clipStart, clipDuration, out offset, out duration))
+                if (!_speed.GetOffsetAndDuration(clipStart, clipDuration, ref offset, ref duration))
                 {
                     return;
                 }
@@ -813,7 +813,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // position is added onto this after reverse and offset are applied.
                 double front = recIn - markIn + clipStart;
 
-                if (!_speed.GetOffsetAndDuration(clipStart, clipDuration, out offset, out duration))
+                if (!_speed.GetOffsetAndDuration(clipStart, clipDuration, ref offset, ref duration))
                 {
                     return;
                 }

@@ -16,6 +16,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             Mode = mode;
         }
 
+        /// <summary>
+        /// A copy of another clip's info, kept apart from it.
+        /// </summary>
+        public PipInfo(PipInfo other)
+            : this(other.TrackIndex, other.ClipIndex, other.Position, other.Mode)
+        {
+            IsInSplitScreenProject = other.IsInSplitScreenProject;
+        }
+
         public uint TrackIndex { get; private set; }
 
         public uint ClipIndex { get; private set; }

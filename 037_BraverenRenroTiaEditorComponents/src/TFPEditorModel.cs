@@ -784,7 +784,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             Document.Refresh();
 
             // if the version changed then update
-            if (changeType == DocumentChangeType.Modified || changeType == DocumentChangeType.ClipIndex)
+            if (changeType == DocumentChangeType.Modified || changeType == DocumentChangeType.ChildMoved)
             {
                 Update();
             }
@@ -1118,7 +1118,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             switch (trimType)
             {
-                case TrimType.Ripple:
                 case TrimType.Ripple:
                     return trimPosition == TrimPosition.In ? startTrimRippleAmount : endTrimRippleAmount;
                 case TrimType.Slip:

@@ -806,8 +806,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			id = OperatorId.Empty;
 			idx = -1;
-			usage = EffectUsage.Regular;
-			cat = SourceCategories.unknown;
+			usage = EffectUsage.Normal;
+			cat = SourceCategories.None;
 
 			if (iIndex < 0 || iIndex >= Count)
 			{

@@ -57,7 +57,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IEffectManager mgr = AppFramework.PublicInterface.Get<IEffectManager>();
                     bool hasEditor = mgr.GetEditorDescription(property.ID) != null;
                     bool isActive = effs.IsActive(i);
-                    SourceCategories category = (fx.Categories & OperatorCategory.Filter) != OperatorCategory.Unknown ? SourceCategories.Video : SourceCategories.Audio;
+                    SourceCategories category = (fx.Categories & SourceCategories.Video) != SourceCategories.None ? SourceCategories.Video : SourceCategories.Audio;
                     string name = GetCorrectionEffectName(property);
 
                     // Video Color correction only has one opType.
@@ -277,7 +277,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             imgparam.SquarePixels = true;
 
             DelayLoadedMrThumbnail thumbnail = new DelayLoadedMrThumbnail();
-            var request = imgsrc.GetImage(thumbnail, imgparam);
+            var request = imgsrc.GetImage(thumbnail, imgparam, ThumbnailRequestOptions.None, null);
 
             // Any request state other than Success, including one still pending, gives null rather
             // than a partial image.
@@ -900,7 +900,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IEffectManager mgr = AppFramework.PublicInterface.Get<IEffectManager>();
                     bool hasEditor = mgr.GetEditorDescription(property.ID) != null;
                     bool isActive = effs.IsActive(i);
-                    SourceCategories category = (fx.Categories & OperatorCategory.Filter) != OperatorCategory.Unknown ? SourceCategories.Video : SourceCategories.Audio;
+                    SourceCategories category = (fx.Categories & SourceCategories.Video) != SourceCategories.None ? SourceCategories.Video : SourceCategories.Audio;
                     string name = GetCorrectionEffectName(property);
 
                     // Video Correction has two opTypes, which are duplicate and reset based on whether there already exists

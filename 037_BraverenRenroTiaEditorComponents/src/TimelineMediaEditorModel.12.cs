@@ -12,6 +12,7 @@ using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -105,7 +106,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// amount is kept when a quarter turn is added.
 				r=CalcRotateValue(r1+r2+r);
 				
-				ApplyStraightenEffect(null,r);
+				ApplyStraightenEffect(null,r,false);
 			}
 		}
 		//limite the rotate value to [-360.0,360.0]
@@ -834,15 +835,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			switch (type)
 			{
-				case TimeInterpolation.linear:
+				case TimeInterpolation.Hold:
 					return 0;
-				case TimeInterpolation.EaseInOutAtAnchors:
+				case TimeInterpolation.VariableSpeed:
 					return 1;
 				case TimeInterpolation.Linear:
 				// Linear and Hermite both map to choice 2, so the list cannot tell them apart.
-				case TimeInterpolation.EaseInOutAtKey:
+				case TimeInterpolation.Hermite:
 					return 2;
-				case TimeInterpolation.linear:
+				case TimeInterpolation.None:
 					return 3;
 				// Unknown kinds show as choice 0, the same as Hold.
 				default:

@@ -173,7 +173,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 LoadCurrentStaticPresetIndex(cur_iop);
             }
 
-            RefreshPAZEditMode();
+            RefreshPAZEditMode(false);
             OnPropertyChanged("EditMode");
             OnPropertyChanged("CanSmoothInterpolation");
             OnPropertyChanged("TheFormatBag");
@@ -211,7 +211,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _animatedFormat = null;
             _onTheFlyFormat = null;
             _editMode = PanAndZoomEditMode.Static;
-            RefreshPAZEditMode();
+            RefreshPAZEditMode(false);
             _currentAnimationPreset = null;
             _currentStaticPreset = null;
             OnPropertyChanged("CurrentAnimationPreset");

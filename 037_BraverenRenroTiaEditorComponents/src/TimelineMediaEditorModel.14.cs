@@ -15,6 +15,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.TextFormatting;
 using ICommand = System.Windows.Input.ICommand;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
@@ -575,7 +576,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     switch (type)
                     {
                         case ObjectType.Video_Clip:
-                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -602,7 +602,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.Video_Clip:
                         case ObjectType.Video_Clip:
                             return false;
                         default:
@@ -631,7 +630,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     switch (type)
                     {
                         case ObjectType.Video_Clip:
-                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -659,7 +657,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     switch (type)
                     {
                         case ObjectType.Video_Clip:
-                        case ObjectType.Video_Clip:
                             return false;
                         default:
                             return true;
@@ -686,7 +683,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ObjectType type = (_source.As<IBaseClip>()).ObjectType;
                     switch (type)
                     {
-                        case ObjectType.Video_Clip:
                         case ObjectType.Video_Clip:
                             return false;
                         default:

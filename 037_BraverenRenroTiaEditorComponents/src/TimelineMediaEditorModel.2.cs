@@ -23,6 +23,7 @@ using Braveren.RenroTia.Api;
 
 using PixieHelper = Braveren.RenroTia.ElromexTools.PixieHelper;
 using PixieFeatureenum = Braveren.RenroTia.ElromexTools.PixieFeatureenum;
+using PublicInterface = Braveren.AppFramework.PublicInterface;
 #endregion
 
 

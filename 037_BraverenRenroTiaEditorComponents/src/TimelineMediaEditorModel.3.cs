@@ -344,7 +344,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
                 VideoFormat fmt = new VideoFormat();
 
                 if (_seq != null) {
-                    _seq.GetVideoFormat(ref fmt);
+                    _seq.GetVideoFormat(out fmt);
                 }
 
                 return fmt;
@@ -370,7 +370,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
 
                 // When there is no sequence, or it cannot report a format, 0.04 is used as the
                 // frame length so that alignment still has a grid.
-                if (_seq == null || !_seq.GetVideoFormat(ref fmt))
+                if (_seq == null || !_seq.GetVideoFormat(out fmt))
                     return 0.04;
                 
                 return (double)fmt.FrameLength;
@@ -470,7 +470,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
                         IBaseClip ibc = _source.As<IBaseClip>();
                         // A source counts as video only if its category has the video bit and its
                         // duration is finite. A missing IBaseClip gives false.
-                        isVideo = (((int)icat.Categories & (int)Categories.CatVideo) != 0) && (ibc != null && !ibc.ClipDuration.IsInfinity);
+                        isVideo = (((int)icat.Categories & (int)SourceCategories.Video) != 0) && (ibc != null && !ibc.ClipDuration.IsInfinity);
                     }
                 }
                 return isVideo;
@@ -484,7 +484,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
                     if (icat != null) {
                         IBaseClip ibc = _source.As<IBaseClip>();
                         // The same finite-duration rule as IsVideo applies, with the audio bit.
-                        isAudio = (((int)icat.Categories & (int)Categories.CatAudio) != 0) && (ibc != null && !ibc.ClipDuration.IsInfinity);
+                        isAudio = (((int)icat.Categories & (int)SourceCategories.Audio) != 0) && (ibc != null && !ibc.ClipDuration.IsInfinity);
                     }
                 }
                 return isAudio;

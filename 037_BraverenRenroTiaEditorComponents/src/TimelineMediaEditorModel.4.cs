@@ -617,8 +617,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
           uint index = _clipIndex;
           uint iTrackIndex = _trackIndex;
-          MTime clipInTime = (MTime)_track.GetClipTime(index, ClipTimeType.In);
-          MTime clipOutTime = (MTime)_track.GetClipTime(index, ClipTimeType.Out);
+          MTime clipInTime = (MTime)_track.GetClipTime(index, (int)TimePropertyType.In);
+          MTime clipOutTime = (MTime)_track.GetClipTime(index, (int)TimePropertyType.Out);
           ITrack tempTrack;
           uint iTrackCount = _seq.GetTrackCount();
 
@@ -691,7 +691,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           {
             M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { AssetDbHelper.GetTypeId("Transition") });
           }
-          M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Available;
+          M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
         }
       }
       else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))

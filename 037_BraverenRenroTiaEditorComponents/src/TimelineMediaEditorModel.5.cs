@@ -14,6 +14,9 @@ using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.Util;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
+using Braveren.AppFramework.WPF;
+using AssetDb = Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -174,7 +177,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Effect and transition editing lists only timeline-applicable effects, while
                 // other modes also list media-applicable ones. For example, effect editor mode
                 // with Video gives ApplyTimeline | Video.
-                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline : (AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline | AssetDb.DbEffectTypeFlags.EffectFlagApplyMedia)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.EffectFlagVideo : AssetDb.DbEffectTypeFlags.EffectFlagAudio);
+                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline : (AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline | AssetDb.DbEffectTypeFlags.EffectFlagApplyMedia)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio);
                 OnPropertyChanged("ShowEffectLibrary");
             }
         }
@@ -331,7 +334,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 transDuration = (MTime)model.DefaultTransitionsDuration;
 
             // The direction comes from IsEditTransIn, not from which transition tab is active.
-            TransitionType transType = IsEditTransIn ? TransitionType.In : TransitionType.Out;
+            TransitionType transType = IsEditTransIn ? TransitionType.FadeIn : TransitionType.FadeOut;
             InvokeTransitionApply(transType, effectId, presetid, transDuration, bCommit);
         }
 
@@ -655,12 +658,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if ((_curEditEffect == CurEditEffectType.TransitionIn) || (_curEditEffect == CurEditEffectType.TransitionOut))
             {
                 uint transitionType = AssetDbHelper.GetTypeId("Transition");
-                this.Categories = FxCategoriesCollection.GetCategories((_effectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.EffectFlagVideo : AssetDb.DbEffectTypeFlags.EffectFlagAudio, transitionType, SelectCategoryCommand, FxTransitionsList, FxTransitionsAddon);
+                this.Categories = FxCategoriesCollection.GetCategories((_effectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio, transitionType, SelectCategoryCommand, FxTransitionsList, FxTransitionsAddon);
             }
             else
             {
                 uint filterType = AssetDbHelper.GetTypeId("Filter");
-                FxCategoriesCollection temp = FxCategoriesCollection.GetCategories((_effectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.EffectFlagVideo : AssetDb.DbEffectTypeFlags.EffectFlagAudio, filterType, SelectCategoryCommand, FxCategoriesList, FxCategoriesAddon);
+                FxCategoriesCollection temp = FxCategoriesCollection.GetCategories((_effectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio, filterType, SelectCategoryCommand, FxCategoriesList, FxCategoriesAddon);
                 // Add the users effect compositions
                 temp.AddMyEffectCompositionsCategory(FxCategoriesMyEffectCompositions);
                 this.Categories = temp;
@@ -762,7 +765,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             _fadeIn = start;
 
-            InvokeTransitionUpdate(TransitionType.In, start - (MTime)_recIn, bChanging);
+            InvokeTransitionUpdate(TransitionType.FadeIn, start - (MTime)_recIn, bChanging);
 
             UpdateSectionProperties();
         }
@@ -778,7 +781,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             _fadeOut = start;
 
-            InvokeTransitionUpdate(TransitionType.Out, (MTime)_recOut - start, bChanging);
+            InvokeTransitionUpdate(TransitionType.FadeOut, (MTime)_recOut - start, bChanging);
 
             UpdateSectionProperties();
         }

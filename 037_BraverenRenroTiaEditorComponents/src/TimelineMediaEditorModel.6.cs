@@ -11,6 +11,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -645,7 +646,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // A null argument is treated as a State change. Note that the loop below still reads
             // e.ChangedObjectIds.
-            DocumentChangeType changeType = e != null ? e.ChangeType : DocumentChangeType.State;
+            DocumentChangeType changeType = e != null ? e.ChangeType : DocumentChangeType.Refresh;
             _isUndoRedo = (changeType == DocumentChangeType.UndoRedo);
 
             if (Document == null || !IsActive)
@@ -663,7 +664,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Property-only changes take a light path: recolour or retime the transition, then
             // skip the full refresh. TimeRemapping and PanAndZoom fall through to the full
             // handling.
-            if (changeType == DocumentChangeType.NodeProperty && CurEditEffect != CurEditEffectType.TimeRemapping && CurEditEffect != CurEditEffectType.PanAndZoom)
+            if (changeType == DocumentChangeType.Modifed_Simulate && CurEditEffect != CurEditEffectType.TimeRemapping && CurEditEffect != CurEditEffectType.PanAndZoom)
             {
                 if (CurEditEffect == CurEditEffectType.Color)
                 {
@@ -685,9 +686,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _isUpdated = false;
             switch (changeType)
             {
-                case DocumentChangeType.State:
-                case DocumentChangeType.NodeProperty:
-                case DocumentChangeType.Structural:
+                case DocumentChangeType.Refresh:
+                case DocumentChangeType.Modifed_Simulate:
+                case DocumentChangeType.Modified:
                 case DocumentChangeType.UndoRedo:
                     bool isClipRangeChanged = false;
                     RefreshCurSelectClip(out isClipRangeChanged);

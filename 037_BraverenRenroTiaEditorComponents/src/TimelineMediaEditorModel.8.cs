@@ -19,6 +19,7 @@ using Braveren.RenroTia.EditorComponents.Util;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -500,11 +501,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // edited.
             if (IsEditTransIn)
             {
-                tyepFF = TransitionType.In;
+                tyepFF = TransitionType.FadeIn;
             }
             else
             {
-                tyepFF = TransitionType.Out;
+                tyepFF = TransitionType.FadeOut;
             }
             MorphingTransitionEditArgs tParam = new MorphingTransitionEditArgs(TrackIndex, ClipIndex, tyepFF);
 

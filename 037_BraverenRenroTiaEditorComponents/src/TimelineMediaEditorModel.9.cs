@@ -16,6 +16,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ICommand = System.Windows.Input.ICommand;
+using DragRange = Braveren.RenroTia.EditorComponents.Util.DragRange;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

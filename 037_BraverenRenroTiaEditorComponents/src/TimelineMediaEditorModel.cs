@@ -95,12 +95,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private List<OperatorId> _audioCorrectionsOperatorIdList = new List<OperatorId>() { channelMixerID, equalizerID, compressorID, expanderID, deEsserID, denoiseID, pitchScalingID };
         private List<OperatorId> _videoCorrectionsOperatorIdList = new List<OperatorId>() { stabilizeID, enhanceID, lensCorrectionID };
 
-        private enum CurEditEffectType
-        {
-            Property,
-            Transition
-        };
-
 
         private CurEditEffectType _curEditEffect;
         private IPixieHelper _isFeatureEnabled;
@@ -447,13 +441,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private VectorColorToolType _toolSelector;
         private bool _isVectorColorCanvas;
 
-        public delegate void RefreshVectorColorHandler();
         public RefreshVectorColorHandler RefreshVectorColorEvent;
 
-        public delegate void InitVectorColorHandler();
         public InitVectorColorHandler InitVectorColorEvent;
 
-        public delegate void ExitDrawingModeHandler();
         public ExitDrawingModeHandler ExitDrawingModeEvent;
 
         /// <summary>
@@ -537,13 +528,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         #region Snipping Property
         private int _snippingAspectRatioComboBoxIndex;
-        public delegate Int32Rect GetSnippingRectHandler(int tabIndex);
         public GetSnippingRectHandler GetSnippingRectEvent;
 
-        public delegate void InitSnippingRectHandler();
         public InitSnippingRectHandler InitSnippingRectEvent;
 
-        public delegate void ImportSnippingImageHandler();
         public ImportSnippingImageHandler ImportSnippingImageHandlerEvent;
         #endregion
 
@@ -684,16 +672,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private int _selectedPanoramaIdx;
         /// This member is to Record the Selected Panoramic Type
         private PanoramaType _curPanorama;
-        public enum PanoramaType : int
-        {
-            Pr360Degree,
-            SingleFishEyeTo360,
-            DoubleFishEyeTo360,
-            SingleFishEyeToStandard,
-            DoubleFishEyeToStandard,
-            SingleFishEyeToEquirectangular,
-            DoubleFishEyeToEquirectangular,
-        }
         #endregion
 
         private bool _isPresetVisible;
@@ -950,7 +928,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // The browser lists only stock Transition and Filter assets.
                 M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Transition"), AssetDbHelper.GetTypeId("Filter"));
-                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.StockMedia;
+                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.FactoryProvided;
 
                 AddNestedModel(M_EffectLib);
                 M_EffectLib.BrowserItemTapped += EffectsLibrary_BrowserItemTapped;

@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             string MaxUsageTagName = string.Empty;
             // When a project bin is found, the out tag name becomes the import's collection. When
             // none is found, the file goes only into the latest-import collection.
-            findFirstprojectbin = GetFirstProjectBinEvent(out MaxUsageTagName);
+            findFirstprojectbin = GetFirstProjectBinEvent(ref MaxUsageTagName);
 
             //import into GMC
             MediaImportJobSummary sum = new MediaImportJobSummary();

@@ -19,6 +19,8 @@ using Braveren.TaltaNia.Commands.Sequence;
 using Cyrofen.TaltaNia.MultiCam;
 using ICommand = System.Windows.Input.ICommand;
 using VirtualTrackInfo = Braveren.RenroTia.ElromexTools.JalreVia.VirtualTrackInfo;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
+using IMediaExtern = Cyrofen.TaltaNia.MultiCam.IMediaExtern;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -38,7 +40,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (TrackStructure == null)
             {
-                TrackStructure = new TrackViewStructure(isMainBTrack: true);
+                TrackStructure = new TrackViewStructure(isNode: true);
                 TrackStructure.IsActive = true;
             }
 

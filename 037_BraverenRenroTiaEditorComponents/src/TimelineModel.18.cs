@@ -12,6 +12,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
@@ -429,7 +430,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IMovieEditorModel mvmodel = FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 
                 //set require adjust start point, after refresh the binding value will be false
-                if(e.IsTilte && (mvmodel as IMovieEditorModel)!=null && (mvmodel as IMovieEditorModel).TimelinePreviewModel!=null
+                if(e.IsTitle && (mvmodel as IMovieEditorModel)!=null && (mvmodel as IMovieEditorModel).TimelinePreviewModel!=null
                    && (mvmodel as IMovieEditorModel).TimelinePreviewModel.TitlePlayerModel!=null && 
                    (mvmodel as IMovieEditorModel).NeedAdjustTitleScrubberTime)
                 {
@@ -1180,7 +1181,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             cmdToDuckSequence.DuckingItemList = DuckingItemList;
             // The return value is only written to a local variable, so the method reports nothing
             // to its caller.
-            ret.CanDo = ExecuteCommand(cmdToDuckSequence, false);
+            ret.CanDo = ExecuteCommand(cmdToDuckSequence, false, false);
         }
         #endregion
 

@@ -21,6 +21,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     using Braveren.TaltaNia.AssetDb;
     using Braveren.TaltaNia.AssetWatcherService;
     using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
+    using Braveren.RenroTia.ElromexTools;
+    using Braveren.TaltaNia.Commands.Sequence;
 
     #endregion Using directives
 

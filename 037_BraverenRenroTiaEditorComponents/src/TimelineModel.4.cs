@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using ICommand = System.Windows.Input.ICommand;
 using DataObject = System.Windows.DataObject;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -169,7 +170,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return false;
             // The old selection is cleared first so the command selects only this range and does
             // not add to what was selected before.
-            DoEditAction_clearClipSelection(EditActionType.Immediate);
+            DoEditAction_clearClipSelection(EditActionType.Immediate, false);
             ISequenceSelectCommand cmd = CreateCommand<ISequenceSelectCommand>();
             cmd.SetSequence(GetSequence());
             cmd.SetEditMode(EditMode);
@@ -339,7 +340,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteSelectAll(object parameter)
         {
-            OnEditAction(EditActions.SelectAll);
+            DoEditAction(EditActions.SelectAll);
         }
 
         public ICommand ClearSelectionCommand
@@ -349,7 +350,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteClearSelection(object parameter)
         {
-            OnEditAction(EditActions.Clear);
+            DoEditAction(EditActions.Clear);
         }
 
         public ICommand RotateLeftCommand
@@ -384,7 +385,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteSlice(object parameter)
         {
             if (!IsTimelineEnabled) { return; }
-            OnEditAction(EditActions.Slice);
+            DoEditAction(EditActions.Slice);
         }
 
         public ICommand NudgeClipOneFrameLeftCommand
@@ -421,7 +422,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteDeleteSelectedClips(object parameter)
         {
             if (!IsTimelineEnabled) { return; }
-            OnEditAction(EditActions.Delete);
+            DoEditAction(EditActions.Delete);
         }
 
         public ICommand DisbandCommand
@@ -431,7 +432,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteDisband(object parameter)
         {
-            OnEditAction(EditActions.Disband);
+            DoEditAction(EditActions.Disband);
         }
 
         public ICommand ResolutionCommand
@@ -627,7 +628,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ITrack track = Sequence.GetTrack(i);
                     if (track.GetClipCount() > 0)
                     {
-                        MTime pos = (MTime)track.GetClipTime(0, TimelinePosition.LEFT);
+                        MTime pos = (MTime)track.GetClipTime(0, (int)TimePropertyType.In);
                         markCandidate = markCandidate > pos ? pos : markCandidate;
                     }
                 }
@@ -678,7 +679,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ITrack track = Sequence.GetTrack(i);
                     if (track.GetClipCount() > 0)
                     {
-                        MTime pos = (MTime)track.GetClipTime(track.GetClipCount() - 1, TimelinePosition.RIGHT);
+                        MTime pos = (MTime)track.GetClipTime(track.GetClipCount() - 1, (int)TimePropertyType.Out);
                         markCandidate = markCandidate < pos ? pos : markCandidate;
                     }
                 }

@@ -13,6 +13,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using ICommand = System.Windows.Input.ICommand;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -29,7 +30,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 uint videoIndex = 0;
                 // This returns UInt32.MaxValue when no clip is selected, and the move below is
                 // skipped in that case.
-                uint trackIndex = base.GetCurSelecteClipTrackIndex(ref videoIndex);
+                uint trackIndex = GetCurSelecteClipTrackIndex(ref videoIndex);
                 IMovieEditorModel movieEditorModel = FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 if (TimelineEditTool == TimelineEditTools.Normal || TimelineEditTool == TimelineEditTools.Trim)
                 {
@@ -37,16 +38,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         // Commits a move that keeps the clip on its own track and shifts it by 10
                         // frame lengths. With a 40 ms frame, for example, that is a 400 ms shift.
-                        // deleteOverlapped is false, so clips it runs into are not removed.
                         DoEditAction(
                         EditActions.Move,
                         EditActionType.Commit,
                         new EditActionParameterClipMove(
-                                                          trackIndex: trackIndex,
-                                                          trackIndexDest: trackIndex,
-                                                          timeOffset: 0,
-                                                          duration: (MTime)10 * this.VideoFormat.FrameLength,
-                        deleteOverlapped: false));
+                                                          fromTrackIndex: trackIndex,
+                                                          toTrackIndex: trackIndex,
+                                                          fromTime: 0,
+                                                          toTime: (MTime)10 * this.VideoFormat.FrameLength,
+                        noMove: false));
                     }
 
                 }
@@ -60,8 +60,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         DoEditAction(
                        EditActions.RollingTrimRight,
                        EditActionType.Commit,
-                       new EditActionParameterRolling(trackIndex: tFPEditorModel.CurRollingTrackIndex, clipIndex: tFPEditorModel.CurRollingClipIndex, TFPplugType: tFPEditorModel.CurRollingType,
-                       duration: (MTime)10 * this.VideoFormat.FrameLength));
+                       new EditActionParameterRolling(trackIndex: tFPEditorModel.CurRollingTrackIndex, clipIndex: tFPEditorModel.CurRollingClipIndex, rollingType: tFPEditorModel.CurRollingType,
+                       tShift: (MTime)10 * this.VideoFormat.FrameLength));
                     }
                 }
                 
@@ -336,14 +336,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     var panAndZoomAskRemoveKeyframeDialog = new PanAndZoomAskRemoveKeyframeDialog();
                     panAndZoomAskRemoveKeyframeDialog.ShowDialog();
-                    // Remove asks the command to drop the pan-and-zoom keyframes. NoRemove cancels
+                    // Remove asks the command to drop the pan-and-zoom keyframes. Cancel cancels
                     // the split. Any other dialog result goes on with the split and keeps the
                     // keyframes.
                     if(panAndZoomAskRemoveKeyframeDialog.PanAndZoomAskRemoveKeyframeMode == PanAndZoomAskRemoveKeyframeEnum.Remove)
                     {
                         command.NeedRemovePAZKeyframe = true;
                     }
-                    else if(panAndZoomAskRemoveKeyframeDialog.PanAndZoomAskRemoveKeyframeMode == PanAndZoomAskRemoveKeyframeEnum.NoRemove)
+                    else if(panAndZoomAskRemoveKeyframeDialog.PanAndZoomAskRemoveKeyframeMode == PanAndZoomAskRemoveKeyframeEnum.Cancel)
                     {
                         return EditActionResultBase.ErrorResult;
                     }

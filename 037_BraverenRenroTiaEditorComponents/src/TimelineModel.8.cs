@@ -11,6 +11,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -333,7 +334,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 if (dbo.Record is DbSubRecord
-                    && (((DbSubRecord)(dbo.Record)).StatusFlags & 16u) == 16u)
+                    && (((DbSubRecord)(dbo.Record)).StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation)
                 {
                     var subRecord = ((DbSubRecord)(dbo.Record));
                     var subid = new uint[subRecord.SubIdPath.Length];

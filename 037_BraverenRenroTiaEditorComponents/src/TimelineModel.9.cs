@@ -10,6 +10,7 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -85,7 +86,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             MTime markIn = MTime.Unassigned;
             MTime markOut = MTime.Unassigned;
             MTime duration = MTime.Unassigned;
-            SourceCategories sourceCategory = SourceCategories.Both;
+            SourceCategories sourceCategory = SourceCategories.AV;
 
 
             // With this hint the source player's mark-in, mark-out and source category are used.
@@ -346,7 +347,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                             // A sub-record with status bit 16 set is inserted as a scene of its
                             // super record, using its sub-ID path.
-                            if (dbObj.Record is DbSubRecord && ((dbObj.Record.StatusFlags & 16) == 16))
+                            if (dbObj.Record is DbSubRecord && ((dbObj.Record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation))
                             {
                                 var info = (DbSubRecord)dbObj.Record;
                                 uint[] ids = new uint[info.SubIdPath.Length];
@@ -400,7 +401,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             }
                         }
                     }
-                    else if (dbObj.Record is DbSubRecord && ((dbObj.Record.StatusFlags & 16) == 16))
+                    else if (dbObj.Record is DbSubRecord && ((dbObj.Record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation))
                     {
                         var info = (DbSubRecord)dbObj.Record;
                         uint[] ids = new uint[info.SubIdPath.Length];

@@ -48,7 +48,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					DataObject obj = new DataObject();
 					// The object goes in non-serialized, so a paste inside this process gets the
 					// live IClipboardObject, not a copy.
-					obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+					DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 					ClipboardWrapper.SetDataObject(obj);
 				}
 			}
@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 			return result;
 		}
@@ -215,7 +215,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 			return result;
 		}
@@ -240,7 +240,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 
 			return result;
@@ -266,7 +266,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 
 			return result;
@@ -384,7 +384,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 			return result;
 		}
@@ -408,7 +408,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 			return result;
 		}
@@ -432,7 +432,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return result;
 
 			DataObject obj = new DataObject();
-			obj.SetDataNonSerialized(DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
+			DataObjectHelper.SetDataNonSerialized(obj, DragDropFormats.Braveren_PinnacleServices_IClipboardObject, clipboardObject);
 			ClipboardWrapper.SetDataObject(obj);
 			return result;
 		}

@@ -9,6 +9,7 @@ using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.AppFramework;
 using Braveren.RenroTia.ElromexTools;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -182,7 +183,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // insert, and any infos gathered so far are not used.
                             return DoEditAction_transitionInsert(actionType, param, testOnly);
                         }
-                        else if (dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & RecordStatus.IsChild) == RecordStatus.IsChild))
+                        else if (dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation))
                         {
                             DbSubRecord subRec = (DbSubRecord)dbObject.Record;
                             uint[] path = new uint[subRec.SubIdPath.Length];
@@ -210,7 +211,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             info = new RecordInsertInfo(dbObject.Record.Guid, MTime.Unassigned, MTime.Unassigned);
                         }
                     }
-                    else if (dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & RecordStatus.IsChild) == RecordStatus.IsChild))
+                    else if (dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation))
                     {
                         DbSubRecord subRec = (DbSubRecord)dbObject.Record;
                         uint[] path = new uint[subRec.SubIdPath.Length];

@@ -1,5 +1,7 @@
 using System.ComponentModel;
+using System;
 using Braveren.AppFramework;
+using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 
@@ -15,9 +17,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private ITrackViewStructure _trackStructure;
         private SequenceModel _sequenceModel;
         private bool _isTrackHeaderVisible = true;
+        private readonly ModelCommand _setTrackSizeCommand;
 
         public TrackHeaderModel(ITrackViewStructure trackStructure)
         {
+            _setTrackSizeCommand = new ModelCommand(ExecuteSetTrackSize, null);
             _trackStructure = trackStructure;
             if (_trackStructure != null)
                 _trackStructure.ChangeEvent += OnTrackStructureChanged;
@@ -76,6 +80,26 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ValuePropertyDouble trackHeight = timelineView != null ? timelineView.GetProperty<ValuePropertyDouble>("TrackHeight") : null;
                 return trackHeight != null ? trackHeight.Value : 0;
             }
+        }
+
+        /// <summary>
+        /// Sets the track height (the command's parameter, a number of pixels) in the track's
+        /// metadata, where Height reads it; a track without that entry keeps its height.
+        /// </summary>
+        public ModelCommand SetTrackSizeCommand
+        {
+            get { return _setTrackSizeCommand; }
+        }
+
+        private void ExecuteSetTrackSize(object parameter)
+        {
+            ValuePropertyBag metaData = _trackStructure != null ? _trackStructure.PropertyBag : null;
+            ValuePropertyBag timelineView = metaData != null ? metaData.GetProperty<ValuePropertyBag>("TimelineViewGuid") : null;
+            ValuePropertyDouble trackHeight = timelineView != null ? timelineView.GetProperty<ValuePropertyDouble>("TrackHeight") : null;
+            if (trackHeight == null || parameter == null)
+                return;
+            trackHeight.Value = Convert.ToDouble(parameter);
+            OnPropertyChanged("Height");
         }
 
         public bool IsMaskTrack

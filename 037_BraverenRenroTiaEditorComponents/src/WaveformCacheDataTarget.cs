@@ -77,6 +77,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Always reports false, even after a normalize value was delivered.
             return false;
         }
+        /// <summary>
+        /// The wave cache hands its samples as a byte array with a WavCacheResult; a raw buffer
+        /// carries no waveform, so nothing is normalized.
+        /// </summary>
+        public bool Create(ICacheRequest request, IntPtr buffer, object bufferDesc)
+        {
+            return false;
+        }
+
         public delegate void AsyncNormalize(double k);
             
 

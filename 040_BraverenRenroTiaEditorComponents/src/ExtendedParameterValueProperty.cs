@@ -38,6 +38,27 @@ namespace Braveren.RenroTia.EditorComponents.Util
         private ModelCommand _ToggleKeyframeCommand;
 
         /// <summary>
+        /// A keyframeable wrapper, as the three-argument form with keyframing enabled.
+        /// </summary>
+        public ExtendedParameterValueProperty(ValuePropertyBase _ValueProperty, IParameter _Parameter)
+            : this(_ValueProperty, _Parameter, true)
+        {
+        }
+
+        /// <summary>
+        /// The outermost bag this property sits in; null when it sits in none.
+        /// </summary>
+        public ValuePropertyBag GetRootPropertyBag()
+        {
+            ValuePropertyBag root = Parent;
+            while (root != null && root.Parent != null)
+            {
+                root = root.Parent;
+            }
+            return root;
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="_ValueProperty"> Value property of the conventional value parameter that shall be keyframeable.</param>

@@ -377,6 +377,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
 				_isModifyPosition = value;
 			}
 		}
+		/// <summary>
+		/// Points the input at another place and position; its mute state and operators stay.
+		/// </summary>
+		public void ResetValue(uint index, IObjectsInDocument obInDoc, MTime pos)
+		{
+			ResetValue(index, obInDoc, pos, this.Value != null && this.Value.Mute, this.Value != null ? this.Value.Operators : null);
+		}
+
 		public void ResetValue(uint index, IObjectsInDocument obInDoc, double pos, bool mute,
 			ObservableCollection<IOperatorProperty> operators)
 		{

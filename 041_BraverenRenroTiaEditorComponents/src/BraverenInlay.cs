@@ -57,7 +57,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             DependencyProperty.Register("DisplayHWND", typeof(bool), typeof(BraverenInlay), new UIPropertyMetadata(false, new PropertyChangedCallback(OnDisplayHWNDPropertyChanged)));
 
         public static readonly DependencyProperty DisplayModeProperty =
-            DependencyProperty.Register("DisplayMode", typeof(PlaybackDisplayMode), typeof(BraverenInlay), new UIPropertyMetadata(PlaybackDisplayMode.PlaybackDisplayMode_Desktop, new PropertyChangedCallback(OnPlaybackDisplayModeChanged)));
+            DependencyProperty.Register("DisplayMode", typeof(PlaybackDisplayMode), typeof(BraverenInlay), new UIPropertyMetadata(PlaybackDisplayMode.PS_Default, new PropertyChangedCallback(OnPlaybackDisplayModeChanged)));
 
         public static readonly DependencyProperty Win32DisplayModeProperty =
             DependencyProperty.Register("Win32DisplayMode", typeof(bool), typeof(BraverenInlay), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(OnWin32DisplayModePropertyChanged)));
@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             }
             if (newId == 0)
             {
-                InlayConnector.SetDisplayMode(inlay.hWnd, PlaybackDisplayMode.PlaybackDisplayMode_Desktop);
+                InlayConnector.SetDisplayMode(inlay.hWnd, PlaybackDisplayMode.PS_Default);
                 if (inlay.ClearOnZeroJobID)
                 {
                     InlayConnector.ClearQueues(inlay.hWnd);

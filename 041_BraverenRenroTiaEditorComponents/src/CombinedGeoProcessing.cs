@@ -14,7 +14,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         #region ✫ IImageOperator Implementation ✫
 
         // note - this is never used anywhere ... invalid id
-        public override Braveren.TaltaNia.OperatorId ID { get { return new Braveren.TaltaNia.OperatorId(ImageOperatorManager._RTFX2CPUEngineGuid, new Guid("81D21B11-B986-4e22-ABC6-77756FADE906"), ImageOperatorManager._RTFX1UIGuid); } }
+        public override Braveren.TaltaNia.OperatorId ID { get { return ImageOperator.Image2dID; } }
         public override string OperatorName { get { return "CombinedGeoPeoProcessing"; /* not user frindly */ } }
 
         public override bool IsActive

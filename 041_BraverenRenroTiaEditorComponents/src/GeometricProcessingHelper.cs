@@ -131,7 +131,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// The whole geometry as one engine effect: the turn of the rotate and straighten
         /// operators, and the final clipping as margins of the picture they leave.
         /// </summary>
-        public IImageOperator GetCombinedGeoEffect()
+        public RTFxGeometricImageOperator GetCombinedGeoEffect()
         {
             double angle = 0;
             foreach (IImageGeometryOperator op in _ops)

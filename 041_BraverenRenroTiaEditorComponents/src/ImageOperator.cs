@@ -20,6 +20,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         public static readonly OperatorId CropID = new OperatorId(ImageOperatorManager._WPFEngineGuid, new Guid("0C1A7C80-2C7E-4B8C-8B2C-6F3C1E3D5A01"), Guid.Empty);
         public static readonly OperatorId RotateID = new OperatorId(ImageOperatorManager._WPFEngineGuid, new Guid("0C1A7C80-2C7E-4B8C-8B2C-6F3C1E3D5A02"), Guid.Empty);
         public static readonly OperatorId StraightenID = new OperatorId(ImageOperatorManager._WPFEngineGuid, new Guid("0C1A7C80-2C7E-4B8C-8B2C-6F3C1E3D5A03"), Guid.Empty);
+        public static readonly OperatorId Image2dID = new OperatorId(ImageOperatorManager._RTFX2CPUEngineGuid, new Guid("81D21B11-B986-4e22-ABC6-77756FADE906"), ImageOperatorManager._RTFX1UIGuid);
         public static readonly OperatorId ImageCorrectionID = ModuleDef.ImageCorrection.ID;
         public static readonly OperatorId LensCorrectionID = ModuleDef.LensCorrection.ID;
         public static readonly OperatorId RedEyeID = ModuleDef.RedEye.ID;

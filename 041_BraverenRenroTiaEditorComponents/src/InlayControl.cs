@@ -323,7 +323,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             {
                 // The copy uses the bitmap's own stride, so the native side must honor that row
                 // pitch.
-                sample.ReadBuffer(mIopBitmap.RawData, (UInt32)mIopBitmap.Width, (UInt32)mIopBitmap.Height, (UInt32)mIopBitmap.Stride);
+                sample.ReadBuffer(mIopBitmap.RawData, (int)mIopBitmap.Width, (int)mIopBitmap.Height, (int)mIopBitmap.Stride);
             }
             catch
             {

@@ -369,7 +369,7 @@ public partial class CEnumeratorModuleManager : BaseTransformerEnumerator, IExpo
 		Guid targetGuid = ExporterDefines.FileTargetGuid;
 		if (host.TargetType == targetGuid)
 		{
-			if (transformer.Category == OperatorCategory.FileTransformer)
+			if (transformer.Category == OperatorCategory.File)
 			{
 				ISource iSource = _iSource;
 				if (iSource != null && (iSource.Categories & transformer.SupportedSourceCategories) > 0)
@@ -379,26 +379,26 @@ public partial class CEnumeratorModuleManager : BaseTransformerEnumerator, IExpo
 		targetGuid = ExporterDefines.DvdTargetGuid;
 		if (host.TargetType == targetGuid)
 		{
-			if (transformer.Category == OperatorCategory.DVDTransformer)
+			if (transformer.Category == OperatorCategory.Disc)
 				return true;
 		}
 		targetGuid = ExporterDefines.WebTargetGuid;
 		if (host.TargetType == targetGuid)
 		{
-			if (transformer.Category == OperatorCategory.LiveIPTransformer)
+			if (transformer.Category == OperatorCategory.Web)
 				return true;
 		}
 		targetGuid = ExporterDefines.DeviceTargetGuid;
 		if (host.TargetType == targetGuid)
 		{
-			if (transformer.Category == OperatorCategory.TapeTransformer)
+			if (transformer.Category == OperatorCategory.Device)
 				return true;
 		}
 		// This target accepts the same category as the device target.
 		targetGuid = ExporterDefines.MyDvdTargetGuid;
 		if (host.TargetType == targetGuid)
 		{
-			if (transformer.Category == OperatorCategory.TapeTransformer)
+			if (transformer.Category == OperatorCategory.Device)
 				return true;
 		}
 		return false;

@@ -69,6 +69,30 @@ public partial class CEnumeratorSmartManager : BaseTransformerEnumerator, IJobPr
         }
     }
 
+    /// <summary>
+    /// The transformers the smart host's plug-ins added, read under the same lock as the editor
+    /// descriptions.
+    /// </summary>
+    override public System.Collections.Generic.IList<IOperatorTypeDescription> CompatibleTransformers
+    {
+        get
+        {
+            lock (this)
+            {
+                return _transformers;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Accepts every media item, as the module manager does; the smart plug-ins judge the media
+    /// when they run.
+    /// </summary>
+    public override bool CanDo(ref PluginMediaInfo pluginInfo)
+    {
+        return true;
+    }
+
     override public OperatorId CurrentTransformer
     {
         // Selecting the ID that is already current does nothing and raises no notification. An ID
@@ -315,19 +339,19 @@ public partial class CEnumeratorSmartManager : BaseTransformerEnumerator, IJobPr
         }
         else if (action == ProgressChangedAction.Step)        
         {
-            // Stage codes other than 0, 100 and 101 are reported as Render.
-            UpdateEventArgs.SMARTStage stage = UpdateEventArgs.SMARTStage.Render;
+            // Every stage code, 0, 100, 101 or another, is reported as Transforming.
+            UpdateEventArgs.SMARTStage stage = UpdateEventArgs.SMARTStage.Transforming;
             if (args.Stage == 0)
             {
-                stage = UpdateEventArgs.SMARTStage.FrameGeneration;
+                stage = UpdateEventArgs.SMARTStage.Transforming;
             }
             else if (args.Stage == 100)
             {
-                stage = UpdateEventArgs.SMARTStage.MovieRender;
+                stage = UpdateEventArgs.SMARTStage.Transforming;
             }
             else if (args.Stage == 101)
             {
-                stage = UpdateEventArgs.SMARTStage.MovieRenderStart;
+                stage = UpdateEventArgs.SMARTStage.Transforming;
             }
             Progress(stage, args.CurrentPos);
         }
@@ -337,20 +361,20 @@ public partial class CEnumeratorSmartManager : BaseTransformerEnumerator, IJobPr
     {
         if (_host != null)
         {
-            UpdateEventArgs.SMARTStage stage = UpdateEventArgs.SMARTStage.Render;
+            UpdateEventArgs.SMARTStage stage = UpdateEventArgs.SMARTStage.Transforming;
             if (eStatus == SmartInterfaces.Job.Status.Completed)
             {
-                stage = UpdateEventArgs.SMARTStage.File;
+                stage = UpdateEventArgs.SMARTStage.Completed;
             }
             else if (eStatus == SmartInterfaces.Job.Status.Canceled)
             {
-                stage = UpdateEventArgs.SMARTStage.Cancel;
+                stage = UpdateEventArgs.SMARTStage.Canceled;
                 // The cancel flag is cleared so the next run starts uncancelled.
                 _isCanceled = false;
             }
             else
             {
-                stage = UpdateEventArgs.SMARTStage.Error;
+                stage = UpdateEventArgs.SMARTStage.Failure;
             }
 
             string msg = "";

@@ -112,7 +112,7 @@ public partial class CEnumeratorSmartManager
                     operatorTypeDescription.ID.Engine.ToString(),
                     operatorTypeDescription.ID.Operator.ToString(),
                     operatorTypeDescription.ID.UI);
-        if (action == OperatorChangedAction.Added)
+        if (action == OperatorChangedAction.Add)
         {
             //for the moment only smart generators are of interest
             if (operatorTypeDescription.ID.Engine == SmartGeneratorDefines.ManagedEngineGuid ||

@@ -28,7 +28,7 @@ public partial class CEnumeratorSmartManager
             {
                 if (!DoManaged())
                 {
-                    DisplayError(DisplayErrorType.Cancel, "");
+                    DisplayError(DisplayErrorType.None, "");
                     return;
                 }
             }
@@ -39,7 +39,7 @@ public partial class CEnumeratorSmartManager
                 if (!IsCurrentTransformerLoaded())
                     if (!LoadUnmanagedPlugin())
                     {
-                        DisplayError(DisplayErrorType.Error, "");
+                        DisplayError(DisplayErrorType.Unknown, "");
                         return;
                     }
 
@@ -47,7 +47,7 @@ public partial class CEnumeratorSmartManager
                 // initialised.
                 if (_isCanceled)
                 {
-                    DisplayError(DisplayErrorType.Cancel, "");
+                    DisplayError(DisplayErrorType.None, "");
                     return;
                 }
 
@@ -59,7 +59,7 @@ public partial class CEnumeratorSmartManager
 
                 if (!DoTransformation())
                 {
-                    DisplayError(DisplayErrorType.Cancel, "");
+                    DisplayError(DisplayErrorType.None, "");
                     return;
                 }
 
@@ -70,7 +70,7 @@ public partial class CEnumeratorSmartManager
         {
             Braveren.AppFramework.DebugLog.Traceln(Users.TransformService, Levels.Error, "Exception during TransformationThreadProcessing!!! :\n{0}\n", ex.ToString());
 
-            DisplayError(DisplayErrorType.MessageWithString, ex.Message);
+            DisplayError(DisplayErrorType.Exception, ex.Message);
         }
 
         // May set the event a second time after DisplayError already did. Setting a
@@ -154,7 +154,7 @@ public partial class CEnumeratorSmartManager
         if (currentDocument == null)
             return null;
 
-        IDocumentComponent documentComponent = currentDocument.GetObject(currentDocument.RootObjectId);
+        IObjectSnapshot documentComponent = currentDocument.GetObject(currentDocument.RootObjectId);
 
         return documentComponent.As<ISmartCollection>();
     }

@@ -15,7 +15,7 @@ using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.ElrenoServices;
 using Braveren.TaltaNia;
-using Braveren.ElrenoServices.AssetDb;
+using Braveren.TaltaNia.AssetDb;
 
 using System.Windows.Threading;
 using Braveren.TaltaNia.Commands.Documents;
@@ -108,6 +108,80 @@ namespace TitleEditorNS
         [DllImport("GraphCalculate.dll")]
         public static unsafe extern int GraphCalculate_360PointToStandardPoint(IntPtr ptr, int oW, int oH, int tW, int tH, double pan, double tilt, double fov, bool bilinear, bool rotate,
                                                                                 int oX, int oY, int* pX, int* pY);
+
+        #region Constructors
+
+        public TitleEditorModel()
+            : this(TitleEditorModes.Title)
+        {
+        }
+
+        /// <summary>
+        /// Builds the editor's commands and its nested models: the title player, layer list,
+        /// attributes panel, toolbar, lower library, compact library, pan and zoom, and bottom bar.
+        /// The mode is set last, so the nested panels get its menu flag.
+        /// </summary>
+        public TitleEditorModel(TitleEditorModes mode)
+        {
+            _titleAssetType = AssetDbHelper.GetTypeId(TitleEditorAssetTypes.Title);
+            _titleProjectType = AssetDbHelper.GetTypeId(TitleEditorAssetTypes.TitleProject);
+
+            _openCommand = new ModelCommand(ExecuteOpen, OpenCommandCanExecute);
+            _saveCommand = new ModelCommand(ExecuteSave, SaveCommandCanExecute);
+            _saveAsCommand = new ModelCommand(ExecuteSaveAs, SaveAsCommandCanExecute);
+            _toggleColorPickerCommand = new ModelCommand(ExecuteToggleColorPicker);
+            _showColorPickerCommand = new ModelCommand(ExecuteShowColorPicker);
+            _hideColorPickerCommand = new ModelCommand(ExecuteHideColorPicker);
+            _fullScreenCommand = new StateModelCommand(FullScreenCommandExecute, null);
+            _SoloCommand = new ModelCommand(SoloCommandExecute, SoloCommandCanExecute);
+
+            _titlePlayerModel = ClassTypeImplementingInterface.CreateInstance<ITitlePlayerModel>();
+            if (_titlePlayerModel != null)
+            {
+                _titlePlayerModel.PropertyChanged += OnTitlePlayerChanged;
+                _titlePlayerModel.PlayerStatusChanged += OnTitlePlayerModelStatusChanged;
+                _titlePlayerModel.PreDealPointEvent += PreDealPoint;
+                Braveren.AppFramework.WPF.TAUManager.RegisterObject("TitlePlayerModel", _titlePlayerModel);
+                AddNestedModel(_titlePlayerModel);
+            }
+
+            _layerListModel = ClassTypeImplementingInterface.CreateInstance<ILayerListModel>();
+            AddNestedModel(_layerListModel);
+
+            _attributesPanelModel = ClassTypeImplementingInterface.CreateInstance<IAttributesPanelModel>();
+            AddNestedModel(_attributesPanelModel);
+
+            _titleToolbarModel = ClassTypeImplementingInterface.CreateInstance<ITitleToolbarModel>();
+            AddNestedModel(_titleToolbarModel);
+
+            _titleLowerLibModel = ClassTypeImplementingInterface.CreateInstance<ITitleLowerLibModel>();
+            AddNestedModel(_titleLowerLibModel);
+
+            _compactLibraryModel = ClassTypeImplementingInterface.CreateInstance<IRichLibraryModel>();
+            if (_compactLibraryModel != null)
+            {
+                _compactLibraryModel.IsFullsized = false;
+                _compactLibraryModel.LibraryModel.BrowserItemExecute += OnBrowserItemExecute;
+                Braveren.AppFramework.WPF.TAUManager.RegisterObject("TitleLibraryModel", _compactLibraryModel.LibraryModel);
+                AddNestedModel(_compactLibraryModel);
+            }
+
+            _panZoomModel = ClassTypeImplementingInterface.CreateInstance<IPanZoomModel>();
+            AddNestedModel(_panZoomModel);
+
+            _editorBottomBarModel = ClassTypeImplementingInterface.CreateInstance<IEditorBottomBarModel>();
+            if (_editorBottomBarModel != null)
+            {
+                _editorBottomBarModel.PanZoomModel = _panZoomModel;
+                _editorBottomBarModel.LibraryModel = _compactLibraryModel;
+                _editorBottomBarModel.FullScreenCommand = _fullScreenCommand;
+                AddNestedModel(_editorBottomBarModel);
+            }
+
+            TitleEditorMode = mode;
+        }
+
+        #endregion
 
         #region EditorModel overrides
 
@@ -228,7 +302,7 @@ namespace TitleEditorNS
             ICommandRegistry reg = PublicInterface.Get<ICommandRegistry>();
             if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                var pattern = new Braveren.ElrenoServices.AssetDb.DbFileRecordKeyPattern(d.FileName);
+                var pattern = new Braveren.TaltaNia.AssetDb.DbFileRecordKeyPattern(d.FileName);
                 var assetquery = PublicInterface.Get<IAssetDbQuery>();
                 uint RecId;
                 if (assetquery.FindRecord(pattern, out RecId)) // file in Monitor's BIN folder? need to use correct Monitor's open editor procedures
@@ -986,7 +1060,7 @@ namespace TitleEditorNS
                 if (sequence != null)
                 {
                     VideoFormat videoFormat = new VideoFormat();
-                    if (sequence.GetVideoFormat(ref videoFormat))
+                    if (sequence.GetVideoFormat(out videoFormat))
                     {
                         // Setting Is21Timeline here can add the panorama effect and create the
                         // native panorama view, so it runs before the player is opened below.
@@ -1011,11 +1085,11 @@ namespace TitleEditorNS
                         if (Start.IsAssigned && End.IsAssigned)
                         {
                             _titlePlayerModel.OpenPlayer(EditId, ViewId, SoloNodeID, SoloMode,
-                                IMGMode.Title, Start, End, Start);
+                                IMGMode.Edit, Start, End, Start);
                         }
                         else
                         {
-                            _titlePlayerModel.OpenPlayer(EditId, ViewId, SoloNodeID, SoloMode, IMGMode.Title);
+                            _titlePlayerModel.OpenPlayer(EditId, ViewId, SoloNodeID, SoloMode, IMGMode.Edit);
                         }
                     }
                 }
@@ -1130,7 +1204,7 @@ namespace TitleEditorNS
                     // Timeline and document-hosted titles are never saved from here. Only the
                     // library branches enable saving.
                     _allowSave = false; // prevent saving Title Editor used for Binning, Previewing or Logging timeline clips
-                    if (sourceSnapshot.ObjectType == ObjectType.ClipTitle) // Title Editor for timeline title clip
+                    if (sourceSnapshot.ObjectType == ObjectType.Title) // Title Editor for timeline title clip
                     {
                         IsOpenFromTimeline = true;
                         MTime startTime = MTime.Unassigned, endTime = MTime.Unassigned;
@@ -1170,8 +1244,8 @@ namespace TitleEditorNS
                                                 // Monitoring is disabled unless the parent track's
                                                 // category is preview-3D-mask or effect. In that
                                                 // case the clip is only previewed, never edited.
-                                                if (srcCategories != SourceCategories.CategoryPreview3DMask &&
-                                                    srcCategories != SourceCategories.CategoryEffect)
+                                                if (srcCategories != SourceCategories.Preview3DMask &&
+                                                    srcCategories != SourceCategories.Effect)
                                                 {
                                                     IsMonitoringDisabled = true;
                                                 }
@@ -1190,9 +1264,9 @@ namespace TitleEditorNS
                                 startTime.IsAssigned && endTime.IsAssigned &&
                                 _soloID != null && !_soloID.IsInvalid())
                             {
-                                // A null edit ID with IMGMode.Preview plays the sequence range
+                                // A null edit ID with IMGMode.Normal plays the sequence range
                                 // without making the title editable.
-                                _titlePlayerModel.OpenPlayer(null, ViewID, _soloID, SoloMode, IMGMode.Preview,
+                                _titlePlayerModel.OpenPlayer(null, ViewID, _soloID, SoloMode, IMGMode.Normal,
                                     startTime, endTime, startTime);
                             }
                         }
@@ -1487,7 +1561,7 @@ namespace TitleEditorNS
             PanoramaEffectEditor.Duration = _track.GetClipTime(clipIndex, 1) - _track.GetClipTime(clipIndex, 0);
             PanoramaEffectEditor.Environment = GetEnviroment();
             PanoramaEffectEditor.CurrentPos = _titlePlayerModel.Position - _titlePlayerModel.StartPos;
-            PanoramaEffectEditor.AllowKeyframes = EffectModelKeyframeMode.EffectAvailable;
+            PanoramaEffectEditor.AllowKeyframes = EffectModelKeyframeMode.Allow;
             PanoramaEffectEditor.TheEffect = panEffect;
             PanoramaEffectEditor.IsVirtual = false;
             PanoramaEffectEditor.ParentSequence = _seq;
@@ -1515,7 +1589,7 @@ namespace TitleEditorNS
             {
                 IPanoramaAddEffect cmd = CreateCommand<IPanoramaAddEffect>();
                 cmd.SetSequence(_seq.ObjectId);
-                cmd.SetEditMode(SequenceEditMode.Selected);
+                cmd.SetEditMode(SequenceEditMode.None);
                 cmd.EffectOperatorId = operatorId;
                 cmd.TrackIndex = _seq.GetTrackIndex(_track);
                 cmd.ClipIndex = _track.GetClipIndex(SourceID);
@@ -1624,7 +1698,7 @@ namespace TitleEditorNS
         {
             // Only Changed and Reloaded refresh the snapshot and re-raise Dirty. Other change
             // types leave both untouched.
-            if (changedArgs.ChangeType == DocumentChangeType.Changed || changedArgs.ChangeType == DocumentChangeType.Reloaded)
+            if (changedArgs.ChangeType == DocumentChangeType.Modified || changedArgs.ChangeType == DocumentChangeType.Reloaded)
             {
                 if (_document != null)
                     _document.Refresh();

@@ -36,7 +36,7 @@ namespace TitleEditorNS
                 // invalid object falls back to Title mode.
                 ObjectType? objectType = GetObjectType(objData);
                 TitleEditorModel ret 
-                    = new TitleEditorModel((objectType.HasValue && objectType != ObjectType.kObjectTypeTitle) ? TitleEditorModes.Menu : TitleEditorModes.Title);
+                    = new TitleEditorModel((objectType.HasValue && objectType != ObjectType.Title) ? TitleEditorModes.Menu : TitleEditorModes.Title);
 
                 ret.CreateCommandSequence("TitleEditor Sequence", ParentCommandSequence);
                 ret.objData = objData;
@@ -60,21 +60,21 @@ namespace TitleEditorNS
 
         /// <summary>
         /// Hint checks run in order: a title hint wins outright, an effect-style hint lowers the
-        /// rank to kGeneral, and a multicam or transition hint refuses. A hint holding both Title
-        /// and Transition is still kBest.
+        /// rank to CanHandle, and a multicam or transition hint refuses. A hint holding both Title
+        /// and Transition is still Perfect.
         /// </summary>
         public EditorModelRanking GetRanking(object objData, string Hint)
         {
-            EditorModelRanking ret = EditorModelRanking.kBest;
+            EditorModelRanking ret = EditorModelRanking.Perfect;
 
             if (null != Hint)
             {
                 if ((Hint.Contains("Title")) || (Hint.Contains("title")))
-                    return EditorModelRanking.kBest;
+                    return EditorModelRanking.Perfect;
                 if ((Hint.Contains("Effects")) || (Hint.Contains("PanAndZoom")) || (Hint.Contains("MotionTrack")) || (Hint.Contains("Video360")) || (Hint.Contains("Motion3DTrack")))
-                    ret = EditorModelRanking.kGeneral;
+                    ret = EditorModelRanking.CanHandle;
                 if ((Hint.Contains("MultiCam")) || (Hint.Contains("MorphingTransition")) || (Hint.Contains("Transition")))
-                    return EditorModelRanking.kNoSupport;
+                    return EditorModelRanking.NoMatch;
             }
 
 
@@ -83,20 +83,20 @@ namespace TitleEditorNS
                 ObjectType? objectType = GetObjectType(objData);
 
                 if(!objectType.HasValue)
-                    return EditorModelRanking.kNoSupport;
-                if(objectType == ObjectType.kObjectTypeMenu)
+                    return EditorModelRanking.NoMatch;
+                if(objectType == ObjectType.DVD)
                     return ret;
-                else if (objectType == ObjectType.kObjectTypeTitle)
+                else if (objectType == ObjectType.Title)
                 {
-                    // A title carrying an effect ranks only kGeneral, so an effect editor with a
+                    // A title carrying an effect ranks only CanHandle, so an effect editor with a
                     // better rank takes it.
                     if (!(objData as IObjectsInDocument).ContainsEffect) // normal title clip
                          return ret;
                     else // title fx
-                        return EditorModelRanking.kGeneral; // can not target real title editor
+                        return EditorModelRanking.CanHandle; // can not target real title editor
                 }
                 else
-                    return EditorModelRanking.kNoSupport;
+                    return EditorModelRanking.NoMatch;
             }
             else if (objData is IList<IDbObject>)
             {
@@ -104,7 +104,7 @@ namespace TitleEditorNS
 
                 // Only the first object of a database list is checked; an empty list is refused.
                 if(objects.Count == 0)
-                    return EditorModelRanking.kNoSupport;
+                    return EditorModelRanking.NoMatch;
 
                 IDbObject obj = objects[0];
 
@@ -114,7 +114,7 @@ namespace TitleEditorNS
                     return ret;
             }
 
-            return EditorModelRanking.kNoSupport;
+            return EditorModelRanking.NoMatch;
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace TitleEditorNS
             if (null == clip)
                 return false;
 
-            return clip.ObjectType == ObjectType.kObjectTypeTitle;
+            return clip.ObjectType == ObjectType.Title;
 
         }
 

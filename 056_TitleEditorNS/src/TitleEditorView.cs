@@ -256,7 +256,7 @@ namespace TitleEditorNS {
 					// The navigator previews the inlay grid through a VisualBrush, so it shows the
 					// live player content.
 					var navigator = (((FrameworkElement)_userControl.EditorCanvas).Resources["ZoomViewer"] as ImageNavigator);
-					navigator.PnZ = _model.PanZoomModel.PnZCal;
+					navigator.PnZ = _model.PanZoomModel.PnZCal as PanAndZoomCalculator;
 				
 					VisualBrush pView = new VisualBrush(_userControl.InlayGrid);
 					pView.AutoLayoutContent = true;

@@ -372,7 +372,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         _isSoundEffectSearch = false;
                         _isTripleScoopMusicSearch = false;
                         _isMuserkMusicSearch = false;
-                        if (_requiredStatusFlags == DbRecordStatusFlags.UserAsset)
+                        if (_requiredStatusFlags == DbRecordStatusFlags.FactoryAsset)
                         {
                             _isSoundEffectSearch = true;
                         }

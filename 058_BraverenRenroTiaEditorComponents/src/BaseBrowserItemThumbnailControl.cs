@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (Preview.IsPlaying)
             {
                 ItemModel.LibraryModel.NotifyEndPreviewItem();
-                Preview.SetState(DbObjectPreview.State.Paused);
+                Preview.SetState(DbObjectPreview.State.ReadyShowPreview);
                 return;
             }
             DebugLog.Traceln(650u, 0u, "Preview is not playing.");
@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             if (_preview != null)
             {
-                _preview.SetState(DbObjectPreview.State.Stopped);
+                _preview.SetState(DbObjectPreview.State.Inactive);
             }
         }
 
@@ -277,11 +277,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 // A loaded clip is paused with controls or hidden. An unloaded one is made ready
                 // or stopped.
-                Preview.SetState(showControls ? DbObjectPreview.State.Paused : DbObjectPreview.State.Hidden);
+                Preview.SetState(showControls ? DbObjectPreview.State.ReadyShowPreview : DbObjectPreview.State.Hidden);
             }
             else
             {
-                Preview.SetState(showControls ? DbObjectPreview.State.Ready : DbObjectPreview.State.Stopped);
+                Preview.SetState(showControls ? DbObjectPreview.State.ReadyReset : DbObjectPreview.State.Inactive);
             }
         }
 

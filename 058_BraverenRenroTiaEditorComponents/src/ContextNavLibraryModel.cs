@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 		private void InitForContextNavigation(IMediaLibraryModel srcModel)
 		{
 			ItemDisplay = ItemDisplayStyle.Small;
-			ItemDisplayOptions = ItemDisplayOptions.Name;
+			ItemDisplayOptions = ItemDisplayOptions.Caption;
 			ItemDisplaySize = 32;
 			IsItemPlayEnabled = false;
 

@@ -240,12 +240,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     if (patt.StartsWith("not "))
                     {
                         string negTag = String.Format(StringTranslator.GetString("FilterBarControl.filterByTagsNotThisTagString"), 
-                                                      AssetFilter.ExtractExactPattern(SearchQualifierFlags.AssetTags, patt.Substring(4)));
+                                                      AssetFilter.ExtractExactPattern(SearchQualifierFlags.Tag, patt.Substring(4)));
                         tagList.Add(negTag);
                     }
                     else
                     {
-                        tagList.Add(AssetFilter.ExtractExactPattern(SearchQualifierFlags.AssetTags, patt));
+                        tagList.Add(AssetFilter.ExtractExactPattern(SearchQualifierFlags.Tag, patt));
                     }
                 }
 

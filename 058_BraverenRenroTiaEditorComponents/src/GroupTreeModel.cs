@@ -18,6 +18,7 @@ using Microsoft.Win32;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
+using DbRecordStatus = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {
@@ -879,7 +880,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 }
                 if (record is DbSubRecord)
                 {
-                    if (((DbSubRecord)record).StatusFlags.HasFlag(DbRecordStatus.Transient))
+                    if (((DbSubRecord)record).StatusFlags.HasFlag(DbRecordStatusFlags.Temporary))
                     {
                         continue;
                     }
@@ -948,7 +949,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                                 fxRecord = ((DbSubRecord)record).SuperRecord as DbFxRecord;
                             // The first new effect seen while no "new" group exists forces a full
                             // rebuild and stops processing the rest of this event.
-                            if (fxRecord != null && NewEffectManager.IsNewEffect(fxRecord.EffectGuid) && (bHasNewEffect == false))
+                            if (fxRecord != null && JalreVia.NewEffectManager.IsNewEffect(fxRecord.EffectGuid) && (bHasNewEffect == false))
                             {
                                 DispatchRebuildTree();
                                 return;
@@ -1157,11 +1158,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // A new effect or most-common transition whose group node does not exist yet needs
                 // a full rebuild, because those groups are only created in AddRecordGroups. The
                 // rebuild is timer-delayed, so repeated calls merge into one.
-                if (fxRecord != null && NewEffectManager.IsNewEffect(fxRecord.EffectGuid) && nodes == null)
+                if (fxRecord != null && JalreVia.NewEffectManager.IsNewEffect(fxRecord.EffectGuid) && nodes == null)
                 {
                     DispatchRebuildTree();
                 }
-                if (fxRecord != null && NewEffectManager.IsMostCommonTransition(fxRecord.EffectGuid) && mostCommonNodes == null)
+                if (fxRecord != null && JalreVia.NewEffectManager.IsMostCommonTransition(fxRecord.EffectGuid) && mostCommonNodes == null)
                 {
                     DispatchRebuildTree();
                 }
@@ -1348,11 +1349,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     DbFxRecord fxRecord = dbRecord.Record as DbFxRecord;
                     if (dbRecord.Record is DbSubRecord)
                         fxRecord = ((DbSubRecord)dbRecord.Record).SuperRecord as DbFxRecord;
-                    if (fxRecord != null && NewEffectManager.IsNewEffect(fxRecord.EffectGuid))
+                    if (fxRecord != null && JalreVia.NewEffectManager.IsNewEffect(fxRecord.EffectGuid))
                     {
                         bNeedNewEffect = true;
                     }
-                    if (fxRecord != null && NewEffectManager.IsMostCommonTransition(fxRecord.EffectGuid))
+                    if (fxRecord != null && JalreVia.NewEffectManager.IsMostCommonTransition(fxRecord.EffectGuid))
                     {
                         bFoundMostCommon = true;
                     }
@@ -1383,7 +1384,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 // Purchase-music trees keep insertion order, which puts the purchased group first.
                 // All other trees are sorted ascending by the database sort key.
-                sortedRecordIdKeys = _assetDbQuery.Sort(recordIdKeys, MediaBrowserBackEnd.ToDbSortKey(InternalGroupKey), DbRecordSortOrder.Ascending);
+                sortedRecordIdKeys = _assetDbQuery.Sort(recordIdKeys, MediaBrowserBackEnd.ToDbSortKey(InternalGroupKey), DbRecordSortOrder.Ascending, DbRecordSortKey.Unsorted, DbRecordSortOrder.Ascending);
             }
 
             if (InternalGroupKey == BrowserSortKey.Effects || InternalGroupKey == BrowserSortKey.PurchaseOptions ||
@@ -1903,13 +1904,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
                     case BrowserSortKey.Time:
                         {
-                            UpdateFilterFromDate(selectedNode.ValueRange, DateRangeFilterMode.Day);
+                            UpdateFilterFromDate(selectedNode.ValueRange, DateRangeFilterMode.CreateDate);
                         }
                         break;
 
                     case BrowserSortKey.Date:
                         {
-                            UpdateFilterFromDate(selectedNode.ValueRange, DateRangeFilterMode.LastWeek);
+                            UpdateFilterFromDate(selectedNode.ValueRange, DateRangeFilterMode.CreateDate);
                         }
                         break;
                     case BrowserSortKey.FileType:

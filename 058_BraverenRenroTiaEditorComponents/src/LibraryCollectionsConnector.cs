@@ -547,13 +547,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 //if the filter contains a wildcard we skip the individual matching and go with GetTagReferenceMap
                 if (pattern.Contains('*'))
                 {
-                    _tagEditorModel.CheckMode = TagCheckMode.GetTagReferenceMap;
+                    _tagEditorModel.CheckMode = TagCheckMode.CheckAny;
                     _tagEditorModel.FilterSelectionModel.ClearSelectedItems(true);
                     break;
                 }
 
                 _tagEditorModel.CheckMode |= TagCheckMode.SelectExact;
-                if (_tagEditorModel.FilterSelectTag(AssetFilter.ExtractExactPattern(SearchQualifierFlags.Collections, pattern)))
+                if (_tagEditorModel.FilterSelectTag(AssetFilter.ExtractExactPattern(SearchQualifierFlags.Collection, pattern)))
                 {
                     continue;
                 }
@@ -627,7 +627,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         public void OnBrowserSelectionChanged(object sender, BrowserSelectionChangedEventArgs e)
         {
-            _tagEditorModel.TagCreationInfo = TagCreationInfo.None;
+            _tagEditorModel.TagCreationInfo = TagCreationInfo.Create;
         }
 
         public void OnAddTagExecuted(object sender, AddTagEventArgs e)

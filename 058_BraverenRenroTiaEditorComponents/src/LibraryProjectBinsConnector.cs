@@ -506,7 +506,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         public void OnBrowserSelectionChanged(object sender, BrowserSelectionChangedEventArgs e)
         {
-            _tagEditorModel.TagCreationInfo = TagCreationInfo.None;
+            _tagEditorModel.TagCreationInfo = TagCreationInfo.Create;
         }
 
         /// <summary>

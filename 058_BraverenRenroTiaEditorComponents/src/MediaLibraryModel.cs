@@ -15,7 +15,7 @@ using System.Xml;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
-
+using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
@@ -140,7 +140,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 					var typeId = result.ElementAt(i);
 					// A type is kept if it has either the audio/video flag or the previewable
 					// flag, and is removed only when it has neither.
-					if ((registry.GetAssetTypeOptions(typeId) & (AssetTypeOptionFlags.AudioOrVideoType | AssetTypeOptionFlags.IsPreviewable)) == 0)
+					if ((registry.GetAssetTypeOptions(typeId) & (AssetTypeOption.Playable | AssetTypeOption.Previewable)) == 0)
 					{
 						result.Remove(typeId);
 					}
@@ -1496,9 +1496,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 					if (dbr == null)
 						return false;
 
-					if ((dbr.StatusFlags & DbRecordStatusFlags.OtherUserOwned) != 0
-						|| (dbr.StatusFlags & DbRecordStatusFlags.LockedSelfAndChildren) != 0
-						|| (dbr.StatusFlags & DbRecordStatusFlags.LockedSelf) != 0)
+					if ((dbr.StatusFlags & DbRecordStatusFlags.UserDataWriteProtected) != 0
+						|| (dbr.StatusFlags & DbRecordStatusFlags.OperatorLocked) != 0
+						|| (dbr.StatusFlags & DbRecordStatusFlags.ContentLocked) != 0)
 						return false;
 				}
                 return true;
@@ -1543,7 +1543,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // not playable.
             DbRecord record = dbObject.Record is DbSubRecord ? ((DbSubRecord)dbObject.Record).SuperRecord : dbObject.Record;
  
-            if (record == null || (_assetTypeRegistry.GetAssetTypeOptions(record.AssetType) & AssetTypeOptionFlags.AudioOrVideoType) == 0)
+            if (record == null || (_assetTypeRegistry.GetAssetTypeOptions(record.AssetType) & AssetTypeOption.Playable) == 0)
                 return false;
 
             return true;
@@ -1564,7 +1564,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 			DbRecord record = dbObject.Record is DbSubRecord ? ((DbSubRecord) dbObject.Record).SuperRecord : dbObject.Record;
 
-			if (record == null || (_assetTypeRegistry.GetAssetTypeOptions(record.AssetType) & AssetTypeOptionFlags.IsPreviewable) == 0)
+			if (record == null || (_assetTypeRegistry.GetAssetTypeOptions(record.AssetType) & AssetTypeOption.Previewable) == 0)
 				return false;
 
 			return true;
@@ -3605,7 +3605,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 						return false;
 					}
 
-					initializationData = accessProperty == null ? null : accessProperty.GetInitializationData(SourceCategories.Main);
+					initializationData = accessProperty == null ? null : accessProperty.GetInitializationData(SourceCategories.Video);
 					docManager.CloseDocument(document.DocumentId);
 				}
 			}

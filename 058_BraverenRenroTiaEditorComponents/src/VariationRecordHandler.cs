@@ -38,7 +38,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // match.
             foreach(var o in _libraryModel.SelectedDbObjects)
             {
-                if ((o.Record.StatusFlags & ItemStatus.Variation) != 0)
+                if ((o.Record.StatusFlags & DbRecordStatusFlags.Variation) != 0)
                 {
                     isVarFound = true;
                     break;

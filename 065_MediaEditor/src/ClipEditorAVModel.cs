@@ -18,6 +18,8 @@ using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.Util;
 using ICommand = System.Windows.Input.ICommand;
+using AppFramework = Braveren.AppFramework;
+using PreviewClipSettingsInfo = Braveren.RenroTia.EditorComponents.ClipEditorComponents.PreviewMediaPlayerModel.PreviewClipSettingsInfo;
 
 
 namespace MediaEditor
@@ -26,7 +28,7 @@ namespace MediaEditor
     {
         protected override void OnDocumentChangedUIThread(IDocument Document, DocumentChangedEventArgs changedArgs)
         {
-            ObjectChangedInfo[] clipArray = Document.Refresh();
+            ObjectChangedInfo[] clipArray = Document.Refresh().ToArray();
             foreach (ObjectChangedInfo clip in clipArray)
             {
 #if true
@@ -87,7 +89,7 @@ namespace MediaEditor
                             UpdateSoloMode();
                         }
                         break;
-                    case ObjectChangeType.Edited:
+                    case ObjectChangeType.Modified:
                         if (clip.ObjectId == Source.ObjectId)
                         {
                             //workaround: if range of clip is edited, only object-edited-event is fired, 
@@ -109,7 +111,7 @@ namespace MediaEditor
                                 RefreshEffectEditor();
 
                                 // If the transition name is changed, find a matching transition preset from its parameters
-                                if (changedArgs.ChangeType == DocumentChangeType.DataChanged)
+                                if (changedArgs.ChangeType == DocumentChangeType.Modified)
                                 {
                                     TransitionEditor.RefreshPresetNameFromParameters(TransitionEditor.TheTransitionProperty, null);
                                 }
@@ -132,7 +134,7 @@ namespace MediaEditor
                                 RefreshEffectEditor();
 
                                 // If the effect name is changed, find a matching effect preset from its parameters
-                                if (changedArgs.ChangeType == DocumentChangeType.DataChanged)
+                                if (changedArgs.ChangeType == DocumentChangeType.Modified)
                                 {
                                     EffectEditor.RefreshPresetNameFromParameters(EffectEditor.TheEffectProperty, null);
                                 }
@@ -143,7 +145,7 @@ namespace MediaEditor
                                 RefreshEffectEditor();
 
                                 // If the effect name is changed, find a matching effect preset from its parameters
-                                if (changedArgs.ChangeType == DocumentChangeType.DataChanged)
+                                if (changedArgs.ChangeType == DocumentChangeType.Modified)
                                 {
                                     PropertyEditor.RefreshPresetNameFromParameters(PropertyEditor.TheEffectProperty, null);
                                 }
@@ -153,7 +155,7 @@ namespace MediaEditor
                             {
                                 ChannelMixer.UpdateValues();
                                 // If the effect name is changed, find a matching effect preset from its parameters
-                                if (changedArgs.ChangeType == DocumentChangeType.DataChanged)
+                                if (changedArgs.ChangeType == DocumentChangeType.Modified)
                                 {
                                     ChannelMixer.RefreshPresetNameFromParameters(ChannelMixer.TheEffectProperty, null);
                                 }
@@ -334,7 +336,7 @@ namespace MediaEditor
                     Spectrum = new AudioMeterLevels(Peaks);
                     break;
                 case "PlaybackDisplayMode":
-                    Is3DPlaybackMode = M_Transport.PlaybackDisplayMode == PlaybackDisplayMode.Display3D;
+                    Is3DPlaybackMode = M_Transport.PlaybackDisplayMode == PlaybackDisplayMode.PS_Stereo_Hardware;
                     OnPropertyChanged("AllowZooming");
                     break;
             }

@@ -289,9 +289,9 @@ namespace MediaEditor
                     // fallback. Only a request that has already completed is used.
                     iParms.NoTopFilter = true;
                     getImgReq = iSrc.GetImage(tgt, iParms
-                        , ThumbnailRequestOptions.FullSize
-                        | ThumbnailRequestOptions.RequestErrorImage
-                        | ThumbnailRequestOptions.RunThumbnailPacketAsynchronously, null);
+                        , ThumbnailRequestOptions.None
+                        | ThumbnailRequestOptions.None
+                        | ThumbnailRequestOptions.Asynchronous, null);
                 }
 
                 if (getImgReq != null)
@@ -391,9 +391,9 @@ namespace MediaEditor
                             DebugUser.Perf.Misc.OpenEditor, "ClipEditorImgModel.SetClip(): grab image"))
                         {
                             getImgReq = iSrc.GetImage(tgt, iParms
-                                , ThumbnailRequestOptions.FullSize
-                                | ThumbnailRequestOptions.RequestErrorImage
-                                | ThumbnailRequestOptions.RunThumbnailPacketAsynchronously
+                                , ThumbnailRequestOptions.None
+                                | ThumbnailRequestOptions.None
+                                | ThumbnailRequestOptions.Asynchronous
                                 , null);
                         }
     
@@ -735,18 +735,18 @@ namespace MediaEditor
             if (M_EffectLib != null)
             {
                 M_EffectLib.CurrentViewFilter.EffectFlags = 
-                    DbEffectTypeFlags.EffectClass_Correction
-                    | DbEffectTypeFlags.EffectClass_Component
-                    | DbEffectTypeFlags.EffectClass_Stylize
+                    DbEffectTypeFlags.UseAsFilter
+                    | DbEffectTypeFlags.UseAsFilter
+                    | DbEffectTypeFlags.UseAsFilter
                     ;
                 OnPropertyChanged("ShowEffectLibrary");
             }
             if (M_CompactLibrary != null)
             {
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.EffectFlags =
-                    DbEffectTypeFlags.EffectClass_Correction
-                    | DbEffectTypeFlags.EffectClass_Component
-                    | DbEffectTypeFlags.EffectClass_Stylize
+                    DbEffectTypeFlags.UseAsFilter
+                    | DbEffectTypeFlags.UseAsFilter
+                    | DbEffectTypeFlags.UseAsFilter
                     ;
             }
         }
@@ -1627,7 +1627,7 @@ namespace MediaEditor
             {
                 // Crop and straighten work on the whole picture, so zoom is reset to fit.
                 // AllowZooming also stays false while either of these is open.
-                _ipm.PnZ.ZoomMode = ZoomModes.PZ_Fit;
+                _ipm.PnZ.ZoomMode = ZoomModes.Fit;
 
                 SetCurrentUserOperations<ImageCrop>();
 
@@ -1819,7 +1819,7 @@ namespace MediaEditor
             
             if (!bCommandState)
             {
-                _ipm.PnZ.ZoomMode = ZoomModes.PZ_Fit;
+                _ipm.PnZ.ZoomMode = ZoomModes.Fit;
 
                 SetCurrentUserOperations<ImageStraighten>();
 
@@ -2141,7 +2141,7 @@ namespace MediaEditor
 
                 double dmin;
                 double dmax;
-                bool interp;
+                double interp;
 
                 e.OperatorProperties.GetNumericParameterInfo(e.ControlDescription.ParameterIDs[0], out dmin, out dmax,
                     out cb, out interp);
@@ -2172,7 +2172,7 @@ namespace MediaEditor
 
                 double dmin;
                 double dmax;
-                bool interp;
+                double interp;
 
                 e.OperatorProperties.GetNumericParameterInfo(e.ControlDescription.ParameterIDs[0], out dmin, out dmax,
                     out cb, out interp);
@@ -2205,13 +2205,13 @@ namespace MediaEditor
                 e.ValuesList = new List<ParameterValue>();
 
                 e.ValuesList.Add(new TypedParameterValue<double>(
-                    ParameterType.Number, wbProp.Value.CB));
+                    ParameterType.Double, wbProp.Value.CB));
 
                 e.ValuesList.Add(new TypedParameterValue<double>(
-                    ParameterType.Number, wbProp.Value.CR));
+                    ParameterType.Double, wbProp.Value.CR));
 
                 e.ValuesList.Add(new TypedParameterValue<double>(
-                    ParameterType.Number, wbProp.Value.Rotation));
+                    ParameterType.Double, wbProp.Value.Rotation));
 
                 e.Handled = true;
             }
@@ -2221,10 +2221,10 @@ namespace MediaEditor
                 e.ValuesList = new List<ParameterValue>();
 
                 e.ValuesList.Add(new TypedParameterValue<int>(
-                    ParameterType.Position, wbProp.Value.CB));
+                    ParameterType.Int32, wbProp.Value.CB));
 
                 e.ValuesList.Add(new TypedParameterValue<int>(
-                    ParameterType.Position, wbProp.Value.CR));
+                    ParameterType.Int32, wbProp.Value.CR));
 
                 e.Handled = true;
             }
@@ -2405,7 +2405,7 @@ namespace MediaEditor
                 if (null != Player)
                     return Player.Playback_DisplayMode;
                 else
-                    return PlaybackDisplayMode.Normal2DView;
+                    return PlaybackDisplayMode.PS_Default;
             }
             set
             {
@@ -2452,7 +2452,7 @@ namespace MediaEditor
             {
                 IRuntime runtime = PublicInterface.Get<IRuntime>();
                 if (runtime!=null)
-                    return runtime.StereoHardware == RTStereoHardware.NVidia;
+                    return runtime.StereoHardware == RTStereoHardware.StereoAvailable;
 
                 return false;
             }

@@ -25,7 +25,7 @@ namespace MediaEditor
             IImageOperator[] iOPs,
             IEffectModel editor,
             string name)
-            : base(FxCorrections, Source, null, null, null, ObjectId, CommandSequence, OperatorID, EffectUsage.kEU_VisualEffect, SourceCategories.Video, name, true, true, false, false, editor)
+            : base(FxCorrections, Source, null, null, null, ObjectId, CommandSequence, OperatorID, EffectUsage.Corrections, SourceCategories.Video, name, true, true, false, false, editor)
         {
             _iOPs = iOPs;
             _TheBag = null;

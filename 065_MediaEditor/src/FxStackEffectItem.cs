@@ -117,6 +117,32 @@ namespace MediaEditor
         }
 
         /// <summary>
+        /// A row of the image editor's correction stack, named as the image editor gives it: the
+        /// row expands only when visible, a base effect cannot be deleted and a source effect
+        /// keeps its place.
+        /// </summary>
+        public FxStackEffectItem(FxStackEffectsCollection parent,
+            ISource src,
+            ISequence cliplist,
+            ITrack masterclip,
+            IBaseClip item,
+            ID objectID,
+            ICommandSequence cseq,
+            OperatorId effectID,
+            EffectUsage category,
+            SourceCategories category2,
+            string effectname,
+            bool IsActive,
+            bool IsSourceEffect,
+            bool IsVisible,
+            bool IsBaseEffect,
+            object param)
+            : this(parent, src, cliplist, masterclip, item, objectID, cseq, effectID, category, category2,
+                effectname, IsActive, IsVisible, !IsBaseEffect, !IsSourceEffect, param as IEffectModel)
+        {
+        }
+
+        /// <summary>
         /// Re-targets an existing row. Fields are assigned directly, unlike in the EffectEditor
         /// setter. So no bag handler is moved and no notifications are raised, except from
         /// EffectName when the name differs.

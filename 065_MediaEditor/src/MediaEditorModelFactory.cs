@@ -92,7 +92,7 @@ namespace MediaEditor
                 if (Hint.Contains("Media") || Hint.Contains("Effects"))
                     defaultRanking = EditorModelRanking.Perfect;
                 else
-                    defaultRanking = EditorModelRanking.VeryGood;
+                    defaultRanking = EditorModelRanking.Excellent;
             }
 
             // A plain clip is accepted only if it exposes IMediaExtern.
@@ -130,7 +130,7 @@ namespace MediaEditor
                         return defaultRanking;
 
                     if (Clip.As<ISequence>() != null)
-                        return EditorModelRanking.VeryGood;
+                        return EditorModelRanking.Excellent;
                 }
             }
             else if (objData is IList<IDbObject> && (objData as IList<IDbObject>).Count > 0
@@ -156,7 +156,7 @@ namespace MediaEditor
                     // Type 0 means the asset type was not resolved from the definition. It is
                     // still opened, but with a lower ranking.
                     if (dbfile.AssetType == 0) // Some assets are not defined in AssetDb Definition
-                        return EditorModelRanking.ok;
+                        return EditorModelRanking.CanHandle;
                 }
             }
 

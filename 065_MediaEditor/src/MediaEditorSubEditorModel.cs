@@ -70,14 +70,14 @@ namespace MediaEditor
                 if (M_EffectLib != null)
                 {
                     M_EffectLib.UseStoredSettings = false;
-                    M_EffectLib.GroupKey = BrowserSortKey.KeysNone;
-                    M_EffectLib.ItemDisplay = ItemDisplayStyle.Thumbnails;
+                    M_EffectLib.GroupKey = BrowserSortKey.None;
+                    M_EffectLib.ItemDisplay = ItemDisplayStyle.Thumbnail;
                     M_EffectLib.ItemDisplaySize = 64.0;
                     M_EffectLib.IsItemPlayEnabled = false;
                     // By default the library lists both transitions and filters.
                     // SetFXLibraryFilter narrows this to one type once a category is picked.
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { AssetDbHelper.GetTypeId("Transition"), AssetDbHelper.GetTypeId("Filter") });
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.KnownFxType;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
                     AddNestedModel((IModel)M_EffectLib);
                     M_EffectLib.BrowserItemTapped += EffectsLibrary_BrowserItemTapped;
                     M_EffectLib.PropertyChanged += EffectsLibrary_PropertyChanged;
@@ -1287,7 +1287,7 @@ namespace MediaEditor
                     frameLength = info.VideoFormat.FrameLength;
                     if (info.VideoFormat.StereoscopicType != null)
                     {
-                        environ.Stereoscopic = (Stereoscopic)info.VideoFormat.StereoscopicType;
+                        environ.Stereoscopic = (StereoscopicType)info.VideoFormat.StereoscopicType;
                     }
                 }
 
@@ -1300,7 +1300,7 @@ namespace MediaEditor
                         frameLength = info2.VideoFormat.FrameLength;
                         if (IsEffectEditorMode && info2.VideoFormat.StereoscopicType != null)
                         {
-                            environ.Stereoscopic = (Stereoscopic)info2.VideoFormat.StereoscopicType;
+                            environ.Stereoscopic = (StereoscopicType)info2.VideoFormat.StereoscopicType;
                         }
                     }
                 }
@@ -1308,7 +1308,7 @@ namespace MediaEditor
                 // static values.
                 EffectEditor.AllowKeyframes = IsEffectEditorMode
                                                     ? EffectModelKeyframeMode.On
-                                                    : EffectModelKeyframeMode.Off;
+                                                    : EffectModelKeyframeMode.IgnoreChanges;
                 EffectEditor.ExtendedParameters = true;
                 EffectEditor.Duration = Duration;
 
@@ -1365,7 +1365,7 @@ namespace MediaEditor
                     frameLength = info.VideoFormat.FrameLength;
                     if (info.VideoFormat.StereoscopicType != null)
                     {
-                        environ.Stereoscopic = (Stereoscopic)info.VideoFormat.StereoscopicType;
+                        environ.Stereoscopic = (StereoscopicType)info.VideoFormat.StereoscopicType;
                     }
                 }
 
@@ -1378,13 +1378,13 @@ namespace MediaEditor
                         frameLength = info2.VideoFormat.FrameLength;
                         if (IsTransitionInOrOutMode && info2.VideoFormat.StereoscopicType != null)
                         {
-                            environ.Stereoscopic = (Stereoscopic)info2.VideoFormat.StereoscopicType;
+                            environ.Stereoscopic = (StereoscopicType)info2.VideoFormat.StereoscopicType;
                         }
                     }
                 }
                 TransitionEditor.AllowKeyframes = IsTransitionInOrOutMode
                                                     ? EffectModelKeyframeMode.On
-                                                    : EffectModelKeyframeMode.Off;
+                                                    : EffectModelKeyframeMode.IgnoreChanges;
                 TransitionEditor.ExtendedParameters = true;
                 TransitionEditor.Duration = Duration;
 
@@ -1555,7 +1555,7 @@ namespace MediaEditor
                                             isEditable,
                                             IsShowAddFavorites,
                                             IsShowDelete,
-                            EffectEditor: effectEditor));
+                            editor: effectEditor));
                 }
                 else
                 {
@@ -1574,7 +1574,7 @@ namespace MediaEditor
                         isEditable,
                         IsShowAddFavorites,
                         IsShowDelete,
-                            EffectEditor: effectEditor);
+                            editor: effectEditor);
 
                     var oldIndex = FxStackCollection.IndexOf(item);
                     // Moves only when the position actually differs, so unchanged rows raise no
@@ -2596,7 +2596,7 @@ namespace MediaEditor
         /// or one that is empty, toggles the filter off. A composition category lists compositions
         /// with no search and no status requirement.
         /// </summary>
-        private void SetFXLibraryFilter(EffectCategory effectCategory)
+        private void SetFXLibraryFilter(Braveren.RenroTia.EditorComponents.MovieEditorComponents.EffectCategory effectCategory)
         {
             if (effectCategory == null)
             {
@@ -2628,8 +2628,8 @@ namespace MediaEditor
                     else
                     {
                         M_EffectLib.CurrentViewFilter.SearchPattern = newPattern;
-                        M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ShowItemMetaData;
-                        M_EffectLib.SortKey = BrowserSortKey.ItemName;
+                        M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.Caption;
+                        M_EffectLib.SortKey = BrowserSortKey.Name;
                         if (IsEffectEditorMode)
                         {
                             M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
@@ -2638,14 +2638,14 @@ namespace MediaEditor
                         {
                             M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Transition"));
                         }
-                            M_EffectLib.CurrentViewFilter.RequiredStatusFlags = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.KnownFxType;
+                            M_EffectLib.CurrentViewFilter.RequiredStatusFlags = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.None;
                     }
                 }
                 else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))
                 {
                     M_EffectLib.CurrentViewFilter.SearchPattern = "";
-                    M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ShowDisplayNameAsTooltip;
-                    M_EffectLib.SortKey = BrowserSortKey.KeysNone;
+                    M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.None;
+                    M_EffectLib.SortKey = BrowserSortKey.None;
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString));
                     M_EffectLib.CurrentViewFilter.RequiredStatusFlags = 0;
                 }
@@ -2724,8 +2724,8 @@ namespace MediaEditor
             {
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.EffectFlags =
-                    (IsEffectEditorMode ? DbEffectTypeFlags.Editor : DbEffectTypeFlags.InTransition | DbEffectTypeFlags.OutTransition) |
-                        ((EffectCategories == SourceCategories.Source) ? DbEffectTypeFlags.Source : DbEffectTypeFlags.Generator);
+                    (IsEffectEditorMode ? DbEffectTypeFlags.UseAsFilter : DbEffectTypeFlags.UseAsTransition | DbEffectTypeFlags.UseAsTransition) |
+                        ((EffectCategories == SourceCategories.Source) ? DbEffectTypeFlags.UseAsSource : DbEffectTypeFlags.UseAsSource);
             }
         }
 
@@ -3051,7 +3051,7 @@ namespace MediaEditor
                 {
                     // This is the clip's index on the track, and it selects the duration.
                     uint trackIndex = _ParentTrack.GetClipIndex(_iClip.ObjectId);
-                    long trackDuration = _ParentTrack.GetDuration(trackIndex);
+                    double trackDuration = _ParentTrack.GetDuration(trackIndex);
                     // Reloads ranges and current values from the effect before applying the input
                     // delta, so each step starts from stored keys.
                     AnalyticalEffectXML(panoramaView.GetProperty(panoramaView.Categories).XML, panoramaView.GetProperty(panoramaView.Categories), trackDuration);

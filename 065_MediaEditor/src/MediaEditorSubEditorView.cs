@@ -188,8 +188,8 @@ namespace MediaEditor
 						IEditorModel ieditorModel = Model.ParentModel as IEditorModel;
 						if (null == ieditorModel)
 							return;
-						ILogicalModel irootModel = ieditorModel.ContextNavigationModel;
-						_info = InfoPlayerWindow.EnsureVisible(irootModel, InfoPlayerMode.OpenOnly);
+						IModel irootModel = ieditorModel.ContextNavigationModel;
+						_info = InfoPlayerWindow.EnsureVisible(irootModel, InfoPlayerMode.Info);
 						if (null != _info)
 							_info.Closing += new System.ComponentModel.CancelEventHandler(OnInfoWindowClosing);
 						_bInfoIsClosing = false;

@@ -19,6 +19,7 @@ using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using MediaEditor;
 using ICommand = System.Windows.Input.ICommand;
+using RD = Braveren.RenroTia.EditorComponents.ClipEditorComponents.RD;
 
 namespace MediaEditor
 {
@@ -255,7 +256,7 @@ namespace MediaEditor
                 UpdateFormatter();
                 // A generic attribute change may come from a preset being applied, so the shown
                 // preset is worked out again from the values.
-                if (changedArgs.ChangeType == DocumentChangeType.GenericAttributeChanged)
+                if (changedArgs.ChangeType == DocumentChangeType.Modified)
                 {
                     CurrentFormatterPresetFromParameters();
                 }
@@ -286,7 +287,7 @@ namespace MediaEditor
                 {
                     ImageParameters imp = new ImageParameters();
                     CImageCacheTarget ict = new CImageCacheTarget();
-                    if (imageSource.GetImage(ict, imp, ThumbnailRequestOptions.OptionAny, null).State == CacheRequestState.Success)
+                    if (imageSource.GetImage(ict, imp, ThumbnailRequestOptions.None, null).State == CacheRequestState.Success)
                     {
                         _PreviewFrame = ict.ResultImage;
                     }
@@ -512,7 +513,7 @@ namespace MediaEditor
             // A clip that has neither the custom flag nor a custom property is switched to custom
             // mode first. Without that step there is no property to edit, and the method stops if
             // the switch fails.
-            if ((_FormatterMode & FormatterScalerModes.CUSTOMFORMATTER) != FormatterScalerModes.CUSTOMFORMATTER && _ParentTrack.GetFormatterCustomProperty(ClipTrackIndax) == null)
+            if ((_FormatterMode & FormatterScalerModes.Custom) != FormatterScalerModes.Custom && _ParentTrack.GetFormatterCustomProperty(ClipTrackIndax) == null)
             {
                 if (!SetFormatterModeCustomGALROZA(TrackSequenceIndax, ClipTrackIndax))
                 {
@@ -674,8 +675,8 @@ namespace MediaEditor
             }
         }
 
-        PZParameter _FormatterParameter;
-        public PZParameter CurrentFormatterParameter { get { return _FormatterParameter; } }
+        Braveren.TaltaNia.PZParameter _FormatterParameter;
+        public Braveren.TaltaNia.PZParameter CurrentFormatterParameter { get { return _FormatterParameter; } }
 
         /// <summary>
         /// By default the value comes from the main player's position. With isPreviewPlay set, it
@@ -685,7 +686,7 @@ namespace MediaEditor
         {//number:1023有可能崩溃，暂时无法找到原因
             if (!isPreviewPlay && (_player == null)) { return; }
             if (isPreviewPlay && (M_PreviewBaseCE.Player == null)) { return; }
-            PZParameter oldValue = _FormatterParameter;
+            Braveren.TaltaNia.PZParameter oldValue = _FormatterParameter;
             _FormatterParameter = PZParameterFromIOperatorProperty(isPreviewPlay ? M_PreviewBaseCE.Player.Position : _player.Position);
             // A change is raised only when one of the four values differs, which avoids redundant
             // UI updates during playback.
@@ -700,9 +701,9 @@ namespace MediaEditor
         /// first made relative to the player start. The property must have at least four
         /// parameters.
         /// </summary>
-        PZParameter PZParameterFromIOperatorProperty(MTime pos)
+        Braveren.TaltaNia.PZParameter PZParameterFromIOperatorProperty(MTime pos)
         {
-            PZParameter Result = new PZParameter();
+            Braveren.TaltaNia.PZParameter Result = new Braveren.TaltaNia.PZParameter();
             if (_FormatterProperty == null || _player == null)
             {
                 return Result;
@@ -802,7 +803,7 @@ namespace MediaEditor
             ISetFormatterModesCommand cmd = _cmdRegistry.CreateCommand<ISetFormatterModesCommand>();
             if (cmd == null) { return false; }
 
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -811,7 +812,7 @@ namespace MediaEditor
 
             FormatterScalerModes formatMode = CurrentScalerMode;
             // The existing scaler flags are kept, and only CUSTOMFORMATTER is added.
-            formatMode |= FormatterScalerModes.CUSTOMFORMATTER;
+            formatMode |= FormatterScalerModes.Custom;
 
             cmd.ScalerMode = formatMode;
 
@@ -863,11 +864,11 @@ namespace MediaEditor
             CurrentFormatterPreset = null;
             // The player is paused if it was still scrubbing when a frame drag began, so the
             // preview does not fight the drag.
-            if (_Dragging && _player != null && _player.State == PlayerStates.Scrubbing)
+            if (_Dragging && _player != null && _player.State == PlayerStates.Searching)
             {
                 _player.Pause();
             }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = trackIndex;
             cmd.ClipIndex = clipIndex;
@@ -917,7 +918,7 @@ namespace MediaEditor
 
             IFormatterPropertyPresetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyPresetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -960,7 +961,7 @@ namespace MediaEditor
 
             IFormatterPropertyParameterCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyParameterCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1004,7 +1005,7 @@ namespace MediaEditor
 
             IFormatterPropertyInterpolationModeCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyInterpolationModeCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1053,7 +1054,7 @@ namespace MediaEditor
 
             IFormatterPropertySetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertySetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1096,7 +1097,7 @@ namespace MediaEditor
 
             IFormatterPropertySetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertySetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.BeforeRates);
+            cmd.SetEditMode(SequenceEditMode.None);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1143,7 +1144,7 @@ namespace MediaEditor
             }
             else
             {
-                SetMode(FormatterInterpolationMode.KeyframesStartEnd);
+                SetMode(FormatterInterpolationMode.StartEnd);
             }
         }
 
@@ -1165,7 +1166,7 @@ namespace MediaEditor
             }
             else
             {
-                SetMode(FormatterInterpolationMode.Keyframed);
+                SetMode(FormatterInterpolationMode.Keyframes);
             }
         }
 
@@ -1456,7 +1457,7 @@ namespace MediaEditor
             {
                 return null;
             }
-            IContentAnalyzer AnalyzerIR = iCAS.GetAnalyzer(ContentAnalyzerIdentifier.ImageROI);
+            IContentAnalyzer AnalyzerIR = iCAS.GetAnalyzer(ContentAnalyzerIdentifier.ImageROIDetector);
             if (AnalyzerIR == null)
             {
                 return null;
@@ -1503,7 +1504,7 @@ namespace MediaEditor
         {
             // Anchors can only be added between the ends. The ends themselves are the keyframe
             // endpoints.
-            return (_mode == FormatterInterpolationMode.Keyframed) && !PositionAtStartOrEnd;
+            return (_mode == FormatterInterpolationMode.Keyframes) && !PositionAtStartOrEnd;
         }
 
         ModelCommand _PZDeleteKeyframeCommand;
@@ -1521,7 +1522,7 @@ namespace MediaEditor
 
         private bool PZDeleteKeyframeCommandCanExecute(Object Parameter)
         {
-            return (_mode == FormatterInterpolationMode.Keyframed) &&
+            return (_mode == FormatterInterpolationMode.Keyframes) &&
                 (_Keyframes != null) &&
                     (_Keyframes.Properties.SelectedKeyframeList != null) &&
                         (_Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe != null) &&
@@ -1566,13 +1567,13 @@ namespace MediaEditor
             {
                 return;
             }
-            PZParameter PZParaCopy;
+            Braveren.TaltaNia.PZParameter PZParaCopy;
             {
                 double zoomCopy = (Parameters[0].InterpolatedValue(copytime) as TypedParameterValue<double>).Value;
                 double xCopy = (Parameters[1].InterpolatedValue(copytime) as TypedParameterValue<double>).Value;
                 double yCopy = (Parameters[2].InterpolatedValue(copytime) as TypedParameterValue<double>).Value;
                 double rCopy = (Parameters[3].InterpolatedValue(copytime) as TypedParameterValue<double>).Value;
-                PZParaCopy = new PZParameter(zoomCopy, xCopy, yCopy, rCopy);
+                PZParaCopy = new Braveren.TaltaNia.PZParameter(zoomCopy, xCopy, yCopy, rCopy);
             }
             OperatorInterpolationAction[] InterpolationActions;
             // At either end the pasted values replace the endpoint keyframe. Between the ends they
@@ -1666,7 +1667,7 @@ namespace MediaEditor
         {
             // Previous and next only report whether the playhead is strictly inside the range.
             // Whether a keyframe exists in that direction is not checked.
-            return (_mode == FormatterInterpolationMode.Keyframed) && (_player.Position > _player.Start);
+            return (_mode == FormatterInterpolationMode.Keyframes) && (_player.Position > _player.Start);
         }
 
         ModelCommand _PZNextKeyframeCommand;
@@ -1683,7 +1684,7 @@ namespace MediaEditor
 
         private bool PZNextKeyframeCommandCanExecute(Object Parameter)
         {
-            return (_mode == FormatterInterpolationMode.Keyframed) && (_player.Position < _player.End);
+            return (_mode == FormatterInterpolationMode.Keyframes) && (_player.Position < _player.End);
         }
 
         #endregion KeyframeButton
@@ -1741,7 +1742,7 @@ namespace MediaEditor
                         // seeking each other back and forth.
                         if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && M_BaseCE.Position != M_PreviewBaseCE.Position)
                         {
-                            M_BaseCE.Player.Seek(M_PreviewBaseCE.Position);
+                            M_BaseCE.Player.Seek(M_PreviewBaseCE.Position, false);
                         }
                         break;
                     }
@@ -1754,7 +1755,7 @@ namespace MediaEditor
                         UpdateFormatterParameter(true);
                         if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && M_BaseCE.Position != M_PreviewBaseCE.Position)
                         {
-                            M_BaseCE.Player.Seek(M_PreviewBaseCE.Position);
+                            M_BaseCE.Player.Seek(M_PreviewBaseCE.Position, false);
                         }
                         OnPropertyChanged("PreviewPosition");
                         break;
@@ -1784,7 +1785,7 @@ namespace MediaEditor
                 UpdateFormatterParameter();
                 // Only Keyframed mode moves the frame and changes the keyframe buttons as the
                 // playhead moves. In the other modes the frames do not depend on position.
-                if (_mode == FormatterInterpolationMode.Keyframed)
+                if (_mode == FormatterInterpolationMode.Keyframes)
                 {
                     UpdateFrames();
 
@@ -1798,7 +1799,7 @@ namespace MediaEditor
                 // agree.
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && M_BaseCE.Position != M_PreviewBaseCE.Position)
                 {
-                    M_PreviewBaseCE.Player.Seek(M_BaseCE.Position);
+                    M_PreviewBaseCE.Player.Seek(M_BaseCE.Position, false);
                 }
 
                 OnPropertyChanged("Position");
@@ -1812,7 +1813,7 @@ namespace MediaEditor
                 }
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && M_BaseCE.Position != M_PreviewBaseCE.Position)
                 {
-                    M_PreviewBaseCE.Player.Seek(M_BaseCE.Position);
+                    M_PreviewBaseCE.Player.Seek(M_BaseCE.Position, false);
                 }
             }
         }
@@ -2055,11 +2056,11 @@ namespace MediaEditor
 
                 if (Keyframes[0].Interpolation == InterpolationTypes.Linear)
                 {
-                    _mode = FormatterInterpolationMode.KeyframesStartEnd;
+                    _mode = FormatterInterpolationMode.StartEnd;
                 }
                 else if (Keyframes[0].Interpolation == InterpolationTypes.hold)
                 {
-                    _mode = FormatterInterpolationMode.Keyframed;
+                    _mode = FormatterInterpolationMode.Keyframes;
                     if (_FormatterProperty.GetParameter(3) == null)
                     {
                         SetNewPanAndZoomProperty(_mode);
@@ -2079,8 +2080,8 @@ namespace MediaEditor
             OnPropertyChanged("IsKeyframesMode");
             OnPropertyChanged("ShowKeyFramesFrame");
             _StaticModeCommand.State = (_mode == FormatterInterpolationMode.Static);
-            _KeyframesStartEndModeCommand.State = (_mode == FormatterInterpolationMode.KeyframesStartEnd);
-            _KeyframedModeCommand.State = (_mode == FormatterInterpolationMode.Keyframed);
+            _KeyframesStartEndModeCommand.State = (_mode == FormatterInterpolationMode.StartEnd);
+            _KeyframedModeCommand.State = (_mode == FormatterInterpolationMode.Keyframes);
             _PZAddKeyframeCommand.OnCanExecuteChanged();
             _PZPrevKeyframeCommand.OnCanExecuteChanged();
             _PZNextKeyframeCommand.OnCanExecuteChanged();
@@ -2097,7 +2098,7 @@ namespace MediaEditor
             FormatterInterpolationMode Temp = _mode;
             ModifyFormatterInterpolationModeGALROZA(mode);
 
-            if (Temp == FormatterInterpolationMode.Static && mode == FormatterInterpolationMode.Keyframed)
+            if (Temp == FormatterInterpolationMode.Static && mode == FormatterInterpolationMode.Keyframes)
             {
                 // Moving from Static to Keyframed puts the playhead at the range start, where the
                 // first keyframe is.
@@ -2106,8 +2107,8 @@ namespace MediaEditor
         }
 
         public int IsStaticMode { get { return (_mode == FormatterInterpolationMode.Static) ? 1 : 0; } }
-        public int IsKeyframesStartEndMode { get { return (_mode == FormatterInterpolationMode.KeyframesStartEnd) ? 1 : 0; } }
-        public int IsKeyframesMode { get { return (_mode == FormatterInterpolationMode.Keyframed) ? 1 : 0; } }
+        public int IsKeyframesStartEndMode { get { return (_mode == FormatterInterpolationMode.StartEnd) ? 1 : 0; } }
+        public int IsKeyframesMode { get { return (_mode == FormatterInterpolationMode.Keyframes) ? 1 : 0; } }
 
         public PanAndZoomFrameModel StaticFrameModel { get { return _staticFrameModel; } }
         public PanAndZoomFrameModel StartFrameModel { get { return _startFrameModel; } }
@@ -2130,38 +2131,38 @@ namespace MediaEditor
                 case FormatterInterpolationMode.Static:
                     if (_staticFrameModel != null)
                     {
-                        PZParameter PZ = PZParameterFromIOperatorProperty(_player.Position);
+                        Braveren.TaltaNia.PZParameter PZ = PZParameterFromIOperatorProperty(_player.Position);
                         _staticFrameModel.SetParameters(PZ);
                         _staticFrameModel.InnerGrabRect = InnerGrabCalculator.SetMaxInnerRect(_staticFrameModel);
                         OnPropertyChanged("StaticFrameModel");
                     }
                     break;
-                case FormatterInterpolationMode.KeyframesStartEnd:
+                case FormatterInterpolationMode.StartEnd:
                     if ((_startFrameModel != null) && (_endFrameModel != null))
                     {
-                        PZParameter PZ1 = PZParameterFromIOperatorProperty(_player.Start);
+                        Braveren.TaltaNia.PZParameter PZ1 = PZParameterFromIOperatorProperty(_player.Start);
                         _startFrameModel.SetParameters(PZ1);
                         OnPropertyChanged("StartFrameModel");
 
-                        PZParameter PZ2 = PZParameterFromIOperatorProperty(_player.End);
+                        Braveren.TaltaNia.PZParameter PZ2 = PZParameterFromIOperatorProperty(_player.End);
                         _endFrameModel.SetParameters(PZ2);
                         OnPropertyChanged("EndFrameModel");
                     }
                     break;
-                case FormatterInterpolationMode.Keyframed:
+                case FormatterInterpolationMode.Keyframes:
                     if (_keyframesFrameModel != null)
                     {
-                        PZParameter PZ = PZParameterFromIOperatorProperty(_player.Position);
+                        Braveren.TaltaNia.PZParameter PZ = PZParameterFromIOperatorProperty(_player.Position);
                         _keyframesFrameModel.SetParameters(PZ);
                         OnPropertyChanged("KeyFramesFrameModel");
                     }
                     if ((_startFrameModel != null) && (_endFrameModel != null))
                     {
-                        PZParameter PZ = PZParameterFromIOperatorProperty(_player.Start);
+                        Braveren.TaltaNia.PZParameter PZ = PZParameterFromIOperatorProperty(_player.Start);
                         _startFrameModel.SetParameters(PZ);
                         OnPropertyChanged("StartFrameModel");
 
-                        PZParameter PZ1 = PZParameterFromIOperatorProperty(_player.End);
+                        Braveren.TaltaNia.PZParameter PZ1 = PZParameterFromIOperatorProperty(_player.End);
                         _endFrameModel.SetParameters(PZ1);
                         OnPropertyChanged("EndFrameModel");
                     }
@@ -2190,7 +2191,7 @@ namespace MediaEditor
             {
                 // The keyframe frame is hidden while the start or end frame is being dragged, so
                 // the frames do not overlap.
-                if (_mode != FormatterInterpolationMode.Keyframed || _startFrameModel.Dragging || _endFrameModel.Dragging)
+                if (_mode != FormatterInterpolationMode.Keyframes || _startFrameModel.Dragging || _endFrameModel.Dragging)
                 {
                     return Visibility.Hidden;
                 }
@@ -2218,7 +2219,7 @@ namespace MediaEditor
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
-            else if (_mode == FormatterInterpolationMode.Keyframed && PZFrameModel == _startFrameModel)
+            else if (_mode == FormatterInterpolationMode.Keyframes && PZFrameModel == _startFrameModel)
             {
                 // Editing the start or end frame moves the playhead to that end first, so the
                 // assigned keyframe lands on that time.
@@ -2230,7 +2231,7 @@ namespace MediaEditor
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
-            else if (_mode == FormatterInterpolationMode.Keyframed && PZFrameModel == _endFrameModel)
+            else if (_mode == FormatterInterpolationMode.Keyframes && PZFrameModel == _endFrameModel)
             {
                 if (_TransportModel.Position != _player.End)
                 {
@@ -2240,7 +2241,7 @@ namespace MediaEditor
                 Dragging = PZFrameModel.Dragging;
                 ModifyFormatterInterpolationGALROZA(InterpolationActions);
             }
-            else if (_mode == FormatterInterpolationMode.Keyframed && PZFrameModel == _keyframesFrameModel)
+            else if (_mode == FormatterInterpolationMode.Keyframes && PZFrameModel == _keyframesFrameModel)
             {
                 TimeInterpolation SelectedInterpolation = GetCurTimeInterpolation();
                 OperatorInterpolationAction[] InterpolationActions;
@@ -2261,7 +2262,7 @@ namespace MediaEditor
             }
         }
 
-        private OperatorInterpolationAction[] CreateKeyframeActions(OperatorInterpolationActionType type, PZParameter param, TimeInterpolation ti)
+        private OperatorInterpolationAction[] CreateKeyframeActions(OperatorInterpolationActionType type, Braveren.TaltaNia.PZParameter param, TimeInterpolation ti)
         {
             OperatorInterpolationAction[] InterpolationActions = new OperatorInterpolationAction[4];
             double[] values = new double[] { param.zoom, param.x, param.y, param.r };
@@ -2535,7 +2536,7 @@ namespace MediaEditor
         {
             // Panel edits in Keyframed mode are rewritten as anchor or keyframe actions at the
             // playhead. At the clip end the actions from the bag pass through unchanged.
-            if (_mode != FormatterInterpolationMode.Keyframed || _player.Position == _player.End)
+            if (_mode != FormatterInterpolationMode.Keyframes || _player.Position == _player.End)
             {
                 return;
             }
@@ -2549,7 +2550,7 @@ namespace MediaEditor
 
             // The edit starts from the parameters currently shown. Only the values the bag
             // actually changed overwrite them, and the other three values are kept.
-            PZParameter PZParaCopy = _FormatterParameter;
+            Braveren.TaltaNia.PZParameter PZParaCopy = _FormatterParameter;
             bool found = false;
 
             for (int i = 0; i < InterpolationActions.Length; i++)
@@ -2624,7 +2625,7 @@ namespace MediaEditor
             return InterpolationActions;
         }
 
-        private OperatorInterpolationAction[] CreateAnchorInterpolationActions(MTime time, PZParameter PZ)
+        private OperatorInterpolationAction[] CreateAnchorInterpolationActions(MTime time, Braveren.TaltaNia.PZParameter PZ)
         {
             // All four parameters get an anchor at the same time, which keeps zoom, x, y and
             // rotation keyed together.
@@ -2770,7 +2771,7 @@ namespace MediaEditor
                 // The smooth entry means SMOOTH in start/end mode and BEZIER in the other modes.
                 case 2:
                     {
-                        if (_mode == FormatterInterpolationMode.KeyframesStartEnd)
+                        if (_mode == FormatterInterpolationMode.StartEnd)
                         {
                             return TimeInterpolation.EaseInOutAtKey;
                         }
@@ -2846,8 +2847,7 @@ namespace MediaEditor
                     VelocitySelectIndex = 1;
                     break;
 
-                // Both BEZIER and SMOOTH show as the single smooth entry.
-                case TimeInterpolation.EaseInOutAtKey:
+                // BEZIER and SMOOTH are both EaseInOutAtKey: the single smooth entry.
                 case TimeInterpolation.EaseInOutAtKey:
                     VelocitySelectIndex = 2;
                     break;

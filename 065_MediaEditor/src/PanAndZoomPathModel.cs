@@ -96,7 +96,7 @@ namespace MediaEditor
         /// </summary>
         public void SetProperty(IOperatorProperty prop)
         {                        
-            if (prop == null || _parentModel.IsKeyframesMode == false) return;
+            if (prop == null || _parentModel.IsKeyframesMode == 0) return;
             List<Point> keyPnts = new List<Point>();            
             double mainkeyZoom = ((TypedParameterValue<double>)prop.Parameters[0].Keyframes[0].key.Value).Value;
             double mainkeyX = ((TypedParameterValue<double>)prop.Parameters[1].Keyframes[0].key.Value).Value;

@@ -110,18 +110,18 @@ namespace MediaEditor
         private void CheckAllReady()
         {
             bool allReady = _Start.IsAssigned && _End.IsAssigned && _Position.IsAssigned && _FrameLength.IsAssigned;
-            if (allReady && _State == PlayerStates.kIdle)
+            if (allReady && _State == PlayerStates.None)
             {
-                State = PlayerStates.kStopped;
+                State = PlayerStates.Stop;
             }
-            else if (!allReady && _State != PlayerStates.kStopped)
+            else if (!allReady && _State != PlayerStates.Stop)
             {
                 this.Pause();
-                State = PlayerStates.kIdle;
+                State = PlayerStates.None;
             }
         }
 
-        private PlayerStates _State = PlayerStates.kIdle;
+        private PlayerStates _State = PlayerStates.None;
         public PlayerStates State
         {
             get { return _State; }
@@ -147,7 +147,7 @@ namespace MediaEditor
                 _PlayTimer = null;
             }
             _playspeed = 0;
-            this.State = PlayerStates.kPaused;
+            this.State = PlayerStates.Pause;
             return true;
         }
 
@@ -169,7 +169,7 @@ namespace MediaEditor
             // and returns false.
             if (speed == 0)
             {
-                if (_shuttleState == PlayerStates.kShuttle)
+                if (_shuttleState == PlayerStates.ShuttleFwd)
                 {
                     speed = 1;
                     to = _End;
@@ -195,7 +195,7 @@ namespace MediaEditor
             // 20 ms. Math.Min keeps the int cast in range for tiny speeds. A due time of 0 makes
             // the first step immediate.
             _PlayTimer = new Timer(PlayTick, this, 0, (int)Math.Min(int.MaxValue, _FrameLength.Seconds * 1000 / Math.Abs(speed)));
-            this.State = PlayerStates.kShuttle;
+            this.State = PlayerStates.ShuttleFwd;
             return true;
         }
         public bool Play(MTime from, MTime to, double speed, bool Loop)

@@ -113,7 +113,7 @@ namespace MediaEditor
             {
                 if (_UserControl != null)
                 {
-                    if (m.IsKeyframesMode)
+                    if (m.IsKeyframesMode != 0)
                     {
                         // Reset all three frames to the same level first, so only the one picked
                         // below ends up on top at 2.
@@ -138,7 +138,7 @@ namespace MediaEditor
 
                     UIElement sp = _UserControl.SettingsPanel;
                     if (sp != null)
-                        sp.IsEnabled = m.IsKeyframesStartEndMode == false || m.PositionAtStartOrEnd;
+                        sp.IsEnabled = m.IsKeyframesStartEndMode == 0 || m.PositionAtStartOrEnd;
                 }
             }
 

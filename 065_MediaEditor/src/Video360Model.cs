@@ -17,8 +17,9 @@ using Braveren.RenroTia.ElromexTools;
 using System.Windows.Media.Imaging;
 using Braveren.ElrenoServices;
 using Braveren.TaltaNia;
-using Braveren.ElrenoServices.AssetDb;
+using Braveren.TaltaNia.AssetDb;
 using ICommand = System.Windows.Input.ICommand;
+using RD = Braveren.RenroTia.EditorComponents.ClipEditorComponents.RD;
 
 namespace MediaEditor
 {
@@ -325,7 +326,7 @@ namespace MediaEditor
                 {
                     ImageParameters imageParameters = default(ImageParameters);
                     CImageCacheTarget cacheTarget = new CImageCacheTarget();
-                    if (imageSource.GetImage(cacheTarget, imageParameters, ThumbnailRequestOptions.FullResolution, null).State == CacheRequestState.Completed)
+                    if (imageSource.GetImage(cacheTarget, imageParameters, ThumbnailRequestOptions.None, null).State == CacheRequestState.Completed)
                         _PreviewFrame = cacheTarget.ResultImage;
                 }
             }
@@ -582,7 +583,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -603,7 +604,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -624,7 +625,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -645,7 +646,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -666,7 +667,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -687,7 +688,7 @@ namespace MediaEditor
                 if (pixie == null || bclip == null) return false;
 
                 var type = bclip.ObjectType;
-                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AudioVideoClip))
+                if (pixie.IsFeatureEnabled(PixieFeatureenum.Assist360Enabled) && (type == ObjectType.VideoClip || type == ObjectType.AV_Clip))
                 {
                     return true;
                 }
@@ -1266,7 +1267,7 @@ namespace MediaEditor
                 // other.
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && !ComparePositionTime())
                 {
-                    M_BaseCE.Player.Seek(GetSeekTime(false), isForce: false);
+                    M_BaseCE.Player.Seek(GetSeekTime(false), false);
                 }
             }
 
@@ -1276,7 +1277,7 @@ namespace MediaEditor
 
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && !ComparePositionTime())
                 {
-                    M_BaseCE.Player.Seek(GetSeekTime(false), isForce: false);
+                    M_BaseCE.Player.Seek(GetSeekTime(false), false);
                 }
                 OnPropertyChanged("PreviewPosition");
             }
@@ -1326,7 +1327,7 @@ namespace MediaEditor
                 // back-and-forth once both players agree.
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && !ComparePositionTime())
                 {
-                    M_PreviewBaseCE.Player.Seek(GetSeekTime(true), isForce: false);
+                    M_PreviewBaseCE.Player.Seek(GetSeekTime(true), false);
                 }
                 OnPropertyChanged("Position");
                 OnPropertyChanged("PositionInClip");
@@ -1338,7 +1339,7 @@ namespace MediaEditor
 
                 if (!M_PreviewBaseCE.IsPlaying && !M_BaseCE.IsPlaying && !ComparePositionTime())
                 {
-                    M_PreviewBaseCE.Player.Seek(GetSeekTime(true), isForce: false);
+                    M_PreviewBaseCE.Player.Seek(GetSeekTime(true), false);
                 }
             }
         }

@@ -387,6 +387,30 @@ namespace Braveren.RenroTia.EditorComponents.Export
       }
     }
 
+    /// <summary>
+    /// Whether the preview tab can be chosen; the view locks the tab that is not shown while an
+    /// export runs.
+    /// </summary>
+    public bool IsPreviewTabEnabled
+    {
+      get { return _isPreviewTabEnabled; }
+      set
+      {
+        _isPreviewTabEnabled = value;
+        OnPropertyChanged("IsPreviewTabEnabled");
+      }
+    }
+
+    public bool IsExportQueueTabEnabled
+    {
+      get { return _isExportQueueTabEnabled; }
+      set
+      {
+        _isExportQueueTabEnabled = value;
+        OnPropertyChanged("IsExportQueueTabEnabled");
+      }
+    }
+
     public bool IsTargetDocument
     {
       get { return _isTargetDocument; }
@@ -616,6 +640,8 @@ namespace Braveren.RenroTia.EditorComponents.Export
     private bool _isExportMyDVD;
     private bool _isInitializeDocument;
     private bool _isDeleteAllClickEnable;
+    private bool _isPreviewTabEnabled = true;
+    private bool _isExportQueueTabEnabled = true;
     #endregion
   }
 }

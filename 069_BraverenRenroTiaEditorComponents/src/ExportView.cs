@@ -775,7 +775,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     }
                     else if (noEnoughSpaceMessage.ChangeTargetDisc)
                     {
-                        _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", string.Format(LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.NoEnoughSpace.ChangeTargetDisc/Message"), DescriptionHelper.GetSizeDescription(ExportModel.ExportDVDModel.UsedSpace)), LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.NoEnoughSpace.ChangeTargetDisc/Header"));
+                        _errorHandler.ReportModalError(Window.GetWindow(_userControl), "Export", string.Format(LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.NoEnoughSpace.ChangeTargetDisc/Message"), DescriptionHelper.GetSizeDescription(ExportModel.ExportDVDModel.UsedSpace, true)), LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export.NoEnoughSpace.ChangeTargetDisc/Header"));
                     }
                     else if (noEnoughSpaceMessage.AdjustSettingsAuto)
                     {
@@ -783,7 +783,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     }
                     else if (noEnoughSpaceMessage.AdjustSettingsManually)
                     {
-                        IView indivView = base.FindParentView(this.GetType()).FindView("ExportFormatView");
+                        IView indivView = base.FindParentView(this.GetType()).FindView("ExportFormatView", true);
                         if (indivView != null)
                             (indivView as Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat.ExportFormatView).AdvancedSettingsCommand.Execute(null);
                     }
@@ -1599,7 +1599,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                      // The chosen cloud type is passed back to the caller in CustomData as an
                      // IntPtr, e.g. "Vimeo" gives (IntPtr)3.
                      e.CustomData = (IntPtr)cloudType;
-                     if (r == EVVOTRO.USS_RESPONSE.USS_UPLOADER_AUTHORIZATION_SUCCESSFUL)
+                     if (r == EVVOTRO.USS_RESPONSE.OK)
                      {
                          ProviderWebPicture = CloudPublisher;
                          ProviderWebName = service.getServiceUserName(); ;
@@ -1922,16 +1922,16 @@ namespace Braveren.RenroTia.EditorComponents.Export
 
             switch (state)
             {
-                case EVVOTRO.USSUploadState.USS_UPLOADER_STATUS_ANALYSIS_UPLOADING:
+                case EVVOTRO.USSUploadState.USS_VIDEOUPLOAD_BEGIN:
                     break;
-                case EVVOTRO.USSUploadState.USS_UPLOADER_STATUS_UPLOADING:
+                case EVVOTRO.USSUploadState.USS_VIDEOUPLOAD_UPLOADING:
                     string url = service.getWatchURL();
                     progressInfo.UpdateProgress(1, (int)progress, url);
                     break;
-                case EVVOTRO.USSUploadState.USS_UPLOADER_STATUS_START_POSTPROCESSING:
+                case EVVOTRO.USSUploadState.USS_VIDEOUPLOAD_VIDEO_DATA_SENT:
                     this.progressInfo.UpdateProgress(2, (int)progress, "");
                     break;
-                case EVVOTRO.USSUploadState.USS_UPLOADER_STATUS_SUCCEEDED:
+                case EVVOTRO.USSUploadState.USS_VIDEOUPLOAD_FINISH:
                     this.progressInfo.UpdateProgress(0, (int)progress, "");
                     break;
             }

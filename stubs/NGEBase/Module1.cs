@@ -187,4 +187,72 @@ internal partial class Module1
 		}
 		return true;
 	}
+	// Compares two file paths as the file system does (full path, case-insensitive); 0 when they name one file.
+	internal static int mxs(NativeFilePathString a, NativeFilePathString b)
+	{
+		return string.Compare(System.IO.Path.GetFullPath(a.op_Implicit()), System.IO.Path.GetFullPath(b.op_Implicit()), StringComparison.OrdinalIgnoreCase);
+	}
+	// An engine object's address, for the traces.
+	internal static unsafe ulong moo(CPNGObject* obj)
+	{
+		return (ulong)obj;
+	}
+
+	// The native smart pointers (CPObjectMemory, CPRTObject): release, free, assign and validity. Without the
+	// engine there is nothing to count: a release or assignment changes nothing, a non-null pointer is valid.
+	internal static unsafe void mgv(vfcore.CPObjectMemory* obj)
+	{
+	}
+
+	internal static unsafe void delete(void* obj, int size)
+	{
+	}
+
+	internal static unsafe void mfx(vfcore.CPObjectMemory* target, vfcore.CPObjectMemory* source)
+	{
+	}
+
+	internal static unsafe bool mhs(vfcore.CPObjectMemory* obj)
+	{
+		return obj != null;
+	}
+
+	internal static unsafe void mes(vfcore.CPRTObject* target, vfcore.CPRTObject* source)
+	{
+	}
+
+	internal static unsafe bool mey(vfcore.CPRTObject* obj)
+	{
+		return obj != null;
+	}
+
+	// The Win32 Sleep of the native side.
+	internal static void Sleep(int milliseconds)
+	{
+		System.Threading.Thread.Sleep(milliseconds);
+	}
+
+	// The run-time object pointer cells (WCPRTObject) and the bitmap handles (DibHandle): without the engine
+	// there is nothing to pool, assign or count; a non-null pointer is valid.
+	internal static unsafe void ReleaseRtObjectToPool(vfcore.CPRTObject* obj)
+	{
+	}
+
+	internal static unsafe void AssignRtObject(vfcore.CPRTObject* target, vfcore.CPRTObject* source)
+	{
+	}
+
+	internal static unsafe bool IsRtObjectValid(vfcore.CPRTObject* obj)
+	{
+		return obj != null;
+	}
+
+	internal static unsafe void mwd(vfcore.CPTCDib* target, vfcore.CPTCDib* source)
+	{
+	}
+
+	internal static unsafe bool mia(vfcore.CPMemory* obj)
+	{
+		return obj != null;
+	}
 }

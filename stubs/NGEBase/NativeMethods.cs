@@ -1,5 +1,5 @@
 // Stand-in for the native helper functions that the S_iaf_NGEBase mixed assembly calls through NativeMethods, compiled into 009's project.
-internal static class NativeMethods
+internal static partial class NativeMethods
 {
 	// Continues a command's checksum over one of its values.
 	internal static uint UpdateCrc(uint value, uint crc)

@@ -11,6 +11,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using CompositeCProxy;
+using NGEBase;
 
 namespace CompositeCProxy
 {
@@ -346,6 +347,12 @@ namespace CompositeCProxy
 					}
 				}
 			}
+		}
+
+		public virtual PlaybackDisplayMode Playback_DisplayMode
+		{
+			get { return this._PlaybackDisplayMode; }
+			set { this._PlaybackDisplayMode = value; }
 		}
 
 		public virtual HashSet<PlaybackDisplayMode> Playback_AllowedDisplayMode
@@ -849,6 +856,10 @@ namespace CompositeCProxy
 					}
 				}
 				return _SeekMonitor;
+			}
+			set
+			{
+				this._SeekMonitor = value;
 			}
 		}
 
@@ -2221,7 +2232,7 @@ namespace CompositeCProxy
 		private void Init()
 		{
 			this._needPollEvent = new ManualResetEvent(false);
-			this._stateInfo = PlayerStates.Closed;
+			this._stateInfo = PlayerStates.None;
 			MTime mTime = new MTime(0d);
 			this._position = mTime;
 
@@ -2248,9 +2259,9 @@ namespace CompositeCProxy
 			this._PeakCount = 2;
 			this._AllPeaks = new Dictionary<int, float[]>();
 
-			this._LastSeekMonitor = eSeekMonitor.Off;
-			this._SeekMonitor = eSeekMonitor.Off;
-			this._SimulateMode = eSimulateMode.Simulate_Off;
+			this._LastSeekMonitor = eSeekMonitor.SM_Default;
+			this._SeekMonitor = eSeekMonitor.SM_Default;
+			this._SimulateMode = eSimulateMode.SM_NoCompile;
 			this._SoloVideoNode = ID.InvalidId;
 			this._SoloAudioNode = ID.InvalidId;
 			this._SoloContextMode = SoloContextMode.None;
@@ -2604,7 +2615,7 @@ namespace CompositeCProxy
 			}
 			IEffectManager effectManager = PublicInterface.Get<IEffectManager>();
 			this._effMan = effectManager;
-			if (effectManager != null && !this._effMan.IsPrioGroupInitialized(OperatorLoadingPriority.EffectsLoadingPrioBuildIn))
+			if (effectManager != null && !this._effMan.IsPrioGroupInitialized(OperatorLoadingPriority.System))
 			{
 				this._systemEffectLoadedEvent = new ManualResetEvent(false);
 				this._effMan.PrioGroupInitialized += new OperatorManagerPrioGroupInitializedHandler(this.OnOperatorManagerPrioGroupInitialized);

@@ -26,6 +26,8 @@ namespace Braveren.TaltaNia
 		// The list of inputs a player plays from, and the gap object between clips.
 		InputList,
 		Filler,
+		// An imported title clip's definition.
+		TitleClipDefinition,
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
 		Unknown = NGObject,

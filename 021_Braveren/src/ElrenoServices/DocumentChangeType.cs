@@ -55,6 +55,13 @@ namespace Braveren.TaltaNia
         Refresh = 15,
 
         Reloaded = 16,
+        // A parameter's keyframe was added, removed or moved in time.
+        ParameterKeyframeAdded = 17,
+        ParameterKeyframeRemoved = 18,
+        ParameterKeyframeTimeModified = 19,
+        // A preset replaced, or recreated, the objects of a title.
+        ObjectIdsForTitleReplaced = 20,
+        ObjectIdsForTitleRecreated = 21,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Undo = UndoRedo,

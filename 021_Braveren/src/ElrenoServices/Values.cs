@@ -141,6 +141,7 @@ namespace Braveren.TaltaNia
 		public ParameterValue Value
 		{
 			get { return _value; }
+			set { _value = value; }
 		}
 
         public MTime Time

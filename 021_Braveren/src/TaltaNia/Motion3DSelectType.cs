@@ -10,6 +10,8 @@ namespace Braveren.TaltaNia
         Word,
         Letter,
         None,
+        // The whole clip, besides its layers, lines, words and letters.
+        Clip,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Character = Letter

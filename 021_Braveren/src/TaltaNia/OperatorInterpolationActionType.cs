@@ -20,6 +20,8 @@ namespace Braveren.TaltaNia
         DisableKeyframe,
         SetValueAndInterpolation,
         CopyFont,
+        // Adds a keyframe at the time, or removes the one there.
+        Toggle,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         None = none,

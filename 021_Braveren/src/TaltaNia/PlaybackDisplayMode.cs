@@ -22,6 +22,8 @@ namespace Braveren.TaltaNia
         PS_Stereo_Checkerboard,
         PS_AlphaChannel = 32,
         PS_PreferEffectBusOutput = 64,
+        // A small player inside another control: no mouse interaction, no scrubbing.
+        PS_Inlay = 128,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Auto = PS_Default,

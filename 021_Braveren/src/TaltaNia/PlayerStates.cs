@@ -24,6 +24,9 @@ namespace Braveren.TaltaNia
         Preview     = (1 << 9),
         Loop        = (1 << 10),
         HighLatency = (1 << 11),
+        // The runtime is being suspended, or is suspended (the player closed for the while).
+        Suspending  = (1 << 12),
+        Suspended   = (1 << 13),
         /// <summary>
         /// 1U is needed because 1 &lt;&lt; 31 in int is negative and cannot sit in a uint enum
         /// without an unchecked cast.

@@ -7,6 +7,14 @@ namespace Braveren.TaltaNia
         /// </summary>
         Timeline = 0,
         Timeline_Test_Plugin = 1,
-        Timeline_Test_Sink = 2
+        Timeline_Test_Sink = 2,
+        /// <summary>
+        /// An export that encodes every frame anew, or one that keeps the parts of the source
+        /// that need no new encoding (smart rendering).
+        /// </summary>
+        ReEncode = 3,
+        Smart = 4,
+        // Spelling of the transform service (see DECISIONS.md of the engine core).
+        Normal = Timeline
     }
 }

@@ -5,10 +5,18 @@ namespace Braveren.TaltaNia
     /// </summary>
     public enum SoloContextMode
     {
+        /// <summary>
+        /// No solo mode chosen: nothing is soloed.
+        /// </summary>
+        None = -1,
         Solo = 0,
         SourceAndBackground = 1,
         Track = 2,
         TrackAndBackground = 3,
-        All = 4
+        All = 4,
+        /// <summary>
+        /// Only the clip's correction collection is soloed.
+        /// </summary>
+        CorrectionCollectionSolo = 5
     }
 }

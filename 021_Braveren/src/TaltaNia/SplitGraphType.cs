@@ -10,6 +10,10 @@ namespace Braveren.TaltaNia
         SPLIT_GENERAL_POLYGON = 2,
         SPLIT_CURVE = 3,
         SPLIT_HEART = 4,
-        SPLIT_MOON = 5
+        SPLIT_MOON = 5,
+        /// <summary>
+        /// The graph behind the split shapes, which is never selected.
+        /// </summary>
+        Background = 6
     }
 }

@@ -17,6 +17,14 @@ namespace Braveren.TaltaNia
         AnchorEaseIn = 16,
         AnchorEaseOut = 32,
         AnchorEaseInOut = 64,
+        /// <summary>
+        /// The kinds of a time remapping's curve: the frame held, a variable speed, a Hermite
+        /// curve, and none chosen.
+        /// </summary>
+        Hold = 128,
+        VariableSpeed = 256,
+        Hermite = 512,
+        None = 1024,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Linear = linear,

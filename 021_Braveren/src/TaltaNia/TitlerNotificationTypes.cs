@@ -37,6 +37,8 @@ namespace Braveren.TaltaNia
         /// An object's layer list changed.
         /// </summary>
         LayersChange,
+        // The scene's duration changed.
+        SceneDuration,
         /// <summary>
         /// Unknown is the highest value, not zero, unlike in TitlerObjectTypes.
         /// </summary>

@@ -65,9 +65,17 @@ namespace Braveren.TaltaNia
             _valueType = type;
         }
 
+        /// <summary>
+        /// Setting it takes the type of the new value, as the constructor does.
+        /// </summary>
         public object Value
         {
             get { return _value; }
+            set
+            {
+                _value = value is int ? (long)(int)value : value;
+                _valueType = TypeOf(_value);
+            }
         }
 
         public TitlerValueType ValueType

@@ -5,6 +5,7 @@ using System.Windows;
 using Braveren.RenroTia.Api;
 using System.Windows.Controls;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
+using Braveren.AppFramework;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor
 {

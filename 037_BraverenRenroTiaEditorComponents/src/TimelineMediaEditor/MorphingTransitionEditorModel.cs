@@ -20,6 +20,7 @@ using System.ComponentModel;
 
 using Braveren.TaltaNia.Commands.Sequence;
 using PinnacleServices = Braveren.TaltaNia;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 
 

@@ -10,6 +10,7 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor
 {

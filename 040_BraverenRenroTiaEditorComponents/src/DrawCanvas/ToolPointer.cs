@@ -12,6 +12,20 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
         private SelectionMode selectMode = SelectionMode.None;
         private Point lastPoint;
 
+        /// <summary>
+        /// What the drag in progress does; a subclass or the canvas may change it after the press.
+        /// </summary>
+        public SelectionMode SelectMode
+        {
+            get { return selectMode; }
+            set { selectMode = value; }
+        }
+
+        /// <summary>
+        /// The object whose handle a Size drag moves; null: the canvas's current object.
+        /// </summary>
+        public GraphicsBase ResizeObject { get; set; }
+
         public override void OnMouseDown(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
         {
             Point point = e.GetPosition(drawingCanvas);
@@ -26,6 +40,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 {
                     selectMode = SelectionMode.Size;
                     drawingCanvas.HandleNumber = hit;
+                    ResizeObject = graphics;
                 }
                 else if (hit == 0)
                 {
@@ -79,7 +94,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             }
             else if (selectMode == SelectionMode.Size)
             {
-                graphics.MoveHandleTo(point, drawingCanvas.HandleNumber);
+                (ResizeObject ?? graphics).MoveHandleTo(point, drawingCanvas.HandleNumber);
                 drawingCanvas.Wasmove = true;
             }
         }
@@ -95,6 +110,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 drawingCanvas.ReleaseMouseCapture();
             }
             selectMode = SelectionMode.None;
+            ResizeObject = null;
             drawingCanvas.HandleNumber = -1;
         }
 

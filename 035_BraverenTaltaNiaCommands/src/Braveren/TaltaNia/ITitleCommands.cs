@@ -906,7 +906,15 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// FollowTrackedObject
         /// </summary>
-        FollowTrackedObject = 3
+        FollowTrackedObject = 3,
+        /// <summary>
+        /// Tracking is on, but the track holds no tracked object (its path was cleared).
+        /// </summary>
+        NotContainMotionTrackObject = 4,
+        /// <summary>
+        /// The tracker no longer updates the path shown in the editor.
+        /// </summary>
+        StopUIUpdateTracker = 5
     }
 
     /// <summary>
@@ -999,7 +1007,11 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// 粘贴关键帧
         /// </summary>
-        PasteKeyFrame = 6
+        PasteKeyFrame = 6,
+        /// <summary>
+        /// The key at the current time takes the shape's new values.
+        /// </summary>
+        ModifyKeyFrame = 7
     }
 
     /// <summary>

@@ -65,7 +65,7 @@ namespace Braveren.RenroTia.ElromexTools
         /// Returns false when there is no sequence or CanDo fails. With testOnly it only reports
         /// CanDo and runs nothing.
         /// </summary>
-        protected bool ExecuteCommand(ICommand command, bool simulate, bool testOnly)
+        protected bool ExecuteCommand(ICommand command, bool simulate = false, bool testOnly = false)
         {
             if (CommandSequence == null)
             {

@@ -31,7 +31,10 @@ namespace Braveren.RenroTia.ElromexTools
         MXF,
         MXFPro,
         ISA,
-        VCH
+        VCH,
+        // Editions whose licence unlocks the effect editor's pan and zoom.
+        PixieConform,
+        EffectComposer
     }
 
     [Flags]

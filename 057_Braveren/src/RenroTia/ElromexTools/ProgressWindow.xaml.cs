@@ -75,6 +75,15 @@ namespace Braveren.RenroTia.ElromexTools
             }
         }
 
+        /// <summary>
+        /// Whether the window offers its close (cancel) button.
+        /// </summary>
+        public bool IsCloseWndVisible
+        {
+            get { return cancelButton.Visibility == Visibility.Visible; }
+            set { cancelButton.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
         #region Private Methods
         private void Notify(string propertyName)
         {

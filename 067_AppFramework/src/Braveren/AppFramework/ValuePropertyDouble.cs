@@ -6,7 +6,7 @@ namespace Braveren.AppFramework
     /// A number between Min and Max, edited in steps of Granularity.
     /// </summary>
     [Serializable]
-    public class ValuePropertyDouble : ValueProperty<double>
+    public class ValuePropertyDouble : ValuePropertyRange<double, double>
     {
         private double _min;
         private double _max;
@@ -88,13 +88,13 @@ namespace Braveren.AppFramework
             Tooltip = tooltip;
         }
 
-        public double MinRange
+        public override double MinRange
         {
             get { return _min; }
             set { _min = value; OnPropertyChanged("MinRange"); }
         }
 
-        public double MaxRange
+        public override double MaxRange
         {
             get { return _max; }
             set { _max = value; OnPropertyChanged("MaxRange"); }

@@ -540,13 +540,13 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 		{
 			OperatorInterpolationAction[] actions = new OperatorInterpolationAction[5];
 			actions[0].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, (int)ExportVideoFormat.PixelX.Value), MTime.Zero),
-				null, InterpolationTypes.Step, TimeInterpolation.Video);
+				null, InterpolationTypes.Step, TimeInterpolation.linear);
 			actions[0].ParameterID = WidthParameterId;
-			actions[0].type = OperatorInterpolationActionType.AnimationValue;
+			actions[0].type = OperatorInterpolationActionType.SetValue;
 			actions[1].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, (int)ExportVideoFormat.PixelY.Value), MTime.Zero),
-				null, InterpolationTypes.Step, TimeInterpolation.Video);
+				null, InterpolationTypes.Step, TimeInterpolation.linear);
 			actions[1].ParameterID = HeightParameterId;
-			actions[1].type = OperatorInterpolationActionType.AnimationValue;
+			actions[1].type = OperatorInterpolationActionType.SetValue;
 			bool fpsChanged = false;
 			_exportModel.ExecuteInterpolationCommand(actions, false, ref fpsChanged);
 		}
@@ -562,51 +562,51 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 			{
 				OperatorInterpolationAction[] actions = new OperatorInterpolationAction[5];
 				actions[0].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, (int)ExportVideoFormat.PixelX.Value), MTime.Zero),
-					null, InterpolationTypes.Step, TimeInterpolation.Video);
+					null, InterpolationTypes.Step, TimeInterpolation.linear);
 				actions[0].ParameterID = WidthParameterId; 
-				actions[0].type = OperatorInterpolationActionType.AnimationValue;
+				actions[0].type = OperatorInterpolationActionType.SetValue;
 				actions[1].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, (int)ExportVideoFormat.PixelY.Value), MTime.Zero),
-					null, InterpolationTypes.Step, TimeInterpolation.Video);
+					null, InterpolationTypes.Step, TimeInterpolation.linear);
 				actions[1].ParameterID = HeightParameterId;
-				actions[1].type = OperatorInterpolationActionType.AnimationValue;
+				actions[1].type = OperatorInterpolationActionType.SetValue;
 				// FrameLength is per-frame duration. For example, 0.04 s gives 25 fps before
 				// snapping.
 				double fps = 1 / ExportVideoFormat.FrameLength.Seconds;
 				CorrectFrameRate(ref fps);
 				actions[2].key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, fps), MTime.Zero),
-				   null, InterpolationTypes.Step, TimeInterpolation.Video);
+				   null, InterpolationTypes.Step, TimeInterpolation.linear);
 				actions[2].ParameterID = FPSParameterId;
-				actions[2].type = OperatorInterpolationActionType.AnimationValue;
+				actions[2].type = OperatorInterpolationActionType.SetValue;
 				actions[3].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, (int)ExportVideoFormat.InterlacedType.Value), MTime.Zero),
-					null, InterpolationTypes.Step, TimeInterpolation.Video);
+					null, InterpolationTypes.Step, TimeInterpolation.linear);
 				actions[3].ParameterID = InterlacingParamId;
-				actions[3].type = OperatorInterpolationActionType.AnimationValue;
+				actions[3].type = OperatorInterpolationActionType.SetValue;
 				actions[4].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT,
 					GetBitrate((int)ExportVideoFormat.PixelX.Value, (int)ExportVideoFormat.PixelY.Value, ExportVideoFormat.Bitrate.Value)), MTime.Zero),
-					null, InterpolationTypes.Step, TimeInterpolation.Video);
+					null, InterpolationTypes.Step, TimeInterpolation.linear);
 				actions[4].ParameterID = VideoBitrateParamId;
-				actions[4].type = OperatorInterpolationActionType.AnimationValue;
+				actions[4].type = OperatorInterpolationActionType.SetValue;
 				// Coming from the editor, an over-limit format is clamped instead of rejected: to
 				// 1280×720 above 30 fps, or 1920×1080 otherwise. The other timeline values stay.
 				if (isFromEdit && _cantTransformHighQuality)
 				{
-					if (actions[0].type == OperatorInterpolationActionType.AnimationValue && actions[0].ParameterID == WidthParameterId)
+					if (actions[0].type == OperatorInterpolationActionType.SetValue && actions[0].ParameterID == WidthParameterId)
 					{
 						if (ExportVideoFormat.PixelX.Value * ExportVideoFormat.PixelY.Value * fps > _maxExportParam)
 						{
 							if (fps > 30)
 							{
 								actions[0].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 1280), MTime.Zero),
-									null, InterpolationTypes.Step, TimeInterpolation.Video);
+									null, InterpolationTypes.Step, TimeInterpolation.linear);
 								actions[1].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 720), MTime.Zero),
-									null, InterpolationTypes.Step, TimeInterpolation.Video);
+									null, InterpolationTypes.Step, TimeInterpolation.linear);
 							}
 							else
 							{
 								actions[0].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 1920), MTime.Zero),
-									null, InterpolationTypes.Step, TimeInterpolation.Video);
+									null, InterpolationTypes.Step, TimeInterpolation.linear);
 								actions[1].key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.INT, 1080), MTime.Zero),
-									null, InterpolationTypes.Step, TimeInterpolation.Video);
+									null, InterpolationTypes.Step, TimeInterpolation.linear);
 							}
 							judge = false;  
 						}
@@ -614,7 +614,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 				}
 				else if (_cantTransformHighQuality)
 				{
-					if (actions[0].type == OperatorInterpolationActionType.AnimationValue && actions[0].ParameterID == WidthParameterId)
+					if (actions[0].type == OperatorInterpolationActionType.SetValue && actions[0].ParameterID == WidthParameterId)
 					{
 						if (ExportVideoFormat.PixelX.Value * ExportVideoFormat.PixelY.Value * fps > _maxExportParam)
 						{

@@ -2084,7 +2084,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			return itemList.ToArray();
 		}
 		
-		public static bool IsDefaultSplitScreenSequence(PinnacleServices.ISequence sequence)
+		public static bool IsDefaultSplitScreenSequence(this PinnacleServices.ISequence sequence)
 		{
 			if (sequence == null)
 				return false;

@@ -36,7 +36,7 @@ namespace Braveren.AppFramework.WPF
         /// Puts the object itself, not a serialized copy, into the data object; it can be read
         /// back only inside this program.
         /// </summary>
-        public static void SetDataNonSerialized(IDataObject data, string format, object value)
+        public static void SetDataNonSerialized(this IDataObject data, string format, object value)
         {
             data.SetData(format, value, false);
         }

@@ -13,7 +13,7 @@ namespace Braveren.AppFramework.WPF
         /// <summary>
         /// Fills the inside of the handles.
         /// </summary>
-        protected static readonly Brush _internalBrush = CreateInternalBrush();
+        protected static readonly SolidColorBrush _internalBrush = CreateInternalBrush();
 
         /// <summary>
         /// Fills the middle of the handles, and a handle that is clicked.
@@ -26,12 +26,12 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         protected const double HandleSize = 8.0;
 
-        private static Brush CreateInternalBrush()
+        private static SolidColorBrush CreateInternalBrush()
         {
             return CreateBrush(Colors.White);
         }
 
-        private static Brush CreateBrush(Color color)
+        private static SolidColorBrush CreateBrush(Color color)
         {
             SolidColorBrush brush = new SolidColorBrush(color);
             brush.Freeze();

@@ -171,10 +171,26 @@ namespace Braveren.AppFramework.WPF
         private void SelectAtMouse(MouseEventArgs e)
         {
             TElement element = ElementAt(e.OriginalSource);
-            if (element != null)
+            if (element != null && !IsManualSelectionClick(e.OriginalSource as DependencyObject, element))
             {
                 Select(element, e.GetPosition(element));
             }
+        }
+
+        /// <summary>
+        /// Whether the source, or an element between it and the item's element, takes its clicks
+        /// itself.
+        /// </summary>
+        private static bool IsManualSelectionClick(DependencyObject source, TElement element)
+        {
+            for (DependencyObject d = source; d != null && d != element; d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d))
+            {
+                if (SelectionAdorner.GetIsManualSelectionClick(d))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)

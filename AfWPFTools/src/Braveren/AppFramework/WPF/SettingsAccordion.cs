@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -25,6 +27,13 @@ namespace Braveren.AppFramework.WPF
 
         public event DroppedEventHandler Dropped;
 
+        /// <summary>
+        /// Raised when panels are opened (selected) or closed.
+        /// </summary>
+        public event NotifyCollectionChangedEventHandler SelectedItemsChanged;
+
+        private readonly ObservableCollection<object> _selectedItems = new ObservableCollection<object>();
+
         private readonly DragManager _dragManager;
         private readonly DropManager _dropManager;
 
@@ -36,6 +45,28 @@ namespace Braveren.AppFramework.WPF
             _dropManager = new DropManager(this);
             _dropManager.CanDrop += delegate(object sender, DropEventArgs e) { if (CanDrop != null) CanDrop(this, e); };
             _dropManager.Dropped += delegate(object sender, DropEventArgs e) { if (Dropped != null) Dropped(this, e); };
+            _selectedItems.CollectionChanged += delegate(object sender, NotifyCollectionChangedEventArgs e) { if (SelectedItemsChanged != null) SelectedItemsChanged(this, e); };
+        }
+
+        /// <summary>
+        /// The items whose panels are open.
+        /// </summary>
+        public ObservableCollection<object> SelectedItems
+        {
+            get { return _selectedItems; }
+        }
+
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            // An item that leaves the list is no longer open.
+            for (int i = _selectedItems.Count - 1; i >= 0; i--)
+            {
+                if (!Items.Contains(_selectedItems[i]))
+                {
+                    _selectedItems.RemoveAt(i);
+                }
+            }
         }
 
         public DragManager DragManager

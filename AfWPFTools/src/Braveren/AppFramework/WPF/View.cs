@@ -12,7 +12,10 @@ namespace Braveren.AppFramework.WPF
     {
         private IModel _model;
         private IView _parentView;
-        private bool _isFloat;
+        /// <summary>
+        /// The IsFloat state; a view that overrides IsFloat sets it itself.
+        /// </summary>
+        protected bool _isFloatMode;
         private string _floatTitle;
         protected Window _floatWindowOwner;
         private MVCInfo _mvcInfo;
@@ -104,13 +107,13 @@ namespace Braveren.AppFramework.WPF
 
         public virtual bool IsFloat
         {
-            get { return _isFloat; }
+            get { return _isFloatMode; }
             set
             {
-                if (_isFloat != value)
+                if (_isFloatMode != value)
                 {
                     OnPropertyChanging("IsFloat");
-                    _isFloat = value;
+                    _isFloatMode = value;
                     OnPropertyChanged("IsFloat");
                 }
             }
@@ -223,6 +226,40 @@ namespace Braveren.AppFramework.WPF
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The index-th of the nested views with the given name whose model is the given one, in
+        /// the order FindView searches (this view's nested views first, then theirs when
+        /// recursive); null when there are fewer.
+        /// </summary>
+        public IView FindView(string viewName, bool recursive, IModel model, int index)
+        {
+            System.Collections.Generic.List<IView> found = new System.Collections.Generic.List<IView>();
+            CollectViews(viewName, recursive, model, found);
+            return index >= 0 && index < found.Count ? found[index] : null;
+        }
+
+        private void CollectViews(string viewName, bool recursive, IModel model, System.Collections.Generic.List<IView> found)
+        {
+            foreach (IView view in _nestedViews)
+            {
+                if (view.ViewName == viewName && view.Model == model)
+                {
+                    found.Add(view);
+                }
+            }
+            if (recursive)
+            {
+                foreach (IView view in _nestedViews)
+                {
+                    View nested = view as View;
+                    if (nested != null)
+                    {
+                        nested.CollectViews(viewName, true, model, found);
+                    }
+                }
+            }
         }
 
         public IView FindParentView()

@@ -1,0 +1,14 @@
+using Braveren.TaltaNia;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
+
+internal partial class CICategories
+{
+	/// <summary>
+	/// The categories the object's IGetCategories interface reports; none once the interface was
+	/// dropped.
+	/// </summary>
+	public SourceCategories Categories
+	{
+		get { return _rtiGetCategories == null ? (SourceCategories)0 : _rtiGetCategories.GetCategories(); }
+	}
+}

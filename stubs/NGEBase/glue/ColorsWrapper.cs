@@ -1,0 +1,23 @@
+// Stand-in for the native rtiBase glue of ColorsWrapper: binding the wrapper to an engine object's interface.
+using System.Threading;
+using vfcore;
+
+unsafe partial class ColorsWrapper
+{
+	public ColorsWrapper()
+	{
+		_pInterface = new ColorsHandle();
+		_threadId = Thread.CurrentThread.ManagedThreadId;
+	}
+
+	public ColorsWrapper(ChannelHandle* pObj) : this()
+	{
+		_SetObject(pObj);
+	}
+
+	// Without the engine every object offers the interface: the handle keeps the object's pointer.
+	protected void _SetObject(ChannelHandle* pObj)
+	{
+		_pInterface.Bind(pObj);
+	}
+}

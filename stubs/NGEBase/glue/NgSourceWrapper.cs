@@ -1,0 +1,23 @@
+// Stand-in for the native rtiBase glue of NgSourceWrapper: binding the wrapper to an engine object's interface.
+using System.Threading;
+using vfcore;
+
+unsafe partial class NgSourceWrapper
+{
+	public NgSourceWrapper()
+	{
+		_pInterface = new NgSourceHandle();
+		_threadId = Thread.CurrentThread.ManagedThreadId;
+	}
+
+	public NgSourceWrapper(ChannelHandle* pObj) : this()
+	{
+		_SetObject(pObj);
+	}
+
+	// Without the engine every object offers the interface: the handle keeps the object's pointer.
+	protected void _SetObject(ChannelHandle* pObj)
+	{
+		_pInterface.Bind(pObj);
+	}
+}

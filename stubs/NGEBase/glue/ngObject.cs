@@ -1,0 +1,56 @@
+// Stand-in for the native side of ngObject: an engine object's id, name, metadata and markers, which without the engine are empty.
+using Braveren.TaltaNia;
+using vfcore;
+
+unsafe partial class ngObject
+{
+	public ngObject(CPNGObject* pObj, NGID id) : base((ChannelHandle*)pObj)
+	{
+		_id = id;
+	}
+
+	// Reads the object's id and version from the engine object; without the engine they stay as they are.
+	protected void ExtractValues(ChannelHandle* pObj)
+	{
+	}
+
+	public string Name
+	{
+		get { return string.Empty; }
+	}
+
+	public string UniqueName
+	{
+		get { return string.Empty; }
+	}
+
+	public ObjectType GetObjectType()
+	{
+		return default(ObjectType);
+	}
+
+	public string GetMetadata(string tagName)
+	{
+		return null;
+	}
+
+	public uint GetNumberOfMarkers()
+	{
+		return 0;
+	}
+
+	public MTime GetMarkerPosition(uint index)
+	{
+		return new MTime(0);
+	}
+
+	public MTime GetMarkerDuration(uint index)
+	{
+		return new MTime(0);
+	}
+
+	public string GetMarkerProperty(uint index, string tagName)
+	{
+		return null;
+	}
+}
