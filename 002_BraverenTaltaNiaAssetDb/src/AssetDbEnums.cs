@@ -139,6 +139,8 @@ namespace Braveren.TaltaNia.AssetDb
 		Variation					= 0x1000000000000,
 		// The sub-record holds a transcoded copy of its super record's media.
 		Transcoded					= 0x2000000000000,
+		// The sub-record is a clip of its super record's media, not one of its scenes.
+		MediaClip					= 0x4000000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,

@@ -63,18 +63,18 @@ class CIResolution : CProxyObjectSnapshot, IResolution
   public virtual bool
   GetVideoSourceInfo(
     MTime position,
-    ref VideoSourceInfo info)
+    out VideoSourceInfo info)
   {
-    return _rtiGetResolution.GetVideoSourceInfo(position, ref info);
+    return _rtiGetResolution.GetVideoSourceInfo(position, out info);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
   public virtual bool
   GetAudioSourceInfo(
     MTime position,
-    ref AudioSourceInfo info)
+    out AudioSourceInfo info)
   {
-    return _rtiGetResolution.GetAudioSourceInfo(position, ref info);
+    return _rtiGetResolution.GetAudioSourceInfo(position, out info);
   }
 
   /// <summary>

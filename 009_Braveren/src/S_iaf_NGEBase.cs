@@ -271,17 +271,6 @@ internal struct ISuggestDuration
     private long data;
 }
 
-/// <summary>
-/// Public and excluded from CLS checks, so public members that expose it raise no CLS warnings, but
-/// other CLS languages may not be able to use them.
-/// </summary>
-[StructLayout(LayoutKind.Sequential,Size=8)]
-[CLSCompliant(false)]
-public struct IUnknown
-{
-    private long data;
-}
-
 [StructLayout(LayoutKind.Sequential, Size=8)]
 internal struct IVideoRotate
 {
@@ -513,7 +502,7 @@ internal struct WatermarkModifier
 }
 
 /// <summary>
-/// 72 bytes, 8-byte aligned, public and outside CLS checks like IUnknown.
+/// 72 bytes, 8-byte aligned, public and outside CLS checks.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size=72)]
 [CLSCompliant(false)]

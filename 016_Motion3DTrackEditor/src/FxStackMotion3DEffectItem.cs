@@ -6,6 +6,7 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.Api;
 using MediaEditor;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 
 namespace Motion3DTrackEditor
@@ -120,7 +121,7 @@ namespace Motion3DTrackEditor
                 return;
             }
 
-            M_Motion3DEffectEditor.AllowKeyframes = EffectModelKeyframeMode.Normal;
+            M_Motion3DEffectEditor.AllowKeyframes = EffectModelKeyframeMode.Allow;
             M_Motion3DEffectEditor.ExtendedParameters = true;
             M_Motion3DEffectEditor.Duration = duration;
             M_Motion3DEffectEditor.FrameLength = frameLength;
@@ -133,8 +134,8 @@ namespace Motion3DTrackEditor
 
             // Assumes the effect exposes a Motion property; its ID becomes the operator id of the
             // stack entry.
-            IOperatorProperty pro = effect.GetProperty(SourceCategories.Motion);
-            FxStackMotion3DEffectItem item = new FxStackMotion3DEffectItem(_fx_subobjects, clip.As<ISource>(), seq, track, clip, effect.ObjectId, commandSeq, pro.ID, EffectUsage.Normal, SourceCategories.Motion,
+            IOperatorProperty pro = effect.GetProperty(SourceCategories.Effect);
+            FxStackMotion3DEffectItem item = new FxStackMotion3DEffectItem(_fx_subobjects, clip.As<ISource>(), seq, track, clip, effect.ObjectId, commandSeq, pro.ID, EffectUsage.Normal, SourceCategories.Effect,
                     effect.Name, false, true, true, false,null);
             item.DeleteEffectPreviewEvent += new FxStackEffectItem.DeleteEffectPreviewEventHandle(OnDeleteEffectPreview);
             item.IsMotionTrackEffect = true;

@@ -17,6 +17,7 @@ using System.Windows.Controls;
 
 
 using MediaEditor;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 
 namespace Motion3DTrackEditor
@@ -187,7 +188,7 @@ namespace Motion3DTrackEditor
                 return;
 
             List<OperatorInterpolationAction> Actions = new List<OperatorInterpolationAction>();
-            IOperatorProperty parent =iEffect.GetProperty(SourceCategories.Locked);
+            IOperatorProperty parent =iEffect.GetProperty(SourceCategories.Effect);
             double OriginalValue;
 
             for (int index = 0; index < parameterId.Length; index++)
@@ -410,8 +411,8 @@ namespace Motion3DTrackEditor
                                 // just added by another editor. Only that case creates a new list
                                 // item here, and line 391 then tags it with a fresh GUID so it is
                                 // not treated as new again.
-                                if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DLayerID &&
-                                         (effect.GetProperty(SourceCategories.Locked).GetParameter(Motion3DLayerIdentifyID)
+                                if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DLayerID &&
+                                         (effect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DLayerIdentifyID)
                                             .InterpolatedValue((MTime)0.0) as TypedParameterValue<string>).Value.Length == 0)
                                 {
                                     //Add 3D motion layer Item
@@ -429,8 +430,8 @@ namespace Motion3DTrackEditor
                                     IsNeedReAnalyze = false;
 
                                 }
-                                else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DObjectSlaveID &&
-                                          (effect.GetProperty(SourceCategories.Locked).GetParameter(4)
+                                else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DObjectSlaveID &&
+                                          (effect.GetProperty(SourceCategories.Effect).GetParameter(4)
                                           .InterpolatedValue((MTime)0.0) as TypedParameterValue<string>).Value.Length == 0)
                                 {
                                     //Add 2d object Item
@@ -441,7 +442,7 @@ namespace Motion3DTrackEditor
                                     Select2DIndex = Fx3DObjects.SubFxObjects.Count - 1;
                                     IsLayerVisible = false;
                                 }
-                                else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DTrackPointID &&
+                                else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DTrackPointID &&
                                       (Motion3DTrackAnalyze()))
                                 {
                                     IsNeedAnalyze = false;
@@ -466,19 +467,19 @@ namespace Motion3DTrackEditor
                         if (effect != null)
                         {
                             bool IsRefreshDrawingItems = false;
-                            if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DLayerID)
+                            if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DLayerID)
                             {
                                 IsRefreshDrawingItems = true;
                             }
-                            else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DTrackPointID)
+                            else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DTrackPointID)
                             {
                                 this.OnPropertyChanged("IsAddLayer");
                             }
-                            else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DObjectSlaveID)
+                            else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DObjectSlaveID)
                             {
                                 uint index = 0;
                                 uint uTimeLineclipIndex = 0;
-                                var sl = (effect.GetProperty(SourceCategories.Locked).GetParameter(4)
+                                var sl = (effect.GetProperty(SourceCategories.Effect).GetParameter(4)
                                         .InterpolatedValue((MTime)0.0) as TypedParameterValue<string>);
                                 string Identify = sl.Value;
                                 // A slave whose identify has no dependent track clip gets a new 2D
@@ -612,7 +613,7 @@ namespace Motion3DTrackEditor
                     case ObjectChangeType.Add:
                         if (effect != null && IsCurrentClipEffect(effect) == true)
                         {
-                            if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DLayerID)
+                            if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DLayerID)
                             {
                                 //Add 3D motion layer Item
                                 OnAddObject(effect, Fx3DObjects, Motion3DObjectEffectEditor);
@@ -621,13 +622,13 @@ namespace Motion3DTrackEditor
                                 IsNeedReAnalyze = false;
                                 IsLayerVisible = true;
                             }
-                            else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DObjectSlaveID)
+                            else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DObjectSlaveID)
                             {
                                 //Add 2d object Item
                                 RefreshInputList();
                             }
 
-                            else if (effect.GetProperty(SourceCategories.Locked).ID == Motion3DTrackPointID)
+                            else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DTrackPointID)
                             {
                                 IsNeedAnalyze = false;
                                 IsNeedReAnalyze = true; 
@@ -806,13 +807,13 @@ namespace Motion3DTrackEditor
                         {
                             // Primary video is preferred over secondary. The result is an
                             // upper-cased file name, or empty when there is no document or media.
-                            if ((ISourceCategories.Categories & SourceCategories.Video_Primary) > 0)
+                            if ((ISourceCategories.Categories & SourceCategories.Video) > 0)
                             {
-                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video_Primary);
+                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video);
                             }
-                            else if ((ISourceCategories.Categories & SourceCategories.Video_Secondary) > 0)
+                            else if ((ISourceCategories.Categories & SourceCategories.Video) > 0)
                             {
-                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video_Secondary);
+                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video);
                             }
 
                             if (MediaObj != null)

@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Linq;
 using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Motion3DTrackEditor
 {

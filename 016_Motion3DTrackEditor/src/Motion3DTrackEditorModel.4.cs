@@ -13,6 +13,8 @@ using System.Runtime.InteropServices;
 using System.Windows.Shapes;
 using Braveren.AppFramework;
 using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
+using AssetDb = Braveren.TaltaNia.AssetDb;
 
 
 
@@ -473,17 +475,17 @@ namespace Motion3DTrackEditor
             if (previewEffect != null)
             {
                 //查找masterEffect
-                IOperatorProperty masterMotionProperty = previewEffect.GetProperty(SourceCategories.Motion3DPath);
+                IOperatorProperty masterMotionProperty = previewEffect.GetProperty(SourceCategories.Effect);
 
                 List<OperatorInterpolationAction> interpolationActions = new List<OperatorInterpolationAction>();
                 // The stored path is read at time 0 and merged with the new path at the playhead
                 // by BuildMotionTrackPathAction.
-                byte[] pathTrackInfo = (previewEffect.GetProperty(SourceCategories.Motion3DPath).GetParameter((int)Motion3DLayerParamID.Path).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
+                byte[] pathTrackInfo = (previewEffect.GetProperty(SourceCategories.Effect).GetParameter((int)Motion3DLayerParamID.Path).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
                 OperatorInterpolationAction motionPathAction = BuildMotionTrackPathAction(pathTrackInfo, motionPath, PreviewModel.Position, (TlRecOut - TlRecIn));
                 motionPathAction.ParameterID = (int)Motion3DLayerParamID.Path;
                 interpolationActions.Add(motionPathAction);
 
-                string identify = (previewEffect.GetProperty(SourceCategories.Motion3DPath).GetParameter(Motion3DLayerIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value;
+                string identify = (previewEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DLayerIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value;
                 List<ID> affectEffects = new List<ID>();
                 affectEffects.Add(previewEffect.ObjectId);
                 // Each slave effect of this identify is followed to the clip effect its
@@ -493,7 +495,7 @@ namespace Motion3DTrackEditor
                 foreach (var dependEffect in dependEffects)
                 {
                     affectEffects.Add(dependEffect.ObjectId);
-                    identify = (dependEffect.GetProperty(SourceCategories.Motion3DPath).GetParameter((int)Motion3DLayerParamID.sourceIdentify).InterpolatedValue(0) as TypedParameterValue<string>).Value;
+                    identify = (dependEffect.GetProperty(SourceCategories.Effect).GetParameter((int)Motion3DLayerParamID.sourceIdentify).InterpolatedValue(0) as TypedParameterValue<string>).Value;
                     previewEffect = FindDependClipEffect(identify, Motion3DObjectID.Operator);
                     if (previewEffect != null)
                     {
@@ -557,7 +559,7 @@ namespace Motion3DTrackEditor
             insertCmd.ReplaceExistingClip = true;
             insertCmd.Position = sourceTrack.GetRecIn(clipIndex);
             insertCmd.InsertNewTrack = false;
-            insertCmd.Categories = SourceCategories.VIDEO_AUDIO;
+            insertCmd.Categories = SourceCategories.AV;
             insertCmd.TrackIndex = trackIndex;
             insertCmd.SnapFrames = 0;
             insertCmd.AutoSnapFirstClip = false;

@@ -11,6 +11,7 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.AppFramework;
 using Braveren.TaltaNia.Commands.Sequence;
 using System.Windows;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Motion3DTrackEditor
 {
@@ -45,7 +46,7 @@ namespace Motion3DTrackEditor
             
             // Parameter 4 must hold a string in Guid format; otherwise the Guid constructor throws
             // before any command runs.
-            sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value));
+            sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value));
             sequencAddMotion3DObj.SetInsertInfo(new RecordInsertInfo(dbRecord.Guid, 0, sourceDuration));
             sequencAddMotion3DObj.SetSequence(this._parentSequence.ObjectId);
             sequencAddMotion3DObj.SetEditMode(SequenceEditMode.TROUGH);
@@ -55,7 +56,7 @@ namespace Motion3DTrackEditor
             List <OperatorInterpolationAction> insertParam = new List<OperatorInterpolationAction>();
             {
                 OperatorInterpolationAction motionPath = BuildMotionTrackPathAction(
-                        (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
+                        (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
                         new List<Tuple<List<Point>, MTime>>(),
                         GetPosInClipRel(PreviewModel.Position),
                         TlRecOut - TlRecIn,
@@ -63,7 +64,7 @@ namespace Motion3DTrackEditor
                 motionPath.ParameterID = 5;
 
                 OperatorInterpolationAction motion3DPath = BuildMotionTrack3DPathAction(
-                        (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(Motion3DObject3DPathID).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
+                        (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObject3DPathID).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
                         new List<Tuple<List<Motion3DTrackPoint>, MTime>>(),
                         GetPosInClipRel(PreviewModel.Position),
                         TlRecOut - TlRecIn,
@@ -76,7 +77,7 @@ namespace Motion3DTrackEditor
                 sizeParamX.key = new Keyframe(
                                                 new ParameterPoint(
                                                     new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(6).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(6).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
                                                 null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -86,7 +87,7 @@ namespace Motion3DTrackEditor
                 sizeParamY.key = new Keyframe(
                                                 new ParameterPoint(
                                                     new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(7).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(7).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
                                                 null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -97,7 +98,7 @@ namespace Motion3DTrackEditor
                 sizeParamZ.key = new Keyframe(
                                                new ParameterPoint(
                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(8).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(8).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -107,7 +108,7 @@ namespace Motion3DTrackEditor
                 rotateParamX.key = new Keyframe(
                                                new ParameterPoint(
                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(Motion3DObjectPitchID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectPitchID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -117,7 +118,7 @@ namespace Motion3DTrackEditor
                 rotateParamY.key = new Keyframe(
                                                new ParameterPoint(
                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(Motion3DObjectRollID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectRollID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -127,7 +128,7 @@ namespace Motion3DTrackEditor
                 rotateParamZ.key = new Keyframe(
                                                new ParameterPoint(
                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(Motion3DObjectYawID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectYawID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -137,7 +138,7 @@ namespace Motion3DTrackEditor
                 opacityParam.key = new Keyframe(
                                                new ParameterPoint(
                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
-                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(9).InterpolatedValue(0) as TypedParameterValue<double>).Value),
+                                                                                   (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(9).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
 
@@ -195,7 +196,7 @@ namespace Motion3DTrackEditor
             }
 
             //update Timeline clip
-            string identify = (curEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(Motion3DLayerIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value;
+            string identify = (curEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DLayerIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value;
             var slaveEffects = FindSlaveEffects(identify);
 
             // Dependent clips are re-timed to the new path range before their effects are updated,
@@ -244,7 +245,7 @@ namespace Motion3DTrackEditor
                     // Each slave effect names its dependent clip effect through the string in
                     // parameter 4; slaves with no match add only themselves to the edit list.
                     curEffect = FindDependClipEffect(
-                        (slaveEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value,
+                        (slaveEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value,
                         Motion3DObjectID.Operator);
                     if (curEffect != null)
                     {
@@ -288,7 +289,7 @@ namespace Motion3DTrackEditor
             {
                 if (pathAction == null)
                 {
-                    var pathValue = (curEffect.GetProperty(SourceCategories.APPR_PARAM).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
+                    var pathValue = (curEffect.GetProperty(SourceCategories.Effect).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
                     pathAction = BuildMotionTrackPathAction(pathValue,
                         motinPathList,
                         GetPosInClipRel(PreviewModel.Position),

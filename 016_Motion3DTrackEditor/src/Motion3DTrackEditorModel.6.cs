@@ -11,6 +11,7 @@ namespace Motion3DTrackEditor
     using Braveren.TaltaNia;
     using Braveren.TaltaNia.Commands.Sequence;
     using MediaEditor;
+    using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
     partial class Motion3DTrackEditorModel : EditorModel, IMotion3DTrackEditorModel
     {
@@ -515,7 +516,7 @@ namespace Motion3DTrackEditor
         {
             Func<IEffect, bool> compare = delegate (IEffect effect)
             {
-                var prop = effect?.GetProperty(SourceCategories.Special);
+                var prop = effect?.GetProperty(SourceCategories.Effect);
                 return prop != null && prop.ID == Motion3DObjectSlaveID;
             };
             return GetMotionEffectIndex(id, compare);
@@ -524,7 +525,7 @@ namespace Motion3DTrackEditor
         {
             Func<IEffect, bool> compare = delegate (IEffect effect)
             {
-                var prop = effect?.GetProperty(SourceCategories.Special);
+                var prop = effect?.GetProperty(SourceCategories.Effect);
                 return prop != null && prop.ID == Motion3DObjectSlaveID;
             };
             return GetMotionEffect(nIndex, compare);
@@ -533,7 +534,7 @@ namespace Motion3DTrackEditor
         {
             Func<IEffect, bool> compare = delegate (IEffect effect)
             {
-                var prop = effect?.GetProperty(SourceCategories.Special);
+                var prop = effect?.GetProperty(SourceCategories.Effect);
                 return prop != null && prop.ID == Motion3DLayerID;
             };
             return GetMotionEffectIndex(id, compare);
@@ -542,7 +543,7 @@ namespace Motion3DTrackEditor
         {
             Func<IEffect, bool> compare = delegate (IEffect effect)
             {
-                var prop = effect?.GetProperty(SourceCategories.Special);
+                var prop = effect?.GetProperty(SourceCategories.Effect);
                 return prop != null && prop.ID == Motion3DLayerID;
             };
             return GetMotionEffect(nIndex, compare);
@@ -581,7 +582,7 @@ namespace Motion3DTrackEditor
         {
             Func<IEffect, bool> compare = delegate (IEffect effect)
             {
-                var prop = effect?.GetProperty(SourceCategories.Special);
+                var prop = effect?.GetProperty(SourceCategories.Effect);
                 return prop != null && prop.ID == Motion3DTrackPointID;
             };
             return GetMotionEffect(0, compare);
@@ -688,12 +689,12 @@ namespace Motion3DTrackEditor
             cmd.EffectId = effectID;
             List<OperatorInterpolationAction> opActions = new List<OperatorInterpolationAction>();
 
-            var effpath = ((CurEffect.GetProperty(SourceCategories.Special)).GetParameter(5).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
+            var effpath = ((CurEffect.GetProperty(SourceCategories.Effect)).GetParameter(5).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
             var action = BuildMotionTrackPathAction(effpath, new List<Tuple<List<Point>, MTime>>(), GetPosInClipRel(PreviewModel.Position), TlRecOut - TlRecIn, false);
             action.ParameterID = 5;
             opActions.Add(action);
 
-            var effpath3D = ((CurEffect.GetProperty(SourceCategories.Special)).GetParameter(Motion3DObject3DPathID).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
+            var effpath3D = ((CurEffect.GetProperty(SourceCategories.Effect)).GetParameter(Motion3DObject3DPathID).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
             var action3D = BuildMotionTrack3DPathAction(effpath3D, new List<Tuple<List<Motion3DTrackPoint>, MTime>>(), GetPosInClipRel(PreviewModel.Position), TlRecOut - TlRecIn, false);
             action3D.ParameterID = Motion3DObject3DPathID;
             opActions.Add(action3D);

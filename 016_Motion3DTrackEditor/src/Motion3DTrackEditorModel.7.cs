@@ -15,6 +15,7 @@ using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
 using Braveren.LocalizationTools;
 using MediaEditor;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Motion3DTrackEditor
 {
@@ -195,7 +196,7 @@ namespace Motion3DTrackEditor
 
 				_M_Player.ForceCPUDisplay = true;
 				_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
-				_M_Player.PlaybackQualityMode = PlaybackQuality.kProgressive;
+				_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 				dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
 				{
@@ -371,11 +372,11 @@ namespace Motion3DTrackEditor
 
 			_M_Player.ForceCPUDisplay = true;
 			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
-			_M_Player.PlaybackQualityMode = PlaybackQuality.kProgressive;
+			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			_M_Player.ForceCPUDisplay = true;
 			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
-			_M_Player.PlaybackQualityMode = PlaybackQuality.kProgressive;
+			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
 			{
@@ -515,7 +516,7 @@ namespace Motion3DTrackEditor
 		private List<Tuple<MTime, List<Motion3DTrackPoint>, List<Motion2DTrackPoint>, float[]>> GetCurMotion3DPoints()
 		{
 			IEffect effect = GetMotion3DTrackPointEffect();
-			IOperatorProperty property = (null == effect) ? null : ((IAccessProperty) effect).GetProperty(SourceCategories.kConstructionProperty);
+			IOperatorProperty property = (null == effect) ? null : ((IAccessProperty) effect).GetProperty(SourceCategories.Effect);
 
 			// kMotion track point represent
 			int kMotion3DTrackData = 0;
@@ -546,7 +547,7 @@ namespace Motion3DTrackEditor
 
 			_M_Player.ForceCPUDisplay = true;
 			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
-			_M_Player.PlaybackQualityMode = PlaybackQuality.kProgressive;
+			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
 			{

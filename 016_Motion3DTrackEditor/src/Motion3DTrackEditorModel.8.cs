@@ -17,6 +17,7 @@ using Braveren.TaltaNia.Commands.Sequence;
 using MediaEditor;
 using Motion3DTrackEditor.DrawTools;
 using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 namespace Motion3DTrackEditor
 {
 	internal partial class Motion3DTrackEditorModel : EditorModel, IMotion3DTrackEditorModel, IPublicInterface
@@ -32,7 +33,7 @@ namespace Motion3DTrackEditor
 		{
 			if (effect != null)
 			{
-				model.AllowKeyframes = EffectModelKeyframeMode.KeyframesAllowed;
+				model.AllowKeyframes = EffectModelKeyframeMode.Allow;
 				model.ExtendedParameters = true;
 				model.Duration = _previewModel.Duration;
 				model.FrameLength = VideoFormat.FrameLength;
@@ -41,8 +42,8 @@ namespace Motion3DTrackEditor
 				model.ParentSequence = _parentSequence;
 				model.ParentTrack = _parentTrack;
 				model.ParentClip = _document.GetObject(_sourceID).As<IBaseClip>();
-				IOperatorProperty motionObjProperty = effect.GetProperty(SourceCategories.Motion);
-				FxStackMotion3DEffectItem effectItem = new FxStackMotion3DEffectItem(collection, _document.GetObject(SourceID).As<ISource>(), _parentSequence, _parentTrack, _document.GetObject(SourceID).As<IBaseClip>(), effect.ObjectId, base.CommandSequence, motionObjProperty.ID, EffectUsage.Arbitrary, SourceCategories.Motion, effect.Name, false, true, true, false, null);
+				IOperatorProperty motionObjProperty = effect.GetProperty(SourceCategories.Effect);
+				FxStackMotion3DEffectItem effectItem = new FxStackMotion3DEffectItem(collection, _document.GetObject(SourceID).As<ISource>(), _parentSequence, _parentTrack, _document.GetObject(SourceID).As<IBaseClip>(), effect.ObjectId, base.CommandSequence, motionObjProperty.ID, EffectUsage.Arbitrary, SourceCategories.Effect, effect.Name, false, true, true, false, null);
 				effectItem.DeleteEffectPreviewEvent += OnDeleteEffectPreview;
 				effectItem.IsMotionTrackEffect = true;
 				collection.Add(effectItem);
@@ -203,7 +204,7 @@ namespace Motion3DTrackEditor
 			_M_Player.ForceCPUDisplay = true;
 			
 			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.CPU;
-			_M_Player.PlaybackQualityMode = PlaybackQuality.Medium;
+			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Editing;
 			// SetClip runs on the progress window's dispatcher, the UI thread; the rest of the
 			// player work stays on the worker.
 			pwDispatcher.Invoke(DispatcherPriority.Send,new Action(() =>

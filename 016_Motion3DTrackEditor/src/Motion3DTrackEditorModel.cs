@@ -229,7 +229,7 @@ namespace Motion3DTrackEditor
                 _previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
                 if (_previewModel != null)
                 {
-                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.Final;
+                    _previewModel.M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Render;
                     _previewModel.PropertyChanged += OnPreviewModelChanged;
                 }
                 AddNestedModel(_previewModel);

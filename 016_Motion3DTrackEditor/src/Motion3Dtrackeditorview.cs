@@ -84,7 +84,7 @@ namespace Motion3DTrackEditor
                         {
                             var trv = control as ITransportView;
                             // Limits the embedded transport to its visible-range elements.
-                            trv.Elements = TransportElements.VisibleRange;
+                            trv.Elements = TransportElements.Range;
                         }
 
                         var uiElement = control.UIElement;

@@ -469,8 +469,6 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         /// </summary>
         public ValuePropertyBag SpacingBag { get { return _spacingEditor.PropertyBag; } }
 
-        public TitleKeyframeEditorModel SpacingEditor { get { return _spacingEditor; } }
-
         private void RefreshSpacingBag()
         {
             if (Adapter == null || Adapter.Titler == null)

@@ -946,6 +946,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 							UpdateDetail(titleChanged.ObjectId1);
 						break;
 
+					case TitlerNotificationTypes.ObjectsCreated: break;
+					case TitlerNotificationTypes.ObjectDeleted: break;
 				}
 			}
 			if (updateCurrentLook)
@@ -1418,7 +1420,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					property = new ValuePropertyFill(detailParamValue.Name, _fillString, DetailID.ToString(),
 												 fillMedia, true, true, false, "InspectorItemFill", OnFillChangeEvent);
 
-					((ValuePropertyFill)property).Value.FillSpreadTypes = source.FillSpread;
+					((ValuePropertyFill)property).Value.FillSpreadTypes = source.FillSpreadType;
 				}
 				if (detailParamValue.ValueType == TitlerValueType.GradientBrush)
 				{
@@ -1489,7 +1491,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				IAccessProperty accessProp = snap.As<IAccessProperty>();
 				if (accessProp == null)
 					return false;
-				XmlDocument xmlDoc = accessProp.GetFullPropertyXML(SourceCategories.SC_OPERATOR);
+				XmlDocument xmlDoc = accessProp.GetFullPropertyXML(SourceCategories.Effect);
 				if (xmlDoc == null)
 					return false;
 				IOperatorManager opManager = PublicInterface.Get<IOperatorManager>();
@@ -1754,7 +1756,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				RecordInsertInfo recordInfo = null;
 				SceneInsertInfo sceneInfo = null;
 				// Is it a sub-record?
-				if (record is DbSubRecord && ((record.StatusFlags & DbRecord.DbRecordFlags.MediaClip) == DbRecord.DbRecordFlags.MediaClip)) //this fill requires a track input not a scene input
+				if (record is DbSubRecord && ((record.StatusFlags & DbRecordStatusFlags.MediaClip) == DbRecordStatusFlags.MediaClip)) //this fill requires a track input not a scene input
 				{
 					DbSubRecord subRecord = (DbSubRecord)record;
 

@@ -116,7 +116,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 // Worked numbers for source S = 3: an After drop on 2 or 3, or a Before drop on 3
                 // or 4, would leave the order unchanged. Those drops are refused.
-                if(DropPointerFlags.After == e.DropFlags)
+                if(DropFlags.After == e.DropFlags)
                 {
                     // see if it's not just right above to target
                     if(DropTargetIndex > DropSourceIndex || DropTargetIndex < DropSourceIndex - 1)
@@ -125,7 +125,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                 }
 
-                if(DropPointerFlags.Before == e.DropFlags)
+                if(DropFlags.Before == e.DropFlags)
                 {
                     // see if it's not just right below to target
                     if(DropTargetIndex > DropSourceIndex + 1 || DropTargetIndex < DropSourceIndex)
@@ -161,11 +161,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 // true means insert after the target, false means before. Any other DropFlags
                 // value moves nothing.
-                if(DropPointerFlags.After == e.DropFlags)
+                if(DropFlags.After == e.DropFlags)
                 {
                     _lookModel.MoveDetailsCommand(DropSourceIndex, DropTargetIndex, true);
                 }
-                else if(DropPointerFlags.Before == e.DropFlags)
+                else if(DropFlags.Before == e.DropFlags)
                 {
                     _lookModel.MoveDetailsCommand(DropSourceIndex, DropTargetIndex, false);
                 }

@@ -86,11 +86,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         {
                             OperatorPropertyBagHelper.DoInitControl(element as IOperatorEditorControlDescription, _InMotionBag, ref x, false, mimSpace,
                                                                     p, editor, null, this, ref _BagProps, ref _Bag2FX, ref _FX2Bag
-                                                                    , true /*mimic IParameterToSubProp function*/);
+                                                                    , true /*mimic IParameterToSubProp function*/, (MTime)_position, false);
 
                             OperatorPropertyBagHelper.DoInitControl(element as IOperatorEditorControlDescription, _OutMotionBag, ref y, false, mimSpace,
                                                                     p, editor, null, this, ref _OutBagProps, ref Dummy, ref Dummy2
-                                                                    , true /*mimic IParameterToSubProp function*/);
+                                                                    , true /*mimic IParameterToSubProp function*/, (MTime)_position, false);
                         }
                     }
                 }
@@ -222,7 +222,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 ExtendedParameterValueProperty prop = (ExtendedParameterValueProperty)sender;
                 string ID = null;
-                MotionPropertyHelper.GetMotionParameterChanged(sender, out ID);
+                MotionPropertyHelper.GetMotionParameterChanged(sender, ref ID);
                 if (!_Bag2FX.Contains(ID))
                     return;
                 IList<Int32> iDs = _Bag2FX[ID];
@@ -261,7 +261,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         private void OnMotionParameterChanged(ValuePropertyBase sender, Int32 id, Boolean commit)
         {
             string ID = null;
-            TitlerValue value = MotionPropertyHelper.GetMotionParameterChanged(sender, out ID);
+            TitlerValue value = MotionPropertyHelper.GetMotionParameterChanged(sender, ref ID);
             if (value == null)
                 return;
             

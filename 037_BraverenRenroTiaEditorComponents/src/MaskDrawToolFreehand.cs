@@ -67,7 +67,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
             var multiGraph = graph as MaskGraphMultiPolygon;
             // Modify and replace state only apply to polygons that started as a line or closed
             // shape; any other graph clears both flags.
-            if( multiGraph is not null && (multiGraph.OrignalGraphType == (int)MaskGraphType.Line || multiGraph.OrignalGraphType == (int)MaskGraphType.Closed) ) {
+            if( multiGraph is not null && (multiGraph.OrignalGraphType == (int)MultiPolygonGraphType.Freehand || multiGraph.OrignalGraphType == (int)MultiPolygonGraphType.Vector) ) {
                 var editViewModel = DrawCanvas.DataContext as MaskPreviewView;
                 if( editViewModel?.MaskModel is not null ) {
                     this._isModifyShape = editViewModel.MaskModel.GetIsModifyProperty();

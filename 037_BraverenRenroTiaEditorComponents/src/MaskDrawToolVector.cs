@@ -45,7 +45,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             MaskGraphMultiPolygon maskGraphMultiPolygon = new MaskGraphMultiPolygon(maskDrawCanvas, operatorData, maskDrawCanvas.EffectPosition, maskDrawCanvas.EffectDuraiont, true);
                             maskGraphMultiPolygon.IsDrawRectOnPoint = true;
                             //    新建的MaskGraphMultiPolygon 类型修改为复杂矢量多边形
-                            maskGraphMultiPolygon.OrignalGraphType = (int)MaskGraphCommonInfo.MaskType.MaskType_ComplexPolygon;
+                            maskGraphMultiPolygon.OrignalGraphType = (int)MultiPolygonGraphType.Vector;
                             // The points are handed over before the vector graph is removed, so
                             // the new polygon holds the full corner list.
                             maskGraphMultiPolygon.AddGraphics(maskGraphVector.ActualVectorPointList);

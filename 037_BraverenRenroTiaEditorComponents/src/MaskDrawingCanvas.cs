@@ -605,6 +605,24 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
+        /// The mouse position of an event in the canvas's own coordinates (its render transform
+        /// taken into account), as the tools read it with Mouse.GetPosition(canvas).
+        /// </summary>
+        public static Point evaluatePostionByMouseEvent(System.Windows.Input.MouseEventArgs e, IInputElement canvas)
+        {
+            return e.GetPosition(canvas);
+        }
+
+        /// <summary>
+        /// A canvas point in the coordinates the graphs are drawn in. The graphs are drawn on the
+        /// canvas itself, so the point is the same.
+        /// </summary>
+        public Point EvaluatePositionOnGraph(Point ptOnCanvas)
+        {
+            return ptOnCanvas;
+        }
+
+        /// <summary>
         /// The method will reset the render transform.
         /// </summary>
         private void ResetRenderTransform()

@@ -1417,6 +1417,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
+        /// Width of the outline pen: the polygon's lines are drawn 1 wide.
+        /// </summary>
+        public double LineWidth
+        {
+            get { return 1.0; }
+        }
+
+        /// <summary>
         /// 获得句柄正方形大小
         /// </summary>
         /// <returns></returns>

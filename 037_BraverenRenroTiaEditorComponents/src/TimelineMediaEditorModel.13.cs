@@ -497,7 +497,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else
             {
-                _formatOpBag.Init(iop, 0, true);
+                _formatOpBag.Init(iop, 0, true, true);
                 _isInitFormatOpBag = true;
 
                 //disable the keyframe checkbox in PAZ editor.

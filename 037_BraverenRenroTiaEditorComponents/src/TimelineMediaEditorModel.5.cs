@@ -174,10 +174,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (this.M_EffectLib != null)
             {
-                // Effect and transition editing lists only timeline-applicable effects, while
-                // other modes also list media-applicable ones. For example, effect editor mode
-                // with Video gives ApplyTimeline | Video.
-                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline : (AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline | AssetDb.DbEffectTypeFlags.EffectFlagApplyMedia)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio);
+                // The library lists the effects a clip takes as its filter, of the editor's kind:
+                // for example, Video gives UseAsFilter | Video.
+                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.UseAsFilter : (AssetDb.DbEffectTypeFlags.UseAsFilter | AssetDb.DbEffectTypeFlags.UseAsFilter)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio);
                 OnPropertyChanged("ShowEffectLibrary");
             }
         }

@@ -291,7 +291,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			SpeedSetCommandDoubleSet shiftSet = new SpeedSetCommandDoubleSet();
 			// RollingType 0 sets the duration, any other value sets the duration end. Which edge
 			// the shift moves depends on this.
-			shiftSet.Type = (param.RollingType == 0) ? SpeedDoubleSetType.Duration : SpeedDoubleSetType.Duration_End;
+			shiftSet.Type = (param.RollingType == 0) ? SpeedDoubleSetType.ClipEndShift : SpeedDoubleSetType.ClipStartShift;
 			shiftSet.value = param.Shift;
 			speedCommandList.Add(shiftSet);
 

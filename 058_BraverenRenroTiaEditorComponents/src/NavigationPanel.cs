@@ -41,9 +41,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// These are status-flag bits, tested against the record StatusFlags and the filter
         /// RecordFlags.
         /// </summary>
-        private const uint SoundEffectsFlag = 0x4;
-        private const uint TripleScoopMusicFlag = 0x1000;
-        private const uint MuserkMusicFlag = 0x2000;
+        private const DbRecordStatusFlags SoundEffectsFlag = (DbRecordStatusFlags)0x4;
+        private const DbRecordStatusFlags TripleScoopMusicFlag = (DbRecordStatusFlags)0x1000;
+        private const DbRecordStatusFlags MuserkMusicFlag = (DbRecordStatusFlags)0x2000;
 
         #region INotifyPropertyChanged members
 
@@ -673,12 +673,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             // This is raised for every mouse down in the panel, before the checkbox test.
             RaiseEvent(new RoutedEventArgs(TabSelectionChangedEvent, this));
-            GroupCheckBox checkbox = VisualTree.FindAssignableParent<GroupCheckBox>(e.OriginalSource as DependencyObject, true);
+            GroupCheckBox checkbox = VisualTree.FindAssignableParent<GroupCheckBox>(e.OriginalSource as DependencyObject);
             // GroupTreeItemClicked is raised only for a GroupCheckBox whose SelectionGroup is this
             // library model, or for any TagSelectCheckBox.
             if (checkbox == null || checkbox.SelectionGroup != _libraryModel)
             {
-                TagSelectCheckBox tagCheckbox = VisualTree.FindAssignableParent<TagSelectCheckBox>(e.OriginalSource as DependencyObject, true);
+                TagSelectCheckBox tagCheckbox = VisualTree.FindAssignableParent<TagSelectCheckBox>(e.OriginalSource as DependencyObject);
                 if (tagCheckbox == null)
                     return;
             }

@@ -150,7 +150,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         {
                             IMediaManager mediaManager = PublicInterface.Get<IMediaManager>();
                             SourceCategories sourceCategory = mediaManager.QueryFilename(fileRecord.FullPath);
-                            if (sourceCategory == SourceCategories.FileShot)
+                            if (sourceCategory == SourceCategories.Video)
                             {
                                 parms.Position = (MTime)item.Record.ThumbnailTime;
                             }

@@ -255,4 +255,9 @@ internal partial class Module1
 	{
 		return obj != null;
 	}
+
+	// A native value's release: without the engine it holds no native object.
+	internal static unsafe void mfb(vfcore.CPRTObject* obj)
+	{
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the native settings functions of the settings library's C++/CLI glue (Module1 of the mixed assembly).
+// Stand-in for Module1 of the engine's C++/CLI glue: the native settings functions of the settings library, and the glue's operator new/delete.
 using System;
 using System.Globalization;
 using Braveren.TaltaNia;
@@ -105,5 +105,26 @@ public static class Module1
 	public static string ExpandSymbolicPath(_UMGD path)
 	{
 		return SymbolicPath.Expand(path.Value);
+	}
+
+	/// <summary>
+	/// The glue's operator new: a zeroed block of native memory.
+	/// </summary>
+	public static unsafe void* HeapAllocate(ulong size)
+	{
+		IntPtr block = System.Runtime.InteropServices.Marshal.AllocHGlobal((IntPtr)(long)size);
+		byte* p = (byte*)block;
+		for (ulong i = 0; i < size; i++)
+			p[i] = 0;
+		return (void*)block;
+	}
+
+	/// <summary>
+	/// The glue's operator delete for a block HeapAllocate gave.
+	/// </summary>
+	public static unsafe void delete(void* p, ulong size)
+	{
+		if (p != null)
+			System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)p);
 	}
 }

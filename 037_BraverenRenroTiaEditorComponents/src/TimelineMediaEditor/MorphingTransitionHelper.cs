@@ -154,16 +154,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 		}
 		public static void GetStartFrameAndEndFramePosition(TransitionType type, MTime recIn, MTime recOut, MTime tDur, MTime tCT, MTime frameLength, ref MTime startFramePosition, ref MTime endFramePosition)
 		{
-			if (type == TransitionType.eSelectedSegment)
+			if (type == TransitionType.FadeIn)
 			{
 				// Example: recIn 100, tCT 10, tDur 20, frameLength 1 gives start 99 and end 119,
 				// one frame before each edge of the transition window.
 				startFramePosition = recIn + tCT - tDur / 2 - frameLength;
 				endFramePosition = recIn + tCT + tDur / 2 - frameLength;
 			}
-			else if (type == TransitionType.eMultitrackAsymetric)
+			else if (type == TransitionType.FadeOut)
 			{
-				// The asymmetric case measures from recOut and shifts one frame later instead of
+				// The transition out measures from recOut and shifts one frame later instead of
 				// earlier; other transition types leave both positions unchanged.
 				startFramePosition = recOut + tCT - tDur / 2 + frameLength;
 				endFramePosition = recOut + tCT + tDur / 2 + frameLength;

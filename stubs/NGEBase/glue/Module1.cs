@@ -15,4 +15,9 @@ internal partial class Module1
 	internal static unsafe void jev(std.NativeBuffer* buffer)
 	{
 	}
+
+	// A native bitmap buffer's release: without the engine it holds no native memory.
+	internal static unsafe void mib(vfcore.DibBuffer* dib)
+	{
+	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for the native rtiBase glue of ResolutionWrapper: binding the wrapper to an engine object's interface.
 using System.Threading;
 using vfcore;
+using Braveren.TaltaNia;
 
 unsafe partial class ResolutionWrapper
 {
@@ -19,5 +20,23 @@ unsafe partial class ResolutionWrapper
 	protected void _SetObject(ChannelHandle* pObj)
 	{
 		_pInterface.Bind(pObj);
+	}
+
+	// Without the engine an object has no video or audio to describe and no range of its own.
+	public bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
+	{
+		info = new VideoSourceInfo();
+		return false;
+	}
+
+	public bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
+	{
+		info = new AudioSourceInfo();
+		return false;
+	}
+
+	public bool GetNonDefaultRange(ref MTime start, ref MTime end)
+	{
+		return false;
 	}
 }
