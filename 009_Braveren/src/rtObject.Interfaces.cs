@@ -26,9 +26,10 @@ public unsafe partial class rtObject
 	public T As<T>(bool orNull) where T : IRTObjectWrapper
 	{
 		WeakReference reference;
-		if (_pInterfaces.TryGetValue(typeof(T), out reference) && reference.Target != null)
+		object cached;
+		if (_pInterfaces.TryGetValue(typeof(T), out reference) && (cached = reference.Target) != null)
 		{
-			return (T)reference.Target;
+			return (T)cached;
 		}
 		T wrapper = (T)Activator.CreateInstance(typeof(T), true);
 		ChannelHandle* pObj = _pObj.GetRtObject();

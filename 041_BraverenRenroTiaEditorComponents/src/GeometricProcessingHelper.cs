@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
@@ -224,12 +225,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         private static Point Rotate(Point p, Point center, double angle)
         {
-            double rad = angle * Math.PI / 180.0;
-            double cos = Math.Cos(rad);
-            double sin = Math.Sin(rad);
-            double dx = p.X - center.X;
-            double dy = p.Y - center.Y;
-            return new Point(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
+            return GraphicsHelper.RotatePoint(p, angle * Math.PI / 180.0, center);
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
   using Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat;
   using Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive;
   using Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction;
+  using Braveren.RenroTia.EditorComponents.Export.Tools;
   using Braveren.RenroTia.EditorComponents.Export.VideoPreview;
   using Braveren.TaltaNia;
   using Braveren.TaltaNia.Commands.Export;
@@ -529,10 +530,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
     public void OpenExplorer()
     {
       string path = ExportedFilePath;
-      if (File.Exists(path))
-        Process.Start("explorer.exe", "/select,\"" + path + "\"");
-      else if (Directory.Exists(_targetDriveModel.CurrentDirectory))
-        Process.Start("explorer.exe", "\"" + _targetDriveModel.CurrentDirectory + "\"");
+      ExportUtils.ShowInExplorer(File.Exists(path) ? path : _targetDriveModel.CurrentDirectory);
     }
 
     public void OpenMediaPlayer()

@@ -6,4 +6,9 @@ internal static partial class NativeMethods
 	{
 		return DebugUtilFx.Core.CRC32.CalcCRC32((int)value, crc);
 	}
+
+	// Without the engine the XML EDL property holds no native memory.
+	internal static unsafe void DeleteXmlEdlProperty(XmlEDL_Property* property)
+	{
+	}
 }

@@ -5,7 +5,6 @@ namespace EVVOTRO
 {
 	public class SocialServiceWrapper
 	{
-		private readonly int _cloudType;
 		private UploadCallBackDelegate _callback;
 
 		/// <summary>
@@ -13,7 +12,6 @@ namespace EVVOTRO
 		/// </summary>
 		public SocialServiceWrapper(int cloudType)
 		{
-			_cloudType = cloudType;
 		}
 
 		public USS_RESPONSE checkAuthentication(IntPtr ownerWindow)

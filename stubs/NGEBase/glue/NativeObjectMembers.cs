@@ -3,18 +3,20 @@ using vfcore;
 
 internal static unsafe class NativeObjectMembers
 {
-	// Every engine object is its own run-time object.
 	internal static CRTObject* Get(ref this CPRTObject obj)
 	{
 		fixed (CPRTObject* p = &obj)
 		{
-			return (CRTObject*)p;
+			return NativeModule.GetRTObject(p);
 		}
 	}
 
 	internal static bool IsValid(ref this CPRTObject obj)
 	{
-		return true;
+		fixed (CPRTObject* p = &obj)
+		{
+			return NativeModule.IsValidObject(p);
+		}
 	}
 
 	internal static string GetClassName(ref this CRTObject obj)

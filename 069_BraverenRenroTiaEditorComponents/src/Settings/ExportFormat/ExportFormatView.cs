@@ -170,10 +170,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
         {
             _userControl.DataContext = this;
             _userControl.SetBinding(System.Windows.UIElement.IsEnabledProperty, "IsViewEnabled");
-            _userControl.transformerCombobox.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Transformers");
-            _userControl.transformerCombobox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedTransformer");
-            _userControl.presetCombo.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Presets");
-            _userControl.presetCombo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedPreset");
+            BindFormatCombos(_userControl);
             _userControl.extentionCombo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedValueProperty, "SelectedExtension");
             ExportFormatModel.PropertyChanged += new PropertyChangedEventHandler(OnModelPropertyChanged);
             RefreshExportFormatView();
@@ -295,6 +292,15 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
             }
         }
 
+        // The transformer and preset combos of a format control, bound to this view.
+        static void BindFormatCombos(ExportFormatControl control)
+        {
+            control.transformerCombobox.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Transformers");
+            control.transformerCombobox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedTransformer");
+            control.presetCombo.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Presets");
+            control.presetCombo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedPreset");
+        }
+
         void ExecuteAdvancedSettingsCommand(object parameter)
         {
             IExportFormatModel model = ExportFormatModel;
@@ -303,10 +309,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
             IOperatorPreset before = model.GetPreset();
             ExportFormatControl formatControl = new ExportFormatControl();
             formatControl.DataContext = this;
-            formatControl.transformerCombobox.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Transformers");
-            formatControl.transformerCombobox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedTransformer");
-            formatControl.presetCombo.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, "Presets");
-            formatControl.presetCombo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, "SelectedPreset");
+            BindFormatCombos(formatControl);
             AdvancedSettingsControl settings = new AdvancedSettingsControl();
             settings.ExportFormatPresenter.Content = formatControl;
             ExportWindow window = new ExportWindow();

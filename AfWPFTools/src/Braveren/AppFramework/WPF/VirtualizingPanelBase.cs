@@ -118,12 +118,14 @@ namespace Braveren.AppFramework.WPF
         {
             int first, last;
             IList<int> notToSkip;
+            IList items = Items;
             HashSet<int> wanted = new HashSet<int>();
             if (CalculateVisibleItemsRange(panelRect, _viewportRect, out first, out last, out notToSkip))
             {
-                for (int i = Math.Max(0, first); i <= last && i < Items.Count; i++)
+                HashSet<int> keep = notToSkip == null ? null : new HashSet<int>(notToSkip);
+                for (int i = Math.Max(0, first); i <= last && i < items.Count; i++)
                 {
-                    if (notToSkip == null || notToSkip.Contains(i))
+                    if (keep == null || keep.Contains(i))
                     {
                         wanted.Add(i);
                     }
@@ -142,7 +144,7 @@ namespace Braveren.AppFramework.WPF
                 {
                     if (_itemsChanged)
                     {
-                        SetItem(_realized[index], Items[index]);
+                        SetItem(_realized[index], items[index]);
                     }
                 }
                 else
@@ -159,7 +161,7 @@ namespace Braveren.AppFramework.WPF
                         container = new ContentControl();
                         AddInternalChild(container);
                     }
-                    SetItem(container, Items[index]);
+                    SetItem(container, items[index]);
                     _realized[index] = container;
                     container.Measure(panelRect.Size);
                 }
