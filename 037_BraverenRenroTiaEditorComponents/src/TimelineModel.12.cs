@@ -24,7 +24,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             var command = CreateCommand<ISequenceModifyTrackCommand>();
             command.TrackIndex = param.TrackIndex;
-            command.Categories = param.Categories;
+            command.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)param.Categories;
             command.Toggle = param.Toggle;
             command.SetSequence(GetSequence());
             command.SetEditMode(EditMode);
@@ -607,7 +607,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.SnapFrames = MagneticFrames;
             command.SourceEffectTrackIndex = param.MultiCameraTrackIndex;
             command.SourceEffectClipIndex = param.MultiCameraClipIndex;
-            command.Categories = param.Categories;
+            command.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)param.Categories;
             command.VirtualTrackIndex = param.VirtualTrackIndex;
             command.VirtualMediaBeginTime = (MTime)virtualMediaBeginTime;
             command.VirtualTrackName = virtualTrackName;

@@ -406,7 +406,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             icmd.InsertNewTrack = false;
-            icmd.Categories = para.SourceCategory;
+            icmd.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)para.SourceCategory;
             icmd.NewTrackName = string.Empty;
             icmd.TrackIndex = param.ToTrackIndex;
             icmd.SnapFrames = param.UseMagnetic ? MagneticFrames : 0;

@@ -499,7 +499,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.ReplaceExistingClip = parameterClipInsert.Replace;
             command.Position = time;
             command.InsertNewTrack = parameterClipInsert.InsertTrack && isTransitionNotExist;
-            command.Categories = sourceCategory;
+            command.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)sourceCategory;
 
             // A real drop names the track that will be added, so the number is count + 1. A
             // preview names it by the current count.

@@ -291,7 +291,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.Position = insertTime;
             // A new track is inserted only when requested and something visual is being dropped.
             command.InsertNewTrack = param.InsertTrack && stuffVisualContent;
-            command.Categories = destinationCategory;
+            command.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)destinationCategory;
             // The new track is named as the next track after the current count.
             command.NewTrackName = GetNewTrackName(Sequence.GetTrackCount() + 1);
             command.TrackIndex = param.ToTrackIndex;

@@ -27,7 +27,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             BufferTypeInvalid,
             BufferTypeMode1,
             BufferTypeMode2,
-            BufferTypeMode3
+            BufferTypeMode3,
+            BT_BGRA32,
+            BT_BGRx32
         };
         public enum JobType
         {

@@ -42,7 +42,16 @@ namespace Braveren.TaltaNia
         // Spellings used by several parts.
         Correction = Corrections,
         PropertyOverride = PropertyOverrides,
-        Normal = Effects
+        Normal = Effects,
+
+        // Kinds the movie editor's corrections, property stack and motion tracks name; GetCollection lists none of them.
+        Replace,
+        Duplicate,
+        Reset,
+        None,
+        TaskDefinition,
+        Arbitrary,
+        kSecondaryEffect
     }
 
     public enum FormatterInterpolationMode
