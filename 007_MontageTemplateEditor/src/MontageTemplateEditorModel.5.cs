@@ -632,7 +632,7 @@ namespace MontageTemplateEditor
                         if ( null != command )
                         {
                             command.SetSequence(_sequence.ObjectId);
-                            command.SetEditMode(SequenceEditMode.None);
+                            command.SetEditMode(SequenceEditMode.Overwrite);
                             command.AddInsertInfo(insertInfo);
                             command.SelectedSplitShapeTrackIndex = trackIndex;
                             command.CurrentTime = PreviewModel.Position;

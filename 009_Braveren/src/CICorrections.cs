@@ -12,7 +12,7 @@ using Braveren.AppFramework;
 /// Corrections proxy. Only the two collection getters call CheckState; the other members use the
 /// engine link directly.
 /// </summary>
-class CICorrections : CProxyObjectSnapshot, ICorrections
+class CICorrections : CProxyObjectSnapshot, Braveren.TaltaNia.ICorrections
 {
     #region construction / destruction
 

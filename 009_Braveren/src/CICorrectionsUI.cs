@@ -12,7 +12,7 @@ using Braveren.AppFramework;
 /// Exposes no members of its own beyond the lifetime handling; it only holds and drops the link to
 /// rtiCorrectionsUI.
 /// </summary>
-class CICorrectionsUI : CProxyObjectSnapshot, ICorrectionsUI
+class CICorrectionsUI : CProxyObjectSnapshot, Braveren.TaltaNia.ICorrectionsUI
 {
     #region construction / destruction
 
@@ -61,6 +61,15 @@ class CICorrectionsUI : CProxyObjectSnapshot, ICorrectionsUI
     protected override void OnNGObjectDeleted()  //  override if your proxy needs special behavior
     {
         _rtiCorrectionsUI = null;
+    }
+    #endregion
+
+    #region ICorrectionsUI Members
+
+    public bool UpdateCorrectionDescription(ref System.Xml.XmlDocument doc, Braveren.TaltaNia.SourceCategories eCat)
+    {
+        this.CheckState();
+        return _rtiCorrectionsUI.UpdateCorrectionDescription(ref doc, eCat);
     }
     #endregion
 

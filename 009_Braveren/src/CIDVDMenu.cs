@@ -216,14 +216,29 @@ class CIDVDMenu : CProxyObjectSnapshot, IDVDMenu
     /// tStart and tEnd are written by the engine; they are meaningful only when the call returns
     /// true.
     /// </summary>
-    public bool Page_GetNonDefaultRange(uint uPageIndex, ref MTime tStart, ref MTime tEnd)
+    public bool Page_GetNonDefaultRange(uint uPageIndex, out MTime tStart, out MTime tEnd)
     {
-        return _rtiDVDMenu.Page_GetNonDefaultRange(uPageIndex, ref tStart, ref tEnd);
+        return _rtiDVDMenu.Page_GetNonDefaultRange(uPageIndex, out tStart, out tEnd);
     }
 
     public uint Page_GetLinkIndex(uint uPageIndex, uint uButtonIndex)
     {
         return _rtiDVDMenu.Page_GetLinkIndex(uPageIndex, uButtonIndex);
+    }
+
+    public uint Page_GetLinkUID(uint uPageIndex, uint uButtonIndex)
+    {
+        return _rtiDVDMenu.Page_GetLinkUID(uPageIndex, uButtonIndex);
+    }
+
+    public uint Page_GetDefaultLinkUID(uint uPageIndex, bool bIncludeUnlinkedButtons)
+    {
+        return _rtiDVDMenu.Page_GetDefaultLinkUID(uPageIndex, bIncludeUnlinkedButtons);
+    }
+
+    public bool Links_GetPageAndButtonIndex(uint uLinkIndex, out uint uPageIndex, out uint uButtonIndex)
+    {
+        return _rtiDVDMenu.Links_GetPageAndButtonIndex(uLinkIndex, out uPageIndex, out uButtonIndex);
     }
 
     #endregion

@@ -60,10 +60,10 @@ internal class CISceneList : CProxyObjectSnapshot, ISceneList
   #endregion
   #region ISceneList implementation
   [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-  public virtual bool GetLinearRange(ref MTime inTime, ref MTime outTime)
+  public virtual bool GetLinearRange(out MTime inTime, out MTime outTime)
   {
     // Unlike the properties below, this call is not logged and does not go through CheckState.
-    return _rtiSceneList.GetLinearRange(ref inTime, ref outTime);
+    return _rtiSceneList.GetLinearRange(out inTime, out outTime);
   }
 
   public virtual IList<SceneBoundary> Scenes

@@ -22,7 +22,7 @@ internal class CNullPlayee : CPlayee
         {
             if (!flag)
             {
-                base.Dispose(A_0: true);
+                base.Dispose(disposing: true);
             }
         }
     }
@@ -69,11 +69,12 @@ internal class CNullPlayee : CPlayee
     /// whatever the position.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public override bool GetVideoSourceInfo(MTime position, ref VideoSourceInfo info)
+    public override bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
     {
+        info = new VideoSourceInfo();
         info.VideoFormat.FrameLength = (MTime)0.0;
         info.FrameStart = (MTime)0.0;
-        info.VideoFormat.InterlacedType = InterlacedType.ePROGRESSIVE;
+        info.VideoFormat.InterlacedType = InterlacedType.Progressive;
         info.VideoFormat.PixelAspect = 1.0;
         info.VideoFormat.PixelX = 720u;
         info.VideoFormat.PixelY = 480u;
@@ -81,11 +82,12 @@ internal class CNullPlayee : CPlayee
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public override bool GetAudioSourceInfo(MTime position, ref AudioSourceInfo info)
+    public override bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
     {
+        info = new AudioSourceInfo();
         // Fixed stereo 16-bit PCM, sampled at 44000 units as written here.
         info.Channels = 2u;
-        info.SampleType = AudioType.TYPE_PCM_16BIT;
+        info.SampleType = AudioType.Stereo;
         info.SamplingRate = 44000u;
         return true;
     }
@@ -96,10 +98,10 @@ internal class CNullPlayee : CPlayee
     /// </summary>
     public override Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
     {
-        return Routings.ROUTINGS_EMPTY;
+        return Routings.None;
     }
 
-    public override Braveren.TaltaNia.SourceCategories Categories => SourceCategories.SOURCE_VIDEO | SourceCategories.SOURCE_AUDIO;
+    public override Braveren.TaltaNia.SourceCategories Categories => Braveren.TaltaNia.SourceCategories.Video | Braveren.TaltaNia.SourceCategories.Audio;
 
     public override void InitializeUpdateForThisThread()
     {
@@ -145,5 +147,14 @@ internal class CNullPlayee : CPlayee
             MTime result = new MTime(1.0);
             return result;
         }
+    }
+
+    /// <summary>
+    /// A null playee plays no engine object: the returned run-time object is empty.
+    /// </summary>
+    public override unsafe vfcore.CPRTObject* GetRTObject(vfcore.CPRTObject* p0)
+    {
+        NativeModule.AssignPrtObject(p0, null);
+        return p0;
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.ExceptionServices;
 using vfcore;
 
-public unsafe partial class SequenceHandle : CDisposableInstance, IDisposable
+public unsafe partial class NgSequenceHandle : CDisposableInstance, IDisposable
 {
     /// <summary>
     /// Native pointer that this handle releases on dispose.
@@ -42,7 +42,7 @@ public unsafe partial class SequenceHandle : CDisposableInstance, IDisposable
     /// <summary>
     /// Returns the raw pointer without a validity check.
     /// </summary>
-    public static unsafe vfcore.SequenceHandle* op_MemberSelection(SequenceHandle Other)
+    public static unsafe vfcore.SequenceHandle* op_MemberSelection(NgSequenceHandle Other)
     {
         return Other._t;
     }
@@ -52,7 +52,7 @@ public unsafe partial class SequenceHandle : CDisposableInstance, IDisposable
     /// </summary>
     public unsafe INGSequence* GetSequencePointer()
     {
-        INGSequence* PW = NativeModule.GetSequenceInterface(_t);
+        INGSequence* PW = (INGSequence*)NativeModule.GetSequenceInterface(_t);
         // Keeps the handle alive until the native lookup has returned, so the pointer is not
         // released during the call.
         System.GC.KeepAlive(this);
@@ -62,7 +62,7 @@ public unsafe partial class SequenceHandle : CDisposableInstance, IDisposable
     /// <summary>
     /// True only for a non-null pointer that the native module still reports as valid.
     /// </summary>
-    public static unsafe implicit operator bool(SequenceHandle Other)
+    public static unsafe implicit operator bool(NgSequenceHandle Other)
     {
         vfcore.SequenceHandle* PW = Other._t;
         if (PW != null && NativeModule.IsValidObject((CPRTObject*)PW))

@@ -9,7 +9,7 @@ public unsafe partial class SequenceWrapper : IRTObjectWrapper, IDisposable
     /// <summary>
     /// Readonly handle that owns the native sequence interface.
     /// </summary>
-    protected readonly SequenceHandle _pInterface;
+    protected readonly NgSequenceHandle _pInterface;
 
     protected int _threadId;
 
@@ -27,7 +27,7 @@ public unsafe partial class SequenceWrapper : IRTObjectWrapper, IDisposable
         if (Braveren.AppFramework.ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
         {
             object[] obj = new object[2];
-            CRTObject* PW = NativeModule.ToRTObject((CPRTObject*)pObj);
+            CRTObject* PW = NativeModule.GetRTObject((CPRTObject*)pObj);
             obj[0] = NativeModule.GetClassName(PW);
             obj[1] = (int)ctype;
             Braveren.AppFramework.DebugLog.Traceln(341u, 14u, "  " + ("rtiBase<class INGSequence>::ObjectChanged" + "Class: {0}, ChangeType: {1}"), obj);

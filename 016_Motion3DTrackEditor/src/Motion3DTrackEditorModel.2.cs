@@ -200,7 +200,7 @@ namespace Motion3DTrackEditor
                 if (OriginalValue != value[index])
                 {
                     OperatorInterpolationAction action = new OperatorInterpolationAction();
-                    action.type = OperatorInterpolationActionType.SetKeyframeTo;
+                    action.type = OperatorInterpolationActionType.ModifyKeyframe;
                     action.ParameterID = parameterId[index];
                     action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, value[index]), PreviewModel.Position));
                     Actions.Add(action);
@@ -456,11 +456,11 @@ namespace Motion3DTrackEditor
                             UpdateMotion3DObjectInput(Track);
                         }
                         break;
-                    case ObjectChangeType.Change:
+                    case ObjectChangeType.Modified:
                         bool IsfxOrder = false;
                         // During a reorder, the effect editor values are not reloaded (see line
                         // 455), but names and drawing items are still refreshed.
-                        if (changedArgs.ChangeType == DocumentChangeType.Reorder)
+                        if (changedArgs.ChangeType == DocumentChangeType.ChildMoved)
                         {
                             IsfxOrder = true;
                         }
@@ -510,7 +510,7 @@ namespace Motion3DTrackEditor
                             OnPropertyChanged("EffectName");
                         }
                         break;
-                    case ObjectChangeType.Delete:
+                    case ObjectChangeType.Deleted:
                         {
                             // _bIndexSyn stays false while items are removed and selections are
                             // clamped, and is restored before the change notifications at line
@@ -654,7 +654,7 @@ namespace Motion3DTrackEditor
                             }                            
                         }
                         break;
-                    case ObjectChangeType.Change:
+                    case ObjectChangeType.Modified:
                         if (effect != null)
                         {
                             RefreshInputName(effect);
@@ -668,7 +668,7 @@ namespace Motion3DTrackEditor
                             OnPropertyChanged("EffectName");
                         }
                         break;
-                    case ObjectChangeType.Delete:
+                    case ObjectChangeType.Deleted:
                         {
                             // When a track is deleted by undo or redo, every input that followed
                             // it is cleared. _inputList is updated at the same index so the two

@@ -60,6 +60,14 @@ namespace Motion3DTrackEditor
             }
         }
 
+        /// <summary>
+        /// The object effects of this editor carry no custom value properties, so every
+        /// parameter is left to the effect editor's own set (Handled stays false).
+        /// </summary>
+        private void OnEffectEditorPropertySetted(object sender, PropertySettedArgs e)
+        {
+        }
+
         public int Select3DIndex
         {
             get { return _select3DIndex; }
@@ -476,7 +484,7 @@ namespace Motion3DTrackEditor
             operatorAction.type = OperatorInterpolationActionType.Add;
             // The reduced path list is written back as a single Hold keyframe at the current
             // preview position.
-            operatorAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.BinaryData, BuildMotionTrackInfo(mp)), GetPosInClipRel(PreviewModel.Position)), null, InterpolationTypes.Hold, TimeInterpolation.Linear);
+            operatorAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, BuildMotionTrackInfo(mp)), GetPosInClipRel(PreviewModel.Position)), null, InterpolationTypes.Hold, TimeInterpolation.Linear);
 
             UpdateMotion3DObjectPath(mp, operatorAction);
         }
@@ -640,7 +648,7 @@ namespace Motion3DTrackEditor
                     }
                     else
                     {
-                        iVP.Value = new InputDesc(0, null, 0, false);
+                        iVP.Value = new InputDesc(0, null, 0, false, null);
                     }
                     _inputList.Add(iVP.Value);
                     IsLayerVisible = false;
@@ -675,7 +683,7 @@ namespace Motion3DTrackEditor
             iVP.AllowedMedia = DropZoneControlMedia.Still | DropZoneControlMedia.Video;
             iVP.FollowObjectHintVisibility = Visibility.Visible;
             _inputPropList.Add(iVP);
-            iVP.Value = new InputDesc(0, null, 0, false);
+            iVP.Value = new InputDesc(0, null, 0, false, null);
             _inputList.Add(iVP.Value);
             OnPropertyChanged("InputPropList");
         }

@@ -12,6 +12,8 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Shapes;
 using Braveren.AppFramework;
+using Braveren.TaltaNia.Commands;
+using Braveren.TaltaNia.Commands.Sequence;
 using ToolType = Braveren.RenroTia.EditorComponents.Util.DrawCanvas.ShapeToolType;
 using SourceCategories = Braveren.TaltaNia.SourceCategories;
 using AssetDb = Braveren.TaltaNia.AssetDb;
@@ -184,7 +186,7 @@ namespace Motion3DTrackEditor
                 setNameCmd.TrackIndex = track_index;
                 setNameCmd.TrackName = newName;
                 setNameCmd.SetSequence(_parentSequence.ObjectId);
-                setNameCmd.SetEditMode(SequenceEditMode.OPERATIONOVERWRITE);
+                setNameCmd.SetEditMode(SequenceEditMode.Overwrite);
                 setNameCmd.RenameObject = true;
                 setNameCmd.RenameObjectID = objId;
 
@@ -421,11 +423,11 @@ namespace Motion3DTrackEditor
 
 
                 OperatorInterpolationAction motionPathAction = new OperatorInterpolationAction();
-                motionPathAction.type = OperatorInterpolationActionType.ADD;
+                motionPathAction.type = OperatorInterpolationActionType.AddKeyframe;
                 motionPathAction.ParameterID = Motion3DObject3DPathID;
                 // The shifted path is written as a keyframe at the playhead, so the offset applies
                 // from this time on through interpolation, not to the whole effect.
-                motionPathAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Motion3DPath, pathTrackInfo), PreviewModel.Position));
+                motionPathAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, pathTrackInfo), PreviewModel.Position));
                 interpolationActions.Add(motionPathAction);
 
                 setPathCmd.SubCommand = false;
@@ -559,11 +561,11 @@ namespace Motion3DTrackEditor
             insertCmd.ReplaceExistingClip = true;
             insertCmd.Position = sourceTrack.GetRecIn(clipIndex);
             insertCmd.InsertNewTrack = false;
-            insertCmd.Categories = SourceCategories.AV;
+            insertCmd.Categories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.Video | Braveren.TaltaNia.Commands.Sequence.SourceCategories.Audio;
             insertCmd.TrackIndex = trackIndex;
             insertCmd.SnapFrames = 0;
             insertCmd.AutoSnapFirstClip = false;
-            insertCmd.SetEditMode(SequenceEditMode.NEW_ASSET);
+            insertCmd.SetEditMode(SequenceEditMode.Replace);
             insertCmd.IsSubcommand = false;
 
             if (ExecuteCommand(insertCmd, false, false))

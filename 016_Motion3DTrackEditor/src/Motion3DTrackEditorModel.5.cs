@@ -49,7 +49,7 @@ namespace Motion3DTrackEditor
             sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value));
             sequencAddMotion3DObj.SetInsertInfo(new RecordInsertInfo(dbRecord.Guid, 0, sourceDuration));
             sequencAddMotion3DObj.SetSequence(this._parentSequence.ObjectId);
-            sequencAddMotion3DObj.SetEditMode(SequenceEditMode.TROUGH);
+            sequencAddMotion3DObj.SetEditMode(SequenceEditMode.Overwrite);
 
             // Every key takes its value at time 0 of the source effect but is placed at the
             // preview position, so the new clip starts from the source's initial values.
@@ -72,75 +72,75 @@ namespace Motion3DTrackEditor
                 motion3DPath.ParameterID = Motion3DObject3DPathID;
 
                 OperatorInterpolationAction sizeParamX = new OperatorInterpolationAction();
-                sizeParamX.type = OperatorInterpolationActionType.ADD_KEY;
+                sizeParamX.type = OperatorInterpolationActionType.AddKeyframe;
                 sizeParamX.ParameterID = 6;
                 sizeParamX.key = new Keyframe(
                                                 new ParameterPoint(
-                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                     (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(6).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
-                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                                null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 OperatorInterpolationAction sizeParamY = new OperatorInterpolationAction();
-                sizeParamY.type = OperatorInterpolationActionType.ADD_KEY;
+                sizeParamY.type = OperatorInterpolationActionType.AddKeyframe;
                 sizeParamY.ParameterID = 7;
                 sizeParamY.key = new Keyframe(
                                                 new ParameterPoint(
-                                                    new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                     (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(7).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
-                                                null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                                null, InterpolationTypes.none, TimeInterpolation.linear);
 
 
                 OperatorInterpolationAction sizeParamZ = new OperatorInterpolationAction();
-                sizeParamZ.type = OperatorInterpolationActionType.ADD_KEY;
+                sizeParamZ.type = OperatorInterpolationActionType.AddKeyframe;
                 sizeParamZ.ParameterID = 8;
                 sizeParamZ.key = new Keyframe(
                                                new ParameterPoint(
-                                                   new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                   new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(8).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                               null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 OperatorInterpolationAction rotateParamX = new OperatorInterpolationAction();
-                rotateParamX.type = OperatorInterpolationActionType.ADD_KEY;
+                rotateParamX.type = OperatorInterpolationActionType.AddKeyframe;
                 rotateParamX.ParameterID = Motion3DObjectPitchID;
                 rotateParamX.key = new Keyframe(
                                                new ParameterPoint(
-                                                   new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                   new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectPitchID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                               null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 OperatorInterpolationAction rotateParamY = new OperatorInterpolationAction();
-                rotateParamY.type = OperatorInterpolationActionType.ADD_KEY;
+                rotateParamY.type = OperatorInterpolationActionType.AddKeyframe;
                 rotateParamY.ParameterID = Motion3DObjectRollID;
                 rotateParamY.key = new Keyframe(
                                                new ParameterPoint(
-                                                   new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                   new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectRollID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                               null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 OperatorInterpolationAction rotateParamZ = new OperatorInterpolationAction();
-                rotateParamZ.type = OperatorInterpolationActionType.ADD_KEY;
+                rotateParamZ.type = OperatorInterpolationActionType.AddKeyframe;
                 rotateParamZ.ParameterID = Motion3DObjectYawID;
                 rotateParamZ.key = new Keyframe(
                                                new ParameterPoint(
-                                                   new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                   new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectYawID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                               null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 OperatorInterpolationAction opacityParam = new OperatorInterpolationAction();
-                opacityParam.type = OperatorInterpolationActionType.ADD_KEY;
+                opacityParam.type = OperatorInterpolationActionType.AddKeyframe;
                 opacityParam.ParameterID = 9;
                 opacityParam.key = new Keyframe(
                                                new ParameterPoint(
-                                                   new TypedParameterValue<double>(ParameterType.FLOAT,
+                                                   new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(9).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.UNK, TimeInterpolation.UNK);
+                                               null, InterpolationTypes.none, TimeInterpolation.linear);
 
                 insertParam.Add(motionPath);
                 insertParam.Add(motion3DPath);
@@ -217,7 +217,7 @@ namespace Motion3DTrackEditor
                     setCommand.Subcommand = true;
 
                     setCommand.SetSequence(_parentSequence.ObjectId);
-                    setCommand.SetEditMode(SequenceEditMode.TROUGH);
+                    setCommand.SetEditMode(SequenceEditMode.Overwrite);
                     setCommand.Simulate = false;
                     ExecuteCommand(setCommand, false, false);
                 }
@@ -321,7 +321,7 @@ namespace Motion3DTrackEditor
 
             var updateCommand = commandRegistry.CreateCommand<IMotionTrackEffectUpdateCommand>();
             updateCommand.SetSequence(_rootSequence.ObjectId);
-            updateCommand.SetEditMode(SequenceEditMode.TROUGH);
+            updateCommand.SetEditMode(SequenceEditMode.Overwrite);
             updateCommand.SetEffectIds(ids.ToArray());
             updateCommand.SetActions(actions.ToArray());
             updateCommand.KeySnapTolerance = VideoFormat.FrameLength;
@@ -334,7 +334,7 @@ namespace Motion3DTrackEditor
 
 
         /// <summary>
-        /// The key is an ADD_KEY at the given position holding the packed bytes; duration is not
+        /// The key is an AddKeyframe at the given position holding the packed bytes; duration is not
         /// used in the packing.
         /// </summary>
         private OperatorInterpolationAction BuildMotion3DTrackPointAction(List<Tuple<MTime, List<Motion3DTrackPoint>, List<Motion2DTrackPoint>, float[]>> motionPath, MTime position, MTime duration)
@@ -342,17 +342,17 @@ namespace Motion3DTrackEditor
             byte[] path = BuildMotion3DTrackPointInfo(motionPath);
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.ADD_KEY;
+            action.type = OperatorInterpolationActionType.AddKeyframe;
 
             action.key = new Keyframe(
                 new ParameterPoint(
                     new TypedParameterValue<byte[]>(
-                        ParameterType.TRACK_XY_AND_ALPHA,
+                        ParameterType.Binary,
                         path)
                     , position)
                 , null
-                , InterpolationTypes.UNK
-                , TimeInterpolation.UNK
+                , InterpolationTypes.none
+                , TimeInterpolation.linear
             );
 
             return action;
@@ -539,16 +539,16 @@ namespace Motion3DTrackEditor
         {
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.ADD_KEY;
+            action.type = OperatorInterpolationActionType.AddKeyframe;
             action.key = new Keyframe(
                 new ParameterPoint(
                     new TypedParameterValue<byte[]>(
-                        ParameterType.TRACK_XY_AND_ALPHA,
+                        ParameterType.Binary,
                         BuildMotionTrackInfo(motionPathSequence, motionPathList, duration, bMoveToTop))
                     , position)
                 , null
-                , InterpolationTypes.UNK
-                , TimeInterpolation.UNK
+                , InterpolationTypes.none
+                , TimeInterpolation.linear
             );
 
             return action;
@@ -557,16 +557,16 @@ namespace Motion3DTrackEditor
         {
 
             OperatorInterpolationAction action = new OperatorInterpolationAction();
-            action.type = OperatorInterpolationActionType.ADD_KEY;
+            action.type = OperatorInterpolationActionType.AddKeyframe;
             action.key = new Keyframe(
                 new ParameterPoint(
                     new TypedParameterValue<byte[]>(
-                        ParameterType.TRACK_XY_AND_ALPHA,
+                        ParameterType.Binary,
                         BuildMotionTrack3DInfo(motionPathSequence, motionPathList, duration, bMoveToTop))
                     , position)
                 , null
-                , InterpolationTypes.UNK
-                , TimeInterpolation.UNK
+                , InterpolationTypes.none
+                , TimeInterpolation.linear
             );
 
             return action;

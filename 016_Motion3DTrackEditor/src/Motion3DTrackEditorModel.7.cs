@@ -195,7 +195,7 @@ namespace Motion3DTrackEditor
 					return;
 
 				_M_Player.ForceCPUDisplay = true;
-				_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
+				_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 				_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 				dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
@@ -371,11 +371,11 @@ namespace Motion3DTrackEditor
 			Dispatcher dispatcher = pw.Dispatcher;
 
 			_M_Player.ForceCPUDisplay = true;
-			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
+			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			_M_Player.ForceCPUDisplay = true;
-			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
+			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
@@ -416,7 +416,7 @@ namespace Motion3DTrackEditor
 			var g = PublicInterface.Get<ICommandRegistry>();
 			var iface = g.CreateCommand<IMotionTrackEffectAddCommand>();
 			iface.SetSequence(_parentSequence.ObjectId);
-			iface.SetEditMode(SequenceEditMode.kSequenceEditFull);
+			iface.SetEditMode(SequenceEditMode.Overwrite);
 			iface.TrackIndex = _parentSequence.GetTrackIndex(_parentTrack);
 			iface.ClipIndex = _clipIndex;
 			iface.EffectID = Motion3DTrackPointID;
@@ -445,7 +445,7 @@ namespace Motion3DTrackEditor
 
 			var updateCommand = g.CreateCommand<IMotionTrackEffectUpdateCommand>();
 			updateCommand.SetSequence(_rootSequence.ObjectId);
-			updateCommand.SetEditMode(SequenceEditMode.kEffectEditRecordIn);
+			updateCommand.SetEditMode(SequenceEditMode.Overwrite);
 			updateCommand.SetEffectIds(new ID[] { motionTrackPointEffect.ObjectId });
 			updateCommand.SetActions(actions.ToArray());
 			updateCommand.KeySnapTolerance = VideoFormat.FrameLength;
@@ -546,7 +546,7 @@ namespace Motion3DTrackEditor
 			Dispatcher dispatcher = pw.Dispatcher;
 
 			_M_Player.ForceCPUDisplay = true;
-			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.kMediaComposition;
+			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Preview;
 
 			dispatcher.Invoke(DispatcherPriority.Send, (Action)delegate()
@@ -605,19 +605,19 @@ namespace Motion3DTrackEditor
 			List<OperatorInterpolationAction> acitons = new List<OperatorInterpolationAction>();
 
 			OperatorInterpolationAction action1 = new OperatorInterpolationAction();
-			action1.type = OperatorInterpolationActionType.kActionTypeSmartRelativeKeyframe;
+			action1.type = OperatorInterpolationActionType.InsertKeyFrame;
 			action1.ParameterID = Motion3DObject3DPathID;
 			// Both actions are smart relative keyframes at the playhead, so the 3D path and the 2D
 			// corner path are written in one command and undo together.
-			action1.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Unknown, motion3DDatas), PreviewModel.Position), null, InterpolationTypes.kDefault, TimeInterpolation.kLinear);
+			action1.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Unknown, motion3DDatas), PreviewModel.Position), null, InterpolationTypes.linear, TimeInterpolation.linear);
 
 			acitons.Add(action1);
 
 			byte[] motionTrackData = BuildMotionTrackInfo(pointPathlist);
 			OperatorInterpolationAction action2 = new OperatorInterpolationAction();
-			action2.type = OperatorInterpolationActionType.kActionTypeSmartRelativeKeyframe;
+			action2.type = OperatorInterpolationActionType.InsertKeyFrame;
 			action2.ParameterID = 5;
-			action2.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Unknown, motionTrackData), PreviewModel.Position), null, InterpolationTypes.kDefault, TimeInterpolation.kLinear);
+			action2.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Unknown, motionTrackData), PreviewModel.Position), null, InterpolationTypes.linear, TimeInterpolation.linear);
 
 			acitons.Add(action2);
 

@@ -103,7 +103,7 @@ namespace Motion3DTrackEditor
 			trackCommand.SubCommand = true;
 			trackCommand.AddTrackIndex(nIndex);
 			trackCommand.SetSequence(_parentSequence.ObjectId);
-			trackCommand.SetEditMode(SequenceEditMode.Enable);
+			trackCommand.SetEditMode(SequenceEditMode.Overwrite);
 			CommandSequence.Execute(trackCommand);
 		}
 
@@ -203,7 +203,7 @@ namespace Motion3DTrackEditor
 
 			_M_Player.ForceCPUDisplay = true;
 			
-			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.CPU;
+			_M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 			_M_Player.PlaybackQualityMode = PlaybackQuality.PQ_Editing;
 			// SetClip runs on the progress window's dispatcher, the UI thread; the rest of the
 			// player work stays on the worker.

@@ -46,12 +46,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // Any change to ResolutionEditMode opens the resolution dialog.
             if (e.PropertyName == "ResolutionEditMode" && _model != null)
             {
-                bool cancelled = false;
+                bool isApply = false;
                 var newFormat = ResolutionControlDialog
-                    .RunDialog(_model.VideoFormat, Model, out cancelled);
+                    .RunDialog(_model.VideoFormat, Model, ref isApply);
 
-                // The format is passed on even when the dialog reports cancelled, because the out
-                // value is not checked here.
+                // The format is passed on even when the dialog is cancelled (it then gives back the
+                // input format), because isApply is not checked here.
                 _model.UpdateVideoFormatCommand(newFormat);
             }
         }

@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 cmd.Duration = new MTime(newDuration);
                 cmd.TitleObjId = Adapter.SourceID;
                 cmd.SetSequence(Adapter.ViewID);
-                cmd.SetEditMode(SequenceEditMode.None);
+                cmd.SetEditMode(SequenceEditMode.Overwrite);
                 CommandSequence.Execute(cmd);
             }
             else

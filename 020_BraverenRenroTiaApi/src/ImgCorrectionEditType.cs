@@ -10,5 +10,7 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         ImgCrop = 0,
         Straighten = 1,
+        // The colour balance of the picture.
+        ColorBalance = 2,
     }
 }

@@ -22,5 +22,10 @@ namespace Braveren.RenroTia.Api
         MaskAssetPreview = 13,
 
         PathPreview = 14,
+        // The movie editor's viewer layouts: two viewers side by side, or the viewers stacked in
+        // levels; and the mode that keeps its viewer while a scrub is received from elsewhere.
+        Dual = 15,
+        MultiLevel = 16,
+        PixieReceivingScrubbingMode = 17,
     }
 }

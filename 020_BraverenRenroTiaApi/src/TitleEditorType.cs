@@ -13,5 +13,9 @@ namespace Braveren.RenroTia.Api
         // The editors of rolling/crawling titles and of overtime titles.
         RollCrawlEditor = 5,
         OvertimeTitleEditor = 6,
+        // The editors that draw on the primary video surface instead of OpenGL.
+        SafeTitleEditor = 7,
+        TextEditor = 8,
+        EmptyHWPlayer = 9,
     }
 }

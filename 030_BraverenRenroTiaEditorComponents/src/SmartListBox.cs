@@ -7,6 +7,12 @@ namespace Braveren.RenroTia.EditorComponents.Smart
     /// </summary>
     public class SmartListBox : ListBox
     {
+        /// <summary>
+        /// Resource key of the style the list's item containers are based on: the standard list
+        /// item style of the theme.
+        /// </summary>
+        public static readonly object FixedListBoxItemStyle = typeof(ListBoxItem);
+
         protected override System.Windows.DependencyObject GetContainerForItemOverride()
         {
             return new MyListBoxItem();

@@ -15,6 +15,7 @@ using Braveren.RenroTia.Api;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 using ID = Braveren.TaltaNia.ID;
 using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.ElromexTools;

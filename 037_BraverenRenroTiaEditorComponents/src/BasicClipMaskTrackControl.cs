@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Braveren.AppFramework.WPF;
 using Braveren.ElrenoServices;
 using Braveren.TaltaNia;
+using Braveren.RenroTia.Api;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {

@@ -12,6 +12,7 @@ using System.Windows.Threading;
 
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
 

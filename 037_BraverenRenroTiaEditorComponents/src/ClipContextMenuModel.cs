@@ -5,6 +5,7 @@ using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 using Cyrofen.TaltaNia.MultiCam;
 using System;
 using System.Collections.Generic;

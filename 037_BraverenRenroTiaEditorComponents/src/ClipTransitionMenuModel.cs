@@ -8,6 +8,7 @@ using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;

@@ -327,7 +327,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // editing. The second argument of GetClipTime picks the start (0) or the end
                     // (1).
                     double time = (track.GetClipTime(0, 0) + track.GetClipTime(0, 1)) / 2;
-                    model.TimelineModel.SelectSingle((uint)s.Index, new MTime(time));
+                    model.TimelineModel.SelectSingle((uint)s.Index, new MTime(time), SelectionType.Replace);
                 }
             }
         }

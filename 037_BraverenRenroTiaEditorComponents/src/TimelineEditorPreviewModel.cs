@@ -18,7 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     /// Timeline preview that switches between normal playback, title editing via a nested title
     /// player, and image cropping (ClipMediaIngest).
     /// </summary>
-    public class TimelineEditorPreviewModel : GenericPreviewModel, ITimelineEditorPreviewModel
+    public class TimelineEditorPreviewModel : GenericPreviewModel, ITimelineEditorPreviewModel, IIMGAdapterModel
     {
         #region Constructor & Destructor
         public TimelineEditorPreviewModel()
@@ -461,7 +461,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             bool ret = false;
             if (p == null)
             {
-                ret = _imgCropModel.RefreshClip();
+                ret = _imgCropModel.RefreshClip(null, ImgCorrectionEditType.ImgCrop);
                 this.TimelinePreviewType = TimelinePreviewType.Timeline;
                 this.TimelineEditType = TimelinePreviewType.Timeline;
                 M_Player.ForceUpdateOneFrame();

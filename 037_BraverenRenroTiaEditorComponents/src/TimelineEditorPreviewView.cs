@@ -79,7 +79,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // or floating, no edit effect is active, and the pivot is enabled.
                     PivotVis = _pipVis == Visibility.Collapsed &&
                         (TimelineMediaModel.IsSelectedEditorTab || TimelineMediaModel.IsEditorTabFloat) &&
-                        TimelineMediaModel.CurEditEffect == EditEffect.None &&
+                        TimelineMediaModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.Property &&
                          IsShowPivotPoint;
                     return;
                 }
@@ -476,7 +476,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // 设置 海豚球 的可视性
                     PivotVis = _pipVis == Visibility.Collapsed && TimelineMediaModel != null &&
                         (TimelineMediaModel.IsSelectedEditorTab || TimelineMediaModel.IsEditorTabFloat) &&
-                        TimelineMediaModel.CurEditEffect == EditEffect.None &&
+                        TimelineMediaModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.Property &&
                         IsShowPivotPoint;
                 }
             }
@@ -575,7 +575,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // TimelineMediaModel is dereferenced here without a null check, unlike the PipVis
                 // setter.
-                PivotVis = _pipVis == Visibility.Collapsed && (TimelineMediaModel.IsSelectedEditorTab || TimelineMediaModel.IsEditorTabFloat) && TimelineMediaModel.CurEditEffect == EditEffect.None && IsShowPivotPoint;
+                PivotVis = _pipVis == Visibility.Collapsed && (TimelineMediaModel.IsSelectedEditorTab || TimelineMediaModel.IsEditorTabFloat) && TimelineMediaModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.Property && IsShowPivotPoint;
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             return true;
         }
-        void CalcContentRect(out Rect contentRect)
+        internal void CalcContentRect(out Rect contentRect)
         {
             contentRect = new Rect();
             // An empty rect results when there is no canvas or no loaded content, and callers then
@@ -1165,8 +1165,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ITrack track = sequence.GetTrack((uint)trackIndex);
             if (clipIndex < 0 || clipIndex >= track.GetClipCount())
                 return 0;
-            // The clip length is its sequence-out time minus its sequence-in time.
-            return track.GetClipTime((uint)clipIndex, TrackIndexType.SequenceOut) - track.GetClipTime((uint)clipIndex, TrackIndexType.SequenceIn);
+            // The clip length is its sequence-out time (1) minus its sequence-in time (0).
+            return track.GetClipTime((uint)clipIndex, 1) - track.GetClipTime((uint)clipIndex, 0);
         }
 
         /// <summary>

@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Leaving trim mode restores the buttons saved in CreateChildViews and always
                 // clears any loop.
                 tmpView.Elements = _initialTimelineTransportButtons;
-                tmpModel.LoopState = LoopStateEnum.NONE;
+                tmpModel.LoopState = 0;
             }
         }
 

@@ -9,7 +9,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     /// <summary>
     /// Startup registration of the clip editor components: publishes the player, transport,
     /// preview, effect and transition models and the image operator manager that the editors
-    /// create through ClassTypeImplementingInterface, and registers the views of this part.
+    /// create through ClassTypeImplementingInterface, and registers the views of this part (player,
+    /// image presenter, transport and preview player views).
     /// </summary>
     internal class ClipEditorComponentsRegistration : ExtenderRegistration
     {
@@ -34,6 +35,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             ModelViewManager.RegisterView(new BasePlayerViewFactory());
             ModelViewManager.RegisterView(new ImagePresenterViewFactory());
+            ModelViewManager.RegisterView(new TransportViewFactory());
+            ModelViewManager.RegisterView(new PreviewMediaPlayerViewFactory());
             return Error.noError;
         }
     }

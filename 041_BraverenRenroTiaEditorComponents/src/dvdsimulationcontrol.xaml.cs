@@ -5,7 +5,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 	public partial class DVDSimulationControl : UserControl
 	{
 		/// <summary>
-		/// Plain host for the XAML; no logic here.
+		/// The remote buttons of a DVD menu; its data context is the TransportModel, whose DVD
+		/// commands the buttons run.
 		/// </summary>
 		public DVDSimulationControl()
 		{

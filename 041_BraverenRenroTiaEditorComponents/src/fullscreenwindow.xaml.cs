@@ -8,6 +8,7 @@ using System.Windows.Interop;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework.WPF;
+using Screen = System.Windows.Forms.Screen;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {
@@ -48,11 +49,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				if (settings == null)
 					break;
 				ShowVideoPreviewMode mode = settings.GetVideoPreviewMode();
-				if (mode == ShowVideoPreviewMode.Primary)
+				if (mode == ShowVideoPreviewMode.SameAsApp)
 					screen = Screen.FromHandle(Process.GetCurrentProcess().MainWindowHandle);
-				else if (sc.Length == 2 && mode == ShowVideoPreviewMode.Secondary)
+				else if (sc.Length == 2 && mode == ShowVideoPreviewMode.OtherThanApp)
 				{
-					// Secondary only applies with exactly two screens: it picks whichever screen
+					// OtherThanApp only applies with exactly two screens: it picks whichever screen
 					// does not hold the main window.
 					screen = Screen.FromHandle(Process.GetCurrentProcess().MainWindowHandle);
 					if (sc[0].DeviceName == screen.DeviceName)
@@ -63,25 +64,25 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				else
 				{
 					int select = 0;
-					if (mode == ShowVideoPreviewMode.SecondScreen)
+					if (mode == ShowVideoPreviewMode.SecondMonitor)
 					{
 						select = 1;
 						if (sc.Length < 2)
 							break;
 					}
-					if (mode == ShowVideoPreviewMode.ThirdScreen)
+					if (mode == ShowVideoPreviewMode.ThirdMonitor)
 					{
 						select = 2;
 						if (sc.Length < 3)
 							break;
 					}
-					if (mode == ShowVideoPreviewMode.FourthScreen)
+					if (mode == ShowVideoPreviewMode.FourthMonitor)
 					{
 						select = 3;
 						if (sc.Length < 4)
 							break;
 					}
-					// Counts non-primary screens from 1 and skips the primary, so SecondScreen
+					// Counts non-primary screens from 1 and skips the primary, so SecondMonitor
 					// means the first non-primary screen in AllScreens order.
 					int j = 0;
 					int screenCount = 1;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using System.Threading;
 using Braveren.TaltaNia.AssetDb;
@@ -201,6 +202,7 @@ public partial class CEnumeratorSmartManager : BaseTransformerEnumerator, IJobPr
         host.TransformationType = SmartTransformationType.Normal;
         th_exportDoneEvent = new ManualResetEvent(true);
         th_exportSuccess = false;
+        InvokeEnumeration();
         return true;
     }
 

@@ -8,6 +8,13 @@ public partial class DeviceManagerCtrl : IDeviceManagerControl
     /// The wrapper is built around the supplied native control; if construction throws, its memory
     /// is freed before rethrowing.
     /// </summary>
+    /// <summary>
+    /// The export module manager's control: the native wrapper creates the device manager itself.
+    /// </summary>
+    public unsafe DeviceManagerCtrl() : this(null)
+    {
+    }
+
     public unsafe DeviceManagerCtrl(exporter.IDeviceManagerCtrl* control)
     {
         CDeviceManagerControlWrp* memory = (CDeviceManagerControlWrp*)Module1.HeapAllocate(8);

@@ -24,7 +24,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             _menuOverlayModel = menuOverlayModel;
 
             M_Player.EnableDoubleClick = false;
-            M_Player.PlaybackDisplayMode = Braveren.TaltaNia.PlaybackDisplayMode.FitAndAspect;
+            M_Player.PlaybackDisplayMode = Braveren.TaltaNia.PlaybackDisplayMode.PS_Default;
             this.EnableMarkInOut = false;
         }
 

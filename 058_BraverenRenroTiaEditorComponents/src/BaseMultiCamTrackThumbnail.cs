@@ -274,7 +274,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
 
                 Braveren.AppFramework.DebugLog.Traceln(
-                    (uint)TraceSwitches.BrowsePlay + (uint)TraceSwitches.Misc,
+                    650u,
                     0,
                     "Preview is not playing.");
 
@@ -282,7 +282,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 BrowserItemPlayMode playMode = GetPlayModeForItem(ItemModel, inPlacePlay);
 
                 Braveren.AppFramework.DebugLog.Traceln(
-                    (uint)TraceSwitches.BrowsePlay + (uint)TraceSwitches.Misc,
+                    650u,
                     0,
                     "playMode is {0}",
                     playMode);
@@ -291,7 +291,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 if (playMode == BrowserItemPlayMode.InPlace)
                 {
                     // Start preview playback within the item control.
-                    Preview.SetState(DbObjectPreview.State.PlayingLooped);
+                    Preview.SetState(DbObjectPreview.State.Playing);
                 }
                 else
                 {
@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             else
             {
                 // Stop preview playback.
-                Preview.SetState(DbObjectPreview.State.WaitingToPlay);
+                Preview.SetState(DbObjectPreview.State.ReadyShowPreview);
             }
         }
 
@@ -333,7 +333,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // Uses the field so a preview is never created just to pause it.
             if (_preview != null && _preview.IsPlaying)
             {
-                _preview.SetState(DbObjectPreview.State.Paused);
+                _preview.SetState(DbObjectPreview.State.ShowPreviewOnly);
             }
         }
 
@@ -364,7 +364,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // Idle is applied only to a preview that already exists; none is created here.
             if (_preview != null)
             {
-                _preview.SetState(DbObjectPreview.State.Idle);
+                _preview.SetState(DbObjectPreview.State.Inactive);
             }
         }
         #endregion
@@ -454,22 +454,22 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // paused, or Idle when no clip is loaded.
                 if (showControls)
                 {
-                    Preview.SetState(DbObjectPreview.State.WaitingToPlay);
+                    Preview.SetState(DbObjectPreview.State.ReadyShowPreview);
                 }
                 else
                 {
-                    Preview.SetState(DbObjectPreview.State.Paused);
+                    Preview.SetState(DbObjectPreview.State.ShowPreviewOnly);
                 }
             }
             else
             {
                 if (showControls)
                 {
-                    Preview.SetState(DbObjectPreview.State.WaitingToLoad);
+                    Preview.SetState(DbObjectPreview.State.ReadyReset);
                 }
                 else
                 {
-                    Preview.SetState(DbObjectPreview.State.Idle);
+                    Preview.SetState(DbObjectPreview.State.Inactive);
                 }
             }
         }

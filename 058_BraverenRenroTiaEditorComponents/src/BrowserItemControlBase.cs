@@ -479,8 +479,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
          if (playMode == BrowserItemPlayMode.Background || playMode == BrowserItemPlayMode.InPlaceNotSupported)
          {
             DebugLog.Traceln(650u, 0, "playMode is {0}", playMode);
-            var parent = this.FindAssignableParent<Window>();
-            InfoPlayerWindow.EnsureVisible(itemModel.LibraryModel, fullScreen ? InfoPlayerMode.FullScreenPlayer : InfoPlayerMode.InfoPlayer, parent);
+            var parent = VisualTree.FindAssignableParent<Window>(this);
+            InfoPlayerWindow.EnsureVisible(itemModel.LibraryModel, fullScreen ? InfoPlayerMode.InfoAndPlayerAsFullScreenPlayer : InfoPlayerMode.InfoAndPlayerAsPlayer, parent);
          }
       }
       

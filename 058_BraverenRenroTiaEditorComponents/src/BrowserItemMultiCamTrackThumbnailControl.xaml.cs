@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             if (Preview != null)
             {
-                Preview.Init(ItemModel.LibraryModel.GetDbObject(ItemModel.RecordId), previewHolder);
+                Preview.Init(ItemModel.LibraryModel.GetDbObject(ItemModel.RecordId), previewHolder, null, null);
             }
             // Resetting the highlight here keeps a reused tile from showing the previous item's
             // selection.
@@ -170,7 +170,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private void ExecutePlay(object parameter)
         {
-            DebugLog.Traceln(DebugLog.Trace.MediaBrowserLibrary, 0,
+            DebugLog.Traceln(650u, 0,
                 "Trigger play. Alt pressed: {0}",
                 (Keyboard.Modifiers & ModifierKeys.Alt) != 0);
 
@@ -183,7 +183,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // same click from also reaching other handlers.
             if (Preview.IsPlaying)
             {
-                Preview.SetState(DbObjectPreview.State.Paused);
+                Preview.SetState(DbObjectPreview.State.ShowPreviewOnly);
                 e.Handled = true;
             }
         }
@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         private void OnScrubberMouseUp(object sender, MouseButtonEventArgs e)
         {
             IsScrubbing = false;
-            Preview.SetState(DbObjectPreview.State.Paused);
+            Preview.SetState(DbObjectPreview.State.ShowPreviewOnly);
         }
 
         private void OnThumbnailMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -173,7 +173,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // Displaying. Marking the event handled keeps it from bubbling to the tile.
             if (Preview.IsPlaying)
             {
-                Preview.SetState(DbObjectPreview.State.Displaying);
+                Preview.SetState(DbObjectPreview.State.ReadyShowPreview);
                 e.Handled = true;
             }
         }
@@ -209,7 +209,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         void OnScrubberMouseUp(object sender, MouseButtonEventArgs e)
         {
             IsScrubbing = false;
-            Preview.SetState(DbObjectPreview.State.Displaying);
+            Preview.SetState(DbObjectPreview.State.ReadyShowPreview);
         }
 
         void OnThumbnailMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

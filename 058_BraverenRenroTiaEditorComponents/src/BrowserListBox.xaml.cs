@@ -384,7 +384,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 		private List<uint> ProvisionalValue = new List<uint>();
 
 		private int _bringIntoViewRequestTimestamp = Int32.MinValue;
-		private MediaEditor_TopControlType _topControlType = MediaEditor_TopControlType.MEDIA_EDITOR_ALLMENU;
+		private MediaEditor_TopControlType _topControlType = MediaEditor_TopControlType.All;
 
 		uint _pictureAssetType;
 		uint _audioAssetType;

@@ -219,7 +219,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             // The zoom slider is hidden unless the ZoomSlider flag is set in VisibleParts. In list
             // display it is shown but disabled, because the list has no thumbnails to zoom.
-            if (((int)VisibleParts & (int)LibraryPart.ZoomSlider) == 0)
+            if (((int)VisibleParts & (int)MediaLibraryStatePanes.ZoomSlider) == 0)
             {
                 HideZoomSlider();
             }

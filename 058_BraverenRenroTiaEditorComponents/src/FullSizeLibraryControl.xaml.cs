@@ -18,8 +18,6 @@ using Braveren.TaltaNia.AssetWatcherService;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
-using AbstractAssetModel = Braveren.RenroTia.EditorComponents.Util.AbstractAssetModel;
-using IMediaBin = Braveren.RenroTia.Api.IMediaBin;
 
 namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 {
@@ -647,7 +645,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         private void OnPropertyViewInfoClicked(object sender, RoutedEventArgs e)
         {
             IRichLibraryModel richLibraryModel = DataContext as IRichLibraryModel;
-            InfoPlayerWindow.EnsureVisible(richLibraryModel.LibraryModel, InfoPlayerMode.ViewingOneItem);
+            InfoPlayerWindow.EnsureVisible(richLibraryModel.LibraryModel, InfoPlayerMode.Info);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             _selectionModel = LibModel.SelectionModel;
             if (_selectionModel != null)
             {
-                _selectionModel.SelectedItems.PropertyChanged += OnSelectionModelPropertyChanged;
+                ((INotifyPropertyChanged)_selectionModel.SelectedItems).PropertyChanged += OnSelectionModelPropertyChanged;
             }
             LibModel.UiDispatcher = Dispatcher;
             LibModel.IsUpdateViewEnabled = true;
@@ -81,7 +81,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             if (_selectionModel != null)
             {
-                _selectionModel.SelectedItems.PropertyChanged -= OnSelectionModelPropertyChanged;
+                ((INotifyPropertyChanged)_selectionModel.SelectedItems).PropertyChanged -= OnSelectionModelPropertyChanged;
             }
         }
 

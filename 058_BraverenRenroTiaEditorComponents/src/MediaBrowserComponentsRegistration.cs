@@ -180,7 +180,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // passes no linked tooltip or main group.
             CustomFilterDescription soundEffects
                 = new CustomFilterDescription(new AssetTypeSet("SoundEffects", AssetDbHelper.GetTypeId("Audio"))
-                                              , DbRecordStatusFlags.Undeletable
+                                              , DbRecordStatusFlags.FactoryProvided
                                               , new CustomFilterUiHints(StringTranslator.GetString("customFilterLabelSoundEffectsString")
                                                                         , "Skin02_TLMusic_Geometry"
                                                                         , StringTranslator.GetString("customFilterLabelSoundEffectsToolTipCaptionString")

@@ -389,7 +389,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         protected void OnItemDisplayHideOffline(object sender, RoutedEventArgs e)
         {
             // XOR toggles only the hide-offline flag and keeps the other display options.
-            LibModel.ItemDisplayOptions ^= ItemDisplayOptions.HideOfflineItems;
+            LibModel.ItemDisplayOptions ^= ItemDisplayOptions.HideOffline;
         }
 
         protected void OnItemSortByFileName(object sender, RoutedEventArgs e)
@@ -664,7 +664,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (LibModel.SelectedRecords.Count == 1)
             {
                 // Renaming is offered only when names are visible or the grid layout shows them.
-                if ((LibModel.ItemDisplayOptions & ItemDisplayOptions.ShowNames)
+                if ((LibModel.ItemDisplayOptions & ItemDisplayOptions.Caption)
                     != ItemDisplayOptions.None || LibModel.ItemDisplay == ItemDisplayStyle.Grid)
                 {
                     LibModel.ExecuteChangeCaption(LibModel.SelectionModel.ActiveItem);

@@ -396,7 +396,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             ItemAction expandAction = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "expand", StringTranslator.GetString("expandItem"), OnCreateExpandItem, 11);
             ItemAction shrinkAction = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "shrink", StringTranslator.GetString("hrinkItem"), OnCreateShrinkItem, 12);
             ItemAction unpackBundleAction = _libraryModel.RegisterDynamicItemAction(_libraryModel.ProjectBundlesAssetTypes, "unpackbundle", StringTranslator.GetString("MediaLibrary.UnpackBundle.MenuItemCaption"), OnItemUnpackBundleAction, 26);
-            ItemAction editCaptionActions = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "caption", "edit_caption", OnItemCreateEditCaptionAction, 30, ItemActionOptions.None, ItemActionFlags.CanEditInScenesView);
+            ItemAction editCaptionActions = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "caption", "edit_caption", OnItemCreateEditCaptionAction, 30, ItemActionOptions.None, ItemActionFlags.EditCaption);
             // The multi-camera entry is only added when this library model is not itself the
             // multi-camera model.
             if (!_libraryModel.IsMultiCamModel)
@@ -424,7 +424,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 ItemAction ratingAction = _libraryModel.RegisterItemAction(_libraryModel.AllAssetTypes, i, StringTranslator.GetString("applyRatingString") + "|" + dashStars, OnItemApplyRating, 70 + i);
             }
             _libraryModel.RegisterSeparatorAction(_libraryModel.AllAssetTypes, 120);
-            ItemAction showInfoAction = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "info", StringTranslator.GetString("showInfoString"), OnCreateShowInfo, 410, ItemActionOptions.None, ItemActionFlags.AlwaysVisible);
+            ItemAction showInfoAction = _libraryModel.RegisterDynamicItemAction(_libraryModel.AllAssetTypes, "info", StringTranslator.GetString("showInfoString"), OnCreateShowInfo, 410, ItemActionOptions.None, ItemActionFlags.DisplayInformation);
             showInfoAction.IsAvailableInScenesView = true;
 
             // These three are registered with null asset types, unlike the per-item actions above.
@@ -764,7 +764,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (args.Mode == BrowserItemPlayMode.PreviewInWindow || args.Mode == BrowserItemPlayMode.Present)
             {
                 Window ownerWindow = VisualTree.FindAssignableParent<Window>(UIElement);
-                InfoPlayerWindow.EnsureVisible(libraryModel, InfoPlayerMode.CurrentPlayer, ownerWindow);
+                InfoPlayerWindow.EnsureVisible(libraryModel, InfoPlayerMode.InfoAndPlayer, ownerWindow);
             }
         }
 
@@ -1178,7 +1178,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             List<ItemAction> actions = new List<ItemAction>();
             var purchaseMusicItem = PurchaseMusicItem.Create(dbObject);
             // Trashed records and purchasable music items get no caption entry.
-            if ((dbObject.Record.StatusFlags & DbObjectStatus.Trashed) != 0 || purchaseMusicItem != null)
+            if ((dbObject.Record.StatusFlags & DbRecordStatusFlags.Deleted) != 0 || purchaseMusicItem != null)
             {
                 return actions;
             }
@@ -1186,7 +1186,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 ActionCallback = OnItemEditCaption,
                 Label = StringTranslator.GetString("editCaptionString"),
-                IsEnabled = (_libraryModel.ItemDisplayOptions & ItemDisplayOptions.ShowCaptionNames) != 0 || _libraryModel.ItemDisplay == ItemDisplayStyle.Scenes,
+                IsEnabled = (_libraryModel.ItemDisplayOptions & ItemDisplayOptions.Caption) != 0 || _libraryModel.ItemDisplay == ItemDisplayStyle.Scenes,
                 Flags = action.Flags
             };
 
@@ -1653,7 +1653,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             RichLibraryModel richLibraryModel = Model as RichLibraryModel;
             // Tries a 3D title first, then a library editor. The chosen factory creates a new
             // editor only when both of those decline.
-            if (richLibraryModel.LibraryModel.TryExecute3DTitleItem(new BrowserItemExecuteEventArgs(libraryModel.SelectedDbObjects)))
+            if (richLibraryModel.LibraryModel.TryExecute3DTitleItem(new BrowserItemExecuteEventArgs(libraryModel.SelectedDbObjects, null)))
             {
                 return;
             }
@@ -1662,7 +1662,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 return;
             }
-            richLibraryModel.OpenSelectedItemsInEditor(modelFactory.Create(libraryModel.SelectedDbObjects));
+            richLibraryModel.OpenSelectedItemsInEditor(modelFactory.Create(libraryModel.SelectedDbObjects, (MvViewHint.config as string) + ":sendTo", null));
         }
 
         internal void RaiseItemPlayStarting(BrowserItemPlayEventArgs e)

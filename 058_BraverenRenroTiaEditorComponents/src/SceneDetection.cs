@@ -221,7 +221,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // case select the first item.
                 libraryModel.SingleSelect(libraryModel.AssetRecordView[0]);
             }
-            Util.InfoPlayerWindow.EnsureVisible(libraryModel, Util.InfoPlayerMode.Scenes);
+            Util.InfoPlayerWindow.EnsureVisible(libraryModel, Util.InfoPlayerMode.Info);
         }
 
         private void AddDetectActions(ItemAction mainAction, List<ItemAction> actions, bool hasScenes)

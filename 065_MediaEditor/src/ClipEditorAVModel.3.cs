@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Threading;
+using System.Windows;
 using System.Windows.Media.Imaging;
 
 using Braveren.AppFramework;
@@ -57,6 +59,7 @@ namespace MediaEditor
         private bool _UpdateFadeInEffectProperty;
         private bool _UpdateFadeOutEffectProperty;
         private BitmapSource _previewFrame;
+        private bool _isPreparingSnapshot;
         private ArrayList _KeyframeColorsPool;
         private ID LastKnownCorrectionsID;
         private ID LastKnownSourceEffectsID;
@@ -567,6 +570,81 @@ namespace MediaEditor
             cmd.Simulate = simulate;
             if (cmd.CanDo() && CommandSequence.TryLockContext(cmd))
                 DoCommandExecute(cmd, simulate);
+        }
+
+        /// <summary>
+        /// True while the snapshot crop frame is laid over the player: the view builds the frame
+        /// when it turns on and takes it down when it turns off.
+        /// </summary>
+        public bool IsPreparingSnapshot
+        {
+            get { return _isPreparingSnapshot; }
+            set
+            {
+                if (_isPreparingSnapshot != value)
+                {
+                    _isPreparingSnapshot = value;
+                    OnPropertyChanged("IsPreparingSnapshot");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves the frame at the player position, cut to rect (fractions of the frame, lower left
+        /// origin), into the importer's snapshot folder and imports the file into the library.
+        /// </summary>
+        public void MakeSnapshot(Rect rect)
+        {
+            IImporterControlPanelModel importer = PublicInterface.Get<IImporterControlPanelModel>();
+            IImageEncodingService encoder = PublicInterface.Get<IImageEncodingService>();
+            if (importer == null || encoder == null || string.IsNullOrEmpty(importer.SnapshotPath) || Source == null)
+                return;
+            ManualRefreshPreview();
+            BitmapSource frame = _previewFrame;
+            if (frame == null)
+                return;
+            // The rect counts from the bottom edge; the bitmap's rows from the top.
+            int x = (int)Math.Round(rect.X * frame.PixelWidth);
+            int y = (int)Math.Round((1.0 - rect.Y - rect.Height) * frame.PixelHeight);
+            int w = Math.Min((int)Math.Round(rect.Width * frame.PixelWidth), frame.PixelWidth - x);
+            int h = Math.Min((int)Math.Round(rect.Height * frame.PixelHeight), frame.PixelHeight - Math.Max(0, y));
+            if (w <= 0 || h <= 0)
+                return;
+            BitmapSource cropped = new CroppedBitmap(frame, new Int32Rect(x, Math.Max(0, y), w, h));
+
+            string format = VideoFormat != null && VideoFormat.StereoscopicType != StereoscopicType.None ? importer.Snapshot3DFormat : importer.SnapshotFormat;
+            Directory.CreateDirectory(importer.SnapshotPath);
+            string fileName = FileUtil.AutonameFile(Path.Combine(importer.SnapshotPath,
+                Path.GetFileNameWithoutExtension(Source.Name) + "_" + importer.SnapshotFileDefaultName + "." + format));
+
+            System.Drawing.Bitmap bitmap;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                BitmapEncoder bmp = new BmpBitmapEncoder();
+                bmp.Frames.Add(BitmapFrame.Create(cropped));
+                bmp.Save(stream);
+                bitmap = new System.Drawing.Bitmap(stream);
+            }
+            if (!encoder.SaveImage(bitmap, fileName))
+                return;
+
+            IMediaImportAccess importAccess = PublicInterface.Get<IMediaImportAccess>();
+            if (importAccess == null)
+                return;
+            MediaImportJobSummary job = new MediaImportJobSummary();
+            job.TotalFileCount = 1;
+            job.AddToLatestImportCollection = true;
+            importAccess.BeginJob(job);
+            importAccess.PrepareFileImport(fileName, null);
+            try
+            {
+                importAccess.ImportFile(null);
+            }
+            catch (MediaImportException)
+            {
+                // A failed import leaves the saved file where it is.
+            }
+            importAccess.EndJob(false, null, false);
         }
 
         /// <summary>

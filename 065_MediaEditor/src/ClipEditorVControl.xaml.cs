@@ -220,7 +220,7 @@ namespace MediaEditor
         private void OnContentRectChanged()
         {
             // A content rect change resizes the pip canvas only in inlay settings mode.
-            if (editorCanvasPanAndZoomItem.CurEditMode == EditorCanvasPanAndZoomItem.EditMode.inlaySettings)
+            if (editorCanvasPanAndZoomItem.CurEditMode == EditorCanvasPanAndZoomItem.EditMode.EditMode_Pip)
                 ResizePipcanvas();
         }
 
@@ -268,11 +268,11 @@ namespace MediaEditor
                     // edit mode refits and resizes the pip canvas before the item is reset.
                     if (model.CurPipEditMode == PipEditMode.None)
                     {
-                        editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.DoNothing;
+                        editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.EditMode_None;
                     }
                     else
                     {
-                        editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.inlaySettings;
+                        editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.EditMode_Pip;
                         editorCanvasPanAndZoomItem.FitContent();
                         ResizePipcanvas();
                         ResetPipItem();
@@ -290,8 +290,8 @@ namespace MediaEditor
                 ITrack track = model.GetParentTrack();
                 // Converts the sequence position into source time of the current clip. Position 10
                 // s, clip start 4 s and mark-in 2 s give 8 s.
-                MTime pipPlayPointAtLastClip = model.Position - track.GetClipTime((int)model.GetCurrentClipIndex(), 0) + track.GetMarkIn((int)model.GetCurrentClipIndex());
-                pipLst.Add(new PipInfo((int)model.GetCurrentTrackIndex(), (int)model.GetCurrentClipIndex(), (double)pipPlayPointAtLastClip, model.CurPipEditMode));
+                MTime pipPlayPointAtLastClip = model.Position - track.GetClipTime(model.GetCurrentClipIndex(), 0) + track.GetMarkIn(model.GetCurrentClipIndex());
+                pipLst.Add(new PipInfo(model.GetCurrentTrackIndex(), model.GetCurrentClipIndex(), (double)pipPlayPointAtLastClip, model.CurPipEditMode));
                 pipCanvas.ResetPipItem(pipLst, model.GetParentSequence());
             }
         }
@@ -305,12 +305,12 @@ namespace MediaEditor
             ClipEditorAVModel model = this.DataContext as ClipEditorAVModel;
             if (model != null && model.GetParentSequence() != null)
             {
-                model.CurPipEditMode = PipEditMode.SingleCanvasView;
-                return EditorCanvasPanAndZoomItem.EditMode.inlaySettings;
+                model.CurPipEditMode = PipEditMode.Scale;
+                return EditorCanvasPanAndZoomItem.EditMode.EditMode_Pip;
             }
             else if (model != null)
                 model.CurPipEditMode = PipEditMode.None;
-            return EditorCanvasPanAndZoomItem.EditMode.DoNothing;
+            return EditorCanvasPanAndZoomItem.EditMode.EditMode_None;
         }
 
         private void MainCanvasLoaded(object sender, RoutedEventArgs args)
@@ -480,13 +480,13 @@ namespace MediaEditor
         {
             // _isMouseDown pairs this release with a press on the same grid. A click there while
             // in inlay settings leaves pip editing.
-            if ( _isMouseDown && editorCanvasPanAndZoomItem.CurEditMode == EditorCanvasPanAndZoomItem.EditMode.inlaySettings)
+            if ( _isMouseDown && editorCanvasPanAndZoomItem.CurEditMode == EditorCanvasPanAndZoomItem.EditMode.EditMode_Pip)
             {
                 ClipEditorAVModel model = this.DataContext as ClipEditorAVModel;
                 if (model != null)
                 {
                     model.CurPipEditMode = PipEditMode.None;
-                    editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.DoNothing;
+                    editorCanvasPanAndZoomItem.CurEditMode = EditorCanvasPanAndZoomItem.EditMode.EditMode_None;
                 }
             }
             // Cleared on every release, so a later release without a press does nothing.

@@ -368,7 +368,7 @@ namespace MediaEditor
             // binding.
             _Navigator = _UserControl.MainCanvas.Resources["ZoomViewer"] as ImageNavigator;
 
-            _Navigator.PnZ = (Model as ClipEditorAVModel).M_PanZoomModel.PnZCal;
+            _Navigator.PnZ = (Model as ClipEditorAVModel).M_PanZoomModel.PnZCal as PanAndZoomCalculator;
             {
                 Binding binding = new Binding();
                 binding.Source = Model;
@@ -377,7 +377,7 @@ namespace MediaEditor
                 // The binding is two-way, so hiding the navigator in the UI writes ShowZoomViewer
                 // back to the model.
                 binding.Mode = BindingMode.TwoWay;
-                _Navigator.SetBinding(VisibilityProperty, binding);
+                _Navigator.SetBinding(FrameworkElement.VisibilityProperty, binding);
             }
             _M_BaseCE = (Model as ClipEditorAVModel).M_BaseCE;
             ((INotifyPropertyChanged)_M_BaseCE).PropertyChanged += OnBasePlayerPropertyChanged;

@@ -22,6 +22,12 @@ public static class NativeModule
 		return (vfcore.CRTObject*)obj;
 	}
 
+	// Without the engine every object offers the sequence interface itself.
+	public static unsafe void* GetSequenceInterface(void* obj)
+	{
+		return obj;
+	}
+
 	public static unsafe void AssignPrtObject(void* target, void* source)
 	{
 	}

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Xml;
+using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Xunit;
 
@@ -97,6 +100,52 @@ namespace Tests.Export
 			{
 				TransformService.Shutdown();
 			}
+		}
+
+		[Fact]
+		public void TheRegistrationPublishesTheServiceWhoseXmlDumpWritesTheDocumentAndShutDownRevokesIt()
+		{
+			OperatorId dump = new OperatorId(Engine, new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"), new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"));
+			IOperatorManager operators = Fake<IOperatorManager>.Of((name, args) =>
+				name == "GetOperatorTypeDescription" && args[0] is XmlDocument ? Description(dump) : null);
+			IDocument document = Fake<IDocument>.Of((name, args) =>
+				name == "get_Name" ? "Movie" : name == "get_FileName" ? "movie.axp" : name == "get_DocumentId" || name == "get_DocumentVersion" ? (object)5u : null);
+			PublicInterface.Publish(operators);
+			IDocumentManager documents = Fake<IDocumentManager>.Of((name, args) => name == "GetDocument" ? document : null);
+			PublicInterface.Publish(documents);
+			string file = System.IO.Path.GetTempFileName();
+			ExtenderRegistration registration = (ExtenderRegistration)Activator.CreateInstance(
+				typeof(TransformService).Assembly.GetType("Braveren.TaltaNia.Registration", true));
+			try
+			{
+				Assert.Equal(ExtenderRegistration.Error.NoError, registration.Init());
+				ITransformerService service = PublicInterface.Get<ITransformerService>();
+				Assert.Same(TransformService.Instance(), service);
+				Assert.NotNull(PublicInterface.Get<IExportTaskManager>());
+
+				TransformationFinishedEventArgs finished = null;
+				ManualResetEvent done = new ManualResetEvent(false);
+				service.QueryFilename += (sender, e) => e.FileName = file;
+				service.TransformationFinished += (sender, e) => { finished = e; done.Set(); };
+				service.SetDocument(5);
+				service.TargetEngine = Engine;
+				Assert.Equal(new[] { dump }, service.Transformers.Select(d => d.ID));
+				service.CurrentTransformer = dump;
+				Assert.True(service.Do(false));
+				Assert.True(done.WaitOne(10000));
+				Assert.True(finished.IsSucceed);
+				XmlDocument written = new XmlDocument();
+				written.Load(file);
+				Assert.Equal("Movie", written.DocumentElement.GetAttribute("Name"));
+			}
+			finally
+			{
+				registration.ShutDown();
+				PublicInterface.Revoke(operators);
+				PublicInterface.Revoke(documents);
+				System.IO.File.Delete(file);
+			}
+			Assert.Null(PublicInterface.Get<ITransformerService>());
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia
 		StaticSpecific, //19
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
-		Normal = None,
+		Normal = Overwrite,
 		Insert = Ripple,
 		OVERWRITE = Overwrite
 	}

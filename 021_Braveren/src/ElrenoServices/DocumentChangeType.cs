@@ -62,6 +62,8 @@ namespace Braveren.TaltaNia
         // A preset replaced, or recreated, the objects of a title.
         ObjectIdsForTitleReplaced = 20,
         ObjectIdsForTitleRecreated = 21,
+        // The document was saved.
+        Save = 22,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Undo = UndoRedo,

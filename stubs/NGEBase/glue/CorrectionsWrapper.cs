@@ -1,6 +1,7 @@
 // Stand-in for the native rtiBase glue of CorrectionsWrapper: binding the wrapper to an engine object's interface.
 using System.Threading;
 using vfcore;
+using Braveren.TaltaNia;
 
 unsafe partial class CorrectionsWrapper
 {
@@ -19,5 +20,31 @@ unsafe partial class CorrectionsWrapper
 	protected void _SetObject(ChannelHandle* pObj)
 	{
 		_pInterface.Bind(pObj);
+	}
+
+	// Without the engine an object has no correction or property override list.
+	public NGID GetFilterListId(ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetPropertyOverrideListId(ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public IClipboardObject CorrectionsClipboard()
+	{
+		return null;
+	}
+
+	public bool HasCorrection()
+	{
+		return false;
+	}
+
+	public bool HasPropertyOverride()
+	{
+		return false;
 	}
 }

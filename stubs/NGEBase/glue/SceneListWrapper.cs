@@ -1,6 +1,8 @@
 // Stand-in for the native rtiBase glue of SceneListWrapper: binding the wrapper to an engine object's interface.
+using System.Collections.Generic;
 using System.Threading;
 using vfcore;
+using Braveren.TaltaNia;
 
 unsafe partial class SceneListWrapper
 {
@@ -19,5 +21,23 @@ unsafe partial class SceneListWrapper
 	protected void _SetObject(ChannelHandle* pObj)
 	{
 		_pInterface.Bind(pObj);
+	}
+
+	// Without the engine an object has no scene detection: no linear range and no scenes.
+	public bool GetLinearRange(out MTime inTime, out MTime outTime)
+	{
+		inTime = MTime.MInfinity;
+		outTime = MTime.PInfinity;
+		return false;
+	}
+
+	public IList<SceneBoundary> GetSceneList()
+	{
+		return new List<SceneBoundary>();
+	}
+
+	public bool IsHideTrash()
+	{
+		return false;
 	}
 }

@@ -45,7 +45,7 @@ namespace Braveren.TaltaNia
         Normal = Effects,
 
         // Kinds the movie editor's corrections, property stack and motion tracks name; GetCollection lists none of them.
-        Replace,
+        Replace = Colors + 1,
         Duplicate,
         Reset,
         None,

@@ -125,6 +125,9 @@ namespace Braveren.TaltaNia
                             if (!IsEngineValid(enumerator, _selectedTargetEngine))
                                 continue;
                         }
+                        // A plug-in with no transformers gives null, as the CurrentTransformer getter allows.
+                        if (enumerator.CompatibleTransformers == null)
+                            continue;
                         foreach (var desc in enumerator.CompatibleTransformers)
                         {
 
@@ -176,7 +179,7 @@ namespace Braveren.TaltaNia
                         // Unlike the listing properties, selection searches every plug-in
                         // supporting the operator's own engine, ignoring the current TargetEngine
                         // and TargetType filters.
-                        if (IsEngineValid(enumerator, value.Engine))
+                        if (IsEngineValid(enumerator, value.Engine) && enumerator.CompatibleTransformers != null)
                         {
                             foreach (var desc in enumerator.CompatibleTransformers)
                             {

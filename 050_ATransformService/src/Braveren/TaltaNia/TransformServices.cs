@@ -18,6 +18,28 @@ internal class CEnumeratorTransformerXML : BaseTransformerEnumerator
   private string th_filename;
   private static CEnumeratorTransformerXML _instance;
 
+  private CEnumeratorTransformerXML()
+  {
+    // The dump's UI description names the exporter engine.
+    _compatibleEngines = new List<Guid> { ExporterDefines.EngineGuid };
+  }
+
+  public override IList<IOperatorTypeDescription> CompatibleTransformers
+  {
+    get
+    {
+      lock (this)
+      {
+        // Enumerated on first use, when the operator manager is published.
+        if (_transformers == null)
+        {
+          EnumerateTransformers();
+        }
+        return _transformers;
+      }
+    }
+  }
+
   public override IList<IOperatorEditorDescription> CompatibleEditorDescriptions
   {
     get
@@ -111,6 +133,61 @@ internal class CEnumeratorTransformerXML : BaseTransformerEnumerator
     return true;
   }
 
+  /// <summary>
+  /// Dumps the host's document into an XML file on a thread of its own; false while a dump runs.
+  /// </summary>
+  public override bool Do(bool isSourcesChanged)
+  {
+    lock (this)
+    {
+      if (!th_exportDoneEvent.WaitOne(0))
+      {
+        return false;
+      }
+      th_DocId = _host.DocumentId;
+      QueryFilenameEventArgs query = new QueryFilenameEventArgs("xml", string.Empty, true);
+      _host.OnQueryFilename(query);
+      th_filename = query.FileName;
+      th_exportSuccess = false;
+      th_exporterThread = new Thread(ExportThreadProc);
+      th_exporterThread.IsBackground = true;
+      th_exportDoneEvent.Reset();
+      th_exporterThread.Start();
+      return true;
+    }
+  }
+
+  private void ExportThreadProc()
+  {
+    try
+    {
+      _host.OnTransformationStarted(EventArgs.Empty);
+      IDocumentManager documentManager = PublicInterface.Get<IDocumentManager>();
+      IDocument document = documentManager != null && th_DocId != 0 ? documentManager.GetDocument(th_DocId) : null;
+      if (document != null && !string.IsNullOrEmpty(th_filename))
+      {
+        XmlDocument dump = new XmlDocument();
+        XmlElement root = dump.CreateElement("Document");
+        root.SetAttribute("Name", document.Name);
+        root.SetAttribute("FileName", document.FileName);
+        root.SetAttribute("DocumentId", document.DocumentId.ToString());
+        root.SetAttribute("Version", document.DocumentVersion.ToString());
+        dump.AppendChild(root);
+        dump.Save(th_filename);
+        th_exportSuccess = true;
+      }
+    }
+    catch (Exception)
+    {
+      th_exportSuccess = false;
+    }
+    finally
+    {
+      th_exportDoneEvent.Set();
+    }
+    _host.OnTransformationFinished(new TransformationFinishedEventArgs(th_exportSuccess, _currentTransformerID));
+  }
+
   private void ReleaseInstance()
   {
     lock (typeof(CEnumeratorTransformerXML))
@@ -191,6 +268,16 @@ public unsafe class CUploadLogin : IUploadLogin
   {
     m_pDoLogin = pDoLogin;
   }
+
+  public UploadLoginResult DoLogin(string URL, string username, string password)
+  {
+    return (UploadLoginResult)exporter.IDoLogin_DoLogin(m_pDoLogin, URL, username, password);
+  }
+
+  public void UpdateProgress(int state, int progress, string watchURL)
+  {
+    exporter.IDoLogin_UpdateProgress(m_pDoLogin, state, progress, watchURL);
+  }
 }
 
 namespace Braveren.TaltaNia
@@ -250,7 +337,7 @@ namespace Braveren.TaltaNia
         svc.UnRegisterTransformerEnumerator(CEnumeratorModuleManager.Instance());
         svc.UnRegisterTransformerEnumerator(CEnumeratorTransformerXML.Instance());
         svc.UnRegisterTransformerEnumerator(CEnumeratorSmartManager.Instance());
-        PublicInterface.Revoke<Braveren.TaltaNia.TransformService>(svc);
+        PublicInterface.Revoke<ITransformerService>(svc);
         CExportModuleManager exportMgr = CExportModuleManager.Instance();
 
         PublicInterface.Revoke<Braveren.TaltaNia.IExportModuleManager>(exportMgr);

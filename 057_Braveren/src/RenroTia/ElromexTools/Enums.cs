@@ -34,7 +34,12 @@ namespace Braveren.RenroTia.ElromexTools
         VCH,
         // Editions whose licence unlocks the effect editor's pan and zoom.
         PixieConform,
-        EffectComposer
+        EffectComposer,
+        // Capture hardware editions: they fix the multi-camera editor's track count.
+        Classic_4_Channel,
+        Classic_2_Channel_HQ,
+        // The edition that opens disc projects in the movie editor.
+        kPixieSKUBlackDiamond
     }
 
     [Flags]

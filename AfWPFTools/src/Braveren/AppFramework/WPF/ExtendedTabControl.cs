@@ -13,6 +13,11 @@ namespace Braveren.AppFramework.WPF
         /// </summary>
         public event RoutedEventHandler AddNewTabClick;
 
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new ExtendedTabItem();
+        }
+
         protected void OnAddNewTabClick()
         {
             if (AddNewTabClick != null)

@@ -229,6 +229,40 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
+        /// The nested view with the given name (FindView(viewName, recursive)); when there is none and
+        /// createIfMissing, a view is made for a nested model that has none yet, and kept and
+        /// initialized when it bears that name.
+        /// </summary>
+        public IView FindView(string viewName, bool recursive = true, bool createIfMissing = true)
+        {
+            IView found = FindView(viewName, recursive);
+            if (found != null || !createIfMissing || _model == null)
+            {
+                return found;
+            }
+            foreach (IModel nested in _model.NestedModels)
+            {
+                if (_nestedViews.Exists(v => v.Model == nested))
+                {
+                    continue;
+                }
+                IView view = ModelViewManager.GetView(nested, _mvViewHint);
+                if (view == null)
+                {
+                    continue;
+                }
+                if (view.ViewName == viewName)
+                {
+                    AddNestedView(view);
+                    view.Initialize(_mvcInfo);
+                    return view;
+                }
+                view.Shutdown();
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The index-th of the nested views with the given name whose model is the given one, in
         /// the order FindView searches (this view's nested views first, then theirs when
         /// recursive); null when there are fewer.

@@ -180,6 +180,42 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
+        /// How many tiles fit side by side at the panel's present width.
+        /// </summary>
+        public int ChildrenPerRow
+        {
+            get { return CalculateChildrenPerRow(RenderSize.Width); }
+        }
+
+        /// <summary>
+        /// The tile width with which itemsPerRow tiles fill the panel's present width.
+        /// </summary>
+        public double GetChildWidthToFit(int itemsPerRow)
+        {
+            return RenderSize.Width / Math.Max(1, itemsPerRow);
+        }
+
+        /// <summary>
+        /// Drops every realized container and makes the items' containers again; with discard the
+        /// dropped ones are not handed back to FrameworkElementPool.
+        /// </summary>
+        public void PurgeContainers(bool discard)
+        {
+            while (_containers.Count > 0)
+            {
+                FrameworkElement container = _containers[_containers.Count - 1];
+                SetItem(container, null);
+                _containers.RemoveAt(_containers.Count - 1);
+                if (!discard && FrameworkElementPool != null)
+                {
+                    FrameworkElementPool.AddElement(container);
+                }
+            }
+            RemoveInternalChildRange(0, InternalChildren.Count);
+            UpdateContainers();
+        }
+
+        /// <summary>
         /// The item count filled up to whole rows.
         /// </summary>
         public int GetPaddedItemsCount()

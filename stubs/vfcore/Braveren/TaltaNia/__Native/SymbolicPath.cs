@@ -48,6 +48,8 @@ namespace Braveren.TaltaNia.__Native
 				case "AllPictures": return Environment.GetFolderPath(Environment.SpecialFolder.CommonPictures);
 				case "AllVideo": return Environment.GetFolderPath(Environment.SpecialFolder.CommonVideos);
 				case "AllCompanyVersData": return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company), Product);
+				case "AppDir": return AppDomain.CurrentDomain.BaseDirectory;
+				case "PinnacleContent": return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company), "Content");
 			}
 			return null;
 		}

@@ -5,6 +5,7 @@ using System.IO;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;

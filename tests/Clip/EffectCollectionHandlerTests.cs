@@ -1,0 +1,73 @@
+extern alias CommandSequence;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Braveren.AppFramework;
+using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
+using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands.Sequence;
+using vfcore;
+using Xunit;
+
+namespace Tests.Clip
+{
+    /// <summary>
+    /// Corrections added to and removed from a source through the clip editor's effect handler,
+    /// run as commands of S_iaf_NGEBase in a command sequence against the engine's stand-in.
+    /// </summary>
+    public unsafe class EffectCollectionHandlerTests
+    {
+        static uint _nextDoc = 700;
+
+        readonly ICommandSequence _sequence;
+        readonly uint _doc;
+        readonly ISource _source;
+
+        public EffectCollectionHandlerTests()
+        {
+            new CommandSequence::Braveren.TaltaNia.Registration().Init();
+            ICommandRegistry registry = PublicInterface.Get<ICommandRegistry>();
+            foreach (string name in new[] { "AddDefaultClipEffectCommand", "DeleteClipEffectCommand" })
+                registry.RegisterCommandClass(typeof(NGID).Assembly.GetType(name, true));
+            _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("ClipEditor");
+            _doc = ++_nextDoc;
+            NativeDocumentStore.Create(_doc, new uint[] { 1 });
+            uint* path = stackalloc uint[2];
+            path[0] = 1;
+            path[1] = 0;
+            _source = (ISource)new Source(new NGID(_doc, path)).GetTransparentProxy();
+        }
+
+        [Fact]
+        public void ACorrectionIsAddedAsOneStepThatUndoTakesBack()
+        {
+            Assert.True(EffectCollectionHandler.AddEffect(_source, ImageOperator.Image2dID, 0, 0, EffectUsage.Corrections, _sequence, false));
+
+            Assert.Equal(1u, _sequence.UndoCount);
+            Assert.Equal(1, NativeDocumentStore.GetVersion(_doc));
+            Assert.True(_sequence.Wind(-1));
+            Assert.Equal(0, NativeDocumentStore.GetVersion(_doc));
+        }
+
+        [Fact]
+        public void ACorrectionNotInTheListIsNotRemoved()
+        {
+            Assert.False(EffectCollectionHandler.RemoveEffect(_source, ImageOperator.Image2dID, EffectUsage.Corrections, Braveren.TaltaNia.SourceCategories.Video, _sequence));
+            Assert.False(EffectCollectionHandler.RemoveEffect(_source, -1, EffectUsage.Corrections, _sequence));
+            Assert.Equal(0u, _sequence.UndoCount);
+        }
+
+        /// <summary>A source that only knows its object id; the handler reads nothing else of it.</summary>
+        class Source : RealProxy
+        {
+            readonly ID _id;
+
+            public Source(ID id) : base(typeof(ISource)) { _id = id; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                return new ReturnMessage(call.MethodName == "get_ObjectId" ? _id : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Braveren.AppFramework;
+using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
+using Braveren.TaltaNia.AssetDb;
+using Tests.AssetDb;
+using Xunit;
+
+namespace Tests.Library
+{
+	/// <summary>
+	/// The control panel's library backup writes every collection and project bin with the files
+	/// it holds.
+	/// </summary>
+	[Collection("AssetDb")]
+	public class LibraryBackupTests
+	{
+		private readonly AssetDbFixture _fixture;
+
+		public LibraryBackupTests(AssetDbFixture fixture)
+		{
+			_fixture = fixture;
+		}
+
+		[Fact]
+		public void LibraryBackupListsTagsWithTheirFiles()
+		{
+			string folder = Path.Combine(_fixture.DataFolder, "Backup");
+			Directory.CreateDirectory(folder);
+			string clip = Path.Combine(folder, "clip.mp4");
+			File.WriteAllText(clip, "media");
+			DbFileRecord record = new DbFileRecord(PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName("Video"), clip);
+			record.GetSystemTagList(SystemTagsClass.ProjectBin).Add("Wedding");
+			Assert.True(_fixture.Db.AddRecord(record));
+			_fixture.Db.AddSystemTag(SystemTagsClass.ProjectBin, "Wedding");
+			_fixture.Db.AddSystemTag(SystemTagsClass.Collection, "Unused");
+
+			string backup = Path.Combine(folder, "saved", "library.xml");
+			PSBackupClass.BackupLibrary(backup);
+
+			XmlDocument xml = new XmlDocument();
+			xml.Load(backup);
+			XmlElement[] entries = xml.SelectSingleNode("/Root/MediaLibrary").ChildNodes.Cast<XmlElement>().ToArray();
+			XmlElement bin = entries.Single(e => e.InnerText == "Wedding");
+			Assert.StartsWith(SystemTagsClass.ProjectBin + "_", bin.Name);
+			XmlElement files = (XmlElement)bin.NextSibling;
+			Assert.Equal(SystemTagsClass.ProjectBin + "_CurTagIndex_" + bin.Name.Split('_')[1], files.Name);
+			Assert.Equal(clip + ";", files.InnerText);
+
+			XmlElement unused = entries.Single(e => e.InnerText == "Unused");
+			Assert.StartsWith(SystemTagsClass.Collection + "_", unused.Name);
+			Assert.True(unused.NextSibling == null || !((XmlElement)unused.NextSibling).Name.Contains("CurTagIndex"));
+		}
+	}
+}
