@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using static Braveren.RenroTia.Api.AssetExtensions;
 
 namespace MovieEditorNS
 {

@@ -104,7 +104,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         if (strightenOperation == null)
                             return;
                         StraightenFrame sf = imgPresenter.overlays[strightenOperation] as StraightenFrame;
-                        sf.GridMode = (Model as ImgCropPreviewModel).ShowFrameGrid ? StraightenFrameGridMode.ShowAll : StraightenFrameGridMode.Corners;
+                        sf.GridMode = (Model as ImgCropPreviewModel).ShowFrameGrid ? StraightenFrameGridMode.Grid : StraightenFrameGridMode.Ruler;
                     }
                     break;
             }

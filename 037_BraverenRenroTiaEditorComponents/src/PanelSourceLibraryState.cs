@@ -17,6 +17,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		Exit = 6,
 		Title = 7,
 		Overlays = 8,
-       MovieProject = 9
+       MovieProject = 9,
+		TitleMotion = 10
     };
 }

@@ -421,7 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // bChanging runs the duration change as a simulation while dragging. A final call with
             // false commits it.
             cmd.Simulate = bChanging;
-            cmd.SetEditMode(SequenceEditMode.None);
+            cmd.SetEditMode(SequenceEditMode.Overwrite);
             cmd.SetSequence(sequence.ObjectId);
 
             CommandSequence.Execute(cmd);

@@ -588,7 +588,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var cmdSequenceIntegration = CreateCommand<IReSetNumberStateCommand>();
 
                 cmdSequenceIntegration.SetSequence(GetSequence());
-                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.None);
+                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.Overwrite);
 
                 if (isProjectTemplate)
                 {

@@ -314,7 +314,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     model.DetectionType = SceneDetectionType.Content;
                     break;
                 case "D":
-                    model.DetectionType = SceneDetectionType.DateTime;
+                    model.DetectionType = SceneDetectionType.DateAndTime;
                     break;
                 case "I":
                     {
@@ -324,7 +324,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         // detection window opens.
                         if (!QueryTimeIntervalWithFrames(ownerWindow, dbObjects, out intervalSeconds, out timeIntervalFrameRate))
                             return;
-                        model.DetectionType = SceneDetectionType.TimeInterval;
+                        model.DetectionType = SceneDetectionType.Interval;
                         model.TimeIntervalSeconds = intervalSeconds;
                         model.TimeIntervalFrameRate = timeIntervalFrameRate;
                         break;
@@ -442,7 +442,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             var dbObjects = new List<IDbObject>() {dbObject};
             var model = new SceneDetectionModel(_libraryModel as MediaLibraryModel, dbObjects, true)
             { 
-                 DetectionType = SceneDetectionType.Default
+                 DetectionType = SceneDetectionType.Content
             };
 
             // Owned by whichever window is active, so it appears above a dialog in use. Falls back

@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			// See if the detection ended before this window was loaded. It can happen on a fast machine
 			// that the detection window takes long to load, but the detection is fast and ends before this
 			// point.
-			if (DetectionModel.DetectionEndedWithReason != DetectionEndedReason.Unknown)
+			if (DetectionModel.DetectionEndedWithReason != DetectionEndedReason.None)
 			{
 				ResDebug.wPrintf(6u, 23u, "Scene detection: already finished\n");
 				HandleDetectionEnded(DetectionModel.DetectionEndedWithReason);
@@ -63,7 +63,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			if (RemoveScenes)
 			{
 				detectScenesQuestion.Text = StringTranslator.GetString("SceneDetection.RemoveScenesQuestionString");
-				DetectionModel.DetectionType = SceneDetectionType.SDTYPE_NONE;
+				DetectionModel.DetectionType = SceneDetectionType.None;
 			}
 			else
 			{
@@ -72,13 +72,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 				string detectionType = "";
 				switch (DetectionModel.DetectionType)
 				{
-					case SceneDetectionType.SDTYPE_CONTENT:
+					case SceneDetectionType.Content:
 						detectionType = StringTranslator.GetString("SceneDetection.ContentString");
 						break;
-					case SceneDetectionType.SDTYPE_DATE_TAKEN:
+					case SceneDetectionType.DateAndTime:
 						detectionType = StringTranslator.GetString("SceneDetection.DateAndTimeString");
 						break;
-					case SceneDetectionType.SDTYPE_TIME_INTERVAL:
+					case SceneDetectionType.Interval:
 						detectionType = String.Format(StringTranslator.GetString("SceneDetection.TimeIntervalString"),
 						                              TimeStringFormatter.SecondsToTimeStringWithFrames(DetectionModel.TimeIntervalSeconds, DetectionModel.TimeIntervalFrameRate));
 						break;

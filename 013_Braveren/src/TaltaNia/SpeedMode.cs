@@ -9,5 +9,7 @@ namespace Braveren.TaltaNia
 		Stretch,
 		Constant,
 		Keyframe,
+		// The clip shows one frame for its whole length.
+		Freeze,
 	}
 }

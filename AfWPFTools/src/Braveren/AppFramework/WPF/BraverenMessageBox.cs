@@ -59,6 +59,12 @@ namespace Braveren.AppFramework.WPF
             return app.MainWindow;
         }
 
+        /// <summary>An OK box over the owner with no caption.</summary>
+        public static MessageBoxResult Show(Window owner, string message)
+        {
+            return Show(owner, message, string.Empty);
+        }
+
         public static MessageBoxResult Show(Window owner, string message, string caption)
         {
             return Show(owner, message, caption, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.OK);
