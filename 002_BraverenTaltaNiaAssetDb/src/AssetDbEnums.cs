@@ -141,6 +141,8 @@ namespace Braveren.TaltaNia.AssetDb
 		Transcoded					= 0x2000000000000,
 		// The sub-record is a clip of its super record's media, not one of its scenes.
 		MediaClip					= 0x4000000000000,
+		// The record is marked for an automatic scene detection once its import has completed.
+		AutoSceneDetect				= 0x8000000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,

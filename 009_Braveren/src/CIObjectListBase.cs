@@ -101,6 +101,14 @@ internal abstract partial class CIObjectListBase<T> : CProxyObjectSnapshot, IObj
     throw new NotSupportedException();
   }
 
+  // Copies the items in list order, starting at arrayIndex of the array.
+  public virtual void CopyTo(T[] array, int arrayIndex)
+  {
+    int count = GetCount();
+    for (int i = 0; i < count; i++)
+      array[arrayIndex + i] = GetItem(i);
+  }
+
   #endregion
 
   #region Private fields

@@ -186,9 +186,8 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     {
         // Only these change types clear caches. Any other type is ignored.
         if (e.ChangeType == DocumentChangeType.Modified
-            || e.ChangeType == DocumentChangeType.Inserted
-            || e.ChangeType == DocumentChangeType.Deleted
-            || e.ChangeType == DocumentChangeType.SimulateChange
+            || e.ChangeType == DocumentChangeType.SegmentInserted
+            || e.ChangeType == DocumentChangeType.Modifed_Simulate
             || e.ChangeType == DocumentChangeType.Reloaded
             || e.ChangeType == DocumentChangeType.RecompileRequired)
         {
@@ -207,7 +206,7 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
                 if (changedInfo.ObjectId == _id)
                 {
                     _forceRecompile = (e.ChangeType == DocumentChangeType.RecompileRequired);
-                    _simulate = (e.ChangeType == DocumentChangeType.SimulateChange);
+                    _simulate = (e.ChangeType == DocumentChangeType.Modifed_Simulate);
 
                     if (ResDebug.Is_wPrintf_User_Level_Active(TraceModule, TraceLevel))
                     {
@@ -226,6 +225,23 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     {
         _videoSourceInfoCache = null;
         _audioSourceInfoCache = null;
+    }
+
+    /// <summary> The categories the playee's object reports; none when it offers no rtiGetCategories. </summary>
+    public override unsafe Braveren.TaltaNia.SourceCategories Categories
+    {
+        get
+        {
+            rtiGetCategories spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetCategories>();
+            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+        }
+    }
+
+    /// <summary> The routings the playee's object uses for the categories; none when it offers no rtiGetRouting. </summary>
+    public override unsafe Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
+    {
+        rtiGetRouting spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetRouting>();
+        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
     }
 
     /// <summary> OnGetDefaultDuration </summary>

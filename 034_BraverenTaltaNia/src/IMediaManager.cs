@@ -68,6 +68,8 @@ namespace Braveren.TaltaNia
         Background = 0x10000,
         // The track of a 3D mask's preview.
         Preview3DMask = 0x20000,
+        // The program's master audio track.
+        MasterAudio = 0x40000,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         VideoAudio = AV,

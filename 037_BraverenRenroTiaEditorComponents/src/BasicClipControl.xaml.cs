@@ -1652,7 +1652,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void Refresh_IsWaveViewVis()
         {
             // Freeze mode hides the waveform.
-            IsWaveViewVis = Track.GetSpeedMode(this.ClipIndex) != SpeedMode.SpeedMode_Freeze;
+            IsWaveViewVis = Track.GetSpeedMode(this.ClipIndex) != SpeedMode.Freeze;
         }
 
         public bool IsWaveViewVis
@@ -2354,8 +2354,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             _clipContextMenuModel = new ClipContextMenuModel(this);
             _filtersContextMenuModel = new ClipFiltersContextMenuModel(this);
-            _leftTransitionContextMenuModel = new ClipTransitionMenuModel(this, TransitionType.TransitionIn);
-            _rightTransitionContextMenuModel = new ClipTransitionMenuModel(this, TransitionType.TransitionOut);
+            _leftTransitionContextMenuModel = new ClipTransitionMenuModel(this, TransitionType.FadeIn);
+            _rightTransitionContextMenuModel = new ClipTransitionMenuModel(this, TransitionType.FadeOut);
 
             _clipContextMenuView = ModelViewManager.GetView(_clipContextMenuModel) as BaseContextMenuView;
             _maskClipContextMenuView = ModelViewManager.GetView(_clipContextMenuModel, new MvViewHint(MvExpertLevel.MvExpertLevel_Medium, "Mask")) as BaseContextMenuView;
@@ -2519,7 +2519,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     if (isfromKey)
                     {
-                        ((_leftTransitionContextMenuModel as ClipTransitionMenuModel)).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionIn;
+                        ((_leftTransitionContextMenuModel as ClipTransitionMenuModel)).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeIn;
                         _leftTransitionContextMenuModel.ClipModel = this;
                     }
                     else
@@ -2529,7 +2529,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // used instead.
                         BasicClipControl outClip = FindClip(-1);
                         (_leftTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = outClip == null?
-                             Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionIn : Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionOut;
+                             Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeIn : Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeOut;
                          _leftTransitionContextMenuModel.ClipModel=outClip==null?this:outClip;
                     }
 
@@ -2560,7 +2560,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     if (isfromKey)
                     {
-                        (_rightTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionOut;
+                        (_rightTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeOut;
                         _rightTransitionContextMenuModel.ClipModel = this;
                     }
                     else
@@ -2569,7 +2569,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // fade-in, or through this clip's fade-out if that control is not found.
                         BasicClipControl inClip = FindClip(1);
                         (_rightTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = inClip != null ?
-                            Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionIn : Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionOut;
+                            Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeIn : Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeOut;
                         _rightTransitionContextMenuModel.ClipModel = inClip == null ? this : inClip;
                     }
 
@@ -2577,7 +2577,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
             }
 
-            (_rightTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.TransitionOut;
+            (_rightTransitionContextMenuModel as ClipTransitionMenuModel).TransitionType = Braveren.TaltaNia.Commands.Sequence.TransitionType.FadeOut;
             _rightTransitionContextMenuModel.ClipModel = this;
         }
         #endregion
@@ -3233,7 +3233,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteEditLeftTransition(object parameter)
         {
-            EditTransitionCore(TransitionType.TransitionIn);
+            EditTransitionCore(TransitionType.FadeIn);
             IsOverLeftTransitionArea = false;
         }
 
@@ -3249,7 +3249,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteEditRightTransition(object parameter)
         {
-            EditTransitionCore(TransitionType.TransitionOut);
+            EditTransitionCore(TransitionType.FadeOut);
             IsOverRightTransitionArea = false;
         }
 
@@ -3277,7 +3277,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            this.SequenceModel.EditTransitionDuration(TransitionType.TransitionIn,
+            this.SequenceModel.EditTransitionDuration(TransitionType.FadeIn,
                 this.Sequence, (MTime)duration, this.TrackIndex, this.ClipIndex, false);
         }
 
@@ -3303,7 +3303,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            this.SequenceModel.EditTransitionDuration(TransitionType.TransitionOut,
+            this.SequenceModel.EditTransitionDuration(TransitionType.FadeOut,
                 this.Sequence, (MTime)duration, this.TrackIndex, this.ClipIndex, false);
         }
 
@@ -3859,7 +3859,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // follows the model on the next refresh.
                 if (_rightTransitionDuration != value && value.IsAssigned)
                 {
-                    DoSetTransitionDuration(TransitionType.TransitionOut, value);
+                    DoSetTransitionDuration(TransitionType.FadeOut, value);
                 }
             }
         }
@@ -4047,17 +4047,17 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void DoSetTransitionDuration(TransitionType transitionType, MTime duration)
         {
             // The anchor point of the adjustment is the fade point itself on the chosen side.
-            MTime transitionInPoint = transitionType == TransitionType.TransitionIn ?
+            MTime transitionInPoint = transitionType == TransitionType.FadeIn ?
                 Track.GetRecFadeIn(this.ClipIndex) : Track.GetRecFadeOut(this.ClipIndex);
             // For a fade-in, this is the current length from RecIn to the fade point. For a
             // fade-out, it is the length from the fade point to RecIn + Duration. The name does
             // not describe either value.
-            MTime transitionOutPoint = transitionType == TransitionType.TransitionIn ? 
+            MTime transitionOutPoint = transitionType == TransitionType.FadeIn ? 
                 transitionInPoint - Track.GetRecIn(this.ClipIndex) : Track.GetRecIn(this.ClipIndex) + Track.GetDuration(this.ClipIndex) - transitionInPoint;
             // The sign depends on the side. For a fade-in, a longer requested duration gives a
             // positive delta. For a fade-out, it gives a negative delta. For example, if the
             // current out-transition length is 2 and 3 is requested, the delta is -1.
-            MTime deltaDuration = transitionType == TransitionType.TransitionIn ? duration - transitionOutPoint : transitionOutPoint - duration;
+            MTime deltaDuration = transitionType == TransitionType.FadeIn ? duration - transitionOutPoint : transitionOutPoint - duration;
 
             // The change goes through the model's edit action, as a trim post-processing clip
             // adjust, rather than by setting the track directly. The value stored in the backing
@@ -4079,7 +4079,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // duration is refreshed later from the track.
                 if (_leftTransitionDuration != value && value.IsAssigned)
                 {
-                    DoSetTransitionDuration(TransitionType.TransitionIn, value);
+                    DoSetTransitionDuration(TransitionType.FadeIn, value);
                 }
             }
         }

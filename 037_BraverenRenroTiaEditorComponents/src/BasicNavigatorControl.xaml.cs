@@ -321,7 +321,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (result == null)
 				return null;
 
-			return result.VisualHit.FindAssignableParent<BasicTrackControl>();
+			return VisualTree.FindAssignableParent<BasicTrackControl>(result.VisualHit);
 		}
 
 		private bool GetTrackIndexUnderMouse(MouseEventArgs e, out uint trackIndex)

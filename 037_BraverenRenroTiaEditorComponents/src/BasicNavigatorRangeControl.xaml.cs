@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else
             {
-                Point p = e.GetPosition(this as Visual);
+                Point p = e.GetPosition(this);
 
                 double diffX = p.X - _mouseHitX;
                 double diffTime = GetDiffTimeFromX(diffX);
@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else
             {
-                Point p = e.GetPosition(this as Visual);
+                Point p = e.GetPosition(this);
                 double diffX = p.X - _mouseHitX;
 
                 ResDebug.wPrintf(RD.User, RD.Controls, "BasicNavigatorRangeControl::Handle_MouseMove\n");

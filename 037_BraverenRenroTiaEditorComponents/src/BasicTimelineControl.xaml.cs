@@ -593,7 +593,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           bool isTrackProtected = Sequence.IsTrackProtected(trackIndex);
           // check if track is the master audio track.
           bool isMasterAudioTrack = Sequence.GetTrackSourceCategories(trackIndex) ==
-              Braveren.TaltaNia.SourceCategories.scMasterAudio;
+              Braveren.TaltaNia.SourceCategories.MasterAudio;
           // if the track is not protected and is not master audio track, it's not all tracks locked, return false.
           if (!isTrackProtected && !isMasterAudioTrack)
             return false;
@@ -618,7 +618,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           // Only tracks whose source is exactly audio, or exactly audio plus video, count as
           // monitoring audio.
           if (sourceCategories == (SourceCategories.Audio | SourceCategories.Video) ||
-             sourceCategories == Braveren.TaltaNia.SourceCategories.scAudio)
+             sourceCategories == Braveren.TaltaNia.SourceCategories.Audio)
             return false;
         }
         return true;
@@ -638,7 +638,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
           Braveren.TaltaNia.SourceCategories sourceCategories = Sequence.GetTrackSourceCategories(i);
           if (sourceCategories == (SourceCategories.Audio | SourceCategories.Video) ||
-                sourceCategories == Braveren.TaltaNia.SourceCategories.scVideo)
+                sourceCategories == Braveren.TaltaNia.SourceCategories.Video)
             return false;
         }
         return true;
@@ -657,7 +657,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       SequenceModel.DoEditAction(Braveren.RenroTia.Api.EditActions.eaTrackSourceSet,
           Braveren.RenroTia.Api.EditActionType.Complete,
           new EditActionParameterTrackSourceSet(
-              Braveren.TaltaNia.SourceCategories.scVideo,
+              Braveren.TaltaNia.SourceCategories.Video,
               Sequence.GetTrackCount(), AllTracksVideoOffMonitoring));
     }
 
@@ -666,7 +666,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       SequenceModel.DoEditAction(Braveren.RenroTia.Api.EditActions.eaTrackSourceSet,
           Braveren.RenroTia.Api.EditActionType.Complete,
           new EditActionParameterTrackSourceSet(
-              Braveren.TaltaNia.SourceCategories.scAudio,
+              Braveren.TaltaNia.SourceCategories.Audio,
               Sequence.GetTrackCount(), AllTracksAudioOffMonitoring));
     }
 

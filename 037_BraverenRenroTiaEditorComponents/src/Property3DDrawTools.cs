@@ -244,25 +244,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     action.type = OperatorInterpolationActionType.SetValue;
                     action.ParameterID = OperatorIDs.Mask3DParameterID_PivotX;
                     action.key = new Keyframe(
-                        value: new ParameterPoint(
-                            pv: new TypedParameterValue<double>(ParameterType.Double, px),
-                            pt: model.EffectPosition
+                        new ParameterPoint(
+                            new TypedParameterValue<double>(ParameterType.Double, px),
+                            model.EffectPosition
                         ),
-                        previousControlPoint: null,
-                        next: InterpolationTypes.hold,
-                        movement: TimeInterpolation.Smooth);
+                        null,
+                        InterpolationTypes.hold,
+                        TimeInterpolation.Smooth);
                     operatorActions.Add(action);
                     // The same action object is changed and added again, so both list entries
                     // point to one object.
                     action.ParameterID = OperatorIDs.Mask3DParameterID_PivotY;
                     action.key = new Keyframe(
-                        value: new ParameterPoint(
-                            pv: new TypedParameterValue<double>(ParameterType.Double, py),
-                            pt: model.EffectPosition
+                        new ParameterPoint(
+                            new TypedParameterValue<double>(ParameterType.Double, py),
+                            model.EffectPosition
                         ),
-                        previousControlPoint: null,
-                        next: InterpolationTypes.hold,
-                        movement: TimeInterpolation.Smooth);
+                        null,
+                        InterpolationTypes.hold,
+                        TimeInterpolation.Smooth);
                     operatorActions.Add(action);
 
                     IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();
@@ -326,29 +326,29 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.type = OperatorInterpolationActionType.SetValue;
                 action.ParameterID = paramx;
                 action.key = new Keyframe(
-                    value: new ParameterPoint(
-                        pv: new TypedParameterValue<double>(ParameterType.Double, x),
-                        pt: model.EffectPosition
+                    new ParameterPoint(
+                        new TypedParameterValue<double>(ParameterType.Double, x),
+                        model.EffectPosition
                     )
                     {
                         ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
                     },
-                    previousControlPoint: null,
-                    next: InterpolationTypes.hold,
-                    movement: TimeInterpolation.Smooth);
+                    null,
+                    InterpolationTypes.hold,
+                    TimeInterpolation.Smooth);
                 operatorActions.Add(action);
                 action.ParameterID = paramy;
                 action.key = new Keyframe(
-                    value: new ParameterPoint(
-                        pv: new TypedParameterValue<double>(ParameterType.Double, y),
-                        pt: model.EffectPosition
+                    new ParameterPoint(
+                        new TypedParameterValue<double>(ParameterType.Double, y),
+                        model.EffectPosition
                     )
                     {
                         ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
                     },
-                    previousControlPoint: null,
-                        next: InterpolationTypes.hold,
-                    movement: TimeInterpolation.Smooth);
+                    null,
+                        InterpolationTypes.hold,
+                    TimeInterpolation.Smooth);
                 operatorActions.Add(action);
 
                 IOperatorPropertyHelper helper = PublicInterface.Get<IOperatorPropertyHelper>();

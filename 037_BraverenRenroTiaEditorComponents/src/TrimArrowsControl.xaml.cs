@@ -166,14 +166,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			// For: AA #65403: In/Out points change from triangle to semicircle when you place the cursor over the controls
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)	
 			{
-				case TimelineEditModes.TrimMove:
+				case TimelineEditModes.trimMove:
 					// The left handle reads _ignoreTrimOut, not _ignoreTrimIn; the right getter
 					// mirrors this with _ignoreTrimIn.
 					if (_ignoreTrimOut)
 						return _trimHandleIgnoreAdjustBrushLeft;
 					else
 						return _trimHandleAdjustBrushLeft;
-				case TimelineEditModes.TrimRoll:
+				case TimelineEditModes.trimRoll:
 					return _trimHandleAdjustBrushLeft;
 				default:
 					return _trimHandleTrimBrushLeft;
@@ -207,12 +207,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			// For: AA #65403: In/Out points change from triangle to semicircle when you place the cursor over the controls
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)
 			{
-				case TimelineEditModes.TrimMove:
+				case TimelineEditModes.trimMove:
 					if (_ignoreTrimIn)
 						return _trimHandleIgnoreAdjustBrushRight;
 					else
 						return _trimHandleAdjustBrushRight;
-				case TimelineEditModes.TrimRoll:
+				case TimelineEditModes.trimRoll:
 					return _trimHandleAdjustBrushRight;
 				default:
 					return _trimHandleTrimBrushRight;

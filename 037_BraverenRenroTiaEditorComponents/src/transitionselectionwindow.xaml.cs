@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             model = AppFramework.ClassTypeImplementingInterface.CreateInstance<Api.IMediaLibraryModel>();
             if (model != null)
             {
-                model.ItemDisplay = Api.ItemDisplayStyle.Icon;
+                model.ItemDisplay = Api.ItemDisplayStyle.IconView;
                 model.ItemDisplaySize = 32;
                 model.IsItemPlayEnabled = false;
                 model.CurrentViewFilter.MediaTypeMask = new Braveren.RenroTia.Api.AssetTypeSet(AssetDbHelper.GetTypeId("Transition"));

@@ -33,6 +33,14 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             DetectionType = SceneDetectionType.Content;
         }
 
+        /// <summary>
+        /// The import marked the file for a scene detection once it has completed.
+        /// </summary>
+        public static bool IsMarkedForAutoSceneDetect(DbRecord record)
+        {
+            return record != null && (record.StatusFlags & DbRecordStatusFlags.AutoSceneDetect) != 0;
+        }
+
         public SceneDetectionType DetectionType { get; set; }
 
         public double TimeIntervalSeconds { get; set; }

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Tests.Commands
 {
+    [Collection("Command sequence manager")]
     public class CommandSequenceTests
     {
         readonly ICommandRegistry _registry;

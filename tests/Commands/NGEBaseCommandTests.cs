@@ -13,6 +13,7 @@ namespace Tests.Commands
     /// Edit commands of S_iaf_NGEBase, registered in the order of its registration, asked for by
     /// interface and run through the command sequence manager.
     /// </summary>
+    [Collection("Command sequence manager")]
     public unsafe class NGEBaseCommandTests
     {
         static uint _nextDoc = 300;

@@ -64,6 +64,8 @@ namespace Braveren.TaltaNia
         ObjectIdsForTitleRecreated = 21,
         // The document was saved.
         Save = 22,
+        // The engine must compile the changed object's graph again before it plays.
+        RecompileRequired = 23,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Undo = UndoRedo,

@@ -414,7 +414,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                         else if (track != null)
                         {
                             UpdatePreviewRange();
-                            if (changedArgs.ChangeType == DocumentChangeType.Topology)
+                            if (changedArgs.ChangeType == DocumentChangeType.Modified)
                             {
                                 LoadStartAndEndframe();
                             }

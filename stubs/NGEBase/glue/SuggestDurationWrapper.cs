@@ -22,6 +22,12 @@ unsafe partial class SuggestDurationWrapper
 		_pInterface.Bind(pObj);
 	}
 
+	// Without the engine an object suggests no duration of its own.
+	public MTime GetSuggestedDuration()
+	{
+		return new MTime(0);
+	}
+
 	// Without the engine an object suggests no thumbnail position.
 	public MTime GetThumbnailPosition()
 	{
