@@ -73,6 +73,13 @@ internal partial class CIEffectCollection : CIObjectListBase<IEffect>, IEffectCo
     return (int)_ngoFilterList.GetFilterCount();
   }
 
+  protected override IEffect GetItem(int index)
+  {
+    // The filter at the index is looked up in this proxy's document and seen as an effect.
+    IObjectSnapshot filter = GetDocument().GetObject(_ngoFilterList.GetFilterId((uint)index));
+    return filter == null ? null : filter.As<IEffect>();
+  }
+
   #endregion
   #region Private fields and properties
   private ngoFilterList _ngoFilterList;

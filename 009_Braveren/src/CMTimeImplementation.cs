@@ -12,6 +12,24 @@ using System.Runtime.Serialization;
   {
     private readonly NativeTimeHandle _mtime;
 
+    public CMTimeImplementation_mtime(Braveren.TaltaNia.IMTimeImplementation implementation)
+      : this(implementation.OperatorDouble())
+    {
+    }
+
+    public CMTimeImplementation_mtime(double time)
+    {
+      _mtime = new NativeTimeHandle(time);
+    }
+
+    static CMTimeImplementation_mtime()
+    {
+      _zero = new CMTimeImplementation_mtime(0.0);
+      _unassigned = new CMTimeImplementation_mtime(double.NaN);
+      _pinfinity = new CMTimeImplementation_mtime(double.PositiveInfinity);
+      _minfinity = new CMTimeImplementation_mtime(double.NegativeInfinity);
+    }
+
     public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
     {
       if (info == null)
@@ -266,6 +284,20 @@ using System.Runtime.Serialization;
       _mtimeValue = time;
     }
 
+    // A time that is not given yet.
+    public CMTimeImplementation_Double()
+      : this(double.NaN)
+    {
+    }
+
+    static CMTimeImplementation_Double()
+    {
+      _zero = new CMTimeImplementation_Double(0.0);
+      _unassigned = new CMTimeImplementation_Double(double.NaN);
+      _pinfinity = new CMTimeImplementation_Double(double.PositiveInfinity);
+      _minfinity = new CMTimeImplementation_Double(double.NegativeInfinity);
+    }
+
     public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
     {
       if (info == null)
@@ -294,6 +326,114 @@ using System.Runtime.Serialization;
 
     public virtual void PositiveSign()
     {
+    }
+
+    // Comparison and arithmetic follow MTime: the other value must also be a
+    // CMTimeImplementation_Double, an unassigned time equals only another unassigned time, and
+    // Multiply and Divide use the other value as a plain factor.
+
+    private static double ValueOf(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return ((CMTimeImplementation_Double)(other))._mtimeValue;
+    }
+
+    public virtual bool OperatorBool()
+    {
+      return IsAssigned() && _mtimeValue != 0.0;
+    }
+
+    public virtual bool IsEqualTo(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return new Braveren.TaltaNia.MTime(_mtimeValue) == new Braveren.TaltaNia.MTime(ValueOf(other));
+    }
+
+    public virtual bool IsGreater(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return _mtimeValue > ValueOf(other);
+    }
+
+    public virtual bool IsGreaterEqual(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return _mtimeValue >= ValueOf(other) || IsEqualTo(other);
+    }
+
+    public virtual bool IsSmaller(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return _mtimeValue < ValueOf(other);
+    }
+
+    public virtual bool IsSmallerEqual(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      return _mtimeValue <= ValueOf(other) || IsEqualTo(other);
+    }
+
+    public virtual int Compare(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      if (IsSmaller(other)) return -1;
+      return IsGreater(other) ? 1 : 0;
+    }
+
+    public virtual void Add(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      _mtimeValue += ValueOf(other);
+    }
+
+    public virtual void Subtract(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      _mtimeValue -= ValueOf(other);
+    }
+
+    public virtual void Multiply(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      _mtimeValue *= ValueOf(other);
+    }
+
+    public virtual void Divide(Braveren.TaltaNia.IMTimeImplementation other)
+    {
+      _mtimeValue /= ValueOf(other);
+    }
+
+    public virtual int Crc()
+    {
+      return _mtimeValue.GetHashCode();
+    }
+
+    public virtual Braveren.TaltaNia.IMTimeImplementation Trunc(double frameLength)
+    {
+      _mtimeValue = new Braveren.TaltaNia.MTime(_mtimeValue).Trunc(frameLength).Seconds;
+      return this;
+    }
+
+    // The whole number of frames nearest to this time.
+    public virtual long FrameAligned(double frameLength)
+    {
+      return (long)Math.Round(_mtimeValue / frameLength, MidpointRounding.AwayFromZero);
+    }
+
+    public virtual Braveren.TaltaNia.IMTimeImplementation Align(double frameLength)
+    {
+      _mtimeValue = new Braveren.TaltaNia.MTime(_mtimeValue).Align(frameLength).Seconds;
+      return this;
+    }
+
+    public virtual bool IsInfinity()
+    {
+      return double.IsInfinity(_mtimeValue);
+    }
+
+    public virtual bool IsMInfinity()
+    {
+      return double.IsNegativeInfinity(_mtimeValue);
+    }
+
+    public virtual bool IsPInfinity()
+    {
+      return double.IsPositiveInfinity(_mtimeValue);
+    }
+
+    public virtual bool IsAssigned()
+    {
+      return !double.IsNaN(_mtimeValue);
     }
 
     public static Braveren.TaltaNia.IMTimeImplementation Zero()

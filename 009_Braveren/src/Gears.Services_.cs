@@ -8,6 +8,10 @@ internal abstract partial class CIObjectListBase<T> : CProxyObjectSnapshot, Brav
 {
     private partial class CIObjectListBaseEnumerator : IEnumerator<T>
     {
+        // The list walked and the position in it; -1 is before the first item.
+        private CIObjectListBase<T> _list;
+        private int _index;
+
         public T Current
         {
             get

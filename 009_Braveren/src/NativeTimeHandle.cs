@@ -1,7 +1,7 @@
 using System;
 
   // Owns a native mtime value and releases it when disposed
-  public class NativeTimeHandle : CDisposableInstance, System.IDisposable
+  public partial class NativeTimeHandle : CDisposableInstance, System.IDisposable
   {
     private unsafe vfcore.mtime* _t;
 

@@ -181,8 +181,28 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             INotifyPropertyChanged newModel = e.NewValue as INotifyPropertyChanged;
             if (newModel != null)
                 newModel.PropertyChanged += OnSequenceModelPropertyChanged;
+            if (IsWantRefreshHandler)
+            {
+                SequenceModel oldSequenceModel = e.OldValue as SequenceModel;
+                if (oldSequenceModel != null)
+                    oldSequenceModel.DocumentChanged -= OnDocumentChanged;
+                SequenceModel newSequenceModel = e.NewValue as SequenceModel;
+                if (newSequenceModel != null)
+                    newSequenceModel.DocumentChanged += OnDocumentChanged;
+            }
             OnSequenceModelChanged(e);
             OnPropertyChanged("SequenceModel");
+        }
+
+        /// <summary>
+        /// Set (before the sequence model is bound) by a control that refreshes itself on every
+        /// document change of its sequence model.
+        /// </summary>
+        public bool IsWantRefreshHandler { get; set; }
+
+        private void OnDocumentChanged(IDocument document, DocumentChangeType changeType, IList<ObjectChangedInfo> changeInfos)
+        {
+            Refresh(changeInfos, ViewChangeStates.Unknown, false);
         }
 
         private void TrackStructureChanged(DependencyPropertyChangedEventArgs e)

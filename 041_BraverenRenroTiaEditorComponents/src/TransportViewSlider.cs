@@ -1,22 +1,13 @@
 using Braveren.AppFramework;
-using Braveren.AppFramework.WPF;
-using System.Windows;
 
 namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 {
     /// <summary>
-    /// Shows only the transport's scrub slider.
+    /// Shows only the transport's scrub slider: the preview transport under its own name.
     /// </summary>
-    public class TransportViewSlider : View, IPublicInterface
+    public class TransportViewSlider : TransportViewPreview, IPublicInterface
     {
-        private TransportControlPreview _UserControl;
-
-        public TransportViewSlider()
-        {
-            _UserControl = new TransportControlPreview();
-        }
-
-        public string Description
+        public new string Description
         {
             get { return "Transport Slider only"; }
         }
@@ -24,20 +15,6 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         public override string ViewName
         {
             get { return "Transport Slider"; }
-        }
-
-        public override IModel Model
-        {
-            set
-            {
-                base.Model = value;
-                _UserControl.DataContext = Model;
-            }
-        }
-
-        public override FrameworkElement UIElement
-        {
-            get { return _UserControl; }
         }
     }
 }

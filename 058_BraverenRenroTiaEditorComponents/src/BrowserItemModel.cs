@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             get
             {
                 var registry = PublicInterface.Get<IAssetTypeRegistry>();
-                return Record != null && registry != null && Record.AssetType == registry.GetTypeIdByName("MultiCameraProject");
+                return Record != null && registry != null && Record.AssetType == registry.GetTypeIdByName(ProjectFileTypes.ProjectMulticamAssetName);
             }
         }
 

@@ -161,7 +161,7 @@ namespace vfcore
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 8)]
     [NativeCppClass]
-    public struct mtime
+    public partial struct mtime
     {
         private double _alignment;
     }
