@@ -1,4 +1,4 @@
-// Stand-in for the C++/CLI glue's CDeviceAccessWrp, the export engine's access to the disc writers: no writer is attached, so it lists none.
+// Stand-in for the C++/CLI glue's CDeviceAccessWrp, the export engine's access to the disc writers: it lists one writer, the disc-folder drive of CDeviceWriterWrp.
 public unsafe struct CDeviceAccessWrp
 {
 	private long _deviceAccess;
@@ -31,12 +31,12 @@ public unsafe struct CDeviceAccessWrp
 
 	public int GetCount()
 	{
-		return 0;
+		return 1;
 	}
 
-	// The writer at the index, or null when there is none.
+	// The writer at the index, or null when there is none; the caller frees it.
 	public CDeviceWriterWrp* GetWriter(int index)
 	{
-		return null;
+		return index == 0 ? CDeviceWriterWrp.Create(_deviceAccess, index) : null;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the C++/CLI glue's CDeviceManagerControlWrp, the export engine's device manager: with no writer to find, a scan or a notice finds nothing and succeeds.
+// Stand-in for the C++/CLI glue's CDeviceManagerControlWrp, the export engine's device manager: the one disc-folder writer is always attached, so a scan or a notice finds nothing new and succeeds.
 using System;
 
 public unsafe struct CDeviceManagerControlWrp
