@@ -1,7 +1,5 @@
 extern alias CommandSequence;
 using System;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Editors.SoundstageExtEditor;
 using Braveren.TaltaNia;
@@ -38,19 +36,6 @@ namespace Tests.Editors
 			PublicInterface.Revoke(_soundstage);
 		}
 
-		/// <summary>An interface whose members answer from a function of the member's name and arguments.</summary>
-		private class Fake<T> : RealProxy
-		{
-			private readonly Func<string, object[], object> _answer;
-			private Fake(Func<string, object[], object> answer) : base(typeof(T)) { _answer = answer; }
-			public static T Of(Func<string, object[], object> answer) { return (T)new Fake<T>(answer).GetTransparentProxy(); }
-			public override IMessage Invoke(IMessage msg)
-			{
-				IMethodCallMessage call = (IMethodCallMessage)msg;
-				object[] args = call.Args;
-				return new ReturnMessage(_answer(call.MethodName, args), args, args.Length, call.LogicalCallContext, call);
-			}
-		}
 
 		private static NGID Id(uint doc, uint element)
 		{
@@ -66,10 +51,10 @@ namespace Tests.Editors
 			NativeDocumentStore.Create(doc, new uint[] { 1 });
 			NGID clip = Id(doc, 1), track = Id(doc, 2);
 			object variation = null;
-			variation = Fake<ISoundstageVariation>.Of((name, args) => name == "As" ? variation : name == "Is" ? (object)false
+			variation = Fake<ISoundstageVariation>.Of((name, args) => name.StartsWith("As<") ? variation : name.StartsWith("Is<") ? (object)false
 				: name == "get_SelectionCookie" ? cookie : name == "get_DefaultDuration" ? (object)new MTime(30.0) : name == "get_Name" ? string.Empty : name == "get_ProviderID" ? (object)Guid.Empty : null);
 			ITrack trackSnapshot = null;
-			trackSnapshot = Fake<ITrack>.Of((name, args) => name == "As" ? trackSnapshot : name == "GetClipIndex" ? (object)0u : name == "GetDuration" ? (object)new MTime(onTrack) : null);
+			trackSnapshot = Fake<ITrack>.Of((name, args) => name.StartsWith("As<") ? trackSnapshot : name == "GetClipIndex" ? (object)0u : name == "GetDuration" ? (object)new MTime(onTrack) : null);
 			IDocument document = Fake<IDocument>.Of((name, args) => name == "get_RootObjectId" ? Id(doc, 0)
 				: name == "GetObject" ? (track.Equals(args[0]) ? trackSnapshot : variation) : null);
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Xml;
 using Braveren.AppFramework;
@@ -22,20 +20,6 @@ namespace Tests.Export
 		private static readonly OperatorId Mpeg = new OperatorId(Engine, Guid.NewGuid(), Guid.Empty);
 		private static readonly OperatorId Folder = new OperatorId(Engine, new Guid("3F8E4A0E-5C4D-43CC-85B2-E2573D772744"), Guid.Empty);
 
-		/// <summary>An interface whose members answer from a function of the member's name and arguments.</summary>
-		private class Fake<T> : RealProxy
-		{
-			private readonly Func<string, object[], object> _answer;
-			private Fake(Func<string, object[], object> answer) : base(typeof(T)) { _answer = answer; }
-			public static T Of(Func<string, object[], object> answer) { return (T)new Fake<T>(answer).GetTransparentProxy(); }
-			public override IMessage Invoke(IMessage msg)
-			{
-				IMethodCallMessage call = (IMethodCallMessage)msg;
-				object[] args = call.Args;
-				object result = _answer(call.MethodName, args);
-				return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-			}
-		}
 
 		private static IOperatorTypeDescription Description(OperatorId id)
 		{
