@@ -185,25 +185,20 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 SequenceModel oldSequenceModel = e.OldValue as SequenceModel;
                 if (oldSequenceModel != null)
-                    oldSequenceModel.DocumentChanged -= OnDocumentChanged;
+                    oldSequenceModel.ViewRefreshEvent -= Refresh;
                 SequenceModel newSequenceModel = e.NewValue as SequenceModel;
                 if (newSequenceModel != null)
-                    newSequenceModel.DocumentChanged += OnDocumentChanged;
+                    newSequenceModel.ViewRefreshEvent += Refresh;
             }
             OnSequenceModelChanged(e);
             OnPropertyChanged("SequenceModel");
         }
 
         /// <summary>
-        /// Set (before the sequence model is bound) by a control that refreshes itself on every
-        /// document change of its sequence model.
+        /// Set (before the sequence model is bound) by a control that refreshes itself on each view
+        /// refresh of its sequence model.
         /// </summary>
         public bool IsWantRefreshHandler { get; set; }
-
-        private void OnDocumentChanged(IDocument document, DocumentChangeType changeType, IList<ObjectChangedInfo> changeInfos)
-        {
-            Refresh(changeInfos, ViewChangeStates.Unknown, false);
-        }
 
         private void TrackStructureChanged(DependencyPropertyChangedEventArgs e)
         {

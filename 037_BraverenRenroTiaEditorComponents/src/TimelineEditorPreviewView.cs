@@ -1165,8 +1165,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ITrack track = sequence.GetTrack((uint)trackIndex);
             if (clipIndex < 0 || clipIndex >= track.GetClipCount())
                 return 0;
-            // The clip length is its sequence-out time (1) minus its sequence-in time (0).
-            return track.GetClipTime((uint)clipIndex, 1) - track.GetClipTime((uint)clipIndex, 0);
+            return track.GetClipTime((uint)clipIndex, (int)TimePropertyType.Out) - track.GetClipTime((uint)clipIndex, (int)TimePropertyType.In);
         }
 
         /// <summary>

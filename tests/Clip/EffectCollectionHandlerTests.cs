@@ -1,6 +1,4 @@
 extern alias CommandSequence;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.TaltaNia;
@@ -34,7 +32,8 @@ namespace Tests.Clip
             uint* path = stackalloc uint[2];
             path[0] = 1;
             path[1] = 0;
-            _source = (ISource)new Source(new NGID(_doc, path)).GetTransparentProxy();
+            NGID id = new NGID(_doc, path);
+            _source = Fake<ISource>.Of((name, args) => name == "get_ObjectId" ? id : null);
         }
 
         [Fact]
@@ -54,20 +53,6 @@ namespace Tests.Clip
             Assert.False(EffectCollectionHandler.RemoveEffect(_source, ImageOperator.Image2dID, EffectUsage.Corrections, Braveren.TaltaNia.SourceCategories.Video, _sequence));
             Assert.False(EffectCollectionHandler.RemoveEffect(_source, -1, EffectUsage.Corrections, _sequence));
             Assert.Equal(0u, _sequence.UndoCount);
-        }
-
-        /// <summary>A source that only knows its object id; the handler reads nothing else of it.</summary>
-        class Source : RealProxy
-        {
-            readonly ID _id;
-
-            public Source(ID id) : base(typeof(ISource)) { _id = id; }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)msg;
-                return new ReturnMessage(call.MethodName == "get_ObjectId" ? _id : null, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }

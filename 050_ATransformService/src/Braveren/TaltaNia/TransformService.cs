@@ -126,9 +126,10 @@ namespace Braveren.TaltaNia
                                 continue;
                         }
                         // A plug-in with no transformers gives null, as the CurrentTransformer getter allows.
-                        if (enumerator.CompatibleTransformers == null)
+                        var transformers = enumerator.CompatibleTransformers;
+                        if (transformers == null)
                             continue;
-                        foreach (var desc in enumerator.CompatibleTransformers)
+                        foreach (var desc in transformers)
                         {
 
                             // Only descriptions with no Host are listed; the device-type filter
@@ -179,9 +180,10 @@ namespace Braveren.TaltaNia
                         // Unlike the listing properties, selection searches every plug-in
                         // supporting the operator's own engine, ignoring the current TargetEngine
                         // and TargetType filters.
-                        if (IsEngineValid(enumerator, value.Engine) && enumerator.CompatibleTransformers != null)
+                        var transformers = IsEngineValid(enumerator, value.Engine) ? enumerator.CompatibleTransformers : null;
+                        if (transformers != null)
                         {
-                            foreach (var desc in enumerator.CompatibleTransformers)
+                            foreach (var desc in transformers)
                             {
                                 // The loop does not stop at the first match, so if several
                                 // plug-ins list the same operator the last one wins and the change
