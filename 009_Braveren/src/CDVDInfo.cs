@@ -29,4 +29,18 @@ public class CDVDInfo : IDVDInfo
     internal CDVDInfo()
     {
     }
+
+    /// <summary>
+    /// The buttons of the menu as the title renderer lays them out in the video format given (their
+    /// ids, links and places); null without a project or menu.
+    /// </summary>
+    public virtual IDVDMenuInfo GetMenuInfo(IDVDProject dvdProject, IDVDMenu menu, VideoFormat videoFormat)
+    {
+        if (dvdProject == null || menu == null)
+            return null;
+
+        CDVDMenuInfo info = new CDVDMenuInfo();
+        info.Buttons = NativeMenuRenderer.GetButtons(dvdProject, menu, videoFormat);
+        return info;
+    }
 }

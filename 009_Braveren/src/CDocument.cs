@@ -285,6 +285,93 @@ using System.Diagnostics;
       return ret_val;
     }
 
+    /// <summary>
+    /// The file the engine opened the document from or saved it to; empty for a document that has
+    /// none.
+    /// </summary>
+    public unsafe virtual string FileName
+    {
+      get
+      {
+        string fileName = NativeMethods.GetDocumentFileName(this._pDoc.Obj());
+        System.GC.KeepAlive(this);
+        return fileName ?? "";
+      }
+    }
+
+    /// <summary>
+    /// Whether the document holds a creative element that the licence keeps locked; the engine asks
+    /// the module's CreativeElementsPixie for each one it uses.
+    /// </summary>
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public unsafe virtual bool HasLockedContent()
+    {
+      bool ret_val = NativeMethods.HasLockedContent(this._pDoc.Obj());
+      System.GC.KeepAlive(this);
+      return ret_val;
+    }
+
+    /// <summary>
+    /// The media the document uses, from the engine's used-media list of the document.
+    /// </summary>
+    public unsafe virtual Braveren.TaltaNia.IMediaContainer GetUsedMedia()
+    {
+      UsedMediaListHandle usedMedia = new UsedMediaListHandle();
+      usedMedia.op_Assign(NativeMethods.GetUsedMediaList(this._pDoc.Obj()));
+      System.GC.KeepAlive(this);
+      return new CUsedMediaContainer(usedMedia);
+    }
+
+    /// <summary>
+    /// The engine object at the id's path, wrapped once per document instance while the wrapper
+    /// lives; null when the document holds no object there.
+    /// </summary>
+    public unsafe virtual ngObject GetNGObject(Braveren.TaltaNia.ID objectId)
+    {
+      NGID id = (NGID)objectId;
+      CheckState();
+
+      System.WeakReference reference;
+      if (_ngObjects.TryGetValue(id, out reference))
+      {
+        ngObject cached = reference.Target as ngObject;
+        if (cached != null)
+        {
+          return cached;
+        }
+        _ngObjects.Remove(id);
+      }
+
+      CPNGObject* pObject = Module1.GetDocumentObject(_docId, id.ObjPath);
+      if (pObject == null)
+      {
+        return null;
+      }
+
+      ngObject obj = new ngObject(pObject, id);
+      _ngObjects.Add(id, new System.WeakReference(obj));
+      return obj;
+    }
+
+    protected CDocument()
+    {
+      _interfaces = new System.Collections.Generic.Dictionary<NGID, System.WeakReference>();
+      _ngObjects = new System.Collections.Generic.Dictionary<NGID, System.WeakReference>();
+      _threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+      _instanceId = (uint)System.Threading.Interlocked.Increment(ref _nextInstanceId);
+    }
+
+    /// <summary>
+    /// A view of the engine document pDoc holds, with its own caches, on the calling thread.
+    /// </summary>
+    protected unsafe CDocument(ObjectHandle pDoc) : this()
+    {
+      _pDoc = pDoc;
+      _docId = pDoc.Obj()->DocId;
+      _pRootObject = new NativeRootObject();
+      _pRootObject.op_Assign(pDoc.Obj()->GetRootObject());
+    }
+
     #region My Code Section
 
     public ObjectHandle GetPWCPNGDocument() { return _pDoc; }
@@ -523,6 +610,26 @@ using System.Diagnostics;
     #endregion
 
 
+
+    /// <summary>
+    /// The engine reports a change of an object of this document: the object's wrapper, if this
+    /// instance holds one, hands it on to its interfaces and listeners.
+    /// </summary>
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    public unsafe virtual bool ObjectChangedCallback(uint* plzObjPath, CPNGObject* cpObject, eObjectChangeType ctype)
+    {
+      NGID id = new NGID(_docId, plzObjPath);
+      System.WeakReference reference;
+      if (_ngObjects.TryGetValue(id, out reference))
+      {
+        ngObject obj = reference.Target as ngObject;
+        if (obj != null)
+        {
+          obj.ObjectChanged((vfcore.ChannelHandle*)cpObject, ctype, null);
+        }
+      }
+      return true;
+    }
 
     private System.Collections.Generic.List<Braveren.TaltaNia.ObjectChangedInfo> _lastRefreshChanges;
 

@@ -32,4 +32,12 @@ internal partial class CIAccessProperty
 	{
 		return _rtiRetrieveProperty == null ? null : _rtiRetrieveProperty.GetFullPropertyXML(type);
 	}
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiRetrieveProperty.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiRetrieveProperty>(args, master => new CIAccessProperty(master));
+	}
 }

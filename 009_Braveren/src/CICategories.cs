@@ -11,4 +11,12 @@ internal partial class CICategories
 	{
 		get { return _rtiGetCategories == null ? (SourceCategories)0 : _rtiGetCategories.GetCategories(); }
 	}
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiGetCategories.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiGetCategories>(args, master => new CICategories(master));
+	}
 }

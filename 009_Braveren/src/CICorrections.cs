@@ -145,5 +145,13 @@ class CICorrections : CProxyObjectSnapshot, Braveren.TaltaNia.ICorrections
     #endregion
 
     rtiCorrections _rtiCorrections;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiCorrections.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiCorrections>(args, master => new CICorrections(master));
+    }
 }
 #endregion

@@ -74,5 +74,13 @@ class CICorrectionsUI : CProxyObjectSnapshot, Braveren.TaltaNia.ICorrectionsUI
     #endregion
 
     rtiCorrectionsUI _rtiCorrectionsUI;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiCorrectionsUI.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiCorrectionsUI>(args, master => new CICorrectionsUI(master));
+    }
 }
 #endregion

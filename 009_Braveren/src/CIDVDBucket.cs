@@ -88,5 +88,13 @@ class CIDVDBucket : CProxyObjectSnapshot, IDVDBucket
     #endregion
 
     rtiDVDBucket _rtiDVDBucket;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiDVDBucket.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiDVDBucket>(args, master => new CIDVDBucket(master));
+    }
 }
 #endregion

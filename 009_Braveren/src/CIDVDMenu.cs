@@ -245,5 +245,13 @@ class CIDVDMenu : CProxyObjectSnapshot, IDVDMenu
 
     
     rtiDVDMenu _rtiDVDMenu;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiDVDMenu.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiDVDMenu>(args, master => new CIDVDMenu(master));
+    }
 }
 #endregion

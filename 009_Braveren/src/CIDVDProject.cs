@@ -345,5 +345,13 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     /// Never assigned or read in this class.
     /// </summary>
     ICache _thumbnailCache;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiDVDProject.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiDVDProject>(args, master => new CIDVDProject(master));
+    }
 }
 #endregion

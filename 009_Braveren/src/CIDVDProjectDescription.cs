@@ -83,5 +83,13 @@ class CIDVDProjectDescription : CProxyObjectSnapshot, IDVDProjectDescription
     #endregion
 
     rtiDVDProjectDescription _rtiDVDProjectDescription;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiDVDProjectDescription.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiDVDProjectDescription>(args, master => new CIDVDProjectDescription(master));
+    }
 }
 #endregion

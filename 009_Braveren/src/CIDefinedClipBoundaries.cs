@@ -88,5 +88,13 @@ class CIDefinedClipBoundaries : CProxyObjectSnapshot, IDefinedClipBoundaries
     #endregion
 
     rtiSetClipBoundaries _rtiSetClipBoundaries;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiSetClipBoundaries.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiSetClipBoundaries>(args, master => new CIDefinedClipBoundaries(master));
+    }
 }
 #endregion

@@ -116,4 +116,12 @@ internal class CIEffect : CProxyObjectSnapshot, IEffect
   private bool _bExternEffect;
   private static ImageParameterUsageFlags[] _parameterUsages=new ImageParameterUsageFlags[0];
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiEffect.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiEffect>(args, master => new CIEffect(master));
+  }
 }

@@ -84,4 +84,12 @@ internal partial class CIEffectCollection : CIObjectListBase<IEffect>, IEffectCo
   #region Private fields and properties
   private ngoFilterList _ngoFilterList;
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers ngoFilterList.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<ngoFilterList>(args, master => new CIEffectCollection(master));
+  }
 }

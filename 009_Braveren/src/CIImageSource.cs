@@ -15,4 +15,15 @@ internal class CIImageSource : CProxyObjectSnapshot
   }
   #endregion
 
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built only where it implements the requested one.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    if (args.TestOnly)
+      args.TestResult = args.Type.IsAssignableFrom(typeof(CIImageSource));
+    else if (args.Type.IsAssignableFrom(typeof(CIImageSource)))
+      args.Instance = new CIImageSource(args.Master);
+  }
 }

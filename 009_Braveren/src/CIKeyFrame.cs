@@ -16,6 +16,19 @@ internal class CIKeyFrame : IKeyFrame, IDisposable
   private string _xmlProperty;
   private MTime _position;
 
+  /// <summary>
+  /// The keyframe's time and its property values (XML).
+  /// </summary>
+  public virtual MTime Position
+  {
+    get { return _position; }
+  }
+
+  public virtual string Property
+  {
+    get { return _xmlProperty; }
+  }
+
   public void Refresh() {
   }
   [HandleProcessCorruptedStateExceptions]

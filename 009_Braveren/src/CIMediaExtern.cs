@@ -167,4 +167,12 @@ internal class CIMediaExtern : CProxyObjectSnapshot, IMediaExtern
 
   #region Private properties
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiExternalMedia.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiExternalMedia>(args, master => new CIMediaExtern(master));
+  }
 }

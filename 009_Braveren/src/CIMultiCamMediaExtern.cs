@@ -71,4 +71,12 @@ internal class CIMultiCamMediaExtern : CProxyObjectSnapshot, Cyrofen.TaltaNia.Mu
   }
 
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiMultiCamExternalMedia.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiMultiCamExternalMedia>(args, master => new CIMultiCamMediaExtern(master));
+  }
 }

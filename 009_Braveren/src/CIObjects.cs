@@ -185,6 +185,14 @@ public virtual FunctionType  MatFunctionType
 
 private rtiEffectSource _rtiEffectSource;
 #endregion
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiEffectSource.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiEffectSource>(args, master => new CIEffectSource(master));
+	}
 } //end CIEffectSource
 
 /// <summary>
@@ -253,6 +261,14 @@ class CIPanelSource : CProxyObjectSnapshot, IMaskPanelSource
 #region Private Members
         private rtiPanelSource _rtiPanelSource;
 #endregion
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiPanelSource.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiPanelSource>(args, master => new CIPanelSource(master));
+	}
 } // end CIPanelSource
 
 
@@ -338,4 +354,12 @@ class CIClipMaskCollection : CIObjectListBase<IEffectSource>, IClipMaskCollectio
 
     private ngoClipMaskList _ngoClipMaskList;
 #endregion
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers ngoClipMaskList.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<ngoClipMaskList>(args, master => new CIClipMaskCollection(master));
+	}
 } // class CIClipMaskCollection

@@ -44,4 +44,12 @@ internal class CIPlaceHolder : CProxyObjectSnapshot, IPlaceholder
   #region Private fields
   private rtiPlaceHolder _rtiPlaceHolder;
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiPlaceHolder.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiPlaceHolder>(args, master => new CIPlaceHolder(master));
+  }
 }

@@ -108,4 +108,12 @@ class CIResolution : CProxyObjectSnapshot, IResolution
   }
   #endregion
 
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiGetResolution.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiGetResolution>(args, master => new CIResolution(master));
+  }
 }

@@ -76,4 +76,12 @@ internal class CIRouting : CProxyObjectSnapshot, IRouting
   #region Private fields
   public rtiGetRouting _rtiGetRouting;
   #endregion
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiGetRouting.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiGetRouting>(args, master => new CIRouting(master));
+  }
 }

@@ -109,4 +109,12 @@ internal class CISceneList : CProxyObjectSnapshot, ISceneList
   #region implementation
   #endregion
   private rtiSceneList _rtiSceneList;
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiSceneList.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiSceneList>(args, master => new CISceneList(master));
+  }
 }

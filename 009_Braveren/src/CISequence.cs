@@ -636,4 +636,12 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     #endregion
 
     private rtiNGSequence _rtiNGSequence;
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiNGSequence.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiNGSequence>(args, master => new CISequence(master));
+    }
 }

@@ -174,4 +174,12 @@ internal class CISoundstageVariation : CProxyObjectSnapshot, ISoundstageVariatio
     private rtiNGSoundstageVariation _rtiNGSoundstageVariation;
 
     #endregion
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiNGSoundstageVariation.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiNGSoundstageVariation>(args, master => new CISoundstageVariation(master));
+    }
 }

@@ -254,4 +254,12 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
     private rtiNGSource _rtiNGSource;
     private ICache _thumbnailCache;
   #endregion
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiNGSource.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiNGSource>(args, master => new CISource(master));
+    }
 }

@@ -1002,4 +1002,12 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 
         return _rtiTrack.GetVectorColorBrushMask(clipIndex);
     }
+
+    /// <summary>
+    /// The factory registered for this proxy's interface: built when the object offers rtiTrack.
+    /// </summary>
+    internal static void FactoryMethod(CFactoryArgs args)
+    {
+      CreateProxy<rtiTrack>(args, master => new CITrack(master));
+    }
 };

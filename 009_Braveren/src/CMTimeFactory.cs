@@ -8,6 +8,13 @@
     {
     }
 
+    /// <summary>
+    /// Empty, as Unregister: MTime computes in doubles itself and takes no factory.
+    /// </summary>
+    public static void Register()
+    {
+    }
+
 
     // A singleton
     private static CMTimeFactory _instance = new CMTimeFactory();

@@ -3,6 +3,7 @@ using System;
 using Braveren.TaltaNia;
 using Braveren.TaltaNia.Commands;
 using Braveren.TaltaNia.Commands.Sequence;
+using Braveren.TaltaNia.AssetDb;
 
 using Braveren.AppFramework;
 

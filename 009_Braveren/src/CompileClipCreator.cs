@@ -7,6 +7,14 @@ public class BaseCompileClipCreator
 /// <summary> CompileClipCreator </summary>
 public class CompileClipCreator : ICompileClipCreator
 {
+    /// <summary>
+    /// The clip the engine compiles to render the object's picture between tMI and tMO at tPosition;
+    /// null when it builds none.
+    /// </summary>
+    public virtual unsafe CPNGObject* CreateCompileClip(CPNGObject* p0, CPNGObject* obj, vfcore.mtime* tMI, vfcore.mtime* tMO, vfcore.mtime* tPosition)
+    {
+        return NativeMethods.CreateCompileClip(p0, obj, tMI, tMO, tPosition);
+    }
 }
 
 
@@ -14,4 +22,12 @@ public class CompileClipCreator : ICompileClipCreator
 /// <summary> Class to create waveform compile clips.      </summary>
 public class WaveformCompileClipCreator : ICompileClipCreator
 {
+    /// <summary>
+    /// The clip the engine compiles to read the object's audio samples between tMI and tMO; null
+    /// when it builds none.
+    /// </summary>
+    public virtual unsafe CPNGObject* CreateCompileClip(CPNGObject* p0, CPNGObject* obj, vfcore.mtime* tMI, vfcore.mtime* tMO, vfcore.mtime* tPosition)
+    {
+        return NativeMethods.CreateWaveformCompileClip(p0, obj, tMI, tMO, tPosition);
+    }
 }

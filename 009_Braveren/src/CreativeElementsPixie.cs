@@ -9,6 +9,29 @@ public partial class CreativeElementsPixie : Braveren.Pixie.IPixieFlushHandler, 
     private static CreativeElementsPixie mInstance;
 
     /// <summary>
+    /// Opens the licence library; when it does not open there is no native object, and every
+    /// creative element is reported locked. The engine is handed the instance to ask.
+    /// </summary>
+    private CreativeElementsPixie()
+    {
+        Braveren.Pixie.CPixie pixie = new Braveren.Pixie.CPixie();
+        if (pixie.PixieInit())
+        {
+            mPixie = pixie;
+            Braveren.Pixie.CPixie.RegisterFlushHandler(this);
+        }
+        NativeMethods.SetNativePixieInstance(this);
+    }
+
+    /// <summary>
+    /// The licence library asks for the engine's cached lock states to be dropped.
+    /// </summary>
+    public virtual void FlushCache()
+    {
+        NativeMethods.FlushNativePixieCache();
+    }
+
+    /// <summary>
     /// Lazy singleton with no locking; concurrent first calls can create two instances.
     /// </summary>
     public static CreativeElementsPixie Instance()

@@ -327,6 +327,336 @@ public partial class DocumentManager : IDocumentManager, IDisposable
         return true;
     }
 
+    /// <summary>
+    /// Keeps the engine document opened or made as an open document; 0 when the engine gave none.
+    /// </summary>
+    private unsafe uint AddOpenDocument(vfcore.SessionHandle* document, string filePath)
+    {
+        if (document == null)
+            return 0;
+
+        DocumentEntry entry = new DocumentEntry();
+        entry._document = new ObjectHandle(document);
+        entry._filePath = filePath;
+        lock (this)
+        {
+            _openDocs[document->DocId] = entry;
+        }
+        return document->DocId;
+    }
+
+    private unsafe vfcore.SessionHandle* GetOpenDocument(uint documentId)
+    {
+        lock (this)
+        {
+            DocumentEntry entry;
+            if (_openDocs.TryGetValue(documentId, out entry) && entry._document != null)
+                return entry._document.Obj();
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Closes the document: the manager no longer holds it and the engine lets it go. False for a
+    /// document that is not open.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.I1)]
+    public unsafe bool CloseDocument(uint documentId)
+    {
+        DocumentEntry entry;
+        lock (this)
+        {
+            if (!_openDocs.TryGetValue(documentId, out entry))
+                return false;
+            _openDocs.Remove(documentId);
+        }
+        if (entry._document != null)
+        {
+            NativeDocuments.Close(entry._document.Obj());
+            entry._document.Dispose();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Saves the document to filePath, or with none to the file it was opened from or last saved to.
+    /// A temporary save does not become the document's file.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.I1)]
+    public unsafe bool SaveDocument(uint documentId, string filePath, bool isTemporary)
+    {
+        DocumentEntry entry;
+        lock (this)
+        {
+            if (!_openDocs.TryGetValue(documentId, out entry) || entry._document == null)
+                return false;
+        }
+        string target = filePath ?? entry._filePath;
+        if (string.IsNullOrEmpty(target))
+            return false;
+        if (!NativeDocuments.Save(entry._document.Obj(), target, isTemporary))
+            return false;
+        if (!isTemporary)
+            entry._filePath = target;
+        return true;
+    }
+
+    public virtual bool SaveDocument(ID id, string filePath, bool move, bool overwrite, bool isTemporaty)
+    {
+        NGID ngId = id as NGID;
+        return ngId != null && IDocumentManager_SaveDocument(ngId.GetDocID(), filePath, move, overwrite, isTemporaty);
+    }
+
+    /// <summary>
+    /// A new view of the open document, as the engine-side instance the module's own code reads; null
+    /// for a document that is not open.
+    /// </summary>
+    public IDocumentInstance GetDocument(uint documentId)
+    {
+        return IDocumentManager_GetDocument(documentId) as IDocumentInstance;
+    }
+
+    public virtual IDocument GetDocument(ID documentObjectID)
+    {
+        NGID ngId = documentObjectID as NGID;
+        return ngId == null ? null : IDocumentManager_GetDocument(ngId.GetDocID());
+    }
+
+    public virtual unsafe uint NewSequenceDocument(uint trackCount, VideoFormat videoFormat, AudioFormat audioFormat, string tempName)
+    {
+        return AddOpenDocument(NativeDocuments.New("Sequence", tempName), null);
+    }
+
+    public virtual unsafe uint NewSequenceDocumentHDSKU(VideoFormat videoFormat, AudioFormat audioFormat, string tempName)
+    {
+        return AddOpenDocument(NativeDocuments.New("Sequence", tempName), null);
+    }
+
+    public virtual unsafe uint NewSourceSequenceDocument(uint trackCount, VideoFormat videoFormat, AudioFormat audioFormat, string tempName, string sequenceName, object info, bool is3DEnable)
+    {
+        return AddOpenDocument(NativeDocuments.New("SourceSequence", tempName), null);
+    }
+
+    public virtual unsafe uint NewDVDProjectDocument(uint trackCount, VideoFormat videoFormat, AudioFormat audioFormat, string tempName)
+    {
+        return AddOpenDocument(NativeDocuments.New("DVDProject", tempName), null);
+    }
+
+    public virtual unsafe uint NewDVDProjectDocumentHDSKU(VideoFormat videoFormat, AudioFormat audioFormat, string tempName)
+    {
+        return AddOpenDocument(NativeDocuments.New("DVDProject", tempName), null);
+    }
+
+    /// <summary>
+    /// A disc project made from a sequence of an open document; 0 when that document is not open.
+    /// </summary>
+    public virtual unsafe uint NewDVDProjectDocument(ID sequenceId, string tempName)
+    {
+        NGID ngId = sequenceId as NGID;
+        if (ngId == null || !QueryDocumentOpen(ngId.GetDocID()))
+            return 0;
+        return AddOpenDocument(NativeDocuments.New("DVDProject", tempName), null);
+    }
+
+    public virtual unsafe uint NewSmartCollectionDocument(uint listCount, string tempName)
+    {
+        return AddOpenDocument(NativeDocuments.New("SmartCollection", tempName), null);
+    }
+
+    /// <summary>
+    /// An export collection of an open source document; 0 when that document is not open.
+    /// </summary>
+    public virtual unsafe uint NewExportCollectionDocument(uint sourceDocumentId, string tempName)
+    {
+        if (!QueryDocumentOpen(sourceDocumentId))
+            return 0;
+        return AddOpenDocument(NativeDocuments.New("ExportCollection", tempName), null);
+    }
+
+    /// <summary>
+    /// A document of its own around one object of an open document; 0 when that document is not open.
+    /// </summary>
+    public virtual unsafe uint NewObjectIDDocument(ID objectID)
+    {
+        NGID ngId = objectID as NGID;
+        if (ngId == null || !QueryDocumentOpen(ngId.GetDocID()))
+            return 0;
+        return AddOpenDocument(NativeDocuments.New("ObjectID", null), null);
+    }
+
+    public virtual unsafe uint NewFXCollectionDocument(IList<IEffect> Effects)
+    {
+        return AddOpenDocument(NativeDocuments.New("FXCollection", null), null);
+    }
+
+    public virtual unsafe uint NewPlayableFXDocument(Guid engineGuid, Guid effectGuid, Guid uiGuid, int PresetID)
+    {
+        return AddOpenDocument(NativeDocuments.New("PlayableFX", null), null);
+    }
+
+    public virtual unsafe uint NewPlayableFXCollectionDocument(Guid dbFXCollection)
+    {
+        return AddOpenDocument(NativeDocuments.New("PlayableFXCollection", null), null);
+    }
+
+    /// <summary>
+    /// The file of an asset database record, or null when the database or the record is missing.
+    /// </summary>
+    private static string GetRecordFile(Guid dbRecord)
+    {
+        Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
+        if (query == null)
+            return null;
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = query.GetDbObject(dbRecord);
+        Braveren.TaltaNia.AssetDb.DbFileRecord record = dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
+        return record == null ? null : record.FullPath;
+    }
+
+    private unsafe uint Open(string filePath, bool readOnly, bool bRecover)
+    {
+        if (string.IsNullOrEmpty(filePath))
+            return 0;
+        return AddOpenDocument(NativeDocuments.Open(filePath, readOnly, bRecover), filePath);
+    }
+
+    public virtual uint OpenDocument(string filePath, bool bRecover)
+    {
+        return Open(filePath, false, bRecover);
+    }
+
+    public virtual uint OpenDocument(Guid dbRecord, bool bRecover)
+    {
+        return Open(GetRecordFile(dbRecord), false, bRecover);
+    }
+
+    /// <summary>
+    /// A sub-record's document is kept in its super record's file.
+    /// </summary>
+    public virtual uint OpenDocument(Guid superDbRecord, int[] subIdPath)
+    {
+        return Open(GetRecordFile(superDbRecord), false, false);
+    }
+
+    public virtual IDocument OpenReadOnlyDocument(string filePath)
+    {
+        uint documentId = Open(filePath, true, false);
+        return documentId == 0 ? null : IDocumentManager_GetDocument(documentId);
+    }
+
+    public virtual IDocument OpenReadOnlyDocument(Guid dbRecord)
+    {
+        return OpenReadOnlyDocument(GetRecordFile(dbRecord));
+    }
+
+    public virtual IDocument OpenReadOnlyDocument(Guid superDbRecord, int[] subIdPath)
+    {
+        return OpenReadOnlyDocument(GetRecordFile(superDbRecord));
+    }
+
+    public virtual unsafe uint CreateDucumentBySelectedClips(ID sequenceId, uint documentId)
+    {
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        NGID ngId = sequenceId as NGID;
+        if (document == null || ngId == null)
+            return 0;
+        return AddOpenDocument(NativeDocuments.NewFromSelectedClips(document, ngId), null);
+    }
+
+    public virtual unsafe uint CopyDocument(uint documentId)
+    {
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        return document == null ? 0 : AddOpenDocument(NativeDocuments.Copy(document, null), null);
+    }
+
+    public virtual unsafe uint CopyAsSequenceDocument(uint documentId)
+    {
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        return document == null ? 0 : AddOpenDocument(NativeDocuments.Copy(document, "Sequence"), null);
+    }
+
+    /// <summary>
+    /// Whether an open document was opened from or saved to the file (the same full path, case
+    /// ignored).
+    /// </summary>
+    public virtual bool IsDocumentOpen(string file)
+    {
+        if (string.IsNullOrEmpty(file))
+            return false;
+        string fullPath = System.IO.Path.GetFullPath(file);
+        lock (this)
+        {
+            foreach (DocumentEntry entry in _openDocs.Values)
+            {
+                if (entry._filePath != null && string.Equals(System.IO.Path.GetFullPath(entry._filePath), fullPath, StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    public virtual unsafe bool SaveVariation(uint documentId, Guid dbRecord, out Guid dbSubRecord, bool objectFromSequence = false)
+    {
+        dbSubRecord = Guid.Empty;
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        return document != null && NativeDocuments.SaveVariation(document, dbRecord, false, null, objectFromSequence, out dbSubRecord);
+    }
+
+    public virtual unsafe bool SaveNewVariation(uint documentId, Guid dbRecord, out Guid dbSubRecord, string displayName = null, bool objectFromSequence = false)
+    {
+        dbSubRecord = Guid.Empty;
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        return document != null && NativeDocuments.SaveVariation(document, dbRecord, true, displayName, objectFromSequence, out dbSubRecord);
+    }
+
+    public virtual unsafe bool SaveNewVariationOfEmbeddedObject(uint documentId, ID objectID, out Guid dbSubRecord)
+    {
+        dbSubRecord = Guid.Empty;
+        vfcore.SessionHandle* document = GetOpenDocument(documentId);
+        NGID ngId = objectID as NGID;
+        return document != null && ngId != null && NativeDocuments.SaveVariationOfEmbeddedObject(document, ngId, out dbSubRecord);
+    }
+
+    /// <summary>
+    /// Whether the record's media has a replacement, as its status in the asset database says.
+    /// </summary>
+    public virtual bool HasReplacement(Guid dbRecord)
+    {
+        Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = query == null ? null : query.GetDbObject(dbRecord);
+        return dbObject != null && dbObject.Record != null
+            && (dbObject.Record.StatusFlags & Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.HasReplacement) != 0;
+    }
+
+    public virtual bool RemoveReplacement(Guid dbRecord)
+    {
+        return HasReplacement(dbRecord) && NativeDocuments.RemoveReplacement(dbRecord);
+    }
+
+    public virtual bool HasColor(Guid dbRecord)
+    {
+        return NativeDocuments.HasColor(dbRecord);
+    }
+
+    public virtual int GetSubClipCounts(Guid guidRecord)
+    {
+        return NativeDocuments.GetSubClipCounts(guidRecord);
+    }
+
+    public virtual bool QueryDocumentClass(string filePath, out string type)
+    {
+        return NativeDocuments.QueryDocumentClass(filePath, out type);
+    }
+
+    public virtual uint NewCollectionSourceID(IDocument doc)
+    {
+        return doc == null ? 0 : NativeDocuments.NewCollectionSourceId(doc.DocumentId);
+    }
+
+    public virtual bool ConvertRotateDirection(string fileName, out string newFileName)
+    {
+        return NativeDocuments.ConvertRotateDirection(fileName, out newFileName);
+    }
+
     private struct DocumentKey
     {
         public int threadId;

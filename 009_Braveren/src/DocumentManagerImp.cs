@@ -167,7 +167,7 @@ class SolidColorBrushParameterValue : ISolidColorBrushParameterValue
     public SolidColorBrushParameterValue()
     {
         // The type is fixed at construction and has no setter.
-        this._type = ParameterTypes.cptSolidColorBrush;
+        this._type = ParameterTypes.SolidColorBrush;
     }
     public virtual ParameterTypes Type
     {
@@ -232,7 +232,7 @@ class SolidColorBrushParameterValue : ISolidColorBrushParameterValue
         get 
         { 
             // Since the Background and Foreground have no border, Fill Spread Type is not applicable
-            return FillSpreadTypes.fmNone; 
+            return FillSpreadTypes.None; 
         }
     }
     public virtual string Description
@@ -258,7 +258,7 @@ class LinearGradientBrushParameterValue : ILinearGradientBrushParameterValue
     {
         // The type is fixed at construction. Colors and ColorPositionPercents are stored by
         // reference, and nothing checks that their lengths match.
-        this._type = ParameterTypes.cptLinearGradientBrush;
+        this._type = ParameterTypes.LinearGradientBrush;
     }
 
     public virtual ParameterTypes Type

@@ -29,6 +29,39 @@ internal class ForceRegistration : IForceRegistration
 		}
 	}
 
+    /// <summary>
+    /// The registered user as the local user file holds it (JSON); false when SetPNameAndPVer was not
+    /// called or the file is missing or cannot be read.
+    /// </summary>
+    public virtual bool GetUserFromLocal(out string user)
+    {
+        user = null;
+        string fileName = GetLocalUserFileName();
+        if (string.IsNullOrEmpty(fileName) || !System.IO.File.Exists(fileName))
+            return false;
+        try
+        {
+            user = System.IO.File.ReadAllText(fileName);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// An id of this machine that stays the same from run to run: the hash of its name, in hex.
+    /// </summary>
+    public virtual void GetMachineID(out string machineID)
+    {
+        using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+        {
+            byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName));
+            machineID = BitConverter.ToString(hash).Replace("-", string.Empty);
+        }
+    }
+
     private string GetLocalUserFileName()
     {
         return m_localUserFileName;

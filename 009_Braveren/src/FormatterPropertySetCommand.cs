@@ -87,6 +87,15 @@ using Braveren.ElrenoServices;
 			_NewProp = NewProp;
       return (NewProp !=null);
 		}
+
+		/// <summary>
+		/// The pan and zoom property that OldProp becomes with the interpolation mode and time
+		/// interpolation given, built by the engine's formatter; hand it to SetNewProp.
+		/// </summary>
+		public virtual IOperatorProperty GetPanAndZoomProperty(IOperatorProperty OldProp, FormatterInterpolationMode mode, TimeInterpolation eTI)
+		{
+			return NativeFormatter.GetPanAndZoomProperty(OldProp, mode, eTI);
+		}
 		#endregion
 
 		public virtual UInt32 ClipIndex

@@ -42,4 +42,10 @@ public partial class KeyFrameHandle : CDisposableInstance, IDisposable
     Dispose(disposing: true);
     GC.SuppressFinalize(this);
   }
+
+  // Lets go of the native keyframe; the engine owns its memory.
+  private unsafe void Release()
+  {
+    _t = null;
+  }
 }

@@ -68,4 +68,28 @@ class MultiCamXMLToProject : Cyrofen.TaltaNia.MultiCam.IXMLToProject
             return res;
         }
     }
+
+    /// <summary>
+    /// The settings, tracks, clips and media of the project to build are handed to the engine, which
+    /// must come from CreateConvertEngine.
+    /// </summary>
+    public virtual unsafe void SetSettings(IntPtr engine, Cyrofen.TaltaNia.MultiCam.ConvertSetttings settings)
+    {
+        NativeMethods.SetSettings((MultiCamProjectConvertEngine*)engine.ToPointer(), settings);
+    }
+
+    public virtual unsafe void SetTrackInfo(IntPtr engine, Cyrofen.TaltaNia.MultiCam.TrackInfo trackInfo)
+    {
+        NativeMethods.SetTrackInfo((MultiCamProjectConvertEngine*)engine.ToPointer(), trackInfo);
+    }
+
+    public virtual unsafe void SetClipInfo(IntPtr engine, string clipType, Cyrofen.TaltaNia.MultiCam.BaseClip clipInfo)
+    {
+        NativeMethods.SetClipInfo((MultiCamProjectConvertEngine*)engine.ToPointer(), clipType, clipInfo);
+    }
+
+    public virtual unsafe void SetMediaInfo(IntPtr engine, Cyrofen.TaltaNia.MultiCam.MediaInfo mediaInfo)
+    {
+        NativeMethods.SetMediaInfo((MultiCamProjectConvertEngine*)engine.ToPointer(), mediaInfo);
+    }
 }

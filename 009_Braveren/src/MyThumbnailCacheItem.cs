@@ -52,6 +52,55 @@ internal class MyThumbnailCacheItem : ICacheItem, IDisposable
     return false;
   }
 
+  /// <summary>
+  /// Reads what Write(Stream) wrote: the sizes, format and pixels; false when the stream ends early.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  public virtual bool Read(System.IO.Stream inputStream, object requestProps)
+  {
+    try
+    {
+      System.IO.BinaryReader reader = new System.IO.BinaryReader(inputStream);
+      _height = reader.ReadInt32();
+      _width = reader.ReadInt32();
+      _origHeight = reader.ReadInt32();
+      _origWidth = reader.ReadInt32();
+      _origAspect = reader.ReadSingle();
+      _uBPP = reader.ReadInt32();
+      _stride = reader.ReadInt32();
+      int count = reader.ReadInt32();
+      _bytes = count < 0 ? null : reader.ReadBytes(count);
+      return _bytes == null || _bytes.Length == count;
+    }
+    catch (System.IO.EndOfStreamException)
+    {
+      return false;
+    }
+  }
+
+  /// <summary>
+  /// Writes the sizes, format and pixels of the thumbnail (a count of -1 for no pixels).
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  public virtual bool Write(System.IO.Stream outputStream, object requestProps)
+  {
+    System.IO.BinaryWriter writer = new System.IO.BinaryWriter(outputStream);
+    writer.Write(_height);
+    writer.Write(_width);
+    writer.Write(_origHeight);
+    writer.Write(_origWidth);
+    writer.Write(_origAspect);
+    writer.Write(_uBPP);
+    writer.Write(_stride);
+    writer.Write(_bytes == null ? -1 : _bytes.Length);
+    if (_bytes != null)
+    {
+      writer.Write(_bytes);
+    }
+    writer.Flush();
+    return true;
+  }
+
   public int Height
   {
     get

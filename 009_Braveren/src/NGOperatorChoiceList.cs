@@ -65,7 +65,7 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 			CheckState();
 
 			// This goes through SpeedType, which calls CheckState a second time.
-			return SpeedType == SpeedTypes.SpeedFit;
+			return SpeedType == SpeedTypes.FitToFill;
 		}
 	}
 
@@ -75,22 +75,22 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 		{
 			CheckState();
 
-			// SpeedSpeed is the default, so any native value not listed in the switch maps to it.
-			SpeedTypes speedType = SpeedTypes.SpeedSpeed;
+			// Constant is the default, so any native value not listed in the switch maps to it.
+			SpeedTypes speedType = SpeedTypes.Constant;
 
 			eSpeedType eType = _rtiSpeed.GetSpeedType();
 			switch (eType)
 			{
 				case eSpeedType.SpeedFit:
-					speedType = SpeedTypes.SpeedFit;
+					speedType = SpeedTypes.FitToFill;
 					break;
 
 				case eSpeedType.SpeedSpeed:
-					speedType = SpeedTypes.SpeedSpeed;
+					speedType = SpeedTypes.Constant;
 					break;
 
 				case eSpeedType.SpeedDuration:
-					speedType = SpeedTypes.SpeedDuration;
+					speedType = SpeedTypes.FitToFill;
 					break;
 			}
 
@@ -104,12 +104,12 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 		{
 			CheckState();
 
-			// Bit 0 maps to Freeze and bit 1 to NoIntegrality. Any higher bits are dropped. For
-			// example, 3 gives Freeze and NoIntegrality, and 2 gives NoIntegrality alone.
+			// Bit 0 maps to Smooth and bit 1 to HoldPitch. Any higher bits are dropped. For
+			// example, 3 gives Smooth and HoldPitch, and 2 gives HoldPitch alone.
 			SpeedOptions result = 0;
 			uint option = _rtiSpeed.GetSpeedOption();
-			result = ((option & 1) != 0) ? SpeedOptions.Freeze : SpeedOptions.None;
-			result |= ((option & 2) != 0) ? SpeedOptions.NoIntegrality : (SpeedOptions)0;
+			result = ((option & 1) != 0) ? SpeedOptions.Smooth : SpeedOptions.None;
+			result |= ((option & 2) != 0) ? SpeedOptions.HoldPitch : (SpeedOptions)0;
 
 			return result;
 		}
@@ -160,6 +160,21 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 		return null;
 	}
 
+	public virtual double ConstSpeed
+	{
+		get
+		{
+			CheckState();
+			return _rtiSpeed.GetConstSpeed();
+		}
+	}
+
+	public virtual bool GetOffsetAndDuration(double tSourceStart, double tSourceEnd, ref double offset, ref double duration)
+	{
+		CheckState();
+		return _rtiSpeed.GetOffsetAndDuration(tSourceStart, tSourceEnd, ref offset, ref duration);
+	}
+
 	public virtual double Anchor
 	{
 		get
@@ -196,6 +211,14 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 		return _rtiSpeed.SourceTimeToTimelineTime(sourceTime, tSourceStart);
 	}
 	#endregion
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiSpeed.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiSpeed>(args, master => new CISpeed(master));
+	}
 }
 
 /// <summary>
@@ -307,4 +330,12 @@ class CIColors : CProxyObjectSnapshot, IColors
 		_rtiColors = null;
 	}
 
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiColors.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiColors>(args, master => new CIColors(master));
+	}
 }

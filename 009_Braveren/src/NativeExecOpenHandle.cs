@@ -27,4 +27,10 @@ public partial class NativeExecOpenHandle : CDisposableInstance, IDisposable
     {
         return _t;
     }
+
+    // Lets go of the native object; the engine owns its memory.
+    private unsafe void Release()
+    {
+        _t = null;
+    }
 }

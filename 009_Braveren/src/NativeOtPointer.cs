@@ -40,4 +40,10 @@ public partial class NativeOtPointer : CDisposableInstance, IDisposable
     {
         return Ptr._t;
     }
+
+    // Lets go of the native value; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

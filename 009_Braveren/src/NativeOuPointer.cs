@@ -33,4 +33,10 @@ public partial class NativeOuPointer : CDisposableInstance, IDisposable
     {
         return Ptr._t;
     }
+
+    // Lets go of the native value; the engine owns its memory.
+    private unsafe void ReleaseNative()
+    {
+        _t = null;
+    }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Threading;   // For synchronization
 using Braveren.TaltaNia; // For ID, ObjectChangedInfo
 
-public class ObjectHandle : CDisposableInstance, IDisposable
+public partial class ObjectHandle : CDisposableInstance, IDisposable
 {
     private unsafe SessionHandle* _t;
 

@@ -218,25 +218,7 @@ internal class
 
 } //<< class WeakListenerByKeyInvoker
 
-/// <summary>
-/// Data exchanged with a registered factory. In test mode the factory sets only TestResult;
-/// otherwise it places the created snapshot in Instance.
-/// </summary>
-public class
-  CFactoryArgs
-{
-  ///<remarks>The input: the requested interface</remarks>
-  public System.Type Type;
-  ///<remarks>Input: the instance that requested the interface</remarks>
-  public CObjectSnapshot Master;
-  ///<remarks>Input: just test if the interface can be created</remarks>
-  public bool TestOnly;
 
-  ///<remarks>Output: is the interface implemented</remarks>
-  public bool TestResult;
-  ///<remarks>Output: the newly created interface (only if !TestOnly)</remarks>
-  public Braveren.TaltaNia.IObjectSnapshot Instance;
-} //<< class CFactoryArgs
 
 
 
@@ -250,6 +232,28 @@ public abstract class
   CExternalInterface,
   Braveren.TaltaNia.IObjectSnapshot
 {
+  /// <summary>
+  /// Data exchanged with a registered factory. In test mode the factory sets only TestResult;
+  /// otherwise it places the created snapshot in Instance.
+  /// </summary>
+  public class
+    CFactoryArgs
+  {
+    ///<remarks>The input: the requested interface</remarks>
+    public System.Type Type;
+    ///<remarks>Input: the instance that requested the interface</remarks>
+    public CObjectSnapshot Master;
+    ///<remarks>Input: just test if the interface can be created</remarks>
+    public bool TestOnly;
+
+    ///<remarks>Output: is the interface implemented</remarks>
+    public bool TestResult;
+    ///<remarks>Output: the newly created interface (only if !TestOnly)</remarks>
+    public Braveren.TaltaNia.IObjectSnapshot Instance;
+  } //<< class CFactoryArgs
+
+
+
   public abstract
   T
                   As<T>() ;
@@ -932,6 +936,27 @@ public abstract class
 
 
 
+  /// <summary>
+  /// The factory work of a proxy type, for its registered FactoryMethod: a test answers whether
+  /// the master's object offers the native interface TRti; else the proxy is built on the master
+  /// (none when the object does not offer it).
+  /// </summary>
+  protected static
+  void
+                  CreateProxy<TRti>(CFactoryArgs args, System.Func<CObjectSnapshot, CProxyObjectSnapshot> create)
+    where TRti : IRTObjectWrapper
+  {
+    ngObject obj = args.Master.MasterObject();
+    bool offered = obj != null && obj.As<TRti>(true) != null;
+
+    if (args.TestOnly)
+      args.TestResult = offered;
+    else if (offered)
+      args.Instance = create(args.Master);
+  } //<< CreateProxy
+
+
+
   
   public override
   T
@@ -1382,6 +1407,14 @@ internal
   
   } //<< CIBaseClip::ClipOut
     
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiRawClip.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiRawClip>(args, master => new CIBaseClip(master));
+  }
 } //<< class CIBaseClip
 
 
@@ -1494,6 +1527,14 @@ class
       _rtiSuggestions?.IsValid() == true;
   } //<< IsInterfaceValid()
 
+
+  /// <summary>
+  /// The factory registered for this proxy's interface: built when the object offers rtiSuggestDuration.
+  /// </summary>
+  internal static void FactoryMethod(CFactoryArgs args)
+  {
+    CreateProxy<rtiSuggestDuration>(args, master => new CISuggestions(master));
+  }
 } //<< class CISuggestions
 
 

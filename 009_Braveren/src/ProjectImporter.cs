@@ -11,6 +11,24 @@ public class ProjectImporter : IProjectImporter
     {
         _settings = PublicInterface.Get<ISettings>();
     }
+
+    /// <summary>
+    /// Converts the project at filePath into savePath, then moves the titles of its converted media
+    /// into the user's title folder; false when the file is missing or the conversion fails.
+    /// </summary>
+    public virtual bool Import(string filePath, string savePath)
+    {
+        if (!File.Exists(filePath))
+            return false;
+
+        string xmlMediaFolderPath;
+        if (!NativeProjectImport.ConvertStx(filePath, savePath, out xmlMediaFolderPath))
+            return false;
+
+        if (xmlMediaFolderPath != null && Directory.Exists(xmlMediaFolderPath))
+            ImportTitles(xmlMediaFolderPath);
+        return true;
+    }
     /// <summary>
     /// Moves every .dtl file from each ImportedStills* subfolder of the media folder into
     /// ImportedStudioTitles.

@@ -86,4 +86,21 @@ internal partial class UpdateManager : IUpdateManager, IPublicInterface
     {
         _isShutDown = true;
     }
+
+    /// <summary>
+    /// No updater shares its file mapping with this program, so the thread reports the end of its
+    /// start-up and no update.
+    /// </summary>
+    private void WorkThread()
+    {
+        EventHandler<EventArgs> handler;
+        lock (this)
+        {
+            handler = _initFinishEvent;
+        }
+        if (!_isShutDown && handler != null)
+        {
+            handler(this, EventArgs.Empty);
+        }
+    }
 }

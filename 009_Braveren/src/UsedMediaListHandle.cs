@@ -1,6 +1,6 @@
 using System;
 
-public class UsedMediaListHandle : CDisposableInstance, IDisposable
+public partial class UsedMediaListHandle : CDisposableInstance, IDisposable
 {
     private unsafe CPUsedMediaList* _t;
 

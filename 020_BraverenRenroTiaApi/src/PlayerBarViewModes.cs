@@ -27,5 +27,7 @@ namespace Braveren.RenroTia.Api
         Dual = 15,
         MultiLevel = 16,
         PixieReceivingScrubbingMode = 17,
+        // The trim viewer, which a dual layout prefers beside the timeline.
+        Trim = 18,
     }
 }

@@ -16,5 +16,7 @@ namespace Braveren.RenroTia.Api
         DisableAddTrack = 0x02,
 
         AllowDropOnRuler = 0x04,
+
+        SpeedShuttle = 0x08,
     }
 }

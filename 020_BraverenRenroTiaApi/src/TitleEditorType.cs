@@ -17,5 +17,10 @@ namespace Braveren.RenroTia.Api
         SafeTitleEditor = 7,
         TextEditor = 8,
         EmptyHWPlayer = 9,
+        // The settings panel's keyframe layouts of the legacy title kinds (AttributeEditType's
+        // Classic_Roll_Crawl, Drop_Shadow_Roll_Crawl and Drop_Shadow).
+        Classic_Roll = 10,
+        Drop_Shadow_Roll = 11,
+        Drop_Shadow = 12,
     }
 }

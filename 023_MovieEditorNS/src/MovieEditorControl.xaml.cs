@@ -73,7 +73,7 @@ namespace MovieEditorNS
             MovieEditorView view = this.DataContext as MovieEditorView;
             MovieEditorModel model = view.Model as MovieEditorModel;
             if (model != null)
-                model.MovieEditorTabModel.CurTab = CurTabType.Titler;
+                model.MovieEditorTabModel.CurTab = CurTabType.Title;
         }
 
         /// <summary>
@@ -88,11 +88,11 @@ namespace MovieEditorNS
                 if(model.IsMaskEnable)
                 {
                     model.MovieEditorTabModel.CurTab = CurTabType.Mask;
-                    model.MaskEditorModel.CurMaskTab = CurMaskTabType.Keybeam;
+                    model.MaskEditorModel.CurMaskTab = CurMaskTabType.Create;
                 }
                 else
                 {
-                    model.MovieEditorTabModel.CurTab = CurTabType.Viewer;
+                    model.MovieEditorTabModel.CurTab = CurTabType.None;
                 }
             }
         }

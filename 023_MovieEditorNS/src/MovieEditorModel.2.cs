@@ -42,8 +42,8 @@ namespace MovieEditorNS
 
             // audio type, audio channel, sample per second
             AudioFormat af = new AudioFormat();
-            af.AudioType = AudioType.Float;
-            af.Channels = Routings.Stereo;
+            af.AudioType = AudioType.Stereo;
+            af.Channels = Routings.Channel0 | Routings.Channel1;
             af.SamplesPerSecond = 44100;
 
             IPixieHandler handler = PublicInterface.Get<IPixieHandler>();
@@ -99,9 +99,9 @@ namespace MovieEditorNS
 
                 // A hidden smart button is switched to Select so it shows for the new project; any
                 // other mode is kept.
-                if (SmartButtonMode == SmartButtonModes.Hide)
+                if (SmartButtonMode == SmartButtonModes.Undefined)
                 {
-                    SmartButtonMode = SmartButtonModes.Select;
+                    SmartButtonMode = SmartButtonModes.SmartEditing;
                 }
             }
         }
@@ -113,13 +113,13 @@ namespace MovieEditorNS
             {
                 // The monitor is switched to the timeline before inserting, so the inserted clips
                 // are previewed there rather than in a source monitor.
-                ActiveTimelinePreviewModel.SetSeekMonitor(eSeekMonitor.TimelineMonitor);
+                ActiveTimelinePreviewModel.SetSeekMonitor(eSeekMonitor.SM_Default);
             }
 
             // Clips are inserted on the main track at the current scrubber position.
             _timelineModel.DoEditAction(EditActions.PutClipInsert, EditActionType.Begin, new EditActionParameterClipInsert(Sequence.GetMainTrackIndex(),
                                                                                                                        dbObjList,
-                                                                                                                       _timelineModel.ScrubberTime));
+                                                                                                                       _timelineModel.ScrubberTime, false, false));
 
         }
 
@@ -391,7 +391,7 @@ namespace MovieEditorNS
                 return;
             }
 
-            DocumentChangeType changeType = (changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Content;
+            DocumentChangeType changeType = (changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Modified;
             if (_uiDispatcher.CheckAccess())
             {
                 OnDocumentChangedUIThread(changedArgs);
@@ -416,7 +416,7 @@ namespace MovieEditorNS
 
             NotifyDirtyStateChanged();
 
-            DocumentChangeType changeType = (changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Content;
+            DocumentChangeType changeType = (changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Modified;
             // A save forces the preview players to reopen, and it also forces the mask to update.
             bool forceOpen = (changeType == DocumentChangeType.Save);
 
@@ -428,7 +428,7 @@ namespace MovieEditorNS
             // change is.
             _forceRefreshMaskOnce = false;
 
-            if (changeType == DocumentChangeType.Content || changeType == DocumentChangeType.UndoRedo || changeType == DocumentChangeType.Save)
+            if (changeType == DocumentChangeType.Modified || changeType == DocumentChangeType.UndoRedo || changeType == DocumentChangeType.Save)
             {
                 UsedMediaAsync.RefreshUsedMediaAsync(Document, BrowserModel, UIDispatcher, _documentCS, null, 0);
 
@@ -449,7 +449,7 @@ namespace MovieEditorNS
             bool needRefreshMask = false;
             // Dirty-state and clip-info changes skip the mask, sub-project and preview refresh.
             // Undo and redo skip only the mask and colour-grade view update.
-            if (changeType != DocumentChangeType.DirtyState && changeType != DocumentChangeType.ClipInfo)
+            if (changeType != DocumentChangeType.Metadata && changeType != DocumentChangeType.Metadata)
             {
                 if (changeType != DocumentChangeType.UndoRedo)
                 {
@@ -460,7 +460,7 @@ namespace MovieEditorNS
 
                 CheckSubProjectValid();
 
-                if (changeType != DocumentChangeType.ClipInfo)
+                if (changeType != DocumentChangeType.Metadata)
                 {
                     RefreshPreviewContent(forceOpen);
                 }
@@ -468,7 +468,7 @@ namespace MovieEditorNS
 
             // The colour-grade viewer is refreshed on its own only when the mask path above did
             // not run, which in practice means undo and redo.
-            if (!needRefreshMask && changeType != DocumentChangeType.ClipInfo && changeType != DocumentChangeType.DirtyState)
+            if (!needRefreshMask && changeType != DocumentChangeType.Metadata && changeType != DocumentChangeType.Metadata)
             {
                 RefreshColorGradeViewer();
             }
@@ -486,8 +486,8 @@ namespace MovieEditorNS
                                         null,
                                         null,
                                         null,
-                                        SoloContextMode.TimelineAllowed,
-                                        IMGMode.OpenGLMode,
+                                        SoloContextMode.All,
+                                        IMGMode.Normal,
                                         _movieEditorTabModel.TitleEditorModel.TitleEditorType, //disable stil title monitor
                                         (MTime)0.0,
                                         MTime.PInfinity,
@@ -570,14 +570,14 @@ namespace MovieEditorNS
 
         private bool RefreshImgCrop(bool isForceOpen = false)
         {
-            TimelineMediaEditorModel.CorrectionsType corr = (null != _timelineMediaEditorModel) ? _timelineMediaEditorModel.CurEditCorrections : TimelineMediaEditorModel.CorrectionsType.NoCorrection; 
+            TimelineMediaEditorModel.CorrectionsType corr = (null != _timelineMediaEditorModel) ? _timelineMediaEditorModel.CurEditCorrections : TimelineMediaEditorModel.CorrectionsType.None; 
             // The crop editor opens only for colour balance or reposition corrections, with the
             // default effect, and while the corrections tab is current or the editor floats.
             if (Document == null || Sequence == null || _timelineMediaEditorModel == null 
-                || ((corr != TimelineMediaEditorModel.CorrectionsType.ColorBalance 
-                    && corr != TimelineMediaEditorModel.CorrectionsType.Reposition) 
-                || ((_timelineMediaEditorModel.CurEditEffect != TimelineMediaEditorModel.CurEditEffectType.Default) 
-                || ((_movieEditorTabModel.CurTab != CurTabType.CorrectionsTab) 
+                || ((corr != TimelineMediaEditorModel.CorrectionsType.Adjustments_Video 
+                    && corr != TimelineMediaEditorModel.CorrectionsType.Crop) 
+                || ((_timelineMediaEditorModel.CurEditEffect != TimelineMediaEditorModel.CurEditEffectType.Property) 
+                || ((_movieEditorTabModel.CurTab != CurTabType.Editor) 
                     && !IsEditorFloat))))
             {
                 _timelinePreviewModel.EditImgCrop(null);
@@ -596,11 +596,11 @@ namespace MovieEditorNS
                     param.Clip = clip;
                     switch (corr)
                     {
-                        case TimelineMediaEditorModel.CorrectionsType.ColorBalance:
+                        case TimelineMediaEditorModel.CorrectionsType.Adjustments_Video:
                             param.Type = ImgCorrectionEditType.ColorBalance;
                             break;
-                        case TimelineMediaEditorModel.CorrectionsType.Reposition:
-                            param.Type = ImgCorrectionEditType.Reposition;
+                        case TimelineMediaEditorModel.CorrectionsType.Crop:
+                            param.Type = ImgCorrectionEditType.ImgCrop;
                             break;
                     }
 
@@ -629,7 +629,7 @@ namespace MovieEditorNS
         {
             // The title player is used only while the title tab is current or the title editor
             // floats.
-            if (Document == null || Sequence == null || (_movieEditorTabModel.CurTab != CurTabType.TitleTab) && !IsTitleFloat)
+            if (Document == null || Sequence == null || (_movieEditorTabModel.CurTab != CurTabType.Title) && !IsTitleFloat)
             {
                 _movieEditorTabModel.TitleEditorModel.IsMonitorClose = false;
                 CloseTitlePlayer();
@@ -641,14 +641,14 @@ namespace MovieEditorNS
                 // Check if it is a title
                 if (SequenceHelper.Is2DTitle(clip))
                 {
-                    IMGMode mode = IMGMode.OpenGLMode;
+                    IMGMode mode = IMGMode.Normal;
                     // These editor types use the primary video surface; the others render with
                     // OpenGL.
                     if(_movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.SafeTitleEditor
                         || _movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.TextEditor
                         || _movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.EmptyHWPlayer)
                     {
-                        mode = IMGMode.PrimaryVideo;
+                        mode = IMGMode.Edit;
                     }
                 
                     SourceCategories trackCategories = seq.GetTrackSourceCategories(trackIndex);
@@ -671,7 +671,7 @@ namespace MovieEditorNS
                                                 clip.ObjectId,
                                                 seq.ObjectId,
                                                 clip.ObjectId,
-                                                SoloContextMode.TimelineAllowed,
+                                                SoloContextMode.All,
                                                 mode,
                                                 _movieEditorTabModel.TitleEditorModel.TitleEditorType,
                                                 (MTime)0.0,

@@ -29,7 +29,7 @@ namespace MovieEditorNS
             _snapshotDetailsList = new List<SnapshotDetails>();
             _navigationHeight = Double.NaN;
 
-            _smartButtonMode = SmartButtonModes.InsertMode;
+            _smartButtonMode = SmartButtonModes.Insert;
             _sourceViewerClipGuid = Guid.Empty;
             // Sentinel for "no item being pre-previewed". It is one less than UInt32.MaxValue
             // (0xFFFFFFFE), so it stays distinct from the UInt32.MaxValue markers used for the

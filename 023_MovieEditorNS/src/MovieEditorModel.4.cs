@@ -37,9 +37,9 @@ namespace MovieEditorNS {
                     }
                     // Color grading and receiving modes keep their own viewer mode while
                     // scrubbing; every other mode switches to plain scrubbing.
-                    if (TimelineModel.IsScrubbing && ViewerMode != PlayerBarViewModes.FourKColorGradingMode && 
+                    if (TimelineModel.IsScrubbing && ViewerMode != PlayerBarViewModes.ColorGrade && 
                         ViewerMode != PlayerBarViewModes.PixieReceivingScrubbingMode) {
-                        ViewerMode = PlayerBarViewModes.ScrubbingMode;
+                        ViewerMode = PlayerBarViewModes.Timeline;
                     }
                     // in insert mode we need to update the player even if we are currently playing, as the
                     // player may play a different clip (left of right) depending on the insert position
@@ -72,8 +72,8 @@ namespace MovieEditorNS {
                     if (_player != null) {
                         // Only in the panorama left/right views, and only when the panorama player
                         // is not playing unless the user is scrubbing.
-                        if ((ViewerMode == PlayerBarViewModes.PanRight || ViewerMode == PlayerBarViewModes.PanLeft) &&
-                            (_player.State != PanoramaStates.PanoramaStatePlaying || TimelineMediaEditorModel.IsScrubbing)) {
+                        if ((ViewerMode == PlayerBarViewModes.PanoramaView || ViewerMode == PlayerBarViewModes.Panorama) &&
+                            (_player.State != PanoramaStates.Playing || TimelineMediaEditorModel.IsScrubbing)) {
                             var timelineModel = TimelineModel as TimelineModel;
                             // With no selected clip there is no source time to map to, so the
                             // panorama player keeps its position.
@@ -89,12 +89,12 @@ namespace MovieEditorNS {
                         }
                     }
                     //Same, we need make sure the scrubber on the right clip on ColorGradeModel.
-                    if (_colorGradeModel != null && _isColorGradeAdded && ViewerMode == PlayerBarViewModes.FourKColorGradingMode) {
+                    if (_colorGradeModel != null && _isColorGradeAdded && ViewerMode == PlayerBarViewModes.ColorGrade) {
                         _colorGradeModel.Position = _timelineModel.ScrubberTime;
                     }
                     if (_pazPlayer != null) {
-                        if ((ViewerMode == PlayerBarViewModes.PanZoom || ViewerMode == PlayerBarViewModes.PanZoomPreview) &&
-                            (_pazPlayer.State != PAZStates.PAZStatePlaying || TimelineMediaEditorModel.IsScrubbing)) {
+                        if ((ViewerMode == PlayerBarViewModes.PAZ || ViewerMode == PlayerBarViewModes.PAZView) &&
+                            (_pazPlayer.State != PAZStates.Playing || TimelineMediaEditorModel.IsScrubbing)) {
                             var timelineModel = TimelineModel as TimelineModel;
                             if (timelineModel.SelectedClipList.Count > 0) {
                                 ITrack track = timelineModel.Sequence.GetTrack(timelineModel.SelectedClipList[0].TrackIndex);
@@ -123,7 +123,7 @@ namespace MovieEditorNS {
                 
                 case "IsInsertMode":
                     if (TimelineModel.IsInsertMode) {
-                        ViewerMode = PlayerBarViewModes.ScrubbingMode;
+                        ViewerMode = PlayerBarViewModes.Timeline;
                     }
                     break;
 
@@ -194,8 +194,8 @@ namespace MovieEditorNS {
                         // A cursor-based dual rolling edit is applied once: the seek monitor is
                         // adjusted for it first, then the mode is cleared back to None, which
                         // raises this event again with None.
-                        if (TimelineModel.TimelineEditModes == TimelineEditModes.DualRollingEditWithCursor) {
-                            TimelineModel.TimelineEditModes = TimelineEditModes.None;
+                        if (TimelineModel.TimelineEditModes == TimelineEditModes.trimPointSelecting) {
+                            TimelineModel.TimelineEditModes = TimelineEditModes.none;
                         }
                         break;
                     }
@@ -226,7 +226,7 @@ namespace MovieEditorNS {
                 case "Add360":
                     IsDualMode = true;
                     UpdatePanoramaView = true;
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
                         _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Panorama;
                     }
@@ -250,8 +250,8 @@ namespace MovieEditorNS {
                         CheckPanoramaView = false;
                         var panoramaInfos = GetPanoramaClips();
                         if (panoramaInfos == null || panoramaInfos.Count != 1) {
-                            if (ViewerMode == PlayerBarViewModes.PanLeft || ViewerMode == PlayerBarViewModes.PanRight) {
-                                ViewerMode = PlayerBarViewModes.ScrubbingMode;
+                            if (ViewerMode == PlayerBarViewModes.Panorama || ViewerMode == PlayerBarViewModes.PanoramaView) {
+                                ViewerMode = PlayerBarViewModes.Timeline;
                             }
                         }
                     }
@@ -277,35 +277,35 @@ namespace MovieEditorNS {
                     break;
                 
                 case "EditColor":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
-                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Colors;
+                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Color;
                     }
                     break;
                 
                 case "EditSpeed":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
-                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Speed;
+                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.TimeRemapping;
                     }
                     break;
                 
                 case "EditCorrections":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
                         _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Corrections;
                     }
                     break;
                 
                 case "EditProperty":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
-                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Properties;
+                        _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Property;
                     }
                     break;
                 
                 case "SwitchToEditor":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     break;
                 
                 case "FrameLength":
@@ -317,7 +317,7 @@ namespace MovieEditorNS {
                     // The DVD editor keeps its own tab; all other editors show volume and
                     // keyframes for the selected effect track.
                     if ((desktop.CurrentEditor as IDVDEditorModel) == null) {
-                        _movieEditorTabModel.CurTab = CurTabType.VolumeAndKeyframes;
+                        _movieEditorTabModel.CurTab = CurTabType.Editor;
                     }
                     break;
                 
@@ -329,7 +329,7 @@ namespace MovieEditorNS {
                     break;
                 
                 case "TryOpenTitler":
-                    MovieEditorTabModel.CurTab = CurTabType.Titles;
+                    MovieEditorTabModel.CurTab = CurTabType.Title;
                     break;
                 
                 case "RotateLeft":
@@ -341,14 +341,14 @@ namespace MovieEditorNS {
                     break;
                 
                 case "PanAndZoom":
-                    _movieEditorTabModel.CurTab = CurTabType.Effects;
+                    _movieEditorTabModel.CurTab = CurTabType.Editor;
                     if (_timelineMediaEditorModel != null) {
                         _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.PanAndZoom;
                     }
                     break;
                 case "RefreshViewerMode":
-                    if (ViewerMode == PlayerBarViewModes.Undefined) {
-                        ViewerMode = PlayerBarViewModes.ScrubbingMode;
+                    if (ViewerMode == PlayerBarViewModes.None) {
+                        ViewerMode = PlayerBarViewModes.Timeline;
                     }
                     break;
             }
@@ -371,7 +371,7 @@ namespace MovieEditorNS {
                 _timelinePreviewModel.M_Player.Player.SetSolo(mainTrack.ObjectId, ID.InvalidId,
                     (_timelineModel as TimelineModel).SoloMode, true);
             } else {
-                _timelinePreviewModel.M_Player.Player.SetSolo(ID.InvalidId, ID.InvalidId, SoloContextMode.DisablePreviewSoloContext, true);
+                _timelinePreviewModel.M_Player.Player.SetSolo(ID.InvalidId, ID.InvalidId, SoloContextMode.None, true);
             }    
         }
 
@@ -383,48 +383,48 @@ namespace MovieEditorNS {
 
             // Defaults apply for edit modes without a case: default seek monitor and dual trim
             // simulation.
-            eSeekMonitor seekMonitor = eSeekMonitor.SEEK_MONITOR_DEFAULT;
-            eSimulateMode simulateMode = eSimulateMode.SIMULATE_MODE_TRIM_DUAL;
+            eSeekMonitor seekMonitor = eSeekMonitor.SM_Default;
+            eSimulateMode simulateMode = eSimulateMode.SM_ReSeekOnly;
 
             switch (TimelineModel.TimelineEditModes) {
-                case TimelineEditModes.DualRollingEditWithLines:
-                    seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_DUAL;
+                case TimelineEditModes.trimRoll:
+                    seekMonitor = eSeekMonitor.SM_Trim;
                     if (TimelineModel.IsAudioScrubbing) {
                         // During audio scrubbing the any-IO bit is added to the trim seek monitor
                         // flags.
-                        seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_DUAL | eSeekMonitor.SEEK_MONITOR_ANY_IO_BIT;
+                        seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
                     }
-                    simulateMode = eSimulateMode.SIMULATE_MODE_TRIM_DUAL;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
 
-                case TimelineEditModes.SlipWithLines:
-                    seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_SLIP;
+                case TimelineEditModes.trimMove:
+                    seekMonitor = eSeekMonitor.SM_TrimAdjust;
                     if (TimelineModel.IsAudioScrubbing) {
-                        seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_SLIP | eSeekMonitor.SEEK_MONITOR_ANY_IO_BIT;
+                        seekMonitor = eSeekMonitor.SM_TrimAdjust | eSeekMonitor.SM_SeekAudio;
                     }
-                    simulateMode = eSimulateMode.SIMULATE_MODE_TRIM_DUAL;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
 
                 // Slide and cursor rolling leave the simulate mode at its dual default.
-                case TimelineEditModes.SlideWithLines:
-                    seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_DUAL;
+                case TimelineEditModes.clipMoving:
+                    seekMonitor = eSeekMonitor.SM_Trim;
                     if (TimelineModel.IsAudioScrubbing) {
-                        seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_DUAL | eSeekMonitor.SEEK_MONITOR_ANY_IO_BIT;
+                        seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
                     }
                     break;
 
-                case TimelineEditModes.TrimRolling:
-                    seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_RIPPLE;
+                case TimelineEditModes.clipTrimming:
+                    seekMonitor = eSeekMonitor.SM_RightTrim;
                     if (TimelineModel.IsAudioScrubbing) {
-                        seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_RIPPLE | eSeekMonitor.SEEK_MONITOR_ANY_IO_BIT;
+                        seekMonitor = eSeekMonitor.SM_RightTrim | eSeekMonitor.SM_SeekAudio;
                     }
-                    simulateMode = eSimulateMode.SIMULATE_MODE_TRIM_DUAL;
+                    simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
 
-                case TimelineEditModes.DualRollingEditWithCursor:
-                    seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_RIPPLE;
+                case TimelineEditModes.trimPointSelecting:
+                    seekMonitor = eSeekMonitor.SM_RightTrim;
                     if (TimelineModel.IsAudioScrubbing) {
-                        seekMonitor = eSeekMonitor.SEEK_MONITOR_DYNAMIC_TRIM_RIPPLE | eSeekMonitor.SEEK_MONITOR_ANY_IO_BIT;
+                        seekMonitor = eSeekMonitor.SM_RightTrim | eSeekMonitor.SM_SeekAudio;
                     }
                     break;
 

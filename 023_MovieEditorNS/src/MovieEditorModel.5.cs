@@ -145,7 +145,7 @@ namespace MovieEditorNS
 			// Project A (with subproject B and C). When user open and modify B project, then save with current project A.
 			// The file content actually have been changed, but doc root equal active sub doc. There is not detected any changed on genealogy tree.
 			// So need to forced sync file content with doc root, otherwise, always jump "ask to save" popup.
-			if (RefreshDocument(_defaultDocData, _currentData ))
+			if (RefreshDocument(_defaultDocData, _currentData, false))
 			{
 				// After the root document data is refreshed from the current sub-project, commands
 				// must run on the root's sequence, otherwise the save and Dirty work against the
@@ -196,7 +196,7 @@ namespace MovieEditorNS
 					{
 						List<Braveren.TaltaNia.ProjectNote> lstProjectNote = new List<Braveren.TaltaNia.ProjectNote>();
 						List<IProjectNoteInfo> lstProjectNoteInfo = new List<IProjectNoteInfo>();
-						Sequence.GetProjectNoteList(ref lstProjectNoteInfo);
+						Sequence.GetProjectNoteList(out lstProjectNoteInfo);
 						if (lstProjectNoteInfo.Count > 0)
 						{
 							foreach (IProjectNoteInfo pni in lstProjectNoteInfo)
@@ -281,7 +281,7 @@ namespace MovieEditorNS
 					// On cancel, the sub-project data swapped for the save is restored so editing
 					// goes on in the sub-project that was active; without a stored sequence, a
 					// sub-sequence of the root is created for that target.
-					if (RefreshDocument(_currentData, _defaultDocData))
+					if (RefreshDocument(_currentData, _defaultDocData, false))
 					{
 						if (_currentData.CommandSequence != null)
 						{
@@ -879,7 +879,7 @@ namespace MovieEditorNS
 		private void ExecuteToggleSmartModeCommand(object parameter)
 		{
 			// Switch to Smart button mode
-			SmartButtonMode = SmartButtonModes.Smart;
+			SmartButtonMode = SmartButtonModes.SmartEditing;
 		}
 
 		public ICommand ToggleInsertModeCommand
@@ -1096,7 +1096,7 @@ namespace MovieEditorNS
 			if (BraverenDesktop != null)
 			{
 				List<IProjectNoteInfo> lstProjectNoteInfo = new List<IProjectNoteInfo>();
-				Sequence.GetProjectNoteList(ref lstProjectNoteInfo);
+				Sequence.GetProjectNoteList(out lstProjectNoteInfo);
 				List<ProjectNote> lstProjectNote = new List<ProjectNote>();
 				if (lstProjectNoteInfo.Count>0)
 				{

@@ -16,6 +16,7 @@ using Braveren.RenroTia.EditorComponents.ClipEditorComponents;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using ICommand = System.Windows.Input.ICommand;
+using RD = Braveren.RenroTia.EditorComponents.MovieEditorComponents.RD;
 
 
 
@@ -27,7 +28,7 @@ namespace MovieEditorNS
         #region 17.4 AdvanceExecute
         private void AdvanceExecute(object parameter)
         {
-            if (TimelineModel.TimelinePlayer.State == PlayerStates.Play)
+            if (TimelineModel.TimelinePlayer.State == PlayerStates.Playing)
             {
                 TimelineModel.TimelinePlayer.Pause();
             }
@@ -311,8 +312,8 @@ namespace MovieEditorNS
             param.SourceCategory = _sourcePreviewModel.SourceCategoryMode;
             // Transport mark state picks the mark type: a set mark is Primary, otherwise
             // Secondary.
-            param.MarkInType = _sourcePreviewModel.M_Transport.MarkInState ? MarkType.Primary : MarkType.Secondary;
-            param.MarkOutType = _sourcePreviewModel.M_Transport.MarkOutState ? MarkType.Primary : MarkType.Secondary;
+            param.MarkInType = _sourcePreviewModel.M_Transport.MarkInState ? MarkType.Hard : MarkType.Soft;
+            param.MarkOutType = _sourcePreviewModel.M_Transport.MarkOutState ? MarkType.Hard : MarkType.Soft;
         }
 
         // Handler for transition items dropped on the Bin
@@ -371,7 +372,7 @@ namespace MovieEditorNS
                if (subRecord != null)
                {   
                     // API gets sub record's start and end out the record object
-                    if (libraryModel.GetSubRecordClipInOut(subRecord, ref clipInPoint, ref clipOutPoint))
+                    if (libraryModel.GetSubRecordClipInOut(subRecord, out clipInPoint, out clipOutPoint))
                     {
                         // if both sub clip start and end points are valid, call new parameter object with match clip in and out points
                         Parameter = new EditActionParameterFindMedia(dbObject, clipInPoint, clipOutPoint);

@@ -47,7 +47,7 @@ namespace MovieEditorNS
                 uint curSelectedClipIndex = 0;
                 // The track index comes back as UInt32.MaxValue when no clip is selected, and each
                 // Extend branch below then does nothing.
-                uint curSelectedTrackIndex = GetCurSelecteClipTrackIndex(out curSelectedClipIndex);
+                uint curSelectedTrackIndex = GetCurSelecteClipTrackIndex(ref curSelectedClipIndex);
                 switch (Jump)
                 {
                     // In TFP mode a jump nudges the edit instead of moving the scrubber: one frame
@@ -151,7 +151,7 @@ namespace MovieEditorNS
         {
             if (IsMarkIn)
             {
-                MoveScrubber((MTime)TimelineModel.MarkIn);
+                MoveScrubber((MTime)TimelineModel.MarkIn, true);
                 SetPlayerPos(TimelineModel.MarkIn);
                 return;
             }
@@ -160,12 +160,12 @@ namespace MovieEditorNS
             // preview.
             if (Double.IsNaN(TimelineModel.MarkOut))
             {
-                MoveScrubber((MTime)TimelinePreviewModel.Duration.Seconds);
+                MoveScrubber((MTime)TimelinePreviewModel.Duration.Seconds, true);
                 SetPlayerPos(TimelinePreviewModel.Duration.Seconds);
             }
             else
             {
-                MoveScrubber((MTime)TimelineModel.MarkOut);
+                MoveScrubber((MTime)TimelineModel.MarkOut, true);
                 SetPlayerPos(TimelineModel.MarkOut);
             }
         }
@@ -296,7 +296,7 @@ namespace MovieEditorNS
             {
                 EditActionParameterBase eap;
                 if (e.KeepExistingTrimPoints)
-                    eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true, TrimSelectType.TrimEditor);
+                    eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true, TrimSelectType.Closest);
                 else
                     eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true);
                 _timelineModel.DoEditAction(EditActions.SetTrimPoint, EditActionType.Left, eap);
@@ -558,7 +558,7 @@ namespace MovieEditorNS
                     _saveAsCommand.OnCanExecuteChanged();
                     _exportCommand.OnCanExecuteChanged();
                     _closeCommand.OnCanExecuteChanged();
-                    if (_activeViewers.Contains(PlayerBarViewModes.SourceViewer))
+                    if (_activeViewers.Contains(PlayerBarViewModes.Source))
                     {
                         SetSourceViewer(false);
                     }
@@ -606,7 +606,7 @@ namespace MovieEditorNS
             if (track != null)
             {
                 IEditorModelManager manager = PublicInterface.Get<IEditorModelManager>();
-                ObjectsInDocument embObject = new ObjectsInDocument(TimelineModel.Document, new ID[]{ e.ClipId, track.ObjectId, Sequence.ObjectId }, MTime.Unassigned);
+                ObjectsInDocument embObject = new ObjectsInDocument(TimelineModel.Document, new ID[]{ e.Position, track.ObjectId, Sequence.ObjectId }, MTime.Unassigned);
                 string hint = null;
                 if (!string.IsNullOrEmpty(_hint) && _hint.Contains("MontageTemplate"))
                 {
@@ -716,8 +716,8 @@ namespace MovieEditorNS
             else
             {
                 success = _timelineModel.InsertNewObject_GraphStuff(objData);
-                ViewerMode = PlayerBarViewModes.TimelineViewer;
-                _movieEditorTabModel.CurTab = CurTabType.CurTabGraphics;
+                ViewerMode = PlayerBarViewModes.Timeline;
+                _movieEditorTabModel.CurTab = CurTabType.Title;
             }
             return success;
         }
@@ -740,9 +740,9 @@ namespace MovieEditorNS
             if (TimelineModel != null)
             {
                 // If we are in source viewer, we need to switch to timeline viewer first.
-                if (ViewerMode == PlayerBarViewModes.SourceViewer)
+                if (ViewerMode == PlayerBarViewModes.Source)
                 {
-                    ViewerMode = PlayerBarViewModes.TimelineViewer; // If insert, always set in timeline viewer mode.
+                    ViewerMode = PlayerBarViewModes.Timeline; // If insert, always set in timeline viewer mode.
                 }
                 bool isTitle = false;
                 //for title objData is DataObject
@@ -772,7 +772,7 @@ namespace MovieEditorNS
                 // selection.
                 if (ActiveTimelinePreviewModel != null && !isTitle)
                 {
-                    ActiveTimelinePreviewModel.SetSeekMonitor(eSeekMonitor.EDITORSELECTION);
+                    ActiveTimelinePreviewModel.SetSeekMonitor(eSeekMonitor.SM_Selection);
                 }
 
                 // The scrubber position is saved before the insert because the insert action may

@@ -29,6 +29,7 @@ namespace MovieEditorNS
 {
     public partial class MovieEditorModel : EditorModel, IMovieEditorModel, IPublicInterface, INestedObjectEditorHost, IFeatureService, IExporting, IStuffInsert, ITitleInsert
     {
+#if MOVIEEDITOR_NESTED_SUBPROJECTDATA // SubProjectData stands twice; the fuller copy (MovieEditorModel.10.cs) is built.
         /// <summary>
         /// 用于记录一个素材编辑器子对象相关的一些信息
         /// </summary>
@@ -143,6 +144,7 @@ namespace MovieEditorNS
                 }
             }
         }
+#endif
 
         #region MetaData
 
@@ -525,7 +527,7 @@ namespace MovieEditorNS
             //先准备好，commandsequence
             ICommandRegistry registry = PublicInterface.Get<ICommandRegistry>();
             ISequenceSetIsEditCommand setEditCMD = registry.CreateCommand<ISequenceSetIsEditCommand>();//用于切换文件状态，打开新文件
-            setEditCMD.SetEditMode(SequenceEditMode.Edit);
+            setEditCMD.SetEditMode(SequenceEditMode.Overwrite);
             setEditCMD.SetSequence(seq.ObjectId);
             setEditCMD.EditID = editId;
             // The edit-mode command runs only if the context lock is acquired. Either way, the
@@ -635,7 +637,7 @@ namespace MovieEditorNS
                 return true;
 
             //media need to be save back if we need to reload later
-            if (saveType != SubProjectSaveType.SaveBack)
+            if (saveType != SubProjectSaveType.Save)
                 return true;
 
             IObjectSnapshot snap = Document.GetObject(project.Data.TargetID);
@@ -667,7 +669,7 @@ namespace MovieEditorNS
                 {
                     SaveAsCommand.Execute(null);
                 }
-                else if (saveType == SubProjectSaveType.SaveBack)
+                else if (saveType == SubProjectSaveType.Save)
                 {
                     SaveCommand.Execute(null);
                 }
@@ -700,7 +702,7 @@ namespace MovieEditorNS
                     bool refresh = !IsCurrentViewFilterIsLatestCollection();
                     ImportFile(path, refresh);
                 }
-                else if (saveType == SubProjectSaveType.SaveBack)
+                else if (saveType == SubProjectSaveType.Save)
                 {
                     SaveSequenceToLibrary(seq, String.Empty);
                     //没有更改路径，应该不需要加载
@@ -1005,8 +1007,8 @@ namespace MovieEditorNS
                         }
 
                         //切换为编辑Pip模式
-                        if (TimelineModel.PipEditMode == PipEditMode.Off)
-                            TimelineModel.PipEditMode = PipEditMode.Preview;
+                        if (TimelineModel.PipEditMode == PipEditMode.None)
+                            TimelineModel.PipEditMode = PipEditMode.Scale;
 
                         return;
                     }
@@ -1031,7 +1033,7 @@ namespace MovieEditorNS
             bool changeSel = false;
 
             //在Pip状态切换不需要改变选中状态
-            if (curClipIsEffect && _movieEditorTabModel.CurTab == CurTabType.Effect)
+            if (curClipIsEffect && _movieEditorTabModel.CurTab == CurTabType.Editor)
             {
                 changeSel = true;
             }
@@ -1164,7 +1166,7 @@ namespace MovieEditorNS
             cmd.GuidContent = p.Guid;
             cmd.File = p.File;
             cmd.SetSequence(this.Sequence.ObjectId);
-            cmd.SetEditMode(SequenceEditMode.Edit);
+            cmd.SetEditMode(SequenceEditMode.Overwrite);
             // This runs on the command sequence of the current node, so the LUT change lands in
             // that sub-project's undo history.
             CommandSequence.Execute(cmd);

@@ -97,7 +97,7 @@ namespace MovieEditorNS
                 AudioFormat audioFormat = new AudioFormat
                 {
                     AudioType = AudioType.Stereo,
-                    Channels = Routings.Stereo,
+                    Channels = Routings.Channel0 | Routings.Channel1,
                     SamplesPerSecond = 44100u
                 };
                 bool isMultiTrack = IsFeatureEnabled[PixieFeatureenum.SF_Multitrack.ToString()];
@@ -138,7 +138,7 @@ namespace MovieEditorNS
                         }
                         _movieEditorTabModel.CurTab = openTab;
 
-                        ViewerMode = PlayerBarViewModes.Edit_Viewer2_Source;
+                        ViewerMode = PlayerBarViewModes.Source;
                         return true;
                     }
                 }
@@ -412,7 +412,7 @@ namespace MovieEditorNS
 
                 // The rotate button shows only for pictures in a source document, and not while
                 // drawing a mask.
-                return isPicture && !IsTimelineEnabled && !(TimelineMediaEditorModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.MaskDraw);
+                return isPicture && !IsTimelineEnabled && !(TimelineMediaEditorModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.Effect);
             }
         }
 
@@ -550,7 +550,7 @@ namespace MovieEditorNS
                 //when source is missing, switch to the new title tab
                 if (TimelineMediaEditorModel != null && !TimelineMediaEditorModel.IsSourceExists())
                 {
-                    _movieEditorTabModel.CurTab = CurTabType.NewTitle;
+                    _movieEditorTabModel.CurTab = CurTabType.Title;
                 }
             }
         }
@@ -684,7 +684,7 @@ namespace MovieEditorNS
                 _movieEditorTabModel.CurTab = CurTabType.Editor;
                 if (_timelineMediaEditorModel != null)
                 {
-                    _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Trim;
+                    _timelineMediaEditorModel.CurEditEffect = TimelineMediaEditorModel.CurEditEffectType.Property;
                 }
             }
         }

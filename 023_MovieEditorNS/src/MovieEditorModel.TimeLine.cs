@@ -39,11 +39,11 @@ namespace MovieEditorNS
                 ITransition transition = null;
                 // Only fade-in and fade-out transitions are looked up. Any other type, or a
                 // missing track or transition, returns without opening an editor.
-                if (type == TransitionType.kTransitionTypeFadeIn)
+                if (type == TransitionType.FadeIn)
                 {
                     transition = track?.GetFadeIn(clipIndex);
                 }
-                else if (type == TransitionType.kTransitionTypeFadeOut)
+                else if (type == TransitionType.FadeOut)
                 {
                     transition = track?.GetFadeOut(clipIndex);
                 }
@@ -434,7 +434,7 @@ namespace MovieEditorNS
                 case "PropertyChanged":
                     // Property changes are forwarded to the media editor only while the pan and
                     // zoom player is not idle.
-                    if (_pazPlayer.State != PAZStates.Idle && _timelineMediaEditorModel != null)
+                    if (_pazPlayer.State != PAZStates.Stopped && _timelineMediaEditorModel != null)
                     {
                         _timelineMediaEditorModel.UpdateProperty(_timelineMediaEditorModel.FormatterProperty, pazPreviewModel.IsChanging);
                     }
@@ -443,13 +443,13 @@ namespace MovieEditorNS
                 case "KeyframesEnabled":
                     // Enabling keyframes switches to global edit mode unless keyframed editing is
                     // already active. Disabling them resets to the global start mode.
-                    if (pazPreviewModel.KeyframeEnabled && _timelineMediaEditorModel != null && _timelineMediaEditorModel.EditMode != PanAndZoomEditMode.KeyframedEditMode)
+                    if (pazPreviewModel.KeyframeEnabled && _timelineMediaEditorModel != null && _timelineMediaEditorModel.EditMode != PanAndZoomEditMode.Animated)
                     {
-                        _timelineMediaEditorModel.EditMode = PanAndZoomEditMode.GlobalEditMode;
+                        _timelineMediaEditorModel.EditMode = PanAndZoomEditMode.Fly;
                     }
                     else if (!pazPreviewModel.KeyframeEnabled && _timelineMediaEditorModel != null)
                     {
-                        _timelineMediaEditorModel.EditMode = PanAndZoomEditMode.GlobalEditModeStart;
+                        _timelineMediaEditorModel.EditMode = PanAndZoomEditMode.Static;
                     }
 
                     break;
@@ -457,13 +457,13 @@ namespace MovieEditorNS
                 case "IsChanging":
                     // Work is done only when a change finishes (IsChanging false) while the player
                     // is active.
-                    if (!pazPreviewModel.IsChanging && _pazPlayer.State != PAZStates.Idle && _timelineMediaEditorModel != null)
+                    if (!pazPreviewModel.IsChanging && _pazPlayer.State != PAZStates.Stopped && _timelineMediaEditorModel != null)
                     {
                         _timelineMediaEditorModel.UpdateProperty(_timelineMediaEditorModel.FormatterProperty, pazPreviewModel.IsChanging);
                         PAZPreviewModel pazp = _pazPreviewModel as PAZPreviewModel;
                         // Editing any frame other than the last in keyframed mode copies the
                         // values onto the last keyframe.
-                        if (_timelineMediaEditorModel.EditMode == PanAndZoomEditMode.KeyframedEditMode && pazp.DragViewFrame != "lastFrame")
+                        if (_timelineMediaEditorModel.EditMode == PanAndZoomEditMode.Animated && pazp.DragViewFrame != "lastFrame")
                         {
                             // only if operating on first frame sync last frame
                             _timelineMediaEditorModel.SynchronizeLastkeyframe();
@@ -478,7 +478,7 @@ namespace MovieEditorNS
         {
             PAZPreviewModel pazp = _pazPreviewModel as PAZPreviewModel;
             // Last-keyframe sync applies only in keyframed edit mode.
-            if (_timelineMediaEditorModel != null && _timelineMediaEditorModel.EditMode == PanAndZoomEditMode.KeyframedEditMode)
+            if (_timelineMediaEditorModel != null && _timelineMediaEditorModel.EditMode == PanAndZoomEditMode.Animated)
             {
                 _timelineMediaEditorModel.SynchronizeLastkeyframe();
             }
@@ -499,7 +499,7 @@ namespace MovieEditorNS
                 case "ChangePresetToCustom":
                     // A manual panorama change while the player is active drops the named preset,
                     // so the effect shows as custom.
-                    if (_player.State != PanoramaStates.Idle && _timelineMediaEditorModel != null)
+                    if (_player.State != PanoramaStates.Stopped && _timelineMediaEditorModel != null)
                     {
                         _timelineMediaEditorModel.EffectEditor.CurrentPanoramaPreset = null;
                     }
@@ -611,7 +611,7 @@ namespace MovieEditorNS
                     // Leaving the media editor tab removes the seamless viewer and any pan and
                     // zoom viewer. On return, the pan and zoom viewer comes back only for a
                     // selected clip under pan editing outside a library editor sequence.
-                    if (_movieEditorTabModel.CurTab != CurTabType.MediaEditorTab)
+                    if (_movieEditorTabModel.CurTab != CurTabType.Editor)
                     {
                         RemoveSeamlessViewer();
                         if (_isPAZAdded)
@@ -622,7 +622,7 @@ namespace MovieEditorNS
                     else
                     {
                         if (_timelineMediaEditorModel != null && _timelineMediaEditorModel.IsSelectClip
-                                && _timelineMediaEditorModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.EditPan
+                                && _timelineMediaEditorModel.CurEditEffect == TimelineMediaEditorModel.CurEditEffectType.PanAndZoom
                                 && !Sequence.IsLibraryEditorSeq)
                         {
                             AddPAZViewer();
@@ -633,7 +633,7 @@ namespace MovieEditorNS
 
                     // The mask editor tab always works in the Source viewer, which is set before
                     // the preview content refresh.
-                    if (_movieEditorTabModel.CurTab == CurTabType.MaskEditorTab)
+                    if (_movieEditorTabModel.CurTab == CurTabType.Mask)
                     {
                         ViewerMode = PlayerBarViewModes.Source;
                     }
@@ -664,7 +664,7 @@ namespace MovieEditorNS
 
                     break;
                 case "CurMaskTab":
-                    if (_maskEditorModel.CurMaskTab == CurMaskTabType.PanelViewType)
+                    if (_maskEditorModel.CurMaskTab == CurMaskTabType.Shape)
                     {
                         RefreshMaskViewMode();
                     }

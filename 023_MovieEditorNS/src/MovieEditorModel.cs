@@ -104,7 +104,7 @@ namespace MovieEditorNS
 
         private bool _forceRefreshMaskOnce;
 
-        public delegate void PivotPointEditEvent(Point handler, int timestamp);
+        // PivotPointEditEvent is declared in MovieEditorModel.9.cs, without arguments, as PivotPointEdit is raised.
         public PivotPointEditEvent PivotPointEdit;
 
         private int _usedMediaTimestamp;    //used media file's last timestamp
@@ -355,16 +355,16 @@ namespace MovieEditorNS
                 if ((_movieEditorTabModel.CurTab == CurTabType.Mask && !IsMaskFloat) || IsMaskFloat)
                 {
                     // Only scroll bar is shown in the bottom view besides MaskPreview viewer
-                    ViewerMode = PlayerBarViewModes.Mask;
+                    ViewerMode = PlayerBarViewModes.MaskPreview;
                     return;
                 }
             }
 
             // Switch to Source Only viewer mode when exiting MaskPreview mode,
             // if the viewer mode was not switched by UI operation.
-            if (ViewerMode == PlayerBarViewModes.Mask)
+            if (ViewerMode == PlayerBarViewModes.MaskPreview)
             {
-                ViewerMode = PlayerBarViewModes.SourceOnly;
+                ViewerMode = PlayerBarViewModes.Source;
             }
         }
 
@@ -416,7 +416,7 @@ namespace MovieEditorNS
             // The timeline preview always starts at golden quality. It copies the current name,
             // trim, dual, dirty and audio-scrubbing states so it matches the editor at attach
             // time.
-            ActiveTimelinePreviewModel.PlaybackQualityMode = PlaybackQuality.Golden;
+            ActiveTimelinePreviewModel.PlaybackQualityMode = PlaybackQuality.PQ_Render;
             OpenPlayerWithDocument(ActiveTimelinePreviewModel, Document);
 
             InitPlayer(ActiveTimelinePreviewModel);
@@ -947,7 +947,7 @@ namespace MovieEditorNS
                         //Skip projects and templates
                         IBaseClip clip = sequence == null ? null : sequence.As<IBaseClip>();
 
-                        IDbObject dbObject = clip == null ? null : clip.GetClipDbObject();
+                        IDbObject dbObject = clip == null ? null : SequenceHelper.GetClipDbObject(clip);
 
                         IAssetTypeRegistry registry = PublicInterface.Get<IAssetTypeRegistry>();
                         // For a montage template with more than two objects, the second object is

@@ -14,6 +14,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.ElromexTools;
+using UEIPCS;
 using ICommand = System.Windows.Input.ICommand;
 
 using Application = System.Windows.Application;
@@ -81,7 +82,7 @@ namespace MovieEditorNS
 
 						mem.Initialize( new MVCInfo() );
 
-						d.ShowFullsizedEditorView( mem );
+						d.ShowFullsizedEditorView( mem, false );
 
 						d.AddProjectNoteCommand( mem.OpenProjectNoteCommand );
 
@@ -138,7 +139,7 @@ namespace MovieEditorNS
 
 			List<ProjectNote> ProNoteList = new List<ProjectNote>();
 			List<IProjectNoteInfo> ProInfoList = new List<IProjectNoteInfo>();
-			mem.Sequence.GetProjectNoteList( ref ProInfoList );
+			mem.Sequence.GetProjectNoteList( out ProInfoList );
 			if( ProInfoList.Count > 0 )
 			{
 				foreach( var ProNote in ProInfoList )
@@ -586,7 +587,7 @@ namespace MovieEditorNS
 					}
 					else
 					{
-						Desktop.OpenNewEditor( new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie" );
+						Desktop.OpenNewEditor( new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie", false, null, false, null );
 					}
 				}
 			}
@@ -760,7 +761,7 @@ namespace MovieEditorNS
 		private void ExecuteNew( object parameter )
 		{
 			IDesktop Desktop = PublicInterface.Get<IDesktop>();
-			Desktop.OpenNewEditor( new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie" );
+			Desktop.OpenNewEditor( new System.Collections.ObjectModel.Collection<IDbObject>(), "Movie", false, null, false, null );
 		}
 
 		#endregion New command

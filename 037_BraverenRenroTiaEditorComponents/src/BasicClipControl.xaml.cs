@@ -21,6 +21,7 @@ using Braveren.RenroTia.EditorComponents;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Cyrofen.TaltaNia.MultiCam;
+using IMediaExtern = Cyrofen.TaltaNia.MultiCam.IMediaExtern;
 using Braveren.LocalizationTools;
 using System.ComponentModel;
 using System.Linq;
@@ -4064,7 +4065,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // field is only updated by the next Refresh_LeftTransitionProps or
             // Refresh_RightTransitionsProps.
             this.SequenceModel.DoEditAction(EditActions.esesClipAdjust,
-                Braveren.TaltaNia.Commands.Sequence.EditActionType.EditAction_TrimPostProcessing,
+                Braveren.RenroTia.Api.EditActionType.EditAction_TrimPostProcessing,
                 new EditActionParameterClipAdjust((double)deltaDuration, (double)transitionInPoint, TrackIndex, false)
                     );
 

@@ -1,4 +1,5 @@
 using System.Windows;
+using Braveren.TaltaNia;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -27,6 +28,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get { return (double)GetValue(NavigatorTimespanProperty); }
             set { SetValue(NavigatorTimespanProperty, value); }
+        }
+
+        /// <summary>
+        /// How a click selects, from the keys the sequence model holds down: Ctrl toggles the
+        /// clicked item, Shift extends the selection to it, else it alone is selected.
+        /// </summary>
+        protected SelectionType KeyboardSelectionType
+        {
+            get
+            {
+                SequenceModel model = SequenceModel;
+                if (model != null && model.KeyboardModeControl)
+                    return SelectionType.Toggle;
+                if (model != null && model.KeyboardModeShift)
+                    return SelectionType.Extend;
+                return SelectionType.Exclusive;
+            }
         }
 
         protected virtual void OnNavigatorStartTimeChanged()

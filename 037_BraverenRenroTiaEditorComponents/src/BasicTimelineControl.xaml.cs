@@ -575,6 +575,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     }
 
     /// <summary>
+    /// Called by the timeline view as it closes: the control lets go of its sequence model (its
+    /// refresh and open-media events) and of the key-state handler.
+    /// </summary>
+    public void Shutdown()
+    {
+      if (SequenceModel != null)
+        SequenceModel.OpenMediaClip -= OnOpenMediaClip;
+      OnUnloaded(this, null);
+      ClearValue(SequenceModelProperty);
+    }
+
+    /// <summary>
     /// 
     /// </summary>
     public bool AllTracksLocked
@@ -4253,7 +4265,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       if (type.IsAssignableFrom(htr.VisualHit.GetType()))
         return htr.VisualHit as DependencyObject;
 
-      return VisualTree.FindAssignableParent(htr.VisualHit, type);
+      return VisualTree.FindAssignableParent(htr.VisualHit, type) as DependencyObject;
     }
 
     /// <summary>

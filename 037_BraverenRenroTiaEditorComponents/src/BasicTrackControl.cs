@@ -435,7 +435,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (_dragType != DragRect_34Point.DragRect_34Point_Type.RollingType)
+                if (_dragType != DragRect_34Point.DragRect_34Point_Type.Rolling)
                     return DurationTypeEnum.RelativeDuration;
                 else
                     return DurationTypeEnum.AbsoluteDuration;
@@ -451,11 +451,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 switch (_dragType)
                 {
-                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.SlipType:
+                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.Slip:
                         return FindResource("slip");
-                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.SlideType:
+                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.Slide:
                         return FindResource("slide");
-                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.RollingType:
+                    case Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.Rolling:
                         return FindResource("rolling");
                 }
                 return null;
@@ -484,7 +484,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // A rolling edit has a fixed width of 32, shown in frames through
             // Drag34PointDurationType rather than as a time span.
-            if (_dragType == Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.RollingType)//滚动
+            if (_dragType == Braveren.TaltaNia.DragRect_34Point.DragRect_34Point_Type.Rolling)//滚动
             {
                 Drag34PointDuration = 32;
             }
@@ -581,7 +581,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // has already returned when either is null.
             ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
 
-            MTime replaceHolderLocStart, replaceHolderLocEnd;
+            MTime replaceHolderLocStart = default(MTime), replaceHolderLocEnd = default(MTime);
             bool isExitReplaceHolder = track != null && track.GetReplaceHolder(out replaceHolderLocStart, out replaceHolderLocEnd);// 判断是否为pre-insert状态
             if (!isExitReplaceHolder)
             {
@@ -711,7 +711,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 Guid guid = item.fileGuid;
                 var dbObject = objectQuery.GetDbObject(guid);
-                if (dbObject != null && dbObject.Record is AssetDb.DbFileRecord)
+                if (dbObject != null && dbObject.Record is DbFileRecord)
                 {
                     DbFileRecord dbFileRecord = dbObject.Record as DbFileRecord;
                     uint trackHashIndex = GetRealTrackIndex(item.trackIndex);// 取得虚拟轨道上素材所在轨道的批量轨道索引
@@ -742,7 +742,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         var dbObject = SequenceHelper.GetClipDbObject(clip);
                         double cliplocIn = thisTrack.GetClipTime(clipIndex, 0);
                         double cliplocOut = thisTrack.GetClipTime(clipIndex, 1);
-                        if (dbObject != null && dbObject.Record is AssetDb.DbFileRecord)
+                        if (dbObject != null && dbObject.Record is DbFileRecord)
                         {
                             DbFileRecord dbFileRecord = dbObject.Record as DbFileRecord;
                             //取得虚拟轨道对应的虚拟轨道批量轨道索引

@@ -7,6 +7,8 @@ using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.Commands.Sequence;
 using SourceCategories = Braveren.TaltaNia.SourceCategories;
 using Cyrofen.TaltaNia.MultiCam;
+using IMediaExtern = Cyrofen.TaltaNia.MultiCam.IMediaExtern;
+using UEIPCS;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -1613,8 +1615,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return false;
             }
 
-            double inTime = track.GetClipTime(clipIndex, TrackTime.In);
-            double outTime = track.GetClipTime(clipIndex, TrackTime.Out);
+            double inTime = track.GetClipTime(clipIndex, (uint)TimePropertyType.In);
+            double outTime = track.GetClipTime(clipIndex, (uint)TimePropertyType.Out);
 
             track = ClipModel.Sequence.GetTrack(cameraTrackIndex);
             if (track == null)
@@ -1625,8 +1627,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint clipCount = track.GetClipCount();
             for (uint i = 0; i < clipCount; i++)
             {
-                double inTime2 = track.GetClipTime(i, TrackTime.In);
-                double outTime2 = track.GetClipTime(i, TrackTime.Out);
+                double inTime2 = track.GetClipTime(i, (uint)TimePropertyType.In);
+                double outTime2 = track.GetClipTime(i, (uint)TimePropertyType.Out);
 
                 // The margin is 3 seconds unless project settings give a default transition
                 // duration.
@@ -1786,7 +1788,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 };
                 ObjectsInDocument editObjects = new ObjectsInDocument(ClipModel.SequenceModel.Document, editIds);
                 IEditorModelManager manager = PublicInterface.Get<IEditorModelManager>();
-                IList<IEditorModelFactory> editorFacList = manager.GetMatchingEditors(editObjects);
+                IList<IEditorModelFactory> editorFacList = manager.GetMatchingEditors(editObjects, null);
                 if (editorFacList != null && editorFacList.Count > 0)
                 {
                     // There can be more than one factory found for the same
@@ -1838,8 +1840,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 };
             ObjectsInDocument editObjects = new ObjectsInDocument(ClipModel.SequenceModel.Document, editIds);
             IEditorModelManager manager = PublicInterface.Get<IEditorModelManager>();
-            IList<IEditorModelFactory> editorFacList = manager.GetMatchingEditors(editObjects);
-            return editorFacList != null && editorFacList.Count > 0 && editorFacList[0].CanOpenFromContextMenu(ClipModel.BaseClip);
+            IList<IEditorModelFactory> editorFacList = manager.GetMatchingEditors(editObjects, null);
+            return editorFacList != null && editorFacList.Count > 0 && editorFacList[0].CanOpenFromContextMenu(ClipModel.BaseClip, null);
         }
 
         #region EditClipCommand
@@ -2019,7 +2021,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteAudioDucking(object parameter)
         {
-            AudioDuckingDialog.RunDialog(ClipModel, ClipModel.TrackIndex, ClipModel.ClipIndex);
+            AudioDuckingDialog.RunDialog(ClipModel.Sequence, ClipModel.TrackIndex, ClipModel.ClipIndex);
         }
 
         private bool CanExecuteAudioDucking(object parameter)
@@ -3538,7 +3540,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void AddPanoramaEffect(DbFxRecordKeyPattern pattern)
         {
-            double effectInPt = ClipModel.Track.GetClipTime(ClipModel.ClipIndex, TrackTime.In) + ClipModel.SequenceModel.FrameLength;
+            double effectInPt = ClipModel.Track.GetClipTime(ClipModel.ClipIndex, (uint)TimePropertyType.In) + ClipModel.SequenceModel.FrameLength;
             ClipModel.SequenceModel.DoEditAction(EditActions.AddPanoramaEffect, EditActionType.Default,
                 new EditActionParameterPanoramaEffectAdd(ClipModel.TrackIndex, effectInPt, new OperatorId(pattern.EngineId, pattern.OperatorId, pattern.UIId)));
 
@@ -3638,8 +3640,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint cilpCount = ClipModel.Track.GetClipCount();
             for (uint i = 0; i < cilpCount; ++i)
             {
-                double timeIn = ClipModel.Track.GetClipTime(i, TrackTime.In);
-                double timeOut = ClipModel.Track.GetClipTime(i, TrackTime.Out);
+                double timeIn = ClipModel.Track.GetClipTime(i, (uint)TimePropertyType.In);
+                double timeOut = ClipModel.Track.GetClipTime(i, (uint)TimePropertyType.Out);
 
                 if (ClipModel.SequenceModel.ScrubberTime >= timeIn && ClipModel.SequenceModel.ScrubberTime <= timeOut)
                 {
@@ -3652,7 +3654,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         break;
                     }
-                    double startTime = ClipModel.Track.GetClipTime(i + 1, TrackTime.In);
+                    double startTime = ClipModel.Track.GetClipTime(i + 1, (uint)TimePropertyType.In);
                     // When the scrubber sits on a cut, meaning it is within 0.0001 of this clip's
                     // out time and the next clip starts at or before that out time, the next clip
                     // is used instead. Example: the clip ends at 5.0, the next clip starts at 5.0,
@@ -3675,7 +3677,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Converts the scrubber to a position within the clip's media: the scrubber minus the
             // clip's in time, plus that offset. Example: scrubber 10.0, clip in 8.0, offset 1.5
             // give 3.5.
-            double scrubberTime = (double)((MTime)(ClipModel.SequenceModel.ScrubberTime - ClipModel.Track.GetClipTime(curClipIndex, TrackTime.In)) + dur);
+            double scrubberTime = (double)((MTime)(ClipModel.SequenceModel.ScrubberTime - ClipModel.Track.GetClipTime(curClipIndex, (uint)TimePropertyType.In)) + dur);
 
             TimeFreezeItem[] freezes = SequenceHelper.GetTimeFreeze(ClipModel.Track, curClipIndex);
 

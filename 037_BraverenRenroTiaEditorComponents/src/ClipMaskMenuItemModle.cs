@@ -4,7 +4,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 	using System.Windows.Controls;
     using System.Collections.Generic;
     using Braveren.AppFramework;
-    using global::MediaManager;
     using Braveren.RenroTia.Api;
     using Braveren.AppFramework.WPF;
     using Braveren.TaltaNia;

@@ -193,13 +193,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // None and Title use the tall vertical view with a panel-source filter; TitleMotion
             // and TitleLooksPreset use a fixed 130-pixel row with the horizontal tile view and a
             // category tree.
-            if (DropDownAssetType == DropDownAssetType.None || DropDownAssetType == DropDownAssetType.Title)
+            if (DropDownAssetType == DropDownAssetType.Media || DropDownAssetType == DropDownAssetType.Title)
             {
                 secRow.Height = new GridLength(1, GridUnitType.Star);
                 ucAssetLib.Child = M_LibVerView.UIElement;
 
                 // Fix UI issue that asset library's panel may not have filter
-                if (DropDownAssetType == DropDownAssetType.None && CurPanelSourceType == PanelSourceLibraryState.None)
+                if (DropDownAssetType == DropDownAssetType.Media && CurPanelSourceType == PanelSourceLibraryState.None)
                 {
                     CurPanelSourceType = PanelSourceLibraryState.Photo;
                 }
@@ -210,7 +210,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 SetPanelSourceLibraryFilter(CurPanelSourceType);
             }
-            else if (DropDownAssetType != DropDownAssetType.None)
+            else if (DropDownAssetType != DropDownAssetType.Media)
             {
                 secRow.Height = new GridLength(130);
                 ucAssetLib.Child = M_LibHorView.UIElement;
@@ -262,7 +262,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public void DropDown(string path)
         {
-            if (DropDownAssetType == DropDownAssetType.None)
+            if (DropDownAssetType == DropDownAssetType.Media)
             {
                 if (CurPanelSourceType == PanelSourceLibraryState.None)
                 {
@@ -296,7 +296,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public void Hide()
         {
             // Clear title asset library
-            if (DropDownAssetType != DropDownAssetType.None)
+            if (DropDownAssetType != DropDownAssetType.Media)
             {
                 SelectCategoryCommandExecute(GetCurrentCategory());
             }
@@ -318,7 +318,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // as current.
             foreach (EffectCategory category in Categories)
             {
-                if (category.State != EffectCategoryCheckState.Unchecked)
+                if (category.State != 0)
                 {
                     return category.Path;
                 }
@@ -354,7 +354,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void Library_BrowserItemTapped(object sender, BrowserItemTappedEventArgs e)
         {
-            if (DropDownAssetType == DropDownAssetType.None || DropDownAssetType == DropDownAssetType.Title)
+            if (DropDownAssetType == DropDownAssetType.Media || DropDownAssetType == DropDownAssetType.Title)
                 return;
 
             BrowserItemExecuteEventArgs arg = new BrowserItemExecuteEventArgs(
@@ -369,7 +369,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (e.PropertyName)
             {
                 case "HoverRecord":
-                    if (DropDownAssetType == DropDownAssetType.None || DropDownAssetType == DropDownAssetType.Title)
+                    if (DropDownAssetType == DropDownAssetType.Media || DropDownAssetType == DropDownAssetType.Title)
                         return;
                     // The timer is created lazily on first hover and reused afterwards. Restarting
                     // it on every hover change debounces: the hover event is raised only once the

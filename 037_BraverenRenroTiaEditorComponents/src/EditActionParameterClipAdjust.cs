@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             bool lFEonly,
             uint focus,
             MTime snapRange, 
-            bool bForceKeyframe) 
+            bool bForceKeyframe = false) 
             : base(action, position, shift, value, trackIndex, clipIndex, snapRange)
         {
             _angle = angle;

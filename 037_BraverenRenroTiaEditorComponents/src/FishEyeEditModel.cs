@@ -686,8 +686,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A null argument is treated as Undo, so it still forces a full refresh.
             switch((changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Undo)
             {
-                case DocumentChangeType.Redo:
-                case DocumentChangeType.ChangeRootAndIdsConversion:
+                case DocumentChangeType.Reloaded:
                 case DocumentChangeType.Undo:
                     // After undo, redo or id conversion the held snapshots are stale. Track and
                     // clip are looked up again by ObjectId and become null if they no longer
@@ -771,7 +770,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
 
             IAccessProperty accProp = _panorama as IAccessProperty;
-            Guid[] cagetories = (_panorama as ICategories).Categories;
+            SourceCategories cagetories = (_panorama as ICategories).Categories;
             _iop = accProp.GetProperty(cagetories);
             if(_iop == null) 
                 return;

@@ -736,6 +736,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			}
         }
 
+        /// <summary>
+        /// Whether the panel's sequence model follows simulated (dragged, not yet committed) changes.
+        /// </summary>
+        public bool IsListenToSimulation
+        {
+            get { return SequenceModel != null && SequenceModel.IsListenToSimulation; }
+        }
+
         protected virtual void OnRenderNoClips(DrawingContext dc)
         {
         }
@@ -746,9 +754,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 base.OnRender(dc);
 
-                // Clip painting happens only when the RenderMainClips flag is set in RenderLogic;
+                // Clip painting happens only when the RenderBlocking flag is set in RenderLogic;
                 // panels narrower or shorter than 2 pixels draw nothing more than the base.
-                if ((this.RenderLogic & (int)RenderLogicFlags.RenderMainClips) > 0)
+                if ((this.RenderLogic & GenericPanelRenderLogic.RenderBlocking) > 0)
                 {
                     if (this.ActualWidth < 2 || this.ActualHeight < 2 || Track == null || !Track.Valid)
                     {

@@ -8,6 +8,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     /// </summary>
     public class MaskAssetPreviewModel : GenericPreviewModel
     {
+        // The mask editor this preview belongs to (the two refer to each other).
+        private readonly MaskEditorModel _maskEditorModel;
+
+        public MaskAssetPreviewModel()
+        {
+        }
+
+        /// <param name="maskEditorModel">the mask editor whose mask asset this previews</param>
+        public MaskAssetPreviewModel(MaskEditorModel maskEditorModel)
+        {
+            _maskEditorModel = maskEditorModel;
+        }
+
         /// <summary>
         /// Sets the preview's mark in and out to the linked clip's in and out in its asset.
         /// </summary>

@@ -1,3 +1,4 @@
+using UEIPCS;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.EditorComponents.Util;

@@ -202,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch(dropLocation)
             {
                 case DropFlags.Onto:
-                    location = AddLayerLocation.Into;
+                    location = AddLayerLocation.Onto;
                     break;
                 case DropFlags.Before:
                     location = AddLayerLocation.Above;

@@ -442,13 +442,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (changeType)
             {
                 case DocumentChangeType.Refresh:
-                case DocumentChangeType.ObjectPropertyChanged:
-                case DocumentChangeType.ObjectAdded:
+                case DocumentChangeType.Modified:
+                case DocumentChangeType.SegmentInserted:
                     {
                         // When an object is added while the Motion tab is open and the selected
                         // layer has no motion, the editor drops back to Text. This check runs
                         // before the selection is re-read.
-                        if ((TitleEditorType == TitleEditorType.Motion) && (!HasMotion()) && (changeType == DocumentChangeType.ObjectAdded))
+                        if ((TitleEditorType == TitleEditorType.Motion) && (!HasMotion()) && (changeType == DocumentChangeType.SegmentInserted))
                         {
                             TitleEditorType = TitleEditorType.Create;
                         }
@@ -497,14 +497,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // Motion is auto-applied only when the selection did not change and the
                         // change is not an add. This keeps the Motion tab from adding motion to a
                         // clip just selected or just inserted.
-                        if (!isModify && TitleEditorType == TitleEditorType.Motion && changeType != DocumentChangeType.ObjectAdded)
+                        if (!isModify && TitleEditorType == TitleEditorType.Motion && changeType != DocumentChangeType.SegmentInserted)
                         {
                             TryApplyMotion();
                         }
                         break;
                     }
 
-                case DocumentChangeType.ObjectReordered:
+                case DocumentChangeType.ChildMoved:
                     {
                         break;
                     }
@@ -513,7 +513,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         break;
                     }
-                case DocumentChangeType.DefaultAudioTrackChanged:
+                case DocumentChangeType.Metadata:
                     {
                         break;
                     }
@@ -1051,7 +1051,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (value < _recOut)
             {
-                TimelineModel.DoEditAction(Braveren.RenroTia.Api.EditActions.ClipAdjust, EditActionType.Execute, new EditActionParameterClipAdjust(value - _recIn, _recIn, _trackIndex));
+                TimelineModel.DoEditAction(Braveren.RenroTia.Api.EditActions.ClipAdjust, EditActionType.Execute, new EditActionParameterClipAdjust(value - _recIn, _recIn, _trackIndex, false));
             }
             else
             {
@@ -1188,7 +1188,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 if (result == MessageBoxResult.OK)
                 {
-                    docManager.ConvertRotateDirection(titleProjectFile, ref titleFile);
+                    docManager.ConvertRotateDirection(titleProjectFile, out titleFile);
                 }
 
             }
@@ -1279,7 +1279,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IAchiveRestoreModel achiveRestoreModel = PublicInterface.Get<IAchiveRestoreModel>();
                     if (achiveRestoreModel != null)
                     {
-                        achiveRestoreModel.UnpackTitleBundle(dlgLoad.FileName, ref titleExtractPath);
+                        achiveRestoreModel.UnpackTitleBundle(dlgLoad.FileName, out titleExtractPath);
                     }
                 }
 
@@ -1442,7 +1442,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             // The duration comes from the track's rec out minus rec in, without
                             // overlaps. It can differ from Duration, which includes transitions.
-                            double ClipDuration = _track.GetClipTime(_clipIndex, TimeType.RecOut) - _track.GetClipTime(_clipIndex, TimeType.RecIn);
+                            double ClipDuration = _track.GetClipTime(_clipIndex, (uint)TimePropertyType.Out) - _track.GetClipTime(_clipIndex, (uint)TimePropertyType.In);
                             achiveRestore.CreateTitleBundle(newDocID, titleId, ClipDuration, fileTitle, packBundle, needAsk);
                             if (_doc != null)
                             {
@@ -1470,7 +1470,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 commandSave.Overwrite = true;
             }
 
-            double ClipDuration = _track.GetClipTime(_clipIndex, TimeType.RecOut) - _track.GetClipTime(_clipIndex, TimeType.RecIn);
+            double ClipDuration = _track.GetClipTime(_clipIndex, (uint)TimePropertyType.Out) - _track.GetClipTime(_clipIndex, (uint)TimePropertyType.In);
 
             commandSave.TargetTitleDuration = ClipDuration;
             commandSave.PackTitleMotion = true;
@@ -1782,7 +1782,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 VideoFormat vf = new VideoFormat();
-                if (_seq == null || !_seq.GetVideoFormat(ref vf))
+                if (_seq == null || !_seq.GetVideoFormat(out vf))
                 {
                     return 0.04; // 25 fps
                 }
@@ -2185,7 +2185,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 VideoFormat vf = new VideoFormat();
                 if (_seq != null)
                 {
-                    _seq.GetVideoFormat(ref vf);
+                    _seq.GetVideoFormat(out vf);
                 }
 
                 return vf;

@@ -123,19 +123,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var type = model.TitleEditorType;
                 switch (type)
                 {
-                    case TitleEditorType.LagacyPresets:
+                    case TitleEditorType.Classic_Roll:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Classic_Roll_Crawl;
                         }
                         break;
-                    case TitleEditorType.LagacyPresets:
+                    case TitleEditorType.Drop_Shadow_Roll:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Drop_Shadow_Roll_Crawl;
                         }
                         break;
-                    case TitleEditorType.LagacyPresets:
+                    case TitleEditorType.Drop_Shadow:
                         if (_settingsView != null)
                         {
                             _settingsView.CurrentType = AttributeEditType.Drop_Shadow;
@@ -184,13 +184,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
                 {
                     if (_lookKeyframeView != null)
                         return _lookKeyframeView.UIElement;
                     return null;
                 }
-                else if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                else if (model.TitleEditorType == TitleEditorType.Drop_Shadow_Roll)
                 {
                     if (_motionKeyframeView != null)
                         return _motionKeyframeView.UIElement;
@@ -209,7 +209,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
                 {
                     if (_fontKeyframeView != null)
                         return _fontKeyframeView.UIElement;
@@ -225,7 +225,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
                 {
                     if (_backgroundframeView != null)
                         return _backgroundframeView.UIElement;
@@ -241,7 +241,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                if (model.TitleEditorType == TitleEditorType.Classic_Roll)
                 {
                     if (_backgroundColorKeyframeView != null)
                         return _backgroundColorKeyframeView.UIElement;
@@ -261,7 +261,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 TitleEditorModel model = this.Model as TitleEditorModel;
-                if (model.TitleEditorType == TitleEditorType.LagacyPresets)
+                if (model.TitleEditorType == TitleEditorType.Drop_Shadow_Roll)
                 {
                     if (_motionKeyframeGroupView != null)
                         return _motionKeyframeGroupView.UIElement;
@@ -298,7 +298,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     _isFloatMode = value;
                     if (_isFloatMode)
                     {
-                        FloatWindow.FloatWindow.OpenUndockWindow(this, null);
+                        Util.FloatWindow.FloatWindow.OpenUndockWindow(this, null);
                     }
 
                     OnPropertyChanged("IsFloat");

@@ -72,6 +72,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 _userControl.NewFileNameTextBlock.Text = VoiceOverModel.DefaultVoiceOverFilename;
         }
 
+        /// <summary>
+        /// Shows the panel in a dialog owned by the main window until the dialog is closed (the
+        /// toolbar's voice-over button). A panel that is already placed elsewhere is left there.
+        /// </summary>
+        public void OpenModal()
+        {
+            if (_userControl == null || _userControl.Parent != null)
+                return;
+            BraverenWindow window = new BraverenWindow();
+            window.Owner = Application.Current != null ? Application.Current.MainWindow : null;
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.ResizeMode = ResizeMode.NoResize;
+            window.Content = _userControl;
+            window.ShowDialog();
+            window.Content = null;
+        }
+
         private void OnRecordButtonClick(object sender, RoutedEventArgs e)
         {
             IVoiceOverModel model = VoiceOverModel;

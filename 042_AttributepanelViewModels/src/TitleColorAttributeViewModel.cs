@@ -1,3 +1,4 @@
+using ModelCommand = Braveren.AppFramework.WPF.ModelCommand;
 using Api;
 using Attributepanel.WindowServices;
 using System;

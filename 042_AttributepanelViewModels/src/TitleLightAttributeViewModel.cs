@@ -1,3 +1,4 @@
+using ModelCommand = Braveren.AppFramework.WPF.ModelCommand;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -204,6 +204,19 @@ internal partial class Module1
 	{
 	}
 
+	// A used-media list handle's cell takes the list it is given; without the engine there is no
+	// reference count to move.
+	internal static unsafe void AssignUsedMediaList(vfcore.CPUsedMediaList* current, vfcore.CPUsedMediaList* value)
+	{
+		if (current != null && value != null)
+			*current = *value;
+	}
+
+	internal static unsafe void delete(void* obj, ulong size)
+	{
+		delete(obj, (int)size);
+	}
+
 	internal static unsafe void delete(void* obj, int size)
 	{
 	}

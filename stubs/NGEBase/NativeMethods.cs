@@ -11,4 +11,78 @@ internal static partial class NativeMethods
 	internal static unsafe void DeleteXmlEdlProperty(XmlEDL_Property* property)
 	{
 	}
+
+	// Without the engine the interface pointers and keyframes a handle is given carry no reference
+	// count to move from the old value to the new one.
+	internal static unsafe void AssignAtlValueA(vfcore.AtlValueA* current, vfcore.AtlValueA* value)
+	{
+	}
+
+	internal static unsafe void AssignAtlValueB(vfcore.AtlValueB* current, vfcore.AtlValueB* value)
+	{
+	}
+
+	internal static unsafe void AssignKeyFrame(vfcore.CNGKeyframe* current, vfcore.CNGKeyframe* value)
+	{
+	}
+
+	// The engine asks the instance it is given whether a creative element is locked; without the
+	// engine it is only kept, and there is no lock cache to flush.
+	private static CreativeElementsPixie _nativePixieInstance;
+
+	internal static void SetNativePixieInstance(CreativeElementsPixie instance)
+	{
+		_nativePixieInstance = instance;
+	}
+
+	internal static void FlushNativePixieCache()
+	{
+	}
+
+	// The engine's bitmaps: without the engine a DIB holds no pixels.
+	internal static unsafe byte* GetDibPixels(vfcore.CPTCDib* dib)
+	{
+		return null;
+	}
+
+	internal static unsafe uint GetDibByteCount(vfcore.CPTCDib* dib)
+	{
+		return 0;
+	}
+
+	// The engine builds the clip graph that renders an object's thumbnail or waveform between mark in
+	// and mark out; without the engine there is no graph to build.
+	internal static unsafe CPNGObject* CreateCompileClip(CPNGObject* p0, CPNGObject* obj, vfcore.mtime* tMI, vfcore.mtime* tMO, vfcore.mtime* tPosition)
+	{
+		return null;
+	}
+
+	internal static unsafe CPNGObject* CreateWaveformCompileClip(CPNGObject* p0, CPNGObject* obj, vfcore.mtime* tMI, vfcore.mtime* tMO, vfcore.mtime* tPosition)
+	{
+		return null;
+	}
+
+	// A document of the engine: the stand-in store keeps objects, not files, and its documents use no
+	// media or creative elements: no file name, nothing locked, an empty used-media list.
+	internal static unsafe string GetDocumentFileName(vfcore.SessionHandle* document)
+	{
+		return null;
+	}
+
+	internal static unsafe bool HasLockedContent(vfcore.SessionHandle* document)
+	{
+		return false;
+	}
+
+	private static unsafe vfcore.CPUsedMediaList* _emptyUsedMediaList;
+
+	internal static unsafe vfcore.CPUsedMediaList* GetUsedMediaList(vfcore.SessionHandle* document)
+	{
+		if (_emptyUsedMediaList == null)
+		{
+			_emptyUsedMediaList = (vfcore.CPUsedMediaList*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(vfcore.CPUsedMediaList));
+			*_emptyUsedMediaList = new vfcore.CPUsedMediaList();
+		}
+		return _emptyUsedMediaList;
+	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the native engine's module helpers (CBarneyModule): trace flags and checksums.
+// Stand-in for the native engine's module helpers (CBarneyModule): trace flags, checksums, object validity and project-file checks.
 public static class CBarneyModule
 {
 	/// <summary>No trace flag is set in this build.</summary>
@@ -10,5 +10,22 @@ public static class CBarneyModule
 	public static uint CalcCRCMDL(uint crc, uint value)
 	{
 		return DebugUtilFx.Core.CRC32.CalcCRC32((int)value, crc);
+	}
+
+	public static unsafe bool IsValidObject(vfcore.CPObjectMemory* obj)
+	{
+		return NativeModule.IsValidObject(obj);
+	}
+
+	/// <summary>The stand-in engine reads no project files, so none holds an edited object.</summary>
+	public static bool Cpp_IsDocumentEdited(string filePath)
+	{
+		return false;
+	}
+
+	/// <summary>No project file is read, so none needs its rotation direction converted.</summary>
+	public static bool __NeedConvertRotateDirection(string fileName)
+	{
+		return false;
 	}
 }

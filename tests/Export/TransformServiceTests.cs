@@ -43,6 +43,7 @@ namespace Tests.Export
 					case "Init": return true;
 					case "CanDo": args[0] = new PluginMediaInfo(7, null, "10", "10"); return true;
 					case "Do": return true;
+					case "EstimateDiskSpace": return Fake<IDiskSpaceEstimation>.Of((n, a) => n == "get_SpaceNeeded" ? (object)(ulong)operators.Length : null);
 					default: return null;
 				}
 			});
@@ -67,10 +68,13 @@ namespace Tests.Export
 
 				PluginMediaInfo info;
 				Assert.False(service.CanDo(out info));
+				Assert.Null(service.EstimateDiskSpace(DiscSpaceEstimationType.ExportFiles));
 				service.CurrentTransformer = Mpeg;
 				Assert.Equal(Mpeg, service.CurrentTransformer);
 				Assert.True(service.CanDo(out info));
 				Assert.Equal(7, info.MessageId);
+				// The disk space needed is the chosen plug-in's estimate.
+				Assert.Equal(2ul, service.EstimateDiskSpace(DiscSpaceEstimationType.ExportFiles).SpaceNeeded);
 				Assert.True(service.Do(true));
 				Assert.Contains("Do", fileCalls);
 				Assert.DoesNotContain("Do", otherCalls);

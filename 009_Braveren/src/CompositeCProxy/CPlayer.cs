@@ -11,7 +11,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using CompositeCProxy;
-using NGEBase;
 
 namespace CompositeCProxy
 {

@@ -1,5 +1,3 @@
-namespace NGEBase
-{
     /// <summary>
     /// Per-kind flags for one update type; Changed and Queued are separate fields, so a kind can be
     /// marked changed while already queued without being queued again.
@@ -23,4 +21,3 @@ namespace NGEBase
         public readonly DispatchQueueItem Volume = new DispatchQueueItem();
         public readonly DispatchQueueItem Mute = new DispatchQueueItem();
     }
-}

@@ -1,6 +1,7 @@
 // Stand-in for the native rtiBase glue of ColorsWrapper: binding the wrapper to an engine object's interface.
 using System.Threading;
 using vfcore;
+using Braveren.TaltaNia;
 
 unsafe partial class ColorsWrapper
 {
@@ -19,5 +20,21 @@ unsafe partial class ColorsWrapper
 	protected void _SetObject(ChannelHandle* pObj)
 	{
 		_pInterface.Bind(pObj);
+	}
+
+	// Without the engine an object has no color list.
+	public NGID GetFilterListId(ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public bool HasColor()
+	{
+		return false;
+	}
+
+	public IClipboardObject GetColorsClipboard(double duration)
+	{
+		return null;
 	}
 }

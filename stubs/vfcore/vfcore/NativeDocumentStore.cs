@@ -16,9 +16,11 @@ namespace vfcore
 			public readonly List<Dictionary<string, byte[]>> Versions = new List<Dictionary<string, byte[]>>();
 			public int Version;
 			public Dictionary<string, byte[]> Pending;
+			public readonly HashSet<int> Protected = new HashSet<int>();
 		}
 
 		private static readonly Dictionary<uint, Document> _documents = new Dictionary<uint, Document>();
+		private static readonly Dictionary<IntPtr, uint> _roots = new Dictionary<IntPtr, uint>();
 
 		private static string Key(uint[] path)
 		{
@@ -138,6 +140,100 @@ namespace vfcore
 				doc.Version = version;
 				return true;
 			}
+		}
+
+		/// <summary>The root object of a document (the object at the empty path).</summary>
+		public static unsafe CPNGObject* GetRoot(uint docId)
+		{
+			lock (_documents)
+			{
+				CPNGObject* root = Create(docId, new uint[0]);
+				_roots[(IntPtr)root] = docId;
+				return root;
+			}
+		}
+
+		/// <summary>The document whose root object this is.</summary>
+		public static unsafe uint DocumentOf(CPNGObject* root)
+		{
+			lock (_documents)
+			{
+				return _roots[(IntPtr)root];
+			}
+		}
+
+		/// <summary>
+		/// Whether the document changed since a version; uint.MaxValue asks about the version it was
+		/// opened with (0).
+		/// </summary>
+		public static bool IsModified(uint docId, uint version)
+		{
+			lock (_documents)
+			{
+				int since = (version == uint.MaxValue) ? 0 : (int)version;
+				return Get(docId).Version != since;
+			}
+		}
+
+		public static uint GetPreviousVersion(uint docId)
+		{
+			lock (_documents)
+			{
+				return (uint)Math.Max(Get(docId).Version - 1, 0);
+			}
+		}
+
+		/// <summary>A protected version is kept by PurgeBetween; false for a version the document never had.</summary>
+		public static bool SetVersionProtection(uint docId, uint version, bool bProtected)
+		{
+			lock (_documents)
+			{
+				Document doc = Get(docId);
+				if (version > (uint)Math.Max(doc.Version, doc.Versions.Count - 1))
+					return false;
+				if (bProtected)
+					doc.Protected.Add((int)version);
+				else
+					doc.Protected.Remove((int)version);
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Drops the unprotected versions between the two: a return to one of them lands on the state
+		/// of purgeAfterVersion, so the edits between are undone as one.
+		/// </summary>
+		public static bool PurgeBetween(uint docId, uint purgeAfterVersion, uint purgeBeforeVersion)
+		{
+			lock (_documents)
+			{
+				Document doc = Get(docId);
+				if (purgeAfterVersion >= purgeBeforeVersion || purgeAfterVersion >= (uint)doc.Versions.Count)
+					return false;
+				int last = Math.Min((int)purgeBeforeVersion, doc.Versions.Count);
+				for (int v = (int)purgeAfterVersion + 1; v < last; v++)
+				{
+					if (!doc.Protected.Contains(v))
+						doc.Versions[v] = doc.Versions[(int)purgeAfterVersion];
+				}
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Sets the document to a version; without bMatch a version past the last one it had goes to
+		/// the last one.
+		/// </summary>
+		public static bool SetVersionAbsolute(uint docId, uint versionId, bool bMatch)
+		{
+			int count;
+			lock (_documents)
+			{
+				count = Get(docId).Versions.Count;
+			}
+			if (versionId < (uint)count)
+				return SetVersion(docId, (int)versionId);
+			return !bMatch && count > 0 && SetVersion(docId, count - 1);
 		}
 	}
 }

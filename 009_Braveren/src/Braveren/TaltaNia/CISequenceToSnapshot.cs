@@ -33,5 +33,21 @@ namespace Braveren.TaltaNia
 
         /// <summary> Constructor </summary>
         private CISequenceToSnapshot() { }
+
+
+        /// <summary>
+        /// Writes the frame of sequence seqID at pos (seconds) to filePath through the engine's
+        /// renderer; false for no sequence id or no path, or when no frame was written.
+        /// </summary>
+        public virtual bool CreateSnapshot(ID seqID, double pos, string filePath)
+        {
+            NGID id = seqID as NGID;
+            if (id == null || string.IsNullOrEmpty(filePath))
+            {
+                return false;
+            }
+
+            return NativeSnapshot.WriteSequenceFrame(id, pos, filePath);
+        }
     }
 }

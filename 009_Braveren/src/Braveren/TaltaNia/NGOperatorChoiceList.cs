@@ -126,6 +126,14 @@ namespace Braveren.TaltaNia
 				return opManager.GetOperatorProperties(templateID);
 			}
 		}
+
+		/// <summary>
+		/// The factory registered for this proxy's interface: built when the object offers rtiSmartCollection.
+		/// </summary>
+		internal static void FactoryMethod(CFactoryArgs args)
+		{
+			CreateProxy<rtiSmartCollection>(args, master => new CISmartCollection(master));
+		}
 	}
 }
 
@@ -246,6 +254,14 @@ namespace Braveren.TaltaNia
 
 
 		#endregion
+
+		/// <summary>
+		/// The factory registered for this proxy's interface: built when the object offers rtiExportCollection.
+		/// </summary>
+		internal static void FactoryMethod(CFactoryArgs args)
+		{
+			CreateProxy<rtiExportCollection>(args, master => new CIExportCollection(master));
+		}
 	}
 }
 
@@ -394,6 +410,14 @@ class CIInputList : CProxyObjectSnapshot, IInputList
 
 	#endregion
 
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiInputList.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiInputList>(args, master => new CIInputList(master));
+	}
 }
 
 /// <summary>
@@ -520,6 +544,14 @@ class CITransition : CProxyObjectSnapshot, ITransition
 		System.GC.KeepAlive(this);
 		return strName;
 	}
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiTransition.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiTransition>(args, master => new CITransition(master));
+	}
 }
 
 /// <summary>
@@ -614,6 +646,14 @@ class CIDescription : CProxyObjectSnapshot, IDescription
 		return info;
 	}
 	#endregion
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiGetDescription.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiGetDescription>(args, master => new CIDescription(master));
+	}
 }
 
 /// <summary>
@@ -660,6 +700,14 @@ class CIMotionTrack : CProxyObjectSnapshot, IMotionTrack
 	protected override void OnNGObjectDeleted()
 	{
 		_rtiMotionTrack = null;
+	}
+
+	/// <summary>
+	/// The factory registered for this proxy's interface: built when the object offers rtiMotionTrack.
+	/// </summary>
+	internal static void FactoryMethod(CFactoryArgs args)
+	{
+		CreateProxy<rtiMotionTrack>(args, master => new CIMotionTrack(master));
 	}
 }
 

@@ -3,15 +3,13 @@ namespace Braveren.AppFramework.WPF
     /// <summary>
     /// The sender and the arguments of an event handed to a command as its parameter.
     /// </summary>
-    public class EventCommandParameter<TSender, TEventArgs>
+    public class EventCommandParameter<TSender, TEventArgs> : CommandParameter<TSender>
     {
         public EventCommandParameter(TSender sender, TEventArgs eventArgs)
+            : base(sender)
         {
-            Sender = sender;
             EventArgs = eventArgs;
         }
-
-        public TSender Sender { get; private set; }
 
         public TEventArgs EventArgs { get; private set; }
 

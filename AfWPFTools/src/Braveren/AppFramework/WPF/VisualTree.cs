@@ -88,6 +88,29 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
+        /// The element itself or the nearest element above it that is a T, searched up to the first
+        /// TStop only: a TStop reached first, or the root, gives null.
+        /// </summary>
+        public static T FindAncestorOrSelf<T, TStop>(DependencyObject element)
+            where T : DependencyObject
+            where TStop : DependencyObject
+        {
+            for (DependencyObject current = element; current != null; current = GetParent(current))
+            {
+                T found = current as T;
+                if (found != null)
+                {
+                    return found;
+                }
+                if (current is TStop)
+                {
+                    return null;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The element itself or the nearest element above it that meets the criteria.
         /// </summary>
         public static DependencyObject FindParentElementByCriteria(DependencyObject element, Predicate<DependencyObject> criteria)

@@ -94,7 +94,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             DVDEditorModel editorModel = ((Braveren.AppFramework.WPF.View)(this.DataContext as DVDEditorView)).Model as DVDEditorModel;
             if (editorModel != null)
             {
-                editorModel.MovieEditorTabModel.CurTab = CurTabType.Media;
+                editorModel.MovieEditorTabModel.CurTab = CurTabType.Editor;
             }
         }
 
@@ -112,7 +112,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             DVDEditorModel editorModel = ((Braveren.AppFramework.WPF.View)(this.DataContext as DVDEditorView)).Model as DVDEditorModel;
             if (editorModel != null)
             {
-                editorModel.MovieEditorTabModel.CurTab = CurTabType.Titler;
+                editorModel.MovieEditorTabModel.CurTab = CurTabType.Title;
             }
         }
         #endregion Private Methods

@@ -231,7 +231,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                 // Forces playback render mode when the playee is a disc playee, so the preview
                 // behaves like a player rather than an editing view.
                 if (_dvdMenuPreviewModel.Player != null && _dvdMenuPreviewModel.Player.Playee != null && _dvdMenuPreviewModel.Player.Playee is IDVDPlayee)
-                    ((_dvdMenuPreviewModel.Player.Playee as IDVDPlayee).RenderMode) = IMGMode.PLAYBACK_MODE;
+                    ((_dvdMenuPreviewModel.Player.Playee as IDVDPlayee).RenderMode) = IMGMode.Normal;
             }
 
             // Gather info about menu, current menu type
@@ -341,7 +341,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                     // The timing measurement is disposed on idle, so it also covers the window's
                     // rendering after this call returns.
                     GBMess.DisposeOnIdle(new GBMess(DebugUser.Perf.Misc.OpenEditor, "Open DVD Simulator", new GBMessResult(TAUManager.TauMessResult), "OpenEditor"));
-                    InfoPlayerWindow.EnsureVisible(this, InfoPlayerMode.DVDSimulator, Application.Current.MainWindow, true);
+                    InfoPlayerWindow.EnsureVisible(this, InfoPlayerMode.InfoAndPlayerAsPlayer, Application.Current.MainWindow, true);
                     SuspendClosed = false;
                 }
             }
@@ -753,7 +753,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             // changed by the time it executes.
             AppDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() =>
             {
-                if (Document != null && e.ChangeType == DocumentChangeType.ProjectChanged && _project != null)
+                if (Document != null && e.ChangeType == DocumentChangeType.Modified && _project != null)
                 {
                     // The selection is re-read from the project on every project change, so it
                     // follows menu selection made elsewhere. The menu info is refreshed only when
@@ -835,7 +835,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
         protected override IGenericPreviewModel GetPreviewModel(PlayerBarViewModes viewerMode)
         {
             // DVD view uses the menu preview. Every other mode uses the base preview.
-            if (viewerMode == PlayerBarViewModes.DVD && _dvdMenuPreviewModel != null)
+            if (viewerMode == PlayerBarViewModes.Menu && _dvdMenuPreviewModel != null)
                 return _dvdMenuPreviewModel;
             
             return base.GetPreviewModel(viewerMode);
@@ -1062,9 +1062,9 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
 
                     if (_dvdMenuPreviewModel != null && _dvdMenuPreviewModel.Player != null)
                     {
-                        // Widths above 1280 force full HD display quality, so 1920 gives FULL_HD
-                        // while 1280 or 720 give MEDIUM.
-                        _dvdMenuPreviewModel.Player.ForceDisplayQuality = (pixelX > 1280) ? RTDisplayQuality.FULL_HD : RTDisplayQuality.MEDIUM;
+                        // Widths above 1280 force full HD display quality, so 1920 gives DQ_Full
+                        // while 1280 or 720 give DQ_Auto.
+                        _dvdMenuPreviewModel.Player.ForceDisplayQuality = (pixelX > 1280) ? RTDisplayQuality.DQ_Full : RTDisplayQuality.DQ_Auto;
                     }
                 }
             }
@@ -1164,8 +1164,8 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                     if (Document == null)
                     {
                         AudioFormat outputFormat = new AudioFormat();
-                        outputFormat.AudioType = AudioType.PCM;
-                        outputFormat.Channels = Routings.STEREO;
+                        outputFormat.AudioType = AudioType.Stereo;
+                        outputFormat.Channels = Routings.Channel0 | Routings.Channel1;
                         outputFormat.SamplesPerSecond = 44100;
 
                         uint documentId = documentManager.NewDVDProjectDocument(
@@ -1237,8 +1237,8 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             // document at all.
             SetDocumentAndSequence(null, null);
             AudioFormat outputFormat = new AudioFormat();
-            outputFormat.AudioType = AudioType.PCM;
-            outputFormat.Channels = Routings.STEREO;
+            outputFormat.AudioType = AudioType.Stereo;
+            outputFormat.Channels = Routings.Channel0 | Routings.Channel1;
             outputFormat.SamplesPerSecond = 44100;
 
             IPixieHandler pixieHandler = PublicInterface.Get<IPixieHandler>();
@@ -1506,12 +1506,12 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
 
         private void OnMenuListActivated(object sender)
         {
-            ViewerMode = PlayerBarViewModes.DVD;
+            ViewerMode = PlayerBarViewModes.Menu;
         }
 
         private void OnRequestMenuView(object sender)
         {
-            ViewerMode = PlayerBarViewModes.DVD;
+            ViewerMode = PlayerBarViewModes.Menu;
         }
 
         /// <summary>
@@ -1553,7 +1553,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                 command.CommandType == typeof(IDVDBucketAnchorSetCommand) ||
                 command.CommandType == typeof(IDVDProgramChainSelectCommand))
             {
-                ViewerMode = PlayerBarViewModes.DVD;
+                ViewerMode = PlayerBarViewModes.Menu;
             }
         }
 

@@ -976,15 +976,15 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             _tabsList = new List<TabItemDataView>();
             // Only the source, PAZ preview and seamless tabs are created with true, the flag that
             // places them in the main tab control in dual mode.
-            _sourceItem = new TabItemDataView(PlayerBarViewModes.SourcePreview, true);
+            _sourceItem = new TabItemDataView(PlayerBarViewModes.Source, true);
             _timelineItem = new TabItemDataView(PlayerBarViewModes.Timeline, false);
-            _menuItem = new TabItemDataView(PlayerBarViewModes.DVDMenu, false);
+            _menuItem = new TabItemDataView(PlayerBarViewModes.Menu, false);
             _tabsList.Add(_sourceItem);
             _tabsList.Add(_timelineItem);
             _tabsList.Add(_menuItem);
-            _pazItem = new TabItemDataView(PlayerBarViewModes.PAZPreview, true);
-            _pazViewItem = new TabItemDataView(PlayerBarViewModes.PAZViewer, false);
-            _seamlessViewItem = new TabItemDataView(PlayerBarViewModes.Seamless, true);
+            _pazItem = new TabItemDataView(PlayerBarViewModes.PAZ, true);
+            _pazViewItem = new TabItemDataView(PlayerBarViewModes.PAZView, false);
+            _seamlessViewItem = new TabItemDataView(PlayerBarViewModes.SeamlessView, true);
             _colorGradeItem = new TabItemDataView(PlayerBarViewModes.ColorGrade, false);
             // The dual-mode profile starts with a 30/70 library/preview split and enforces a 400
             // minimum preview and 194 minimum second tab. The single profile has no second tab
@@ -1199,7 +1199,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                 Binding canvasBinding = new Binding();
                 canvasBinding.Source = DVDEditorModel.TimelineMediaEditorModel;
                 canvasBinding.Path = new PropertyPath("Markers.Properties.IsListPanelActivated");
-                canvasBinding.Converter = new BoolToVisibilityValueConverter();
+                canvasBinding.Converter = new BooleanToVisibilityConverter();
                 canvasBinding.Mode = BindingMode.TwoWay;
 
                 // The binding targets canvas item 1, and only when the canvas has more than two
@@ -1339,19 +1339,19 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             TabItemDataView primary = null;
             if (DVDEditorModel.IsDualMode)
             {
-                if (DVDEditorModel.ViewerMode == PlayerBarViewModes.PAZViewer)
+                if (DVDEditorModel.ViewerMode == PlayerBarViewModes.PAZView)
                 {
-                    primary = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.PAZPreview);
+                    primary = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.PAZ);
                 }
                 else if (DVDEditorModel.ViewerMode == PlayerBarViewModes.Timeline)
                 {
                     // In dual mode, timeline viewing puts the timeline in the second control. The
                     // main control prefers a Trim tab and falls back to the source preview.
-                    // Likewise, PAZViewer selects PAZPreview in the main tab.
+                    // Likewise, PAZView selects PAZ in the main tab.
                     primary = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Trim);
                     if (primary == null)
                     {
-                        primary = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.SourcePreview);
+                        primary = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Source);
                     }
                 }
                 else
@@ -1382,12 +1382,12 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             {
                 TabItemDataView second = null;
                 // The second control mirrors the main one: source preview pairs with timeline, and
-                // PAZPreview pairs with PAZViewer.
-                if (DVDEditorModel.ViewerMode == PlayerBarViewModes.PAZPreview)
+                // PAZ pairs with PAZView.
+                if (DVDEditorModel.ViewerMode == PlayerBarViewModes.PAZ)
                 {
-                    second = SecondTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.PAZViewer);
+                    second = SecondTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.PAZView);
                 }
-                else if (DVDEditorModel.ViewerMode == PlayerBarViewModes.SourcePreview)
+                else if (DVDEditorModel.ViewerMode == PlayerBarViewModes.Source)
                 {
                     second = SecondTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Timeline);
                 }

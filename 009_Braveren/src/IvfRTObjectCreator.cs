@@ -1,0 +1,6 @@
+/// <summary>
+/// A creator of the engine's run-time objects, registered with vfRTObjectFactory.
+/// </summary>
+public interface IvfRTObjectCreator
+{
+}

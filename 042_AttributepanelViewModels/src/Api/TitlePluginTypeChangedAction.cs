@@ -1,0 +1,7 @@
+namespace Api
+{
+    public enum TitlePluginTypeChangedAction
+    {
+        ValueChanged,
+    }
+}
