@@ -154,6 +154,21 @@ public virtual IEffect  GetMaskMatFunction()
     return GetDocument().GetObject(id).As<IEffect>();
 }
 
+/// <summary>
+/// The mask's panel at the index, or null when the source has none there.
+/// </summary>
+public virtual IMaskPanelSource GetMaskPanel(int nIndex)
+{
+    CheckState();
+
+    NGID id = _rtiEffectSource.GetMaskPanelId(ObjectId, (uint)nIndex);
+
+    if (id.IsInvalid())
+        return null;
+
+    return GetDocument().GetObject(id).As<IMaskPanelSource>();
+}
+
 public virtual MaskType  MaskType
 {
     get
@@ -258,6 +273,28 @@ class CIPanelSource : CProxyObjectSnapshot, IMaskPanelSource
 
 #endregion
 
+    /// <summary>
+    /// The effect whose property the panel shows, and the clip the panel is taken from; null when
+    /// the panel has none.
+    /// </summary>
+    public virtual IEffect GetProperty()
+    {
+        CheckState();
+        NGID id = _rtiPanelSource.GetPropertyId(ObjectId);
+        if (id.IsInvalid())
+            return null;
+        return GetDocument().GetObject(id).As<IEffect>();
+    }
+
+    public virtual IBaseClip GetClip()
+    {
+        CheckState();
+        NGID id = _rtiPanelSource.GetClipId(ObjectId);
+        if (id.IsInvalid())
+            return null;
+        return GetDocument().GetObject(id).As<IBaseClip>();
+    }
+
 #region Private Members
         private rtiPanelSource _rtiPanelSource;
 #endregion
@@ -315,9 +352,31 @@ class CIClipMaskCollection : CIObjectListBase<IEffectSource>, IClipMaskCollectio
         // Index is cast to uint, so a negative index wraps: -1 becomes 4294967295.
         return (int) _ngoClipMaskList.GetClipMaskNameIndex((uint) Index);
     }
+
+    /// <summary>
+    /// The clip mask the user selected in the list, and its index; null and uint.MaxValue when none
+    /// is selected.
+    /// </summary>
+    public virtual IEffectSource GetSelectedClipMask()
+    {
+        uint index = GetSelectedClipMaskIndex();
+        return index == uint.MaxValue ? null : GetItem((int)index);
+    }
+
+    public virtual uint GetSelectedClipMaskIndex()
+    {
+        return _ngoClipMaskList.GetSelectedIndex();
+    }
 #endregion
 
 #region CIObjectListBase Overrides
+
+    protected override IEffectSource GetItem(int index)
+    {
+        // The mask at the index is looked up in this proxy's document and seen as an effect source.
+        IObjectSnapshot mask = GetDocument().GetObject(_ngoClipMaskList.GetFilterId((uint)index));
+        return mask == null ? null : mask.As<IEffectSource>();
+    }
 
     protected override void OnNGObjectChanged()
     {

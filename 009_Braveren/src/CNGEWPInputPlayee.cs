@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
-using LorveTro;
 
 internal class CNGEWPInputPlayee : CNGSequencePlayee
 {

@@ -38,6 +38,24 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     [return: MarshalAs(UnmanagedType.U1)]
     protected abstract bool OnUpdateClipInOut();
 
+    /// <summary>
+    /// A playee bound to no update thread and no object yet (see SetId).
+    /// </summary>
+    protected CNGObjIDPlayee()
+    {
+        _viewObjectFrozen = new NativeRootObject();
+        _updateThreadId = int.MaxValue;
+    }
+
+    /// <summary>
+    /// The object the playee plays, frozen as its document holds it now until the first Update.
+    /// </summary>
+    protected unsafe void SetId(NGID id)
+    {
+        _id = id;
+        _viewObjectFrozen.op_Assign(Module1.GetDocumentObject(id.DocId, id.ObjPath));
+    }
+
     /// <summary> InitializeUpdateForThisThread </summary>
     public override void InitializeUpdateForThisThread()
     {
@@ -242,6 +260,79 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     {
         rtiGetRouting spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetRouting>();
         return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+    }
+
+    /// <summary>
+    /// Takes over the document's changes on the update thread: the object is frozen as the document
+    /// holds it now and the clip's in and out are read again. True when the playee's own object
+    /// changed since the last update; the change event is cleared.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool Update()
+    {
+        bool changed = _changedEvent.WaitOne(0);
+        _changedEvent.Reset();
+        if ((_id == null) || _id.IsInvalid())
+        {
+            return false;
+        }
+
+        _viewObjectFrozen.op_Assign(Module1.GetDocumentObject(_id.DocId, _id.ObjPath));
+        OnUpdateClipInOut();
+        return changed;
+    }
+
+    /// <summary>
+    /// The frozen object's video and audio format at the position, kept until the next change;
+    /// false when the object offers no rtiGetResolution or does not tell.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
+    {
+        if (_videoSourceInfoCache.HasValue)
+        {
+            info = _videoSourceInfoCache.Value;
+            return true;
+        }
+
+        rtiGetResolution spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
+        {
+            info = new VideoSourceInfo();
+            return false;
+        }
+
+        _videoSourceInfoCache = info;
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
+    {
+        if (_audioSourceInfoCache.HasValue)
+        {
+            info = _audioSourceInfoCache.Value;
+            return true;
+        }
+
+        rtiGetResolution spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
+        {
+            info = new AudioSourceInfo();
+            return false;
+        }
+
+        _audioSourceInfoCache = info;
+        return true;
+    }
+
+    /// <summary>
+    /// The run-time object the player plays: the frozen object.
+    /// </summary>
+    public override unsafe vfcore.CPRTObject* GetRTObject(vfcore.CPRTObject* p0)
+    {
+        NativeModule.AssignPrtObject(p0, _viewObjectFrozen.W());
+        return p0;
     }
 
     /// <summary> OnGetDefaultDuration </summary>

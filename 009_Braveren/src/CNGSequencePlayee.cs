@@ -51,7 +51,7 @@ internal class CNGSequencePlayee : CNGNativeRangePlayee, ISequencePlayee
             if ((_id != null) && !_id.IsInvalid())
             {
                 // Any missing step (document or root object) yields null instead of throwing.
-                IDocument pDoc = DocumentManager.Instance().IDocumentManager_GetDocument(_id);
+                IDocument pDoc = DocumentManager.Instance().IDocumentManager_GetDocument(_id.DocId);
                 if (pDoc == null)
                 {
                     return null;
@@ -65,6 +65,21 @@ internal class CNGSequencePlayee : CNGNativeRangePlayee, ISequencePlayee
             }
             return null;
         }
+    }
+
+    /// <summary>
+    /// The mask track's properties are taken over into the preview the playee's sequence renders;
+    /// displayPanelObj shows the mask's panel object in it.
+    /// </summary>
+    public virtual unsafe void AsycMaskProperty(ID seqID, ID trackID, bool displayPanelObj)
+    {
+        NGID sequence = seqID as NGID;
+        NGID track = trackID as NGID;
+        if ((sequence == null) || (track == null))
+        {
+            return;
+        }
+        NativeMethods.SyncMaskProperty(_viewObjectFrozen.W(), sequence, track, displayPanelObj);
     }
 
     /// <summary> OnUpdateClipInOut </summary>

@@ -337,6 +337,7 @@ public partial class DocumentManager : IDocumentManager, IDisposable
 
         DocumentEntry entry = new DocumentEntry();
         entry._document = new ObjectHandle(document);
+        entry._notifications = new NotificationManager(document->DocId, entry._document);
         entry._filePath = filePath;
         lock (this)
         {
@@ -373,7 +374,8 @@ public partial class DocumentManager : IDocumentManager, IDisposable
         if (entry._document != null)
         {
             NativeDocuments.Close(entry._document.Obj());
-            entry._document.Dispose();
+            // The notice manager leaves the managers' map and lets the handle go.
+            entry._notifications.Dispose();
         }
         return true;
     }

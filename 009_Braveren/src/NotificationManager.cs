@@ -6,6 +6,21 @@ using Braveren.TaltaNia;
 public partial class NotificationManager
 {
 	/// <summary>
+	/// The manager of one open document's change notices: registered under the document's id, where
+	/// its instances (ManagerByDocId) find it while it lives; it takes over the document's handle.
+	/// </summary>
+	public NotificationManager(UInt32 documentId, ObjectHandle document)
+	{
+		_clients = new List<global::INotificationClient>();
+		_cpDocument = document;
+		_uStateRegID = UInt32.MaxValue;
+		lock (_notificationManagers)
+		{
+			_notificationManagers[documentId] = new WeakReference(this);
+		}
+	}
+
+	/// <summary>
 	/// The id the manager is registered under in the managers' map; UInt32.MaxValue once it is gone.
 	/// </summary>
 	private UInt32 GetDocumentId()

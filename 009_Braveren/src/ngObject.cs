@@ -93,7 +93,7 @@ public unsafe class ngoSequence : ngObject, IRTObjectWrapper
     public ngoSequence(PngEntry* pObj, NGID id) : base((CPNGObject*)pObj, id) { }
 }
 
-public unsafe class ngoClipMaskList : ngObject, IRTObjectWrapper
+public unsafe partial class ngoClipMaskList : ngObject, IRTObjectWrapper
 {
     public ngoClipMaskList(PngSlot* pObj, NGID id) : base((CPNGObject*)pObj, id) { }
 }

@@ -358,9 +358,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             this.rbStretch.IsChecked = speed != null && speed.Stretch;
             // Hold pitch and smooth motion are bit flags packed in SpeedOption.
-            this.cbHoldPitch.IsChecked = speed != null && (((speed.SpeedOption & (uint)SpeedOptions.HoldPitch) != 0));
+            this.cbHoldPitch.IsChecked = speed != null && (((speed.SpeedOption & SpeedOptions.HoldPitch) != 0));
             this.cbReverse.IsChecked = speed != null && speed.Reverse;
-            this.cbSmoothMotion.IsChecked = speed != null && ((speed.SpeedOption & (uint)SpeedOptions.Smooth) != 0);
+            this.cbSmoothMotion.IsChecked = speed != null && ((speed.SpeedOption & SpeedOptions.Smooth) != 0);
         }
         #endregion
 

@@ -85,4 +85,14 @@ internal static partial class NativeMethods
 		}
 		return _emptyUsedMediaList;
 	}
+
+	// The renderer's preview of a mask track (its properties and panel object): without the renderer
+	// there is no preview to update.
+	internal static unsafe void SyncMaskProperty(CPNGObject* preview, NGID sequenceId, NGID trackId, bool displayPanelObj)
+	{
+	}
+
+	internal static unsafe void SyncMaskPanelAssetPreview(CPNGObject* preview, NGID sequenceId, NGID trackId, bool resetPanelObj)
+	{
+	}
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands.Documents;
 using Braveren.TaltaNia.Commands.Sequence;
 using vfcore;
 using Xunit;
@@ -27,7 +28,7 @@ namespace Tests.Commands
             new CommandSequence::Braveren.TaltaNia.Registration().Init();
             _registry = PublicInterface.Get<ICommandRegistry>();
             foreach (string name in new[] { "DeleteClipEffectCommand", "AddChapterMarkerCommand", "CDeleteEffectSceneCommand", "MultiCamTrackCommand", "NGE.CDVDDeleteItemsCommand",
-                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand" })
+                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand", "CCloseDocumentCommand" })
                 _registry.RegisterCommandClass(typeof(NGID).Assembly.GetType(name, true));
             _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("NGEBase");
             _doc = ++_nextDoc;
@@ -132,6 +133,23 @@ namespace Tests.Commands
             Assert.False(((CCommand)speed).IsInitialized);
             speed.CommandList = new List<SpeedSetCommandBase>();
             Assert.True(((CCommand)speed).IsInitialized);
+        }
+
+        [Fact]
+        public void ADocumentOfTheManagerIsClosedByTheCloseCommand()
+        {
+            IDocumentManager manager = DocumentManager.Instance();
+            uint doc = manager.NewSequenceDocument(2, new VideoFormat(), new AudioFormat(), "Movie");
+            Assert.Equal(doc, manager.GetDocument(doc).DocumentId);
+            ICloseDocumentCommand close = _registry.CreateCommand<ICloseDocumentCommand>();
+            Assert.Equal("CCloseDocumentCommand", close.GetType().Name);
+            Assert.False(((CCommand)close).IsInitialized);
+            close.DocumentId = doc;
+
+            _sequence.Execute(close);
+
+            Assert.Null(manager.GetDocument(doc));
+            Assert.False(manager.CloseDocument(doc));
         }
 
         // The sequence runs a copy of the command, so the calls are kept where every copy sees them.

@@ -20,4 +20,56 @@ unsafe partial class FilterSourceWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Without the engine a mask has no panel.
+	public NGID GetMaskPanelId(Braveren.TaltaNia.ID objectId, uint index)
+	{
+		return NGID.InvalidId;
+	}
+
+	// Nor a source effect, masks, panel filter or mask functions.
+	public NGID GetSourceEffectId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetMaskFilterId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetBgMaskFilterId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetPanelFilterId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetMaskFunctionId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetMaskMatFunctionId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public Braveren.TaltaNia.MaskType GetMaskType()
+	{
+		return Braveren.TaltaNia.MaskType.None;
+	}
+
+	public Braveren.TaltaNia.FunctionType GetFunctionType()
+	{
+		return Braveren.TaltaNia.FunctionType.None;
+	}
+
+	public Braveren.TaltaNia.FunctionType GetMatFunctionType()
+	{
+		return Braveren.TaltaNia.FunctionType.None;
+	}
 }

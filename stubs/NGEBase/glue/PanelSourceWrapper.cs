@@ -20,4 +20,26 @@ unsafe partial class PanelSourceWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Without the engine a panel shows no effect property and is taken from no clip.
+	public NGID GetPropertyId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetClipId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	// Nor a portion of a clip to project: its marks are unassigned.
+	public Braveren.TaltaNia.MTime GetMarkIn()
+	{
+		return Braveren.TaltaNia.MTime.Unassigned;
+	}
+
+	public Braveren.TaltaNia.MTime GetMarkOut()
+	{
+		return Braveren.TaltaNia.MTime.Unassigned;
+	}
 }

@@ -56,6 +56,23 @@ namespace Braveren.AppFramework.WPF
             get { return _selectedItems; }
         }
 
+        /// <summary>
+        /// The index of the first open item, -1 for none; setting it opens that item's panel alone
+        /// (-1 or an index out of range closes all).
+        /// </summary>
+        public int SelectedIndex
+        {
+            get { return _selectedItems.Count == 0 ? -1 : Items.IndexOf(_selectedItems[0]); }
+            set
+            {
+                _selectedItems.Clear();
+                if (value >= 0 && value < Items.Count)
+                {
+                    _selectedItems.Add(Items[value]);
+                }
+            }
+        }
+
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
