@@ -142,6 +142,14 @@ internal partial class CDVDPlayee : CIMGTitlePlayee, Braveren.TaltaNia.IDVDPlaye
         }
     }
 
+    /// <summary>
+    /// Hands the render mode to the engine's renderer of the playee's object.
+    /// </summary>
+    private unsafe void SetRenderMode()
+    {
+        NativeMethods.SetIMGRenderMode(_viewObjectFrozen.W(), _renderMode);
+    }
+
     [return: MarshalAs(UnmanagedType.U1)]
     public static bool CanHandle(NGID clipId)
     {

@@ -72,18 +72,86 @@ internal class CFilePlayee : CPlayee
         }
     }
 
+    /// <summary> The categories the file's clip reports; none when it offers no rtiGetCategories. </summary>
+    public override unsafe Braveren.TaltaNia.SourceCategories Categories
+    {
+        get
+        {
+            rtiGetCategories spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetCategories>();
+            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+        }
+    }
+
+    /// <summary> The routings the file's clip uses for the categories; none when it offers no rtiGetRouting. </summary>
+    public override unsafe Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
+    {
+        rtiGetRouting spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetRouting>();
+        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+    }
+
+    /// <summary>
+    /// The file's video format at the position, kept once known (a file does not change);
+    /// false when its clip offers no rtiGetResolution or does not tell.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
+    {
+        if (_videoSourceInfoCache.HasValue)
+        {
+            info = _videoSourceInfoCache.Value;
+            return true;
+        }
+
+        rtiGetResolution spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
+        {
+            info = new VideoSourceInfo();
+            return false;
+        }
+
+        _videoSourceInfoCache = info;
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override unsafe bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
+    {
+        if (_audioSourceInfoCache.HasValue)
+        {
+            info = _audioSourceInfoCache.Value;
+            return true;
+        }
+
+        rtiGetResolution spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
+        {
+            info = new AudioSourceInfo();
+            return false;
+        }
+
+        _audioSourceInfoCache = info;
+        return true;
+    }
+
+    /// <summary> The run-time object the player plays: the file's clip. </summary>
+    public override unsafe vfcore.CPRTObject* GetRTObject(vfcore.CPRTObject* p0)
+    {
+        NativeModule.AssignPrtObject(p0, _clipObject.GetRtObject());
+        return p0;
+    }
+
     [HandleProcessCorruptedStateExceptions]
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
     {
         if (!A_0)
         {
-            base.Dispose(A_0: false);
+            base.Dispose(false);
             return;
         }
 
         try
         {
-            base.Dispose(A_0: true);
+            base.Dispose(true);
         }
         finally
         {

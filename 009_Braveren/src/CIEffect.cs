@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
 internal class CIEffect : CProxyObjectSnapshot, IEffect
@@ -100,6 +101,66 @@ internal class CIEffect : CProxyObjectSnapshot, IEffect
   /// Shared empty array, so no usage flags are ever reported and callers get a non-null result.
   /// </summary>
   public virtual ImageParameterUsageFlags[] SupportedParameterUsages { get { return _parameterUsages;} }
+
+  /// <summary>
+  /// The effect's categories, from its object's IGetCategories; none when it offers that not.
+  /// </summary>
+  public virtual SourceCategories Categories
+  {
+    get
+    {
+      rtiGetCategories categories = MasterObject().As<rtiGetCategories>(true);
+      return categories == null ? (SourceCategories)0 : categories.GetCategories();
+    }
+  }
+
+  /// <summary>
+  /// The effect's property, inputs and descriptions per category come from its object's
+  /// IRetrieveProperty; null when it offers that not.
+  /// </summary>
+  public virtual IOperatorProperty GetProperty(SourceCategories type)
+  {
+    rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+    return retrieve == null ? null : retrieve.GetProperty(type);
+  }
+
+  public virtual IOperatorInputs GetInputs(SourceCategories type)
+  {
+    rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+    return retrieve == null ? null : retrieve.GetInputs(type);
+  }
+
+  public virtual IOperatorInitializationData GetInitializationData(SourceCategories type)
+  {
+    rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+    return retrieve == null ? null : retrieve.GetInitializationData(type);
+  }
+
+  public virtual IOperatorEditorDescription GetEditorDescription(SourceCategories type)
+  {
+    rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+    return retrieve == null ? null : retrieve.GetEditorDescription(type);
+  }
+
+  public virtual System.Xml.XmlDocument GetFullPropertyXML(SourceCategories type)
+  {
+    rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+    return retrieve == null ? null : retrieve.GetFullPropertyXML(type);
+  }
+
+  /// <summary>
+  /// An effect holds no media of its own, so it has no wave form to give.
+  /// </summary>
+  public virtual bool QueryWaveForm(MTime tcIn, MTime tcDuration, MTime durationPerPixel, WaveFormOptions options)
+  {
+    return false;
+  }
+
+  public virtual bool GetWaveForm(MTime tcIn, MTime tcDuration, out IWaveForm waveForm, uint width, uint height, WaveFormOptions options)
+  {
+    waveForm = null;
+    return false;
+  }
 
   private string GetUniqueName()
   {

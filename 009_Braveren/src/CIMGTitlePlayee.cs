@@ -11,7 +11,7 @@ class CIMGTitlePlayee : CNGNativeRangePlayee {
   /// <summary>
   /// Handles only native objects that return a non-empty IMG string.
   /// </summary>
-  public static bool CanHandle(ngObject obj) {
+  public static unsafe bool CanHandle(ngObject obj) {
     String hashStr = NativeModule.GetIMGString(obj);
 
     if (hashStr != null && hashStr.Length > 0)

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
+using Braveren.Pixie;
 using Braveren.TaltaNia;
 
 class CLockedMediaUsageEventArgs : LockedMediaUsageEventArgs
@@ -31,7 +32,7 @@ class CLockedMediaUsageEventArgs : LockedMediaUsageEventArgs
 		set { _usage = value; }
 	}
 
-	public virtual bool Permitted
+	public override bool Permitted
 	{
 		[return: MarshalAs (UnmanagedType.U1)]
 		get { return _permitted; }

@@ -35,4 +35,43 @@ internal class CMediaObjectImageSource : IImageSource
       return _parameterUsages;
     }
   }
+
+  /// <summary>
+  /// The media's picture from the thumbnail cache: its file (for a GUID, the file of the asset
+  /// database record) goes to the file generator at the asked position and marks; null when there
+  /// is no file or no cache.
+  /// </summary>
+  public virtual ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+  {
+    string filename = _filename;
+    if (_guid != Guid.Empty)
+    {
+      Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
+      Braveren.TaltaNia.AssetDb.IDbObject dbObject = query == null ? null : query.GetDbObject(_guid);
+      Braveren.TaltaNia.AssetDb.DbFileRecord record = dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
+      filename = record == null ? null : record.FullPath;
+    }
+    if (_thumbnailCache == null)
+    {
+      _thumbnailCache = Caches.ThumbnailCache;
+    }
+    if (string.IsNullOrEmpty(filename) || _thumbnailCache == null)
+    {
+      return null;
+    }
+    ThumbnailInfo_URI info = new ThumbnailInfo_URI();
+    info._filename = filename;
+    info._position = parameters.Position;
+    info._markIn = parameters.MarkIn;
+    info._markOut = parameters.MarkOut;
+    info._DebugName = System.IO.Path.GetFileNameWithoutExtension(filename);
+    ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
+    CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
+    if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+    {
+      CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+      return _thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
+    }
+    return _thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+  }
 }

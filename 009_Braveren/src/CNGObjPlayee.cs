@@ -99,18 +99,67 @@ public class CNGObjPlayee : CPlayee
         }
     }
 
+    /// <summary> The categories the raw clip reports; none when it offers no rtiGetCategories. </summary>
+    public override Braveren.TaltaNia.SourceCategories Categories
+    {
+        get
+        {
+            rtiGetCategories spInterface = _rtObject.As<rtiGetCategories>();
+            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+        }
+    }
+
+    /// <summary> The routings the raw clip uses for the categories; none when it offers no rtiGetRouting. </summary>
+    public override Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
+    {
+        rtiGetRouting spInterface = _rtObject.As<rtiGetRouting>();
+        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+    }
+
+    /// <summary> The raw clip's video format at the position; false when it offers no rtiGetResolution or does not tell. </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
+    {
+        rtiGetResolution spInterface = _rtObject.As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
+        {
+            info = new VideoSourceInfo();
+            return false;
+        }
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public override bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
+    {
+        rtiGetResolution spInterface = _rtObject.As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
+        {
+            info = new AudioSourceInfo();
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary> The run-time object the player plays: the native root object. </summary>
+    public override unsafe vfcore.CPRTObject* GetRTObject(vfcore.CPRTObject* p0)
+    {
+        NativeModule.AssignPrtObject(p0, _cpObject.W());
+        return p0;
+    }
+
     [HandleProcessCorruptedStateExceptions]
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
     {
         if (!A_0)
         {
-            base.Dispose(A_0: false);
+            base.Dispose(false);
             return;
         }
 
         try
         {
-            base.Dispose(A_0: true);
+            base.Dispose(true);
         }
         finally
         {

@@ -37,11 +37,11 @@ internal class CNGSequencePlayee_MaskObjectPreview : CNGSequencePlayee, IPanelAs
 		//2d
 		propertList.Add(GetShapeOpertorProperty());
 
-		ParameterPoint parameterPoint = new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.ParamTypeOperatorArray, propertList.ToArray()), 0);
+		ParameterPoint parameterPoint = new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, propertList.ToArray()), 0);
 
 		// Discrete interpolation keeps the shape array constant; with one keyframe at zero it
 		// applies over the whole preview.
-		Keyframe keyframe = new Keyframe(parameterPoint, null, InterpolationTypes.kDiscrete, default(TimeInterpolation));
+		Keyframe keyframe = new Keyframe(parameterPoint, null, InterpolationTypes.hold, default(TimeInterpolation));
 		operatorInterpolationAction.key = keyframe;
 		operatorInterpolationActionList.Add(operatorInterpolationAction);
 
@@ -123,41 +123,41 @@ internal class CNGSequencePlayee_MaskObjectPreview : CNGSequencePlayee, IPanelAs
 
 		// offset x
 
-		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 1, ParameterType.ParamTypeDouble
+		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 1, ParameterType.Double
 			, OperatorInterpolationActionType.SetValue));
 
 		// offset y
 
-		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 2, ParameterType.ParamTypeDouble
+		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 2, ParameterType.Double
 			, OperatorInterpolationActionType.SetValue));
 
 		// size x
 
-		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(100.0, 3, ParameterType.ParamTypeDouble
+		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(100.0, 3, ParameterType.Double
 			, OperatorInterpolationActionType.SetValue));
 
 
 		// size y 
 
-		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(100.0, 4, ParameterType.ParamTypeDouble
+		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(100.0, 4, ParameterType.Double
 			, OperatorInterpolationActionType.SetValue));
 
 		// rotation
 
-		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 5, ParameterType.ParamTypeDouble
+		operatorInterpolationActionList.Add(Module1.CreateDoubleInterpolationAction(0.0, 5, ParameterType.Double
 			, OperatorInterpolationActionType.SetValue));
 
 
 		// type
 
-		operatorInterpolationActionList.Add(Module1.CreateIntInterpolationAction(0, 6, ParameterType.ParamTypeInt
+		operatorInterpolationActionList.Add(Module1.CreateIntInterpolationAction(0, 6, ParameterType.Int32
 			, OperatorInterpolationActionType.SetValue));
 
 
 
 		// points
 
-		operatorInterpolationActionList.Add(Module1.CreateBytesInterpolationAction(this.CreatePath(), 10, ParameterType.ParamTypeByteArray, OperatorInterpolationActionType.SetValue));
+		operatorInterpolationActionList.Add(Module1.CreateBytesInterpolationAction(this.CreatePath(), 10, ParameterType.Binary, OperatorInterpolationActionType.SetValue));
 
 		IOperatorProperty rootOperatorProperty = operatorPropertyHelper.GetOperatorByID(OperatorIDs.MaskShapeOperatorID_MultiPolygon); //multi polygon
 
@@ -171,4 +171,18 @@ internal class CNGSequencePlayee_MaskObjectPreview : CNGSequencePlayee, IPanelAs
 		return Result;
 	}
 
+	/// <summary>
+	/// The mask track's panel asset is taken over into the preview the playee's sequence renders;
+	/// bResetPanelObj builds the panel object anew.
+	/// </summary>
+	public virtual unsafe void AsycMaskProperty_MaskPanelAssetPreview(ID seqID, ID trackID, bool bResetPanelObj)
+	{
+		NGID sequence = seqID as NGID;
+		NGID track = trackID as NGID;
+		if ((sequence == null) || (track == null))
+		{
+			return;
+		}
+		NativeMethods.SyncMaskPanelAssetPreview(_viewObjectFrozen.W(), sequence, track, bResetPanelObj);
+	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 // -------------------------------------
 internal partial class InteropBitmap : IDisposable
@@ -88,6 +89,34 @@ internal partial class InteropBitmap : IDisposable
         }
         // Any other source or conversion method leaves the bytes null and returns false.
         return false;
+    }
+
+    // -----------------------------------------------------------
+    private unsafe bool CreateManagedBytes_FromCPTCDib_MarshallerRowWise()
+    // -----------------------------------------------------------
+    {
+        // Copies the DIB's pixels row by row, RowStride bytes of each row: the DIB's own rows may
+        // be padded (its byte count over its height). With BottomUpConversion the rows are taken
+        // from the last to the first. False when the header is not read or there are no pixels.
+        byte* pixels = NativeMethods.GetDibPixels(_CPTCDib.Obj());
+        if (pixels == null || _uHeight == uint.MaxValue || _uRowStride == uint.MaxValue || _uHeight == 0)
+        {
+            return false;
+        }
+        uint sourceStride = NativeMethods.GetDibByteCount(_CPTCDib.Obj()) / _uHeight;
+        if (sourceStride < _uRowStride)
+        {
+            return false;
+        }
+        byte[] bytes = new byte[(long)_uRowStride * _uHeight];
+        for (uint row = 0; row < _uHeight; row++)
+        {
+            uint sourceRow = _bottomUp ? _uHeight - 1 - row : row;
+            Marshal.Copy(new IntPtr(pixels + (long)sourceRow * sourceStride), bytes, (int)(row * _uRowStride), (int)_uRowStride);
+        }
+        _MANAGED_DIB_BYTES = bytes;
+        GC.KeepAlive(this);
+        return true;
     }
 
     // -----------------------------------------------------------

@@ -26,8 +26,10 @@ public partial class RtObjectHandle : CDisposableInstance, IDisposable
     
     public unsafe RtObjectHandle op_Assign(ChannelHandle* Other)
     {
-        // The native call assigns into the existing handle and returns this same wrapper.
+        // The native call moves the object's reference from the old to the new one; the handle
+        // then holds the new object, and returns this same wrapper.
         Module1.mes((vfcore.CPRTObject*)_t, (vfcore.CPRTObject*)Other);
+        _t = Other;
         GC.KeepAlive(this);
         return this;
     }

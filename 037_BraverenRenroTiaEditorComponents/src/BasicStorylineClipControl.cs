@@ -80,7 +80,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
     }
 
-    internal partial class BasicStorylineClipControl : BasicSelectionControl, IStorylineClipModel
+    internal partial class BasicStorylineClipControl : BasicSelectionControl, IStorylineClipModel, ITimelineClipControl
     {
         #region Private Members
         private IStorylineModelInternal _storylineModel;
@@ -234,7 +234,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (Track == null)
                 {
-                    return StringConstants.EmptyString;
+                    return string.Empty;
                 }
 
                 string filename = IsAudioOnly
@@ -461,7 +461,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return string.Format("0.{0:00}", frames);
                 }
 
-                return StringConstants.EmptyString;
+                return string.Empty;
             }
         }
 
@@ -719,7 +719,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                return Track.GetSpeedMode(ClipIndex) != SpeedModeEnum.None;
+                return Track.GetSpeedMode(ClipIndex) != SpeedMode.None;
             }
         }
 

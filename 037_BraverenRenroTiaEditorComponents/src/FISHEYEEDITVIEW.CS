@@ -172,7 +172,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 IFeatureService fs = GenericPreviewModel as IFeatureService;
-                if (fs == null || !fs.IsFeatureEnabled[((int)ElromexTools.PixieFeatureenum.MOVIEDUALMODE).ToString()])
+                if (fs == null || !fs.IsFeatureEnabled[((int)ElromexTools.PixieFeatureenum.DualMode).ToString()])
                     return false;
 
                 return !GenericPreviewModel.IsDualMode;

@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else
             {
                 _player.IsClickPlay = true;
-                NoVideoSourcePlayerModel.Player.Play(NoVideoSourcePlayerModel.Player.Position, NoVideoSourcePlayerModel.Player.End + (MTime)1.0);
+                NoVideoSourcePlayerModel.Player.Play(NoVideoSourcePlayerModel.Player.Position, NoVideoSourcePlayerModel.Player.End + (MTime)1.0, 1.0, false);
             }
 
         }
@@ -137,7 +137,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (_player.VisiblePosition >= RangeEnd && NoVideoSourcePlayerModel.IsPlaying)
             {
-                NoVideoSourcePlayerModel.Player.Seek(RangeStart);
+                NoVideoSourcePlayerModel.Player.Seek(RangeStart, false);
             }
             else
             {
@@ -211,7 +211,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (!IsVideo && !NoVideoSourcePlayerModel.IsPlaying && NoVideoSourcePlayerModel.Player != null)
                 {
-                    NoVideoSourcePlayerModel.Player.Seek(_player.VisiblePosition);
+                    NoVideoSourcePlayerModel.Player.Seek(_player.VisiblePosition, false);
                 }
                 OnPropertyChanged("VisiblePosition");
                 OnPropertyChanged("CurFrameVis");
@@ -1227,7 +1227,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 else
                 {
                     _player.VisiblePosition = value;
-                    NoVideoSourcePlayerModel.Player.Seek(value);
+                    NoVideoSourcePlayerModel.Player.Seek(value, false);
                 }
                 OnPropertyChanged("VisiblePosition");
                 OnPropertyChanged("CurFrameVis");
@@ -1799,7 +1799,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 else
                 {
                     _player.IsClickPlay = true;
-                    NoVideoSourcePlayerModel.Player.Play(NoVideoSourcePlayerModel.Player.Position, NoVideoSourcePlayerModel.Player.End + (MTime)1.0);
+                    NoVideoSourcePlayerModel.Player.Play(NoVideoSourcePlayerModel.Player.Position, NoVideoSourcePlayerModel.Player.End + (MTime)1.0, 1.0, false);
                 }
             }
         }
@@ -1896,16 +1896,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 switch (command)
                 {
                     case 1: // ToStart
-                        NoVideoSourcePlayerModel.Player.Seek(RangeStart);
+                        NoVideoSourcePlayerModel.Player.Seek(RangeStart, false);
                         break;
                     case 2: // ToPrev
-                        NoVideoSourcePlayerModel.Player.Seek(Math.Max(VisiblePosition - FrameLength, RangeStart));
+                        NoVideoSourcePlayerModel.Player.Seek(Math.Max(VisiblePosition - FrameLength, RangeStart), false);
                         break;
                     case 3: // ToNext
-                        NoVideoSourcePlayerModel.Player.Seek((double)Math.Min(VisiblePosition + FrameLength, RangeEnd));
+                        NoVideoSourcePlayerModel.Player.Seek((double)Math.Min(VisiblePosition + FrameLength, RangeEnd), false);
                         break;
                     case 4: // ToEnd
-                        NoVideoSourcePlayerModel.Player.Seek(RangeEnd);
+                        NoVideoSourcePlayerModel.Player.Seek(RangeEnd, false);
                         break;
                 }
             }
@@ -1939,7 +1939,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else
             {
-                NoVideoSourcePlayerModel.Player.Seek(time);
+                NoVideoSourcePlayerModel.Player.Seek(time, false);
             }
         }
         #endregion

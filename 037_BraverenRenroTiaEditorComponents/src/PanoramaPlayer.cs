@@ -1027,7 +1027,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public void UpdateEditor()
         {
-            IMovieEditorModel modelRoot = _timelineModel.FindRootModel() as IMovieEditorModel;
+            IMovieEditorModel modelRoot = ((Model)_timelineModel).FindRootModel() as IMovieEditorModel;
             if (null != modelRoot)
             {
                 ICommandRegistry registry = PublicInterface.Get<ICommandRegistry>();

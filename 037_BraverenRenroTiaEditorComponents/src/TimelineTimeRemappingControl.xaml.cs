@@ -48,7 +48,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 double time = 0;
                 bool canPaste = false;
                 TimelineMediaEditorModel model = this.DataContext as TimelineMediaEditorModel;
-                return model.CanPasteSpeedKeyframe(ref time, out canPaste);
+                return model.CanPasteSpeedKeyframe(ref time, ref canPaste);
             }
         }
 

@@ -50,6 +50,21 @@ internal static partial class NativeMethods
 		return 0;
 	}
 
+	internal static unsafe uint GetDibWidth(vfcore.CPTCDib* dib)
+	{
+		return 0;
+	}
+
+	internal static unsafe uint GetDibHeight(vfcore.CPTCDib* dib)
+	{
+		return 0;
+	}
+
+	internal static unsafe uint GetDibBitsPerPixel(vfcore.CPTCDib* dib)
+	{
+		return 0;
+	}
+
 	// The engine builds the clip graph that renders an object's thumbnail or waveform between mark in
 	// and mark out; without the engine there is no graph to build.
 	internal static unsafe CPNGObject* CreateCompileClip(CPNGObject* p0, CPNGObject* obj, vfcore.mtime* tMI, vfcore.mtime* tMO, vfcore.mtime* tPosition)
@@ -88,6 +103,12 @@ internal static partial class NativeMethods
 
 	// The renderer's preview of a mask track (its properties and panel object): without the renderer
 	// there is no preview to update.
+	// The engine's title renderer draws a disc project's menus in the given mode (which button is
+	// shown selected or activated); without the engine nothing is drawn.
+	internal static unsafe void SetIMGRenderMode(CPNGObject* obj, Braveren.TaltaNia.IMGMode mode)
+	{
+	}
+
 	internal static unsafe void SyncMaskProperty(CPNGObject* preview, NGID sequenceId, NGID trackId, bool displayPanelObj)
 	{
 	}

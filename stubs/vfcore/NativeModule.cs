@@ -40,9 +40,10 @@ public static class NativeModule
 	{
 	}
 
+	/// <summary>Without the engine no object is an IMG title, so none has an IMG string.</summary>
 	public static unsafe string GetIMGString(void* obj)
 	{
-		return ((long)obj).ToString("X");
+		return string.Empty;
 	}
 
 	// The volume curve: a gain (1 = unchanged) maps to a slider place in 0..1 on a decibel scale

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using Braveren.TaltaNia;
 using Xunit;
 
 namespace Tests.Commands
@@ -48,6 +50,36 @@ namespace Tests.Commands
 
             Assert.Equal(2, kept.Count);
             Assert.Equal(1, removed.Count);
+        }
+    
+
+        class Document : IDocumentInstance
+        {
+            public IObjectSnapshot GetObject(ID objectId) { return null; }
+            public void Invalidate() { }
+            public ngObject GetNGObject(ID objectId) { return null; }
+            public uint DocumentId { get { return 400; } }
+            public uint InstanceId { get { return 1; } }
+            public uint DocumentVersion { get { return 0; } }
+        }
+
+        [Fact]
+        public unsafe void AnInterfaceOfAnObjectIsBuiltByTheFactoryRegisteredForItAndKept()
+        {
+            // The registration hands each proxy class's FactoryMethod to the snapshot registry.
+            MethodInfo factory = typeof(NGID).Assembly.GetType("CISpeed", true).GetMethod("FactoryMethod", BindingFlags.Static | BindingFlags.NonPublic);
+            CObjectSnapshot.RegisterIObjectSnapshotImplementation<ISpeed>((DelegateByKeyInvoker<Type, CObjectSnapshot.CFactoryArgs>.TypedArgsDelegate)
+                Delegate.CreateDelegate(typeof(DelegateByKeyInvoker<Type, CObjectSnapshot.CFactoryArgs>.TypedArgsDelegate), factory));
+            uint* path = stackalloc uint[2];
+            path[0] = 1;
+            path[1] = 0;
+            var master = new CMasterObjectSnapshot(new Document(), new ngObject(vfcore.NativeDocumentStore.Create(400, new uint[] { 1 }), new NGID(400, path)));
+
+            Assert.True(master.Is<ISpeed>());
+            Assert.False(master.Is<IDVDProject>());
+            ISpeed speed = master.As<ISpeed>();
+            Assert.Equal("CISpeed", speed.GetType().Name);
+            Assert.Same(speed, master.As<ISpeed>());
         }
     }
 }

@@ -9,6 +9,12 @@ unsafe partial class ngObject
 		_id = id;
 	}
 
+	// The engine object the wrapper stands for, where a native call takes it.
+	public static implicit operator void*(ngObject obj)
+	{
+		return obj == null ? null : obj._pObj.GetRtObject();
+	}
+
 	// Reads the object's id and version from the engine object; without the engine they stay as they are.
 	protected void ExtractValues(ChannelHandle* pObj)
 	{
