@@ -39,6 +39,17 @@ namespace Tests.AssetDb
 		}
 
 		/// <summary>
+		/// A record of a media file made in the folder, not yet in the database.
+		/// </summary>
+		public static DbFileRecord NewFileRecord(string typeName, string folder, string name)
+		{
+			Directory.CreateDirectory(folder);
+			string path = Path.Combine(folder, name);
+			File.WriteAllText(path, "media");
+			return new DbFileRecord(PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName(typeName), path);
+		}
+
+		/// <summary>
 		/// Runs a command the way the command executer does.
 		/// </summary>
 		public static bool Run(ICommandControl command)

@@ -20,11 +20,7 @@ namespace Tests.AssetDb
 
 		private DbFileRecord AddFile(string folder, string name)
 		{
-			Directory.CreateDirectory(folder);
-			string path = Path.Combine(folder, name);
-			File.WriteAllText(path, "media");
-			uint videoType = PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName("Video");
-			DbFileRecord record = new DbFileRecord(videoType, path);
+			DbFileRecord record = AssetDbFixture.NewFileRecord("Video", folder, name);
 			Assert.True(_fixture.Db.AddRecord(record));
 			return record;
 		}

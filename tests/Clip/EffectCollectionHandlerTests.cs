@@ -29,10 +29,7 @@ namespace Tests.Clip
             _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("ClipEditor");
             _doc = ++_nextDoc;
             NativeDocumentStore.Create(_doc, new uint[] { 1 });
-            uint* path = stackalloc uint[2];
-            path[0] = 1;
-            path[1] = 0;
-            NGID id = new NGID(_doc, path);
+            NGID id = ObjectIds.Of(_doc, 1);
             _source = Fake<ISource>.Of((name, args) => name == "get_ObjectId" ? id : null);
         }
 

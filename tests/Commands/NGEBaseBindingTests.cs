@@ -70,10 +70,7 @@ namespace Tests.Commands
             MethodInfo factory = typeof(NGID).Assembly.GetType("CISpeed", true).GetMethod("FactoryMethod", BindingFlags.Static | BindingFlags.NonPublic);
             CObjectSnapshot.RegisterIObjectSnapshotImplementation<ISpeed>((DelegateByKeyInvoker<Type, CObjectSnapshot.CFactoryArgs>.TypedArgsDelegate)
                 Delegate.CreateDelegate(typeof(DelegateByKeyInvoker<Type, CObjectSnapshot.CFactoryArgs>.TypedArgsDelegate), factory));
-            uint* path = stackalloc uint[2];
-            path[0] = 1;
-            path[1] = 0;
-            var master = new CMasterObjectSnapshot(new Document(), new ngObject(vfcore.NativeDocumentStore.Create(400, new uint[] { 1 }), new NGID(400, path)));
+            var master = new CMasterObjectSnapshot(new Document(), new ngObject(vfcore.NativeDocumentStore.Create(400, new uint[] { 1 }), ObjectIds.Of(400, 1)));
 
             Assert.True(master.Is<ISpeed>());
             Assert.False(master.Is<IDVDProject>());

@@ -35,13 +35,7 @@ namespace Tests.Commands
             NativeDocumentStore.Create(_doc, new uint[] { 1 });
         }
 
-        NGID Id(uint element)
-        {
-            uint* path = stackalloc uint[2];
-            path[0] = element;
-            path[1] = 0;
-            return new NGID(_doc, path);
-        }
+        NGID Id(uint element) => ObjectIds.Of(_doc, element);
 
         [Fact]
         public void ClipEffectDeleteIsDoneAndUndoneAndTheSceneCommandIsItsOwn()

@@ -25,10 +25,7 @@ namespace Tests.Disc
 			ICommandSequence sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("DVDChapters");
 			const uint doc = 900;
 			NativeDocumentStore.Create(doc, new uint[] { 1 });
-			uint* path = stackalloc uint[2];
-			path[0] = 1;
-			path[1] = 0;
-			NGID project = new NGID(doc, path);
+			NGID project = ObjectIds.Of(doc, 1);
 
 			IDVDBucketAnchorSetCommand set = registry.CreateCommand<IDVDBucketAnchorSetCommand>();
 			set.DVDProjectId = project;

@@ -44,10 +44,7 @@ namespace Tests.Editors
 
 			uint doc = ++_nextDoc;
 			NativeDocumentStore.Create(doc, new uint[] { 1 });
-			uint* path = stackalloc uint[2];
-			path[0] = 1;
-			path[1] = 0;
-			NGID clip = new NGID(doc, path);
+			NGID clip = ObjectIds.Of(doc, 1);
 			object variation = null;
 			variation = Fake<ISoundstageVariation>.Of((name, args) => name.StartsWith("As<") ? variation : name.StartsWith("Is<") ? (object)false
 				: name == "get_DefaultDuration" ? (object)new MTime(30.0) : name == "get_ProviderID" ? (object)Guid.Empty : null);

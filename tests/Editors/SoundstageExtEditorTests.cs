@@ -37,13 +37,7 @@ namespace Tests.Editors
 		}
 
 
-		private static NGID Id(uint doc, uint element)
-		{
-			uint* path = stackalloc uint[2];
-			path[0] = element;
-			path[1] = 0;
-			return new NGID(doc, path);
-		}
+		private static NGID Id(uint doc, uint element) => ObjectIds.Of(doc, element);
 
 		/// <summary>A timeline document whose clip 1 is a variation (30 s by default) with the given cookie, on track 2 where it lasts the given time.</summary>
 		private static SoundstageExtEditorModel OpenOnTimelineClip(uint doc, string cookie, double onTrack, ICommandSequence sequence)

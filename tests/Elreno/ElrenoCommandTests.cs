@@ -29,13 +29,7 @@ namespace Tests.Elreno
             _doc = ++_nextDoc;
         }
 
-        NGID Id(uint element)
-        {
-            uint* path = stackalloc uint[2];
-            path[0] = element;
-            path[1] = 0;
-            return new NGID(_doc, path);
-        }
+        NGID Id(uint element) => ObjectIds.Of(_doc, element);
 
         TileRef* Source(uint element)
         {

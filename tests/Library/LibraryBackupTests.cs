@@ -27,10 +27,7 @@ namespace Tests.Library
 		public void LibraryBackupListsTagsWithTheirFiles()
 		{
 			string folder = Path.Combine(_fixture.DataFolder, "Backup");
-			Directory.CreateDirectory(folder);
-			string clip = Path.Combine(folder, "clip.mp4");
-			File.WriteAllText(clip, "media");
-			DbFileRecord record = new DbFileRecord(PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName("Video"), clip);
+			DbFileRecord record = AssetDbFixture.NewFileRecord("Video", folder, "clip.mp4");
 			record.GetSystemTagList(SystemTagsClass.ProjectBin).Add("Wedding");
 			Assert.True(_fixture.Db.AddRecord(record));
 			_fixture.Db.AddSystemTag(SystemTagsClass.ProjectBin, "Wedding");
@@ -46,7 +43,7 @@ namespace Tests.Library
 			Assert.StartsWith(SystemTagsClass.ProjectBin + "_", bin.Name);
 			XmlElement files = (XmlElement)bin.NextSibling;
 			Assert.Equal(SystemTagsClass.ProjectBin + "_CurTagIndex_" + bin.Name.Split('_')[1], files.Name);
-			Assert.Equal(clip + ";", files.InnerText);
+			Assert.Equal(Path.Combine(folder, "clip.mp4") + ";", files.InnerText);
 
 			XmlElement unused = entries.Single(e => e.InnerText == "Unused");
 			Assert.StartsWith(SystemTagsClass.Collection + "_", unused.Name);

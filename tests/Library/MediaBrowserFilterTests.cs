@@ -24,11 +24,7 @@ namespace Tests.Library
 
 		private DbFileRecord AddFile(string typeName, string name, params string[] tags)
 		{
-			string folder = Path.Combine(_fixture.DataFolder, "Browser");
-			Directory.CreateDirectory(folder);
-			string path = Path.Combine(folder, name);
-			File.WriteAllText(path, "media");
-			DbFileRecord record = new DbFileRecord(TypeId(typeName), path);
+			DbFileRecord record = AssetDbFixture.NewFileRecord(typeName, Path.Combine(_fixture.DataFolder, "Browser"), name);
 			foreach (string tag in tags)
 				record.TagList.Add(tag);
 			Assert.True(_fixture.Db.AddRecord(record));
