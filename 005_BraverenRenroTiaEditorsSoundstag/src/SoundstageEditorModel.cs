@@ -173,14 +173,10 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
                 return;
 
             if (_provider.PreviewPlayState == SoundstagePlayState.Playing)
-            {
                 _provider.Stop();
-                TogglePreviewCommand.State = _provider.PreviewPlayState == SoundstagePlayState.Playing;
-            }
             else
-            {
-                PlayPreview();
-            }
+                _provider.Play();
+            TogglePreviewCommand.State = _provider.PreviewPlayState == SoundstagePlayState.Playing;
         }
 
         /// <summary>

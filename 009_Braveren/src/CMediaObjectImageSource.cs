@@ -43,14 +43,7 @@ internal class CMediaObjectImageSource : IImageSource
   /// </summary>
   public virtual ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
   {
-    string filename = _filename;
-    if (_guid != Guid.Empty)
-    {
-      Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
-      Braveren.TaltaNia.AssetDb.IDbObject dbObject = query == null ? null : query.GetDbObject(_guid);
-      Braveren.TaltaNia.AssetDb.DbFileRecord record = dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
-      filename = record == null ? null : record.FullPath;
-    }
+    string filename = _guid != Guid.Empty ? DocumentManager.GetRecordFile(_guid) : _filename;
     if (_thumbnailCache == null)
     {
       _thumbnailCache = Caches.ThumbnailCache;

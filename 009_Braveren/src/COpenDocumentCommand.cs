@@ -9,11 +9,9 @@ using Braveren.TaltaNia.Commands.Documents;
 /// of the opened document.
 /// </summary>
 [Serializable]
-class COpenDocumentCommand : CCommand, IOpenDocumentCommand
+class COpenDocumentCommand : CDocumentCommand, IOpenDocumentCommand
 {
   protected string _filePath;
-  protected uint _docId;
-  protected bool _success;
 
   public virtual string FilePath
   {
@@ -54,11 +52,6 @@ class COpenDocumentCommand : CCommand, IOpenDocumentCommand
     get { return "Open a IDocumentInstance"; }
   }
 
-  public override bool ProvidesProgress
-  {
-    get { return false; }
-  }
-
   public override bool IsInitialized
   {
     get { return _filePath != null; }
@@ -72,11 +65,6 @@ class COpenDocumentCommand : CCommand, IOpenDocumentCommand
   public override CommandInfo CustomCommandInfo
   {
     get { return new CNewDocumentCommandInfo(GetPublicType(), QuerySuccess(), UniqueId, Simulate, ExecutionMode, UserData, _docId); }
-  }
-
-  public override bool QuerySuccess()
-  {
-    return _success;
   }
 
   public override bool CanDo()
@@ -93,13 +81,5 @@ class COpenDocumentCommand : CCommand, IOpenDocumentCommand
 
     _docId = DocumentManager.Instance().OpenDocument(_filePath, false);
     _success = _docId != 0;
-  }
-
-  public void ThrowIfNotInitialized()
-  {
-    if (!IsInitialized)
-    {
-      throw new InvalidOperationException("Command is not initialized properly. Set all mandatory parameters!");
-    }
   }
 }

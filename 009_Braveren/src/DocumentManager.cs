@@ -348,13 +348,8 @@ public partial class DocumentManager : IDocumentManager, IDisposable
 
     private unsafe vfcore.SessionHandle* GetOpenDocument(uint documentId)
     {
-        lock (this)
-        {
-            DocumentEntry entry;
-            if (_openDocs.TryGetValue(documentId, out entry) && entry._document != null)
-                return entry._document.Obj();
-            return null;
-        }
+        ObjectHandle document = GetDocumentObject(documentId);
+        return document == null ? null : document.Obj();
     }
 
     /// <summary>
@@ -502,14 +497,20 @@ public partial class DocumentManager : IDocumentManager, IDisposable
     }
 
     /// <summary>
-    /// The file of an asset database record, or null when the database or the record is missing.
+    /// The asset database's object of a record, or null when the database or the record is missing.
     /// </summary>
-    private static string GetRecordFile(Guid dbRecord)
+    private static Braveren.TaltaNia.AssetDb.IDbObject GetDbObject(Guid dbRecord)
     {
         Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
-        if (query == null)
-            return null;
-        Braveren.TaltaNia.AssetDb.IDbObject dbObject = query.GetDbObject(dbRecord);
+        return query == null ? null : query.GetDbObject(dbRecord);
+    }
+
+    /// <summary>
+    /// The file of an asset database record, or null when the database or the record is missing.
+    /// </summary>
+    internal static string GetRecordFile(Guid dbRecord)
+    {
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = GetDbObject(dbRecord);
         Braveren.TaltaNia.AssetDb.DbFileRecord record = dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
         return record == null ? null : record.FullPath;
     }
@@ -623,8 +624,7 @@ public partial class DocumentManager : IDocumentManager, IDisposable
     /// </summary>
     public virtual bool HasReplacement(Guid dbRecord)
     {
-        Braveren.TaltaNia.AssetDb.IAssetDbQuery query = PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetDbQuery>();
-        Braveren.TaltaNia.AssetDb.IDbObject dbObject = query == null ? null : query.GetDbObject(dbRecord);
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = GetDbObject(dbRecord);
         return dbObject != null && dbObject.Record != null
             && (dbObject.Record.StatusFlags & Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.HasReplacement) != 0;
     }

@@ -30,24 +30,14 @@ internal class ForceRegistration : IForceRegistration
 	}
 
     /// <summary>
-    /// The registered user as the local user file holds it (JSON); false when SetPNameAndPVer was not
-    /// called or the file is missing or cannot be read.
+    /// The registered user. The user file is written by the registration service, which is not part
+    /// of the project, so no registered user is ever found here and the start-up registration check
+    /// stays in force.
     /// </summary>
     public virtual bool GetUserFromLocal(out string user)
     {
         user = null;
-        string fileName = GetLocalUserFileName();
-        if (string.IsNullOrEmpty(fileName) || !System.IO.File.Exists(fileName))
-            return false;
-        try
-        {
-            user = System.IO.File.ReadAllText(fileName);
-        }
-        catch (Exception)
-        {
-            return false;
-        }
-        return true;
+        return false;
     }
 
     /// <summary>

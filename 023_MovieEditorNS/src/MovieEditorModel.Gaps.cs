@@ -321,40 +321,12 @@ namespace MovieEditorNS
         }
 
         /// <summary>
-        /// The source viewer's jump buttons: -1 and 1 go to the source's mark in and mark out
-        /// (or its start and end), -2 and 2 half a second back and on.
+        /// The source viewer's jump buttons: nothing here takes a jump over, so the transport's own
+        /// handling (the marks, then the start or end, pausing first while playing) runs.
         /// </summary>
         private bool ExecuteSourceJump(int jumpDirection)
         {
-            if (_sourcePreviewModel == null || !_sourcePreviewModel.IsAssetLoaded)
-                return false;
-
-            MTime position = _sourcePreviewModel.Position;
-            MTime target;
-            switch (jumpDirection)
-            {
-                case -1:
-                    target = (_sourcePreviewModel.MarkIn.IsAssigned && _sourcePreviewModel.MarkIn < position) ? _sourcePreviewModel.MarkIn : (MTime)0.0;
-                    break;
-                case 1:
-                    target = (_sourcePreviewModel.MarkOut.IsAssigned && _sourcePreviewModel.MarkOut > position) ? _sourcePreviewModel.MarkOut : _sourcePreviewModel.Duration;
-                    break;
-                case -2:
-                    target = position - (MTime)0.5;
-                    break;
-                case 2:
-                    target = position + (MTime)0.5;
-                    break;
-                default:
-                    return false;
-            }
-
-            if (target < (MTime)0.0)
-                target = (MTime)0.0;
-            if (target > _sourcePreviewModel.Duration)
-                target = _sourcePreviewModel.Duration;
-            _sourcePreviewModel.Seek(target);
-            return true;
+            return false;
         }
 
         #endregion

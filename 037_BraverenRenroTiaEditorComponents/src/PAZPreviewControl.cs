@@ -114,7 +114,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 staticFrame.PAZ = model.Player.GetParameter(model.VisiblePosition);
                 // The static frame is grabbable over its whole area.
                 staticFrame.InnerGrabRect = staticFrame.ScreenRect;
-                if (model.State != State.NoZooming)
+                if (model.State != PAZStates.Playing)
                 {
                     CalculateInnerGrabRects();
                 }

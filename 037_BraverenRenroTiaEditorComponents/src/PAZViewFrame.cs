@@ -19,6 +19,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private readonly Thumb _moveThumb = new Thumb();
         private Rect _screenRect = Rect.Empty;
         private Rect _innerGrabRect = Rect.Empty;
+        private PAZParameter _paz;
         private Brush _activeBrush;
         private bool _isSelected;
         private bool _isMouseOn;
@@ -49,6 +50,32 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get { return _screenRect; }
             set { _screenRect = value; InvalidateArrange(); InvalidateVisual(); }
+        }
+
+        /// <summary>
+        /// The view this frame shows. Setting it places the frame: the model's CalcRect gives the
+        /// rect on the content area, moved into the parent canvas, which is centred in that area.
+        /// </summary>
+        public PAZParameter PAZ
+        {
+            get { return _paz; }
+            set
+            {
+                _paz = value;
+                PAZPreviewModel model = DataContext as PAZPreviewModel;
+                if (value == null || model == null)
+                {
+                    ScreenRect = Rect.Empty;
+                    return;
+                }
+                Rect rect = model.CalcRect(value.Zoom, value.PositionX, value.PositionY);
+                FrameworkElement canvas = Parent as FrameworkElement;
+                if (canvas != null && !double.IsNaN(canvas.Width) && !double.IsNaN(canvas.Height))
+                {
+                    rect.Offset(-(model.ContentSize.Width - canvas.Width) / 2, -(model.ContentSize.Height - canvas.Height) / 2);
+                }
+                ScreenRect = rect;
+            }
         }
 
         public Rect InnerGrabRect

@@ -78,7 +78,9 @@ internal static partial class NativeMethods
 	}
 
 	// A document of the engine: the stand-in store keeps objects, not files, and its documents use no
-	// media or creative elements: no file name, nothing locked, an empty used-media list.
+	// media: no file name, an empty used-media list. Which of its objects are creative elements only
+	// the engine knows, and the licence stand-in unlocks none, so a document always counts as holding
+	// locked content.
 	internal static unsafe string GetDocumentFileName(vfcore.SessionHandle* document)
 	{
 		return null;
@@ -86,7 +88,7 @@ internal static partial class NativeMethods
 
 	internal static unsafe bool HasLockedContent(vfcore.SessionHandle* document)
 	{
-		return false;
+		return true;
 	}
 
 	private static unsafe vfcore.CPUsedMediaList* _emptyUsedMediaList;

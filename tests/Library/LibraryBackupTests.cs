@@ -43,7 +43,7 @@ namespace Tests.Library
 			Assert.StartsWith(SystemTagsClass.ProjectBin + "_", bin.Name);
 			XmlElement files = (XmlElement)bin.NextSibling;
 			Assert.Equal(SystemTagsClass.ProjectBin + "_CurTagIndex_" + bin.Name.Split('_')[1], files.Name);
-			Assert.Equal(Path.Combine(folder, "clip.mp4") + ";", files.InnerText);
+			Assert.Equal(record.FullPath + ";", files.InnerText);
 
 			XmlElement unused = entries.Single(e => e.InnerText == "Unused");
 			Assert.StartsWith(SystemTagsClass.Collection + "_", unused.Name);

@@ -25,7 +25,14 @@ namespace Braveren.AppFramework.WPF
         public IModel ParentModel
         {
             get { return _parentModel; }
-            set { _parentModel = value; }
+            set
+            {
+                if (_parentModel != value)
+                {
+                    _parentModel = value;
+                    OnPropertyChanged("ParentModel");
+                }
+            }
         }
 
         public IList<IModel> NestedModels
