@@ -102,12 +102,8 @@ internal class CFilePlayee : CPlayee
             return true;
         }
 
-        rtiGetResolution spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
-        {
-            info = new VideoSourceInfo();
+        if (!ReadVideoSourceInfo(new rtObject(_clipObject.GetRtObject()), position, out info))
             return false;
-        }
 
         _videoSourceInfoCache = info;
         return true;
@@ -122,12 +118,8 @@ internal class CFilePlayee : CPlayee
             return true;
         }
 
-        rtiGetResolution spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
-        {
-            info = new AudioSourceInfo();
+        if (!ReadAudioSourceInfo(new rtObject(_clipObject.GetRtObject()), position, out info))
             return false;
-        }
 
         _audioSourceInfoCache = info;
         return true;

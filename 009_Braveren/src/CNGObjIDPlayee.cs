@@ -295,12 +295,8 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
             return true;
         }
 
-        rtiGetResolution spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
-        {
-            info = new VideoSourceInfo();
+        if (!ReadVideoSourceInfo(new ngObject(_viewObjectFrozen.W(), _id), position, out info))
             return false;
-        }
 
         _videoSourceInfoCache = info;
         return true;
@@ -315,12 +311,8 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
             return true;
         }
 
-        rtiGetResolution spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
-        {
-            info = new AudioSourceInfo();
+        if (!ReadAudioSourceInfo(new ngObject(_viewObjectFrozen.W(), _id), position, out info))
             return false;
-        }
 
         _audioSourceInfoCache = info;
         return true;

@@ -120,25 +120,13 @@ public class CNGObjPlayee : CPlayee
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
     {
-        rtiGetResolution spInterface = _rtObject.As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
-        {
-            info = new VideoSourceInfo();
-            return false;
-        }
-        return true;
+        return ReadVideoSourceInfo(_rtObject, position, out info);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info)
     {
-        rtiGetResolution spInterface = _rtObject.As<rtiGetResolution>(true);
-        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
-        {
-            info = new AudioSourceInfo();
-            return false;
-        }
-        return true;
+        return ReadAudioSourceInfo(_rtObject, position, out info);
     }
 
     /// <summary> The run-time object the player plays: the native root object. </summary>

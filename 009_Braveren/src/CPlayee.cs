@@ -37,6 +37,34 @@ public abstract class CPlayee : CExternalInterface, IPlayee
     [return: MarshalAs(UnmanagedType.U1)]
     public abstract bool GetAudioSourceInfo(MTime position, out AudioSourceInfo info);
 
+    /// <summary>
+    /// The source's video format at the position; false when it offers no rtiGetResolution or does not tell.
+    /// </summary>
+    protected static bool ReadVideoSourceInfo(rtObject source, MTime position, out VideoSourceInfo info)
+    {
+        rtiGetResolution spInterface = source.As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetVideoSourceInfo(position, out info))
+        {
+            info = new VideoSourceInfo();
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The source's audio format at the position; false when it offers no rtiGetResolution or does not tell.
+    /// </summary>
+    protected static bool ReadAudioSourceInfo(rtObject source, MTime position, out AudioSourceInfo info)
+    {
+        rtiGetResolution spInterface = source.As<rtiGetResolution>(true);
+        if ((spInterface == null) || !spInterface.GetAudioSourceInfo(position, out info))
+        {
+            info = new AudioSourceInfo();
+            return false;
+        }
+        return true;
+    }
+
     /// <summary> Categories </summary>
     public abstract Braveren.TaltaNia.SourceCategories Categories { get; }
 
