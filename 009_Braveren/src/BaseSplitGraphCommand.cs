@@ -462,6 +462,34 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
         }
     }
 
+    /// <summary>
+    /// The sequence's frame size and frame length, in which the shapes are measured; they stay as
+    /// they are when the sequence reports no video.
+    /// </summary>
+    protected unsafe void InitWidthAndHeight(SequenceHandle* iSequence)
+    {
+        VideoSourceInfo info;
+        using (rtiGetResolution resolution = new rtiGetResolution((ChannelHandle*)iSequence))
+        {
+            if (!resolution.GetVideoSourceInfo(MTime.Zero, out info))
+            {
+                return;
+            }
+        }
+        _sequenceWidth = info.VideoFormat.PixelX ?? 0u;
+        _sequenceHeight = info.VideoFormat.PixelY ?? 0u;
+        _frameLength = info.VideoFormat.FrameLength.Seconds;
+    }
+
+    /// <summary>
+    /// The sequence object that a query names by its document and object id; null for another id.
+    /// </summary>
+    protected static unsafe SequenceHandle* GetSequenceHandle(ID id)
+    {
+        NGID ngid = id as NGID;
+        return ngid == null ? null : (SequenceHandle*)Module1.GetDocumentObject(ngid.DocId, ngid.ObjPath);
+    }
+
     // The split-screen shapes and picture-in-picture values of a track are the engine's.
     [return: MarshalAs(UnmanagedType.U1)]
     protected unsafe bool ApplySplitGraphEffect(SequenceHandle* iSequence, uint uTrackIndex, SplitGraph splitGraph, MTime time)

@@ -76,6 +76,25 @@ internal abstract class BaseThumbnailGenerator_NGViewer : ICacheDataGenerator
 		return targetThumbnail.Create(request, unmanagedPixels, buffer_description);
 	}
 
+	/// <summary>
+	/// The subclass gives the source's position and marks and compiles its clip; rendering that
+	/// clip into a picture is the viewer's work, which the stand-in engine does not do. So no
+	/// picture is made, no item is kept, and Deliver reports no thumbnail.
+	/// </summary>
+	public virtual unsafe void UpdateCacheData(object srcObject, object requestProps, ref ICacheItem cacheItem)
+	{
+		mtime position = new mtime(double.NaN);
+		mtime markIn = new mtime(double.NaN);
+		mtime markOut = new mtime(double.NaN);
+		ViewHandle clip = new ViewHandle();
+		mtime* tPosition = OnGetPosition(&position, srcObject);
+		mtime* tMI = OnGetMarkIn(&markIn, srcObject);
+		mtime* tMO = OnGetMarkOut(&markOut, srcObject);
+		DebugLog.Traceln(340u, 6u, "BaseThumbnailGenerator_NGViewer::UpdateCacheData - " + OnGetDebugName(srcObject));
+		OnCreateICompile(srcObject, &clip, tPosition, tMI, tMO);
+		cacheItem = null;
+	}
+
 	public virtual void Shutdown()
 	{
 	}
@@ -108,7 +127,7 @@ internal abstract class BaseThumbnailGenerator_NGViewer : ICacheDataGenerator
 		_effMan = iEffectManager;
 		// The effect event is created only when the main priority group is not yet initialised, so
 		// it stays null if loading already finished.
-		if (_effMan != null && !((IOperatorBaseManager)_effMan).IsPrioGroupInitialized(OperatorLoadingPriority.PriorityMain))
+		if (_effMan != null && !((IOperatorBaseManager)_effMan).IsPrioGroupInitialized(OperatorLoadingPriority.System))
 		{
 			_systemEffectLoadedEvent = new ManualResetEvent(initialState: false);
 			((IOperatorBaseManager)_effMan).PrioGroupInitialized += OnOperatorManagerPrioGroupInitialized;

@@ -10,6 +10,22 @@ internal class CFilePlayee : CPlayee
 
     protected AudioSourceInfo? _audioSourceInfoCache;
 
+    /// <summary>
+    /// A playee of a media file: the engine's clip of the file, spanning the clip's in and out
+    /// points (unassigned when the engine opens no clip of it).
+    /// </summary>
+    public unsafe CFilePlayee(string fileName)
+    {
+        CFileNamePlayeeId playeeId = new CFileNamePlayeeId();
+        playeeId.FileName = fileName;
+        _playeeId = playeeId;
+        _clipObject = new RtObjectHandle();
+        _clipObject.op_Assign(NativeMethods.OpenFileClip(fileName));
+        rtiRawClip rawClip = new rtObject(_clipObject.GetRtObject()).As<rtiRawClip>(true);
+        _start = rawClip == null ? MTime.Unassigned : rawClip.GetClipIn();
+        _end = rawClip == null ? MTime.Unassigned : rawClip.GetClipOut();
+    }
+
     public override void InitializeUpdateForThisThread()
     {
     }

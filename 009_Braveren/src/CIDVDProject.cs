@@ -160,9 +160,9 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     /// <summary>
     /// Both index values are written by the engine; read them only when the call returns true.
     /// </summary>
-    public bool AnchorUID_GetBucketAndAnchorIndex(uint anchorUID, ref uint bucketIndex, ref uint anchorIndex)
+    public bool AnchorUID_GetBucketAndAnchorIndex(uint anchorUID, out uint bucketIndex, out uint anchorIndex)
     {
-        return _rtiDVDProject.AnchorUID_GetBucketAndAnchorIndex(anchorUID, ref bucketIndex, ref anchorIndex);
+        return _rtiDVDProject.AnchorUID_GetBucketAndAnchorIndex(anchorUID, out bucketIndex, out anchorIndex);
     }
 
     public bool UID_IsMenuLink(uint linkUID)
@@ -178,14 +178,14 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     /// <summary>
     /// Read menuIndex and linkIndex only when the call returns true.
     /// </summary>
-    public bool MenuLinkUID_GetMenuAndLinkIndex(uint linkUID, ref uint menuIndex, ref uint linkIndex)
+    public bool MenuLinkUID_GetMenuAndLinkIndex(uint linkUID, out uint menuIndex, out uint linkIndex)
     {
-        return _rtiDVDProject.MenuLinkUID_GetMenuAndLinkIndex(linkUID, ref menuIndex, ref linkIndex);
+        return _rtiDVDProject.MenuLinkUID_GetMenuAndLinkIndex(linkUID, out menuIndex, out linkIndex);
     }
 
-    public bool MenuRenderID_GetLink(uint uMenuIndex, uint renderID, ref uint linkUID, ref uint uLinkIndex)
+    public bool MenuRenderID_GetLink(uint uMenuIndex, uint renderID, out uint linkUID, out uint uLinkIndex)
     {
-        return _rtiDVDProject.MenuRenderID_GetLink(uMenuIndex, renderID, ref linkUID, ref uLinkIndex);
+        return _rtiDVDProject.MenuRenderID_GetLink(uMenuIndex, renderID, out linkUID, out uLinkIndex);
     }
 
     public bool Menu_IsUnreachable(uint uMenuIndex)
@@ -254,30 +254,29 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     }
 
     /// <summary>
-    /// The lists are passed by ref, so the engine may replace the caller's list instances rather
-    /// than append to them.
+    /// The lists are out arguments: the engine hands back lists of its own.
     /// </summary>
-    public bool Anchor_GetLinks(uint uAnchorUID, ref List<uint> StartLinkUIDs, ref List<uint> EndLinkUIDs)
+    public bool Anchor_GetLinks(uint uAnchorUID, out List<uint> StartLinkUIDs, out List<uint> EndLinkUIDs)
     {
-        return _rtiDVDProject.Anchor_GetLinks(uAnchorUID, ref StartLinkUIDs, ref EndLinkUIDs);
+        return _rtiDVDProject.Anchor_GetLinks(uAnchorUID, out StartLinkUIDs, out EndLinkUIDs);
     }
 
-    public bool Anchor_GetProgramChains(uint uAnchorUID, ref List<uint> StartProgramChainUIDs, ref List<uint> EndProgramChainUIDs)
+    public bool Anchor_GetProgramChains(uint uAnchorUID, out List<uint> StartProgramChainUIDs, out List<uint> EndProgramChainUIDs)
     {
-        return _rtiDVDProject.Anchor_GetProgramChains(uAnchorUID, ref StartProgramChainUIDs, ref EndProgramChainUIDs);
+        return _rtiDVDProject.Anchor_GetProgramChains(uAnchorUID, out StartProgramChainUIDs, out EndProgramChainUIDs);
     }
 
-    public bool Anchor_GetTopmostProgramChains(uint uAnchorUID, ref List<uint> StartProgramChainUIDs, ref List<uint> EndProgramChainUIDs)
+    public bool Anchor_GetTopmostProgramChains(uint uAnchorUID, out List<uint> StartProgramChainUIDs, out List<uint> EndProgramChainUIDs)
     {
-        return _rtiDVDProject.Anchor_GetTopmostProgramChains(uAnchorUID, ref StartProgramChainUIDs, ref EndProgramChainUIDs);
+        return _rtiDVDProject.Anchor_GetTopmostProgramChains(uAnchorUID, out StartProgramChainUIDs, out EndProgramChainUIDs);
     }
 
     /// <summary>
-    /// Infos is passed by ref and may come back as a different list object.
+    /// Infos is an out argument: the list comes back from the engine.
     /// </summary>
-    public bool AnchorList_GetInfo(ref List<IAnchorInfo> Infos)
+    public bool AnchorList_GetInfo(out List<IAnchorInfo> Infos)
     {
-        return _rtiDVDProject.AnchorList_GetInfo(ref Infos);
+        return _rtiDVDProject.AnchorList_GetInfo(out Infos);
     }
 
 
@@ -332,6 +331,71 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     public ImageParameterUsageFlags[] SupportedParameterUsages
     {
         get { return _parameterUsages; }
+    }
+
+    /// <summary>
+    /// The bucket at the index, as the document's object; null when the project has none there.
+    /// </summary>
+    public IDVDBucket GetBucket(uint index)
+    {
+        NGID bucketId = _rtiDVDProject.GetBucketId(ObjectId, index);
+        return bucketId.IsInvalid() ? null : GetDocument().GetObject(bucketId).As<IDVDBucket>();
+    }
+
+    public uint GetBucketIndex(ID bucketId)
+    {
+        return _rtiDVDProject.GetBucketIndex((NGID)bucketId);
+    }
+
+    /// <summary>
+    /// The menu at the index, as the document's object; null when the project has none there.
+    /// </summary>
+    public IDVDMenu GetMenu(uint index)
+    {
+        NGID menuId = _rtiDVDProject.GetMenuId(ObjectId, index);
+        return menuId.IsInvalid() ? null : GetDocument().GetObject(menuId).As<IDVDMenu>();
+    }
+
+    public uint PGC_GetTargetUID(uint uPGCIndex)
+    {
+        return _rtiDVDProject.PGC_GetTargetUID(uPGCIndex);
+    }
+
+    public uint PGC_GetOriginUID(uint uPGCIndex, out uint uMenuIndex, out uint uLinkIndex)
+    {
+        return _rtiDVDProject.PGC_GetOriginUID(uPGCIndex, out uMenuIndex, out uLinkIndex);
+    }
+
+    /// <summary>
+    /// Asks the thumbnail cache for the project's picture at the parameters' position and marks,
+    /// made from its compile interface; null when there is no thumbnail cache.
+    /// </summary>
+    public unsafe ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+    {
+        CheckState();
+        if (_thumbnailCache == null)
+        {
+            _thumbnailCache = Caches.ThumbnailCache;
+        }
+        if (_thumbnailCache == null)
+        {
+            return null;
+        }
+        CompileHandle compile = new CompileHandle();
+        compile.Bind((vfcore.ChannelHandle*)(void*)MasterObject());
+        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(compile);
+        info._position = parameters.Position;
+        info._markIn = parameters.MarkIn;
+        info._markOut = parameters.MarkOut;
+        info._DebugName = GetType().Name;
+        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
+        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
+        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+        {
+            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+            return _thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
+        }
+        return _thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
     }
 
     #endregion

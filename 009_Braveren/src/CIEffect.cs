@@ -80,10 +80,10 @@ internal class CIEffect : CProxyObjectSnapshot, IEffect
   /// </summary>
   public virtual ICacheRequest GetImage(ICacheDataTarget target, [System.Runtime.InteropServices.InAttribute][System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.LPStruct)] ImageParameters parameters, ThumbnailRequestOptions options, object state)
   {
-    IOperatorProperty prefOperator = GetProperty(SourceCategories.sourceCategoryPrimaryPreview);
+    IOperatorProperty prefOperator = GetProperty(SourceCategories.PrimaryPreview);
     if (prefOperator == null)
     {
-      prefOperator = GetProperty(SourceCategories.sourceCategorySecondaryPreview);
+      prefOperator = GetProperty(SourceCategories.SecondaryPreview);
       if (prefOperator == null) return null;
     }
     IImageSource imageSource = null;
@@ -164,7 +164,7 @@ internal class CIEffect : CProxyObjectSnapshot, IEffect
 
   private string GetUniqueName()
   {
-    string name=NativeWrapper.GetNameFromProperty(GetProperty(Categories)); 
+    string name=Module1.GetNameFromProperty(GetProperty(Categories)); 
     // Keeps this proxy reachable until the native name lookup has returned.
     GC.KeepAlive(this);
     return name;

@@ -6,6 +6,16 @@ internal class CIFaderKeyFrameList : CIKeyFrameList, IFaderKeyFrameList
 {
     private readonly NativeFaderKeyFrameList _FaderKeyFrameList;
 
+    public virtual double GetValue(MTime time)
+    {
+        return _FaderKeyFrameList.GetValue(time);
+    }
+
+    public virtual FaderKeyType GetType(ref MTime time, MTime snap)
+    {
+        return _FaderKeyFrameList.GetType(ref time, snap);
+    }
+
     [HandleProcessCorruptedStateExceptions]
     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
     {

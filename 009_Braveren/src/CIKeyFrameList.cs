@@ -7,10 +7,25 @@ internal class CIKeyFrameList : CListBase<IKeyFrame>, IKeyFrameList, IDisposable
 {
     private readonly NativeKeyFrameList _KeyFrameList;
 
-    public override int Find(IKeyFrame item)
+    protected override int Find(IKeyFrame item)
     {
         // Always reports the item as not found.
         return -1;
+    }
+
+    protected override int GetCount()
+    {
+        return _KeyFrameList.GetCount();
+    }
+
+    protected override IKeyFrame GetItem(int index)
+    {
+        return _KeyFrameList.GetItem(index);
+    }
+
+    public virtual uint FindIndex(MTime time)
+    {
+        return _KeyFrameList.FindIndex(time);
     }
 
     [HandleProcessCorruptedStateExceptions]

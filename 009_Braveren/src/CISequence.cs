@@ -3,6 +3,8 @@ using System;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using System.Collections.Generic;
+using vfcore;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 /// <summary>
 /// A sequence interface that exposes the underlying sequence data in an ngObject
@@ -299,9 +301,9 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     /// <param name="startClipIndex">0-based index of the beginning of the range</param>
     /// <param name="endClipIndex">0-based index of the end of the range</param>
     /// <returns>true if clips were found in the range</returns>
-    public virtual bool GetRange(uint trackIndex, MTime startTime, MTime endTime, ref uint startClipIndex, ref uint endClipIndex)
+    public virtual bool GetRange(uint trackIndex, MTime startTime, MTime endTime, out uint startClipIndex, out uint endClipIndex)
     {
-        return _rtiNGSequence.GetRange(trackIndex, startTime, endTime, ref startClipIndex, ref endClipIndex);
+        return _rtiNGSequence.GetRange(trackIndex, startTime, endTime, out startClipIndex, out endClipIndex);
     }
 
     /// <summary>
@@ -367,54 +369,47 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     /// </summary>
     /// <param name="min">the minimum start time of all clips in the sequence</param>
     /// <param name="max">the maximum end time of all clips in the sequence</param>
-    public virtual void GetMinMax(ref MTime min, ref MTime max)
+    public virtual void GetMinMax(out MTime min, out MTime max)
     {
-        _rtiNGSequence.GetMinMax(ref min, ref max);
+        _rtiNGSequence.GetMinMax(out min, out max);
     } // end GetMinMax
 
-    public virtual bool GetFocus(ref uint trackIndex, ref uint clipIndex)
+    public virtual bool GetFocus(out uint trackIndex, out uint clipIndex)
     {
         // CheckState runs before the focus query, unlike most other members here, which reach the
         // field directly.
         CheckState();
-        return _rtiNGSequence.Edit_GetFocus(ref trackIndex, ref clipIndex);
+        return _rtiNGSequence.Edit_GetFocus(out trackIndex, out clipIndex);
     }
 
-    public virtual bool GetActiveRange(ref MTime start, ref MTime end)
+    public virtual bool GetActiveRange(out MTime start, out MTime end)
     {
-        return _rtiNGSequence.GetActiveRange(ref start, ref end);
+        return _rtiNGSequence.GetActiveRange(out start, out end);
     } // end GetActiveRange
 
     /// <summary>
     /// Gets the active range as a time range  (similar to selection ranges in 4 track systems)
     /// </summary>
     /// <returns>returns true if there is an active range, false if not</returns>
-    public virtual bool GetSelectedRange(ref MTime start, ref MTime end)
+    public virtual bool GetSelectedRange(out MTime start, out MTime end)
     {
-        return _rtiNGSequence.GetSelectedRange(ref start, ref end);
+        return _rtiNGSequence.GetSelectedRange(out start, out end);
     } // end GetSelectedRange
 
-    public virtual bool GetTrimFocus(ref uint trackindex, ref uint clipIndex, ref TrimType trimType, ref TrimPosition trimPosition)
+    public virtual bool GetTrimFocus(out uint trackindex, out uint clipIndex, out TrimType trimType, out TrimPosition trimPosition)
     {
-        uint focus = 0;
-        // On failure the trim type and position outputs are left untouched and false is returned.
-        if(!_rtiNGSequence.Trim_GetFocus(ref trackindex, ref clipIndex, ref focus))
-        {
-            return false;
-        }
+        uint focus;
+        bool focused = _rtiNGSequence.Trim_GetFocus(out trackindex, out clipIndex, out focus);
         // Type and position are both decoded from the single focus value the sequence returns.
         trimType = ConvertTypes.ConvertTrimType(focus);
         trimPosition = ConvertTypes.ConvertTrimPosition(focus);
-        return true;
+        return focused;
     } // end GetTrimFocus
 
-    public virtual bool GetTrimFocusInfo(ref uint trackindex, ref uint clipIndexPrime, ref uint clipIndexSecond, ref TrimType trimTypePrime, ref TrimType trimTypeSecond, ref TrimPosition trimPositionPrime, ref TrimPosition trimPositionSecond)
+    public virtual bool GetTrimFocusInfo(out uint trackindex, out uint clipIndexPrime, out uint clipIndexSecond, out TrimType trimTypePrime, out TrimType trimTypeSecond, out TrimPosition trimPositionPrime, out TrimPosition trimPositionSecond)
     {
-        uint focusstyle = 0, focuspos = 0;
-        if ( !_rtiNGSequence.Trim_GetFocusInfo(ref trackindex, ref clipIndexPrime, ref clipIndexSecond, ref focuspos, ref focusstyle) )
-        {
-            return false;
-        }
+        uint focusstyle, focuspos;
+        bool focused = _rtiNGSequence.Trim_GetFocusInfo(out trackindex, out clipIndexPrime, out clipIndexSecond, out focuspos, out focusstyle);
 
         // The primary edge is decoded from the position value and the secondary edge from the
         // style value.
@@ -424,7 +419,7 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
         trimPositionPrime = ConvertTypes.ConvertTrimPosition(focuspos);
         trimPositionSecond = ConvertTypes.ConvertTrimPosition(focusstyle);
 
-        return true;
+        return focused;
     }
 
     public virtual MTime GetTrimFocusPosition()
@@ -447,9 +442,9 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
         return _rtiNGSequence.Edit_SnapToNonGap(position, track, forwards);
     }
 
-    public virtual void GetTimelineMarkInOut(ref MTime markIn, ref MTime markOut)
+    public virtual void GetTimelineMarkInOut(out MTime markIn, out MTime markOut)
     {
-        _rtiNGSequence.GetTimelineMarkInOut(ref markIn, ref markOut);
+        _rtiNGSequence.GetTimelineMarkInOut(out markIn, out markOut);
     }
 
     public virtual bool IsTrimMode()
@@ -597,18 +592,18 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     #endregion
 
     #region Chapter List
-    public virtual bool GetChapterList(ref System.Collections.Generic.List<Braveren.TaltaNia.IChapterInfo> Info)
+    public virtual bool GetChapterList(out System.Collections.Generic.List<Braveren.TaltaNia.IChapterInfo> Info)
     {
-        return _rtiNGSequence.GetChapterList(ref Info);
+        return _rtiNGSequence.GetChapterList(out Info);
     }
     #endregion
 
     /// <summary>
     /// Returns the current list of Project Notes
     /// </summary>
-    public virtual bool GetProjectNoteList(ref System.Collections.Generic.List<Braveren.TaltaNia.IProjectNoteInfo> Infos)
+    public virtual bool GetProjectNoteList(out System.Collections.Generic.List<Braveren.TaltaNia.IProjectNoteInfo> Infos)
     {
-        return _rtiNGSequence.GetProjectNoteList(ref Infos);
+        return _rtiNGSequence.GetProjectNoteList(out Infos);
     }
 
     /// <summary>
@@ -623,6 +618,134 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     {
         return _rtiNGSequence.IsCopyedEffects(cpClipboard);
     }
+    /// <summary>
+    /// The id of the track at the index; the invalid id when the sequence has none there.
+    /// </summary>
+    public virtual ID GetTrackId(uint trackIndex)
+    {
+        return _rtiNGSequence.Track_GetId(ObjectId, trackIndex);
+    }
+
+    /// <summary>
+    /// The track at the index, as the document's object; null when the sequence has none there.
+    /// </summary>
+    public virtual ITrack GetTrack(uint trackIndex)
+    {
+        NGID trackId = _rtiNGSequence.Track_GetId(ObjectId, trackIndex);
+        return trackId.IsInvalid() ? null : GetDocument().GetObject(trackId).As<ITrack>();
+    }
+
+    public virtual bool GetTrackAndIndex(ID id, out uint trackIndex, out uint clipIndex)
+    {
+        return _rtiNGSequence.GetTrackAndIndex(id, out trackIndex, out clipIndex);
+    }
+
+    public virtual bool GetTrimMonitorPositions(out MTime timePrime, out ID idPrime, out MTime timeSecond, out ID idSecond)
+    {
+        return _rtiNGSequence.GetTrimMonitorPositions(out timePrime, out idPrime, out timeSecond, out idSecond);
+    }
+
+    public virtual bool GetTrimmedAmounts(uint referenceDocVersion, ID objectIdCompare, out MTime trimIn, out MTime trimFadeIn, out MTime trimOut, out MTime trimFadeOut, out MTime trimRecIn, out MTime trimRecOut)
+    {
+        return _rtiNGSequence.GetTrimmedAmounts(referenceDocVersion, objectIdCompare, out trimIn, out trimFadeIn, out trimOut, out trimFadeOut, out trimRecIn, out trimRecOut);
+    }
+
+    public virtual uint GetNodeIdentifier(ID obj, IdentifierType eType)
+    {
+        return _rtiNGSequence.GetNodeIdentifier(obj, eType);
+    }
+
+    public virtual uint GetVolumeNUID(uint TrackIndex)
+    {
+        return _rtiNGSequence.GetVolumeNUID(TrackIndex);
+    }
+
+    public virtual bool Range_GetLastRolling(ref uint trackIndex, ref uint clipIndex, ref int rollingType)
+    {
+        return _rtiNGSequence.Range_GetLastRolling(ref trackIndex, ref clipIndex, ref rollingType);
+    }
+
+    /// <summary>
+    /// The sequence's video format, from its object's resolution; false when it reports none.
+    /// </summary>
+    public virtual bool GetVideoFormat(out VideoFormat vf)
+    {
+        rtiGetResolution resolution = MasterObject().As<rtiGetResolution>(true);
+        VideoSourceInfo info = new VideoSourceInfo();
+        bool known = resolution != null && resolution.GetVideoSourceInfo(MTime.Zero, out info);
+        vf = info.VideoFormat;
+        return known;
+    }
+
+    /// <summary>
+    /// The split shape at the index among those the sequence holds; null past the last.
+    /// </summary>
+    public virtual unsafe SplitGraph GetSplitGraph(uint uIndex)
+    {
+        List<KeyValuePair<uint, SplitGraph>> graphs = Module1.GetSplitGraphs((SequenceHandle*)(void*)MasterObject(), MTime.Unassigned);
+        return uIndex < graphs.Count ? graphs[(int)uIndex].Value : null;
+    }
+
+    #region IBaseClip members (through the sequence object's raw clip)
+
+    public virtual MTime ClipIn
+    {
+        get
+        {
+            rtiRawClip rawClip = MasterObject().As<rtiRawClip>(true);
+            return rawClip == null ? MTime.Unassigned : rawClip.GetClipIn();
+        }
+    }
+
+    public virtual MTime ClipDuration
+    {
+        get
+        {
+            rtiRawClip rawClip = MasterObject().As<rtiRawClip>(true);
+            return rawClip == null ? MTime.Unassigned : rawClip.GetClipDuration();
+        }
+    }
+
+    public virtual MTime ClipOut
+    {
+        get
+        {
+            rtiRawClip rawClip = MasterObject().As<rtiRawClip>(true);
+            return rawClip == null ? MTime.Unassigned : rawClip.GetClipOut();
+        }
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Asks the thumbnail cache for the sequence's picture at the parameters' position and marks,
+    /// made from its compile interface; null when there is no thumbnail cache.
+    /// </summary>
+    public virtual unsafe ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+    {
+        CheckState();
+        ICache thumbnailCache = Caches.ThumbnailCache;
+        if (thumbnailCache == null)
+        {
+            return null;
+        }
+        CompileHandle compile = new CompileHandle();
+        compile.Bind((ChannelHandle*)(void*)MasterObject());
+        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(compile);
+        info._position = parameters.Position;
+        info._markIn = parameters.MarkIn;
+        info._markOut = parameters.MarkOut;
+        info._DebugName = GetType().Name;
+        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
+        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
+        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+        {
+            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+            return thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
+        }
+        return thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+    }
+
     #region IImageSource members
 
     public virtual ImageParameterUsageFlags[] SupportedParameterUsages

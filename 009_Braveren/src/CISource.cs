@@ -2,6 +2,8 @@ using System;
 
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
+using vfcore;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 /// <summary>
 /// Source proxy
@@ -138,7 +140,7 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
 
     #region IAssetOperations Interface Implementation (Part of ISource2)
 
-    public virtual bool GetWavInfo(double SamplesPerSec, ref Braveren.TaltaNia.Wavform WavInfo)
+    public virtual bool GetWavInfo(double SamplesPerSec, out Braveren.TaltaNia.Wavform WavInfo)
     {
 
         MTime sourceDuration = new MTime();
@@ -148,7 +150,7 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
         {
             // A failed category read is only logged; hasAudio stays false and is overwritten below
             // in either case.
-            hasAudio = (Categories & SourceCategories.SourceCategoryAudio) != 0;
+            hasAudio = (Categories & SourceCategories.Audio) != 0;
         }
         catch (System.InvalidOperationException e)
         {
@@ -171,7 +173,7 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
         {
             // Audio info is sampled at time zero.
             MTime t = new MTime( 0.0 );
-            if (resolution.GetAudioSourceInfo(t, ref info))
+            if (resolution.GetAudioSourceInfo(t, out info))
             {
                 channels = (info.Channels == 1 ? 1 : channels);
             }
@@ -227,6 +229,186 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
     }
 
     #endregion IAssetOperations Interface Implemenation
+
+    /// <summary>
+    /// The source's waveform samples from the waveform cache, asked for at once; false when the
+    /// cache gives none.
+    /// </summary>
+    public virtual bool GetAudioDuckingSamples(Braveren.TaltaNia.Wavform WavProp, out Braveren.TaltaNia.AudioDuckingWavSample pSamples)
+    {
+        pSamples = null;
+        ICache cache = Caches.WaveformCache;
+        if (cache == null)
+        {
+            return false;
+        }
+        WavTarget target = new WavTarget();
+        ICacheRequest request;
+        using (WaveFormInfo_ICompile info = new WaveFormInfo_ICompile(GetCompile()))
+        {
+            request = cache.RequestData(info, target, WavProp, CacheOptions.None);
+        }
+        if (request == null || target.Result == null || target.Result._ws == null)
+        {
+            return false;
+        }
+        IWavSamples samples = target.Result._ws;
+        pSamples = new Braveren.TaltaNia.AudioDuckingWavSample();
+        pSamples.m_pSamples = new byte[samples.Channels][];
+        for (byte channel = 0; channel < samples.Channels; channel++)
+        {
+            pSamples.m_pSamples[channel] = samples.GetSamples(channel);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Asks the waveform cache for the samples that WavInfo describes, made from the source's
+    /// compile interface; null when there is no waveform cache.
+    /// </summary>
+    public virtual ICacheRequest GetWav(ICacheDataTarget target, Braveren.TaltaNia.Wavform WavInfo, ThumbnailRequestOptions options, object state)
+    {
+        CheckState();
+        ICache cache = Caches.WaveformCache;
+        if (cache == null)
+        {
+            return null;
+        }
+        WaveFormInfo_ICompile info = new WaveFormInfo_ICompile(GetCompile());
+        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+        {
+            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+            return cache.RequestDataAsync(info, target, WavInfo, prio, CacheOptions.None, state);
+        }
+        return cache.RequestData(info, target, WavInfo, CacheOptions.None);
+    }
+
+    /// <summary>
+    /// Asks the thumbnail cache for the source's picture at the parameters' position and marks,
+    /// made from its compile interface; null when there is no thumbnail cache.
+    /// </summary>
+    public virtual ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+    {
+        CheckState();
+        if (_thumbnailCache == null)
+        {
+            _thumbnailCache = Caches.ThumbnailCache;
+        }
+        if (_thumbnailCache == null)
+        {
+            return null;
+        }
+        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(GetCompile());
+        info._position = parameters.Position;
+        info._markIn = parameters.MarkIn;
+        info._markOut = parameters.MarkOut;
+        info._DebugName = GetType().Name;
+        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
+        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
+        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+        {
+            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+            return _thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
+        }
+        return _thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+    }
+
+    // The source object's compile interface, from which its pictures and waveform are made.
+    private unsafe CompileHandle GetCompile()
+    {
+        CompileHandle compile = new CompileHandle();
+        compile.Bind((ChannelHandle*)(void*)MasterObject());
+        return compile;
+    }
+
+    // Takes the waveform that the cache delivers at once.
+    private class WavTarget : ICacheDataTarget
+    {
+        public WavCacheResult Result;
+
+        public CacheItemCreationHints CreationHints
+        {
+            get { return default(CacheItemCreationHints); }
+        }
+
+        public bool NotifyNewRequest(ICacheRequest request)
+        {
+            return true;
+        }
+
+        public bool Create(ICacheRequest request, byte[] buffer, object bufferDesc)
+        {
+            Result = bufferDesc as WavCacheResult;
+            return Result != null;
+        }
+
+        public bool Create(ICacheRequest request, IntPtr buffer, object bufferDesc)
+        {
+            Result = bufferDesc as WavCacheResult;
+            return Result != null;
+        }
+    }
+
+    #region ICategories, IRouting and IResolution (through the source object)
+
+    /// <summary>
+    /// The source's categories, from its object's IGetCategories; none when it offers that not.
+    /// </summary>
+    public virtual SourceCategories Categories
+    {
+        get
+        {
+            rtiGetCategories categories = MasterObject().As<rtiGetCategories>(true);
+            return categories == null ? (SourceCategories)0 : categories.GetCategories();
+        }
+    }
+
+    public virtual Routings GetAllowedRoutings(SourceCategories categories)
+    {
+        rtiGetRouting routing = MasterObject().As<rtiGetRouting>(true);
+        return routing == null ? Routings.None : routing.GetAllowedRouting((eSourceCategory)categories);
+    }
+
+    public virtual Routings GetRoutings(SourceCategories categories)
+    {
+        rtiGetRouting routing = MasterObject().As<rtiGetRouting>(true);
+        return routing == null ? Routings.None : routing.GetRouting((eSourceCategory)categories);
+    }
+
+    public virtual bool GetVideoSourceInfo(MTime position, out VideoSourceInfo info)
+    {
+        rtiGetResolution resolution = MasterObject().As<rtiGetResolution>(true);
+        info = new VideoSourceInfo();
+        return resolution != null && resolution.GetVideoSourceInfo(position, out info);
+    }
+
+    public virtual bool GetAudioSourceInfo(MTime position, out Braveren.TaltaNia.AudioSourceInfo info)
+    {
+        rtiGetResolution resolution = MasterObject().As<rtiGetResolution>(true);
+        info = new Braveren.TaltaNia.AudioSourceInfo();
+        return resolution != null && resolution.GetAudioSourceInfo(position, out info);
+    }
+
+    /// <summary>
+    /// The start of the media's range; Unassigned when the source reports none.
+    /// </summary>
+    public virtual MTime GetMediaStart()
+    {
+        rtiGetResolution resolution = MasterObject().As<rtiGetResolution>(true);
+        MTime start = new MTime();
+        MTime end = new MTime();
+        return resolution != null && resolution.GetNonDefaultRange(ref start, ref end) ? start : MTime.Unassigned;
+    }
+
+    public virtual MTime GetMediaEnd()
+    {
+        rtiGetResolution resolution = MasterObject().As<rtiGetResolution>(true);
+        MTime start = new MTime();
+        MTime end = new MTime();
+        return resolution != null && resolution.GetNonDefaultRange(ref start, ref end) ? end : MTime.Unassigned;
+    }
+
+    #endregion
 
     /// <summary>
     /// Return ImageParameterUsageFlags that should be exposed through the IImageSource.SupportedParameterUsages property.

@@ -20,6 +20,11 @@ public class ThumbnailInfo_ICompile : BaseThumbnailInfo, IDisposable
 {
 	public readonly CompileHandle		_iCompile;
 
+	public ThumbnailInfo_ICompile(CompileHandle iCompile)
+	{
+		_iCompile = iCompile;
+	}
+
 	public void	Refresh()
 	{
 	}

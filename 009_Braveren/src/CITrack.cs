@@ -84,6 +84,88 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
         return _rtiTrack.GetClipId(_ObjectId, value);
     }
 
+    /// <summary>
+    /// The clip at the index, as the document's object; null when the track has none there.
+    /// </summary>
+    public virtual IBaseClip GetClip(uint clipIndex)
+    {
+        CheckState();
+        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
+        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<IBaseClip>();
+    }
+
+    public virtual ISuggestions GetSuggestions(uint clipIndex)
+    {
+        CheckState();
+        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
+        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<ISuggestions>();
+    }
+
+    /// <summary>
+    /// The speed of the clip at the index, from the clip object; null when there is none.
+    /// </summary>
+    public virtual ISpeed GetClipSpeed(uint clipIndex)
+    {
+        CheckState();
+        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
+        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<ISpeed>();
+    }
+
+    /// <summary>
+    /// The time freeze of the clip at the index, from its freeze object; null when there is none.
+    /// </summary>
+    public virtual ISpeed GetClipTimeFreeze(uint clipIndex)
+    {
+        CheckState();
+        NGID freezeId = _rtiTrack.GetTimeFreezeId(_ObjectId, clipIndex);
+        return freezeId.IsInvalid() ? null : GetDocument().GetObject(freezeId).As<ISpeed>();
+    }
+
+    public virtual ITransition GetFadeIn(uint clipIndex)
+    {
+        CheckState();
+        NGID fadeId = _rtiTrack.GetFadeInId(_ObjectId, clipIndex);
+        return fadeId.IsInvalid() ? null : GetDocument().GetObject(fadeId).As<ITransition>();
+    }
+
+    public virtual ITransition GetFadeOut(uint clipIndex)
+    {
+        CheckState();
+        NGID fadeId = _rtiTrack.GetFadeOutId(_ObjectId, clipIndex);
+        return fadeId.IsInvalid() ? null : GetDocument().GetObject(fadeId).As<ITransition>();
+    }
+
+    /// <summary>
+    /// The trim type of the clip's in or out edge, from its entry; None when the clip has no entry
+    /// or no edge is asked for.
+    /// </summary>
+    public virtual TrimType GetTrimType(uint clipIndex, TrimPosition position)
+    {
+        CheckState();
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
+        if (entry == null || position == TrimPosition.None)
+            return TrimType.None;
+        return ConvertTypes.ConvertTrimType(position == TrimPosition.In ? entry.uTrimIn : entry.uTrimOut);
+    }
+
+    public virtual uint GetClipEntryIndex(uint clipEntryId)
+    {
+        CheckState();
+        return _rtiTrack.GetClipEntryIndex(clipEntryId);
+    }
+
+    public virtual uint GetClipIndex(ID id)
+    {
+        CheckState();
+        return _rtiTrack.GetClipIndex((NGID)id);
+    }
+
+    public virtual IOperatorProperty GetFormatterCustomProperty(uint clipIndex)
+    {
+        CheckState();
+        return _rtiTrack.GetFormatterCustomProperty(clipIndex);
+    }
+
     public virtual ID GetSrcClipId(uint value)
     {
         CheckState();
@@ -97,7 +179,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetRecIn(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tRecIn;
     }
@@ -108,7 +190,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetDuration(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tDuration;
     }
@@ -119,7 +201,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetMarkIn(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tMarkIn;
     }
@@ -130,7 +212,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetMarkOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tMarkOut;
     }
@@ -148,7 +230,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
         else if (ResDebug.Is_wPrintf_User_Level_Active(EXT_NGE_BASE, TEMPORARY_INFO))
             DebugLog.LogFunc(EXT_NGE_BASE, TEMPORARY_INFO, "CITrack::IsSelected");
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         // An unknown index reports not selected. No result is traced on this path.
         if (entry == null)
@@ -167,7 +249,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual bool HasFadeIn(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry != null) && entry.bFadeIn;
     }
@@ -178,7 +260,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual bool HasFadeOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry != null) && entry.bFadeOut;
     }
@@ -189,7 +271,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetRecFadeIn(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tRecFadeIn;
     }
@@ -200,7 +282,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetRecFadeOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tRecFadeOut;
     }
@@ -211,7 +293,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetOverlapIn(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tOverlapIn;
     }
@@ -222,7 +304,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetOverlapOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry == null) ? new MTime(0.0) : entry.tOverlapOut;
     }
 
@@ -245,7 +327,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     {
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry != null) && entry.bRipTrim;
     }
 
@@ -256,7 +338,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     {
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry != null) && entry.bOvrTrim;
     }
 
@@ -267,7 +349,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     {
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry != null) && entry.bSpeed;
     }
 
@@ -278,7 +360,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     {
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry == null) ? new MTime(0.0) : entry.tClipIn;
     }
 
@@ -288,7 +370,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual MTime GetClipOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         return (entry == null) ? new MTime(0.0) : entry.tClipOut;
     }
@@ -328,7 +410,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual int GetZOrder(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
         return (entry == null) ? 0 : entry.zOrder;
     }
 
@@ -348,7 +430,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     {
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         if (entry == null)
             return false;
@@ -366,7 +448,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual bool IsIgnoreTrimOut(uint value)
     {
         CheckState();
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(value);
 
         if (entry == null)
             return false;
@@ -675,10 +757,9 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     }
 
     /// <summary>
-    /// The raw trim types come back from the engine as uint values and are mapped to TrimType only
-    /// on success.
+    /// The raw trim types come back from the engine as uint values and are mapped to TrimType.
     /// </summary>
-    public virtual bool Trim_GetSelection(ref uint uIn, ref TrimType TrimTypeIn, ref uint uOut, ref TrimType TrimTypeOut)
+    public virtual bool Trim_GetSelection(out uint uIn, out TrimType TrimTypeIn, out uint uOut, out TrimType TrimTypeOut)
     {
         if (ResDebug.Is_wPrintf_User_Level_Active(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE))
             DebugLog.LogFunc(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE, "CITrack::Trim_GetSelection");
@@ -687,23 +768,19 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 
         CheckState();
 
-        // These start at zero so the engine receives defined values. Their converted form is
-        // written back only when the call succeeds.
-        uint trimTypeIn = 0;
-        uint trimTypeOut = 0;
+        uint trimTypeIn;
+        uint trimTypeOut;
 
-        // On failure, TrimTypeIn and TrimTypeOut keep the caller's values. uIn and uOut are passed
-        // straight through by reference, so the engine may already have written them.
-        if (!_rtiTrack.Trim_GetSelection(ref uIn, ref trimTypeIn, ref uOut, ref trimTypeOut))
-            return false;
+        // uIn and uOut are passed straight through; the engine writes all four values.
+        bool selected = _rtiTrack.Trim_GetSelection(out uIn, out trimTypeIn, out uOut, out trimTypeOut);
 
         TrimTypeIn = ConvertTypes.ConvertTrimType(trimTypeIn);
         TrimTypeOut = ConvertTypes.ConvertTrimType(trimTypeOut);
 
-        return true;
+        return selected;
     }
 
-    public virtual bool GetRange(MTime startTime, MTime endTime, ref uint startClipIndex, ref uint endClipIndex)
+    public virtual bool GetRange(MTime startTime, MTime endTime, out uint startClipIndex, out uint endClipIndex)
     {
         if (ResDebug.Is_wPrintf_User_Level_Active(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE))
             DebugLog.LogFunc(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE, "CITrack::GetRange");
@@ -711,10 +788,10 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
             DebugLog.LogFunc(EXT_NGE_BASE, TEMPORARY_INFO, "CITrack::GetRange");
 
         CheckState();
-        return _rtiTrack.GetRange(startTime, endTime, ref startClipIndex, ref endClipIndex);
+        return _rtiTrack.GetRange(startTime, endTime, out startClipIndex, out endClipIndex);
     }
 
-    public virtual bool GetMinMax(ref MTime startTime, ref MTime endTime)
+    public virtual bool GetMinMax(out MTime startTime, out MTime endTime)
     {
         if (ResDebug.Is_wPrintf_User_Level_Active(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE))
             DebugLog.LogFunc(EXT_NGE_BASE, TIMELINE_SERVICE_TRACE, "CITrack::GetMinMax");
@@ -722,7 +799,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
             DebugLog.LogFunc(EXT_NGE_BASE, TEMPORARY_INFO, "CITrack::GetMinMax");
 
         CheckState();
-        return _rtiTrack.GetMinMax(ref startTime, ref endTime);
+        return _rtiTrack.GetMinMax(out startTime, out endTime);
     }
 
     public virtual IEffectCollection Effects
@@ -879,7 +956,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
 
         return (entry == null) ? 0 : entry.SpeedMode;
     }
@@ -897,7 +974,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
 
         return (entry == null) ? 0.0 : entry.dSpeed;
     }
@@ -914,7 +991,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
 
         CheckState();
 
-        FxTrackEntries.BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
+        BaseSourceTrackEntry entry = _rtiTrack.GetEntry(clipIndex);
 
         return (entry == null) ? 0 : entry.SpeedOptions;
     }
@@ -963,9 +1040,9 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
         return _rtiTrack.GetMaxSelect();
     }
 
-    public virtual bool GetReplaceHolder(ref MTime shadowIn, ref MTime shadowOut)
+    public virtual bool GetReplaceHolder(out MTime shadowIn, out MTime shadowOut)
     {
-        return _rtiTrack.GetReplaceHolder(ref shadowIn, ref shadowOut);
+        return _rtiTrack.GetReplaceHolder(out shadowIn, out shadowOut);
     }
 
     public virtual bool GetClipTransitionIn(uint uIndex, ref double CT, ref double In, ref double duration, ref bool isCurClip)

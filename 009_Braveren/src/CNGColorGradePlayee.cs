@@ -34,6 +34,44 @@ internal class CNGColorGradePlayee : CNGSequencePlayee, IColorGradeSequencePlaye
 	}
 
 	/// <summary>
+	/// The preview plays a document of its own around the clip, closed with the playee (the
+	/// engine renders it at the video format).
+	/// </summary>
+	private void Initial(NGID trackId, NGID clipId, VideoFormat videoFormat)
+	{
+		uint docId = DocumentManager.Instance().NewObjectIDDocument(clipId);
+		if (docId == 0)
+		{
+			return;
+		}
+		_closeDocument = true;
+		SetId(new NGID(docId));
+	}
+
+	/// <summary>
+	/// The preview's clip takes the color corrections of the clip on the track; nothing happens
+	/// when the clip is not on the track or the preview has no document.
+	/// </summary>
+	public virtual unsafe void SyncCorrections(ID trackID, ID clipID)
+	{
+		NGID trackId = trackID as NGID;
+		NGID clipId = clipID as NGID;
+		if (trackId == null || clipId == null || _id == null || _id.IsInvalid())
+		{
+			return;
+		}
+		IDocumentInstance doc = DocumentManager.Instance().GetDocument(trackId.DocId);
+		ngObject trackObject = doc == null ? null : doc.GetNGObject(trackId);
+		rtiTrack iTrack = trackObject == null ? null : trackObject.As<rtiTrack>(true);
+		uint uTargetClipIndex;
+		if (!GetTargetClipIndex(iTrack, trackId, clipId, doc, out uTargetClipIndex))
+		{
+			return;
+		}
+		NativeMethods.SyncColorGradeCorrections(_viewObjectFrozen.W(), trackId, uTargetClipIndex);
+	}
+
+	/// <summary>
 	/// Finds the position of clipId within the track. Returns false with index 0 when any argument
 	/// is null or invalid, or the clip is not on the track.
 	/// </summary>

@@ -5,6 +5,18 @@ using Braveren.AppFramework;
 
 internal class CNGEWPInputPlayee : CNGSequencePlayee
 {
+	/// <summary>
+	/// A playee of an input clip of an EWP object, in a document of its own around the clip, which
+	/// the playee closes when it is disposed.
+	/// </summary>
+	public CNGEWPInputPlayee(ID ewpID, ID clipID)
+	{
+		uint docId = DocumentManager.Instance().NewObjectIDDocument(clipID);
+		if (docId != 0)
+		{
+			SetId(new NGID(docId));
+		}
+	}
 
 	/// <summary>
 	/// Closes the document only when the id is valid, then always resets it, so a second call does

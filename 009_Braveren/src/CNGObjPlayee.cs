@@ -13,6 +13,28 @@ public class CNGObjPlayee : CPlayee
     protected MTime _tDefMarkOut;
 
     /// <summary>
+    /// A playee of an asset database record: the engine's raw clip of the record's media, with no
+    /// default marks of its own.
+    /// </summary>
+    public unsafe CNGObjPlayee(System.Guid guidDB)
+    {
+        CDBGuidPlayeeId playeeId = new CDBGuidPlayeeId();
+        playeeId.GUID = guidDB;
+        _playeeId = playeeId;
+        _cpObject = new NativeRootObject();
+        _cpObject.op_Assign(NativeMethods.GetDbRecordObject(guidDB));
+        _rtObject = new rtObject((ChannelHandle*)_cpObject.W());
+        _tDefMarkIn = MTime.Unassigned;
+        _tDefMarkOut = MTime.Unassigned;
+    }
+
+    /// <summary> Whether the engine makes a raw clip of the record's media. </summary>
+    public static unsafe bool CanHandle(System.Guid guidDB)
+    {
+        return guidDB != System.Guid.Empty && NativeMethods.GetDbRecordObject(guidDB) != null;
+    }
+
+    /// <summary>
     /// Start and End come straight from the raw clip's in and out points on every read; they are
     /// not cached.
     /// </summary>

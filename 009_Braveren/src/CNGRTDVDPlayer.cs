@@ -1,5 +1,6 @@
 using System;
 using Braveren.TaltaNia;
+using LorveTro;
 /// <summary>
 /// DVD-specific player; adds a first-menu index and render mode on top of the base player.
 /// </summary>

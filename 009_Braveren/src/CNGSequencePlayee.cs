@@ -32,10 +32,25 @@ internal class CNGSequencePlayee : CNGNativeRangePlayee, ISequencePlayee
     }
 
 
+    /// <summary>
+    /// A playee of a clip within its track: the whole track when bEntireTrackToPlay, else the clip
+    /// alone, in the document they belong to (the engine renders it at the video format).
+    /// </summary>
+    public CNGSequencePlayee(ID trackID, ID clipID, VideoFormat videoFormat, bool bEntireTrackToPlay)
+        : this(NGID.op_Implicit(bEntireTrackToPlay ? trackID : clipID))
+    {
+    }
+
+    /// <summary> A playee of one track of a sequence, in the sequence's document. </summary>
+    public CNGSequencePlayee(ID seqID, ID trackID, VideoFormat videoFormat)
+        : this(NGID.op_Implicit(trackID))
+    {
+    }
+
     /// <summary> UnbindNGID </summary>
     private void UnbindNGID()
     {
-        if ((_id != null) && _id.IsInvalid() && _closeDocument)
+        if ((_id != null) && !_id.IsInvalid() && _closeDocument)
         {
             DocumentManager.Instance().CloseDocument(_id.DocId);
         }

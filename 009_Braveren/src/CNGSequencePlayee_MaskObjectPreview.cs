@@ -19,6 +19,19 @@ internal class CNGSequencePlayee_MaskObjectPreview : CNGSequencePlayee, IPanelAs
 	protected bool _isPanelAssetSemiTransparent;
 
 	/// <summary>
+	/// A preview of a mask track of a sequence, the mask's object shown whole or cut out,
+	/// semi-transparent and in 3D as asked.
+	/// </summary>
+	public CNGSequencePlayee_MaskObjectPreview(ID seqID, ID trackID, VideoFormat videoFormat, bool isShowWholeObject, bool isMaskObjectSemiTransparent, bool is3DPreview)
+		: base(seqID, trackID, videoFormat)
+	{
+		_videoFormat = videoFormat;
+		_isShowWholeObject = isShowWholeObject;
+		_isPanelAssetSemiTransparent = isMaskObjectSemiTransparent;
+		_isMask3DPreview = is3DPreview;
+	}
+
+	/// <summary>
 	/// Wraps a single shape operator in a mask shape group by setting the group's shapes parameter
 	/// as one discrete keyframe at time zero.
 	/// </summary>

@@ -60,7 +60,7 @@ internal class CPlayeeController : IPlayeeController
 		{
 			return new CNullPlayee();
 		}
-		IDocumentInstance document = DocumentManager.Instance().GetDocument(id.DocId);
+		IDocumentInstance document = DocumentManager.Instance().GetDocument(NGID.op_Implicit(id).DocId);
 		if (document == null)
 		{
 			// Reaching here means CanCreatePlayee already found the document and object, so a null
@@ -78,28 +78,41 @@ internal class CPlayeeController : IPlayeeController
 		{
 			if (playeeCreator.CanHandle(nGObject))
 			{
-				return playeeCreator.Create(id);
+				return playeeCreator.Create(NGID.op_Implicit(id));
 			}
 		}
 		// Built-in checks run in this order; the first match wins, so a sequence is never treated
 		// as a DVD, title or native range.
 		if (nGObject.As<rtiNGSequence>() != null)
 		{
-			return new CNGSequencePlayee(id);
+			return new CNGSequencePlayee(NGID.op_Implicit(id));
 		}
-		if (CDVDPlayee.CanHandle(id))
+		if (CDVDPlayee.CanHandle(NGID.op_Implicit(id)))
 		{
-			return new CDVDPlayee(id);
+			return new CDVDPlayee(NGID.op_Implicit(id));
 		}
 		if (CIMGTitlePlayee.CanHandle(nGObject))
 		{
-			return new CIMGTitlePlayee(id);
+			return new CIMGTitlePlayee(NGID.op_Implicit(id));
 		}
 		if (nGObject.As<rtiGetResolution>() != null)
 		{
-			return new CNGNativeRangePlayee(id);
+			return new CNGNativeRangePlayee(NGID.op_Implicit(id));
 		}
 		return new CNullPlayee();
+	}
+
+	public virtual IPlayee CreatePlayee(string fileName)
+	{
+		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
+		{
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", fileName);
+		}
+		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
+		{
+			DebugLog.LogFunc(341u, 3u, "CPlayeeController::CreatePlayee");
+		}
+		return new CFilePlayee(fileName);
 	}
 
 	public virtual IPlayee CreatePlayee(Guid guidDB)
@@ -131,7 +144,7 @@ internal class CPlayeeController : IPlayeeController
 		{
 			DebugLog.LogFunc(341u, 3u, "CPlayeeController::CanCreatePlayee");
 		}
-		IDocumentInstance document = DocumentManager.Instance().GetDocument(id.DocId);
+		IDocumentInstance document = DocumentManager.Instance().GetDocument(NGID.op_Implicit(id).DocId);
 		if (document == null)
 		{
 			return false;
@@ -224,7 +237,7 @@ internal class CPlayeeController : IPlayeeController
 		{
 			DebugLog.LogFunc(341u, 3u, "CPlayeeController::CreateColorGradePlayee");
 		}
-		return new CNGColorGradePlayee(trackID, clipID, videoFormat);
+		return new CNGColorGradePlayee(NGID.op_Implicit(trackID), NGID.op_Implicit(clipID), videoFormat);
 	}
 
 	public virtual IPlayee CreateEWPInputPlayee(ID ewpID, ID clipID)

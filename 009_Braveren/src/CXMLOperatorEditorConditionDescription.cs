@@ -341,6 +341,19 @@ class CXMLOperatorEditorConditionDescription
     public bool IsEnviromentCondition() { return (_ConditionType == ConditionType.CT_ENVIRONMENT); }
 
     /// <summary>
+    /// The condition's action when it holds (None for an activating condition, Disable for a
+    /// deactivating one), the other of the two when it does not.
+    /// </summary>
+    public ConditionAction Check(IOperatorProperty iOP, MTime pos, IConditionEnvironment env)
+    {
+        if (DoCheck(iOP, pos, env, new List<int>()))
+        {
+            return _Action;
+        }
+        return _Action == ConditionAction.None ? ConditionAction.Disable : ConditionAction.None;
+    }
+
+    /// <summary>
     /// Returns true when this condition's comparison holds and every resolved sub condition also
     /// holds. The path lists the IDs of the calling conditions; callers at the top pass an empty
     /// list.

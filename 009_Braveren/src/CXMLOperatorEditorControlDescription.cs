@@ -245,6 +245,72 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
         return ConditionAction.None;
 	}
 
+	/// <summary>
+	/// The text a control shows for a value: an enum control (EnumString) the item the value
+	/// selects, through EnumValues when the control maps its items, else by position; any other
+	/// control the value itself.
+	/// </summary>
+	public virtual string TranslateValue(ParameterValue value)
+	{
+		if (!_valid || value == null)
+		{
+			return "";
+		}
+		int number;
+		if (value is TypedParameterValue<double>)
+		{
+			double d = ((TypedParameterValue<double>)value).Value;
+			number = (int)d;
+			if (GetAttribute(OperatorXMLTags.UIDesc_Editor_EnumControl_EnumString) == "")
+			{
+				return XmlConvert.ToString(d);
+			}
+		}
+		else if (value is TypedParameterValue<int>)
+		{
+			number = ((TypedParameterValue<int>)value).Value;
+		}
+		else if (value is TypedParameterValue<string>)
+		{
+			return ((TypedParameterValue<string>)value).Value;
+		}
+		else if (value is TypedParameterValue<bool>)
+		{
+			return XmlConvert.ToString(((TypedParameterValue<bool>)value).Value);
+		}
+		else
+		{
+			return value.ToString();
+		}
+		string items = GetAttribute(OperatorXMLTags.UIDesc_Editor_EnumControl_EnumString);
+		if (items == "")
+		{
+			return XmlConvert.ToString(number);
+		}
+		string[] arrayItems = items.Split(';');
+		int index = number;
+		string mapping = GetAttribute(OperatorXMLTags.UIDesc_Editor_EnumControl_EnumValues);
+		if (mapping != "")
+		{
+			index = -1;
+			string[] values = mapping.Split(';');
+			for (int i = 0; i < values.Length; i++)
+			{
+				int v;
+				if (int.TryParse(values[i].Trim(), out v) && v == number)
+				{
+					index = i;
+					break;
+				}
+			}
+		}
+		if (index < 0 || index >= arrayItems.Length)
+		{
+			return XmlConvert.ToString(number);
+		}
+		return arrayItems[index];
+	}
+
 	public bool IsValid
 	{
 		get

@@ -48,14 +48,14 @@ class CXMLOperatorEditorGroupDescription : IOperatorEditorGroupDescription
 
         // Expanded is the default. Only an exact match with the second entry of the ';'-separated
         // init-state list collapses the group; any other value keeps it expanded.
-        _initialState = GroupInitialState.e_grp_expanded;
+        _initialState = GroupInitialState.Expanded;
         if (group.HasAttribute(OperatorXMLTags.UIDesc_Editor_Group_InitState))
         {
             string str2 = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_InitState);
             string[] str3 = OperatorXMLTags.UIDesc_Editor_Group_InitStateEnum.Split(';');
             if (str2 == str3[1])
             {
-                _initialState = GroupInitialState.e_grp_collapsed;
+                _initialState = GroupInitialState.Collapsed;
             }
         }
 

@@ -200,8 +200,8 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
       }
    }
    /// <summary>
-   /// Returns the first action that is not NORMAL, in the order the conditions appear in the
-   /// preset's ID list. NORMAL is returned when there are no conditions or when all of them pass.
+   /// Returns the first action that is not None, in the order the conditions appear in the
+   /// preset's ID list. None is returned when there are no conditions or when all of them pass.
    /// </summary>
    public virtual ConditionAction CheckConditions(IOperatorProperty iOP, MTime pos, IConditionEnvironment env)
    {
@@ -210,14 +210,14 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
          foreach (CXMLOperatorEditorConditionDescription cond in _conditions)
          {
             ConditionAction action = cond.Check(iOP, pos, env);
-            if (action != ConditionAction.NORMAL)
+            if (action != ConditionAction.None)
             {
                return action;
             }
          }
-         return ConditionAction.NORMAL;
+         return ConditionAction.None;
       }
-      return ConditionAction.NORMAL;
+      return ConditionAction.None;
    }
 
    #region Implementation
@@ -236,7 +236,7 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
       // attribute is absent.
       if (presetNode.HasAttribute(OperatorXMLTags.UIDesc_Preset_ID))
       {
-         if (!presetNode.ParseInt(ref _ID, OperatorXMLTags.UIDesc_Preset_ID))
+         if (!Module1.ParseInt(ref _ID, presetNode, OperatorXMLTags.UIDesc_Preset_ID))
          {
             ResDebug.wPrintf(201U, 0x15U, "*** " + "CXMLOperatorPreset::ParsePreset" + " " + xmlFilename +
                " Invalid preset ID.\n");
@@ -251,7 +251,7 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
 
       if (presetNode.HasAttribute(OperatorXMLTags.UIDesc_Preset_Priority))
       {
-         if (!presetNode.ParseInt(ref _priority, OperatorXMLTags.UIDesc_Preset_Priority))
+         if (!Module1.ParseInt(ref _priority, presetNode, OperatorXMLTags.UIDesc_Preset_Priority))
          {
             GC.KeepAlive(this);
             return;
@@ -277,7 +277,7 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
          if (presetNode.HasAttribute(OperatorXMLTags.UIDesc_Preset_Group_ConditionIDs) && envCond != null && envCond.Count > 0)
          {
             List<int> guids = new List<int>();
-            if (presetNode.ParseIntList(guids, OperatorXMLTags.UIDesc_Preset_Group_ConditionIDs))
+            if (Module1.ParseIntList(guids, presetNode, OperatorXMLTags.UIDesc_Preset_Group_ConditionIDs))
             {
                foreach (int guid in guids)
                {

@@ -216,7 +216,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
                 if (io.HasAttribute(OperatorXMLTags.UIDesc_IOLimit_TotalInputs))
                     _NInputs = int.Parse(io.GetAttribute(OperatorXMLTags.UIDesc_IOLimit_TotalInputs));
                 if (io.HasAttribute(OperatorXMLTags.UIDesc_IOLimit_TotalInputs))
-                    _SourceCategories = (SourceCategories)int.Parse(io.GetAttribute(OperatorXMLTags.UIDesc_IOLimit_TotalInputs));
+                    _SourceCategories = (Braveren.TaltaNia.SourceCategories)int.Parse(io.GetAttribute(OperatorXMLTags.UIDesc_IOLimit_TotalInputs));
             }
             else
                 _NInputs = -1;

@@ -61,7 +61,22 @@ internal class SyncPipWithSplitShapeCommand : BaseSplitGraphCommand, ISyncPipWit
         InitWidthAndHeight(iSequence);
         // Casting to uint is safe here only because OnIsInitialized has already rejected negative
         // indexes.
-        return SyncPipWithSplitShape(iSequence, (uint)_trackIndex, (uint)_clipIndex);
+        return SyncPipWithSplitShape(iSequence, (uint)_trackIndex, (uint)_clipIndex, _currentTime);
+    }
+
+    /// <summary>
+    /// Whether the pip clip's values are those that its track's split shape gives at the current
+    /// time; false for an id that names no sequence.
+    /// </summary>
+    public virtual unsafe bool IsPipSyncWithSplitShape(IDocument document, ID id, uint uTrackIndex, uint uClipIndex)
+    {
+        SequenceHandle* iSequence = GetSequenceHandle(id);
+        if (iSequence == null)
+        {
+            return false;
+        }
+        InitWidthAndHeight(iSequence);
+        return IsPipSyncWithSplitShape(iSequence, uTrackIndex, uClipIndex, _currentTime);
     }
 
     public virtual bool AddInsertInfo(Braveren.TaltaNia.Commands.Sequence.RecordInsertInfo info)
@@ -175,6 +190,59 @@ internal class SetMotionTrackPathCommand : BaseSplitGraphCommand, ISetMotionTrac
     /// Check for edit arguments.
     /// </summary>
     public override bool OnIsInitialized() => _srcDocument != null && _srcID != null;
+
+    /// <summary>
+    /// The edit carries the motion-track paths that SetMotionTrackPath set in the source document
+    /// into this sequence.
+    /// </summary>
+    public override unsafe bool OnDoEditSequence(SequenceHandle* iSequence)
+    {
+        return Module1.CopyMotionTrackPaths(GetSequenceHandle(_srcID), iSequence);
+    }
+
+    /// <summary>
+    /// The track's motion-track path: its points per time, read from the path data; false (and
+    /// null) when the track has none.
+    /// </summary>
+    public virtual unsafe bool GetMotionTrackPath(IDocument document, ID id, UInt32 uTrackIndex, ref List<Tuple<List<Point>, MTime>> motionTrackPath)
+    {
+        SequenceHandle* iSequence = GetSequenceHandle(id);
+        byte[] data = iSequence == null ? null : Module1.GetMotionTrackPath(iSequence, uTrackIndex);
+        motionTrackPath = data == null ? null : GetMotionTrackPathFromBinaryData(data);
+        return motionTrackPath != null;
+    }
+
+    /// <summary>
+    /// Sets the track's motion-track path to the path data that the actions carry (the action
+    /// whose key holds a byte array) and keeps the edit's keyframe times; nothing is set once the
+    /// run is cancelled.
+    /// </summary>
+    public virtual unsafe bool SetMotionTrackPath(IDocument document, ID id, Int32 trackIndex, OperatorInterpolationAction[] actions, bool isNeedDeleteKeyFrames, bool isNeedSyncKeyFrames, MTime newAddedStartTime, MTime newAddedEndTime, MTime modifyStartTime, MTime modifyEndTime)
+    {
+        _trackIndex = trackIndex;
+        _actions = actions;
+        _isNeedDeleteKeyFrames = isNeedDeleteKeyFrames;
+        _isNeedSyncKeyFrames = isNeedSyncKeyFrames;
+        _newAddedStartTime = newAddedStartTime;
+        _newAddedEndTime = newAddedEndTime;
+        _modifyStartTime = modifyStartTime;
+        _modifyEndTime = modifyEndTime;
+        SequenceHandle* iSequence = GetSequenceHandle(id);
+        if (_isCanceled || trackIndex < 0 || actions == null || iSequence == null)
+        {
+            return false;
+        }
+        foreach (OperatorInterpolationAction action in actions)
+        {
+            TypedParameterValue<byte[]> pathData = action.key.key.Value as TypedParameterValue<byte[]>;
+            if (pathData != null)
+            {
+                _trackIndexSet.Add(trackIndex);
+                return Module1.SetMotionTrackPath(iSequence, (uint)trackIndex, pathData.Value);
+            }
+        }
+        return false;
+    }
 
     public virtual IDocument SrcDocument { set => _srcDocument = value; }
     public virtual ID SrcID { set => _srcID = value; }

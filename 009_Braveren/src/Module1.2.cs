@@ -658,19 +658,6 @@ internal static partial class Module1
 	}
 
 	/// <summary>
-	/// Returns an empty string for a null property.
-	/// </summary>
-	internal static string GetNameFromProperty(IOperatorProperty iProp)
-	{
-		string result = string.Empty;
-		if (iProp == null)
-		{
-			return result;
-		}
-		return GetUniqueNameFromOperatorID(iProp.ID);
-	}
-
-	/// <summary>
 	/// Produces four actions for parameters 1000 and 1001: first add a point at time 0 for each,
 	/// then set the value for each. The add actions come first, so the points exist before the
 	/// values are set.

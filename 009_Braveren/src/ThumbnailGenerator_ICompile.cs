@@ -16,4 +16,63 @@ internal partial class ThumbnailGenerator_ICompile : BaseThumbnailGenerator_NGVi
 	{
 		_compileClipCreator = compileClipCreator;
 	}
+
+	/// <summary>
+	/// One thumbnail for each compile and position.
+	/// </summary>
+	protected override unsafe CacheKey OnCreateCacheKey(object srcObject, object requestProps)
+	{
+		ThumbnailInfo_ICompile info = srcObject as ThumbnailInfo_ICompile;
+		if (info == null || info._iCompile == null)
+		{
+			return new CacheKey(GetType(), 0);
+		}
+		return new CacheKey(GetType(), ((long)info._iCompile.GetNative()).GetHashCode() ^ info._position.GetHashCode());
+	}
+
+	/// <summary>
+	/// The creator compiles the clip of the info's compile object; false when there is none.
+	/// </summary>
+	protected override unsafe bool OnCreateICompile(object srcObject, ViewHandle* cpClip, mtime* tPosition, mtime* tMI, mtime* tMO)
+	{
+		ThumbnailInfo_ICompile info = srcObject as ThumbnailInfo_ICompile;
+		if (info == null || info._iCompile == null || _compileClipCreator == null)
+		{
+			return false;
+		}
+		return _compileClipCreator.CreateCompileClip(null, (CPNGObject*)info._iCompile.GetNative(), tMI, tMO, tPosition) != null;
+	}
+
+	/// <summary>
+	/// The info's position and marks where it gives them; else the given (automatic) time stays.
+	/// </summary>
+	protected override unsafe mtime* OnGetPosition(mtime* tPositionOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._position.IsAssigned)
+		{
+			*tPositionOrAuto = new mtime(info._position.Seconds);
+		}
+		return tPositionOrAuto;
+	}
+
+	protected override unsafe mtime* OnGetMarkIn(mtime* tMIOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._markIn.IsAssigned)
+		{
+			*tMIOrAuto = new mtime(info._markIn.Seconds);
+		}
+		return tMIOrAuto;
+	}
+
+	protected override unsafe mtime* OnGetMarkOut(mtime* tMOOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._markOut.IsAssigned)
+		{
+			*tMOOrAuto = new mtime(info._markOut.Seconds);
+		}
+		return tMOOrAuto;
+	}
 }

@@ -17,4 +17,59 @@ internal partial class ThumbnailGenerator_URI : BaseThumbnailGenerator_NGViewer
 	{
 		_compileClipCreator = compileClipCreator;
 	}
+
+	/// <summary>
+	/// One thumbnail for each file and position.
+	/// </summary>
+	protected override unsafe CacheKey OnCreateCacheKey(object srcObject, object requestProps)
+	{
+		ThumbnailInfo_URI info = srcObject as ThumbnailInfo_URI;
+		if (info == null || info._filename == null)
+		{
+			return new CacheKey(GetType(), 0);
+		}
+		return new CacheKey(GetType(), info._filename.ToLowerInvariant().GetHashCode() ^ info._position.GetHashCode());
+	}
+
+	/// <summary>
+	/// The engine opens the file as an object and compiles the clip that shows it; the stand-in
+	/// engine opens no file as an object, so there is no clip to compile.
+	/// </summary>
+	protected override unsafe bool OnCreateICompile(object srcObject, ViewHandle* cpClip, mtime* tPosition, mtime* tMI, mtime* tMO)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// The info's position and marks where it gives them; else the given (automatic) time stays.
+	/// </summary>
+	protected override unsafe mtime* OnGetPosition(mtime* tPositionOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._position.IsAssigned)
+		{
+			*tPositionOrAuto = new mtime(info._position.Seconds);
+		}
+		return tPositionOrAuto;
+	}
+
+	protected override unsafe mtime* OnGetMarkIn(mtime* tMIOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._markIn.IsAssigned)
+		{
+			*tMIOrAuto = new mtime(info._markIn.Seconds);
+		}
+		return tMIOrAuto;
+	}
+
+	protected override unsafe mtime* OnGetMarkOut(mtime* tMOOrAuto, object srcObject)
+	{
+		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
+		if (info != null && info._markOut.IsAssigned)
+		{
+			*tMOOrAuto = new mtime(info._markOut.Seconds);
+		}
+		return tMOOrAuto;
+	}
 }

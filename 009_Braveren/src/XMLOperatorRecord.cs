@@ -495,7 +495,7 @@ public partial class CXMLOperatorRecord
 /// </summary>
 public class CXMLOperatorRecordCache
 {
-    private static Dictionary<Braveren.TaltaNia.OperatorId, CXMLOperatorRecord> _dic;
+    private static Dictionary<Braveren.TaltaNia.OperatorId, CXMLOperatorRecord> _dic = new Dictionary<Braveren.TaltaNia.OperatorId, CXMLOperatorRecord>();
 
     public static CXMLOperatorRecord Get(Braveren.TaltaNia.OperatorId id)
     {

@@ -60,12 +60,12 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 		_editorID = 0;
 		if (element.HasAttribute(OperatorXMLTags.UIDesc_Editor_ID) == true)
 		{
-			XMLCommon.ParseInt(ref _editorID, element, OperatorXMLTags.UIDesc_Editor_ID);
+			Module1.ParseInt(ref _editorID, element, OperatorXMLTags.UIDesc_Editor_ID);
 		}
 
 		
 		// Without a media attribute the editor supports both video and stills.
-		_media = SourceCategories.Video | SourceCategories.Still;
+		_media = Braveren.TaltaNia.SourceCategories.Video | Braveren.TaltaNia.SourceCategories.Still;
 		if (element.HasAttribute(OperatorXMLTags.UIDesc_Editor_Media) == true)
 		{
 			string[] rawmedia = element.GetAttribute(OperatorXMLTags.UIDesc_Editor_Media).Split(';');
@@ -81,16 +81,16 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 
 				if (m == mediaNames[1])
 				{
-					_media |= SourceCategories.Video;
+					_media |= Braveren.TaltaNia.SourceCategories.Video;
 				}
 				if (m == mediaNames[2])
 				{
-					_media |= SourceCategories.Still;
+					_media |= Braveren.TaltaNia.SourceCategories.Still;
 				}
 			}
 
 			// If no recognised media name is found, the editor stays invalid.
-			if ((_media & (SourceCategories.Video | SourceCategories.Still)) == 0)
+			if ((_media & (Braveren.TaltaNia.SourceCategories.Video | Braveren.TaltaNia.SourceCategories.Still)) == 0)
 			{
                 ResDebug.wPrintf(201u, 21u, "*** CXMLOperatorEditorDescription::CXMLOperatorEditorDescription " + xmlname + " Empty editor media description.\n");
                 return;
@@ -107,7 +107,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 			_custom = CustomEditorType.Modal;
 			if (element.HasAttribute(OperatorXMLTags.UIDesc_Editor_CustomModal) == true && element.GetAttribute(OperatorXMLTags.UIDesc_Editor_CustomModal).ToUpper() == "FALSE")
 			{
-				_custom = CustomEditorType.NonModal;
+				_custom = CustomEditorType.Modeless;
 			}
 		}
 
@@ -296,7 +296,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
         List<int> onlyids = new List<int>();
         // A presets attribute that fails to parse as an integer list makes the whole editor
         // invalid.
-        if (element.HasAttribute(OperatorXMLTags.UIDesc_Editor_Presets) == true && XMLCommon.ParseIntList(onlyids, element, OperatorXMLTags.UIDesc_Editor_Presets) == false)
+        if (element.HasAttribute(OperatorXMLTags.UIDesc_Editor_Presets) == true && Module1.ParseIntList(onlyids, element, OperatorXMLTags.UIDesc_Editor_Presets) == false)
         {
             // Invalid onlypresets.
             ResDebug.wPrintf(201u, 21u, "*** CXMLOperatorEditorDescription::CXMLOperatorEditorDescription " + xmlname + " Invalid editor presets.\n");
@@ -335,7 +335,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 		_elements = new List<IOperatorEditorElement>();
 		// Elements are parsed after conditions and path groups because they are resolved against
 		// both maps.
-		XMLCommon.ParseElements(element.ChildNodes, xmlname, _elements, edconditions, groupidmap, localization);
+		Module1.ParseElements(element.ChildNodes, xmlname, _elements, edconditions, groupidmap, localization);
 
 		// An editor with no elements is only reported here; it is still marked valid.
 		if (_elements.Count == 0 && _custom != CustomEditorType.None)

@@ -71,6 +71,12 @@ namespace Braveren.TaltaNia
         // The program's master audio track.
         MasterAudio = 0x40000,
 
+        // Operator kinds of an effect beside Source/Effect/Transition: a transition's original
+        // (template) property, and the effect's preview operators, primary first.
+        Original = 0x80000,
+        PrimaryPreview = 0x100000,
+        SecondaryPreview = 0x200000,
+
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         VideoAudio = AV,
     }
@@ -1145,14 +1151,13 @@ Mono = None,
 
     public abstract class LockedMediaUsageEventArgs : EventArgs
     {
-        public abstract Guid MediaGuid { get; }
-        public abstract string FeatureName { get; }
-        public abstract string FeatureUsage { get; }
+        public abstract Guid MediaGuid { get; set; }
+        public abstract string FeatureName { get; set; }
+        public abstract string FeatureUsage { get; set; }
         /// <summary>
-        /// This property is set-only. Handlers can grant or refuse use, but they cannot read a
-        /// value that another handler set before them.
+        /// Handlers grant or refuse use; the raiser reads the final value back.
         /// </summary>
-        public abstract bool Permitted { set; }
+        public abstract bool Permitted { get; set; }
     }
 
     public class MediaFeatureActivationEventArgs : EventArgs

@@ -115,13 +115,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The frame is scaled to exactly width by height without keeping aspect. The
                 // caller relies on this when copying into buffers of width * height * 4 bytes.
                 param.DontKeepAspect = true;
-                var evt = new GrabImage();
+                var evt = new Util.DelayLoadedMrThumbnail();
                 var request = imgSource.GetImage(evt, param, ThumbnailRequestOptions.Cache, null);
                 // Only a request already finished when GetImage returns yields a frame. Anything
                 // else returns null, and the caller substitutes black.
                 if (request.State == CacheRequestState.Finished)
                 {
-                    return evt._bitmapSource;
+                    return evt.BitmapSource;
                 }
             }
             return null;

@@ -1867,7 +1867,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 recordDuration = param.Duration;
                 srcCategory = param.SourceCategory;
             }
-            storylineInsertCommand.Categories = srcCategory;
+            storylineInsertCommand.Categories = (Braveren.TaltaNia.Commands.Sequence.SourceCategories)srcCategory;
 
             // An empty or reversed mark range is ignored so the whole source is inserted. Example:
             // in 5 s, out 5 s gives duration 0 and is dropped.
@@ -1917,7 +1917,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                     // Scene sub records are inserted by their parent record and element path,
                     // using the mark range.
-                    if ((renderInfo == null) && dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & AssetStatusFlags.Scene) == AssetStatusFlags.Scene))
+                    if ((renderInfo == null) && dbObject.Record is DbSubRecord && ((dbObject.Record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation))
                     {
                         DbSubRecord dbSubRecord = (DbSubRecord)dbObject.Record;
                         uint[] elementPath = new uint[dbSubRecord.SubIdPath.Length];

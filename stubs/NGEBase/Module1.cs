@@ -165,6 +165,108 @@ internal partial class Module1
 		return null;
 	}
 
+	// The split shapes a sequence holds, with the track each is on.
+	internal static unsafe List<KeyValuePair<uint, Braveren.TaltaNia.SplitGraph>> GetSplitGraphs(vfcore.SequenceHandle* sequence, Braveren.TaltaNia.MTime time)
+	{
+		List<KeyValuePair<uint, Braveren.TaltaNia.SplitGraph>> graphs = new List<KeyValuePair<uint, Braveren.TaltaNia.SplitGraph>>();
+		string prefix = (long)sequence + "/";
+		lock (_splitGraphs)
+		{
+			foreach (KeyValuePair<string, Braveren.TaltaNia.SplitGraph> entry in _splitGraphs)
+			{
+				if (entry.Key.StartsWith(prefix, StringComparison.Ordinal))
+					graphs.Add(new KeyValuePair<uint, Braveren.TaltaNia.SplitGraph>(uint.Parse(entry.Key.Split('/')[1]), entry.Value.Copy()));
+			}
+		}
+		return graphs;
+	}
+
+	// The editing state of a sequence's split shapes (the split-graph operators' editing flag).
+	private static readonly Dictionary<long, bool> _splitGraphEditing = new Dictionary<long, bool>();
+
+	internal static unsafe bool SetSplitGraphEditing(vfcore.SequenceHandle* sequence, bool editing)
+	{
+		if (sequence == null)
+			return false;
+		lock (_splitGraphEditing)
+		{
+			_splitGraphEditing[(long)sequence] = editing;
+		}
+		return true;
+	}
+
+	// The motion-track path (the mask operator's path data) the engine keeps per sequence track.
+	private static readonly Dictionary<string, byte[]> _motionTrackPaths = new Dictionary<string, byte[]>();
+
+	internal static unsafe bool SetMotionTrackPath(vfcore.SequenceHandle* sequence, uint track, byte[] data)
+	{
+		if (sequence == null)
+			return false;
+		lock (_motionTrackPaths)
+		{
+			_motionTrackPaths[(long)sequence + "/" + track] = data == null ? null : (byte[])data.Clone();
+		}
+		return true;
+	}
+
+	internal static unsafe byte[] GetMotionTrackPath(vfcore.SequenceHandle* sequence, uint track)
+	{
+		byte[] data;
+		lock (_motionTrackPaths)
+		{
+			return _motionTrackPaths.TryGetValue((long)sequence + "/" + track, out data) && data != null ? (byte[])data.Clone() : null;
+		}
+	}
+
+	// Carries every track's motion-track path of one sequence into another.
+	internal static unsafe bool CopyMotionTrackPaths(vfcore.SequenceHandle* source, vfcore.SequenceHandle* target)
+	{
+		if (source == null || target == null)
+			return false;
+		string prefix = (long)source + "/";
+		lock (_motionTrackPaths)
+		{
+			foreach (KeyValuePair<string, byte[]> entry in new List<KeyValuePair<string, byte[]>>(_motionTrackPaths))
+			{
+				if (entry.Key.StartsWith(prefix, StringComparison.Ordinal))
+					_motionTrackPaths[(long)target + entry.Key.Substring(prefix.Length - 1)] = entry.Value;
+			}
+		}
+		return true;
+	}
+
+	// A plug-in's own effect editor (its window and the values it edits) belongs to the plug-in; the
+	// stand-in engine loads none, so no editor opens, has a window or takes a value.
+	internal static unsafe bool EffectEditorOpen(void* editor, IntPtr hwndParent)
+	{
+		return false;
+	}
+
+	internal static unsafe bool EffectEditorClose(void* editor)
+	{
+		return false;
+	}
+
+	internal static unsafe System.Windows.Rect EffectEditorGetRect(void* editor)
+	{
+		return System.Windows.Rect.Empty;
+	}
+
+	internal static unsafe bool EffectEditorUpdateBegin(void* editor, Braveren.TaltaNia.EffectEditorUpdateReason reason)
+	{
+		return false;
+	}
+
+	internal static unsafe bool EffectEditorSetValue(void* editor, int paramId, double value)
+	{
+		return false;
+	}
+
+	internal static unsafe bool EffectEditorUpdateEnd(void* editor)
+	{
+		return false;
+	}
+
 	// A smart collection's theme (an operator) and the properties written into it; the stand-in engine starts a collection with no theme.
 	private static readonly Dictionary<long, Braveren.TaltaNia.IOperatorProperty> _collectionProperties = new Dictionary<long, Braveren.TaltaNia.IOperatorProperty>();
 
@@ -174,6 +276,15 @@ internal partial class Module1
 		lock (_collectionProperties)
 		{
 			return _collectionProperties.TryGetValue((long)collection, out property) ? property.ID : Braveren.TaltaNia.OperatorId.Empty;
+		}
+	}
+
+	internal static unsafe Braveren.TaltaNia.IOperatorProperty GetCollectionProperty(vfcore.MetricPair* collection)
+	{
+		Braveren.TaltaNia.IOperatorProperty property;
+		lock (_collectionProperties)
+		{
+			return _collectionProperties.TryGetValue((long)collection, out property) ? property : null;
 		}
 	}
 
@@ -210,6 +321,20 @@ internal partial class Module1
 	{
 		if (current != null && value != null)
 			*current = *value;
+	}
+
+	// The engine's unique name of an operator: the name the effect manager's description of it
+	// gives; empty without a manager or a description.
+	internal static string GetUniqueNameFromOperatorID(Braveren.TaltaNia.OperatorId id)
+	{
+		Braveren.TaltaNia.IEffectManager manager = Braveren.AppFramework.PublicInterface.Get<Braveren.TaltaNia.IEffectManager>();
+		Braveren.TaltaNia.IOperatorTypeDescription description = manager == null ? null : manager.GetOperatorTypeDescription(id);
+		return description == null || description.name == null ? string.Empty : description.name;
+	}
+
+	// The real-time player's output is let go before it is deleted; the stand-in output holds nothing.
+	internal static unsafe void miq(CNGRTOutput* output)
+	{
 	}
 
 	internal static unsafe void delete(void* obj, ulong size)
@@ -292,5 +417,86 @@ internal partial class Module1
 	// A native bitmap buffer's release: without the engine it holds no native memory.
 	internal static unsafe void mib(vfcore.DibBuffer* dib)
 	{
+	}
+
+	// A waveform grab's fields: channels, bits per sample, first sample, sample count, whether it is the last block, a channel's samples.
+	internal static unsafe byte nga(WavGetCommand* cmd)
+	{
+		return cmd->Channels;
+	}
+
+	internal static unsafe uint ngb(WavGetCommand* cmd)
+	{
+		return cmd->BitsPerSample;
+	}
+
+	internal static unsafe int ngc(WavGetCommand* cmd)
+	{
+		return cmd->FirstSample;
+	}
+
+	internal static unsafe int ngd(WavGetCommand* cmd)
+	{
+		return cmd->SampleCount;
+	}
+
+	internal static unsafe bool nfy(WavGetCommand* cmd)
+	{
+		return cmd->IsLast;
+	}
+
+	internal static unsafe byte* nfz(WavGetCommand* cmd, byte channel)
+	{
+		return cmd->Samples == null || channel >= cmd->Channels ? null : cmd->Samples[channel];
+	}
+
+	// The Win32 event of the native side, held as a handle to a managed event; CloseHandle lets it go.
+	internal static unsafe void* CreateEventW(long security, int manualReset, int initialState, long name)
+	{
+		System.Threading.EventWaitHandle ev = new System.Threading.EventWaitHandle(initialState != 0, manualReset != 0 ? System.Threading.EventResetMode.ManualReset : System.Threading.EventResetMode.AutoReset);
+		return GCHandle.ToIntPtr(GCHandle.Alloc(ev)).ToPointer();
+	}
+
+	internal static unsafe bool CloseHandle(void* handle)
+	{
+		if (handle == null)
+			return false;
+		GCHandle gcHandle = GCHandle.FromIntPtr(new IntPtr(handle));
+		((System.Threading.EventWaitHandle)gcHandle.Target).Dispose();
+		gcHandle.Free();
+		return true;
+	}
+
+	// The native trace stopwatch: milliseconds since the process started (the module and level only choose the trace).
+	private static readonly System.Diagnostics.Stopwatch _stopWatch = System.Diagnostics.Stopwatch.StartNew();
+
+	internal static double StopWatch(uint module, uint level)
+	{
+		return _stopWatch.Elapsed.TotalMilliseconds;
+	}
+
+	// The engine's codec features (CMediaManager's ids 0 to 8): none is active until the program activates it.
+	private static readonly bool[] _activeFeatures = new bool[9];
+
+	internal static bool SetFeatureActive(uint featureId, bool active)
+	{
+		if (featureId >= _activeFeatures.Length)
+			return false;
+		_activeFeatures[featureId] = active;
+		return true;
+	}
+
+	// With showUI an inactive feature is first put to the program (the engine's authority callback), which may activate it.
+	internal static bool IsFeatureActive(uint featureId, bool showUI)
+	{
+		if (featureId >= _activeFeatures.Length)
+			return false;
+		if (!_activeFeatures[featureId] && showUI)
+		{
+			CMediaManager mediaManager = CMediaManager.Instance(false);
+			if (mediaManager != null)
+				mediaManager.Feature_SetAuthorityCallback(featureId);
+		}
+		return _activeFeatures[featureId];
 	}
 }

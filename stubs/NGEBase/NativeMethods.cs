@@ -118,4 +118,34 @@ internal static partial class NativeMethods
 	internal static unsafe void SyncMaskPanelAssetPreview(CPNGObject* preview, NGID sequenceId, NGID trackId, bool resetPanelObj)
 	{
 	}
+
+	// The engine's clip of a media file, and its raw clip of an asset database record's media:
+	// the stand-in engine decodes no media, so it opens none.
+	internal static unsafe ChannelHandle* OpenFileClip(string fileName)
+	{
+		return null;
+	}
+
+	internal static unsafe CPNGObject* GetDbRecordObject(System.Guid dbRecord)
+	{
+		return null;
+	}
+
+	// The engine copies the clip's color corrections into the color grade preview's clip; the
+	// stand-in engine renders no preview to take them.
+	internal static unsafe void SyncColorGradeCorrections(CPNGObject* preview, NGID trackId, uint clipIndex)
+	{
+	}
+
+	// The engine's default corrections of each asset type and its default format operator; the
+	// stand-in engine installs no effect operators, so it names none.
+	internal static System.Collections.Generic.Dictionary<uint, Braveren.TaltaNia.OperatorId[]> GetDefaultCorrectionOperators()
+	{
+		return new System.Collections.Generic.Dictionary<uint, Braveren.TaltaNia.OperatorId[]>();
+	}
+
+	internal static Braveren.TaltaNia.OperatorId GetDefaultFormatOperator()
+	{
+		return Braveren.TaltaNia.OperatorId.Empty;
+	}
 }

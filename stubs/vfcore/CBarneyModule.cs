@@ -23,6 +23,21 @@ public static class CBarneyModule
 		return false;
 	}
 
+	/// <summary>
+	/// Links a property's parameter to a mask shape's parameter. The stand-in engine keeps no links
+	/// between operator parameters, so the property comes back as it is.
+	/// </summary>
+	public static T AsynParameter<T>(T propertyOp, int propertyParamId, T shapeProp, int shapeParamId) where T : class
+	{
+		return propertyOp;
+	}
+
+	/// <summary>The stand-in engine makes no native properties from an image operator's XML.</summary>
+	public static unsafe bool CreateCPXMLProperty(string imgXML, bool keepFullUIDescription, vfcore.CPXMLProperty* cpProp)
+	{
+		return false;
+	}
+
 	/// <summary>No project file is read, so none needs its rotation direction converted.</summary>
 	public static bool __NeedConvertRotateDirection(string fileName)
 	{

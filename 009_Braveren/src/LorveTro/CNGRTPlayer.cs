@@ -11,6 +11,7 @@ using Braveren.AppFramework;
 
 
 using Braveren.TaltaNia;
+using CompositeCProxy;
 
 #pragma warning disable 0067
 
@@ -106,6 +107,10 @@ namespace LorveTro
 
         public override unsafe OutputSettings OutputSettings
         {
+            get
+            {
+                return _set_outputSettings;
+            }
             set
             {
                 if (ResDebug.Is_wPrintf_User_Level_Active(346u, 3u))

@@ -12,5 +12,11 @@ namespace Braveren.TaltaNia
 		Color,
 		IMGSource,
 		GradientBrush,
+
+		// The unit a titler motion parameter's value is given in (the IMG adapter's value types).
+		cpvtNone,
+		cpvtPercent,
+		cpvtDegree,
+		cpvtPixel,
 	}
 }

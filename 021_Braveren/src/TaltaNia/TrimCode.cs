@@ -33,6 +33,27 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// The final member combines the RF tag on both sides.
         /// </summary>
-        TC_RFI_RFOTC
+        TC_RFI_RFOTC,
+
+        // The engine's trim bits of a track (ISequence.GetTrimCode): no trim, the in edge alone
+        // (left trim) and the out edge alone (right trim) are the codes above; the others follow.
+        NULL_CODE = Unknown,
+        EDIT_IN = TC_RI__TC,
+        EDIT_OUT = TC___ROTC,
+        CENTER = TC_RFI_RFOTC + 1,
+        IN_CENTER,
+        CENTER_OUT,
+        SWAPPED,
+        ASYM_VOL,
+        ASYM_TRANS,
+        ITEMS,
+        SWAPPED_ASYM_VOL,
+        SWAPPED_ALL_ASYM,
+        EDIT_OUT_ASYM_VOL,
+        EDIT_OUT_ASYM_TRANS,
+        EDIT_OUT_ALL_ASYM,
+        EDIT_IN_ASYM_VOL,
+        EDIT_IN_ASYM_TRANS,
+        EDIT_IN_ALL_ASYM
     }
 }

@@ -18,10 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
     /// </summary>
     public class MovieEditorComponentsRegistration : ExtenderRegistration
     {
-        /// <summary>
-        /// This is one string holding both names, not two entries.
-        /// </summary>
-        private static string[] dependon = new string[] { "ISettings, IPixieHandler" };
+        private static string[] dependon = new string[] { "ISettings", "IPixieHandler" };
 
         private static string[] publish = new string[] { "ITimelineModel", "INavigatorModel", "IStorylineModel", "IStorylineNavigationModel", "ITrimEditorModel" , "IPAZHelper"};
         /// <summary>

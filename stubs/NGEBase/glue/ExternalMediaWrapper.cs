@@ -20,4 +20,10 @@ unsafe partial class ExternalMediaWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// The asset database record of the object's media; without the engine an object refers to none.
+	public System.Guid GetMediaRef()
+	{
+		return System.Guid.Empty;
+	}
 }

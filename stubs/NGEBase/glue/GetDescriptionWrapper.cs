@@ -20,4 +20,10 @@ unsafe partial class GetDescriptionWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Without the engine an object has no media description of any category.
+	public string GetInfo(Braveren.TaltaNia.MediaMetaDataCategory category, uint displayInfoDetailLevel, Braveren.TaltaNia.SourceCategories sourceCategory, bool isOriginal)
+	{
+		return string.Empty;
+	}
 }

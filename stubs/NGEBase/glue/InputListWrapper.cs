@@ -20,4 +20,47 @@ unsafe partial class InputListWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Without the engine an object has no inputs: none is found, and no range or clipboard is given.
+	public uint GetNInputs()
+	{
+		return 0;
+	}
+
+	public NGID GetInputId(uint index, Braveren.TaltaNia.ID listId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetInputFilterListId(uint index, Braveren.TaltaNia.ID listId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public bool GetInputRange(uint index, out Braveren.TaltaNia.MTime markIn, out Braveren.TaltaNia.MTime duration)
+	{
+		markIn = Braveren.TaltaNia.MTime.Unassigned;
+		duration = Braveren.TaltaNia.MTime.Unassigned;
+		return false;
+	}
+
+	public int GetIndexFromMainClip(Braveren.TaltaNia.ID clipId, Braveren.TaltaNia.ID listId)
+	{
+		return -1;
+	}
+
+	public int GetIndexFromFilterList(Braveren.TaltaNia.ID filterListId, Braveren.TaltaNia.ID listId)
+	{
+		return -1;
+	}
+
+	public Braveren.TaltaNia.IClipboardObject GetClipboard(uint index, bool bFilterListOnly)
+	{
+		return null;
+	}
+
+	public bool IsPlaceholderInput(uint index)
+	{
+		return false;
+	}
 }

@@ -20,4 +20,10 @@ unsafe partial class MotionTrackWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Without the engine a motion track has no tracker of its own.
+	public System.Guid GetGUID()
+	{
+		return System.Guid.Empty;
+	}
 }

@@ -20,4 +20,22 @@ unsafe partial class NgSourceWrapper
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// The volume the source object holds, as the volume command set it.
+	public double GetVolume()
+	{
+		TileRef* source = _pInterface.GetNativePointer();
+		return source == null ? 0.0 : source->Volume;
+	}
+
+	// Without the engine a source has no effect list and no effects to copy.
+	public NGID GetFilterListId(Braveren.TaltaNia.ID objectId)
+	{
+		return NGID.InvalidId;
+	}
+
+	public Braveren.TaltaNia.IClipboardObject EffectsClipboard()
+	{
+		return null;
+	}
 }

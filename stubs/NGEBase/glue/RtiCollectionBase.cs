@@ -20,4 +20,71 @@ unsafe partial class RtiCollectionBase
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// The collection's theme and the parameters written into it, as its edits left them.
+	public Braveren.TaltaNia.OperatorId GetTheme()
+	{
+		return Module1.GetCurrentTheme(_pInterface.GetNative());
+	}
+
+	public Braveren.TaltaNia.IOperatorProperty GetParameterSet()
+	{
+		return Module1.GetCollectionProperty(_pInterface.GetNative());
+	}
+
+	// Without the engine a collection holds no objects, records, range or settings of its own.
+	public uint GetNItems()
+	{
+		return 0;
+	}
+
+	public NGID GetObjectID(Braveren.TaltaNia.ID collectionId, Braveren.TaltaNia.CollectionIDPath path)
+	{
+		return NGID.InvalidId;
+	}
+
+	public NGID GetObjectID(Braveren.TaltaNia.ID collectionId, uint index)
+	{
+		return NGID.InvalidId;
+	}
+
+	public uint GetObjectCollectionID(uint index)
+	{
+		return 0;
+	}
+
+	public uint GetPrimaryDbRecordId(uint index)
+	{
+		return 0;
+	}
+
+	public uint[] GetSubIdPath(uint index)
+	{
+		return new uint[0];
+	}
+
+	public Braveren.TaltaNia.VideoFormat GetVideoSettings()
+	{
+		return new Braveren.TaltaNia.VideoFormat();
+	}
+
+	public Braveren.TaltaNia.IOperatorPreset GetPreset()
+	{
+		return null;
+	}
+
+	public uint GetSourceDocumentId()
+	{
+		return 0;
+	}
+
+	public Braveren.TaltaNia.MTime GetMarkIn()
+	{
+		return Braveren.TaltaNia.MTime.Unassigned;
+	}
+
+	public Braveren.TaltaNia.MTime GetMarkOut()
+	{
+		return Braveren.TaltaNia.MTime.Unassigned;
+	}
 }

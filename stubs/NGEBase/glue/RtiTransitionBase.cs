@@ -20,4 +20,10 @@ unsafe partial class RtiTransitionBase
 	{
 		_pInterface.Bind(pObj);
 	}
+
+	// Whether the transition is selected in its sequence; without the engine none is.
+	public bool IsSelect()
+	{
+		return false;
+	}
 }

@@ -3,5 +3,7 @@ namespace vfcore
 {
 	public enum eSourceCategory
 	{
+		// The kind of a real-time interface that is an effect's own editor, beyond the media kinds.
+		SourceCategoryEffectEditor = 0x40000000
 	}
 }

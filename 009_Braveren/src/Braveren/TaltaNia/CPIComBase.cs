@@ -160,6 +160,33 @@ internal abstract partial class CIRTInterfaceBase : CPIComBase, IRTInterface, ID
         UnregisterInstance(instance);
     }
 
+    /// <summary> RegisterClassW <para>the class that implements interface I, for all instances</para></summary>
+    public static void RegisterClassW<I>(Type implType) where I : IRTInterface
+    {
+        lock (_Registry)
+        {
+            _Registry[typeof(I)] = implType;
+        }
+    }
+
+    /// <summary> UnregisterClassW </summary>
+    public static void UnregisterClassW<I>() where I : IRTInterface
+    {
+        lock (_Registry)
+        {
+            _Registry.Remove(typeof(I));
+        }
+    }
+
+    /// <summary> UnregisterInstance <para>drops the instance, and any that were collected, from the instances kept</para></summary>
+    private static void UnregisterInstance(CIRTInterfaceBase instance)
+    {
+        lock (_Instances)
+        {
+            _Instances.RemoveAll(reference => !reference.IsAlive || reference.Target == instance);
+        }
+    }
+
     protected CIRTInterfaceBase()
     {
         // If anything in the try block throws, completed stays false and the base is disposed
@@ -243,6 +270,48 @@ internal partial class CIRTEffectEditor : CIRTInterfaceBase, IRTEffectEditor
         {
             d1(value0, value1);
         }
+    }
+
+    /// <summary> UnmanagedInterfaceGuid <para>the effect editor interface's id</para></summary>
+    protected override Guid UnmanagedInterfaceGuid
+    {
+        get { return typeof(IRTEffectEditor).GUID; }
+    }
+
+    /// <summary> GetRect <para>the editor window's place</para></summary>
+    public virtual System.Windows.Rect GetRect()
+    {
+        unsafe { return Module1.EffectEditorGetRect(m_pIF); }
+    }
+
+    /// <summary> Open <para>opens the effect's own editor in the parent window</para></summary>
+    public virtual bool Open(IntPtr hwndParent)
+    {
+        unsafe { return Module1.EffectEditorOpen(m_pIF, hwndParent); }
+    }
+
+    /// <summary> Close </summary>
+    public virtual bool Close()
+    {
+        unsafe { return Module1.EffectEditorClose(m_pIF); }
+    }
+
+    /// <summary> EditHost_UpdateBegin <para>the host starts changing values, for the reason given</para></summary>
+    public virtual bool EditHost_UpdateBegin(EffectEditorUpdateReason eReason)
+    {
+        unsafe { return Module1.EffectEditorUpdateBegin(m_pIF, eReason); }
+    }
+
+    /// <summary> EditHost_SetValue </summary>
+    public virtual bool EditHost_SetValue(int lParamId, double dfValue)
+    {
+        unsafe { return Module1.EffectEditorSetValue(m_pIF, lParamId, dfValue); }
+    }
+
+    /// <summary> EditHost_UpdateEnd </summary>
+    public virtual bool EditHost_UpdateEnd()
+    {
+        unsafe { return Module1.EffectEditorUpdateEnd(m_pIF); }
     }
 
     /// <summary> RaiseChanged </summary>

@@ -518,7 +518,7 @@ namespace Braveren.TaltaNia
 
                 foreach (IParameter parameter in prop.Parameters)
                 {
-                    if (parameter.ValueType == ParameterType.PARAMETER_TYPE_STRING)
+                    if (parameter.ValueType == ParameterType.String)
                     {
 
                         // Only the value at time zero is read, and a changed result is set as a
@@ -528,7 +528,7 @@ namespace Braveren.TaltaNia
                         string outval = CXMLOperatorTypeDescription.TranslateXMLTag(inval);
                         if (inval != outval)
                         {
-                            wrap.Parameter_SetStaticValue(parameter, new TypedParameterValue<string>((ParameterType)ParameterType.PARAMETER_TYPE_STRING, outval));
+                            wrap.Parameter_SetStaticValue(parameter, new TypedParameterValue<string>((ParameterType)ParameterType.String, outval));
                         }                        
                     }
                 }

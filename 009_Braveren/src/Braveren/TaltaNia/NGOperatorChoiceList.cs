@@ -5,6 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
+using SourceCategories = Braveren.TaltaNia.SourceCategories;
 
 namespace Braveren.TaltaNia
 {
@@ -105,6 +106,38 @@ namespace Braveren.TaltaNia
 		public virtual uint GetObjectCollectionID(uint index)
 		{
 			return _rtiSmartCollection.GetObjectCollectionID(index);
+		}
+
+		/// <summary>
+		/// The parameters written into the collection; before any are, those of its theme.
+		/// </summary>
+		public virtual IOperatorProperty ParameterSet
+		{
+			get
+			{
+				IOperatorProperty iOP = _rtiSmartCollection.GetParameterSet();
+				return iOP != null ? iOP : GetDefaultParameterSet();
+			}
+		}
+
+		public virtual OperatorId Theme
+		{
+			get { return _rtiSmartCollection.GetTheme(); }
+		}
+
+		public virtual VideoFormat VideoSettings
+		{
+			get { return _rtiSmartCollection.GetVideoSettings(); }
+		}
+
+		public virtual uint GetPrimaryDbRecordId(uint index)
+		{
+			return _rtiSmartCollection.GetPrimaryDbRecordId(index);
+		}
+
+		public virtual uint[] GetSubIdPath(uint index)
+		{
+			return _rtiSmartCollection.GetSubIdPath(index);
 		}
 		#endregion
 
@@ -222,6 +255,49 @@ namespace Braveren.TaltaNia
 		public virtual uint GetObjectCollectionID(uint index)
 		{
 			return _rtiExportCollection.GetObjectCollectionID(index);
+		}
+
+		/// <summary>
+		/// The parameters written into the collection; before any are, the default set of its
+		/// transformer.
+		/// </summary>
+		public virtual IOperatorProperty ParameterSet
+		{
+			get
+			{
+				_iOP = _rtiExportCollection.GetParameterSet();
+				if (_iOP == null)
+					_iOP = GetDefaultParameterSet(Transformer);
+				return _iOP;
+			}
+		}
+
+		/// <summary>
+		/// The transformer is the operator whose parameters were written into the collection.
+		/// </summary>
+		public virtual OperatorId Transformer
+		{
+			get { return _rtiExportCollection.GetTheme(); }
+		}
+
+		public virtual IOperatorPreset Preset
+		{
+			get { return _rtiExportCollection.GetPreset(); }
+		}
+
+		public virtual uint SourceDocumentId
+		{
+			get { return _rtiExportCollection.GetSourceDocumentId(); }
+		}
+
+		public virtual MTime MarkIn
+		{
+			get { return _rtiExportCollection.GetMarkIn(); }
+		}
+
+		public virtual MTime MarkOut
+		{
+			get { return _rtiExportCollection.GetMarkOut(); }
 		}
 
 		/// <summary>
@@ -361,7 +437,7 @@ class CIInputList : CProxyObjectSnapshot, IInputList
 	/// On return, MarkIn and Duration hold whatever the native call wrote. Their values when it
 	/// returns false are decided natively.
 	/// </summary>
-	public virtual bool GetInputRange(uint index, ref MTime MarkIn, ref MTime Duration)
+	public virtual bool GetInputRange(uint index, out MTime MarkIn, out MTime Duration)
 	{
 		if (Braveren.AppFramework.ResDebug.Is_wPrintf_User_Level_Active(341, 4))
 			Braveren.AppFramework.DebugLog.LogFunc(341, 4, "CIInputList::GetInputRange", new object[] { });
@@ -369,7 +445,7 @@ class CIInputList : CProxyObjectSnapshot, IInputList
 			Braveren.AppFramework.DebugLog.LogFunc(341, 3, "CIInputList::GetInputRange", new object[] { });
 		CheckState();
 
-		return _rtiInputList.GetInputRange(index, ref MarkIn, ref Duration);
+		return _rtiInputList.GetInputRange(index, out MarkIn, out Duration);
 	}
 
 	/// <summary>
@@ -510,11 +586,11 @@ class CITransition : CProxyObjectSnapshot, ITransition
 		if (accessor == null)
 			return null;
 
-		IOperatorProperty tProp = accessor.GetProperty(SourceCategories.iORIGINAL_PROP);
+		IOperatorProperty tProp = accessor.GetProperty(SourceCategories.Original);
 
 		if (tProp == null)
 		{
-			tProp = accessor.GetProperty(SourceCategories.iSOURCE_PROP);
+			tProp = accessor.GetProperty(SourceCategories.Source);
 			if (tProp == null)
 				return null;
 		}
@@ -532,10 +608,44 @@ class CITransition : CProxyObjectSnapshot, ITransition
 
 	#endregion
 
+	/// <summary>
+	/// The transition's property, inputs and descriptions per category come from its object's
+	/// IRetrieveProperty; null when it offers that not.
+	/// </summary>
+	public virtual IOperatorProperty GetProperty(SourceCategories type)
+	{
+		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+		return retrieve == null ? null : retrieve.GetProperty(type);
+	}
+
+	public virtual IOperatorInputs GetInputs(SourceCategories type)
+	{
+		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+		return retrieve == null ? null : retrieve.GetInputs(type);
+	}
+
+	public virtual IOperatorInitializationData GetInitializationData(SourceCategories type)
+	{
+		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+		return retrieve == null ? null : retrieve.GetInitializationData(type);
+	}
+
+	public virtual IOperatorEditorDescription GetEditorDescription(SourceCategories type)
+	{
+		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+		return retrieve == null ? null : retrieve.GetEditorDescription(type);
+	}
+
+	public virtual System.Xml.XmlDocument GetFullPropertyXML(SourceCategories type)
+	{
+		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
+		return retrieve == null ? null : retrieve.GetFullPropertyXML(type);
+	}
+
 	private string GetUniqueName()
 	{
 		// Retrieve template's name.
-		string strName = Module1.GetNameFromProperty(GetProperty(SourceCategories.iORIGINAL_PROP));
+		string strName = Module1.GetNameFromProperty(GetProperty(SourceCategories.Original));
 
 		// This object (i.e. the effect reference, i.e. the receiver of this method invocation) must remain
 		// alive even after the return, otherwise a temporary IperatorProperty returned by GetProperty would be
@@ -612,13 +722,13 @@ class CIDescription : CProxyObjectSnapshot, IDescription
 	/// </summary>
 	public virtual string GetInfo(uint displayInfoDetailLevel, Braveren.TaltaNia.SourceCategories category, bool isOriginal)
 	{
-		string info = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.BasicInfo, displayInfoDetailLevel, category, isOriginal);
-		info += _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.CodecInfo, displayInfoDetailLevel, category, isOriginal);
+		string info = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.Resolution, displayInfoDetailLevel, category, isOriginal);
+		info += _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.StreamInfo, displayInfoDetailLevel, category, isOriginal);
 
-		if (category == SourceCategories.iORIGINAL_PROP)
+		if (category == SourceCategories.Original)
 		{
 			//For images get the EXIF stuff
-			string exifString = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.EXIF_Info, displayInfoDetailLevel, category, isOriginal);
+			string exifString = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.EXIF, displayInfoDetailLevel, category, isOriginal);
 
 			if (!string.IsNullOrEmpty(exifString))
 			{
@@ -629,10 +739,10 @@ class CIDescription : CProxyObjectSnapshot, IDescription
 				info += exifString;
 			}
 		}
-		else if (category == SourceCategories.iSOURCE_PROP)
+		else if (category == SourceCategories.Source)
 		{
 			//For audios get the ID3 tag stuff
-			string id3TagString = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.ID3_Info, displayInfoDetailLevel, category, isOriginal);
+			string id3TagString = _rtiGetDescription.GetInfo(Braveren.TaltaNia.MediaMetaDataCategory.ID3, displayInfoDetailLevel, category, isOriginal);
 
 			if (!string.IsNullOrEmpty(id3TagString))
 			{
@@ -700,6 +810,11 @@ class CIMotionTrack : CProxyObjectSnapshot, IMotionTrack
 	protected override void OnNGObjectDeleted()
 	{
 		_rtiMotionTrack = null;
+	}
+
+	public virtual Guid GUID
+	{
+		get { return _rtiMotionTrack.GetGUID(); }
 	}
 
 	/// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Braveren.AppFramework;
 using vfcore;
 
 
@@ -141,11 +143,11 @@ namespace Braveren.TaltaNia
         {
             // Only these exact, case-sensitive names are accepted; any other name, null included,
             // throws.
-            if (FillSpreadTypeName == "fmLayer") return FillSpreadTypes.fmLayer;
-            else if (FillSpreadTypeName == "fmLine") return FillSpreadTypes.fmLine;
-            else if (FillSpreadTypeName == "fmWord") return FillSpreadTypes.fmWord;
-            else if (FillSpreadTypeName == "fmLetter") return FillSpreadTypes.fmLetter;
-            else if (FillSpreadTypeName == "fmDetail") return FillSpreadTypes.fmDetail;
+            if (FillSpreadTypeName == "fmLayer") return FillSpreadTypes.Layer;
+            else if (FillSpreadTypeName == "fmLine") return FillSpreadTypes.Line;
+            else if (FillSpreadTypeName == "fmWord") return FillSpreadTypes.Word;
+            else if (FillSpreadTypeName == "fmLetter") return FillSpreadTypes.Letter;
+            else if (FillSpreadTypeName == "fmDetail") return FillSpreadTypes.Detail;
             else throw new System.Exception("Unknown Fill Spread type name received: " + FillSpreadTypeName);
         }
 
@@ -154,9 +156,9 @@ namespace Braveren.TaltaNia
         /// </summary>
         public static DetailTypes GetDetailTypeFromString(string DetailTypeName)
         {
-            if (DetailTypeName == "dtFace") return DetailTypes.dtFace;
-            else if (DetailTypeName == "dtShadow") return DetailTypes.dtShadow;
-            else if (DetailTypeName == "dtEdge") return DetailTypes.dtEdge;
+            if (DetailTypeName == "dtFace") return DetailTypes.Face;
+            else if (DetailTypeName == "dtShadow") return DetailTypes.Shadow;
+            else if (DetailTypeName == "dtEdge") return DetailTypes.Edge;
             else throw new System.Exception("Unknown Detail type name received: " + DetailTypeName);
         }
 
@@ -177,5 +179,168 @@ namespace Braveren.TaltaNia
         }
 
         public static int CurFontId = -1;
+
+        // The engine's operator properties are changed through its wrapper.
+        private static readonly RTFx2Wrapper _rt = new RTFx2Wrapper();
+
+        /// <summary>
+        /// The operator's property as the operator manager describes it; null without one.
+        /// </summary>
+        public virtual IOperatorProperty GetOperatorByID(OperatorId id)
+        {
+            IOperatorManager manager = PublicInterface.Get<IOperatorManager>();
+            return manager == null ? null : manager.GetOperatorProperties(id);
+        }
+
+        /// <summary>
+        /// Applies the actions to a writable copy of target and hands the copy back; target stays
+        /// as it was. A keyframe that is added takes the place of the keys within KeySnapTolerance
+        /// of its time.
+        /// </summary>
+        public virtual IOperatorProperty ModifyOperator(IOperatorProperty target, OperatorInterpolationAction[] actions, MTime KeySnapTolerance, bool forceNoUpdate)
+        {
+            IOperatorProperty result = CreateWritableCopy(target);
+            if (result == null || actions == null)
+                return result;
+            foreach (OperatorInterpolationAction action in actions)
+            {
+                IParameter parameter = result.GetParameter(action.ParameterID);
+                if (parameter == null)
+                    continue;
+                MTime time = action.key.key.Time;
+                switch (action.type)
+                {
+                    case OperatorInterpolationActionType.AddKeyframe:
+                    case OperatorInterpolationActionType.InsertKeyFrame:
+                        RemoveKeysWithin(parameter, time, KeySnapTolerance);
+                        _rt.Parameter_AddKeyframe(parameter, action.key);
+                        break;
+                    case OperatorInterpolationActionType.SetValue:
+                    case OperatorInterpolationActionType.SetValueAndInterpolation:
+                        _rt.Parameter_SetValue(parameter, action.key);
+                        break;
+                    case OperatorInterpolationActionType.RemoveKeyframe:
+                        _rt.Parameter_RemoveKeyframe(parameter, time);
+                        break;
+                    case OperatorInterpolationActionType.MofifyKeyframe:
+                        _rt.Parameter_ModifyKeyframe(parameter, action.key, action.ModifiedKey);
+                        break;
+                    case OperatorInterpolationActionType.SetConstantValue:
+                        _rt.Parameter_SetStaticValue(parameter, action.key.key.Value);
+                        break;
+                    case OperatorInterpolationActionType.RemoveAllKeyframe:
+                        foreach (Keyframe key in new List<Keyframe>(parameter.Keyframes))
+                            _rt.Parameter_RemoveKeyframe(parameter, key.key.Time);
+                        break;
+                    case OperatorInterpolationActionType.EnableKeyframe:
+                        _rt.Parameter_EnableKeyframes(parameter, true);
+                        break;
+                    case OperatorInterpolationActionType.DisableKeyframe:
+                        _rt.Parameter_EnableKeyframes(parameter, false);
+                        break;
+                    case OperatorInterpolationActionType.Toggle:
+                        if (!_rt.Parameter_RemoveKeyframe(parameter, time))
+                            _rt.Parameter_AddKeyframe(parameter, action.key);
+                        break;
+                }
+            }
+            return result;
+        }
+
+        public virtual IOperatorProperty ModifyOperator(IOperatorProperty target, OperatorParameterAction action, int[] ids, MTime? pos)
+        {
+            return ModifyOperator(target, action, ids, pos, false);
+        }
+
+        public virtual IOperatorProperty ModifyOperator(IOperatorProperty target, OperatorParameterAction action, int[] ids, MTime? pos, bool justAddCurPosWhenEnableKeyframe)
+        {
+            return ModifyParameters(target, action, ids, pos, justAddCurPosWhenEnableKeyframe, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
+        }
+
+        public virtual IOperatorProperty ModifyOperator(IOperatorProperty target, OperatorParameterAction action, int[] ids, MTime? pos, ParameterPointTimeTypes parameterPointTimeType)
+        {
+            return ModifyParameters(target, action, ids, pos, false, parameterPointTimeType);
+        }
+
+        /// <summary>
+        /// Every parameter of the 3D property goes back to its default value, without keyframes.
+        /// </summary>
+        public virtual IOperatorProperty Reset3DProperty(IOperatorProperty target)
+        {
+            return ModifyParameters(target, OperatorParameterAction.ResetToDefault, null, null, false, ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE);
+        }
+
+        /// <summary>
+        /// Applies the action to the parameters with the ids (all of them for null) of a writable
+        /// copy of target. Turning keyframes on makes the value at the position a keyframe there,
+        /// and unless only that position is asked for, also one at the start; turning them off
+        /// keeps the value at the position (or the start) as the constant value.
+        /// </summary>
+        private static IOperatorProperty ModifyParameters(IOperatorProperty target, OperatorParameterAction action, int[] ids, MTime? pos, bool justAddCurPosWhenEnableKeyframe, ParameterPointTimeTypes timeType)
+        {
+            IOperatorProperty result = CreateWritableCopy(target);
+            if (result == null)
+                return null;
+            List<IParameter> parameters = new List<IParameter>();
+            if (ids == null)
+                parameters.AddRange(result.Parameters);
+            else
+                foreach (int id in ids)
+                    parameters.Add(result.GetParameter(id));
+            MTime start = new MTime(0.0);
+            MTime at = pos.HasValue ? pos.Value : start;
+            foreach (IParameter parameter in parameters)
+            {
+                if (parameter == null)
+                    continue;
+                switch (action)
+                {
+                    case OperatorParameterAction.ResetToDefault:
+                        _rt.Parameter_SetStaticValue(parameter, parameter.GetDefaultParameterValue());
+                        break;
+                    case OperatorParameterAction.EnableKeyframes:
+                        _rt.Parameter_EnableKeyframes(parameter, true);
+                        if (!justAddCurPosWhenEnableKeyframe && at != start)
+                            AddKeyAt(parameter, start, timeType);
+                        AddKeyAt(parameter, at, timeType);
+                        break;
+                    case OperatorParameterAction.DisableKeyframes:
+                        _rt.Parameter_SetStaticValue(parameter, parameter.InterpolatedValue(at));
+                        break;
+                }
+            }
+            return result;
+        }
+
+        // The parameter's value at the time becomes a keyframe there.
+        private static void AddKeyAt(IParameter parameter, MTime time, ParameterPointTimeTypes timeType)
+        {
+            ParameterPoint point = new ParameterPoint(parameter.InterpolatedValue(time), time);
+            point.ParameterPointTimeType = timeType;
+            _rt.Parameter_AddKeyframe(parameter, new Keyframe(point));
+        }
+
+        // Removes the keys within the tolerance of the time, so that a new one takes their place.
+        private static void RemoveKeysWithin(IParameter parameter, MTime time, MTime tolerance)
+        {
+            if (!tolerance.IsAssigned || (double)tolerance <= 0.0)
+                return;
+            foreach (Keyframe key in new List<Keyframe>(parameter.Keyframes))
+            {
+                if (Math.Abs((double)(key.key.Time - time)) < (double)tolerance)
+                    _rt.Parameter_RemoveKeyframe(parameter, key.key.Time);
+            }
+        }
+
+        // A copy of the property that its changes can be written into.
+        private static IOperatorProperty CreateWritableCopy(IOperatorProperty target)
+        {
+            if (target == null || target.XML == null)
+                return null;
+            IOperatorProperty copy = _rt.Properties_Create(target.XML.DocumentElement, target.ID);
+            copy.Duration = target.Duration;
+            _rt.Properties_SetWritable(copy, true);
+            return copy;
+        }
     }
 }

@@ -8,6 +8,11 @@ public class WaveFormInfo_ICompile : IDisposable
 	/// </summary>
 	public readonly CompileHandle _iCompile;
 
+	public WaveFormInfo_ICompile(CompileHandle iCompile)
+	{
+		_iCompile = iCompile;
+	}
+
 	public void Reserved()
 	{
 	}

@@ -665,7 +665,7 @@ namespace Braveren.TaltaNia
             _effMan = effMan;
             // The effects-loaded event is created only when effect templates are not loaded yet,
             // so it stays null otherwise.
-            if (effMan != null && !_effMan.IsPrioGroupInitialized(OperatorLoadingPriority.OLP_EffectTemplateLoaded))
+            if (effMan != null && !_effMan.IsPrioGroupInitialized(OperatorLoadingPriority.Content))
             {
                 _systemEffectLoadedEvent = new ManualResetEvent(false);
                 _effMan.PrioGroupInitialized += OnOperatorManagerPrioGroupInitialized;
@@ -682,9 +682,38 @@ namespace Braveren.TaltaNia
             m_evGetRet = null;
             GC.KeepAlive(this);
         }
+        /// <summary>
+        /// One item for each waveform source.
+        /// </summary>
+        public virtual CacheKey CreateCacheKey(object srcObject, object requestProps)
+        {
+            return new CacheKey(GetType(), srcObject == null ? 0 : srcObject.GetHashCode());
+        }
         public virtual ICacheItem CreateCacheItem()
         {
             return new WaveformCacheItem(_compileClipCreator);
+        }
+        /// <summary>
+        /// Any item that is not a WaveformCacheItem, including null, is made anew.
+        /// </summary>
+        public virtual bool NeedUpdate(object srcObject, object requestProps, ICacheItem cacheItem)
+        {
+            return !(cacheItem is WaveformCacheItem);
+        }
+        /// <summary>
+        /// The samples come from the clip that the compile clip creator builds for the source; the
+        /// stand-in engine builds none, so the new item holds no samples and Deliver sends empty
+        /// ones of the requested size.
+        /// </summary>
+        public virtual void UpdateCacheData(object srcObject, object requestProps, ref ICacheItem cacheItem)
+        {
+            if (!(cacheItem is WaveformCacheItem))
+            {
+                cacheItem = CreateCacheItem();
+            }
+        }
+        public virtual void Shutdown()
+        {
         }
         /// <summary>
         /// Always delivers something: when no cache item is given, empty samples of the requested
