@@ -33,6 +33,18 @@ internal abstract class BaseThumbnailGenerator_NGViewer : ICacheDataGenerator
 
 	protected abstract string OnGetDebugName(object srcObject);
 
+	/// <summary>
+	/// The info's time where it gives one; else the given (automatic) time stays.
+	/// </summary>
+	protected static unsafe mtime* GetInfoTime(mtime* tOrAuto, MTime? infoTime)
+	{
+		if (infoTime.HasValue && infoTime.Value.IsAssigned)
+		{
+			*tOrAuto = new mtime(infoTime.Value.Seconds);
+		}
+		return tOrAuto;
+	}
+
 	public virtual CacheKey CreateCacheKey(object srcObject, object requestProps)
 	{
 		return OnCreateCacheKey(srcObject, requestProps);

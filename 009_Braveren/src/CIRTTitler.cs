@@ -95,7 +95,7 @@ public virtual void NotifyChanged(List<TitleChangedInfo> changeList)
 	{
 	  while (enumerator.MoveNext())
 	  {
-		if(enumerator.Current.ChangeType != TitlerChangeType.TITLER_CHANGE_TYPE_TIMING)
+		if(enumerator.Current.ChangeType != Braveren.TaltaNia.TitlerChangeType.TITLER_CHANGE_TYPE_TIMING)
 		  continue;
 
 		RequestSeek();
@@ -167,10 +167,9 @@ public virtual bool IsObjectLayerType(int Id)
 {
   switch(GetObjectType(Id))
   {
-	case TitlerObjectTypes.TITLER_OBJECT_TYPE_TEXT:
-	case TitlerObjectTypes.TITLER_OBJECT_TYPE_SHAPE:
-	case TitlerObjectTypes.TITLER_OBJECT_TYPE_IMAGE:
-	case TitlerObjectTypes.TITLER_OBJECT_TYPE_VIDEO:
+	case TitlerObjectTypes.Text:
+	case TitlerObjectTypes.Shape:
+	case TitlerObjectTypes.Media: // image and video layers
 	  return true;
 
 	default:
@@ -191,7 +190,7 @@ public virtual bool DoesSelectionIncludeNonTextLayerObject()
   {
 	// Returns true as soon as one selected object is not text. A selection made up only of text
 	// objects returns false.
-	while(GetObjectType(GetSelectedObject(i)) == TitlerObjectTypes.TITLER_OBJECT_TYPE_TEXT)
+	while(GetObjectType(GetSelectedObject(i)) == TitlerObjectTypes.Text)
 	{
 	  i += 1u;
 	  if(i >= selectedObjectCount)
@@ -208,15 +207,15 @@ public static eDetailFillMapping ConvertFillSpreadTypeToDetailFillMapping(FillSp
 {
   switch(FillSpreadType)
   {
-	case FillSpreadTypes.FS_Layer:
+	case FillSpreadTypes.Layer:
 	  return eDetailFillMapping.LayerFillMapping;
-	case FillSpreadTypes.FS_Line:
+	case FillSpreadTypes.Line:
 	  return eDetailFillMapping.PerLineFillMapping;
-	case FillSpreadTypes.FS_Word:
+	case FillSpreadTypes.Word:
 	  return eDetailFillMapping.PerWordFillMapping;
-	case FillSpreadTypes.FS_Letter:
+	case FillSpreadTypes.Letter:
 	  return eDetailFillMapping.PerLetterFillMapping;
-	case FillSpreadTypes.FS_Detail:
+	case FillSpreadTypes.Detail:
 	  return eDetailFillMapping.PerDetailFillMapping;
 	// The default spread is treated as a whole-layer mapping. GetStringFromFillSpreadType has no
 	// case for FS_Default and throws on it.
@@ -232,15 +231,15 @@ public static string GetStringFromFillSpreadType(FillSpreadTypes FillSpreadType)
 {
   switch(FillSpreadType)
   {
-	case FillSpreadTypes.FS_Layer:
+	case FillSpreadTypes.Layer:
 	  return "fmLayer";
-	case FillSpreadTypes.FS_Line:
+	case FillSpreadTypes.Line:
 	  return "fmLine";
-	case FillSpreadTypes.FS_Word:
+	case FillSpreadTypes.Word:
 	  return "fmWord";
-	case FillSpreadTypes.FS_Letter:
+	case FillSpreadTypes.Letter:
 	  return "fmLetter";
-	case FillSpreadTypes.FS_Detail:
+	case FillSpreadTypes.Detail:
 	  return "fmDetail";
   }
   throw new Exception("Unexpected Spread Type received, can not convert: " + Enum.GetName(typeof(FillSpreadTypes), FillSpreadType));
@@ -250,11 +249,11 @@ public static string GetDetailTypeFromEnum(DetailTypes DetailType)
 {
   switch(DetailType)
   {
-	case DetailTypes.DT_Face:
+	case DetailTypes.Face:
 	  return "dtFace";
-	case DetailTypes.DT_Edge:
+	case DetailTypes.Edge:
 	  return "dtEdge";
-	case DetailTypes.DT_Shadow:
+	case DetailTypes.Shadow:
 	  return "dtShadow";
   }
   throw new Exception("Unknown Detail type received: " + DetailType.ToString());
@@ -277,7 +276,29 @@ public static byte ConvertFromIMGColor(double ColorComponent)
 unsafe public static void ProcessNotifications(ThreadHandle* pIMGTransactionManager, uint TitlerId)
 {
   // Overload that treats the notifications as visual changes.
-  ProcessNotifications(pIMGTransactionManager, TitlerId, TitlerChangeType.TITLER_CHANGE_TYPE_VISUAL);
+  ProcessNotifications(pIMGTransactionManager, TitlerId, Braveren.TaltaNia.TitlerChangeType.TITLER_CHANGE_TYPE_VISUAL);
+}
+
+/// <summary>
+/// Takes the titler's pending notifications from the transaction manager and queues them, as one
+/// batch of the given kind of change, for the titler's client; an empty take queues nothing.
+/// </summary>
+unsafe public static void ProcessNotifications(ThreadHandle* pIMGTransactionManager, uint TitlerId, Braveren.TaltaNia.TitlerChangeType changeType)
+{
+  List<TitleChangedInfo> changes = new List<TitleChangedInfo>();
+  foreach(TitlerNotification notification in Module1.TitlerTakeNotifications(pIMGTransactionManager, TitlerId))
+  {
+	TitleChangedInfo info = new TitleChangedInfo();
+	info.type = ConvertNotificationType(notification.Type);
+	info.ChangeType = changeType;
+	info.ObjectId1 = notification.ObjectId1;
+	info.ObjectId2 = notification.ObjectId2;
+	info.ObjectId3 = notification.ObjectId3;
+	info.Parameter = notification.Parameter;
+	changes.Add(info);
+  }
+  if(changes.Count != 0)
+	TitlerNotificationManager.Instance().QueueChanges(TitlerId, changes);
 }
 
 private static TitlerNotificationTypes ConvertNotificationType(eNotificationType type)
@@ -350,16 +371,16 @@ private BackgroundType ConvertBackgroundType(eBackgroundType type)
   switch(type)
   {
 	case eBackgroundType.BT_Color:
-	  return BackgroundType.BT_Color;
+	  return BackgroundType.SolidColor;
 	case eBackgroundType.BT_Gradient:
-	  return BackgroundType.BT_Gradient;
+	  return BackgroundType.LinearGradient;
 	case eBackgroundType.BT_Image:
-	  return BackgroundType.BT_Image;
+	  return BackgroundType.Image;
 	case eBackgroundType.BT_Video:
-	  return BackgroundType.BT_Video;
-	// Unknown background types, including none, map to BT_None.
+	  return BackgroundType.Video;
+	// Unknown background types, including none, map to None.
 	default:
-	  return BackgroundType.BT_None;
+	  return BackgroundType.None;
   }
 }
 
@@ -416,7 +437,7 @@ private IOperatorProperty TitlerParameterCollectionToIOperatorProperty(TitlerPar
 			// keyframe's time is passed as the reference time for this switch.
 			if(!iEP.GetParameter(iD).KeyframesEnabled)
 			{
-				iEP = operatorHelper.ModifyOperator(iEP, OperatorParameterAction.OPERATOR_PARAM_INTERPOLATION_ENABLED, paramEnabled, nullable, true);
+				iEP = operatorHelper.ModifyOperator(iEP, OperatorParameterAction.EnableKeyframes, paramEnabled, nullable, true);
                 iEP.GetParameter(iD);
             }
 			// Creating keyframes
@@ -438,7 +459,7 @@ private IOperatorProperty TitlerParameterCollectionToIOperatorProperty(TitlerPar
 				  MTime aTime = new MTime(parameter.KeyframeCollection[keyframeIndex].Time);
 				  ParameterPoint parameterPointPair = new ParameterPoint(keyframeValue, aTime);
 				  OperatorInterpolationAction action = new OperatorInterpolationAction();
-				  action.type = OperatorInterpolationActionType.OPERATOR_INTERPOLATION_SET_KEY;
+				  action.type = OperatorInterpolationActionType.SetKey;
 				  action.ParameterID = iD;
 				  Keyframe keyframe = new Keyframe(parameterPointPair, null, default(InterpolationTypes), default(TimeInterpolation));
 				  action.key = keyframe;
@@ -474,7 +495,7 @@ private IOperatorProperty TitlerParameterCollectionToIOperatorProperty(TitlerPar
 			  // is read again because the operator was replaced.
 			  if(iPValue.KeyframesEnabled)
 			  {
-				iEP = operatorHelper.ModifyOperator(iEP, OperatorParameterAction.OPERATOR_PARAM_INTERPOLATION_DISABLED, interpolationEnabled, nullable);
+				iEP = operatorHelper.ModifyOperator(iEP, OperatorParameterAction.DisableKeyframes, interpolationEnabled, nullable);
                 iPValue = iEP.GetParameter(iD);
 			  }
 			  MTime zeroTime = (MTime) 0.0;
@@ -486,7 +507,7 @@ private IOperatorProperty TitlerParameterCollectionToIOperatorProperty(TitlerPar
 				MTime aTime = new MTime(0.0d);
 				ParameterPoint parameterPointPair = new ParameterPoint(parameterValue, aTime);
 				OperatorInterpolationAction action = new OperatorInterpolationAction();
-				action.type = OperatorInterpolationActionType.OPERATOR_INTERPOLATION_SET_KEY;
+				action.type = OperatorInterpolationActionType.SetKey;
 				action.ParameterID = iD;
 				Keyframe keyframe = new Keyframe(parameterPointPair, null, default(InterpolationTypes), default(TimeInterpolation));
 				action.key = keyframe;
@@ -534,6 +555,876 @@ private IOperatorProperty TitlerParameterCollectionToIOperatorProperty(TitlerPar
   // Keeps this instance reachable until the native-backed calls above have finished.
   GC.KeepAlive(this);
   return iEP;
+}
+
+// The titler's own queries go to the native titler of this instance (_instanceId), as GetMotionParameter's behavior queries do.
+
+public virtual void RequestSeek()
+{
+  // A title renders video only.
+  OnSeekRequested(new SeekRequestedEventArgs(Braveren.TaltaNia.SourceCategories.Video));
+}
+
+public virtual int GetTitlerID()
+{
+  return (int) this._instanceId;
+}
+
+public virtual uint GetParametersCount(int objectId)
+{
+  return Module1.TitlerGetParametersCount(this._instanceId, objectId);
+}
+
+public virtual TitlerParameter GetParameter(int objectId, uint index)
+{
+  return Module1.TitlerGetParameter(this._instanceId, objectId, index);
+}
+
+public virtual string GetParameterStringValue(int objectId, uint index)
+{
+  return Module1.TitlerGetParameterStringValue(this._instanceId, objectId, index);
+}
+
+public virtual TitlerParameter GetParameter(int objectId, string parameterName)
+{
+  return Module1.TitlerGetParameter(this._instanceId, objectId, parameterName);
+}
+
+public virtual string GetParameterStringValue(int objectId, string parameterName)
+{
+  return Module1.TitlerGetParameterStringValue(this._instanceId, objectId, parameterName);
+}
+
+public virtual int GetMotion3DId(int objectId, bool isInMotion)
+{
+  return Module1.TitlerGetMotion3DId(this._instanceId, objectId, isInMotion);
+}
+
+/// <summary>
+/// The motion parameter's constant value, or, when it is keyframed, the value of the last keyframe at
+/// or before the time (the first keyframe's before it). Null when the motion has no such parameter.
+/// </summary>
+public virtual TitlerValue GetMotionValue(int objectId, bool isInMotion, TitlerMotion3DParameterID id, double time)
+{
+  TitlerParameterCollection motionParameter = GetMotionParameter(objectId, isInMotion);
+  if(motionParameter == null)
+	return null;
+  foreach(TitlerKeyframeParamter parameter in motionParameter.Parameters)
+  {
+	if(parameter.ID != (int) id)
+	  continue;
+	if(!parameter.IsKeyframeEnabled || parameter.KeyframeCollection.Count == 0)
+	  return parameter.ConstValue;
+	TitlerValue value = parameter.KeyframeCollection[0].Value;
+	foreach(TitlerKeyframe keyframe in parameter.KeyframeCollection)
+	{
+	  if(keyframe.Time <= time)
+		value = keyframe.Value;
+	}
+	return value;
+  }
+  return null;
+}
+
+public virtual int GetObjectRotationQuadrant(int objectId)
+{
+  return Module1.TitlerGetObjectRotationQuadrant(this._instanceId, objectId);
+}
+
+public virtual IOperatorProperty GetBackgroundFill(int objectId, double duration, double frameLength)
+{
+  IOperatorProperty fillOperator = PublicInterface.Get<IOperatorPropertyHelper>().GetOperatorByID(OperatorIDs.TitlerColorID);
+  TitlerParameterCollection fillParameter = Module1.TitlerGetBackgroundFillParameter(this._instanceId, objectId, duration, frameLength);
+  if(fillOperator != null)
+	fillOperator.Duration = (MTime) duration;
+  return TitlerParameterCollectionToIOperatorProperty(fillParameter, fillOperator);
+}
+
+public virtual int GetMotionId(int objectId)
+{
+  return Module1.TitlerGetMotionId(this._instanceId, objectId);
+}
+
+/// <summary>
+/// The object's motion property, under the granularity its 3D motion is selected by; empty when the
+/// object has no motion.
+/// </summary>
+public virtual Dictionary<Motion3DSelectType, List<IOperatorProperty>> GetAllMotionProperty(int objectId)
+{
+  Dictionary<Motion3DSelectType, List<IOperatorProperty>> result = new Dictionary<Motion3DSelectType, List<IOperatorProperty>>();
+  if(HasMotion(objectId))
+	result[GetMotion3DSelectType(objectId)] = new List<IOperatorProperty> { GetMotionProperty(objectId) };
+  return result;
+}
+
+public virtual int GetScene()
+{
+  return Module1.TitlerSceneId;
+}
+
+public virtual uint GetSceneWidth()
+{
+  return Module1.TitlerGetSceneWidth(this._instanceId);
+}
+
+public virtual uint GetSceneHeight()
+{
+  return Module1.TitlerGetSceneHeight(this._instanceId);
+}
+
+public virtual double GetSceneDuration()
+{
+  return Module1.TitlerGetSceneDuration(this._instanceId);
+}
+
+public virtual bool GetSceneStereoscopic()
+{
+  return Module1.TitlerGetSceneStereoscopic(this._instanceId);
+}
+
+public virtual double GetTextLayerDepth()
+{
+  return Module1.TitlerGetTextLayerDepth(this._instanceId);
+}
+
+public virtual uint GetChildCount(int objectId)
+{
+  return Module1.TitlerGetChildCount(this._instanceId, objectId);
+}
+
+public virtual int GetChild(int objectId, uint index)
+{
+  return Module1.TitlerGetChild(this._instanceId, objectId, index);
+}
+
+public virtual int GetParent(int objectId)
+{
+  return Module1.TitlerGetParent(this._instanceId, objectId);
+}
+
+public virtual bool IsObjectVisible(int objectId)
+{
+  return Module1.TitlerIsObjectVisible(this._instanceId, objectId);
+}
+
+public virtual string GetObjectName(int ObjectId)
+{
+  return Module1.TitlerGetObjectName(this._instanceId, ObjectId);
+}
+
+public virtual uint GetSelectedObjectCount()
+{
+  return Module1.TitlerGetSelectedObjectCount(this._instanceId);
+}
+
+public virtual int GetSelectedObject(uint index)
+{
+  return Module1.TitlerGetSelectedObject(this._instanceId, index);
+}
+
+// The scene's children that are layers.
+public virtual IList<int> GetTopLevelLayers()
+{
+  List<int> layers = new List<int>();
+  int scene = GetScene();
+  uint count = GetChildCount(scene);
+  for(uint i = 0u; i < count; i++)
+  {
+	int child = GetChild(scene, i);
+	if(IsObjectLayerType(child))
+	  layers.Add(child);
+  }
+  return layers;
+}
+
+public virtual int GetLayerCount()
+{
+  return GetTopLevelLayers().Count;
+}
+
+public virtual uint GetGroupCount(int groupObjectId)
+{
+  return GetChildCount(groupObjectId);
+}
+
+public virtual int GetGroupObject(int groupObjectId, uint index)
+{
+  return GetChild(groupObjectId, index);
+}
+
+public virtual bool CanRegroup()
+{
+  return Module1.TitlerGetObjectFlag(this._instanceId, GetScene(), "CanRegroup");
+}
+
+public virtual int GetObject(double positionX, double positionY)
+{
+  return Module1.TitlerGetObject(this._instanceId, positionX, positionY);
+}
+
+public virtual bool IsObjectSelected(int objectId)
+{
+  uint count = GetSelectedObjectCount();
+  for(uint i = 0u; i < count; i++)
+  {
+	if(GetSelectedObject(i) == objectId)
+	  return true;
+  }
+  return false;
+}
+
+public virtual TitlerObjectTypes GetObjectType(int objectId)
+{
+  return Module1.TitlerGetObjectType(this._instanceId, objectId);
+}
+
+public virtual MouseFeedbackTypes GetMouseFeedbackType(double positionX, double positionY, double width, double height)
+{
+  return Module1.TitlerGetMouseFeedbackType(this._instanceId, positionX, positionY, width, height);
+}
+
+public virtual int GetInputStart()
+{
+  return Module1.TitlerGetInputStart(this._instanceId);
+}
+
+public virtual int GetInputCount()
+{
+  return Module1.TitlerGetInputCount(this._instanceId);
+}
+
+public virtual int GetSelectedInputId()
+{
+  return Module1.TitlerGetSelectedInputId(this._instanceId);
+}
+
+public virtual void CreateSelectionRectangle(double startx, double starty, double endx, double endy)
+{
+  Module1.TitlerSetSelectionRectangle(this._instanceId, new double[] { startx, starty, endx, endy });
+}
+
+public virtual void AdjustSelectionRectangle(double startx, double starty, double endx, double endy)
+{
+  Module1.TitlerSetSelectionRectangle(this._instanceId, new double[] { startx, starty, endx, endy });
+}
+
+public virtual void DestroySelectionRectangle()
+{
+  Module1.TitlerSetSelectionRectangle(this._instanceId, null);
+}
+
+public virtual bool SaveSceneToFile(string filePath)
+{
+  return Module1.TitlerSaveSceneToFile(this._instanceId, filePath);
+}
+
+public virtual string GetTitleData()
+{
+  return Module1.TitlerGetTitleData(this._instanceId);
+}
+
+public virtual void TextLayer_EnterTextEditMode(int ObjectId)
+{
+  Module1.TitlerEnterTextEditMode(this._instanceId, ObjectId);
+}
+
+public virtual void TextLayer_ExitTextEditMode()
+{
+  Module1.TitlerExitTextEditMode(this._instanceId);
+}
+
+public virtual void TextLayer_SetSelect(int selectStart, int selectCount)
+{
+  Module1.TitlerSetSelect(this._instanceId, selectStart, selectCount);
+}
+
+public virtual void TextLayer_SelectWord()
+{
+  Module1.TitlerSelectAround(this._instanceId, false);
+}
+
+public virtual void TextLayer_SelectLine()
+{
+  Module1.TitlerSelectAround(this._instanceId, true);
+}
+
+public virtual void TextLayer_SetCurrentFont(string FontFamily, int FontSize, bool IsItalic, bool IsBold, bool IsUnderline, bool IsStrikeout)
+{
+  Module1.TitlerSetCurrentFont(this._instanceId, CreateTextFont(FontFamily, FontSize, IsItalic, IsBold, IsUnderline, IsStrikeout));
+}
+
+public virtual void TextLayer_InsertText(string Text, int FontId, int LookId, int Kerning, bool DeleteExisting, bool DeleteSelected)
+{
+  Module1.TitlerInsertText(this._instanceId, Text, FontId, DeleteExisting, DeleteSelected);
+}
+
+public virtual void TextLayer_DeleteText(TextDeleteTypes DeleteType)
+{
+  Module1.TitlerDeleteText(this._instanceId, DeleteType);
+}
+
+public virtual void TextLayer_SetCurrentCursor(int currentCursor)
+{
+  Module1.TitlerSetCurrentCursor(this._instanceId, currentCursor);
+}
+
+public virtual int TextLayer_GetCurrentCursor()
+{
+  return Module1.TitlerGetCurrentCursor(this._instanceId);
+}
+
+public virtual int TextLayer_GetSelectStart()
+{
+  return Module1.TitlerGetSelectStart(this._instanceId);
+}
+
+public virtual int TextLayer_GetSelectCount()
+{
+  return Module1.TitlerGetSelectCount(this._instanceId);
+}
+
+public virtual int TextLayer_GetLetterCount()
+{
+  return TextLayer_GetText().Length;
+}
+
+public virtual int TextLayer_GetLetterCode(int letterIndex)
+{
+  return TextLayer_GetText()[letterIndex];
+}
+
+public virtual string TextLayer_GetText()
+{
+  return Module1.TitlerGetText(this._instanceId);
+}
+
+// Without the engine's layout no line is wrapped.
+public virtual string TextLayer_GetWordWrapText()
+{
+  return TextLayer_GetText();
+}
+
+public virtual bool TextLayer_GetUseName(int objectID)
+{
+  return Module1.TitlerGetObjectFlag(this._instanceId, objectID, "UseName");
+}
+
+public virtual int TextLayer_GetFont(int LetterIndex)
+{
+  return Module1.TitlerGetLetterFont(this._instanceId, LetterIndex);
+}
+
+public virtual void TextLayer_SelectTextLayerText(int start, int count)
+{
+  TextLayer_SetSelect(start, count);
+}
+
+public virtual int CreateTextFont(string FontFamily, int FontSize, bool IsItalic, bool IsBold, bool IsUnderline, bool IsStrikeout)
+{
+  return CreateTextFont(FontFamily, FontSize, IsItalic, IsBold, IsUnderline, IsStrikeout, false);
+}
+
+public virtual int CreateTextFont(string FontFamily, int FontSize, bool IsItalic, bool IsBold, bool IsUnderline, bool IsStrikeout, bool IsAddNewLayer)
+{
+  // A new layer comes with the font only where the engine makes layers; the stand-in scene keeps none.
+  return Module1.TitlerCreateFont(this._instanceId, FontFamily, FontSize, IsItalic, IsBold, IsUnderline, IsStrikeout);
+}
+
+// The current font's details; the selection in a text layer may hold other fonts beside it.
+public virtual IFontDetails CalculateCurrentFont()
+{
+  string[] font = Module1.TitlerGetFont(this._instanceId, GetCurrentFont());
+  if(font == null)
+	return null;
+  return new FontDetails(font[0], int.Parse(font[1]), bool.Parse(font[3]), bool.Parse(font[2]), bool.Parse(font[4]), bool.Parse(font[5]),
+	DoesSelectionIncludeOtherFontFamilies(), DoesSelectionIncludeOtherFontSizes(), false, false, false);
+}
+
+public virtual int GetCurrentFont()
+{
+  return Module1.TitlerGetCurrentFont(this._instanceId);
+}
+
+public virtual int GetFontGrowSize(int CurrentSize)
+{
+  return Math.Min(CurrentSize + 1, GetFontMaxSize());
+}
+
+public virtual int GetFontShrinkSize(int CurrentSize)
+{
+  return Math.Max(CurrentSize - 1, GetFontMinSize());
+}
+
+public virtual int GetFontMinSize()
+{
+  return Module1.TitlerGetFontMinSize(this._instanceId);
+}
+
+public virtual int GetFontMaxSize()
+{
+  return Module1.TitlerGetFontMaxSize(this._instanceId);
+}
+
+// Whether the selected letters are set in more than one font family (index 0) or size (index 1).
+private bool DoesSelectionIncludeOther(int part)
+{
+  int start = TextLayer_GetSelectStart();
+  int count = TextLayer_GetSelectCount();
+  string first = null;
+  for(int i = start; i < start + count; i++)
+  {
+	string[] font = Module1.TitlerGetFont(this._instanceId, TextLayer_GetFont(i));
+	string value = font == null ? string.Empty : font[part];
+	if(first == null)
+	  first = value;
+	else if(first != value)
+	  return true;
+  }
+  return false;
+}
+
+public virtual bool DoesSelectionIncludeOtherFontFamilies()
+{
+  return DoesSelectionIncludeOther(0);
+}
+
+public virtual bool DoesSelectionIncludeOtherFontSizes()
+{
+  return DoesSelectionIncludeOther(1);
+}
+
+public virtual TextAlignTypes GetObjectTextAlignType(int ObjectId)
+{
+  return Module1.TitlerGetObjectTextAlignType(this._instanceId, ObjectId);
+}
+
+// The selected objects' alignment when they share one, else Unknown.
+public virtual TextAlignTypes CalculateTextAlignType()
+{
+  TextAlignTypes result = TextAlignTypes.Unknown;
+  uint count = GetSelectedObjectCount();
+  for(uint i = 0u; i < count; i++)
+  {
+	TextAlignTypes type = GetObjectTextAlignType(GetSelectedObject(i));
+	if(i != 0u && type != result)
+	  return TextAlignTypes.Unknown;
+	result = type;
+  }
+  return result;
+}
+
+public virtual TextFlowTypes GetObjectTextFlowType(int ObjectId)
+{
+  return Module1.TitlerGetObjectTextFlowType(this._instanceId, ObjectId);
+}
+
+// The selected objects' text flow when they share one, else Unknown.
+public virtual TextFlowTypes CalculateTextFlowType()
+{
+  TextFlowTypes result = TextFlowTypes.Unknown;
+  uint count = GetSelectedObjectCount();
+  for(uint i = 0u; i < count; i++)
+  {
+	TextFlowTypes type = GetObjectTextFlowType(GetSelectedObject(i));
+	if(i != 0u && type != result)
+	  return TextFlowTypes.Unknown;
+	result = type;
+  }
+  return result;
+}
+
+public virtual double GetObjectTimeStart(int objectId)
+{
+  return Module1.TitlerGetObjectTimeStart(this._instanceId, objectId);
+}
+
+public virtual double GetObjectTimeEnd(int objectId)
+{
+  return Module1.TitlerGetObjectTimeEnd(this._instanceId, objectId);
+}
+
+public virtual bool HasEnterMotion(int objectId)
+{
+  return Module1.TitlerHasMotion(this._instanceId, objectId, MotionTypes.Enter, false);
+}
+
+public virtual bool HasEmphasisMotion(int objectId)
+{
+  return Module1.TitlerHasMotion(this._instanceId, objectId, MotionTypes.Emphasis, false);
+}
+
+public virtual bool HasExitMotion(int objectId)
+{
+  return Module1.TitlerHasMotion(this._instanceId, objectId, MotionTypes.Exit, false);
+}
+
+public virtual double GetEnterMotionDuration(int objectId)
+{
+  return Module1.TitlerGetMotionDuration(this._instanceId, objectId, MotionTypes.Enter);
+}
+
+public virtual double GetExitMotionDuration(int objectId)
+{
+  return Module1.TitlerGetMotionDuration(this._instanceId, objectId, MotionTypes.Exit);
+}
+
+public virtual string GetEnterMotionName(int objectId)
+{
+  return Module1.TitlerGetMotionName(this._instanceId, objectId, MotionTypes.Enter);
+}
+
+public virtual string GetEmphasisMotionName(int objectId)
+{
+  return Module1.TitlerGetMotionName(this._instanceId, objectId, MotionTypes.Emphasis);
+}
+
+public virtual string GetExitMotionName(int objectId)
+{
+  return Module1.TitlerGetMotionName(this._instanceId, objectId, MotionTypes.Exit);
+}
+
+public virtual bool HasMotion(int objectId)
+{
+  return HasEnterMotion(objectId) || HasEmphasisMotion(objectId) || HasExitMotion(objectId);
+}
+
+public virtual bool HasEnterMotion3D(int objectId)
+{
+  return Module1.TitlerHasMotion(this._instanceId, objectId, MotionTypes.Enter, true);
+}
+
+public virtual bool HasEmphasisMotion3D(int objectId)
+{
+  return Module1.TitlerHasMotion(this._instanceId, objectId, MotionTypes.Emphasis, true);
+}
+
+public virtual Motion3DSelectType GetMotion3DSelectType(int objectId)
+{
+  return Module1.TitlerGetMotion3DSelectType(this._instanceId, objectId);
+}
+
+public virtual List<int> GetMotion3DSelectIndex(int objectId)
+{
+  return Module1.TitlerGetMotion3DSelectIndex(this._instanceId, objectId);
+}
+
+public virtual bool GetIsFlat(int objectId, Motion3DSelectType type)
+{
+  return Module1.TitlerGetIsFlat(this._instanceId, objectId, type);
+}
+
+public virtual IList<ILookDetail> GetLookDetails(int LookId, double duration)
+{
+  List<ILookDetail> details = new List<ILookDetail>();
+  int count = GetLookDetailCount(LookId);
+  for(int i = 0; i < count; i++)
+  {
+	ILookDetail detail = GetLookDetail(GetLookDetail(LookId, i), duration);
+	if(detail != null)
+	  details.Add(detail);
+  }
+  return details;
+}
+
+public virtual ILookDetail GetLookDetail(int DetailId, double duration)
+{
+  return Module1.TitlerGetLookDetailValues(this._instanceId, DetailId, duration);
+}
+
+// The look the selected objects share, else -1.
+public virtual int CalculateCurrentLook()
+{
+  return DoesSelectionIncludeOtherLooks() ? -1 : GetCurrentLook();
+}
+
+public virtual int GetCurrentLook()
+{
+  return Module1.TitlerGetCurrentLook(this._instanceId);
+}
+
+public virtual bool DoesSelectionAcceptLooks()
+{
+  uint count = GetSelectedObjectCount();
+  for(uint i = 0u; i < count; i++)
+  {
+	if(DoesObjectAcceptLooks(GetSelectedObject(i)))
+	  return true;
+  }
+  return false;
+}
+
+public virtual bool DoesObjectAcceptLooks(int objectId)
+{
+  return Module1.TitlerGetObjectFlag(this._instanceId, objectId, "AcceptLooks");
+}
+
+public virtual int GetLookDetailCount(int LookId)
+{
+  return Module1.TitlerGetLookDetailCount(this._instanceId, LookId);
+}
+
+public virtual int GetLookDetail(int LookId, int DetailIndex)
+{
+  return Module1.TitlerGetLookDetail(this._instanceId, LookId, DetailIndex);
+}
+
+public virtual bool IsLookUsedByNonSelectedObjects()
+{
+  return Module1.TitlerGetObjectFlag(this._instanceId, GetScene(), "LookUsedByNonSelected");
+}
+
+public virtual int DuplicateLook(int LookId)
+{
+  return Module1.TitlerCreateLook(this._instanceId);
+}
+
+public virtual int CreateDefaultLook()
+{
+  return Module1.TitlerCreateLook(this._instanceId);
+}
+
+public virtual void ApplyLookToSelected(int LookId, bool resetLookUsedByUnselected)
+{
+  Module1.TitlerSetCurrentLook(this._instanceId, LookId);
+}
+
+public virtual bool DoesSelectionIncludeOtherLooks()
+{
+  return Module1.TitlerGetObjectFlag(this._instanceId, GetScene(), "SelectionIncludesOtherLooks");
+}
+
+public virtual void ExpandDetail(int DetailId, bool IsExpanded)
+{
+  Module1.TitlerExpandDetail(this._instanceId, DetailId, IsExpanded);
+}
+
+public virtual BackgroundType GetBackgroundType()
+{
+  return Module1.TitlerGetBackgroundType(this._instanceId);
+}
+
+public virtual ISolidColorBrushParameterValue GetBackgroundColor(double time)
+{
+  return Module1.TitlerGetBackgroundColor(this._instanceId, time);
+}
+
+public virtual ILinearGradientBrushParameterValue GetBackgroundGradient()
+{
+  return Module1.TitlerGetBackgroundGradient(this._instanceId);
+}
+
+public virtual IImageParameterValue GetBackgroundImage()
+{
+  return Module1.TitlerGetBackgroundImage(this._instanceId);
+}
+
+public virtual int GetBackgroundID()
+{
+  return Module1.TitlerGetBackgroundID(this._instanceId);
+}
+
+public virtual double GetBackgroundOpacityValue()
+{
+  return Module1.TitlerGetBackgroundOpacityValue(this._instanceId);
+}
+
+public virtual BackgroundFitModeTypes GetBackgroundFitModeType()
+{
+  return Module1.TitlerGetBackgroundFitModeType(this._instanceId);
+}
+
+public virtual bool HasBackgroundLumaKeyer()
+{
+  return Module1.TitlerHasBackgroundLumaKeyer(this._instanceId);
+}
+
+public virtual double GetBackgroundVideoMarkIn()
+{
+  return Module1.TitlerGetBackgroundVideoMarkIn(this._instanceId);
+}
+
+public virtual double GetFillVideoMarkIn(int DetailId)
+{
+  return Module1.TitlerGetFillVideoMarkIn(this._instanceId, DetailId);
+}
+
+public virtual int GetBackgroundAudioID()
+{
+  return Module1.TitlerGetBackgroundAudioID(this._instanceId);
+}
+
+public virtual int GetBackgroundAudioSourceRefID()
+{
+  return Module1.TitlerGetBackgroundAudioSourceRefID(this._instanceId);
+}
+
+public virtual double GetBackgroundAudioFadeDuration()
+{
+  return Module1.TitlerGetBackgroundAudioFadeDuration(this._instanceId);
+}
+
+public virtual void SetRenderNaturalPosition(bool RenderNaturalPosition, bool refresh)
+{
+  Module1.TitlerSetRenderNaturalPosition(this._instanceId, RenderNaturalPosition);
+  if(refresh)
+	RequestSeek();
+}
+
+public virtual bool GetRenderNaturalPosition()
+{
+  return Module1.TitlerGetRenderNaturalPosition(this._instanceId);
+}
+
+public virtual void ShowSafeAreas(SafeAreaType showSafeAreas)
+{
+  Module1.TitlerShowSafeAreas(this._instanceId, showSafeAreas);
+}
+
+public virtual SafeAreaType AreSafeAreasShown()
+{
+  return Module1.TitlerAreSafeAreasShown(this._instanceId);
+}
+
+public virtual void ReplaceStringInTitle(string original, string replacement)
+{
+  Module1.TitlerReplaceString(this._instanceId, original, replacement);
+}
+
+public virtual IMGMode GetIMGMode()
+{
+  return Module1.TitlerGetIMGMode(this._instanceId);
+}
+
+public virtual void SetIMGMode(IMGMode NewMode)
+{
+  Module1.TitlerSetIMGMode(this._instanceId, NewMode);
+}
+
+public virtual bool IsDVDButton(int objectId)
+{
+  return GetDVDButtonID(objectId) != -1;
+}
+
+public virtual bool IsDVDButtonMember(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "Member");
+}
+
+public virtual bool IsDVDButtonAutoType(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "AutoType");
+}
+
+public virtual int GetDVDButtonID(int objectId)
+{
+  return Module1.TitlerGetDVDButtonID(this._instanceId, objectId);
+}
+
+public virtual int GetDVDButtonRefID(int objectId)
+{
+  return Module1.TitlerGetDVDButtonRefID(this._instanceId, objectId);
+}
+
+public virtual bool DoesSelectionIncludeDVDMediaLayer()
+{
+  uint count = GetSelectedObjectCount();
+  for(uint i = 0u; i < count; i++)
+  {
+	if(IsDVDButtonMedia(GetSelectedObject(i)))
+	  return true;
+  }
+  return false;
+}
+
+public virtual bool IsDVDButtonMedia(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "Media");
+}
+
+public virtual int GetDVDButtonCount()
+{
+  return Module1.TitlerGetDVDButtonCount(this._instanceId);
+}
+
+public virtual int GetDVDButton(int buttonIndex)
+{
+  return Module1.TitlerGetDVDButton(this._instanceId, buttonIndex);
+}
+
+public virtual DVDButtonType GetDVDButtonType(int objectId)
+{
+  return Module1.TitlerGetDVDButtonType(this._instanceId, objectId);
+}
+
+public virtual DVDButtonHighlightType GetDVDButtonHighlightType(int objectId)
+{
+  return Module1.TitlerGetDVDButtonHighlightType(this._instanceId, objectId);
+}
+
+public virtual bool IsDVDButtonDefault(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "Default");
+}
+
+public virtual bool IsDVDButtonAutoPlay(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "AutoPlay");
+}
+
+public virtual bool IsDVDButtonStillThumbnail(int objectId)
+{
+  return Module1.TitlerGetDVDButtonFlag(this._instanceId, objectId, "StillThumbnail");
+}
+
+public virtual ISolidColorBrushParameterValue GetDVDButtonNormalColor()
+{
+  return Module1.TitlerGetDVDButtonColor(this._instanceId, "Normal");
+}
+
+public virtual ISolidColorBrushParameterValue GetDVDButtonActiveColor()
+{
+  return Module1.TitlerGetDVDButtonColor(this._instanceId, "Active");
+}
+
+public virtual ISolidColorBrushParameterValue GetDVDButtonSelectedColor()
+{
+  return Module1.TitlerGetDVDButtonColor(this._instanceId, "Selected");
+}
+
+public virtual void SetButtonLabel(int objectRefId, string newLabel)
+{
+  Module1.TitlerSetButtonLabel(this._instanceId, objectRefId, newLabel);
+}
+
+public virtual void ReleaseIMGInstance()
+{
+  if(this._pIMGInstance != null)
+	((IDisposable) this._pIMGInstance).Dispose();
+}
+
+public virtual string CopySelectedObjects()
+{
+  return Module1.TitlerCopySelectedObjects(this._instanceId);
+}
+
+public virtual IObjectGeometry GetObjectGeometry(int objectId)
+{
+  return Module1.TitlerGetObjectGeometry(this._instanceId, objectId);
+}
+
+public virtual void Reset()
+{
+  Module1.TitlerReset(this._instanceId);
+}
+
+private TitlerParameterCollection GetSpacingParameter(int objectId, double duration)
+{
+  return Module1.TitlerGetSpacingParameter(this._instanceId, objectId, duration);
+}
+
+private TitlerParameterCollection GetBackgroudOpacityParameter(int objectId, double duration, double frameLength)
+{
+  return Module1.TitlerGetBackgroundOpacityParameter(this._instanceId, objectId, duration, frameLength);
 }
 
 /// <summary>
@@ -860,7 +1751,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	/// </summary>
 	public ImageParameterValue()
 	{
-	this._type = ParameterTypes.PT_Image;
+	this._type = ParameterTypes.Image;
 	}
 	
 	

@@ -323,7 +323,7 @@ partial class CMediaManager :
 			ActivateFeature(2, flag);
 		}
 
-		flag = pixie.IsFeatureMP3(false);
+		flag = pixie.IsFeatureMP3Dec(false);
 		if(bSetAll || Module1.IsFeatureActive(3, false) != flag)
 		{
 			ActivateFeature(3, flag);

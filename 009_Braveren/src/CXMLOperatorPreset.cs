@@ -47,6 +47,21 @@ internal partial class CXMLOperatorPreset : IOperatorPreset
    }
 
    /// <summary>
+   /// The preset the engine's XML object describes; invalid when the object holds no document.
+   /// </summary>
+   private unsafe void ParsePreset(vfcore.CXMLObject* pObj, int DefaultPresetID, string xmlFilename,
+      CXMLOperatorLocalization localization)
+   {
+      XmlDocument doc = CXMLOperatorRecordParser.GetXmlDocument(pObj);
+      if (doc == null || doc.DocumentElement == null)
+      {
+         _valid = false;
+         return;
+      }
+      ParsePreset(doc.DocumentElement, DefaultPresetID, xmlFilename, localization, null);
+   }
+
+   /// <summary>
    /// Looks up a parameter by id in the preset's own copy of the XML, first among Parameter nodes,
    /// then among Value nodes. Returns null if nothing was parsed or no node matches.
    /// </summary>

@@ -20,7 +20,8 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
     /// Constructor, no error checking
     /// </summary>
     /// <param name="xml">Root element of the operator description object</param>
-    public CXMLOperatorTypeDescription(XmlElement xml, string filename)
+    /// <param name="id">The operator's ID, as its record read it</param>
+    public CXMLOperatorTypeDescription(XmlElement xml, OperatorId id, DateTime timeStamp, string filename)
     {
         // A description counts as current only if both the generic XML version and the description
         // version attributes are present and match the expected values. If either is missing or
@@ -41,9 +42,9 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
         // attribute below is passed through it. A null table makes TranslateXMLTag fall back to
         // the shared string translator.
         CXMLOperatorLocalization loc = GetTranslationTable(xml, name);
-        // The ID and the category group order are parsed without a check, so a missing or
-        // non-numeric attribute throws here and the object is never built.
-        _ID = new OperatorId(int.Parse(xml.GetAttribute(OperatorXMLTags.UIDesc_Root_ID)));
+        // The category group order is parsed without a check, so a missing or non-numeric
+        // attribute throws further down and the object is never built.
+        _ID = id;
         _name = TranslateXMLTag(xml.GetAttribute(OperatorXMLTags.UIDesc_Root_Name), loc);
 
         _exportGroup = "SFX";
@@ -114,7 +115,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
         if (Category == OperatorCategory.NONE)
         {
             string msg = "Error: Invalid Operator Category -" + attrib + " (" + xml.GetAttribute(OperatorXMLTags.UIDesc_Root_Name) + ")";
-            DebugWriter.Instance.Write(msg, SeverityLevel.Error);
+            ResDebug.wPrintf(201u, 21u, "*** " + msg + "\n");
             MessageBox.Show(msg);
         }
 
@@ -330,7 +331,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
             if (hn.Count == 1)
             {
                 XmlElement x = (XmlElement)hn[0];
-                _ExternalHelp = x.Attributes[OperatorXMLTags.XML_Generic_Link].GetValueAsString();
+                _ExternalHelp = x.Attributes[OperatorXMLTags.XML_Generic_Link].Value;
             }
 
             _priority = 0;

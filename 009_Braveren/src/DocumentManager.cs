@@ -506,12 +506,20 @@ public partial class DocumentManager : IDocumentManager, IDisposable
     }
 
     /// <summary>
+    /// The file record of an asset database record, or null when the database or the record is missing.
+    /// </summary>
+    internal static Braveren.TaltaNia.AssetDb.DbFileRecord GetFileRecord(Guid dbRecord)
+    {
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = GetDbObject(dbRecord);
+        return dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
+    }
+
+    /// <summary>
     /// The file of an asset database record, or null when the database or the record is missing.
     /// </summary>
     internal static string GetRecordFile(Guid dbRecord)
     {
-        Braveren.TaltaNia.AssetDb.IDbObject dbObject = GetDbObject(dbRecord);
-        Braveren.TaltaNia.AssetDb.DbFileRecord record = dbObject == null ? null : dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
+        Braveren.TaltaNia.AssetDb.DbFileRecord record = GetFileRecord(dbRecord);
         return record == null ? null : record.FullPath;
     }
 

@@ -77,6 +77,31 @@ public class PluginSettings
         return true;
     }
 
+    public static string V1PluginPath
+    {
+        get { return _V1PluginPath; }
+    }
+
+    public static string V2PluginPath
+    {
+        get { return _V2PluginPath; }
+    }
+
+    public static string SystemAudioPath
+    {
+        get { return _SystemAudioPath; }
+    }
+
+    public static string VSTPath
+    {
+        get { return _VSTPath; }
+    }
+
+    public static string SmartPath
+    {
+        get { return _SmartPath; }
+    }
+
     public static string ContentPath
     {
         get

@@ -31,7 +31,8 @@ internal partial class ThumbnailGenerator_ICompile : BaseThumbnailGenerator_NGVi
 	}
 
 	/// <summary>
-	/// The creator compiles the clip of the info's compile object; false when there is none.
+	/// The creator compiles the clip of the info's compile object, which is let go at once, as
+	/// nothing here renders it; false when there is none.
 	/// </summary>
 	protected override unsafe bool OnCreateICompile(object srcObject, ViewHandle* cpClip, mtime* tPosition, mtime* tMI, mtime* tMO)
 	{
@@ -40,7 +41,9 @@ internal partial class ThumbnailGenerator_ICompile : BaseThumbnailGenerator_NGVi
 		{
 			return false;
 		}
-		return _compileClipCreator.CreateCompileClip(null, (CPNGObject*)info._iCompile.GetNative(), tMI, tMO, tPosition) != null;
+		CPNGObject* clip = _compileClipCreator.CreateCompileClip(null, (CPNGObject*)info._iCompile.GetNative(), tMI, tMO, tPosition);
+		new NativeRootObject().op_Assign(clip).Dispose();
+		return clip != null;
 	}
 
 	/// <summary>
@@ -48,31 +51,16 @@ internal partial class ThumbnailGenerator_ICompile : BaseThumbnailGenerator_NGVi
 	/// </summary>
 	protected override unsafe mtime* OnGetPosition(mtime* tPositionOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._position.IsAssigned)
-		{
-			*tPositionOrAuto = new mtime(info._position.Seconds);
-		}
-		return tPositionOrAuto;
+		return GetInfoTime(tPositionOrAuto, (srcObject as BaseThumbnailInfo)?._position);
 	}
 
 	protected override unsafe mtime* OnGetMarkIn(mtime* tMIOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._markIn.IsAssigned)
-		{
-			*tMIOrAuto = new mtime(info._markIn.Seconds);
-		}
-		return tMIOrAuto;
+		return GetInfoTime(tMIOrAuto, (srcObject as BaseThumbnailInfo)?._markIn);
 	}
 
 	protected override unsafe mtime* OnGetMarkOut(mtime* tMOOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._markOut.IsAssigned)
-		{
-			*tMOOrAuto = new mtime(info._markOut.Seconds);
-		}
-		return tMOOrAuto;
+		return GetInfoTime(tMOOrAuto, (srcObject as BaseThumbnailInfo)?._markOut);
 	}
 }

@@ -45,31 +45,16 @@ internal partial class ThumbnailGenerator_URI : BaseThumbnailGenerator_NGViewer
 	/// </summary>
 	protected override unsafe mtime* OnGetPosition(mtime* tPositionOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._position.IsAssigned)
-		{
-			*tPositionOrAuto = new mtime(info._position.Seconds);
-		}
-		return tPositionOrAuto;
+		return GetInfoTime(tPositionOrAuto, (srcObject as BaseThumbnailInfo)?._position);
 	}
 
 	protected override unsafe mtime* OnGetMarkIn(mtime* tMIOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._markIn.IsAssigned)
-		{
-			*tMIOrAuto = new mtime(info._markIn.Seconds);
-		}
-		return tMIOrAuto;
+		return GetInfoTime(tMIOrAuto, (srcObject as BaseThumbnailInfo)?._markIn);
 	}
 
 	protected override unsafe mtime* OnGetMarkOut(mtime* tMOOrAuto, object srcObject)
 	{
-		BaseThumbnailInfo info = srcObject as BaseThumbnailInfo;
-		if (info != null && info._markOut.IsAssigned)
-		{
-			*tMOOrAuto = new mtime(info._markOut.Seconds);
-		}
-		return tMOOrAuto;
+		return GetInfoTime(tMOOrAuto, (srcObject as BaseThumbnailInfo)?._markOut);
 	}
 }

@@ -61,6 +61,7 @@ namespace EVVOTRO
 	public class SocialServiceWrapper
 	{
 		private const string ServiceNamespace = "http://braveren.com/UnifiedLibraryWS/";
+		private static readonly Lazy<KeyValueConfigurationCollection> Settings = new Lazy<KeyValueConfigurationCollection>(() => ConfigurationManager.OpenExeConfiguration(typeof(SocialServiceWrapper).Assembly.Location).AppSettings.Settings);
 
 		private readonly string _site;
 		private readonly object _lock = new object();
@@ -433,7 +434,7 @@ namespace EVVOTRO
 		/// </summary>
 		private static string CallService(string setting, string operation, params string[] arguments)
 		{
-			KeyValueConfigurationElement address = ConfigurationManager.OpenExeConfiguration(typeof(SocialServiceWrapper).Assembly.Location).AppSettings.Settings[setting];
+			KeyValueConfigurationElement address = Settings.Value[setting];
 			if (address == null)
 			{
 				return null;

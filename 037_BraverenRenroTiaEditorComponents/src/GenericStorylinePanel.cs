@@ -109,15 +109,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public uint TranslatePoint(Point p)
         {
             uint count = ClipsCount;
-            if (count == 0 || ClipSize.Width <= 0)
+            double width = ClipSize.Width;
+            if (count == 0 || width <= 0)
                 return UInt32.MaxValue;
 
             for (uint i = 0; i < count; i++)
             {
-                Rect rect = GetRectByIndex(i);
-                if (p.X < rect.Left)
+                double left = i * width + GetFakeInsertionOffset(i);
+                if (p.X < left)
                     return UInt32.MaxValue;
-                if (p.X < rect.Right)
+                if (p.X < left + width)
                     return i;
             }
             return UInt32.MaxValue;
@@ -343,8 +344,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
-            UpdateVisibleRange();
-            Refresh(null, ViewChangeStates.Unknown, false);
+            // In its scroll owner the owner's ScrollChanged, which follows every size change, does both.
+            if (_scrollOwner == null)
+            {
+                UpdateVisibleRange();
+                Refresh(null, ViewChangeStates.Unknown, false);
+            }
         }
 
         #endregion

@@ -332,6 +332,28 @@ internal partial class Module1
 		return description == null || description.name == null ? string.Empty : description.name;
 	}
 
+	// Whether the engine's XML object holds a document.
+	internal static unsafe bool mpg(vfcore.CXMLObject* xml)
+	{
+		return xml != null && CXMLOperatorRecordParser.GetXmlDocument(xml) != null;
+	}
+
+	// The engine's montage group of an operator: the group its effect manager's description names;
+	// empty without a manager or a description.
+	internal static string GetMontageGroupFromOperatorID(Braveren.TaltaNia.OperatorId id)
+	{
+		Braveren.TaltaNia.IEffectManager manager = Braveren.AppFramework.PublicInterface.Get<Braveren.TaltaNia.IEffectManager>();
+		Braveren.TaltaNia.IOperatorTypeDescription description = manager == null ? null : manager.GetOperatorTypeDescription(id);
+		return description == null || description.group == null ? string.Empty : description.group;
+	}
+
+	// Whether the engine's plugin manager keeps an effect locked (not unlocked for editing); the
+	// stand-in engine holds no unlock of any effect, so every one stays locked.
+	internal static bool IsOperatorLocked(Braveren.TaltaNia.OperatorId id)
+	{
+		return true;
+	}
+
 	// The real-time player's output is let go before it is deleted; the stand-in output holds nothing.
 	internal static unsafe void miq(CNGRTOutput* output)
 	{

@@ -32,6 +32,7 @@ namespace Braveren.Pixie
         public bool IsFeatureDolby51(bool showUI) { return false; }
         public bool IsFeatureDolby2(bool showUI) { return false; }
         public bool IsFeatureMP3(bool showUI) { return false; }
+        public bool IsFeatureMP3Dec(bool showUI) { return false; }
         public bool IsFeatureAMR(bool showUI) { return false; }
         public bool IsFeatureAAC(bool showUI) { return false; }
 

@@ -11,7 +11,9 @@ namespace Braveren.TaltaNia
         Word,	// This generates a separate fill pass for each word within a line of text.
         Letter,	// This generates a separate fill pass for each character within a word of text.
         Detail,	// This generates a separate fill pass for each detail, of each character, of each word, of each line.  See the "Advanced" topic for more information about fill detaling.
-        None //this generates one over fill for a quic object
+        None, //this generates one over fill for a quic object
+        // The IMG titler's default spread (009 CIRTTitler maps it to a whole-layer fill).
+        FS_Default
     }
 
     /// <summary>

@@ -25,6 +25,25 @@ namespace Braveren.TaltaNia
         Device,
         SoundStage,
         MenuButton,
-        SoundStageExtUi
+        SoundStageExtUi,
+
+        // The categories of the operator descriptions (009 CXMLOperatorTypeDescription).
+        BUILTIN_IMAGE,
+        BUILTIN_COLOR,
+        BUILTIN_GEOMETRIC,
+        BUILTIN_TRANSITION,
+        BUILTIN_TEXTANIMATION,
+        BUILTIN_GENERATOR,
+        BUILTIN_STILLSTORE,
+        CUSTOM_IMAGE,
+        CUSTOM_COLOR,
+        CUSTOM_GEOMETRIC,
+        CUSTOM_TRANSITION,
+        CUSTOM_TEXTANIMATION,
+        CUSTOM_GENERATOR,
+        CUSTOM_STILLSTORE,
+        COLOR_CORRECTION,
+        EXTERNAL,
+        NONE = Unknown
     }
 }

@@ -11,6 +11,8 @@ namespace Braveren.TaltaNia
         SolidColorBrush,
         LinearGradientBrush,
         Image,
-        Video
+        Video,
+        // A value whose type is not applicable (009 DoubleParameterValue).
+        NoneApplicable
     }
 }

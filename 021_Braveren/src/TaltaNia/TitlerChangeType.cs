@@ -7,6 +7,10 @@ namespace Braveren.TaltaNia
         /// </summary>
         Interactive,
         ObjectModel,
-        InteractiveAndObjectModel
+        InteractiveAndObjectModel,
+
+        // The IMG titler's kinds of change (009 CIRTTitler): a change of timing, or of the picture only.
+        TITLER_CHANGE_TYPE_TIMING,
+        TITLER_CHANGE_TYPE_VISUAL
     }
 }

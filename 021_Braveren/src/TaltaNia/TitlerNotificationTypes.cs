@@ -39,9 +39,40 @@ namespace Braveren.TaltaNia
         LayersChange,
         // The scene's duration changed.
         SceneDuration,
+        // The IMG titler's notification kinds (009 CIRTTitler); TN_FocusFrame stays last, so
+        // TN_FocusFrame + 1, which CIRTTitler gives an unknown kind, is Unknown.
+        TN_Invalid,
+        TN_TimeChanged,
+        TN_LayerStyleChanged,
+        TN_LayerPropertyChanged,
+        TN_LayerDrawAsOpaqueChanged,
+        TN_TabStopChanged,
+        TN_LayerColorChanged,
+        TN_TextAlignmentChanged,
+        TN_TextStyleChanged,
+        TN_SafeAreaChanged,
+        TN_SelectionChanged,
+        TN_AddRemoveObject,
+        TN_PreferencesChanged,
+        TN_MarginsChanged,
+        TN_BoundingBoxSelChanged,
+        TN_ClippingAreaChanged,
+        TN_DragGrab,
+        TN_DragDrop,
+        TN_DragEnd,
+        TN_ReflowFinish,
+        TN_ZoomScroll,
+        TN_ObjectPropertiesDirty,
+        TN_UpdateOneProperty,
+        TN_FocusFrame,
         /// <summary>
         /// Unknown is the highest value, not zero, unlike in TitlerObjectTypes.
         /// </summary>
-        Unknown
+        Unknown,
+
+        // The IMG titler's spellings of three kinds above.
+        TN_BackgroundChanged = BackgroundChange,
+        TN_LayerTextChanged = TextChange,
+        TN_VisibilityChanged = ObjectsVisibleChange
     }
 }

@@ -14,6 +14,18 @@ namespace Braveren.TaltaNia
         Shadow = 6,
         Transparency = 7,
         Brightness = 8,
-        Contrast = 9
+        Contrast = 9,
+
+        // The keyframe tools of the operator descriptions (009 CXMLOperatorEditorToolDescription).
+        e_place_keyframe_tool = 10,
+        e_move_keyframe_tool = 11,
+        e_remove_keyframe_tool = 12,
+        e_make_smooth_tool = 13,
+        e_make_linear_tool = 14,
+        e_interpolate_left_tool = 15,
+        e_interpolate_right_tool = 16,
+        e_reset_keyframe_tool = 17,
+        e_edit_keyframe_tool = 18,
+        e_unknonwn_tool = Unknown
     }
 }

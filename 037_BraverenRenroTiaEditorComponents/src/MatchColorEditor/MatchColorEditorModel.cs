@@ -87,30 +87,21 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
 
         internal void SetReference(InputValueProperty input)
         {
-            if (_reference != null)
-                _reference.IsReference = false;
             _reference = input;
-            _reference.IsReference = true;
             if (_target == input)
             {
-                _target.IsTarget = false;
                 _target = null;
                 _targetPreview.SetDocument(null, null);
             }
             _referencePreview.SetDocument(input, _parentSequence);
-            OnPropertyChanged("Reference");
         }
 
         internal void SetTarget(InputValueProperty input)
         {
             if (input == _reference)
                 return;
-            if (_target != null)
-                _target.IsTarget = false;
             _target = input;
-            _target.IsTarget = true;
             _targetPreview.SetDocument(input, _parentSequence);
-            OnPropertyChanged("Target");
         }
 
         /// <summary>

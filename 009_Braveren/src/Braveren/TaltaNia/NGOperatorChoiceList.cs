@@ -265,10 +265,8 @@ namespace Braveren.TaltaNia
 		{
 			get
 			{
-				_iOP = _rtiExportCollection.GetParameterSet();
-				if (_iOP == null)
-					_iOP = GetDefaultParameterSet(Transformer);
-				return _iOP;
+				IOperatorProperty iOP = _rtiExportCollection.GetParameterSet();
+				return iOP != null ? iOP : GetDefaultParameterSet(Transformer);
 			}
 		}
 
@@ -610,36 +608,31 @@ class CITransition : CProxyObjectSnapshot, ITransition
 
 	/// <summary>
 	/// The transition's property, inputs and descriptions per category come from its object's
-	/// IRetrieveProperty; null when it offers that not.
+	/// IAccessProperty, as GetImage reads them; null when it offers that not.
 	/// </summary>
 	public virtual IOperatorProperty GetProperty(SourceCategories type)
 	{
-		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
-		return retrieve == null ? null : retrieve.GetProperty(type);
+		return As<IAccessProperty>()?.GetProperty(type);
 	}
 
 	public virtual IOperatorInputs GetInputs(SourceCategories type)
 	{
-		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
-		return retrieve == null ? null : retrieve.GetInputs(type);
+		return As<IAccessProperty>()?.GetInputs(type);
 	}
 
 	public virtual IOperatorInitializationData GetInitializationData(SourceCategories type)
 	{
-		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
-		return retrieve == null ? null : retrieve.GetInitializationData(type);
+		return As<IAccessProperty>()?.GetInitializationData(type);
 	}
 
 	public virtual IOperatorEditorDescription GetEditorDescription(SourceCategories type)
 	{
-		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
-		return retrieve == null ? null : retrieve.GetEditorDescription(type);
+		return As<IAccessProperty>()?.GetEditorDescription(type);
 	}
 
 	public virtual System.Xml.XmlDocument GetFullPropertyXML(SourceCategories type)
 	{
-		rtiRetrieveProperty retrieve = MasterObject().As<rtiRetrieveProperty>(true);
-		return retrieve == null ? null : retrieve.GetFullPropertyXML(type);
+		return As<IAccessProperty>()?.GetFullPropertyXML(type);
 	}
 
 	private string GetUniqueName()

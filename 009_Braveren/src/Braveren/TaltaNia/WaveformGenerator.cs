@@ -707,10 +707,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         public virtual void UpdateCacheData(object srcObject, object requestProps, ref ICacheItem cacheItem)
         {
-            if (!(cacheItem is WaveformCacheItem))
-            {
-                cacheItem = CreateCacheItem();
-            }
+            cacheItem = CreateCacheItem();
         }
         public virtual void Shutdown()
         {

@@ -104,6 +104,22 @@ namespace Braveren.TaltaNia
 		}
 
 		/// <summary>
+		/// Puts the key in as a keyframe, even while the parameter's keyframes are off.
+		/// </summary>
+		public bool Parameter_AddKeyframe(IParameter param, Keyframe key)
+		{
+			CXMLEffectParameter p = param as CXMLEffectParameter;
+			return p != null && p.SetValue(key, true);
+		}
+
+		public void Parameter_EnableKeyframes(IParameter param, bool bEnable)
+		{
+			CXMLEffectParameter p = param as CXMLEffectParameter;
+			if (p != null)
+				p.EnableKeyframes(bEnable);
+		}
+
+		/// <summary>
 		/// Sets the parameter to one value, without keyframes; false when it cannot be set.
 		/// </summary>
 		public bool Parameter_SetStaticValue(IParameter param, ParameterValue value)
