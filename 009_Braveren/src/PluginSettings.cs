@@ -28,7 +28,7 @@ public class XMLOperatorDirectory
 
 public class PluginSettings
 {
-    public static List<XMLOperatorDirectory> TheList;
+    public static List<XMLOperatorDirectory> TheList = new List<XMLOperatorDirectory>();
 
     public static ulong RTState;
 

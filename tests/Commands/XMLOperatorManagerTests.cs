@@ -20,7 +20,7 @@ namespace Tests.Commands
 			Guid engine = Guid.NewGuid(), effect = Guid.NewGuid(), ui = Guid.NewGuid();
 			File.WriteAllText(Path.Combine(dir, "blur.xml"),
 				"<Operator Name=\"Blur\" EngineGuid=\"" + engine + "\" EffectGuid=\"" + effect + "\" Category=\"Filter\" CategoryGroup=\"Basic\"" +
-				" CategoryGrouporder=\"2\" Start=\"0\" End=\"5\"><UIDescription UIGuid=\"" + ui + "\" /></Operator>");
+				" CategoryGrouporder=\"2\" Start=\"0\" End=\"5\"><UIDescription UIGuid=\"" + ui + "\" /><UIDesc /></Operator>");
 			File.WriteAllText(Path.Combine(dir, "notes.xml"), "<Notes />");
 			try
 			{
