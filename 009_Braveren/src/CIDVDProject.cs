@@ -338,8 +338,7 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     /// </summary>
     public IDVDBucket GetBucket(uint index)
     {
-        NGID bucketId = _rtiDVDProject.GetBucketId(ObjectId, index);
-        return bucketId.IsInvalid() ? null : GetDocument().GetObject(bucketId).As<IDVDBucket>();
+        return GetDocumentObjectOrNull<IDVDBucket>(_rtiDVDProject.GetBucketId(ObjectId, index));
     }
 
     public uint GetBucketIndex(ID bucketId)
@@ -352,8 +351,7 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
     /// </summary>
     public IDVDMenu GetMenu(uint index)
     {
-        NGID menuId = _rtiDVDProject.GetMenuId(ObjectId, index);
-        return menuId.IsInvalid() ? null : GetDocument().GetObject(menuId).As<IDVDMenu>();
+        return GetDocumentObjectOrNull<IDVDMenu>(_rtiDVDProject.GetMenuId(ObjectId, index));
     }
 
     public uint PGC_GetTargetUID(uint uPGCIndex)
@@ -368,34 +366,11 @@ class CIDVDProject : CProxyObjectSnapshot, IDVDProject
 
     /// <summary>
     /// Asks the thumbnail cache for the project's picture at the parameters' position and marks,
-    /// made from its compile interface; null when there is no thumbnail cache.
+    /// made from its compile interface.
     /// </summary>
-    public unsafe ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+    public ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
     {
-        CheckState();
-        if (_thumbnailCache == null)
-        {
-            _thumbnailCache = Caches.ThumbnailCache;
-        }
-        if (_thumbnailCache == null)
-        {
-            return null;
-        }
-        CompileHandle compile = new CompileHandle();
-        compile.Bind((vfcore.ChannelHandle*)(void*)MasterObject());
-        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(compile);
-        info._position = parameters.Position;
-        info._markIn = parameters.MarkIn;
-        info._markOut = parameters.MarkOut;
-        info._DebugName = GetType().Name;
-        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
-        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
-        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
-        {
-            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
-            return _thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
-        }
-        return _thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+        return RequestThumbnail(target, parameters, options, state);
     }
 
     #endregion

@@ -764,10 +764,16 @@ public virtual int GetObject(double positionX, double positionY)
 
 public virtual bool IsObjectSelected(int objectId)
 {
+  return AnySelected(selected => selected == objectId);
+}
+
+// Whether the test holds for any selected object.
+private bool AnySelected(Func<int,bool> test)
+{
   uint count = GetSelectedObjectCount();
   for(uint i = 0u; i < count; i++)
   {
-	if(GetSelectedObject(i) == objectId)
+	if(test(GetSelectedObject(i)))
 	  return true;
   }
   return false;
@@ -937,7 +943,8 @@ public virtual IFontDetails CalculateCurrentFont()
   if(font == null)
 	return null;
   return new FontDetails(font[0], int.Parse(font[1]), bool.Parse(font[3]), bool.Parse(font[2]), bool.Parse(font[4]), bool.Parse(font[5]),
-	DoesSelectionIncludeOtherFontFamilies(), DoesSelectionIncludeOtherFontSizes(), false, false, false);
+	DoesSelectionIncludeOtherFontFamilies(), DoesSelectionIncludeOtherFontSizes(),
+	DoesSelectionIncludeOther(3), DoesSelectionIncludeOther(4), DoesSelectionIncludeOther(2));
 }
 
 public virtual int GetCurrentFont()
@@ -965,7 +972,8 @@ public virtual int GetFontMaxSize()
   return Module1.TitlerGetFontMaxSize(this._instanceId);
 }
 
-// Whether the selected letters are set in more than one font family (index 0) or size (index 1).
+// Whether the selected letters differ in one part of their font: family (0), size (1), italic (2),
+// bold (3) or underline (4).
 private bool DoesSelectionIncludeOther(int part)
 {
   int start = TextLayer_GetSelectStart();
@@ -1001,13 +1009,19 @@ public virtual TextAlignTypes GetObjectTextAlignType(int ObjectId)
 // The selected objects' alignment when they share one, else Unknown.
 public virtual TextAlignTypes CalculateTextAlignType()
 {
-  TextAlignTypes result = TextAlignTypes.Unknown;
+  return CalculateSharedType(GetObjectTextAlignType, TextAlignTypes.Unknown);
+}
+
+// The type that all selected objects share, else unknown.
+private T CalculateSharedType<T>(Func<int,T> typeOf, T unknown)
+{
+  T result = unknown;
   uint count = GetSelectedObjectCount();
   for(uint i = 0u; i < count; i++)
   {
-	TextAlignTypes type = GetObjectTextAlignType(GetSelectedObject(i));
-	if(i != 0u && type != result)
-	  return TextAlignTypes.Unknown;
+	T type = typeOf(GetSelectedObject(i));
+	if(i != 0u && !EqualityComparer<T>.Default.Equals(type, result))
+	  return unknown;
 	result = type;
   }
   return result;
@@ -1021,16 +1035,7 @@ public virtual TextFlowTypes GetObjectTextFlowType(int ObjectId)
 // The selected objects' text flow when they share one, else Unknown.
 public virtual TextFlowTypes CalculateTextFlowType()
 {
-  TextFlowTypes result = TextFlowTypes.Unknown;
-  uint count = GetSelectedObjectCount();
-  for(uint i = 0u; i < count; i++)
-  {
-	TextFlowTypes type = GetObjectTextFlowType(GetSelectedObject(i));
-	if(i != 0u && type != result)
-	  return TextFlowTypes.Unknown;
-	result = type;
-  }
-  return result;
+  return CalculateSharedType(GetObjectTextFlowType, TextFlowTypes.Unknown);
 }
 
 public virtual double GetObjectTimeStart(int objectId)
@@ -1144,13 +1149,7 @@ public virtual int GetCurrentLook()
 
 public virtual bool DoesSelectionAcceptLooks()
 {
-  uint count = GetSelectedObjectCount();
-  for(uint i = 0u; i < count; i++)
-  {
-	if(DoesObjectAcceptLooks(GetSelectedObject(i)))
-	  return true;
-  }
-  return false;
+  return AnySelected(DoesObjectAcceptLooks);
 }
 
 public virtual bool DoesObjectAcceptLooks(int objectId)
@@ -1327,13 +1326,7 @@ public virtual int GetDVDButtonRefID(int objectId)
 
 public virtual bool DoesSelectionIncludeDVDMediaLayer()
 {
-  uint count = GetSelectedObjectCount();
-  for(uint i = 0u; i < count; i++)
-  {
-	if(IsDVDButtonMedia(GetSelectedObject(i)))
-	  return true;
-  }
-  return false;
+  return AnySelected(IsDVDButtonMedia);
 }
 
 public virtual bool IsDVDButtonMedia(int objectId)

@@ -631,8 +631,7 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
     /// </summary>
     public virtual ITrack GetTrack(uint trackIndex)
     {
-        NGID trackId = _rtiNGSequence.Track_GetId(ObjectId, trackIndex);
-        return trackId.IsInvalid() ? null : GetDocument().GetObject(trackId).As<ITrack>();
+        return GetDocumentObjectOrNull<ITrack>(_rtiNGSequence.Track_GetId(ObjectId, trackIndex));
     }
 
     public virtual bool GetTrackAndIndex(ID id, out uint trackIndex, out uint clipIndex)
@@ -719,31 +718,11 @@ internal partial class CISequence : CProxyObjectSnapshot, ISequence, IBaseClip, 
 
     /// <summary>
     /// Asks the thumbnail cache for the sequence's picture at the parameters' position and marks,
-    /// made from its compile interface; null when there is no thumbnail cache.
+    /// made from its compile interface.
     /// </summary>
-    public virtual unsafe ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+    public virtual ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
     {
-        CheckState();
-        ICache thumbnailCache = Caches.ThumbnailCache;
-        if (thumbnailCache == null)
-        {
-            return null;
-        }
-        CompileHandle compile = new CompileHandle();
-        compile.Bind((ChannelHandle*)(void*)MasterObject());
-        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(compile);
-        info._position = parameters.Position;
-        info._markIn = parameters.MarkIn;
-        info._markOut = parameters.MarkOut;
-        info._DebugName = GetType().Name;
-        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
-        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
-        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
-        {
-            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
-            return thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
-        }
-        return thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+        return RequestThumbnail(target, parameters, options, state);
     }
 
     #region IImageSource members

@@ -285,40 +285,11 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
 
     /// <summary>
     /// Asks the thumbnail cache for the source's picture at the parameters' position and marks,
-    /// made from its compile interface; null when there is no thumbnail cache.
+    /// made from its compile interface.
     /// </summary>
     public virtual ICacheRequest GetImage(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
     {
-        CheckState();
-        if (_thumbnailCache == null)
-        {
-            _thumbnailCache = Caches.ThumbnailCache;
-        }
-        if (_thumbnailCache == null)
-        {
-            return null;
-        }
-        ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(GetCompile());
-        info._position = parameters.Position;
-        info._markIn = parameters.MarkIn;
-        info._markOut = parameters.MarkOut;
-        info._DebugName = GetType().Name;
-        ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
-        CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
-        if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
-        {
-            CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
-            return _thumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
-        }
-        return _thumbnailCache.RequestData(info, target, reqProps, cacheOptions);
-    }
-
-    // The source object's compile interface, from which its pictures and waveform are made.
-    private unsafe CompileHandle GetCompile()
-    {
-        CompileHandle compile = new CompileHandle();
-        compile.Bind((ChannelHandle*)(void*)MasterObject());
-        return compile;
+        return RequestThumbnail(target, parameters, options, state);
     }
 
     // Takes the waveform that the cache delivers at once.

@@ -90,15 +90,13 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual IBaseClip GetClip(uint clipIndex)
     {
         CheckState();
-        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
-        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<IBaseClip>();
+        return GetDocumentObjectOrNull<IBaseClip>(_rtiTrack.GetClipId(_ObjectId, clipIndex));
     }
 
     public virtual ISuggestions GetSuggestions(uint clipIndex)
     {
         CheckState();
-        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
-        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<ISuggestions>();
+        return GetDocumentObjectOrNull<ISuggestions>(_rtiTrack.GetClipId(_ObjectId, clipIndex));
     }
 
     /// <summary>
@@ -107,8 +105,7 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual ISpeed GetClipSpeed(uint clipIndex)
     {
         CheckState();
-        NGID clipId = _rtiTrack.GetClipId(_ObjectId, clipIndex);
-        return clipId.IsInvalid() ? null : GetDocument().GetObject(clipId).As<ISpeed>();
+        return GetDocumentObjectOrNull<ISpeed>(_rtiTrack.GetClipId(_ObjectId, clipIndex));
     }
 
     /// <summary>
@@ -117,22 +114,19 @@ internal class CITrack:CProxyObjectSnapshot, Braveren.TaltaNia.ITrack
     public virtual ISpeed GetClipTimeFreeze(uint clipIndex)
     {
         CheckState();
-        NGID freezeId = _rtiTrack.GetTimeFreezeId(_ObjectId, clipIndex);
-        return freezeId.IsInvalid() ? null : GetDocument().GetObject(freezeId).As<ISpeed>();
+        return GetDocumentObjectOrNull<ISpeed>(_rtiTrack.GetTimeFreezeId(_ObjectId, clipIndex));
     }
 
     public virtual ITransition GetFadeIn(uint clipIndex)
     {
         CheckState();
-        NGID fadeId = _rtiTrack.GetFadeInId(_ObjectId, clipIndex);
-        return fadeId.IsInvalid() ? null : GetDocument().GetObject(fadeId).As<ITransition>();
+        return GetDocumentObjectOrNull<ITransition>(_rtiTrack.GetFadeInId(_ObjectId, clipIndex));
     }
 
     public virtual ITransition GetFadeOut(uint clipIndex)
     {
         CheckState();
-        NGID fadeId = _rtiTrack.GetFadeOutId(_ObjectId, clipIndex);
-        return fadeId.IsInvalid() ? null : GetDocument().GetObject(fadeId).As<ITransition>();
+        return GetDocumentObjectOrNull<ITransition>(_rtiTrack.GetFadeOutId(_ObjectId, clipIndex));
     }
 
     /// <summary>

@@ -12,9 +12,6 @@ internal partial class CMediaObject
   private readonly string _targetPath;
   private readonly SourceCategories _category;
   private readonly uint _stream;
-  // The hashes of the file as it was opened, made at the first access.
-  private Guid? _crc;
-  private Guid? _quickCrc;
 
   /// <summary>
   /// A media object of a file; a non-empty media guid names the asset database record it came from.
@@ -75,12 +72,12 @@ internal partial class CMediaObject
   /// <summary>
   /// The hash of the file's length and whole content; empty when it cannot be read.
   /// </summary>
-  public virtual Guid Crc { get { return _crc ??= Hash(long.MaxValue); } }
+  public virtual Guid Crc { get { return Hash(long.MaxValue); } }
 
   /// <summary>
   /// The hash of the file's length and first 64 KiB.
   /// </summary>
-  public virtual Guid QuickCrc { get { return _quickCrc ??= Hash(0x10000); } }
+  public virtual Guid QuickCrc { get { return Hash(0x10000); } }
 
   /// <summary>
   /// Locked when the codec feature its format needs is not active; with showDialog the program is

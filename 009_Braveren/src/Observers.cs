@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Braveren.TaltaNia;
+using Braveren.AppFramework;
 
 using msclr;
 
@@ -1207,6 +1208,59 @@ public abstract class
   {
     get { return (NGID)_masterSnapshot.ObjectId; }
   } //<< _ObjectId
+
+
+
+  /// <summary>
+  /// The object's compile interface, from which its pictures and waveform are made.
+  /// </summary>
+  protected unsafe
+  CompileHandle
+                  GetCompile()
+  {
+    CompileHandle compile = new CompileHandle();
+    compile.Bind((vfcore.ChannelHandle*)(void*)MasterObject());
+    return compile;
+  } //<< GetCompile
+
+
+
+  /// <summary>
+  /// Asks the thumbnail cache for the object's picture at the parameters' position and marks, made
+  /// from its compile interface.
+  /// </summary>
+  protected
+  ICacheRequest
+                  RequestThumbnail(ICacheDataTarget target, ImageParameters parameters, ThumbnailRequestOptions options, object state)
+  {
+    CheckState();
+    ThumbnailInfo_ICompile info = new ThumbnailInfo_ICompile(GetCompile());
+    info._position = parameters.Position;
+    info._markIn = parameters.MarkIn;
+    info._markOut = parameters.MarkOut;
+    info._DebugName = GetType().Name;
+    ThumbnailProperties reqProps = new ThumbnailProperties((int)parameters.Width, (int)parameters.Height, true, null, null, parameters.SquarePixels);
+    CacheOptions cacheOptions = (options & ThumbnailRequestOptions.SquarePixels) == ThumbnailRequestOptions.SquarePixels ? CacheOptions.PreserveAspectRatio : CacheOptions.None;
+    if ((options & ThumbnailRequestOptions.Asynchronous) == ThumbnailRequestOptions.Asynchronous)
+    {
+      CacheRequestPriority prio = (options & ThumbnailRequestOptions.HighPriority) == ThumbnailRequestOptions.HighPriority ? CacheRequestPriority.High : CacheRequestPriority.Normal;
+      return Caches.ThumbnailCache.RequestDataAsync(info, target, reqProps, prio, cacheOptions, state);
+    }
+    return Caches.ThumbnailCache.RequestData(info, target, reqProps, cacheOptions);
+  } //<< RequestThumbnail
+
+
+
+  /// <summary>
+  /// The document's object under the id, as T; null when the id is invalid.
+  /// </summary>
+  protected
+  T
+                  GetDocumentObjectOrNull<T>(NGID id)
+    where T : class
+  {
+    return id.IsInvalid() ? null : GetDocument().GetObject(id).As<T>();
+  } //<< GetDocumentObjectOrNull
 
 } //<< class CProxyObjectSnapshot
 

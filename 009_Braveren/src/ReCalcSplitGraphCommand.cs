@@ -176,7 +176,6 @@ internal class ReCalcSplitGraphCommand : BaseSplitGraphCommand, IReCalcSplitGrap
         {
             return false;
         }
-        InitWidthAndHeight(iSequence);
         return new SplitGraphImpl(_sequenceWidth, _sequenceHeight).IsExternSplitGraph(splitGraph);
     }
 

@@ -73,7 +73,7 @@ namespace Tests.Commands
             var master = new CMasterObjectSnapshot(new Document(), new ngObject(vfcore.NativeDocumentStore.Create(400, new uint[] { 1 }), ObjectIds.Of(400, 1)));
 
             Assert.True(master.Is<ISpeed>());
-            Assert.False(master.Is<IDVDProject>());
+            Assert.False(master.Is<IProgramChain>());
             ISpeed speed = master.As<ISpeed>();
             Assert.Equal("CISpeed", speed.GetType().Name);
             Assert.Same(speed, master.As<ISpeed>());

@@ -65,12 +65,9 @@ namespace Braveren.TaltaNia
         private void Enumerate()
         {
             _files.Clear();
-            if (PluginSettings.TheList != null)
+            foreach (XMLOperatorDirectory dir in PluginSettings.TheList)
             {
-                foreach (XMLOperatorDirectory dir in PluginSettings.TheList)
-                {
-                    ScanDirectory(dir);
-                }
+                ScanDirectory(dir);
             }
             _enumerated = true;
         }
@@ -155,7 +152,7 @@ namespace Braveren.TaltaNia
         {
             lock (_files)
             {
-                if (!_enumerated || PluginSettings.TheList == null)
+                if (!_enumerated)
                 {
                     return;
                 }

@@ -265,8 +265,12 @@ namespace Braveren.TaltaNia
 		{
 			get
 			{
-				IOperatorProperty iOP = _rtiExportCollection.GetParameterSet();
-				return iOP != null ? iOP : GetDefaultParameterSet(Transformer);
+				_iOP = _rtiExportCollection.GetParameterSet();
+				if (_iOP == null)
+				{
+					_iOP = GetDefaultParameterSet(Transformer);
+				}
+				return _iOP;
 			}
 		}
 
