@@ -861,7 +861,7 @@ public virtual void TextLayer_SetCurrentFont(string FontFamily, int FontSize, bo
 
 public virtual void TextLayer_InsertText(string Text, int FontId, int LookId, int Kerning, bool DeleteExisting, bool DeleteSelected)
 {
-  Module1.TitlerInsertText(this._instanceId, Text, FontId, DeleteExisting, DeleteSelected);
+  Module1.TitlerInsertText(this._instanceId, Text, FontId, LookId, Kerning, DeleteExisting, DeleteSelected);
 }
 
 public virtual void TextLayer_DeleteText(TextDeleteTypes DeleteType)
@@ -904,10 +904,9 @@ public virtual string TextLayer_GetText()
   return Module1.TitlerGetText(this._instanceId);
 }
 
-// Without the engine's layout no line is wrapped.
 public virtual string TextLayer_GetWordWrapText()
 {
-  return TextLayer_GetText();
+  return Module1.TitlerGetWordWrapText(this._instanceId);
 }
 
 public virtual bool TextLayer_GetUseName(int objectID)
@@ -932,8 +931,7 @@ public virtual int CreateTextFont(string FontFamily, int FontSize, bool IsItalic
 
 public virtual int CreateTextFont(string FontFamily, int FontSize, bool IsItalic, bool IsBold, bool IsUnderline, bool IsStrikeout, bool IsAddNewLayer)
 {
-  // A new layer comes with the font only where the engine makes layers; the stand-in scene keeps none.
-  return Module1.TitlerCreateFont(this._instanceId, FontFamily, FontSize, IsItalic, IsBold, IsUnderline, IsStrikeout);
+  return Module1.TitlerCreateFont(this._instanceId, FontFamily, FontSize, IsItalic, IsBold, IsUnderline, IsStrikeout, IsAddNewLayer);
 }
 
 // The current font's details; the selection in a text layer may hold other fonts beside it.
@@ -1174,7 +1172,7 @@ public virtual bool IsLookUsedByNonSelectedObjects()
 
 public virtual int DuplicateLook(int LookId)
 {
-  return Module1.TitlerCreateLook(this._instanceId);
+  return Module1.TitlerDuplicateLook(this._instanceId, LookId);
 }
 
 public virtual int CreateDefaultLook()
@@ -1184,7 +1182,7 @@ public virtual int CreateDefaultLook()
 
 public virtual void ApplyLookToSelected(int LookId, bool resetLookUsedByUnselected)
 {
-  Module1.TitlerSetCurrentLook(this._instanceId, LookId);
+  Module1.TitlerApplyLookToSelected(this._instanceId, LookId, resetLookUsedByUnselected);
 }
 
 public virtual bool DoesSelectionIncludeOtherLooks()

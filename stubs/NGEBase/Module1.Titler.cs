@@ -183,7 +183,8 @@ internal partial class Module1
 		TitlerSetSelect(titlerId, start, end - start);
 	}
 
-	internal static void TitlerInsertText(uint titlerId, string text, int fontId, bool deleteExisting, bool deleteSelected)
+	// The look and kerning of inserted letters are the engine's; the stand-in keeps the text and fonts.
+	internal static void TitlerInsertText(uint titlerId, string text, int fontId, int lookId, int kerning, bool deleteExisting, bool deleteSelected)
 	{
 		TitlerInstance titler = Titler(titlerId);
 		StringBuilder edit = EditText(titler);
@@ -251,6 +252,8 @@ internal partial class Module1
 	internal static int TitlerGetSelectStart(uint titlerId) { return Titler(titlerId).SelectStart; }
 	internal static int TitlerGetSelectCount(uint titlerId) { return Titler(titlerId).SelectCount; }
 	internal static string TitlerGetText(uint titlerId) { return EditText(Titler(titlerId)).ToString(); }
+	// Without the engine's layout no line is wrapped.
+	internal static string TitlerGetWordWrapText(uint titlerId) { return TitlerGetText(titlerId); }
 
 	internal static int TitlerGetLetterFont(uint titlerId, int letterIndex)
 	{
@@ -259,7 +262,8 @@ internal partial class Module1
 	}
 
 	// Fonts: one id for each distinct description, in the order they were made.
-	internal static int TitlerCreateFont(uint titlerId, string fontFamily, int fontSize, bool isItalic, bool isBold, bool isUnderline, bool isStrikeout)
+	// A new layer comes with the font only where the engine makes layers; the stand-in scene keeps none.
+	internal static int TitlerCreateFont(uint titlerId, string fontFamily, int fontSize, bool isItalic, bool isBold, bool isUnderline, bool isStrikeout, bool isAddNewLayer)
 	{
 		TitlerInstance titler = Titler(titlerId);
 		string description = string.Join("|", fontFamily, fontSize, isItalic, isBold, isUnderline, isStrikeout);
@@ -294,6 +298,10 @@ internal partial class Module1
 		return id;
 	}
 
+	// A copy has the engine's details of its look, which stand nowhere here: it is a new look.
+	internal static int TitlerDuplicateLook(uint titlerId, int lookId) { return TitlerCreateLook(titlerId); }
+	// Objects keep no look of their own in the empty scene: the look becomes the current one.
+	internal static void TitlerApplyLookToSelected(uint titlerId, int lookId, bool resetLookUsedByUnselected) { TitlerSetCurrentLook(titlerId, lookId); }
 	internal static void TitlerSetCurrentLook(uint titlerId, int lookId) { Titler(titlerId).CurrentLook = lookId; }
 	internal static int TitlerGetCurrentLook(uint titlerId) { return Titler(titlerId).CurrentLook; }
 	internal static int TitlerGetLookDetailCount(uint titlerId, int lookId) { return 0; }
