@@ -1,4 +1,4 @@
-// Stand-in for the native titler (IMG) entry points of the S_iaf_NGEBase mixed assembly that CIRTTitler calls; without the engine a titler's scene holds no objects, looks or disc buttons, and the titler keeps only what is set on it (mode, safe areas, fonts, looks, edited text).
+// Stand-in for the native titler (IMG) entry points of the S_iaf_NGEBase mixed assembly that CIRTTitler calls; each title object the player connects has one titler; without the engine a titler's scene holds no objects, looks or disc buttons, and the titler keeps only what is set on it (mode, safe areas, fonts, looks, edited text).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -42,6 +42,24 @@ internal partial class Module1
 				_titlers[titlerId] = titler;
 			}
 			return titler;
+		}
+	}
+
+	// The titler of each title object (by document and object path): connecting the object again gives the same scene.
+	private static readonly Dictionary<string, uint> _objectTitlers = new Dictionary<string, uint>();
+
+	internal static uint TitlerOpen(uint docId, uint[] objectPath)
+	{
+		string key = docId + ":" + string.Join("/", objectPath);
+		lock (_objectTitlers)
+		{
+			uint titlerId;
+			if (!_objectTitlers.TryGetValue(key, out titlerId))
+			{
+				titlerId = (uint)_objectTitlers.Count + 1;
+				_objectTitlers[key] = titlerId;
+			}
+			return titlerId;
 		}
 	}
 

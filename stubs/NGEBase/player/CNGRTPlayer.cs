@@ -1,4 +1,4 @@
-// Stand-in for the native side of CNGRTPlayer: the engine's real-time player, which here renders nothing and keeps the transport's position and state itself.
+// Stand-in for the native side of CNGRTPlayer: the engine's real-time player, which here renders nothing, keeps the transport's position and state itself and hands out the real-time interface of the object it edits.
 using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
@@ -72,6 +72,8 @@ namespace LorveTro
 			JobRTConnect job = new JobRTConnect();
 			job._asyncResult = new PlayerAsyncResult(state);
 			job._id = id;
+			job._interfaceType = typeof(T);
+			job._player = this;
 			job._callback = callback;
 			lock (this)
 			{
@@ -89,6 +91,11 @@ namespace LorveTro
 				if (interFace != null && ReferenceEquals(interFace, _iTitler))
 				{
 					_iTitler = null;
+				}
+				CPIComBase connected = interFace as CPIComBase;
+				if (connected != null)
+				{
+					connected.SeekRequested -= OnRTInterfaceBase_SeekRequested;
 				}
 			}
 			return interFace != null;
@@ -291,6 +298,10 @@ namespace LorveTro
 
 		private partial class JobRTConnect
 		{
+			// The real-time interface asked for, and the player that hands it out.
+			public Type _interfaceType;
+			public CNGRTPlayer _player;
+
 			// The object must belong to the playee's document.
 			private bool Prepare()
 			{
@@ -302,11 +313,32 @@ namespace LorveTro
 				return true;
 			}
 
-			// The engine offers no real-time interface of its own here, so none is connected.
-			private bool Connect()
+			// The engine gives real-time interfaces for the object it compiles for editing (the
+			// edit node, which the title editor sets before it asks). The stand-in engine keeps no
+			// kinds of object, so that object, when its document holds it, is wrapped by the class
+			// registered for the interface asked for; any other object, or an interface no class is
+			// registered for, gets none. The player re-seeks when the interface asks it to.
+			private unsafe bool Connect()
 			{
-				_ret_IRTInterface = null;
-				return false;
+				NGID id = _id as NGID;
+				if (id == null || !id.Equals(_editVideoNode) || Module1.GetDocumentObject(id.DocId, id.ObjPath) == null)
+				{
+					return false;
+				}
+				CIRTInterfaceBase connected = CIRTInterfaceBase.CreateInstance(_interfaceType);
+				if (connected == null)
+				{
+					return false;
+				}
+				connected.ConnectionPath = id;
+				CIRTTitler titler = connected as CIRTTitler;
+				if (titler != null)
+				{
+					titler._instanceId = Module1.TitlerOpen(id.DocId, Module1.GetObjPath(id.ObjPath));
+				}
+				connected.SeekRequested += _player.OnRTInterfaceBase_SeekRequested;
+				_ret_IRTInterface = connected;
+				return true;
 			}
 		}
 	}

@@ -178,6 +178,18 @@ internal abstract partial class CIRTInterfaceBase : CPIComBase, IRTInterface, ID
         }
     }
 
+    /// <summary> CreateInstance <para>a new instance of the class registered for the interface; null when none is</para></summary>
+    public static CIRTInterfaceBase CreateInstance(Type interfaceType)
+    {
+        Type implType;
+        lock (_Registry)
+        {
+            if (!_Registry.TryGetValue(interfaceType, out implType))
+                return null;
+        }
+        return (CIRTInterfaceBase)Activator.CreateInstance(implType, true);
+    }
+
     /// <summary> UnregisterInstance <para>drops the instance, and any that were collected, from the instances kept</para></summary>
     private static void UnregisterInstance(CIRTInterfaceBase instance)
     {
