@@ -128,6 +128,18 @@ namespace Cyrofen.MyDVDApp.ViewModels
             
         }
 
+        /// <summary>
+        /// Makes the graph that plays the production into the given preview window; SetProduction
+        /// loads a production only after this.
+        /// </summary>
+        public void Init(IntPtr previewWnd)
+        {
+            _ParentWndHwnd = previewWnd;
+            _GraphMgr = new VCEGraphManagerClass();
+            _GraphMgr.SetParentWindowEx((int)previewWnd);
+            _IsInitCompleted = true;
+        }
+
         public void SetProduction(object production, int dsTitleButtonID, Action doneHandler,DVDProjectManager.ChapterEditingFinishedEventHandler finishedEditingCallback)
         {
             // A repeated call for the same title button is ignored, so the graph is not rebuilt
@@ -140,8 +152,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
             // Later callbacks are ignored.
             if(_FinishedEditingCallback == null) _FinishedEditingCallback = finishedEditingCallback;
 
-            // Nothing in the code shown sets _IsInitCompleted to true. Until something does, this
-            // call only records the ids and handlers.
+            // Before Init this call only records the ids and handlers.
             if (_IsInitCompleted)
             {
                 if (_Production != null)

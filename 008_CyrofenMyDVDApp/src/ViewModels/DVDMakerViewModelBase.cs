@@ -1182,13 +1182,21 @@ namespace Cyrofen.MyDVDApp.ViewModels
         }
 
         /// <summary>
-        /// Second stage of the burn flow: picks a drive now, then waits one more second before
-        /// checking the disc and starting the burn. Only InternalBurnProject's result decides
-        /// between burning, offering an erase, or showing an error.
+        /// Second stage of the burn flow: a project without titles ends here with ValidateProject's
+        /// error; otherwise it picks a drive now, then waits one more second before checking the
+        /// disc and starting the burn. InternalBurnProject's result then decides between burning,
+        /// offering an erase, or showing an error.
         /// </summary>
         private void OnBurnProjectTimerTick(object s, EventArgs a)
         {
             _DelayTimer.Stop();
+
+            uint invalid = ValidateProject();
+            if (invalid != 0)
+            {
+                ResetBurningUI(BurnTask.InitBurn, UIStateType.ErrorAtStart, new string[] { VideoCoreError.GetErrorDesp(invalid) }, null);
+                return;
+            }
 
             byte driverByte = 0;
             try

@@ -307,7 +307,8 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
             // main menu in 4:3; theme and is16x9 are not passed on here.
             retNewProjectObj = projectUtilitiesProxy.NewProject((int)discFormatType, (int)MyMenuType.menu_main, 0, (int)MyDVDAspectRatio.aspectratio_4x3);
             var winNormal = _AppController.ViewManager.GetViewModel(_AppController.CurrentWorkPageView) as AdvancedDVDMakerViewModel;
-            winNormal.ShowMenuEditorButton = true;
+            if (winNormal != null)
+                winNormal.ShowMenuEditorButton = true;
         }
 
         /// <summary>
