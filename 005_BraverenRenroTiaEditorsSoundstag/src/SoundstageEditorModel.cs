@@ -224,7 +224,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             }
             cmd.Organization = _provider.Organization;
             cmd.SelectionCookie = _provider.SelectionCookie;
-            cmd.DefaultDuration = _duration;
+            cmd.DefaultDuration = _provider.SelectionDuration;
             cmd.VariationName = GetVariationName(name);
 
             Log.Trace(EnableTraceLog, "Soundstage editor: executing SetSoundstageVariationCommand");
@@ -265,7 +265,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             cmd.SetEditMode(SequenceEditMode.Replace);
             cmd.Organization = _provider.Organization;
             cmd.SelectionCookie = _provider.SelectionCookie;
-            cmd.Duration = _duration;
+            cmd.Duration = _provider.SelectionDuration;
             cmd.VariationName = GetVariationName(name);
 
             Log.Trace(EnableTraceLog, "Soundstage editor: executing SequenceSetSoundstageVariationCommand");
