@@ -20,6 +20,7 @@ namespace Tests.ProgramStart
             new[] { "R_RTStrings.dll", "RTStrings.RTStrings" },
             new[] { "X_ElromexTools.dll", "Braveren.RenroTia.ElromexTools.EditorModelManager" },
             new[] { "X_DevTools.dll", "Braveren.RenroTia.DevTools.DevToolsExtenderRegistration" },
+            new[] { "S_SoundstageProviders.dll", "SoundstageProviders.SoundstageProvidersRegistration" },
         };
 
         [Fact]
