@@ -13,7 +13,6 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         /// </summary>
         private static readonly string[] dependon =
         {
-            "IRichLibraryModel",
             "IMediaImportAccess",
             "IPreviewMediaPlayerModel"
         };

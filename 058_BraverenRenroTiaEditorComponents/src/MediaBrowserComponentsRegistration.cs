@@ -24,6 +24,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                                              "IPreviewMediaPlayerModel",
                                              "IMediaImportTracker",
                                              "IDesktop",
+                                             "ILibraryBarToolCreator",
                                              "ILinkedToolTip"
                                             };
 

@@ -33,6 +33,14 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             _collectionsConnector = new LibraryCollectionsConnector(new TagEditorModel(SystemTagsClass.Collection), this);
             _projectBinsConnector = new LibraryProjectBinsConnector(new TagEditorModel(SystemTagsClass.ProjectBin), this);
             _navigationModel = new NavigationModel(this);
+
+            // The bar tool that a part publishes for each new library (030's smart movie).
+            ILibraryBarToolCreator creator = PublicInterface.Get<ILibraryBarToolCreator>();
+            if (creator != null)
+            {
+                _createdBarTool = creator.NewBarTool(this);
+                AddBarTool(_createdBarTool);
+            }
         }
 
         public override string Describe => "RichLibraryModel";
@@ -137,6 +145,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             _collectionsConnector.Shutdown();
             _projectBinsConnector.Shutdown();
             _taggingConnector.Shutdown();
+            RemoveBarTool(_createdBarTool);
             return base.Shutdown();
         }
 
@@ -438,6 +447,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         private LibraryCollectionsConnector _collectionsConnector;
         private LibraryProjectBinsConnector _projectBinsConnector;
         private ObservableCollection<ILibraryBarTool> _barTools = new ObservableCollection<ILibraryBarTool>();
+        private ILibraryBarTool _createdBarTool;
         private bool _newProjectButtonVis;
     }
 }
