@@ -5,6 +5,8 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 using System.Text.RegularExpressions;
+using Braveren.LocalizationTools;
+using Braveren.RenroTia.Api.Import.ImportManagement;
 using Xunit;
 
 namespace Tests.ProgramStart
@@ -24,13 +26,8 @@ namespace Tests.ProgramStart
         [Fact]
         public void EveryPageTheCodeLoadsIsCompiledIntoItsAssembly()
         {
-            DirectoryInfo root = new DirectoryInfo(Path.GetDirectoryName(typeof(PackUriPagesTests).Assembly.Location));
-            while (root != null && !Directory.Exists(Path.Combine(root.FullName, "043_RenroTia")))
-            {
-                root = root.Parent;
-            }
-            Assert.NotNull(root);
-            string folder = Path.Combine(root.FullName, "043_RenroTia", "bin", "Debug");
+            string folder = ProgramFolder();
+            DirectoryInfo root = new DirectoryInfo(folder).Parent.Parent.Parent;
 
             Dictionary<string, HashSet<string>> pages = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
             List<string> missing = new List<string>();
@@ -68,6 +65,25 @@ namespace Tests.ProgramStart
             }
             Assert.True(count > 0);
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+        }
+
+        /// <summary>
+        /// The import enums' dictionary, where 066's rules find it from the enum's own attribute
+        /// (a null assembly: the enum's), is a compiled page of that assembly in the program's folder.
+        /// </summary>
+        [Fact]
+        public void ImportEnumsDictionaryIsWhereTheLookupFindsIt()
+        {
+            string uri = LocalizationHelper.GetLocalizationDictionaryUri(typeof(FilePrefixType)).OriginalString;
+            Assert.Equal("Braveren.RenroTia.Api;component/Import/LocalizableStrings.xaml", uri);
+            Assert.Contains("import/localizablestrings.baml", CompiledPages(ProgramFolder(), "Braveren.RenroTia.Api"));
+        }
+
+        /// <summary>043's output folder, from the tests' own (tests/bin/Debug).</summary>
+        private static string ProgramFolder()
+        {
+            string tests = Path.GetDirectoryName(typeof(PackUriPagesTests).Assembly.Location);
+            return Path.GetFullPath(Path.Combine(tests, "..", "..", "..", "043_RenroTia", "bin", "Debug"));
         }
 
         /// <summary>
