@@ -607,6 +607,11 @@ public partial class CEnumeratorModuleManager : BaseTransformerEnumerator, IExpo
 		GC.KeepAlive( this );
 		return rv ;
 	}		
+	// The export commands and the service's Load reach this state through Get(typeof(IExportManagerState)).
+	public override object Get(Type type)
+	{
+		return type == typeof(IExportManagerState) ? this : base.Get(type);
+	}
 	public virtual void ResetState()
 	{			
 		// This lock differs from the one CurrentTransformer takes on this object, so the reset is

@@ -106,6 +106,9 @@ public partial class CEnumeratorSmartManager
                             OperatorChangedAction action,
                             IOperatorTypeDescription operatorTypeDescription)
     {
+        // A reset of the whole list (ResetAll) names no operator.
+        if (operatorTypeDescription == null)
+            return;
         Braveren.AppFramework.DebugLog.Traceln(Users.TransformService, Levels.Verbose, "Action:{0}, Name: {1} EngineGuid: {2} OperatorGuid: {3} UIGuid: {4}",
                     action.ToString(),
                     operatorTypeDescription.name,

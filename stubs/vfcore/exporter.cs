@@ -1,8 +1,10 @@
-// Stand-in for the native exporter library's namespace `exporter`: its interfaces, handled by pointer (empty), and
-// the module-manager, upload sign-in and smart-host functions of the C++/CLI glue. No export module or smart plug-in is
-// loaded: the state calls succeed without doing anything, and what needs a module (an export, a sign-in, a plug-in) fails.
+// Stand-in for the native exporter library's namespace `exporter`: its interfaces, handled by pointer (empty but the login), and
+// the module-manager, upload sign-in and smart-host functions of the C++/CLI glue. The export modules are the ones
+// described in ExportModules/*.xml (ExportModule); a module manager state's export is an ExportJob's. No smart
+// plug-in is loaded: what needs one fails.
 using System;
 using System.Runtime.InteropServices;
+using Braveren.TaltaNia;
 
 public static unsafe class exporter
 {
@@ -14,7 +16,11 @@ public static unsafe class exporter
 
 	public struct IDeviceAccess { }
 	public struct IDeviceManagerCtrl { }
-	public struct IDoLogin { }
+	// The login an upload module hands on: its module manager state's job, by GCHandle.
+	public struct IDoLogin
+	{
+		public IntPtr Job;
+	}
 	public struct IExportGrabber { }
 	public struct IFeatureManager { }
 	public struct IModuleDefinition { }
@@ -48,34 +54,82 @@ public static unsafe class exporter
 
 	public static CModuleManagerState* CModuleManagerState_new()
 	{
-		return (CModuleManagerState*)Marshal.AllocHGlobal(sizeof(CModuleManagerState));
+		CModuleManagerState* state = (CModuleManagerState*)Marshal.AllocHGlobal(sizeof(CModuleManagerState));
+		state->Login = (IDoLogin*)Marshal.AllocHGlobal(sizeof(IDoLogin));
+		state->Job = GCHandle.ToIntPtr(GCHandle.Alloc(new ExportJob((IntPtr)state->Login)));
+		state->Login->Job = state->Job;
+		return state;
 	}
 
-	// The state keeps what it is given; with no module loaded nothing reads it back. Each returns S_OK.
-	public static int CModuleManagerState_SetSequenceInfo(CModuleManagerState* state, object host) { return 0; }
-	public static int CModuleManagerState_SetModuleDefinition(CModuleManagerState* state, IModuleDefinition* definition) { return 0; }
-	public static int CModuleManagerState_SetParameterSet(CModuleManagerState* state, object parameterSet) { return 0; }
-	public static int CModuleManagerState_ActiveParameterSet(CModuleManagerState* state) { return 0; }
-	public static int CModuleManagerState_SetMarkInOut(CModuleManagerState* state, object markIn, object markOut) { return 0; }
+	private static ExportJob Job(IntPtr job)
+	{
+		return (ExportJob)GCHandle.FromIntPtr(job).Target;
+	}
+
+	// The state keeps what it is given for the export; each returns S_OK.
+	public static int CModuleManagerState_SetSequenceInfo(CModuleManagerState* state, object host)
+	{
+		Job(state->Job).Host = host;
+		return 0;
+	}
+
+	// E_FAIL for an operator that no installed module has.
+	public static int CModuleManagerState_SetModuleDefinition(CModuleManagerState* state, IModuleDefinition* definition)
+	{
+		Job(state->Job).Module = ExportModule.Find(*(Guid*)definition);
+		return Job(state->Job).Module != null ? 0 : unchecked((int)0x80004005);
+	}
+
+	public static int CModuleManagerState_SetParameterSet(CModuleManagerState* state, object parameterSet)
+	{
+		Job(state->Job).ParameterSet = parameterSet as IOperatorProperty;
+		return 0;
+	}
+
+	// The parameter set becomes the module's: E_FAIL without a module or a parameter set.
+	public static int CModuleManagerState_ActiveParameterSet(CModuleManagerState* state)
+	{
+		ExportJob job = Job(state->Job);
+		return job.Module != null && job.ParameterSet != null ? 0 : unchecked((int)0x80004005);
+	}
+
+	public static int CModuleManagerState_SetMarkInOut(CModuleManagerState* state, object markIn, object markOut)
+	{
+		Job(state->Job).MarkIn = (MTime)markIn;
+		Job(state->Job).MarkOut = (MTime)markOut;
+		return 0;
+	}
+
 	public static int CModuleManagerState_UpdateExportFormat(CModuleManagerState* state) { return 0; }
 
 	public static void CModuleManagerState_delete(CModuleManagerState* state)
 	{
+		GCHandle.FromIntPtr(state->Job).Free();
+		Marshal.FreeHGlobal((IntPtr)state->Login);
 		Marshal.FreeHGlobal((IntPtr)state);
 	}
 
-	// The export itself needs a loaded module: with none, it fails (E_FAIL).
-	public static int CModuleManagerState_Export(CModuleManagerState* state) { return unchecked((int)0x80004005); }
-
-	// The UI descriptions (XML) of the installed export modules: none is installed.
-	public static string[] ModuleManager_GetModuleDescriptions(IFeatureManager* featureManager)
+	// Runs the export the state was set up with (see ExportJob): S_OK, E_ABORT when cancelled, E_FAIL when it cannot run.
+	public static int CModuleManagerState_Export(CModuleManagerState* state)
 	{
-		return new string[0];
+		return Job(state->Job).Export();
 	}
 
+	// The UI descriptions (XML) of the installed export modules.
+	public static string[] ModuleManager_GetModuleDescriptions(IFeatureManager* featureManager)
+	{
+		string[] descriptions = new string[ExportModule.Installed.Count];
+		for (int i = 0; i < descriptions.Length; i++)
+			descriptions[i] = ExportModule.Installed[i].Description;
+		return descriptions;
+	}
+
+	// A module definition is its transformer's operator.
 	public static IModuleDefinition* ModuleDefinition_new(Guid transformer)
 	{
-		return (IModuleDefinition*)Marshal.AllocHGlobal(sizeof(Guid));
+		IModuleDefinition* definition = (IModuleDefinition*)Marshal.AllocHGlobal(sizeof(Guid));
+		*(Guid*)definition = transformer;
+		return definition;
 	}
 
 	public static void ModuleDefinition_delete(IModuleDefinition* definition)
@@ -83,9 +137,19 @@ public static unsafe class exporter
 		Marshal.FreeHGlobal((IntPtr)definition);
 	}
 
-	// The upload module's sign-in: no upload module is loaded, so the server is not reached.
-	public static int IDoLogin_DoLogin(IDoLogin* login, string url, string username, string password) { return 6; }
-	public static void IDoLogin_UpdateProgress(IDoLogin* login, int state, int progress, string watchURL) { }
+	// The upload module's own sign-in (UploadLoginResult): a user name and a password are asked for, the site is not reached.
+	public static int IDoLogin_DoLogin(IDoLogin* login, string url, string username, string password)
+	{
+		if (string.IsNullOrEmpty(username))
+			return (int)UploadLoginResult.Login_BAD_ID;
+		return string.IsNullOrEmpty(password) ? (int)UploadLoginResult.Login_BAD_PWD : (int)UploadLoginResult.Login_OK;
+	}
+
+	// The upload's progress, passed on to the export that waits for it.
+	public static void IDoLogin_UpdateProgress(IDoLogin* login, int state, int progress, string watchURL)
+	{
+		Job(login->Job).UploadProgress(state, progress, watchURL);
+	}
 
 	// The smart-movie host runs native plug-ins; none can be loaded here, so each step fails.
 	public static bool SmartHostHolder_LoadPlugin(SmartHostHolder* holder, string pluginPath) { return false; }

@@ -1,3 +1,4 @@
+extern alias S_TransformService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,16 +95,14 @@ namespace Tests.Export
 		public void TheRegistrationPublishesTheServiceWhoseXmlDumpWritesTheDocumentAndShutDownRevokesIt()
 		{
 			OperatorId dump = new OperatorId(Engine, new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"), new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"));
-			IOperatorManager operators = Fake<IOperatorManager>.Of((name, args) =>
-				name == "GetOperatorTypeDescription" && args[0] is XmlDocument ? Description(dump) : null);
+			IOperatorManager operators = CXMLOperatorManager.Instance();
 			IDocument document = Fake<IDocument>.Of((name, args) =>
 				name == "get_Name" ? "Movie" : name == "get_FileName" ? "movie.axp" : name == "get_DocumentId" || name == "get_DocumentVersion" ? (object)5u : null);
 			PublicInterface.Publish(operators);
 			IDocumentManager documents = Fake<IDocumentManager>.Of((name, args) => name == "GetDocument" ? document : null);
 			PublicInterface.Publish(documents);
 			string file = System.IO.Path.GetTempFileName();
-			ExtenderRegistration registration = (ExtenderRegistration)Activator.CreateInstance(
-				typeof(TransformService).Assembly.GetType("Braveren.TaltaNia.Registration", true));
+			ExtenderRegistration registration = new S_TransformService::Braveren.TaltaNia.Registration();
 			try
 			{
 				Assert.Equal(ExtenderRegistration.Error.NoError, registration.Init());

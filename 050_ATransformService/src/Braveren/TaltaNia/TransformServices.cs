@@ -214,7 +214,9 @@ internal class CEnumeratorTransformerXML : BaseTransformerEnumerator
     {
       string uiDescription =
         "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
-        "<UIDescription engineGUID=\"BE012069-CEBA-4290-BD43-0E7D3674D9EB\" effectGUID=\"A6D3B9E6-7B39-4935-8E15-62811556A04F\" uiGUID=\"A6D3B9E6-7B39-4935-8E15-62811556A04F\" name=\"Xml File Dump\">" +
+        "<UIDescription EngineGuid=\"BE012069-CEBA-4290-BD43-0E7D3674D9EB\" EffectGuid=\"A6D3B9E6-7B39-4935-8E15-62811556A04F\" UIGuid=\"A6D3B9E6-7B39-4935-8E15-62811556A04F\" Name=\"Xml File Dump\"" +
+        " Category=\"Transformer\" CategoryGroup=\"\" CategoryGrouporder=\"0\" Start=\"0\" End=\"0\">" +
+        "  <UIDesc/>" +
         "  <Preset name=\"XML Dump\"/>" +
         "  <Property/>" +
         "  <Library behavior=\"Transformer\" media=\"Video;Audio\" name=\"XML Dumpster\" group=\"\"/>" +

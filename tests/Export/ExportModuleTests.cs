@@ -1,0 +1,200 @@
+extern alias S_TransformService;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using Braveren.AppFramework;
+using Braveren.TaltaNia;
+using Xunit;
+
+namespace Tests.Export
+{
+	/// <summary>
+	/// The export modules (stubs/vfcore's stand-in) as the transform service's registration joins them, driven as the
+	/// export editor's models drive the service: the target and the transformer chosen, the file, folder and sign-in
+	/// asked for answered, the progress and the end followed, a cancel asked through an update. The export document is
+	/// the test's: the engine stand-in's export collection keeps no transformer, parameters or source document.
+	/// </summary>
+	public class ExportModuleTests : IDisposable
+	{
+		private const uint SourceDocumentId = 6;
+		private const uint ExportDocumentId = 7;
+		private static readonly OperatorId Mpeg4 = Module("5C1F3C2E-7A45-4F0B-9D4E-2A6F1B8C0D01");
+		private static readonly OperatorId DeviceFolder = Module("B23230FE-85C4-48B1-918C-5F0E8D7096C2");
+		private static readonly OperatorId YouTube = Module("BD9A5043-6F22-4700-A61C-194D30B2B97F");
+
+		private readonly string _folder = Path.Combine(Path.GetTempPath(), "ExportModuleTests" + Guid.NewGuid().ToString("N"));
+		private readonly ExtenderRegistration _registration = new S_TransformService::Braveren.TaltaNia.Registration();
+		private readonly IDocumentManager _documents;
+		private readonly ITransformerService _service;
+		private readonly List<UpdateEventArgs> _updates = new List<UpdateEventArgs>();
+		private readonly ManualResetEvent _done = new ManualResetEvent(false);
+		private TransformationFinishedEventArgs _finished;
+		private OperatorId _transformer;
+
+		public ExportModuleTests()
+		{
+			Directory.CreateDirectory(_folder);
+			PublicInterface.Publish<IOperatorManager>(CXMLOperatorManager.Instance());
+			_documents = Documents();
+			PublicInterface.Publish(_documents);
+			Assert.Equal(ExtenderRegistration.Error.NoError, _registration.Init());
+			_service = PublicInterface.Get<ITransformerService>();
+			// As the export progress model and the state manager follow the export.
+			_service.Update += (sender, e) => { lock (_updates) _updates.Add(e); };
+			_service.TransformationFinished += (sender, e) => { _finished = e; _done.Set(); };
+			// As the target drive model answers: the file or a new folder in the export folder.
+			_service.QueryPathname += (sender, e) => e.PathName = Path.Combine(_folder, e.DefaultName + e.DefaultExtension);
+			_service.QueryFolder += (sender, e) => e.Folder = Directory.CreateDirectory(Path.Combine(_folder, "Export")).FullName;
+		}
+
+		public void Dispose()
+		{
+			_registration.ShutDown();
+			PublicInterface.Revoke(_documents);
+			PublicInterface.Revoke<IOperatorManager>(CXMLOperatorManager.Instance());
+			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", null);
+			Directory.Delete(_folder, true);
+		}
+
+		[Fact]
+		public void ExportToAFileWritesTheFileWithProgressAndTheEndNotice()
+		{
+			Select(ExporterDefines.FileTargetGuid, Mpeg4);
+			// As the export commands set the range.
+			IExportManagerState state = (IExportManagerState)_service.Get(typeof(IExportManagerState));
+			Assert.True(state.SetMarkInOut(2.0, 8.0));
+			Run();
+
+			Assert.True(_finished.IsSucceed);
+			Assert.Equal(Mpeg4, _finished.TransformerID);
+			Assert.Equal(new uint[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000 }, _updates.Select(u => u.Permille));
+			XmlElement record = Record(Path.Combine(_folder, "My Movie.mp4"));
+			Assert.Equal("MPEG-4", record.GetAttribute("Module"));
+			Assert.Equal(ExportDocumentId.ToString(), record.GetAttribute("Document"));
+			Assert.Equal("2", record.GetAttribute("MarkIn"));
+			Assert.Equal("8", record.GetAttribute("MarkOut"));
+			Assert.Equal("mp4", ((XmlElement)record.SelectSingleNode("Property/Parameter[@ID='2']")).GetAttribute("Value"));
+		}
+
+		[Fact]
+		public void ExportToTheDeviceFolderWritesTheFolderOntoTheDevice()
+		{
+			string disc = Path.Combine(_folder, "disc");
+			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", disc);
+			// The device folders are the device target's transformers (the service's IsDeviceOrMyDVDType).
+			Select(ExporterDefines.MyDvdTargetGuid, DeviceFolder);
+			Assert.DoesNotContain(Mpeg4, _service.Transformers.Select(d => d.ID));
+			Run();
+
+			Assert.True(_finished.IsSucceed);
+			Assert.Equal("Device folder", Record(Path.Combine(disc, "My Movie.m2ts")).GetAttribute("Module"));
+			Assert.Contains(_updates, u => u.Stage == UpdateEventArgs.UpdateEventArgsStage.WritingDisc && u.Permille == 1000);
+		}
+
+		[Fact]
+		public void UploadExportAsksForTheSignInBeforeAndHandsTheFileOnAfterItIsWritten()
+		{
+			List<QueryLoginEventArgs> logins = new List<QueryLoginEventArgs>();
+			List<bool> written = new List<bool>();
+			// As the export view takes the sign-in (its choices) and then starts the upload, whose progress comes
+			// later from the upload's own thread.
+			_service.QueryLogin += (sender, e) =>
+			{
+				logins.Add(e);
+				written.Add(File.Exists(Path.Combine(_folder, "Holiday.mp4")));
+				if (!e.StartUpload)
+				{
+					e.VideoFormat = "1080p";
+					e.VideoTitle = "Holiday";
+					return;
+				}
+				IUploadLogin login = e.Login;
+				ThreadPool.QueueUserWorkItem(delegate
+				{
+					login.UpdateProgress(1, 100, "http://www.youtube.com/watch?v=Holiday");
+					login.UpdateProgress(0, 100, "");
+				});
+			};
+			Select(ExporterDefines.WebTargetGuid, YouTube);
+			Run();
+
+			Assert.True(_finished.IsSucceed);
+			Assert.Equal(new[] { false, true }, logins.Select(l => l.StartUpload));
+			Assert.Equal(new[] { false, true }, written);
+			Assert.Equal("YouTube", logins[0].ProviderName);
+			Assert.Equal(Path.Combine(_folder, "Holiday.mp4"), logins[1].RenderedFilePath);
+			Assert.Equal("1080p", ((XmlElement)Record(logins[1].RenderedFilePath).SelectSingleNode("Upload")).GetAttribute("VideoFormat"));
+			Assert.Contains(_updates, u => u.Stage == UpdateEventArgs.UpdateEventArgsStage.LinkToUploadVideo && u.Text == "http://www.youtube.com/watch?v=Holiday");
+			Assert.Equal(UpdateEventArgs.UpdateEventArgsStage.UploadCompleted, _updates.Last().Stage);
+		}
+
+		[Fact]
+		public void CancelledExportStopsWithoutTheFileAndSaysSo()
+		{
+			// As the state manager asks for the cancel once the export is being stopped.
+			_service.Update += (sender, e) => e.CancelTransform = _updates.Count >= 3;
+			Select(ExporterDefines.FileTargetGuid, Mpeg4);
+			Run();
+
+			Assert.False(_finished.IsSucceed);
+			Assert.False(File.Exists(Path.Combine(_folder, "My Movie.mp4")));
+			Assert.Equal(4, _updates.Count);
+			Assert.Equal("Export cancelled", _updates.Last().Text);
+		}
+
+		/// <summary>What an export wrote: the stand-in's record of it.</summary>
+		private static XmlElement Record(string file)
+		{
+			XmlDocument record = new XmlDocument();
+			record.Load(file);
+			return record.DocumentElement;
+		}
+
+		private static OperatorId Module(string id)
+		{
+			return new OperatorId(ExporterDefines.EngineGuid, new Guid(id), new Guid(id));
+		}
+
+		/// <summary>As the export editor readies an export: the target, the export document, the transformer.</summary>
+		private void Select(Guid targetType, OperatorId transformer)
+		{
+			_transformer = transformer;
+			_service.TargetEngine = ExporterDefines.EngineGuid;
+			_service.TargetType = targetType;
+			_service.SetDocument(ExportDocumentId);
+			Assert.Contains(transformer, _service.Transformers.Select(d => d.ID));
+			_service.CurrentTransformer = transformer;
+			Assert.Equal(transformer, _service.CurrentTransformer);
+		}
+
+		/// <summary>As the state manager starts it; waits for the end notice.</summary>
+		private void Run()
+		{
+			Assert.True(_service.Do(true));
+			Assert.True(_done.WaitOne(20000));
+		}
+
+		/// <summary>
+		/// The export document (an export collection of the source document, holding the chosen transformer's
+		/// default parameters, as the export collection gives them) and its source, a movie of video and audio.
+		/// </summary>
+		private IDocumentManager Documents()
+		{
+			ISource source = Fake<ISource>.Of((name, args) =>
+				name == "get_Categories" ? (object)(SourceCategories.Video | SourceCategories.Audio) : name == "GetVideoSourceInfo" ? (object)false : null);
+			IExportCollection collection = Fake<IExportCollection>.Of((name, args) =>
+				name == "get_ParameterSet" ? PublicInterface.Get<IExportModuleManager>().GetOperatorProperties(_transformer) :
+				name == "get_SourceDocumentId" ? (object)SourceDocumentId : null);
+			IObjectSnapshot exportRoot = Fake<IObjectSnapshot>.Of((name, args) => name == "As<IExportCollection>" ? collection : null);
+			IObjectSnapshot sourceRoot = Fake<IObjectSnapshot>.Of((name, args) =>
+				name == "Is<ISource>" ? (object)true : name == "Is<IDVDProject>" ? (object)false : name == "As<ISource>" ? source : null);
+			IDocument export = Fake<IDocument>.Of((name, args) => name == "GetObject" ? exportRoot : null);
+			IDocument sourceDocument = Fake<IDocument>.Of((name, args) => name == "GetObject" ? sourceRoot : null);
+			return Fake<IDocumentManager>.Of((name, args) =>
+				name == "GetDocument" && args[0] is uint ? ((uint)args[0] == ExportDocumentId ? export : (uint)args[0] == SourceDocumentId ? sourceDocument : null) : null);
+		}
+	}
+}
