@@ -1,4 +1,5 @@
 // Stands in for the DSProjectData COM library (the disc-authoring project model): the project: its menus and titles, the ids it hands out, and its undo history (a copy of every menu per committed step).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -48,6 +49,9 @@ namespace DSProjectData
 
 		public List<DSTitle> Titles { get; private set; }
 
+		/// <summary>Raised when a title is added or removed (the engine's size estimate follows it).</summary>
+		public event Action TitlesChanged;
+
 		public int TitleCount
 		{
 			get { return Titles.Count; }
@@ -68,7 +72,15 @@ namespace DSProjectData
 		{
 			DSTitle title = new DSTitle(TakeID(id), source);
 			Titles.Add(title);
+			if (TitlesChanged != null)
+				TitlesChanged();
 			return title;
+		}
+
+		public void RemoveTitle(int titleId)
+		{
+			if (Titles.RemoveAll(t => t.ID == titleId) > 0 && TitlesChanged != null)
+				TitlesChanged();
 		}
 
 		public int NewID()

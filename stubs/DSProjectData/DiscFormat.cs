@@ -1,4 +1,7 @@
 // Stands in for the DSProjectData COM library (the disc-authoring project model): the DiscFormat values.
+// The DF_ names are another version's spelling of the same five formats: the disc size list offers
+// DVD sizes for DF_BD25 and DF_BD50_DL (DVD and AVCHD, which is written on DVDs), Blu-ray sizes for
+// DF_BD25_BD50 and DF_BD50_BD100 (BDMV and BDAV), and Ultra HD sizes for DF_UHDBD25_UHDBD50.
 namespace DSProjectData
 {
 	public enum DiscFormat
@@ -8,10 +11,10 @@ namespace DSProjectData
 		eBDMV = 2,
 		eBDAV = 3,
 		eUHDBR = 4,
-		DF_BD25 = 0x10,
-		DF_BD50_DL = 0x11,
-		DF_BD25_BD50 = 0x12,
-		DF_BD50_BD100 = 0x13,
-		DF_UHDBD25_UHDBD50 = 0x14,
+		DF_BD25 = eDVD,
+		DF_BD50_DL = eAVCHD,
+		DF_BD25_BD50 = eBDMV,
+		DF_BD50_BD100 = eBDAV,
+		DF_UHDBD25_UHDBD50 = eUHDBR,
 	}
 }

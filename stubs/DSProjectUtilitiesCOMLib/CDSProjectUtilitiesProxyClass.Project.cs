@@ -1,10 +1,11 @@
-// Stands in for the DSProjectUtilitiesCOMLib COM library (the disc-authoring engine's project utilities): projects, titles, menus and the buttons that link them.
+// Stands in for the DSProjectUtilitiesCOMLib COM library (the disc-authoring engine's project utilities): projects, titles, menus and the buttons that link them; the jobs that end by a message to the main window post it there.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using DSProjectData;
+using MyDVDUtility;
 
 namespace DSProjectUtilitiesCOMLib
 {
@@ -24,20 +25,46 @@ namespace DSProjectUtilitiesCOMLib
 		{
 		}
 
-		/// <summary>The engine's job messages go to this window; none are posted here.</summary>
+		private int _mainWindow;
+
+		[DllImport("user32.dll")]
+		private static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+		/// <summary>The engine's job messages go to this window.</summary>
 		public void SetMainWindowHWND(int hwnd)
 		{
+			_mainWindow = hwnd;
 		}
 
+		/// <summary>
+		/// Tells the main window, once it has been given, that a job has ended; a project made is handed
+		/// over as its IUnknown in lParam, whose reference the receiver releases.
+		/// </summary>
+		private void PostJobDone(MyDVDUtilityEvents message, object project = null)
+		{
+			if (_mainWindow == 0)
+				return;
+			IntPtr lParam = project == null ? IntPtr.Zero : Marshal.GetIUnknownForObject(project);
+			PostMessage(new IntPtr(_mainWindow), (uint)message, IntPtr.Zero, lParam);
+		}
+
+		/// <summary>
+		/// The menu type and aspect ratio asked for are the main menu's; the project keeps the 16:9 of a
+		/// new project and takes the first 16:9 theme installed beside the engine, by name.
+		/// </summary>
 		public object NewProject(int discFormat, int menuType, int flags, int aspectRatio)
 		{
 			CDSProjectDataClass project = new CDSProjectDataClass();
 			project.DiscFormat = (DiscFormat)discFormat;
 			project.TVStandard = _isNTSCStandard ? TVStandard.NTSC : TVStandard.PAL;
-			project.AspectRatio = (AspectRatio)aspectRatio;
 			DSMenu root = project.AddMenu();
 			root.Tag = MenuMain;
 			root.AspectRatio = (AspectRatio)aspectRatio;
+			string themes = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "Content", "DVD", "16x9", "Themes");
+			string theme = Directory.Exists(themes) ? Directory.GetFiles(themes, "*.dmsd").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).FirstOrDefault() : null;
+			if (theme != null)
+				ApplyTheme(project, theme);
+			PostJobDone(MyDVDUtilityEvents.evtNewProjectFromDataObjIUnknown, project);
 			return project;
 		}
 
@@ -45,12 +72,15 @@ namespace DSProjectUtilitiesCOMLib
 		{
 			CDSProjectDataClass project = new CDSProjectDataClass();
 			ProjectFile.Load(project, path);
+			if (async != 0)
+				PostJobDone(MyDVDUtilityEvents.evtNewProjectCompletedFromFileIUnknown, project);
 			return project;
 		}
 
 		public void SaveProject(object projectData, string path)
 		{
 			ProjectFile.Save(Project(projectData), path);
+			PostJobDone(MyDVDUtilityEvents.evtSaveProjectCompleted);
 		}
 
 		public void SaveProjectSync(object projectData, string path)
@@ -90,7 +120,7 @@ namespace DSProjectUtilitiesCOMLib
 		public void RemoveTitle(object projectData, int titleId)
 		{
 			CDSProjectDataClass project = Project(projectData);
-			project.Titles.RemoveAll(t => t.ID == titleId);
+			project.RemoveTitle(titleId);
 			foreach (DSMenu menu in project.Menus)
 				menu.Elements.RemoveAll(e => e is DSMenuButton && ((DSMenuButton)e).LinkedObject is DSTitle && ((DSTitle)((DSMenuButton)e).LinkedObject).ID == titleId);
 			project.Menus.RemoveAll(m => m.ChapterTitle != null && m.ChapterTitle.ID == titleId);
@@ -272,8 +302,15 @@ namespace DSProjectUtilitiesCOMLib
 			allowed = button is DSMenuButton && ((DSMenuButton)button).BindText != null;
 		}
 
-		/// <summary>Makes the chapter menu of the title a button plays: one chapter button a marker, and a button to it beside the title's.</summary>
 		public object MakeChapterMenuBtn(object projectData, int titleButtonId)
+		{
+			object button = MakeChapterMenu(projectData, titleButtonId);
+			PostJobDone(MyDVDUtilityEvents.evtMakeAChapterMenuDone);
+			return button;
+		}
+
+		/// <summary>Makes the chapter menu of the title a button plays: one chapter button a marker, and a button to it beside the title's.</summary>
+		private object MakeChapterMenu(object projectData, int titleButtonId)
 		{
 			CDSProjectDataClass project = Project(projectData);
 			DSMenuButton titleButton = project.FindByID(titleButtonId) as DSMenuButton;
@@ -328,17 +365,28 @@ namespace DSProjectUtilitiesCOMLib
 
 		public void ApplyThemeToProject(object projectData, string themePath)
 		{
-			Project(projectData).ThemeSource = themePath;
-			foreach (DSMenu menu in Project(projectData).Menus)
-				ApplyThemeToMenu(projectData, menu, themePath);
+			ApplyTheme(Project(projectData), themePath);
+			PostJobDone(MyDVDUtilityEvents.evtApplyThemeCompleted);
+		}
+
+		private void ApplyTheme(CDSProjectDataClass project, string themePath)
+		{
+			project.ThemeSource = themePath;
+			foreach (DSMenu menu in project.Menus)
+				ApplyThemeToMenu(menu, themePath);
+		}
+
+		public void ApplyThemeToMenu(object projectData, object menu, string themePath)
+		{
+			ApplyThemeToMenu((DSMenu)menu, themePath);
+			PostJobDone(MyDVDUtilityEvents.evtApplyThemeOnMenuCompleted);
 		}
 
 		/// <summary>The theme's menu of the same kind gives the menu its background and button slots.</summary>
-		public void ApplyThemeToMenu(object projectData, object menu, string themePath)
+		private void ApplyThemeToMenu(DSMenu dsMenu, string themePath)
 		{
 			CDSProjectDataClass theme = new CDSProjectDataClass();
 			ProjectFile.Load(theme, themePath);
-			DSMenu dsMenu = (DSMenu)menu;
 			DSMenu source = (dsMenu.Tag & MenuChapter) != 0 ? (DSMenu)GetChapterTemplateMenu(theme) : (DSMenu)GetMainTemplateMenu(theme);
 			if (source == null)
 				return;
@@ -370,9 +418,10 @@ namespace DSProjectUtilitiesCOMLib
 		{
 		}
 
-		/// <summary>No renderer: menu productions are not made here.</summary>
+		/// <summary>No renderer: menu productions are not made here; the menu tree may be read again.</summary>
 		public void ResolveMenusProduction(object projectData, int[] menuIds, bool force)
 		{
+			PostJobDone(MyDVDUtilityEvents.evtSyncTreeReloadNowPlz);
 		}
 
 		/// <summary>No audio output here.</summary>

@@ -119,12 +119,16 @@ namespace Cyrofen.MyDVDApp.ViewModels
         }
 
         /// <summary>
-        /// Sets the estimator on the project now open, with the disc size it is measured against.
+        /// Sets the estimator on the project now open, with the disc size it is measured against;
+        /// the estimator tells OnProjectSizeChanged each new size.
         /// </summary>
         private void InitProjectSizeEstimator(double discSize)
         {
             if (_Estimator == null)
+            {
                 _Estimator = new CDSSizeEstimator();
+                _Estimator.ProjectSizeChanged += OnProjectSizeChanged;
+            }
             _Estimator.Init(DVDProjectManager.Inst.ProjectDataObj, discSize);
         }
 
