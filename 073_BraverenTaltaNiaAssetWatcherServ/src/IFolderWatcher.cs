@@ -4,42 +4,70 @@ using Braveren.TaltaNia.AssetDb;
 
 namespace Braveren.TaltaNia.AssetWatcherService
 {
+    /// <summary>
+    /// Options of a watched folder. The names of other spellings share the value of the kind they
+    /// stand for: the media import's check of a file that no asset type claims accepts audio under
+    /// RequireUniqueCrc, stills under RequireStillVideoFormat and stream video under
+    /// RequireStreamVideoFormat, and the callers name those kinds Audio, Music and AudioSamples,
+    /// Image, Still and StillImages, and Video; the watch-folder editor's choices are the three kinds,
+    /// all of them, or none (NotAssigned).
+    /// </summary>
     [Flags]
     public enum FolderWatcherOptions
     {
         None = 0,
+        NotAssigned = None,
         Recursive = 0x1,
+        ScanRecursive = Recursive,
         ScanNow = 0x2,
+        ScanInitialContent = ScanNow,
         WatchAudioFiles = 0x4,
+        Audio = WatchAudioFiles,
+        Music = WatchAudioFiles,
+        AudioSamples = WatchAudioFiles,
+        AudioExtensions = WatchAudioFiles,
+        RequireUniqueCrc = WatchAudioFiles,
         WatchPictureFiles = 0x8,
+        Image = WatchPictureFiles,
+        Still = WatchPictureFiles,
+        StillImages = WatchPictureFiles,
+        PictureExtensions = WatchPictureFiles,
+        RequireStillVideoFormat = WatchPictureFiles,
         WatchVideoFiles = 0x10,
+        Video = WatchVideoFiles,
+        VideoExtensions = WatchVideoFiles,
+        RequireStreamVideoFormat = WatchVideoFiles,
         /// <summary>
         /// Covers the three media bits only, 0x1C, and leaves out Recursive and ScanNow.
         /// </summary>
         WatchAllMediaFiles = WatchAudioFiles | WatchPictureFiles | WatchVideoFiles,
+        Media = WatchAllMediaFiles,
+        MediaExtensions = WatchAllMediaFiles,
+        /// <summary>
+        /// A folder the media import watches for new media from now on, with no initial scan; the
+        /// import counts the folders below it as watched too, so it is recursive.
+        /// </summary>
+        Monitor = Recursive | WatchAllMediaFiles,
+        /// <summary>
+        /// The options of a folder stored without any: watched as a file in no stored folder is,
+        /// recursive and for all media.
+        /// </summary>
+        WatchDefaultFolders = Recursive | WatchAllMediaFiles,
         EnableStartupQuery = 0x20,
+        /// <summary>
+        /// The start-up's default folders name it AutoClean. A file deleted from any watched folder
+        /// has its record marked offline; the watcher reads no flag for that.
+        /// </summary>
         DeleteNonExistent = 0x40,
-        WatchDefaultFolders = 0x80,
-        RequireUniqueCrc = 0x100,
-        RequireStillVideoFormat = 0x200,
-        RequireStreamVideoFormat = 0x400,
+        AutoClean = DeleteNonExistent,
         /// <summary>
         /// Kept by the watch-folder editor on its stored folders; the watcher does not read it.
         /// </summary>
-        Preserve = 0x800,
+        Preserve = 0x80,
         /// <summary>
         /// Set by the watch-folder editor on the folders it assigns; the watcher does not read it.
         /// </summary>
-        DontAddItemsToDatabase = 0x1000,
-
-        // Names the watchers use for the options above.
-        ScanRecursive = Recursive,
-        ScanInitialContent = ScanNow,
-        Audio = WatchAudioFiles,
-        Image = WatchPictureFiles,
-        Video = WatchVideoFiles,
-        // A folder watched for new media from now on, with no initial scan.
-        Monitor = WatchAllMediaFiles,
+        DontAddItemsToDatabase = 0x100,
     }
 
     [Flags]
