@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Braveren.AppFramework;
-using Braveren.TaltaNia;
 using Braveren.TaltaNia.AssetDb;
 using Braveren.TaltaNia.AssetWatcherService;
 using Tests.AssetDb;
@@ -15,89 +12,109 @@ using Xunit;
 namespace Tests.AssetWatchers
 {
 	/// <summary>
-	/// Joins the watcher service and the watchers to the running asset database through the
-	/// ExtenderManager; the engine's media and document managers and the usage statistics are not
-	/// in the build, so they answer with nothing.
+	/// Joins the system, the engine's base part (its media and document managers), the watcher
+	/// service and the watchers to the running asset database through the ExtenderManager, with the
+	/// usage statistics the program's start publishes.
 	/// </summary>
 	[Collection("AssetDb")]
 	public class WatchFolderTests : IDisposable
 	{
 		private readonly AssetDbFixture _fixture;
 		private readonly ExtenderManager _extenders;
-		private readonly IMediaManager _media = Absent<IMediaManager>();
-		private readonly IDocumentManager _documents = Absent<IDocumentManager>();
-		private readonly IStatistics _statistics = Absent<IStatistics>();
+		private readonly IStatistics _statistics = new Statistics();
+		private readonly List<string> _folders = new List<string>();
 
 		public WatchFolderTests(AssetDbFixture fixture)
 		{
 			_fixture = fixture;
-			PublicInterface.Publish<IMediaManager>(_media);
-			PublicInterface.Publish<IDocumentManager>(_documents);
 			PublicInterface.Publish<IStatistics>(_statistics);
-			_extenders = new ExtenderManager { Pattern = "S_AssetWatcherService.dll,S_AssetWatchers.dll" };
+			_extenders = new ExtenderManager { Pattern = "S_SystemN.dll,S_CommandSequence.dll,S_iaf_NGEBase.dll,S_AssetWatcherService.dll,S_AssetWatchers.dll" };
 			_extenders.Initialize(true);
 		}
 
 		[Fact]
-		public void FileAppearingInWatchedFolderReachesTheDbAndGoesOfflineWhenRemoved()
+		public void DefaultFoldersTakeTheirMediaAndAFileGoneFromThemGoesOffline()
 		{
-			PublicInterface.Get<IAssetTypeRegistry>().RegisterAssetType("WatchedClip", AssetTypeOption.Media, name => name.EndsWith(".wclip"));
-			string folder = Path.Combine(_fixture.DataFolder, "Watched");
-			Directory.CreateDirectory(folder);
 			IFolderWatcher watcher = (IFolderWatcher)PublicInterface.Get<IAssetWatcherService>().GetWatcherByName("watchfolders");
 			watcher.TrackedEvents = FolderWatcherEvents.All;
-			Assert.Equal(FolderWatcherError.None, watcher.AddFolder(folder, FolderWatcherOptions.ScanRecursive | FolderWatcherOptions.WatchAllMediaFiles));
+			// As the program's start adds the user's video, music and picture folders.
+			string videos = Watched(watcher, "Videos", FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
+			string music = Watched(watcher, "Music", FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
+			string pictures = Watched(watcher, "Pictures", FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
 			// As the watch-folder editor turns watching on: IsEnable false installs the folder watchers.
 			watcher.IsEnable = false;
 
-			string file = Path.Combine(folder, "arrival.wclip");
-			File.WriteAllText(file, "media");
-			string query = "<SELECT FIELD=\"File.Path\" CONDITION=\"PEQ\">" + folder.Replace('\\', '/') + "/</SELECT>";
-			List<uint> found = new List<uint>();
-			for (Stopwatch wait = Stopwatch.StartNew(); found.Count == 0 && wait.ElapsedMilliseconds < 20000; Thread.Sleep(200))
-				found = _fixture.Query.Query(query);
+			File.WriteAllText(Path.Combine(pictures, "notes.txt"), "text");
+			// The stream video that the media import takes as such is of the still category: an animation.
+			string clip = Path.Combine(videos, "animation.gif");
+			File.WriteAllText(clip, "media");
+			string song = Path.Combine(music, "song.wav");
+			File.WriteAllText(song, "media");
+			string photo = Path.Combine(pictures, "photo.jpg");
+			File.WriteAllText(photo, "media");
 
-			Assert.Single(found);
-			DbFileRecord record = (DbFileRecord)_fixture.Query.GetDbObject(found[0]).Record;
-			Assert.Equal(file, record.FullPath);
-			Assert.Equal(0, (int)(record.StatusFlags & (DbRecordStatusFlags.ImportPending | DbRecordStatusFlags.FileMetadataPending)));
+			IAssetTypeRegistry types = PublicInterface.Get<IAssetTypeRegistry>();
+			DbFileRecord clipRecord = WaitForRecord(videos);
+			Assert.Equal(clip, clipRecord.FullPath);
+			Assert.Equal(types.GetTypeIdByName("Video"), clipRecord.AssetType);
+			DbFileRecord songRecord = WaitForRecord(music);
+			Assert.Equal(song, songRecord.FullPath);
+			Assert.Equal(types.GetTypeIdByName("Audio"), songRecord.AssetType);
+			DbFileRecord photoRecord = WaitForRecord(pictures);
+			Assert.Equal(photo, photoRecord.FullPath);
+			Assert.Equal(types.GetTypeIdByName("Picture"), photoRecord.AssetType);
 
 			// Removed from the folder: the record stays, marked offline.
-			File.Delete(file);
-			for (Stopwatch wait = Stopwatch.StartNew(); (record.StatusFlags & DbRecordStatusFlags.IsOffline) == 0 && wait.ElapsedMilliseconds < 20000; Thread.Sleep(200))
-				record = (DbFileRecord)_fixture.Query.GetDbObject(found[0]).Record;
-			Assert.NotEqual(0, (int)(record.StatusFlags & DbRecordStatusFlags.IsOffline));
+			File.Delete(song);
+			for (Stopwatch wait = Stopwatch.StartNew(); (songRecord.StatusFlags & DbRecordStatusFlags.IsOffline) == 0 && wait.ElapsedMilliseconds < 20000; Thread.Sleep(200))
+				songRecord = Records(music)[0];
+			Assert.NotEqual(0, (int)(songRecord.StatusFlags & DbRecordStatusFlags.IsOffline));
+		}
+
+		private string Watched(IFolderWatcher watcher, string name, FolderWatcherOptions options)
+		{
+			string folder = Path.Combine(_fixture.DataFolder, name);
+			Directory.CreateDirectory(folder);
+			_folders.Add(folder);
+			Assert.Equal(FolderWatcherError.None, watcher.AddFolder(folder, options));
+			return folder;
+		}
+
+		/// <summary>
+		/// The one record of the folder once its import has ended.
+		/// </summary>
+		private DbFileRecord WaitForRecord(string folder)
+		{
+			List<DbFileRecord> found = Records(folder);
+			for (Stopwatch wait = Stopwatch.StartNew(); (found.Count == 0 || found.Exists(Pending)) && wait.ElapsedMilliseconds < 20000; Thread.Sleep(200))
+				found = Records(folder);
+			Assert.Single(found);
+			Assert.False(Pending(found[0]));
+			return found[0];
+		}
+
+		private static bool Pending(DbFileRecord record)
+		{
+			return (record.StatusFlags & (DbRecordStatusFlags.ImportPending | DbRecordStatusFlags.FileMetadataPending)) != 0;
+		}
+
+		private List<DbFileRecord> Records(string folder)
+		{
+			return _fixture.Query.Query(InFolder(folder)).ConvertAll(id => (DbFileRecord)_fixture.Query.GetDbObject(id).Record);
+		}
+
+		private static string InFolder(string folder)
+		{
+			return "<SELECT FIELD=\"File.Path\" CONDITION=\"PEQ\">" + folder.Replace('\\', '/') + "/</SELECT>";
 		}
 
 		public void Dispose()
 		{
 			_extenders.Shutdown();
-			PublicInterface.Revoke<IMediaManager>(_media);
-			PublicInterface.Revoke<IDocumentManager>(_documents);
+			// The database serves the whole collection: the records made here go with the test.
+			foreach (string folder in _folders)
+				_fixture.Db.RemoveRecords(InFolder(folder));
 			PublicInterface.Revoke<IStatistics>(_statistics);
-		}
-
-		/// <summary>
-		/// A service that is not there: every call answers the return type's default.
-		/// </summary>
-		private static T Absent<T>()
-		{
-			return (T)new AbsentService(typeof(T)).GetTransparentProxy();
-		}
-
-		private class AbsentService : RealProxy
-		{
-			public AbsentService(Type type) : base(type)
-			{
-			}
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				IMethodCallMessage call = (IMethodCallMessage)msg;
-				Type returned = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-				object value = returned.IsValueType && returned != typeof(void) ? Activator.CreateInstance(returned) : null;
-				return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-			}
 		}
 	}
 }
