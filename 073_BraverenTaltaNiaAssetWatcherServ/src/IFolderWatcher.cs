@@ -10,7 +10,8 @@ namespace Braveren.TaltaNia.AssetWatcherService
     /// RequireUniqueCrc, stills under RequireStillVideoFormat and stream video under
     /// RequireStreamVideoFormat, and the callers name those kinds Audio, Music and AudioSamples,
     /// Image, Still and StillImages, and Video; the watch-folder editor's choices are the three kinds,
-    /// all of them, or none (NotAssigned).
+    /// all of them, or none (NotAssigned). The sound effects' default folder, 7, is recursive, scanned
+    /// at once and for audio.
     /// </summary>
     [Flags]
     public enum FolderWatcherOptions
