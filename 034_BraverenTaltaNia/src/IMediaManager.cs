@@ -36,10 +36,20 @@ namespace Braveren.TaltaNia
         Flags = 0x04,
 
         /// <summary>
-        /// Still images; Still is the name the operator descriptions use for it.
+        /// The picture bit of a still image's media.
         /// </summary>
         Image = 0x08,
-        Still = Image,
+
+        /// <summary>
+        /// A still file's category: Video | Image (0x09). The media import tests Still both as a
+        /// value of its own (a file of category Audio, Video or Still is an audio, video or picture
+        /// asset) and as the visual bit of any file: it fetches the Still object of every file with
+        /// that bit, takes one without it for audio only, and accepts stream video of a category
+        /// with the bit; the operator editors name Video | Still for "video and stills". So Still
+        /// differs from Video yet shares its bit, as the image clip editor and the media import,
+        /// which open a still's media object as Video, expect.
+        /// </summary>
+        Still = Video | Image,
 
         /// <summary>
         /// Media objects that are kept for the asset database (CFastPersistent: without a full probe).

@@ -93,6 +93,8 @@ internal static class NativeMediaFormats
 	}
 
 	// The extensions (with their dot) of the formats of a category and support type; with AudioOnly, the sound-only containers.
+	// A format is of the asked categories when they hold all of its kind: a still (Video | Image) is not among Video's
+	// formats, a movie is among Still's (the media import's stream video: movies and animations).
 	internal static IList<string> GetExtensions(SourceCategories category, FileSupportTypes fileSupportTypes)
 	{
 		List<string> extensions = new List<string>();
@@ -102,7 +104,7 @@ internal static class NativeMediaFormats
 			if ((fileSupportTypes & FileSupportTypes.AudioOnly) != 0)
 				match = format.AudioOnly && (category & SourceCategories.AV) != 0;
 			else
-				match = (format.Kind & category) != 0 && (format.Support & fileSupportTypes) != 0;
+				match = (format.Kind & category) == format.Kind && (format.Support & fileSupportTypes) != 0;
 			if (match)
 				extensions.Add(format.Extension);
 		}

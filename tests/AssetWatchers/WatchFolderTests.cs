@@ -41,12 +41,19 @@ namespace Tests.AssetWatchers
 			string videos = Watched(watcher, "Videos", FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
 			string music = Watched(watcher, "Music", FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
 			string pictures = Watched(watcher, "Pictures", FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
-			// As the watch-folder editor turns watching on: IsEnable false installs the folder watchers.
-			watcher.IsEnable = false;
+			// As the watch-folder editor turns watching on: IsEnable false installs the folder watchers
+			// and scans the folders; files are dropped once the scan has ended.
+			using (ManualResetEvent scanned = new ManualResetEvent(false))
+			{
+				EventHandler<AssetWatcherActivityEventArgs> onActivity = (sender, e) => { if (e.Activity == AssetWatcherActivity.Scanned) scanned.Set(); };
+				watcher.Activity += onActivity;
+				watcher.IsEnable = false;
+				Assert.True(scanned.WaitOne(20000));
+				watcher.Activity -= onActivity;
+			}
 
 			File.WriteAllText(Path.Combine(pictures, "notes.txt"), "text");
-			// The stream video that the media import takes as such is of the still category: an animation.
-			string clip = Path.Combine(videos, "animation.gif");
+			string clip = Path.Combine(videos, "movie.mp4");
 			File.WriteAllText(clip, "media");
 			string song = Path.Combine(music, "song.wav");
 			File.WriteAllText(song, "media");
