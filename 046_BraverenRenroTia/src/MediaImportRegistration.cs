@@ -466,6 +466,12 @@ namespace Braveren.RenroTia
                 var videoFormats = _mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.Both);
                 exts.RemoveWhere(s => videoFormats.Contains(s));
             }
+            // Photo has no branch of its own above; its stills come after the video filter, which
+            // could count them as video (a still's category shares Video's bit).
+            if ((fileType & AssetImportFileType.Photo) != 0)
+            {
+                exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.Still, FileSupportTypes.Still));
+            }
             if ((fileType & AssetImportFileType.AudioObject) != 0)
             {
                 exts.UnionWith(_mediaManager.GetExtensions(SourceCategories.Video, FileSupportTypes.AudioOnly));
