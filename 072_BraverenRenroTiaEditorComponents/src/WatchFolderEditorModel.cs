@@ -348,14 +348,14 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
                 // DontAddItemsToDatabase. Every other folder is added with that flag, so the
                 // watcher does not insert its items into the database.
                 if (pixie.IsFeatureEnabled(PixieFeatureenum.Pixie_Feature_RestrictTransferManagerWatchFolderSettingsTarget) == false &&
-                    folder.Options == FolderWatcherOptions.None)
+                    folder.Options == FolderWatcherOptions.NotAssigned)
                 {
                     error = _folderWatcher.AddFolder(folder.Path, folder.Options);
 
                     //mark the folder that just becomes unassigned to be removed from the database
                     UiWatchFolder currentWFolder = folder;
                     UiWatchFolder formerWFolder = currentUiFolders.FirstOrDefault(p => p.Path == currentWFolder.Path);
-                    if (formerWFolder != null && formerWFolder.Options != FolderWatcherOptions.None)
+                    if (formerWFolder != null && formerWFolder.Options != FolderWatcherOptions.NotAssigned)
                     {
                         // The path is added a second time so that one copy is still left after the
                         // IndexOf removal at the end of this loop, which keeps the folder in the

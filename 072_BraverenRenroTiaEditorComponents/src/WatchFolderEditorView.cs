@@ -158,7 +158,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
                 var folder = new WatchFolder
                 {
                     Path = folderBrowser.SelectedPath,
-                    Options = FolderWatcherOptions.WatchAllMediaFiles
+                    Options = FolderWatcherOptions.MediaExtensions
                 };
                 // IsRemove is set before the add, so the CollectionChanged handler reports the
                 // change even when the lists would compare equal.
@@ -292,17 +292,17 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            switch ((FolderWatcherOptions)value & FolderWatcherOptions.WatchAllMediaFiles)
+            switch ((FolderWatcherOptions)value & FolderWatcherOptions.MediaExtensions)
             {
-                case FolderWatcherOptions.WatchAudioFiles:
+                case FolderWatcherOptions.AudioExtensions:
                     return 0;
-                case FolderWatcherOptions.WatchPictureFiles:
+                case FolderWatcherOptions.PictureExtensions:
                     return 1;
-                case FolderWatcherOptions.WatchVideoFiles:
+                case FolderWatcherOptions.VideoExtensions:
                     return 2;
-                case FolderWatcherOptions.WatchAllMediaFiles:
+                case FolderWatcherOptions.MediaExtensions:
                     return 3;
-                case FolderWatcherOptions.None:
+                case FolderWatcherOptions.NotAssigned:
                     return 4;
             }
             return Binding.DoNothing;
@@ -313,15 +313,15 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
             switch ((int)value)
             {
                 case 0:
-                    return FolderWatcherOptions.WatchAudioFiles;
+                    return FolderWatcherOptions.AudioExtensions;
                 case 1:
-                    return FolderWatcherOptions.WatchPictureFiles;
+                    return FolderWatcherOptions.PictureExtensions;
                 case 2:
-                    return FolderWatcherOptions.WatchVideoFiles;
+                    return FolderWatcherOptions.VideoExtensions;
                 case 3:
-                    return FolderWatcherOptions.WatchAllMediaFiles;
+                    return FolderWatcherOptions.MediaExtensions;
                 case 4:
-                    return FolderWatcherOptions.None;
+                    return FolderWatcherOptions.NotAssigned;
             }
             return Binding.DoNothing;
         }

@@ -1771,7 +1771,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{UserMusic}");
@@ -1779,7 +1779,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Audio | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{UserPictures}");
@@ -1787,7 +1787,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU) // Do not add to watcher folder from Settings.xml for Onetouch Release builds.
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Image | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllPictures}");
@@ -1795,7 +1795,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Image | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Still | FolderWatcherOptions.AutoClean);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllVideo}");
@@ -1803,7 +1803,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
                             }
 
                             strAdd = settings.ExpandSymbolicPath("?{AllMusic}");
@@ -1811,7 +1811,7 @@ namespace RenroTia
                             {
                                 strAdd = strAdd.Replace('/', '\\');
                                 if (onTAU)
-                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Audio | FolderWatcherOptions.DeleteNonExistent);
+                                    fWatcher.AddFolder(strAdd, FolderWatcherOptions.Music | FolderWatcherOptions.AutoClean);
                             }
 
                             fWatcher.WriteFoldersToStorage();
