@@ -2642,6 +2642,9 @@ namespace CompositeCProxy
 			if (this._system != null)
 			{
 				this._system.SystemStarted -= new EventHandler<EventArgs>(this.OnSystemStarted);
+				// Once unhooked, the finalizer's Close leaves the system alone: its Shutdown holds the
+				// system's lock while it waits for pending finalizers.
+				this._system = null;
 			}
 			if (this._effMan != null && this._systemEffectLoadedEvent != null)
 			{
