@@ -149,7 +149,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             var metaData = new MediaImportFilePostMetaData();
 
             // file systems are not copied (with this method, file is directly imported through an external service)
-            SetTransferedBytesCount(_fileInfo.Length);
+            SetTransferedBytesCount(Size);
 
             return metaData;
         }
@@ -198,8 +198,17 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 
             // Checks up front for explicit Deny rules with Write rights for the current user or
             // owner. This fails early with a MediaImportException instead of failing on open. That
-            // exception is thrown before the try, so it reaches the caller.
-            DirectorySecurity dirSecurity = Directory.GetAccessControl(Path.GetDirectoryName(destFilePath));
+            // exception is thrown before the try, so it reaches the caller. Where the platform
+            // keeps no access lists (Mono on Linux), no rule can deny the write.
+            DirectorySecurity dirSecurity = null;
+            try
+            {
+                dirSecurity = Directory.GetAccessControl(Path.GetDirectoryName(destFilePath));
+            }
+            catch (PlatformNotSupportedException)
+            {
+            }
+            if (dirSecurity != null)
             foreach (FileSystemAccessRule fsAccesRule in dirSecurity.GetAccessRules(true, true, typeof(SecurityIdentifier)))
             {
                 if (fsAccesRule.AccessControlType == AccessControlType.Deny)

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using Braveren.AppFramework;
+using Braveren.RenroTia.Api.Import.DeviceManagement;
+using Braveren.RenroTia.Api.Import.ImportManagement;
+using Braveren.RenroTia.EditorComponents.Import;
+using Braveren.RenroTia.EditorComponents.Import.CaptureManagement;
+using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors;
+using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
+using Braveren.RenroTia.EditorComponents.Import.ImportManagement;
+using CyriRel;
+using Xunit;
+
+namespace Tests.Import
+{
+    /// <summary>
+    /// The import screen's jobs as far as they run without WPF. ImportModel.Initialize cannot run
+    /// under Mono: the device manager it makes takes a Win32Hook, whose window source is WPF's. So
+    /// the devices are made as their detectors make them, the model gives the settings, the import
+    /// task and the capture settings, and each task is run as the import manager's worker runs it
+    /// (its worker itself records the finish window's folder, a WPF window's, and does not compile
+    /// here). The low-disk-space observer is published over the model's settings, as Initialize
+    /// does.
+    /// </summary>
+    public class ImportJobTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
+        private readonly string _library;
+        private readonly ImportAccess _access = new ImportAccess();
+        private readonly ImportModel _model = new ImportModel();
+        private readonly LowDiskSpaceObserver _observer;
+
+        public ImportJobTests()
+        {
+            _library = Path.Combine(_folder, "Library", "Video");
+            Directory.CreateDirectory(Path.Combine(_folder, "Card"));
+            _model.Settings.VideoFolder = _library;
+            // The duplication manager follows the device manager's devices, which are not here.
+            _model.Settings.IgnoreDuplication = IgnoreDuplicationMode.NO;
+            _observer = new LowDiskSpaceObserver(_model.Settings);
+            PublicInterface.Publish<ILowDiskSpaceObserver>(_observer);
+        }
+
+        public void Dispose()
+        {
+            PublicInterface.Revoke<ILowDiskSpaceObserver>(_observer);
+            _observer.Dispose();
+            _access.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        private string CardFile(string name, int size)
+        {
+            string path = Path.Combine(_folder, "Card", name);
+            File.WriteAllBytes(path, Enumerable.Repeat((byte)7, size).ToArray());
+            return path;
+        }
+
+        private static FileSystemDevice FolderDevice()
+        {
+            return new FileSystemDevice("Local Disk", "1b17b8cc-9439-473c-addf-7934ab066a79", new VolumeDeviceDetector(null));
+        }
+
+        private static string[] Unix(IEnumerable<string> paths)
+        {
+            return paths.Select(p => p.Replace('\\', '/')).ToArray();
+        }
+
+        [Fact]
+        public void TwoFilesOfAFolderAreCopiedWhereTheSettingsSayAndAVanishedOneIsNot()
+        {
+            string[] chosen = { CardFile("beach.mp4", 3000), CardFile("dinner.mp4", 10), CardFile("gone.mp4", 10) };
+            ImportTask task = _model.CreateImportTask(FolderDevice(), chosen);
+            File.Delete(chosen[2]);
+
+            List<string> notImported = task.PerformImport();
+
+            string beach = Path.Combine(_library, "beach.mp4");
+            string dinner = Path.Combine(_library, "dinner.mp4");
+            Assert.Equal(3000, new FileInfo(beach).Length);
+            Assert.True(File.Exists(dinner));
+            Assert.False(File.Exists(Path.Combine(_library, "gone.mp4")));
+            Assert.True(File.Exists(chosen[0]));
+            Assert.Equal(new[] { beach, dinner }, Unix(_access.Registered));
+            Assert.Equal(1, _access.BegunJobs);
+            Assert.Equal(1, _access.EndedJobs);
+            Assert.Equal(_library, task.ImportPath.Replace('\\', '/'));
+            // A copy that finds no source leaves no file and is dropped: only a file whose
+            // registration fails is reported.
+            Assert.Empty(notImported);
+        }
+
+        [Fact]
+        public void AFileThatVanishedBeforeItsImportInPlaceIsReportedAsNotImported()
+        {
+            _model.Settings.ItemAction = ItemActions.Import;
+            string[] chosen = { CardFile("beach.mp4", 10), CardFile("gone.mp4", 10) };
+            ImportTask task = _model.CreateImportTask(FolderDevice(), chosen);
+            File.Delete(chosen[1]);
+
+            List<string> notImported = task.PerformImport();
+
+            Assert.Equal(new[] { chosen[0] }, Unix(_access.Registered));
+            Assert.Equal(new[] { chosen[1] }, Unix(notImported));
+            Assert.False(Directory.Exists(_library));
+        }
+
+        [Fact]
+        public void LowDiskSpaceStopsARunningCopyAndRemovesWhatWasCopied()
+        {
+            string clip = CardFile("long.mp4", 4 * 1024 * 1024);
+            ImportTask task = _model.CreateImportTask(FolderDevice(), new[] { clip });
+            ManualResetEvent changed = new ManualResetEvent(false);
+            _observer.VideoLowDiskSpaceChanged += (s, e) => changed.Set();
+            List<long> progress = new List<long>();
+            // After the first megabyte the disk of the video folder counts as full; the copy waits
+            // for the observer to see it.
+            _access.Progress = bytes =>
+            {
+                progress.Add(bytes);
+                _observer.Limit = long.MaxValue;
+                Assert.True(changed.WaitOne(10000));
+            };
+
+            List<string> notImported = task.PerformImport();
+
+            Assert.True(_observer.VideoLowDiskSpace);
+            Assert.Equal(new long[] { 1024 * 1024 }, progress);
+            Assert.False(File.Exists(Path.Combine(_library, "long.mp4")));
+            Assert.Empty(_access.Registered);
+            Assert.Empty(notImported);
+
+            // Space again: the flag drops with another change notice.
+            changed.Reset();
+            _observer.Limit = 0;
+            Assert.True(changed.WaitOne(10000));
+            Assert.False(_observer.VideoLowDiskSpace);
+            Assert.False(_observer.AudioLowDiskSpace);
+        }
+
+        [Fact]
+        public void ACaptureStartsAndStopsOnADeviceOfTheCaptureDriver()
+        {
+            // The capture manager and the device post their preview restarts to the thread that
+            // makes them, the program's window thread.
+            Dispatcher windowThread = Dispatcher.CurrentDispatcher;
+            KernelDevice kernel = new KernelDevice("Video capture", Guid.NewGuid(), Guid.NewGuid());
+            kernel.Parameter(NativeMethods.PRMID_SignalDetected.Value).Value = 1;
+            kernel.VideoSources.Add("Composite");
+            kernel.VideoSourceTypes.Add(1);
+            KernelDevice.Attach(kernel);
+            try
+            {
+                // As the capture devices' detector makes it and the model activates it.
+                PinnacleDevice device = PinnacleDevice.Create(CaptureManager2.EnumerateDeviced().Single(d => d.Id == kernel.Id));
+                device.Activate();
+                device.StartPreview();
+                CaptureManager capture = new CaptureManager();
+                capture.Device = device;
+                capture.Settings = _model.CreateCaptureSettings();
+
+                capture.Start();
+                Assert.True(capture.IsRunning);
+                Assert.True(device.IsCapturing);
+                Assert.True(kernel.Running);
+                string file = Path.Combine(_library, "Capture.avi");
+                Assert.Equal(file, kernel.CaptureFileName.Replace('\\', '/'));
+                Assert.Equal(new[] { file }, Unix(_access.Prepared));
+                Assert.True(Directory.Exists(_library));
+
+                // The stop ends by posting the preview's restart to the window thread, with a dispatcher
+                // call that Mono's WindowsBase lacks; all before it has run.
+                Assert.Throws<NotImplementedException>(() => capture.Stop());
+                Assert.False(capture.IsRunning);
+                Assert.False(kernel.Running);
+                Assert.Equal(1, _access.EndedJobs);
+                // The driver's stand-in writes no file, so there is nothing to register.
+                Assert.Empty(_access.Registered);
+                device.Deactivate();
+            }
+            finally
+            {
+                KernelDevice.Detach(kernel);
+            }
+        }
+    }
+}
