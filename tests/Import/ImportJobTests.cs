@@ -95,12 +95,13 @@ namespace Tests.Import
         }
 
         [Fact]
-        public void AFileThatVanishedBeforeItsImportInPlaceIsReportedAsNotImported()
+        public void AFileGoneBeforeAnImportInPlaceIsReportedAsNotImported()
         {
             _model.Settings.ItemAction = ItemActions.Import;
+            // Listed, then gone before the import starts.
             string[] chosen = { CardFile("beach.mp4", 10), CardFile("gone.mp4", 10) };
-            ImportTask task = _model.CreateImportTask(FolderDevice(), chosen);
             File.Delete(chosen[1]);
+            ImportTask task = _model.CreateImportTask(FolderDevice(), chosen);
 
             List<string> notImported = task.PerformImport();
 
