@@ -95,7 +95,8 @@ namespace Braveren.AppFramework.WPF
 
         /// <summary>
         /// Registers the commands and gives each one the command of the static property or field
-        /// of the type that has the last part of its name.
+        /// of the type that has the last part of its name, else that part with "Command" after it
+        /// ("ImportEditor.Import": ImportCommand).
         /// </summary>
         public static void AddCommands(ViewCommandList commands, Type owner)
         {
@@ -106,13 +107,18 @@ namespace Braveren.AppFramework.WPF
             foreach (ViewCommand command in commands)
             {
                 string member = command.Name.Substring(command.Name.LastIndexOf('.') + 1);
-                PropertyInfo property = owner.GetProperty(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+                BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+                if (owner.GetProperty(member, statics) == null && owner.GetField(member, statics) == null)
+                {
+                    member += "Command";
+                }
+                PropertyInfo property = owner.GetProperty(member, statics);
                 if (property != null && typeof(System.Windows.Input.ICommand).IsAssignableFrom(property.PropertyType))
                 {
                     command.Command = (System.Windows.Input.ICommand)property.GetValue(null, null);
                     continue;
                 }
-                FieldInfo field = owner.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+                FieldInfo field = owner.GetField(member, statics);
                 if (field != null && typeof(System.Windows.Input.ICommand).IsAssignableFrom(field.FieldType))
                 {
                     command.Command = (System.Windows.Input.ICommand)field.GetValue(null);
