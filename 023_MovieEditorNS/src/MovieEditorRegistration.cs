@@ -29,6 +29,11 @@ namespace MovieEditorNS
 			PublicInterface.Publish<IMovieEditorModelFactory>(factory);
 
 			ModelViewManager.RegisterView(new MovieEditorViewFactory());
+
+			System.Windows.ResourceDictionary commands = new System.Windows.ResourceDictionary() {
+				Source = new System.Uri("pack://application:,,,/X_MovieEditor;component/MovieEditorCommands.xaml", System.UriKind.Absolute)
+			};
+			CommandRegistry.AddCommands((ViewCommandList)commands["MovieEditorStaticCommands"], typeof(MovieEditorModelFactory));
 			return Error.NoError;
 		}
 
