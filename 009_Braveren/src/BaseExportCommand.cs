@@ -9,7 +9,7 @@ abstract partial class BaseExportCommand : BaseSingleObjectCommand, IExportEditC
 {
   #region overloads
   public unsafe virtual bool OnCanDoEditExport(vfcore.MetricPair* iNGCollection) { return OnDoEditExport(iNGCollection); }
-  public unsafe virtual bool OnDoEditExport(vfcore.MetricPair* iNGCollection) { return NativeEdit.Apply(this, iNGCollection); }
+  public unsafe virtual bool OnDoEditExport(vfcore.MetricPair* iNGCollection) { return EditExportCollection(iNGCollection); }
   // The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.
   public unsafe override CPNGObject* OnCanDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnCanDoEditExport((vfcore.MetricPair*)cpTarget) ? cpTarget : null; }
   public unsafe override CPNGObject* OnDoEdit(CPNGObject* p0, CPNGObject* cpTarget) { return OnDoEditExport((vfcore.MetricPair*)cpTarget) ? cpTarget : null; }

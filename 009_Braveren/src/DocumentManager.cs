@@ -467,7 +467,7 @@ public partial class DocumentManager : IDocumentManager, IDisposable
     {
         if (!QueryDocumentOpen(sourceDocumentId))
             return 0;
-        return AddOpenDocument(NativeDocuments.New("ExportCollection", tempName), null);
+        return AddOpenDocument(NativeDocuments.NewExportCollection(sourceDocumentId, tempName), null);
     }
 
     /// <summary>

@@ -103,11 +103,13 @@ using vfcore;
 			return _pInterface;
 		}
 
-		// The engine hands a wrapper only objects of its kind.
+		// The engine hands a wrapper only objects of its kind: the root of a document made as
+		// something else (a sequence, an export collection) is no disc project.
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
 		{
-		    return pObj != null;
+		    string documentClass = NativeDocuments.ClassOf(pObj);
+		    return pObj != null && (documentClass == null || documentClass == "DVDProject");
 		}
 	}
 

@@ -28,7 +28,8 @@ public partial class CEnumeratorModuleManager
 
     /// <summary>
     /// The export thread: the sequence and the export's parameter set go to the native state, then the
-    /// module exports. The done event is set on every path, so the next Do can start.
+    /// module exports; without an export document (none handed to the service yet) it fails. The done
+    /// event is set on every path, so the next Do can start.
     /// </summary>
     private unsafe void ExportThreadProc()
     {
@@ -38,7 +39,7 @@ public partial class CEnumeratorModuleManager
             lock (_exportingLock)
             {
                 _host.OnTransformationStarted(EventArgs.Empty);
-                if (OnSetSequenceInfo() && OnSetAsActiveParameterSet())
+                if (_exportDocument != null && OnSetSequenceInfo() && OnSetAsActiveParameterSet())
                 {
                     th_exportSuccess = exporter.CModuleManagerState_Export(_pModuleManagerState) >= 0;
                 }

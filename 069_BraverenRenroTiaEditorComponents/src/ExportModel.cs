@@ -126,19 +126,18 @@ namespace Braveren.RenroTia.EditorComponents.Export
       IDocumentManager documentManager = PublicInterface.Get<IDocumentManager>();
       if (source != null && documentManager != null)
       {
-        if (isTargetDocument)
-        {
-          // The given document already holds the export collection; its source is the project.
-          _exportDocument = source;
-          IExportCollection collection = GetExportCollection(source);
-          _sourceDocument = collection == null ? null : documentManager.GetDocument(collection.SourceDocumentId);
-        }
-        else
-        {
-          _sourceDocument = source;
-          _exportDocumentId = documentManager.NewExportCollectionDocument(source.DocumentId, source.Name);
-          _exportDocument = _exportDocumentId == uint.MaxValue ? null : documentManager.GetDocument(_exportDocumentId);
-        }
+        // The source is the movie or disc project (the export editor's target document) or a copy
+        // of a queued task's source; the export is made from an export collection of it.
+        _sourceDocument = source;
+        _exportDocumentId = documentManager.NewExportCollectionDocument(source.DocumentId, source.Name);
+        _exportDocument = _exportDocumentId == uint.MaxValue ? null : documentManager.GetDocument(_exportDocumentId);
+      }
+      // The transform service exports this document with the export modules' engine.
+      ITransformerService transformerService = PublicInterface.Get<ITransformerService>();
+      if (_exportDocument != null && transformerService != null)
+      {
+        transformerService.TargetEngine = ExporterDefines.EngineGuid;
+        transformerService.SetDocument(_exportDocument.DocumentId);
       }
       OnPropertyChanged("IsTargetDocument");
       OnPropertyChanged("IsDVDProject");

@@ -1,4 +1,4 @@
-// Stand-in for the engine's document manager behind S_iaf_NGEBase's DocumentManager: a new document is an empty one of the engine's document store; project files are the engine's format, so none is read, written, copied or converted.
+// Stand-in for the engine's document manager behind S_iaf_NGEBase's DocumentManager: a new document is an empty one of the engine's document store, of the class it was made as (a sequence, a disc project, an export collection of a source document, ...); project files are the engine's format, so none is read, written, copied or converted.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -10,6 +10,8 @@ internal static unsafe class NativeDocuments
 	private static uint _nextDocId = 100000;
 	private static readonly Dictionary<uint, string> _classes = new Dictionary<uint, string>();
 	private static readonly Dictionary<uint, uint> _collectionSourceIds = new Dictionary<uint, uint>();
+	// The documents' root objects, by which the engine's objects tell what they are.
+	private static readonly Dictionary<IntPtr, uint> _roots = new Dictionary<IntPtr, uint>();
 
 	/// <summary>
 	/// A new, empty document of the class given (its root object in the store); the engine would lay
@@ -20,11 +22,30 @@ internal static unsafe class NativeDocuments
 		lock (_classes)
 		{
 			uint docId = _nextDocId++;
-			NativeDocumentStore.Create(docId, new uint[0]);
+			_roots[(IntPtr)NativeDocumentStore.Create(docId, new uint[0])] = docId;
 			_classes[docId] = documentClass;
 			SessionHandle* document = (SessionHandle*)Marshal.AllocHGlobal(sizeof(SessionHandle));
 			document->DocId = docId;
 			return document;
+		}
+	}
+
+	/// <summary>A new export collection of the source document: its root object is the collection.</summary>
+	internal static SessionHandle* NewExportCollection(uint sourceDocumentId, string tempName)
+	{
+		SessionHandle* document = New("ExportCollection", tempName);
+		NativeExportCollection.New(NativeDocumentStore.Find(document->DocId, new uint[0]), sourceDocumentId);
+		return document;
+	}
+
+	/// <summary>The class of the document whose root object this is; null for any other object.</summary>
+	internal static string ClassOf(void* obj)
+	{
+		lock (_classes)
+		{
+			uint docId;
+			string documentClass;
+			return _roots.TryGetValue((IntPtr)obj, out docId) && _classes.TryGetValue(docId, out documentClass) ? documentClass : null;
 		}
 	}
 
@@ -54,6 +75,9 @@ internal static unsafe class NativeDocuments
 		{
 			_classes.Remove(document->DocId);
 			_collectionSourceIds.Remove(document->DocId);
+			CPNGObject* root = NativeDocumentStore.Find(document->DocId, new uint[0]);
+			_roots.Remove((IntPtr)root);
+			NativeExportCollection.Delete(root);
 		}
 	}
 

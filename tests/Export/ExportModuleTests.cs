@@ -1,3 +1,4 @@
+extern alias CommandSequence;
 extern alias S_TransformService;
 using System;
 using System.Collections.Generic;
@@ -7,41 +8,53 @@ using System.Threading;
 using System.Xml;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
+using Braveren.TaltaNia.Commands.Export;
 using Xunit;
 
 namespace Tests.Export
 {
 	/// <summary>
 	/// The export modules (stubs/vfcore's stand-in) as the transform service's registration joins them, driven as the
-	/// export editor's models drive the service: the target and the transformer chosen, the file, folder and sign-in
-	/// asked for answered, the progress and the end followed, a cancel asked through an update. The export document is
-	/// the test's: the engine stand-in's export collection keeps no transformer, parameters or source document.
+	/// export editor's models drive the service over the document stack of S_iaf_NGEBase's registration: the export
+	/// document made from a sequence by the document manager and handed to the service, the target and the
+	/// transformer chosen, the transformer and the range set by the export commands of the command registry, the file,
+	/// folder and sign-in asked for answered, the progress and the end followed, a cancel asked through an update.
 	/// </summary>
+	[Collection("Command sequence manager")]
 	public class ExportModuleTests : IDisposable
 	{
-		private const uint SourceDocumentId = 6;
-		private const uint ExportDocumentId = 7;
 		private static readonly OperatorId Mpeg4 = Module("5C1F3C2E-7A45-4F0B-9D4E-2A6F1B8C0D01");
 		private static readonly OperatorId DeviceFolder = Module("B23230FE-85C4-48B1-918C-5F0E8D7096C2");
 		private static readonly OperatorId YouTube = Module("BD9A5043-6F22-4700-A61C-194D30B2B97F");
 
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "ExportModuleTests" + Guid.NewGuid().ToString("N"));
+		private readonly CNGEBaseRegistration _documentsRegistration = new CNGEBaseRegistration();
 		private readonly ExtenderRegistration _registration = new S_TransformService::Braveren.TaltaNia.Registration();
-		private readonly IDocumentManager _documents;
 		private readonly ITransformerService _service;
+		private readonly ICommandSequence _commands;
+		private readonly IDocument _export;
 		private readonly List<UpdateEventArgs> _updates = new List<UpdateEventArgs>();
 		private readonly ManualResetEvent _done = new ManualResetEvent(false);
 		private TransformationFinishedEventArgs _finished;
-		private OperatorId _transformer;
 
 		public ExportModuleTests()
 		{
 			Directory.CreateDirectory(_folder);
-			PublicInterface.Publish<IOperatorManager>(CXMLOperatorManager.Instance());
-			_documents = Documents();
-			PublicInterface.Publish(_documents);
+			new CommandSequence::Braveren.TaltaNia.Registration().Init();
+			if (PublicInterface.Get<ISystem>() == null)
+			{
+				PublicInterface.Publish<ISystem>(Braveren.TaltaNia.Liquid.CSystem.Instance());
+			}
+			_documentsRegistration.PreInit(Guid.Empty);
+			Assert.Equal(ExtenderRegistration.Error.NoError, _documentsRegistration.Init());
 			Assert.Equal(ExtenderRegistration.Error.NoError, _registration.Init());
 			_service = PublicInterface.Get<ITransformerService>();
+			_commands = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("ExportModel Sequence");
+			// As the export model takes the movie: it exports an export collection of it.
+			IDocumentManager documents = PublicInterface.Get<IDocumentManager>();
+			IDocument movie = documents.GetDocument(documents.NewSequenceDocument(1, new VideoFormat(), new AudioFormat(), "My Movie"));
+			_export = documents.GetDocument(documents.NewExportCollectionDocument(movie.DocumentId, movie.Name));
+			Assert.Equal(movie.DocumentId, Collection().SourceDocumentId);
 			// As the export progress model and the state manager follow the export.
 			_service.Update += (sender, e) => { lock (_updates) _updates.Add(e); };
 			_service.TransformationFinished += (sender, e) => { _finished = e; _done.Set(); };
@@ -53,8 +66,7 @@ namespace Tests.Export
 		public void Dispose()
 		{
 			_registration.ShutDown();
-			PublicInterface.Revoke(_documents);
-			PublicInterface.Revoke<IOperatorManager>(CXMLOperatorManager.Instance());
+			_documentsRegistration.ShutDown();
 			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", null);
 			Directory.Delete(_folder, true);
 		}
@@ -63,9 +75,9 @@ namespace Tests.Export
 		public void ExportToAFileWritesTheFileWithProgressAndTheEndNotice()
 		{
 			Select(ExporterDefines.FileTargetGuid, Mpeg4);
-			// As the export commands set the range.
-			IExportManagerState state = (IExportManagerState)_service.Get(typeof(IExportManagerState));
-			Assert.True(state.SetMarkInOut(2.0, 8.0));
+			// As the export view sets the preview's range before it starts.
+			Execute<IExportSelectMarkInOutCommand>(command => { command.MarkIn = new MTime(2.0); command.MarkOut = new MTime(8.0); });
+			Assert.Equal(new MTime(8.0), Collection().MarkOut);
 			Run();
 
 			Assert.True(_finished.IsSucceed);
@@ -73,7 +85,7 @@ namespace Tests.Export
 			Assert.Equal(new uint[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000 }, _updates.Select(u => u.Permille));
 			XmlElement record = Record(Path.Combine(_folder, "My Movie.mp4"));
 			Assert.Equal("MPEG-4", record.GetAttribute("Module"));
-			Assert.Equal(ExportDocumentId.ToString(), record.GetAttribute("Document"));
+			Assert.Equal(_export.DocumentId.ToString(), record.GetAttribute("Document"));
 			Assert.Equal("2", record.GetAttribute("MarkIn"));
 			Assert.Equal("8", record.GetAttribute("MarkOut"));
 			Assert.Equal("mp4", ((XmlElement)record.SelectSingleNode("Property/Parameter[@ID='2']")).GetAttribute("Value"));
@@ -145,6 +157,18 @@ namespace Tests.Export
 			Assert.Equal("Export cancelled", _updates.Last().Text);
 		}
 
+		[Fact]
+		public void ExportWithoutAnExportDocumentEndsAsFailed()
+		{
+			// An upload needs no source to be offered; the export document was never handed to the service.
+			_service.TargetType = ExporterDefines.WebTargetGuid;
+			_service.CurrentTransformer = YouTube;
+			Run();
+
+			Assert.False(_finished.IsSucceed);
+			Assert.Empty(_updates);
+		}
+
 		/// <summary>What an export wrote: the stand-in's record of it.</summary>
 		private static XmlElement Record(string file)
 		{
@@ -158,16 +182,35 @@ namespace Tests.Export
 			return new OperatorId(ExporterDefines.EngineGuid, new Guid(id), new Guid(id));
 		}
 
-		/// <summary>As the export editor readies an export: the target, the export document, the transformer.</summary>
+		/// <summary>
+		/// As the export editor readies an export: the export document handed to the service with the export modules'
+		/// engine (the export model), the target (the type selector), the transformer (the format model).
+		/// </summary>
 		private void Select(Guid targetType, OperatorId transformer)
 		{
-			_transformer = transformer;
 			_service.TargetEngine = ExporterDefines.EngineGuid;
+			_service.SetDocument(_export.DocumentId);
 			_service.TargetType = targetType;
-			_service.SetDocument(ExportDocumentId);
 			Assert.Contains(transformer, _service.Transformers.Select(d => d.ID));
 			_service.CurrentTransformer = transformer;
+			Execute<IExportSelectTransformerCommand>(command => command.Theme = transformer);
 			Assert.Equal(transformer, _service.CurrentTransformer);
+			Assert.Equal(transformer, Collection().Transformer);
+		}
+
+		/// <summary>As the export model runs an export command on its export collection.</summary>
+		private void Execute<T>(Action<T> set) where T : class, IExportEditCommand
+		{
+			T command = PublicInterface.Get<ICommandRegistry>().CreateCommand<T>();
+			Assert.True(command.SetExportCollection(_export.RootObjectId));
+			set(command);
+			Assert.True(_commands.Execute(command));
+		}
+
+		private IExportCollection Collection()
+		{
+			_export.Refresh();
+			return _export.GetObject(_export.RootObjectId).As<IExportCollection>();
 		}
 
 		/// <summary>As the state manager starts it; waits for the end notice.</summary>
@@ -175,26 +218,6 @@ namespace Tests.Export
 		{
 			Assert.True(_service.Do(true));
 			Assert.True(_done.WaitOne(20000));
-		}
-
-		/// <summary>
-		/// The export document (an export collection of the source document, holding the chosen transformer's
-		/// default parameters, as the export collection gives them) and its source, a movie of video and audio.
-		/// </summary>
-		private IDocumentManager Documents()
-		{
-			ISource source = Fake<ISource>.Of((name, args) =>
-				name == "get_Categories" ? (object)(SourceCategories.Video | SourceCategories.Audio) : name == "GetVideoSourceInfo" ? (object)false : null);
-			IExportCollection collection = Fake<IExportCollection>.Of((name, args) =>
-				name == "get_ParameterSet" ? PublicInterface.Get<IExportModuleManager>().GetOperatorProperties(_transformer) :
-				name == "get_SourceDocumentId" ? (object)SourceDocumentId : null);
-			IObjectSnapshot exportRoot = Fake<IObjectSnapshot>.Of((name, args) => name == "As<IExportCollection>" ? collection : null);
-			IObjectSnapshot sourceRoot = Fake<IObjectSnapshot>.Of((name, args) =>
-				name == "Is<ISource>" ? (object)true : name == "Is<IDVDProject>" ? (object)false : name == "As<ISource>" ? source : null);
-			IDocument export = Fake<IDocument>.Of((name, args) => name == "GetObject" ? exportRoot : null);
-			IDocument sourceDocument = Fake<IDocument>.Of((name, args) => name == "GetObject" ? sourceRoot : null);
-			return Fake<IDocumentManager>.Of((name, args) =>
-				name == "GetDocument" && args[0] is uint ? ((uint)args[0] == ExportDocumentId ? export : (uint)args[0] == SourceDocumentId ? sourceDocument : null) : null);
 		}
 	}
 }

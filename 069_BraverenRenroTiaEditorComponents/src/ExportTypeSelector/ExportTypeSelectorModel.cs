@@ -11,7 +11,8 @@ using Braveren.TaltaNia;
 namespace Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector
 {
     /// <summary>
-    /// Model of the export type selection: the chosen target is kept in the export settings manager.
+    /// Model of the export type selection: the chosen target is the transform service's target type,
+    /// which the export editor clears when it comes back, and is kept in the export settings manager.
     /// </summary>
     public class ExportTypeSelectorModel : Model, IExportTypeSelectorModel
     {
@@ -22,12 +23,12 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector
 
         public Guid TargetType
         {
-            get { return _targetType; }
+            get { return PublicInterface.Get<ITransformerService>().TargetType; }
             set
             {
-                if (_targetType == value)
+                if (TargetType == value)
                     return;
-                _targetType = value;
+                PublicInterface.Get<ITransformerService>().TargetType = value;
                 IExportSettingsManager settingsManager = PublicInterface.Get<IExportSettingsManager>();
                 if (settingsManager != null)
                     settingsManager.SelectExportType(value);
@@ -90,7 +91,5 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector
         {
             get { return FindParentModel(typeof(IExportModel)) as IExportModel; }
         }
-
-        private Guid _targetType = Guid.Empty;
     }
 }

@@ -23,9 +23,11 @@ unsafe partial class CategoriesWrapper
 		_pInterface.Bind(pObj);
 	}
 
-	// Without the engine an object reports no category.
+	// A sequence (the root of a document made as one) has video and audio; without the engine any
+	// other object reports no category.
 	public SourceCategories GetCategories()
 	{
-		return (SourceCategories)0;
+		string documentClass = NativeDocuments.ClassOf(_pInterface.GetNative());
+		return documentClass == "Sequence" || documentClass == "SourceSequence" ? SourceCategories.Video | SourceCategories.Audio : (SourceCategories)0;
 	}
 }

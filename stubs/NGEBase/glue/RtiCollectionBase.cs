@@ -32,7 +32,8 @@ unsafe partial class RtiCollectionBase
 		return Module1.GetCollectionProperty(_pInterface.GetNative());
 	}
 
-	// Without the engine a collection holds no objects, records, range or settings of its own.
+	// Without the engine a collection holds no objects, records or settings of its own; an export
+	// collection keeps its source document and range, as it was made and its commands set them.
 	public uint GetNItems()
 	{
 		return 0;
@@ -75,16 +76,16 @@ unsafe partial class RtiCollectionBase
 
 	public uint GetSourceDocumentId()
 	{
-		return 0;
+		return NativeExportCollection.GetSourceDocumentId(_pInterface.GetNative());
 	}
 
 	public Braveren.TaltaNia.MTime GetMarkIn()
 	{
-		return Braveren.TaltaNia.MTime.Unassigned;
+		return NativeExportCollection.GetMarkIn(_pInterface.GetNative());
 	}
 
 	public Braveren.TaltaNia.MTime GetMarkOut()
 	{
-		return Braveren.TaltaNia.MTime.Unassigned;
+		return NativeExportCollection.GetMarkOut(_pInterface.GetNative());
 	}
 }
