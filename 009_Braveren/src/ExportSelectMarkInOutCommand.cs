@@ -8,7 +8,7 @@ using Braveren.TaltaNia.Commands.Export;
 /// Export command that carries a mark in and mark out for the export collection.
 /// </summary>
 [Serializable]
-class ExportSelectMarkInOutCommand : BaseExportCommand, IExportSelectMarkInOutCommand
+partial class ExportSelectMarkInOutCommand : BaseExportCommand, IExportSelectMarkInOutCommand
 {
   #region IEditCommand
   public override bool ProvidesProgress

@@ -9,7 +9,7 @@ using vfcore;
 namespace Braveren.ElrenoServices
 {
 	[Serializable]
-	internal class ExportSelectTransformerCommand : BaseExportCommand, IExportSelectTransformerCommand
+	internal partial class ExportSelectTransformerCommand : BaseExportCommand, IExportSelectTransformerCommand
 	{
 		private OperatorId _operatorId;
 		/// <summary>
