@@ -258,17 +258,25 @@ namespace DesktopNS
 
         public void AddFullSizedEditorUI(IEditorModel editorModel)
         {
-            IEditorView view = ModelViewManager.GetView(editorModel) as IEditorView;
-            if (view == null)
-                return;
-            AddFullSizedEditorUIWithOutShow(editorModel, view);
+            if (!_tabs.ContainsKey(editorModel))
+            {
+                IEditorView view = ModelViewManager.GetView(editorModel) as IEditorView;
+                if (view == null)
+                    return;
+                AddFullSizedEditorUIWithOutShow(editorModel, view);
+            }
             ShowFullsizedEditorView(editorModel, false);
         }
 
+        /// <summary>
+        /// The view is initialized here (it builds its child views then), once, when its editor
+        /// gets its tab; a view handed in for an editor that has one already is left as it is.
+        /// </summary>
         public void AddFullSizedEditorUIWithOutShow(IEditorModel editorModel, IEditorView editorView)
         {
             if (_tabs.ContainsKey(editorModel))
                 return;
+            editorView.Initialize(new MVCInfo());
             EditorTab tab = new EditorTab(editorModel, editorView, _closeEditorCommand, _cancelEditorCommand);
             tab.ContentControl.Content = editorView.UIElement;
             _tabs.Add(editorModel, tab);
@@ -293,6 +301,13 @@ namespace DesktopNS
             if (contextNavigationModel != null)
                 model.SetContextNavigationModel(contextNavigationModel, shutdownContextNavigationModel);
 
+            // An editor that is open already (a single editor handed out again) keeps its view.
+            if (_tabs.ContainsKey(model) || _editorWindows.ContainsKey(model))
+            {
+                ShowFullsizedEditorView(model, bModal);
+                return model;
+            }
+
             IEditorView view = ModelViewManager.GetView(model) as IEditorView;
             if (view == null)
             {
@@ -301,6 +316,7 @@ namespace DesktopNS
             }
             if (bModal)
             {
+                view.Initialize(new MVCInfo());
                 EditorWindow window = new EditorWindow(model, view, new Size(Math.Max(ActualWidth * 0.8, 900), Math.Max(ActualHeight * 0.8, 700)));
                 // The window shows the line of the editor it was opened from.
                 EditorLine line = LineOf(_currentEditor);
