@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
+using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 
 namespace MovieEditorNS
@@ -69,9 +70,16 @@ namespace MovieEditorNS
             }
         }
 
+        /// <summary>
+        /// The child views are made and initialized in the base; the library of the tab view then
+        /// gets this control's bar tool panel, where its bar tools (smart movie) open.
+        /// </summary>
         public override void Initialize(MVCInfo info)
         {
             base.Initialize(info);
+            MovieEditorTabView tabView = NestedViews.OfType<MovieEditorTabView>().FirstOrDefault();
+            if (tabView != null)
+                tabView.LibView.SetBarToolPanel(_uiElement.barToolPanel);
             RefreshPreviewTabs();
         }
 
