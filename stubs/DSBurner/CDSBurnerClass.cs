@@ -1,8 +1,9 @@
-// Stands in for the DSBurner COM library (the disc burner device): one rewritable drive, E:, whose disc is a folder (DSBURNER_DISC, or DSBurner/E under the temporary folder). Burning writes the disc image the project hands it there: the project file and each title's video, reporting progress per file.
+// Stands in for the DSBurner COM library (the disc burner device): one rewritable drive, E:, whose disc is a folder (DSBURNER_DISC, or DSBurner/E under the temporary folder). Burning writes the disc image the project hands it there on a thread of its own, after StartBurn has returned: each title's video and the project file, reporting progress per file, then its end (also after a cancel or an error).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DSProjectData;
 
 namespace DSBurner
@@ -14,7 +15,7 @@ namespace DSBurner
 		private const long DiscCapacity = 4700000000L;
 
 		private CDSProjectDataClass _project;
-		private bool _cancel;
+		private volatile bool _cancel;
 
 		public event _IDSBurnerEvents_ProgressEventHandler Progress;
 		public event _IDSBurnerEvents_ErrorEventHandler Error;
@@ -68,29 +69,60 @@ namespace DSBurner
 			return false;
 		}
 
+		/// <summary>
+		/// Starts the burn and returns, as a drive does: the writing goes on on the drive's own thread,
+		/// and its progress, error and end come from there, through the caller's synchronization context
+		/// where it has one (as a COM object's events reach the caller's apartment).
+		/// </summary>
 		public void StartBurn(int flags)
 		{
 			_cancel = false;
-			string target = _project.TargetType == (uint)DVDProjectTargetType.TargetDevice || string.IsNullOrEmpty(_project.ImagePath)
-				? DiscFolder : _project.ImagePath;
-			Directory.CreateDirectory(target);
+			SynchronizationContext caller = SynchronizationContext.Current;
+			Thread drive = new Thread(() => Burn(caller));
+			drive.IsBackground = true;
+			drive.Start();
+		}
+
+		private void Burn(SynchronizationContext caller)
+		{
 			List<DSTitle> titles = _project.Titles.Where(t => File.Exists(t.Source)).ToList();
 			int steps = titles.Count + 1;
-			for (int i = 0; i < titles.Count; i++)
+			try
 			{
-				if (_cancel)
+				string target = _project.TargetType == (uint)DVDProjectTargetType.TargetDevice || string.IsNullOrEmpty(_project.ImagePath)
+					? DiscFolder : _project.ImagePath;
+				Directory.CreateDirectory(target);
+				for (int i = 0; i < titles.Count; i++)
 				{
-					Raise(StateChanged, DSBurnerStates.DSBST_USER_CANCEL, i, steps);
-					return;
+					if (_cancel)
+					{
+						int count = i;
+						Send(caller, () => Raise(StateChanged, DSBurnerStates.DSBST_USER_CANCEL, count, steps));
+						break;
+					}
+					File.Copy(titles[i].Source, Path.Combine(target, string.Format("TITLE{0:D2}{1}", i + 1, Path.GetExtension(titles[i].Source))), true);
+					int percent = 100 * (i + 1) / titles.Count, total = 100 * (i + 1) / steps;
+					Send(caller, () => { if (Progress != null) Progress(DSBurnerStates.DSBST_WRITING, percent, total); });
 				}
-				File.Copy(titles[i].Source, Path.Combine(target, string.Format("TITLE{0:D2}{1}", i + 1, Path.GetExtension(titles[i].Source))), true);
-				if (Progress != null)
-					Progress(DSBurnerStates.DSBST_WRITING, 100 * (i + 1) / titles.Count, 100 * (i + 1) / steps);
+				if (!_cancel)
+				{
+					ProjectFile.Save(_project, Path.Combine(target, "PROJECT.dmsd"));
+					Send(caller, () => { if (Progress != null) Progress(DSBurnerStates.DSBST_WRITING, 100, 100); });
+				}
 			}
-			ProjectFile.Save(_project, Path.Combine(target, "PROJECT.dmsd"));
-			if (Progress != null)
-				Progress(DSBurnerStates.DSBST_WRITING, 100, 100);
-			Raise(StateChanged, DSBurnerStates.DSBST_MyDVD_DONE, steps, steps);
+			catch (Exception e)
+			{
+				Send(caller, () => { if (Error != null) Error(DSBurnerStates.DSBST_WRITING, (uint)e.HResult); });
+			}
+			Send(caller, () => Raise(StateChanged, DSBurnerStates.DSBST_MyDVD_DONE, steps, steps));
+		}
+
+		private static void Send(SynchronizationContext caller, Action raise)
+		{
+			if (caller == null)
+				raise();
+			else
+				caller.Send(state => raise(), null);
 		}
 
 		private static void Raise(_IDSBurnerEvents_StateChangedEventHandler handler, DSBurnerStates state, int count, int total)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Cyrofen.MyDVDApp.Models.Burn;
 using DSBurner;
 using DSProjectData;
@@ -11,51 +12,70 @@ namespace Tests.Disc
 {
 	/// <summary>
 	/// Burning as the disc program starts it: the burner set up on the project with the view's
-	/// handlers, the disc written through the drive, its progress and end reported.
+	/// handlers, the disc written through the drive after the start has returned, its progress and
+	/// end reported in the order the view waits for.
 	/// </summary>
 	public class BurnerTests
 	{
 		[Fact]
-		public void BurnWritesTheProjectToTheDiscAndReportsProgressToTheAttachedHandlers()
+		public void BurnOfTwoTitlesRunsAfterStartBurnReturnsAndEndsDoneAfterItsProgress()
 		{
 			string disc = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			string video = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mpg");
-			File.WriteAllText(video, "video");
+			string first = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mpg");
+			string second = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mpg");
+			File.WriteAllText(first, "one");
+			File.WriteAllText(second, "two");
 			Environment.SetEnvironmentVariable("DSBURNER_DISC", disc);
 			try
 			{
 				CDSProjectUtilitiesProxyClass proxy = new CDSProjectUtilitiesProxyClass();
 				CDSProjectDataClass project = (CDSProjectDataClass)proxy.NewProject((int)DiscFormat.eDVD, 1, 0, 1);
-				proxy.AddTitle(project, video, 0);
+				proxy.AddTitle(project, first, 0);
+				proxy.AddTitle(project, second, 0);
+				project.TargetType = (uint)DVDProjectTargetType.TargetDevice;
 				project.TargetDrive = "E://";
 
-				List<int> progress = new List<int>();
-				List<DSBurnerStates> states = new List<DSBurnerStates>();
-				_IDSBurnerEvents_ProgressEventHandler onProgress = (state, percent, total) => progress.Add(total);
-				_IDSBurnerEvents_StateChangedEventHandler onState = (state, count, total) => states.Add(state);
-				Burner burner = Burner.InitBurner(project, onProgress, (state, code) => { }, onState, (stage, p1, p2) => { });
+				// The events are told under the lock that the caller holds while it starts the burn
+				// and then notes its task, as the program's window thread does.
+				List<string> events = new List<string>();
+				ManualResetEvent done = new ManualResetEvent(false);
+				_IDSBurnerEvents_ProgressEventHandler onProgress = (state, percent, total) => { lock (events) events.Add(total.ToString()); };
+				_IDSBurnerEvents_ErrorEventHandler onError = (state, code) => { lock (events) events.Add("error"); };
+				_IDSBurnerEvents_StateChangedEventHandler onState = (state, count, total) =>
+				{
+					lock (events) events.Add(state.ToString());
+					if (state == DSBurnerStates.DSBST_MyDVD_DONE)
+						done.Set();
+				};
+				Burner burner = Burner.InitBurner(project, onProgress, onError, onState, (stage, p1, p2) => { });
 				Assert.Same(burner, Burner.GetInstance());
 
 				DSDriveInfo drive;
 				Assert.True(burner.GetFirstDriveInfo(out drive));
 				Assert.Equal(1, drive.bIsEmpty);
-				burner.StartBurn(0);
+				lock (events)
+				{
+					burner.StartBurn(0);
+					events.Add("task set");
+				}
+				Assert.True(done.WaitOne(10000));
 
-				Assert.Equal(new[] { 50, 100 }, progress.ToArray());
-				Assert.Equal(DSBurnerStates.DSBST_MyDVD_DONE, Assert.Single(states));
-				Assert.Equal("video", File.ReadAllText(Path.Combine(disc, "TITLE01.mpg")));
+				Assert.Equal(new[] { "task set", "33", "66", "100", "DSBST_MyDVD_DONE" }, events.ToArray());
+				Assert.Equal("one", File.ReadAllText(Path.Combine(disc, "TITLE01.mpg")));
+				Assert.Equal("two", File.ReadAllText(Path.Combine(disc, "TITLE02.mpg")));
 				burner.GetDriveInfo((byte)'E', out drive);
 				Assert.Equal(0, drive.bIsEmpty);
 
-				burner.DetachBurnEventHandler(onProgress, (state, code) => { }, onState, (stage, p1, p2) => { });
+				burner.DetachBurnEventHandler(onProgress, onError, onState, (stage, p1, p2) => { });
 				burner.Erase((byte)'E', 0);
-				Assert.Single(states);
+				Assert.Equal(5, events.Count);
 				Assert.False(Directory.Exists(disc));
 			}
 			finally
 			{
 				Environment.SetEnvironmentVariable("DSBURNER_DISC", null);
-				File.Delete(video);
+				File.Delete(first);
+				File.Delete(second);
 				if (Directory.Exists(disc))
 					Directory.Delete(disc, true);
 			}
