@@ -57,10 +57,11 @@ namespace Cyrofen.MyDVDApp
             _AppWindowVM.PropertyChanged += OnAppWindowPropertyChanged;
 
             // The start-up page is skipped, as its setting asks, only for a disc type that the
-            // feature certificate allows (the page offers no other).
+            // feature certificate allows (the page offers no other), and when the command line
+            // names the project or transfer to open.
             StartUpWindowViewModel startUpVM = null;
             bool lastTypeAllowed = UtilityFunction.CheckAllowedProjectTypesFromConfiguraionFile()[ProjectTypeFeatures[(int)LastProjectType]];
-            if (ShowProjectSelectionPage || !lastTypeAllowed)
+            if (e.Args.Length == 0 && (ShowProjectSelectionPage || !lastTypeAllowed))
             {
                 startUpVM = ShowStartUpPage(false);
                 if (startUpVM == null)
@@ -75,15 +76,36 @@ namespace Cyrofen.MyDVDApp
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             SetAppWindowTitleText();
             SwitchView(LastWorkPageView);
+            DVDMakerViewModelBase workVM = (DVDMakerViewModelBase)_ViewManager.GetViewModel(_CurrentWorkPageView);
             if (startUpVM != null)
             {
                 // The work page opens the project picked on the page once the window has loaded,
                 // or makes a new one under the name the page shows.
-                DVDMakerViewModelBase workVM = (DVDMakerViewModelBase)_ViewManager.GetViewModel(_CurrentWorkPageView);
                 workVM.IsOpenProjectFromCommandLine = !string.IsNullOrEmpty(startUpVM.OpenProjectFromProjectFileName);
                 workVM.ProjectFileName = workVM.IsOpenProjectFromCommandLine ? startUpVM.OpenProjectFromProjectFileName : startUpVM.SubWndVM.NewProjectFileFullName;
             }
+            else if (e.Args.Length > 0)
+                OpenFromCommandLine(workVM, e.Args[0]);
             MainWindow.Show();
+        }
+
+        /// <summary>
+        /// The first argument is a .MyDVD project or a transfer .xml, as a running program takes
+        /// them by WM_COPYDATA: the work page opens the project, or takes the transfer (into the
+        /// project it names or a new one), once the window has loaded.
+        /// </summary>
+        private void OpenFromCommandLine(DVDMakerViewModelBase workVM, string argument)
+        {
+            if (!File.Exists(argument))
+                return;
+            string extension = Path.GetExtension(argument);
+            if (string.Equals(extension, ".MyDVD", StringComparison.OrdinalIgnoreCase))
+            {
+                workVM.IsOpenProjectFromCommandLine = true;
+                workVM.ProjectFileName = Path.GetFullPath(argument);
+            }
+            else if (string.Equals(extension, ".xml", StringComparison.OrdinalIgnoreCase))
+                workVM.IsOpenProjectFromCommandLine = _AppWindowVM.ParseTransferNode(Path.GetFullPath(argument), true) != null;
         }
 
         protected override void OnExit(ExitEventArgs e)
@@ -117,6 +139,7 @@ namespace Cyrofen.MyDVDApp
         /// The new-project command of the main window (on a project page). Coming from the
         /// advanced page, which has just switched to the MagicDVD page, a blank project of the last
         /// type is made there; otherwise the start-up page asks for the type, the page and the name.
+        /// Closing the page keeps the open project; with none open, the program ends.
         /// </summary>
         private void NewMyDVDProject(string from)
         {
@@ -132,7 +155,17 @@ namespace Cyrofen.MyDVDApp
 
             StartUpWindowViewModel vm = ShowStartUpPage(true);
             if (vm == null)
+            {
+                // Without a project (an opened one that was refused has been closed) the program
+                // does not go on: closing the page ends it, as at the first start.
+                if (string.IsNullOrEmpty(workVM.ProjectFileName))
+                {
+                    UtilityFunction.Destory_ICPU1();
+                    Settings.Default.Save();
+                    Environment.Exit(0);
+                }
                 return;
+            }
             if (LastWorkPageView != _CurrentWorkPageView)
             {
                 workVM.SwitchWorkView(true, false);
