@@ -709,7 +709,7 @@ namespace MontageTemplateEditor
                     SourceCategories ecTrackSourceCategories = _parentSequence.GetTrackSourceCategories( uIndex );
                     _IsVideoMonEnabled = (ecTrackSourceCategories == SourceCategories.AV)
                                         || (ecTrackSourceCategories == SourceCategories.Video)
-                                        || (ecTrackSourceCategories == SourceCategories.Video);
+                                        || (ecTrackSourceCategories == SourceCategories.VideoSubtitle);
                     _IsAudioMonEnabled = (ecTrackSourceCategories == SourceCategories.AV)
                         || (ecTrackSourceCategories == SourceCategories.Audio);
                 }

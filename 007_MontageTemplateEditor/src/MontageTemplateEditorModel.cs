@@ -127,7 +127,7 @@ namespace MontageTemplateEditor
         private DbFileRecord _placeHolderRecord;
         private bool _inSimulation;
         private MTime _keyFrameCopyTime = MTime.Unassigned;
-        private PipEditMode _curEditMode = PipEditMode.None;
+        private PipEditMode _curEditMode = PipEditMode.Both;
         public bool isLinkSize = true;
 
         /// <summary>

@@ -811,9 +811,9 @@ namespace Motion3DTrackEditor
                             {
                                 MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video);
                             }
-                            else if ((ISourceCategories.Categories & SourceCategories.Video) > 0)
+                            else if ((ISourceCategories.Categories & SourceCategories.Video_Secondary) > 0)
                             {
-                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video);
+                                MediaObj = mediaExtern.GetMediaObject(SourceCategories.Video_Secondary);
                             }
 
                             if (MediaObj != null)

@@ -79,7 +79,7 @@ namespace Motion3DTrackEditor
                                                     new TypedParameterValue<double>(ParameterType.Double,
                                                                                     (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(6).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
-                                                null, InterpolationTypes.none, TimeInterpolation.linear);
+                                                null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 OperatorInterpolationAction sizeParamY = new OperatorInterpolationAction();
                 sizeParamY.type = OperatorInterpolationActionType.AddKeyframe;
@@ -89,7 +89,7 @@ namespace Motion3DTrackEditor
                                                     new TypedParameterValue<double>(ParameterType.Double,
                                                                                     (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(7).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                     PreviewModel.Position),
-                                                null, InterpolationTypes.none, TimeInterpolation.linear);
+                                                null, InterpolationTypes.none, TimeInterpolation.UNK);
 
 
                 OperatorInterpolationAction sizeParamZ = new OperatorInterpolationAction();
@@ -100,7 +100,7 @@ namespace Motion3DTrackEditor
                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(8).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.none, TimeInterpolation.linear);
+                                               null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 OperatorInterpolationAction rotateParamX = new OperatorInterpolationAction();
                 rotateParamX.type = OperatorInterpolationActionType.AddKeyframe;
@@ -110,7 +110,7 @@ namespace Motion3DTrackEditor
                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectPitchID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.none, TimeInterpolation.linear);
+                                               null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 OperatorInterpolationAction rotateParamY = new OperatorInterpolationAction();
                 rotateParamY.type = OperatorInterpolationActionType.AddKeyframe;
@@ -120,7 +120,7 @@ namespace Motion3DTrackEditor
                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectRollID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.none, TimeInterpolation.linear);
+                                               null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 OperatorInterpolationAction rotateParamZ = new OperatorInterpolationAction();
                 rotateParamZ.type = OperatorInterpolationActionType.AddKeyframe;
@@ -130,7 +130,7 @@ namespace Motion3DTrackEditor
                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectYawID).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.none, TimeInterpolation.linear);
+                                               null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 OperatorInterpolationAction opacityParam = new OperatorInterpolationAction();
                 opacityParam.type = OperatorInterpolationActionType.AddKeyframe;
@@ -140,7 +140,7 @@ namespace Motion3DTrackEditor
                                                    new TypedParameterValue<double>(ParameterType.Double,
                                                                                    (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(9).InterpolatedValue(0) as TypedParameterValue<double>).Value),
                                                    PreviewModel.Position),
-                                               null, InterpolationTypes.none, TimeInterpolation.linear);
+                                               null, InterpolationTypes.none, TimeInterpolation.UNK);
 
                 insertParam.Add(motionPath);
                 insertParam.Add(motion3DPath);
@@ -352,7 +352,7 @@ namespace Motion3DTrackEditor
                     , position)
                 , null
                 , InterpolationTypes.none
-                , TimeInterpolation.linear
+                , TimeInterpolation.UNK
             );
 
             return action;
@@ -548,7 +548,7 @@ namespace Motion3DTrackEditor
                     , position)
                 , null
                 , InterpolationTypes.none
-                , TimeInterpolation.linear
+                , TimeInterpolation.UNK
             );
 
             return action;
@@ -566,7 +566,7 @@ namespace Motion3DTrackEditor
                     , position)
                 , null
                 , InterpolationTypes.none
-                , TimeInterpolation.linear
+                , TimeInterpolation.UNK
             );
 
             return action;

@@ -2268,7 +2268,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			// display off, while 1280 always gets Full.
 			if (rt != null && resolutionX > 1280 && (rt.DisplayQuality != RTDisplayQuality.DQ_Full || rt.ProcessingQuality != RTProcessingQuality.PQ_High))
 			{
-				Player.ForceDisplayQuality = RTDisplayQuality.DQ_Auto;
+				Player.ForceDisplayQuality = RTDisplayQuality.Off;
 				return;
 			}
 			Player.ForceDisplayQuality = RTDisplayQuality.DQ_Full;
@@ -2862,7 +2862,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				}
 			}
 
-			IsSafeAreaShown = (Adapter.Titler.AreSafeAreasShown() != (SafeAreaType)0);
+			IsSafeAreaShown = (Adapter.Titler.AreSafeAreasShown() != SafeAreaType.eSafeAreaOff);
 			_sourceID = Adapter.SourceID;
 			_docInitialized = true;
         }

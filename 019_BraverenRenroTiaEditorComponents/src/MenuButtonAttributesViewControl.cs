@@ -251,13 +251,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			
 			switch(_menuButtonModel.ButtonHighlight)
 			{
-				case DVDButtonHighlightType.full:
+				case DVDButtonHighlightType.kDVDHighlight_AnimatedThumb:
 					index = 0;
 					break;
-				case DVDButtonHighlightType.portion:
+				case DVDButtonHighlightType.kDVDHighlight_UserDefined:
 					index = 1;
 					break;
-				case DVDButtonHighlightType.Alpha:
+				case DVDButtonHighlightType.kDVDHighlight_None:
 					index = 2;
 					break;
 			}
@@ -288,18 +288,18 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				return;
 			}
 			
-			DVDButtonHighlightType type = DVDButtonHighlightType.full;
+			DVDButtonHighlightType type = DVDButtonHighlightType.kDVDHighlight_AnimatedThumb;
 			
 			switch (index)
 			{
 				case 0:
-					type = DVDButtonHighlightType.full;
+					type = DVDButtonHighlightType.kDVDHighlight_AnimatedThumb;
 					break;
 				case 1:
-					type = DVDButtonHighlightType.portion;
+					type = DVDButtonHighlightType.kDVDHighlight_UserDefined;
 					break;
 				case 2:
-					type = DVDButtonHighlightType.Alpha;
+					type = DVDButtonHighlightType.kDVDHighlight_None;
 					break;
 			}
 			

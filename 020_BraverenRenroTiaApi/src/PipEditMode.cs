@@ -10,5 +10,8 @@ namespace Braveren.RenroTia.Api
         Corp,
         // The picture-in-picture is edited through its effect.
         EffectEdit,
+        // The mode a clip of a storyline (not a timeline) reports, and a montage's scale and crop at once.
+        BASIC,
+        Both,
     }
 }

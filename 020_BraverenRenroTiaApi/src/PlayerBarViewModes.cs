@@ -29,5 +29,9 @@ namespace Braveren.RenroTia.Api
         PixieReceivingScrubbingMode = 17,
         // The trim viewer, which a dual layout prefers beside the timeline.
         Trim = 18,
+        // The template editor's name for the trim viewer.
+        SubclipMode = Trim,
+        // The viewer that is playing; colour grading waits while it is active.
+        ePBV_Play = 19,
     }
 }

@@ -16,6 +16,8 @@ namespace Braveren.RenroTia.Api
         TrimOut,
         Specific,
         Start,
-        Disabled
+        Disabled,
+        // The smart button is hidden.
+        Hide
     }
 }

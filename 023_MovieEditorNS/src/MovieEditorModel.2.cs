@@ -99,7 +99,7 @@ namespace MovieEditorNS
 
                 // A hidden smart button is switched to Select so it shows for the new project; any
                 // other mode is kept.
-                if (SmartButtonMode == SmartButtonModes.Undefined)
+                if (SmartButtonMode == SmartButtonModes.Hide)
                 {
                     SmartButtonMode = SmartButtonModes.SmartEditing;
                 }

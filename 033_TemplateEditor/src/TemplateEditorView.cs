@@ -281,7 +281,7 @@ namespace TemplateEditor
                 // takes SubclipMode, or ViewerMode when no subclip tab exists.
                 if (TemplateEditorModel.ViewerMode == PlayerBarViewModes.Timeline)
                 {
-                    mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Source);
+                    mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.SubclipMode);
                     if (mainTab == null)
                     {
                         mainTab = MainTabControlSource.FirstOrDefault(x => x.TabType == PlayerBarViewModes.Source);

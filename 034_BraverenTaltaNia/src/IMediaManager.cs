@@ -87,6 +87,13 @@ namespace Braveren.TaltaNia
         PrimaryPreview = 0x100000,
         SecondaryPreview = 0x200000,
 
+        // A media's second video stream (the first is Video), a subtitle video track, an audio
+        // effect track, and a clip whose media is offline.
+        Video_Secondary = 0x400000,
+        VideoSubtitle = 0x800000,
+        SC_AudioEffectTrack = 0x1000000,
+        SC_OFFLINE = 0x2000000,
+
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         VideoAudio = AV,
     }

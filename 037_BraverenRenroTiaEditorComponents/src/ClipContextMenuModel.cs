@@ -2935,7 +2935,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             MTime time = MTime.Zero;
             OperatorInterpolationAction action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.ModifyKeyframe;
-            action.key = new Keyframe(new ParameterPoint(_values[0], time), null, InterpolationTypes.hold, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(_values[0], time), null, InterpolationTypes.hold, TimeInterpolation.TM_NONE);
             action.ParameterID = 5;
 
             action.type = OperatorInterpolationActionType.SetConstantValue;

@@ -236,7 +236,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var mp = tm.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 // 播放状态下无法调色
-                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.Timeline)))
+                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.ePBV_Play)))
                 {
                     mp.ViewerMode = PlayerBarViewModes.ColorGrade;
 
@@ -280,7 +280,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var mp = tm.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 // 播放状态下无法调色
-                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.Timeline)))
+                if (mp != null && (!mp.ActiveViewers.Contains(PlayerBarViewModes.ePBV_Play)))
                 {
                     // The sender is kept as the effect property model so the picked colour can be
                     // applied to that effect.

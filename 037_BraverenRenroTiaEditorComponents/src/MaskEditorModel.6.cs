@@ -516,7 +516,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     },
                     null,
                     InterpolationTypes.hold,
-                    TimeInterpolation.linear);
+                    TimeInterpolation.kTimeInterpolationOff);
                 interpolationList.Add(interpolation);
             }
 
@@ -611,7 +611,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         new ParameterPoint((ParameterValue)new TypedParameterValue<int>(ParameterType.Int32, intItm), new MTime(0.0)),
                         null,
                         InterpolationTypes.kLinear,
-                        TimeInterpolation.linear);
+                        TimeInterpolation.kTimeInterpolationOff);
                     var iActions = new OperatorInterpolationAction[] { interpolation };
                     var Command = cmdRegistry.CreateCommand<IEffectInterpolationCommand>();
                     Command.EffectId = Effect.ObjectId;

@@ -172,7 +172,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -198,7 +198,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -211,7 +211,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -224,7 +224,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -237,7 +237,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -250,7 +250,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             interpolationAction = new OperatorInterpolationAction();
@@ -263,7 +263,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear
+                TimeInterpolation.NotSet
                 );
             Interpolations.Add(interpolationAction);
 
@@ -277,7 +277,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 },
                 null,
                 InterpolationTypes.Linear,
-                TimeInterpolation.linear);
+                TimeInterpolation.NotSet);
             Interpolations.Add(interpolationAction);
 
             // The helper returns the updated operator, which replaces the one held here.

@@ -300,11 +300,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (medieaExtern != null && cate != null)
                 {
                     SourceCategories categories = cate.Categories;
-                    if ((categories & SourceCategories.Virtual) > 0)
+                    if ((categories & SourceCategories.SC_OFFLINE) > 0)
                     {
                         // Any offline flag replaces the whole set, so other category bits are not
                         // used for lookup.
-                        categories = SourceCategories.Virtual;
+                        categories = SourceCategories.SC_OFFLINE;
                     }
                     mediaObj = medieaExtern.GetMediaObject(categories);
 

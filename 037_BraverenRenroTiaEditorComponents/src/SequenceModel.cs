@@ -2486,7 +2486,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         if (track.IsSelected(clipIndex))
                         {
-                            selectedClipList.Add(new PipInfo(trackIndex, clipIndex, (double)SequenceHelper.TimelineTimeToClipTime((MTime)ScrubberTime, track, clipIndex), pipInfo == null ? PipEditMode.None : pipInfo.PipEditMode));
+                            selectedClipList.Add(new PipInfo(trackIndex, clipIndex, (double)SequenceHelper.TimelineTimeToClipTime((MTime)ScrubberTime, track, clipIndex), pipInfo == null ? PipEditMode.BASIC : pipInfo.PipEditMode));
                         }
                     }
                 }

@@ -229,7 +229,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case 2:
                     // In static mode the "slow out" choice maps to FAST_IN_AND_OUT instead of
                     // SLOW_OUT.
-                    return _editMode != PanAndZoomEditMode.Static ? TimeInterpolation.EaseOut : TimeInterpolation.EaseInOutAtKey;
+                    return _editMode != PanAndZoomEditMode.Static ? TimeInterpolation.EaseOut : TimeInterpolation.FAST_IN_AND_OUT;
                 //linear
                 case 3:
                     return TimeInterpolation.LINEAR;

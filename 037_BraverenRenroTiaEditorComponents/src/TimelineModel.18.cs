@@ -1004,7 +1004,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (uint i = 0; i < TrackCount; i++)
             {
                 //For audio ducking, fx track will not considered.
-                if ((Sequence.GetTrackSourceCategories(i) & SourceCategories.Audio) != 0)
+                if ((Sequence.GetTrackSourceCategories(i) & SourceCategories.SC_AudioEffectTrack) != 0)
                     continue;
 
                 if (ii == MainTrackIndex)
@@ -1095,7 +1095,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (Sequence.IsTrackProtected(i))
                     continue;
 
-                if ((Sequence.GetTrackSourceCategories(i) & SourceCategories.Audio) != 0)
+                if ((Sequence.GetTrackSourceCategories(i) & SourceCategories.SC_AudioEffectTrack) != 0)
                     continue;
 
                 ITrack slave = Sequence.GetTrack(i);

@@ -286,7 +286,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                                new MTime(0)),
                                             null,
                                             InterpolationTypes.Linear,
-                                            TimeInterpolation.linear);
+                                            TimeInterpolation.None);
             retAction[0].ParameterID = _InvertParameterID;
             retAction[0].type = OperatorInterpolationActionType.InsertKeyFrame;
 

@@ -184,8 +184,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 			// Enables Add Ease for any interpolation except Freeze, and Edit Ease only for Freeze.
 			// The index lists select the submenu entries by position, so reordering the menu items
 			// in XAML changes which one is toggled.
-			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 0 }, ti != TimeInterpolation.linear);
-			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 1 }, ti == TimeInterpolation.linear);
+			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 0 }, ti != TimeInterpolation.TimeInterpolation_Freeze);
+			ContextMenuHelper.SetContextMenuEnabled(menu, new List<int> { 0, 1 }, ti == TimeInterpolation.TimeInterpolation_Freeze);
 		}
 
 		private List<int> GetPathIds()

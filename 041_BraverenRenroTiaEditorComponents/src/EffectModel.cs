@@ -1227,11 +1227,11 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
                 tempAction.type = OperatorInterpolationActionType.SetValue;
                 tempAction.ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID;
-                tempAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, name), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                tempAction.key = new Keyframe(new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, name), MTime.Zero), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
                 actions.Add(tempAction);
                 shapeOP = opHelper.ModifyOperator(shapeOP, actions.ToArray(), MTime.Zero);
                 defaultMaskShape.Add(shapeOP);
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.SubProp, defaultMaskShape.ToArray()), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
 
                 eventArguments = new OperatorInterpolationAction[] { action };
               }
@@ -2511,7 +2511,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
               actions.Add(action);
             }
             break;
@@ -2521,7 +2521,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 0), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
               actions.Add(action);
 
             }
@@ -2532,7 +2532,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
               action = new OperatorInterpolationAction();
               action.type = OperatorInterpolationActionType.SetValue;
               action.ParameterID = param.ID;
-              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, new byte[0]), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+              action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, new byte[0]), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
               actions.Add(action);
 
             }
@@ -2594,7 +2594,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
             actions.Add(action);
           }
           else if (node.Attributes["type"].Value == "Double")
@@ -2604,7 +2604,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, v), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
             actions.Add(action);
           }
           else if (node.Attributes["type"].Value == "Binary")
@@ -2615,7 +2615,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             action = new OperatorInterpolationAction();
             action.type = OperatorInterpolationActionType.SetValue;
             action.ParameterID = id;
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, arr), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Binary, arr), new MTime(0)), null, InterpolationTypes.Linear, TimeInterpolation.Unassigned);
             actions.Add(action);
           }
         }

@@ -2775,7 +2775,7 @@ namespace MediaEditor
                         {
                             return TimeInterpolation.EaseInOutAtKey;
                         }
-                        return TimeInterpolation.EaseInOutAtKey;
+                        return TimeInterpolation.BEZIER;
                     }
 
                 case 3:
@@ -2847,7 +2847,8 @@ namespace MediaEditor
                     VelocitySelectIndex = 1;
                     break;
 
-                // BEZIER and SMOOTH are both EaseInOutAtKey: the single smooth entry.
+                // Both BEZIER and SMOOTH show as the single smooth entry.
+                case TimeInterpolation.BEZIER:
                 case TimeInterpolation.EaseInOutAtKey:
                     VelocitySelectIndex = 2;
                     break;

@@ -2258,8 +2258,8 @@ namespace CompositeCProxy
 			this._PeakCount = 2;
 			this._AllPeaks = new Dictionary<int, float[]>();
 
-			this._LastSeekMonitor = eSeekMonitor.SM_Default;
-			this._SeekMonitor = eSeekMonitor.SM_Default;
+			this._LastSeekMonitor = eSeekMonitor.Off;
+			this._SeekMonitor = eSeekMonitor.Off;
 			this._SimulateMode = eSimulateMode.SM_NoCompile;
 			this._SoloVideoNode = ID.InvalidId;
 			this._SoloAudioNode = ID.InvalidId;

@@ -11,6 +11,11 @@ namespace Braveren.TaltaNia
 		// How much of the button the highlight covers.
 		portion,
 		plus,
-		full
+		full,
+		// The highlights the menu button editor offers: the button's animated thumbnail, a highlight
+		// the user draws, and none.
+		kDVDHighlight_AnimatedThumb,
+		kDVDHighlight_UserDefined,
+		kDVDHighlight_None
 	};
 }

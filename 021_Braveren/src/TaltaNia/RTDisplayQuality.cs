@@ -7,6 +7,8 @@ namespace Braveren.TaltaNia
         /// </summary>
         DQ_Full = 1,
         DQ_Quarter = 0,
-        DQ_Auto = 2
+        DQ_Auto = 2,
+        // A player's display forced off.
+        Off = 3
     }
 }

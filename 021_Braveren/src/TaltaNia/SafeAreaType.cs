@@ -8,5 +8,7 @@ namespace Braveren.TaltaNia
         HDTV = 0x1,
         MobileDevice = 0x10,
         All = (HDTV) + (MobileDevice),
+        // No safe area shown.
+        eSafeAreaOff = 0,
     }
 }

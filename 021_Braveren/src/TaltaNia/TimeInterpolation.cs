@@ -25,11 +25,23 @@ namespace Braveren.TaltaNia
         VariableSpeed = 256,
         Hermite = 512,
         None = 1024,
+        // A Bezier curve through the keyframes, and fast in and out (the static pan and zoom's
+        // choice).
+        BEZIER = 2048,
+        FAST_IN_AND_OUT = 4096,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Linear = linear,
         LINEAR = linear,
         Ease = EaseInOutAtKey,
-        Smooth = EaseInOutAtKey
+        Smooth = EaseInOutAtKey,
+        TimeInterpolation_Freeze = Hold,
+        NONE = None,
+        TM_NONE = None,
+        kTimeInterpolationOff = None,
+        NotSet = None,
+        Unassigned = None,
+        UNK = None,
+        NotApplicable = None
     }
 }

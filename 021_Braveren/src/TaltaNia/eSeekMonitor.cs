@@ -31,6 +31,7 @@ namespace Braveren.TaltaNia
         SM_SeekAudio = 0x10000,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
-        Timeline = SM_Default
+        Timeline = SM_Default,
+        Off = SM_NoSeek
     }
 }
