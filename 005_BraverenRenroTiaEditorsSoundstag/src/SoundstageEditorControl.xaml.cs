@@ -1,6 +1,7 @@
 using Braveren.RenroTia.EditorComponents.Util;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 
 
@@ -14,6 +15,8 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
         public SoundstageEditorControl()
         {
             InitializeComponent();
+            // The time control shows the song's length and sets it.
+            timeControl.SetBinding(TimeControl.TimeProperty, new Binding("Duration") { Mode = BindingMode.TwoWay });
             Loaded += new RoutedEventHandler(SoundstageEditorControl_Loaded);
         }
 

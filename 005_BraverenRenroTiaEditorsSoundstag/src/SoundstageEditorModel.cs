@@ -39,6 +39,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
         private ISoundstageVariation _currentVariation;
         private PendingOperation _pendingOperation;
         private MTime _duration;
+        private IList<SoundstageCategory> _categories = new SoundstageCategory[0];
 
         public SoundstageEditorModel()
         {
@@ -51,6 +52,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             _pendingOperation = PendingOperation.None;
             _duration = new MTime(30.0);
             TogglePreviewCommand = new StateModelCommand(ExecuteTogglePreviewCommand);
+            SaveAsCommand = new ModelCommand(ExecuteSaveAsCommand);
 
             PropertyChanged += SoundstageEditorModel_PropertyChanged;
         }
@@ -70,6 +72,36 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
         /// preview plays.
         /// </summary>
         public StateModelCommand TogglePreviewCommand { get; private set; }
+
+        /// <summary>
+        /// Saves the song under the name the user gives (SaveAsSong).
+        /// </summary>
+        public ModelCommand SaveAsCommand { get; private set; }
+
+        /// <summary>
+        /// The provider's categories in its order, one a list of the editor (genre, song,
+        /// version); a selection in them makes the song.
+        /// </summary>
+        public IList<SoundstageCategory> Categories
+        {
+            get { return _categories; }
+        }
+
+        /// <summary>
+        /// The song's length, shown and set in the editor's time control; saving writes it with
+        /// the song.
+        /// </summary>
+        public MTime Duration
+        {
+            get { return _duration; }
+            set
+            {
+                _duration = value;
+                if (_provider != null)
+                    _provider.SelectionDuration = value;
+                OnPropertyChanged("Duration");
+            }
+        }
 
         public IDocument Document { get; private set; }
 
@@ -105,6 +137,11 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
                     _provider = InitializeProvider(_currentVariation);
                     _provider.SelectionCookie = _currentVariation.SelectionCookie;
                     _provider.SelectionDuration = _duration;
+                    _categories = new List<SoundstageCategory>();
+                    foreach (ISoundstageElementDescription category in _provider.CategoryNames)
+                        _categories.Add(new SoundstageCategory(_provider, category.Name));
+                    OnPropertyChanged("Categories");
+                    OnPropertyChanged("Duration");
                 }
                 catch (Exception ex)
                 {
@@ -165,6 +202,11 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
 
             _provider.Play();
             TogglePreviewCommand.State = _provider.PreviewPlayState == SoundstagePlayState.Playing;
+        }
+
+        private void ExecuteSaveAsCommand(object parameter)
+        {
+            SaveAsSong();
         }
 
         private void ExecuteTogglePreviewCommand(object parameter)
@@ -354,8 +396,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             // A new parent may suggest the length of a song that is still to be added.
             if (e.PropertyName == "ParentModel" && _provider != null && _pendingOperation == PendingOperation.AddClip && GetParentSuggestedDuration(out duration))
             {
-                _duration = duration;
-                _provider.SelectionDuration = duration;
+                Duration = duration;
             }
         }
 

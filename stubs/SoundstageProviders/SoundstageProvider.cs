@@ -33,6 +33,12 @@ namespace SoundstageProviders
             SelectionDuration = MTime.Unassigned;
         }
 
+        /// <summary>The catalogue's first genre and its first song, e.g. "Classical - Bedside Lullaby": the library's stock song.</summary>
+        internal static string StockSongName
+        {
+            get { return Elements[0][0] + " - " + Elements[1][0]; }
+        }
+
         public event EventHandler<SoundstageSelectionEventArgs> ExtUiSelectionComplete;
         public event EventHandler<SoundstageSaveEventArgs> ExtUiSaveRequest;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Editors.SoundstageEditor;
@@ -60,7 +61,7 @@ namespace Tests.Editors
 		}
 
 		[Fact]
-		public void ASongClipIsOpenedChangedSavedAndSavedAsEachAsOneStep()
+		public void TwoSongsChosenInTheListsWithALengthAreSavedAndSavedAsEachAsOneStep()
 		{
 			uint doc = ++_nextDoc;
 			ISoundstageProviderDescription library = Provider(false);
@@ -75,25 +76,33 @@ namespace Tests.Editors
 			model.objData = clip;
 			Assert.Equal("Jazz - Late Night - Full", model.SelectionName);
 
-			// The editor's lists and length change the provider's selection and duration; a song
-			// under a second is refused.
-			ISoundstageProvider provider = PublicInterface.Get<ISoundstageService>().GetProvider(library.ID);
-			Assert.True(provider.SetCurrentSelection("Genre", "Rock"));
-			provider.SelectionDuration = new MTime(0.5);
+			// The editor's lists start on the clip's song; a song chosen in them and a length set
+			// in its time control are saved, a song under a second is refused.
+			Assert.Equal(new[] { "Genre", "Song", "Version" }, model.Categories.Select(c => c.Name));
+			Assert.Equal(new[] { "Jazz", "Late Night", "Full" }, model.Categories.Select(c => c.Selection));
+			Assert.Contains("Rock", model.Categories[0].Elements);
+			model.Categories[0].Selection = "Rock";
+			Assert.Equal(new MTime(12.0), model.Duration);
+			model.Duration = new MTime(0.5);
 			model.Save();
 			Assert.Equal(0, NativeDocumentStore.GetVersion(doc));
-			provider.SelectionDuration = new MTime(20.0);
+			model.Duration = new MTime(20.0);
 			Assert.True(model.Save());
 			Assert.Equal(1, NativeDocumentStore.GetVersion(doc));
 			Assert.Equal(1u, edits.UndoCount);
 
+			// A second song, saved under a name through the editor's Save As: nothing is saved
+			// while the name request is declined.
+			model.Categories[1].Selection = "Open Road";
+			model.Categories[2].Selection = "Light";
 			string proposed = null;
 			bool? answer = false;
-			model.SaveAsNameRequest += (sender, e) => { proposed = e.Name; e.Result = answer; e.Name = "My Jazz"; };
-			Assert.False(model.SaveAsSong());
+			model.SaveAsNameRequest += (sender, e) => { proposed = e.Name; e.Result = answer; e.Name = "My Rock"; };
+			model.SaveAsCommand.Execute(null);
+			Assert.Equal(1, NativeDocumentStore.GetVersion(doc));
 			answer = true;
-			Assert.True(model.SaveAsSong());
-			Assert.Equal("Rock - Late Night - Full", proposed);
+			model.SaveAsCommand.Execute(null);
+			Assert.Equal("Rock - Open Road - Light", proposed);
 			Assert.Equal(2, NativeDocumentStore.GetVersion(doc));
 			Assert.Equal(2u, edits.UndoCount);
 		}
