@@ -215,7 +215,7 @@ namespace MontageTemplateEditor
                 {
                     // The editor opens in Fit zoom. This matches index 0 of the fit-zoom combo
                     // list filled below.
-                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.None;
+                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.Fit;
                 }
 
                 _editorBBModel.LibraryModel = _compactLibraryModel;
@@ -540,7 +540,7 @@ namespace MontageTemplateEditor
                                 // The value is written as an int key at time 0 with an unknown
                                 // time type.
                                 ParameterPoint par = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, isEditing ? 1 : 0), (MTime)0);
-                                par.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
+                                par.ParameterPointTimeType = ParameterPointTimeTypes.Unknown;
 
                                 ipActions[0].key = new Keyframe(par, null, InterpolationTypes.Default);
                                 cmd.SetActions(ipActions);

@@ -87,7 +87,7 @@ internal class CNullPlayee : CPlayee
         info = new AudioSourceInfo();
         // Fixed stereo 16-bit PCM, sampled at 44000 units as written here.
         info.Channels = 2u;
-        info.SampleType = AudioType.Stereo;
+        info.SampleType = AudioType.TYPE_PCM_16BIT;
         info.SamplingRate = 44000u;
         return true;
     }

@@ -238,7 +238,7 @@ namespace Motion3DTrackEditor
                 _editorBBModel.PanZoomModel = _panZoomModel;
                 if (_editorBBModel.PanZoomModel != null)
                 {
-                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.None;
+                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.FitToPanel;
                 }
                 _editorBBModel.LibraryModel = _compactLibraryModel;
                 // Only full-screen, OK and Cancel are shown; OK saves and closes, Cancel discards

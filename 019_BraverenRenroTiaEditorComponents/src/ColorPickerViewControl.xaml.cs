@@ -157,7 +157,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 linearGradientBrushParameterValue.Angle = 0;
 
-                linearGradientBrushParameterValue.FillSpreadType = Braveren.TaltaNia.FillSpreadTypes.None;
+                linearGradientBrushParameterValue.FillSpreadType = Braveren.TaltaNia.FillSpreadTypes.Pad;
 
                 var firstSolidColorBrushParameterValue = AppFramework.ClassTypeImplementingInterface.CreateInstance<ISolidColorBrushParameterValue>();
                 firstSolidColorBrushParameterValue.ColorA = 255;

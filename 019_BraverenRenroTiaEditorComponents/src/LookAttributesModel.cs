@@ -1702,7 +1702,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 				}
 			}
 
-			return FillSpreadTypes.None;
+			return FillSpreadTypes.Unknown;
 		}
 
 		public void FillMediaClip(IDbObject db)

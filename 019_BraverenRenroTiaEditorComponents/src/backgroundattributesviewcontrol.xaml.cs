@@ -286,6 +286,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     break;
 
+                case BackgroundType.BgMedia_Particle:
                 default:
                     {
                         ClosePreviewModel();

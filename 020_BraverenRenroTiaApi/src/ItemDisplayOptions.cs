@@ -48,6 +48,13 @@ namespace Braveren.RenroTia.Api
         OnlyEffects = 0x40,
         Pictures = 0x100,
         Titles = 0x200,
+        /// <summary>
+        /// Thumbnails with their names wrapped below them; the items' metadata; the display name
+        /// as the item's tooltip.
+        /// </summary>
+        ThumbnailNameWrapped = 0x400,
+        ShowItemMetaData = 0x800,
+        ShowDisplayNameAsTooltip = 0x1000,
 
         // Spellings the library's callers use.
         HideMissingMedia = HideOffline,

@@ -14,5 +14,11 @@ namespace Braveren.RenroTia.Api
         /// AllVisible is 3, both bits set.
         /// </summary>
         AllVisible = (ZoomMenuVisible | ZoomSliderVisible),
+        /// <summary>
+        /// The zoom fits the whole picture into the panel.
+        /// </summary>
+        Fit = 4,
+        FitToPanel = Fit,
+        FullImage = Fit,
     };
 }

@@ -42,7 +42,7 @@ namespace MovieEditorNS
 
             // audio type, audio channel, sample per second
             AudioFormat af = new AudioFormat();
-            af.AudioType = AudioType.Stereo;
+            af.AudioType = AudioType.Float;
             af.Channels = Routings.Channel0 | Routings.Channel1;
             af.SamplesPerSecond = 44100;
 

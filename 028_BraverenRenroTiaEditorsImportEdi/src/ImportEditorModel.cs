@@ -75,12 +75,12 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 						}
 						else
 						{
-							_importModel.ActiveMode = Api.Import.ImportMode.AnalogCapture;
+							_importModel.ActiveMode = Api.Import.ImportMode.Video;
 						}
 				}
 					else
 					{
-						_importModel.ActiveMode = Api.Import.ImportMode.AnalogCapture;
+						_importModel.ActiveMode = Api.Import.ImportMode.Video;
 					}
 				}
 

@@ -514,7 +514,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         IMediaMetaData metaData = MediaObject.As<IMediaMetaData>();
         if (metaData != null)
         {
-          return metaData.GetInfo(MediaMetaDataCategory.StreamInfo);
+          return metaData.GetInfo(MediaMetaDataCategory.commonClip);
         }
       }
 

@@ -478,7 +478,7 @@ namespace TemplateEditor
             if (null != docManager)
             {
                 AudioFormat storytoolAudioFormat = new AudioFormat();
-                storytoolAudioFormat.AudioType = AudioType.None;
+                storytoolAudioFormat.AudioType = AudioType.Auto;
                 storytoolAudioFormat.Channels = Routings.Channel0 | Routings.Channel1;
                 storytoolAudioFormat.SamplesPerSecond = 44100;
 

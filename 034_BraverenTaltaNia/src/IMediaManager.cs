@@ -523,6 +523,8 @@ namespace Braveren.TaltaNia
        StreamInfo,
        EXIF,
        ID3,
+       // The clip's common metadata (author and the like) as Meta attributes.
+       commonClip,
     }
 
     /// <summary>

@@ -217,7 +217,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 M_Lib.GroupKey = BrowserSortKey.None;
                 M_Lib.SortKey = BrowserSortKey.Name;
                 M_Lib.ItemDisplay = ItemDisplayStyle.Grid;
-                M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
+                M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
 
                 // Only TitleMotion and TitleLooksPreset reach here with a type id; GetAssetType
                 // returns null for any other value and .Value would throw.
@@ -563,7 +563,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             M_Lib.CurMaskSelectProjectBin = projectBin;
             M_Lib.CurrentViewFilter.ExtendPattern = dbStatusFilter;
             M_Lib.CurrentViewFilter.SearchPattern = string.Empty;
-            M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
+            M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
             M_Lib.SortKey = BrowserSortKey.Name;
             M_Lib.CurrentViewFilter.MediaTypeMask = assetFilter;
             M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
@@ -622,7 +622,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     {
                         M_Lib.CurrentViewFilter.SearchPattern = categoryFilter;
 
-                        M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailView;
+                        M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
                         M_Lib.SortKey = BrowserSortKey.Name;
                         M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
                         M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;

@@ -331,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         model.EffectPosition
                     )
                     {
-                        ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
+                        ParameterPointTimeType = ParameterPointTimeTypes.Length
                     },
                     null,
                     InterpolationTypes.hold,
@@ -344,7 +344,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         model.EffectPosition
                     )
                     {
-                        ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE
+                        ParameterPointTimeType = ParameterPointTimeTypes.Length
                     },
                     null,
                         InterpolationTypes.hold,

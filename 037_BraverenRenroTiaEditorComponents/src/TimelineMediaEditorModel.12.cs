@@ -40,25 +40,25 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             for (int i = 0; i < MaxRect; i++)
             {
                 OperatorInterpolationAction action = new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].X), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].X), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID = interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action = new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Y), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Y), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID = interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Width), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Width), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID =interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
 
                 action=new OperatorInterpolationAction();
-                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Height), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
+                action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, _rects[i].Height), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
                 action.ParameterID =interpStartID++; // it is really point parameter id
                 action.type = OperatorInterpolationActionType.AddKeyframe;
                 actions.Add(action);
@@ -92,7 +92,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// instead of being added to an existing rotation.
 				List<OperatorInterpolationAction> actions=new List<OperatorInterpolationAction>();
 				OperatorInterpolationAction action=new OperatorInterpolationAction();
-				action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, r), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.NoChange });
+				action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, r), MTime.Zero) { ParameterPointTimeType = ParameterPointTimeTypes.eTime_NotStarting });
 				action.ParameterID =OperatorIDs.Image2D_RotationZ;
 				action.type=OperatorInterpolationActionType.AddKeyframe;
 				actions.Add(action);

@@ -76,7 +76,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                         foreach (GroupPathPresetAnchor presetAnchor in kf.Anchors)
                                         {
                                             ParameterPoint ancKF = new ParameterPoint(new TypedParameterValue<double>(ParameterType.DOUBLE, presetAnchor.Value), new MTime(presetAnchor.Time));
-                                            ancKF.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
+                                            ancKF.ParameterPointTimeType = ParameterPointTimeTypes.DURATION_RATIO;
                                             points.Add(ancKF);
                                         }
                                         pAnc = points.ToArray();

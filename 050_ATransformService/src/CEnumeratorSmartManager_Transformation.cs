@@ -28,7 +28,7 @@ public partial class CEnumeratorSmartManager
             {
                 if (!DoManaged())
                 {
-                    DisplayError(DisplayErrorType.None, "");
+                    DisplayError(DisplayErrorType.Cancel, "");
                     return;
                 }
             }
@@ -47,7 +47,7 @@ public partial class CEnumeratorSmartManager
                 // initialised.
                 if (_isCanceled)
                 {
-                    DisplayError(DisplayErrorType.None, "");
+                    DisplayError(DisplayErrorType.Cancel, "");
                     return;
                 }
 
@@ -59,7 +59,7 @@ public partial class CEnumeratorSmartManager
 
                 if (!DoTransformation())
                 {
-                    DisplayError(DisplayErrorType.None, "");
+                    DisplayError(DisplayErrorType.Cancel, "");
                     return;
                 }
 

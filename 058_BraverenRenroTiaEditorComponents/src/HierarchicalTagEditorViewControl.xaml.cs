@@ -87,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private void OnMessageReceiveActivity(object sender, AssetMessageActivityEventArgs e)
         {
-            if (e.MessageType == AssetMessageType.ProjectBins)
+            if (e.MessageType == AssetMessageType.Action)
             {
                 // This action only clears the cached active tag. It leaves the selection model
                 // untouched until its next SelectionChanged.

@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 		{
 			// Only this exact indication clears the selection; the global selected label is reset
 			// together with the field so the two never disagree.
-			if ((e.MessageType == AssetMessageType.ProjectBins) && (e.Description == "RemoveSelectedTag"))
+			if ((e.MessageType == AssetMessageType.Indication) && (e.Description == "RemoveSelectedTag"))
 			{
 				_selectedTag = null;
 				JalreVia.ProjectBinSelectTag = string.Empty;

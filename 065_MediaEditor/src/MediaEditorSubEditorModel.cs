@@ -2628,7 +2628,7 @@ namespace MediaEditor
                     else
                     {
                         M_EffectLib.CurrentViewFilter.SearchPattern = newPattern;
-                        M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.Caption;
+                        M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ShowItemMetaData;
                         M_EffectLib.SortKey = BrowserSortKey.Name;
                         if (IsEffectEditorMode)
                         {
@@ -2644,7 +2644,7 @@ namespace MediaEditor
                 else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))
                 {
                     M_EffectLib.CurrentViewFilter.SearchPattern = "";
-                    M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.None;
+                    M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ShowDisplayNameAsTooltip;
                     M_EffectLib.SortKey = BrowserSortKey.None;
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString));
                     M_EffectLib.CurrentViewFilter.RequiredStatusFlags = 0;

@@ -16,9 +16,11 @@ namespace Braveren.TaltaNia.AssetWatcherService
         StatusMessage,      // A status text for the watched-media display.
         AssetsChanged,      // The assets' settings changed, e.g. "MontageScalingChanged".
         AssetDbMsg,         // A message for the asset database's side, e.g. "AddMedia".
+        Action,             // An action for the tag editors, e.g. "RemoveSelectedTag".
 
         // Names the callers use for the values above.
         SystemNotitfication = AssetsChanged,
+        Indication = Action,
     }
 
     /// <summary>

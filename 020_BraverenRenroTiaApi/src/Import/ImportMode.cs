@@ -11,6 +11,8 @@ namespace Braveren.RenroTia.Api.Import
         Import,
         DVDBD,
         DigitalCamera,
-        StopMotion
+        StopMotion,
+        // The import editor's video mode, any capture source.
+        Video
     }
 }

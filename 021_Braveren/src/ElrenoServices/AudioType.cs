@@ -8,6 +8,11 @@ namespace Braveren.TaltaNia
 		None,
 		Mono,
 		Stereo,
-		Surround5_1
+		Surround5_1,
+		// Sample formats some callers name; Auto leaves the choice to the engine.
+		PCM,
+		Float,
+		Auto,
+		TYPE_PCM_16BIT = PCM
 	};
 }

@@ -12,6 +12,7 @@ namespace Braveren.TaltaNia
         Exception,
         Smart_PluginLoadingFailed,
         Smart_PluginInitializationFailed,
+        Cancel,
     }
 
 }

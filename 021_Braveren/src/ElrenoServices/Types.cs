@@ -17,6 +17,7 @@ namespace Braveren.TaltaNia
         LinearGradient,
         Image,
         Video,
+        BgMedia_Particle,
     }
 
 }

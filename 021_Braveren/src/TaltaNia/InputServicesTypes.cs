@@ -13,7 +13,11 @@ namespace Braveren.TaltaNia
         Detail,	// This generates a separate fill pass for each detail, of each character, of each word, of each line.  See the "Advanced" topic for more information about fill detaling.
         None, //this generates one over fill for a quic object
         // The IMG titler's default spread (009 CIRTTitler maps it to a whole-layer fill).
-        FS_Default
+        FS_Default,
+        // A gradient's spread beyond its ends.
+        Pad,
+        // No spread found for a detail.
+        Unknown
     }
 
     /// <summary>

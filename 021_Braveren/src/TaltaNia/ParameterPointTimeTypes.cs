@@ -19,6 +19,16 @@ namespace Braveren.TaltaNia
         /// The point's time is a frame count, not seconds.
         /// </summary>
         FrameAligned = 4,
+        /// <summary>
+        /// A point whose time type is not known; a time that is a ratio of the duration (0.5 is
+        /// half of it); a time measured as a length; a time between operators; a point whose time
+        /// has not started.
+        /// </summary>
+        Unknown = 5,
+        DURATION_RATIO = 6,
+        Length = 7,
+        eInterOperatorTime = 8,
+        eTime_NotStarting = 9,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Time = PARAMETER_POINT_TIME_ABSOLUTE

@@ -99,7 +99,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                 // directly, so a null factory result is skipped here.
                 if (_editorBBModel.PanZoomModel != null)
                 {
-                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.None;
+                    _editorBBModel.PanZoomModel.PanZoomState = PanZoomStates.FullImage;
                 }
                 _editorBBModel.Elements = EditorBottomBarElements.PanZoom | EditorBottomBarElements.ViewModeCluster;
                 AddNestedModel(_editorBBModel);

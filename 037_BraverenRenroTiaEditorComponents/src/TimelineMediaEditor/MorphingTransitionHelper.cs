@@ -100,7 +100,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			action.type = OperatorInterpolationActionType.RemoveKeyframe;
 			// The value of a delete key is not used, so 0.0 is passed; only time and parameter
 			// pick the key.
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, 0.0), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
 							null,
 							InterpolationTypes.linear,
 							TimeInterpolation.linear);
@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			}
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
 			action.type = OperatorInterpolationActionType.AddKeyframe;
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, value), time) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_FIXED_ABSOLUTE },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, value), time) { ParameterPointTimeType = ParameterPointTimeTypes.eInterOperatorTime },
 							null,
 							InterpolationTypes.linear,
 							TimeInterpolation.linear);

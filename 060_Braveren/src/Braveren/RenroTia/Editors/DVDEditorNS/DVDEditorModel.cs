@@ -1164,7 +1164,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                     if (Document == null)
                     {
                         AudioFormat outputFormat = new AudioFormat();
-                        outputFormat.AudioType = AudioType.Stereo;
+                        outputFormat.AudioType = AudioType.PCM;
                         outputFormat.Channels = Routings.Channel0 | Routings.Channel1;
                         outputFormat.SamplesPerSecond = 44100;
 
@@ -1237,7 +1237,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             // document at all.
             SetDocumentAndSequence(null, null);
             AudioFormat outputFormat = new AudioFormat();
-            outputFormat.AudioType = AudioType.Stereo;
+            outputFormat.AudioType = AudioType.PCM;
             outputFormat.Channels = Routings.Channel0 | Routings.Channel1;
             outputFormat.SamplesPerSecond = 44100;
 
