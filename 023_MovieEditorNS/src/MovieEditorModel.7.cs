@@ -296,7 +296,7 @@ namespace MovieEditorNS
             {
                 EditActionParameterBase eap;
                 if (e.KeepExistingTrimPoints)
-                    eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true, TrimSelectType.Closest);
+                    eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true, TrimSelectType.TrimEditor);
                 else
                     eap = new EditActionParameterSetTrimPoint((double)e.Position, e.TrackIndex, false, true);
                 _timelineModel.DoEditAction(EditActions.SetTrimPoint, EditActionType.Left, eap);

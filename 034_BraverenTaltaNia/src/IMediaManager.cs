@@ -788,6 +788,8 @@ Field_50,
 Field_50_CrossEyed,
 MultiStream,
 MultiStream_CrossEyed,
+// Left and right pictures in alternating frames.
+Frame_Sequential,
 
 // Spellings used by several parts (see DECISIONS.md of the engine core).
 Mono = None,

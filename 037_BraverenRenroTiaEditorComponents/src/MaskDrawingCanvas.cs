@@ -1024,7 +1024,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorPropertyHelper opHelper = PublicInterface.Get<IOperatorPropertyHelper>();
             OperatorInterpolationAction oia = new OperatorInterpolationAction();
             List<OperatorInterpolationAction> oiaList = new List<OperatorInterpolationAction>();
-            ParameterPoint v = new ParameterPoint(new TypedParameterValue<string>(ParameterType.Binary, strName), new MTime(0));
+            ParameterPoint v = new ParameterPoint(new TypedParameterValue<string>(ParameterType.StrokeWord, strName), new MTime(0));
             oia.type = OperatorInterpolationActionType.SetValue;
             oia.ParameterID = EffectGuidParameterIDs.MaskParameterID_NameID;
             oia.key = new Keyframe(v, null, InterpolationTypes.Linear, TimeInterpolation.linear);

@@ -238,7 +238,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // The payload is a one-element IOperatorProperty array passed as Bytes_Ptr at time 0
             // with STEP interpolation, so the value holds as-is with no blending.
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Binary, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }
@@ -494,7 +494,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
             action.ParameterID = OperatorIDs.MaskParameterID_3DProperty;
 
-            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Binary, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
+            action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(ParameterType.Bytes_Ptr, properties3d), 0), null, InterpolationTypes.STEP, TimeInterpolation.linear);
 
             return true;
         }

@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             actionEnd.type = OperatorInterpolationActionType.InsertKeyFrame;
             actionEnd.ParameterID = OperatorIDs.MaskParameterID_Shapes;
             actionEnd.key = new Keyframe(new ParameterPoint(new TypedParameterValue<IOperatorProperty[]>(
-                ParameterType.Double, shape.ToArray()),
+                ParameterType.GENERICINTERPOLATED, shape.ToArray()),
                 new MTime(0)), null, InterpolationTypes.Bezier, TimeInterpolation.Linear);
             OperatorInterpolationAction[] actions = new OperatorInterpolationAction[] {actionEnd};
             OnEffectParametersChanged(actions, true);

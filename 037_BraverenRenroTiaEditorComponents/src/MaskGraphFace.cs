@@ -355,7 +355,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // falls back to the default.
             switch (v.ValueType)
             {
-                case ParameterType.Int64:
+                case ParameterType.TYPE_INT64:
                     return (T)Convert.ChangeType((v as TypedParameterValue<int>).Value, typeof(T));
                 case ParameterType.Double:
                     return (T)Convert.ChangeType((v as TypedParameterValue<double>).Value, typeof(T));
@@ -506,14 +506,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID;
-            ParameterPoint p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, IsCompleteGraph ? 1 : 0), (MTime)_position);
+            ParameterPoint p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, IsCompleteGraph ? 1 : 0), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect;
-            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.hold, default(TimeInterpolation));
+            act.key = new Keyframe(new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsDisplayEffect)), (MTime)_position), null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
 
             // Each write replaces the static source. The old blob is deleted, a fresh id is
@@ -535,7 +535,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInModifyMode;
-            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsInModifyMode)), (MTime)_position);
+            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInModifyMode)), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
@@ -543,7 +543,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             act = new OperatorInterpolationAction();
             act.type = OperatorInterpolationActionType.AddKeyframe;
             act.ParameterID = OperatorIDs.MaskGraphCommonID_IsInReplaceMode;
-            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(IsInReplaceMode)), (MTime)_position);
+            p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(IsInReplaceMode)), (MTime)_position);
             p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
             actionList.Add(act);
@@ -555,7 +555,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 act = new OperatorInterpolationAction();
                 act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID;
-                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(_TrackImgHeight)), (MTime)_position);
+                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgHeight)), (MTime)_position);
                 p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);
@@ -565,7 +565,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 act = new OperatorInterpolationAction();
                 act.type = OperatorInterpolationActionType.AddKeyframe;
                 act.ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID;
-                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int64, Convert.ToInt32(_TrackImgWidth)), (MTime)_position);
+                p = new ParameterPoint(new TypedParameterValue<int>(ParameterType.TYPE_INT64, Convert.ToInt32(_TrackImgWidth)), (MTime)_position);
                 p.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
                 act.key = new Keyframe(p, null, InterpolationTypes.hold, default(TimeInterpolation));
                 actionList.Add(act);

@@ -169,7 +169,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_FeatherID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(_feather)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -187,7 +187,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_CompleteID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsCompleteGraph)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_IsDisplayEffect,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, Convert.ToInt32(IsDisplayEffect)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -205,7 +205,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewWidthID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Width)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -214,7 +214,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = EffectGuidParameterIDs.MaskParameterID_ViewHeightID,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, (Int32)(previewSize.Height)), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -222,7 +222,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskType,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectType), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -230,7 +230,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskStyle,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectStyle), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -246,7 +246,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBlur,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectBlur), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -262,7 +262,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -278,7 +278,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskFillB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _objectFill.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -294,7 +294,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderR,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Red), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderG,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Green), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -310,7 +310,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderB,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderColor.Blue), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 
@@ -318,7 +318,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 type = OperatorInterpolationActionType.ModifyKeyframe,
                 ParameterID = OperatorIDs.MaskGraphCommonID_ObjectMaskBorderSoftness,
-                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Double, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
+                key = new Keyframe(new ParameterPoint(new TypedParameterValue<Int32>(ParameterType.Time, _borderSoftness), _position) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE }, null, InterpolationTypes.Linear, TimeInterpolation.EaseInOutAtKey)
             };
             actions.Add(opInterAction);
 

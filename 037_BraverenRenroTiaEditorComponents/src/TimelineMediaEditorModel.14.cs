@@ -360,9 +360,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 action.type = OperatorInterpolationActionType.None;
                 ParameterValue parameterValue;
                 if (i == 0)
-                    parameterValue = new TypedParameterValue<double>(ParameterType.Binary, zoomDelta);
+                    parameterValue = new TypedParameterValue<double>(ParameterType.PIXELS, zoomDelta);
                 else
-                    parameterValue = new TypedParameterValue<double>(ParameterType.Binary, 0);
+                    parameterValue = new TypedParameterValue<double>(ParameterType.PIXELS, 0);
                 // Keyframe time is relative to the clip start, so RecIn is subtracted from the
                 // timeline position.
                 ParameterPoint point = new ParameterPoint(parameterValue, (MTime)(Position - RecIn));

@@ -630,7 +630,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Searches forward (true) on video tracks for the next non-gap edit. An unassigned
             // result means there is none later, so the playhead goes to the sequence end.
-            MTime pos = this.Sequence.SnapToNonGap(new MTime(this.ScrubberTime), TrackSelector.MainTrack, true);
+            MTime pos = this.Sequence.SnapToNonGap(new MTime(this.ScrubberTime), TrackSelector.Video, true);
             if (pos.IsAssigned)
             {
                 this.IsScrubbing = true;
@@ -653,7 +653,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Searches forward for the next gap on video tracks. With none found, the playhead
             // goes to the end.
-            MTime pos = this.Sequence.SnapToGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.MainTrack, true);
+            MTime pos = this.Sequence.SnapToGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.Video, true);
 			if (pos.IsAssigned)
 			{
 				this.IsScrubbing = true;
@@ -675,7 +675,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Searches backward (false). With no earlier edit, the playhead goes to the timeline
             // start.
-            MTime pos = this.Sequence.SnapToNonGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.MainTrack, false);
+            MTime pos = this.Sequence.SnapToNonGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.Video, false);
 			if (pos.IsAssigned)
 			{
 				this.IsScrubbing = true;
@@ -697,7 +697,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteGotoPreviousGap(object parameter)
         {
             // Searches backward for a gap. With none found, the playhead goes home.
-            MTime pos = this.Sequence.SnapToGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.MainTrack, false);
+            MTime pos = this.Sequence.SnapToGap(new MTime(this.ScrubberTime), Braveren.TaltaNia.TrackSelector.Video, false);
 			if (pos.IsAssigned)
 			{
 				this.IsScrubbing = true;

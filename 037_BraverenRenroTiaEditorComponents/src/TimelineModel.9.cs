@@ -658,18 +658,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // An explicit select type wins. Otherwise Ctrl gives AddTrack, Ctrl+Shift gives
             // AddClip, Shift gives AddRange, and no key gives AddPoint.
-            TrimSelectType selectType = TrimSelectType.Add;
+            TrimSelectType selectType = TrimSelectType.AddPoint;
             if (parameterTrim.SelectType.HasValue)
             {
                 selectType = parameterTrim.SelectType.Value;
             }
             else if (KeyboardModeControl)
             {
-                selectType = KeyboardModeShift ? TrimSelectType.Add : TrimSelectType.Add;
+                selectType = KeyboardModeShift ? TrimSelectType.AddClip : TrimSelectType.AddTrack;
             }
             else if (KeyboardModeShift)
             {
-                selectType = TrimSelectType.Add;
+                selectType = TrimSelectType.AddRange;
             }
 
             command.SelectType = selectType;
@@ -686,7 +686,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 if(GetTrimPoints(track).Count >= 1)
                 {
-                    command.SelectType = TrimSelectType.Add;
+                    command.SelectType = TrimSelectType.AddPoint;
                 }
             }
 

@@ -174,7 +174,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			action.type = OperatorInterpolationActionType.AddKeyframe;
 			action.ParameterID = EffectGuidParameterIDs.MaskParameterID_PathID;
 			// Path is the 24-byte blob built by PathToArray. ArrayToPath rejects any other length.
-			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Int32, PathToArray()), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
+			action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.AIntType, PathToArray()), new MTime((double)_position)) { ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE },
 				null, InterpolationTypes.Constant);
 			actions.Add(action);
 

@@ -1184,7 +1184,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
                 case 2:
                     return StereoscopicType.SBS_100;
                 case 3:
-                    return StereoscopicType.Field_50;
+                    return StereoscopicType.Frame_Sequential;
                 case 4:
                     return StereoscopicType.Anaglyph;
                 case 5:

@@ -9,6 +9,12 @@ namespace Braveren.TaltaNia
 		Add,
 		Exclusive,
 		ClosestAll,
-		Closest
+		Closest,
+		// Adding the trim points of a whole track, a clip or a range; the trim editor's choice.
+		AddTrack,
+		AddClip,
+		AddRange,
+		TrimEditor,
+		AddPoint = Add
 	}
 }

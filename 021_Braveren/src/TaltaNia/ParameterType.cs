@@ -32,6 +32,16 @@ namespace Braveren.TaltaNia
         Float = Double,
         Real = Double,
         DOUBLE = Double,
-        STRING = String
+        STRING = String,
+
+        // Names some mask and media editors give to the kind their values are: a path as bytes,
+        // nested operator properties, a zoom as double, a stroke name, int flags and counts.
+        AIntType = Binary,
+        Bytes_Ptr = SubProp,
+        GENERICINTERPOLATED = SubProp,
+        PIXELS = Double,
+        StrokeWord = String,
+        TYPE_INT64 = Int32,
+        Time = Int32
     }
 }

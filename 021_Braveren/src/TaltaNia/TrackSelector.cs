@@ -7,6 +7,8 @@ namespace Braveren.TaltaNia
         /// </summary>
         MainTrack,
         ActiveTracks,
-        All
+        All,
+        // The video tracks.
+        Video
     }
 }
