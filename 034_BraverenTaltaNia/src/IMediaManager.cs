@@ -530,6 +530,8 @@ namespace Braveren.TaltaNia
        StreamInfo,
        EXIF,
        ID3,
+       // The clip's common metadata (author and the like) as Meta attributes.
+       commonClip,
     }
 
     /// <summary>
@@ -793,6 +795,8 @@ Field_50,
 Field_50_CrossEyed,
 MultiStream,
 MultiStream_CrossEyed,
+// Left and right pictures in alternating frames.
+Frame_Sequential,
 
 // Spellings used by several parts (see DECISIONS.md of the engine core).
 Mono = None,
