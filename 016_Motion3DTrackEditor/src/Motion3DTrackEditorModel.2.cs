@@ -200,7 +200,7 @@ namespace Motion3DTrackEditor
                 if (OriginalValue != value[index])
                 {
                     OperatorInterpolationAction action = new OperatorInterpolationAction();
-                    action.type = OperatorInterpolationActionType.ModifyKeyframe;
+                    action.type = OperatorInterpolationActionType.SetKeyframeTo;
                     action.ParameterID = parameterId[index];
                     action.key = new Keyframe(new ParameterPoint(new TypedParameterValue<double>(ParameterType.Float, value[index]), PreviewModel.Position));
                     Actions.Add(action);

@@ -2266,7 +2266,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			// Above 1280 pixels wide, display is forced off unless the runtime is at full display
 			// quality with processing off. For example, 1920 with reduced runtime quality turns
 			// display off, while 1280 always gets Full.
-			if (rt != null && resolutionX > 1280 && (rt.DisplayQuality != RTDisplayQuality.DQ_Full || rt.ProcessingQuality != RTProcessingQuality.PQ_High))
+			if (rt != null && resolutionX > 1280 && (rt.DisplayQuality != RTDisplayQuality.DQ_Full || rt.ProcessingQuality != RTProcessingQuality.Off))
 			{
 				Player.ForceDisplayQuality = RTDisplayQuality.DQ_Auto;
 				return;

@@ -22,5 +22,8 @@ namespace Braveren.RenroTia.Api
         Classic_Roll = 10,
         Drop_Shadow_Roll = 11,
         Drop_Shadow = 12,
+        // The title editor model's names: its 3D motion tab and its text editing state.
+        ModifyMotion = Motion3D,
+        Text = TextEditor,
     }
 }

@@ -56,7 +56,7 @@ namespace MovieEditorNS
                     // other tool ignores the jump.
                     case -1:  // Previous edit
                         if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
-                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
+                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
                         {
                             // For Extend the frame length goes in the left amount for leftward
                             // jumps and in the right amount for rightward jumps; the action type
@@ -72,7 +72,7 @@ namespace MovieEditorNS
                         break;
                     case -2: // Left half second
                         if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
-                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
+                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
                         {
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(
@@ -85,7 +85,7 @@ namespace MovieEditorNS
                         break;
                     case 1:   // Next edit
                         if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
-                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
+                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
                         { 
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(
@@ -98,7 +98,7 @@ namespace MovieEditorNS
                         break;
                     case 2:   // Right half second
                         if (timelineModel.TimelineEditTool == TimelineEditTools.Normal
-                            || timelineModel.TimelineEditTool == TimelineEditTools.Normal)
+                            || timelineModel.TimelineEditTool == TimelineEditTools.ARC)
                         {
                             if (curSelectedTrackIndex != UInt32.MaxValue)
                                 timelineModel.DoEditAction(EditActions.Extend, EditActionType.Left, new EditActionParameterClipMove(

@@ -90,24 +90,24 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             string vName = "Value";
             string hName = "Time";
             double pos = 0;
-            PointValue horValue = new PointValue() { ParamId = this.HorParamId, Value = 0, Type = GroupPathType.none, Name = hName };
-            PointValue verValue = new PointValue() { ParamId = this.VerParamId, Value = 0, Type = GroupPathType.none, Name = vName };
+            PointValue horValue = new PointValue() { ParamId = this.HorParamId, Value = 0, Type = GroupPathType.Free, Name = hName };
+            PointValue verValue = new PointValue() { ParamId = this.VerParamId, Value = 0, Type = GroupPathType.Free, Name = vName };
             PointValue currentPv = null;
             foreach (ParameterPoint point in _points)
             {
-                currentPv = new PointValue() { ParamId = this.HorParamId, Value = point.Time, Type = GroupPathType.none, Name = hName, AnchorTime = point.Time };
+                currentPv = new PointValue() { ParamId = this.HorParamId, Value = point.Time, Type = GroupPathType.Free, Name = hName, AnchorTime = point.Time };
                 horValue.Anchors.Add(currentPv);
                 // Anchor values are assumed to be doubles; any other value type makes this cast
                 // null and throws.
-                currentPv = new PointValue() { ParamId = this.VerParamId, Value = (point.Value as TypedParameterValue<double>).Value, Type = GroupPathType.none, Name = vName, AnchorTime = point.Time };
+                currentPv = new PointValue() { ParamId = this.VerParamId, Value = (point.Value as TypedParameterValue<double>).Value, Type = GroupPathType.Free, Name = vName, AnchorTime = point.Time };
                 verValue.Anchors.Add(currentPv);
             }
             _pointList.SetPoint(pos, horValue);
             _pointList.SetPoint(pos, verValue);
             pos = 1;
-            currentPv = new PointValue() { ParamId = this.HorParamId, Value = 1, Type = GroupPathType.none, Name = hName };
+            currentPv = new PointValue() { ParamId = this.HorParamId, Value = 1, Type = GroupPathType.Free, Name = hName };
             _pointList.SetPoint(pos, currentPv);
-            currentPv = new PointValue() { ParamId = this.VerParamId, Value = 1, Type = GroupPathType.none, Name = vName };
+            currentPv = new PointValue() { ParamId = this.VerParamId, Value = 1, Type = GroupPathType.Free, Name = vName };
             _pointList.SetPoint(pos, currentPv);
             _pointList.DeleteUnUpdated();
             _pointList.ResetPointName();

@@ -208,7 +208,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     action.type = OperatorInterpolationActionType.SetKeyframe;
                     action.ParameterID = pv.ParamId;
                     ParameterPoint pp2 = new ParameterPoint(new TypedParameterValue<double>(ParameterType.Double, pv.Value), new MTime(pp.Time * _duration).Align(_frameLength));
-                    action.key = new Keyframe(pp2, null, InterpolationTypes.none, TimeInterpolation.linear);
+                    action.key = new Keyframe(pp2, null, InterpolationTypes.SetValues, TimeInterpolation.linear);
                     action.key.PathID = this.GetPathID(pv.ParamId);
                     action.key.PathType = pv.Type;
                     action.key.Direction = this.GetDirection(pv.ParamId);

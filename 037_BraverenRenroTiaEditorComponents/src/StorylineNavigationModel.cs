@@ -97,7 +97,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Only plain selection with NoChange is accepted; adding to or toggling a selection
             // would leave more than one clip picked.
-            if (selectionParam.SelectionType != SelectionType.Extend)
+            if (selectionParam.SelectionType != SelectionType.NoChange)
             {
                 return false;
             }

@@ -234,7 +234,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                         new EditActionStorylineSelectionSetParameter(storylineClipIndex,
                                                                                                      storylineClipIndex,
                                                                                                      storylineClipIndex,
-                                                                                                     SelectionType.Extend));
+                                                                                                     SelectionType.None));
                         }
                     }
                     break;
@@ -1045,7 +1045,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                             new EditActionStorylineSelectionSetParameter(storylineClipIndex,
                                                                                          storylineClipIndex,
                                                                                          storylineClipIndex,
-                                                                                         SelectionType.Extend));
+                                                                                         SelectionType.None));
                 dragFeedback = CreateDragFeedback(1);
             }
             else

@@ -957,7 +957,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     IBaseClip clip = track.GetClip(j);
                     // Ripple and SmartTool use the first selected clip found across all tracks and
                     // return at once; later selections are ignored.
-                    if (this.TimelineEditTool == TimelineEditTools.Trim || this.TimelineEditTool == TimelineEditTools.Normal)
+                    if (this.TimelineEditTool == TimelineEditTools.Trim || this.TimelineEditTool == TimelineEditTools.SmartTool)
                     {
                         if (track.IsSelected(j))
                         {
@@ -1418,7 +1418,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             set
             {
                 _timelineEditTool = value;
-                if (_timelineEditTool == TimelineEditTools.Trim || _timelineEditTool == TimelineEditTools.Normal)
+                if (_timelineEditTool == TimelineEditTools.Trim || _timelineEditTool == TimelineEditTools.SmartTool)
                 {
                     IsShowQuadView = true;
                 }
@@ -2251,7 +2251,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
 
-            if (TimelineEditTool == TimelineEditTools.Normal)
+            if (TimelineEditTool == TimelineEditTools.SmartTool)
             {
                 CurTrackID = (track as IObjectSnapshot).ObjectId;
                 MTime startTime = (MTime)(track.GetClipTime(clipIndex, 0));

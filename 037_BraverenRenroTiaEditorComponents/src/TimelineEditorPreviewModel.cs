@@ -411,7 +411,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // The flag is true only in text-title editing with a selected text layer; otherwise it
             // resets to false.
             bool isFlat = false;
-            if (_titleEditType == TitleEditorType.Create &&
+            if (_titleEditType == TitleEditorType.TextEditor &&
                 TimelineEditType == TimelinePreviewType.Title &&
                 Titler != null)
             {

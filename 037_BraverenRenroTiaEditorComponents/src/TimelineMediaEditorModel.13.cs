@@ -46,7 +46,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                 // value interpolation, so that only the time interpolation
                                 // differs.
                                 action.ModifiedKey = new Keyframe(old_key.key, old_key.AnchorPoints, old_key.Interpolation, curTimeInterPolation);
-                                action.type = OperatorInterpolationActionType.SetValueAndInterpolation;
+                                action.type = OperatorInterpolationActionType.ChangeKeyframeTimeInterpolation;
                                 actions.Add(action);
                             }
                         }

@@ -129,7 +129,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // UInt32.MaxValue from the lookup means no clip is selected. In that case Edit and
                 // Select do nothing.
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // Same as the left move, with the frame offset in the fourth argument instead of
                 // the third.
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -237,7 +237,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // In this handler, TFP moves and rolls return early, so one frame step is applied
                 // per key press.
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -296,7 +296,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 IMovieEditorModel editorModel = base.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
         
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 IMovieEditorModel editorModel = base.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
 
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -451,7 +451,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 IMovieEditorModel editorModel = base.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
 
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,
@@ -849,7 +849,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 IMovieEditorModel editorModel = base.FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
 
-                if ((this.TimelineEditTool == TimelineEditTools.Normal || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
+                if ((this.TimelineEditTool == TimelineEditTools.Edit || this.TimelineEditTool == TimelineEditTools.Normal) && trackIndex != UInt32.MaxValue)
                 {
                     DoEditAction(
                         EditActions.MoveClip,

@@ -374,9 +374,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (!_modifyRecIn && !_modifyRecOut && !IsMoveClip)
                 {
-                    if (_titleEditorType != TitleEditorType.Create)
+                    if (_titleEditorType != TitleEditorType.Text)
                     {
-                        _titleEditorType = TitleEditorType.Create;
+                        _titleEditorType = TitleEditorType.Text;
 
                         OnPropertyChanged("TitleEditorType");
                     }
@@ -396,7 +396,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IgnoreTextTabChange = null;
             // Typing into the player is allowed only on the Text tab. This needs TitlePlayerModel
             // to be set beforehand.
-            _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Create);
+            _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Text);
         }
 
 
@@ -450,7 +450,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // before the selection is re-read.
                         if ((TitleEditorType == TitleEditorType.Motion) && (!HasMotion()) && (changeType == DocumentChangeType.SegmentInserted))
                         {
-                            TitleEditorType = TitleEditorType.Create;
+                            TitleEditorType = TitleEditorType.Text;
                         }
 
                         bool isModify;
@@ -855,7 +855,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             OnPropertyChanged("CreateTitle");
 
-            this.TitleEditorType = TitleEditorType.Create;
+            this.TitleEditorType = TitleEditorType.Text;
         }
 
         private void RefreshTime(bool isClipRefresh = false)
@@ -1583,7 +1583,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public void TryCommitText()
         {
-            if (this.TitleEditorType == Braveren.RenroTia.Api.TitleEditorType.Create)
+            if (this.TitleEditorType == Braveren.RenroTia.Api.TitleEditorType.Text)
             {
                 _fontModel.CommitTextCommand();
             }
@@ -1686,7 +1686,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     _titleEditorType = value;
 
-                    if (_titleEditorType == TitleEditorType.Motion)
+                    if (_titleEditorType == TitleEditorType.ModifyMotion)
                     {
                         TryApplyMotion3D();
                     }
@@ -1706,7 +1706,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             Adapter.Titler.SetRenderNaturalPosition(false, true);
                         }
                     }
-                    else if (_titleEditorType == TitleEditorType.Create)
+                    else if (_titleEditorType == TitleEditorType.Text)
                     {
                         if (Adapter != null && Adapter.Titler != null)
                         {
@@ -1726,7 +1726,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         _clipEditStateDictonary[_curEditID] = value;
                     }
 
-                    _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Create);
+                    _titlePlayerModel.CanInput = (_titleEditorType == TitleEditorType.Text);
 
                     RefreshTime();
 

@@ -647,7 +647,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return retVal;
             }
 
-            if (transitionType == TransitionType.None)
+            if (transitionType == TransitionType.NoTransition)
             {
                 return retVal;
             }

@@ -43,7 +43,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     foreach (Int32 i in pg.DependencyParameters)
                     {
-                        GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.linear);
+                        GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.KEYFRAME);
 
                         if (gpdp != null)
                         {
@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         foreach (Int32 i in pg.DependencyParameters)
                         {
-                            GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.linear);
+                            GroupPathDependentParameter gpdp = OEDesc.GetPresets(i, GroupPathType.KEYFRAME);
                             if (gpdp != null)
                             {
                                 action = new OperatorInterpolationAction();

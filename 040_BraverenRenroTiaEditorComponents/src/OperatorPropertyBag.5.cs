@@ -650,7 +650,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         // other masks, and non-mask parameters, use step.
                         if (type == 3 || type == 4)
                         {
-                            pointEdited = InterpolationTypes.spline;
+                            pointEdited = InterpolationTypes.kInterpolationPointCloud;
                         }
                     }
                 }

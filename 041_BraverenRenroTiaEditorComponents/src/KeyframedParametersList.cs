@@ -723,7 +723,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             return new OperatorInterpolationAction()
             {
-                type = OperatorInterpolationActionType.ModifyKeyframe,
+                type = OperatorInterpolationActionType.SetValueForKeyframeAndAdjustNeighbour,
                 ParameterID = paraId,
                 key = new Keyframe(
                 new ParameterPoint(

@@ -11,6 +11,8 @@ namespace Braveren.TaltaNia
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
 		Select = Exclusive,
-		Replace = Exclusive
+		Replace = Exclusive,
+		None = Exclusive,
+		NoChange = Exclusive
 	}
 }

@@ -13,6 +13,10 @@ namespace Braveren.TaltaNia
 		// The ripple trim tool, and dropping a transition in insert or overwrite mode.
 		Trim,
 		TransitionInsert,
-		TransitionOverWrite
+		TransitionOverWrite,
+		// The arc, edit and smart tools, each a tool of its own beside the normal (select) tool.
+		ARC,
+		Edit,
+		SmartTool
 	}
 }

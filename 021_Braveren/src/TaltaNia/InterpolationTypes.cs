@@ -15,6 +15,9 @@ namespace Braveren.TaltaNia
         spline = 8,
         easeIn = 16,
         easeOut = 32,
+        // Keys that only set values, and the point-cloud interpolation of raster masks.
+        SetValues = 64,
+        kInterpolationPointCloud = 128,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         None = none,

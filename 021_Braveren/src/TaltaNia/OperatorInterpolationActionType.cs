@@ -22,6 +22,8 @@ namespace Braveren.TaltaNia
         CopyFont,
         // Adds a keyframe at the time, or removes the one there.
         Toggle,
+        // Sets the value at the key's time and adjusts the neighbouring key.
+        SetValueForKeyframeAndAdjustNeighbour,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         None = none,
@@ -32,6 +34,8 @@ namespace Braveren.TaltaNia
         ModifyKeyframe = MofifyKeyframe,
         Change = MofifyKeyframe,
         SetKeyframe = InsertKeyFrame,
+        SetKeyframeTo = InsertKeyFrame,
+        ChangeKeyframeTimeInterpolation = MofifyKeyframe,
         SetKey = InsertKeyFrame,
         Key = InsertKeyFrame,
         Keyframe = InsertKeyFrame,

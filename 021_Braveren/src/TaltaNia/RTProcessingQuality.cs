@@ -7,6 +7,8 @@ namespace Braveren.TaltaNia
         /// </summary>
         PQ_High = 0,
         PQ_Mid = 1,
-        PQ_Low = 2
+        PQ_Low = 2,
+        // No processing.
+        Off = 3
     }
 }

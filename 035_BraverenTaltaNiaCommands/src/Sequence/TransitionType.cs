@@ -11,6 +11,8 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		// Not set yet.
 		Unassigned,
 		// Whichever transition the clip has: its fade-in, its fade-out, then its neighbours'.
-		All
+		All,
+		// No transition at all.
+		NoTransition
 	}
 }
