@@ -9,7 +9,8 @@ namespace Braveren.AppFramework.WPF
 {
     /// <summary>
     /// The program's view commands: their definitions with default gestures, the commands that
-    /// elements offer (ViewCommands attached to them) and the contexts in which gestures apply.
+    /// elements offer (ViewCommands attached to them), the models that views show (whose commands
+    /// the views' command names find) and the contexts in which gestures apply.
     /// Update puts the gestures of the user settings on the commands in use.
     /// </summary>
     public static class CommandRegistry
@@ -25,6 +26,7 @@ namespace Braveren.AppFramework.WPF
         private static readonly Dictionary<string, ViewCommand> s_Definitions = new Dictionary<string, ViewCommand>();
         private static readonly List<string> s_Contexts = new List<string>();
         private static readonly List<ViewCommandList> s_ActiveLists = new List<ViewCommandList>();
+        private static readonly List<KeyValuePair<string, IModel>> s_ViewModels = new List<KeyValuePair<string, IModel>>();
 
         /// <summary>
         /// The gestures the user chose; null while the defaults apply.
@@ -107,21 +109,10 @@ namespace Braveren.AppFramework.WPF
             foreach (ViewCommand command in commands)
             {
                 string member = command.Name.Substring(command.Name.LastIndexOf('.') + 1);
-                BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
-                if (owner.GetProperty(member, statics) == null && owner.GetField(member, statics) == null)
+                System.Windows.Input.ICommand found = CommandMember(owner, null, member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+                if (found != null)
                 {
-                    member += "Command";
-                }
-                PropertyInfo property = owner.GetProperty(member, statics);
-                if (property != null && typeof(System.Windows.Input.ICommand).IsAssignableFrom(property.PropertyType))
-                {
-                    command.Command = (System.Windows.Input.ICommand)property.GetValue(null, null);
-                    continue;
-                }
-                FieldInfo field = owner.GetField(member, statics);
-                if (field != null && typeof(System.Windows.Input.ICommand).IsAssignableFrom(field.FieldType))
-                {
-                    command.Command = (System.Windows.Input.ICommand)field.GetValue(null);
+                    command.Command = found;
                 }
             }
             RegisterCommandList(commands);
@@ -133,7 +124,9 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
-        /// The command given to the name by the list set last; null when none has one.
+        /// The command given to the name by the list set last, else the command of a model in use
+        /// that the name's view shows (AddViewModel), one of the active editor first; null when
+        /// none has one.
         /// </summary>
         public static System.Windows.Input.ICommand GetActiveModelCommand(string name)
         {
@@ -148,7 +141,105 @@ namespace Braveren.AppFramework.WPF
                     }
                 }
             }
-            return null;
+            return GetViewModelCommand(name);
+        }
+
+        /// <summary>
+        /// Keeps the model as shown by a view of the name, until the view leaves it or the model
+        /// shuts down: a registered command "&lt;viewName&gt;.&lt;member&gt;" is then the model's
+        /// command of the member, else of the member with "Command" after it.
+        /// </summary>
+        public static void AddViewModel(string viewName, IModel model)
+        {
+            lock (s_ViewModels)
+            {
+                s_ViewModels.Add(new KeyValuePair<string, IModel>(viewName, model));
+            }
+            model.ShuttingDown -= OnViewModelShuttingDown;
+            model.ShuttingDown += OnViewModelShuttingDown;
+        }
+
+        public static void RemoveViewModel(string viewName, IModel model)
+        {
+            lock (s_ViewModels)
+            {
+                s_ViewModels.Remove(new KeyValuePair<string, IModel>(viewName, model));
+            }
+        }
+
+        private static void OnViewModelShuttingDown(object sender, ModelShuttingDownEventArgs e)
+        {
+            ((IModel)sender).ShuttingDown -= OnViewModelShuttingDown;
+            lock (s_ViewModels)
+            {
+                s_ViewModels.RemoveAll(entry => entry.Value == sender);
+            }
+        }
+
+        /// <summary>
+        /// Among the models shown by views of the name's first part, the latest whose root model
+        /// (the editor it belongs to) is active, else the latest, that has the command.
+        /// </summary>
+        private static System.Windows.Input.ICommand GetViewModelCommand(string name)
+        {
+            int dot = name.LastIndexOf('.');
+            lock (s_Definitions)
+            {
+                if (dot < 0 || !s_Definitions.ContainsKey(name))
+                {
+                    return null;
+                }
+            }
+            string viewName = name.Substring(0, dot);
+            string member = name.Substring(dot + 1);
+            System.Windows.Input.ICommand latest = null;
+            lock (s_ViewModels)
+            {
+                for (int i = s_ViewModels.Count - 1; i >= 0; i--)
+                {
+                    IModel model = s_ViewModels[i].Value;
+                    System.Windows.Input.ICommand command = s_ViewModels[i].Key != viewName ? null
+                        : CommandMember(model.GetType(), model, member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (command != null && IsRootActive(model))
+                    {
+                        return command;
+                    }
+                    latest = latest ?? command;
+                }
+            }
+            return latest;
+        }
+
+        /// <summary>
+        /// Whether the model's root model has an IsActive that is true, as the editor shown has.
+        /// </summary>
+        private static bool IsRootActive(IModel model)
+        {
+            while (model.ParentModel != null)
+            {
+                model = model.ParentModel;
+            }
+            PropertyInfo active = model.GetType().GetProperty("IsActive", typeof(bool));
+            return active != null && (bool)active.GetValue(model, null);
+        }
+
+        /// <summary>
+        /// The command of the type's property or field of the name, else of the name with "Command"
+        /// after it (of the target, null for a static one); null when it has none.
+        /// </summary>
+        private static System.Windows.Input.ICommand CommandMember(Type type, object target, string member, BindingFlags flags)
+        {
+            if (type.GetProperty(member, flags) == null && type.GetField(member, flags) == null)
+            {
+                member += "Command";
+            }
+            PropertyInfo property = type.GetProperty(member, flags);
+            if (property != null)
+            {
+                return property.GetValue(target, null) as System.Windows.Input.ICommand;
+            }
+            FieldInfo field = type.GetField(member, flags);
+            return field != null ? field.GetValue(target) as System.Windows.Input.ICommand : null;
         }
 
         /// <summary>

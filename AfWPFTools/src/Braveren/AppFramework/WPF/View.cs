@@ -37,6 +37,7 @@ namespace Braveren.AppFramework.WPF
                 }
                 if (_model != null)
                 {
+                    CommandRegistry.RemoveViewModel(ViewName, _model);
                     _model.PropertyChanged -= OnModelPropertyChanged;
                     Model old = _model as Model;
                     if (old != null)
@@ -48,6 +49,7 @@ namespace Braveren.AppFramework.WPF
                 _model = value;
                 if (_model != null)
                 {
+                    CommandRegistry.AddViewModel(ViewName, _model);
                     _model.PropertyChanged += OnModelPropertyChanged;
                     Model model = _model as Model;
                     if (model != null)
