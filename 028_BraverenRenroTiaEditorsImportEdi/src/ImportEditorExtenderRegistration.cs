@@ -44,6 +44,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 			// Static commands are bound to the factory type, which exposes the static
 			// ImportCommand.
 			AppFramework.WPF.CommandRegistry.AddCommands((AppFramework.WPF.ViewCommandList)dict["ImportEditorStaticCommands"], typeof(ImportEditorModelFactory));
+			AppFramework.WPF.CommandRegistry.AddCommands((AppFramework.WPF.ViewCommandList)dict["ImportStaticCommands"], typeof(ImportCommands));
 
 			return Error.NoError;
 		}
