@@ -2,9 +2,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
+using Braveren.RenroTia.EditorComponents.MediaBrowser;
 using Braveren.RenroTia.EditorComponents.MovieEditorComponents;
 using Braveren.RenroTia.ElromexTools;
 
@@ -21,6 +24,9 @@ namespace MovieEditorNS
         private readonly List<TabItemDataView> _tabsList;
         private List<TabItemDataView> _mainTabControlSource = new List<TabItemDataView>();
         private List<TabItemDataView> _secondTabControlSource = new List<TabItemDataView>();
+        private IView _timelineView;
+        private IView _sourcePreviewView;
+        private IView _timelinePreviewView;
 
         public MovieEditorView()
         {
@@ -71,16 +77,90 @@ namespace MovieEditorNS
         }
 
         /// <summary>
-        /// The child views are made and initialized in the base; the library of the tab view then
-        /// gets this control's bar tool panel, where its bar tools (smart movie) open.
+        /// The base makes the views that the nested models' own factories give (the timeline, the
+        /// tab view with the library, the bottom bar); the two players are asked for by their
+        /// hints, as the disc editor does, and the source player inserts and drags through the
+        /// model.
+        /// </summary>
+        public override void CreateChildViews()
+        {
+            base.CreateChildViews();
+            MovieEditorModel model = MovieEditorModel;
+            if (model == null)
+                return;
+            ISourcePreviewView sourcePreview = ModelViewManager.GetView(model.SourcePreviewModel, new MvViewHint(MvExpertLevel.DCES, "SourcePreview")) as ISourcePreviewView;
+            if (sourcePreview != null)
+            {
+                sourcePreview.InsertToTimelineCommand = model.InsertToTimelineCommand;
+                sourcePreview.GetSourcePreviewData = model.GetSourcePlayerData;
+            }
+            _sourcePreviewView = sourcePreview;
+            _timelinePreviewView = ModelViewManager.GetView(model.TimelinePreviewModel, new MvViewHint(MvExpertLevel.DCES, "TimelineEditorPreview"));
+            AddNestedView(_sourcePreviewView);
+            AddNestedView(_timelinePreviewView);
+        }
+
+        /// <summary>
+        /// Places the child views, made and initialized in the base, in the control: the tab view
+        /// (library and clip editors) in the first grid, with this control's bar tool panel handed
+        /// to its library; the timeline player in the second grid; the bottom bar under the bar
+        /// tool panel. The viewer tabs of the timeline area list MainTabControlSource and
+        /// SecondTabControlSource: a Source tab shows the source player and a Timeline tab the
+        /// timeline (whose track keeps the focus there, as the control's key handler says). The
+        /// project tabs list the model's projects, and the action list the open bar tool's actions.
         /// </summary>
         public override void Initialize(MVCInfo info)
         {
             base.Initialize(info);
             MovieEditorTabView tabView = NestedViews.OfType<MovieEditorTabView>().FirstOrDefault();
             if (tabView != null)
+            {
                 tabView.LibView.SetBarToolPanel(_uiElement.barToolPanel);
+                _uiElement.firstGrid.Children.Add(tabView.UIElement);
+            }
+            if (_timelinePreviewView != null)
+                _uiElement.secondGrid.Children.Add(_timelinePreviewView.UIElement);
+            IEditorBottomBarView bottomBar = NestedViews.OfType<IEditorBottomBarView>().FirstOrDefault();
+            if (bottomBar != null)
+                _uiElement.MainCanvas.MainCanvas = bottomBar.UIElement;
+            _timelineView = MovieEditorModel == null ? null : NestedViews.FirstOrDefault(v => v.Model != null && v.Model == MovieEditorModel.TimelineModel);
+            Grid viewerTabs = (Grid)_uiElement.TimelineContent;
+            ShowPreviewTabs((TabControl)viewerTabs.Children[0], "MainTabControlSource");
+            ShowPreviewTabs((TabControl)viewerTabs.Children[1], "SecondTabControlSource");
+            _uiElement.tabControl.DisplayMemberPath = "Name";
+            _uiElement.tabControl.ContentTemplate = new DataTemplate();
+            _uiElement.tabControl.SetBinding(ItemsControl.ItemsSourceProperty, "Model.Projects");
+            _uiElement.tabControl.SetBinding(Selector.SelectedItemProperty, "Model.SelectedProject");
+            ShowBarToolActions(_uiElement.barToolPanel, _uiElement.actions);
             RefreshPreviewTabs();
+        }
+
+        private void ShowPreviewTabs(TabControl tabs, string source)
+        {
+            FrameworkElementFactory content = new FrameworkElementFactory(typeof(ContentPresenter));
+            content.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new PreviewTabContentConverter(PreviewTabContent) });
+            tabs.ContentTemplate = new DataTemplate { VisualTree = content };
+            tabs.DisplayMemberPath = "TabType";
+            tabs.SetBinding(ItemsControl.ItemsSourceProperty, source);
+        }
+
+        private UIElement PreviewTabContent(PlayerBarViewModes mode)
+        {
+            IView view = mode == PlayerBarViewModes.Source ? _sourcePreviewView : mode == PlayerBarViewModes.Timeline ? _timelineView : null;
+            return view != null ? view.UIElement : null;
+        }
+
+        /// <summary>
+        /// While a bar tool is open in the panel, the action list shows its actions as buttons,
+        /// as the library's bar tool box lists them; the control hands their clicks to the tool.
+        /// </summary>
+        private static void ShowBarToolActions(BarToolPanel panel, ListBox actions)
+        {
+            FrameworkElementFactory button = new FrameworkElementFactory(typeof(Button));
+            button.SetBinding(ContentControl.ContentProperty, new Binding());
+            actions.ItemTemplate = new DataTemplate { VisualTree = button };
+            panel.ToolOpened += delegate { actions.ItemsSource = panel.CurrentTool.ToolActions; };
+            panel.ToolClosed += delegate { actions.ItemsSource = null; };
         }
 
         public override void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -90,6 +170,9 @@ namespace MovieEditorNS
                 case "IsDualMode":
                 case "ViewerMode":
                     RefreshPreviewTabs();
+                    break;
+                case "SelectedProject":
+                    _uiElement.ScrollToCurProjectTab();
                     break;
             }
         }
