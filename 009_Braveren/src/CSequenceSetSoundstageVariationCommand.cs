@@ -91,4 +91,10 @@ class CSequenceSetSoundstageVariationCommand : BaseSequenceCommand, ISequenceSet
 	{
 		set { _idVariation = value as NGID; }
 	}
+
+	// The variation of the sequence's document is replaced where it stands by the song with the selection and duration set.
+	public override unsafe bool OnDoEditSequence(SequenceHandle* iSequence)
+	{
+		return NativeSoundstageVariation.Set(Module1.GetDocumentObject(_idVariation.DocId, _idVariation.ObjPath), _organization, _cookie, _duration, _name);
+	}
 }

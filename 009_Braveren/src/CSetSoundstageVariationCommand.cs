@@ -75,7 +75,7 @@ class CSetSoundstageVariationCommand : BaseSingleObjectCommand, ISetSoundstageVa
 
 	public virtual unsafe bool OnDoEditSoundstageVariation(ImageRef* iNGSoundstageVariation)
 	{
-		return vfcore.NativeEdit.Apply(this, iNGSoundstageVariation);
+		return NativeSoundstageVariation.Set(iNGSoundstageVariation, _organization, _cookie, _default_duration, _name);
 	}
 
 	// The target object resolved by BaseSingleObjectCommand is handed on as this level's native type.

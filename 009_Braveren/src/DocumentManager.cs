@@ -535,9 +535,16 @@ public partial class DocumentManager : IDocumentManager, IDisposable
         return Open(filePath, false, bRecover);
     }
 
-    public virtual uint OpenDocument(Guid dbRecord, bool bRecover)
+    /// <summary>
+    /// A record without a file (a song) is opened by the engine from the record itself.
+    /// </summary>
+    public virtual unsafe uint OpenDocument(Guid dbRecord, bool bRecover)
     {
-        return Open(GetRecordFile(dbRecord), false, bRecover);
+        Braveren.TaltaNia.AssetDb.IDbObject dbObject = GetDbObject(dbRecord);
+        if (dbObject == null)
+            return 0;
+        Braveren.TaltaNia.AssetDb.DbFileRecord file = dbObject.Record as Braveren.TaltaNia.AssetDb.DbFileRecord;
+        return file != null ? Open(file.FullPath, false, bRecover) : AddOpenDocument(NativeDocuments.OpenRecord(dbObject.Record), null);
     }
 
     /// <summary>

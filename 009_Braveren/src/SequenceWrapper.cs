@@ -67,10 +67,10 @@ public unsafe partial class SequenceWrapper : IRTObjectWrapper, IDisposable
         return _pInterface;
     }
 
-    // The engine hands a wrapper only objects of its kind.
+    // The engine hands a wrapper only objects of its kind: a song is no sequence.
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
     {
-        return pObj != null;
+        return pObj != null && !NativeSoundstageVariation.IsSong(pObj);
     }
 }

@@ -67,10 +67,10 @@ public unsafe partial class SoundstageVariationWrapper : IRTObjectWrapper, IDisp
         return _pInterface;
     }
 
-    // The engine hands a wrapper only objects of its kind.
+    // The engine hands a wrapper only objects of its kind: the songs it keeps.
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public virtual unsafe bool IsAssignable(ChannelHandle* pObj)
     {
-        return pObj != null;
+        return pObj != null && NativeSoundstageVariation.IsSong(pObj);
     }
 }

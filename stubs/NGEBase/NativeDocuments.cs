@@ -1,7 +1,8 @@
-// Stand-in for the engine's document manager behind S_iaf_NGEBase's DocumentManager: a new document is an empty one of the engine's document store, of the class it was made as (a sequence, a disc project, an export collection of a source document, ...); project files are the engine's format, so none is read, written, copied or converted.
+// Stand-in for the engine's document manager behind S_iaf_NGEBase's DocumentManager: a new document is an empty one of the engine's document store, of the class it was made as (a sequence, a disc project, an export collection of a source document, ...), and a SoundStage record opens as a song document; project files are the engine's format, so none is read, written, copied or converted.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Braveren.TaltaNia.AssetDb;
 using vfcore;
 
 internal static unsafe class NativeDocuments
@@ -52,6 +53,21 @@ internal static unsafe class NativeDocuments
 	internal static SessionHandle* Open(string filePath, bool readOnly, bool recover)
 	{
 		return null;
+	}
+
+	/// <summary>
+	/// A record without a file: a SoundStage record opens as a song document, whose root is a new song of the provider
+	/// the record's effect id names, with the record's name and length; any other record opens nothing.
+	/// </summary>
+	internal static SessionHandle* OpenRecord(DbRecord record)
+	{
+		DbFxRecord song = record as DbFxRecord;
+		IAssetTypeRegistry types = Braveren.AppFramework.PublicInterface.Get<IAssetTypeRegistry>();
+		if (song == null || types == null || song.AssetType != types.GetTypeIdByName("SoundStage"))
+			return null;
+		SessionHandle* document = New("Soundstage", null);
+		NativeSoundstageVariation.New(NativeDocumentStore.Find(document->DocId, new uint[0]), song.EffectGuid, song.DisplayName, song.Duration);
+		return document;
 	}
 
 	internal static SessionHandle* Copy(SessionHandle* document, string documentClass)

@@ -5,17 +5,20 @@ using Braveren.AppFramework;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Editors.SoundstageEditor;
 using Braveren.TaltaNia;
+using Braveren.TaltaNia.AssetDb;
+using Tests.AssetDb;
 using vfcore;
 using Xunit;
 
 namespace Tests.Editors
 {
 	/// <summary>
-	/// The soundstage editor joined to the program with the soundtrack providers' service: its
-	/// factory takes a song clip of the provider whose songs it edits, and saving writes the
-	/// provider's selection through the variation commands of S_iaf_NGEBase.
+	/// The soundstage editor joined to the program with the soundtrack providers' service and the
+	/// asset database: its factory takes a song clip of the provider whose songs it edits, and
+	/// saving writes the provider's selection on the song through the variation commands of
+	/// S_iaf_NGEBase.
 	/// </summary>
-	[Collection("Command sequence manager")]
+	[Collection("AssetDb")]
 	public unsafe class SoundstageEditorTests : IDisposable
 	{
 		/// <summary>The parts the soundstage editors' jobs need, joined as the program's start joins them.</summary>
@@ -24,9 +27,11 @@ namespace Tests.Editors
 		static uint _nextDoc = 500;
 
 		readonly ExtenderManager _extenders = new ExtenderManager { Pattern = Parts, bCustomerReleaseBuild = true };
+		readonly AssetDbFixture _fixture;
 
-		public SoundstageEditorTests()
+		public SoundstageEditorTests(AssetDbFixture fixture)
 		{
+			_fixture = fixture;
 			_extenders.Initialize(true);
 		}
 
@@ -60,51 +65,75 @@ namespace Tests.Editors
 				: name == "get_AllObjects" ? new ID[] { clip, root, track } : name == "get_ContainsEffect" ? (object)false : null);
 		}
 
-		[Fact]
-		public void TwoSongsChosenInTheListsWithALengthAreSavedAndSavedAsEachAsOneStep()
+		/// <summary>
+		/// The editor as its factory makes it (the factory's Create loads WPF for a command
+		/// sequence of its own): its commands a sub-sequence of the movie's.
+		/// </summary>
+		internal static SoundstageEditorModel Open(object data, string hint)
 		{
-			uint doc = ++_nextDoc;
-			ISoundstageProviderDescription library = Provider(false);
-			IObjectsInDocument clip = SongClip(doc, library.ID, "Jazz|Late Night|Full", 12.0);
-			Assert.IsType<SoundstageEditorModelFactory>(Assert.Single(PublicInterface.Get<IEditorModelManager>().GetMatchingEditors(clip, null)));
-
-			// As the factory makes it (its command sequence is made through WPF's dispatcher): a
-			// sub-sequence of the movie's commands.
-			ICommandSequence edits = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("Movie").CreateCommandSubSequence("Soundstage");
 			SoundstageEditorModel model = new SoundstageEditorModel();
-			model.CommandSequence = edits;
-			model.objData = clip;
-			Assert.Equal("Jazz - Late Night - Full", model.SelectionName);
+			model.CommandSequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("Movie").CreateCommandSubSequence("Soundstage");
+			model.IsSoundstageNewSong = hint == "SoundstageNewSong";
+			model.objData = data;
+			return model;
+		}
 
-			// The editor's lists start on the clip's song; a song chosen in them and a length set
-			// in its time control are saved, a song under a second is refused.
+		[Fact]
+		public void TwoSongsChosenInTheListsWithALengthAreSavedAndSavedAsOnTheSong()
+		{
+			// The song document that the library's stock song opens, its song as the clip to edit.
+			ISoundstageProviderDescription library = Provider(false);
+			uint soundStage = PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName("SoundStage");
+			Guid record = _fixture.Query.GetDbObject(_fixture.Query.Query(string.Format(SoundstageNewSongTests.StockSong, soundStage)).First()).Record.Guid;
+			IDocumentManager documents = PublicInterface.Get<IDocumentManager>();
+			IDocument document = documents.GetDocument(documents.OpenDocument(record, false));
+			IObjectsInDocument clip = new ObjectsInDocument(document, document.RootObjectId);
+			Assert.IsType<SoundstageEditorModelFactory>(Assert.Single(PublicInterface.Get<IEditorModelManager>().GetMatchingEditors(clip, null)));
+			SoundstageEditorModel model = Open(clip, null);
+
+			// The lists start with nothing chosen; a song chosen in them and a length set in the
+			// time control are saved on the song, a song under a second is refused.
 			Assert.Equal(new[] { "Genre", "Song", "Version" }, model.Categories.Select(c => c.Name));
-			Assert.Equal(new[] { "Jazz", "Late Night", "Full" }, model.Categories.Select(c => c.Selection));
-			Assert.Contains("Rock", model.Categories[0].Elements);
-			model.Categories[0].Selection = "Rock";
-			Assert.Equal(new MTime(12.0), model.Duration);
+			Assert.All(model.Categories, c => Assert.Null(c.Selection));
+			model.Categories[0].Selection = "Jazz";
+			model.Categories[1].Selection = "Late Night";
+			model.Categories[2].Selection = "Full";
 			model.Duration = new MTime(0.5);
 			model.Save();
-			Assert.Equal(0, NativeDocumentStore.GetVersion(doc));
+			Assert.True(document.GetObject(document.RootObjectId).As<ISoundstageVariation>().IsNewVariation);
 			model.Duration = new MTime(20.0);
 			Assert.True(model.Save());
-			Assert.Equal(1, NativeDocumentStore.GetVersion(doc));
-			Assert.Equal(1u, edits.UndoCount);
+			ISoundstageVariation song = document.GetObject(document.RootObjectId).As<ISoundstageVariation>();
+			Assert.Equal(library.ID, song.ProviderID);
+			Assert.Equal("Jazz|Late Night|Full", song.SelectionCookie);
+			Assert.Equal(new MTime(20.0), song.DefaultDuration);
+			Assert.Equal("Classical - Bedside Lullaby", song.Name);
+			Assert.False(song.IsNewVariation);
 
-			// A second song, saved under a name through the editor's Save As: nothing is saved
-			// while the name request is declined.
+			// A second song, saved under a name through Save As: nothing is saved while the name
+			// request is declined.
+			model.Categories[0].Selection = "Rock";
 			model.Categories[1].Selection = "Open Road";
 			model.Categories[2].Selection = "Light";
 			string proposed = null;
 			bool? answer = false;
 			model.SaveAsNameRequest += (sender, e) => { proposed = e.Name; e.Result = answer; e.Name = "My Rock"; };
 			model.SaveAsCommand.Execute(null);
-			Assert.Equal(1, NativeDocumentStore.GetVersion(doc));
+			Assert.Equal("Jazz|Late Night|Full", document.GetObject(document.RootObjectId).As<ISoundstageVariation>().SelectionCookie);
 			answer = true;
 			model.SaveAsCommand.Execute(null);
 			Assert.Equal("Rock - Open Road - Light", proposed);
-			Assert.Equal(2, NativeDocumentStore.GetVersion(doc));
-			Assert.Equal(2u, edits.UndoCount);
+			song = document.GetObject(document.RootObjectId).As<ISoundstageVariation>();
+			Assert.Equal("Rock|Open Road|Light", song.SelectionCookie);
+			Assert.Equal("My Rock", song.Name);
+			Assert.Equal(2u, model.CommandSequence.UndoCount);
+
+			// Opened again, the editor starts on the saved song and length; undo returns to the first.
+			SoundstageEditorModel again = Open(clip, null);
+			Assert.Equal(new[] { "Rock", "Open Road", "Light" }, again.Categories.Select(c => c.Selection));
+			Assert.Equal(new MTime(20.0), again.Duration);
+			Assert.True(model.CommandSequence.Wind(-1));
+			Assert.Equal("Jazz|Late Night|Full", document.GetObject(document.RootObjectId).As<ISoundstageVariation>().SelectionCookie);
 		}
 
 		[Fact]

@@ -17,7 +17,7 @@ namespace Tests.Editors
 	[Collection("AssetDb")]
 	public class SoundstageNewSongTests
 	{
-		const string StockSong = "<AND><SELECT FIELD=\"DataType\" CONDITION=\"EQU\">{0}</SELECT><SELECT FIELD=\"Name\" CONDITION=\"EQU\">Classical - Bedside Lullaby</SELECT></AND>";
+		internal const string StockSong = "<AND><SELECT FIELD=\"DataType\" CONDITION=\"EQU\">{0}</SELECT><SELECT FIELD=\"Name\" CONDITION=\"EQU\">Classical - Bedside Lullaby</SELECT></AND>";
 
 		readonly AssetDbFixture _fixture;
 
@@ -51,7 +51,14 @@ namespace Tests.Editors
 				Assert.Equal("Classical - Bedside Lullaby", record.DisplayName);
 				Assert.Equal(SoundstageEditorTests.Provider(false).ID, record.EffectGuid);
 				Assert.Equal("SoundstageNewSong", hint);
+
+				// The editor the host opens for it loads the new song of the record's provider.
 				Assert.IsType<SoundstageEditorModelFactory>(Assert.Single(PublicInterface.Get<IEditorModelManager>().GetMatchingEditors(opened, (string)hint)));
+				SoundstageEditorModel model = SoundstageEditorTests.Open(opened, (string)hint);
+				Assert.True(model.IsSoundstageNewSong);
+				Assert.Equal("Music Library", model.ProviderName);
+				Assert.Equal(3, model.Categories.Count);
+				Assert.True(model.Document.GetObject(model.Document.RootObjectId).As<ISoundstageVariation>().IsNewVariation);
 			}
 			finally
 			{

@@ -1,4 +1,4 @@
-// Stand-in for the native rtiBase glue of SoundstageVariationWrapper: binding the wrapper to an engine object's interface.
+// Stand-in for the native rtiBase glue of SoundstageVariationWrapper: binding the wrapper to an engine object's interface and reading its song.
 using System.Threading;
 using vfcore;
 using Braveren.TaltaNia;
@@ -22,29 +22,29 @@ unsafe partial class SoundstageVariationWrapper
 		_pInterface.Bind(pObj);
 	}
 
-	// Without the engine a variation has no provider, organization or selection and no duration.
+	// The song the engine keeps on the object (NativeSoundstageVariation).
 	public System.Guid GetProviderID()
 	{
-		return System.Guid.Empty;
+		return NativeSoundstageVariation.GetProviderId(_pInterface.GetNativePointer());
 	}
 
 	public string GetOrganization()
 	{
-		return string.Empty;
+		return NativeSoundstageVariation.GetOrganization(_pInterface.GetNativePointer());
 	}
 
 	public string GetCookie()
 	{
-		return string.Empty;
+		return NativeSoundstageVariation.GetCookie(_pInterface.GetNativePointer());
 	}
 
 	public MTime GetDefaultDuration()
 	{
-		return new MTime(0);
+		return NativeSoundstageVariation.GetDuration(_pInterface.GetNativePointer());
 	}
 
 	public bool IsNewVariation()
 	{
-		return false;
+		return NativeSoundstageVariation.IsNew(_pInterface.GetNativePointer());
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the native side of ngObject: an engine object's id, name, metadata and markers, which without the engine are empty.
+// Stand-in for the native side of ngObject: an engine object's id, name, metadata and markers, which without the engine are empty (but a song's name).
 using Braveren.TaltaNia;
 using vfcore;
 
@@ -20,9 +20,10 @@ unsafe partial class ngObject
 	{
 	}
 
+	// A song keeps the name its commands give it; without the engine any other object has none.
 	public string Name
 	{
-		get { return string.Empty; }
+		get { return NativeSoundstageVariation.GetName(_pObj.GetRtObject()); }
 	}
 
 	public string UniqueName
