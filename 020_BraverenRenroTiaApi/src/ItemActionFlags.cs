@@ -99,12 +99,13 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         NotUsedMediaItems =              EditCaption | DeleteSelected | DisplayInformation | RelinkMedia,
         /// <summary>
-        /// Whether the action can run depends on the records it would act on.
+        /// The relink action's flag: whether it can run depends on the records it would act on
+        /// (it is offered for a record whose media is unavailable).
         /// </summary>
-        CanExecuteDependsOnDbRecords =  0x10000,
+        CanExecuteDependsOnDbRecords =  RelinkMedia,
         /// <summary>
-        /// The action works on every selected item, not only the clicked one.
+        /// The delete action's flag: it works on every selected item, not only the clicked one.
         /// </summary>
-        HandlesSelectedItems =          0x20000,
+        HandlesSelectedItems =          DeleteSelected,
     }
 }
