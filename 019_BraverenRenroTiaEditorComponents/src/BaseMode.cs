@@ -246,7 +246,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     ModeManager.Cursor = Cursors.Cross;
                     break;
                 case MouseFeedbackTypes.Input:
-                case MouseFeedbackTypes.Handle_None:
+                case MouseFeedbackTypes.CB_FEEDBACK_TEXT_POINTER:
                     {
                         int ObjectID = ModeManager.Adapter.Titler.GetObject(MousePoint.X, MousePoint.Y);
                         if (ObjectID != -1)

@@ -138,9 +138,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 case MouseFeedbackTypes.Handle_ScaleCC:
                     ht = HandleTypes.Move;
                     break;
-                case MouseFeedbackTypes.Handle_MovePivot:
+                case MouseFeedbackTypes.InnerHandleBottom:
                     ht = HandleTypes.MovePivot;
                     break;
+                case MouseFeedbackTypes.TextLayerCenterHandle:
                 default:
                     string msg = "unexpected handle type received: " + MouseFeedBack.ToString();
                     ResDebug.wPrintf(RD.User, RD.Error, msg + "\n");

@@ -175,7 +175,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 }
 
                 MouseFeedbackTypes mouseFeed = ModeManager.Adapter.Titler.GetMouseFeedbackType(_mouseDown.X, _mouseDown.Y, width, height);
-                if (mouseFeed == MouseFeedbackTypes.Handle_None)
+                if (mouseFeed == MouseFeedbackTypes.TextLayerCenterHandle)
                 {
                     // The titler reports a signed selection count; a negative count means the
                     // selection runs backwards from start. E.g. start 8, count -3 becomes start 5,

@@ -64,6 +64,9 @@ namespace Braveren.RenroTia.Api
         Time,
         Type,
         VideoCodec,
+        // Effects grouped by their category, and items by their index (no database field).
+        Category,
+        Index,
 
         // Names the library uses for the values above.
         NoSort = None,

@@ -845,7 +845,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     // Sequence, score fitter, title and montage clips cannot be stretched.
                     if (ObjectType.Sequence == BaseClip.ObjectType ||
-                        ObjectType.Audio_Clip == BaseClip.ObjectType ||
+                        ObjectType.Scorefitter == BaseClip.ObjectType ||
                         ObjectType.Title == BaseClip.ObjectType ||
                         ObjectType.Montage == BaseClip.ObjectType)
                     {

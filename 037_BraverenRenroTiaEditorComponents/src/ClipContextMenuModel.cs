@@ -409,7 +409,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -427,7 +427,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -445,7 +445,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -463,7 +463,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (!JalreVia.IsMultiCameraView)
                     return true;
 
-                return clipType == ObjectType.AV_Clip && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
+                return clipType == ObjectType.OT_EXTERN_CLIP && !IsTrackSourceCategoriesVirtual(ClipModel.TrackIndex);
             }
         }
 
@@ -498,7 +498,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 return (clipType != ObjectType.AV_Clip 
                     && clipType != ObjectType.AV_Clip 
-                    && clipType != ObjectType.AV_Clip 
+                    && clipType != ObjectType.OT_EXTERN_CLIP 
                     && clipType != ObjectType.Still);
               
             }
@@ -741,7 +741,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 || type == ObjectType.Title
                 || type == ObjectType.Still
                 || type == ObjectType.Sequence
-                || type == ObjectType.Still);
+                || type == ObjectType.OT_PHOTO360);
             }
         }
 
@@ -758,9 +758,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // In multi-camera view only extern clips offer speed.
                 if (JalreVia.IsMultiCameraView)
-                    return type == ObjectType.AV_Clip;
+                    return type == ObjectType.OT_EXTERN_CLIP;
                     
-                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.AV_Clip);                
+                return (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.OT_EXTERN_CLIP);                
             }
         }
 
@@ -783,7 +783,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var pixieHandler = PublicInterface.Get<IPixieHandler>();
 
                 return pixieHandler.IsFeatureEnabled(PixieFeatureenum.eAudioDuckingShowContextMenuItem) &&
-                    (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Title);
+                    (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.OT_EXTERN_CLIP || type == ObjectType.Title);
             }
         }
 
@@ -840,7 +840,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 ObjectType clipType = ClipModel.BaseClip.ObjectType;
-                return (!IsClipModelValid || clipType == ObjectType.AV_Clip || clipType == ObjectType.AV_Clip ||
+                return (!IsClipModelValid || clipType == ObjectType.OT_EXTERN_CLIP || clipType == ObjectType.AV_Clip ||
                         clipType == ObjectType.Still || clipType == ObjectType.AV_Clip);
             }
         }
@@ -913,7 +913,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (type != ObjectType.Sequence && type != ObjectType.Still && type != ObjectType.Still);
+                return (type != ObjectType.Sequence && type != ObjectType.OT_COLORMATTE_CLIP && type != ObjectType.OT_PHOTO360);
             }
         }
 
@@ -951,7 +951,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return false;
                 }
 
-                return (type != ObjectType.Sequence && type != ObjectType.Still && type != ObjectType.Still && type != ObjectType.Still);
+                return (type != ObjectType.Sequence && type != ObjectType.Still && type != ObjectType.OT_COLORMATTE_CLIP && type != ObjectType.OT_PHOTO360);
             }
         }
 
@@ -1417,7 +1417,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 ObjectType type = ClipModel.BaseClip.ObjectType;
                 return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects))
                     && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip
-                    || type == ObjectType.Still || type == ObjectType.Still);
+                    || type == ObjectType.Still || type == ObjectType.OT_PHOTO360);
             }
         }
         
@@ -1451,7 +1451,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (pixieHandler == null) return false;
 
                 ObjectType type = ClipModel.BaseClip.ObjectType;
-                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.Still || type == ObjectType.Still);
+                return (pixieHandler.IsFeatureEnabled(PixieFeatureenum.e360Effects)) && (type == ObjectType.AV_Clip || type == ObjectType.AV_Clip || type == ObjectType.OT_PHOTO360 || type == ObjectType.Still);
             }
         }
 
@@ -2335,7 +2335,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool CanExecuteFindSourceCommand(object parameter)
         {
-            return (IsClipModelValid && ClipModel.BaseClip.ObjectType != ObjectType.Still)
+            return (IsClipModelValid && ClipModel.BaseClip.ObjectType != ObjectType.OT_COLORMATTE_CLIP)
                 || SequenceHelper.GetClipMediaGuid(ClipModel.Track, ClipModel.ClipIndex) != System.Guid.Empty;
         }
         #endregion
@@ -2415,7 +2415,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             clipType == ObjectType.Title ||
                             clipType == ObjectType.Still ||
                             clipType == ObjectType.Sequence ||
-                            clipType == ObjectType.Still
+                            clipType == ObjectType.OT_PHOTO360
                        );
             return ret;
         }

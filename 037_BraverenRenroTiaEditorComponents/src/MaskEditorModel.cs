@@ -372,7 +372,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (M_EffectLib != null)
             {
                 M_EffectLib.UseStoredSettings = false;
-                M_EffectLib.GroupKey = BrowserSortKey.None;
+                M_EffectLib.GroupKey = BrowserSortKey.Index;
                 M_EffectLib.ItemDisplay = ItemDisplayStyle.Thumbnail;
                 M_EffectLib.ItemDisplaySize = 64;
                 M_EffectLib.IsItemPlayEnabled = false;

@@ -75,11 +75,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                         IBaseClip matte = track.GetClip(i);
                                         ObjectType type = ((IObjectSnapshot)matte).ObjectType;
                                         if (type == ObjectType.AV_Clip
-                                            || type == ObjectType.AV_Clip
-                                            || type == ObjectType.AV_Clip
-                                            || type == ObjectType.AV_Clip
-                                            || type == ObjectType.AV_Clip
-                                            || type == ObjectType.AV_Clip)
+                                            || type == ObjectType.AdaptedClip
+                                            || type == ObjectType.ClipGroup
+                                            || type == ObjectType.EffectClip
+                                            || type == ObjectType.TrackedEffectClip
+                                            || type == ObjectType.TrackedKeyframesClip)
                                         {
                                             bNotTracking = false;
                                         }

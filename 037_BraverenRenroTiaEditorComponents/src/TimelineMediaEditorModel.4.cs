@@ -639,10 +639,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                   // bAllowMotionFollow off.
                   if (clipType == ObjectType.Audio_Clip ||
                     clipType == ObjectType.AV_Clip ||
-                    clipType == ObjectType.AV_Clip ||
-                    clipType == ObjectType.AV_Clip ||
+                    clipType == ObjectType.Span ||
+                    clipType == ObjectType.LiveMedia ||
                     clipType == ObjectType.Sequence ||
-                    clipType == ObjectType.AV_Clip
+                    clipType == ObjectType.Encapsulation
                     )
                   {
                     if (bAllowMotionFollow)
@@ -917,16 +917,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       // leaves out.
       bool clipIsVideo = (objectType == ObjectType.Audio_Clip ||
                         objectType == ObjectType.AV_Clip ||
-                        objectType == ObjectType.AV_Clip ||
-                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.Span ||
+                        objectType == ObjectType.LiveMedia ||
                         objectType == ObjectType.Sequence ||
-                        objectType == ObjectType.AV_Clip
+                        objectType == ObjectType.Encapsulation
                         );
 
       bool clipIsAudio = (objectType == ObjectType.Audio_Clip ||
-                        objectType == ObjectType.AV_Clip ||
+                        objectType == ObjectType.Span ||
                         objectType == ObjectType.Sequence ||
-                        objectType == ObjectType.Audio_Clip);
+                        objectType == ObjectType.SourceAudio);
 
       // Only a clip that is audio but not in the video set, meaning SourceAudio, switches to the
       // fade-out category.

@@ -40,13 +40,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // both video and audio.
             bool isClip = (t == ObjectType.Clip
                         || t == ObjectType.Sequence
-                        || t == ObjectType.Still
+                        || t == ObjectType.ColorMatteGenerator
                         || t == ObjectType.Title
                         || t == ObjectType.Still
-                        || t == ObjectType.AV_Clip);
+                        || t == ObjectType.ContainerClip);
             bool hasAudio = (t == ObjectType.Clip
                           || t == ObjectType.Sequence
-                          || t == ObjectType.AV_Clip
+                          || t == ObjectType.ContainerClip
                           || t == ObjectType.Audio_Clip);
 
             VideoVisible = isClip;
@@ -58,18 +58,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Time remapping is off for generated, still, nested and container sources, and always
             // off in the library editor.
             TimeRemappingEnable = (t != ObjectType.Sequence
-                                && t != ObjectType.Still
+                                && t != ObjectType.ColorMatteGenerator
                                 && t != ObjectType.Filler
                                 && t != ObjectType.Still
-                                && t != ObjectType.AV_Clip
+                                && t != ObjectType.ContainerClip
                                 && !bLib);
             IsColorVis = t == ObjectType.Clip 
                      || t == ObjectType.Still
                      || t == ObjectType.Title;
-            IsCorrectionsVis = t != ObjectType.Still 
+            IsCorrectionsVis = t != ObjectType.ColorMatteGenerator 
                             && t != ObjectType.Sequence 
                             && t != ObjectType.Filler
-                            && t != ObjectType.AV_Clip;
+                            && t != ObjectType.ContainerClip;
             CorrectionsText = bLib ?
                 StringTranslator.GetString("TimelineMediaEditorControl.ClipCorrectionString") :
                 StringTranslator.GetString("TimelineMediaEditorControl.CorrectionString");

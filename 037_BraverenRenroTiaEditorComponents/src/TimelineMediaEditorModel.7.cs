@@ -64,7 +64,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             {
                                 if (objectType != ObjectType.AV_Clip)
                                 {
-                                    isAudioType = (objectType == ObjectType.AV_Clip);
+                                    isAudioType = (objectType == ObjectType.MultiSourceClip);
                                 }
                                 else
                                 {
@@ -82,7 +82,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         // A type can be both audio and video. For example, Clip, Media and Master
                         // pass both checks.
-                        bool isVideoType = (objectType == ObjectType.Clip || objectType == ObjectType.Still || objectType == ObjectType.AV_Clip || objectType == ObjectType.Still || objectType == ObjectType.AV_Clip || objectType == ObjectType.Still);
+                        bool isVideoType = (objectType == ObjectType.Clip || objectType == ObjectType.Still || objectType == ObjectType.AV_Clip || objectType == ObjectType.Generator || objectType == ObjectType.AV_Clip || objectType == ObjectType.Still);
                         // If the clip does not match the current effect category, the selected
                         // edit state is dropped before the change check below.
                         if ((this.EffectCategories == SourceCategories.Audio && !isAudioType) || (this.EffectCategories == SourceCategories.Video && !isVideoType))

@@ -921,7 +921,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Stored browser settings are ignored, so the grouping, icon style and size set
                 // below take effect every time.
                 M_EffectLib.UseStoredSettings = false;
-                M_EffectLib.GroupKey = BrowserSortKey.Type;
+                M_EffectLib.GroupKey = BrowserSortKey.Category;
                 M_EffectLib.ItemDisplay = ItemDisplayStyle.IconView;
                 M_EffectLib.ItemDisplaySize = 64;
                 M_EffectLib.IsItemPlayEnabled = false;

@@ -1026,7 +1026,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return false;
             }
-            return ((clip.ObjectType == ObjectType.AV_Clip) || (clip.ObjectType == ObjectType.AV_Clip));
+            return ((clip.ObjectType == ObjectType.AV_Clip) || (clip.ObjectType == ObjectType.IndirectClip));
         }
 
         public bool IsMatchColorEditEnable
@@ -1050,7 +1050,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ITrack track = Sequence.GetTrack(pipInfo.TrackIndex);
                 IBaseClip clip = track == null ? null : track.GetClip(pipInfo.ClipIndex);
-                if (clip == null || (clip.ObjectType != ObjectType.AV_Clip && clip.ObjectType != ObjectType.Title && clip.ObjectType != ObjectType.AV_Clip))
+                if (clip == null || (clip.ObjectType != ObjectType.AV_Clip && clip.ObjectType != ObjectType.Title && clip.ObjectType != ObjectType.IndirectClip))
                 {
                     return false;
                 }
@@ -1127,9 +1127,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         {
                             IBaseClip tmpClip = Sequence.GetTrack(i).GetClip(j);
                             ObjectType tmpClipType = tmpClip.ObjectType;
-                            if (tmpClipType == ObjectType.AV_Clip ||
+                            if (tmpClipType == ObjectType.IndirectClip ||
                                 tmpClipType == ObjectType.AV_Clip ||
-                                tmpClipType == ObjectType.AV_Clip ||
+                                tmpClipType == ObjectType.RenderedClip ||
                                 tmpClipType == ObjectType.Transition
                                 )
                                 {

@@ -864,7 +864,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             else if (sender == this._customEditProp)
             {
-                if (this._iEED.CustomEditor == PS.CustomEditorType.Modeless)
+                if (this._iEED.CustomEditor == PS.CustomEditorType.DialogNonModal)
                 {
                     if (this.QueryCustomUI != null)
                     {

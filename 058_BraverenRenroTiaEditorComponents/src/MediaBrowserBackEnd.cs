@@ -322,6 +322,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 case BrowserSortKey.ByFilename:
                     return DbRecordSortKey.DisplayName;
                 case BrowserSortKey.Directory:
+                case BrowserSortKey.Category:
                     return DbRecordSortKey.DisplayGroup;
                 case BrowserSortKey.Folder:
                     return DbRecordSortKey.FileGroup;

@@ -7,6 +7,9 @@ namespace Braveren.TaltaNia
     {
         None,
         Modal,      //Effect Editor
-        Modeless    //Custom Creation
+        Modeless,   //Custom Creation
+        // The property bag's custom edit opens this one through QueryCustomUI, whose handler
+        // runs the operator's modal editor.
+        DialogNonModal = Modal
     }
 }

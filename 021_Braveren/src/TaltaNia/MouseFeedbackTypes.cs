@@ -29,6 +29,11 @@ namespace Braveren.TaltaNia
         Input,
         // Over text that a click makes bold (hand cursor), and where a drag creates a box (cross cursor).
         Bold,
-        CreateBox
+        CreateBox,
+        // Over text where the pointer places the caret, over a text layer's centre handle, and
+        // over the bottom one of a shape's inner handles.
+        CB_FEEDBACK_TEXT_POINTER,
+        TextLayerCenterHandle,
+        InnerHandleBottom
     }
 }
