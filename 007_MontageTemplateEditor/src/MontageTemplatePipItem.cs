@@ -79,7 +79,7 @@ namespace MontageTemplateEditor
             protected override void SetImageParametersOverride(ref ImageParameters imgParam, ref ThumbnailRequestOptions requestOptions)
             {
                 imgParam = IP;
-                requestOptions = ThumbnailRequestOptions.None;
+                requestOptions = ThumbnailRequestOptions.ThumbnailRequestQualityHigh;
             }
 
             protected override void OnThumbnailLoaded(System.Windows.Media.Imaging.BitmapSource bitmapSource)

@@ -90,7 +90,7 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 					break;
 
 				case eSpeedType.SpeedDuration:
-					speedType = SpeedTypes.FitToFill;
+					speedType = SpeedTypes.SpeedDuration;
 					break;
 			}
 

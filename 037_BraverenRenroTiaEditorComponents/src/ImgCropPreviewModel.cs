@@ -87,9 +87,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             imageParameters.NoTopFilter = true;
             var iCacheRequest = imageSource.GetImage(iCacheDataTarget,
                                                     imageParameters,
-                                        ThumbnailRequestOptions.None
+                                        ThumbnailRequestOptions.StillImageHint
                                       | ThumbnailRequestOptions.NoCaching
-                                      | ThumbnailRequestOptions.None,
+                                      | ThumbnailRequestOptions.UseMaximumSize,
                                                     null);
             // Only a request already Done fills the presenter; a pending or null request leaves
             // OriginalImage as it was, and the later SyncProperty reads its pixel size.

@@ -621,7 +621,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A pixel aspect that is not reported is treated as square (1.0).
             pixelAspect = info.VideoFormat.PixelAspect.HasValue ? info.VideoFormat.PixelAspect.GetValueOrDefault() : 1.0;
             ImageParameters ip = new ImageParameters() { TrackIndex = _trackIndex, Position = _position, IgnoreTrackEffect = true };
-            ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null); ;
+            ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.ApplyPostEffects | ThumbnailRequestOptions.GetImageFromTargetVideoFormat | ThumbnailRequestOptions.PasteItemMask, null); ;
             // An image is returned only if the request finished right away; otherwise the result
             // is null.
             if (cr.State == CacheRequestState.Finished)
@@ -665,7 +665,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				}
 			}
 			ImageParameters ip = new ImageParameters() { TrackIndex = track, Position = _position, IgnoreTrackEffect = true };
-			ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null); ;
+			ICacheRequest cr = imageSource.GetImage(_ict, ip, ThumbnailRequestOptions.ApplyPostEffects | ThumbnailRequestOptions.GetImageFromTargetVideoFormat | ThumbnailRequestOptions.PasteItemMask, null); ;
 			if (cr.State == CacheRequestState.Finished)
 			{
 				img = _ict.BitmapSource;

@@ -437,7 +437,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddKey, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
 
                 }
-                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddKey, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
+                TimelineModel.DoEditAction(EditActions.PanRelativeAudioSetKeyframe, IsSimulationMode ? EditActionType.Set : EditActionType.Invalidate, new EditActionParameterPanKeyFrame(ViewKeyFrameListAction.AddFocus, new MTime(recordLength), new MTime(0.0), 0.0, TrackIndex, clipStart, Angle, PannerPosition.X, PannerPosition.Y, Spread, Center, LFE, LFEonly, Focus, _getKeyframeSnapRange(timePosition)));
             }
         }
 

@@ -515,7 +515,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // No keyframe is auto-selected while the player is in the Transport state or in
                 // the other state value listed here.
-                if (model.TimelineModel.TimelinePlayer.State == PlayerStates.Ready ||
+                if (model.TimelineModel.TimelinePlayer.State == PlayerStates.Transport ||
                     (int)model.TimelineModel.TimelinePlayer.State == 0x4000000F)
                 {
                     return;

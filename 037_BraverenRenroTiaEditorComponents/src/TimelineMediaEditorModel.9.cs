@@ -509,7 +509,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					// through the target, and EndNormalize can be called with the computed level.
 					int WaveFormResolution = SampleCount;
 
-					audioinfo.GetWav(new WaveformCacheDataTarget(this, WaveFormResolution), waveinfo, ThumbnailRequestOptions.None, null);
+					audioinfo.GetWav(new WaveformCacheDataTarget(this, WaveFormResolution), waveinfo, ThumbnailRequestOptions.tohSampleRangeNormalize, null);
 				}
 			}
 		}

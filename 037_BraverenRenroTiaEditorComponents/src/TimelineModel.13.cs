@@ -527,7 +527,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         // does nothing.
                         if (transparencyEffectKey != ViewKeyFrameListAction.Level)
                         {
-                            if (transparencyEffectKey != ViewKeyFrameListAction.AddKey)
+                            if (transparencyEffectKey != ViewKeyFrameListAction.Create)
                             {
                                 break;
                             }

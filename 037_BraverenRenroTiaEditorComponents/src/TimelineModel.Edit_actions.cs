@@ -286,7 +286,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 			List<SpeedSetCommandBase> speedCommandList = new List<SpeedSetCommandBase>();
 			SpeedSetCommandSpeedTypesSet stSet = new SpeedSetCommandSpeedTypesSet();
-			stSet.value = SpeedTypes.FitToFill;
+			stSet.value = SpeedTypes.Duration_Speed;
 			speedCommandList.Add(stSet);
 			SpeedSetCommandDoubleSet shiftSet = new SpeedSetCommandDoubleSet();
 			// RollingType 0 sets the duration, any other value sets the duration end. Which edge

@@ -289,8 +289,8 @@ namespace MediaEditor
                     // fallback. Only a request that has already completed is used.
                     iParms.NoTopFilter = true;
                     getImgReq = iSrc.GetImage(tgt, iParms
-                        , ThumbnailRequestOptions.None
-                        | ThumbnailRequestOptions.None
+                        , ThumbnailRequestOptions.FullSize
+                        | ThumbnailRequestOptions.RequestErrorImage
                         | ThumbnailRequestOptions.Asynchronous, null);
                 }
 
@@ -391,8 +391,8 @@ namespace MediaEditor
                             DebugUser.Perf.Misc.OpenEditor, "ClipEditorImgModel.SetClip(): grab image"))
                         {
                             getImgReq = iSrc.GetImage(tgt, iParms
-                                , ThumbnailRequestOptions.None
-                                | ThumbnailRequestOptions.None
+                                , ThumbnailRequestOptions.FullSize
+                                | ThumbnailRequestOptions.RequestErrorImage
                                 | ThumbnailRequestOptions.Asynchronous
                                 , null);
                         }

@@ -326,7 +326,7 @@ namespace MediaEditor
                 {
                     ImageParameters imageParameters = default(ImageParameters);
                     CImageCacheTarget cacheTarget = new CImageCacheTarget();
-                    if (imageSource.GetImage(cacheTarget, imageParameters, ThumbnailRequestOptions.None, null).State == CacheRequestState.Completed)
+                    if (imageSource.GetImage(cacheTarget, imageParameters, ThumbnailRequestOptions.FullResolution, null).State == CacheRequestState.Completed)
                         _PreviewFrame = cacheTarget.ResultImage;
                 }
             }

@@ -68,6 +68,8 @@ namespace Braveren.TaltaNia
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Seeking     = Searching,
-        Judder      = Dropped
+        Judder      = Dropped,
+        // Playing forward under the transport (PlayRange is the same limited to a range).
+        Transport   = PlayFwd
     }
 }

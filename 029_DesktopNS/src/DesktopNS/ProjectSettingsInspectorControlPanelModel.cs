@@ -161,7 +161,7 @@ namespace DesktopNS
             propertyBag.Add(transitionDuration);
 
             // Masks Default Duration
-            if (pixieHandler.SKU == PixieSKUCode.Ultimate)
+            if (pixieHandler.SKU == PixieSKUCode.PixieSKUCode_Title)
             {
                 ValuePropertyNumericalTextBox maskDuration = new ValuePropertyNumericalTextBox(ValuePropertyMaskDurationId, String.Empty, String.Empty,
                                                                                                true, true, true, typeof(InspectorItemMaskedTextBox).AssemblyQualifiedName);

@@ -276,7 +276,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
                 // rec-in 10 s and mark-in 3 s give source time 5 s.
                 imageParameters.Position = _previewModel.Position - _clipRecin + _clipMarkin;
                 DelayLoadedMrThumbnail thumbRequest = new DelayLoadedMrThumbnail();
-                ICacheRequest request = clipImageSource.GetImage(thumbRequest, imageParameters, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None, null);
+                ICacheRequest request = clipImageSource.GetImage(thumbRequest, imageParameters, ThumbnailRequestOptions.FullFrame | ThumbnailRequestOptions.Exact, null);
 
                 BitmapSource bitmap = null;
                 // Only a request that is already finished is used; a pending request yields no

@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
 			DelayLoadedMrThumbnail thumbnailLoader = new DelayLoadedMrThumbnail();
 			// Returns null when the request has not yet delivered all data, so callers must handle
 			// a missing frame.
-			ICacheRequest cacheRequest = imagesource.GetImage(thumbnailLoader, imageParams, ThumbnailRequestOptions.None | ThumbnailRequestOptions.None | ThumbnailRequestOptions.NoCaching, null);
+			ICacheRequest cacheRequest = imagesource.GetImage(thumbnailLoader, imageParams, ThumbnailRequestOptions.hq | ThumbnailRequestOptions.exact | ThumbnailRequestOptions.remote, null);
 
 			BitmapSource bs = null;
 			if (cacheRequest.State == CacheRequestState.AllDataReceived)

@@ -39,7 +39,9 @@ namespace Braveren.RenroTia.ElromexTools
         Classic_4_Channel,
         Classic_2_Channel_HQ,
         // The edition that opens disc projects in the movie editor.
-        kPixieSKUBlackDiamond
+        kPixieSKUBlackDiamond,
+        // The title edition, whose project settings offer a default mask duration.
+        PixieSKUCode_Title
     }
 
     [Flags]

@@ -107,5 +107,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         Previous,
         Next,
         Reset,
+
+        /// <summary>
+        /// Focus set on the surround panner's keyframe, and the transparency at a position that
+        /// lies on a ramp, where a keyframe is created.
+        /// </summary>
+        AddFocus = SetFocus,
+        Create = Ramp,
     }
 }
