@@ -558,7 +558,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     // the else branch and reports the player as disconnected.
                     if (!_soloFallbackID.IsInvalid() && _soloID.IsInvalid())
                     {
-                        SetSolo(_soloFallbackID, ID.InvalidId, SoloContextMode.Solo);
+                        SetSolo(_soloFallbackID, ID.InvalidId, SoloContextMode.DirectQuery);
 
                         _soloID = _soloFallbackID;
 
@@ -618,7 +618,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
 
             // In DirectQuery mode the video node is not passed on; the invalid id is sent instead.
-            ID effectiveVideoID = (mode == SoloContextMode.Solo) ? ID.InvalidId : VideoNode;
+            ID effectiveVideoID = (mode == SoloContextMode.DirectQuery) ? ID.InvalidId : VideoNode;
 
             return Player.SetSolo(effectiveVideoID, AudioNode, mode, true);
         }

@@ -487,7 +487,7 @@ namespace MovieEditorNS
                                         null,
                                         null,
                                         SoloContextMode.All,
-                                        IMGMode.Normal,
+                                        IMGMode.OpenGLMode,
                                         _movieEditorTabModel.TitleEditorModel.TitleEditorType, //disable stil title monitor
                                         (MTime)0.0,
                                         MTime.PInfinity,
@@ -641,14 +641,14 @@ namespace MovieEditorNS
                 // Check if it is a title
                 if (SequenceHelper.Is2DTitle(clip))
                 {
-                    IMGMode mode = IMGMode.Normal;
+                    IMGMode mode = IMGMode.OpenGLMode;
                     // These editor types use the primary video surface; the others render with
                     // OpenGL.
                     if(_movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.SafeTitleEditor
                         || _movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.TextEditor
                         || _movieEditorTabModel.TitleEditorModel.TitleEditorType == TitleEditorType.EmptyHWPlayer)
                     {
-                        mode = IMGMode.Edit;
+                        mode = IMGMode.PrimaryVideo;
                     }
                 
                     SourceCategories trackCategories = seq.GetTrackSourceCategories(trackIndex);

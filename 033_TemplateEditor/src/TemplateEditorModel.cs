@@ -1161,7 +1161,7 @@ namespace TemplateEditor
                                 {
                                     _oldPreviewMode = SourcePreviewModel.M_Player.PlaybackDisplayMode;
                                 }
-                                SourcePreviewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
+                                SourcePreviewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.Error;
                             }
                         }
 

@@ -220,7 +220,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IOperatorPropertyHelper OPHelper = AppFramework.PublicInterface.Get<IOperatorPropertyHelper>();
             // The first modify call sets the listed parameters to plain values at time zero; the
             // action list below then rewrites their keyframes to the reset transform.
-            OPProperty = OPHelper.ModifyOperator(OPProperty, OperatorParameterAction.ResetToDefault, listID, (MTime)0);          
+            OPProperty = OPHelper.ModifyOperator(OPProperty, OperatorParameterAction.SetValue, listID, (MTime)0);          
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
             OperatorInterpolationAction action;
             action = new OperatorInterpolationAction();

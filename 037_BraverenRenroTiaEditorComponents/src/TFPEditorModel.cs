@@ -1226,7 +1226,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                return _trimEditorTransportModel.PlaybackDisplayMode == Braveren.TaltaNia.PlaybackDisplayMode.PS_Default;
+                return _trimEditorTransportModel.PlaybackDisplayMode == Braveren.TaltaNia.PlaybackDisplayMode.HardwareM;
             }
         }
 

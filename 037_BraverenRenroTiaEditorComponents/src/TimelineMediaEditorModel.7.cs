@@ -396,7 +396,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     if (iep.ID.Equals(TimelineMediaEditorModel.channelMixerID))
                     {
                         string correctionEffectName = this.GetCorrectionEffectName(iep);
-                        TimelineFxItem timelineFxItem = new TimelineFxItem(ChannelMixerStackCollection, this._source, this._seq, this._track, this._source.As<IBaseClip>(), EffectsCollection[i].ObjectId, this.CommandSequence, iep.ID, EffectUsage.Effects, SourceCategories.Audio, correctionEffectName, EffectsCollection.IsActive(i), true, false, false, null, false);
+                        TimelineFxItem timelineFxItem = new TimelineFxItem(ChannelMixerStackCollection, this._source, this._seq, this._track, this._source.As<IBaseClip>(), EffectsCollection[i].ObjectId, this.CommandSequence, iep.ID, EffectUsage.Audio, SourceCategories.Audio, correctionEffectName, EffectsCollection.IsActive(i), true, false, false, null, false);
                         timelineFxItem.IsKeyframeExpand = this.IsKeyframeExpand;
                         timelineFxItem.IsExpandEnable = this.IsExpandEnable;
                         // Matches are inserted at index 0, so the displayed order is the reverse
@@ -433,7 +433,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return;
             }
-            EffectUsage effectUsage = EffectUsage.Effects;
+            EffectUsage effectUsage = EffectUsage.Audio;
             IOperatorProperty iop = null;
             for (int i = 0; i < defaultCorrections.Count; i++)
             {
@@ -480,7 +480,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
             }
             int index = 0;
-            EffectUsage usage = EffectUsage.Effects;
+            EffectUsage usage = EffectUsage.Audio;
             // The list is reversed before the walk, so the stack shows the defaults in the
             // opposite order to how the service returns them. Each matching default reuses the
             // slot at the running index.

@@ -169,8 +169,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ((EffectPropertyModel)CurrentEffectModel).EffectPropertyBag.GetActionsForAddAnotherColorAndDelete(e.ValueProperty, e.PropertyName, out enableActions, out presetParams, out channelParams);
 
 			//set preset params for their Position at 0
-			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.EnableKeyframes, new MTime(0F), channelParams as int[]);                        
-			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.ResetToDefault, new MTime(0F), presetParams as int[]);
+			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.tkEnabledParameterSet, new MTime(0F), channelParams as int[]);                        
+			this.OnEffectParametersChangedForEffect2(OperatorParameterAction.tkPresetParameterSet, new MTime(0F), presetParams as int[]);
 
 			if (enableActions is OperatorInterpolationAction[])
 			{
@@ -236,7 +236,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				command.SyncKeyframes = false;
 
 				// Only preset sets take a position; other actions leave it unset.
-				if (action == OperatorParameterAction.ResetToDefault)
+				if (action == OperatorParameterAction.tkPresetParameterSet)
 					command.SetPosition(cur_pos);
 
 				if (this.CommandSequence.TryLockContext(command, 0))

@@ -202,7 +202,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // assign input parameters           
             command.Simulate = !bSimulateOnly;
             command.EffectId = property.ObjectId;
-            command.SetAction(OperatorParameterAction.ResetToDefault);
+            command.SetAction(OperatorParameterAction.InitAllKeyframes);
             command.SetParameterIDs(paramsID.ToArray());
             command.EffectDuration = ClipDuration;
             // The command position is 0 for this reset, not the clicked position.

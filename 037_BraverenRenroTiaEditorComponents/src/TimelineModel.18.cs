@@ -248,7 +248,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// The start side is marked as a left-side trim (true) and the end side as a
 				// right-side trim (false). A mark-out start trims at the clip's end, while a
 				// mark-out end trims at its start.
-				if (startTrimType == TrimType.Rec)
+				if (startTrimType == TrimType.TT_MarkOut)
 					trimPoints.Add(new KeyValuePair<double, bool>(
 						track.GetRecIn(start) + track.GetDuration(start), true));
 				else if (startTrimType == TrimType.Fade)
@@ -261,7 +261,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				if (endTrimType == TrimType.Fade)
 					trimPoints.Add(
 						new KeyValuePair<double, bool>(track.GetRecFadeOut(end), false));
-				else if (endTrimType == TrimType.Rec)
+				else if (endTrimType == TrimType.TT_MarkOut)
 					trimPoints.Add(new KeyValuePair<double, bool>(track.GetRecIn(end), false));
 				else if (endTrimType != TrimType.None)
 					trimPoints.Add(new KeyValuePair<double, bool>(
@@ -316,10 +316,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (track.Trim_GetSelection(out start, out startTrimType, out end, out endTrimType))
 			{
 				// Only mark-out trims produce gap trim points. Other trim types add nothing.
-				if (startTrimType == TrimType.Rec)
+				if (startTrimType == TrimType.TT_MarkOut)
 					trimPoints.Add(new KeyValuePair<double, bool>(
 						track.GetRecIn(start) + track.GetDuration(start), true));
-				if (endTrimType == TrimType.Rec)
+				if (endTrimType == TrimType.TT_MarkOut)
 					trimPoints.Add(new KeyValuePair<double, bool>(track.GetRecIn(end), false));
 			}
 			return trimPoints;

@@ -15,6 +15,9 @@ namespace Braveren.TaltaNia
 		Ripple = 8,
 		Slip = 16,
 		Roll = 32,
-		Omit = 64
+		Omit = 64,
+		// A mark-out trim: the trim of the gap beside a clip, at its end on the in side and at its
+		// start on the out side.
+		TT_MarkOut = Gap
 	}
 }

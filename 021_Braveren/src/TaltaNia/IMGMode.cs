@@ -12,5 +12,9 @@ namespace Braveren.TaltaNia
         Edit = 1,
         Author = 2,
         Motion3D = 3,
+        // The title player's render surfaces: OpenGL, or the primary video surface that the
+        // safe-title, text and empty hardware player editors use.
+        OpenGLMode = 4,
+        PrimaryVideo = 5,
     }
 }

@@ -23,8 +23,18 @@ namespace Braveren.TaltaNia
         ResetLockTime,
         // Links the parameter with the ganged ones, so a change moves them together.
         Gang,
+        // A smart parameter command's action until one is set.
+        Disable,
+        // Starts the parameters' keyframes over (the volume reset).
+        InitAllKeyframes,
+        // Sets the parameters' values.
+        SetValue,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
-        None = none
+        None = none,
+        // The selective colour editor's two parameter lists: keyframes turned on (at a position)
+        // and turned off.
+        tkPresetParameterSet = EnableKeyframes,
+        tkEnabledParameterSet = DisableKeyframes
     }
 }

@@ -24,9 +24,13 @@ namespace Braveren.TaltaNia
         PS_PreferEffectBusOutput = 64,
         // A small player inside another control: no mouse interaction, no scrubbing.
         PS_Inlay = 128,
+        // The template editor's source viewer, for content with neither 3D nor used media: an
+        // error in place of the picture.
+        Error = 256,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Auto = PS_Default,
-        LeftView = PS_Stereo_LeftEye
+        LeftView = PS_Stereo_LeftEye,
+        HardwareM = PS_Stereo_Hardware
     }
 }

@@ -17,6 +17,10 @@ namespace Braveren.TaltaNia
         /// <summary>
         /// Only the clip's correction collection is soloed.
         /// </summary>
-        CorrectionCollectionSolo = 5
+        CorrectionCollectionSolo = 5,
+        /// <summary>
+        /// The title player's fallback solo, in which the video node is not handed on.
+        /// </summary>
+        DirectQuery = 6
     }
 }

@@ -35,9 +35,9 @@ namespace Braveren.ElrenoServices
 
 		public SmartParameterCommand() : base()
 		{
-			// No action is the initial one and counts as not set, so a real action must be chosen
-			// through SetAction.
-			_action = OperatorParameterAction.none;
+			// Disable is the initial action and also counts as not set, so a real action must be
+			// chosen through SetAction.
+			_action = OperatorParameterAction.Disable;
 			_IDs    = new Int32[0];
 		}
 		
@@ -69,8 +69,8 @@ namespace Braveren.ElrenoServices
 	
 		public override Boolean OnIsInitialized()
 		{
-			// Needs at least one parameter ID and an action other than none.
-			if ( 0 == _IDs.Length || (_action == OperatorParameterAction.none))
+			// Needs at least one parameter ID and an action other than Disable.
+			if ( 0 == _IDs.Length || (_action == OperatorParameterAction.Disable))
 				return (false);
 			return true;
 		}

@@ -43,6 +43,8 @@ namespace Braveren.TaltaNia
         Correction = Corrections,
         PropertyOverride = PropertyOverrides,
         Normal = Effects,
+        // The channel mixer and the default corrections, which sit in the corrections list.
+        Audio = Corrections,
 
         // Kinds the movie editor's corrections, property stack and motion tracks name; GetCollection lists none of them.
         Replace = Colors + 1,
