@@ -80,6 +80,9 @@ public partial class CEnumeratorModuleManager : BaseTransformerEnumerator, IExpo
 		{
 			lock(this)
 			{
+				// Enumerated on first use, as the transformer list is.
+				if (_supportedTransformEditorDescriptions == null)
+					EnumerateTransformers();
 				return _supportedTransformEditorDescriptions;
 			}
 		}

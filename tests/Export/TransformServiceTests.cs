@@ -2,8 +2,6 @@ extern alias S_TransformService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using System.Xml;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Xunit;
@@ -92,16 +90,11 @@ namespace Tests.Export
 		}
 
 		[Fact]
-		public void TheRegistrationPublishesTheServiceWhoseXmlDumpWritesTheDocumentAndShutDownRevokesIt()
+		public void TheRegistrationPublishesTheServiceWhoseExportEngineLeavesTheXmlDumpOutAndShutDownRevokesIt()
 		{
 			OperatorId dump = new OperatorId(Engine, new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"), new Guid("A6D3B9E6-7B39-4935-8E15-62811556A04F"));
 			IOperatorManager operators = CXMLOperatorManager.Instance();
-			IDocument document = Fake<IDocument>.Of((name, args) =>
-				name == "get_Name" ? "Movie" : name == "get_FileName" ? "movie.axp" : name == "get_DocumentId" || name == "get_DocumentVersion" ? (object)5u : null);
 			PublicInterface.Publish(operators);
-			IDocumentManager documents = Fake<IDocumentManager>.Of((name, args) => name == "GetDocument" ? document : null);
-			PublicInterface.Publish(documents);
-			string file = System.IO.Path.GetTempFileName();
 			ExtenderRegistration registration = new S_TransformService::Braveren.TaltaNia.Registration();
 			try
 			{
@@ -110,27 +103,16 @@ namespace Tests.Export
 				Assert.Same(TransformService.Instance(), service);
 				Assert.NotNull(PublicInterface.Get<IExportTaskManager>());
 
-				TransformationFinishedEventArgs finished = null;
-				ManualResetEvent done = new ManualResetEvent(false);
-				service.QueryFilename += (sender, e) => e.FileName = file;
-				service.TransformationFinished += (sender, e) => { finished = e; done.Set(); };
-				service.SetDocument(5);
+				// The XML dump names no engine: no export (the export modules' engine) lists or chooses it.
 				service.TargetEngine = Engine;
-				Assert.Equal(new[] { dump }, service.Transformers.Select(d => d.ID));
+				Assert.DoesNotContain(dump, service.Transformers.Select(d => d.ID));
 				service.CurrentTransformer = dump;
-				Assert.True(service.Do(false));
-				Assert.True(done.WaitOne(10000));
-				Assert.True(finished.IsSucceed);
-				XmlDocument written = new XmlDocument();
-				written.Load(file);
-				Assert.Equal("Movie", written.DocumentElement.GetAttribute("Name"));
+				Assert.Equal(OperatorId.Empty, service.CurrentTransformer);
 			}
 			finally
 			{
 				registration.ShutDown();
 				PublicInterface.Revoke(operators);
-				PublicInterface.Revoke(documents);
-				System.IO.File.Delete(file);
 			}
 			Assert.Null(PublicInterface.Get<ITransformerService>());
 		}

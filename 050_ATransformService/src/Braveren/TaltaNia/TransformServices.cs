@@ -20,8 +20,8 @@ internal class CEnumeratorTransformerXML : BaseTransformerEnumerator
 
   private CEnumeratorTransformerXML()
   {
-    // The dump's UI description names the exporter engine.
-    _compatibleEngines = new List<Guid> { ExporterDefines.EngineGuid };
+    // The dump names no engine, so a listing for an export engine leaves it out.
+    _compatibleEngines = new List<Guid>();
   }
 
   public override IList<IOperatorTypeDescription> CompatibleTransformers
@@ -46,6 +46,11 @@ internal class CEnumeratorTransformerXML : BaseTransformerEnumerator
     {
       lock (this)
       {
+        // Enumerated on first use, as the transformer list is.
+        if (_supportedTransformEditorDescriptions == null)
+        {
+          EnumerateTransformers();
+        }
         return _supportedTransformEditorDescriptions;
       }
     }
