@@ -84,6 +84,9 @@ public unsafe class ExportJob
 			if (string.IsNullOrEmpty(folder))
 				return Cancelled();
 			Directory.CreateDirectory(folder);
+			// The file takes the name of the folder the export gave (the export's name), not the module's default.
+			folder = folder.TrimEnd('\\', '/');
+			name = folder.Substring(folder.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 			path = Path.Combine(folder, name + extension);
 		}
 		else

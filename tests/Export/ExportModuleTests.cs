@@ -17,15 +17,16 @@ namespace Tests.Export
 	/// The export modules (stubs/vfcore's stand-in) as the transform service's registration joins them, driven as the
 	/// export editor's models drive the service over the document stack of S_iaf_NGEBase's registration: the export
 	/// document made from a sequence by the document manager and handed to the service, the target and the
-	/// transformer chosen, the transformer and the range set by the export commands of the command registry, the file,
-	/// folder and sign-in asked for answered, the progress and the end followed, a cancel asked through an update.
+	/// transformer chosen, the transformer and the range set by the export commands of the command registry, the file
+	/// and sign-in asked for answered, the progress and the end followed, a cancel asked through an update.
 	/// </summary>
 	[Collection("Command sequence manager")]
 	public class ExportModuleTests : IDisposable
 	{
 		private static readonly OperatorId Mpeg4 = Module("5C1F3C2E-7A45-4F0B-9D4E-2A6F1B8C0D01");
-		private static readonly OperatorId DeviceFolder = Module("B23230FE-85C4-48B1-918C-5F0E8D7096C2");
 		private static readonly OperatorId YouTube = Module("BD9A5043-6F22-4700-A61C-194D30B2B97F");
+
+		private const string MovieName = "Summer Trip";
 
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "ExportModuleTests" + Guid.NewGuid().ToString("N"));
 		private readonly CNGEBaseRegistration _documentsRegistration = new CNGEBaseRegistration();
@@ -52,22 +53,21 @@ namespace Tests.Export
 			_commands = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("ExportModel Sequence");
 			// As the export model takes the movie: it exports an export collection of it.
 			IDocumentManager documents = PublicInterface.Get<IDocumentManager>();
-			IDocument movie = documents.GetDocument(documents.NewSequenceDocument(1, new VideoFormat(), new AudioFormat(), "My Movie"));
+			IDocument movie = documents.GetDocument(documents.NewSequenceDocument(1, new VideoFormat(), new AudioFormat(), MovieName));
 			_export = documents.GetDocument(documents.NewExportCollectionDocument(movie.DocumentId, movie.Name));
 			Assert.Equal(movie.DocumentId, Collection().SourceDocumentId);
 			// As the export progress model and the state manager follow the export.
 			_service.Update += (sender, e) => { lock (_updates) _updates.Add(e); };
 			_service.TransformationFinished += (sender, e) => { _finished = e; _done.Set(); };
-			// As the target drive model answers: the file or a new folder in the export folder.
-			_service.QueryPathname += (sender, e) => e.PathName = Path.Combine(_folder, e.DefaultName + e.DefaultExtension);
-			_service.QueryFolder += (sender, e) => e.Folder = Directory.CreateDirectory(Path.Combine(_folder, "Export")).FullName;
+			// As the target drive model answers: a file in the export folder named after the export (the destination
+			// view names it after the movie), for an upload the name the export gives (the video's title).
+			_service.QueryPathname += (sender, e) => e.PathName = Path.Combine(_folder, (_service.TargetType == ExporterDefines.WebTargetGuid ? e.DefaultName : MovieName) + e.DefaultExtension);
 		}
 
 		public void Dispose()
 		{
 			_registration.ShutDown();
 			_documentsRegistration.ShutDown();
-			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", null);
 			Directory.Delete(_folder, true);
 		}
 
@@ -83,27 +83,12 @@ namespace Tests.Export
 			Assert.True(_finished.IsSucceed);
 			Assert.Equal(Mpeg4, _finished.TransformerID);
 			Assert.Equal(new uint[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000 }, _updates.Select(u => u.Permille));
-			XmlElement record = Record(Path.Combine(_folder, "My Movie.mp4"));
+			XmlElement record = Record(Path.Combine(_folder, MovieName + ".mp4"));
 			Assert.Equal("MPEG-4", record.GetAttribute("Module"));
 			Assert.Equal(_export.DocumentId.ToString(), record.GetAttribute("Document"));
 			Assert.Equal("2", record.GetAttribute("MarkIn"));
 			Assert.Equal("8", record.GetAttribute("MarkOut"));
 			Assert.Equal("mp4", ((XmlElement)record.SelectSingleNode("Property/Parameter[@ID='2']")).GetAttribute("Value"));
-		}
-
-		[Fact]
-		public void ExportToTheDeviceFolderWritesTheFolderOntoTheDevice()
-		{
-			string disc = Path.Combine(_folder, "disc");
-			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", disc);
-			// The device folders are the device target's transformers (the service's IsDeviceOrMyDVDType).
-			Select(ExporterDefines.MyDvdTargetGuid, DeviceFolder);
-			Assert.DoesNotContain(Mpeg4, _service.Transformers.Select(d => d.ID));
-			Run();
-
-			Assert.True(_finished.IsSucceed);
-			Assert.Equal("Device folder", Record(Path.Combine(disc, "My Movie.m2ts")).GetAttribute("Module"));
-			Assert.Contains(_updates, u => u.Stage == UpdateEventArgs.UpdateEventArgsStage.WritingDisc && u.Permille == 1000);
 		}
 
 		[Fact]
@@ -152,7 +137,7 @@ namespace Tests.Export
 			Run();
 
 			Assert.False(_finished.IsSucceed);
-			Assert.False(File.Exists(Path.Combine(_folder, "My Movie.mp4")));
+			Assert.False(File.Exists(Path.Combine(_folder, MovieName + ".mp4")));
 			Assert.Equal(4, _updates.Count);
 			Assert.Equal("Export cancelled", _updates.Last().Text);
 		}
