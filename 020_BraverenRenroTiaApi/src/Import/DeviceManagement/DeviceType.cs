@@ -32,8 +32,6 @@ namespace Braveren.RenroTia.Api.Import.DeviceManagement
         VHS,
         SonyRicoh,
         Panasonic,
-        DVD,
-        BluRay,
         iPod,
         TransferFrom,
 
@@ -46,6 +44,9 @@ namespace Braveren.RenroTia.Api.Import.DeviceManagement
         RemovableVolume = Volume,
         DVD_BD = DVDBD,
         DVDBluRayRoot = DVDBD,
+        // The disc device reports DVDBD for a DVD and a Blu-ray alike.
+        DVD = DVDBD,
+        BluRay = DVDBD,
         MobileDevice = Wpd,
         WpdDevice = Wpd,
         ImportFromMedia = ScanForMedia,
