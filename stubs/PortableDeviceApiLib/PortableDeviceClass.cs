@@ -137,7 +137,7 @@ namespace PortableDeviceApiLib
 			if (!File.Exists(path) || !(thumbnail ? WpdKeys.IsImage(Path.GetExtension(path)) : key.Equals(WpdKeys.ResourceDefault)))
 				throw new COMException("Element not found.", E_NOT_FOUND);
 			optimalBufferSize = 262144;
-			stream = new FileObjectStream(path);
+			stream = FileObjectStream.Open(path);
 		}
 
 		public void Delete(uint options, IPortableDevicePropVariantCollection objectIds, ref IPortableDevicePropVariantCollection results)
