@@ -10,12 +10,14 @@ using Braveren.RenroTia.Api.Import.DeviceManagement;
 using Braveren.RenroTia.Api.Import.ImportManagement;
 using Braveren.RenroTia.EditorComponents.Import.CaptureManagement;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement;
+using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.DeviceItems;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Hook;
 using Braveren.RenroTia.EditorComponents.Import.ImportManagement;
 using Braveren.RenroTia.EditorComponents.Import.ItemDuplicationManagement;
 using Braveren.RenroTia.EditorComponents.Import.TaskManagement;
 using Braveren.RenroTia.ElromexTools;
+using Braveren.ULServices;
 
 namespace Braveren.RenroTia.EditorComponents.Import
 {
@@ -24,7 +26,8 @@ namespace Braveren.RenroTia.EditorComponents.Import
     /// the low-disk-space observer of the import settings' folders, and makes the import engine:
     /// the device manager (with the duplication manager over its devices), the import and capture
     /// managers and the task manager over all three. Start imports the chosen items of the current
-    /// device, or captures from it; Shutdown stops and releases all of it.
+    /// device, or captures from it, or makes the video of the stop-motion project it was opened
+    /// on; Shutdown stops and releases all of it.
     /// </summary>
     public class ImportModel : EditorModel, IImportModel
     {
@@ -39,11 +42,17 @@ namespace Braveren.RenroTia.EditorComponents.Import
 
         public string Description => "Import model";
 
+        /// <summary>
+        /// In the stop-motion mode (set after StopMotionProjectFilePath) the screen imports into
+        /// folders named after that project.
+        /// </summary>
         public ImportMode ActiveMode
         {
             get { return _activeMode; }
             set
             {
+                _settings.AddProjectName = value == ImportMode.StopMotion && !String.IsNullOrEmpty(StopMotionProjectFilePath);
+                _settings.StopMotionProjectName = _settings.AddProjectName ? ProjectFileTypes.GetFileNameWithoutProjectExtension(StopMotionProjectFilePath) : null;
                 if (_activeMode != value)
                 {
                     _activeMode = value;
@@ -146,37 +155,11 @@ namespace Braveren.RenroTia.EditorComponents.Import
         }
 
         /// <summary>
-        /// What the current device offers to import: the files of the current folder (their paths)
-        /// for a folder, drive or camera drive, the titles of a disc (their indexes), else the
-        /// device's own items.
+        /// What the current device offers to import from the current folder.
         /// </summary>
         public IList CurrentItems
         {
-            get
-            {
-                List<object> items = new List<object>();
-                MediaDevice device = CurrentDevice;
-                DVDBDDevice disc = device as DVDBDDevice;
-                if (disc != null)
-                {
-                    for (int title = 0; title < disc.GetTitlesCount(); title++)
-                    {
-                        items.Add(title);
-                    }
-                }
-                else if (device is FileSystemDevice || device is HDDDevice || device is VolumeDevice)
-                {
-                    if (!String.IsNullOrEmpty(_currentFolder) && Directory.Exists(_currentFolder))
-                    {
-                        items.AddRange(Directory.GetFiles(_currentFolder));
-                    }
-                }
-                else if (device != null)
-                {
-                    items.AddRange(device.Items);
-                }
-                return items;
-            }
+            get { return GetItems(CurrentDevice, _currentFolder); }
         }
 
         /// <summary>
@@ -213,8 +196,74 @@ namespace Braveren.RenroTia.EditorComponents.Import
         }
 
         /// <summary>
-        /// Captures from a capture device; imports the given items of a device to import from
-        /// (CurrentItems' entries). Other devices start nothing here.
+        /// What a device offers to import from a folder: the files of the folder (their paths) for
+        /// a folder, drive or camera drive; the titles of a disc (their indexes); the files of a
+        /// portable device's folder (an object of the device, its root when none is given); the
+        /// media files found in the folder and the folders below it for the scan for media; the
+        /// download jobs of the cloud library's queue for the cloud; else the device's own items.
+        /// </summary>
+        public IList GetItems(MediaDevice device, string folder)
+        {
+            List<object> items = new List<object>();
+            DVDBDDevice disc = device as DVDBDDevice;
+            WpdDevice wpd = device as WpdDevice;
+            ScanForMediaDevice scan = device as ScanForMediaDevice;
+            if (disc != null)
+            {
+                for (int title = 0; title < disc.GetTitlesCount(); title++)
+                {
+                    items.Add(title);
+                }
+            }
+            else if (device is FileSystemDevice || device is HDDDevice || device is VolumeDevice)
+            {
+                if (!String.IsNullOrEmpty(folder) && Directory.Exists(folder))
+                {
+                    items.AddRange(Directory.GetFiles(folder));
+                }
+            }
+            else if (wpd != null)
+            {
+                items.AddRange(wpd.GetFileDeviceItems(String.IsNullOrEmpty(folder) ? WpdFolderDeviceItem.RootIdentifier : folder));
+            }
+            else if (scan != null)
+            {
+                if (scan.ValidExtensions.Count == 0)
+                {
+                    // The media the program imports: video, audio and pictures.
+                    IMediaImportAccess access = PublicInterface.Get<IMediaImportAccess>();
+                    foreach (string extension in access.GetSupportedFileExtensions(AssetImportFileType.Video | AssetImportFileType.Audio | AssetImportFileType.Photo))
+                    {
+                        scan.ValidExtensions.Add(extension.ToLower());
+                    }
+                }
+                if (!String.IsNullOrEmpty(folder))
+                {
+                    ScanFolder(scan, folder, items);
+                }
+            }
+            else if (device is CloudDevice)
+            {
+                IULSCloudConnector connector = PublicInterface.Get<IULSCloudConnector>();
+                foreach (IULSFileTransferJob job in connector.FileTransferJobQueue)
+                {
+                    if (job.TransferDirection == FileTransferDirection.download)
+                    {
+                        items.Add(job);
+                    }
+                }
+            }
+            else if (device != null)
+            {
+                items.AddRange(device.Items);
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// Captures from a capture device; imports the given items of a device to import from, to
+        /// scan or to download from (CurrentItems' entries); makes the stop-motion project's video
+        /// from the stop-motion device. Other devices start nothing here.
         /// </summary>
         public void Start(IEnumerable selectedItems)
         {
@@ -226,9 +275,10 @@ namespace Braveren.RenroTia.EditorComponents.Import
             {
                 _captureManager.Settings = CreateCaptureSettings();
             }
-            else if (_taskManager.Mode == TaskMode.Import)
+            else if (_taskManager.Mode == TaskMode.Import || _taskManager.Mode == TaskMode.ScanAndImoprt
+                || _taskManager.Mode == TaskMode.DownloadAndImport || _taskManager.Mode == TaskMode.StopMotion)
             {
-                ImportTask task = CreateImportTask(CurrentDevice, selectedItems);
+                ImportTask task = _taskManager.Mode == TaskMode.StopMotion ? CreateStopMotionTask(CurrentDevice) : CreateImportTask(CurrentDevice, selectedItems);
                 if (task.IsEmpty)
                 {
                     return;
@@ -248,16 +298,21 @@ namespace Braveren.RenroTia.EditorComponents.Import
         }
 
         /// <summary>
-        /// One import item a file path, or a title index of a disc, all reading the screen's
-        /// settings. A disc title whose stream cannot be opened is left out, and so is an item of
-        /// another kind (a portable device's), which this screen does not import.
+        /// The import items of GetItems' entries, all reading the screen's settings: a title of a
+        /// disc (one whose stream cannot be opened is left out), a file of a portable device, a
+        /// file the scan for media found, a download job's files (each waited for, then moved into
+        /// its media's folder and imported), else a file path. The scan's items are given settings
+        /// of their own, since a scan item sets its settings' action to ignore duplicates.
         /// </summary>
         public ImportTask CreateImportTask(MediaDevice device, IEnumerable items)
         {
             ImportTask task = new ImportTask();
             DVDBDDevice disc = device as DVDBDDevice;
+            ScanForMediaDevice scan = device as ScanForMediaDevice;
+            ImportSettings scanSettings = new ImportSettings();
             foreach (object item in items)
             {
+                IULSFileTransferJob job = item as IULSFileTransferJob;
                 if (disc != null)
                 {
                     int title = (int)item;
@@ -268,11 +323,60 @@ namespace Braveren.RenroTia.EditorComponents.Import
                         task.Enqueue(discItem);
                     }
                 }
+                else if (item is WpdFileDeviceItem)
+                {
+                    task.Enqueue(new WpdItem((WpdDevice)device, (WpdFileDeviceItem)item, _settings));
+                }
+                else if (job != null)
+                {
+                    IULSFileTransferJobQueue queue = PublicInterface.Get<IULSCloudConnector>().FileTransferJobQueue;
+                    foreach (IULSFileTransferItem file in job.FileTransferItemList)
+                    {
+                        task.Enqueue(new CloudDownloadItem((CloudDevice)device, _settings, queue, job, file));
+                        task.Enqueue(new CloudImportItem((CloudDevice)device, _settings, file.LocalFilePath, file.FileType));
+                    }
+                }
+                else if (item is string && scan != null)
+                {
+                    task.Enqueue(new ScanForMediaItem(scan, (string)item, scanSettings));
+                }
                 else if (item is string)
                 {
                     task.Enqueue(new FileItem((string)item, device, _settings));
                 }
             }
+            return task;
+        }
+
+        /// <summary>
+        /// The video of the stop-motion project the screen was opened on (ActiveMode StopMotion):
+        /// its frames are the pictures in the folder named after the project beside the project
+        /// file, numbered from 0 ("Clay/Clay(0).jpg", "Clay/Clay(1).jpg", ... for
+        /// "Clay.StopMotion.axp"), shot at 12 a second and written at 25 video frames a second
+        /// into "Clay.avi". Empty in another mode or without frames.
+        /// </summary>
+        public ImportTask CreateStopMotionTask(MediaDevice device)
+        {
+            ImportTask task = new ImportTask();
+            if (ActiveMode != ImportMode.StopMotion || String.IsNullOrEmpty(StopMotionProjectFilePath))
+            {
+                return task;
+            }
+            string project = ProjectFileTypes.GetFileNameWithoutProjectExtension(StopMotionProjectFilePath);
+            string folder = Path.Combine(Path.GetDirectoryName(StopMotionProjectFilePath), project);
+            string[] firstFrame = Directory.Exists(folder) ? Directory.GetFiles(folder, project + "(0).*") : new string[0];
+            if (firstFrame.Length == 0)
+            {
+                return task;
+            }
+            string extension = Path.GetExtension(firstFrame[0]);
+            long size = 0;
+            foreach (string frame in Directory.GetFiles(folder, project + "(*)" + extension))
+            {
+                size += new FileInfo(frame).Length;
+            }
+            task.Enqueue(new StopMotionVideoItem(project + ".avi", folder, project, extension,
+                StopMotionVideoFramerate, StopMotionPlaybackFramerate, size * StopMotionVideoFramerate / StopMotionPlaybackFramerate, device, _settings));
             return task;
         }
 
@@ -379,9 +483,44 @@ namespace Braveren.RenroTia.EditorComponents.Import
             {
                 _currentFolder = ((VolumeDevice)device).DriveLetter;
             }
+            else if (device is WpdDevice)
+            {
+                // A portable device is opened when shown; it offers the files of its root.
+                ((WpdDevice)device).Connect();
+                _currentFolder = WpdFolderDeviceItem.RootIdentifier;
+            }
             OnPropertyChanged("CurrentDevice");
             OnPropertyChanged("CurrentFolder");
             OnPropertyChanged("CurrentItems");
+        }
+
+        /// <summary>
+        /// The files of a folder that the scan takes for media, then those of its folders, as far
+        /// as the scan may enter them; a folder that cannot be read is passed over.
+        /// </summary>
+        private static void ScanFolder(ScanForMediaDevice scan, string folder, List<object> items)
+        {
+            if (!Directory.Exists(folder) || !scan.IsDirectoryAccessAllowed(folder))
+            {
+                return;
+            }
+            try
+            {
+                foreach (string file in Directory.GetFiles(folder))
+                {
+                    if (scan.IsValidImportFile(file))
+                    {
+                        items.Add(file);
+                    }
+                }
+                foreach (string subfolder in Directory.GetDirectories(folder))
+                {
+                    ScanFolder(scan, subfolder, items);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         private void OnDeviceChanged(object sender, DeviceChangeEventArgs e)
@@ -401,6 +540,9 @@ namespace Braveren.RenroTia.EditorComponents.Import
             }
             OnPropertyChanged("UnimportedFiles");
         }
+
+        private const int StopMotionVideoFramerate = 25;
+        private const int StopMotionPlaybackFramerate = 12;
 
         private ImportMode _activeMode = ImportMode.Import;
         private ImportSettings _settings = new ImportSettings();

@@ -89,6 +89,10 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
             {
                 return false;
             }
+            catch (PlatformNotSupportedException)
+            {
+                // Where the platform keeps no access lists (Mono on Linux), no rule can deny.
+            }
 
             return true;
         }
