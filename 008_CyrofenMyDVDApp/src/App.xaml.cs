@@ -168,7 +168,18 @@ namespace Cyrofen.MyDVDApp
             }
             if (LastWorkPageView != _CurrentWorkPageView)
             {
-                workVM.SwitchWorkView(true, false);
+                if (string.IsNullOrEmpty(workVM.ProjectFileName))
+                {
+                    // No project is open (an opened one was refused and closed): the pages have
+                    // nothing to hand over or save, only the listeners move. The page left takes
+                    // the name too, since the refusal waits for a name on it.
+                    workVM.ProjectFileName = vm.SubWndVM.NewProjectFileFullName;
+                    workVM.SetupNotifications(false);
+                    SwitchView(LastWorkPageView);
+                    ((DVDMakerViewModelBase)_ViewManager.GetViewModel(_CurrentWorkPageView)).SetupNotifications(true);
+                }
+                else
+                    workVM.SwitchWorkView(true, false);
                 workVM = (DVDMakerViewModelBase)_ViewManager.GetViewModel(_CurrentWorkPageView);
             }
             workVM.ProjectFileName = vm.SubWndVM.NewProjectFileFullName;

@@ -29,6 +29,27 @@ namespace Tests.Disc
 			Assert.Throws<FileNotFoundException>(() => TransferPackageHelper.Deserialization<TitleTransfer>(path));
 		}
 
+		[Fact]
+		public void ATransferForANewProjectNamesNoProjectFileAndListsEachTitleUnderItsVideoFolder()
+		{
+			// What the disc program keeps of a transfer (AppWindowViewModel.ParseTransferNode) before
+			// it makes the project: the rest of the way runs on WPF. A new project's transfer is not
+			// marked as waiting for the tree, so its titles are added once the project is made.
+			string path = Path.GetTempFileName();
+			File.WriteAllText(path,
+				"<MyDVD><Project name=\"Trip\" discFormat=\"BluRay_BDMV\" path=\"/discs\" isNew=\"true\">" +
+				"<Titles><Title name=\"a.mpg\" videoPath=\"/v\" /><Title name=\"b.mpg\" videoPath=\"/w\" /></Titles>" +
+				"</Project></MyDVD>");
+			TitleTransfer transfer = TransferPackageHelper.Deserialization<TitleTransfer>(path);
+			File.Delete(path);
+			Assert.True(transfer.TransferToNewProject());
+			Assert.Equal(string.Empty, transfer.ComposeFullProjectFileName());
+			Assert.False(transfer.WaitForSelectNode);
+			Assert.Equal(2, transfer.Project.Titles.Count);
+			Assert.Equal("a.mpg", transfer.Project.Titles[0].titleFileName);
+			Assert.Equal("/w", transfer.Project.Titles[1].titleFilePath);
+		}
+
 		private static ChapterItem Mark(string time)
 		{
 			return new ChapterItem { timeMark = time };

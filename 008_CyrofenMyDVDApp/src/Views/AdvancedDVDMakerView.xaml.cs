@@ -3,9 +3,13 @@ using Cyrofen.MyDVDApp.Models;
 using Cyrofen.MyDVDApp.Models.DVDProject;
 using Cyrofen.MyDVDApp.Utility;
 using Cyrofen.MyDVDApp.Utility.General;
+using Cyrofen.MyDVDApp.Utility.General.TransferPackage;
 using Cyrofen.MyDVDApp.ViewModels;
 using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -28,6 +32,11 @@ namespace Cyrofen.MyDVDApp.Views
                 ViewModel.SetDVDMenuEditor(MenuEditorHost);
             };
             DVDProjectManager.Inst.ChapterEditingEvent += OnChapterEditing;
+            DataContextChanged += (s, e) =>
+            {
+                ViewModel.SetAppLoadedForCommandLineAction(AddTransferredTitles);
+                ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+            };
         }
 
         private AdvancedDVDMakerViewModel ViewModel
@@ -79,10 +88,43 @@ namespace Cyrofen.MyDVDApp.Views
             dlg.Filter = UtilityFunction.FileTypeOf_GetMediaFileExtensionForOpenfileDialog();
             if (dlg.ShowDialog(Window.GetWindow(this)) != true)
                 return;
+            AddTitles(dlg.FileNames, node.DSMenuNodeData);
+        }
+
+        /// <summary>
+        /// The view model's command-line action: a transfer from another program (on the command
+        /// line or sent to the running program) is done once its project is there. The view model
+        /// runs it when a new project has been made for the transfer; an opened project hands the
+        /// transfer on again, marked as waiting for the tree. Its titles (each a file name under
+        /// its video folder) go to the root menu as the add-title button adds them, and no
+        /// transfer is pending any more.
+        /// </summary>
+        private void AddTransferredTitles()
+        {
+            TitleTransfer transfer = ViewModel.TransferVideoFromCommandLine as TitleTransfer;
+            if (transfer == null)
+                return;
+            ViewModel.TransferVideoFromCommandLine = null;
+            List<string> files = new List<string>();
+            if (transfer.Project.Titles != null)
+                foreach (TitleNode title in transfer.Project.Titles)
+                    files.Add(Path.Combine(title.titleFilePath, title.titleFileName));
+            AddTitles(files, 0);
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            TitleTransfer transfer = ViewModel.TransferVideoFromCommandLine as TitleTransfer;
+            if (e.PropertyName == "TransferVideoFromCommandLine" && transfer != null && transfer.WaitForSelectNode)
+                AddTransferredTitles();
+        }
+
+        private void AddTitles(IEnumerable<string> files, int menuButtonID)
+        {
             try
             {
-                foreach (string file in dlg.FileNames)
-                    DVDProjectManager.Inst.AddTitleToProject(file, node.DSMenuNodeData, true);
+                foreach (string file in files)
+                    DVDProjectManager.Inst.AddTitleToProject(file, menuButtonID, true);
             }
             catch (UETitlesReachLimitedException ex)
             {
