@@ -26,6 +26,25 @@ namespace Braveren.TaltaNia.AssetDb
 		Single				= UseAsFilter,
 		Transition			= UseAsTransition,
 		Multi				= UseAsMulti,
+		Source				= UseAsSource,
+		kDbEffectTypeFilter	= UseAsFilter,
+		EffectFlagVideo		= Video,
+		EffectFlagAudio		= Audio,
+
+		// The libraries' own effect kinds, each a bit of its own.
+		Editor				= 0x00000400,
+		InTransition		= 0x00000800,
+		OutTransition		= 0x00001000,
+		Generator			= 0x00002000,
+		EffectClass_Correction	= 0x00004000,
+		EffectClass_Component	= 0x00008000,
+		EffectClass_Stylize		= 0x00010000,
+		Motion				= 0x00020000,
+		Look				= 0x00040000,
+		eEffectTypeStateless	= 0x00080000,
+		eEffectTypeStateful		= 0x00100000,
+		EffectFlagApplyTimeline	= 0x00200000,
+		EffectFlagApplyMedia	= 0x00400000,
 	};
 #endregion
 
@@ -143,6 +162,18 @@ namespace Braveren.TaltaNia.AssetDb
 		MediaClip					= 0x4000000000000,
 		// The record is marked for an automatic scene detection once its import has completed.
 		AutoSceneDetect				= 0x8000000000000,
+		// The tag queries leave records with this bit out; the database sets it on none.
+		Active						= 0x10000000000000,
+		// The effect watcher sets these on the effects the effect manager hands out: present and
+		// usable, listed (not an internal operator), of a known usage.
+		Available					= 0x20000000000000,
+		FullyOnline					= 0x40000000000000,
+		Visible						= 0x80000000000000,
+		KnownFxType					= 0x100000000000000,
+		// The record is a Soundstage music piece; the audio category leaves such records out.
+		IsSoundstage				= 0x200000000000000,
+		// The record stands for a folder, not a media file (FileStateValue.FsvFolder).
+		Folder						= 0x400000000000000,
 
 		// Other names the callers use for the bits above.
 		Normal						= None,

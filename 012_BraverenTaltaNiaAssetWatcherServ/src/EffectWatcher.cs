@@ -56,6 +56,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
 		private IEffectManager _effman;
         private Dictionary<OperatorCategory, UInt32> _assetTypeDict;
 
+        // The status bits a preset takes over from its operator's record.
+        private const DbRecordStatusFlags PresetStatusFlags = DbRecordStatusFlags.Available | DbRecordStatusFlags.FullyOnline
+            | DbRecordStatusFlags.Visible | DbRecordStatusFlags.KnownFxType;
+
         private readonly OperatorId DreamGlowID = new OperatorId(new Guid("35E7CE00-4872-11d0-90C3-0000E8CE8250"), new Guid("2DC23B55-DCF2-4107-B7FE-6B30452AA741"), new Guid("2DC23B55-DCF2-4107-B7FE-6B30452AA741"));
 
         string SoundStageID = "SoundStage";
@@ -630,6 +634,17 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				{
 		            fxRecord.StatusFlags |= DbRecordStatusFlags.OperatorLocked;
 				}
+				// An operator the effect manager hands out is present and usable; a named one is
+				// listed, and one of a known usage is a known effect type. Its presets take these over.
+				fxRecord.StatusFlags |= DbRecordStatusFlags.Available | DbRecordStatusFlags.FullyOnline;
+				if (!bInternal)
+				{
+					fxRecord.StatusFlags |= DbRecordStatusFlags.Visible;
+				}
+				if ((fxRecord.TypeFlags & (DbEffectTypeFlags.Transition | DbEffectTypeFlags.Single | DbEffectTypeFlags.Multi)) != 0)
+				{
+					fxRecord.StatusFlags |= DbRecordStatusFlags.KnownFxType;
+				}
 
 				IRecordConfigHelper iRCH = PublicInterface.Get<IRecordConfigHelper>();
 				// If the record config helper is not available yet and the queue still exists, the
@@ -740,6 +755,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				{
 					subRecord.StatusFlags |= DbRecordStatusFlags.Invisible;
 				}
+				subRecord.StatusFlags |= fxRecord.StatusFlags & PresetStatusFlags;
 				foreach(String tag in iEDT.SystemTags)
 				{
 				    subRecord.GetSystemTagList(SystemTagsClass.SysCollection).Add(tag);
@@ -785,6 +801,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 					{
 						dbSubRecord.StatusFlags |= DbRecordStatusFlags.Invisible;
 					}
+					dbSubRecord.StatusFlags |= fxRecord.StatusFlags & PresetStatusFlags;
 					if ((fxRecord.StatusFlags & DbRecordStatusFlags.OperatorLocked) == DbRecordStatusFlags.OperatorLocked)
 					{
 						dbSubRecord.StatusFlags |= DbRecordStatusFlags.OperatorLocked;

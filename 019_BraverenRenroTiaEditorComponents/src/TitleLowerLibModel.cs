@@ -169,7 +169,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // GetAssetType always returns a value for Looks, so .Value cannot throw here.
                 _lowerLibraryModel.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { titleLookTypeInfo.Value });                
                 //Set the Effect Types, Formats and Categories for the Media Library
-                _lowerLibraryModel.CurrentViewFilter.EffectFlags = Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.UseAsFilter;
+                _lowerLibraryModel.CurrentViewFilter.EffectFlags = Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.eEffectTypeStateless | Braveren.TaltaNia.AssetDb.DbEffectTypeFlags.eEffectTypeStateful;
 
                 ((INotifyPropertyChanged)_lowerLibraryModel).PropertyChanged += new PropertyChangedEventHandler(OnLowerLibraryModel_PropertyChanged);
 
@@ -383,7 +383,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 // Categories are built only when both a category list and an asset type exist.
                 // Otherwise Categories becomes null.
-                categories = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.UseAsFilter, oType.Value, SelectCategoryCommand, catList, null);
+                categories = FxCategoriesCollection.GetCategories(DbEffectTypeFlags.eEffectTypeStateless, oType.Value, SelectCategoryCommand, catList, null);
             }
 
             // The My Looks category is added only for looks, only when the built collection does

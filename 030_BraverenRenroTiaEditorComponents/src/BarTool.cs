@@ -392,7 +392,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         {
             foreach (var dbObject in dbObjects)
             {
-                if ((dbObject.Record.StatusFlags & DbRecordStatusFlags.None) != 0)
+                if ((dbObject.Record.StatusFlags & FileStateValue.FsvFolder) != 0)
                     continue;
                 if (dbObject.Record.AssetType == SmartModel.AudioAssetType ||
                     dbObject.Record.AssetType == SmartModel.SoundStageAssetType)

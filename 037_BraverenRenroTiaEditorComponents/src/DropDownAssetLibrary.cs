@@ -160,7 +160,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // The panel filters reset this to None, while the category filters set Visible
                 // again for effects.
-                M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Visible;
 
                 M_Lib.BrowserItemTapped += Library_BrowserItemTapped;
                 M_Lib.PropertyChanged += Library_PropertyChanged;
@@ -223,7 +223,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // returns null for any other value and .Value would throw.
                 uint? type = GetAssetType(DropDownAssetType);
                 M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(type.Value);
-                M_Lib.CurrentViewFilter.EffectFlags = DbEffectTypeFlags.UseAsFilter;
+                M_Lib.CurrentViewFilter.EffectFlags = DbEffectTypeFlags.Motion | DbEffectTypeFlags.Look;
 
                 RebuildLibCategories();
             }
@@ -625,7 +625,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         M_Lib.ItemDisplayOptions = ItemDisplayOptions.ThumbnailNameWrapped;
                         M_Lib.SortKey = BrowserSortKey.Name;
                         M_Lib.CurrentViewFilter.MediaTypeMask = new Api.AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
-                        M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                        M_Lib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Visible;
                     }
                     // This branch returns before the view update below, so the filter and type
                     // changes here take effect only when the library refreshes on its own.
@@ -726,7 +726,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (list != null && type != null)
             {
                 cats = FxCategoriesCollection.GetCategories(
-                    DbEffectTypeFlags.UseAsFilter, type.Value, SelectCategoryCommand, list, null);
+                    DbEffectTypeFlags.Motion, type.Value, SelectCategoryCommand, list, null);
             }
             Categories = cats;
         }

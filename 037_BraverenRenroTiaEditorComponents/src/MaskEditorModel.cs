@@ -382,7 +382,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                                                     AssetDbHelper.GetTypeId("Transition"),
                                                                     AssetDbHelper.GetTypeId("Filter"),
                                                                 });
-                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.FullyOnline;
 
                 AddNestedModel(M_EffectLib);
 

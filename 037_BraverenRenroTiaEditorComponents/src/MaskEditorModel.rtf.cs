@@ -121,7 +121,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // The type mask is set to Filter even when the category is a Transition, so
                     // only filter records are listed under either category type.
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Visible;
                 }
                 else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))
                 {

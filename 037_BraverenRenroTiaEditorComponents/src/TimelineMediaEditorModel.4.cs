@@ -691,7 +691,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           {
             M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { AssetDbHelper.GetTypeId("Transition") });
           }
-          M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+          M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.Available;
         }
       }
       else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))

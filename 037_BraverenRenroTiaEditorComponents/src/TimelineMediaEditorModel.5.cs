@@ -176,7 +176,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 // The library lists the effects a clip takes as its filter, of the editor's kind:
                 // for example, Video gives UseAsFilter | Video.
-                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.UseAsFilter : (AssetDb.DbEffectTypeFlags.UseAsFilter | AssetDb.DbEffectTypeFlags.UseAsFilter)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.Video : AssetDb.DbEffectTypeFlags.Audio);
+                this.M_EffectLib.CurrentViewFilter.EffectFlags = ((this.IsEffectEditorMode || this.IsTransitionInMode || this.IsTransitionOutMode) ? AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline : (AssetDb.DbEffectTypeFlags.EffectFlagApplyTimeline | AssetDb.DbEffectTypeFlags.EffectFlagApplyMedia)) | ((EffectCategories == SourceCategories.Video) ? AssetDb.DbEffectTypeFlags.EffectFlagVideo : AssetDb.DbEffectTypeFlags.EffectFlagAudio);
                 OnPropertyChanged("ShowEffectLibrary");
             }
         }

@@ -293,7 +293,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             pinnedGroups.Add(AddCategory(videoFilter, "Video" + GroupTreeModel.PinTreeNameSuffix, true, false));
             
             CustomFilterDescription audioFilter = new CustomFilterDescription(new AssetTypeSet("Audio", _assetTypeRegistry.GetTypeIdByName("Audio")), uiHints);
-            audioFilter.ExcludedRecordFlags = DbRecordStatusFlags.IsTripleScoop | DbRecordStatusFlags.IsMuserk;
+            audioFilter.ExcludedRecordFlags = DbRecordStatusFlags.IsSoundstage | DbRecordStatusFlags.IsTripleScoop | DbRecordStatusFlags.IsMuserk;
 
             mediaGroups.Add(AddCategory(audioFilter, "Audio", true, false));
 

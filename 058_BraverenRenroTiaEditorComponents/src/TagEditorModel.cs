@@ -1363,7 +1363,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 {
                     query += "<SELECT FIELD=\"Tag\" CONDITION=\"EQU\">" + AssetDbHelper.XmlEscape(ApplySystemTagClassId(tags[0])) + "</SELECT>";
                 }
-                query += "<SELECT FIELD=\"Status\" CONDITION=\"TNT\">" + DbRecordStatusFlags.Deleted.ToString("x") + "</SELECT></AND>";
+                query += "<SELECT FIELD=\"Status\" CONDITION=\"TNT\">" + DbRecordStatusFlags.Active.ToString("x") + "</SELECT></AND>";
                 IAssetDbQuery queryService = PublicInterface.Get<IAssetDbQuery>();
                 List<uint> dbIds = queryService.Query(query);
 
@@ -1401,7 +1401,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // to count all items the tag is associated with, we must account for system tags
                 string query =
                     "<AND><SELECT FIELD=\"Tag\" CONDITION=\"EQU\">" + AssetDbHelper.XmlEscape(ApplySystemTagClassId(tag.Label)) + "</SELECT>" +
-                    "<SELECT FIELD=\"Status\" CONDITION=\"TNT\">" + DbRecordStatusFlags.Deleted.ToString("x") + "</SELECT></AND>";
+                    "<SELECT FIELD=\"Status\" CONDITION=\"TNT\">" + DbRecordStatusFlags.Active.ToString("x") + "</SELECT></AND>";
                 List<uint> dbIds = _assetDbQuery.Query(query);
                 tag.Count = dbIds.Count;
 

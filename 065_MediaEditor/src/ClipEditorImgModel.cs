@@ -735,18 +735,18 @@ namespace MediaEditor
             if (M_EffectLib != null)
             {
                 M_EffectLib.CurrentViewFilter.EffectFlags = 
-                    DbEffectTypeFlags.UseAsFilter
-                    | DbEffectTypeFlags.UseAsFilter
-                    | DbEffectTypeFlags.UseAsFilter
+                    DbEffectTypeFlags.EffectClass_Correction
+                    | DbEffectTypeFlags.EffectClass_Component
+                    | DbEffectTypeFlags.EffectClass_Stylize
                     ;
                 OnPropertyChanged("ShowEffectLibrary");
             }
             if (M_CompactLibrary != null)
             {
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.EffectFlags =
-                    DbEffectTypeFlags.UseAsFilter
-                    | DbEffectTypeFlags.UseAsFilter
-                    | DbEffectTypeFlags.UseAsFilter
+                    DbEffectTypeFlags.EffectClass_Correction
+                    | DbEffectTypeFlags.EffectClass_Component
+                    | DbEffectTypeFlags.EffectClass_Stylize
                     ;
             }
         }

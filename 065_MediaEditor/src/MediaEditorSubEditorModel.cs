@@ -77,7 +77,7 @@ namespace MediaEditor
                     // By default the library lists both transitions and filters.
                     // SetFXLibraryFilter narrows this to one type once a category is picked.
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(new uint[] { AssetDbHelper.GetTypeId("Transition"), AssetDbHelper.GetTypeId("Filter") });
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.KnownFxType;
                     AddNestedModel((IModel)M_EffectLib);
                     M_EffectLib.BrowserItemTapped += EffectsLibrary_BrowserItemTapped;
                     M_EffectLib.PropertyChanged += EffectsLibrary_PropertyChanged;
@@ -2638,7 +2638,7 @@ namespace MediaEditor
                         {
                             M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Transition"));
                         }
-                            M_EffectLib.CurrentViewFilter.RequiredStatusFlags = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.None;
+                            M_EffectLib.CurrentViewFilter.RequiredStatusFlags = Braveren.TaltaNia.AssetDb.DbRecordStatusFlags.KnownFxType;
                     }
                 }
                 else if (effectCategory.AssetType == AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString))
@@ -2724,8 +2724,8 @@ namespace MediaEditor
             {
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId("Filter"));
                 M_CompactLibrary.LibraryModel.CurrentViewFilter.EffectFlags =
-                    (IsEffectEditorMode ? DbEffectTypeFlags.UseAsFilter : DbEffectTypeFlags.UseAsTransition | DbEffectTypeFlags.UseAsTransition) |
-                        ((EffectCategories == SourceCategories.Source) ? DbEffectTypeFlags.UseAsSource : DbEffectTypeFlags.UseAsSource);
+                    (IsEffectEditorMode ? DbEffectTypeFlags.Editor : DbEffectTypeFlags.InTransition | DbEffectTypeFlags.OutTransition) |
+                        ((EffectCategories == SourceCategories.Source) ? DbEffectTypeFlags.Source : DbEffectTypeFlags.Generator);
             }
         }
 
