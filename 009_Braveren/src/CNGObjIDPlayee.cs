@@ -204,8 +204,9 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     {
         // Only these change types clear caches. Any other type is ignored.
         if (e.ChangeType == DocumentChangeType.Modified
-            || e.ChangeType == DocumentChangeType.SegmentInserted
-            || e.ChangeType == DocumentChangeType.Modifed_Simulate
+            || e.ChangeType == DocumentChangeType.Inserted
+            || e.ChangeType == DocumentChangeType.Deleted
+            || e.ChangeType == DocumentChangeType.SimulateChange
             || e.ChangeType == DocumentChangeType.Reloaded
             || e.ChangeType == DocumentChangeType.RecompileRequired)
         {
@@ -224,7 +225,7 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
                 if (changedInfo.ObjectId == _id)
                 {
                     _forceRecompile = (e.ChangeType == DocumentChangeType.RecompileRequired);
-                    _simulate = (e.ChangeType == DocumentChangeType.Modifed_Simulate);
+                    _simulate = (e.ChangeType == DocumentChangeType.SimulateChange);
 
                     if (ResDebug.Is_wPrintf_User_Level_Active(TraceModule, TraceLevel))
                     {

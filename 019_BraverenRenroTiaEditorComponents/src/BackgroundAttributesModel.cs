@@ -735,7 +735,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // Selection changes and closing do not alter the background, so no reload happens for
             // them.
             if (changedArgs.ChangeType == DocumentChangeType.SelectionChanged ||
-                changedArgs.ChangeType == DocumentChangeType.Close)
+                changedArgs.ChangeType == DocumentChangeType.Closed ||
+                changedArgs.ChangeType == DocumentChangeType.Closing)
             {
                 return;
             }

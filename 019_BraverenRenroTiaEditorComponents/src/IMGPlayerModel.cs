@@ -2882,8 +2882,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			base.OnDocumentChangedUIThread(NewDocument, changedArgs);
 			// Resolution and frame-rate changes are ignored here; the resolution is re-read in
 			// UpdateDocument only when it concerns this source.
-			if (changedArgs.ChangeType == DocumentChangeType.Modified ||
-                    changedArgs.ChangeType == DocumentChangeType.Metadata)
+			if (changedArgs.ChangeType == DocumentChangeType.OBJECT_RESOLUTION_CHANGED ||
+                    changedArgs.ChangeType == DocumentChangeType.OBJECT_VIDEO_FRAME_RATE_CHANGED)
 			{ // this change doesn't apply because the title is being edited through a different object
 				return;
 			}
@@ -2902,7 +2902,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					{
 						// Only the first resolution change for this source matters, since the
 						// format is re-read once.
-						if (ob.ChangeType == ObjectChangeType.Modified && ob.ObjectId == Adapter.SourceID)
+						if (ob.ChangeType == ObjectChangeType.eOCT_OBJECT_RESOLUTION_CHANGED && ob.ObjectId == Adapter.SourceID)
 						{
 							OnGetVideoFormat();
 							break;

@@ -969,7 +969,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
 			// These change types are skipped here and do not trigger a document refresh.
 			if (changedArgs.ChangeType == DocumentChangeType.SelectionChanged
-				|| changedArgs.ChangeType == DocumentChangeType.UndoRedo
+				|| changedArgs.ChangeType == DocumentChangeType.kDocUndoableAction
 				|| changedArgs.ChangeType == DocumentChangeType.Modified)
 				return;
 			UpdateDocument();

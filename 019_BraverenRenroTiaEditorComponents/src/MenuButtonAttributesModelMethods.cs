@@ -100,8 +100,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
       // The Document property is passed here rather than the document argument.
       base.OnDocumentChangedUIThread(Document, changedArgs);
       
-      // Selection changes (of series, episode or instance) leave the button panel as it is.
-      if(changedArgs.ChangeType == DocumentChangeType.SelectionChanged)
+      // Series, episode and instance selection changes leave the button panel as it is.
+      if(changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectSeries ||
+        changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectEpisode ||
+        changedArgs.ChangeType == DocumentChangeType.kDocumentChangedSelectInstance)
       {
         return;
       }

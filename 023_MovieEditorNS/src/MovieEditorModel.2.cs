@@ -449,7 +449,7 @@ namespace MovieEditorNS
             bool needRefreshMask = false;
             // Dirty-state and clip-info changes skip the mask, sub-project and preview refresh.
             // Undo and redo skip only the mask and colour-grade view update.
-            if (changeType != DocumentChangeType.Metadata && changeType != DocumentChangeType.Metadata)
+            if (changeType != DocumentChangeType.DirtyState && changeType != DocumentChangeType.ClipInfo)
             {
                 if (changeType != DocumentChangeType.UndoRedo)
                 {
@@ -460,7 +460,7 @@ namespace MovieEditorNS
 
                 CheckSubProjectValid();
 
-                if (changeType != DocumentChangeType.Metadata)
+                if (changeType != DocumentChangeType.ClipInfo)
                 {
                     RefreshPreviewContent(forceOpen);
                 }
@@ -468,7 +468,7 @@ namespace MovieEditorNS
 
             // The colour-grade viewer is refreshed on its own only when the mask path above did
             // not run, which in practice means undo and redo.
-            if (!needRefreshMask && changeType != DocumentChangeType.Metadata && changeType != DocumentChangeType.Metadata)
+            if (!needRefreshMask && changeType != DocumentChangeType.ClipInfo && changeType != DocumentChangeType.DirtyState)
             {
                 RefreshColorGradeViewer();
             }

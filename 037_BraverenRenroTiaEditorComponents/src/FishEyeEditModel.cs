@@ -686,7 +686,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A null argument is treated as Undo, so it still forces a full refresh.
             switch((changedArgs != null) ? changedArgs.ChangeType : DocumentChangeType.Undo)
             {
-                case DocumentChangeType.Reloaded:
+                case DocumentChangeType.Redo:
+                case DocumentChangeType.ChangeRootAndIdsConversion:
                 case DocumentChangeType.Undo:
                     // After undo, redo or id conversion the held snapshots are stale. Track and
                     // clip are looked up again by ObjectId and become null if they no longer

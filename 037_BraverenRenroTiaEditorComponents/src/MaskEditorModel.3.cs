@@ -721,7 +721,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ResetEffect();
             switch (type)
             {
-                case DocumentChangeType.Reloaded:
+                case DocumentChangeType.ChangeTypeSequenceParent:
                     {
                         Refresh3DProperty(true);
                         if (RefreshShapeEvent != null)
@@ -729,7 +729,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     }
                 case DocumentChangeType.Modified:
-                case DocumentChangeType.SegmentInserted:
+                case DocumentChangeType.ChangeTypeTracksChanged:
                 case DocumentChangeType.UndoRedo:
                     {
                         // Shape listeners get an undo/redo notice before the selection is

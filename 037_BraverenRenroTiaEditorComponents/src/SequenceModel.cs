@@ -421,7 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // bChanging runs the duration change as a simulation while dragging. A final call with
             // false commits it.
             cmd.Simulate = bChanging;
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.WILDTRACK);
             cmd.SetSequence(sequence.ObjectId);
 
             CommandSequence.Execute(cmd);
@@ -1313,7 +1313,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             ObjectChangeType changeType = info.ChangeType;
-            if (changeType == ObjectChangeType.Modified)
+            if (changeType == ObjectChangeType.SequenceProperties)
             {
                 // A format change caused by sequence properties queues a full view refresh, which
                 // runs after the current change pass.
@@ -1585,7 +1585,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 // With IsListenToSimulation off, sequence and effect simulation changes are
                 // ignored completely, and views stay on the committed state.
-                if (!IsListenToSimulation && (changeType == DocumentChangeType.Simulate_Start || changeType == DocumentChangeType.Modifed_Simulate))
+                if (!IsListenToSimulation && (changeType == DocumentChangeType.SequenceSimulation || changeType == DocumentChangeType.Modifed_Simulate))
                     return;
 
                 bool bForceRefresh = false;
@@ -1634,7 +1634,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void BeginDocumentChangesProcessing(DocumentChangeType changeType, IList<ObjectChangedInfo> changedInfos)
         {
-            if (changeType == DocumentChangeType.Simulate_Start || changeType == DocumentChangeType.Modifed_Simulate)
+            if (changeType == DocumentChangeType.SequenceSimulation || changeType == DocumentChangeType.Modifed_Simulate)
             {
                 IsDocumentSimulating = true;
             }
@@ -1690,7 +1690,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case DocumentChangeType.Modifed_Simulate:
                     viewChangeStates = ViewChangeStates.Simulation;
                     break;
-                case DocumentChangeType.Simulate_Start:
+                case DocumentChangeType.SequenceSimulation:
                     viewChangeStates = ViewChangeStates.Transition;
                     break;
                 case DocumentChangeType.Refresh:
@@ -1712,7 +1712,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Only sequence simulations get the extra simulate refresh. Effect simulations go
             // through the normal refresh with the Simulation state.
-            if (changeType == DocumentChangeType.Simulate_Start)
+            if (changeType == DocumentChangeType.SequenceSimulation)
             {
                 OnSimulateRefreshView(changedInfos, viewChangeStates, bForceRefresh);
             }

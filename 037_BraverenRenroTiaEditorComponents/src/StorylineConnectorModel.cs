@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         // These change types leave the connection as it is; every other document change recomputes
         // it.
         case DocumentChangeType.Modified:
-        case DocumentChangeType.Metadata:
+        case DocumentChangeType.Locking:
           return;
 
         default:

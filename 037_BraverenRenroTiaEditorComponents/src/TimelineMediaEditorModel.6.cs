@@ -485,7 +485,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             var command = commandRegistry.CreateCommand<ISequenceAdjustTransitionCommand>();
             command.Simulate = isSimulate;
-            command.SetEditMode(SequenceEditMode.Overwrite);
+            command.SetEditMode(SequenceEditMode.DragTransition);
             command.SetSequence(_seq.ObjectId);
             command.TrackIndex = _trackIndex;
             command.ClipIndex = curClipIndex;
@@ -646,7 +646,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // A null argument is treated as a State change. Note that the loop below still reads
             // e.ChangedObjectIds.
-            DocumentChangeType changeType = e != null ? e.ChangeType : DocumentChangeType.Refresh;
+            DocumentChangeType changeType = e != null ? e.ChangeType : DocumentChangeType.State;
             _isUndoRedo = (changeType == DocumentChangeType.UndoRedo);
 
             if (Document == null || !IsActive)
@@ -664,7 +664,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Property-only changes take a light path: recolour or retime the transition, then
             // skip the full refresh. TimeRemapping and PanAndZoom fall through to the full
             // handling.
-            if (changeType == DocumentChangeType.Modifed_Simulate && CurEditEffect != CurEditEffectType.TimeRemapping && CurEditEffect != CurEditEffectType.PanAndZoom)
+            if (changeType == DocumentChangeType.NodeProperty && CurEditEffect != CurEditEffectType.TimeRemapping && CurEditEffect != CurEditEffectType.PanAndZoom)
             {
                 if (CurEditEffect == CurEditEffectType.Color)
                 {
@@ -686,8 +686,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _isUpdated = false;
             switch (changeType)
             {
-                case DocumentChangeType.Refresh:
-                case DocumentChangeType.Modifed_Simulate:
+                case DocumentChangeType.State:
+                case DocumentChangeType.NodeProperty:
                 case DocumentChangeType.Modified:
                 case DocumentChangeType.UndoRedo:
                     bool isClipRangeChanged = false;

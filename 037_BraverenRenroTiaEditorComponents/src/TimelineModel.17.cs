@@ -398,7 +398,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ObjectChangeType changeType = info.ChangeType;
             switch (changeType)
             {
-                case ObjectChangeType.DependentModified:
+                case ObjectChangeType.AddDeleteChildObject:
                     // The marker list is rebuilt only when child objects were added or deleted.
                     Marker_Update();
                     break;

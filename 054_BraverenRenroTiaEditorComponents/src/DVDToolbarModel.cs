@@ -764,7 +764,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
             // Refresh and TransformationApplied changes are skipped; every other change type pulls
             // the object changes from the document.
             if (ChangedArgs.ChangeType == DocumentChangeType.Refresh
-                || ChangedArgs.ChangeType == DocumentChangeType.Modified)
+                || ChangedArgs.ChangeType == DocumentChangeType.TransformationApplied)
             {
                 return;
             }

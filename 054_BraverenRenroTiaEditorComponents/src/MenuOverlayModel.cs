@@ -814,7 +814,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
             // Closed documents and deleted objects do not trigger a refresh pull here.
             if (ChangedArgs.ChangeType == DocumentChangeType.Close ||
-                ChangedArgs.ChangeType == DocumentChangeType.Modified)
+                ChangedArgs.ChangeType == DocumentChangeType.OBJECT_DELETED)
             {
                 return;
             }

@@ -67,10 +67,34 @@ namespace Braveren.TaltaNia
         // The engine must compile the changed object's graph again before it plays.
         RecompileRequired = 23,
 
+        // The editors' own change kinds, each a value of its own.
+        Redo = 24,
+        Closing = 25,
+        Deleted = 26,
+        DirtyState = 27,
+        ClipInfo = 28,
+        Locking = 29,
+        State = 30,
+        NodeProperty = 31,
+        SequenceSimulation = 32,
+        TransformationApplied = 33,
+        OBJECT_RESOLUTION_CHANGED = 34,
+        OBJECT_VIDEO_FRAME_RATE_CHANGED = 35,
+        ChangeTypeTracksChanged = 36,
+        ChangeTypeSequenceParent = 37,
+        ChangeRootAndIdsConversion = 38,
+        kDocUndoableAction = 39,
+        kDocumentChangedSelectSeries = 40,
+        kDocumentChangedSelectEpisode = 41,
+        kDocumentChangedSelectInstance = 42,
+
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Undo = UndoRedo,
-        Redo = UndoRedo,
         Undone = UndoRedo,
-        Redone = UndoRedo
+        Redone = UndoRedo,
+        Closed = Close,
+        Inserted = SegmentInserted,
+        SimulateChange = Modifed_Simulate,
+        OBJECT_DELETED = Deleted
     };
 }

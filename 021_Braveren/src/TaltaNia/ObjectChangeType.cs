@@ -12,6 +12,11 @@ namespace Braveren.TaltaNia
         DependentModified,
         // Opens or closes the block of a collection's child changes in a change list.
         ChildParentModification,
+        // Child objects were added to or deleted from the object; the sequence's own properties
+        // changed; the object's video resolution changed.
+        AddDeleteChildObject,
+        SequenceProperties,
+        eOCT_OBJECT_RESOLUTION_CHANGED,
 
         // Spellings used by several parts (see DECISIONS.md of the engine core).
         Add = Added,
