@@ -330,7 +330,7 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 
             // Sequence related data
             cmd.SetSequence(dstSequenceId);
-            cmd.SetEditMode(SequenceEditMode.Replace);
+            cmd.SetEditMode(SequenceEditMode.Clips);
 
             // Variation related data
             Log.Trace(false, "Soundstage ExtEditor: Organization: " + Provider.Organization);

@@ -240,7 +240,7 @@ namespace MontageTemplateEditor
 			ISetTrackRangeCommand rebaseCommand = CreateCommand<ISetTrackRangeCommand>();
 			if (rebaseCommand == null) return;
 			rebaseCommand.SetSequence(_sequence.ObjectId);
-			rebaseCommand.SetEditMode(SequenceEditMode.Replace);
+			rebaseCommand.SetEditMode(SequenceEditMode.Vary);
 			rebaseCommand.TrackIndex = uTrackIndex;
 			rebaseCommand.Value = (MTime)Position;
 			ExecuteCommand(rebaseCommand);       
@@ -313,7 +313,7 @@ namespace MontageTemplateEditor
 				modifyTrackCommand.TrackIndex = i;
 				modifyTrackCommand.TrackName = trackName;
 				modifyTrackCommand.SetSequence(Sequence.ObjectId);
-				modifyTrackCommand.SetEditMode(SequenceEditMode.Replace);
+				modifyTrackCommand.SetEditMode(SequenceEditMode.Vary);
 				IEditActionResult validEditResult = EditActionResultBase.ErrorResult;
 				// The command result is kept only in this local value, and a failed rename does
 				// not stop the loop.

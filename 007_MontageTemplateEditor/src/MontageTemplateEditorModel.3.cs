@@ -103,7 +103,7 @@ namespace MontageTemplateEditor
             ISplitGraphKeyFrameCommand command = CreateCommand<ISplitGraphKeyFrameCommand>();
 
             command.SetSequence(_sequence.ObjectId);
-            command.SetEditMode(Braveren.TaltaNia.SequenceEditMode.Overwrite);
+            command.SetEditMode(Braveren.TaltaNia.SequenceEditMode.TrackEdit);
             command.CurrentTime = PreviewModel.Position;
             command.Duration = _duration.Align(VideoFormat.FrameLength);
             command.SelectedGraphIndex = SelectIndex;
@@ -541,7 +541,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                         {
                             ILinkContentOpacityWithSplitShapeCommand linkSyncCommand = CreateCommand<ILinkContentOpacityWithSplitShapeCommand>();
                             linkSyncCommand.SetSequence(_sequence.ObjectId);
-                            linkSyncCommand.SetEditMode(SequenceEditMode.Overwrite);
+                            linkSyncCommand.SetEditMode(SequenceEditMode.TrackEdit);
                             linkSyncCommand.CurrentTime = PreviewModel.Position;
                             linkSyncCommand.Duration = _duration.Align(VideoFormat.FrameLength);
                             linkSyncCommand.TrackIndex = (int)trackIndex;

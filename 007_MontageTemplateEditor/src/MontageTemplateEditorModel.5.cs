@@ -632,7 +632,7 @@ namespace MontageTemplateEditor
                         if ( null != command )
                         {
                             command.SetSequence(_sequence.ObjectId);
-                            command.SetEditMode(SequenceEditMode.Overwrite);
+                            command.SetEditMode(SequenceEditMode.KeyFrame);
                             command.AddInsertInfo(insertInfo);
                             command.SelectedSplitShapeTrackIndex = trackIndex;
                             command.CurrentTime = PreviewModel.Position;

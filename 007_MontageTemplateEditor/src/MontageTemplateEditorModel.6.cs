@@ -519,7 +519,7 @@ namespace MontageTemplateEditor
 			insertCommand.Categories = Braveren.TaltaNia.Commands.Sequence.SourceCategories.Image;
 			insertCommand.TrackIndex = (uint)index;
 			insertCommand.AutoSnapFirstClip = true;
-			insertCommand.SetEditMode(SequenceEditMode.Replace);
+			insertCommand.SetEditMode(SequenceEditMode.ProtectFit);
 			insertCommand.IsSubcommand = true;
             ExecuteCommand(insertCommand);
             // Refresh makes the inserted clip visible to the reads below.

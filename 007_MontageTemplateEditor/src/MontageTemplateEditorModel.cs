@@ -358,7 +358,7 @@ namespace MontageTemplateEditor
                 if (resetCimd != null)
                 {
                     (resetCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                    (resetCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.Overwrite);
+                    (resetCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.Video);
                     (resetCimd as IBaseSplitGraphCommand).AddInsertInfo(info);
                     (resetCimd as IBaseSplitGraphCommand).CurrentTime = PreviewModel.Position;
                     (resetCimd as IBaseSplitGraphCommand).Duration = DocumentDuration.Align(VideoFormat.FrameLength);
@@ -428,7 +428,7 @@ namespace MontageTemplateEditor
                                 RecordInsertInfo editInfo = new RecordInsertInfo(_placeHolderRecord.Guid, (MTime)0, (MTime)_duration.Align(VideoFormat.FrameLength));
                                 refreshCimd.AddInsertInfo(editInfo);
                                 (refreshCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                                (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.Overwrite);
+                                (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.All);
                                 ExecuteCommand(refreshCimd as Braveren.AppFramework.ICommand, false, false);
                                 // Refreshes the document so the graph rebuilt by the command is
                                 // visible before the editing flag is set.
@@ -475,7 +475,7 @@ namespace MontageTemplateEditor
                                         RecordInsertInfo editInfo = new RecordInsertInfo(_placeHolderRecord.Guid, (MTime)0, (MTime)_duration.Align(VideoFormat.FrameLength));
                                         refreshCimd.AddInsertInfo(editInfo);
                                         (refreshCimd as ISequenceEditCommand).SetSequence(_sequence.ObjectId);
-                                        (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.Overwrite);
+                                        (refreshCimd as ISequenceEditCommand).SetEditMode(SequenceEditMode.All);
                                         ExecuteCommand(refreshCimd as Braveren.AppFramework.ICommand, false, false);
                                         doc.Refresh();
                                     }

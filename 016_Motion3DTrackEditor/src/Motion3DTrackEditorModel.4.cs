@@ -565,7 +565,7 @@ namespace Motion3DTrackEditor
             insertCmd.TrackIndex = trackIndex;
             insertCmd.SnapFrames = 0;
             insertCmd.AutoSnapFirstClip = false;
-            insertCmd.SetEditMode(SequenceEditMode.Replace);
+            insertCmd.SetEditMode(SequenceEditMode.NEW_ASSET);
             insertCmd.IsSubcommand = false;
 
             if (ExecuteCommand(insertCmd, false, false))

@@ -49,7 +49,7 @@ namespace Motion3DTrackEditor
             sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value));
             sequencAddMotion3DObj.SetInsertInfo(new RecordInsertInfo(dbRecord.Guid, 0, sourceDuration));
             sequencAddMotion3DObj.SetSequence(this._parentSequence.ObjectId);
-            sequencAddMotion3DObj.SetEditMode(SequenceEditMode.Overwrite);
+            sequencAddMotion3DObj.SetEditMode(SequenceEditMode.TROUGH);
 
             // Every key takes its value at time 0 of the source effect but is placed at the
             // preview position, so the new clip starts from the source's initial values.
@@ -217,7 +217,7 @@ namespace Motion3DTrackEditor
                     setCommand.Subcommand = true;
 
                     setCommand.SetSequence(_parentSequence.ObjectId);
-                    setCommand.SetEditMode(SequenceEditMode.Overwrite);
+                    setCommand.SetEditMode(SequenceEditMode.TROUGH);
                     setCommand.Simulate = false;
                     ExecuteCommand(setCommand, false, false);
                 }
@@ -321,7 +321,7 @@ namespace Motion3DTrackEditor
 
             var updateCommand = commandRegistry.CreateCommand<IMotionTrackEffectUpdateCommand>();
             updateCommand.SetSequence(_rootSequence.ObjectId);
-            updateCommand.SetEditMode(SequenceEditMode.Overwrite);
+            updateCommand.SetEditMode(SequenceEditMode.TROUGH);
             updateCommand.SetEffectIds(ids.ToArray());
             updateCommand.SetActions(actions.ToArray());
             updateCommand.KeySnapTolerance = VideoFormat.FrameLength;

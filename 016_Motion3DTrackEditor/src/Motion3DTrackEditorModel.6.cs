@@ -624,7 +624,7 @@ namespace Motion3DTrackEditor
             ICommandRegistry reg = PublicInterface.Get<ICommandRegistry>();
             IMotionTrackEffectAddCommand cmd = reg.CreateCommand<IMotionTrackEffectAddCommand>();
             cmd.SetSequence(_parentSequence.ObjectId);
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.Source);
             cmd.TrackIndex = _parentSequence.GetTrackIndex(_parentTrack);
             cmd.ClipIndex = _clipIndex;
             cmd.EffectID = Motion3DLayerID;
@@ -639,7 +639,7 @@ namespace Motion3DTrackEditor
             ICommandRegistry reg = PublicInterface.Get<ICommandRegistry>();
             IMotionTrackEffectAddCommand cmd = reg.CreateCommand<IMotionTrackEffectAddCommand>();
             cmd.SetSequence(_parentSequence.ObjectId);
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.Source);
             cmd.TrackIndex = _parentSequence.GetTrackIndex(_parentTrack);
             cmd.ClipIndex = _clipIndex;
             cmd.EffectID = Motion3DObjectSlaveID;

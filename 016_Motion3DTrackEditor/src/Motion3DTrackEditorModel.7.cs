@@ -416,7 +416,7 @@ namespace Motion3DTrackEditor
 			var g = PublicInterface.Get<ICommandRegistry>();
 			var iface = g.CreateCommand<IMotionTrackEffectAddCommand>();
 			iface.SetSequence(_parentSequence.ObjectId);
-			iface.SetEditMode(SequenceEditMode.Overwrite);
+			iface.SetEditMode(SequenceEditMode.kSequenceEditFull);
 			iface.TrackIndex = _parentSequence.GetTrackIndex(_parentTrack);
 			iface.ClipIndex = _clipIndex;
 			iface.EffectID = Motion3DTrackPointID;
@@ -445,7 +445,7 @@ namespace Motion3DTrackEditor
 
 			var updateCommand = g.CreateCommand<IMotionTrackEffectUpdateCommand>();
 			updateCommand.SetSequence(_rootSequence.ObjectId);
-			updateCommand.SetEditMode(SequenceEditMode.Overwrite);
+			updateCommand.SetEditMode(SequenceEditMode.kEffectEditRecordIn);
 			updateCommand.SetEffectIds(new ID[] { motionTrackPointEffect.ObjectId });
 			updateCommand.SetActions(actions.ToArray());
 			updateCommand.KeySnapTolerance = VideoFormat.FrameLength;

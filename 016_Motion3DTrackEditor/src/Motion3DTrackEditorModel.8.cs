@@ -103,7 +103,7 @@ namespace Motion3DTrackEditor
 			trackCommand.SubCommand = true;
 			trackCommand.AddTrackIndex(nIndex);
 			trackCommand.SetSequence(_parentSequence.ObjectId);
-			trackCommand.SetEditMode(SequenceEditMode.Overwrite);
+			trackCommand.SetEditMode(SequenceEditMode.Enable);
 			CommandSequence.Execute(trackCommand);
 		}
 

@@ -383,8 +383,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 case Key.Down: move = CursorMoveTypes.DownLine; break;
                 case Key.Left: move = ctrl ? CursorMoveTypes.LeftWord : CursorMoveTypes.LeftLetter; break;
                 case Key.Right: move = ctrl ? CursorMoveTypes.RightWord : CursorMoveTypes.RightLetter; break;
-                case Key.Home: move = CursorMoveTypes.StartLayer; break;
-                case Key.End: move = CursorMoveTypes.EndLayer; break;
+                case Key.Home: move = CursorMoveTypes.StartOfLine; break;
+                case Key.End: move = CursorMoveTypes.EndOfLine; break;
                 case Key.Back:
                 case Key.Delete:
                     if (Adapter.Titler.TextLayer_GetSelectCount() > 0)

@@ -305,11 +305,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 }
                 else if (Key == Key.End)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.EndLayer;
+                    curCmd.CursorMoveType = CursorMoveTypes.EndOfLine;
                 }
                 else if (Key == Key.Home)
                 {
-                    curCmd.CursorMoveType = CursorMoveTypes.StartLayer;
+                    curCmd.CursorMoveType = CursorMoveTypes.StartOfLine;
                 }
                 else
                 {

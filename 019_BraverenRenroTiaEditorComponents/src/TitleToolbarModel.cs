@@ -168,7 +168,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 cmd.Duration = new MTime(newDuration);
                 cmd.TitleObjId = Adapter.SourceID;
                 cmd.SetSequence(Adapter.ViewID);
-                cmd.SetEditMode(SequenceEditMode.Overwrite);
+                cmd.SetEditMode(SequenceEditMode.Single);
                 CommandSequence.Execute(cmd);
             }
             else

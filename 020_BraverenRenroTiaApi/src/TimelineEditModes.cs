@@ -25,6 +25,19 @@ namespace Braveren.RenroTia.Api
         // The trim arrows move the trim point, or roll it between two clips.
         trimMove,
 
-        trimRoll
+        trimRoll,
+
+        // The editors' trim tools: a rolling edit at the cursor, the twirly, scrub and multi-effects
+        // tools.
+        DualRollingEditWithCursor,
+
+        TwirlyTool,
+
+        ScrubTool,
+
+        MultiEffectsTool,
+
+        // Extending the clip selection.
+        Extend = clipSelecting
     };
 }

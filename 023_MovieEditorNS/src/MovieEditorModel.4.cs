@@ -194,7 +194,7 @@ namespace MovieEditorNS {
                         // A cursor-based dual rolling edit is applied once: the seek monitor is
                         // adjusted for it first, then the mode is cleared back to None, which
                         // raises this event again with None.
-                        if (TimelineModel.TimelineEditModes == TimelineEditModes.trimPointSelecting) {
+                        if (TimelineModel.TimelineEditModes == TimelineEditModes.DualRollingEditWithCursor) {
                             TimelineModel.TimelineEditModes = TimelineEditModes.none;
                         }
                         break;
@@ -421,7 +421,7 @@ namespace MovieEditorNS {
                     simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
 
-                case TimelineEditModes.trimPointSelecting:
+                case TimelineEditModes.DualRollingEditWithCursor:
                     seekMonitor = eSeekMonitor.SM_RightTrim;
                     if (TimelineModel.IsAudioScrubbing) {
                         seekMonitor = eSeekMonitor.SM_RightTrim | eSeekMonitor.SM_SeekAudio;

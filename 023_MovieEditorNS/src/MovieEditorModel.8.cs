@@ -527,7 +527,7 @@ namespace MovieEditorNS
             //先准备好，commandsequence
             ICommandRegistry registry = PublicInterface.Get<ICommandRegistry>();
             ISequenceSetIsEditCommand setEditCMD = registry.CreateCommand<ISequenceSetIsEditCommand>();//用于切换文件状态，打开新文件
-            setEditCMD.SetEditMode(SequenceEditMode.Overwrite);
+            setEditCMD.SetEditMode(SequenceEditMode.Edit);
             setEditCMD.SetSequence(seq.ObjectId);
             setEditCMD.EditID = editId;
             // The edit-mode command runs only if the context lock is acquired. Either way, the
@@ -1166,7 +1166,7 @@ namespace MovieEditorNS
             cmd.GuidContent = p.Guid;
             cmd.File = p.File;
             cmd.SetSequence(this.Sequence.ObjectId);
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.Edit);
             // This runs on the command sequence of the current node, so the LUT change lands in
             // that sub-project's undo history.
             CommandSequence.Execute(cmd);

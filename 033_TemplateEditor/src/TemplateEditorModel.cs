@@ -1012,13 +1012,13 @@ namespace TemplateEditor
                         seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
                     simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.trimRoll:
+                case TimelineEditModes.TwirlyTool:
                     seekMonitor = eSeekMonitor.SM_TrimAdjust;
                     if (TimelineModel.IsAudioScrubbing)
                         seekMonitor = eSeekMonitor.SM_TrimAdjust | eSeekMonitor.SM_SeekAudio;
                     simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.trimMove:
+                case TimelineEditModes.ScrubTool:
                     seekMonitor = eSeekMonitor.SM_Trim;
                     if (TimelineModel.IsAudioScrubbing)
                         seekMonitor = eSeekMonitor.SM_Trim | eSeekMonitor.SM_SeekAudio;
@@ -1029,7 +1029,7 @@ namespace TemplateEditor
                         seekMonitor = eSeekMonitor.SM_Move | eSeekMonitor.SM_SeekAudio;
                     simulateMode = eSimulateMode.SM_ReSeekOnly;
                     break;
-                case TimelineEditModes.clipAdjusting:
+                case TimelineEditModes.MultiEffectsTool:
                     seekMonitor = eSeekMonitor.SM_Move;
                     if (TimelineModel.IsAudioScrubbing)
                         seekMonitor = eSeekMonitor.SM_Move | eSeekMonitor.SM_SeekAudio;

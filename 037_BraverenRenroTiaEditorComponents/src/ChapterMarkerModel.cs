@@ -468,7 +468,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         return false;
         
       IAddChapterMarkerCommand cmd = CreateCommand<IAddChapterMarkerCommand>();
-      cmd.SetEditMode(SequenceEditMode.Overwrite);
+      cmd.SetEditMode(SequenceEditMode.Immediate);
       cmd.SetSequence(Sequence.ObjectId);
       // The default name is based on the current count, so with 3 chapters the new one is named
       // "Chapter 4". ReconcileItem may rename it later by its index.
@@ -503,7 +503,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     void ExecuteDeleteChapter(object parameter)
     {
       IDeleteChapterMarkerCommand cmd = CreateCommand<IDeleteChapterMarkerCommand>();
-      cmd.SetEditMode(SequenceEditMode.Overwrite);
+      cmd.SetEditMode(SequenceEditMode.Immediate);
       cmd.SetSequence(Sequence.ObjectId);
 
       uint? chapterUid = GetChapterUidUnderPlayhead();
@@ -564,7 +564,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
       }
       IDeleteChapterMarkerCommand cmd = CreateCommand<IDeleteChapterMarkerCommand>();
-      cmd.SetEditMode(SequenceEditMode.Overwrite);
+      cmd.SetEditMode(SequenceEditMode.Immediate);
       cmd.SetSequence(Sequence.ObjectId);
       //Make sure we have something to delete
       if (chapterDeleteList.Count == 0)
@@ -627,7 +627,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         return false;
 
       IMoveChapterMarkerCommand cmd = CreateCommand<IMoveChapterMarkerCommand>();
-      cmd.SetEditMode(SequenceEditMode.Overwrite);
+      cmd.SetEditMode(SequenceEditMode.Immediate);
       cmd.SetSequence(Sequence.ObjectId);
       cmd.ChapterUID = Item.UID;
       // The target is snapped to the video frame length before it is sent.
@@ -704,7 +704,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           selectChapterList.Add(ChapterList[newIndex].UID);
 
           ISelectChapterMarkerCommand cmd = CreateCommand<ISelectChapterMarkerCommand>();
-          cmd.SetEditMode(SequenceEditMode.Overwrite);
+          cmd.SetEditMode(SequenceEditMode.Immediate);
           cmd.SetSequence(Sequence.ObjectId);
           cmd.ChapterUIDs = selectChapterList;
           if (cmd.CanDo() && CommandSequence.TryLockContext(cmd))
@@ -732,7 +732,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     {
       IChapterMarkerItem item = null;
       IMotifyChapterMarkerNameCommand cmd = CreateCommand<IMotifyChapterMarkerNameCommand>();
-      cmd.SetEditMode(SequenceEditMode.Overwrite);
+      cmd.SetEditMode(SequenceEditMode.Immediate);
       cmd.SetSequence(Sequence.ObjectId);
 
       // The chapter is found by name. The first item whose current name equals ChapterName is the
@@ -774,7 +774,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         IMotifyChapterMarkerNameCommand cmd = CreateCommand<IMotifyChapterMarkerNameCommand>();
-        cmd.SetEditMode(SequenceEditMode.Overwrite);
+        cmd.SetEditMode(SequenceEditMode.Immediate);
         cmd.SetSequence(Sequence.ObjectId);
         cmd.ChapterUID = SelectItem.UID;
         cmd.ChapterName = chapterName;
@@ -907,7 +907,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
           return;
 
         ISelectChapterMarkerCommand cmd = CreateCommand<ISelectChapterMarkerCommand>();
-        cmd.SetEditMode(SequenceEditMode.Overwrite);
+        cmd.SetEditMode(SequenceEditMode.Immediate);
         cmd.SetSequence(Sequence.ObjectId);
         cmd.ChapterUIDs = selectedList;
         if (cmd.CanDo() && CommandSequence.TryLockContext(cmd))

@@ -1508,7 +1508,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.ClipIndex = Model.ClipIndex;
             command.SubCommand = true;
             command.SetSequence(Model.Sequence.ObjectId);
-            command.SetEditMode(SequenceEditMode.Overwrite);
+            command.SetEditMode(SequenceEditMode.SyncClips);
             Model.TimelineModel.CommandSequence.Execute(command);
             Model.Document.Refresh();
         }

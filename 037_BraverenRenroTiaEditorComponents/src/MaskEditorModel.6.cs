@@ -547,7 +547,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 maskFunctionCommand.ClipMaskIndex = GetSelectedClipMaskListIndex();
                 maskFunctionCommand.OperatorProperty = prop2;
                 maskFunctionCommand.Simulate = false;
-                maskFunctionCommand.SetEditMode(SequenceEditMode.Overwrite);
+                maskFunctionCommand.SetEditMode(SequenceEditMode.kEditAttachMode);
                 TimelineModel.CommandSequence.Execute(maskFunctionCommand);
             }
             else
@@ -586,7 +586,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         maskFunctionCommand.OperatorProperty = prop;
                         maskFunctionCommand.Simulate = false;
                         maskFunctionCommand.Subcommand = true;
-                        maskFunctionCommand.SetEditMode(SequenceEditMode.Overwrite);
+                        maskFunctionCommand.SetEditMode(SequenceEditMode.kEditAttachMode);
                         TimelineModel.CommandSequence.Execute(maskFunctionCommand);
                     }
 

@@ -37,7 +37,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 CurPanorama = type;
                 var panCmd = _cmdRegistry.CreateCommand<IPanoramaAddEffect>();
-                panCmd.SetEditMode(SequenceEditMode.Overwrite);
+                panCmd.SetEditMode(SequenceEditMode.Editor);
                 panCmd.SetSequence(_seq.ObjectId);
                 panCmd.TrackIndex = TrackIndex;
                 panCmd.ClipIndex = ClipIndex;

@@ -735,7 +735,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         else
                         {
-                            return SequenceEditMode.Smart_Trim;
+                            return SequenceEditMode.SmartTrim;
                         }
 
                     case SmartButtonModes.Insert:

@@ -569,7 +569,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return;
                 }
 
-                command.SetEditMode(SequenceEditMode.Overwrite);
+                command.SetEditMode(SequenceEditMode.Commit);
                 command.SetSequence(_seq.ObjectId);
                 command.TrackIndex = _trackIndex;
                 command.ClipIndex = _clipIndex;

@@ -193,7 +193,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (command == null)
                 return false;
 
-            command.SetEditMode(SequenceEditMode.Overwrite);
+            command.SetEditMode(SequenceEditMode.ModifiedShared);
             command.SetSequence(_seq.ObjectId);
             command.TrackIndex = track;
             command.ClipIndex = index;
@@ -403,7 +403,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _currentAnimationPreset = null;
             actions = AddSavePresetIndexActionToActions(actions);
             IFormatterInterpolationCommand command = _cmdRegistry.CreateCommand<IFormatterInterpolationCommand>();
-            ((ISequenceEditCommand)command).SetEditMode(SequenceEditMode.Overwrite);
+            ((ISequenceEditCommand)command).SetEditMode(SequenceEditMode.ModifiedShared);
             ((ISequenceEditCommand)command).SetSequence(_seq.ObjectId);
             command.TrackIndex = _trackIndex;
             command.ClipIndex = _clipIndex;

@@ -340,7 +340,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             if (speadCMD == null)
                 return;
-            speadCMD.SetEditMode(SequenceEditMode.Overwrite);
+            speadCMD.SetEditMode(SequenceEditMode.SEM_ORIGINAL);
             speadCMD.SetSequence(_seq.ObjectId);
             speadCMD.TrackIndex = _trackIndex;
             speadCMD.ClipIndex = _clipIndex;

@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// <summary>
         /// Indicates the editing clips/track type.
         /// </summary>
-        private SequenceEditMode _SequenceEditMode = SequenceEditMode.Overwrite;
+        private SequenceEditMode _SequenceEditMode = SequenceEditMode.Timeline;
 
         /// <summary>
         /// The text lable of current clip type.

@@ -251,7 +251,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         return EditActionResultBase.ErrorResult;
                     }
                     cmd.SetSequence(Sequence.ObjectId);
-                    cmd.SetEditMode(SequenceEditMode.Ripple);
+                    cmd.SetEditMode(SequenceEditMode.Splice);
                     cmd.RecordGuid = record_guid;
                     bool simulate = (actionType == EditActionType.Check);
                     IEditActionResult ret = EditActionResultBase.ErrorResult;

@@ -194,7 +194,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Set before the command runs so the timeline is in Extend mode while the range is
             // selected.
-            TimelineEditModes = TimelineEditModes.clipTrimming;
+            TimelineEditModes = TimelineEditModes.Extend;
             return ExecuteCommand(cmd);
         }
 

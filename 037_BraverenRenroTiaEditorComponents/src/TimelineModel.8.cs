@@ -481,7 +481,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 MTime tlLength = new MTime(para.InsertOut - para.InsertIn);
                 uint serialIndex;
                 uint inIndex;
-                if (this.EditMode == SequenceEditMode.Ripple ||
+                if (this.EditMode == SequenceEditMode.Splice ||
                     this.EditMode == SequenceEditMode.Insert)
                 {
                     // Only the part not covered by the first insert is rippled open. For example,
@@ -510,7 +510,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // In splice mode every other track is rippled by the same amount so the tracks
                     // stay in sync. The track index is borrowed for the loop and restored
                     // afterwards.
-                    if (this.EditMode == SequenceEditMode.Ripple)
+                    if (this.EditMode == SequenceEditMode.Splice)
                     {
                         uint inserted_track = para.param.ToTrackIndex;
                         para.EditMode = SequenceEditMode.Insert;

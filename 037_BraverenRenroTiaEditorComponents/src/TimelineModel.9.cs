@@ -588,7 +588,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var cmdSequenceIntegration = CreateCommand<IReSetNumberStateCommand>();
 
                 cmdSequenceIntegration.SetSequence(GetSequence());
-                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.Overwrite);
+                cmdSequenceIntegration.SetEditMode(Braveren.TaltaNia.SequenceEditMode.Undefined);
 
                 if (isProjectTemplate)
                 {

@@ -302,7 +302,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			command.Duration = 0;
 			command.Position = 0;
 			command.SetSequence(GetSequence());
-			command.SetEditMode(SequenceEditMode.Overwrite);
+			command.SetEditMode(SequenceEditMode.CorrectClip);
 			result.CanDo = ExecuteCommand(command, actionType == EditActionType.Do, testOnly);
 
 			return result;
@@ -321,7 +321,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
 			ISequenceClipRollingCommand command = CreateCommand<ISequenceClipRollingCommand>();
 			command.SetSequence(GetSequence());
-			command.SetEditMode(SequenceEditMode.Overwrite);
+			command.SetEditMode(SequenceEditMode.CorrectClip);
 
 			command.TrackIndex = param.TrackIndex;
 			command.ClipIndex = param.ClipIndex;

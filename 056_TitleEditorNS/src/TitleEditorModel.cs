@@ -1589,7 +1589,7 @@ namespace TitleEditorNS
             {
                 IPanoramaAddEffect cmd = CreateCommand<IPanoramaAddEffect>();
                 cmd.SetSequence(_seq.ObjectId);
-                cmd.SetEditMode(SequenceEditMode.Overwrite);
+                cmd.SetEditMode(SequenceEditMode.Selected);
                 cmd.EffectOperatorId = operatorId;
                 cmd.TrackIndex = _seq.GetTrackIndex(_track);
                 cmd.ClipIndex = _track.GetClipIndex(SourceID);

@@ -803,7 +803,7 @@ namespace MediaEditor
             ISetFormatterModesCommand cmd = _cmdRegistry.CreateCommand<ISetFormatterModesCommand>();
             if (cmd == null) { return false; }
 
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -868,7 +868,7 @@ namespace MediaEditor
             {
                 _player.Pause();
             }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = trackIndex;
             cmd.ClipIndex = clipIndex;
@@ -918,7 +918,7 @@ namespace MediaEditor
 
             IFormatterPropertyPresetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyPresetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -961,7 +961,7 @@ namespace MediaEditor
 
             IFormatterPropertyParameterCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyParameterCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1005,7 +1005,7 @@ namespace MediaEditor
 
             IFormatterPropertyInterpolationModeCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertyInterpolationModeCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1054,7 +1054,7 @@ namespace MediaEditor
 
             IFormatterPropertySetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertySetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;
@@ -1097,7 +1097,7 @@ namespace MediaEditor
 
             IFormatterPropertySetCommand cmd = _cmdRegistry.CreateCommand<IFormatterPropertySetCommand>();
             if (cmd == null) { return false; }
-            cmd.SetEditMode(SequenceEditMode.Overwrite);
+            cmd.SetEditMode(SequenceEditMode.BeforeRates);
             cmd.SetSequence(_ParentSequence.ObjectId);
             cmd.TrackIndex = TrackSequenceIndax;
             cmd.ClipIndex = ClipTrackIndax;

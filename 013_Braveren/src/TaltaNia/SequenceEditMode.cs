@@ -28,10 +28,44 @@ namespace Braveren.TaltaNia
 		StaticOutTrim, //17
 		StaticUp, //18
 		StaticSpecific, //19
+		// The modes the editors hand their sequence commands, each a value of its own; Splice
+		// ripples every track alike.
+		Splice, //20
+		ProtectFit, //21
+		Clips, //22
+		NEW_ASSET, //23
+		Vary, //24
+		Timeline, //25
+		SEM_ORIGINAL, //26
+		Edit, //27
+		Editor, //28
+		Enable, //29
+		Immediate, //30
+		Commit, //31
+		CorrectClip, //32
+		DragTransition, //33
+		KeyFrame, //34
+		ModifiedShared, //35
+		SEQ_EDIT_MODE_EFFECTS, //36
+		Selected, //37
+		Single, //38
+		Source, //39
+		SyncClips, //40
+		TROUGH, //41
+		TrackEdit, //42
+		Video, //43
+		All, //44
+		WILDTRACK, //45
+		kEditAttachMode, //46
+		kEffectEditRecordIn, //47
+		kSequenceEditFull, //48
+		BeforeRates, //49
 
 		// Spellings used by several parts (see DECISIONS.md of the engine core).
 		Normal = Overwrite,
 		Insert = Ripple,
-		OVERWRITE = Overwrite
+		OVERWRITE = Overwrite,
+		SmartTrim = Smart,
+		Undefined = None
 	}
 }

@@ -13,6 +13,10 @@ namespace Braveren.TaltaNia
 		DownLine,
 		MousePosition,
 		StartLayer,
-		EndLayer
+		EndLayer,
+
+		// The Home and End keys of the text edit mode: the start and end of the cursor's line.
+		StartOfLine,
+		EndOfLine
 	};
 }
