@@ -141,6 +141,21 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 case MouseFeedbackTypes.InnerHandleBottom:
                     ht = HandleTypes.MovePivot;
                     break;
+                case MouseFeedbackTypes.InnerHandleBottomLeft:
+                    ht = HandleTypes.Circle8;
+                    break;
+                case MouseFeedbackTypes.InnerHandleBottomRight:
+                    ht = HandleTypes.Circle0;
+                    break;
+                case MouseFeedbackTypes.InnerHandleLeft:
+                    ht = HandleTypes.Circle3;
+                    break;
+                case MouseFeedbackTypes.InnerHandleRight:
+                    ht = HandleTypes.Circle4;
+                    break;
+                case MouseFeedbackTypes.ReferenceHandle:
+                    ht = HandleTypes.RefHandle;
+                    break;
                 case MouseFeedbackTypes.TextLayerCenterHandle:
                 default:
                     string msg = "unexpected handle type received: " + MouseFeedBack.ToString();

@@ -2968,12 +2968,16 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					case MouseFeedbackTypes.Handle_ScaleCB:
 					case MouseFeedbackTypes.Handle_ScaleLB:
 					case MouseFeedbackTypes.Handle_ScaleLC:
+					case MouseFeedbackTypes.eCursorShapeHandleTop:
+					case MouseFeedbackTypes.eCursorShapeHandleBottom:
 					case MouseFeedbackTypes.Handle_Rotate:
 						{
 							Mode = new HandleMode(this, false, AltAdjustMode, _lastNormPoint, objId, mouseFeedbackType, time);
 							break;
 						}
 					case MouseFeedbackTypes.Handle_Shear:
+					case MouseFeedbackTypes.eCursorShapeCurveLeft:
+					case MouseFeedbackTypes.eCursorShapeCurveRight:
 						{
 							Mode = new HandleMode(this, true, AltAdjustMode, _lastNormPoint, objId, mouseFeedbackType, time);
 							break;

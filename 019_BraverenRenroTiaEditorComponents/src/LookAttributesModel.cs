@@ -922,6 +922,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						break;
 
 					case TitlerNotificationTypes.ConnectionChanged:
+					case TitlerNotificationTypes.INPUT_MEDIA_CHANGED:
 						if (titleChanged.Parameter != "input")
 							updateCurrentLook = true;
 						break;
@@ -947,6 +948,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						break;
 
 					case TitlerNotificationTypes.ObjectsCreated: break;
+					case TitlerNotificationTypes.TITLE_REMOVED: break;
 					case TitlerNotificationTypes.ObjectDeleted: break;
 				}
 			}

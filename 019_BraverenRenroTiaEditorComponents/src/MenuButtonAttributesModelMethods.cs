@@ -71,6 +71,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             update = true;
             break;
 
+          // Multiple-change brackets and unlocked-change notices do not trigger a refresh on their
+          // own.
+          case TitlerNotificationTypes.kTitleNotificationStartMultipleChanges:
+          case TitlerNotificationTypes.kTitleNotificationEndMultipleChanges:
+          case TitlerNotificationTypes.kTitleNotificationApplyUnlockedChange:
+            // nothing to do here
+            break;
           default:
             break;
         }

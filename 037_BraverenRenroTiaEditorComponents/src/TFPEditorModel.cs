@@ -1119,6 +1119,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (trimType)
             {
                 case TrimType.Ripple:
+                case TrimType.WorkspaceStop:
                     return trimPosition == TrimPosition.In ? startTrimRippleAmount : endTrimRippleAmount;
                 case TrimType.Slip:
                     return trimPosition == TrimPosition.In ? startTrimSlipAmount : endTrimSlipAmount;

@@ -555,6 +555,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     EffectKeyframeAction_Slip(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), actionType, editActionParameterVolumeKeyFrame, testOnly);
                     break;
                 case ViewKeyFrameListAction.AddKey:
+                case ViewKeyFrameListAction.Insert:
                     EffectKeyframeAction_Add(effect, track.GetDuration(editActionParameterVolumeKeyFrame.ClipIndex), actionType, editActionParameterVolumeKeyFrame, testOnly);
                     break;
                 case ViewKeyFrameListAction.DeleteKey:

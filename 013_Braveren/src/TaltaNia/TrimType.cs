@@ -18,6 +18,8 @@ namespace Braveren.TaltaNia
 		Omit = 64,
 		// A mark-out trim: the trim of the gap beside a clip, at its end on the in side and at its
 		// start on the out side.
-		TT_MarkOut = Gap
+		TT_MarkOut = Gap,
+		// A trim that stops at the workspace; its amount is the ripple amount.
+		WorkspaceStop = 128
 	}
 }

@@ -34,6 +34,17 @@ namespace Braveren.TaltaNia
         // over the bottom one of a shape's inner handles.
         CB_FEEDBACK_TEXT_POINTER,
         TextLayerCenterHandle,
-        InnerHandleBottom
+        InnerHandleBottom,
+        // The other inner handles of a shape, and its reference handle.
+        InnerHandleBottomLeft,
+        InnerHandleBottomRight,
+        InnerHandleLeft,
+        InnerHandleRight,
+        ReferenceHandle,
+        // A shape's top and bottom handles, and the curve cursors to its left and right.
+        eCursorShapeHandleTop,
+        eCursorShapeHandleBottom,
+        eCursorShapeCurveLeft,
+        eCursorShapeCurveRight
     }
 }

@@ -3,8 +3,8 @@ namespace Braveren.TaltaNia
     public enum TitlerNotificationTypes
     {
         /// <summary>
-        /// Values follow declaration order from zero, so new kinds belong just before Unknown, or
-        /// stored numbers shift.
+        /// Values follow declaration order from zero; kinds added later follow Unknown with values
+        /// of their own, so stored numbers do not shift.
         /// </summary>
         SceneChange,
         ObjectAdded,
@@ -66,13 +66,21 @@ namespace Braveren.TaltaNia
         TN_UpdateOneProperty,
         TN_FocusFrame,
         /// <summary>
-        /// Unknown is the highest value, not zero, unlike in TitlerObjectTypes.
+        /// Unknown is TN_FocusFrame + 1, not zero, unlike in TitlerObjectTypes.
         /// </summary>
         Unknown,
 
         // The IMG titler's spellings of three kinds above.
         TN_BackgroundChanged = BackgroundChange,
         TN_LayerTextChanged = TextChange,
-        TN_VisibilityChanged = ObjectsVisibleChange
+        TN_VisibilityChanged = ObjectsVisibleChange,
+
+        // An input's media changed; a title removed; the brackets around several changes, and an
+        // unlocked change applied.
+        INPUT_MEDIA_CHANGED = Unknown + 1,
+        TITLE_REMOVED,
+        kTitleNotificationStartMultipleChanges,
+        kTitleNotificationEndMultipleChanges,
+        kTitleNotificationApplyUnlockedChange
     }
 }

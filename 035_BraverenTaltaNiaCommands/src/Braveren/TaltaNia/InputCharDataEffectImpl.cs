@@ -83,7 +83,13 @@ namespace Braveren.TaltaNia
         ScaleCC,
         MovePivot,
         Shear,
-        Unknown
+        Unknown,
+        // The inner (circle) handles of a shape other than its bottom one, and its reference handle.
+        Circle8,
+        Circle0,
+        Circle3,
+        Circle4,
+        RefHandle
     }
 
     #region IActivateAllClipEffectCommand

@@ -114,5 +114,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         AddFocus = SetFocus,
         Create = Ramp,
+
+        /// <summary>
+        /// Insert or move a key at the position.
+        /// </summary>
+        Insert = Reset + 1,
     }
 }
