@@ -337,7 +337,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// position; without any, it replaces the clip's single level.
 				EditActions action = hasKey ? EditActions.eEAChangeAudioLevelEffectKeyframePosition : EditActions.eEAChangeAudioLevelEffectPosition;
 				EditActionType acitonType = sender.Changing ? EditActionType.eEdit : EditActionType.eComplete;
-				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.AddKey : ViewKeyFrameListAction.Set;
+				ViewKeyFrameListAction actionType = hasKey ? ViewKeyFrameListAction.Insert : ViewKeyFrameListAction.Replace;
 
 				// Converts the timeline position into the clip's source time: subtract the clip's
 				// RecIn, add its MarkIn. For example, position 12, RecIn 10, MarkIn 3 gives 5.

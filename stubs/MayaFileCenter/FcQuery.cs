@@ -168,6 +168,7 @@ public class FcQuery
 			case "LTE": return field <= value;
 			case "TST": return ( field & value ) != 0;
 			case "TNT": return ( field & value ) == 0;
+			case "TEQ": return ( field & value ) == value;
 			default: throw new FormatException( "unknown condition " + cond );
 		}
 	}

@@ -119,5 +119,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// Insert or move a key at the position.
         /// </summary>
         Insert = Reset + 1,
+
+        /// <summary>
+        /// Replace the clip's single value (no keyframes): setting the value.
+        /// </summary>
+        Replace = Set,
     }
 }
