@@ -110,9 +110,17 @@ namespace Cyrofen.MyDVDApp
 
         protected override void OnExit(ExitEventArgs e)
         {
+            ReleaseAndSaveSettings();
+            base.OnExit(e);
+        }
+
+        /// <summary>
+        /// What the program does on its way out: the messaging is released and the settings saved.
+        /// </summary>
+        private void ReleaseAndSaveSettings()
+        {
             UtilityFunction.Destory_ICPU1();
             Settings.Default.Save();
-            base.OnExit(e);
         }
 
         /// <summary>
@@ -160,8 +168,7 @@ namespace Cyrofen.MyDVDApp
                 // does not go on: closing the page ends it, as at the first start.
                 if (string.IsNullOrEmpty(workVM.ProjectFileName))
                 {
-                    UtilityFunction.Destory_ICPU1();
-                    Settings.Default.Save();
+                    ReleaseAndSaveSettings();
                     Environment.Exit(0);
                 }
                 return;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
@@ -83,13 +84,13 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 			IMediaImportAccess importAccess = PublicInterface.Get<IMediaImportAccess>();
 			IAssetDbImport assetDbImport = PublicInterface.Get<IAssetDbImport>();
 			List<string> taken = new List<string>();
-			long byteCount = 0;
+			List<long> sizes = new List<long>();
 			foreach (string file in files)
 			{
 				if (parameters.AssetTypes == null || parameters.AssetTypes.Count == 0 || parameters.AssetTypes.Contains(assetDbImport.GetAssetTypeForFile(file)))
 				{
 					taken.Add(file);
-					byteCount += new FileInfo(file).Length;
+					sizes.Add(new FileInfo(file).Length);
 				}
 			}
 			if (taken.Count == 0)
@@ -100,16 +101,16 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 			bool projectBin = parameters.SystemTagsClassType == SystemTagsClass.ProjectBin;
 			MediaImportJobSummary jobSummary = new MediaImportJobSummary();
 			jobSummary.TotalFileCount = taken.Count;
-			jobSummary.TotalByteCount = byteCount;
+			jobSummary.TotalByteCount = sizes.Sum();
 			jobSummary.AddToLatestImportCollection = !projectBin;
 			importAccess.BeginJob(jobSummary);
 			try
 			{
-				foreach (string file in taken)
+				for (int i = 0; i < taken.Count; i++)
 				{
 					MediaImportFileMetaData metaData = new MediaImportFileMetaData();
-					metaData.FileSize = new FileInfo(file).Length;
-					importAccess.PrepareFileImport(file, metaData);
+					metaData.FileSize = sizes[i];
+					importAccess.PrepareFileImport(taken[i], metaData);
 
 					MediaImportFilePostMetaData postMetaData = new MediaImportFilePostMetaData();
 					if (projectBin)
