@@ -121,15 +121,18 @@ namespace Tests.Import
             string clip = CardFile("long.mp4", 4 * 1024 * 1024);
             ImportTask task = _model.CreateImportTask(FolderDevice(), new[] { clip });
             ManualResetEvent changed = new ManualResetEvent(false);
+            ManualResetEvent audioChanged = new ManualResetEvent(false);
             _observer.VideoLowDiskSpaceChanged += (s, e) => changed.Set();
+            _observer.AudioLowDiskSpaceChanged += (s, e) => audioChanged.Set();
             List<long> progress = new List<long>();
-            // After the first megabyte the disk of the video folder counts as full; the copy waits
-            // for the observer to see it.
+            // After the first megabyte the disks of the video and audio folders count as full; the
+            // copy waits for the observer to see both.
             _access.Progress = bytes =>
             {
                 progress.Add(bytes);
                 _observer.Limit = long.MaxValue;
                 Assert.True(changed.WaitOne(10000));
+                Assert.True(audioChanged.WaitOne(10000));
             };
 
             List<string> notImported = task.PerformImport();
@@ -142,8 +145,10 @@ namespace Tests.Import
 
             // Space again: the flag drops with another change notice.
             changed.Reset();
+            audioChanged.Reset();
             _observer.Limit = 0;
             Assert.True(changed.WaitOne(10000));
+            Assert.True(audioChanged.WaitOne(10000));
             Assert.False(_observer.VideoLowDiskSpace);
             Assert.False(_observer.AudioLowDiskSpace);
         }
