@@ -1,4 +1,4 @@
-// Stands in for the DSBurner COM library (the disc burner device): one rewritable drive, E:, whose disc is a folder (DSBURNER_DISC, or DSBurner/E under the temporary folder). Burning writes the disc image the project hands it there on a thread of its own, after StartBurn has returned: each title's video and the project file, reporting progress per file, then its end (also after a cancel or an error).
+// Stands in for the DSBurner COM library (the disc burner device): one rewritable drive, E:, whose disc is a folder (DSBURNER_DISC, or DSBurner/E under the temporary folder). Burning writes the disc image the project hands it there on a thread of its own, after StartBurn has returned: each title's video and the project file, reporting progress per file, then its end (also after a cancel or an error). A title whose video cannot be read fails the burn before anything is written, with the file-not-found HRESULT (0x80070002) through the Error event, as a target that cannot be written fails with its error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -85,10 +85,13 @@ namespace DSBurner
 
 		private void Burn(SynchronizationContext caller)
 		{
-			List<DSTitle> titles = _project.Titles.Where(t => File.Exists(t.Source)).ToList();
+			List<DSTitle> titles = _project.Titles.ToList();
 			int steps = titles.Count + 1;
 			try
 			{
+				DSTitle unreadable = titles.FirstOrDefault(t => !File.Exists(t.Source));
+				if (unreadable != null)
+					throw new FileNotFoundException("A title's video is missing.", unreadable.Source);
 				string target = _project.TargetType == (uint)DVDProjectTargetType.TargetDevice || string.IsNullOrEmpty(_project.ImagePath)
 					? DiscFolder : _project.ImagePath;
 				Directory.CreateDirectory(target);

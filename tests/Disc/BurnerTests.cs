@@ -82,6 +82,53 @@ namespace Tests.Disc
 		}
 
 		[Fact]
+		public void BurnWhoseTitleVideoIsMissingFailsWithFileNotFoundBeforeWritingAndEndsDone()
+		{
+			string disc = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			string first = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mpg");
+			string second = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mpg");
+			File.WriteAllText(first, "one");
+			File.WriteAllText(second, "two");
+			Environment.SetEnvironmentVariable("DSBURNER_DISC", disc);
+			try
+			{
+				CDSProjectUtilitiesProxyClass proxy = new CDSProjectUtilitiesProxyClass();
+				CDSProjectDataClass project = (CDSProjectDataClass)proxy.NewProject((int)DiscFormat.eDVD, 1, 0, 1);
+				proxy.AddTitle(project, first, 0);
+				proxy.AddTitle(project, second, 0);
+				File.Delete(second);
+				project.TargetType = (uint)DVDProjectTargetType.TargetDevice;
+				project.TargetDrive = "E://";
+
+				List<string> events = new List<string>();
+				ManualResetEvent done = new ManualResetEvent(false);
+				Burner burner = Burner.InitBurner(project,
+					(state, percent, total) => { lock (events) events.Add(total.ToString()); },
+					(state, code) => { lock (events) events.Add(state + " " + code.ToString("X8")); },
+					(state, count, total) =>
+					{
+						lock (events) events.Add(state.ToString());
+						if (state == DSBurnerStates.DSBST_MyDVD_DONE)
+							done.Set();
+					},
+					(stage, p1, p2) => { });
+				burner.StartBurn(0);
+				Assert.True(done.WaitOne(10000));
+
+				lock (events)
+					Assert.Equal(new[] { "DSBST_WRITING 80070002", "DSBST_MyDVD_DONE" }, events.ToArray());
+				Assert.False(Directory.Exists(disc));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("DSBURNER_DISC", null);
+				File.Delete(first);
+				if (Directory.Exists(disc))
+					Directory.Delete(disc, true);
+			}
+		}
+
+		[Fact]
 		public void OnlyUserGraphEventsSwitchSmartEncoding()
 		{
 			Burner burner = Burner.InitBurner(new CDSProjectDataClass(), null, null, null, null);
