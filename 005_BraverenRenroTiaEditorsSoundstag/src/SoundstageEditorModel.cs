@@ -270,7 +270,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             cmd.VariationName = GetVariationName(name);
 
             Log.Trace(EnableTraceLog, "Soundstage editor: executing SetSoundstageVariationCommand");
-            return CommandSequence.Execute(cmd);
+            return CommandSequence.Execute(cmd) && ((ICommandControl)cmd).QuerySuccess();
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             cmd.VariationName = GetVariationName(name);
 
             Log.Trace(EnableTraceLog, "Soundstage editor: executing SequenceSetSoundstageVariationCommand");
-            return CommandSequence.Execute(cmd);
+            return CommandSequence.Execute(cmd) && ((ICommandControl)cmd).QuerySuccess();
         }
 
         /// <summary>

@@ -103,8 +103,9 @@ namespace MovieEditorNS
         /// <summary>
         /// Places the child views, made and initialized in the base, in the control: the tab view
         /// (library and clip editors) in the first grid, with this control's bar tool panel handed
-        /// to its library; the timeline player in the second grid; the bottom bar under the bar
-        /// tool panel. The viewer tabs of the timeline area list MainTabControlSource and
+        /// to its library; the timeline player in the second grid, the first grid's right column
+        /// (the tab view has the left); the bottom bar under the bar tool panel. The viewer tabs
+        /// of the timeline area list MainTabControlSource and
         /// SecondTabControlSource: a Source tab shows the source player and a Timeline tab the
         /// timeline (whose track keeps the focus there, as the control's key handler says). The
         /// project tabs list the model's projects, and the action list the open bar tool's actions.
@@ -118,6 +119,7 @@ namespace MovieEditorNS
                 tabView.LibView.SetBarToolPanel(_uiElement.barToolPanel);
                 _uiElement.firstGrid.Children.Add(tabView.UIElement);
             }
+            Grid.SetColumn(_uiElement.secondGrid, 1);
             if (_timelinePreviewView != null)
                 _uiElement.secondGrid.Children.Add(_timelinePreviewView.UIElement);
             IEditorBottomBarView bottomBar = NestedViews.OfType<IEditorBottomBarView>().FirstOrDefault();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Braveren.AppFramework;
+using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.Api;
 using Braveren.RenroTia.Editors.SoundstageEditor;
 using Braveren.TaltaNia;
@@ -99,7 +100,7 @@ namespace Tests.Editors
 			model.Categories[1].Selection = "Late Night";
 			model.Categories[2].Selection = "Full";
 			model.Duration = new MTime(0.5);
-			model.Save();
+			Assert.False(model.Save());
 			Assert.True(document.GetObject(document.RootObjectId).As<ISoundstageVariation>().IsNewVariation);
 			model.Duration = new MTime(20.0);
 			Assert.True(model.Save());
@@ -134,6 +135,32 @@ namespace Tests.Editors
 			Assert.Equal(new MTime(20.0), again.Duration);
 			Assert.True(model.CommandSequence.Wind(-1));
 			Assert.Equal("Jazz|Late Night|Full", document.GetObject(document.RootObjectId).As<ISoundstageVariation>().SelectionCookie);
+		}
+
+		/// <summary>The movie editor's timeline as the host of a new song: it suggests no length and takes what is inserted.</summary>
+		class Host : Model, INestedObjectEditorHost
+		{
+			public readonly List<object> Inserted = new List<object>();
+			public string HostName { get { return "Movie"; } }
+			public bool OpenObjectEditor(object objData, string hint) { return true; }
+			public MTime GetSuggestedDuration() { return MTime.Unassigned; }
+			public bool InsertNewObject(object objData) { Inserted.Add(objData); return true; }
+		}
+
+		[Fact]
+		public void ANewSongOfALengthTheCommandRefusesIsNotInserted()
+		{
+			uint soundStage = PublicInterface.Get<IAssetTypeRegistry>().GetTypeIdByName("SoundStage");
+			IDbObject stock = _fixture.Query.GetDbObject(_fixture.Query.Query(string.Format(SoundstageNewSongTests.StockSong, soundStage)).First());
+			SoundstageEditorModel model = Open(new List<IDbObject> { stock }, "SoundstageNewSong");
+			Host host = new Host();
+			model.ParentModel = host;
+			model.Categories[0].Selection = "Jazz";
+			model.Categories[1].Selection = "Late Night";
+			model.Categories[2].Selection = "Full";
+			model.Duration = new MTime(0.5);
+			Assert.False(model.Save());
+			Assert.Empty(host.Inserted);
 		}
 
 		[Fact]
