@@ -134,6 +134,7 @@ namespace TitleEditorNS
             _hideColorPickerCommand = new ModelCommand(ExecuteHideColorPicker);
             _fullScreenCommand = new StateModelCommand(FullScreenCommandExecute, null);
             _SoloCommand = new ModelCommand(SoloCommandExecute, SoloCommandCanExecute);
+            _openNestedEditorCommand = new ModelCommand(ExecuteOpenNestedEditor);
 
             _titlePlayerModel = ClassTypeImplementingInterface.CreateInstance<ITitlePlayerModel>();
             if (_titlePlayerModel != null)
@@ -179,6 +180,37 @@ namespace TitleEditorNS
             }
 
             TitleEditorMode = mode;
+        }
+
+        /// <summary>
+        /// Opens the editor of the parameter's object (an OpenNestedEditorParameter) as a nested
+        /// editor, its commands a sub-sequence of this editor's, and keeps the object and the
+        /// callback that OnNestedEditorShuttingDown runs when that editor closes. While it is open
+        /// the player is suspended and the panels do not follow the document
+        /// (OnNestedEditorOpened), as its closing reverses.
+        /// </summary>
+        private void ExecuteOpenNestedEditor(object parameter)
+        {
+            if (!(parameter is OpenNestedEditorParameter))
+                return;
+            OpenNestedEditorParameter param = (OpenNestedEditorParameter)parameter;
+            IEditorModelManager manager = PublicInterface.Get<IEditorModelManager>();
+            if (manager == null)
+                return;
+            IEditorModel model = manager.GetEditorModel(param.ObjectToEdit, null, CommandSequence);
+            if (model == null)
+                return;
+
+            _nestedEditorObjToEdit = param.ObjectToEdit;
+            _openNestedEditorCallback = param.NestedEditorClosedCallback;
+            OnNestedEditorOpened(this, EventArgs.Empty);
+
+            if (_compactLibraryModel != null)
+                model.SetContextNavigationModel(_compactLibraryModel.CreateContextNavigator(), true);
+            if (!model.IsInitialized)
+                model.Initialize(new MVCInfo());
+            model.ShuttingDown += OnNestedEditorShuttingDown;
+            AddNestedEditorModel(model);
         }
 
         #endregion

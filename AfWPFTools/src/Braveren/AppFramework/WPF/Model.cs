@@ -62,7 +62,9 @@ namespace Braveren.AppFramework.WPF
         }
 
         /// <summary>
-        /// Tells the listeners, then shuts the nested models down; false when one of them refused.
+        /// Tells the listeners, shuts the nested models down, then leaves the parent model, as an
+        /// editor does; false when one of the nested models refused, and the model leaves all the
+        /// same, so a parent that shuts its nested models down until none is left comes to an end.
         /// </summary>
         public virtual bool Shutdown()
         {
@@ -74,6 +76,10 @@ namespace Braveren.AppFramework.WPF
                 {
                     result = false;
                 }
+            }
+            if (_parentModel != null)
+            {
+                _parentModel.RemoveNestedModel(this);
             }
             return result;
         }
