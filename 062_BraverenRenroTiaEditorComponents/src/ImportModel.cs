@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
@@ -26,8 +28,8 @@ namespace Braveren.RenroTia.EditorComponents.Import
     /// the low-disk-space observer of the import settings' folders, and makes the import engine:
     /// the device manager (with the duplication manager over its devices), the import and capture
     /// managers and the task manager over all three. Start imports the chosen items of the current
-    /// device, or captures from it, or makes the video of the stop-motion project it was opened
-    /// on; Shutdown stops and releases all of it.
+    /// device, or captures from it, or imports a frame grabbed from it, or makes the video of the
+    /// stop-motion project it was opened on; Shutdown stops and releases all of it.
     /// </summary>
     public class ImportModel : EditorModel, IImportModel
     {
@@ -262,8 +264,9 @@ namespace Braveren.RenroTia.EditorComponents.Import
 
         /// <summary>
         /// Captures from a capture device; imports the given items of a device to import from, to
-        /// scan or to download from (CurrentItems' entries); makes the stop-motion project's video
-        /// from the stop-motion device. Other devices start nothing here.
+        /// scan or to download from (CurrentItems' entries); imports a frame of the capture device
+        /// chosen in the snapshot device; makes the stop-motion project's video from the
+        /// stop-motion device. Other devices start nothing here.
         /// </summary>
         public void Start(IEnumerable selectedItems)
         {
@@ -276,9 +279,12 @@ namespace Braveren.RenroTia.EditorComponents.Import
                 _captureManager.Settings = CreateCaptureSettings();
             }
             else if (_taskManager.Mode == TaskMode.Import || _taskManager.Mode == TaskMode.ScanAndImoprt
-                || _taskManager.Mode == TaskMode.DownloadAndImport || _taskManager.Mode == TaskMode.StopMotion)
+                || _taskManager.Mode == TaskMode.DownloadAndImport || _taskManager.Mode == TaskMode.StopMotion
+                || _taskManager.Mode == TaskMode.Snapshot)
             {
-                ImportTask task = _taskManager.Mode == TaskMode.StopMotion ? CreateStopMotionTask(CurrentDevice) : CreateImportTask(CurrentDevice, selectedItems);
+                ImportTask task = _taskManager.Mode == TaskMode.StopMotion ? CreateStopMotionTask(CurrentDevice)
+                    : _taskManager.Mode == TaskMode.Snapshot ? CreateSnapshotTask(ChooseCaptureDevice(selectedItems))
+                    : CreateImportTask(CurrentDevice, selectedItems);
                 if (task.IsEmpty)
                 {
                     return;
@@ -381,6 +387,39 @@ namespace Braveren.RenroTia.EditorComponents.Import
         }
 
         /// <summary>
+        /// One frame of a capture device, its frame grabber switched on: written as a JPEG into
+        /// the settings' picture folder under the next snapshot name ("Snapshot.jpg", then
+        /// "Snapshot_001.jpg", ...) and imported where it lies. Empty without a device, a picture
+        /// folder or a frame. The frame is new, so there is no duplicate to record.
+        /// </summary>
+        public ImportTask CreateSnapshotTask(PinnacleDevice device)
+        {
+            ImportTask task = new ImportTask();
+            if (device == null || String.IsNullOrEmpty(_settings.PictureFolder))
+            {
+                return task;
+            }
+            device.IsGrabFrameEnabled = true;
+            Bitmap frame = device.GrabFrame();
+            if (frame == null)
+            {
+                return task;
+            }
+            Directory.CreateDirectory(_settings.PictureFolder);
+            string file = Path.Combine(_settings.PictureFolder, FileNameUtils.GenerateNextFileName(_settings.PictureFolder, SnapshotFileName, ".jpg"));
+            using (frame)
+            {
+                frame.Save(file, ImageFormat.Jpeg);
+            }
+            ImportSettings inPlace = new ImportSettings();
+            inPlace.PictureFolder = _settings.PictureFolder;
+            inPlace.ItemAction = ItemActions.Import;
+            inPlace.IgnoreDuplication = IgnoreDuplicationMode.NO;
+            task.Enqueue(new FileItem(file, device, inPlace));
+            return task;
+        }
+
+        /// <summary>
         /// A capture goes where imported video goes.
         /// </summary>
         public CaptureSettings CreateCaptureSettings()
@@ -441,6 +480,23 @@ namespace Braveren.RenroTia.EditorComponents.Import
                 _settings.ProjectSubfolder = targets.TargetProjectSubfolderPath;
                 _settings.ProjectSubfolderType = targets.TargetProjectSubfolderType;
             }
+        }
+
+        /// <summary>
+        /// The snapshot device's chosen capture device: one chosen among its items on the screen
+        /// becomes its selected item; without one, the one selected before stays.
+        /// </summary>
+        private PinnacleDevice ChooseCaptureDevice(IEnumerable selectedItems)
+        {
+            foreach (object item in selectedItems)
+            {
+                if (item is PinnacleDevice)
+                {
+                    CurrentDevice.SelectedItem = item;
+                    break;
+                }
+            }
+            return CurrentDevice.SelectedItem as PinnacleDevice;
         }
 
         /// <summary>
@@ -543,6 +599,7 @@ namespace Braveren.RenroTia.EditorComponents.Import
 
         private const int StopMotionVideoFramerate = 25;
         private const int StopMotionPlaybackFramerate = 12;
+        private const string SnapshotFileName = "Snapshot";
 
         private ImportMode _activeMode = ImportMode.Import;
         private ImportSettings _settings = new ImportSettings();

@@ -1,5 +1,6 @@
 // Stand-in for a capture device attached to the capture driver: it keeps the values set on it, its
-// sources, profiles and detected scenes, and runs no capture graph. A device is attached with Attach.
+// sources, profiles, detected scenes and the frame on its input, and runs no capture graph. A
+// device is attached with Attach.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +21,8 @@ namespace CyriRel
 		public readonly List<string> AudioSources = new List<string>();
 		public readonly List<KernelProfile> Profiles = new List<KernelProfile>();
 		public readonly Queue<KernelScene> Scenes = new Queue<KernelScene>();
+		/// <summary>The picture on the device's input now, which a frame grab copies; null for none.</summary>
+		public KernelScene Frame;
 		public readonly Dictionary<int, string> CameraSettings = new Dictionary<int, string>();
 		public int CurrentVideoSource = -1;
 		public int CurrentAudioSource = -1;

@@ -1,5 +1,6 @@
 // Stand-in for the capture driver's exported capture-graph functions and ids (the C++/CLI glue's
-// adapters). They act on the KernelDevice a handle names; no video is captured.
+// adapters). They act on the KernelDevice a handle names; no video is captured, and a frame grab
+// copies the frame the device holds as its input.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -206,11 +207,28 @@ namespace CyriRel
 			return 0;
 		}
 
-		/// <summary>No frames arrive from the stand-in device, so no frame is grabbed.</summary>
+		/// <summary>
+		/// Copies the frame on the device's input while its frame grabber is on; S_FALSE when it is
+		/// off or no frame is there. needed gets the size of the frame's 24-bit pixels; a buffer
+		/// smaller than that gives E_INVALIDARG.
+		/// </summary>
 		public static int CaptureControlWrp_GrabFrame_Adapter(CaptureControlWrp* cc, byte* buffer, uint size, uint* needed, int* width, int* height)
 		{
+			KernelDevice device = Device(cc);
+			int grabber;
 			*needed = 0;
-			return Device(cc) == null ? E_FAIL : S_FALSE;
+			if (device == null)
+				return E_FAIL;
+			KernelScene frame = device.Frame;
+			if (frame == null || GetValue(device, PRMID_FrameGrabber, out grabber) != S_OK || grabber == 0)
+				return S_FALSE;
+			*needed = (uint)frame.Pixels.Length;
+			if (buffer == null || size < *needed)
+				return E_INVALIDARG;
+			Marshal.Copy(frame.Pixels, 0, (IntPtr)buffer, frame.Pixels.Length);
+			*width = frame.Width;
+			*height = frame.Height;
+			return S_OK;
 		}
 
 		public static AudioControlWrp* CaptureControlWrp_GetAudioControl_Adapter(CaptureControlWrp* cc) { return Open<AudioControlWrp>(Device(cc)); }

@@ -199,6 +199,54 @@ namespace Tests.Import
             }
         }
 
+        [Fact]
+        public void TwoFramesGrabbedFromACaptureDeviceBecomeTwoNumberedPicturesThatAreImported()
+        {
+            // A capture device with a frame grabber, as the capture devices' detector lists it for
+            // the snapshot device to choose; a red and then a blue picture arrive on its input.
+            KernelDevice kernel = new KernelDevice("Video capture", Guid.NewGuid(), Guid.NewGuid());
+            kernel.Parameter(NativeMethods.PRMID_FrameGrabber.Value);
+            KernelDevice.Attach(kernel);
+            try
+            {
+                PinnacleDevice device = PinnacleDevice.Create(CaptureManager2.EnumerateDeviced().Single(d => d.Id == kernel.Id));
+                kernel.Frame = new KernelScene { Width = 8, Height = 8, Pixels = Enumerable.Repeat(new byte[] { 0, 0, 255 }, 64).SelectMany(p => p).ToArray() };
+                ImportTask first = _model.CreateSnapshotTask(device);
+                kernel.Frame = new KernelScene { Width = 16, Height = 8, Pixels = Enumerable.Repeat(new byte[] { 255, 0, 0 }, 128).SelectMany(p => p).ToArray() };
+                ImportTask second = _model.CreateSnapshotTask(device);
+                Assert.Empty(first.PerformImport());
+                Assert.Empty(second.PerformImport());
+
+                string pictures = Path.Combine(_folder, "Library", "Pictures");
+                string red = Path.Combine(pictures, "Snapshot.jpg");
+                string blue = Path.Combine(pictures, "Snapshot_001.jpg");
+                using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(red))
+                {
+                    Assert.Equal(new System.Drawing.Size(8, 8), picture.Size);
+                    Assert.True(picture.GetPixel(4, 4).R > 200 && picture.GetPixel(4, 4).B < 60);
+                }
+                using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(blue))
+                {
+                    Assert.Equal(new System.Drawing.Size(16, 8), picture.Size);
+                    Assert.True(picture.GetPixel(8, 4).B > 200 && picture.GetPixel(8, 4).R < 60);
+                }
+                // Each frame is one import job that records the picture where it was written.
+                Assert.Equal(new[] { red, blue }, Unix(_access.Registered));
+                Assert.Equal(2, _access.BegunJobs);
+                Assert.Equal(2, _access.EndedJobs);
+                Assert.Equal(pictures, second.ImportPath.Replace('\\', '/'));
+
+                // No picture on the input: nothing is written or imported.
+                kernel.Frame = null;
+                Assert.True(_model.CreateSnapshotTask(device).IsEmpty);
+                Assert.Equal(2, Directory.GetFiles(pictures).Length);
+            }
+            finally
+            {
+                KernelDevice.Detach(kernel);
+            }
+        }
+
         private string Write(string relativePath, int size)
         {
             string path = Path.Combine(_folder, relativePath);
