@@ -143,6 +143,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
       OnPropertyChanged("IsDVDProject");
       OnPropertyChanged("SourceName");
       OnPropertyChanged("ProjectName");
+      OnPropertyChanged("DocumentIdChanged");
       OnPropertyChanged("ExportVideoFormat");
       if (SourceChanged != null)
         SourceChanged(this, EventArgs.Empty);

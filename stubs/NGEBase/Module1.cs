@@ -279,13 +279,19 @@ internal partial class Module1
 		}
 	}
 
+	// A snapshot gets the engine's copy of the properties: changing it leaves the collection as it is.
 	internal static unsafe Braveren.TaltaNia.IOperatorProperty GetCollectionProperty(vfcore.MetricPair* collection)
 	{
 		Braveren.TaltaNia.IOperatorProperty property;
 		lock (_collectionProperties)
 		{
-			return _collectionProperties.TryGetValue((long)collection, out property) ? property : null;
+			if (!_collectionProperties.TryGetValue((long)collection, out property))
+				return null;
 		}
+		Braveren.TaltaNia.RTFx2Wrapper rtfx = new Braveren.TaltaNia.RTFx2Wrapper();
+		Braveren.TaltaNia.IOperatorProperty copy = rtfx.Properties_Create(property.XML.DocumentElement, property.ID);
+		rtfx.Properties_SetWritable(copy, property.Writable);
+		return copy;
 	}
 
 	internal static unsafe bool RewriteProperty(vfcore.MetricPair* collection, Braveren.TaltaNia.IOperatorProperty property)

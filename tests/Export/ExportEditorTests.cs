@@ -82,19 +82,23 @@ namespace Tests.Export
 		}
 
 		[Fact]
-		public void TheEditorStartsOnAFreshServiceWithTheModulesEditorDescription()
+		public void TheEditorStartsOnAFreshServiceWithTheChosenFormatsEditorDescription()
 		{
 			StartEditor();
-			// ExportModel.Initialize goes on with the preset format model (which shows the parameter set through
-			// WPF's controls, so under Mono it is started only here).
+			_model.InitializeDocument(NewMovie(), true);
+			ChooseType(ExporterDefines.DeviceTargetGuid);
+			_model.ExportFormatModel.SetTransformer(DeviceFolder);
+			// ExportModel.Initialize goes on with the preset format model, so under Mono it is started only here; it
+			// takes the editor description, then lays the parameters out in WPF's controls (the property bag).
 			if (_stoppedAtFormat)
 			{
-				PresetFormat.Initialize(null);
+				FileNotFoundException wpf = Assert.Throws<FileNotFoundException>(() => PresetFormat.Initialize(null));
+				Assert.StartsWith("PresentationFramework", wpf.FileName);
 			}
 
-			// The preset format model shows the parameters through the first editor description the service lists.
-			Assert.Equal(Mpeg4, PresetFormat.OperatorEditorDescription.ID);
-			Assert.Equal("MPEG-4", PresetFormat.OperatorEditorDescription.name);
+			// The preset format model shows the parameters through the chosen transformer's editor description.
+			Assert.Equal(DeviceFolder, PresetFormat.OperatorEditorDescription.ID);
+			Assert.Equal("Device folder", PresetFormat.OperatorEditorDescription.name);
 		}
 
 		[Fact]
@@ -120,6 +124,7 @@ namespace Tests.Export
 		public void TwoMoviesExportToTwoFilesNamedAfterTheMovies()
 		{
 			StartEditor();
+			NameExportsAfterTheProject();
 			foreach (string movie in new[] { "Holiday", "Birthday" })
 			{
 				Export(movie, ExporterDefines.FileTargetGuid, Mpeg4);
@@ -142,6 +147,7 @@ namespace Tests.Export
 			Assert.DoesNotContain(DeviceFolder, _model.ExportFormatModel.GetTransformers().Select(d => d.ID));
 			int writes = 0;
 			Service.Update += (sender, e) => writes += e.Stage == UpdateEventArgs.UpdateEventArgsStage.WritingDisc && e.Permille == 1000 ? 1 : 0;
+			NameExportsAfterTheProject();
 			foreach (string movie in new[] { "Holiday", "Birthday" })
 			{
 				Export(movie, ExporterDefines.DeviceTargetGuid, DeviceFolder);
@@ -202,6 +208,15 @@ namespace Tests.Export
 		}
 
 		/// <summary>
+		/// As the destination view names the export after the project of each new document. (A movie handed over
+		/// without a name has the default name, which 066 looks up in WPF's resources: the exports name theirs.)
+		/// </summary>
+		private void NameExportsAfterTheProject()
+		{
+			_model.PropertyChanged += (sender, e) => _exportName = e.PropertyName == "DocumentIdChanged" ? _model.ProjectName : _exportName;
+		}
+
+		/// <summary>
 		/// As the type selector model sets the user's choice: on the service and in the settings. (The format model's
 		/// answer to the change names the export view's WPF types, so under Mono it cannot be compiled.)
 		/// </summary>
@@ -220,7 +235,6 @@ namespace Tests.Export
 			// The engine's stand-in keeps no document's file, whose name would be the export's: the movie is handed
 			// over as 015 hands over a movie's sequence opened as a document of its own, with its name.
 			_model.InitializeDocument(NewMovie(), true, true, movie);
-			_exportName = _model.ProjectName;
 			ChooseType(target);
 			Assert.Contains(transformer, _model.ExportFormatModel.GetTransformers().Select(d => d.ID));
 			Service.CurrentTransformer = transformer;

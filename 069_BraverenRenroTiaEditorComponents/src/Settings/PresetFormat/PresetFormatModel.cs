@@ -83,13 +83,25 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat
         }
 
         /// <summary>
-        /// Builds the bag from the parameter set and the first editor description of the selected
-        /// transformer; without either the bag stays empty.
+        /// Builds the bag from the parameter set and the editor description of the transformer
+        /// chosen for the export collection; without either the bag stays empty.
         /// </summary>
         void UpdatePropertyBag()
         {
             IList<IOperatorEditorDescription> descriptions = _exportFormatModel == null ? null : _exportFormatModel.GetEditorDescriptions();
-            _editorDescription = descriptions != null && descriptions.Count > 0 ? descriptions[0] : null;
+            IExportCollection collection = _exportModel.ExportCollection;
+            _editorDescription = null;
+            if (descriptions != null && collection != null)
+            {
+                foreach (IOperatorEditorDescription description in descriptions)
+                {
+                    if (description != null && description.ID == collection.Transformer)
+                    {
+                        _editorDescription = description;
+                        break;
+                    }
+                }
+            }
             OperatorPropertyBag bag = new OperatorPropertyBag();
             IOperatorProperty property = OperatorProperty;
             if (property != null && _editorDescription != null)
