@@ -478,7 +478,7 @@ public partial class DocumentManager : IDocumentManager, IDisposable
         NGID ngId = objectID as NGID;
         if (ngId == null || !QueryDocumentOpen(ngId.GetDocID()))
             return 0;
-        return AddOpenDocument(NativeDocuments.New("ObjectID", null), null);
+        return AddOpenDocument(NativeDocuments.NewObjectID(ngId), null);
     }
 
     public virtual unsafe uint NewFXCollectionDocument(IList<IEffect> Effects)

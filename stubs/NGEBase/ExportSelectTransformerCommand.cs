@@ -1,5 +1,5 @@
 // Stand-in for the native side of S_iaf_NGEBase's transformer choice: the chosen transformer's default parameter set
-// is written into the export collection, which makes it the collection's transformer.
+// is written into the export collection, which makes it the collection's transformer, with no preset applied yet.
 using vfcore;
 
 namespace Braveren.ElrenoServices
@@ -8,7 +8,10 @@ namespace Braveren.ElrenoServices
 	{
 		public unsafe override bool OnDoEditExport(MetricPair* iNGCollection)
 		{
-			return RewriteProperty(iNGCollection, GetDefaultParameters(_operatorId));
+			if (!RewriteProperty(iNGCollection, GetDefaultParameters(_operatorId)))
+				return false;
+			NativeExportCollection.SetPreset(iNGCollection, null);
+			return true;
 		}
 	}
 }

@@ -13,6 +13,8 @@ internal static unsafe class NativeDocuments
 	private static readonly Dictionary<uint, uint> _collectionSourceIds = new Dictionary<uint, uint>();
 	// The documents' root objects, by which the engine's objects tell what they are.
 	private static readonly Dictionary<IntPtr, uint> _roots = new Dictionary<IntPtr, uint>();
+	// The object each document of an object shows, by the document's root object.
+	private static readonly Dictionary<IntPtr, IntPtr> _shownObjects = new Dictionary<IntPtr, IntPtr>();
 
 	/// <summary>
 	/// A new, empty document of the class given (its root object in the store); the engine would lay
@@ -39,13 +41,30 @@ internal static unsafe class NativeDocuments
 		return document;
 	}
 
-	/// <summary>The class of the document whose root object this is; null for any other object.</summary>
+	/// <summary>A new document of an object of an open document: its root object shows that object.</summary>
+	internal static SessionHandle* NewObjectID(NGID objectId)
+	{
+		SessionHandle* document = New("ObjectID", null);
+		lock (_classes)
+		{
+			_shownObjects[(IntPtr)NativeDocumentStore.Find(document->DocId, new uint[0])] = (IntPtr)Module1.GetDocumentObject(objectId.DocId, objectId.ObjPath);
+		}
+		return document;
+	}
+
+	/// <summary>
+	/// The class of the document whose root object this is, that of the object a document of an object shows for its
+	/// root; null for any other object.
+	/// </summary>
 	internal static string ClassOf(void* obj)
 	{
 		lock (_classes)
 		{
 			uint docId;
 			string documentClass;
+			IntPtr shown;
+			if (_shownObjects.TryGetValue((IntPtr)obj, out shown))
+				return ClassOf((void*)shown);
 			return _roots.TryGetValue((IntPtr)obj, out docId) && _classes.TryGetValue(docId, out documentClass) ? documentClass : null;
 		}
 	}
@@ -93,6 +112,7 @@ internal static unsafe class NativeDocuments
 			_collectionSourceIds.Remove(document->DocId);
 			CPNGObject* root = NativeDocumentStore.Find(document->DocId, new uint[0]);
 			_roots.Remove((IntPtr)root);
+			_shownObjects.Remove((IntPtr)root);
 			NativeExportCollection.Delete(root);
 		}
 	}

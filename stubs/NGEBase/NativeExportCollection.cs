@@ -1,4 +1,4 @@
-// Stand-in for the engine's export collection object (the root object of an export collection document): what it holds besides its transformer's parameter set (kept as a collection property in Module1): the source document it was made from and the range to export, as the export commands set it.
+// Stand-in for the engine's export collection object (the root object of an export collection document): what it holds besides its transformer's parameter set (kept as a collection property in Module1): the source document it was made from, the range to export and the preset applied last, as the export commands set them.
 using System;
 using System.Collections.Generic;
 using Braveren.TaltaNia;
@@ -10,6 +10,7 @@ internal static unsafe class NativeExportCollection
 		public uint SourceDocumentId;
 		public MTime MarkIn = MTime.Unassigned;
 		public MTime MarkOut = MTime.Unassigned;
+		public IOperatorPreset Preset;
 	}
 
 	private static readonly Dictionary<IntPtr, Collection> _collections = new Dictionary<IntPtr, Collection>();
@@ -30,7 +31,7 @@ internal static unsafe class NativeExportCollection
 		}
 	}
 
-	// Any other object is no export collection: no source, no range, and it keeps none.
+	// Any other object is no export collection: no source, no range, no preset, and it keeps none.
 	private static Collection Get(void* collection)
 	{
 		Collection found;
@@ -68,6 +69,22 @@ internal static unsafe class NativeExportCollection
 		lock (_collections)
 		{
 			return Get(collection).MarkOut;
+		}
+	}
+
+	internal static void SetPreset(void* collection, IOperatorPreset preset)
+	{
+		lock (_collections)
+		{
+			Get(collection).Preset = preset;
+		}
+	}
+
+	internal static IOperatorPreset GetPreset(void* collection)
+	{
+		lock (_collections)
+		{
+			return Get(collection).Preset;
 		}
 	}
 }

@@ -116,8 +116,10 @@ namespace Tests.Export
 			// The engine's stand-in gives no video format of a movie, so every preset fits.
 			Assert.Equal(new[] { "1920x1080 25p", "1280x720 25p", "1920x1080 30p", "1280x720 30p", "720x576 25p", "640x480 30p" }, format.GetPresets().Select(p => p.PresetName));
 			Assert.Equal(1, _settings.GetPreset());
+			Assert.Equal("1920x1080 25p", format.GetPreset().PresetName);
 			format.SetPreset(5);
 			Assert.Equal(5, _settings.GetPreset());
+			Assert.Equal("720x576 25p", format.GetPreset().PresetName);
 		}
 
 		[Fact]
@@ -125,13 +127,13 @@ namespace Tests.Export
 		{
 			StartEditor();
 			NameExportsAfterTheProject();
-			foreach (string movie in new[] { "Holiday", "Birthday" })
-			{
-				Export(movie, ExporterDefines.FileTargetGuid, Mpeg4);
-			}
+			Export("Holiday", ExporterDefines.FileTargetGuid, Mpeg4, "1280x720 25p");
+			Export("Birthday", ExporterDefines.FileTargetGuid, Mpeg4, "1920x1080 30p");
 
 			Assert.Equal(new[] { "Birthday.mp4", "Holiday.mp4" }, Directory.GetFiles(_folder).Select(Path.GetFileName).OrderBy(n => n));
 			Assert.NotEqual(Record(Path.Combine(_folder, "Holiday.mp4")).GetAttribute("Document"), Record(Path.Combine(_folder, "Birthday.mp4")).GetAttribute("Document"));
+			Assert.Equal(new[] { "1280", "720", "25" }, Picture(Path.Combine(_folder, "Holiday.mp4")));
+			Assert.Equal(new[] { "1920", "1080", "30" }, Picture(Path.Combine(_folder, "Birthday.mp4")));
 		}
 
 		[Fact]
@@ -148,14 +150,14 @@ namespace Tests.Export
 			int writes = 0;
 			Service.Update += (sender, e) => writes += e.Stage == UpdateEventArgs.UpdateEventArgsStage.WritingDisc && e.Permille == 1000 ? 1 : 0;
 			NameExportsAfterTheProject();
-			foreach (string movie in new[] { "Holiday", "Birthday" })
-			{
-				Export(movie, ExporterDefines.DeviceTargetGuid, DeviceFolder);
-			}
+			Export("Holiday", ExporterDefines.DeviceTargetGuid, DeviceFolder, "720x576 25p");
+			Export("Birthday", ExporterDefines.DeviceTargetGuid, DeviceFolder, "1920x1080 30p");
 
 			Assert.Equal(2, writes);
 			Assert.Equal(new[] { "Birthday.m2ts", "Holiday.m2ts" }, Directory.GetFiles(disc).Select(Path.GetFileName).OrderBy(n => n));
 			Assert.Equal("Device folder", Record(Path.Combine(disc, "Holiday.m2ts")).GetAttribute("Module"));
+			Assert.Equal(new[] { "720", "576", "25" }, Picture(Path.Combine(disc, "Holiday.m2ts")));
+			Assert.Equal(new[] { "1920", "1080", "30" }, Picture(Path.Combine(disc, "Birthday.m2ts")));
 		}
 
 		private static ITransformerService Service
@@ -178,6 +180,15 @@ namespace Tests.Export
 			XmlDocument record = new XmlDocument();
 			record.Load(file);
 			return record.DocumentElement;
+		}
+
+		/// <summary>
+		/// The width, height and frame rate of an exported file's parameters.
+		/// </summary>
+		private static string[] Picture(string file)
+		{
+			XmlElement record = Record(file);
+			return new[] { "Width", "Height", "FrameRate" }.Select(n => ((XmlElement)record.SelectSingleNode(".//Parameter[@Name='" + n + "']")).GetAttribute("Value")).ToArray();
 		}
 
 		private static IDocument NewMovie()
@@ -227,10 +238,10 @@ namespace Tests.Export
 		}
 
 		/// <summary>
-		/// As the export editor exports a movie: its export document, the type, the transformer listed for it and its
-		/// preset of highest priority applied as 015 applies them, the export started by the state manager.
+		/// As the export editor exports a movie: its export document, the type, the transformer listed for it and the
+		/// preset chosen applied as 015 applies them, the export started by the state manager.
 		/// </summary>
-		private void Export(string movie, Guid target, OperatorId transformer)
+		private void Export(string movie, Guid target, OperatorId transformer, string presetName)
 		{
 			// The engine's stand-in keeps no document's file, whose name would be the export's: the movie is handed
 			// over as 015 hands over a movie's sequence opened as a document of its own, with its name.
@@ -240,9 +251,12 @@ namespace Tests.Export
 			Service.CurrentTransformer = transformer;
 			_settings.SelectTransformer(transformer.Operator);
 			_model.ExecuteSelectTransformerCommand(transformer);
-			IOperatorPreset preset = Service.CurrentTransformerPresets.OrderByDescending(p => p.Priority).First();
+			IOperatorPreset preset = Service.CurrentTransformerPresets.Single(p => p.PresetName == presetName);
 			_settings.SelectPreset(preset.PresetID);
 			_model.ExecuteApplyPresetCommand(preset);
+			// On the document's change the format view lists the presets again and selects the collection's.
+			IExportFormatModel format = _model.ExportFormatModel;
+			Assert.Equal(presetName, format.GetPresets().Single(p => p.PresetID == format.GetPreset().PresetID).PresetName);
 			_model.ExportStateManager.Start();
 			Assert.True(_done.WaitOne(20000));
 			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);

@@ -23,8 +23,8 @@ unsafe partial class CategoriesWrapper
 		_pInterface.Bind(pObj);
 	}
 
-	// A sequence (the root of a document made as one) has video and audio; without the engine any
-	// other object reports no category.
+	// A sequence (the root of a document made as one, or of a document that shows one) has video and
+	// audio; without the engine any other object reports no category.
 	public SourceCategories GetCategories()
 	{
 		string documentClass = NativeDocuments.ClassOf(_pInterface.GetNative());

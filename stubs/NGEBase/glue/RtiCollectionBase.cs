@@ -33,7 +33,7 @@ unsafe partial class RtiCollectionBase
 	}
 
 	// Without the engine a collection holds no objects, records or settings of its own; an export
-	// collection keeps its source document and range, as it was made and its commands set them.
+	// collection keeps its source document, range and preset, as it was made and its commands set them.
 	public uint GetNItems()
 	{
 		return 0;
@@ -71,7 +71,7 @@ unsafe partial class RtiCollectionBase
 
 	public Braveren.TaltaNia.IOperatorPreset GetPreset()
 	{
-		return null;
+		return NativeExportCollection.GetPreset(_pInterface.GetNative());
 	}
 
 	public uint GetSourceDocumentId()

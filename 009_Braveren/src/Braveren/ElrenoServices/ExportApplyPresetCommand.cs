@@ -8,7 +8,7 @@ using Braveren.ElrenoServices;
 namespace Braveren.ElrenoServices
 {
 	[Serializable]
-	internal class ExportApplyPresetCommand : BaseExportCommand, IExportApplyPresetCommand
+	internal partial class ExportApplyPresetCommand : BaseExportCommand, IExportApplyPresetCommand
 	{
 		String _metaData;
 		Int32 _presetId;
