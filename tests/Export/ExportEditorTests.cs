@@ -26,7 +26,7 @@ namespace Tests.Export
 	/// panel, so the files and folders are answered here as the target drive model answers them with autonaming.
 	/// </summary>
 	[Collection("Command sequence manager")]
-	public class ExportEditorTests : IDisposable
+	public partial class ExportEditorTests : IDisposable
 	{
 		private static readonly OperatorId Mpeg4 = Module("5C1F3C2E-7A45-4F0B-9D4E-2A6F1B8C0D01");
 		private static readonly OperatorId DeviceFolder = Module("E501EDB9-3135-4FC3-A3F9-ACA187DEFE1E");
