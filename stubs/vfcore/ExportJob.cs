@@ -5,7 +5,8 @@
 // with the parameter set the export ran with and, for an upload, the template, 3D format and title the sign-in chose.
 // The export reports its progress to the host (the transform service, through its ITransformerEnumeratorHost), asks it
 // for the file or folder, and stops when an update comes back with CancelTransform. A device folder's export then
-// writes that folder onto the export device (CDeviceWriterWrp's disc folder); an upload's raises QueryLogin before
+// writes that folder onto the export device (CDeviceWriterWrp's disc folder); for the MyDVD target a device module's
+// export writes the file the export asks for (a disc project for the disc program) and nothing onto the device; an upload's raises QueryLogin before
 // (StartUpload false) and after the file is written (StartUpload true) and waits for the upload's end, which the
 // upload reports through the login it was handed (IDoLogin_UpdateProgress).
 using System;
@@ -76,7 +77,7 @@ public unsafe class ExportJob
 		}
 		string folder = null;
 		string path;
-		if (Module.Category == OperatorCategory.Device)
+		if (Module.Category == OperatorCategory.Device && !ExporterDefines.MyDvdTargetGuid.Equals(HostProperty("TargetType")))
 		{
 			QueryFolderEventArgs query = new QueryFolderEventArgs(true);
 			Notify("OnQueryFolder", query);
@@ -127,6 +128,11 @@ public unsafe class ExportJob
 		Host.GetType().GetInterface("ITransformerEnumeratorHost").GetMethod(callback).Invoke(Host, new[] { args });
 	}
 
+	private object HostProperty(string name)
+	{
+		return Host.GetType().GetInterface("ITransformerEnumeratorHost").GetProperty(name).GetValue(Host, null);
+	}
+
 	// The export's steps, each an update the host may cancel; then the record is written.
 	private bool Render(string path, QueryLoginEventArgs signIn)
 	{
@@ -142,7 +148,7 @@ public unsafe class ExportJob
 		XmlElement export = record.CreateElement("Export");
 		export.SetAttribute("Module", Module.Name);
 		export.SetAttribute("Operator", Module.Operator.ToString());
-		export.SetAttribute("Document", Convert.ToString(Host.GetType().GetInterface("ITransformerEnumeratorHost").GetProperty("DocumentId").GetValue(Host, null)));
+		export.SetAttribute("Document", Convert.ToString(HostProperty("DocumentId")));
 		export.SetAttribute("MarkIn", MarkIn.ToString());
 		export.SetAttribute("MarkOut", MarkOut.ToString());
 		export.AppendChild(record.ImportNode(ParameterSet.XML.DocumentElement, true));
