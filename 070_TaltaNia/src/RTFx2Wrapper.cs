@@ -541,8 +541,8 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 	}
 
 	/// <summary>
-	/// With keyframes (or when asked to add one) the key replaces any keyframe at its time, else it
-	/// sets the constant value.
+	/// With keyframes (or when asked to add one) the key replaces any keyframe at its time; without
+	/// keyframes it sets the constant value, also when the key is added.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	public bool SetValue(Keyframe key, [MarshalAs(UnmanagedType.U1)] bool bAddKeyframe)
@@ -552,10 +552,11 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 			if (!_bWritable || _iP == null)
 				return false;
 		}
-		if (!KeyframesEnabled && !bAddKeyframe)
+		if (!KeyframesEnabled)
 		{
 			SetConstantText(ToText(key.key.Value));
-			return true;
+			if (!bAddKeyframe)
+				return true;
 		}
 		List<Keyframe> keys = new List<Keyframe>(Keyframes);
 		keys.RemoveAll(k => Math.Abs((double)k.key.Time - (double)key.key.Time) < 1E-08);

@@ -9,7 +9,7 @@ using Braveren.ElrenoServices;
 namespace Braveren.ElrenoServices
 {
 	[Serializable]
-	internal class ExportInterpolationCommand : BaseExportCommand, IExportInterpolationCommand
+	internal partial class ExportInterpolationCommand : BaseExportCommand, IExportInterpolationCommand
 	{
 		/// <summary>
 		/// Stored only; nothing here reads it.
