@@ -6,7 +6,9 @@
 // The export reports its progress to the host (the transform service, through its ITransformerEnumeratorHost), asks it
 // for the file or folder, and stops when an update comes back with CancelTransform. A device folder's export then
 // writes that folder onto the export device (CDeviceWriterWrp's disc folder); for the MyDVD target a device module's
-// export writes the file the export asks for (a disc project for the disc program) and nothing onto the device; an upload's raises QueryLogin before
+// export writes the file the export asks for (a disc project for the disc program) and nothing onto the device. A
+// disc's burn (303 = 1) writes the file, named after the disc (301), in a work folder of its own and that folder onto
+// the export device under the disc name; a disc image (303 = 0) is the file the export asks for. An upload's raises QueryLogin before
 // (StartUpload false) and after the file is written (StartUpload true) and waits for the upload's end, which the
 // upload reports through the login it was handed (IDoLogin_UpdateProgress).
 using System;
@@ -29,6 +31,8 @@ public unsafe class ExportJob
 	private const int TemplateId = 3;
 	private const int Template3DId = 4;
 	private const int StereoscopicId = 12;
+	private const int DiscNameId = 301;
+	private const int BurnId = 303;
 
 	private const uint Steps = 10;
 	private const int StepTime = 50;
@@ -61,7 +65,7 @@ public unsafe class ExportJob
 	{
 		if (Host == null || Module == null || ParameterSet == null)
 			return E_FAIL;
-		string name = Text(FileNameId, "Movie");
+		string name = Module.Category == OperatorCategory.Disc ? Text(DiscNameId, "Disc") : Text(FileNameId, "Movie");
 		string extension = "." + Text(FormatId, "mp4");
 		QueryLoginEventArgs signIn = null;
 		if (Module.Category == OperatorCategory.Web)
@@ -76,6 +80,7 @@ public unsafe class ExportJob
 				name = signIn.VideoTitle;
 		}
 		string folder = null;
+		string workFolder = null;
 		string path;
 		if (Module.Category == OperatorCategory.Device && !ExporterDefines.MyDvdTargetGuid.Equals(HostProperty("TargetType")))
 		{
@@ -90,6 +95,12 @@ public unsafe class ExportJob
 			name = folder.Substring(folder.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 			path = Path.Combine(folder, name + extension);
 		}
+		else if (Module.Category == OperatorCategory.Disc && Number(BurnId) != 0)
+		{
+			// The burn's file is made in a work folder of its own, which goes once it is on the disc.
+			workFolder = folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Disc" + Guid.NewGuid().ToString("N"))).FullName;
+			path = Path.Combine(folder, name + extension);
+		}
 		else
 		{
 			QueryPathnameEventArgs query = new QueryPathnameEventArgs(extension, name, true);
@@ -98,13 +109,21 @@ public unsafe class ExportJob
 			if (string.IsNullOrEmpty(path))
 				return Cancelled();
 		}
-		if (!Render(path, signIn))
-			return Cancelled();
-		if (folder != null)
-			return WriteToDevice(folder, name);
-		if (signIn != null)
-			return Upload(path, signIn);
-		return S_OK;
+		try
+		{
+			if (!Render(path, signIn))
+				return Cancelled();
+			if (folder != null)
+				return WriteToDevice(folder, name);
+			if (signIn != null)
+				return Upload(path, signIn);
+			return S_OK;
+		}
+		finally
+		{
+			if (workFolder != null)
+				Directory.Delete(workFolder, true);
+		}
 	}
 
 	/// <summary>The upload's progress, from the login handed on with QueryLogin; reported while the export waits for it.</summary>

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using Braveren.AppFramework;
+using Braveren.AppFramework.WPF;
+using Braveren.RenroTia.EditorComponents.Export;
+using Braveren.RenroTia.EditorComponents.Export.ExportDVD;
+using Braveren.RenroTia.EditorComponents.Export.Tools;
+using Braveren.TaltaNia;
+using Xunit;
+
+namespace Tests.Export
+{
+	public partial class ExportEditorTests
+	{
+		private static readonly OperatorId Disc = Module("F9881BFF-8A54-4081-BAAB-B16C03F376F9");
+
+		[Fact]
+		public void ADiscBurnPutsTheNamedDiscOnTheDeviceAndAnImageExportWritesTheImageFile()
+		{
+			string disc = Path.Combine(_folder, "disc");
+			Environment.SetEnvironmentVariable("DEVICEWRITER_DISC", disc);
+			// What 069's registration publishes for the disc export's settings.
+			ClassTypeImplementingInterface.Publish<IExportDVDModel>(typeof(ExportDVDModel));
+			StartEditor();
+			NameExportsAfterTheProject();
+			_model.InitializeDocument(NewMovie(), true, true, "Holiday");
+			ChooseType(ExporterDefines.DvdTargetGuid);
+			Assert.Contains(Disc, _model.ExportFormatModel.GetTransformers().Select(d => d.ID));
+			Service.CurrentTransformer = Disc;
+			_settings.SelectTransformer(Disc.Operator);
+			_model.ExecuteSelectTransformerCommand(Disc);
+			IOperatorPreset preset = Service.CurrentTransformerPresets.Single(p => p.PresetName == "DVD 720x576 25p");
+			_settings.SelectPreset(preset.PresetID);
+			_model.ExecuteApplyPresetCommand(preset);
+			// ExportModel.Initialize goes on with the disc model (under Mono it is started only here).
+			IExportDVDModel dvd = _model.ExportDVDModel;
+			((IModel)dvd).Initialize(null);
+			dvd.SelectDiscname("Summer 2015");
+
+			// As the export view burns a disc: with a writer there, 303 set to 1, then the export with the disc name.
+			Assert.NotEmpty(dvd.ExportDeviceWriters);
+			StartDiscExport(dvd, 1);
+
+			Assert.Equal(new[] { "Summer 2015.iso" }, Directory.GetFiles(disc).Select(Path.GetFileName));
+			Assert.Equal("Disc", Record(Path.Combine(disc, "Summer 2015.iso")).GetAttribute("Module"));
+			Assert.Equal(new[] { "720", "576", "25" }, Picture(Path.Combine(disc, "Summer 2015.iso")));
+			Assert.Empty(Directory.GetFiles(_folder));
+
+			// As the export view creates an image: 303 set to 0; the image is the file the export asks for.
+			StartDiscExport(dvd, 0);
+
+			Assert.Equal(new[] { "Holiday.iso" }, Directory.GetFiles(_folder).Select(Path.GetFileName));
+			Assert.Equal("Disc", Record(Path.Combine(_folder, "Holiday.iso")).GetAttribute("Module"));
+			Assert.Equal(new[] { "Summer 2015.iso" }, Directory.GetFiles(disc).Select(Path.GetFileName));
+		}
+
+		/// <summary>
+		/// As the export view's burn (1) or image (0) command sets 303 and starts the export, setting the disc name
+		/// (301) on the way. The disc name goes through the preset format model's Interpolation, which hands it on
+		/// uncommitted to the export model; under Mono that model is not started (a started one lays every changed
+		/// export document out in WPF's controls), so the disc name is handed on here as it hands it on.
+		/// </summary>
+		private void StartDiscExport(IExportDVDModel dvd, int burn)
+		{
+			bool handled = false;
+			_model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<int>(303, burn) }, false, ref handled);
+			_model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<string>(301, dvd.DiscName) }, false, ref handled);
+			_model.ExportStateManager.Start();
+			Assert.True(_done.WaitOne(20000));
+			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
+		}
+	}
+}
