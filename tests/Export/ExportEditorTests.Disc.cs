@@ -33,9 +33,12 @@ namespace Tests.Export
 			IOperatorPreset preset = Service.CurrentTransformerPresets.Single(p => p.PresetName == "DVD 720x576 25p");
 			_settings.SelectPreset(preset.PresetID);
 			_model.ExecuteApplyPresetCommand(preset);
-			// ExportModel.Initialize goes on with the disc model (under Mono it is started only here).
+			// ExportModel.Initialize goes on with the disc model and the preset format model (under Mono started only
+			// here); the latter stops where it lays the parameters out in WPF's controls, once it has joined the export
+			// model, and so does its answer to each change of the export document: the edit has been made by then.
 			IExportDVDModel dvd = _model.ExportDVDModel;
 			((IModel)dvd).Initialize(null);
+			Assert.Throws<FileNotFoundException>(() => PresetFormat.Initialize(null));
 			dvd.SelectDiscname("Summer 2015");
 
 			// As the export view burns a disc: with a writer there, 303 set to 1, then the export with the disc name.
@@ -57,15 +60,13 @@ namespace Tests.Export
 
 		/// <summary>
 		/// As the export view's burn (1) or image (0) command sets 303 and starts the export, setting the disc name
-		/// (301) on the way. The disc name goes through the preset format model's Interpolation, which hands it on
-		/// uncommitted to the export model; under Mono that model is not started (a started one lays every changed
-		/// export document out in WPF's controls), so the disc name is handed on here as it hands it on.
+		/// (301) through the disc model's preset format model on the way.
 		/// </summary>
 		private void StartDiscExport(IExportDVDModel dvd, int burn)
 		{
 			bool handled = false;
-			_model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<int>(303, burn) }, false, ref handled);
-			_model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<string>(301, dvd.DiscName) }, false, ref handled);
+			Assert.Throws<FileNotFoundException>(() => _model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<int>(303, burn) }, false, ref handled));
+			Assert.Throws<FileNotFoundException>(() => dvd.PresetFormatModel.Interpolation(new[] { ExportUtils.GetInterpolationAction<string>(301, dvd.DiscName) }, false));
 			_model.ExportStateManager.Start();
 			Assert.True(_done.WaitOne(20000));
 			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
