@@ -1,6 +1,6 @@
 // Stand-in for one installed export module (a file encoder, the device folder writer, an upload module): its UI
 // description in the operator description form, read from ExportModules/*.xml in the program's folder, with the
-// operator and the category (File, Device or Web) that say what its export does (see ExportJob).
+// operator and the category (File, Device, Disc or Web) that say what its export does (see ExportJob).
 using System;
 using System.Collections.Generic;
 using System.IO;
