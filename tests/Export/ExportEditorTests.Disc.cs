@@ -24,15 +24,7 @@ namespace Tests.Export
 			ClassTypeImplementingInterface.Publish<IExportDVDModel>(typeof(ExportDVDModel));
 			StartEditor();
 			NameExportsAfterTheProject();
-			_model.InitializeDocument(NewMovie(), true, true, "Holiday");
-			ChooseType(ExporterDefines.DvdTargetGuid);
-			Assert.Contains(Disc, _model.ExportFormatModel.GetTransformers().Select(d => d.ID));
-			Service.CurrentTransformer = Disc;
-			_settings.SelectTransformer(Disc.Operator);
-			_model.ExecuteSelectTransformerCommand(Disc);
-			IOperatorPreset preset = Service.CurrentTransformerPresets.Single(p => p.PresetName == "DVD 720x576 25p");
-			_settings.SelectPreset(preset.PresetID);
-			_model.ExecuteApplyPresetCommand(preset);
+			ChooseFormat("Holiday", ExporterDefines.DvdTargetGuid, Disc, "DVD 720x576 25p");
 			// ExportModel.Initialize goes on with the disc model and the preset format model (under Mono started only
 			// here); the latter stops where it lays the parameters out in WPF's controls, once it has joined the export
 			// model, and so does its answer to each change of the export document: the edit has been made by then.
@@ -67,9 +59,7 @@ namespace Tests.Export
 			bool handled = false;
 			Assert.Throws<FileNotFoundException>(() => _model.ExecuteInterpolationCommand(new[] { ExportUtils.GetInterpolationAction<int>(303, burn) }, false, ref handled));
 			Assert.Throws<FileNotFoundException>(() => dvd.PresetFormatModel.Interpolation(new[] { ExportUtils.GetInterpolationAction<string>(301, dvd.DiscName) }, false));
-			_model.ExportStateManager.Start();
-			Assert.True(_done.WaitOne(20000));
-			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
+			StartExport();
 		}
 	}
 }

@@ -40,9 +40,7 @@ namespace Tests.Export
 			Assert.Equal("720x480 30p", format.GetPreset().PresetName);
 			target.MyDVDPreset = MyDVDExportPreset.PAL;
 			Assert.Equal("720x576 25p", format.GetPreset().PresetName);
-			_model.ExportStateManager.Start();
-			Assert.True(_done.WaitOne(20000));
-			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
+			StartExport();
 
 			// Where ExportModel.ExportMyDVDFile looks: the target drive's folder, the export's name and the preset's type.
 			string exported = Path.Combine(myDvdFolder, target.FileName + "." + format.GetPreset().OutType);

@@ -28,9 +28,7 @@ namespace Tests.Export
 			Assert.Equal(800, ((TypedParameterValue<int>)_model.ExportCollection.ParameterSet.GetParameter(0).InterpolatedValue(MTime.Zero)).Value);
 			Assert.Equal(50.0, ((TypedParameterValue<double>)_model.ExportCollection.ParameterSet.GetParameter(ExportFormatModel.FPSParameterId).InterpolatedValue(MTime.Zero)).Value);
 
-			_model.ExportStateManager.Start();
-			Assert.True(_done.WaitOne(20000));
-			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
+			StartExport();
 			Assert.Equal(new[] { "800", "600", "50" }, Picture(Path.Combine(_folder, "Holiday.mp4")));
 		}
 

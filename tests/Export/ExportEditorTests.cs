@@ -243,6 +243,16 @@ namespace Tests.Export
 		/// </summary>
 		private void Export(string movie, Guid target, OperatorId transformer, string presetName)
 		{
+			ChooseFormat(movie, target, transformer, presetName);
+			StartExport();
+		}
+
+		/// <summary>
+		/// As the export editor prepares a movie's export: its export document, the type, the transformer listed for it
+		/// and the preset chosen applied as 015 applies them.
+		/// </summary>
+		private void ChooseFormat(string movie, Guid target, OperatorId transformer, string presetName)
+		{
 			// The engine's stand-in keeps no document's file, whose name would be the export's: the movie is handed
 			// over as 015 hands over a movie's sequence opened as a document of its own, with its name.
 			_model.InitializeDocument(NewMovie(), true, true, movie);
@@ -257,6 +267,13 @@ namespace Tests.Export
 			// On the document's change the format view lists the presets again and selects the collection's.
 			IExportFormatModel format = _model.ExportFormatModel;
 			Assert.Equal(presetName, format.GetPresets().Single(p => p.PresetID == format.GetPreset().PresetID).PresetName);
+		}
+
+		/// <summary>
+		/// The export started by the state manager, to its successful end.
+		/// </summary>
+		private void StartExport()
+		{
 			_model.ExportStateManager.Start();
 			Assert.True(_done.WaitOne(20000));
 			Assert.Equal(LastExportResult.Success, _model.ExportStateManager.LastExportResult);
