@@ -8,9 +8,9 @@
 // writes that folder onto the export device (CDeviceWriterWrp's disc folder); for the MyDVD target a device module's
 // export writes the file the export asks for (a disc project for the disc program) and nothing onto the device. A
 // disc's burn (303 = 1) writes the file, named after the disc (301), in a work folder of its own and that folder onto
-// the export device under the disc name; a disc image (303 = 0) is the file the export asks for. An upload's raises QueryLogin before
-// (StartUpload false) and after the file is written (StartUpload true) and waits for the upload's end, which the
-// upload reports through the login it was handed (IDoLogin_UpdateProgress).
+// the export device under the disc name; a disc image (303 = 0) is the file the export asks for. An upload's raises
+// QueryLogin before (StartUpload false) and after the file is written (StartUpload true) and waits for the upload's
+// end, which the upload reports through the login it was handed (IDoLogin_UpdateProgress).
 using System;
 using System.IO;
 using System.Reflection;
