@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.TaltaNia;
 using Braveren.RenroTia.EditorComponents.Util;
@@ -63,6 +64,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat
         public override bool Shutdown()
         {
             _exportModel.ExportDocumentChanged -= OnExportDocumentChanged;
+            _propertyBag.BagChanged -= OnBagChanged;
             return base.Shutdown();
         }
 
@@ -80,6 +82,17 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat
         void OnExportDocumentChanged(object sender, EventArgs e)
         {
             UpdatePropertyBag();
+        }
+
+        /// <summary>
+        /// A value changed in the bag goes to the export collection, committed once it has stopped changing.
+        /// </summary>
+        void OnBagChanged(ValuePropertyBase sender, string propertyName)
+        {
+            object action, paramIds;
+            _propertyBag.GetActionsForModifiedProperty(sender, out action, out paramIds);
+            if (action is OperatorInterpolationAction[])
+                Interpolation((OperatorInterpolationAction[])action, !sender.Changing);
         }
 
         /// <summary>
@@ -102,7 +115,9 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat
                     }
                 }
             }
+            _propertyBag.BagChanged -= OnBagChanged;
             OperatorPropertyBag bag = new OperatorPropertyBag();
+            bag.BagChanged += OnBagChanged;
             IOperatorProperty property = OperatorProperty;
             if (property != null && _editorDescription != null)
                 bag.Init(property, _editorDescription, false, false);
