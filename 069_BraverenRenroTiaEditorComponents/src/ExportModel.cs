@@ -516,15 +516,13 @@ namespace Braveren.RenroTia.EditorComponents.Export
     #endregion
 
     #region Results
+    /// <summary>
+    /// The file the export wrote, as the target drive model noted it in the control panel (numbered when a file of the
+    /// name was there and kept).
+    /// </summary>
     private string ExportedFilePath
     {
-      get
-      {
-        string fileName = _targetDriveModel.FileName;
-        if (ExportFormatView != null)
-          fileName += ExportFormatView.GetExtension();
-        return Path.Combine(_targetDriveModel.CurrentDirectory ?? string.Empty, fileName ?? string.Empty);
-      }
+      get { return _controlPanelModel.TargetFilePath; }
     }
 
     public void OpenExplorer()
