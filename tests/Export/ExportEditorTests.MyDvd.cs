@@ -14,9 +14,9 @@ namespace Tests.Export
 		private static readonly OperatorId MyDvdDvd = Module("3F8E4A0E-5C4D-43CC-85B2-E2573D772744");
 
 		/// <summary>
-		/// The MyDVD export with 069's target drive model, as 069's registration publishes it. Its Initialize needs the
-		/// control panel, so the file is answered here as it answers it for the MyDVD target with autonaming: the
-		/// export's name (its FileName) in the MyDVD folder (its CurrentDirectory, the control panel's MyDVD folder).
+		/// The MyDVD export with 069's target drive model, as 069's registration publishes it. The file is answered here as
+		/// it answers it for the MyDVD target with autonaming: the export's name (its FileName) in the MyDVD folder (its
+		/// CurrentDirectory, the control panel's MyDVD folder).
 		/// </summary>
 		[Fact]
 		public void AMyDvdExportWritesTheDiscProgramsProjectFileInTheMyDvdFolder()
@@ -42,7 +42,7 @@ namespace Tests.Export
 			Assert.Equal("720x576 25p", format.GetPreset().PresetName);
 			StartExport();
 
-			// Where ExportModel.ExportMyDVDFile looks: the target drive's folder, the export's name and the preset's type.
+			// The disc program's project: the target drive's folder, the export's name and the preset's type.
 			string exported = Path.Combine(myDvdFolder, target.FileName + "." + format.GetPreset().OutType);
 			Assert.Equal(new[] { exported }, Directory.GetFiles(myDvdFolder));
 			Assert.Equal(".MyDVD", Path.GetExtension(exported));

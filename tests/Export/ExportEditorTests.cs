@@ -8,6 +8,7 @@ using System.Xml;
 using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.RenroTia.EditorComponents.Export;
+using Braveren.RenroTia.EditorComponents.Export.ExportControlPanel;
 using Braveren.RenroTia.EditorComponents.Export.ExportSettingsStorage;
 using Braveren.RenroTia.EditorComponents.Export.ExportTypeSelector;
 using Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat;
@@ -22,8 +23,8 @@ namespace Tests.Export
 	/// The export editor's models (069) over the transform service and the export modules' stand-in, as the export
 	/// editor (015) starts them and the editor's views drive them. Under Mono 069's registration cannot be compiled
 	/// (its device manager holds a WPF HwndSource), so the models it publishes are published here as it publishes
-	/// them; of those, the control panel calls Windows' shfolder.dll and the target drive model needs the control
-	/// panel, so the files and folders are answered here as the target drive model answers them with autonaming.
+	/// them; the target drive model's answers call Dispatcher.Invoke(Action), which Mono's WindowsBase lacks, so the
+	/// files and folders are answered here as the target drive model answers them with autonaming.
 	/// </summary>
 	[Collection("Command sequence manager")]
 	public partial class ExportEditorTests : IDisposable
@@ -46,6 +47,8 @@ namespace Tests.Export
 			Directory.CreateDirectory(_folder);
 			// The export settings are kept in the program's settings, here a fresh folder's.
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_folder, "config"));
+			// The user's videos folder, which the control panel takes through the shfolder.dll stand-in, in the folder too.
+			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "config")).FullName, "user-dirs.dirs"), "XDG_VIDEOS_DIR=\"" + Path.Combine(_folder, "Videos") + "\"\n");
 			new CommandSequence::Braveren.TaltaNia.Registration().Init();
 			Assert.Equal(ExtenderRegistration.Error.NoError, new CSystemRegistration().Init());
 			_documentsRegistration.PreInit(Guid.Empty);
@@ -56,6 +59,7 @@ namespace Tests.Export
 			PublicInterface.Publish<IPixieHandler>(PixieHandler.Instance);
 			// What 069's registration publishes for the export editor's start and its format choice.
 			ClassTypeImplementingInterface.Publish<IExportModel>(typeof(ExportModel));
+			ClassTypeImplementingInterface.Publish<IExportControlPanelModel>(typeof(ExportControlPanelModel));
 			ClassTypeImplementingInterface.Publish<IExportTypeSelectorModel>(typeof(ExportTypeSelectorModel));
 			ClassTypeImplementingInterface.Publish<IExportFormatModel>(typeof(ExportFormatModel));
 			ClassTypeImplementingInterface.Publish<IPresetFormatModel>(typeof(PresetFormatModel));
