@@ -46,9 +46,10 @@ namespace Tests.Export
 		{
 			Directory.CreateDirectory(_folder);
 			// The export settings are kept in the program's settings, here a fresh folder's.
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_folder, "config"));
+			string config = Directory.CreateDirectory(Path.Combine(_folder, "config")).FullName;
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
 			// The user's videos folder, which the control panel takes through the shfolder.dll stand-in, in the folder too.
-			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "config")).FullName, "user-dirs.dirs"), "XDG_VIDEOS_DIR=\"" + Path.Combine(_folder, "Videos") + "\"\n");
+			File.WriteAllText(Path.Combine(config, "user-dirs.dirs"), "XDG_VIDEOS_DIR=\"" + Path.Combine(_folder, "Videos") + "\"\n");
 			new CommandSequence::Braveren.TaltaNia.Registration().Init();
 			Assert.Equal(ExtenderRegistration.Error.NoError, new CSystemRegistration().Init());
 			_documentsRegistration.PreInit(Guid.Empty);
