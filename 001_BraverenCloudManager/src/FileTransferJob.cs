@@ -886,11 +886,13 @@ namespace Braveren.CloudManager
                 // Per-file progress is reset so a retried file does not add to an earlier count.
                 fileItem.Progress.BytesTransferred = 0;
             }
+            HttpWebResponse response = null;
+            Stream inputFileStream = null;
             try
             {
                 _httpRequest = (HttpWebRequest)WebRequest.Create(fileItem.RemoteUrl);
-                HttpWebResponse response = (HttpWebResponse)_httpRequest.GetResponse();
-                Stream inputFileStream = response.GetResponseStream();
+                response = (HttpWebResponse)_httpRequest.GetResponse();
+                inputFileStream = response.GetResponseStream();
                 Trace.WriteLine( string.Format("Downloading file: {0}", fileItem.LocalFilePath), "FileDownloadProcess");
 
                 // File.Create truncates an existing file at the same path.
@@ -947,6 +949,8 @@ namespace Braveren.CloudManager
             }
             finally
             {
+                if (inputFileStream != null) inputFileStream.Close();
+                if (response != null) response.Close();
                 Trace.WriteLine(string.Format("Download complete, file: {0}", fileItem.LocalFilePath), "FileDownloadProcess");
                 _httpRequest = null;
             }
