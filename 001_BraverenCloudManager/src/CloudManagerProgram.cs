@@ -109,7 +109,6 @@ namespace Braveren.CloudManager
             _jobProcessor.Start();
 
             // Wait for shutdown
-            _mre.Reset();
             _mre.WaitOne();
 
 			_mre.Close();

@@ -96,11 +96,11 @@ namespace Braveren.CloudManager
             while (Processing)
             {
                 // Pausing?
-                if (FileTransferJobManager.PendingJobCount == 0)
+                // The reset comes before the count check, so a Wakeup issued after the check
+                // leaves the event signalled and the wait returns at once.
+                _processEvent.Reset();
+                if (FileTransferJobManager.PendingJobCount == 0 && Processing)
                 {
-                    // The reset comes before the wait, so a Wakeup issued after the count check
-                    // but before the reset is lost until the next signal.
-                    _processEvent.Reset();
                     _processEvent.WaitOne();
                 }
 
