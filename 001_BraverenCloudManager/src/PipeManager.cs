@@ -69,7 +69,7 @@ namespace Braveren.CloudManager
                 while (_listen == true)
                 {
                     //Check to see if we should add another thread to handle another connection
-                    if (_numChannels <= _numPipes)
+                    if (_numChannels < _numPipes)
                     {
                         //Create the pipe server and start it up	
                         PipeServer server = new PipeServer(_pipeName,_numPipes);
