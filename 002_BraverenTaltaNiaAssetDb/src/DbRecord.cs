@@ -84,6 +84,7 @@ namespace Braveren.TaltaNia.AssetDb
 			_isDirty = srcRecord._isDirty;
 			_duration = srcRecord._duration;
 			_frameLength = srcRecord._frameLength;
+			_thumbnailTime = srcRecord._thumbnailTime;
 			_crc = srcRecord._crc;
 			_comment = srcRecord._comment;
 			_isFavorites = srcRecord._isFavorites;
