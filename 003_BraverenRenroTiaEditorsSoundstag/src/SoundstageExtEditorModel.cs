@@ -177,6 +177,13 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
                 _timer.Tick -= OnTimer;
             }
 
+            if (_activeTimer != null)
+            {
+                _activeTimer.Stop();
+            }
+
+            ExtUiDeactivate();
+
             return base.Shutdown();
         }
 
@@ -522,11 +529,15 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
                 }
                 else if (_pendingOperation == PendingOperation.ModifyClip)
                 {
-                    // A Save request ends up here as neither Select nor Cancel, so it changes
-                    // fields but leaves the editor open.
+                    // A Save request is handled in its own branch below.
                     SetSequenceVariation(Provider.SelectionName);
                 }
 
+                Shutdown();
+            }
+            else if (requestedOperation == RequestedOperation.Save)
+            {
+                SetVariation(_extUiTarget);
                 Shutdown();
             }
             else if (requestedOperation == RequestedOperation.Cancel)
