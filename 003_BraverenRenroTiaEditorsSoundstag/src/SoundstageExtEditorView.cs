@@ -75,7 +75,10 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
         public override void Shutdown()
         {
             var vm = Model as SoundstageExtEditorModel;
-            vm.ExtUiDeactivate();
+            if (vm != null)
+            {
+                vm.ExtUiDeactivate();
+            }
             base.Shutdown();
         }
 
