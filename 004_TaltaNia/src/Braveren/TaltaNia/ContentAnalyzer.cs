@@ -454,11 +454,12 @@ namespace Braveren.TaltaNia
 		//---Other members
 		private void _CleanUp()
 		{
-			// Only traced, not awaited: native wrappers are destroyed even if the analysis thread
-			// still uses them.
+			// Traced and awaited: native wrappers are destroyed only after the analysis thread
+			// has finished with them.
 			if (Busy)
 			{
 				DebugLog.Traceln(795, 0, "Analysis Still in Progress while Analyzer is being destroyed!!!\n", new object[0]);
+				_analysisDoneEvent.WaitOne();
 			}
 
 			ResetSourceProcessor();
