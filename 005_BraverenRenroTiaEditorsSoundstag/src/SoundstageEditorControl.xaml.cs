@@ -18,11 +18,15 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
             // The time control shows the song's length and sets it.
             timeControl.SetBinding(TimeControl.TimeProperty, new Binding("Duration") { Mode = BindingMode.TwoWay });
             Loaded += new RoutedEventHandler(SoundstageEditorControl_Loaded);
+            Unloaded += new RoutedEventHandler(SoundstageEditorControl_Unloaded);
         }
+
+        private Window _bindingWindow;
+        private KeyBinding _spaceBinding;
 
         private void SoundstageEditorControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Runs only once; later Loaded events, such as after reparenting, would otherwise add
+            // Runs only once until Unloaded removes the binding; later Loaded events, such as after reparenting, would otherwise add
             // duplicate Space bindings to the window.
             this.Loaded -= new RoutedEventHandler(SoundstageEditorControl_Loaded);
 
@@ -45,7 +49,20 @@ namespace Braveren.RenroTia.Editors.SoundstageEditor
                     return;
                 // The binding is added to the window, so Space toggles preview anywhere in it, not
                 // just when this control has focus.
-                window.InputBindings.Add(new KeyBinding(model.TogglePreviewCommand, new KeyGesture(Key.Space, ModifierKeys.None)));
+                _spaceBinding = new KeyBinding(model.TogglePreviewCommand, new KeyGesture(Key.Space, ModifierKeys.None));
+                _bindingWindow = window;
+                window.InputBindings.Add(_spaceBinding);
+            }
+        }
+
+        private void SoundstageEditorControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (_bindingWindow != null && _spaceBinding != null)
+            {
+                _bindingWindow.InputBindings.Remove(_spaceBinding);
+                _bindingWindow = null;
+                _spaceBinding = null;
+                this.Loaded += new RoutedEventHandler(SoundstageEditorControl_Loaded);
             }
         }
 
