@@ -963,7 +963,7 @@ namespace MontageTemplateEditor
                             if (GraphicsObject == null || !(GraphicsObject is GraphicsHexagon))
                             {
                                 graphicsUnique = new MontageTemplateGraphicsHexagon(spitePointList, rotateAngle,
-                                PreviewContentRectWidth, PreviewContentRectHeight, int_GraphLineWidth, fColor,
+                                ActualWidth, ActualHeight, int_GraphLineWidth, fColor,
                                 lineWidth,
                                 topLeft, topRight, bottomRight,
                                 bottomLeft);
@@ -1189,8 +1189,8 @@ namespace MontageTemplateEditor
 
             PreviewContentRectWidth = previewContentWidth;
             PreviewContentRectHeight = previewContentHeight;
-            double startPointX = (ActualWidth - PreviewContentRectWidth) / 2;
-            double startPointY = (ActualHeight - PreviewContentRectHeight) / 2;
+            double startPointX = (canvasWidth - PreviewContentRectWidth) / 2;
+            double startPointY = (canvasHeight - PreviewContentRectHeight) / 2;
             // This rectangle is what the preview-edge snapping and the containment test use. It is
             // rebuilt here from the new preview size.
             m_PreviewContentRect = new Rect(startPointX, startPointY, PreviewContentRectWidth, PreviewContentRectHeight);
