@@ -395,6 +395,10 @@ namespace MontageTemplateEditor
 				SetIsEditing(document, document.RootObjectId, false);
 				bool ret = docManager.SaveDocument(newId, saveFileDialog.FileName, false, true, false);
 				docManager.CloseDocument(newId);
+				if (!ret)
+				{
+					return false;
+				}
 				// Only the Save path asks to close the editor's own document. Plain save-as leaves
 				// it open.
 				if (closeDocument)
