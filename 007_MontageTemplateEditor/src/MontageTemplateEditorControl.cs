@@ -1209,10 +1209,13 @@ namespace MontageTemplateEditor
         private void _this_Loaded(object sender, RoutedEventArgs e)
         {
             Load_Unload_PropertyBagChangeEvent(true);
+            CompositionTarget.Rendering -= this.CompositionTarget_Rendering;
+            CompositionTarget.Rendering += this.CompositionTarget_Rendering;
         }
         private void _this_Unloaded(object sender, RoutedEventArgs e)
         {
             Load_Unload_PropertyBagChangeEvent(false);
+            CompositionTarget.Rendering -= this.CompositionTarget_Rendering;
             // The timer's tick handler is removed when the control unloads.
             _PnZRemoverTimer.Tick -= OnPnZRemoverTimerTick;
         }
