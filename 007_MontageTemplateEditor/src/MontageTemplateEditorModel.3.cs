@@ -448,12 +448,12 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                             // typing SizeH 80 gives SizeV 40, and typing SizeV 40 gives SizeH 80.
                             double dHVValue = bIsH ? (dTextBoxValue - dMinRange) / dLockRatio + dMinRange : (dTextBoxValue - dMinRange) * dLockRatio + dMinRange;
                             // When the derived axis would pass MaxRange it is clamped to MaxRange,
-                            // and the typed value is recomputed from the clamped one by
-                            // multiplying by the ratio. Only the upper bound is checked here.
+                            // and the typed value is recomputed from the clamped one through the
+                            // lock ratio. Only the upper bound is checked here.
                             if (dHVValue > dMaxRange)
                             {
                                 dHVValue = dMaxRange;
-                                dTextBoxValue = (dHVValue - dMinRange) * dLockRatio + dMinRange;
+                                dTextBoxValue = bIsH ? (dHVValue - dMinRange) * dLockRatio + dMinRange : (dHVValue - dMinRange) / dLockRatio + dMinRange;
                             }
                             actions.Add(CreatePropertyValueAction(bIsH ? 3 : 4, dTextBoxValue));
                             actions.Add(CreatePropertyValueAction(bIsH ? 4 : 3, dHVValue));
