@@ -247,6 +247,7 @@ namespace MontageTemplateEditor
             if (motionTrackPathList == null || motionTrackPathList.Count == 0)
             {
                 MotionTrackPath = null;
+                UpdateMotionTrackResult(motionTrackPathList);
                 return;
             }
 
@@ -257,16 +258,18 @@ namespace MontageTemplateEditor
             }
             else
             {
+                List<Point> framePath = null;
                 foreach (var pTuple in motionTrackPathList)
                 {
                     // The path is shown only for a stored frame that matches the playhead within
                     // the frame tolerance.
                     if (Math.Abs(pTuple.Item2 * PreviewModel.Duration - PreviewModel.Position) < PreviewModel.M_Player.FrameLength / MinDuration)
                     {
-                        MotionTrackPath = pTuple.Item1;
+                        framePath = pTuple.Item1;
                         break;
                     }
                 }
+                MotionTrackPath = framePath;
             }
            
             UpdateMotionTrackResult(motionTrackPathList);
@@ -347,6 +350,8 @@ namespace MontageTemplateEditor
                 {
                     if (newAddedMotionPathList[j].Item1.Count > 0) //不是空是覆盖f，否则是删
                         motionInfoList[i1] = new Tuple<List<Point>, MTime>(newAddedMotionPathList[j].Item1, pos);
+                    else
+                        motionInfoList.RemoveAt(i1);
                     j++;
                 }
                 else if (motionInfoList[i1].Item2 > pos)
