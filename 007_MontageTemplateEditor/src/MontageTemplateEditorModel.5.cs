@@ -784,7 +784,7 @@ namespace MontageTemplateEditor
                                 filename = Path.GetFileName(imo.TargetPath).ToUpper();
                             }
                         }
-                        filename = Source.Name;
+                        if (string.IsNullOrEmpty(filename)) filename = Source.Name;
                     }
                 }
                 return filename;
