@@ -218,7 +218,8 @@ namespace MontageTemplateEditor
                 IPreviewMediaPlayerModel playerModel = (this.Model as MontageTemplateEditorModel).PreviewModel;
 
                 // Removed again in Shutdown; both methods need the same PreviewModel instance.
-                playerModel.PropertyChanged += OnBasePlayerPropertyChanged;
+                if (playerModel != null)
+                    playerModel.PropertyChanged += OnBasePlayerPropertyChanged;
 
                 _projectsettings = PublicInterface.Get<IProjectSettingsInspectorControlPanelModel>();
 
@@ -240,7 +241,8 @@ namespace MontageTemplateEditor
 
             IPreviewMediaPlayerModel playerModel = (this.Model as MontageTemplateEditorModel).PreviewModel;
 
-            playerModel.PropertyChanged -= OnBasePlayerPropertyChanged;
+            if (playerModel != null)
+                playerModel.PropertyChanged -= OnBasePlayerPropertyChanged;
 
             if (_mediaLibraryView != null)
             {
