@@ -128,7 +128,7 @@ namespace MontageTemplateEditor
                     double contentWidth = 0;
                     double contentHeight = 0;
                     m_clipEditCanvas.GetPreviewContentRectWidthAndHeight(ref contentWidth, ref contentHeight);
-                    if (_IsReloadThumbnail)
+                    if (_IsReloadThumbnail && mClipPipInfo != null)
                     {
                         // Without an image source there is nothing to preview, so the overlay is
                         // not drawn either.
@@ -281,9 +281,12 @@ namespace MontageTemplateEditor
                 {
                     mPropertyParameter.Rotation = -mPropertyParameter.Rotation;
                 }
-                OperatorInterpolationAction[] actions = CreateEffectActions(mPropertyParameter);
-                // Sends all six parameters as keyframes at the clip's current position.
-                m_clipEditCanvas.NotifyClipPropertyChanged(mClipPipInfo.TrackIndex, mClipPipInfo.ClipIndex, actions, true);
+                if (mClipPipInfo != null)
+                {
+                    OperatorInterpolationAction[] actions = CreateEffectActions(mPropertyParameter);
+                    // Sends all six parameters as keyframes at the clip's current position.
+                    m_clipEditCanvas.NotifyClipPropertyChanged(mClipPipInfo.TrackIndex, mClipPipInfo.ClipIndex, actions, true);
+                }
                 parentCanvas.ReleaseMouseCapture();
                 m_MouseDown = false;
                 e.Handled = true;
