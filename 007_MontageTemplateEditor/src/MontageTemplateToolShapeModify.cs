@@ -252,6 +252,8 @@ namespace MontageTemplateEditor
                         HelperFunctions.UnselectAll(drawingCanvas);
                     }
 
+                    movedObject.IsSelected = true;
+
                     drawingCanvas.Cursor = Cursors.SizeAll;
                 }
             }
