@@ -248,10 +248,9 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
             }
             set
             {
-                // Compares with the last value set through this property, not with the size stored
-                // in the project. After a project is opened, setting the value that matches the
-                // initial DVD47 default writes nothing.
-                if (value != _ProjectDiscType)
+                // Compares with the size stored in the open project; with no project open, it
+                // compares with the last value set through this property.
+                if (ProjectDataObj == null ? value != _ProjectDiscType : value != ProjectDiscType)
                 {
                     IDSProjectData projData = ProjectDataObj as IDSProjectData;
                     if (value == DiscType.DVD85)
@@ -1191,9 +1190,9 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                     catch (Exception ex)
                     {
                         Debug.WriteLine("Adding chapter failed: " + ex.Message);
-                        // chaps may be null when only points were passed, in which case this
-                        // lookup runs on a null list.
-                        var chap = chaps.FirstOrDefault(p => p.ToSeconds() == ckp.Value);
+                        // chaps may be null when only points were passed; then there is no
+                        // matching item to remove.
+                        var chap = chaps == null ? null : chaps.FirstOrDefault(p => p.ToSeconds() == ckp.Value);
                         if (chap != null)
                         {
                             chaps.Remove(chap);
@@ -2677,6 +2676,9 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                         IDSMenu retDSMenu = mainMenu as IDSMenu;
                         ProjectDataObj = obj;
                         MenuObj = mainMenu;
+                        // Set once the project's type is known, so the event raised on an error
+                        // lets the handler check the type of this project, not the previous one.
+                        bool raiseOnError = false;
                         try
                         {
                             // A project with no root menu still raises the open-completed event,
@@ -2703,9 +2705,11 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                                     ProjectType = MyDVDProjectType.DVDProject;
                                     break;
                             }
+                            raiseOnError = true;
                             ProjectDefaultThemeItem = ThemeContainer.LoadThemeItemByThemeFileNameAsync(GetThemeFromProject(), true, true);
                             bool t1 = ((ProjectDataObj as IDSProjectData).Options &
                                     DVDProjectManager.IS_MAGIC_PROJECT_TYPE) == DVDProjectManager.IS_MAGIC_PROJECT_TYPE;
+                            raiseOnError = false;
                             if (OpenProjectCompletedEvent != null) OpenProjectCompletedEvent(wParam, lParam);
                             IsProjectChanged = false;
                         }
@@ -2713,9 +2717,10 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                         {
                             if (OpenProjectCompletedEvent != null) OpenProjectCompletedEvent(wParam, lParam);
                         }
-                        catch (Exception) 
+                        catch (Exception ex) 
                         {
-
+                            Debug.WriteLine("Opening project failed: " + ex.Message);
+                            if (raiseOnError && OpenProjectCompletedEvent != null) OpenProjectCompletedEvent(wParam, lParam);
                         }
                     }
                     break;
