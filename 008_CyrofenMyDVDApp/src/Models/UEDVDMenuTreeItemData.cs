@@ -169,6 +169,7 @@ namespace Cyrofen.MyDVDApp.Models
                     }
                 }
 
+                subNode.ParentNode = this;
                 SubMenus.Add(subNode);
             }
             return subNode;
