@@ -445,7 +445,13 @@ namespace Cyrofen.MyDVDApp.ViewModels
                               while (loadThRemain.Count > 0)
                               {
                           
-                                  var node = loadThRemain.First();
+                                  UEDVDMenuTreeItemData node;
+                                  lock (loadThRemain)
+                                  {
+                                      node = loadThRemain.FirstOrDefault();
+                                  }
+                                  if (node == null)
+                                      break;
                                   if (!string.IsNullOrEmpty(node.NodeThumbnailFilePath))
                                   {
                                       try
@@ -479,7 +485,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                                       }                                  
                                   }
                                   // stop to dequeue in case of the remaining of LoadThumbnai object has been deleted
-                                  loadThRemain.Remove(node);
+                                  lock (loadThRemain) loadThRemain.Remove(node);
                                   // Sleep(0) gives up the rest of the time slice between nodes so
                                   // other threads can run.
                                   Thread.Sleep(0);
@@ -496,7 +502,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
         {
             if (!string.IsNullOrEmpty(node.NodeThumbnailFilePath))
             {
-                loadThumbnailLaterList.Add(node);
+                lock (loadThumbnailLaterList) loadThumbnailLaterList.Add(node);
             }
             foreach (UEDVDMenuTreeItemData subnode in node.SubMenus)
             {
@@ -553,7 +559,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
             if (!string.IsNullOrEmpty(node.NodeThumbnailFilePath) )
             {
                 newNode.NodeThumbnailFilePath = node.NodeThumbnailFilePath;
-                loadThumbnailLaterList.Add(newNode);
+                lock (loadThumbnailLaterList) loadThumbnailLaterList.Add(newNode);
             }
             else
             {
@@ -593,7 +599,13 @@ namespace Cyrofen.MyDVDApp.ViewModels
                         while (loadThRemain.Count > 0)
                         {
                             
-                            var node = loadThRemain.First();
+                            UEDVDMenuTreeItemData node;
+                            lock (loadThRemain)
+                            {
+                                node = loadThRemain.FirstOrDefault();
+                            }
+                            if (node == null)
+                                break;
                             if (!string.IsNullOrEmpty(node.NodeThumbnailFilePath))
                             {
                                 try
@@ -619,7 +631,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                                 }                                    
                             }
                             // stop to dequeue in case of the remaining of LoadThumbnai object has been deleted
-                            loadThRemain.Remove(node);
+                            lock (loadThRemain) loadThRemain.Remove(node);
                             Thread.Sleep(0);
                         }
                     }
@@ -1248,7 +1260,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
             string titleNew = DVDProjectManager.Inst.GetDisplayNameOnDSObjectByID(objectId);
             // The changed object ID is matched against the menu IDs in the tree, starting from the
             // root node.
-            UEDVDMenuTreeItemData node = Internal_SearchTreeByMenuId(GetRootNode(), objectId);
+            UEDVDMenuTreeItemData root = GetRootNode();
+            UEDVDMenuTreeItemData node = (objectId == (long)DVDProjectManager.Inst.GetMenuIDFromMenu(DVDProjectManager.Inst.GetRootMenu())) ? root : Internal_SearchTreeByMenuId(root, objectId);
             Debug.Assert(node != null);
             node.SetNodeTitleWithoutUpdateDVDData(titleNew);
         }
