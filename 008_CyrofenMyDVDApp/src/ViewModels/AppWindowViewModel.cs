@@ -1131,7 +1131,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     string importedThemePath = ImportTheme(strFileName);
                     Application.Current.Dispatcher.Invoke(new System.Action(() =>
                     {
-                        ThemeContainer.AddNewTheme(importedThemePath, true);
+                        if (!string.IsNullOrEmpty(importedThemePath))
+                            ThemeContainer.AddNewTheme(importedThemePath, true);
                         AdvancedDVDMakerViewModel viewModel = _AppController.ViewManager.GetViewModel(ViewMode.AdvancedDVDMaker) as AdvancedDVDMakerViewModel;
                         if (viewModel != null && viewModel.ThemeList != null)
                         {
@@ -1182,14 +1183,20 @@ namespace Cyrofen.MyDVDApp.ViewModels
             }
 
             //Make copy the temp folder to the user's documents folder
-            ExportThemeFolder(tempFolder, _CustomThemesFolder, System.IO.Path.GetFileNameWithoutExtension(strFileName));
+            bool exported = ExportThemeFolder(tempFolder, _CustomThemesFolder, System.IO.Path.GetFileNameWithoutExtension(strFileName));
 
             //Try to delete the temp folder
             UtilityFunction.RemoveDirectoryReadonly(tempFolder);
             System.IO.Directory.Delete(tempFolder, true);
 
+            if (!exported)
+            {
+                MessageBox.Show(_AppController.GetStringResource("Tip_Import_Theme_Failure"));
+                return string.Empty;
+            }
+
 			// The returned path follows the pattern "<Documents>\MyDVD Themes\Blue\Blue.dmsd". It
-			// is returned even when the export step failed.
+			// is returned only when the export step succeeded.
 			return System.IO.Path.Combine(_CustomThemesFolder, System.IO.Path.GetFileNameWithoutExtension(strFileName), System.IO.Path.GetFileNameWithoutExtension(strFileName) + THEME_EXTENSION);
         }
 
@@ -1363,12 +1370,12 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 XmlElement fileName = fileNameIterator.Current as XmlElement;
                 // File names holding %APPDATACONTENT% or %CONTENT% are left as they are. Any other
                 // resource is moved under the theme's Background folder.
-                if (fileName.InnerXml.Length > 0 && !fileName.InnerXml.Contains(APPDATACONTENT)
-                                                 && !fileName.InnerXml.Contains(DATACONTENT))
+                if (fileName.InnerText.Length > 0 && !fileName.InnerText.Contains(APPDATACONTENT)
+                                                 && !fileName.InnerText.Contains(DATACONTENT))
                 {
-                    string strResourceFile = Path.Combine(newFolder, themeName, BACKGROUND_FOLDER, Path.GetFileName(fileName.InnerXml));
+                    string strResourceFile = Path.Combine(newFolder, themeName, BACKGROUND_FOLDER, Path.GetFileName(fileName.InnerText));
 
-                    fileName.InnerXml = strResourceFile;
+                    fileName.InnerText = strResourceFile;
                 }
             }
 
@@ -1616,9 +1623,9 @@ namespace Cyrofen.MyDVDApp.ViewModels
                         string commandLineArgument = cds.lpData;
                         string fileExt = System.IO.Path.GetExtension(commandLineArgument);
 
-                        // The match is a case-sensitive IndexOf on the extension, so ".mydvd" in
-                        // lower case does not match here and falls through with nothing done.
-                        if (fileExt.IndexOf(".MyDVD") >= 0)
+                        // The match is a case-insensitive IndexOf on the extension, so ".mydvd" in
+                        // lower case matches here as well.
+                        if (fileExt.IndexOf(".MyDVD", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             TransferCommandLineProjectFileName = commandLineArgument;
                             OpenProjectCommand.Execute(null);
@@ -1758,6 +1765,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 };
                 _AutoSaveTimer.Start();
             }
+            else
+                _AutoSaveTimer.Start();
             if (_PauseAutoSave) _PauseAutoSave = false;
         }
 
@@ -1939,16 +1948,28 @@ namespace Cyrofen.MyDVDApp.ViewModels
         public object ParseTransferNode(string transferFile, bool bSetResultToVM = true)
         {
             // Waits, with no time limit, until the transfer file can be opened. The sending
-            // application may still hold it open while writing, and if the file never becomes
-            // readable this loop never ends.
+            // application may still hold it open while writing. A missing or inaccessible file
+            // ends the wait and yields null.
             bool blockingRead = true;
             while (blockingRead)
             {
                 try
                 {
-                    FileStream readFileStream = File.Open(transferFile, FileMode.Open);
+                    FileStream readFileStream = File.Open(transferFile, FileMode.Open, FileAccess.Read, FileShare.Read);
                     readFileStream.Close();
                     blockingRead = false;
+                }
+                catch (FileNotFoundException)
+                {
+                    return null;
+                }
+                catch (DirectoryNotFoundException)
+                {
+                    return null;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    return null;
                 }
                 catch (Exception ex)
                 {
