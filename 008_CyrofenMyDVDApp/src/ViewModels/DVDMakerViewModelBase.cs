@@ -639,6 +639,19 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
                     BurningUIState = UIStateType.Progress;
                 }
+                else if (uiState == UIStateType.Cancel)
+                {
+                    CompleteData.ShowDone = true;
+                    BurningUIState = UIStateType.Complete;
+                    CompleteData.Text = _AppController.GetStringResource("Button_Cancelled");
+                }
+                else if (uiState == UIStateType.ErrorDuringProgress)
+                {
+                    ErrorData.ErrorButtons = ErrorButtons.OkOnly;
+                    ErrorData.Text = (string)args[0];
+                    ErrorData.AdvancedText = (string)args[1];
+                    BurningUIState = UIStateType.ErrorDuringProgress;
+                }
             }
             else if (t == BurnTask.BurnDisc)
             {
