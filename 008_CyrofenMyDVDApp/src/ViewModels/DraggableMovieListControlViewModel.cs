@@ -275,6 +275,10 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     {
                         oldTitle.TitleObject = oTitle;
                     }
+                    else
+                    {
+                        return;
+                    }
                     IsTitleListChanged = true;
 
                     await DVDProjectManager.Inst.RemoveTitleFromProjectAsync(oldTitleID, true);
