@@ -229,6 +229,12 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
                         ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
                     break;
+
+                case MyDVDProjectType.UltraHDBlurayProject:
+                    ProjectTypeLabel = _AppController.GetStringResource("Label_Of_UltraHDBluray") + _AppController.GetStringResource("Label_Of_Video");
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
+                        ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
+                    break;
                     
                 case MyDVDProjectType.DVDProject:
                 default:
