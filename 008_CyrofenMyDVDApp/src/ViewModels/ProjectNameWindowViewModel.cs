@@ -21,6 +21,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
             // 3_14_2024.
             var strProjectName = System.DateTime.Now.ToShortDateString().Replace(System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator, "_");
             //set default new project file name
+            if (!Directory.Exists(NewProjectFileOfPath))
+                NewProjectFileOfPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             var folderFiles = Directory.GetFiles(NewProjectFileOfPath, strProjectName + "*.MyDVD");
             var unduplicateName = string.Empty;
             // The search starts after the count of files already matching the date prefix, so with
