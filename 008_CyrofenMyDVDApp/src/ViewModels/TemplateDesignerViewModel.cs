@@ -472,8 +472,9 @@ namespace Cyrofen.MyDVDApp.ViewModels
             }
 
             Mouse.OverrideCursor = null;
-            // The modification count is cleared after the save call, whatever its result.
-            m_dataMgr.ModifyCount = 0;
+            // The modification count is cleared only when the save succeeded.
+            if (bRet)
+                m_dataMgr.ModifyCount = 0;
             return bRet;
         }
 
@@ -2685,6 +2686,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
         private string GetBorderPrsetBtnDisplayName(string name)
         {
+            if (this.TemplateList == null)
+                return name;
             foreach (var theme in this.TemplateList)
             {
                 var item = theme as UEDVDThemeItem;
@@ -2708,6 +2711,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
         {
             string fileName = System.IO.Path.GetFileNameWithoutExtension(file);
             fileName = fileName.Replace(" Next", "");
+            if (this.TemplateList == null)
+                return fileName;
             foreach (var theme in this.TemplateList)
             {
                 var item = theme as UEDVDThemeItem;
@@ -3899,11 +3904,11 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 text.Justify = (uint)(TextJustifyFlags.tjGutter);
 
             if (TextBoldChecked)
-                text.Style = (uint)(FONT_TYPE.FONT_BOLD);
+                text.Style |= (uint)(FONT_TYPE.FONT_BOLD);
             if (TextItalicChecked)
-                text.Style = (uint)(FONT_TYPE.FONT_ITALIC);
+                text.Style |= (uint)(FONT_TYPE.FONT_ITALIC);
             if (TextUnderlineChecked)
-                text.Style = (uint)(FONT_TYPE.FONT_UNDERLINE);
+                text.Style |= (uint)(FONT_TYPE.FONT_UNDERLINE);
             text.SelectedStyleId = -1;
             bool ok = (text != null);
             if (ok)
