@@ -254,7 +254,8 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
             // The literal %TEMP% prefix is written into the theme so the saved template does not
             // hold this machine's temp folder; ConvertDMSMFile gets it with a leading "$".
-            ConvertDMSDAndDMSMFiles(strThemeName, @"%TEMP%" + "\\" + "MyDVD_Temp" + "\\" + "Template_Designer");
+            if (!ConvertDMSDAndDMSMFiles(strThemeName, @"%TEMP%" + "\\" + "MyDVD_Temp" + "\\" + "Template_Designer"))
+                return false;
             SaveThumbnail(strThemeName, mainMenuThumbnail, chapterMenuThumbnail);
 
             // Zips the whole temp folder, including the Background, Overlays and Mask copies, into
