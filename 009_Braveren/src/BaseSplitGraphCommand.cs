@@ -241,7 +241,7 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
     [return: MarshalAs(UnmanagedType.U1)]
     protected unsafe bool IsPipSyncWithSplitShape(SequenceHandle* iSequence, uint uTrackIndex, uint uClipIndex, MTime time)
     {
-        Dictionary<int, double> pipPropertyValue = GetPipPropertyValue(iSequence, uTrackIndex, 0u, time);
+        Dictionary<int, double> pipPropertyValue = GetPipPropertyValue(iSequence, uTrackIndex, uClipIndex, time);
         if (pipPropertyValue == null)
         {
             return false;
