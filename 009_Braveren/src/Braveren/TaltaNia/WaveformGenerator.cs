@@ -339,9 +339,9 @@ namespace Braveren.TaltaNia
             for (byte itemp = (byte)0; itemp < Channels; itemp++)
                 Array.Copy(tmpWS.GetSamples(itemp), num, (Array)newWS.GetSamples(itemp), 0, n);
 
-            // First is set to the offset inside the source range, not the absolute sample index.
-            newWS.First = num;
-            newWS.FirstRequested = num;
+            // First is set to the absolute requested sample index.
+            newWS.First = WavProp.FirstSample;
+            newWS.FirstRequested = WavProp.FirstSample;
 
             return newWS;
         }
@@ -377,7 +377,7 @@ namespace Braveren.TaltaNia
         public static WavSamples CreateEmptyWS(Wavform WavProp)
         {
             // Bytes per sample come from the bit depth: 16 bits >> 3 = 2.
-            WavSamples result = new WavSamples(WavProp.SampleCount, (int)WavProp.Channels, (byte)(WavProp.BitsPerSample >> 3))
+            WavSamples result = new WavSamples(WavProp.SampleCount, WavProp.BitsPerSample >> 3, WavProp.Channels)
             {
                 First = WavProp.FirstSample,
                 FirstRequested = WavProp.FirstSample
