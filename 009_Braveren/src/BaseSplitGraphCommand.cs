@@ -13,7 +13,7 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
     protected float _sequenceWidth;
     protected float _sequenceHeight;
     protected double _frameLength;
-    protected List<RecordInsertInfo> _insertInfos;
+    protected List<RecordInsertInfo> _insertInfos = new List<RecordInsertInfo>();
     protected int _curEditGraph;
     protected MTime _currentTime;
     protected MTime _duration;

@@ -20,7 +20,7 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
     /// <summary>
     /// Readiness needs at least one entry in this list as well as the id, path and both sizes.
     /// </summary>
-    private List<object> _insertInfos;
+    private List<object> _insertInfos = new List<object>();
     public override bool ProvidesProgress
     {
         [return: MarshalAs(UnmanagedType.U1)]

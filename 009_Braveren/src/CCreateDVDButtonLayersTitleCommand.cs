@@ -8,7 +8,7 @@ internal partial class CCreateDVDButtonLayersTitleCommand : CBaseTitleCommand, I
 {
 	#region instance variables
 
-	private List<RecordInsertInfo> _insertInfos ;
+	private List<RecordInsertInfo> _insertInfos = new List<RecordInsertInfo>();
 	protected double? _PositionX;
 	protected double? _PositionY;
 	protected int? _AfterObjectId;

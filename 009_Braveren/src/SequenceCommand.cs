@@ -16,7 +16,7 @@ class SequenceEffectTrackCommand : BaseSequenceCommand, ISequenceAddEffectClipCo
     private string _trackName;
     private bool _newTrack;
     private UInt32 _uTrackIndex;
-    private List<RecordInsertInfo> _insertInfos;
+    private List<RecordInsertInfo> _insertInfos = new List<RecordInsertInfo>();
     private MTime _recIn;
     private MTime _dragTime;
     private bool _dragAndCreate;
@@ -516,7 +516,7 @@ class SequenceLoadTrackMaskCommand : BaseSequenceCommand, ISequenceLoadTrackMask
     private string _loadFilePath;
     private MTime _recIn;
     private bool _isOverride;
-    private List<RecordInsertInfo> _insertInfos;
+    private List<RecordInsertInfo> _insertInfos = new List<RecordInsertInfo>();
     private Double _frameLen;
     public override bool ProvidesProgress
     {

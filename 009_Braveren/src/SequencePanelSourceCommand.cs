@@ -12,7 +12,7 @@ using Braveren.TaltaNia.Commands.Sequence;
 abstract class SequencePanelSourceCommandBase : BaseSingleObjectCommand, ISequencePanelSourceCommandBase
 {
     protected bool _isSub;
-    protected List<RecordInsertInfo> _insertInfos;
+    protected List<RecordInsertInfo> _insertInfos = new List<RecordInsertInfo>();
     protected int _sourceType;
     protected int _sourceShapeIndex;
     protected IOperatorProperty _msOp;
