@@ -42,7 +42,10 @@ public class ThumbnailInfo_ICompile : BaseThumbnailInfo, IDisposable
 			}
 			finally
 			{
-				this._iCompile.Dispose();
+				if (this._iCompile != null)
+				{
+					this._iCompile.Dispose();
+				}
 			}
 		}
 	}
