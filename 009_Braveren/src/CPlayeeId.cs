@@ -58,6 +58,13 @@ internal class CFileNamePlayeeId : CPlayeeId
 {
     /// <summary> _fileName </summary>
     private String _fileName;
+    /// <summary> GetHashCode </summary>
+    public override int GetHashCode()
+    {
+        // Equality follows the native path comparison, so all ids share one hash and Equals decides.
+        return 0;
+    }
+
     /// <summary> Equals </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     public override unsafe bool Equals(Object other)
