@@ -175,12 +175,12 @@ class CSaveDocumentCommand : CDocumentCommand, ISaveDocumentCommand
     catch (Exception e)
     {
       if (ResDebug.Is_wPrintf_User_Level_Active(345u, 3u))
-        DebugLog.Traceln(345u, 3u, "CSaveDocumentCommand" + "::Do" + " " + "EXCEPTION - DocId: {0} Target: {1} Msg: {3}", new object[] { _docId, _targetPath == null ? "" : _targetPath, e.Message });
+        DebugLog.Traceln(345u, 3u, "CSaveDocumentCommand" + "::Do" + " " + "EXCEPTION - DocId: {0} Target: {1} Msg: {2}", new object[] { _docId, _targetPath == null ? "" : _targetPath, e.Message });
     }
 
-    // The import runs even when the save above threw or returned false, and with a null
-    // _targetPath when no FilePath was set.
-    if ((_projectAssetTypeId != 0) || (_importDocumentFile == true))
+    // The import runs only after a successful save, using the document's own file name when
+    // no FilePath was set.
+    if (_success && ((_projectAssetTypeId != 0) || (_importDocumentFile == true)))
     {
       var assetWatcherImport = PublicInterface.Get<IAssetDbImport>();
       if (assetWatcherImport != null)
@@ -191,7 +191,15 @@ class CSaveDocumentCommand : CDocumentCommand, ISaveDocumentCommand
         importInfo.AssetTypeId = _projectAssetTypeId;
         DbFileRecord fileRecord = null;
 
-        assetWatcherImport.ImportFile(_targetPath, false, importInfo, ref fileRecord);
+        string importPath = _targetPath;
+        if (importPath == null)
+        {
+          IDocument iDoc = DocumentManager.Instance().GetDocument(_docId) as IDocument;
+          if (iDoc != null)
+            importPath = iDoc.FileName;
+        }
+
+        assetWatcherImport.ImportFile(importPath, false, importInfo, ref fileRecord);
       }
     }
   }
