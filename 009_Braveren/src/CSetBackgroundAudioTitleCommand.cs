@@ -11,7 +11,7 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
     /// <summary>
     /// Readiness needs at least one entry here in addition to both times.
     /// </summary>
-    private List<object> _insertInfos;
+    private List<object> _insertInfos = new List<object>();
 
     public override bool ProvidesProgress
     {
