@@ -72,6 +72,7 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
         this._PixelWidth = null;
         this._PixelHeight = null;
         this._Opacity = null;
+        this._insertInfos = new List<object>();
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
