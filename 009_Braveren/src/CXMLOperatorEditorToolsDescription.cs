@@ -57,11 +57,12 @@ class CXMLOperatorEditorToolsDescription : IOperatorEditorToolsDescription
 
 		_elements = new List<IOperatorEditorElement>();
 
-        // The loop variable is typed XmlElement, so a comment or text child node makes the cast
-        // throw. Elements with other names are ignored, and invalid tools are dropped.
-        foreach (XmlElement element in tools.ChildNodes)
+        // Child nodes that are not elements, such as comments or text, are skipped. Elements with
+        // other names are ignored, and invalid tools are dropped.
+        foreach (XmlNode node in tools.ChildNodes)
         {
-            if(element.Name == OperatorXMLTags.UIDesc_Editor_ToolName)
+            XmlElement element = node as XmlElement;
+            if(element != null && element.Name == OperatorXMLTags.UIDesc_Editor_ToolName)
             {
                 var tool = new CXMLOperatorEditorToolDescription(element, conditions, descriptionPath, localization);
                 if (tool.IsValid)

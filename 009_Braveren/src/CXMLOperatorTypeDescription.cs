@@ -188,15 +188,19 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
         _presets = new List<string>();
         _PresetPicons = new Dictionary<int, string>();
 
-        // Only the first presets node is read. Every child must be an element with a numeric ID,
-        // or the foreach cast or int.Parse throws. Preset names keep document order, while picons
-        // are keyed by preset ID, and a later duplicate ID overwrites an earlier one.
+        // Only the first presets node is read. Child nodes that are not elements, such as
+        // comments, are skipped; every element needs a numeric ID, or int.Parse throws. Preset
+        // names keep document order, while picons are keyed by preset ID, and a later duplicate
+        // ID overwrites an earlier one.
         XmlNodeList nl = xml.GetElementsByTagName(OperatorXMLTags.UIDesc_Presets_NodeName);
         if (nl.Count > 0)
         {
             XmlNode node = nl[0];
-            foreach (XmlElement preset in node.ChildNodes)
+            foreach (XmlNode child in node.ChildNodes)
             {
+                XmlElement preset = child as XmlElement;
+                if (preset == null)
+                    continue;
                 int presetid = int.Parse(preset.GetAttribute(OperatorXMLTags.UIDesc_Presets_ID));
                 _presets.Add(TranslateXMLTag(preset.GetAttribute(OperatorXMLTags.UIDesc_Presets_Name), loc));
 
@@ -235,12 +239,12 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
                     _ExternalSourceFiles.Add(files.GetAttribute(OperatorXMLTags.UIDesc_ExternalFiles_FileName));
                 else
                 {
-                    // Every child is cast to XmlElement, so a comment or text node inside the
-                    // files node throws here.
+                    // Child nodes that are not elements, such as comments, are skipped.
                     foreach (XmlNode node in files.ChildNodes)
                     {
-                        XmlElement file = (XmlElement)node;
-                        _ExternalSourceFiles.Add(file.GetAttribute(OperatorXMLTags.UIDesc_ExternalFiles_FileName));
+                        XmlElement file = node as XmlElement;
+                        if (file != null)
+                            _ExternalSourceFiles.Add(file.GetAttribute(OperatorXMLTags.UIDesc_ExternalFiles_FileName));
                     }
                 }
             }

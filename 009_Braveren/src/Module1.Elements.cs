@@ -5,8 +5,9 @@ using Braveren.TaltaNia;
 internal partial class Module1
 {
   /// <summary>
-  /// Appends groups, controls and tools in document order. Elements with any other tag are skipped,
-  /// and descriptions that report themselves as invalid are dropped without any error.
+  /// Appends groups, controls and tools in document order. Elements with any other tag and nodes
+  /// that are not elements, such as comments, are skipped, and descriptions that report themselves
+  /// as invalid are dropped without any error.
   /// </summary>
   internal static void ParseElements(
     XmlNodeList nodes,
@@ -16,8 +17,11 @@ internal partial class Module1
     Dictionary<int, CXMLOperatorEditorPathGroupDescription> pathGroups,
     CXMLOperatorLocalization localizer)
   {
-    foreach (XmlElement node in nodes)
+    foreach (XmlNode child in nodes)
     {
+      XmlElement node = child as XmlElement;
+      if (node == null)
+        continue;
       if (node.Name == OperatorXMLTags.UIDesc_Editor_GroupName)
       {
         // Only groups receive the path groups. Controls and tools get the conditions alone.
