@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using Braveren.TaltaNia;
 using Braveren.AppFramework;
 using System.Windows.Forms;
@@ -394,9 +395,9 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
             return false;
 
 
-        if (lhs.Presets.ToString() != other.Presets.ToString())
+        if (!lhs.Presets.SequenceEqual(other.Presets))
             return false;
-        else if (lhs.ExternalSourceFiles.ToString() != other.ExternalSourceFiles.ToString())
+        else if (!lhs.ExternalSourceFiles.SequenceEqual(other.ExternalSourceFiles))
             return false;
 
         return true;
@@ -716,7 +717,7 @@ internal class CXMLOperatorTypeDescription : IOperatorTypeDescription
                     if (sInfo == loc.CultureName)
                         return loc;
                 }
-                if (info.IsNeutralCulture)
+                if (info.IsNeutralCulture || string.IsNullOrEmpty(info.Name))
                     break;
             }
         }
