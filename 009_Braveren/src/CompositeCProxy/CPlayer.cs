@@ -2206,8 +2206,18 @@ namespace CompositeCProxy
 							}
 						}
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						object[] objArray14 = new object[] { ex };
+						DebugLog.Traceln(346, 10, "CPlayer::RefreshThreadProc" + " " + "Refresh failed: {0}", objArray14);
+						if (locked)
+						{
+							Monitor.Exit(this);
+							locked = false;
+						}
+						// After a failed pass the thread waits for the next request or a cancel
+						// before trying again.
+						WaitHandle.WaitAny(new WaitHandle[] { this._refreshEvent, this._refreshCancelEvent });
 					}
 					finally
 					{
@@ -2475,6 +2485,8 @@ namespace CompositeCProxy
 				position = DQ.Position;
 				if (position.Changed && !position.Queued)
 				{
+					position.Queued = true;
+					DQ.Position.Changed = false;
 					this.RaisePropertyChangedEvent("Position");
 				}
 				else
@@ -2482,6 +2494,8 @@ namespace CompositeCProxy
 					state = DQ.State;
 					if (state.Changed && !state.Queued)
 					{
+						state.Queued = true;
+						DQ.State.Changed = false;
 						this.RaisePropertyChangedEvent("State");
 					}
 					else
@@ -2489,6 +2503,8 @@ namespace CompositeCProxy
 						peaks = DQ.Peaks;
 						if (peaks.Changed && !peaks.Queued)
 						{
+							peaks.Queued = true;
+							DQ.Peaks.Changed = false;
 							this.RaisePropertyChangedEvent("Peaks");
 						}
 						else
@@ -2496,6 +2512,8 @@ namespace CompositeCProxy
 							peaksFA = DQ.PeaksFA;
 							if (peaksFA.Changed && !peaksFA.Queued)
 							{
+								peaksFA.Queued = true;
+								DQ.PeaksFA.Changed = false;
 								this.RaisePropertyChangedEvent("PeaksFA");
 							}
 							else
@@ -2503,6 +2521,8 @@ namespace CompositeCProxy
 								sliceInfo = DQ.SliceInfo;
 								if (sliceInfo.Changed && !sliceInfo.Queued)
 								{
+									sliceInfo.Queued = true;
+									DQ.SliceInfo.Changed = false;
 									this.RaisePropertyChangedEvent("SliceInfo");
 								}
 								else
@@ -2510,6 +2530,8 @@ namespace CompositeCProxy
 									volume = DQ.Volume;
 									if (volume.Changed && !volume.Queued)
 									{
+										volume.Queued = true;
+										DQ.Volume.Changed = false;
 										this.RaisePropertyChangedEvent("Volume");
 									}
 									else
@@ -2517,6 +2539,8 @@ namespace CompositeCProxy
 										mute = DQ.Mute;
 										if (mute.Changed && !mute.Queued)
 										{
+											mute.Queued = true;
+											DQ.Mute.Changed = false;
 											this.RaisePropertyChangedEvent("Mute");
 										}
 									}
