@@ -49,9 +49,9 @@ class DocumentCommandContext : CommandContext
 
     public override CommandContext IntersectWith(CommandContext other)
     {
-        // Intersecting with an empty context returns this unchanged, not an empty context.
+        // Intersecting with an empty context returns a new empty context.
         if (other.IsEmpty)
-            return this;
+            return new DocumentCommandContext();
 
         DocumentCommandContext result = new DocumentCommandContext();
 
