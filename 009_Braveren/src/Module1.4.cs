@@ -873,8 +873,7 @@ internal partial class Module1
     internal static unsafe string BuildCollectionXml(CSmartSourceList* b, Braveren.TaltaNia.ISmartCollection smartCollection, uint collectionID)
     {
         string text = string.Empty;
-        // The name is inserted without escaping, so a quote or angle bracket in the name makes the
-        // XML invalid.
+        // The name is escaped by WrapAttributeValue before it is inserted as an attribute value.
         string text2 = "<" + "List" + " " + "NAME" + WrapAttributeValue(b, ((Braveren.TaltaNia.IObjectSnapshot)smartCollection).Name) + ">\n";
         text += text2;
         for (uint num = 0u; num < smartCollection.Count; num++)
@@ -931,11 +930,11 @@ internal partial class Module1
 
     internal static unsafe string WrapAttributeValue(CSmartSourceList* b, string value)
     {
-        // Produces ="value" with no escaping of the value.
+        // Produces ="value" with the value escaped for XML.
         string text = "\"";
         string text2;
         string text3 = (text2 = text);
-        return "=" + text2 + value + text3;
+        return "=" + text2 + System.Security.SecurityElement.Escape(value) + text3;
     }
 
     internal static unsafe string BuildCollectionIdPathXml(CSmartSourceList* b, Braveren.TaltaNia.ISmartCollection parentCollection, uint collectionID, uint clipIndex)
