@@ -255,10 +255,10 @@ class CMontageSetFiltersInputCommand : CBaseMontageCommand, IMontageSetFiltersIn
 	{ get { return "\"Set Input Filters\""; } }
 
 	/// <summary>
-	/// Returns the concrete class, unlike the other commands, which return their public interface.
+	/// Returns the public interface, like the other commands.
 	/// </summary>
 	public override Type GetPublicType()
-	{ return typeof(CMontageSetFiltersInputCommand); }
+	{ return typeof(IMontageSetFiltersInputCommand); }
 
 	public CMontageSetFiltersInputCommand()
 	{
