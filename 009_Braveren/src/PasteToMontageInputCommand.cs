@@ -18,7 +18,7 @@ class PasteToMontageInputCommand : BaseSequenceCommand, IPasteToMontageInputComm
 
     public override Type GetPublicType()
     {
-        return typeof(IPasteToSequenceCommand);
+        return typeof(IPasteToMontageInputCommand);
     }
 
     private IClipboardObject _clipboardObject = null;
