@@ -18,7 +18,7 @@ class PasteToTrackPositionCommand : BaseSequenceCommand, IPasteToTrackPositionCo
 
     public override Type GetPublicType()
     {
-        return typeof(IPasteToSequenceCommand);
+        return typeof(IPasteToTrackPositionCommand);
     }
 
     private MTime? _position = null;
