@@ -46,9 +46,9 @@ public class Poller
 
     public static void UnregisterClient(IPollee statusSource)
     {
-        if (Exists(statusSource))
+        lock (_pollees)
         {
-            lock (_pollees)
+            if (Exists(statusSource))
             {
                 // The loop breaks right after Remove, so the list is never enumerated after being
                 // changed.
@@ -202,6 +202,8 @@ public class Poller
             }
             catch (Exception)
             {
+                if (_endPollThreadEvent.WaitOne(_pollInterval, false))
+                    break;
             }
         }
     }
