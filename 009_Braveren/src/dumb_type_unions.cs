@@ -235,9 +235,14 @@ internal class SequenceSpeedCommand : BaseSequenceCommand, Braveren.TaltaNia.Com
         crc = NativeMethods.UpdateCrc((uint)(_position.GetValueOrDefault().GetHashCode()), crc);
         crc = NativeMethods.UpdateCrc((uint)(_trackIndex.GetValueOrDefault().GetHashCode()), crc);
         crc = NativeMethods.UpdateCrc((uint)(_clipIndex.GetValueOrDefault().GetHashCode()), crc);
-        // Uses the list's own hash, not its contents; with a null list this call throws
-        // NullReferenceException.
-        crc = NativeMethods.UpdateCrc((uint)(_commandList.GetHashCode()), crc);
+        // Folds in the hash of each list entry; an unset list adds nothing.
+        if (_commandList != null)
+        {
+            foreach (object cmd in _commandList)
+            {
+                crc = NativeMethods.UpdateCrc((uint)(cmd == null ? 0 : cmd.GetHashCode()), crc);
+            }
+        }
 
         // Keeps this object reachable until every native CRC update above has returned.
         GC.KeepAlive(this);
