@@ -51,7 +51,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 			ResDebug.wPrintf(201u, 21u, "*** CXMLOperatorEditorDescription::CXMLOperatorEditorDescription " + xmlname + " No editor name.\n");
 			return;
 		}
-		_name = element.GetAttribute(OperatorXMLTags.UIDesc_Library_Name);
+		_name = element.GetAttribute(OperatorXMLTags.UIDesc_Editor_Name);
 		CXMLOperatorLocalization localization = CXMLOperatorTypeDescription.GetTranslationTable(root, xmlname);
 
 		_name = CXMLOperatorTypeDescription.TranslateXMLTag(_name, localization);
@@ -355,6 +355,7 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 	{
 		_valid = true;
 		_empty = true;
+		_ID = id;
 	}
 
 	/// <summary>
@@ -397,8 +398,8 @@ class CXMLOperatorEditorDescription : IOperatorEditorDescription
 	public string DemoMovie { get {return _demoMoviePath;} }
 	public string host { get {return _host;} }
 
-	public IList<IOperatorEditorPathGroupDescription> PathGroups { get{return _pathGroups.AsReadOnly();} }
-	public IList<GroupPathDependentParameter> PathPresets { get{return _pathPresets.AsReadOnly();} }
+	public IList<IOperatorEditorPathGroupDescription> PathGroups { get{return ((_pathGroups == null) ? null : _pathGroups.AsReadOnly());} }
+	public IList<GroupPathDependentParameter> PathPresets { get{return ((_pathPresets == null) ? null : _pathPresets.AsReadOnly());} }
 
 	#endregion
 }
