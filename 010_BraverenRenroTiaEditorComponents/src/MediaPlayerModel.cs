@@ -306,7 +306,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
         private bool CanExecuteClose( object param )
         {
             // Closing is only offered when the video view sits inside a window.
-            return Window.GetWindow(VideoView) != null;
+            return VideoView != null && Window.GetWindow(VideoView) != null;
         }
         private void ExecuteClose( object param )
         {
@@ -358,6 +358,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
             if ( e.PropertyName == "CurrentCapabilities" )
             {
                 m_CmdTogglePlay.OnCanExecuteChanged();
+                m_CmdPlay.OnCanExecuteChanged();
+                m_CmdToggleMute.OnCanExecuteChanged();
                 m_CmdStepBack.OnCanExecuteChanged();
                 m_CmdStepForward.OnCanExecuteChanged();
                 m_CmdGotoStart.OnCanExecuteChanged();
@@ -377,6 +379,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
             // Destroy media player.
             if ( m_MediaPlayer != null )
             {
+                m_MediaPlayer.PropertyChanged -= new PropertyChangedEventHandler(OnMediaPlayerPropertyChanged);
+                m_MediaPlayer.Stop();
                 m_MediaPlayer = null;
             }
         }
