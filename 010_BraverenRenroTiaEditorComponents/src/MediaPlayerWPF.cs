@@ -323,7 +323,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
                 Border b = new Border();
                 b.Background = System.Windows.Media.Brushes.Black;
                 b.Child = aimage;
-                m_VideoOutput.TransitionView.VisibleView = b;
+                if (m_VideoOutput != null)
+                    m_VideoOutput.TransitionView.VisibleView = b;
             }
             // The worker must be cleared before the recheck so UpdateCurrentMedia starts a fresh
             // one.
@@ -447,7 +448,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaPlayer
             {
                 try
                 {
-                    DirectoryInfo di = new DirectoryInfo(settings.MusicFolder);
+                    DirectoryInfo di = new DirectoryInfo(m_MusicFolder);
                     foreach (FileInfo fi in di.GetFiles("*.mp3"))
                         m_AudioFiles.Add(fi.FullName);
                     foreach (FileInfo fi in di.GetFiles("*.wma"))
