@@ -507,17 +507,19 @@ namespace Braveren.TaltaNia.AssetWatcherService
 						_watchers.Add(watcher);
 				}
 			}
-			// Queuing ends here; the queued changes are then replayed and the list is dropped so
-			// later changes are handled directly.
+			// Queuing ends here; the queued changes are then replayed and the list is dropped once
+			// empty so later changes are handled directly.
 			_systemprioinit = false;
 			if (_systempriochanges != null && !_systemprioinit)
 			{
-				for (int i = 0; i < _systempriochanges.Count; i++)
+				int count = _systempriochanges.Count;
+				for (int i = 0; i < count; i++)
 				{
 					OnEffectManagerChanged(sender, _systempriochanges[i].action, _systempriochanges[i].desc);
 				}
-				_systempriochanges.Clear();
-				_systempriochanges = null;
+				_systempriochanges.RemoveRange(0, count);
+				if (_systempriochanges.Count == 0)
+					_systempriochanges = null;
 			}
 		}
 
