@@ -91,12 +91,14 @@ public class FolderWatcher : IFolderWatcher
     public bool RemoveFolder(string folder)
     {
         Stop();
+        RemoveWatcherFolder(folder);
         return (_storage.RemoveFolder(folder));
     }
 
     public bool RemoveAllFolders()
     {
         Stop();
+        StopWatcherFolder();
         return (_storage.RemoveAllFolders());
     }
 
@@ -660,7 +662,7 @@ public class FolderWatcher : IFolderWatcher
         List<string> unprocessedFiles = new List<string>();
         foreach (string path in _pendingAdds)
         {
-            bool processed = false;
+            bool processed = !File.Exists(path);
             try
             {
                 if (File.Exists(path))
@@ -672,11 +674,11 @@ public class FolderWatcher : IFolderWatcher
                         // We don't read the file obviously, we are only checking that the file is NOT locked.
                         // Sometimes it's too soon before Isis releases the file.
                     }
+                    processed = true;
 
                     DbFileRecord newRecord = null;
-                    // An entry counts as processed only when the import succeeded and produced a
-                    // record. Every other entry, including missing files, is kept and retried on
-                    // the next timer tick.
+                    // An entry counts as processed once the file could be opened or is missing.
+                    // Only a locked file is kept and retried on the next timer tick.
                     if (ImportFile(path, _alwaysUpdate, ref newRecord) && newRecord != null)
                     {
                         processed = true;
@@ -695,9 +697,10 @@ public class FolderWatcher : IFolderWatcher
             }
         }
 
-        // The queue is replaced by the leftovers, so an entry leaves the queue only when it has
-        // been processed.
-        _pendingAdds = unprocessedFiles;
+        // The queue, which is also the lock, is refilled with the leftovers, so an entry leaves
+        // the queue only when it has been processed.
+        _pendingAdds.Clear();
+        _pendingAdds.AddRange(unprocessedFiles);
 
         // Retry unprocessed files
         if (_pendingAdds.Count > 0)
