@@ -43,8 +43,8 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				{
 					var val = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Braveren\\Studio Content 25", "Main Path", " ");
 					// Registry.GetValue returns null when the key is missing, and the default " "
-					// when the key exists but the value does not; only a string value is used.
-					if (val != null && val is string)
+					// when the key exists but the value does not; only a non-blank string is used.
+					if (val is string && !string.IsNullOrWhiteSpace((string)val))
 					{
 						defaultPath = (string)val;
 						defaultPath = defaultPath + "\\Sound Effects";
@@ -60,7 +60,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				else
 				{
 					var val = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Braveren\\Content", "Main Path", " ");
-					if (val != null && val is string)
+					if (val is string && !string.IsNullOrWhiteSpace((string)val))
 					{
 						defaultPath = (string)val;
 						defaultPath = defaultPath + "\\Sound Effects";

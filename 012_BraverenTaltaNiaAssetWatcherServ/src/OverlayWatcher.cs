@@ -75,8 +75,8 @@ namespace Braveren.TaltaNia.AssetWatcherService
             folders.AddRange(Folders);
 
             string watchFolder = "";
-            // The default value is a single space, so a missing registry value never gives null or
-            // empty; the empty-path branch is reached only when the value is absent as a string.
+            // A missing key gives null and a missing value the default, a single space; without a
+            // path no default folder is added.
             string overlayPath = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Braveren\Studio Content 25", "Main Path", " ") as string;
             if (!string.IsNullOrEmpty(overlayPath))
             {
@@ -91,7 +91,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
             // Default folders are added only when storage holds none, so folders the user removed
             // or changed are not re-added on later starts.
-            if (folders.Count == 0)
+            if (folders.Count == 0 && !string.IsNullOrWhiteSpace(overlayPath))
             {   // first init
                 AddFolder(watchFolder, FolderWatcherOptions.DeleteNonExistent | FolderWatcherOptions.Recursive | FolderWatcherOptions.EnableStartupQuery);
                 watchFolder = (overlayPath + @"\Overlays").Replace(@"\\", @"\");

@@ -53,7 +53,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             }
 
             // Adds the default folder only on first init, when storage holds no folders.
-            if (folders.Count == 0)
+            if (folders.Count == 0 && !string.IsNullOrWhiteSpace(overlayPath))
             {
                 AddFolder(watchFolder, FolderWatcherOptions.DeleteNonExistent | FolderWatcherOptions.Recursive | FolderWatcherOptions.EnableStartupQuery);
                 WriteFoldersToStorage();
