@@ -129,15 +129,24 @@ namespace Braveren.RenroTia.Export
             }
             else
             {
-                // Only the first character of the root is passed, so "D:\" becomes "D". A UNC root
-                // gives its first character, "\", rather than a drive letter.
-                DriveInfo driveInfo = new DriveInfo(driveLetter.Substring(0, 1));
+                try
+                {
+                    // Only the first character of the root is passed, so "D:\" becomes "D". A UNC root
+                    // gives its first character, "\", rather than a drive letter.
+                    DriveInfo driveInfo = new DriveInfo(driveLetter.Substring(0, 1));
 
-                TotalDiskSpace = driveInfo.TotalSize;
-                FreeDiskSpace = driveInfo.AvailableFreeSpace;
-                // The used share as a percentage: 500 GB total with 125 GB free gives 100 * 375 /
-                // 500 = 75.0.
-                PercentageUsedDiskSpace = 100.0 * (TotalDiskSpace - FreeDiskSpace) / TotalDiskSpace;
+                    TotalDiskSpace = driveInfo.TotalSize;
+                    FreeDiskSpace = driveInfo.AvailableFreeSpace;
+                    // The used share as a percentage: 500 GB total with 125 GB free gives 100 * 375 /
+                    // 500 = 75.0.
+                    PercentageUsedDiskSpace = 100.0 * (TotalDiskSpace - FreeDiskSpace) / TotalDiskSpace;
+                }
+                catch (Exception ex) when (ex is ArgumentException || ex is IOException)
+                {
+                    TotalDiskSpace = 0;
+                    FreeDiskSpace = 0;
+                    PercentageUsedDiskSpace = 0;
+                }
             }
         }
 
