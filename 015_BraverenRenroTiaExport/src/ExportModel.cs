@@ -348,15 +348,24 @@ namespace Braveren.RenroTia.Export
             {
                 if (_currentExporterIndex != value)
                 {
-                    // The index is checked against the full Transformers list, not the filtered
-                    // Exporters list, so positions can differ when other engines are present.
+                    // The index refers to the filtered Exporters list, so it is mapped to the
+                    // matching position in the full Transformers list.
                     var operators = Exporter.Transformers;
                     _currentExporterIndex = value;
+                    int index = -1;
+                    for (int i = 0, n = 0; i < operators.Count; i++)
+                    {
+                        if (operators[i].ID.Engine == ExporterDefines.EngineGuid && n++ == value)
+                        {
+                            index = i;
+                            break;
+                        }
+                    }
                     // An index of -1 or past the end clears the presets with an empty list instead
                     // of throwing.
-                    if (operators.Count > value && value >= 0)
+                    if (index >= 0)
                     {
-                        ExporterPresets = Exporter.Transformers[value].Presets;
+                        ExporterPresets = operators[index].Presets;
                     }
                     else
                     {
