@@ -137,9 +137,14 @@ namespace Motion3DTrackEditor.DrawTools
 
         private void SetPointDepth()
         {
-            // Needs at least one point: with an empty _pointList, _pointDepth[0] throws
-            // IndexOutOfRangeException.
+            // With an empty _pointList there is no depth to compute, so the native call is
+            // skipped.
             _pointDepth = new int[_pointList.Count];
+
+            if (_pointList.Count == 0)
+            {
+                return;
+            }
 
             GraphCalculate_3DMotionTrack_Get3DPointDepth(_trackMat,_points3D,_pointList.Count,ref _pointDepth[0]);
         }
@@ -385,11 +390,11 @@ namespace Motion3DTrackEditor.DrawTools
         /// </summary>
         public override void MouseUp(Point point, ref int handleNumber)
         {
-            // A handleNumber of -1 from a missed hit gives id = -2; only ids at or above Count are
-            // rejected here.
+            // A handleNumber of -1 from a missed hit gives id = -2; ids below 0 or at or above
+            // Count are rejected here.
             int id = handleNumber - 1;
 
-            if (id >= _pointList.Count)
+            if (id < 0 || id >= _pointList.Count)
             {
                 return;
             }
