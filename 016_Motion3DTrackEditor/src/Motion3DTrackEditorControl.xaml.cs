@@ -93,7 +93,7 @@ namespace Motion3DTrackEditor
             for (int i = 0; i < Inspector.Items.Count; i++)
             {
                 ListBoxItem item = Inspector.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
-                ContentPresenter itemPresenter = FindVisualChild<ContentPresenter>(item);
+                ContentPresenter itemPresenter = item != null ? FindVisualChild<ContentPresenter>(item) : null;
                 if (itemPresenter != null)
                 {
                     MotionTrackInspectorDropZoneControl dropZoneControl = itemPresenter.ContentTemplate.FindName("dropZoneControl", itemPresenter) as MotionTrackInspectorDropZoneControl;
@@ -128,8 +128,9 @@ namespace Motion3DTrackEditor
                 for (int i = 0; i < Inspector.Items.Count; i++)
                 {
                     ListBoxItem item = Inspector.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
-                    // ContainerFromIndex can return null here, and then this line throws.
-                    item.Loaded += new RoutedEventHandler(ItemContainerLoaded);
+                    // ContainerFromIndex can return null here, and such rows are skipped.
+                    if (item != null)
+                        item.Loaded += new RoutedEventHandler(ItemContainerLoaded);
                 }
             }
         }
@@ -167,7 +168,7 @@ namespace Motion3DTrackEditor
                 // The replay goes to the selected row, not the row that raised Loaded. This relies
                 // on the new effect being selected when its row appears.
                 ListBoxItem item = Inspector.ItemContainerGenerator.ContainerFromIndex(Inspector.SelectedIndex) as ListBoxItem;
-                ContentPresenter itemPresenter = FindVisualChild<ContentPresenter>(item);
+                ContentPresenter itemPresenter = item != null ? FindVisualChild<ContentPresenter>(item) : null;
                 if (itemPresenter != null)
                 {
                     MotionTrackInspectorDropZoneControl dropZoneControl = itemPresenter.ContentTemplate.FindName("dropZoneControl", itemPresenter) as MotionTrackInspectorDropZoneControl;
