@@ -581,8 +581,9 @@ namespace Motion3DTrackEditor
                     OnAddObject(effect, Fx3DObjects, M_Motion3DObjectEffectEditor);
                 }
             }
-            // After a reload the first layer is always selected. If that index was already 0, the
-            // setter does nothing and no refresh happens.
+            // After a reload the first layer is always selected. The stored index is reset first
+            // so the setter always sees a change and refreshes.
+            _select3DIndex = -1;
             Select3DIndex = 0;
 
             OnPropertyChanged("Fx3DObjects");            
@@ -591,21 +592,28 @@ namespace Motion3DTrackEditor
         private void RefreshInputList()
         {
             // The lists are replaced rather than cleared, so bindings still holding the old lists
-            // will not see these changes until the notifications at the end.
+            // will not see these changes until the change notifications below.
             Fx3DObjects.SubFxObjects.Clear();
             _inputList = new List<InputDesc>();
             _inputPropList = new List<InputValueproperty>();
             IEffectCollection col = _parentTrack.GetClipMotionEffects(_clipIndex);
-            if (col == null || CurEffect == null)
-                return;
 
             // The layer stays visible only while no slave effect matches the current layer; the
             // first match hides it.
             IsLayerVisible = true;
 
+            if (col == null || CurEffect == null)
+            {
+                OnPropertyChanged("InputList");
+                OnPropertyChanged("InputPropList");
+                return;
+            }
+
             string indentify = string.Empty;
             if(!GetEffectIdentify(CurEffect, ref indentify))
             {
+                OnPropertyChanged("InputList");
+                OnPropertyChanged("InputPropList");
                 return;
             }
 
@@ -731,7 +739,7 @@ namespace Motion3DTrackEditor
                     if (FindDependTrackClip(identify, ref srcTrack, ref srcClip))
                     {
                         ITrack iT = _parentSequence.GetTrack(srcTrack);
-                        ID[] ids = new ID[] { iT.GetClip(0).ObjectId, iT.ObjectId };
+                        ID[] ids = new ID[] { iT.GetClip(srcClip).ObjectId, iT.ObjectId };
                         _inputPropList[i].Value = new InputDesc(0, new Braveren.RenroTia.Api.ObjectsInDocument(this.Document, ids), 0, false, GetInputFilterList(srcTrack, srcClip));
                         OnPropertyChanged("InputPropList");
                         break;
