@@ -294,6 +294,13 @@ namespace Motion3DTrackEditor
 						// that survive screening, which sizes the output buffers below.
 						_trackIntPtr = GraphCalculate_3DMotionTrack_GetScreenedPointsCount((int)width, (int)hight, ref pointCount, _3dPointsValue, _trackMat, _2dPointsValue);
 
+						if (0 == pointCount)
+						{
+							curTime += VideoFormat.FrameLength;
+							curProgress++;
+							continue;
+						}
+
 						_2dPoints = new float[pointCount * 2];
 						_3dPoints = new float[pointCount * 3];
 						GraphCalculate_3DMotionTrack_GetScreenedPoints(_trackIntPtr, _3dPointsValue, _2dPointsValue, ref _3dPoints[0], ref _2dPoints[0]);
@@ -494,7 +501,7 @@ namespace Motion3DTrackEditor
 				// pushed to one frame past it.
 				MTime analyzeIn = (MTime)Math.Min(arg1, (double)(TlRecOut - VideoFormat.FrameLength));
 
-				if (Double.IsNaN(arg2) && AnalyzeOut < AnalyzeIn + VideoFormat.FrameLength)
+				if (Double.IsNaN(arg2) && AnalyzeOut < analyzeIn + VideoFormat.FrameLength)
 					AnalyzeOut = analyzeIn + VideoFormat.FrameLength;
 
 				AnalyzeIn = analyzeIn;
