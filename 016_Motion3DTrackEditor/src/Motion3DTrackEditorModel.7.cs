@@ -331,8 +331,11 @@ namespace Motion3DTrackEditor
 				{
 					dispatcher.Invoke((Action)delegate()
 					{
-						pw.Close();
-						isClosed = false;
+						if (!isClosed)
+						{
+							pw.Close();
+							isClosed = false;
+						}
 					});
 				}
 			}));
@@ -356,8 +359,12 @@ namespace Motion3DTrackEditor
 			pw.ShowDialog();
 
 			// ShowDialog returns when the dialog closes; Join then waits for the worker before the
-			// native tracker is shut down, so shutdown never races with the worker.
-			motionParseThrad.Join();
+			// native tracker is shut down, so shutdown never races with the worker. The dispatcher
+			// keeps running while waiting, so calls the worker marshals onto it can complete.
+			while (!motionParseThrad.Join(10))
+			{
+				dispatcher.Invoke(DispatcherPriority.Background, (Action)delegate() { });
+			}
 
 			GraphCalculate_3DMotionTrack_ShutDown();
 			// A cancelled analysis returns null, which the caller treats differently from an empty

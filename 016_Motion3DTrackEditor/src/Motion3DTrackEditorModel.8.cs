@@ -365,7 +365,10 @@ namespace Motion3DTrackEditor
 			{
 				pwDispatcher.Invoke(new Action(() =>
 				{
-					pw.Close();
+					if (isClosed == false)
+					{
+						pw.Close();
+					}
 				}));
 			}
 			return;
@@ -381,7 +384,11 @@ namespace Motion3DTrackEditor
 			// ShowDialog blocks until the worker or the user closes the window; Join then waits
 			// for the worker to finish and shut down its player.
 			pw.ShowDialog();
-			motionParseThrad.Join();
+			// Keeps the dispatcher running while waiting, so calls the worker marshals onto it can complete.
+			while (!motionParseThrad.Join(10))
+			{
+				pwDispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+			}
 			//reset
 			switch (motionParseMode)
 			{
