@@ -106,7 +106,7 @@ namespace Motion3DTrackEditor
                     // Zero is the read default and means no width was saved, so the XAML column
                     // widths stay as they are. A stored 0.3 gives star widths of 0.3 and 0.7 for
                     // the browser and inlay.
-                    if ( width != 0 )
+                    if ( width > 0 && width < 1 )
                     {
                         _uiElement.BrowserColumn.Width = new GridLength( width, GridUnitType.Star );
                         _uiElement.InlayColumn.Width = new GridLength( 1 - width, GridUnitType.Star );
@@ -158,9 +158,10 @@ namespace Motion3DTrackEditor
             ISettings settings = PublicInterface.Get<ISettings>();
             if ( settings != null )
             {
-                // Saves the raw star value, which Initialize reads back as a fraction of 1 for the
-                // inlay column.
-                double width = _uiElement.BrowserColumn.Width.Value;
+                // Saves the browser share of the two star columns, which Initialize reads back as a
+                // fraction of 1 for the inlay column.
+                double total = _uiElement.BrowserColumn.Width.Value + _uiElement.InlayColumn.Width.Value;
+                double width = total > 0 ? _uiElement.BrowserColumn.Width.Value / total : 0;
                 settings.WriteSettingDouble( "Motion3DTrackEditorView", "BrowserWidth", width );
             }
 
