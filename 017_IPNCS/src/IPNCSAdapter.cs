@@ -188,7 +188,7 @@ namespace IPNCS
         /// second argument. The public CheckUpdateStatusNotify delegate carries only the result.
         /// </summary>
         private delegate void CheckUpdateStatusDelegate(
-            bool isUpdateAvaliable,
+            [MarshalAs(UnmanagedType.I1)] bool isUpdateAvaliable,
             IntPtr pContext);
 
         private class NativeMethods
