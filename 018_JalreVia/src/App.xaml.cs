@@ -227,13 +227,13 @@ namespace JalreVia
 
                 String CrashDumpUploadPath = str + "/CrashDumpUpload.exe";
 
-                // Every argument after the launcher's own path is passed on as is, each followed
-                // by a space, so switches such as -nosplash reach the editor too.
+                // Every argument after the launcher's own path is passed on, quoted if it contains
+                // a space, each followed by a space, so switches such as -nosplash reach the editor too.
                 string[] args1 = Environment.GetCommandLineArgs();
                 string sArgs = "";
                 for (int i = 1; i < args1.Length; i++)
                 {
-                    sArgs += args1[i] + " ";
+                    sArgs += (args1[i].Contains(" ") ? "\"" + args1[i] + "\"" : args1[i]) + " ";
                 }
                 if (_OnlySplash == false)
                 {
@@ -401,9 +401,14 @@ namespace JalreVia
             Process[] all = Process.GetProcessesByName(MyProcessName);
             foreach (var pro in all)
             {
-                // Kill throws for a process that has already exited or cannot be opened, and
-                // nothing here catches it.
-                pro.Kill();
+                // Kill throws for a process that has already exited or cannot be opened; such a
+                // process is skipped.
+                try
+                {
+                    pro.Kill();
+                }
+                catch (System.ComponentModel.Win32Exception) { }
+                catch (InvalidOperationException) { }
             }
             return true;
         }

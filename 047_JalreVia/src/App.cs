@@ -195,11 +195,11 @@ namespace JalreVia
 
                 string[] args = Environment.GetCommandLineArgs();
                 string arguments = "";
-                // Arguments from index 1 on are passed through, each followed by one space. For
-                // example, "-l de-DE" becomes "-l de-DE ".
+                // Arguments from index 1 on are passed through, quoted if they contain a space,
+                // each followed by one space. For example, "-l de-DE" becomes "-l de-DE ".
                 for (int ii = 1; ii < args.Length; ii++)
                 {
-                    arguments += args[ii] + " ";
+                    arguments += (args[ii].Contains(" ") ? "\"" + args[ii] + "\"" : args[ii]) + " ";
                 }
 
 
@@ -336,7 +336,8 @@ namespace JalreVia
         }
 
         /// <summary>
-        /// The result is always true. An exception from Kill propagates to the caller.
+        /// The result is always true. A process that has already exited or cannot be opened is
+        /// skipped.
         /// </summary>
         private bool KillProcessRunning(string MyProcessName)
         {
@@ -344,7 +345,12 @@ namespace JalreVia
             aProcessList = Process.GetProcessesByName(MyProcessName);
             foreach (Process proc in aProcessList)
             {
-                proc.Kill();
+                try
+                {
+                    proc.Kill();
+                }
+                catch (System.ComponentModel.Win32Exception) { }
+                catch (InvalidOperationException) { }
             }
             return true;
         }

@@ -203,7 +203,7 @@ namespace RenroTia
                 String cmdLine = String.Empty;
                 for (int i = 1; i < args.Length; i++)
                 {
-                    cmdLine += args[i] + " ";
+                    cmdLine += (args[i].Contains(" ") ? "\"" + args[i] + "\"" : args[i]) + " ";
                 }
                 Boolean developer = false;
                 for (int i = 1; i < args.Length; i++)
