@@ -324,7 +324,7 @@ public partial class FontAttributesControl : UserControl
 
 	private void FontSizeComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 	{
-		if (_myModel != null)
+		if (_myModel != null && FontSizeComboBox.SelectedIndex >= 0)
 		{
 			// The text box doesn't update when we change the selection
 			FontSizeComboBox.Text = FontSizeComboBox.Items[FontSizeComboBox.SelectedIndex].ToString();
