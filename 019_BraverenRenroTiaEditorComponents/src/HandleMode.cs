@@ -225,9 +225,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return;
             }
 
-            // Unlike the simulated adjust on move, this one sets neither Simulate nor Time,
-            // leaving them at the command's defaults.
+            // Unlike the simulated adjust on move, this one does not set Simulate,
+            // leaving it at the command's default.
             adjustCmd.HandleType = _mouseDownHandleType;
+            adjustCmd.Time = _time;
             adjustCmd.CurrentX = MousePoint.X;
             adjustCmd.CurrentY = MousePoint.Y;
             adjustCmd.Shift = Keyboard.Modifiers == ModifierKeys.Shift;
