@@ -76,6 +76,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         /// </summary>
         public HierarchicalLayer()
         {
+            _ToggleLayerVisibilityCommand = new ModelCommand(ToggleLayerVisibilityExec, null);
+            _DeleteOpenMotionCommand = new ModelCommand(DeleteOpenMotionExec, DeleteOpenMotionCanExec);
+            _DeleteBodyMotionCommand = new ModelCommand(DeleteBodyMotionExec, DeleteBodyMotionCanExec);
+            _DeleteCloseMotionCommand = new ModelCommand(DeleteCloseMotionExec, DeleteCloseMotionCanExec);
+            _DeleteAllMotionsCommand = new ModelCommand(DeleteAllMotionsCommandExec, DeleteAllMotionsCommandCanExec);
         }
 
         /// <summary>
@@ -95,9 +100,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 }
             }
 
-            // The commands are only created here. With the parameterless constructor they stay
-            // null, so the command properties return null and setting IsSelected or any
-            // Has...Motion flag throws inside the Update helpers.
+            // The commands are created in both constructors, so the Update helpers can rely on
+            // them when IsSelected or any Has...Motion flag changes.
             _ToggleLayerVisibilityCommand    = new ModelCommand(ToggleLayerVisibilityExec, null);
             _DeleteOpenMotionCommand = new ModelCommand(DeleteOpenMotionExec, DeleteOpenMotionCanExec);
             _DeleteBodyMotionCommand = new ModelCommand(DeleteBodyMotionExec, DeleteBodyMotionCanExec);

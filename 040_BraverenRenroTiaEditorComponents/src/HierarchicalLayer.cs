@@ -82,12 +82,16 @@ namespace Braveren.RenroTia.EditorComponents.Util
     public class HierarchicalLayer : TreeNode
 	{
 		/// <summary>
-		/// This constructor leaves the commands null and never subscribes to the selection model.
-		/// Setting IsSelected or any Has*Motion flag on such an instance throws when it reaches
-		/// OnCanExecuteChanged.
+		/// This constructor never subscribes to the selection model. The commands are built as in
+		/// the other constructor, so IsSelected and the Has*Motion flags can requery them.
 		/// </summary>
 		public HierarchicalLayer()
 		{
+            _ToggleLayerVisibilityCommand = new ModelCommand(ToggleLayerVisibilityExec);
+            _DeleteOpenMotionCommand = new ModelCommand(DeleteOpenMotionExec, DeleteOpenMotionCanExec);
+            _DeleteBodyMotionCommand = new ModelCommand(DeleteBodyMotionExec, DeleteBodyMotionCanExec);
+            _DeleteCloseMotionCommand = new ModelCommand(DeleteCloseMotionExec, DeleteCloseMotionCanExec);
+            _DeleteAllMotionsCommand = new ModelCommand(DeleteAllMotionsCommandExec, DeleteAllMotionsCommandCanExec);
 		}
 
         /// <summary>
