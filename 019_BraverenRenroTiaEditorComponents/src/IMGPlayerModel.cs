@@ -466,11 +466,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 M_Inlay.Load(p.ViewID, new CustomPlayerInfo(_playerType), p.FirstSeekTime, true);
             }
 
-            // Blocks the dispatcher thread until the loaded player reports exactly FirstSeekTime
-            // as its position.
-            while (M_Inlay.Player.Position != p.FirstSeekTime)
+            // Seeks the loaded player to FirstSeekTime if it does not already report that
+            // position.
+            if (M_Inlay.Player != null && M_Inlay.Player.Position != p.FirstSeekTime)
             {
-                Thread.Sleep(10);
+                M_Inlay.Player.Seek(p.FirstSeekTime, false);
             }
 
             // The setter also hands the player to the transport model.
