@@ -169,6 +169,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             _isLoaded = false;
 
+            ValuePropertyFill pFill = this.DataContext as ValuePropertyFill;
+            if (pFill != null)
+            {
+                pFill.PropertyChanged -= PropFill_PropertyChanged;
+            }
+
             if (_preview != null)
             {
                 _preview.Shutdown();
