@@ -55,12 +55,14 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         }
   
         /// <summary>
-        /// Only the first binding hooks the clip; a later DataContext change does not unhook the
-        /// previous clip.
+        /// Each binding hooks its clip; a DataContext change unhooks the previous clip first.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // our datacontext is a FillClip
+
+            if (_fillProp != null && _fillProp.Value != null)
+                _fillProp.Value.PropertyChanged -= OnClipPropertyChanged;
 
             _fillProp = DataContext as ValuePropertyFillClip;
 
@@ -249,6 +251,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             _dropManager.CanDrop += OnCanDrop;
             _dropManager.Dropped += OnDropped;
+
+            if (_fillProp != null && _previewModel == null)
+                UpdateBackgroundFill(_fillProp.Value);
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
@@ -257,9 +262,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             if (_fillProp != null && _fillProp.Value != null)
             {
-                // Removes the handler from the property object, not from the clip it was added to
-                // in UpdateBackgroundFill.
-                _fillProp.PropertyChanged -= OnClipPropertyChanged;
+                // Removes the handler from the clip it was added to in UpdateBackgroundFill.
+                _fillProp.Value.PropertyChanged -= OnClipPropertyChanged;
             }
 
             if (_dropManager != null)
