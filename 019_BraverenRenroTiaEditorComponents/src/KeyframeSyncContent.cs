@@ -17,7 +17,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         public KeyframeSyncContent()
         {
-            CompositionTarget.Rendering += CompositionTarget_Rendering;
+            Loaded += (s, e) =>
+            {
+                CompositionTarget.Rendering -= CompositionTarget_Rendering;
+                CompositionTarget.Rendering += CompositionTarget_Rendering;
+            };
+            Unloaded += (s, e) => CompositionTarget.Rendering -= CompositionTarget_Rendering;
         }
 
         /// <summary>
