@@ -106,6 +106,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 detail.DataContextChanged -= DetailDataContextChanged;
                 _bindingDetailList.Remove(detail);
+                fe.DataContextChanged -= SourceDataContextChanged;
+                _bindingSourceList.Remove(fe);
                 BindElement(fe, detail);
             }
         }
@@ -125,6 +127,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 source.DataContextChanged -= SourceDataContextChanged;
                 _bindingSourceList.Remove(source);
+                fe.DataContextChanged -= DetailDataContextChanged;
+                _bindingDetailList.Remove(fe);
                 BindElement(source, fe);
             }
         }
