@@ -1111,6 +1111,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
             }
 
             HierarchicalLayer parentNode = this.FindLayer(this.LayerTree, ParentID);
+            if (parentNode == null) {
+                return;
+            }
             string path;
             // Children of the scene use the root Path, and deeper children use the parent's
             // FullPath, so the new label matches the labels that CreateLayers builds.

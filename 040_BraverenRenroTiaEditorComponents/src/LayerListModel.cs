@@ -1045,6 +1045,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (Adapter == null) return;
 
             var ParentNode = FindLayer(LayerTree, ParentID);
+            if (ParentNode == null) return;
             string ParentLabel = (ParentID == Adapter.Titler.GetScene()) ? ParentNode.Path : ParentNode.FullPath;
 
             var NewNode = CreateLayer(ChildID, ParentLabel);
