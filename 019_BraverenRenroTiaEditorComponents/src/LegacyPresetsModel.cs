@@ -328,6 +328,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             set
             {
                 _isActive = value;
+                if (_isActive)
+                    RefreshPresets();
             }
         }
 
