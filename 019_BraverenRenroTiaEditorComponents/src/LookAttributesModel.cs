@@ -1255,7 +1255,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					Details.RemoveAt(currentIndex);
 				}
 				else
-					Details.Move(currentIndex, insertIndex);
+					Details.Move(currentIndex, currentIndex < insertIndex ? insertIndex - 1 : insertIndex);
 			}
 			else
 				Details.Move(currentIndex, 0);
