@@ -2669,7 +2669,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			{
 				TitlerKeyframeControl control = GetSelectKeyframeControl(item);
 
-				if (control.TimelinePanel.Children.Count > index)
+				if (control != null && control.TimelinePanel.Children.Count > index)
 				{
 					TimelineItem ti = control.TimelinePanel.Children[index] as TimelineItem;
 					TitlerKeyframeButton button = ti == null ? null : ti.Content as TitlerKeyframeButton;

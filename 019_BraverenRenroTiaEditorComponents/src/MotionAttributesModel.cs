@@ -1551,7 +1551,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 item.Keyframes != null && item.Keyframes.Count > index)
             {
                 TimelineKeyframeControl control = GetSelectKeyframeControl(item);
-                if (control.TimelinePanel.Children.Count > index)
+                if (control != null && control.TimelinePanel.Children.Count > index)
                 {
                     var timelineItem = control.TimelinePanel.Children[index] as TimelineItem;
                     var button = timelineItem?.Content as TimelineKeyframeButton;
@@ -1711,7 +1711,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         minRange = sourceDouble.MinRange;
                         // Scales the offset from the minimum. Example: min 0, ratio 2, source 10
                         // gives a partner value of 5.
-                        value = (sourceDouble.Value - minRange) / lockRatio + minRange;
+                        value = ((outOfRange ? masterValue : sourceDouble.Value) - minRange) / lockRatio + minRange;
                     }
                     string parameterID = null;
                     TitlerValue titlerValue = MotionPropertyHelper.GetMotionParameterChanged(target, ref parameterID);

@@ -2111,7 +2111,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 if (item.Keyframes != null && item.Keyframes.Count > index)
                 {
                     TimelineKeyframeControl control = this.GetSelectKeyframeControl(item);
-                    if (control.TimelinePanel.Children.Count > index)
+                    if (control != null && control.TimelinePanel.Children.Count > index)
                     {
                         TimelineItem item2 = control.TimelinePanel.Children[index] as TimelineItem;
                         TimelineKeyframeButton keyframeButton = item2 == null ? null : item2.Content as TimelineKeyframeButton;
