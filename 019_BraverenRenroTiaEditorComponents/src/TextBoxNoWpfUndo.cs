@@ -36,6 +36,15 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             this.UndoLimit = 1;
 
             this.ContextMenu = (ContextMenu)new EditorContextMenu();
+
+            undoBinding = new CommandBinding(ApplicationCommands.Undo, UndoExecuted);
+            redoBinding = new CommandBinding(ApplicationCommands.Redo, RedoExecuted);
+            pasteBinding = new CommandBinding(ApplicationCommands.Paste, PasteExecuted);
+            cutBinding = new CommandBinding(ApplicationCommands.Cut, CutExecuted);
+            this.CommandBindings.Add(undoBinding);
+            this.CommandBindings.Add(redoBinding);
+            this.CommandBindings.Add(pasteBinding);
+            this.CommandBindings.Add(cutBinding);
         }
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
@@ -164,24 +173,6 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 }
             }
         }
-        protected override void OnTextChanged(TextChangedEventArgs e)
-        {
-            base.OnTextChanged(e);
-            // The bindings are attached once, on the first text change; before that, undo, redo,
-            // paste and cut are left to the TextBox itself.
-            if (undoBinding == null)
-            {
-                undoBinding = new CommandBinding(ApplicationCommands.Undo, UndoExecuted);
-                redoBinding = new CommandBinding(ApplicationCommands.Redo, RedoExecuted);
-                pasteBinding = new CommandBinding(ApplicationCommands.Paste, PasteExecuted);
-                cutBinding = new CommandBinding(ApplicationCommands.Cut, CutExecuted);
-                this.CommandBindings.Add(undoBinding);
-                this.CommandBindings.Add(redoBinding);
-                this.CommandBindings.Add(pasteBinding);
-                this.CommandBindings.Add(cutBinding);
-            }
-        }
-
         private void UndoExecuted(object sender, ExecutedRoutedEventArgs args)
         {
             // Undo is executed on the main window, so it goes to the editor's undo rather than the
