@@ -140,6 +140,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return;
             _layerModel.PropertyChanged += new PropertyChangedEventHandler(OnlayerModelPropertyChanged);
             _layerModel.ShutDownEvent += new HierarchicalLayerShutdown(OnLayerShutDownEvent);
+            if (Timelinepanel != null)
+            {
+                UpdateMotions();
+                UpdateGroupShadow();
+            }
         }
         /// <summary>
         /// When the Layer gets shut down, we won't need any more data
@@ -413,6 +418,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             // Runs after the panel and body part are found because the motion updates add to and
             // read from them.
+            if (_layerModel == null)
+                return;
             UpdateMotions();
             UpdateGroupShadow();
         }
