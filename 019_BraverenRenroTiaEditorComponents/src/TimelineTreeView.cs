@@ -123,6 +123,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             this.Cursor = Cursors.SizeWE;
 
             IsScrubbing = true;
+            _prevPos = Double.NaN;
             // The first call must run unskipped so the seek happens at once on press; the skip
             // count is then set so the next three ticks do nothing.
             _TimerSkipCnt = 0;
