@@ -1567,7 +1567,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return false;
             }
 
-            foreach (XmlElement parameterElement in xd.DocumentElement)
+            foreach (XmlElement parameterElement in xd.DocumentElement.OfType<XmlElement>())
             {
                 bool hasCheckAnother = false;
                 if (this.CanGetPropFromXmlElement(parameterElement, true, out hasCheckAnother))
@@ -1990,8 +1990,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         /// <summary>
         /// On drag end, builds actions for the dragged property and then for the other model.
-        /// GetDealDragSelectPropertyKeyframeActions is called here, but its list is not added to
-        /// the returned actions.
+        /// GetDealDragSelectPropertyKeyframeActions is called here, and its list is added to the
+        /// returned actions.
         /// </summary>
         private void DealDragKeyframe(string type, ExtendedParameterValueProperty item, out object actions, bool getLockActions = true)
         {
@@ -2013,6 +2013,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             List<OperatorInterpolationAction> anotherActionList = null;
 
             this.GetDealDragSelectPropertyKeyframeActions(type, item, ref anotherActionList);
+            if (anotherActionList != null)
+            {
+                outerActionList.AddRange(anotherActionList);
+            }
+
             if (this.GetAnotherDealDragKeyframeActions != null)
             {
                 List<OperatorInterpolationAction> outerAnotherActionList = null;
