@@ -514,7 +514,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             _isButtonSelected = Adapter.Titler.IsDVDButtonMember( indexID );
             if ( _isButtonSelected )
             {
-                _selectedButtonId = Adapter.Titler.GetDVDButtonID( indexID );
+                // A member stands for its button; where the titler answers -1, the selected object
+                // itself is taken as the button.
+                int buttonId = Adapter.Titler.GetDVDButtonID( indexID );
+                _selectedButtonId = buttonId == -1 ? indexID : buttonId;
                 SelectedButtonName = Adapter.Titler.GetObjectName( indexID );
             }
             else
