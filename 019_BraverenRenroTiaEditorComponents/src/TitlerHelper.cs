@@ -115,6 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					{
 						if (keyframes[count - 1].Value.Value is T)
 							return (T)keyframes[count - 1].Value.Value;
+						break;
 					}
 					if (position >= keyframes[i].Time && position <= keyframes[i + 1].Time)
 					{
