@@ -54,7 +54,7 @@ namespace Braveren.TaltaNia
                 return false;
 
             if (!(_value is Array))
-                return otherValue.Value.Equals(_value);
+                return object.Equals(otherValue.Value, _value);
 
             Array values = (object)_value as Array;
             Array otherValues = (object)otherValue.Value as Array;
@@ -67,7 +67,7 @@ namespace Braveren.TaltaNia
             {
                 // Each element is compared with Equals only, not recursively, so nested arrays
                 // compare by reference.
-                if (!values.GetValue(i).Equals(otherValues.GetValue(i)))
+                if (!object.Equals(values.GetValue(i), otherValues.GetValue(i)))
                     return false;
             }
 
