@@ -393,8 +393,8 @@ namespace Braveren.TaltaNia
             TopRight = new TGPoint(topRightPoint.X / sequenceWidth, topRightPoint.Y / sequenceHeight);
             BottomLeft = new TGPoint(bottomLeftPoint.X / sequenceWidth, bottomLeftPoint.Y / sequenceHeight);
             BottomRight = new TGPoint(bottomRightPoint.X / sequenceWidth, bottomRightPoint.Y / sequenceHeight);
-            // The Y value is divided by sequenceWidth, not sequenceHeight like the other points.
-            RotateBasePoint = new TGPoint((topLeftPoint.X + topRightPoint.X) / 2 / sequenceWidth, (topLeftPoint.Y + topRightPoint.Y) / 2 / sequenceWidth);
+            // The Y value is divided by sequenceHeight, like the other points.
+            RotateBasePoint = new TGPoint((topLeftPoint.X + topRightPoint.X) / 2 / sequenceWidth, (topLeftPoint.Y + topRightPoint.Y) / 2 / sequenceHeight);
             System.Windows.Point centerPoint = new System.Windows.Point((topLeftPoint.X + bottomRightPoint.X) / 2, (topLeftPoint.Y + bottomRightPoint.Y) / 2);
             System.Windows.Point Base = new System.Windows.Point((topLeftPoint.X + topRightPoint.X) / 2, (topLeftPoint.Y + topRightPoint.Y) / 2);
             System.Windows.Vector sectionVector = Base - centerPoint;
@@ -528,9 +528,9 @@ namespace Braveren.TaltaNia
         public SplitGraphGeneralPolygon(SplitGraphGeneralPolygon other)
             :base(other)
         {
-            // Copies the list only; the new list holds the same TGPoint instances, so they are
-            // shared with the source.
-            _pointList = new List<TGPoint>(other.PointList);
+            // Copies each point into a new TGPoint instance, so no point is shared with the
+            // source.
+            _pointList = other.PointList.ConvertAll(p => new TGPoint(p));
         }
         public override SplitGraphType GetSplitGraphType() => SplitGraphType.SPLIT_GENERAL_POLYGON;
 
