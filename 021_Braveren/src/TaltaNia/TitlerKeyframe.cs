@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Braveren.TaltaNia
@@ -29,9 +30,9 @@ namespace Braveren.TaltaNia
         {
             if (ele.HasAttribute("Time"))
             {
-                // Parsed with the current culture while ToXML formats with it too; files moved
-                // between cultures with different decimal separators will not read back.
-                this.Time = double.Parse(ele.GetAttribute("Time"));
+                // ToXML formats with the current culture, which writes no group separators, so a
+                // comma is read as the decimal separator and the value parses in any culture.
+                this.Time = double.Parse(ele.GetAttribute("Time").Replace(',', '.'), CultureInfo.InvariantCulture);
             }
             if (ele.HasAttribute("GroupID"))
             {
