@@ -22,7 +22,7 @@ namespace CyriRel
     #region Dispose methods
     private unsafe void DisposeUnmanaged()
     {
-      // The native pointer is not cleared after release, so a second Dispose would pass the same
+      // The native pointer is cleared after release, so a second Dispose does not pass the same
       // pointer to Release again.
       TraceEvent("disposed.\n");
       unsafe { 
@@ -30,6 +30,7 @@ namespace CyriRel
           if (pAudioControl != null)
           {
              NativeCyriRelKernel.Release(pAudioControl, 1);
+             _audioControl = null;
           }
       }
       // Keeps this wrapper reachable until the native call has returned, so a finalizer cannot run
@@ -75,7 +76,7 @@ namespace CyriRel
         // The assignment inside the comparison stores the new index before the native call, so the
         // cached index changes even if SetAudioInput then fails. A value not found among the
         // sources gives -1, and the getter then returns null.
-        if (_currentAudioSourceIndex != (_currentAudioSourceIndex = GetIndexOfAudioSource(value)))
+        if (_currentAudioSourceIndex != (_currentAudioSourceIndex = GetIndexOfAudioSource(value)) && value != null)
         {
             // The name is passed as a BSTR; it must be freed right after the call on every path,
             // which is why FreeBSTR follows directly.
