@@ -831,14 +831,15 @@ namespace CyriRel
         }
 
         /// <summary>
-        /// _isCapturing is not reset here, so IsCapturing stays true after an automatic stop until
-        /// Stop is called.
+        /// _isCapturing is reset after this automatic stop, so a later stop event does not stop
+        /// again.
         /// </summary>
         internal unsafe void OnCaptureStopedOnSignalEnds()
         {
             if (_isCapturing && _isStopOnSignalEnds)
             {
                 NativeMethods.CaptureControlWrp_Stop_Adapter(_captureControl);
+                _isCapturing = false;
                 raise_CapturingStopped(this, EventArgs.Empty);
             }
             GC.KeepAlive(this);
@@ -846,13 +847,14 @@ namespace CyriRel
 
         /// <summary>
         /// Handles both the capturing-finished and duration-finished events. As above, _isCapturing
-        /// stays true after this stop.
+        /// is reset after this stop.
         /// </summary>
         internal unsafe void OnCaptureStoped()
         {
             if (_isCapturing)
             {
                 NativeMethods.CaptureControlWrp_Stop_Adapter(_captureControl);
+                _isCapturing = false;
                 raise_CapturingStopped(this, EventArgs.Empty);
 
             }
