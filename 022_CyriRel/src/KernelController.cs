@@ -86,12 +86,13 @@ namespace CyriRel
     private unsafe DeviceControlWrp* _deviceControl;
     private void DisposeUnmanaged()
     {
-      // The pointer is not cleared after Release, so a repeated Dispose releases it again.
+      // The pointer is cleared before Release, so a repeated Dispose does not release it again.
       Trace(TraceLevelEvent, "DeviceControl disposed.\n");
       unsafe {
           var pDeviceControl = _deviceControl;
           if (pDeviceControl != null)
           {
+              _deviceControl = null;
               NativeCyriRelKernel.Release(pDeviceControl, 1);
           }
       }
