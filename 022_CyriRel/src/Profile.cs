@@ -160,6 +160,7 @@ namespace CyriRel
           if (pProfileEnumerator != null)
           {
               // Only the enumerator is released; _captureControl is not released by this class.
+              _profileEnumerator = null;
               NativeCyriRelKernel.Release(pProfileEnumerator, 1);
           }
       }
