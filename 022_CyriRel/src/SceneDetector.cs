@@ -88,6 +88,7 @@ namespace CyriRel
         if (pSceneDetector != null)
         {
             NativeCyriRelKernel.Release(pSceneDetector, 1);
+            _sceneDetector = null;
         }
       }
       // The raw buffer came from the native allocator, so it must be returned with the matching
