@@ -150,10 +150,11 @@ namespace CyriRel
 
     private unsafe void DisposeUnmanaged()
     {
-      // The pointer is not reset after Release, so disposing twice releases it twice.
+      // The pointer is reset before Release, so disposing twice releases it only once.
       var pVideoControl = _videoControl;
       if (pVideoControl != null)
       {
+        _videoControl = null;
         NativeCyriRelKernel.Release(pVideoControl, 1);
       }
       Trace(TraceLevelEvent, "VideoControl disposed.\n");
