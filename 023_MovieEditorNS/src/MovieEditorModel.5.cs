@@ -1078,7 +1078,7 @@ namespace MovieEditorNS
 				editObjectIds.Add(Sequence.ObjectId);
 				editObjectIds.Add(track.ObjectId);
 
-				ObjectsInDocument objectsInDocument = new ObjectsInDocument(Document, editObjectIds.ToArray());
+				ObjectsInDocument objectsInDocument = new ObjectsInDocument(document, editObjectIds.ToArray());
 
 				// try open document using movie template editor first
 				// so there is no need to open in using a registered object editor 
