@@ -688,7 +688,7 @@ namespace MovieEditorNS
 
         public bool InsertNewObject(object objData)
         {
-            return InsertNewObject(objData, ((INestedObjectEditorHost)TimelineModel).InsertNewObject);
+            return InsertNewObject(objData, o => ((INestedObjectEditorHost)TimelineModel).InsertNewObject(o));
         }
         #endregion INestedObjectEditorHost
 
@@ -726,12 +726,12 @@ namespace MovieEditorNS
 
         public bool InsertNewObject_GraphStuff(object objData)
         {
-            return InsertNewObject(objData, TimelineModel.InsertNewObject_GraphStuff);
+            return InsertNewObject(objData, o => TimelineModel.InsertNewObject_GraphStuff(o));
         }
 
         public bool InsertNewObject_AudioStuff(object objData)
         {
-            return InsertNewObject(objData, TimelineModel.InsertNewObject_AudioStuff);
+            return InsertNewObject(objData, o => TimelineModel.InsertNewObject_AudioStuff(o));
         }
 
         bool InsertNewObject(object objData, InsertAction action)
