@@ -607,8 +607,8 @@ namespace MovieEditorNS
             // comes first and the node being closed second.
             RefreshDocument(_currentData, project.Data, true);
 
-            // The node is removed only from the sentinel's direct children. A nested node stays
-            // attached to its parent until DeleteInvalidNode drops it.
+            // Delete searches the whole tree, so a nested node is removed from its own parent's
+            // child list too.
             _rootData.Delete(project.Data);
 
             // Closing a node from another document requires re-pointing the document and sequence.
@@ -734,7 +734,7 @@ namespace MovieEditorNS
                 DbRecord record = project.Data.Record;
 
                 //获取记录的那个媒体文件，查看其子媒体文件的数量
-                int subCount = docMgr.GetSubClipCounts(record.Guid);
+                int subCount = record == null ? 0 : docMgr.GetSubClipCounts(record.Guid);
 
                 if (subCount == 0)
                 {
