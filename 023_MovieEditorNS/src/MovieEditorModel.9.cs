@@ -219,8 +219,11 @@ namespace MovieEditorNS
                 docMgr.SaveVariation(data.DocID, data.Record.Guid, out newGuidID);
             }
             // The clip settings are stored under the original record GUID, because SaveVariation
-            // keeps the same record.
-            UpdatePreviewClipSettings(data.Record.Guid);
+            // keeps the same record. The timeline holds the marks of the shown document only.
+            if (Document != null && data.DocID == Document.DocumentId)
+            {
+                UpdatePreviewClipSettings(data.Record.Guid);
+            }
         }
 
 
