@@ -383,7 +383,7 @@ namespace MovieEditorNS
                     {
                         _movieEditorTabModel.TitleEditorModel.Adapter = this._timelinePreviewModel as IIMGAdapterModel;
                     }
-                    else
+                    else if (_movieEditorTabModel != null && _movieEditorTabModel.TitleEditorModel != null)
                     {
                         _movieEditorTabModel.TitleEditorModel.Adapter = null;
                     }
