@@ -145,9 +145,9 @@ namespace MovieEditorNS
                 return;
 
             // Offers the text-file save only for edited notes of a project outside the temp
-            // documents folder. The path is compared with the lowercased folder, so the match is
-            // case-sensitive.
-            if (_isChanged && _iSetting.ReadSettingBool("IsSaveAsFile", "IsSaveAsFile", false) && !_strFilePath.Contains(strTemp.ToLower()))
+            // documents folder. Path and folder are both lowercased, so the match ignores
+            // case.
+            if (_isChanged && _iSetting.ReadSettingBool("IsSaveAsFile", "IsSaveAsFile", false) && !_strFilePath.ToLower().Contains(strTemp.ToLower()))
             {
                 EditorModel _editorModel = new EditorModel();
 
@@ -264,9 +264,12 @@ namespace MovieEditorNS
                 // XAML.
                 DataGridTemplateColumn obj_DGTC = this.projectNoteGrid.Columns[1] as DataGridTemplateColumn;
                 FrameworkElement fe_Row = this.projectNoteGrid.Columns[1].GetCellContent(item);
+                if (fe_Row == null)
+                    continue;
                 TextBox tb = obj_DGTC.CellTemplate.FindName("tbProjectNoteDetail", fe_Row) as TextBox;
                 // Display only: the item keeps its leading newlines.
-                tb.Text = this.replaceNewLine(tb.Text);
+                if (tb != null)
+                    tb.Text = this.replaceNewLine(tb.Text);
             }
         }
 
