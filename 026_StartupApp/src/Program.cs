@@ -72,7 +72,7 @@ namespace StartupApp
                         // match at position zero is ignored; the remote name is everything from
                         // that match onward, for example "PC1 Tester 7 MicroDump 2024 3 5 1
                         // 4321.dmp" when the machine is PC1.
-                        int index = filepath.IndexOf(Environment.MachineName);
+                        int index = filepath.IndexOf(Environment.MachineName, filepath.Length - Path.GetFileName(filepath).Length);
 
                         if (index > 0)
                         {
@@ -82,8 +82,11 @@ namespace StartupApp
                                 // Each upload overwrites the flag, so the message at the end
                                 // reflects only the last file that was tried.
                                 exception = !(UploadFileToFTP(filepath.Substring(index), filepath));
-                                // The attribute is cleared whether or not the upload succeeded.
-                                File.SetAttributes(filepath, FileAttributes.Normal);
+                                // The attribute is cleared only when the upload succeeded.
+                                if (!exception)
+                                {
+                                    File.SetAttributes(filepath, FileAttributes.Normal);
+                                }
                             }
                         }
                     }
