@@ -57,7 +57,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 		public override void Shutdown()
 		{
 			// Child view is shut down first; it is null if CreateChildViews was never called.
-			_view.Shutdown();
+			_view?.Shutdown();
 			base.Shutdown();
 		}
 	}
