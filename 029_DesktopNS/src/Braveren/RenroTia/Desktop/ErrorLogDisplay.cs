@@ -94,6 +94,7 @@ namespace Braveren.RenroTia.Desktop
             {
                 DispatcherTimer timer = new DispatcherTimer(TimeSpan.FromSeconds(5), DispatcherPriority.Normal, (object x, EventArgs y) =>
                 {
+                    ((DispatcherTimer)x).Stop();
                     _bgDisplay.EndBackgroundJob(jobId, "");
                 }, _dispatcher);
                 timer.Start();
