@@ -16,10 +16,12 @@ namespace Braveren.RenroTia.Desktop
         {
             _bgDisplay = bgDisplay;
             _dbImport = dbImport;
+            _dbImport.ImportStatusChanged += OnImportStatusChanged;
         }
 
         public void Shutdown()
         {
+            _dbImport.ImportStatusChanged -= OnImportStatusChanged;
         }
 
         /// <summary>
@@ -35,10 +37,11 @@ namespace Braveren.RenroTia.Desktop
                 _displayJobIds.Add(e.Record.Id, jobId);
                 _bgDisplay.SetProgressText(jobId, e.Record.DisplayName);
             }
-            else if (e.Stage == ImportFileStage.Completed)
+            else if (e.Stage == ImportFileStage.Completed && _displayJobIds.ContainsKey(e.Record.Id))
             {
                 string endedBy = StringTranslator.GetString("Desktop.Background.Completed");
-                // The indexer throws for a record that never started scene detection here.
+                // Every import completes, but only a record that started scene detection here
+                // has a job to end.
                 _bgDisplay.EndBackgroundJob(_displayJobIds[e.Record.Id], endedBy);
 
                 _displayJobIds.Remove(e.Record.Id);
