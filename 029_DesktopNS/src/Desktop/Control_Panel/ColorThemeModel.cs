@@ -105,9 +105,21 @@ namespace Desktop.Control_Panel
         public bool CancelChanges ( )
         {
             // Reloading from settings drops every unapplied edit, because only ApplyChanges writes
-            // settings. The fields are set directly, so no PropertyChanged is raised and bound
-            // controls may keep showing the old values.
+            // settings. The fields are set directly, so PropertyChanged is raised afterwards for
+            // every colour so bound controls show the reloaded values.
             InitColors ( );
+
+            OnPropertyChanged ( "Base1Color" );
+            OnPropertyChanged ( "Base2Color" );
+            OnPropertyChanged ( "Base3Color" );
+            OnPropertyChanged ( "Base4Color" );
+            OnPropertyChanged ( "Base5Color" );
+            OnPropertyChanged ( "TextColor_Hover" );
+            OnPropertyChanged ( "TextColor_Normal" );
+            OnPropertyChanged ( "TextColor_Information" );
+            OnPropertyChanged ( "TextColor_Disable" );
+            OnPropertyChanged ( "TextColor_Active" );
+            OnPropertyChanged ( "HasPanelUnsavedChanges" );
 
             return true;
         }
