@@ -386,7 +386,7 @@ namespace Desktop.Control_Panel
 
         private bool CanExecuteAssignGesture(object parameter)
         {
-             return !IsNewGestureEmpty;
+             return SelectedCommand != null && !IsNewGestureEmpty;
         }
         #endregion
  
