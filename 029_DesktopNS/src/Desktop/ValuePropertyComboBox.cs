@@ -9,12 +9,14 @@ namespace Desktop
 
         public ValuePropertyComboBox(string name, string hint, bool visible, bool enabled, bool selected, string customizedControlType)
         {
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType);
         }
 
         public ValuePropertyComboBox(string id, string name, string hint, bool visible, bool enabled, bool selected, string customizedControlType)
         {
             ID = id;
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType);
         }
 

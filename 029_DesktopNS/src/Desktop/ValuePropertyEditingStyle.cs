@@ -9,12 +9,14 @@ namespace Desktop
 
         public ValuePropertyEditingStyle(string name, string hint, bool visible, bool enabled, bool selected, string customizedControlType, ChangeEventHandler change)
         {
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType, change);
         }
 
         public ValuePropertyEditingStyle(string id, string name, string hint, bool visible, bool enabled, bool selected, string customizedControlType, ChangeEventHandler change)
         {
             ID = id;
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType, change);
         }
 

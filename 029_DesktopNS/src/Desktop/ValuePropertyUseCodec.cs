@@ -14,6 +14,7 @@ namespace Desktop
 
         public ValuePropertyUseCodec(string name, string hint, bool visible, bool enabled, bool selected, string customizedControlType, ChangeEventHandler change)
         {
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType, change);
         }
 
@@ -21,6 +22,7 @@ namespace Desktop
             : base()
         {
             ID = id;
+            ChangeEvent += ValuePropertyUseCodec_ChangeEvent;
             Init(name, hint, visible, enabled, selected, customizedControlType, change);
         }
 
