@@ -107,17 +107,18 @@ namespace DesktopNS
         public int StartBackgroundJob(string jobDescription, string category, BackgroundJobOptions options)
         {
             _currentJobId++;
+            int jobId = _currentJobId;
             bool startNewJob = true;
             if (!string.IsNullOrEmpty(category))
             {
                 BackgroundJob theJob = FindJob(category);
                 if (theJob != null)
                 {
-                    Dispatcher.BeginInvoke(
+                    Dispatcher.Invoke(
                     System.Windows.Threading.DispatcherPriority.Normal,
                  (Action)delegate()
                      {
-                         theJob.Init(_currentJobId, category, options); //Make sure the category and options are the same.
+                         theJob.Init(jobId, category, options); //Make sure the category and options are the same.
                      });
 
 
@@ -126,7 +127,7 @@ namespace DesktopNS
             }
             if (startNewJob == true)
             {
-                BackgroundJob job = new BackgroundJob(_currentJobId, category, options);
+                BackgroundJob job = new BackgroundJob(jobId, category, options);
                 job.Description = jobDescription;
                 // Invoke is synchronous, so the job is already in the list when its id is
                 // returned.
@@ -161,7 +162,7 @@ namespace DesktopNS
             Dispatcher.BeginInvoke(
                     System.Windows.Threading.DispatcherPriority.Normal,
                     new Action(ShowControl));
-            return _currentJobId;
+            return jobId;
         }
 
         public void SetJobDescription(int jobId, string description)
