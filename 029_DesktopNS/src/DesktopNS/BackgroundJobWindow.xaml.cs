@@ -118,6 +118,7 @@ namespace DesktopNS
         /// </summary>
         protected override void OnRenderSizeChanged(SizeChangedInfo info)
         {
+            base.OnRenderSizeChanged(info);
             RepositionWindow();
         }
 
