@@ -183,12 +183,16 @@ namespace DesktopNS
 
             if (MainDocument.Count > 0)
             {
+                if (MainDocument[0].Model != null)
+                    MainDocument[0].Model.ShuttingDown -= new ModelShuttingDownEventHandler(Model_ShuttingDown);
                 MainDocument[0].Model = null;
                 MainDocument.Clear();
             }
 
             for (int i = 0; i < SubDocuments.Count; i++)
             {
+                if (SubDocuments[i].Model != null)
+                    SubDocuments[i].Model.ShuttingDown -= new ModelShuttingDownEventHandler(Model_ShuttingDown);
                 SubDocuments[i].Model = null;
             }
 
