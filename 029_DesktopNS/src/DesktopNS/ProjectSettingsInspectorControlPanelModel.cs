@@ -498,7 +498,12 @@ namespace DesktopNS
         {
             get
             {
-                NumericalTextBoxValue durationTextBox = ((ValuePropertyNumericalTextBox)PropertyBag.GetProperty(ValuePropertyMaskDurationId)).Value;
+                ValuePropertyNumericalTextBox maskProperty = (ValuePropertyNumericalTextBox)PropertyBag.GetProperty(ValuePropertyMaskDurationId);
+                if (maskProperty == null)
+                {
+                    return DefaultMaskDuration;
+                }
+                NumericalTextBoxValue durationTextBox = maskProperty.Value;
                 return durationTextBox.Duration.Seconds;
             }
         }
