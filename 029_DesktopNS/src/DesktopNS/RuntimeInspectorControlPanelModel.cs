@@ -372,6 +372,7 @@ namespace DesktopNS
             PropertyItem = (ValuePropertyItemList)PropertyBag.GetProperty(OutputStandardId);
 
             // Any standard other than PAL shows as NTSC (1). Entry order must match OnClose.
+            if ( PropertyItem != null )
             PropertyItem.SelectedItem =
                 ( rt.HWOutStandard == RTHWOutStandard.PAL ) 
                 ? 0 : 1;
