@@ -23,6 +23,7 @@ namespace DesktopNS
         {
             _mousePoint = e.GetPosition(this);
             _dragging = true;
+            this.CaptureMouse();
         }
 
         private void Window_MouseMove(object sender, MouseEventArgs e)
@@ -42,6 +43,7 @@ namespace DesktopNS
         private void Window_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             _dragging = false;
+            this.ReleaseMouseCapture();
         }
 
         private void closeButton_Click(object sender, RoutedEventArgs e)
