@@ -637,8 +637,8 @@ namespace Braveren.RenroTia.EditorComponents.Smart
         #region Closing
 
         /// <summary>
-        /// Unhooks in reverse of OnOpening, then acts on _closingState: None opens the movie editor
-        /// and Export opens export. EditMore is handled by neither case and only resets the state.
+        /// Unhooks in reverse of OnOpening, then acts on _closingState: EditMore opens the movie editor
+        /// and Export opens export. None is handled by neither case and only resets the state.
         /// </summary>
         public void OnClose()
         {
@@ -661,7 +661,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
             switch (_closingState)
             {
-                case ClosingState.None:
+                case ClosingState.EditMore:
                     OpenMovieEditor();
                     break;
                 case ClosingState.Export:
