@@ -59,6 +59,11 @@ namespace Braveren.RenroTia.EditorComponents.Smart
                 // Audio and video each keep their own selection model, so handlers must be added
                 // and removed on the same one; changing the editing type between install and
                 // release would leave a handler on the other model.
+                if (this.SmartModel == null)
+                {
+                    return null;
+                }
+
                 if (this._isAudioEditing)
                 {
                     return this.SmartModel.SelectionAudioModel;
