@@ -965,7 +965,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
             // After an insert or move, the newly inserted clips become selected. After a delete,
             // the selection moves to the clip just before the lowest removed index.
-            if (changedState == MediaObjectsChangedState.Moved || changedState == MediaObjectsChangedState.None)
+            if (changes != null && (changedState == MediaObjectsChangedState.Moved || changedState == MediaObjectsChangedState.None))
             {
                 SelectedVideoItems = SelectAddedMediaItems(VideoList, changes);
             }
@@ -1000,7 +1000,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
             {
                 changedState = GetObjectChangedState(AudioCollection, changes);
             }
-            if (changedState == MediaObjectsChangedState.Moved || changedState == MediaObjectsChangedState.None)
+            if (changes != null && (changedState == MediaObjectsChangedState.Moved || changedState == MediaObjectsChangedState.None))
             {
                 SelectedAudioItems = SelectAddedMediaItems(AudioList, changes);
             }
@@ -1606,6 +1606,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart
 
             StopProgress();
             UnSubscribeTransformerServiceEvents();
+            OutputDocumentState = _previousOutputDocumentState;
             // Listeners are told the run finished with an error before the message box appears.
             // UndefinedError shows the generic message, the plugin errors show a specific one, and
             // any other type leaves the message empty, so no box is shown.
