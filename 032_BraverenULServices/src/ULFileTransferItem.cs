@@ -297,8 +297,8 @@ namespace Braveren.ULServices
                 if (tmp2 != null)
                 {
                     tmp = tmp2;
-                    // The pointer is not cleared after freeing, so the teardown must run only
-                    // once.
+                    // The pointer is cleared before freeing, so the teardown runs only once.
+                    _transferItemWrp = null;
                     Module1.CULFileTransferItemWrapper___CULFileTransferItemWrapper(tmp) ;
                     Module1.delete((void*)tmp, 16ul);
                 }
