@@ -286,8 +286,7 @@ namespace Braveren.ULServices
             unsafe
             {
                 CULFileTransferItemListWrapper* tmp ;
-                // The field is not cleared after freeing, so the teardown relies on running only
-                // once.
+                // The field is cleared after freeing, so a repeated teardown finds nothing to free.
                 CULFileTransferItemListWrapper* tmp2 = _itemListWrp;
                 if (tmp2 != null)
                 {
@@ -296,6 +295,7 @@ namespace Braveren.ULServices
                     // The size passed to delete matches the 32 bytes requested from new in the
                     // constructors.
                     Module1.delete((void*)tmp, 32ul);
+                    _itemListWrp = null;
                 }
             }
             GC.KeepAlive(this);
