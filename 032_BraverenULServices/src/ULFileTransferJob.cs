@@ -395,8 +395,8 @@ namespace Braveren.ULServices
                 if (tmp2 != null)
                 {
                     tmp = tmp2;
-                    // The pointer is not reset after freeing, so a second teardown would free it
-                    // again.
+                    _transferJobWrp = null;
+                    // The pointer is reset before freeing, so a second teardown does nothing.
                     Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp) ;
                     Module1.delete((void*)tmp, 16ul);
                 }
