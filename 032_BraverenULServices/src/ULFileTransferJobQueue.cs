@@ -224,8 +224,8 @@ namespace Braveren.ULServices
                 if (tmp2 != null)
                 {
                     tmp = tmp2;
-                    // The pointer is not cleared, so only one teardown may run; SuppressFinalize
-                    // in Dispose prevents a second one.
+                    // The pointer is cleared, so a second teardown finds nothing to free.
+                    _jobQueueWrp = null;
                     Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(tmp) ;
                     Module1.delete((void*)tmp, 32ul);
                 }
