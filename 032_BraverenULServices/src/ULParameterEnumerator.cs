@@ -109,6 +109,7 @@ namespace Braveren.ULServices
                     // 32 bytes, the size the parameter set requests when it allocates this
                     // wrapper.
                     Module1.delete((void*)tmp, 32ul);
+                    _paramSetWrp = null;
                 }
             }
             GC.KeepAlive(this);
