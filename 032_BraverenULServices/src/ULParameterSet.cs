@@ -256,11 +256,11 @@ namespace Braveren.ULServices
             {
                 CULParameterSetWrapper* tmp ;
                 CULParameterSetWrapper* tmp2 = _paramSetWrp;
-                // The pointer is not reset after freeing, so the teardown relies on running
-                // exactly once.
+                // The pointer is reset after freeing, so a repeated teardown does nothing.
                 if (tmp2 != null)
                 {
                     tmp = tmp2;
+                    _paramSetWrp = null;
                     Module1.CULParameterSetWrapper___CULParameterSetWrapper(tmp) ;
                     Module1.delete((void*)tmp, 32ul);
                 }
