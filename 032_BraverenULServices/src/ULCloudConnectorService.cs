@@ -158,6 +158,7 @@ namespace Braveren.ULServices {
 			// The native wrapper is destroyed, then its 8-byte block is freed. The size must match
 			// its allocation.
 			CULCloudConnectorWrapper* ptr = _cloudConnectorWrp;
+			_cloudConnectorWrp = null;
 			if (ptr != null)
 			{
 				CULCloudConnectorWrapper* ptr2 = ptr;

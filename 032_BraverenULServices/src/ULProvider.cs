@@ -83,6 +83,7 @@ namespace Braveren.ULServices {
 		private unsafe void Deactivate()
 		{
 			var ptr = _providerWrp;
+			_providerWrp = null;
 			if (ptr != null)
 			{
 				CULProviderWrapper* ptr2 = ptr;
