@@ -146,6 +146,7 @@ namespace Braveren.ULServices
                     tmp = tmp2;
                     Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(tmp) ;
                     Module1.delete((void*)tmp, 32ul);
+                    _jobQueueWrp = null;
                 }
                 CULFileTransferJobWrapper* tmp3 ;
                 CULFileTransferJobWrapper* tmp4 = _currentJob;
@@ -155,6 +156,7 @@ namespace Braveren.ULServices
                     Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp3) ;
                     // The 16-byte size matches the job wrapper allocation.
                     Module1.delete((void*)tmp3, 16ul);
+                    _currentJob = null;
                 }
             }
             GC.KeepAlive(this);
