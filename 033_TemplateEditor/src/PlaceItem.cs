@@ -56,9 +56,9 @@ namespace TemplateEditor
             DbFileRecord fileRecord = dbClip.Record as DbFileRecord;
             if (fileRecord != null)
             {
-                // The cast to int wraps for files of 2 GB or more, and the loop leaves negative
-                // values as they are.
-                double fileSizeDouble = GetFileSize((int)fileRecord.FileSize);
+                // The size is passed as a double so large files keep their value, and the loop
+                // leaves negative values as they are.
+                double fileSizeDouble = GetFileSize((double)fileRecord.FileSize);
                 FileSize = fileSizeDouble.ToString("F2") + _sizeExt;
             }
             else
@@ -74,6 +74,11 @@ namespace TemplateEditor
         /// </summary>
         public double GetFileSize(int filesize)
         {
+            return GetFileSize((double)filesize);
+        }
+
+        private double GetFileSize(double filesize)
+        {
             int i = 0;
             double fileSizes = filesize;
             while (fileSizes >= 1024)
@@ -88,6 +93,9 @@ namespace TemplateEditor
                     break;
                 case 2:
                     _sizeExt = "GB";
+                    break;
+                case 3:
+                    _sizeExt = "TB";
                     break;
             }
             return fileSizes;
