@@ -16,6 +16,8 @@ namespace Braveren.ElrenoServices.AssetDb
         private string _newTag;
 
         private string _tagClass;
+
+        private List<List<string>> _savedTags;
         #endregion
         #region Construction
         public AssetDbRecordReplaceTagCmd() : base(typeof(IAssetDbRecordReplaceTagCmd),"RecordReplaceTag") { }
@@ -32,6 +34,9 @@ namespace Braveren.ElrenoServices.AssetDb
         {
             // Success reports whether every record update went through, not whether any tag was
             // found.
+            _savedTags = new List<List<string>>();
+            foreach (DbRecord rec in Records)
+                _savedTags.Add(new List<string>(GetTagList(rec)));
             Success = ReplaceTag(Tag, NewTag);
         }
 
@@ -89,12 +94,31 @@ namespace Braveren.ElrenoServices.AssetDb
         // UndoCore
         public override bool UndoCore()
         {
-            // Undo runs the same swap in reverse, so a record that already had NewTag before Do
-            // loses it on undo.
-            return ReplaceTag(NewTag , Tag);
+            // Undo restores each record's tag list as it was before Do.
+            if (_savedTags == null)
+                return ReplaceTag(NewTag , Tag);
+
+            bool anyError = false;
+            int index = 0;
+            foreach (DbRecord rec in Records)
+            {
+                IList<string> tagList = GetTagList(rec);
+                tagList.Clear();
+                foreach (string t in _savedTags[index++])
+                    tagList.Add(t);
+                anyError |= !AssetDb.UpdateRecord(rec);
+            }
+            return !anyError;
         }
         #endregion
         #region Private Members
+        private IList<string> GetTagList(DbRecord rec)
+        {
+            if (String.IsNullOrEmpty(SysTagClassId))
+                return rec.TagList;
+            return rec.GetSystemTagList(SysTagClassId);
+        }
+
         /// <summary>
         /// Comparison is case-insensitive and only the first match is removed, so a list holding
         /// "Red" and "red" keeps one of them.
