@@ -72,8 +72,10 @@ namespace Braveren.ElrenoServices.AssetDb
                 _bufferSize = reader.ReadInt32();
                 _stride = reader.ReadInt16();
                 // ReadBytes returns fewer bytes on a short stream without throwing, so
-                // _managedPixels may be shorter than _bufferSize.
+                // the length of _managedPixels is compared with _bufferSize.
                 _managedPixels = reader.ReadBytes(_bufferSize);
+                if (_managedPixels.Length != _bufferSize)
+                    throw new EndOfStreamException();
 
                 // Closing the reader also closes the caller's stream.
                 reader.Close();
