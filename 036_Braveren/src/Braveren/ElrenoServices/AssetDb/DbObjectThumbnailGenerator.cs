@@ -93,7 +93,8 @@ namespace Braveren.ElrenoServices.AssetDb
                 DateTime recordModificationTime = (srcObject as FileCenterDbObject).Record.ModificationTime;
                 // An up-to-date item is answered by setting cacheItem to null, which the caller
                 // takes as nothing to replace.
-                if (thumbItem.ModificationTime == recordModificationTime)
+                if ((thumbItem.ModificationTime == recordModificationTime) &&
+                    !((thumbItem.Width < reqProps.Width) && (thumbItem.Height < reqProps.Height)))
                 {
                     cacheItem = null;
                     return;
