@@ -617,15 +617,18 @@ namespace Braveren.ElrenoServices.AssetDb
 
 		public virtual IEnumerable<string> RecentlyAddedTags
 		{
-			get { return _recentlyAddedTags; }
+			get { lock (_recentlyAddedSystemTags) { return new List<string>(_recentlyAddedTags); } }
 		}
 
 		public virtual IEnumerable<string> GetRecentlyAddedSystemTags(String systemTagId)
 		{
 			List<string> values = null;
-			if (_recentlyAddedSystemTags.TryGetValue(systemTagId, out values))
+			lock (_recentlyAddedSystemTags)
 			{
-				return values;
+				if (_recentlyAddedSystemTags.TryGetValue(systemTagId, out values))
+				{
+					return new List<string>(values);
+				}
 			}
 			return new List<string>();
 		}
@@ -825,8 +828,7 @@ namespace Braveren.ElrenoServices.AssetDb
 		/// <summary>
 		/// Rewrites each "systag:class:name" term, with or without a trailing '*', into the wrapped
 		/// system tag name, with $1 the class and $2 the name. For example "systag:Color Space:*"
-		/// has class "Color" followed by " Space" outside \w, so only word characters form the
-		/// class group.
+		/// has class "Color Space", so the class group accepts word characters and spaces.
 		/// </summary>
 		private string ConvertWildcards(string queryExpression)
 		{
@@ -834,7 +836,7 @@ namespace Braveren.ElrenoServices.AssetDb
 			//   systag:Color Space:*
 			string result = SystemTagUtil.WrapSystemTagName("$1", "$2");
 
-			return Regex.Replace(queryExpression, @"systag:(\w*):([\w ]*)\*?", result);
+			return Regex.Replace(queryExpression, @"systag:([\w ]*):([\w ]*)\*?", result);
 		}
 
 		/// <summary>
@@ -889,36 +891,39 @@ namespace Braveren.ElrenoServices.AssetDb
 		{
 			List<String> recentTagList = null;
 
-			if (String.IsNullOrEmpty(sysTagClassId))
+			lock (_recentlyAddedSystemTags)
 			{
-				recentTagList = _recentlyAddedTags;
-			}
-			else
-			{
-				// A system tag class gets its own list the first time one of its tags is added.
-				_recentlyAddedSystemTags.TryGetValue(sysTagClassId, out recentTagList);
-
-				if (recentTagList == null)
+				if (String.IsNullOrEmpty(sysTagClassId))
 				{
-					recentTagList = new List<string>();
-					_recentlyAddedSystemTags.Add(sysTagClassId, recentTagList);
+					recentTagList = _recentlyAddedTags;
 				}
-			}
-
-			// only keep one copy of each
-			for (int i = 0; i < recentTagList.Count; ++i)
-			{
-				if (String.Compare(recentTagList[i], tagName, true) == 0)
+				else
 				{
-					recentTagList.RemoveAt(i);
-					break;
+					// A system tag class gets its own list the first time one of its tags is added.
+					_recentlyAddedSystemTags.TryGetValue(sysTagClassId, out recentTagList);
+
+					if (recentTagList == null)
+					{
+						recentTagList = new List<string>();
+						_recentlyAddedSystemTags.Add(sysTagClassId, recentTagList);
+					}
 				}
+
+				// only keep one copy of each
+				for (int i = 0; i < recentTagList.Count; ++i)
+				{
+					if (String.Compare(recentTagList[i], tagName, true) == 0)
+					{
+						recentTagList.RemoveAt(i);
+						break;
+					}
+				}
+
+				// put it at the front of the list
+				recentTagList.Insert(0, tagName);
+
+				WriteRecentTags();
 			}
-
-			// put it at the front of the list
-			recentTagList.Insert(0, tagName);
-
-			WriteRecentTags();
 		}
 
 		/// <summary>
