@@ -127,6 +127,7 @@ namespace Braveren.TaltaNia.AssetDb
             }
             else
             {
+                success = true;
                 foreach (uint objId in _tagRecords)
                 {
                     IDbObject dbObj = AssetDbQuery.GetDbObject(objId);
@@ -152,10 +153,10 @@ namespace Braveren.TaltaNia.AssetDb
                         }
                     }
 
-                    AssetDb.UpdateRecord(dbObj.Record);
+                    success &= AssetDb.UpdateRecord(dbObj.Record);
                 }
             }
-            // The per-object branch never sets success, so that path always returns false.
+            // The per-object branch reports success once every record has been updated.
             return success;
         }
     }
