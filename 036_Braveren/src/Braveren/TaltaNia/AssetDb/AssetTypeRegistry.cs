@@ -78,8 +78,8 @@ namespace Braveren.TaltaNia.AssetDb
 			// initialize the dictionary with the built-in asset types
 			_typeIdDict.Add("Picture", new AssetTypeDescription(1, AssetTypeOption.FileAsset | AssetTypeOption.Visual));
 			_typeIdDict.Add("Audio",   new AssetTypeDescription(2, AssetTypeOption.FileAsset | AssetTypeOption.Audio));
-			// Video is flagged Audio, not Visual, so CreateTypeIdList(Visual) does not return it.
-			_typeIdDict.Add("Video",   new AssetTypeDescription(3, AssetTypeOption.FileAsset | AssetTypeOption.Audio));
+			// Video is flagged Visual, so CreateTypeIdList(Visual) returns it.
+			_typeIdDict.Add("Video",   new AssetTypeDescription(3, AssetTypeOption.FileAsset | AssetTypeOption.Visual));
 			_typeIdDict.Add("IMGTemplate", new AssetTypeDescription(5, AssetTypeOption.Fx));
 			_typeIdDict.Add("TitleMotion", new AssetTypeDescription(6, AssetTypeOption.Fx));
 			_typeIdDict.Add("TitleLook", new AssetTypeDescription(7, AssetTypeOption.Fx));
