@@ -563,7 +563,7 @@ internal unsafe partial class Module1
     }
     internal static ushort* AdvanceWCharIter(qm* self, long _Off)
     {
-        return *(ushort**)self;
+        return *(ushort**)self + _Off;
     }
     internal static bool EqualsWString(cs* _Left, ushort* _Right)
     {
