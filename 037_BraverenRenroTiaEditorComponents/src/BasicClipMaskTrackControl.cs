@@ -101,9 +101,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void RefreshClipMaskCollection()
         {
-            if (Sequence == null)
+            if (Sequence == null || TrackStructure == null)
                 return;
-            // TrackStructure is not null-checked here. Callers reach this with TrackStructure
+            // TrackStructure is null-checked here. Callers reach this with TrackStructure
             // possibly unset, for example from OnSequenceModelChanged.
             ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
             int maskCount = SequenceHelper.GetTrackClipMaskMaxCount(track);
