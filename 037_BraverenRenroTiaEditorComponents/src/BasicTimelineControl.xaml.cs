@@ -565,8 +565,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
     {
       if (_isLoaded)
       {
-        // OnOpenMediaClip stays attached after unload, while the drag state is cleared.
+        // OnOpenMediaClip is detached on unload, and the drag state is cleared.
         KeyboardKeyStateChanged -= OnKeyStateChanged;
+        if (SequenceModel != null)
+          SequenceModel.OpenMediaClip -= new EventHandler(OnOpenMediaClip);
         ReceiveDragOver = false;
         IsListenToDragging = false;
         IsExplorerDataDraging = false;
