@@ -464,9 +464,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void Refresh34PointDragRect()
         {
-            // Sequence and TrackStructure are dereferenced without a null check, so callers must
-            // have set both whenever Is34DragVis is Visible.
-            if (Is34DragVis != Visibility.Visible)
+            // Nothing is refreshed until both Sequence and TrackStructure are set.
+            if (Is34DragVis != Visibility.Visible || Sequence == null || TrackStructure == null)
                 return;
 
             var drag34PointInfo = Sequence.DragRect34Point;
@@ -1072,6 +1071,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     }
                 }
+            }
+
+            if (TrackStructure == null)
+            {
+                return;
             }
 
             if (IsTrackSourceCategoriesVirtual(TrackStructure.TrackIndex))       // 轨道绘制
