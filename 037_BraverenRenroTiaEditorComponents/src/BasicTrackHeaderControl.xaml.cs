@@ -1551,6 +1551,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool CanExecuteSetMainTrack(object parameter)
         {
+            if (Sequence == null || TrackStructure == null)
+            {
+                return false;
+            }
             // Effect (mask) tracks can never become the main track.
             ITrack track = Sequence.GetTrack(TrackStructure.TrackIndex);
             if (track.GetTrackType() == TrackType.Effect)
