@@ -189,11 +189,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.ChapterMarker
         private void ForwardClick(object sender, RoutedEventArgs e)
         {
             Int32 num = 0;
-            // Finds the current chapter by name. With duplicate names the first match wins; with
-            // no match num ends at Count, so nothing moves.
+            // Finds the current chapter by name. With duplicate names the first match at or after
+            // SelectIndex wins; with no match num ends at Count, so nothing moves.
             for (num = 0; num < _model.ChapterList.Count; num++)
             {
-                if (_model.ChapterList[num].ChapterName == _ChapterName)
+                if (num >= SelectIndex && _model.ChapterList[num].ChapterName == _ChapterName)
                 { 
                     break; 
                 }
@@ -217,7 +217,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.ChapterMarker
             Int32 num = 0;
             for (num = 0; num < _model.ChapterList.Count; num++)
             {
-                if (_model.ChapterList[num].ChapterName == _ChapterName)
+                if (num >= SelectIndex && _model.ChapterList[num].ChapterName == _ChapterName)
                 {
                     break;
                 }
