@@ -736,7 +736,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       cmd.SetSequence(Sequence.ObjectId);
 
       // The chapter is found by name. The first item whose current name equals ChapterName is the
-      // target.
+      // target; with no such item nothing is changed.
       foreach (IChapterMarkerItem ciItem in ChapterList)
       {
         if (ciItem.ChapterName == ChapterName)
@@ -750,7 +750,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       cmd.ChapterDescription = ChapterDescription;
 
       cmd.Simulate = false;
-      if (cmd.CanDo() && CommandSequence.TryLockContext(cmd))
+      if (item != null && cmd.CanDo() && CommandSequence.TryLockContext(cmd))
       {
         CommandSequence.Execute(cmd);
         item.IsCustomizeChapterName = true;
