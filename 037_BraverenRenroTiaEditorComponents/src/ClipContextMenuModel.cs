@@ -2405,7 +2405,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void ExecuteAttributesCopy(object parameter)
         {
-            ClipModel.SequenceModel.DoEditAction(EditActions.PasteAttributes);
+            ClipModel.SequenceModel.DoEditAction(EditActions.copyAllClipAttributes);
         }
 
         private bool ClipHasVideo(ObjectType clipType)
