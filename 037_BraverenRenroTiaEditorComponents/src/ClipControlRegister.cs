@@ -44,16 +44,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var ranking =factory.GetRanking(viewId);
                 // Ties go to the factory registered last, since >= lets a later equal rank replace
-                // an earlier one; a factory ranking None is still picked when nothing ranks
-                // higher.
-                if (ranking >= _ranking)
+                // an earlier one; a factory ranking None is never picked.
+                if (ranking != MvRanking.None && ranking >= _ranking)
                 {
                     _hitFactory = factory;
                     _ranking = ranking;
                 }
             }
-            // Null only when no factory is registered, because any registered factory wins at rank
-            // None or above.
+            // Null when no registered factory ranks above None for viewId.
             return _hitFactory?.Create();
         }
 
