@@ -201,7 +201,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                return ClipMaskList.Count() > 0;
+                return ClipMaskList != null && ClipMaskList.Count() > 0;
             }
         }
 
@@ -209,7 +209,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                return ClipMaskList.Count() > 0;
+                return ClipMaskList != null && ClipMaskList.Count() > 0;
             }
         }
 
@@ -293,7 +293,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IPixieHandler pix = PublicInterface.Get<IPixieHandler>();
                 // If the cut feature is disabled, the entry stays hidden whatever effects the clip
                 // has.
-                if (!pix.IsFeatureEnabled(PixieFeatureenum.FxCut))
+                if (pix == null || !pix.IsFeatureEnabled(PixieFeatureenum.FxCut))
                     return false;
 
                 return IsEffectsVisible && NoPropertyEffectList.Count() > 0;
@@ -315,7 +315,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IPixieHandler pix = PublicInterface.Get<IPixieHandler>();
                 // Save-as is hidden when the save-as feature is disabled, even if the clip has
                 // effects.
-                if (!pix.IsFeatureEnabled(PixieFeatureenum.FxSaveAs))
+                if (pix == null || !pix.IsFeatureEnabled(PixieFeatureenum.FxSaveAs))
                     return false;
                 return IsEffectsVisible && NoPropertyEffectList.Count() > 0;
             }
