@@ -135,7 +135,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         //Query the clip mask can perform a command
         private bool CanExecuteClipMaskCutCommand(object parameter)
         {
-            return true;
+            return ClipModel.Track.GetClipMaskEffects(ClipModel.ClipIndex) != null;
         }
 
         //Execute the copy clip mask mix command
@@ -150,7 +150,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         //Query the clip mask can perform a command
         private bool CanExecuteClipMaskCopyCommand(object parameter)
         {
-            return true;
+            return ClipModel.Track.GetClipMaskEffects(ClipModel.ClipIndex) != null;
         }
 
         //Executes a command to delete the clip mask mix
@@ -165,7 +165,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         //Query the clip mask can perform a command
         private bool CanExecuteClipMaskDeleteCommand(object parameter)
         {
-            return true;
+            return ClipModel.Track.GetClipMaskEffects(ClipModel.ClipIndex) != null;
         }
 
         //Execute the command to paste the clip mask mix
