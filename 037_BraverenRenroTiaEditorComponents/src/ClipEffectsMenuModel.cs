@@ -174,8 +174,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         IEnumerable<IClipMaskItemModel> CreateClipMaskList()
         {
-            // IsClipModelValid needs a non-null ClipModel, so this throws rather than returning
-            // null when no clip is set.
+            // Null also when no clip is set.
             if (!IsClipModelValid)
                 return null;
 
@@ -234,7 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Valid means the clip is placed on a sequence and a track. Both are needed before
             // GetClipEffects or GetTrackSourceCategories can be called.
-            get { return ClipModel.Sequence != null && ClipModel.Track != null; }
+            get { return ClipModel != null && ClipModel.Sequence != null && ClipModel.Track != null; }
         }
 
         public bool IsEffectsVisible

@@ -93,8 +93,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
     private bool IsClipModelValid
     {
-      // This reads ClipModel without a null check, so callers need a non-null ClipModel.
-      get { return ClipModel.Sequence != null && ClipModel.Track != null; }
+      // A null ClipModel counts as invalid.
+      get { return ClipModel != null && ClipModel.Sequence != null && ClipModel.Track != null; }
     }
 
     /// <summary>
