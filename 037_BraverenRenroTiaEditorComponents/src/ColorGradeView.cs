@@ -107,6 +107,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 tm.EffectColorBasicWhiteBalance -= TimelineMediaEditorModel_EffectColorBasicWhiteBalance;
                 tm.ColorHSLAdjust -= TimelineMediaEditorModel_ColorHSLAdjust;
+                tm.PropertyChanged -= TimelineModel_PropertyChanged;
             }
             base.Shutdown();
         }
