@@ -72,5 +72,41 @@ namespace Tests.Editors
 			Assert.Equal(0, NativeDocumentStore.GetVersion(tooShort));
 			Assert.Equal(1u, edits.UndoCount);
 		}
+
+		/// <summary>
+		/// The editor closed before its one-second start delay ends: the provider's window is not
+		/// opened for it afterwards.
+		/// </summary>
+		[Fact]
+		public void AnEditorClosedBeforeItsToolStartsOpensNoProvidersWindow()
+		{
+			Guid composer = SoundstageEditorTests.Provider(true).ID;
+			uint doc = ++_nextDoc;
+			SoundstageExtEditorModel model = new SoundstageExtEditorModel();
+			model.CommandSequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("Movie").CreateCommandSubSequence("Soundstage");
+			model.objData = SoundstageEditorTests.SongClip(doc, composer, "Jazz|Open Road|Light", 12.0);
+			ISoundstageProvider provider = PublicInterface.Get<ISoundstageService>().GetProvider(composer);
+			int selections = 0;
+			EventHandler<SoundstageSelectionEventArgs> counter = (sender, e) => selections++;
+			provider.ExtUiSelectionComplete += counter;
+			try
+			{
+				model.StartActiveTimer();
+				model.Shutdown();
+				DispatcherFrame frame = new DispatcherFrame();
+				DispatcherTimer wait = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2) };
+				wait.Tick += (sender, e) => frame.Continue = false;
+				wait.Start();
+				Dispatcher.PushFrame(frame);
+				wait.Stop();
+				Assert.Equal(0, selections);
+				Assert.Equal(0, NativeDocumentStore.GetVersion(doc));
+			}
+			finally
+			{
+				provider.ExtUiSelectionComplete -= counter;
+				provider.ExtUiDeactivate();
+			}
+		}
 	}
 }
