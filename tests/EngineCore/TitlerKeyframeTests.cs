@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Xml;
 using Braveren.TaltaNia;
 using Xunit;
@@ -34,6 +36,26 @@ namespace Tests.EngineCore
             TitlerValue colorBack = RoundTrip(new TitlerKeyframe { Value = new TitlerValue(color) }).Value;
             Assert.Equal(TitlerValueType.Color, colorBack.ValueType);
             Assert.True(colorBack.EqualValues(new TitlerValue(color)));
+        }
+
+        [Fact]
+        public void TimeSavedWithADecimalCommaReadsBackElsewhere()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            string xml;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                xml = new TitlerKeyframe { Time = 1.5, Value = new TitlerValue(0.75) }.ToXML();
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xml);
+                Assert.Equal(1.5, new TitlerKeyframe(doc.DocumentElement).Time);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
