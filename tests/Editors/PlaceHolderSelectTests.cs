@@ -19,12 +19,13 @@ namespace Tests.Editors
 		readonly Guid _video = Guid.NewGuid(), _picture = Guid.NewGuid(), _replaced = Guid.NewGuid();
 		readonly IAssetTypeRegistry _registry;
 		readonly IAssetDbQuery _db;
+		long _videoSize;
 
 		public PlaceHolderSelectTests()
 		{
 			_registry = Fake<IAssetTypeRegistry>.Of((name, args) => name == "GetTypeIdByName" ? (object)(uint)Math.Max(0, Array.IndexOf(TypeNames, args[0])) : null);
 			_db = Fake<IAssetDbQuery>.Of((name, args) => name != "GetDbObject" ? null : Fake<IDbObject>.Of((member, none) => member != "get_Record" ? null
-				: new DbFileRecord((Guid)args[0] == _video ? 1u : 3u, "clip.dat")));
+				: new DbFileRecord((Guid)args[0] == _video ? 1u : 3u, "clip.dat") { FileSize = (Guid)args[0] == _video ? _videoSize : 0 }));
 			PublicInterface.Publish(_registry);
 			PublicInterface.Publish(_db);
 		}
@@ -61,6 +62,25 @@ namespace Tests.Editors
 			Assert.Equal(new[] { _video }, listed("VideoItems"));
 			Assert.Equal(new[] { _picture }, listed("PictureItems"));
 			Assert.Empty(listed("AudioItems"));
+		}
+
+		[Fact]
+		public void AVideoOfTwoTerabytesOrMoreIsListedWithItsSize()
+		{
+			// The asset database keeps sizes in KB: this is a 3 TB video.
+			_videoSize = 3L * 1024 * 1024 * 1024;
+			IBaseClip clip = Clip(_video);
+			ITrack track = Fake<ITrack>.Of((name, args) => name == "GetClipCount" ? (object)1u : name == "GetClip" ? clip : null);
+			ISequence root = null;
+			root = Fake<ISequence>.Of((name, args) => name == "GetTrackCount" ? (object)1u : name == "GetTrack" ? track : name == "As<ISequence>" ? root : null);
+			IDocument document = Fake<IDocument>.Of((name, args) => name == "GetObject" ? root : null);
+
+			Type modelType = typeof(PlaceItem).Assembly.GetType("TemplateEditor.PlaceHolderSelectModel", true);
+			object model = Activator.CreateInstance(modelType, true);
+			modelType.GetProperty("Document").SetValue(model, document);
+
+			PlaceItem item = Assert.Single((ObservableCollection<PlaceItem>)modelType.GetProperty("VideoItems").GetValue(model));
+			Assert.Equal(3.0.ToString("F2") + "TB", item.FileSize);
 		}
 	}
 }
