@@ -78,6 +78,53 @@ namespace Tests.AssetWatchers
 			Assert.NotEqual(0, (int)(songRecord.StatusFlags & DbRecordStatusFlags.IsOffline));
 		}
 
+		/// <summary>
+		/// A watch folder the user removes, as the watch-folder editor saves its list and restarts the
+		/// watcher.
+		/// </summary>
+		[Fact]
+		public void ARemovedFolderImportsNoMore()
+		{
+			IFolderWatcher watcher = (IFolderWatcher)PublicInterface.Get<IAssetWatcherService>().GetWatcherByName("watchfolders");
+			watcher.TrackedEvents = FolderWatcherEvents.All;
+			// The editor's list replaces what earlier starts stored.
+			watcher.RemoveAllFolders();
+			string kept = Watched(watcher, "KeptClips", FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
+			string removed = Watched(watcher, "RemovedClips", FolderWatcherOptions.Video | FolderWatcherOptions.AutoClean);
+			using (ManualResetEvent scanned = new ManualResetEvent(false))
+			{
+				EventHandler<AssetWatcherActivityEventArgs> onActivity = (sender, e) => { if (e.Activity == AssetWatcherActivity.Scanned) scanned.Set(); };
+				watcher.Activity += onActivity;
+				watcher.IsEnable = true;
+				watcher.IsEnable = false;
+				Assert.True(scanned.WaitOne(20000));
+				watcher.Activity -= onActivity;
+			}
+
+			Assert.True(watcher.RemoveFolder(removed));
+			watcher.WriteFoldersToStorage();
+			watcher.Start(AssetWatcherStartupMode.ScheduleScanAll);
+
+			File.WriteAllText(Path.Combine(removed, "gone.mp4"), "media");
+			File.WriteAllText(Path.Combine(kept, "movie.mp4"), "media");
+
+			// The kept folder still takes its media; by then, and a while after, the removed one has none.
+			WaitForRecord(kept);
+			Thread.Sleep(3000);
+			Assert.Empty(Records(removed));
+		}
+
+		/// <summary>
+		/// The content watchers on a machine where no content is installed.
+		/// </summary>
+		[Fact]
+		public void WithoutContentNoDefaultFolderIsWatched()
+		{
+			IAssetWatcherService service = PublicInterface.Get<IAssetWatcherService>();
+			Assert.Empty(((IFolderWatcher)service.GetWatcherByName("overlaysfolders")).Folders);
+			Assert.Empty(((IFolderWatcher)service.GetWatcherByName("AnimatedTitlesFolders")).Folders);
+		}
+
 		private string Watched(IFolderWatcher watcher, string name, FolderWatcherOptions options)
 		{
 			string folder = Path.Combine(_fixture.DataFolder, name);
@@ -117,6 +164,11 @@ namespace Tests.AssetWatchers
 
 		public void Dispose()
 		{
+			// The next start finds the watcher as a first start does: no folders, not watching.
+			IFolderWatcher watcher = (IFolderWatcher)PublicInterface.Get<IAssetWatcherService>().GetWatcherByName("watchfolders");
+			watcher.RemoveAllFolders();
+			watcher.IsEnable = true;
+			watcher.WriteFoldersToStorage();
 			_extenders.Shutdown();
 			// The database serves the whole collection: the records made here go with the test.
 			foreach (string folder in _folders)
