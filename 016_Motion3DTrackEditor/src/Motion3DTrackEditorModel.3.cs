@@ -602,15 +602,8 @@ namespace Motion3DTrackEditor
             // first match hides it.
             IsLayerVisible = true;
 
-            if (col == null || CurEffect == null)
-            {
-                OnPropertyChanged("InputList");
-                OnPropertyChanged("InputPropList");
-                return;
-            }
-
             string indentify = string.Empty;
-            if(!GetEffectIdentify(CurEffect, ref indentify))
+            if (col == null || CurEffect == null || !GetEffectIdentify(CurEffect, ref indentify))
             {
                 OnPropertyChanged("InputList");
                 OnPropertyChanged("InputPropList");
