@@ -221,9 +221,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             string messageText = StringTranslator.GetString("PanoramaPresets.FileDeleted");
             BraverenMessageBox.Show(Application.Current.MainWindow, messageText, caption, MessageBoxButton.OK);
 
-            // The entry whose file could not be loaded is removed from the list, while
-            // _presetIndex keeps its number and may now point to the next entry or past the end.
+            // The entry whose file could not be loaded is removed from the list, and the
+            // selection falls back to the "no preset" entry.
             _presetList.RemoveAt(_presetIndex);
+            _presetIndex = 0;
+            EffectModel model = DataContext as EffectModel;
+            if (model != null)
+            {
+                model.PresetIndex = _presetIndex;
+            }
+            OnPropertyChanged("PresetIndex");
         }
     }
 }
