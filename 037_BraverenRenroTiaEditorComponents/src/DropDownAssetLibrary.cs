@@ -146,6 +146,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _SelectCategoryCommand = new StateModelCommand(new ModelCommandExecute(SelectCategoryCommandExecute));
             InitializeComponent();
             Loaded += DropDownAssetLibrary_Loaded;
+            Unloaded += DropDownAssetLibrary_Unloaded;
 
             // Every later use of M_Lib and its views assumes this lookup succeeded; only this
             // block checks for null.
@@ -232,8 +233,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void DropDownAssetLibrary_Loaded(object sender, RoutedEventArgs e)
         {
             IAssetDbQuery AssetDbQuery = PublicInterface.Get<IAssetDbQuery>();
+            AssetDbQuery.AssetDbChanged -= AssetDbQuery_AssetDbChanged;
             AssetDbQuery.AssetDbChanged += new EventHandler<AssetDbChangedEventArgs>(AssetDbQuery_AssetDbChanged);
             RefreshProjectBins();
+        }
+
+        private void DropDownAssetLibrary_Unloaded(object sender, RoutedEventArgs e)
+        {
+            IAssetDbQuery AssetDbQuery = PublicInterface.Get<IAssetDbQuery>();
+            AssetDbQuery.AssetDbChanged -= AssetDbQuery_AssetDbChanged;
         }
 
         private void AssetDbQuery_AssetDbChanged(object sender, AssetDbChangedEventArgs e)
