@@ -65,7 +65,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             // Any index past the end of the keyframe list, or a keyframe without ease anchors,
             // leaves the previous curve in place.
-            if (p.Keyframes == null || p.Keyframes.Count <= _keyframeIndex
+            if (p.Keyframes == null || _keyframeIndex < 0 || p.Keyframes.Count <= _keyframeIndex
                 || p.Keyframes[_keyframeIndex].EaseAnchorPoints == null)
             {
                 return;
