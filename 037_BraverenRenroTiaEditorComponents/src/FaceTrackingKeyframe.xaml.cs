@@ -64,9 +64,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             ExtendedParameterValueProperty property = e.NewValue as ExtendedParameterValueProperty;
-            if (property != null)
+            if (property != null && IsLoaded)
             {
                 property.PropertyChanged += OnDataContextPropertyChanged;
+            }
+
+            if (IsLoaded)
+            {
+                RefreshItems();
             }
         }
 
