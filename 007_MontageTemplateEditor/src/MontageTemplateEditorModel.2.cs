@@ -1031,7 +1031,7 @@ namespace MontageTemplateEditor
         {
             // With a keyframe selected, the toggle deletes it; with none selected, it adds one at
             // the current position.
-            if (Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
+            if (Keyframes.Properties.SelectedKeyframeList == null || Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
             {
                 AddKeyframeCommandExecute(parameter);
             }

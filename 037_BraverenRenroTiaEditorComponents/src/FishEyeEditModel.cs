@@ -83,6 +83,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public override bool Shutdown()
         {
             // Always reports success, whatever the base shutdown returns.
+            if(_doc != null)
+                _doc.Changed -= this.OnDocChanged;
             base.Shutdown();
             return true;
         }
@@ -154,7 +156,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void ToggleKeyframeCommandExecute(object parameter)
         {
-            if (Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
+            if (Keyframes.Properties.SelectedKeyframeList == null
+                || Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
                 AddKeyframeCommandExecute(parameter);
             else
                 DelKeyframeCommandExecute(parameter);

@@ -968,7 +968,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         void ToggleKeyframeCommandExecute(Object parameter)
         {
             // Adds a keyframe when none is selected; otherwise it deletes the selected one.
-            if (Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
+            if (Keyframes.Properties.SelectedKeyframeList == null
+                || Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
             {
                 AddKeyframeCommandExecute(parameter);
             }

@@ -1475,7 +1475,7 @@ namespace MediaEditor
         {
             // If a keyframe is selected, the toggle deletes it. Otherwise it adds one at the
             // playhead.
-            if (_Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
+            if (_Keyframes.Properties.SelectedKeyframeList == null || _Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
             {
                 PZAddKeyframeCommandExecute(parameter);
             }

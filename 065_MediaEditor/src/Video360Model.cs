@@ -1864,7 +1864,7 @@ namespace MediaEditor
         {
             // With no key selected at the current position one is added; otherwise the selected
             // key's time is deleted across all parameters.
-            if (Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
+            if (Keyframes.Properties.SelectedKeyframeList == null || Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe == null)
                 AddKeyframeCommandExecute(parameter);
             else DelKeyframeCommandExecute(parameter);
         }
