@@ -33,6 +33,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             this.DataContextChanged += new DependencyPropertyChangedEventHandler(FxCategoriesControl_DataContextChanged);
         }
 
+        static void Detach(object child)
+        {
+            FxCategoriesControl c = child as FxCategoriesControl;
+            if (c != null)
+            {
+                c.RemovePopups();
+                c.DataContext = null;
+            }
+        }
+
         Border GetLevelUp()
         {
             if (LevelUpOverride != null)
@@ -82,7 +92,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     Popup p = GetLevelPopup(cat);
                     if (p != null)
+                    {
                         p.IsOpen = false;
+                        Detach(p.Tag);
+                    }
                 }
             }
         }
@@ -107,6 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     selectedCategory = (sender as EffectCategory).SelectedSubCategory;
                 }
 
+                Detach(GetLevelUp().Child);
                 GetLevelUp().Child = null;
                 RemovePopups();
                 if (selectedCategory != null)
@@ -155,6 +169,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         void FxCategoriesControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            Detach(GetLevelUp().Child);
             GetLevelUp().Child = null;
             RemovePopups();
             NodeNotify = null;

@@ -146,6 +146,16 @@ namespace MediaEditor
         #endregion
 
         #region implementation
+        private static void Detach(object child)
+        {
+            FxCategoriesControl control = child as FxCategoriesControl;
+            if (control != null)
+            {
+                control.RemovePopups();
+                control.DataContext = null;
+            }
+        }
+
         private void RemovePopups()
         {
             if (this.DataContext != null && this.DataContext is Collection<EffectCategory>)
@@ -154,7 +164,10 @@ namespace MediaEditor
                 {
                     Popup popup = GetLevelPopup(Category);
                     if (popup != null)
+                    {
                         popup.IsOpen = false;
+                        Detach(popup.Tag);
+                    }
                 }
             }
         }
@@ -179,6 +192,7 @@ namespace MediaEditor
                 }
 
                 // if collapsed, close all popups
+                Detach(GetLevelUp().Child);
                 GetLevelUp().Child = null;
                 RemovePopups();
 
@@ -242,6 +256,7 @@ namespace MediaEditor
         private void FxCategoriesControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // if the context changed, close all popups
+            Detach(GetLevelUp().Child);
             GetLevelUp().Child = null;
             RemovePopups();
 
