@@ -20,7 +20,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (targetType != typeof(Geometry))
                 return null;
 
-            if (value.GetType() != typeof(int))
+            if (!(value is int))
                 return null;
 
             string[] geometries = parameter as string[];

@@ -333,7 +333,7 @@ namespace MediaEditor
             if (targetType != typeof(Geometry))
                 return null;
 
-            if (value.GetType() != typeof(int))
+            if (!(value is int))
                 return null;
 
             // process parameter
