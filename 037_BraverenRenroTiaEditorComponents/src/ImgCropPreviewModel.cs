@@ -91,12 +91,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                       | ThumbnailRequestOptions.NoCaching
                                       | ThumbnailRequestOptions.UseMaximumSize,
                                                     null);
-            // Only a request already Done fills the presenter; a pending or null request leaves
-            // OriginalImage as it was, and the later SyncProperty reads its pixel size.
+            // Only a request already Done fills the presenter; a pending or null request clears
+            // OriginalImage, and the later SyncProperty skips the split while it is null.
             if (iCacheRequest != null && iCacheRequest.State == CacheRequestState.Done)
             {
                 if (_ipm != null)
                     _ipm.OriginalImage = (BitmapSource)iCacheDataTarget.ResultImage;
+            }
+            else if (_ipm != null)
+            {
+                _ipm.OriginalImage = null;
             }
             // Sync must run before ResetOperation, because ResetOperation clones the latest crop
             // or straighten from UserOperations that SyncProperty has just filled.
@@ -125,6 +129,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void SyncProperty(IOperatorProperty iop)
         {
+            if (_ipm == null || _ipm.OriginalImage == null)
+                return;
             ImageCrop crop = new ImageCrop();
             ImageRotate rotate = new ImageRotate();
             ImageStraighten straighten = new ImageStraighten();
