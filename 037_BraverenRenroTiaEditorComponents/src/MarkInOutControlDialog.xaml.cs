@@ -91,7 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Stored before any bounds exist. SetMakerMaxandMinTime below runs with _mode still
             // Absolute, computes the absolute range, and re-clamps this value in place.
-            this.AbsoluteTime = absoluteTime;
+            this._absoluteTime = absoluteTime;
             SetMakerMaxandMinTime();
 
             // A zero rate falls back to 25, so GetStepByTime never divides by zero.
