@@ -539,7 +539,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
                     else
                     {
-                        if (e.DropFlags == Braveren.AppFramework.WPF.DropFlags.Above)
+                        if (e.DropFlags == Braveren.AppFramework.WPF.DropFlags.Above && targetIndex < model.ClipMaskList.Count - 1)
                         {
                             targetIndex++;
                         }
