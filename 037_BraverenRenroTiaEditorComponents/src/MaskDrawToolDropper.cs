@@ -58,6 +58,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Reset before any early return so that OnMouseUp skips the commit when the click was
             // rejected.
             _isEffectivePoint = false;
+            _isModifyMultiPolygon = false;
+            _isEditFreehandGraph = false;
+            _isEditBrushGraph = false;
             if (DrawCanvas == null)
             {
                 return;
