@@ -184,7 +184,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var curGraph = curSelectGraph as MaskGraphBrush;
                 curGraph.RefreshGraph();
             }
-            else if (curSelectGraph is MaskGraphFreehand)
+            else if (curSelectGraph is MaskGraphFreehand && e.ChangedButton == MouseButton.Left)
             {
                 var curGraph = curSelectGraph as MaskGraphFreehand;
                 // Adds the final point with phase 2 before the refresh, so the release position is
@@ -199,7 +199,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 curGraph.AddPoint(pt, EraserRadius, 2, false);
                 curGraph.OneEnd();
             }
-            else if (curSelectGraph is MaskGraphMultiPolygon)
+            else if (curSelectGraph is MaskGraphMultiPolygon && e.ChangedButton == MouseButton.Left)
             {
                 if ((curSelectGraph as MaskGraphMultiPolygon).OrignalGraphType == 3 || (curSelectGraph as MaskGraphMultiPolygon).OrignalGraphType == 4)
                 {
