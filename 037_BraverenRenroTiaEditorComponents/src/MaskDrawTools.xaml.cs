@@ -898,7 +898,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             MaskEditorModel Model = this.DataContext as MaskEditorModel;
             // CanDrawEnd gates every commit path that goes through here. Loaded sets it to true.
-            if (null != Model && !Model.CanDrawEnd)
+            if (null == Model || !Model.CanDrawEnd)
             {
                 return;
             }
