@@ -45,6 +45,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // MediaEditorKeyframeContentModel is computed from DataContext, so its change is
             // announced here.
             OnPropertyChanged("MediaEditorKeyframeContentModel");
+
+            MaskEditorModel oldModel = e.OldValue as MaskEditorModel;
+            if (oldModel != null)
+            {
+                oldModel.PropertyChanged -= OnModelPropertyChanged;
+            }
+
+            MaskEditorModel newModel = e.NewValue as MaskEditorModel;
+            if (newModel != null && this.IsLoaded)
+            {
+                newModel.PropertyChanged += OnModelPropertyChanged;
+                this.RefreshEditorContent();
+            }
         }
 
         public IMediaEditorKeyframeContentModel MediaEditorKeyframeContentModel
@@ -64,8 +77,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             this.RefreshEditorContent();
 
-            // These handlers are added on every load and removed in Unloaded, unlike the two added
-            // in the constructor.
+            // These handlers are added on every load and removed in Unloaded. The face tracking
+            // handler is also added in the constructor, so it is removed first to avoid a duplicate.
+            this.RemoveHandler(FaceTrackingKeyframe.FaceTrackingPathDeleteEvent, new RoutedEventHandler(OnDeleteFaceTrackingPath));
+            this.AddHandler(FaceTrackingKeyframe.FaceTrackingPathDeleteEvent, new RoutedEventHandler(OnDeleteFaceTrackingPath));
             this.AddHandler(EditorComponents.Util.KeyframeControlBase.MediaEditorSeekRequireEvent, new RoutedEventHandler(OnMediaEditorSeekRequireEvent));            
             this.AddHandler(Braveren.RenroTia.EditorComponents.Util.KeyframeControlUtil.KeyframeControlAddToList, new RoutedEventHandler(OnKeyframeControlAddToList));
             this.AddHandler(Braveren.RenroTia.EditorComponents.Util.KeyframeControlUtil.GroupOrUnGroupEvent, new RoutedEventHandler(OnGroupOrUnGroup));
@@ -783,7 +798,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 Braveren.RenroTia.EditorComponents.Util.KeyframeControlUtil control = ctrl as Braveren.RenroTia.EditorComponents.Util.KeyframeControlUtil;
                 Braveren.RenroTia.EditorComponents.Util.ExtendedParameterValueProperty extendedProperty = (control as FrameworkElement).DataContext as Braveren.RenroTia.EditorComponents.Util.ExtendedParameterValueProperty;
-                if (control != null && groupBag == GetBag(extendedProperty) && nCanGroup != 1)
+                if (control != null && groupBag != null && groupBag == GetBag(extendedProperty) && nCanGroup != 1)
                 {
                     control.SelectKeyframe(selectedIndexes);
                 }
