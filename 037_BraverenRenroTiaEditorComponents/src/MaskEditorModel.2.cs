@@ -1354,10 +1354,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             }
                             else
                             {
-                                // The first keyframe has no left neighbour, and Math.Max(0, ...)
-                                // then holds minTime at or above 0, which blocks any backward drag
-                                // of a selection that contains it.
-                                minTime = Math.Max(0, minTime);
+                                // The first keyframe has no left neighbour, so it may move back
+                                // only as far as the range start at RecIn.
+                                minTime = Math.Max(RecIn - keyframeControl.Keyframes[i].Time, minTime);
                             }
 
                             if (i + 1 < keyframeControl.Keyframes.Count)
