@@ -616,6 +616,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IObjectSnapshot document = doc.GetObject(_seq.ObjectId);
             var imageSource = document != null ? document.As<IImageSource>() : null;
             var res = document != null ? document.As<IResolution>() : null;
+            if (imageSource == null || res == null)
+            {
+                pixelAspect = 1.0;
+                return image;
+            }
             VideoSourceInfo info;
             res.GetVideoSourceInfo(MTime.Zero, out info);
             // A pixel aspect that is not reported is treated as square (1.0).
