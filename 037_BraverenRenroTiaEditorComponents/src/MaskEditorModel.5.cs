@@ -370,7 +370,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _operatorProperty = new OperatorPropertyBag();
             _operatorProperty.ParameterPointTimeType = ParameterPointTimeTypes.PARAMETER_POINT_TIME_RELATIVE;
             _operatorProperty.BagChanged += On3DPropertyChanged;
-            _operatorProperty.CurrentPos = Position;
+            _operatorProperty.CurrentPos = Position - RecIn;
         }
 
         /// <summary>
