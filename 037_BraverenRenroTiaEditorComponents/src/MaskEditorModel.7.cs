@@ -391,7 +391,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IBaseClip Target = MaskAssetPanel?.GetClip();
 
             IDbObject BaseClip = SequenceHelper.GetClipDbObject(Target);
-            IDbObject Previewclip = SequenceHelper.GetClipDbObject(MaskAssetPreviewModel.Clip);
+            IDbObject Previewclip = SequenceHelper.GetClipDbObject(MaskAssetPreviewModel?.Clip);
             // The clip is passed to the preview only when a different asset is linked, so an
             // unchanged clip keeps its preview state.
             bool bCopyTransformClip = true;
