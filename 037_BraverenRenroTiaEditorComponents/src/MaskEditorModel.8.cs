@@ -194,8 +194,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       else
         this.TimelineModel.CommandSequence.ExecuteAsync(cmd, null, null);
       // The shape effect comes after the add command so it refers to a source that already exists.
-      // With bCommit false the add is only simulated asynchronously, yet this step still runs.
-      if (addShapeEffect)
+      // With bCommit false the add is only simulated asynchronously, so this step is skipped.
+      if (addShapeEffect && bCommit)
         ApplyImportShapeEffect(id, assertType);
     }
 
