@@ -687,7 +687,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // The editor is reset only when the function index differs from the last one
                     // seen; the stored index is updated afterwards, so this comparison must come
                     // first.
-                    int nIndex = _MaskNewFunctionIDArray.IndexOf(mask.GetProperty(mask.Categories).ID);
+                    int nIndex = mask != null ? _MaskNewFunctionIDArray.IndexOf(mask.GetProperty(mask.Categories).ID) : -1;
                     EditEffect(mask, this.ToMaskFilterEditor, true, false, MaskFunCurIndex != nIndex);
                     MaskFunCurIndex = nIndex;
                     FillFunctionSource(MaskFunDetails);
@@ -705,7 +705,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 case 0:
                     IEffect matte = source != null ? source.GetMaskMatFunction() : null;
-                    int nIndex = _MaskNewFunctionIDArray.IndexOf(matte.GetProperty(matte.Categories).ID);
+                    int nIndex = matte != null ? _MaskNewFunctionIDArray.IndexOf(matte.GetProperty(matte.Categories).ID) : -1;
                     EditEffect(matte, this.BgMaskFilterEditor, true, false, MatFunCurIndex != nIndex);
                     MatFunCurIndex = nIndex;
                     FillFunctionSource(MatFunDetails);
