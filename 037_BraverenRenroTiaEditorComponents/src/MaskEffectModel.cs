@@ -731,6 +731,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         }
                         displayTickCount = sample.GetDisplayTickCount();
                         GraphCalculate_ShapeMotionTrack_StartTracker(tracker, ROI_Buf, ref pointPro.ToArray()[0], pointList.Count);
+                        old_pointPro = pointPro;
                     }
                 }
 
@@ -1598,8 +1599,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     if (motionParseMode == MotionParseMode.Both)
                     {
                         // In Both mode the face is selected again on the start image before the
-                        // backward pass. The forward pass then runs on directly from the tracker's
-                        // state, without reseeding.
+                        // backward pass. The forward pass is reseeded on the start image as well.
                         GraphCalculate_FaceTrack_SelectFace_With2DTransform(FaceTracker, ROI_Buf, faceBoundary, clipOffsetX, clipOffsetY, clipScaleX, clipScaleY, clipAngle);
                     }
                     for (int frameIdx = 1; frameIdx <= sampleCount && !isClosed; frameIdx++)
@@ -1626,6 +1626,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 if (motionParseMode == MotionParseMode.Forward || motionParseMode == MotionParseMode.ForwardStep || motionParseMode == MotionParseMode.Both)
                 {
+                    if (motionParseMode == MotionParseMode.Both)
+                    {
+                        GraphCalculate_FaceTrack_SelectFace_With2DTransform(FaceTracker, ROI_Buf, faceBoundary, clipOffsetX, clipOffsetY, clipScaleX, clipScaleY, clipAngle);
+                    }
                     for (int frameIdx = 1; frameIdx <= sampleCount && !isClosed; frameIdx++)
                     {
                         MTime vedioPos = (MTime)(frameIdx * _MaskEditorModel.FrameLength) + CurrentPos;
