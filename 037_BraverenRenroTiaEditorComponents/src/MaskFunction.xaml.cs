@@ -103,7 +103,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public Boolean GetDeleteArea(ref Double start, ref Double duration)
         {
-            if (_rec.Visibility == Visibility.Collapsed)
+            if (_rec.Visibility != Visibility.Visible)
             {
                 return false;
             }
