@@ -1955,7 +1955,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     ref _brushAxisYPercentList, _sizeX, _sizeY);
 
                 byte[] data = GetPData(_pathPointList, _brushAxisXPercentList, _brushAxisYPercentList, _isBrushMaskInvert, _isInvertEnable, _groupX, _groupY);
-                GraphCalculate_MaskTools_SurroundFeather(height, width, (int)GraphCalculate_MaskTools_SurroundFeather_GraphMode.OnAllGraph, data.ToArray(), _brushSample.Buf, true, 0, 0, null, null);
+                GraphCalculate_MaskTools_SurroundFeather(height, width, (int)GraphCalculate_MaskTools_SurroundFeather_GraphMode.OnAllGraph, data.ToArray(), _unionSample.Buf, true, 0, 0, null, null);
                
                 if (!isFilled)
                 {
