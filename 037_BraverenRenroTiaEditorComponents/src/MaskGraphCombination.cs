@@ -90,10 +90,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 double radius = -_pivotZ * 0.01f + 9;
                 unionPoint.X += leftOffset;
                 unionPoint.Y += topOffset;
-                // The marker offset for type 1 is applied here, while the union step adds the
-                // translation directly for type 0. For type 1 the transformed point in
+                // The marker offset for type 0 is applied here, since the union step clears the
+                // override for that type. For other types the transformed point in
                 // _calcX/_calcY normally replaces this value.
-                if (_pivotType == 1)
+                if (_pivotType == 0)
                 {
                     unionPoint.X += _posX * 0.01 * width;
                     unionPoint.Y -= _posY * 0.01 * height;
