@@ -752,10 +752,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             int width = BitConverter.ToInt32(arr, index);//宽
             index += 4;
 
-            // In this layout the size is committed before decompression is checked. On a short
-            // result the dimensions change while _data keeps its old length.
-            _dataWidth = width;
-            _dataHeight = height;
+            // In this layout the size is committed only after decompression has filled _data.
             int decompress_length = arr.Length - lenSize;
             byte[] compress = new byte[decompress_length];
             for (int i = 0; i < decompress_length; i++)
@@ -781,6 +778,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 _data[i] = outarr[i];
             }
+            _dataWidth = width;
+            _dataHeight = height;
         }
 
         /// <summary>
@@ -863,6 +862,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (container != null && containerIndex != -1 && dropperGraph != null)
             {
                 MaskCanvas.RemoveGraphics(dropperGraph);
+                CompositionTarget.Rendering -= dropperGraph.CompositionTarget_Rendering;
 
                 MaskCanvas.SelectGraph(containerIndex);
                 for (int i = 0; i < dropperGraph.ActualContorsPointList.Count; i++)
