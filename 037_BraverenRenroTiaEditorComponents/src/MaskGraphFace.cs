@@ -871,6 +871,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 byte[] maskData = new byte[w * h];
                 GraphCalculate_MaskTools_MaskFaceOverlay_GetMaskFromContours(h, w, maskData, contoursData.Length, contoursData, 1, 1, 1, 1, _image_positionX, _image_positionY);
                 RefreshImageData();
+                if (_handle != 0)
+                {
+                    GraphCalculate_MaskTools_MaskFaceOverlay_Destroy(_handle);
+                }
                 _handle = GraphCalculate_MaskTools_MaskFaceOverlay_Create(_imgData, _imgHeight, _imgWidth, w, h);
                 GraphCalculate_MaskTools_MaskFaceOverlay_SetOverlayMask(_handle, h, w, maskData);
             }
