@@ -360,6 +360,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (this._handle != 0)
             {
                 GraphCalculate_MaskTools_MaskFreehand_Destory(this._handle);
+                this._handle = 0;
             }
         }
 
