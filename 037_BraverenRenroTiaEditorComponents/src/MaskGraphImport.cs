@@ -527,10 +527,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // The target index uses the canvas width nSize as its stride and
                             // shifts by startX/startY, which centres the scaled image in the nSize
                             // by nSize2 buffer.
+                            // Pixels that land outside the canvas, which happens when the scaled
+                            // image is larger than the canvas, are skipped.
+                            if (widthPos + startX < 0 || widthPos + startX >= nSize || heightPos + startY < 0 || heightPos + startY >= nSize2)
+                            {
+                                continue;
+                            }
                             int pisToPos = ((heightPos + startY) * nSize + (widthPos + startX)) * 4;
-                            // When the scaled image is larger than the canvas, startX or startY is
-                            // negative and the index can drop below zero; it is clamped to 0 so
-                            // the write does not start before the array.
+                            // The index is clamped to 0 so the write does not start before the
+                            // array.
                             pisToPos = pisToPos < 0 ? 0 : pisToPos;
                             for (int i = 0; i < 4; i++)
                             {
