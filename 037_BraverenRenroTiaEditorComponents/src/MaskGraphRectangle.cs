@@ -90,6 +90,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _pointList.Add(new Point(right, top));
             _pointList.Add(new Point(right, bottom));
             _pointList.Add(new Point(left, bottom));
+            SetPoint(_pointList[0], _pointList[1], _pointList[2], _pointList[3]);
             AsynToProperty();
         }
         #endregion
