@@ -692,7 +692,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // External resolution is turned off, so loading the stored XML never fetches DTDs
                 // or entities.
                 doc.XmlResolver = null;
-                doc.LoadXml(textString);
+                doc.LoadXml(textString.TrimEnd('\0'));
                 XmlNodeList nodes = doc.GetElementsByTagName("Text");
                 if (nodes.Count > 0)
                 {
