@@ -308,6 +308,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return;
 
             _MouseDownPoint = pt;
+            _ModifiedPipRectParam = null;
             // Capture keeps move and release events coming when the pointer leaves the canvas.
             _parentCanvas.CaptureMouse();
             _isMouseDown = true;
