@@ -258,6 +258,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
             // A separate CPU-displayed player is used so the live preview's state is never
             // disturbed.
             IPreviewMediaPlayerModel previewModel = ClassTypeImplementingInterface.CreateInstance<IPreviewMediaPlayerModel>();
+            try
+            {
 
             previewModel.M_Player.ForceCPUDisplay = true;
             previewModel.Initialize(new MVCInfo());
@@ -294,6 +296,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.MatchColorEdi
                 int stride = bitmap.PixelWidth * bitmap.Format.BitsPerPixel / 8;
                 rgbaArray = new byte[bitmap.PixelHeight * stride];
                 bitmap.CopyPixels(rgbaArray, stride, 0);
+            }
+            }
+            finally
+            {
+                previewModel.Shutdown();
             }
         }
         public string PreviewName
