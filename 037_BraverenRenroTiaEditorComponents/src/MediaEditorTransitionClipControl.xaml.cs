@@ -112,8 +112,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
                 else
                 {
-                    // This is a boxed int, not a double.
-                    return 0;
+                    // This is a boxed double.
+                    return 0.0;
                 }
             }
 
