@@ -505,8 +505,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         #region IsActive
         /// <summary>
-        /// Passes activity on to the nested models. Floating mask and title editors are not kept
-        /// active here, unlike in RefreshModelActive, and other editor models follow this tab
+        /// Passes activity on to the nested models. Floating mask and title editors are kept
+        /// active here, as in RefreshModelActive, and other editor models follow this tab
         /// unless they are shutting down.
         /// </summary>
         public override bool IsActive
@@ -533,12 +533,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         else if (nestedModel is MaskEditorModel)
                         {
                             var model = nestedModel as MaskEditorModel;
-                            model.IsActive = value && CurTab == CurTabType.Mask;
+                            model.IsActive = IsMaskFloat || value && CurTab == CurTabType.Mask;
                         }
                         else if (nestedModel is TitleEditorModel)
                         {
                             var model = nestedModel as TitleEditorModel;
-                            model.IsActive = value && CurTab == CurTabType.Title;
+                            model.IsActive = IsTitleFloat || value && CurTab == CurTabType.Title;
                         }
                         else if (nestedModel is IEditorModel)
                         {
