@@ -120,6 +120,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 _gotoTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(50.0),
                     DispatcherPriority.Normal, GotoTimerTick, _timelineModel.UIDispatcher);
             }
+            if (!IsAnimatingZooming())
+            {
+                _unrangedNavigatorStartTime = _navigatorStartTime;
+                _unrangedNavigatorTimeSpan = _navigatorTimespan;
+            }
             _gotoTimer.Start();
         }
 
@@ -616,6 +621,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public override bool Shutdown()
         {
+            StopTimer();
             // Clearing the timeline model detaches the property-changed handler before shutdown.
             TimelineModel = null;
 
