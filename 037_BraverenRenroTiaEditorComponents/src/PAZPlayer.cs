@@ -706,10 +706,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		}
 		public double RangeEnd
 		{
-			// Both rec bounds include the overlaps, so subtracting them leaves the plain clip
-			// length. For example, with mark in 10, overlap in 1, overlap out 2 and duration 5,
-			// _markIn is 9, _recOut - _recIn is 8, and RangeEnd is 9 + 8 - 3 = 14.
-			get { return _markIn + _recOut - _recIn - _overlapin - _overlapout; }
+			// Both rec bounds include the overlaps, so the span covers the widened clip. For
+			// example, with mark in 10, overlap in 1, overlap out 2 and duration 5, _markIn is 9,
+			// _recOut - _recIn is 8, and RangeEnd is 9 + 8 = 17.
+			get { return _markIn + _recOut - _recIn; }
 		}
 
 		// keyframe
@@ -828,7 +828,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			PAZWrapper.Instance().AddKeyframe(this._visiblePosition);
 			this.UpdateKeyFrames();
 			// The rebuild resets the list, so the marker is restored, aligned to a frame.
-			this._keyframes.PlayerPos = (new MTime(_visiblePosition)).Align(this.FrameLength);
+			this._keyframes.PlayerPos = (new MTime(_visiblePosition - _visibleStartTimeValue)).Align(this.FrameLength);
 		}
 
 		public ICommand DelKeyframeCommand { get { return _DelKeyframeCommand; } }
@@ -859,7 +859,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			PAZWrapper.Instance().PasteKeyframe(this._visiblePosition);
 			this.UpdateKeyFrames();
-			this._keyframes.PlayerPos = (new MTime(_visiblePosition)).Align(this.FrameLength);
+			this._keyframes.PlayerPos = (new MTime(_visiblePosition - _visibleStartTimeValue)).Align(this.FrameLength);
 		}
 		private bool CanPasteKeyframeCommandExecute(object Parameter)
 		{
