@@ -45,6 +45,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private IOperatorProperty _property;
         private Rect _lastParentRect;
         private Rect _lastContentRect;
+        private bool _lastMaxZoom;
+        private double _lastFormatWidth;
+        private double _lastFormatHeight;
         private List<KeyValuePair<double, PAZParameter>> NoVideoChangeList = new List<KeyValuePair<double, PAZParameter>>();
         double _keyframeVisibleStartTime;
 
@@ -88,8 +91,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _stepcmd = new ModelCommand(ExecuteStep);
             _jumpcmd = new ModelCommand(ExecuteJump);
             _icf = ClassTypeImplementingInterface.CreateInstance<ICustomFormatterSupport>();
-            // Editing hooks are attached only outside view mode; Shutdown removes only the wrapper
-            // handler.
+            // Editing hooks are attached only outside view mode; Shutdown removes them.
             if (!IsViewMode)
             {
                 PAZWrapper.Instance().Changed += OnPAZWrapperPropertyChanged;
@@ -125,6 +127,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public override bool Shutdown()
         {
             PAZWrapper.Instance().Changed -= OnPAZWrapperPropertyChanged;
+            TimelineMediaEditorModel.PAZCreateActionEvent -= OnPAZCreateAction;
+            CountdownControl.PAZCountdownCallBackEvent -= OnCountdownComplete;
             return base.Shutdown();
         }
 
@@ -406,8 +410,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 case "Position":
                     // During a click-started play, position reports behind the visible position
-                    // are ignored, so the playhead does not jump back while playback starts.
-                    if (_player.IsClickPlay && NoVideoSourcePlayerModel.Player.Position < _player.VisiblePosition)
+                    // are ignored, so the playhead does not jump back while playback starts. Once
+                    // the playhead has reached RangeEnd, the report of the loop back is taken.
+                    if (_player.IsClickPlay && NoVideoSourcePlayerModel.Player.Position < _player.VisiblePosition && _player.VisiblePosition < RangeEnd)
                     {
                         return;
                     }
@@ -874,14 +879,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private Rect GetContentRect(Rect parentRect, bool maxZoom = false)
         {
-            // The cache is keyed on parentRect alone: a repeat call with the same parent returns
-            // the stored rect whatever maxZoom or the current video format are.
-            if (parentRect == _lastParentRect)
+            double width = _videoFormat.PixelX.Value * _videoFormat.PixelAspect.Value;
+            double height = _videoFormat.PixelY.Value;
+            // The cache is keyed on parentRect, maxZoom and the video format's display size.
+            if (parentRect == _lastParentRect && maxZoom == _lastMaxZoom && width == _lastFormatWidth && height == _lastFormatHeight)
             {
                 return _lastContentRect;
             }
-            double width = _videoFormat.PixelX.Value * _videoFormat.PixelAspect.Value;
-            double height = _videoFormat.PixelY.Value;
             double xRatio = parentRect.Width / width;
             double yRatio = parentRect.Height / height;
             double minRatio = maxZoom ? Math.Max(xRatio, yRatio) : Math.Min(xRatio, yRatio);
@@ -892,6 +896,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _lastContentRect = new Rect(center.X - newWidth / 2, center.Y - newHeight / 2, newWidth, newHeight);
 
             _lastParentRect = parentRect;
+            _lastMaxZoom = maxZoom;
+            _lastFormatWidth = width;
+            _lastFormatHeight = height;
             return _lastContentRect;
         }
 
