@@ -417,7 +417,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 id = CDC2Player.Create();
 
                 EndPos = (double)((MTime)EndPos + duration);
-                Duration += duration;
+                Duration = (MTime)(endPos - startPos);
                 VisibleTimespanValue = endPos - startPos;
                 State = PanoramaStates.Stopped;
 
@@ -1050,7 +1050,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
-        /// Reads pan, tilt and fov only from keyframes whose time exactly equals Position; any
+        /// Reads pan, tilt and fov only from keyframes whose time exactly equals VisiblePosition; any
         /// missing value stays 0.
         /// </summary>
         public void UpdateInlayView(IOperatorProperty property)
@@ -1067,7 +1067,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     foreach (Keyframe key in param.Keyframes)
                     {
-                        if (key.key.Time == Position)
+                        if (key.key.Time == VisiblePosition)
                         {
                             switch (propIdx)
                             {
