@@ -9,8 +9,8 @@ using System.Windows;
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
     /// <summary>
-    /// Keeps one graph per PathBag at the same index, reusing existing bags and graphs where it
-    /// can.
+    /// Keeps one graph per PathBag of a graph type, in bag order, reusing existing bags and
+    /// graphs where it can.
     /// </summary>
     internal class PathEditCanvas : DrawingCanvasBase, INotifyPropertyChanged
     {
@@ -29,20 +29,22 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (bags == null)
                 bags = new List<PathBag>();
+            int graphIndex = 0;
             for (int i = 0; i < bags.Count; i++)
             {
                 if (_bags.Count > i)
                     _bags[i].Merge(bags[i]);
                 else
                     _bags.Add(bags[i]);
-                SetGraphBag(_bags[i], i);
+                if (GetTypeFromPathBag(_bags[i]) != null)
+                    SetGraphBag(_bags[i], graphIndex++);
             }
             while (_bags.Count > bags.Count)
                 _bags.RemoveAt(bags.Count);
-            // A path type with no graph gets none, so the graph count can drop below the bag
-            // count. Later indices then no longer line up with their bags.
-            while (GraphCount > bags.Count)
-                this.DeleteGraph(bags.Count);
+            // A path type with no graph gets none, so graphs are counted apart from the bags and
+            // the graphs past the last one set are removed.
+            while (GraphCount > graphIndex)
+                this.DeleteGraph(graphIndex);
         }
 
         public double ContentWidth { get; set; }
