@@ -29,8 +29,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         /// <summary>
         /// Both overrides force a square: the smaller side wins, a NaN side copies the other, and
-        /// if both sides are NaN the size becomes 200 by 200. An infinite constraint is not NaN, so
-        /// it passes through unchanged.
+        /// if both sides are NaN the size becomes 200 by 200. An infinite constraint is not NaN; when
+        /// MeasureOverride would return an infinite square, it returns 200 by 200 instead.
         /// </summary>
         protected override Size ArrangeOverride(Size constraint)
         {
@@ -73,6 +73,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 double size = Math.Min(constraint.Width, constraint.Height);
                 constraint.Width = constraint.Height = size;
+            }
+
+            if (double.IsInfinity(constraint.Width))
+            {
+                constraint.Width = constraint.Height = 200;
             }
 
             return constraint;
