@@ -211,6 +211,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 if (_hitResult == null || _hitResult.Value.HitHandleNumber == -1)
                 {
+                    canvas.ReleaseMouseCapture();
                     return;
                 }
 
@@ -218,6 +219,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (graph == null)
                 {
                     _hitResult = null;
+                    canvas.ReleaseMouseCapture();
                     return;
                 }
 
