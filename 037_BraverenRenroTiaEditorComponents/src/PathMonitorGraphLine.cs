@@ -172,9 +172,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             int count = _pointList.Count;
             int nCurrent = 0;
 
-            // Converts the pixel drag into a fraction of the canvas, negating Y because screen Y
-            // grows downward; it is then added as a delta to the stored value.
-            var position = new Point(point.X / canvas.ActualWidth, -point.Y / canvas.ActualHeight);
+            // Converts the pixel drag into a fraction of the canvas scaled by the axis range,
+            // negating Y because screen Y grows downward; it is then added as a delta to the
+            // stored value.
+            var position = new Point(point.X / canvas.ActualWidth * (_horMax - _horMin), -point.Y / canvas.ActualHeight * (_verMax - _verMin));
 
             for (int i = 0; i < count; i++)
             {
