@@ -288,8 +288,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 
                 bool orzOrRtt = false;
                 // Holding Ctrl moves the vertical drag onto Z in place of Y.
-                if (Keyboard.GetKeyStates(Key.LeftCtrl) == KeyStates.Down
-                    || Keyboard.GetKeyStates(Key.RightCtrl) == KeyStates.Down)
+                if (Keyboard.IsKeyDown(Key.LeftCtrl)
+                    || Keyboard.IsKeyDown(Key.RightCtrl))
                     orzOrRtt = true;
 
                 int paramx = 0, paramy = 0;
