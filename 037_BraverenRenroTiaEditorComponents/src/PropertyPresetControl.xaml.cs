@@ -186,6 +186,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             string message = StringTranslator.GetString("PanoramaPresets.FileDeleted");
             BraverenMessageBox.Show(Application.Current.MainWindow, message, title, MessageBoxButton.OK);
             _presetList.RemoveAt(_presetIndex);
+            _presetIndex = 0;
+            if (model != null)
+            {
+                model.PresetIndex = _presetIndex;
+                model.CurrentPreset = _presetList[_presetIndex];
+            }
+            OnPropertyChanged("PresetIndex");
         }
     }
 }
