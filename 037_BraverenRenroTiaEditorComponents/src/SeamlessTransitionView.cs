@@ -60,14 +60,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
         /// <summary>
         /// The flag is set before waiting on _renderLock. Reversing the order would block forever,
-        /// because the loop releases the lock only after it sees the flag.
+        /// because the loop releases the lock only after it sees the flag. While waiting, the
+        /// dispatcher is pumped so that a rebuild waiting on this thread can finish.
         /// </summary>
         public override void Shutdown()
         {
             _exitRender = true;
-            lock (_renderLock)
+            while (!Monitor.TryEnter(_renderLock))
+            {
+                _userControl.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+            }
+            try
             {
                 base.Shutdown();
+            }
+            finally
+            {
+                Monitor.Exit(_renderLock);
             }
         }
         public override void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -221,7 +230,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 var Track = seq == null ? null : seq.GetTrack(model.TrackIndex);
                 var clip = Track == null ? null : Track.GetClip(model.ClipIndex);
 
-                if (seq == null)
+                if (seq == null || Track == null)
                     return;
                 // The neighbour is the previous clip for a transition in and the next clip for a
                 // transition out.
