@@ -471,7 +471,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // half-applied preview remains.
             if (actionType == EditActionType.DisplayName || actionType == EditActionType.Do)
             {
-                if (this.IsSimulationMode && !result.CanDo)
+                if (this.IsSimulationMode && (result == null || !result.CanDo))
                 {
                     this.CancelSimulation();
                 }
