@@ -183,6 +183,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _LeftCenterPt.X = (_LeftCenterPt.X - ContentRectX) / ContentRectWidth;
             _LeftCenterPt.Y = (_LeftCenterPt.Y - ContentRectY) / ContentRectHeight;
 
+            _oldWidth = _oldWidth / ContentRectWidth;
+            _oldHeight = _oldHeight / ContentRectHeight;
+
             return true;
         }
 
@@ -218,6 +221,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             _LeftCenterPt.X = _LeftCenterPt.X * ContentRectWidth + ContentRectX;
             _LeftCenterPt.Y = _LeftCenterPt.Y * ContentRectHeight + ContentRectY;
+
+            _oldWidth = _oldWidth * ContentRectWidth;
+            _oldHeight = _oldHeight * ContentRectHeight;
 
             return true;
         }
