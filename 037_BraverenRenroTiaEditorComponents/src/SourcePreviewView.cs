@@ -289,13 +289,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             set
             {
-                // Set on the transport first. This requires TransportView to be an
+                // Set on the transport first, when TransportView is an
                 // ISourceTransportView.
                 if (_insertToTimelineCommand != value)
                 {
                     //cascade our setting to the transport
                     ISourceTransportView tv = this.TransportView as ISourceTransportView;
-                    tv.InsertToTimelineCommand = value;
+                    if (null != tv)
+                    {
+                        tv.InsertToTimelineCommand = value;
+                    }
                     _insertToTimelineCommand = value;
                     OnPropertyChanged("InsertToTimelineCommand");
                 }
@@ -314,13 +317,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             set
             {
-                // Set on the transport first, with the same requirement. No change notification is
+                // Set on the transport first, under the same condition. No change notification is
                 // raised.
                 if (_isTimelineEnabled != value)
                 {
                     //cascade our setting to the transport
                     ISourceTransportView tv = this.TransportView as ISourceTransportView;
-                    tv.IsTimelineEnabled = value;
+                    if (null != tv)
+                    {
+                        tv.IsTimelineEnabled = value;
+                    }
                     _isTimelineEnabled = value;
                 }
             }
