@@ -80,7 +80,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (tmpView != null)
                 {
                     // The two sets differ only in Loop, which this feature adds.
-                    if (_pixieHandler.IsFeatureEnabled(PixieFeatureenum.PxAppendtlsample_cpwzkk))
+                    if (_pixieHandler != null && _pixieHandler.IsFeatureEnabled(PixieFeatureenum.PxAppendtlsample_cpwzkk))
                     {
                         tmpView.Elements = TransportElements.Ffwd |
                                        TransportElements.Rew |
@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     }
                     // Mark is removed after either set is chosen, so the timecode feature governs
                     // it in both cases.
-                    if (!_pixieHandler.IsFeatureEnabled(PixieFeatureenum.PxTimecodeoperationsadd_fbjbxf))
+                    if (_pixieHandler == null || !_pixieHandler.IsFeatureEnabled(PixieFeatureenum.PxTimecodeoperationsadd_fbjbxf))
                     {
                         tmpView.Elements = tmpView.Elements & ~TransportElements.Mark;
                     }
