@@ -215,14 +215,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
       ConnectionSenderId = "Storyline";
 
-      // When no clip is focused the earlier range is kept, yet the connection is still set to on
-      // below.
+      // When no clip is focused, or the clip index is out of range, the connection stays off.
       if( focusClipIndex != uint.MaxValue )
       {
-        SetupConnection( _storylineModel.Sequence.GetTrack( _storylineModel.TrackIndex ), focusClipIndex );
+        IsConnected = SetupConnection( _storylineModel.Sequence.GetTrack( _storylineModel.TrackIndex ), focusClipIndex );
       }
-
-      IsConnected = true;
     }
 
     #endregion
