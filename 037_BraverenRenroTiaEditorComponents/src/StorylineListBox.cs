@@ -447,16 +447,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			// is clamped first, so the count is worked out on the clamped range.
 			VisibleCenterIndex = VisibleEndIndex - VisibleClipsCount / 2;
 
-			// TranslatePoint returns a clip index here, and it is stored in MTime properties. That
-			// only compiles through a conversion from uint to MTime.
-			VisibleStartTime = _panel.TranslatePoint(new Point(HorizontalOffset, 0.0));
-			VisibleEndTime = _panel.TranslatePoint(new Point(HorizontalOffset + ViewportWidth, 0.0));
+			// The visible times span from the start of the first visible clip to the end of the
+			// last visible clip. GetStart and GetDuration take an index, so at least one clip is needed.
+			if (StorylineModel.ClipsCount > 0)
+			{
+				VisibleStartTime = StorylineModel.GetStart(VisibleStartIndex);
+				VisibleEndTime = StorylineModel.GetStart(VisibleEndIndex) + StorylineModel.GetDuration(VisibleEndIndex);
+			}
 		}
 
 
 		private void OnScrollChanged(object sender, ScrollChangedEventArgs e)
 		{
-			if (e.ExtentHeightChange != 0.0)
+			if (e.ExtentWidthChange != 0.0)
 			{
 				if (e.HorizontalChange == 0.0 && e.ExtentWidth > 0.0 && e.ExtentWidth > e.ExtentWidthChange)
 				{
