@@ -1926,7 +1926,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                         sceneInfo = new SceneInsertInfo(dbSubRecord.SuperRecordId, elementPath, recordIn, recordOut - recordIn);
                     }
-                    else
+                    else if (renderInfo == null)
                     {
                         renderInfo = new RecordInsertInfo(dbObject.Record.Guid, recordIn, recordOut - recordIn);
                     }
