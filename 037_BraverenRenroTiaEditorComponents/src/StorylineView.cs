@@ -254,6 +254,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void OnDragManagerQueryContinueDrag(object sender, QueryContinueDragEventArgs e)
         {
+            if (StorylineModel == null)
+            {
+                return;
+            }
+
             // DragDropKeyStates is a flags value, so each modifier is tested by masking. This
             // refreshes the flags while a drag is running.
             StorylineModel.KeyboardModeAlt = (e.KeyStates & DragDropKeyStates.AltKey) > 0;
@@ -279,6 +284,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Ignore repeated key-down notifications like the windows keys.
             if (e.Key == Key.System && e.IsRepeat)
+            {
+                return;
+            }
+
+            if (StorylineModel == null)
             {
                 return;
             }
