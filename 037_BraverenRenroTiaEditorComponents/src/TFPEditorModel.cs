@@ -840,11 +840,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
-        /// Called when the document changes. It does nothing until a document is set.
+        /// Called when the document changes. It does nothing until a document is set and a
+        /// sequence is activated.
         /// </summary>
         public void Update()
         {
-            if (_document == null)
+            if (_document == null || _sequence == null)
             {
                 return;
             }
@@ -2643,6 +2644,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // A cached picture would shadow the player bitmap in LeftImage, so it is dropped
                 // before showing video.
                 _leftImageSource = null;
+                _leftImagePath = string.Empty;
                 // The player is reopened only for a new file; for the same file only a seek is
                 // issued.
                 if (_leftImageFile != fileName)
@@ -2674,10 +2676,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (dbObject.Record.AssetType == assetType.GetTypeIdByName("Picture"))
             {
                 // Switching to a picture closes the top video player and zeroes its id so the
-                // render loop stops reading from it. The file name is kept, so returning to the
-                // same video later skips reopening.
+                // render loop stops reading from it. The file name is cleared, so returning to the
+                // same video later reopens it.
                 ClosePlayer(_leftTopImagePlayer);
                 _leftTopImagePlayer = 0;
+                _leftTopImageFile = string.Empty;
 
                 if (_leftTopImagePath != fileName)
                 {
@@ -2697,6 +2700,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else if (dbObject.Record.AssetType == assetType.GetTypeIdByName("Video"))
             {
                 _leftTopImageSource = null;
+                _leftTopImagePath = string.Empty;
                 if (_leftTopImageFile != fileName)
                 {
                     OpenPlayer(ref _leftTopImagePlayer, fileName);
@@ -2740,6 +2744,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else if (dbObject.Record.AssetType == assetType.GetTypeIdByName("Video"))
             {
                 _rightImageSource = null;
+                _rightImagePath = string.Empty;
                 if (_rightImageFile != fileName)
                 {
                     OpenPlayer(ref _rightImagePlayer, fileName);
@@ -2768,6 +2773,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ClosePlayer(_rightTopImagePlayer);
                 _rightTopImagePlayer = 0;
+                _rightTopImageFile = string.Empty;
 
                 if (_rightTopImagePath != fileName)
                 {
@@ -2787,6 +2793,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else if (dbObject.Record.AssetType == assetType.GetTypeIdByName("Video"))
             {
                 _rightTopImageSource = null;
+                _rightTopImagePath = string.Empty;
                 if (_rightTopImageFile != fileName)
                 {
                     OpenPlayer(ref _rightTopImagePlayer, fileName);
