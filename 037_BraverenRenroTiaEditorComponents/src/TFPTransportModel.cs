@@ -99,10 +99,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     eventAggregator.GetEvent<OnPlayerModeChanged>().Publish(new OnPlayerModeChangedArgs(value, _leftPlayer.JobID));
                     eventAggregator.GetEvent<OnPlayerModeChanged>().Publish(new OnPlayerModeChangedArgs(value, _rightPlayer.JobID));
                 }
-                // The base setter is never called, so the value read back comes from base state,
-                // not from these assignments.
+                // The base setter is also called, so the value read back matches these assignments.
                 _leftPlayer.Playback_DisplayMode = value;
                 _rightPlayer.Playback_DisplayMode = value;
+                base.PlaybackDisplayMode = value;
 
                 OnPropertyChanged("PlaybackDisplayMode");
             }
