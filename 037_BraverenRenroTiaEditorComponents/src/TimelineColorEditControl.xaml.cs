@@ -144,8 +144,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             if (dpv == null)
                                 return false;
 
-                            // double.ToString() formats with the current culture.
-                            p.SetAttribute("value", dpv.Value.ToString());
+                            // The value is formatted with the invariant culture.
+                            p.SetAttribute("value", dpv.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                         break;
                     case ParameterType.Int64:
