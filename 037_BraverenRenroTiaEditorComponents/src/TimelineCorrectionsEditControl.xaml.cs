@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
@@ -226,7 +227,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				{
 					double x;
 					// If parsing fails, x stays 0, which the range check rejects.
-					double.TryParse(xTextBox.Text, out x);
+					double.TryParse(xTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out x);
 					if (IsInputValid(xTextBox.Text) && x > 0 && x < 100)
 						Model.CustomXValue = x;
 					else
@@ -242,7 +243,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				try
 				{
 					double y;
-					double.TryParse(yTextBox.Text, out y);
+					double.TryParse(yTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out y);
 					if (IsInputValid(yTextBox.Text) && y > 0 && y < 100)
 						Model.CustomYValue = y;
 					else
