@@ -121,8 +121,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 // Paste is offered only where Create is: no item under the pointer, and keyframes
-                // enabled on the property.
-                if (!CanCreate)
+                // enabled on the property, unless CanPasteEvenKeyframeNotEnable is set.
+                if (!CanCreate && !CanPasteEvenKeyframeNotEnable)
                 {
                     return false;
                 }
@@ -313,6 +313,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             var ep = this.DataContext as ExtendedParameterValueProperty;
             if (ep != null)
             {
+                ep.PropertyChanged -= OnDataContextPropertyChanged;
                 ep.PropertyChanged += OnDataContextPropertyChanged;
             }
 
@@ -632,7 +633,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             ExtendedParameterValueProperty current = this.DataContext as ExtendedParameterValueProperty;
             var p = mediaEditorKeyframeMunipulatorContorl.GetKeyframes(current);
-            if (p == null || p.Length == 0)
+            if (p == null)
             {
                 return;
             }
