@@ -409,6 +409,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                     case ObjectChangeType.Modified:
                         if (transition != null)
                         {
+                            if (_transition != null && transition.ObjectId == _transition.ObjectId)
+                            {
+                                _transition = transition;
+                            }
                             SetAdjustPointListFromTransition();
                         }
                         else if (track != null)
