@@ -164,9 +164,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMedia
                         else if (nestedModel is PreviewMediaPlayerModel)
                         {
                             IView previewView = ModelViewManager.GetView(nestedModel, new MvViewHint(MvExpertLevel.eNoviceUser, "Inlay"));
-                            // The preview view gets a default MVCInfo rather than this view's
-                            // info.
-                            previewView.Initialize(default(MVCInfo));
+                            // The preview view is initialized with this view's info.
+                            previewView.Initialize(this.MVCInfo);
 
                             this.AddNestedView(previewView);
                             _uiElement.InlayGrid.Children.Add((UIElement)previewView.UIElement);
