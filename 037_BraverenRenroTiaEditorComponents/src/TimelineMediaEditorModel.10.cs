@@ -613,16 +613,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                // Only a missing editor is checked; an editor with no noise profile model would
-                // throw here.
-                if (null == CorrectionEffectEditor)
+                // A missing editor or noise profile model gives zero.
+                if (null == CorrectionEffectEditor || null == CorrectionEffectEditor.NoiseProfileModel)
                     return 0.0;
 
                 return CorrectionEffectEditor.NoiseProfileModel.NoiseStartTime;
             }
             set
             {
-                if (null == CorrectionEffectEditor)
+                if (null == CorrectionEffectEditor || null == CorrectionEffectEditor.NoiseProfileModel)
                     return;
 
                 CorrectionEffectEditor.NoiseProfileModel.NoiseStartTime = value;
@@ -634,14 +633,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             get
             {
-                if (null == CorrectionEffectEditor)
+                if (null == CorrectionEffectEditor || null == CorrectionEffectEditor.NoiseProfileModel)
                     return 0.0;
 
                 return CorrectionEffectEditor.NoiseProfileModel.NoiseEndTime;
             }
             set
             {
-                if (null == CorrectionEffectEditor)
+                if (null == CorrectionEffectEditor || null == CorrectionEffectEditor.NoiseProfileModel)
                     return;
 
                 CorrectionEffectEditor.NoiseProfileModel.NoiseEndTime = value;
@@ -651,7 +650,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void SetNoiseStartEndTimeByProperty()
         {
-            if (null == CorrectionEffectEditor)
+            if (null == CorrectionEffectEditor || null == CorrectionEffectEditor.NoiseProfileModel)
                 return;
 
             CorrectionEffectEditor.NoiseProfileModel.SetNoiseStartEndTimeByProperty();
