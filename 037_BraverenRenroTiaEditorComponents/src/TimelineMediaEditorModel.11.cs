@@ -65,9 +65,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 case CorrectionsType.Crop:
                 case CorrectionsType.Straighten:
                 case CorrectionsType.RedEye:
-                    // Crop is listed with the corrections here, but
-                    // RebuildEffectEditor_Corrections looks up its index in the property
-                    // overrides. That index is then applied to this collection.
+                    // Crop shares the Image2d operator with Straighten, so its effect and index
+                    // both come from the corrections.
                     return _effects.Corrections;
                 case CorrectionsType.Adjustments_Video:
                 case CorrectionsType.Adjustments_Audio:
@@ -123,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 int effectIndex = -1;
 
-                // Crop and both Adjustments types look up their index in the property overrides.
+                // Both Adjustments types look up their index in the property overrides.
                 // The other types use the corrections index. Rotate and None leave effectIndex at
                 // -1, which returns early below.
                 switch (CurEditCorrections)
@@ -137,6 +136,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     case CorrectionsType.DeEsser:
                     case CorrectionsType.NoiseReduction:
                     case CorrectionsType.PitchScaling:
+                    case CorrectionsType.Crop:
                         effectIndex = _effects.GetIndex_Correction(_effectCategories, FxCorrections[SelectedCorrectionsIdx].EffectId);
                         break;
                     case CorrectionsType.RedEye:
@@ -149,7 +149,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                     case CorrectionsType.Adjustments_Video:
                     case CorrectionsType.Adjustments_Audio:
-                    case CorrectionsType.Crop:
                         effectIndex = _effects.GetIndex_PropertyOverrides(_effectCategories, FxCorrections[SelectedCorrectionsIdx].EffectId);
                         break;
                 }
@@ -428,20 +427,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 enc.Frames.Add(BitmapFrame.Create(bmp));
                 enc.Save(outStream);
                 tempBitmap = new Bitmap(outStream);
+
+                using (tempBitmap)
+                {
+                    var encodingService = PublicInterface.Get<IImageEncodingService>();
+                    if (encodingService == null)
+                    {
+                        return;
+                    }
+
+                    if (!encodingService.SaveImage(tempBitmap, fileName))
+                        return;
+
+                    // The import handler runs only after the image has been saved.
+                    if (ImportSnippingImageHandlerEvent != null)
+                        ImportSnippingImageHandlerEvent(fileName);
+                }
             }
-
-            var encodingService = PublicInterface.Get<IImageEncodingService>();
-            if (encodingService == null)
-            {
-                return;
-            }
-
-            if (!encodingService.SaveImage(tempBitmap, fileName))
-                return;
-
-            // The import handler runs only after the image has been saved.
-            if (ImportSnippingImageHandlerEvent != null)
-                ImportSnippingImageHandlerEvent(fileName);
 
         }
 
