@@ -80,12 +80,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (_editMode == PanAndZoomEditMode.Static) { IsPAZCountDownOn = false; }
 
             double PAZduration = RecOut - RecIn;
-            // These dereferences assume every preset is non-null by now. SetDefaultAnimationPreset
-            // and SetDefaultFlyPreset leave theirs null when GetRects returns null or iCFS is
-            // null.
+            // SetDefaultAnimationPreset and SetDefaultFlyPreset leave theirs null when GetRects
+            // returns null or iCFS is null, so a null preset is skipped here.
             _staticFormat.Duration = (MTime)PAZduration;
-            _animatedFormat.Duration = (MTime)PAZduration;
-            _onTheFlyFormat.Duration = (MTime)PAZduration;
+            if (_animatedFormat != null) { _animatedFormat.Duration = (MTime)PAZduration; }
+            if (_onTheFlyFormat != null) { _onTheFlyFormat.Duration = (MTime)PAZduration; }
         }
 
         private void SetDefaultPreset()
