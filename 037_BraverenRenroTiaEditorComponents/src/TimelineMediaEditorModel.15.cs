@@ -548,8 +548,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             XmlDocument doc = new XmlDocument();
             XmlElement elem;
             elem = doc.CreateElement("SpeedCopyKey");
-            // The copy time is stored relative to the visible start time.
-            MTime copytime = (MTime)(SpeedPosition - SpeedVisibleStartTime);
+            // The copy time is stored as the playhead position, matching keyframe positions.
+            MTime copytime = (MTime)(SpeedPosition);
             elem.SetAttribute("CopyTime", copytime.ToString());
             elem.SetAttribute("IsCut", isCut.ToString());
 
