@@ -152,7 +152,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // Raised before the choice is stored, so bound views see the same tab that is
                 // remembered for this edit ID.
                 OnPropertyChanged("CurEditEffect");
-                _clipEditStateDictonary.Add(_curEditID, new Tuple<SourceCategories, CurEditEffectType>(EffectCategories, CurEditEffect));
+                if (_curEditID != null)
+                    _clipEditStateDictonary.Add(_curEditID, new Tuple<SourceCategories, CurEditEffectType>(EffectCategories, CurEditEffect));
             }
 
             IsPropertyVis = (t != ObjectType.Filler && !bLib);
