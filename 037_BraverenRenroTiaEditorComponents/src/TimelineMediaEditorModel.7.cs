@@ -208,7 +208,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // An effect-source selection is treated as no clip, which lets the
                             // transition search run next.
                             found = false;
-                            break;
+                            goto ClipSearchDone;
                         }
                         this._trackIndex = trackIdx;
                         this._clipIndex = clipIdx;
@@ -217,10 +217,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         this._dbObj = SequenceHelper.GetClipDbObject(this._source.As<IBaseClip>());
                         this._speed = this._track.GetClipSpeed(this._clipIndex);
                         found = true;
-                        break;
+                        goto ClipSearchDone;
                     }
                 }
             }
+            ClipSearchDone:
             if (!found)
             {
                 for (uint transTrackIdx = 0U; transTrackIdx < trackCount; transTrackIdx += 1U)
