@@ -123,7 +123,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             // The channel mixer correction gets ExtendedParameters false and every other
             // correction gets true.
-            EffectEditor.ExtendedParameters = !item.EffectId.Equals(channelMixerID);
+            EffectEditor.ExtendedParameters = item == null || !item.EffectId.Equals(channelMixerID);
 
             EffectEditor.Duration = (MTime)Duration;
 
@@ -138,7 +138,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             EffectEditor.IsVirtual = true;
             // Find yields null when no default correction has this ID. The editor then stays
             // virtual with no property.
-            EffectEditor.VirtualProperty = correctionsList.Find(iEP => iEP.ID == item.EffectId);
+            EffectEditor.VirtualProperty = item == null ? null : correctionsList.Find(iEP => iEP.ID == item.EffectId);
 
             EffectEditor.ParentSequence = _seq;
             EffectEditor.ParentTrack = _track;
