@@ -70,7 +70,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // preview shows the ungraded picture.
                 _colorBeginDocumentVersion = Document.DocumentVersion;
                 Document.SetVersionProtection(_colorBeginDocumentVersion, true);
-                FxEffect[SelectedEffectIdx].IsActive = false;
+                ActiveEffect(false);
                 if (EffectColorSelectArea != null)
                 {
                     EffectColorSelectArea(sender, e);
@@ -78,11 +78,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             else if (e.PropertyName == "ColorSelectAreaRevertIsActiveChange")
             {
-                FxEffect[SelectedEffectIdx].IsActive = true;
+                ActiveEffect(true);
             }
             else if (e.PropertyName == "CompleteColorSelectArea")
             {
-                FxEffect[SelectedEffectIdx].IsActive = true;
+                ActiveEffect(true);
                 // Purge must come before lifting the protection, otherwise the start version could
                 // be lost before the range is collapsed.
                 Document.PurgeBetween(_colorBeginDocumentVersion, Document.DocumentVersion);
