@@ -362,7 +362,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     var assetTypeRegistry = Braveren.AppFramework.PublicInterface.Get<Braveren.TaltaNia.AssetDb.IAssetTypeRegistry>();
 
                     bool isSimulate = actionType == EditActionType.DO;
-                    if (assetTypeRegistry != null)
+                    if (assetTypeRegistry != null && dbClip != null && dbClip.Record != null)
                     {
                         if (dbClip.Record.AssetType == assetTypeRegistry.GetTypeIdByName("Video")
                             || dbClip.Record.AssetType == assetTypeRegistry.GetTypeIdByName("Picture"))
