@@ -260,6 +260,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             EditActionParameterVolumeKeyFrame param, bool testOnly)
         {
             IOperatorProperty iop = property.GetProperty(property.Categories);
+            if (iop == null)
+            {
+                return;
+            }
             iop.Duration = ClipDuration;
 
             // The drag list is built only on the first call of a drag and reused on later calls.
@@ -310,6 +314,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             EditActionParameterVolumeKeyFrame param, bool testOnly)
         {
             IOperatorProperty iop = property.GetProperty(property.Categories);
+            if (iop == null)
+            {
+                return;
+            }
             iop.Duration = ClipDuration;
             // The view sends the level as a fraction, and keyframes store it as a percentage
             // clamped to 0..100. For example, 0.735 becomes 73.5, 1.2 becomes 100 and -0.1 becomes
@@ -357,6 +365,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             EditActionParameterVolumeKeyFrame param, bool testOnly)
         {
             IOperatorProperty iop = property.GetProperty(property.Categories);
+            if (iop == null)
+            {
+                return;
+            }
             iop.Duration = ClipDuration;
             // Same scaling as in a move, from a 0..1 fraction to a percentage clamped to 0..100.
             double value = param.Value * 100;
