@@ -68,10 +68,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       private IEditActionResult DoEditAction_EffectRefresh(EditActionType actionType,
                               EditActionParameterBase parameter, bool testOnly)
       {
-         // The effect refresh always reports success, even when the track is missing. The
-         // actionType and testOnly values are not used here, so an IsEnabled or test request also
-         // changes the selection and the refresh mode.
+         // The effect refresh always reports success, even when the track is missing. Only a Do
+         // request that is not a test changes the selection and the refresh mode.
          IEditActionResult editActionResult = EditActionResultBase.SuccessResult;
+         if (actionType != EditActionType.Do || testOnly)
+            return editActionResult;
 
          // The refresh reuses the copy-transition parameter type for its track and clip indexes.
          // Any other parameter type makes the cast yield null and throws on the next line.
