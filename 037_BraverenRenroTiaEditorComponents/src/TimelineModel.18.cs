@@ -217,12 +217,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				// point.
 				if (trimPoints.Count == 0)
 					return ScrubberTime;
-				// The comparer truncates the difference in distances to an int. Two points whose
-				// distances differ by less than 1 compare as equal, so the nearest point is only
-				// reliable to within one time unit.
+				// The comparer orders the points by their distance from the scrubber time, so the
+				// nearest point comes first.
 				if (trimPoints.Count > 1)
 					trimPoints.Sort(
-						(a, b) => (int) (Math.Abs(ScrubberTime - a) - Math.Abs(ScrubberTime - b)));
+						(a, b) => Math.Abs(ScrubberTime - a).CompareTo(Math.Abs(ScrubberTime - b)));
 				return trimPoints[0];
 
 			}
