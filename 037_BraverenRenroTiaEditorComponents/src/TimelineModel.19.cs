@@ -344,9 +344,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return null;
             foreach (IEffect effect in TrackEffects)
             {
-                // Assumes every effect returns a non-null property; unlike GetPanoramaViewEffect
-                // there is no null check here.
-                if (effect.GetProperty(effect.Categories).ID.Operator.Equals(effectid))
+                // Effects with no property for their categories are skipped, as in
+                // GetPanoramaViewEffect.
+                IOperatorProperty operatorProperty = effect.GetProperty(effect.Categories);
+                if (operatorProperty != null && operatorProperty.ID.Operator.Equals(effectid))
                 {
                     return effect;
                 }
