@@ -955,13 +955,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
-        /// Opens the motion-track editor on the first selected clip. It needs a non-empty
-        /// selection, which CanExecuteToggleMotionTrack enforces when no parameter is passed.
+        /// Opens the motion-track editor on the clip named by the parameter, or else on the first
+        /// selected clip. Without a parameter it needs a non-empty selection, which
+        /// CanExecuteToggleMotionTrack enforces.
         /// </summary>
         private void  ExecuteToggleMotionTrack(object parameter)
         {
             List<PipInfo> pipInfoList = SelectedClipList;
-            OpenEditor(pipInfoList[0].TrackIndex, pipInfoList[0].ClipIndex, ID.InvalidId, "MotionTrack");          
+            EditActionParameterSelectIndex parameterIndex = parameter as EditActionParameterSelectIndex;
+            if (parameterIndex != null)
+                OpenEditor(parameterIndex.TrackIndex, parameterIndex.ClipIndex, ID.InvalidId, "MotionTrack");
+            else
+                OpenEditor(pipInfoList[0].TrackIndex, pipInfoList[0].ClipIndex, ID.InvalidId, "MotionTrack");          
         }
 
         private void ExecuteToggleMatchColor(object parameter)
