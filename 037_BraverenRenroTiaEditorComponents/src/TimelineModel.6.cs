@@ -325,9 +325,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                                         }
                                     }
                                 }
-                                // This flag is reassigned for every matching clip, so a later
-                                // matching clip can reset it to false.
-                                isSoundStageExtEffectClip = SequenceHelper.IsSoundStageExtClip(Sequence, trackIndex, clipIndex);
+                                // Once set by a matching clip, this flag stays set for the rest
+                                // of the scan.
+                                isSoundStageExtEffectClip |= SequenceHelper.IsSoundStageExtClip(Sequence, trackIndex, clipIndex);
                             }
                         }
                     }
