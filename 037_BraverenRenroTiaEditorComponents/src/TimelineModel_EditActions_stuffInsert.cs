@@ -337,7 +337,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
             }
 
-            if (isScene && actionType != EditActionType.Start)
+            if (isScene && actionType != EditActionType.Start && !testOnly)
             {
                 // The document version is recorded and protected before the command runs, so the
                 // template insert and the split-screen step share one protected version.
@@ -348,10 +348,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 result.CanDo = ExecuteCommand(command, actionType == EditActionType.Start, testOnly);
             }
-            if (isScene && actionType != EditActionType.Start)
+            if (isScene && actionType != EditActionType.Start && !testOnly)
             {
                 // also stuff split-screen video format at this track time duration
-                result.CanDo = AsyncSplitScreenVideoFormat(param.ToTrackIndex, param.ToTime, true);
+                result.CanDo = AsyncSplitScreenVideoFormat(param.ToTrackIndex, param.ToTime, true) && result.CanDo;
 
             }
             if (!testOnly)
