@@ -288,8 +288,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public override void Shutdown()
         {
+            // The player model is taken first: base shutdown shuts the player view down, which
+            // drops its model.
+            var inlayModel = InlayView != null ? InlayView.Model : null;
             base.Shutdown();
-            InlayView.Model.PropertyChanged -= new PropertyChangedEventHandler(this.OnBasePlayerModelPropertyChanged);
+            if (inlayModel != null)
+            {
+                inlayModel.PropertyChanged -= new PropertyChangedEventHandler(this.OnBasePlayerModelPropertyChanged);
+            }
 
             if (TimelineMediaModel != null)
             {

@@ -131,9 +131,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public override void Shutdown()
         {
+            // The player model is taken first: base shutdown shuts the player view down, which
+            // drops its model.
+            var inlayModel = InlayView != null ? InlayView.Model : null;
             base.Shutdown();
-            // Runs after base shutdown, so InlayView must still be set at this point.
-            InlayView.Model.PropertyChanged -= OnBasePlayerModelPropertyChanged;
+            if (inlayModel != null)
+            {
+                inlayModel.PropertyChanged -= OnBasePlayerModelPropertyChanged;
+            }
         }
 
         /// <summary>
