@@ -173,6 +173,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private void rightGrid_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (_isDrag == false)
+            {
+                return;
+            }
+
             // The drag flag is cleared first so no move event arriving after release is treated as
             // part of the drag. The final position is then sent once with isSimulate false to
             // commit the result.
