@@ -127,7 +127,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             set
             {
                 base.Model = value;
-                if (_initialized && value != null)
+                if (_initialized && value != null && TransportView != null)
                 {
                     // On a model change the transport child is given the new model's transport and
                     // the buttons are recomputed for its trim state.
