@@ -61,6 +61,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // called once Shutdown has run.
             if (_userControl != null)
             {
+                Disconnect();
                 _userControl.basicTimelineControl.SizeChanged -= OnSizeChanged;
                 _userControl.RemoveHandler(BasicTimelineControl.TrackHeaderWidthChangedEvent, new TrackWidthChangedEventHandler(OnTimelineTrackHeaderWidthChanged));
                 _userControl.RemoveHandler(BasicTimelineControl.TrackWidthChangedEvent, new TrackWidthChangedEventHandler(OnTimelineTrackWidthChanged));
