@@ -147,7 +147,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					dropDownLibrary.Hide();
 				}
 
-				if (looksDropDownLibrary.Categories != null && (looksDropDownLibrary.IsDropDownEnable && looksDropDownLibrary.ShowPanelAssetLibrary))
+				if (looksDropDownLibrary.Categories != null && looksDropDownLibrary.Categories.SelectedSubCategory != null && (looksDropDownLibrary.IsDropDownEnable && looksDropDownLibrary.ShowPanelAssetLibrary))
 				{
 					// Check Bad Media
 					looksDropDownLibrary.SelectCategoryCommand.Execute(looksDropDownLibrary.Categories.SelectedSubCategory.Path);
