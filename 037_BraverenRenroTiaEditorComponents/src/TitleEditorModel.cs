@@ -208,7 +208,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                         IDbObject newTitle = ConvertTitleProject(_curLoadFile);
 
-                        if (newTitle.Record != null)
+                        if (newTitle != null && newTitle.Record != null)
                         {
                             if (newTitle.Record.AssetType == titleTypeID || newTitle.Record.AssetType == titleProjectTypeID)
                             {
@@ -1213,7 +1213,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 DbFileRecord newRecord = null;
                 assetDbImport.ImportFile(titleFile, false, ref newRecord);
 
-                newTitle = assetDbQuery.GetDbObject(newRecord.Id);
+                if (newRecord != null)
+                {
+                    newTitle = assetDbQuery.GetDbObject(newRecord.Id);
+                }
             }
 
             return newTitle;
@@ -1287,14 +1290,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IDbObject newTitle = ConvertTitleProject(titleExtractPath);
 
                 // Don't create a new Title on the timeline, if the Title wasn't imported via AssetDb databasebase.
-                if ((newTitle.Record != null) && newTitle.Record.AssetType == 0)
+                if ((newTitle != null) && (newTitle.Record != null) && newTitle.Record.AssetType == 0)
                 {
                     _curLoadFile = titleExtractPath;
 
                     return true;
                 }
 
-                if (newTitle.Record != null)
+                if (newTitle != null && newTitle.Record != null)
                 {
                     if (newTitle.Record.AssetType == titleTypeID || newTitle.Record.AssetType == titleProjectTypeID)
                     {
