@@ -151,9 +151,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         break;
                 }
                 // BackgroundKeyframesControl and BackgroundColorKeyframesControl also depend on
-                // the type but are not raised here, so their bindings keep the value read first.
+                // the type, so they are raised here along with the other keyframe slots.
                 base.OnPropertyChanged("KeyframesControl");
                 base.OnPropertyChanged("KeyframesControl2");  
+                base.OnPropertyChanged("BackgroundKeyframesControl");
+                base.OnPropertyChanged("BackgroundColorKeyframesControl");
                 base.OnPropertyChanged("MotionKeyframesGroupControl");          
             }
             else if (e.PropertyName == "TriggerLibAsset")
