@@ -596,7 +596,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return retVal;
             }
-            dialog.Document = objectsInDocument.Document;
+            dialog._document = objectsInDocument.Document;
             if (objectsInDocument.AllObjects == null)
             {
                 return retVal;
@@ -731,6 +731,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             dialog.UpdateCommands();
 
             // Show the dialog and wait for exit
+            dialog._document.Changed += dialog.OnDocumentChanged;
             {
                 // A null result counts as false.
                 bool? res = dialog.ShowDialog();
@@ -742,6 +743,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             // Don't need a command sequence, etc...
             dialog._commandSequence = null;
+            dialog.Document = null;
 
             return retVal;
         }
