@@ -33,14 +33,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (timeSpan == 0)
             {
                 // The cast to object lets both branches of the conditional share one type.
-                return isVisibility ? (object)Visibility.Collapsed : 0;
+                return isVisibility ? (object)Visibility.Collapsed : 0.0;
             }
 
             var actualWidth = (double)values[1];
 
             if (actualWidth == 0)
             {
-                return isVisibility ? (object)Visibility.Collapsed : 0;
+                return isVisibility ? (object)Visibility.Collapsed : 0.0;
             }
 
             var actualHeight = (double)values[2];
@@ -73,7 +73,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // A negative extent means no triangle: Collapsed or 0.
             if (triangleOpacity < 0)
             {
-                return isVisibility ? (object)Visibility.Collapsed : 0;
+                return isVisibility ? (object)Visibility.Collapsed : 0.0;
             }
 
             // For example, a span of 10 over a width of 200 and an extent of 40 gives 2.
