@@ -86,6 +86,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
                 _leftPlayer.Playback_DisplayMode = value;
                 _rightPlayer.Playback_DisplayMode = value;
+                base.PlaybackDisplayMode = value;
 
                 // Raised only after both players have the new mode.
                 OnPropertyChanged("PlaybackDisplayMode");
