@@ -441,7 +441,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 if (_brushRadius != value)
                 {
                     _brushRadius = value;
-                    SetToolRadius();
+                    if (_curToolIndex >= 0)
+                    {
+                        SetToolRadius();
+                    }
                     OnPropertyChanged("BrushRadius");
                 }
             }
