@@ -194,9 +194,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     NewX -= this.MainCanvas.ActualWidth;
                 }
-                if (NewY < -(ViewFinder.Offset + this.MainCanvas.ActualWidth / 2))
+                if (NewY < -(ViewFinder.Offset + this.MainCanvas.ActualHeight / 2))
                 {
-                    NewY += this.MainCanvas.ActualWidth * 2;
+                    NewY += this.MainCanvas.ActualHeight * 2;
                 }
                 else if (NewY > this.MainCanvas.ActualHeight / 2 * 3 - ViewFinder.Offset)
                 {
@@ -286,9 +286,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 NewX -= MainCanvas.ActualWidth;
             }
 
-            if (NewY < -(Offset + MainCanvas.ActualWidth / 2))
+            if (NewY < -(Offset + MainCanvas.ActualHeight / 2))
             {
-                NewY += MainCanvas.ActualWidth * 2;
+                NewY += MainCanvas.ActualHeight * 2;
             }
             else if (NewY > MainCanvas.ActualHeight / 2 * 3 - Offset)
             {
