@@ -134,7 +134,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _audioFileTempPath = Path.GetTempFileName();
 
             // Format is stereo, 16-bit, 48 kHz, matching GetRecorder.
-            _recorder.Init(_audioFileTempPath, 2, 16, 48000);
+            _recorder = GetRecorder(_audioFileTempPath);
 
             try
             {
@@ -353,6 +353,18 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 _stopTimer.Stop();
                 _stopTimer = null;
+            }
+
+            if (IsPrerollState)
+            {
+                if (BasePlayerModel != null)
+                {
+                    StopPlaying();
+                    BasePlayerModel.Mute = _wasMuted;
+                }
+
+                if (_recorder != null)
+                    _recorder.Release();
             }
 
             IsPrerollState = false;
