@@ -60,7 +60,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 double g = 0.75;
                 // Example: max 16 gives 0.75 * log10(64) / log10(16) = 0.75 * 1.5 = 1.125; max 64
                 // gives 0.75.
-                double value = g * Math.Log10(max_value) / Math.Log10(max) ;
+                double value = max > 1 ? g * Math.Log10(max_value) / Math.Log10(max) : g;
 
                 // EndNormalize runs on the dispatcher captured at construction, so a cache worker
                 // thread marshals the call synchronously.
