@@ -389,7 +389,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // The pairs are ordered by old index, so comparing with the previous old index
                 // drops duplicates; uint.MaxValue is the starting value so the first pair is
                 // always compared.
-                if (changeIndexPair.Key != previousClipIndex && changeIndexPair.Value >= startClipIndex && changeIndexPair.Value <= endClipIndex)
+                if (changeIndexPair.Key != previousClipIndex && changeIndexPair.Value >= startClipIndex && changeIndexPair.Value < endClipIndex)
                 {
                     bestRecentMatches.Add(changeIndexPair);
                     updatedIndicesList.Add(changeIndexPair.Value);

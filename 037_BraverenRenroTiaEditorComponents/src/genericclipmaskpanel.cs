@@ -257,7 +257,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // as it should be changed anyway
             uint prevOldIndex = uint.MaxValue;
             foreach (var pair in sortedKeyValuePairs)
-                if (pair.Key != prevOldIndex && pair.Value >= startClipIndex && pair.Value <= endClipIndex)
+                if (pair.Key != prevOldIndex && pair.Value >= startClipIndex && pair.Value < endClipIndex)
                 {
                     matchingPairs.Add(pair);
                     updatedClipIndices.Add(pair.Value);
