@@ -458,23 +458,23 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             Size nPreviewSize = GetPreviewContentSize();
             //左上
-            var nPt = ConvertCanvasToPreviewContent(true, _topLeftPt);
-            var nTempTL = GraphicsHelper.ConvertToAxisPoint(nPt, _positionX, _positionY, _sizeX, _sizeY,
+            var nPt = GraphicsHelper.ConvertToAxisPoint(_topLeftPt, _positionX, _positionY, _sizeX, _sizeY,
                 nPreviewSize.Width, nPreviewSize.Height);
+            var nTempTL = ConvertCanvasToPreviewContent(true, nPt);
             //右上
-            nPt = ConvertCanvasToPreviewContent(true, _topRightPt);
-            var nTempTR = GraphicsHelper.ConvertToAxisPoint(nPt, _positionX, _positionY, _sizeX, _sizeY,
+            nPt = GraphicsHelper.ConvertToAxisPoint(_topRightPt, _positionX, _positionY, _sizeX, _sizeY,
                 nPreviewSize.Width, nPreviewSize.Height);
+            var nTempTR = ConvertCanvasToPreviewContent(true, nPt);
             //右下
-            nPt = ConvertCanvasToPreviewContent(true, _bottomRightPt);
-            var nTempBR = GraphicsHelper.ConvertToAxisPoint(nPt, _positionX, _positionY, _sizeX, _sizeY,
+            nPt = GraphicsHelper.ConvertToAxisPoint(_bottomRightPt, _positionX, _positionY, _sizeX, _sizeY,
                 nPreviewSize.Width, nPreviewSize.Height);
+            var nTempBR = ConvertCanvasToPreviewContent(true, nPt);
 
 
             //左下
-            nPt = ConvertCanvasToPreviewContent(true, _bottomLeftPt);
-            var nTempBL = GraphicsHelper.ConvertToAxisPoint(nPt, _positionX, _positionY, _sizeX, _sizeY,
+            nPt = GraphicsHelper.ConvertToAxisPoint(_bottomLeftPt, _positionX, _positionY, _sizeX, _sizeY,
                 nPreviewSize.Width, nPreviewSize.Height);
+            var nTempBL = ConvertCanvasToPreviewContent(true, nPt);
             //旋转
             GraphicsHelper.GetPointAfterRotation(_rotate, ref nTempTL, ref nTempTR, ref nTempBR, ref nTempBL);
             _pointList[0] = nTempTL;

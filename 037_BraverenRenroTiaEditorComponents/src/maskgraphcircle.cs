@@ -689,14 +689,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 		{
 			Size media_size = GetPreviewContentSize();
 
-			Point topLeftPoint = ConvertCanvasToPreviewContent(true, _topLeftPt);
-			Point topLeftPt = GraphicsHelper.ConvertToAxisPoint(topLeftPoint, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
-			Point topRightPoint = ConvertCanvasToPreviewContent(true, _topRightPt);
-			Point topRightPt = GraphicsHelper.ConvertToAxisPoint(topRightPoint, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
-			Point bottomRightPoint = ConvertCanvasToPreviewContent(true, _bottomRightPt);
-			Point bottomRightPt = GraphicsHelper.ConvertToAxisPoint(bottomRightPoint, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
-			Point bottomLeftPoint = ConvertCanvasToPreviewContent(true, _bottomLeftPt);
-			Point bottomLeftPt = GraphicsHelper.ConvertToAxisPoint(bottomLeftPoint, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
+			Point topLeftPoint = GraphicsHelper.ConvertToAxisPoint(_topLeftPt, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
+			Point topLeftPt = ConvertCanvasToPreviewContent(true, topLeftPoint);
+			Point topRightPoint = GraphicsHelper.ConvertToAxisPoint(_topRightPt, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
+			Point topRightPt = ConvertCanvasToPreviewContent(true, topRightPoint);
+			Point bottomRightPoint = GraphicsHelper.ConvertToAxisPoint(_bottomRightPt, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
+			Point bottomRightPt = ConvertCanvasToPreviewContent(true, bottomRightPoint);
+			Point bottomLeftPoint = GraphicsHelper.ConvertToAxisPoint(_bottomLeftPt, _positionX, _positionY, _sizeX, _sizeY, media_size.Width, media_size.Height);
+			Point bottomLeftPt = ConvertCanvasToPreviewContent(true, bottomLeftPoint);
 			GraphicsHelper.GetPointAfterRotation(_rotate, ref topLeftPt, ref topRightPt, ref bottomRightPt, ref bottomLeftPt);
 			_pointList[0] = topLeftPt;
 			_pointList[1] = topRightPt;
