@@ -15,6 +15,7 @@ namespace Braveren.TaltaNia
         AutoResetEvent _event;
 
         ICommandExecuterControl _cmdExecuter;
+        CommandExecutionMode _cmdExecModeCue = CommandExecutionMode.Execute;
 
         void InstallCommandExecuter(CCommandExecuter cmdExecuter)
         {
@@ -52,6 +53,19 @@ namespace Braveren.TaltaNia
                 _cmdExecuter.callbackCue = callback;
                 _cmdExecuter.commandProcessedCue = commandProcessed;
                 _cmdExecuter.contextUnlockCue = contextUnlock;
+                _cmdExecModeCue = CommandExecutionMode.Execute;
+            }
+        }
+
+        void CueCommand(CCommandInfo commandInfo,
+            ExecutionAsyncResult result, AsyncCallback callback,
+            CommandProcessedCallback commandProcessed,
+            ContextUnlockCallback contextUnlock, CommandExecutionMode mode)
+        {
+            lock (_cmdExecuter.cueLock)
+            {
+                CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock);
+                _cmdExecModeCue = mode;
             }
         }
 
@@ -65,6 +79,7 @@ namespace Braveren.TaltaNia
                 }
 
                 _cmdExecuter.commandInfo = _cmdExecuter.commandInfoCue;
+                _cmdExecuter.cmdExecMode = _cmdExecModeCue;
                 _cmdExecuter.asyncResult = _cmdExecuter.asyncResultCue;
                 _cmdExecuter.callback = _cmdExecuter.callbackCue;
                 _cmdExecuter.commandProcessed = _cmdExecuter.commandProcessedCue;
@@ -225,7 +240,16 @@ namespace Braveren.TaltaNia
 
                     if (_cmdExecuter.commandInfo != null)
                     {
-                        DoExecute();
+                        try
+                        {
+                            DoExecute();
+                        }
+                        catch
+                        {
+                            _cmdExecuter.commandInfo = null;
+                            _cmdExecuter.canUpdateCommand = true;
+                            throw;
+                        }
 
                         ICommandExecuterEvent notifyEvent = _cmdExecuter as ICommandExecuterEvent;
                         var contextOp = ((ICommandContextOperator)_cmdExecuter.commandInfo.Command).OperationContext;
@@ -343,7 +367,7 @@ namespace Braveren.TaltaNia
                     DebugLog.Traceln(Users.Commands, Levels.Verbose, "CCommandExecuter ['{0}'] - Cueing Command Completed",
                                                                         _cmdExecuter.name);
 #endif
-                    CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock);
+                    CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock, CommandExecutionMode.Undo);
                     return;
                 }
             }
@@ -358,7 +382,7 @@ namespace Braveren.TaltaNia
                 {
                     if (commandInfo.Command.Simulate)
                     {
-                        CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock);
+                        CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock, CommandExecutionMode.Undo);
                         return;
                     }
 
@@ -462,7 +486,7 @@ namespace Braveren.TaltaNia
                     DebugLog.Traceln(Users.Commands, Levels.Verbose, "CCommandExecuter ['{0}'] - Cueing Command Completed",
                                                                         _cmdExecuter.name);
 #endif
-                    CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock);
+                    CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock, CommandExecutionMode.Redo);
                     return;
                 }
             }
@@ -477,7 +501,7 @@ namespace Braveren.TaltaNia
                 {
                     if (commandInfo.Command.Simulate)
                     {
-                        CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock);
+                        CueCommand(commandInfo, result, callback, commandProcessed, contextUnlock, CommandExecutionMode.Redo);
                         return;
                     }
 
@@ -750,6 +774,7 @@ namespace Braveren.TaltaNia
 #endif
 
                 Monitor.Enter(_executionLock);
+                bool lockHeld = true;
 
                 try
                 {
@@ -779,6 +804,7 @@ namespace Braveren.TaltaNia
                         _cmdExecuter.contextUnlock = null;
 
                         Monitor.Exit(_executionLock);
+                        lockHeld = false;
 
                         NotifyClient(asyncResult, callback, ev, info, attachments, unlock);
 
@@ -832,18 +858,34 @@ namespace Braveren.TaltaNia
                     DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - ThreadStart - EXCEPTION during command execution. Message: {1}",
                                                                       _cmdExecuter.name, e.Message);
 #endif
-                    Monitor.Exit(_executionLock);
+                    if (lockHeld)
+                        Monitor.Exit(_executionLock);
 
                     if (_cmdExecuter.asyncResult != null)
                     {
                         _cmdExecuter.asyncResult.SetCompleted();
                     }
 
+                    ExecutionAsyncResult failedResult = _cmdExecuter.asyncResult;
+                    AsyncCallback failedCallback = _cmdExecuter.callback;
+                    ContextUnlockCallback failedUnlock = (_cmdExecuter.commandInfo != null && _cmdExecuter.commandInfo.Command != null &&
+                                                          !_cmdExecuter.commandInfo.Command.Simulate) ? _cmdExecuter.contextUnlock : null;
+
                     _cmdExecuter.asyncResult = null;
                     _cmdExecuter.callback = null;
                     _cmdExecuter.commandInfo = null;
                     _cmdExecuter.canUpdateCommand = true;
                     _cmdExecuter.contextUnlock = null;
+
+                    if (failedUnlock != null)
+                    {
+                        failedUnlock();
+                    }
+
+                    if (failedCallback != null)
+                    {
+                        failedCallback(failedResult);
+                    }
 
                     _isAvailable.Set();
                 }
