@@ -224,7 +224,10 @@ namespace Braveren.TaltaNia
         /// </summary>
         public void ResetRedo()
         {
-            _commandRedoList.Clear();
+            lock (_lockCommandList)
+            {
+                _commandRedoList.Clear();
+            }
         }
 
         public uint Version
@@ -588,38 +591,41 @@ namespace Braveren.TaltaNia
          */
         public void WindingMaintenance()
         {
-            //Check Redo List for Causalities
-            foreach (CWindingRecord wr in new List<CWindingRecord>(_commandRedoList))
+            lock (_lockCommandList)
             {
-                // Looping over a copy lets records be removed from the live list during the loop.
-                // Every stored record is deserialized on each call.
-                ICommandControl c = DeserializeCommand(wr);
-                // Records that can no longer be read are dropped along with purged ones.
-                if (c == null)
+                //Check Redo List for Causalities
+                foreach (CWindingRecord wr in new List<CWindingRecord>(_commandRedoList))
                 {
-                    _commandRedoList.Remove(wr);
-                    continue;
+                    // Looping over a copy lets records be removed from the live list during the loop.
+                    // Every stored record is deserialized on each call.
+                    ICommandControl c = DeserializeCommand(wr);
+                    // Records that can no longer be read are dropped along with purged ones.
+                    if (c == null)
+                    {
+                        _commandRedoList.Remove(wr);
+                        continue;
+                    }
+
+                    if (c.IsPurged == true)
+                    {
+                        _commandRedoList.Remove(wr);
+                    }
                 }
 
-                if (c.IsPurged == true)
+                //Check Undo List for Causalities
+                foreach (CWindingRecord wr in new List<CWindingRecord>(_commandUndoList))
                 {
-                    _commandRedoList.Remove(wr);
-                }
-            }
+                    ICommandControl c = DeserializeCommand(wr);
+                    if (c == null)
+                    {
+                        _commandUndoList.Remove(wr);
+                        continue;
+                    }
 
-            //Check Undo List for Causalities
-            foreach (CWindingRecord wr in new List<CWindingRecord>(_commandUndoList))
-            {
-                ICommandControl c = DeserializeCommand(wr);
-                if (c == null)
-                {
-                    _commandUndoList.Remove(wr);
-                    continue;
-                }
-
-                if (c.IsPurged == true)
-                {
-                    _commandUndoList.Remove(wr);
+                    if (c.IsPurged == true)
+                    {
+                        _commandUndoList.Remove(wr);
+                    }
                 }
             }
         }
@@ -1065,18 +1071,21 @@ namespace Braveren.TaltaNia
                 DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddExecuted - EXCEPTION while serializing. Message: {1}", _name, e.Message);
                 throw;
             }
-            try
+            lock (_lockCommandList)
             {
-                // IsExplicit is always true here because sub commands returned above. Recording a
-                // new step clears the redo list, since those steps no longer follow the current
-                // state.
-                _commandUndoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
-                _commandRedoList.Clear();
-            }
-            catch (Exception e)
-            {
-                DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddExecuted - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
-                _commandRedoList.Clear();
+                try
+                {
+                    // IsExplicit is always true here because sub commands returned above. Recording a
+                    // new step clears the redo list, since those steps no longer follow the current
+                    // state.
+                    _commandUndoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
+                    _commandRedoList.Clear();
+                }
+                catch (Exception e)
+                {
+                    DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddExecuted - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
+                    _commandRedoList.Clear();
+                }
             }
             
             DebugLog.Traceln(Users.Commands, Levels.Verbose, "CCommandSequence ['{0}'] - AddExecuted - Logged for WIND", _name);
@@ -1118,16 +1127,19 @@ namespace Braveren.TaltaNia
                 DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddUndone - EXCEPTION while serializing. Message: {1}", _name, e.Message);
                 throw;
             }
-            try
+            lock (_lockCommandList)
             {
-                _commandRedoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
-                _commandUndoList.RemoveAt(_commandUndoList.Count - 1);
-            }
-            catch (Exception e)
-            {
-                DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddUndone - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
-                // If updating the lists fails, the whole redo list is discarded.
-                _commandRedoList.Clear();
+                try
+                {
+                    _commandRedoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
+                    _commandUndoList.RemoveAt(_commandUndoList.Count - 1);
+                }
+                catch (Exception e)
+                {
+                    DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddUndone - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
+                    // If updating the lists fails, the whole redo list is discarded.
+                    _commandRedoList.Clear();
+                }
             }
             DebugLog.Traceln(Users.Commands, Levels.Verbose, "CCommandSequence ['{0}'] - AddUndone - Logged for WIND", _name);
         }
@@ -1167,14 +1179,17 @@ namespace Braveren.TaltaNia
                 DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddRedone - EXCEPTION while serializing. Message: {1}", _name, e.Message);
                 throw;
             }
-            try
+            lock (_lockCommandList)
             {
-                _commandUndoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
-                _commandRedoList.RemoveAt(_commandRedoList.Count - 1);
-            }
-            catch (Exception e)
-            {
-                DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddRedone - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
+                try
+                {
+                    _commandUndoList.Add(new CWindingRecord(commandInfo.Level, commandInfo.Name, msOut, !commandInfo.Command.SubCommand));
+                    _commandRedoList.RemoveAt(_commandRedoList.Count - 1);
+                }
+                catch (Exception e)
+                {
+                    DebugLog.Traceln(Users.Commands, Levels.Critical, "CCommandSequence ['{0}'] - AddRedone - EXCEPTION while updating UNDO list. Message: {1}", _name, e.Message);
+                }
             }
             DebugLog.Traceln(Users.Commands, Levels.Verbose, "CCommandSequence ['{0}'] - AddRedone - Logged for WIND", _name);
         }
