@@ -15,7 +15,7 @@ namespace Braveren.TaltaNia
         int _count;
         int _threadId;
 
-        AutoResetEvent _changedEvent;
+        ManualResetEvent _changedEvent;
 
         private ContextLockInfo() { }
 
@@ -24,7 +24,7 @@ namespace Braveren.TaltaNia
             _owner = new WeakReference(owner);
             _count = 1;
             _threadId = Thread.CurrentThread.ManagedThreadId;
-            _changedEvent = new AutoResetEvent(false);
+            _changedEvent = new ManualResetEvent(false);
         }
 
         public object Owner
@@ -87,7 +87,7 @@ namespace Braveren.TaltaNia
             {
                 // Each pass may wait up to the full timeout for the monitor itself, not just the
                 // time remaining.
-                if(false == Monitor.TryEnter(_lock, timeout))
+                if(false == Monitor.TryEnter(_lock, (timeout == 0) ? Timeout.Infinite : timeout))
                     return false;
                 
                 contextLock = null;
@@ -147,8 +147,8 @@ namespace Braveren.TaltaNia
                     Monitor.Exit(_lock);
                 }
 
-                // The event is auto-reset, so among several waiters only one wakes per release and
-                // the others wait out their time.
+                // The event stays set once released, so every waiter wakes per release and
+                // retries.
                 int timeLeft = startTime + timeout - Environment.TickCount;
                 if ((timeLeft > 0) && (false == contextLock.ChangedEvent.WaitOne(timeLeft, false)))
                     break;
