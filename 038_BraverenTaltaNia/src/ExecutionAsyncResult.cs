@@ -14,10 +14,10 @@ namespace Braveren.TaltaNia
         object _lock = new object(); // Object to lock on
 
         /// <summary>
-        /// Auto-reset, so only one waiter wakes per SetCompleted; IsCompleted stays true for
-        /// everyone else.
+        /// Manual-reset, so every waiter wakes after SetCompleted; IsCompleted stays true for
+        /// everyone as well.
         /// </summary>
-        private System.Threading.AutoResetEvent _handle = new System.Threading.AutoResetEvent(false);
+        private System.Threading.ManualResetEvent _handle = new System.Threading.ManualResetEvent(false);
 
         private ExecutionAsyncResult() { }
 
