@@ -259,8 +259,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
       }
 
       // Calculate slot size and measure the column tools.
-      double slotHeightL = Math.Max((height3 - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / InnerAreaLeftSlotCount, 0);
-      double slotHeightR = Math.Max((height3 - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / InnerAreaRightSlotCount, 0);
+      double slotHeightL = Math.Max((height3 - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / Math.Max(InnerAreaLeftSlotCount, 1), 0);
+      double slotHeightR = Math.Max((height3 - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / Math.Max(InnerAreaRightSlotCount, 1), 0);
 
       foreach (UIElement child in Children)
       {
@@ -351,8 +351,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
       double innerYBottom = finalSize.Height - _measuredBorderThicknessBottom - InnerAreaMargin.Bottom;
       // Arrange uses these values for slot positions. For example, a 20 top border and 5 top
       // margin give innerYTop 25; with 30 per slot, slot 1 starts at 55.
-      double innerHeightL = (innerHeight - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / InnerAreaLeftSlotCount;
-      double innerHeightR = (innerHeight - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / InnerAreaRightSlotCount;
+      double innerHeightL = (innerHeight - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / Math.Max(InnerAreaLeftSlotCount, 1);
+      double innerHeightR = (innerHeight - InnerAreaMargin.Top - InnerAreaMargin.Bottom) / Math.Max(InnerAreaRightSlotCount, 1);
 
       bool topIsNaN = Double.IsNaN(BorderThickness.Top);
       bool bottomIsNaN = Double.IsNaN(BorderThickness.Bottom);
@@ -409,7 +409,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         case BrowserItemToolPlacement.BottomRight:
           child.Arrange(new Rect(
-                 Math.Max(finalSize.Width - Math.Min(child.DesiredSize.Width, finalSize.Width), 0),
+                 Math.Max(finalSize.Width - width, 0),
                  Math.Max(finalSize.Height - _measuredBorderThicknessBottom, 0),
                  width,
                  _measuredBorderThicknessBottom));
