@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                             //Decode the sizing edge to check for movement
                             //Force the window size before it is resized in order to prevent sizing errors and visual artifacts
-                            Point ptWinSizeScaled = m_HwndSource.CompositionTarget.TransformFromDevice.Transform(new Point((rc.Right - rc.Left), (rc.Bottom - rc.Top)));
+                            Point ptWinSizeScaled = new Point((rc.Right - rc.Left), (rc.Bottom - rc.Top));
                             Point ptWinSizeClipped = ptWinSizeScaled;
                             //Scale the max allowed size to the screen
                             Point ptMaxSizeScaled = m_HwndSource.CompositionTarget.TransformToDevice.Transform(new Point(MaxWidth, MaxHeight));
@@ -126,11 +126,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             // so its difference is 0.
                             if (MaxWidth > 0 && !double.IsInfinity(MaxWidth))
                             {
-                                ptWinSizeClipped.X = ptMaxSizeScaled.X;
+                                ptWinSizeClipped.X = Math.Min(ptWinSizeScaled.X, ptMaxSizeScaled.X);
                             }
                             if (MaxHeight > 0 && !double.IsInfinity(MaxHeight))
                             {
-                                ptWinSizeClipped.Y = ptMaxSizeScaled.Y;
+                                ptWinSizeClipped.Y = Math.Min(ptWinSizeScaled.Y, ptMaxSizeScaled.Y);
                             }
 
                             //Figure out whether we need to clip the width/height or both of them
