@@ -154,9 +154,18 @@ namespace Braveren.RenroTia.EditorComponents.Util
         _previewModel = null;
       }
 
+      if (_previewView != null)
+      {
+        _previewView.Shutdown();
+      }
+      if (_scrubberView != null)
+      {
+        _scrubberView.Shutdown();
+      }
       _previewView = null;
       _previewElement = null;
       _scrubberView = null;
+      _needSetClip = true;
     }
 
     public void SetState(State state)
