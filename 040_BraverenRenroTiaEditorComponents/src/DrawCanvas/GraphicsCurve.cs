@@ -316,6 +316,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             if (handleNumber == 1)
             {
                 m_lineStart = point;
+                RefreshPoint();
             }
             else if (handleNumber == 2)
             {
@@ -382,11 +383,10 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
 
                 // Extends each tangent from its line end away from the control point in whole
                 // steps of that vector until it leaves the canvas. If the end coincides with the
-                // control point the step is zero and the loop never ends while the end is inside
-                // the canvas.
+                // control point the step is zero and the tangent stays at the end.
                 var temvec = m_lineStart - m_ctlPoint;
 
-                while (m_tangentsStart.X >= 0 && m_tangentsStart.X <= canvasWidth && m_tangentsStart.Y >= 0 &&
+                while (temvec.Length > 0 && m_tangentsStart.X >= 0 && m_tangentsStart.X <= canvasWidth && m_tangentsStart.Y >= 0 &&
                     m_tangentsStart.Y <= canvasHeight)
                 {
                     m_tangentsStart = m_tangentsStart + temvec;
@@ -394,7 +394,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 m_tangentsEnd = new Point(m_lineEnd.X, m_lineEnd.Y);
 
                 var temvec2 = m_lineEnd - m_ctlPoint;
-                while (m_tangentsEnd.X >= 0 && m_tangentsEnd.X <= canvasWidth && m_tangentsEnd.Y >= 0 &&
+                while (temvec2.Length > 0 && m_tangentsEnd.X >= 0 && m_tangentsEnd.X <= canvasWidth && m_tangentsEnd.Y >= 0 &&
                     m_tangentsEnd.Y <= canvasHeight)
                 {
                     m_tangentsEnd = m_tangentsEnd + temvec2;
@@ -456,7 +456,15 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             List<double> lst = new List<double>();
             // Negative discriminant means the curve never reaches this coordinate.
             double Sqt = b * b - 4 * a * c;
-            if (Sqt >= 0)
+            if (a == 0)
+            {
+                // Zero leading coefficient: the equation is linear, b*t + c = 0.
+                if (b != 0 && -c / b >= 0 && -c / b <= 1)
+                {
+                    lst.Add(-c / b);
+                }
+            }
+            else if (Sqt >= 0)
             {
                 double t1 = (-b + Math.Sqrt(Sqt)) / (2 * a);
                 double t2 = (-b - Math.Sqrt(Sqt)) / (2 * a);
