@@ -31,6 +31,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
 
             double[] kp = new double[6];
             double[] bp = new double[6];
+            double[] cp = new double[6];
             const double DEG30INRAD = (Math.PI / 180) * 30;
             // sin 30 / 2 = 0.25, so the side tips sit at a quarter and three quarters of the
             // height.
@@ -44,14 +45,15 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             finalPoint[8] = TransPoint2(new Point(tempRT.X, tempLT.Y + (tempLB.Y - tempLT.Y) * x));
             finalPoint[10] = TransPoint2(new Point(tempLT.X + (tempRT.X - tempLT.X) / 2, tempLT.Y));
           
-            // Line i joins tip 2i to tip 2i+4, the two tips of one triangle, stored as y = k*x +
-            // b. A vertical pair gives infinite slope.
+            // Line i joins tip 2i to tip 2i+4, the two tips of one triangle, stored as k*x + b*y =
+            // c. This form also holds for a vertical pair.
             for (int i = 0; i < 6; i++)
             {
                 int ii = (2*i+4)%12;
                 int iii = 2 * i;
-                kp[i] = (finalPoint[ii].Y - finalPoint[iii].Y) / (finalPoint[ii].X - finalPoint[iii].X);
-                bp[i] = (finalPoint[ii].X * finalPoint[iii].Y - finalPoint[iii].X * finalPoint[ii].Y) / (finalPoint[ii].X - finalPoint[iii].X);
+                kp[i] = finalPoint[ii].Y - finalPoint[iii].Y;
+                bp[i] = finalPoint[iii].X - finalPoint[ii].X;
+                cp[i] = kp[i] * finalPoint[iii].X + bp[i] * finalPoint[iii].Y;
             }
             // Adjacent lines i and i+1 meet at the inner corner placed in slot 2i+3, between the
             // tips so the outline alternates tip and corner.
@@ -59,8 +61,9 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
             {
                 Point pt = new Point();
                 int iii = (i + 1) % 6;
-                pt.X = (bp[iii] - bp[i]) / (kp[i] - kp[iii]);
-                pt.Y = (kp[i] * bp[iii] - kp[iii] * bp[i]) / (kp[i] - kp[iii]);
+                double det = kp[i] * bp[iii] - kp[iii] * bp[i];
+                pt.X = (bp[iii] * cp[i] - bp[i] * cp[iii]) / det;
+                pt.Y = (kp[i] * cp[iii] - kp[iii] * cp[i]) / det;
                 finalPoint[(2*i+3)%12] = pt;
             }
 
