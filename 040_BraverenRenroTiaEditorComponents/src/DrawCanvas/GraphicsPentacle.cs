@@ -37,6 +37,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
 
             double[] pentacleSlope = new double[5];
             double[] pentacleIntercept = new double[5];
+            double[] pentacleDenominator = new double[5];
 
             double width = topRight.X - topLeft.X;
             double height = bottomLeft.Y - topLeft.Y;
@@ -60,12 +61,11 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 int p1 = (2 * i + 4) % 10;
                 int p2 = (2 * i + 0) % 10;
 
-                // If the two tips share an X, as can happen after rotation, the slope is infinite
-                // and the intersections become NaN.
-                pentacleSlope[i] = (pentaclePointList[p1].Y - pentaclePointList[p2].Y) /
-                                          (pentaclePointList[p1].X - pentaclePointList[p2].X);
-                pentacleIntercept[i] = (pentaclePointList[p1].X * pentaclePointList[p2].Y - pentaclePointList[p2].X * pentaclePointList[p1].Y) /
-                                          (pentaclePointList[p1].X - pentaclePointList[p2].X);
+                // Slope and intercept are kept as numerators over a shared denominator, so an edge
+                // whose two tips share an X, as can happen after rotation, stays finite.
+                pentacleSlope[i] = (pentaclePointList[p1].Y - pentaclePointList[p2].Y);
+                pentacleIntercept[i] = (pentaclePointList[p1].X * pentaclePointList[p2].Y - pentaclePointList[p2].X * pentaclePointList[p1].Y);
+                pentacleDenominator[i] = (pentaclePointList[p1].X - pentaclePointList[p2].X);
             }
 
             // 计算相邻直线段的交点，即五角星的內星顶点
@@ -75,8 +75,9 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
                 int p = (i + 1) % 5;
                 // Intersecting adjacent star edges i and i+1 gives the inner corner between their
                 // tips, which is stored at index 2i+3.
-                cp.X = (pentacleIntercept[p] - pentacleIntercept[i]) / (pentacleSlope[i] - pentacleSlope[p]);
-                cp.Y = (pentacleSlope[i] * pentacleIntercept[p] - pentacleSlope[p] * pentacleIntercept[i]) / (pentacleSlope[i] - pentacleSlope[p]);
+                double det = pentacleSlope[i] * pentacleDenominator[p] - pentacleSlope[p] * pentacleDenominator[i];
+                cp.X = (pentacleDenominator[i] * pentacleIntercept[p] - pentacleDenominator[p] * pentacleIntercept[i]) / det;
+                cp.Y = (pentacleSlope[i] * pentacleIntercept[p] - pentacleSlope[p] * pentacleIntercept[i]) / det;
                 pentaclePointList[(2 * i + 3) % 10] = cp;
             }
 
