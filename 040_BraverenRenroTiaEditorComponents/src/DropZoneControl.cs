@@ -62,6 +62,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         DbRecord _dbrec;
         IDocument _document;
+        IDocument _openedDocument;
+        UIElement _sliderElement;
         IObjectsInDocument _ObjectInDocument;
         Guid _dbObjectGuid = Guid.Empty;
         bool? _bStillmedia;
@@ -468,6 +470,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (value == null)
                 {
                     Document = null;
+                    CloseOpenedDocument(null);
                     _dbrec = null;
                     DBRec = null;
                 }
@@ -510,10 +513,22 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         _bHasAudio = bAudio;
                         DBRec = _dbrec;
                         Document = doc;
+                        _dbrec = value;
+                        CloseOpenedDocument(doc);
                     }
                 }
                 OnPropertyChanged("DBRecord");
             }
+        }
+
+        private void CloseOpenedDocument(IDocument keep)
+        {
+            IDocumentManager dm = PublicInterface.Get<IDocumentManager>();
+            if (_openedDocument != null && _openedDocument != keep && dm != null)
+            {
+                dm.CloseDocument(_openedDocument.DocumentId);
+            }
+            _openedDocument = keep;
         }
 
         private bool CheckMediaRecord(DbRecord rec, out bool bStill, out bool bAudio)
@@ -1129,6 +1144,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 _previewBorder.Child = _previewElement;
             }
+            if (_sliderBorder != null && _sliderElement != null && _sliderBorder.Child == null)
+            {
+                _sliderBorder.Child = _sliderElement;
+            }
 
             _thumbnailElement = new DropZoneThumbnail();
             // Thumbnails are requested at a fixed 256 x 256 regardless of the control's size.
@@ -1162,6 +1181,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             if (_sliderBorder != null)
             {
+                if (_sliderBorder.Child != null)
+                {
+                    _sliderElement = _sliderBorder.Child;
+                }
                 _sliderBorder.Child = null;
             }
             if (_preview != null) { _preview.Shutdown(); }
@@ -1709,6 +1732,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             Document = null;
             if (_previewModel != null && _previewModel.M_Player != null)
             { _previewModel.M_Player.SetClip(null); }
+            CloseOpenedDocument(null);
         }
         private bool ClearMediaCanExecute(object parameter)
         {
