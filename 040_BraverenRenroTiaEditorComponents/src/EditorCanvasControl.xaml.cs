@@ -70,9 +70,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // start docked. Left is checked first; Right is used only when Left is unset (NaN).
             foreach (UIElement item in FloatingItemsCanvas.Children)
             {
-                // Non-EditorCanvasItem children pass this test, but the cast below then throws if
-                // such an item is found near an edge.
-                if (item is EditorCanvasItem == false || (item as EditorCanvasItem).CanDock)
+                // Only EditorCanvasItem children that can dock pass this test; the dock panels
+                // measure and arrange EditorCanvasItem children only, so any other child floats.
+                if (item is EditorCanvasItem && (item as EditorCanvasItem).CanDock)
                 {
                     var left = (double) item.GetValue(Canvas.LeftProperty);
                     var bDockFound = false;
@@ -248,21 +248,21 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 }
             }
 
-            // These loops cast every child to EditorCanvasItem and throw on any other element
+            // These loops shut down every EditorCanvasItem child and skip any other element
             // type.
-            foreach (EditorCanvasItem item in leftDockPanel.Children)
+            foreach (UIElement item in leftDockPanel.Children)
             {
-                item.Shutdown();
+                (item as EditorCanvasItem)?.Shutdown();
             }
 
-            foreach (EditorCanvasItem item in rightDockPanel.Children)
+            foreach (UIElement item in rightDockPanel.Children)
             {
-                item.Shutdown();
+                (item as EditorCanvasItem)?.Shutdown();
             }
 
-            foreach (EditorCanvasItem item in FloatingItemsCanvas.Children)
+            foreach (UIElement item in FloatingItemsCanvas.Children)
             {
-                item.Shutdown();
+                (item as EditorCanvasItem)?.Shutdown();
             }
         }
 
