@@ -64,7 +64,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             //Second pass, calculate and pass those values back to children
             //Always reserve space for item with ContentMaxHeight, possibly request for all below
-            var scrollSpace = availableSize.Height - totalContentHeight;
+            var scrollSpace = Math.Max(0.0, availableSize.Height - totalContentHeight);
             foreach (EditorCanvasItem item in InternalChildren)
             {
                 if (item.Visibility == Visibility.Visible)
