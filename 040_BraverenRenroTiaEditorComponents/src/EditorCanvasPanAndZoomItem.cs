@@ -132,6 +132,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 			{
 				if (IsPipModeEnable)
 				{
+					DisableCanvasInteration();
 					this.PreviewMouseDown += MouseLeftButtonDowned;
 					this.PreviewMouseUp += MouseLeftButtonUppped;
 				}
