@@ -268,6 +268,21 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 if (iEffect != null)
                 {
+                    // Skip and count exactly as BagFromEffects does, so the keys line up.
+                    ICategories categ = iEffect.As<ICategories>();
+                    if (categ == null)
+                    {
+                        continue;
+                    }
+                    if ((categ.Categories & SourceCategories.Video) == SourceCategories.Video)
+                    {
+                        OperatorId vidFiltId = new OperatorId(new Guid("DE43A45F-212E-41fe-8FFB-0F0203D79579"), new Guid("1AA2AED0-17F4-460C-B1B8-E71DC489EC7D"), new Guid("EF33C5A0-EA2E-4D29-8243-63B1EFB4DA8C"));
+                        IOperatorProperty iop = (iEffect as IAccessProperty).GetProperty(SourceCategories.Video);
+                        if ((iop != null) && (iop.ID == vidFiltId))
+                        {
+                            continue;
+                        }
+                    }
                     ValuePropertyBool bProp = _editBag.GetProperty(countEffect.ToString()) as ValuePropertyBool;
                     if ((bProp != null) && (bProp.Value))
                     {
