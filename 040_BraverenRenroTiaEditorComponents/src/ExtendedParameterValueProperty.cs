@@ -1003,7 +1003,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     continue;
                 }
-                if (this.DoubleEquals(this.Position, (double)this.GetKeyframeTime(index)))
+                if (this.DoubleEquals(this.Position - this.GetLockTimeShift(), (double)this.GetKeyframeTime(index)))
                 {
                     return true;
                 }
@@ -1023,9 +1023,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             foreach (var key in this.Keyframes)
             {
-                // Keyframe times are compared without the lock shift, while anchor times below do
-                // subtract it.
-                if (this.DoubleEquals((double)key.key.Time, this.Position))
+                // Keyframe and anchor times are both compared with the lock shift subtracted from
+                // the position.
+                if (this.DoubleEquals((double)key.key.Time, this.Position - this.GetLockTimeShift()))
                 {
                     return true;
                 }

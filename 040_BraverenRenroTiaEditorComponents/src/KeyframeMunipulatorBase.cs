@@ -565,7 +565,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             // With no selection, the keyframe under the playhead can move unless it is keyframe 0,
             // which stays fixed.
-            return item.IsCurpositionHasKeyframe() && item.GetKeyframeIndex(new MTime(item.Position)) != 0;
+            return item.IsCurpositionHasKeyframe() && item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift())) != 0;
         }
 
         public virtual bool CanDrag(ExtendedParameterValueProperty item)
@@ -576,7 +576,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                 return SelectedKeyframeCanMoveInBag(Bag);
             }
-            return item.IsCurpositionHasKeyframe() && item.GetKeyframeIndex(new MTime(item.Position)) != 0;
+            return item.IsCurpositionHasKeyframe() && item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift())) != 0;
         }
 
         /// <summary>
@@ -663,7 +663,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 if (IsParameterValid(parameter))
                 {
-                    int index = item.GetKeyframeIndex(new MTime(item.Position));
+                    int index = item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift()));
                     // ShiftTime is the drag offset, added to the key's current time.
                     double shiftTime = item.DragParameter.ShiftTime;
                     actions.AddRange(CreateDragActions(parameter, index, new MTime(shiftTime)));
@@ -818,7 +818,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             if (item.IsCurpositionHasKeyframe())
             {
-                int index = item.GetKeyframeIndex(new MTime(item.Position));
+                int index = item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift()));
                 return GetItemDragRange(item, index);
             }
             return new DragRange(double.NaN, double.NaN);
@@ -945,7 +945,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 }
                 // With no selection, only the keyframe at the playhead is deleted, and never
                 // keyframe 0.
-                return item.GetKeyframeIndex(new MTime(item.Position)) != 0;
+                return item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift())) != 0;
             }
             return false;
         }
@@ -995,7 +995,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // The index comes from the item's keyframes and is applied to each mapped
                     // parameter. This assumes all of an item's parameters have their keyframes at
                     // the same indices.
-                    actions.Add(CreateDeleteAction(parameter.Keyframes[item.GetKeyframeIndex(new MTime(item.Position))], parameter.ID));
+                    actions.Add(CreateDeleteAction(parameter.Keyframes[item.GetKeyframeIndex(new MTime(item.Position - item.GetLockTimeShift()))], parameter.ID));
                 }
             }
             return actions;

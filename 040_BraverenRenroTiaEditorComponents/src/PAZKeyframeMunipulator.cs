@@ -45,7 +45,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     // Deletion from the playhead is allowed only when the current position's
                     // keyframe index is an anchor point.
-                    int index = item.GetKeyframeIndex(item.Position);
+                    int index = item.GetKeyframeIndex(item.Position - item.GetLockTimeShift());
                     return index != -1 && item.IsAnchorPoint(index);
                 }
             }
@@ -108,7 +108,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (item.Keyframes.Count == 2 && item.Keyframes[0].AnchorPoints != null)
             {
 
-                int curpositionPointIndex = item.GetKeyframeIndex(item.Position);
+                int curpositionPointIndex = item.GetKeyframeIndex(item.Position - item.GetLockTimeShift());
                 List<ParameterPoint> newpoints = new List<ParameterPoint>(item.Keyframes[0].AnchorPoints);
                 newpoints.Remove(item.GetParameterPoint(curpositionPointIndex));
                 return GetDeleteAction(item, newpoints);
@@ -179,7 +179,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     return true;
                 }
                 // Unlike CanDelete, this does not check for -1 before calling IsAnchorPoint.
-                return item.IsAnchorPoint(item.GetKeyframeIndex(item.Position));
+                return item.IsAnchorPoint(item.GetKeyframeIndex(item.Position - item.GetLockTimeShift()));
 
             }
             return false;
@@ -453,7 +453,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             if (item.IsCurpositionHasKeyframe())
             {
-                var index = item.GetKeyframeIndex(item.Position);
+                var index = item.GetKeyframeIndex(item.Position - item.GetLockTimeShift());
                 // A single keyframe at the playhead can move unless it is the first or the last
                 // one.
                 return index != 0 && !item.IsLastKeyframe(index);
@@ -477,7 +477,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             if (item.IsCurpositionHasKeyframe())
             {
-                var index = item.GetKeyframeIndex(item.Position);
+                var index = item.GetKeyframeIndex(item.Position - item.GetLockTimeShift());
                 return index != 0 && !item.IsLastKeyframe(index);
             }
             return false;
