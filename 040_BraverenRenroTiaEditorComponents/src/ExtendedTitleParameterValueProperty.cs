@@ -166,7 +166,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         /// </summary>
         void RefreshSelectedKeyframe()
         {
-            int count = Keyframes.Count;
+            int count = Keyframes != null ? Keyframes.Count : 0;
             var lockTime =GetLockTimeShift();
             MTime posAlign = (MTime)_position;
             if (!Double.IsNaN(_frameLength))
