@@ -142,6 +142,9 @@ namespace Braveren.RenroTia.EditorComponents.Util.FloatWindow
                 var winlist = floatViewMap[owner];
                 foreach (var win in winlist)
                 {
+                    var floatWin = win as FloatWindow;
+                    if (floatWin != null && floatWin.IsClosing)
+                        continue;
                     win.Owner = owner;
                     win.Show();
                 }
@@ -204,6 +207,9 @@ namespace Braveren.RenroTia.EditorComponents.Util.FloatWindow
         {
             // Bounds are saved on every close, including the model-shutdown close.
             Write_SizeChange();
+            var closedView = this.DataContext as IView;
+            if (closedView != null && closedView.Model != null)
+                closedView.Model.ShuttingDown -= Model_ShuttingDown;
             base.OnClosed(e);
         }
 
