@@ -40,13 +40,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     double.IsNaN(time.Seconds) ||
                     double.IsInfinity(time.Seconds))
                 {
-                    return 0;
+                    return 0.0;
                 }
 
                 return (double)time;
             }
 
-            return 0;
+            return 0.0;
         }
 
         /// <summary>
