@@ -47,9 +47,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 int id = (int)values[3];
                 // Only the entry whose ID matches the group's last child gets rounded bottom
                 // corners. With three children, only the entry matching Children[2] gets (0, 0, 3,
-                // 3). An empty Children list makes GetChild(-1) return null, and reading .ID from
-                // it throws.
-                if (id == layer.GetChild(layer.Children.Count - 1).ID)
+                // 3). An empty Children list makes GetChild(-1) return null, and the entry then
+                // keeps square corners.
+                HierarchicalLayer lastChild = layer.GetChild(layer.Children.Count - 1);
+                if (lastChild != null && id == lastChild.ID)
                 {
                     return new CornerRadius(0, 0, 3, 3);
                 }
