@@ -190,12 +190,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             int childrenPerRow;
             // With unbounded width all items go in one row. If the owner reports no items, the
-            // child count is used instead, and this can also be 0.
+            // child count is used instead, then the item list, and this can also be 0.
             if (availableWidth == double.PositiveInfinity)
             {
                 childrenPerRow = GetItemCount();
                 if (childrenPerRow == 0)
                     childrenPerRow = Children.Count;
+                if (childrenPerRow == 0 && PanelChildren != null)
+                    childrenPerRow = PanelChildren.Count;
             }
             else
                 childrenPerRow = Math.Max(1, (int)Math.Floor((availableWidth + MinSpace) / (ChildWidth + MinSpace)));
