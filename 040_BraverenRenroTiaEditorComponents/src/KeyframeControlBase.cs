@@ -210,11 +210,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
             return VisibleStartTime + x * VisibleTimespan / dWidth;
         }
 
+        private INotifyPropertyChanged _subscribedContentModel;
+
         protected virtual void OnLoaded(object sender, RoutedEventArgs e)
         {
             var vp = DataContext as ExtendedParameterValueProperty;
             if (vp != null)
             {
+                vp.PropertyChanged -= OnDataContextPropertyChanged;
                 vp.PropertyChanged += OnDataContextPropertyChanged;
             }
             var notifyContentModel = MediaEditorKeyframeContentModel as INotifyPropertyChanged;
@@ -224,6 +227,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // handler twice.
                 notifyContentModel.PropertyChanged -= OnModelPropertyChanged;
                 notifyContentModel.PropertyChanged += OnModelPropertyChanged;
+                _subscribedContentModel = notifyContentModel;
             }
             RefreshItems(true);
         }
@@ -235,10 +239,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 vp.PropertyChanged -= OnDataContextPropertyChanged;
             }
-            var notifyContentModel = MediaEditorKeyframeContentModel as INotifyPropertyChanged;
+            var notifyContentModel = _subscribedContentModel;
             if (notifyContentModel != null)
             {
                 notifyContentModel.PropertyChanged -= OnModelPropertyChanged;
+                _subscribedContentModel = null;
             }
         }
 
@@ -296,8 +301,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             foreach (var kf in vp.Keyframes)
             {
                 // Keyframe times are stored relative to the clip, and RecIn moves them onto the
-                // timeline. The paste-stage lookup below subtracts RecIn again to get back to the
-                // clip-relative time.
+                // timeline. The paste-stage lookup below uses the stored clip-relative time.
                 var t = kf.key.Time + offset + model.RecIn;
                 kfItem = new KeyframeControlItem { Time = t };
 
@@ -327,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             // Pasted anchor points are selected in the value property through
                             // their clip-relative time. Only KeyframeControlUtil instances
                             // announce themselves with KeyframeControlAddToList.
-                            vp.SelectSubItem(vp.GetKeyframeIndex(t - model.RecIn));
+                            vp.SelectSubItem(vp.GetKeyframeIndex(fkf2.Time));
                             if (this is KeyframeControlUtil)
                             {
                                 RaiseEvent(new RoutedEventArgs(KeyframeControlUtil.KeyframeControlAddToList, this));
@@ -338,7 +342,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                 if (checkPasteStage && kf.key.IsPasteStage && vp.IsPasteStage)
                 {
-                    vp.SelectSubItem(vp.GetKeyframeIndex(t - model.RecIn));
+                    vp.SelectSubItem(vp.GetKeyframeIndex(kf.key.Time));
                     if (this is KeyframeControlUtil)
                     {
                         RaiseEvent(new RoutedEventArgs(KeyframeControlUtil.KeyframeControlAddToList, this));
