@@ -337,7 +337,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         hLightGroups.Add(gId);
                     }
-                    par2d.SelectSubItem(i);
+                    if (seleted) par2d.SelectSubItem(i);
                     item.IsSelected = seleted;
                     refresh = true;
                 }
@@ -374,7 +374,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         hLightGroups.Add(gId);
                     }
-                    par2d.SelectSubItem(i);
+                    if (seleted) par2d.SelectSubItem(i);
                     item.IsSelected = seleted;
                     refresh = true;
                 }
@@ -586,7 +586,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // The offset includes the lock shift. When it comes out exactly zero, no drag is
             // started, but the seek above has already run.
             double deltaX = itemTime - VisibleStartTime + GetLockTimeShift();           // keyframe offset in Fullview
-            if (deltaX == 0 || !CanDrag) return;
+            if (deltaX == 0 || !CanDrag || curveModel == null) return;
 
             ExtendedParameterValueProperty property = this.DataContext as ExtendedParameterValueProperty;
             if (property == null) return;
