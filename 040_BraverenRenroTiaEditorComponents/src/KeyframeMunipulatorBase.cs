@@ -953,9 +953,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
         public virtual void Delete(ExtendedParameterValueProperty item, out object actionArray)
         {
             var actions = new List<OperatorInterpolationAction>();
-            // This checks whether any keyframe is selected at all, not only one at the playhead as
-            // CanDelete does.
-            if (item.IsHasKeyframeSelected())
+            // As in CanDelete, the selection is used only when the keyframe at the playhead is
+            // selected.
+            if (item.IsCurpositionKeyframeSelected())
             {
                 actions = CreateDeleteMultiSelectedKeyframesActions(ValuePropertyHelper.GetRootPropertyBag(item));
             }

@@ -56,7 +56,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         public override void Delete(ExtendedParameterValueProperty item, out object actionList)
         {
             List<OperatorInterpolationAction> list = new List<OperatorInterpolationAction>();
-            if (item.IsHasKeyframeSelected())
+            if (item.IsCurpositionKeyframeSelected())
             {
                 list = GetDeleteSelectedKeyframeActions(item);
             }
