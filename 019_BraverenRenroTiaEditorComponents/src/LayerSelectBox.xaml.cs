@@ -196,9 +196,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             layer.IsEditing = true;
 
-            // Assumes the template holds a TextBox named "textEdit" and is already applied;
-            // otherwise this line throws.
+            // The template holds a TextBox named "textEdit"; FindName needs the template to be
+            // applied, and gives null before that.
+            this.ApplyTemplate();
             TextBox tagEdit     = this.Template.FindName("textEdit", this) as TextBox;
+            if (tagEdit == null) return;
             tagEdit.Text        = layer.Name;
             tagEdit.Focus(); 
         }
