@@ -168,7 +168,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             layer.IsEditing = true;
 
             // FindName needs the template to be applied; before that it gives null.
+            ApplyTemplate();
             TextBox editBox = Template.FindName("textEdit", this) as TextBox;
+            if (editBox == null)
+                return;
             editBox.Text = layer.Name;
             editBox.Focus();
         }
