@@ -75,8 +75,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Fills the box from zero time at load, whatever Time holds at that moment.
-            ConvertToString(new MTime(0.0));
+            // Fills the box from the value Time holds at load.
+            ConvertToString(Time);
         }
 
         /// <summary>
