@@ -495,12 +495,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             if (!prevGammaLow.KeyframesEnabled)
                                 enableal.Add(prevGammaLow.ID);
                         }
-                        else if (prevGammaLow.KeyframesEnabled)
-                        {
-                            disableal.Add(prevGammaLow.ID);
-                        }
                         else
                         {
+                            if (prevGammaLow.KeyframesEnabled)
+                                disableal.Add(prevGammaLow.ID);
+
                             OperatorInterpolationAction action = new OperatorInterpolationAction();
                             action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
@@ -544,12 +543,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             if (!prevGammaHigh.KeyframesEnabled)
                                 enableal.Add(prevGammaHigh.ID);
                         }
-                        else if (prevGammaHigh.KeyframesEnabled)
-                        {
-                            disableal.Add(prevGammaHigh.ID);
-                        }
                         else
                         {
+                            if (prevGammaHigh.KeyframesEnabled)
+                                disableal.Add(prevGammaHigh.ID);
+
                             OperatorInterpolationAction action = new OperatorInterpolationAction();
                             action.type = OperatorInterpolationActionType.InsertKeyFrame;
 
