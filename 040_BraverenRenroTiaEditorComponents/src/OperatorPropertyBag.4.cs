@@ -182,9 +182,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     switch (subOp)
                     {
                         case SubPropOperator.DeleteSubProp:
-                            // deleteImportShapeId is overwritten by every bag, so only the last
-                            // bag's result is kept.
-                            bag.GetActionsForDeleteSubProp(BagItem, out obj, out deleteImportShapeId);
+                            // deleteImportShapeId is set only by the bag that found the deleted
+                            // import shape.
+                            int bagImportShapeId;
+                            bag.GetActionsForDeleteSubProp(BagItem, out obj, out bagImportShapeId);
+                            if (bagImportShapeId != -1)
+                            {
+                                deleteImportShapeId = bagImportShapeId;
+                            }
                             break;
                         case SubPropOperator.SubKeyFrameAction:
                             bag.GetSubKeyframeAction(op, BagItem as ExtendedParameterValueProperty, out obj, out tmp, getLockActions, isPanAndZoom);
@@ -542,12 +547,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                     actionList.Add(action);
 
-                    // Every other selected keyframe is moved by the same ShiftTime as well. index
+                    // Other selected keyframes are moved by the same ShiftTime as well. index
                     // counts keyframes in list order, so it is compared with SelectedSubItem to
-                    // skip the key handled just above.
+                    // skip the key handled just above; keys the outer loop moves itself are
+                    // skipped too, so each key is moved once.
                     foreach (int selKeyID in curItem.SelectedSubItem)
                     {
-                        if (index == selKeyID)
+                        if (index == selKeyID || curItem.IsKeyframeSelected(curItem.GetKeyframeIndex(curItem.Keyframes[selKeyID].key.Time)))
                         {
                             continue;
                         }
