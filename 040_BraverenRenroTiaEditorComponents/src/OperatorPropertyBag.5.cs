@@ -27,10 +27,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     foreach (OperatorPropertyBag sb in kp.Value)
                     {
-                        // Only the first sub-bag of the first entry in _subProps is ever
-                        // consulted; its answer is returned whether true or false, so later
-                        // entries are never tried.
-                        return sb.CanPasteSubKeyframe(item);
+                        // Each sub-bag is consulted in turn, and the first one that allows the
+                        // paste wins.
+                        if (sb.CanPasteSubKeyframe(item))
+                        {
+                            return true;
+                        }
                     }
                 }
                 return false;
@@ -733,8 +735,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
             foreach (int selectID in ids)
             {
                 IParameter parm = _iEP.GetParameter(selectID);
-                // This assumes every ID resolves to a parameter with a keyframe list, because parm
-                // is used without a null check.
+                // IDs that do not resolve to a parameter in this operator are skipped.
+                if (parm == null)
+                {
+                    continue;
+                }
                 foreach (Keyframe frame in parm.Keyframes)
                 {
 
