@@ -12,7 +12,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             get
             {
-                return "Position";
+                return "Transparency";
             }
         }
     }
