@@ -142,9 +142,15 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             XmlDocument document = new XmlDocument();
             document.XmlResolver = null;
-            // The clipboard text must be well-formed XML. Otherwise LoadXml throws, and CanPaste
-            // does not catch the exception.
-            document.LoadXml(ClipboardWrapper.GetText());
+            // The clipboard text must be well-formed XML. Otherwise pasting is not possible.
+            try
+            {
+                document.LoadXml(ClipboardWrapper.GetText());
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
             XmlNodeList nodeList = document.GetElementsByTagName("CopyKeyframe");
             foreach (XmlElement node in nodeList)
             {
