@@ -284,8 +284,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
         //---------------------------------------------------------------------------
         private void ApplySelectedPanZoom()
         {
-            // Throws if no item is selected yet or its Tag is not a PanZoomCommands value; tags
-            // other than Fit and Full change no zoom but still set the flags below.
+            // Does nothing if no item is selected yet; throws if its Tag is not a PanZoomCommands
+            // value; tags other than Fit and Full change no zoom but still set the flags below.
+            if (_panZoomSelectedItem == null)
+            {
+                return;
+            }
             PanZoomCommands command = (PanZoomCommands)_panZoomSelectedItem.Tag;
             switch (command)
             {
