@@ -64,12 +64,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
 					AddPath(startTime, endTime - startTime, pathId, Keyframes[startIndex].TI, ref index);
 				}
 			}
-			// Trims bars left from an earlier refresh. The bound is the count of path IDs, not of
-			// bars drawn, so a path that fails GetPathKeyframeIndex still leaves a trailing item
-			// in place.
-			while (pathTimeline.Children.Count > pathIds.Count)
+			// Trims bars left from an earlier refresh. The bound is the count of bars drawn in
+			// this refresh.
+			while (pathTimeline.Children.Count > index)
 			{
-				pathTimeline.Children.RemoveAt(pathIds.Count);
+				pathTimeline.Children.RemoveAt(index);
 			}
 		}
 
