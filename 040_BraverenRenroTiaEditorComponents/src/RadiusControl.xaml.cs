@@ -177,8 +177,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
         void OnTextBoxLostFocus(object sender, RoutedEventArgs e)
         {
             // Only whole numbers are accepted; decimals or out-of-range text revert to the current
-            // Radius. The 80 scale factor assumes the default MaxRadiusRectWidth, e.g. radius 25
-            // of max 100 gives width 20.
+            // Radius. The width is scaled to MaxRadiusRectWidth, e.g. radius 25 of max 100 gives
+            // width 20 with the default 80.
             TextBox textBox = sender as TextBox;
             int newRadus;
             bool suc = int.TryParse(textBox.Text, out newRadus);
@@ -186,7 +186,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (suc && newRadus >= this.MinRadius && newRadus <= this.MaxRadius)
             {
                 this.Radius = newRadus;
-                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * 80);
+                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * this.MaxRadiusRectWidth);
             }
             else
             {
@@ -207,7 +207,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if ((this.Radius + 1) <= this.MaxRadius)
             {
                 this.Radius += 1;
-                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * 80);
+                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * this.MaxRadiusRectWidth);
             }
         }
 
@@ -222,7 +222,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if ((this.Radius - 1) >= this.MinRadius)
             {
                 this.Radius -= 1;
-                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * 80);
+                this.RadiusRectWidth = (int)(this.Radius / this.MaxRadius * this.MaxRadiusRectWidth);
             }
         }
 
@@ -265,7 +265,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     this.RadiusRectWidth += (int)offset;
                     // Radius is derived from width, e.g. width 40 of 80 with MaxRadius 100 gives
                     // 50; MinRadius is not checked on this path.
-                    newRadius = (int)((this.RadiusRectWidth / 80) * (this.MaxRadius));
+                    newRadius = (int)((this.RadiusRectWidth / this.MaxRadiusRectWidth) * (this.MaxRadius));
                     if (newRadius != -1)
                     {
                         this.Radius = (int)newRadius;
