@@ -461,7 +461,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 typeof(TimeControl),
                 new PropertyMetadata(
                     "{0}",
-                    null,
+                    (d, e) => ((TimeControl)d).TextPropertyChangedCallback(e),
                     (d, o) => ((TimeControl)d).TextFormatCoerceValue(o)
                 )
             );
