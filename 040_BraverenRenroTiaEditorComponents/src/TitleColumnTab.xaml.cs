@@ -61,8 +61,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
         }
 
         /// <summary>
-        /// Existing tabs are reused and their data updated in place; fewer columns are never
-        /// trimmed here except when the count drops to zero or below.
+        /// Existing tabs are reused and their data updated in place; tabs beyond the current
+        /// column count are removed.
         /// </summary>
         private void RefreshItems()
         {
@@ -70,6 +70,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 _items.Clear();
                 return;
+            }
+            while (_items.Count > ColumnCount)
+            {
+                _items.RemoveAt(_items.Count - 1);
             }
             for ( int i = 0; i < ColumnCount; i++)
             {
