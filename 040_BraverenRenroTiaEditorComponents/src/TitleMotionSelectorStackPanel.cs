@@ -129,8 +129,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
         }
         /// <summary>
-        /// Returns nothing when the text or the selection list is empty, which clears all children,
-        /// so an empty selection shows no pieces at all.
+        /// Returns nothing when the text is empty or the selection list is null, which clears all
+        /// children; an empty selection still shows every piece.
         /// </summary>
         List<string> PanelChildren 
         {
@@ -139,7 +139,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 List<string> cs = new List<string>();
                 if (Text == null || Text.Length == 0)
                     return cs;
-                if (SelectedIndexs == null || SelectedIndexs.Count == 0)
+                if (SelectedIndexs == null)
                     return cs;
                 switch (this.SelectType)
                 {
