@@ -147,10 +147,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     case Motion3DSelectType.Line:
                     case Motion3DSelectType.Word:
                         {
-                            // Character, Word and Row all split into lines first; with None, a
-                            // "\r\n" pair yields an empty line between its parts because "\r"
-                            // matches before "\r\n".
-                            string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n" }, System.StringSplitOptions.None);
+                            // Character, Word and Row all split into lines first; "\r\n" is
+                            // listed first, so the pair ends one line.
+                            string[] strs = Text.Split(new string[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
                             for (int i = 0; i < strs.Length; i++)
                             {
                                 cs.Add(strs[i]);

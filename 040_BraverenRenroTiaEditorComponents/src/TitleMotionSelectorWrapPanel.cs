@@ -181,7 +181,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         break;
                     case Motion3DSelectType.Line:
                         {
-                            string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n" }, System.StringSplitOptions.None);
+                            string[] strs = Text.Split(new string[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
                             for (int i = 0; i < strs.Length; i++)
                             {
                                 cs.Add(new TitleMotionSelectorItem() { StringValue = strs[i], Index = i, IsSelected = SelectedIndexs.Contains(i + StartIndex), SelectType = Motion3DSelectType.Line });
@@ -223,7 +223,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         }
                     case Motion3DSelectType.Line:
                         {
-                            string[] strs = Text.Split(new string[] { "\r", "\n", "\r\n" }, System.StringSplitOptions.None);
+                            string[] strs = Text.Split(new string[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
                             return strs.Length;
                         }
                     case Motion3DSelectType.Layer:
