@@ -175,7 +175,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
         private void OnlayerModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (this._layerModel == null)
+            // Before the template is applied there is no panel; OnApplyTemplate refreshes motions
+            // and the group shadow itself.
+            if (this._layerModel == null || this.Timelinepanel == null)
             {
                 return;
             }
