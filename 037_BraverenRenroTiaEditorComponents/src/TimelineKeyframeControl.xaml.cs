@@ -276,6 +276,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private bool CanExecuteDeleteFromShortcut(Object parameter)
         {
             var property = this.DataContext as ExtendedParameterValueProperty;
+            if (property == null)
+                return false;
             foreach (var index in property.SelectedSubItem)
             {
                 //First keyframe can not be deleted

@@ -923,6 +923,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
         private bool CanExecuteDeleteFromShortcut(object parameter)
         {
             ExtendedTitleParameterValueProperty data = this.DataContext as ExtendedTitleParameterValueProperty;
+            if (data == null)
+                return false;
             foreach (var key in data.SelectedSubItem)
             {
                 // Selection index 0 is the first keyframe, which the shortcut never deletes,
