@@ -137,6 +137,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (!bInserted)
                     node.Children.Add(treeNode);
             }
+            else
+            {
+                node.Children.Add(treeNode);
+            }
         }
 
         /// <summary>
