@@ -63,7 +63,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             DependencyProperty.Register("Win32DisplayMode", typeof(bool), typeof(BraverenInlay), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(OnWin32DisplayModePropertyChanged)));
 
         public static readonly DependencyProperty TriggerWin32DisplayModeProperty =
-            DependencyProperty.Register("TriggerWin32DisplayMode", typeof(bool), typeof(BraverenInlay), new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(OnTriggerWin32DisplayModePropertyChanged)));
+            DependencyProperty.Register("TriggerWin32DisplayMode", typeof(bool), typeof(BraverenInlay), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(OnTriggerWin32DisplayModePropertyChanged)));
 
         public static readonly DependencyProperty ScalingModeProperty =
             DependencyProperty.Register("ScalingMode", typeof(BitmapScalingMode), typeof(BraverenInlay), new FrameworkPropertyMetadata(BitmapScalingMode.Unspecified, FrameworkPropertyMetadataOptions.None, new PropertyChangedCallback(OnScalingModeChanged)));
@@ -137,8 +137,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         public double InternalAspectRatio
         {
-            get { return (double)GetValue(AspectRatioProperty); }
-            set { SetValue(AspectRatioProperty, value); }
+            get { return (double)GetValue(InternalAspectRatioProperty); }
+            set { SetValue(InternalAspectRatioProperty, value); }
         }
 
         public double PixelAspect
@@ -702,6 +702,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // stop the overlap-detector timer
             mOverlapTimer.Stop();
             mSwitchTimer.Stop();
+            mWin32InlaySizeTimer.Stop();
 
             if (mWPFInlay != null)
             {
