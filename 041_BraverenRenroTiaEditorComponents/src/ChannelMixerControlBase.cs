@@ -69,7 +69,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         DependencyProperty.Register("Channels",
                         typeof(uint),
                         typeof(ChannelMixerControlBase),
-                        new UIPropertyMetadata(null));
+                        new UIPropertyMetadata(0u));
         /// <summary>
         /// Stored as uint so that values bound from uint parameters need no conversion.
         /// </summary>
@@ -84,7 +84,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         DependencyProperty.Register("SampleType",
                         typeof(AudioType),
                         typeof(ChannelMixerControlBase),
-                        new UIPropertyMetadata(null));
+                        new UIPropertyMetadata(AudioType.None));
         public AudioType SampleType
         {
             get { return (AudioType)GetValue(SampleTypeProperty); }
