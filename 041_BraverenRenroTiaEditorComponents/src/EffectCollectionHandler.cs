@@ -309,16 +309,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 return false;
 
             int iPos = -1;
-            // Only SourceEffects is looked up in its own list. Every other usage is looked up in
-            // the correction list, while the delete still uses the caller's usage as ListType. If
-            // the effect is not found, the position is -1 and the call returns false.
+            // Each usage is looked up in its own list, and the delete uses the same usage as
+            // ListType. If the effect is not found, the position is -1 and the call returns false.
             if (use == EffectUsage.Effects)
             {
                 iPos = FindSourceEffectPos(source, effectID, cat);
             }
             else
             {
-                iPos = FindCorrectionPos(source, effectID, cat);
+                iPos = FindOperatorPos(source, effectID, 0, use, cat);
             }
             return RemoveEffect(source, iPos, use, CommandSequence);
         }
@@ -491,7 +490,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 for (int i = 0; i < iEC.Count; i++)
                 {
                     IOperatorProperty oper = iEC[i].GetProperty(cat);
-                    if (oper.ID == iEP.ID)
+                    if (oper != null && oper.ID == iEP.ID)
                     {
                         foundEffect = iEC[i];
                         iPos = i;
