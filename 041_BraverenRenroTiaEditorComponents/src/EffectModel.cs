@@ -2803,8 +2803,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         using (FileStream fs = new FileStream(filePath, FileMode.Create))
         {
-          // The file is written in the system default ANSI encoding.
-          Byte[] txt = Encoding.Default.GetBytes(preset);
+          // The file is written as UTF-8, the encoding assumed when it is loaded without a declaration.
+          Byte[] txt = Encoding.UTF8.GetBytes(preset);
           fs.Write(txt, 0, txt.Length);
           fs.Flush();
           fs.Close();
