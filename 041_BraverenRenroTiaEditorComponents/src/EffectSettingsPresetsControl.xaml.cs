@@ -199,14 +199,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     // Indices past the model's own presets refer to user presets saved as files,
                     // so those are loaded from disk. For example, with 3 built-in entries, index 3
                     // is the first saved file.
+                    ExtendedPresetListEntry selected = value >= 0 ? _presetList[_presetIndex] : null;
                     if (_presetIndex >= model.Presets.Count)
                     {
                         string presetPath = EffectModel.GetSavePath(_presetList[_presetIndex].PresetName, _directoryPath);
                         EffectModel.ApplyCustomPreset(model, presetPath, GetCurEditAudioCorrections(), null, LoadFileFailed);
                     }
-                    if (value >= 0)
+                    if (value >= 0 && _presetList.Contains(selected))
                     {
-                        model.CurrentPreset = _presetList[_presetIndex];
+                        model.CurrentPreset = selected;
                     }
                     OnPropertyChanged("PresetIndex");
                 }
@@ -289,12 +290,18 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             string text = StringTranslator.GetString("Corrections.Audio.FileDeleted");
             BraverenMessageBox.Show(Application.Current.MainWindow, text, title, MessageBoxButton.OK);
 
-            // Drop the entry.
+            // Drop the entry; the selection falls back to the first entry.
             if (_presetList.Count > _presetIndex)
             {
                 // Removes the entry that failed to load; the count check skips the removal if
                 // _presetIndex is past the end of the list.
                 _presetList.RemoveAt(_presetIndex);
+                _presetIndex = 0;
+                if (model != null)
+                {
+                    model.PresetIndex = _presetIndex;
+                }
+                OnPropertyChanged("PresetIndex");
             }
         }
     }
