@@ -716,7 +716,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			IEffectCollection iefcoll = SourceEffects;
 			return pos1 >= 0 && iefcoll.Count > pos1 &&
 				   pos2 >= 0 && iefcoll.Count > pos2 &&
-				   EffectCollectionHandler.MoveEffect(_ParentSequence, _ParentTrack, _Source.As<IBaseClip>(), pos1, pos2, _CommandSequence);
+				   EffectCollectionHandler.MoveEffect(_Source, pos1, pos2, EffectUsage.Effects, _CommandSequence, true);
 		}
 
 		///<summary>
