@@ -145,13 +145,13 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
                     }
                 }
                 if (Selected != -1) {
-                    // This writes the field directly, so _CropAspect and the parameter bag are not
-                    // updated to the loaded aspect.
-                    _CropAspectEnum = Selected;
+                    // The property setter also updates _CropAspect and the parameter bag to the
+                    // loaded aspect.
+                    CropAspectEnum = Selected;
                 }
             }
             if (parameters.HasAttribute("InvertAspect")) {
-                _InvertAspect = Convert.ToBoolean(parameters.GetAttribute("InvertAspect"));
+                InvertAspect = Convert.ToBoolean(parameters.GetAttribute("InvertAspect"));
             }
             return true;
         }
