@@ -140,13 +140,13 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
 						result = new CroppedBitmap(result, rect);
 					}
-					_PreviewImage = result;
-					_PreviewImage.Freeze();
+					result.Freeze();
 				}
 
 				// When StartPoint is later than preview scaling, the cached _PreviewImage from an
 				// earlier run is reused unchanged.
-				result = _PreviewImage;
+				if (StartPoint > ImageViewerStartPoint.StartAtPreviewScaling)
+					result = _PreviewImage;
 
 				// create result image from Result rect
 				ResDebug.wPrintf(RD.User, RD.PIMMessage, "ImageViewer.RenderBeforeImage Copy result\n");
@@ -389,17 +389,20 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				catch (Exception exception)
 				{
 					ResDebug.wPrintf(RD.User, RD.Error, "ImageViewer.TransformPreview EXCEPTION while reducing source image size\n" + exception.ToString() + "\n");
+					result = null;
 				}
 			}
 			catch (Exception ex)
 			{
 				ResDebug.wPrintf(RD.User, RD.Error, "ImageViewer.TransformPreview EXCEPTION " + ex.ToString() + "\n");
+				result = null;
 			}
 
-			// Also runs after a caught exception. result may then hold only a partial stage, or a
-			// null that makes Freeze throw.
+			// Also runs after a caught exception. result is then null, so no partial stage is
+			// kept as the result.
 			_ResultImage = result;
-			_ResultImage.Freeze();
+			if (_ResultImage != null)
+				_ResultImage.Freeze();
 
 			ResDebug.wPrintf(RD.User, RD.PIMMessage, "ImageViewer.TransformPreview in thread " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString() + " finished.\n");
 		}
