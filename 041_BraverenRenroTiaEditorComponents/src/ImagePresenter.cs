@@ -342,7 +342,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 				using( StreamGeometryContext sgc = geo.Open() )
 				{
 					// circuration starts at 1 and counts each LineTo. The walk stops when StopPt
-					// is reached or after at most six segments. When it ends at exactly 6, the
+					// is reached or after at most six segments. When StopPt was not reached, the
 					// method returns before the clip and splitter are updated, so both keep their
 					// previous state.
 					int circuration = 1;
@@ -359,7 +359,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 						}
 						StartPt = nextPoint;
 					} while( StartPt != StopPt && circuration < 7 );
-					if( circuration == 6 )
+					if( StartPt != StopPt )
 						return;
 				}
 				geo.FillRule = FillRule.Nonzero;
