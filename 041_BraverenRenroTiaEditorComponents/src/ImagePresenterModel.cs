@@ -285,6 +285,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             OnPropertyChanged("UserImage");
             _OriginalImage = null;
             _FullSizeDisplayImage = null;
+            DisplaySplitImage = null;
             if (_PnZ != null)
             {
                 // An empty size first clears the pan-and-zoom state; the real size is set after
@@ -560,6 +561,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                 return;
             }
             AddOperatorToUserOperations(_UserOperations, op, ProcessingOrder);
+            if (op is IImageGeometryOperator)
+            {
+                RenderBeforeImage(); // because geometric transformation measurements now differ
+            }
             UpdateGeometricConsumers();
             TriggerResizeOrRerender(ImageViewerStartPoint.StartAtUserOperations);
         }
@@ -1231,7 +1236,15 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
         internal void TransformPreviewAsync(ImageViewer i)
         {
-            i.TransformPreview();
+            try
+            {
+                i.TransformPreview();
+            }
+            catch (Exception ex)
+            {
+                i.Cancel = true;
+                ResDebug.wPrintf(RD.User, RD.Error, "ImagePresenterModel.TransformPreviewAsync EXCEPTION " + ex.ToString() + "\n");
+            }
 
             AsyncImageViewer asv = TransformPreviewAsyncPerformed;
 
