@@ -43,5 +43,15 @@ namespace Tests.EditorBase
             Assert.Equal(new[] { "A", "b", "c" }, System.Linq.Enumerable.Select(tree.RootNode.Children, n => n.Name));
             Assert.Throws<System.Exception>(() => tree.InsertNodeInstance("d", new TreeNode(), tree.RootNode.Children[0], true));
         }
+
+        [Fact]
+        public void AnUnsortedTreeAppendsAProjectBin()
+        {
+            TreeBuilder<TreeNode> tree = new TreeBuilder<TreeNode>();
+            TreeNode bin = new TreeNode();
+            tree.AddProjrctBinNodeInstance("Holiday", bin);
+
+            Assert.Same(bin, Assert.Single(tree.RootNode.Children));
+        }
     }
 }
