@@ -1,6 +1,7 @@
 extern alias CommandSequence;
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using Xunit;
@@ -97,6 +98,50 @@ namespace Tests.Commands
         }
 
         [Fact]
+        public void ACommandThatThrowsLeavesTheSequenceFreeForTheNext()
+        {
+            Assert.Throws<NotSupportedException>(() => _sequence.Execute(new ThrowingCommand()));
+
+            _sequence.Execute(Create(7));
+            Assert.Equal(7, SetValueCommand.Document);
+            Assert.Equal(1u, _sequence.UndoCount);
+        }
+
+        [Fact]
+        public void ABackgroundCommandThatThrowsStillCallsBackAndStaysCompleted()
+        {
+            var calledBack = new ManualResetEvent(false);
+            IAsyncResult result = _sequence.ExecuteAsync(new ThrowingCommand(), r => calledBack.Set(), null);
+
+            Assert.True(calledBack.WaitOne(5000));
+            // Every wait sees the completion, not only the first one.
+            Assert.True(result.AsyncWaitHandle.WaitOne(5000));
+            Assert.True(result.AsyncWaitHandle.WaitOne(5000));
+        }
+
+        [Fact]
+        public void ASimulatedUndoCuedBehindAnotherSimulationRunsAsUndo()
+        {
+            BlockingCommand.Started.Reset();
+            BlockingCommand.Release.Reset();
+            var running = new BlockingCommand { Simulate = true };
+            running.Value = 5;
+            _sequence.ExecuteAsync(running, null, null);
+            Assert.True(BlockingCommand.Started.WaitOne(5000));
+
+            // While the first simulation runs, the undo waits in the executer's cue.
+            ISetValueCommand cued = Create(9);
+            cued.Simulate = true;
+            var sequence = (CommandSequence::Braveren.TaltaNia.CCommandSequence)_sequence;
+            IAsyncResult result = sequence.UndoAsync(new CommandSequence::Braveren.TaltaNia.CCommandInfo(0, "Tests", (ICommandControl)cued), null, null);
+            BlockingCommand.Release.Set();
+
+            Assert.True(result.AsyncWaitHandle.WaitOne(5000));
+            // Undo restores the old value the cued command holds (0); Do would have set 9.
+            Assert.Equal(0, SetValueCommand.Document);
+        }
+
+        [Fact]
         public void RegistryRefusesWhatItCannotRecordAndForgetsUnregisteredClasses()
         {
             // Undo keeps commands serialized, so a class that cannot be serialized is refused.
@@ -107,6 +152,29 @@ namespace Tests.Commands
 
         class NotSerializableCommand : SetValueCommand
         {
+        }
+
+        [Serializable]
+        class BlockingCommand : SetValueCommand
+        {
+            public static readonly ManualResetEvent Started = new ManualResetEvent(false);
+            public static readonly ManualResetEvent Release = new ManualResetEvent(false);
+
+            public override void Do()
+            {
+                Started.Set();
+                Release.WaitOne(5000);
+                base.Do();
+            }
+        }
+
+        [Serializable]
+        class ThrowingCommand : SetValueCommand
+        {
+            public override void Do()
+            {
+                throw new NotSupportedException("The engine refused the edit.");
+            }
         }
 
         class ErrorHandler : ICommandErrorHandler
