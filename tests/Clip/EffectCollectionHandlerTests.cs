@@ -45,6 +45,37 @@ namespace Tests.Clip
         }
 
         [Fact]
+        public void AColourEffectIsFoundAndRemovedInTheColourList()
+        {
+            IOperatorProperty property = Fake<IOperatorProperty>.Of((name, args) => name == "get_ID" ? (object)ImageOperator.Image2dID : null);
+
+            Assert.True(EffectCollectionHandler.RemoveEffect(SourceWithColour(property), ImageOperator.Image2dID, EffectUsage.Colors, Braveren.TaltaNia.SourceCategories.Video, _sequence));
+            Assert.Equal(1u, _sequence.UndoCount);
+        }
+
+        [Fact]
+        public void AnEffectWithoutThePropertyOfTheCategoryIsPassedOver()
+        {
+            IOperatorProperty edited = Fake<IOperatorProperty>.Of((name, args) => name == "get_Parameters" ? new System.Collections.Generic.List<IParameter>() : null);
+
+            // No match: the property set would be added as a new effect, whose command is not registered here.
+            Assert.False(EffectCollectionHandler.SetEffectProperty(SourceWithColour(null), edited, EffectUsage.Colors, Braveren.TaltaNia.SourceCategories.Video, _sequence));
+        }
+
+        /// <summary>A source whose colour list holds one effect with the given property, and whose correction list is empty.</summary>
+        ISource SourceWithColour(IOperatorProperty property)
+        {
+            NGID id = ObjectIds.Of(_doc, 1);
+            IEffect effect = Fake<IEffect>.Of((name, args) => name == "GetProperty" ? property : null);
+            IEffectCollection colours = Fake<IEffectCollection>.Of((name, args) => name == "get_Count" ? (object)1 : name == "get_Item" ? effect : null);
+            IEffectCollection corrections = Fake<IEffectCollection>.Of((name, args) => name == "get_Count" ? (object)0 : null);
+            return Fake<ISource>.Of((name, args) =>
+                name == "get_ObjectId" ? (object)id :
+                name == "As<IColors>" ? Fake<IColors>.Of((n, a) => n == "get_Colors" ? colours : null) :
+                name == "As<ICorrections>" ? (object)Fake<ICorrections>.Of((n, a) => n == "get_Corrections" ? corrections : null) : null);
+        }
+
+        [Fact]
         public void ACorrectionNotInTheListIsNotRemoved()
         {
             Assert.False(EffectCollectionHandler.RemoveEffect(_source, ImageOperator.Image2dID, EffectUsage.Corrections, Braveren.TaltaNia.SourceCategories.Video, _sequence));
