@@ -247,7 +247,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var curGraph = curSelectGraph as MaskGraphMultiPolygon;
                 canvas.RemoveGraphics(_dropper);
-                System.Windows.Media.CompositionTarget.Rendering -= _dropper.CompositionTarget_Rendering;
+                _dropper.StopRendering();
                 if (curGraph != null)
                 {
                     for (int i = 0; i < _dropper.ActualContorsPointList.Count; i++)
@@ -263,7 +263,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var curGraph = curSelectGraph as MaskGraphFreehand;
                 canvas.RemoveGraphics(_dropper);
-                System.Windows.Media.CompositionTarget.Rendering -= _dropper.CompositionTarget_Rendering;
+                _dropper.StopRendering();
                 if (curGraph != null)
                 {
                     curGraph.AddToBoundaryPointList(_dropper.ActualContorsPointList, false);
@@ -275,7 +275,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 var curGraph = curSelectGraph as MaskGraphBrush;
                 canvas.RemoveGraphics(_dropper);
-                System.Windows.Media.CompositionTarget.Rendering -= _dropper.CompositionTarget_Rendering;
+                _dropper.StopRendering();
                 if (curGraph != null)
                 {
                     int outWidth = 0;

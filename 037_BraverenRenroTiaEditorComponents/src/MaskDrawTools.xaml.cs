@@ -1883,7 +1883,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     MaskDrawingCanvas canvas = this.DrawingCanvas as MaskDrawingCanvas;
                     canvas.RemoveGraphics(dropper);
-                    CompositionTarget.Rendering -= dropper.CompositionTarget_Rendering;
+                    dropper.StopRendering();
                 }
 
 

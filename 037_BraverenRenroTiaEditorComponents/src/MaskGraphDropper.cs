@@ -291,6 +291,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }));
         }
         /// <summary>
+        /// Detaches the per-frame handler that the constructor attached, once the dropper is
+        /// removed from its canvas.
+        /// </summary>
+        public void StopRendering()
+        {
+            CompositionTarget.Rendering -= CompositionTarget_Rendering;
+        }
+        /// <summary>
         /// Drains the highlight request raised by HighLightDrop. The request flag is cleared before
         /// the work starts, so a move that arrives during RefreshHL schedules one more refresh.
         /// </summary>
@@ -862,7 +870,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (container != null && containerIndex != -1 && dropperGraph != null)
             {
                 MaskCanvas.RemoveGraphics(dropperGraph);
-                CompositionTarget.Rendering -= dropperGraph.CompositionTarget_Rendering;
+                dropperGraph.StopRendering();
 
                 MaskCanvas.SelectGraph(containerIndex);
                 for (int i = 0; i < dropperGraph.ActualContorsPointList.Count; i++)
