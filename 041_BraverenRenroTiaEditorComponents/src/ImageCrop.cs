@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Xml;
@@ -92,19 +93,19 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
             XmlElement parameters = doc.CreateElement("Parameters");
 
             XmlAttribute attrLeft = doc.CreateAttribute("Left");
-            attrLeft.Value = _CropLeft.ToString();
+            attrLeft.Value = _CropLeft.ToString(CultureInfo.InvariantCulture);
             parameters.Attributes.Append(attrLeft);
 
             XmlAttribute attrTop = doc.CreateAttribute("Top");
-            attrTop.Value = _CropTop.ToString();
+            attrTop.Value = _CropTop.ToString(CultureInfo.InvariantCulture);
             parameters.Attributes.Append(attrTop);
 
             XmlAttribute attrRight = doc.CreateAttribute("Right");
-            attrRight.Value = _CropRight.ToString();
+            attrRight.Value = _CropRight.ToString(CultureInfo.InvariantCulture);
             parameters.Attributes.Append(attrRight);
 
             XmlAttribute attrBottom = doc.CreateAttribute("Bottom");
-            attrBottom.Value = _CropBottom.ToString();
+            attrBottom.Value = _CropBottom.ToString(CultureInfo.InvariantCulture);
             parameters.Attributes.Append(attrBottom);
 
             XmlAttribute attrAspect = doc.CreateAttribute("ForcedAspectRatio");
@@ -129,10 +130,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
                 return true;
             }
 
-                        if (parameters.HasAttribute("Left")) _CropLeft = Convert.ToDouble(parameters.GetAttribute("Left"));
-            if (parameters.HasAttribute("Top")) _CropTop = Convert.ToDouble(parameters.GetAttribute("Top"));
-            if (parameters.HasAttribute("Right")) _CropRight = Convert.ToDouble(parameters.GetAttribute("Right"));
-            if (parameters.HasAttribute("Bottom")) _CropBottom = Convert.ToDouble(parameters.GetAttribute("Bottom"));
+                        if (parameters.HasAttribute("Left")) _CropLeft = ParseDouble(parameters.GetAttribute("Left"));
+            if (parameters.HasAttribute("Top")) _CropTop = ParseDouble(parameters.GetAttribute("Top"));
+            if (parameters.HasAttribute("Right")) _CropRight = ParseDouble(parameters.GetAttribute("Right"));
+            if (parameters.HasAttribute("Bottom")) _CropBottom = ParseDouble(parameters.GetAttribute("Bottom"));
             if (parameters.HasAttribute("ForcedAspectRatio")) {
                 // select enum that matches gievn string
                 string AspectName = parameters.GetAttribute("ForcedAspectRatio");
@@ -154,6 +155,14 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
                 InvertAspect = Convert.ToBoolean(parameters.GetAttribute("InvertAspect"));
             }
             return true;
+        }
+
+        // Written with the invariant culture; a value that an older file wrote in the machine's
+        // culture is read in that culture.
+        static double ParseDouble(string text) {
+            double value;
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) value = Convert.ToDouble(text);
+            return value;
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -71,7 +72,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 		{
 			System.Xml.XmlElement e1 = doc.CreateElement("Parameters");
 			System.Xml.XmlAttribute attr1 = doc.CreateAttribute("Angle");
-			attr1.Value = this._straightenHelper.Angle.ToString();
+			attr1.Value = this._straightenHelper.Angle.ToString(CultureInfo.InvariantCulture);
 			e1.Attributes.Append(attr1);
 			return e1;
 		}
@@ -81,7 +82,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			System.Xml.XmlElement e1 = (System.Xml.XmlElement)xml.FirstChild;
 			if(e1 == null) return true;
 			if(!e1.HasAttribute("Angle")) return true;
-			this._straightenHelper.ApplyAngle(Convert.ToDouble(e1.GetAttribute("Angle")));
+			string angleText = e1.GetAttribute("Angle");
+			double angleValue;
+			if(!double.TryParse(angleText, NumberStyles.Float, CultureInfo.InvariantCulture, out angleValue)) angleValue = Convert.ToDouble(angleText);
+			this._straightenHelper.ApplyAngle(angleValue);
 			return true;
 		}
 		#endregion
