@@ -179,7 +179,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
                 // Runs the reset path once to try to get a usable front buffer before giving up.
                 if (!mD3DImage.IsFrontBufferAvailable)
-                    OnIsFrontBufferAvailableChanged(this, new DependencyPropertyChangedEventArgs());
+                    ResetD3DImage(true);
 
                 //Check for front buffer availability
                 if (!mD3DImage.IsFrontBufferAvailable)
