@@ -880,7 +880,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     MTime diff = seekOffset - Properties.SelectedKeyframeList[i].Time;
                     // find the first keyframe that has a time greater than the current position.
                     // which is usually the one just after it in time
-                    if (diff < 0)
+                    if (diff < 0 || (diff == MTime.Zero && seekOffset != cur))
                     {
                         best = Properties.SelectedKeyframeList[i].Time;
                         best_i = i;
