@@ -99,7 +99,7 @@ public class KeyframesControlBase : ListBox, INotifyPropertyChanged
         int selcount = 0;
         foreach (KeyframeList lst in kfParams)
         {
-            if (lst.ParameterID == _drag_param_id)
+            if (lst.ParameterID == param_id)
             {
                 // A negative key_idx means the press was on the row, not on a key, and counts as
                 // inside the selection.
