@@ -87,6 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             if (Model != null && Model.TimelineModel != null)
             {
+                Model.TimelineModel.PropertyChanged -= TimelineModel_PropertyChanged;
                 Model.TimelineModel.PropertyChanged += TimelineModel_PropertyChanged;
             }
         }
