@@ -53,9 +53,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             {
                 ObservableCollection<int> selectedMarkersIdx = values[0] as ObservableCollection<int>;
                 markerIdx = (int)values[1];
-                // The inactive variant is used when the index is in the collection, and the active
+                // The active variant is used when the index is in the collection, and the inactive
                 // one otherwise.
-                isActiveColor = !selectedMarkersIdx.Contains(markerIdx);
+                isActiveColor = selectedMarkersIdx.Contains(markerIdx);
             }
             // The border parameter gives white for any resolved index and null otherwise, whatever
             // the active state.
