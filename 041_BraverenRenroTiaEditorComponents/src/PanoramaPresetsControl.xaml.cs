@@ -460,11 +460,18 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             DirectoryInfo directoryInfo = GetDefaultFolder();
             foreach (var item in directoryInfo.GetFiles())
             {
-                // Each file is loaded only to parse it. A malformed file throws here and stops the
-                // loop, so files after it are not listed either.
+                // Each file is loaded only to parse it. A file that fails to load is skipped and
+                // not listed.
                 XmlDocument doc = new XmlDocument();
                 string fileName = Path.Combine(item.DirectoryName, item.Name);
-                doc.Load(fileName);
+                try
+                {
+                    doc.Load(fileName);
+                }
+                catch (System.Exception)
+                {
+                    continue;
+                }
                 XmlElement root = doc.FirstChild as XmlElement;
 
                 AddItem(Path.GetFileNameWithoutExtension(item.Name));
@@ -575,9 +582,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     tmpFile = Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
                     doc.Save(tmpFile);
 
-                    // This loop repeats until delete, copy and cleanup all succeed without an
-                    // exception. Any persistent failure, such as a locked or read-only target,
-                    // keeps the UI thread spinning here with no exit.
+                    // Delete, copy and cleanup are tried once. A failure, such as a locked or
+                    // read-only target, ends the attempt without saving.
                     while (true)
                     {
                         try
@@ -596,7 +602,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                         }
                         catch (System.Exception)
                         {
-                            continue;
+                            break;
                         }
                         break;
                     }
