@@ -1518,7 +1518,10 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     // first-insertion order. Updates to an existing entry do not move it. The
                     // oldest inserted asset is evicted first once the list passes iHistoryEntries.
                     mapMarkInOut.Add(ClipGuid, clipHistory);
-                    listMarkInOut.Add(ClipGuid);
+                    if (!listMarkInOut.Contains(ClipGuid))
+                    {
+                        listMarkInOut.Add(ClipGuid);
+                    }
 
                     // Keeps at most 1000 remembered assets. Adding the 1001st entry drops list[0]
                     // and its map entry, leaving 1000.
