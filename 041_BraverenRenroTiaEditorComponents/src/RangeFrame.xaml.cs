@@ -79,7 +79,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             // start, as a share of the visible span. Visible start 10 s, player start 30 s, span
             // 100 s and width 500 px give 100 px.
             RangeRect.Margin = new Thickness(((PlayerVisibleStartTime - VisibleStartTime) / VisibleTimespan) * this.ActualWidth, 0, 0, 0);
-            RangeRect.Width = ((PlayerVisibleTimespan - VisibleStartTime) / VisibleTimespan) * this.ActualWidth;
+            RangeRect.Width = (PlayerVisibleTimespan / VisibleTimespan) * this.ActualWidth;
         }
         #endregion //DrawingMembers
     }
