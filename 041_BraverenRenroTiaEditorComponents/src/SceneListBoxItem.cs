@@ -33,6 +33,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
       // Moves focus here so the control receives the Delete key. Unhandled, so the event keeps
       // routing.
       FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this), this);
+      base.OnMouseLeftButtonDown(e);
       e.Handled = false;
     }
 
