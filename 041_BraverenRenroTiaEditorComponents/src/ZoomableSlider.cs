@@ -139,7 +139,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 						// Chosen so that dragging the left grip to the control's left edge adds
 						// exactly the hidden time. With range 100, visible 40 and the mouse at 150
 						// px, this gives 0.4 s per pixel, and 150 px to the left adds 60 s.
-						this.Factor = (range - this.VisibleTimespan) / e.GetPosition(this).X;
+						this.Factor = (range - this.VisibleTimespan) / Math.Max(1, e.GetPosition(this).X);
 					}
 				}
 				else if (CurrPos > this.ThumbWidth - 18)
@@ -156,7 +156,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 					else
 					{
 						// Same rule, measured to the right edge: reaching it adds the hidden time.
-						this.Factor = -(range - this.VisibleTimespan) / (this.dSliderWidth - e.GetPosition(this).X);
+						this.Factor = -(range - this.VisibleTimespan) / Math.Max(1, this.dSliderWidth - e.GetPosition(this).X);
 					}
 				}
 				else
