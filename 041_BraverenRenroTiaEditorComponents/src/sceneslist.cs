@@ -370,6 +370,10 @@ public class ScenesList : System.Collections.ObjectModel.ObservableCollection<Sc
     {
       UpdateSceneImpl(iIdx);
     }
+    else if (Count > 0)
+    {
+      UpdateSceneImpl(Count - 1);
+    }
   }
 
 
