@@ -655,9 +655,14 @@ namespace Attributepanel.ViewModels
         /// </summary>
         void GetBevelObject(Title3DRenderTarget title3DRenderTarget)
         {
-            // A target that is neither a title nor graphics leaves both fields at their previous
-            // values.
-            if (title3DRenderTarget.GetObjectType() == ObjectType.Title)
+            // A null target clears both fields; a target that is neither a title nor graphics
+            // leaves both fields at their previous values.
+            if (title3DRenderTarget == null)
+            {
+                _title3DTitle = null;
+                _title3DGraphics = null;
+            }
+            else if (title3DRenderTarget.GetObjectType() == ObjectType.Title)
             {
                 _title3DTitle = (Title3DTitle)title3DRenderTarget;
                 _title3DGraphics = null;
