@@ -435,6 +435,10 @@ namespace Attributepanel.ViewModels
         private void ExecuteShowSpecularColorPickerCommand(object obj)
         {
             Title3DAdapter.Double3Value selectedColor = null;
+            if (Title3DRenderTarget.GetFaceCount() <= (int)_displayColorFaceType)
+            {
+                return;
+            }
             AnimateDouble3Value oldKeys = Title3DRenderTarget.GetSpecularColor((Int32)_displayColorFaceType);
             if (oldKeys.GetKeyframeCount() > 0)
             {
