@@ -582,6 +582,7 @@ namespace Attributepanel.ViewModels
                     this.Notify("AmbientLightStaturationValue");
                     this.Notify("AmbientLightHueValue");
 
+                    Document.PrepareDoAction();
                     // The colour object returned by GetColor is modified in place. Each byte is
                     // scaled to 0 to 1, so 128 becomes about 0.502.
                     Title3DAmbientLight.GetColor().SetDouble3(
@@ -683,9 +684,9 @@ namespace Attributepanel.ViewModels
                 //重用SubViewModels时 需要解除之前数据的关联事件
                 foreach (TitleLightAttributeSubViewModel childViewModel in this.LightSubViewModels)
                 {
-                    childViewModel.TitleAttributeChangedEvent -= this.TitleAttributeChangedEvent;
-                    childViewModel.PreviewPlayerStatusChangedEvent -= this.PreviewPlayerStatusChangedEvent;
-                    childViewModel.SelectTargetTitleWindowServiceEvent -= SelectTargetTitleWindowServiceEvent;
+                    childViewModel.TitleAttributeChangedEvent -= this.OnChildTitleAttributeChanged;
+                    childViewModel.PreviewPlayerStatusChangedEvent -= this.OnChildPreviewPlayerStatusChanged;
+                    childViewModel.SelectTargetTitleWindowServiceEvent -= this.OnChildSelectTargetTitleWindowService;
                 }
 
                 this.LightSubViewModels.Clear();
@@ -697,13 +698,12 @@ namespace Attributepanel.ViewModels
                 {
                     TitleLightAttributeSubViewModel childViewModel = new TitleLightAttributeSubViewModel(WorkSpace, WorkSpace.GetLight(index));
 
-                    // Adding the event's current delegate copies today's subscriber list into the
-                    // child. Handlers subscribed to this panel after LoadData are not reached by
-                    // the children's events, and the matching -= above removes only that same
-                    // list.
-                    childViewModel.TitleAttributeChangedEvent += this.TitleAttributeChangedEvent;
-                    childViewModel.PreviewPlayerStatusChangedEvent += this.PreviewPlayerStatusChangedEvent;
-                    childViewModel.SelectTargetTitleWindowServiceEvent += this.SelectTargetTitleWindowServiceEvent;
+                    // The children's events are forwarded through this panel's own events, so
+                    // handlers subscribed to this panel after LoadData are reached as well, and the
+                    // matching -= above removes the same forwarding handlers.
+                    childViewModel.TitleAttributeChangedEvent += this.OnChildTitleAttributeChanged;
+                    childViewModel.PreviewPlayerStatusChangedEvent += this.OnChildPreviewPlayerStatusChanged;
+                    childViewModel.SelectTargetTitleWindowServiceEvent += this.OnChildSelectTargetTitleWindowService;
 
                     this.LightSubViewModels.Add(childViewModel);
                 }
@@ -722,6 +722,27 @@ namespace Attributepanel.ViewModels
                 // Notified last because the getter reads the list rebuilt above.
                 this.Notify("CurrentLight");
             }
+        }
+
+        private void OnChildTitleAttributeChanged(object sender, TitleAttributeChangedEventArgs e)
+        {
+            EventHandler<TitleAttributeChangedEventArgs> handler = this.TitleAttributeChangedEvent;
+            if (handler != null)
+                handler(sender, e);
+        }
+
+        private void OnChildPreviewPlayerStatusChanged(object sender, PreviewPlayerStatusChangedEventArgs e)
+        {
+            EventHandler<PreviewPlayerStatusChangedEventArgs> handler = this.PreviewPlayerStatusChangedEvent;
+            if (handler != null)
+                handler(sender, e);
+        }
+
+        private void OnChildSelectTargetTitleWindowService(object sender, WindowServiceEventArgs e)
+        {
+            EventHandler<WindowServiceEventArgs> handler = this.SelectTargetTitleWindowServiceEvent;
+            if (handler != null)
+                handler(sender, e);
         }
 
         /// <summary>
@@ -781,6 +802,7 @@ namespace Attributepanel.ViewModels
                 return;
             }
 
+            Document.PrepareDoAction();
             // This requires Title3DAmbientLight to be loaded; a slider change before LoadData
             // throws.
             this.Title3DAmbientLight.GetColor().SetDouble3(
