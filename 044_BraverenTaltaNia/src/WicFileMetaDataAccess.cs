@@ -33,7 +33,7 @@ namespace Braveren.TaltaNia
         {
             try
             {
-                return new WicWritableMetaData(fileName);
+                return new WicWritableMetaData(fileName, mode);
             }
             catch (Exception)
             {

@@ -13,9 +13,17 @@ namespace Braveren.TaltaNia
     /// </summary>
     public class WicWritableMetaData : WicReadOnlyMetaData, IFileMetaData
     {
+        private FileMetaDataWriteMode _mode;
+
         internal WicWritableMetaData(string fileName)
             : base(fileName)
         {}
+
+        internal WicWritableMetaData(string fileName, FileMetaDataWriteMode mode)
+            : base(fileName)
+        {
+            _mode = mode;
+        }
 
         #region IFileMetaData
 
@@ -66,6 +74,11 @@ namespace Braveren.TaltaNia
         /// </summary>
         private void WriteMetaData(BMdDelegate callback)
         {
+            FileInfo dates = new FileInfo(MetaDataFileName);
+            DateTime creationTime = dates.CreationTimeUtc;
+            DateTime lastWriteTime = dates.LastWriteTimeUtc;
+            DateTime lastAccessTime = dates.LastAccessTimeUtc;
+
             PrepareForInPlaceOperation();
 
             BitmapDecoder dec = base.Decoder;
@@ -93,6 +106,15 @@ namespace Braveren.TaltaNia
                     callback(md);
                     SaveAndReplaceFile(md);
                 }
+            }
+
+            if (_mode == FileMetaDataWriteMode.preserveAllDates)
+            {
+                // The stream is closed first, so that no later write through it changes the dates.
+                CloseStream();
+                File.SetCreationTimeUtc(MetaDataFileName, creationTime);
+                File.SetLastWriteTimeUtc(MetaDataFileName, lastWriteTime);
+                File.SetLastAccessTimeUtc(MetaDataFileName, lastAccessTime);
             }
         }
 
