@@ -59,6 +59,8 @@ namespace Braveren.TaltaNia
             {
                 _stream.Close();
                 _stream = null;
+                // The file may be replaced while closed, so the metadata is read anew next time.
+                _bitmapMetaData = null;
             }
         }
 
