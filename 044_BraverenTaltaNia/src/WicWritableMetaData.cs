@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Media.Imaging;
 using System.IO;
+using System.Globalization;
 using Braveren.AppFramework;
 
 namespace Braveren.TaltaNia
@@ -59,9 +60,9 @@ namespace Braveren.TaltaNia
         {
             WriteMetaData(delegate(BitmapMetadata md)
             {
-                // The time is written with a 12-hour clock and a culture-dependent AM/PM marker,
-                // e.g. 14:05 becomes "02:05:00 PM" in en-US.
-                md.DateTaken = dateTaken.ToString("yyyy-MM-dd hh:mm:ss tt");
+                // The time is written with a 12-hour clock and an invariant-culture AM/PM marker,
+                // e.g. 14:05 becomes "02:05:00 PM".
+                md.DateTaken = dateTaken.ToString("yyyy-MM-dd hh:mm:ss tt", CultureInfo.InvariantCulture);
             });
         }
         #endregion
