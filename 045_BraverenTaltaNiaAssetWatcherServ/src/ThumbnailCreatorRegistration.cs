@@ -375,7 +375,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 						pendingItems.Add(record.Id);
 						}
 					else if ((obj.Record.StatusFlags 
-						& (StatusFlags.Master | StatusFlags.Video | StatusFlags.Audio | StatusFlags.Graphic | StatusFlags.InfoPlaylist)) == 0)
+						& (StatusFlags.Master | StatusFlags.Video | StatusFlags.Audio | StatusFlags.Graphic | StatusFlags.InfoPlaylist)) != 0)
 						{
 						// For some notion 'unknown' files blow up the job queue (EP ticket #99809).
 						// So we must make sure that only meaningful thumbnails are created!
