@@ -23,7 +23,7 @@ public partial class CEnumeratorSmartManager
         DisplayErrorType eDisplayErrorType = DisplayErrorType.None;
         try
         {
-            // The managed path never sets th_exportSuccess, even when the plugin succeeds.
+            // The managed path sets th_exportSuccess once the plugin succeeds.
             if (CurrentTransformerTypeDescription.ID.Engine == SmartGeneratorDefines.ManagedEngineGuid)
             {
                 if (!DoManaged())
@@ -31,6 +31,8 @@ public partial class CEnumeratorSmartManager
                     DisplayError(DisplayErrorType.Cancel, "");
                     return;
                 }
+
+                th_exportSuccess = true;
             }
             else
             {
@@ -161,7 +163,7 @@ public partial class CEnumeratorSmartManager
 
     /// <summary>
     /// Example: with SmartPath "C:/A/B/" and "../../x.dll", the first step trims "C:/A/B/" to
-    /// "C:/A", the second trims "C:/A" to "C:", and the result is "C:x.dll". SmartPath is assumed
+    /// "C:/A/", the second trims "C:/A/" to "C:/", and the result is "C:/x.dll". SmartPath is assumed
     /// to end with "/".
     /// </summary>
     private string GetPluginPath(string relativePath)
@@ -174,7 +176,7 @@ public partial class CEnumeratorSmartManager
                 relativePath = relativePath.Remove(0, _relativePrefix.Length);
                 basePath = basePath.Remove(basePath.Length - 1, 1);
                 int lastDirPos = basePath.LastIndexOf(_dirPrefix);
-                basePath = basePath.Remove(lastDirPos, basePath.Length - lastDirPos);
+                basePath = basePath.Remove(lastDirPos + _dirPrefix.Length, basePath.Length - lastDirPos - _dirPrefix.Length);
             }
             while (relativePath.StartsWith(_relativePrefix));
         }
