@@ -168,6 +168,7 @@ public partial class ExportTaskManager : IExportTaskManager
 		int count = _taskList.Count;
 		if (count == 0)
 			return false;
+		bool replaced = false;
 
 		// The loop keeps scanning after a match. The inserted task either has the same ID, or it
 		// has a different one and cannot match again.
@@ -179,6 +180,7 @@ public partial class ExportTaskManager : IExportTaskManager
 			if (taskId == id.ToString())
 			{
 				ExportTaskChangedEventArgs eventArgs = new ExportTaskChangedEventArgs();
+				replaced = true;
 
 				// Same ID: the task is swapped in place and reported as Reset. Different ID: the
 				// old task's document file is deleted and the new task takes the same position,
@@ -209,7 +211,7 @@ public partial class ExportTaskManager : IExportTaskManager
 				}
 			}
 		}
-		return false;
+		return replaced;
 	}
 
 	//用于通过ID获得任务，然后修改任务属性
