@@ -25,7 +25,9 @@ internal class ManagedPluginsLoader : IDisposable
 
         try
         {
-            pluginDomain = AppDomain.CreateDomain(pluginPath);
+            AppDomainSetup pluginSetup = new AppDomainSetup();
+            pluginSetup.ApplicationBase = System.IO.Path.GetDirectoryName(pluginPath);
+            pluginDomain = AppDomain.CreateDomain(pluginPath, null, pluginSetup);
                     
             Assembly pluginAssembly = pluginDomain.Load(pluginName);
 
