@@ -812,14 +812,16 @@ internal unsafe partial class Module1
     [SpecialName]
     internal static _variant_t* AssignVariant(_variant_t* param_0, _variant_t* varSrc)
     {
-        // The destination is initialized before the copy, which means any value it held before is
-        // overwritten and never cleared.
-        VariantInit((tagVARIANT*)param_0);
-        int num = VariantCopy((tagVARIANT*)param_0, (tagVARIANT*)varSrc);
-        // A failed copy turns into a COM error exception, not a return code.
-        if (num < 0)
+        // VariantCopy clears any value the destination held before copying; self-assignment is
+        // skipped so the source is not cleared first.
+        if ((nint)param_0 != (nint)varSrc)
         {
-            _com_issue_error(num);
+            int num = VariantCopy((tagVARIANT*)param_0, (tagVARIANT*)varSrc);
+            // A failed copy turns into a COM error exception, not a return code.
+            if (num < 0)
+            {
+                _com_issue_error(num);
+            }
         }
         return param_0;
     }
