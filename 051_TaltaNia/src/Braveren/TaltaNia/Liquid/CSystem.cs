@@ -127,9 +127,9 @@ namespace Braveren.TaltaNia.Liquid
                 // shut-down listeners finish finalizing before the handle count is read below.
                 GC.WaitForPendingFinalizers();
 
-                // Teardown of the native instance only happens when the handle count is not zero;
+                // Teardown of the native instance only happens when the handle count is zero;
                 // otherwise Shutdown returns false and _pInstance stays set.
-                if (CCDAssetHandle_hcount() != 0)
+                if (CCDAssetHandle_hcount() == 0)
                 {
                     if (_pInstance != IntPtr.Zero)
                     {
