@@ -2,6 +2,7 @@ using System;
 using Braveren.AppFramework;
 using Braveren.TaltaNia;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -425,6 +426,7 @@ internal partial class CSettings : ISettings, IDisposable
 			return defaultObj;
 		}
 		IFormatter formatter = new BinaryFormatter();
+		formatter.Binder = new ExpectedTypeBinder(typeof(TSerializedObject));
 		MemoryStream memoryStream = new MemoryStream(array);
 		try
 		{
@@ -457,6 +459,7 @@ internal partial class CSettings : ISettings, IDisposable
 			return defaultObj;
 		}
 		IFormatter formatter = new BinaryFormatter();
+		formatter.Binder = new ExpectedTypeBinder(typeof(TSerializedObject));
 		MemoryStream memoryStream = new MemoryStream(array);
 		try
 		{
@@ -588,6 +591,62 @@ internal partial class CSettings : ISettings, IDisposable
 		}
 		GC.KeepAlive(this);
 		return result;
+	}
+
+	private sealed class ExpectedTypeBinder : SerializationBinder
+	{
+		private readonly Type _expected;
+
+		public ExpectedTypeBinder(Type expected)
+		{
+			_expected = expected;
+		}
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, false);
+			if (type == null || !IsAllowed(type))
+			{
+				throw new SerializationException("Type not permitted: " + typeName);
+			}
+			return type;
+		}
+
+		private bool IsAllowed(Type type)
+		{
+			if (type.IsArray)
+			{
+				return IsAllowed(type.GetElementType());
+			}
+			if (typeof(Delegate).IsAssignableFrom(type))
+			{
+				return false;
+			}
+			if (type == _expected)
+			{
+				return true;
+			}
+			if (type.IsGenericType)
+			{
+				foreach (Type arg in type.GetGenericArguments())
+				{
+					if (!IsAllowed(arg))
+					{
+						return false;
+					}
+				}
+				type = type.GetGenericTypeDefinition();
+			}
+			Assembly core = typeof(object).Assembly;
+			// The program's own types, e.g. a stored dictionary's values; not the framework's.
+			if (!type.Assembly.GlobalAssemblyCache && type.Assembly != core)
+			{
+				return true;
+			}
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+				|| type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(Nullable<>)
+				|| (type.Assembly == core && type.Namespace == "System.Collections.Generic");
+		}
 	}
 
 	public virtual string Description => "Settings";

@@ -68,18 +68,11 @@ namespace LorveTro
 				}
 				for (uint index = 0; index < (uint)_entryCountMax; index++)
 				{
-					byte[] data = _iSettings.ReadSettingBin(GetEntryPath(index), GetPlayeeTag(), null);
-					if (data == null || data.Length == 0)
-					{
-						continue;
-					}
 					CPlayeeId playeeId;
 					try
 					{
-						using (MemoryStream stream = new MemoryStream(data))
-						{
-							playeeId = new BinaryFormatter().Deserialize(stream) as CPlayeeId;
-						}
+						// Read back as Save writes it, through the settings, which limit the stored types.
+						playeeId = _iSettings.ReadObjectBin<CPlayeeId>(GetEntryPath(index), GetPlayeeTag(), null);
 					}
 					catch (Exception)
 					{
