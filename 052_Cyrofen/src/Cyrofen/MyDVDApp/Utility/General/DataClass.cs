@@ -414,15 +414,14 @@ namespace Cyrofen.MyDVDApp.Utility.General
         {
             //find new motion names
             string strMotionBase = themePath.Replace("DVD\\16x9\\Themes", "Video");
-            // Dots are removed from the whole path, not just the end. A folder name that contains
-            // a dot is therefore changed as well.
             if (Path.HasExtension(strMotionBase))
             {
                 strMotionBase = Path.ChangeExtension(strMotionBase, "");
                 //remove "." in the end, as no file extension
                 //remove "hd_" in the end
                 //2010-12-30: no hd_ prefix ever since IMT 16949
-                strMotionBase = strMotionBase.Replace(".", "").Replace("hd_", "");
+                strMotionBase = Path.Combine(Path.GetDirectoryName(strMotionBase),
+                    Path.GetFileNameWithoutExtension(strMotionBase).Replace(".", "").Replace("hd_", ""));
             }
 
             if (File.Exists(strMotionBase + "_chapter.wmv"))
@@ -1122,7 +1121,7 @@ namespace Cyrofen.MyDVDApp.Utility.General
 
             bool bIsLoadInDecodePixelWidth = false;
 
-            WriteableBitmap wb = new WriteableBitmap(new BitmapImage(new Uri(strFilePath, UriKind.Absolute)));
+            WriteableBitmap wb = new WriteableBitmap(new FormatConvertedBitmap(new BitmapImage(new Uri(strFilePath, UriKind.Absolute)), System.Windows.Media.PixelFormats.Bgra32, null, 0));
 
             int stride = wb.PixelWidth * 4;
 
