@@ -92,7 +92,7 @@ namespace Cyrofen.MyDVDApp.Utility.General.TransferPackage
             {
                 // Example: duration 100 s, mark at 90 s gives 90 + 15 = 105 > 100, so the mark is
                 // flagged.
-                if (mark.ToSeconds() + MIN_TIME_PROXIMITY_LAST > titleDuration)
+                if (titleDuration > 0 && mark.ToSeconds() + MIN_TIME_PROXIMITY_LAST > titleDuration)
                 {
                     retPoints.Add(mark);
                 }
