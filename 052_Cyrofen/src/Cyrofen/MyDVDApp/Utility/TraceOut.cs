@@ -239,7 +239,7 @@ namespace Cyrofen.MyDVDApp.Utility
 
                 // Now set up the sizing
                 m_iSize = 4 * sizeof(int) + (1* sizeof(bool)) + UTraceSecrets.iSizeTraceComponentName
-                       + message.Length + 1;
+                       + Math.Min( message.Length + 1, UTraceSecrets.iSizeTraceMessage );
                 m_iSignature = UTraceSecrets.iSignature;
                 m_eTraceLevel = (int)level;
             }
