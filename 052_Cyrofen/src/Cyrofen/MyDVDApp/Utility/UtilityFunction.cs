@@ -33,6 +33,9 @@ namespace Cyrofen.MyDVDApp.Utility
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern IntPtr SendMessageW(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private const string LCID_KEY = @"SOFTWARE\Valletra\MYDVD\VideoUI\MPSOptions";
         private const string RESOURCE_FOLDER = "Resources\\Shared\\Locale";
 
@@ -1053,12 +1056,12 @@ namespace Cyrofen.MyDVDApp.Utility
         public static Boolean DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
             DirectoryInfo dir = new DirectoryInfo(sourceDirName);
-            DirectoryInfo[] dirs = dir.GetDirectories();
 
             if (!dir.Exists)
             {
                 return false;
             }
+            DirectoryInfo[] dirs = dir.GetDirectories();
 
             if (!Directory.Exists(destDirName))
             {
@@ -1708,12 +1711,24 @@ namespace Cyrofen.MyDVDApp.Utility
                     finalWidth = iWidth;
                 }
                 System.Drawing.Rectangle rect = new System.Drawing.Rectangle(offsetX > 0 ? offsetX : 0, 0, finalWidth, iHeight);
-                altImage = altImage.Clone(rect, System.Drawing.Imaging.PixelFormat.DontCare);
+                System.Drawing.Bitmap croppedImage = altImage.Clone(rect, System.Drawing.Imaging.PixelFormat.DontCare);
+                altImage.Dispose();
+                altImage = croppedImage;
             }
-            ImageSource imgSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(altImage.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromWidthAndHeight(finalWidth, iHeight));
+            IntPtr hBitmap = altImage.GetHbitmap();
+            ImageSource imgSource;
+            try
+            {
+                imgSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                    IntPtr.Zero,
+                    Int32Rect.Empty,
+                    BitmapSizeOptions.FromWidthAndHeight(finalWidth, iHeight));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+                altImage.Dispose();
+            }
             return imgSource;
         }//end GrabWindowBitmapToSource
 
