@@ -222,10 +222,10 @@ namespace RenroTia
                 if ((developer == false)                  && 
                     (MyApp.GetProcessCount(JalreVia.JalreViaExeName, false) == 0))
                 {
-                    // CodeBase is a URI, so this directory keeps its file: prefix; Process.Start
-                    // receives that form joined with a forward slash.
+                    // CodeBase is a URI, so the file: prefix is removed from this directory before
+                    // it is joined with a forward slash and passed to Process.Start.
                     String path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
-                    String filePath = path + "/" + JalreVia.JalreViaExeName + ".exe";
+                    String filePath = path.Replace("file:\\", "") + "/" + JalreVia.JalreViaExeName + ".exe";
                     String argument = cmdLine + " -restart ";
                     Process.Start(filePath, argument);
                     Application.Current.Shutdown();
@@ -340,8 +340,7 @@ namespace RenroTia
                 dumptype = " MicroDump ";
             }
 
-            // Requires _BuildVersion to be set, otherwise the version fields below throw outside
-            // the try block.
+            // Without _BuildVersion the version fields below are left out of the name.
             for (int attempt = 1; attempt < 100; attempt++)
             {
                 filename   = MachineName;
@@ -356,9 +355,12 @@ namespace RenroTia
                 filename += " ";
                 filename += attempt;
                 filename += " ";
-                filename += _BuildVersion.Build;
-                filename += _BuildVersion.Minor;
-                filename += _BuildVersion.Major;
+                if (_BuildVersion != null)
+                {
+                    filename += _BuildVersion.Build;
+                    filename += _BuildVersion.Minor;
+                    filename += _BuildVersion.Major;
+                }
 
                 try
                 {
