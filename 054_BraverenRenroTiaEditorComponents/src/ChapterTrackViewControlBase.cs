@@ -252,8 +252,8 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
         void MarkerDragManager_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
         {
             // Test if the position is over the overlay drop control.
-            Point pos = MouseUtil.GetPosition(OverlayDropControl);
-            HitTestResult hitTestResult = VisualTreeHelper.HitTest(OverlayDropControl, pos);
+            Point pos = OverlayDropControl != null ? MouseUtil.GetPosition(OverlayDropControl) : new Point();
+            HitTestResult hitTestResult = OverlayDropControl != null ? VisualTreeHelper.HitTest(OverlayDropControl, pos) : null;
 
             if (hitTestResult == null)
             {
@@ -451,8 +451,8 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
         void OnDragManager_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
         {
             // Test if the position is over the overlay drop control.
-            Point pos = MouseUtil.GetPosition(OverlayDropControl);
-            HitTestResult hitTestResult = VisualTreeHelper.HitTest(OverlayDropControl, pos);
+            Point pos = OverlayDropControl != null ? MouseUtil.GetPosition(OverlayDropControl) : new Point();
+            HitTestResult hitTestResult = OverlayDropControl != null ? VisualTreeHelper.HitTest(OverlayDropControl, pos) : null;
 
             if (hitTestResult == null)
             {
