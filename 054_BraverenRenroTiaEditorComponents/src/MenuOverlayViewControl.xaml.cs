@@ -410,6 +410,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
                 if (newContextMenu != null)
                 {
                     newContextMenu.PlacementTarget = sender as UIElement;
+                    newContextMenu.DataContext = (sender as FrameworkElement).DataContext;
                     newContextMenu.IsOpen = true;
                 }
             }
