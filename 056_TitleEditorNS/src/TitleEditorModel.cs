@@ -1242,8 +1242,8 @@ namespace TitleEditorNS
                         MTime startTime = MTime.Unassigned, endTime = MTime.Unassigned;
                         // Each related object is inspected. A track supplies the clip's record in
                         // time, its duration and the formatter used as the solo target. A sequence
-                        // supplies the view root. _track is overwritten for every non-null
-                        // snapshot, so it reflects the last one.
+                        // supplies the view root. _track is set from each track snapshot, so it
+                        // reflects the last track.
                         for (int i = 0; i < o.AllObjects.Length; i++)
                         {
                             if (o.AllObjects[i] != null)
@@ -1253,9 +1253,9 @@ namespace TitleEditorNS
                                 if (track != null)
                                 {
                                     ITrack tr= track.As<ITrack>();
-                                    _track = tr;
                                     if (tr != null)
                                     {
+                                        _track = tr;
                                         uint titleClipIndex = tr.GetClipIndex(o.ObjectID);
                                         startTime = tr.GetRecIn(titleClipIndex);
                                         // End = rec-in + duration. For example, rec-in 10 s with
@@ -1432,7 +1432,7 @@ namespace TitleEditorNS
                             }
                         }
                     }
-                    else if(dbObject.Record.AssetType == _titleProjectType && dbObject.Record is DbFileRecord) // Title *.gfx project is dbRecord so title project from library anyway. No need check whether is a file from library.
+                    else if(dbObject.Record != null && dbObject.Record.AssetType == _titleProjectType && dbObject.Record is DbFileRecord) // Title *.gfx project is dbRecord so title project from library anyway. No need check whether is a file from library.
                     {
                         IsOpenFromTimeline = false;
                         IsOpenFromLibrary = true;
