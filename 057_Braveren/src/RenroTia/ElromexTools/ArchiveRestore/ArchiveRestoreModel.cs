@@ -55,8 +55,8 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
             _arciveRestoreService.Overwrite    += ArciveRestoreServiceOverwrite;
 
             // Cancellation does not use CancelAsync. ToCancelProcess is handed back to the service
-            // through each progress event. No completion handler is attached, because StartProcess
-            // sets the result properties itself.
+            // through each progress event. The constructor attaches no completion handler, because
+            // StartProcess sets the result properties itself.
             _worker = new System.ComponentModel.BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = true };
             _worker.DoWork += WorkerDoWork;
         }
@@ -66,6 +66,8 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
         /// </summary>
         public bool CreateBundle(UInt32 documentId, string outProjectBundleFileName)
         {
+            // A run that is still finishing keeps its state, so no second run starts beside it.
+            if (_worker.IsBusy) return false;
             _documentId = documentId;
             // Packing needs no input path. _documentId, set first, is the project that
             // HasMissingMedia and ArchiveProject read.
@@ -78,6 +80,7 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
         /// </summary>
         public bool CreateTitleBundle(uint documentId, ID titleID, MTime titleDur, string outProjectBundleFileName, bool isPackTitleBundle, bool isPopUpDialog)
         {
+            if (_worker.IsBusy) return false;
             _documentId = documentId;
             _isPopUpDialog = isPopUpDialog;
             // With isPopUpDialog false, RunDialog returns true as soon as the worker is started.
@@ -90,13 +93,36 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
 
             // Add title project bundle to the search database
             var importService = PublicInterface.Get<IAssetDbImport>();
-            if (importService != null)
+            // A dialog closed with its close button after the work ended gives false, yet the
+            // bundle was written.
+            if (importService != null && (result || ButtonState == ArchiveRestoreButtonState.Ok))
             {
                 DbFileRecord record = null;
                 ImportInfo importInfo = new ImportInfo();
                 importInfo.AssetTypeId = AssetDbHelper.GetTypeId(isPackTitleBundle ? TitleEditorAssetTypes.TitleProjectBundle : TitleEditorAssetTypes.TitleProject);
-                // Runs whatever the result was, including a cancelled or failed run.
-                importService.ImportFile(DestinationFile, false, importInfo, ref record);
+                string bundleFile = DestinationFile;
+                // Runs only once the bundle was written without an error.
+                Action import = () =>
+                {
+                    if (string.IsNullOrEmpty(ErrorMessage))
+                        importService.ImportFile(bundleFile, false, importInfo, ref record);
+                };
+                if (_worker.IsBusy)
+                {
+                    // Without the dialog the worker is still writing, so the import waits for it.
+                    System.ComponentModel.RunWorkerCompletedEventHandler onCompleted = null;
+                    onCompleted = (s, e) =>
+                    {
+                        _worker.RunWorkerCompleted -= onCompleted;
+                        if (e.Error == null)
+                            import();
+                    };
+                    _worker.RunWorkerCompleted += onCompleted;
+                }
+                else
+                {
+                    import();
+                }
             }
 
             return result;
@@ -117,6 +143,7 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
 
         public bool UnPackBundle(string inProjectBundleFileName, IRichLibraryModel model, bool isUnPackTitle =false)
         {
+            if (_worker.IsBusy) return false;
             // The progress handler appends, so entries from an earlier run must go before this
             // one.
             UnPackItemPaths.Clear();
@@ -416,6 +443,7 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
             TargetTitleId = titleId;
             TargetTitleDuration = titleDur;
             IsPackTitleBundle = isPackTitleBundle;
+            _projectFileName = null;
             Title = isArchive ? string.Format   (StringTranslator.GetString("ElromexTools.ProjectBundle.PackTitle"), Path.GetFileName(outProjectFileName))
                                                 :   StringTranslator.GetString("ElromexTools.ProjectBundle.UnPackTitle");
             if (!string.IsNullOrEmpty(inProjectFileName))
@@ -655,6 +683,7 @@ namespace Braveren.RenroTia.ElromexTools.ArchiveRestore
         /// </summary>
         public bool UnpackTitleBundle(string inProjectBundleFileName, out string projectFile)
         {
+            if (_worker.IsBusy) { projectFile = null; return false; }
             // Unlike UnPackBundle, this adds nothing to a project bin.
             Initialize("", inProjectBundleFileName, ID.InvalidId, MTime.Zero, false, true);
             var result = RunDialog() == true;
