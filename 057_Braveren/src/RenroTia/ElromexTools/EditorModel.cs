@@ -485,7 +485,11 @@ namespace Braveren.RenroTia.ElromexTools
                         loadFromMultiCamXMLCommand.SetEditMode(SequenceEditMode.CameraSelect);
                         loadFromMultiCamXMLCommand.SetLoadPath(trimBaseCamFile);
                         
-                        ExecuteCommand(loadFromMultiCamXMLCommand, false, false);
+                        if (!ExecuteCommand(loadFromMultiCamXMLCommand, false, false))
+                        {
+                            CancelAndClose();
+                            return;
+                        }
 
                         // Temporary files are deleted only on the success path; on failure they
                         // remain.
