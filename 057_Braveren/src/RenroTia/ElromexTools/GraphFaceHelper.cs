@@ -474,8 +474,8 @@ namespace Braveren.RenroTia.ElromexTools
             if (info.FacePoints != null)
             {
                 // Unlike the combined writer, there is no byte-length prefix here.
-                // ArrayToKeyframePackage only adds a 4-byte zero when face_arr is null, so the
-                // result does not carry the length field the reader expects in front of the count.
+                // ArrayToKeyframePackage adds the length field the reader expects in front of the
+                // count.
                 faceArr.AddRange(BitConverter.GetBytes(info.FacePoints.Count));
 
                 foreach (List<List<Point>> item in info.FacePoints)
@@ -715,8 +715,8 @@ namespace Braveren.RenroTia.ElromexTools
             data.AddRange(BitConverter.GetBytes((double)position));
             // A null section is written as a 4-byte zero, which the reader takes as an empty face
             // or contour section.
-            data.AddRange(face_arr == null ? BitConverter.GetBytes(0) : face_arr);
-            data.AddRange(mask_arr == null ? BitConverter.GetBytes(0) : mask_arr);
+            data.AddRange(face_arr == null ? BitConverter.GetBytes(0) : BitConverter.GetBytes(face_arr.Length).Concat(face_arr).ToArray());
+            data.AddRange(mask_arr == null ? BitConverter.GetBytes(0) : BitConverter.GetBytes(mask_arr.Length).Concat(mask_arr).ToArray());
 
             //块长度结果
             byte[] kDataLengthBytes = BitConverter.GetBytes(data.Count);
@@ -806,26 +806,31 @@ namespace Braveren.RenroTia.ElromexTools
         public static List<MontionFaceInfo> MergeMontionFaceInfos(List<MontionFaceInfo> oldFaces, List<MontionFaceInfo> newFaces)
         {
             // This sorts the caller's newFaces in place, and then removes matched entries from
-            // that same list. Matching only ever compares against newFaces[0].
+            // that same list. New entries earlier than the current old entry are skipped over.
             newFaces.Sort((MontionFaceInfo a, MontionFaceInfo b) => { return (a.Time > b.Time ? 1 : (a.Time < b.Time ? -1 : 0)); });
 
             int index = 0;
+            int newIndex = 0;
 
-            // The algorithm relies on oldFaces already being sorted by Time. An old entry that has
-            // no match cannot advance the head of newFaces.
+            // The algorithm relies on oldFaces already being sorted by Time.
             while (index < oldFaces.Count)
             {
-                if (newFaces.Count > 0)
+                while (newIndex < newFaces.Count && newFaces[newIndex].Time < oldFaces[index].Time && Math.Abs((double)(oldFaces[index].Time - newFaces[newIndex].Time)) >= 0.001)
                 {
-                    if (Math.Abs((double)(oldFaces[index].Time - newFaces[0].Time)) < 0.001)
+                    newIndex++;
+                }
+
+                if (newIndex < newFaces.Count)
+                {
+                    if (Math.Abs((double)(oldFaces[index].Time - newFaces[newIndex].Time)) < 0.001)
                     {
                         MontionFaceInfo newInfo = new MontionFaceInfo();
-                        newInfo.Time = newFaces[0].Time;
-                        newInfo.FacePoints = newFaces[0].FacePoints;
-                        newInfo.ContoursPoints = newFaces[0].ContoursPoints;
+                        newInfo.Time = newFaces[newIndex].Time;
+                        newInfo.FacePoints = newFaces[newIndex].FacePoints;
+                        newInfo.ContoursPoints = newFaces[newIndex].ContoursPoints;
 
                         oldFaces[index] = newInfo;
-                        newFaces.RemoveAt(0);
+                        newFaces.RemoveAt(newIndex);
                     }
                 }
 
