@@ -260,6 +260,7 @@ namespace Braveren.RenroTia.ElromexTools
             TrackList.Clear();
             MediaList.Clear();
             HashMap.Clear();
+            MultiSettings.trackLockedState = 0;
             foreach (XmlNode xn in nodeList)
             {
                 try
@@ -982,7 +983,7 @@ namespace Braveren.RenroTia.ElromexTools
                 if (maxEndTime - ti.Clips[ti.Clips.Count - 1].beginTime + ti.Clips[ti.Clips.Count - 1].duration >= 0)
                 {
                     ti.Clips[ti.Clips.Count - 1].ignoreTrimOutPos += maxEndTime - ti.Clips[ti.Clips.Count - 1].beginTime - ti.Clips[ti.Clips.Count - 1].duration;
-                    return;
+                    continue;
                 }
             }
         }
