@@ -18,6 +18,7 @@ namespace Braveren.RenroTia.ElromexTools
         private double _progress;
         private string _progressText;
         private string _taskDescription;
+        private bool _closed;
         #endregion
 
         public double Progress
@@ -102,6 +103,8 @@ namespace Braveren.RenroTia.ElromexTools
 
         private void CloseSuccess()
         {
+            if (_closed)
+                return;
             this.DialogResult = true;
             this.Close();
         }
@@ -139,6 +142,12 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 if (Cancel != null) Cancel(this, new EventArgs());
             }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            _closed = true;
+            base.OnClosed(e);
         }
     }
 }
