@@ -340,8 +340,8 @@ namespace Braveren.RenroTia.ElromexTools
 
         /// <summary>
         /// With findNode false, the method descends until a child whose id is nodeID is found. From
-        /// there it adds every item in that subtree to itemSet. Add throws if the same item id
-        /// appears twice.
+        /// there it adds every item in that subtree to itemSet. An item id that appears twice is
+        /// added once.
         /// </summary>
         private bool GetItemByID(IPP_CategoryNode tree, string nodeID, bool findNode, ref SortedList<string, IPP_Item> itemSet)
         {
@@ -350,7 +350,10 @@ namespace Braveren.RenroTia.ElromexTools
                 for (int itemIndex = 0; itemIndex < tree.item_list.Count; itemIndex++)
                 {
                     IPP_Item item = tree.item_list[itemIndex];
-                    itemSet.Add(item.id, item);
+                    if (!itemSet.ContainsKey(item.id))
+                    {
+                        itemSet.Add(item.id, item);
+                    }
                 }
             }
 
