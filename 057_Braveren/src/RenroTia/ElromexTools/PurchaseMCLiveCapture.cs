@@ -100,7 +100,7 @@ namespace Braveren.RenroTia.ElromexTools
         private string GetThumbnailPath(IPP_Item item)
         {
             IPP_Metadata? pPS_Metadata = item.metadata_list.Find((IPP_Metadata metadata) => metadata.key == _MCLiveCaptureThumbnailDownLoadKey);
-            string thumbnailUrl = (!pPS_Metadata.HasValue) ? string.Empty : pPS_Metadata.Value.value;
+            string thumbnailUrl = (!pPS_Metadata.HasValue) ? string.Empty : (pPS_Metadata.Value.value ?? string.Empty);
             // Keeps only the part after the last '/'. For example, ".../a/b.png" becomes "b.png".
             // With no metadata, the name is empty and the path points at the folder.
             int lastIndex = thumbnailUrl.LastIndexOf('/') + 1;
