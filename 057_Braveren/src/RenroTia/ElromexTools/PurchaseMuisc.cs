@@ -473,9 +473,8 @@ namespace Braveren.RenroTia.ElromexTools
 			CheckPurchaseState();
 			IDbObject dbObject = _dbPurchaseMusicAccess.GetRecord(info.RecordID);
 			PurchaseMusicItem item = PurchaseMusicItem.Create(dbObject);
-			// Throws if the record was removed after it was queued, because dbObject would then be
-			// null.
-			DbRecord record = dbObject.Record;
+			// A record removed after it was queued gives a null dbObject and is skipped.
+			DbRecord record = dbObject != null ? dbObject.Record : null;
 			if (record != null && item != null)			
 			{
 				if ((record.StatusFlags & DbRecordStatusFlags.ThirdParty) != 0)
@@ -625,8 +624,8 @@ namespace Braveren.RenroTia.ElromexTools
 			{ 
 				string groupName = GetGroupName(node_id);
 				List<IPP_Item> items = _purchaseBase.GetItems(node_id);
-				// A node with no items stops the whole scan, so later nodes are skipped.
-				if (items == null) return;
+				// A node with no items is skipped, and the scan goes on with the next node.
+				if (items == null) continue;
 				for (int j = 0; j < items.Count; ++j)
 				{
 					IPP_Item item = items[j];
