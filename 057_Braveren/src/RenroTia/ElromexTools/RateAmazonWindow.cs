@@ -393,6 +393,10 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 Braveren.AppFramework.ResDebug.wPrintf(721, 1, "GetAmazonUrl -- Exception=" + e.Message + "\r\n");
             }
+            catch(AggregateException e)
+            {
+                Braveren.AppFramework.ResDebug.wPrintf(721, 1, "GetAmazonUrl -- Exception=" + e.GetBaseException().Message + "\r\n");
+            }
 
             return isError;
         }
