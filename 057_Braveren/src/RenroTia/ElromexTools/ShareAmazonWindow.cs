@@ -129,8 +129,12 @@ namespace Braveren.RenroTia.ElromexTools
 			if (!isOpen)
 			{
 				// The time was written with the current culture's format, so parsing depends on
-				// the same culture; a changed culture can make Convert.ToDateTime throw.
-				System.DateTime open = Convert.ToDateTime(oldTime);
+				// the same culture; a time that no longer parses is treated as long past.
+				System.DateTime open;
+				if (!System.DateTime.TryParse(oldTime, out open))
+				{
+					open = System.DateTime.MinValue;
+				}
 				System.TimeSpan time = System.DateTime.Now.Subtract(open).Duration();
 				// Days counts whole days, so 10 days and 23 hours is still too soon; Duration
 				// makes a clock set back count too.
