@@ -60,8 +60,8 @@ namespace Braveren.RenroTia.ElromexTools {
         private const double _roundingError = 0.0001;
 
         public static bool IsStandard( VideoFormat vf ) {
-            return Math.Abs( vf.PixelAspect.Value - PR_NTSC ) < _roundingError
-                || Math.Abs( vf.PixelAspect.Value - PR_PAL ) < _roundingError;
+            return vf.PixelAspect.HasValue && ( Math.Abs( vf.PixelAspect.Value - PR_NTSC ) < _roundingError
+                || Math.Abs( vf.PixelAspect.Value - PR_PAL ) < _roundingError );
         }
 
         public static bool IsWideScreen21(VideoFormat vf ) {
@@ -83,9 +83,8 @@ namespace Braveren.RenroTia.ElromexTools {
         }
 
         public static double GetAspectRatio(VideoFormat vf) {
-            // IsStandard runs first and reads PixelAspect.Value without a HasValue check, so a
-            // format without a pixel aspect fails here instead of falling through to the
-            // widescreen default.
+            // IsStandard runs first; a format without a pixel aspect is not standard and
+            // falls through to the widescreen default.
             if( IsStandard( vf ) ) {
                 return STANDARD_ASPECT_RATIO;
             }
