@@ -626,9 +626,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 || e.Action == AssetDbChangedAction.TagsAdded
                 || e.Action == AssetDbChangedAction.TagsRemoved)
             {
-                // Only changes that include the first asset's record cause a refresh; the cast
-                // assumes that asset is an IDbObject.
-                if (e.RecordIds == null || !e.RecordIds.Contains((_assets[0] as IDbObject).Record.Id))
+                // Only changes that include the first asset's record cause a refresh; a first
+                // asset that is not an IDbObject never refreshes.
+                IDbObject firstDbObject = _assets[0] as IDbObject;
+                if (firstDbObject == null || e.RecordIds == null || !e.RecordIds.Contains(firstDbObject.Record.Id))
                     return;
 
                 // Refreshing happens only when a DelayedInvoke has been set; without it, database
@@ -636,7 +637,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 if (_assets != null && _delayedInvoke != null)
                 {
                     //repopulate _objectPropBags no matter the assets has changed or not
-                    foreach (IDbObject o in _assets)
+                    foreach (IDbObject o in _assets.OfType<IDbObject>())
                     {
                         if (o != null)
                             _assetDbQuery.RefreshDbObject(o, e);
