@@ -276,9 +276,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 		protected virtual void OnItemCurrentStateChanged(bool isCurrentChanged, bool activeChanged)
       {
-			// Focus follows only changes of the active state, and only while the item is also
-			// current.
-			if (activeChanged && ItemModel.IsCurrent)
+			// Focus follows only changes of the active state, and only while the item is the
+			// active one.
+			if (activeChanged && ItemModel != null && SelectionModel != null && SelectionModel.ActiveItem == ItemModel.RecordId)
 			{
 				FocusManager.SetFocusedElement(FocusManager.GetFocusScope(this), this);
 			}
