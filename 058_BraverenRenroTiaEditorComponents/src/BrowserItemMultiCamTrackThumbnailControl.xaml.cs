@@ -108,6 +108,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             switch (e.PropertyName)
             {
+                case "ItemDisplay":
                 case "ItemDisplayStyle":
                 case "ItemDisplaySize":
                     UpdateThumbnailSize();
