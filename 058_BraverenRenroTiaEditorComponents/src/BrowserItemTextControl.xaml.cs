@@ -90,6 +90,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 			_columnViews.Clear();
 			this.itemGrid.Children.Clear();
+			if (libraryModel.Columns == null)
+				return;
 			// The column count is synced before the binding loop because the loop indexes
 			// libraryModel.Columns by grid column. Those two counts must match.
 			GridColumnHelper.SyncHeaderGridColumnCount(itemGrid, libraryModel.Columns.Count);
