@@ -110,7 +110,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 // Only these two property names affect the size; every other change is ignored
                 // here.
-                case "ItemDisplayStyle":
+                case "ItemDisplay":
                 case "ItemDisplaySize":
                     UpdateThumbnailSize();
                     break;
