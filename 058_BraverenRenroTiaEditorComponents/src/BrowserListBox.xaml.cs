@@ -1008,7 +1008,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 					if ( editor != cur )
 					{
 						if ( editor is IMovieEditorModel movieModelEditor &&
-							cur.ParentModel != null && movieModelEditor == cur.ParentModel )
+							cur != null && cur.ParentModel != null && movieModelEditor == cur.ParentModel )
 						{
 							if ( movieModelEditor.BrowserModel.LibraryModel.IsMediaUsed( record ) )
 							{
@@ -1023,7 +1023,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 		/// <summary>
 		/// Puts back snapshot items that every active filter allows. With isRecoveryRequiredFiles
-		/// the used/unused setting is applied too, using only this library's IsMediaUsed.
+		/// the used/unused setting is applied too, counting an item as used the way HideFiles does.
 		/// </summary>
 		private void ShowAllFiles( bool isRecoveryRequiredFiles = false )
 		{
@@ -1032,7 +1032,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 				return;
 
 			List<uint> items = null;
-			var names = model.CurrentViewFilterPresetLabel.Split( ':' );
+			var names = ( model.CurrentViewFilterPresetLabel ?? string.Empty ).Split( ':' );
 			if ( names.Length != 0 )
 				items = new List<uint>( ProvisionalValue );
 			else
@@ -1046,7 +1046,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 				{
 					if ( isRecoveryRequiredFiles )
 					{
-						if ( model.IsMediaUsed( _assetDbQuery.GetDbObject( items[i] ).Record ) )
+						if ( model.IsMediaUsed( _assetDbQuery.GetDbObject( items[i] ).Record ) || IsFileUsedInTL( _assetDbQuery.GetDbObject( items[i] ).Record ) )
 						{
 							if ( model.FilesDisplayKey.Equals( ShowAndHideType.HideUsedFiles ) )
 							{
