@@ -39,6 +39,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // once the model is attached.
             _tracker = new ModelChangeTracker<ColumnHeaderControl>(this, OnModelPropertyChanged);
             _tracker.ModelHandlerInstalled += OnModelHandlerInstalled;
+            _tracker.ModelHandlerReleased += OnModelHandlerReleased;
         }
 
         private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -60,13 +61,16 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             }
         }
 
-        void OnModelHandlerReleased(object sender, System.EventArgs e)
+        void OnModelHandlerReleased(object sender, ReleaseModelEventArgs e)
         {
-            if (null == Model.Columns)
+            // DataContext already points to the new model here, so the released one is taken
+            // from the event args.
+            MediaLibraryModel model = e.Model as MediaLibraryModel;
+            if (null == model || null == model.Columns)
             {
                 return;
             }
-            Model.Columns.CollectionChanged -= OnHeaderItemsCollectionChanged;
+            model.Columns.CollectionChanged -= OnHeaderItemsCollectionChanged;
         }
 
         void OnHeaderItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
