@@ -351,6 +351,17 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             }
         }
 
+        /// <summary>
+        /// Called when the view shuts down, so the watcher service lets go of this control.
+        /// </summary>
+        internal void ReleaseWatcher()
+        {
+            if (_watcherService != null)
+            {
+                _watcherService.WatcherActivity -= OnWatcherRefreshActivity;
+            }
+        }
+
         public override void ExpandCategory(NavigationModel.GroupCategory category)
         {
             filterPane.NavigationModel.SetIsExpanded(category, true);
