@@ -345,6 +345,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 {
                     normalized.RemoveAt(i);
                     normalized.RemoveAt(i);
+                    i = Math.Min(i, normalized.Count - 1);
                 }
             }
 
