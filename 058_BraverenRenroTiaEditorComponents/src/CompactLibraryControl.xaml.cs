@@ -554,9 +554,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         {
                             if (nowEffect.Record is DbSubRecord subRecord)
                             {
-                                // SubIdPath must have at least one element here, or indexing it
-                                // throws.
-                                if (index + subRecord.SubIdPath[0] < _effectRecodes.Count)
+                                // An empty SubIdPath keeps the parent's index.
+                                if (subRecord.SubIdPath.Length > 0 && index + subRecord.SubIdPath[0] < _effectRecodes.Count)
                                 {
                                     index = index + subRecord.SubIdPath[0];
                                 }
@@ -776,7 +775,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     if (effectWatcher != null) effectWatcher.ReLoadEffects();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Trace.TraceError(ex.ToString());
+                _isRefresh = false;
+                refreshToggleButton.IsEnabled = true;
+            }
 
         }
 

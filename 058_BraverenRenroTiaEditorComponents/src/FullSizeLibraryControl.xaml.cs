@@ -769,9 +769,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                                 DbSubRecord dbSubRecord = nowEffect.Record as DbSubRecord;
                                 // Assumes sub-records follow their parent in the snapshot in
                                 // sub-id order, so the offset lands on the matching entry.
-                                // SubIdPath must have at least one element here, or indexing [0]
-                                // throws.
-                                if (index + dbSubRecord.SubIdPath[0] < _effectRecodes.Count)
+                                // An empty SubIdPath keeps the parent's index.
+                                if (dbSubRecord.SubIdPath.Length > 0 && index + dbSubRecord.SubIdPath[0] < _effectRecodes.Count)
                                 {
                                     index = index + dbSubRecord.SubIdPath[0];
                                 }
@@ -936,8 +935,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Trace.TraceError(ex.ToString());
+                _isRefresh = false;
+                refreshToggleButton.IsEnabled = true;
             }
         }
 
