@@ -206,7 +206,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser {
 				_ratingStars.Height = headerTextHeight - 4;
 				_ratingStars.Draw( dc, new Point( groupModeIconStartPoint.X, groupModeIconStartPoint.Y ), rating, _text1Brush, null );
 			} else {
-				groupNameFt.MaxTextWidth = drawnSize.Width - groupModeIconStartPoint.X;
+				groupNameFt.MaxTextWidth = Math.Max( 0, drawnSize.Width - groupModeIconStartPoint.X );
 				groupNameFt.MaxTextHeight = 1.5 * _headerFontSize;
 				dc.DrawText( groupNameFt, groupModeIconStartPoint );
 
