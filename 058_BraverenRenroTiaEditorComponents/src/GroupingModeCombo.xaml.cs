@@ -145,9 +145,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             }
             foreach (KeyValuePair<BrowserSortKey, GroupComboItemInfo> kvp in _groupKeys)
             {
-                // No early exit here. Stale indices of unavailable keys can match too, and when
-                // that happens the last match in the dictionary's enumeration order wins.
-                if (kvp.Value.ItemIndex == SelectedIndex)
+                // No early exit here. Unavailable keys keep stale indices, so only available keys
+                // are matched.
+                if (kvp.Value.IsAvailable && kvp.Value.ItemIndex == SelectedIndex)
                 {
                     GroupKey = kvp.Key;
                 }
