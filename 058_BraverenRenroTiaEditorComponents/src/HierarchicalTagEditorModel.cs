@@ -184,7 +184,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // already moved.
             foreach (Tag tag in sourceTags)
             {
-                MoveTagTree(tag, targetParentTag);
+                // A tag inside another source tag's subtree moves along with that subtree.
+                if (!IsInOtherSubTree(tag, sourceTags))
+                    MoveTagTree(tag, targetParentTag);
             }
 
             return true;

@@ -9,6 +9,7 @@ using Braveren.AppFramework;
 using Braveren.AppFramework.WPF;
 using Braveren.AppFramework.WPF.Controls.FloatingWindow;
 using Braveren.RenroTia.Api;
+using Braveren.RenroTia.EditorComponents.Util;
 using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using ICommand = System.Windows.Input.ICommand;
@@ -829,6 +830,19 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         protected virtual Tag CreateTag()
         {
             return new Tag(this, false);
+        }
+
+        /// <summary>
+        /// True when tag lies in the subtree of another tag of the list.
+        /// </summary>
+        protected static bool IsInOtherSubTree(Tag tag, IList<Tag> tags)
+        {
+            foreach (Tag other in tags)
+            {
+                if (other != tag && TreeBuilder<Tag>.EnumSubTree(other).Contains(tag))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
