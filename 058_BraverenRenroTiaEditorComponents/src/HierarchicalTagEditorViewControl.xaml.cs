@@ -116,27 +116,27 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 if (command.Name == "CollectionEditorView.DeleteCollection")
                 {
                     command.Command = _deleteTagCmd;
-                    return;
+                    continue;
                 }
                 else if (command.Name == "CollectionEditorView.DeleteSelectedCollections")
                 {
                     command.Command = _deleteSelectedTagsCmd;
-                    return;
+                    continue;
                 }
                 else if (command.Name == "CollectionEditorView.AddCollection")
                 {
                     command.Command = _createTagCmd;
-                    return;
+                    continue;
                 }
                 else if (command.Name == "CollectionEditorView.AddSubCollection")
                 {
                     command.Command = _createSubTagCmd;
-                    return;
+                    continue;
                 }
                 else if (command.Name == "CollectionEditorView.RenameCollection")
                 {
                     command.Command = _startRenameTagCmd;
-                    return;
+                    continue;
                 }
             }
         }
@@ -306,7 +306,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         private void OnDropped(object sender, DropEventArgs e)
         {
             TreeViewItem item = e.RelatedTarget as TreeViewItem;
-            Tag tag = item.Header as Tag;
+            Tag tag = item != null ? item.Header as Tag : null;
 
             // in case of Copy we must only add the tags without removing the previously selected collection
             if (e.DragEventArgs.Effects == DragDropEffects.Copy)

@@ -348,7 +348,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             // may not have reached the field.
             UpdateselectedTag();
             TreeViewItem item = e.RelatedTarget as TreeViewItem;
-			Tag targetTag = item.Header as Tag;
+			Tag targetTag = item != null ? item.Header as Tag : null;
             // A copy only adds the target tag; any other effect also replaces the currently
             // selected tag on the dropped items, moving them between bins.
             if ( e.DragEventArgs.Effects == DragDropEffects.Copy )
