@@ -13,7 +13,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Number of rows the scroll viewer is sized to show.
         /// </summary>
-        private int _visibleRowCount;
+        private int _visibleRowCount = 1;
 
         static LowerLibraryControl()
         {
@@ -52,9 +52,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private void OnGroupPanelSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Forces a single row each time the panel size changes, which overrides any other
-            // VisibleRowCount set before.
-            VisibleRowCount = 1;
+            // Re-applies the current row count each time the panel size changes, so the height
+            // follows the panel's row height.
+            VisibleRowCount = _visibleRowCount;
         }
 
         /// <summary>
