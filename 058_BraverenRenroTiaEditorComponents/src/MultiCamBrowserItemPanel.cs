@@ -135,6 +135,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 BrowserItemMultiCamTrackThumbnailControl bi;
                 bi = Children[i] as BrowserItemMultiCamTrackThumbnailControl;
+                if (bi == null)
+                    continue;
                 BrowserItemModel bim = bi.DataContext as BrowserItemModel;
                 if (bim.RecordId == RecordID)
                 {
@@ -232,6 +234,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 BrowserItemMultiCamTrackThumbnailControl bimctc;
                 bimctc = item as BrowserItemMultiCamTrackThumbnailControl;
+                if (bimctc == null)
+                    continue;
                 BrowserItemModel bim = bimctc.DataContext as BrowserItemModel;
                 t.ClipList.Add(bim.Record);
             }
