@@ -783,7 +783,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 List<UInt32> ids = new List<uint>();
                 for (int i = 0; i < dragitems.Count; i++)
-                    ids.Add(dragitems[i].Record.Id);
+                    if (IsAcceptedByPanel(panel, dragitems[i].Record.AssetType))
+                        ids.Add(dragitems[i].Record.Id);
 
                 // The edit is recorded before the clips are inserted, so that CurrentSelectItems
                 // reflects the selection as it was before the drop.
@@ -795,16 +796,31 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 List<DbRecord> list = new List<DbRecord>();
                 List<ClipItem> deletelist = new List<ClipItem>();
+                List<BrowserItemMultiCamTrackThumbnailControl> rejected = new List<BrowserItemMultiCamTrackThumbnailControl>();
 
                 foreach (var i in _SelectItem)
                 {
+                    if (!IsAcceptedByPanel(panel, (i.DataContext as BrowserItemModel).Record.AssetType))
+                    {
+                        rejected.Add(i);
+                        continue;
+                    }
                     list.Add((i.DataContext as BrowserItemModel).Record);
                     deletelist.Add(GetClipItemByBrowserItem(i));
                 }
 
+                // Clips the target track does not accept stay where they are.
+                foreach (var i in rejected)
+                {
+                    i.IsControlSelect = false;
+                    _SelectItem.Remove(i);
+                }
+
                 // The source positions are captured before the move. The drop inserts copies at
                 // the target, and the originals are removed afterwards through RemoveSelectItem.
-                multiCamEditorModel.OnDoEdit(EditType.ClipDrag, new EditPara_ClipDrag(deletelist, nTrackIndex, index));
+                // The recorded target index is the position after the originals are removed.
+                multiCamEditorModel.OnDoEdit(EditType.ClipDrag, new EditPara_ClipDrag(deletelist, nTrackIndex,
+                    index - deletelist.Count(c => c.TrackIndex == nTrackIndex && c.ClipIndex < index)));
                 AddObjOnDrop(list, panel, index);
                 panel.ResetDragIndex();
                 RemoveSelectItem();
@@ -1476,6 +1492,15 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 _SelectItem.Add(_PanelList[para.NewSelectItems[i].TrackIndex].Children[para.NewSelectItems[i].ClipIndex] as BrowserItemMultiCamTrackThumbnailControl);
             }
             return true;
+        }
+
+        private bool IsAcceptedByPanel(MultiCamBrowserItemPanel panel, long assetType)
+        {
+            if (panel.multiCamTrackType == MultiCamBrowserItemPanel.MultiCamTrackType.Audio)
+                return assetType == 2 || assetType == 3;
+            if (panel.multiCamTrackType == MultiCamBrowserItemPanel.MultiCamTrackType.Video)
+                return assetType == 3;
+            return false;
         }
 
         private bool CompareSelectList(List<ClipItem> a, List<ClipItem> b)
