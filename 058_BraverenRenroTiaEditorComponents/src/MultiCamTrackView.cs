@@ -103,9 +103,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     }
                     _uiElement.DataContext = this.Model;
 
-                    // Throws NullReferenceException when the assigned model is not a
-                    // MultiCamTrackModel, because _model is null in that case.
-                    _uiElement.MultiCamEditorModel = _model.MultiCamEditorModel;
+                    // The editor model is only passed on when the assigned model is a
+                    // MultiCamTrackModel.
+                    if (_model != null)
+                    {
+                        _uiElement.MultiCamEditorModel = _model.MultiCamEditorModel;
+                    }
                 }
             }
         }
