@@ -321,6 +321,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             // Projects
             var projects = GetGroupTreeModels(GroupCategory.Projects);
+            projects.Clear();
 
             foreach (CustomFilterDescription filter in _libraryModel.CustomFilters)
             {
@@ -367,6 +368,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             }
 
             var creativeGroups = GetGroupTreeModels(GroupCategory.CreativeElements);
+            creativeGroups.Clear();
 
             foreach (CustomFilterDescription filter in _libraryModel.CustomFilters)
             {
@@ -1307,7 +1309,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (expandStates.Count > 0)
                 expandStatesStr = string.Join(";", expandStates.ToArray());
             else
-                expandStatesStr = SETTINGS_DEFAULTNODELIST;
+                expandStatesStr = SETTINGS_EMPTYNODELIST;
             _settings.WriteSettingString(_libraryModel.SettingsCategory, _libraryModel.CurrentViewFilterPreset.Name + "_ExpandedMainCategories", expandStatesStr);
 
             GroupCategory selectedMainCategory = SelectedMainCategory;
