@@ -440,6 +440,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 
             ProjectsTreeView.Items.Clear();
+            foreach (TreeView categoryTreeView in treeViewItemMap.Values)
+            {
+                categoryTreeView.Items.Clear();
+            }
 
             foreach (CustomFilterDescription filterDescription in _libraryModel.CustomFilters)
             {
