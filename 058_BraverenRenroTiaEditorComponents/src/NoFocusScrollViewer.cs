@@ -8,6 +8,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 	/// </summary>
 	class NoFocusScrollViewer : ScrollViewer
 	{
+		public NoFocusScrollViewer()
+		{
+			Focusable = false;
+		}
+
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
 		{
 			// ScrollViewer marks the click handled after it focuses itself; clearing the flag lets
