@@ -648,7 +648,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             bool canMoveToRoot = false;
             // A root drop counts only when the hovered item is the first top-level tag; then the
             // move is queried against the root, a null target.
-            if (e.DropFlags == DropFlags.MakeRoot && tag.Label == taggingModel.TagTree.Children[0].FullPath)
+            if (e.DropFlags == DropFlags.MakeRoot && tag != null && tag.Label == taggingModel.TagTree.Children[0].FullPath)
             {
                 canMoveToRoot = true;
             }
@@ -753,9 +753,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 MediaLibraryModel libraryModel = tagTreeEditorModel.LibraryModel as MediaLibraryModel;
                 if (libraryModel != null)
                 {
-                    // Filter presets are removed by the global selected label, which the delete
-                    // command may have changed; it is cleared afterwards.
-                    libraryModel.DeleteAllViewFilterPresetFromSelection(JalreVia.ProjectBinSelectTag);
+                    // Filter presets are removed by the deleted tag's label; the global selected
+                    // label is cleared afterwards.
+                    libraryModel.DeleteAllViewFilterPresetFromSelection(tag.Label);
                 }
             }
             JalreVia.ProjectBinSelectTag = string.Empty;
