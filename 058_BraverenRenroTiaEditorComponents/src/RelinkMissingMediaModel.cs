@@ -247,10 +247,15 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 // Each remaining record's file name is looked for in the chosen folder. For
                 // example, choosing "D:\new\a.mp4" checks for "D:\new\b.mp4" for a queued "b.mp4".
+                if (!(rec is DbFileRecord))
+                {
+                    continue;
+                }
+
                 var path = string.Format("{0}\\{1}", dirName, (rec as DbFileRecord).FileName);
                 if (File.Exists(path) && IsPathMatchToMissingMedia(path, rec as DbFileRecord, true))
                 {
-                    _relinkedMediaRecords.Add(rec, path);
+                    _relinkedMediaRecords[rec] = path;
                     _missingMediaRecords.Remove(rec);
                 }
             }
