@@ -195,6 +195,14 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         private void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Removals, replacements, moves and resets rebuild the list from the folder's
+            // current children.
+            if (e.Action != NotifyCollectionChangedAction.Add)
+            {
+                UnsibscribeItemsCollection();
+                UpdateItemsCollection();
+                return;
+            }
             // Appends a flagged wrapper for each added item.
             foreach (ShellItem item in e.NewItems)
             {
