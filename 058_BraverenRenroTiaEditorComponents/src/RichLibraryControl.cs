@@ -859,16 +859,19 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     String.Format(StringTranslator.GetString("FullSizeLibraryControl.GotoNewContentString"),
                     info.Name));
 
-                // The timer is built once, with the remaining time from its first call, and is
-                // reused on later calls.
+                // The timer is built once and reused on later calls, with its interval set to the
+                // current remaining time on each call. It stops after hiding the button.
                 if (_hideButtonTimer == null)
                 {
                     _hideButtonTimer = new DispatcherTimer(remaining, DispatcherPriority.Normal,
                         (object s, EventArgs args) =>
                         {
+                            _hideButtonTimer.Stop();
                             _gotoLastNewItemButton.Visibility = Visibility.Hidden;
                         }, Dispatcher);
                 }
+                _hideButtonTimer.Stop();
+                _hideButtonTimer.Interval = remaining;
                 _hideButtonTimer.Start();
             }
         }
