@@ -14,6 +14,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     public partial class TagNameWindow : BraverenWindow
     {
         private string _acceptedText;
+        private bool _accepted;
 
         /// <summary>
         /// Returns the text given in the window edit control.
@@ -61,10 +62,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         //
         private void OnTextAccepted(object sender, RoutedEventArgs e)
         {
+            if (_accepted)
+                return;
+            _accepted = true;
             // The full tag path is kept, so a prefix set through TagPrefix is part of the result.
             _acceptedText = newTagName.TagPath;
-            // Setting DialogResult also closes a modal dialog; on a repeat acceptance after
-            // closing this can throw.
+            // Setting DialogResult also closes a modal dialog.
             this.DialogResult = true;
             Close();
         }
