@@ -41,7 +41,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 base.OnGotFocus(e);
                 SelectionAdorner.SelectEventArgs args = new SelectionAdorner.SelectEventArgs(SelectionAdorner.SelectEvent);
                 // With no mouse position, the item's centre stands in as the selection point.
-                args.MousePosition = TranslatePoint(new Point(Width / 2, Height / 2), this);
+                args.MousePosition = TranslatePoint(new Point(ActualWidth / 2, ActualHeight / 2), this);
                 RaiseEvent(args);
             }
         }
