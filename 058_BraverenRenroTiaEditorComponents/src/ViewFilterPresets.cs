@@ -620,7 +620,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
                 // update selection if the deleted item was the current selection
                 if (_currentPresetInfo == presetToDelete)
+                {
                     newCurrentPreset = _filterPresetsSorted[indexReplacement].Name;
+                    _currentPresetInfo = null;
+                }
 
                 // Only memory is changed; the stored settings group and the name list are updated
                 // only on the next save.
