@@ -178,6 +178,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         private void ReadTagList()
         {
             var model = DataContext as TagEditorModel;
+            if (model == null || _assetDbQuery == null)
+            {
+                return;
+            }
 
             List<string> list;
             if (String.IsNullOrEmpty(model.SystemTagClassId))
