@@ -71,7 +71,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
 		private bool AddDevice(HDDDevice device)
 		{
 			bool isUpdated = false;
-			// Locks the same object as GetDevices and InnerThread so the list is not read while it
+			// Locks the same object as GetDevices and RemoveDevice so the list is not read while it
 			// is being changed.
 			lock (_devices) {
 				if (!_devices.Contains(device)) {
@@ -138,8 +138,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
             }
 			catch (IOException e)
 			{
-				// Other exception types, such as access denied, are not caught here and propagate
+				// Other exception types, apart from access denied, are not caught here and propagate
 				// to the caller.
+				System.Diagnostics.Debug.WriteLine(e.Message);
+			}
+			catch (UnauthorizedAccessException e)
+			{
 				System.Diagnostics.Debug.WriteLine(e.Message);
 			}
             return null;
@@ -194,7 +198,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
         protected virtual bool UpdateDevices(bool deviceArrival)
         {
 			bool isListChanged = false;
-			// This lock is separate from the list lock; InnerThread already holds the list lock
+			// This lock is separate from the list lock; InnerThread already holds this lock
 			// before calling in here.
 			lock (_lock) {
 				List<HDDDevice> deletedDevices = new List<HDDDevice>();
@@ -373,7 +377,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
             // Waits a second so a newly attached volume can finish mounting before the drives are
             // enumerated.
             System.Threading.Thread.Sleep(1000);
-			lock (_devices) {
+			lock (_lock) {
 				UpdateDevices((bool)deviceArrival);
 			}
         }
