@@ -129,8 +129,15 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
                              */
                             IPortableDeviceValues ppClientInformation = (IPortableDeviceValues)new PortableDeviceTypesLib.PortableDeviceValuesClass();
                             // Each device is opened with empty client information. A device that
-                            // throws here aborts the whole scan.
-                            mPortableDeviceClass.Open(device, ppClientInformation);
+                            // cannot be opened is skipped and the scan goes on.
+                            try
+                            {
+                                mPortableDeviceClass.Open(device, ppClientInformation);
+                            }
+                            catch (Exception)
+                            {
+                                continue;
+                            }
 
                             IPortableDeviceContent mPortableDeviceContent;
                             mPortableDeviceClass.Content(out mPortableDeviceContent);
@@ -212,11 +219,13 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors
             return false;
         }
 		/// <summary>
-		/// The rescan is queued on the current thread's dispatcher rather than run on a new thread.
+		/// The rescan runs on a new background thread.
 		/// </summary>
 		protected void StartDeviceChangedThread(object deviceArrival)
 		{
-			Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => this.InnerThread((Boolean)deviceArrival)));
+			Thread thread = new Thread(InnerThread);
+			thread.IsBackground = true;
+			thread.Start(deviceArrival);
 		}
         private Boolean AddDevice(WpdDevice device)
         {
