@@ -27,11 +27,11 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.DeviceItems
             try
             {
                 String value;
-                // The modified date is parsed in the current culture using a fixed US-style
+                // The modified date is parsed in the invariant culture using a fixed US-style
                 // pattern. Any failure, including a missing property, falls back to today's date.
                 itemValues.GetStringValue(ref WpdPropertyKeys.WPD_OBJECT_DATE_MODIFIED, out value);
                 System.Globalization.DateTimeFormatInfo format = new System.Globalization.DateTimeFormatInfo();
-                _creationDateTime = DateTime.ParseExact(value, "M/d/yyyy h:m:s tt", System.Globalization.CultureInfo.CurrentCulture);
+                _creationDateTime = DateTime.ParseExact(value, "M/d/yyyy h:m:s tt", System.Globalization.CultureInfo.InvariantCulture);
 
             }
             catch(Exception)
