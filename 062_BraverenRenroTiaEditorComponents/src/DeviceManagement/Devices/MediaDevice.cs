@@ -160,8 +160,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
 
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^
-                _name.GetHashCode() ^
+            return _name.GetHashCode() ^
                 _identifier.GetHashCode();
         }
 
