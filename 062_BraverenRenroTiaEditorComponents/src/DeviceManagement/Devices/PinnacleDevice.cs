@@ -1411,7 +1411,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                     // Each source is tried in turn, with 200 ms for the input to settle. The
                     // signal check applies only when Type is CaptureDevice; otherwise the first
                     // valid source is accepted.
-                    for (int i = 0; i < this._videoControl.VideoSourceCount; ++i)
+                    for (int i = 0; this._videoControl != null && i < this._videoControl.VideoSourceCount; ++i)
                     {
                         VideoSourceInfo vsInfo = this._items[i] as VideoSourceInfo;
                         if (vsInfo == null)
@@ -1438,7 +1438,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                         // source that was found.
                         this.SelectedVideoSource = this._videoControl.CurrentVideoSource;
                     }
-                    else if (this._videoControl.VideoSourceCount > 0)
+                    else if (this._videoControl != null && this._videoControl.VideoSourceCount > 0)
                     {
                         // With no signal on any source, the video control returns to the first
                         // source, but the selection is not changed.
