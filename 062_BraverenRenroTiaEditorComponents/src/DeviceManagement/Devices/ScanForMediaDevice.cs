@@ -123,6 +123,10 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
             {
                 return false;
             }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         public event EventHandler Refreshed;
