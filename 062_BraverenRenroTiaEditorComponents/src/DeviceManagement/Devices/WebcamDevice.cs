@@ -142,8 +142,9 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
             {
                 if (resolution != null)
                 {
-                    // Throws if _captureControl is null; it needs an active capture control.
-                    _captureControl.CaptureSize = resolution.Size();
+                    // The resolution is stored even when no capture control exists yet.
+                    if (_captureControl != null)
+                        _captureControl.CaptureSize = resolution.Size();
                     _resolution = resolution;
                 }
             }
