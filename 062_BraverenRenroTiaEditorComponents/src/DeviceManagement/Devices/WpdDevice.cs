@@ -647,9 +647,9 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
 
         private void onObjectChanged(object sender, EventArgs e)
         {
-            // The callback thread's CurrentDispatcher is used, so Refresh runs on whichever thread
-            // raised the event.
-            Dispatcher.CurrentDispatcher.Invoke((Action)(() =>
+            // The application's dispatcher is used, so Refresh runs on the UI thread whichever
+            // thread raised the event.
+            Application.Current.Dispatcher.Invoke((Action)(() =>
             {
                 Refresh();
             }));
