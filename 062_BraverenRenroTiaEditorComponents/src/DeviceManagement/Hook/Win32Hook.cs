@@ -83,7 +83,8 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Hook
                     Win32Import.UnregisterDeviceNotification(handle);
                 }
             }
-            // The handles stay in _notificationHandles after being unregistered.
+            // The handles are dropped from _notificationHandles after being unregistered.
+            _notificationHandles.Clear();
             _hwndSource = null;
         }
 
