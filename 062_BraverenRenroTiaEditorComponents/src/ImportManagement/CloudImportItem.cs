@@ -84,6 +84,10 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
       // Moves file to the specified destination in prep for import.
       String finalFileFullPath = MoveFileToCategoryFolder( _fileImportPath, _fileMediaType );
 
+      // Nothing is imported when the move did not take place.
+      if ( File.Exists( _fileImportPath ) || !File.Exists( finalFileFullPath ) )
+        return;
+
       // Get the meta data to use for importing the file and copy the file
       MediaImportFileMetaData fileMetaData = GetFileMetaData( finalFileFullPath );
 
@@ -153,10 +157,9 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 
       // Users can specify a custom filename pattern that defines the name of a moved file
       if ( String.IsNullOrEmpty( destinationPath ) )
-        destinationPath = GetFolderByType( fileType );
+        destinationPath = Path.Combine( GetFolderByType( fileType ), Path.GetFileName( sourceFileName ) );
 
-      // When only a folder was chosen, File.Exists is false for it, so no overwrite prompt
-      // appears.
+      // When only a folder was chosen, the file keeps its own name inside that folder.
       if ( File.Exists( destinationPath ) )
       {
         overwriteResult = MessageBoxResult.Yes;
@@ -235,8 +238,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
         if ( !Directory.Exists( destinationDir ) )
           Directory.CreateDirectory( destinationDir );
 
-        // Failures are swallowed, so the caller still returns and imports the destination path
-        // even if nothing was moved.
+        // Failures are swallowed here; the caller checks whether the file was actually moved.
         File.Move( sourceFilePath, destinationFilePath );
       }
       catch ( Exception )
