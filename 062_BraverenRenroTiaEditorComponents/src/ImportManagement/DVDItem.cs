@@ -167,6 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             // Unmanaged cell that IStream.Read fills with the number of bytes it actually read. It
             // is freed after the loop.
             IntPtr cbPtr = Marshal.AllocHGlobal(sizeof(Int32)); 
+            bool readFailed = false;
             while (true)
             {
                 // Checked before every chunk, so a cancel takes effect within one 32 KB read.
@@ -184,12 +185,13 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                     }
                     catch (COMException e)
                     {
-                        // E_FAIL from the title stream ends the copy. Any other COMException is
-                        // swallowed, and the loop goes on with whatever count is in cbPtr.
-                        if (e.ErrorCode == unchecked((int)0x80004005))
+                        // E_FAIL from the title stream ends the copy. Any other COMException
+                        // fails it, and the partial file is removed below.
+                        if (e.ErrorCode != unchecked((int)0x80004005))
                         {
-                            break;
+                            readFailed = true;
                         }
+                        break;
                     }
 
                     // Read the number of bytes returned by the native call
@@ -218,6 +220,11 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             }
             destFileStream.Close();
             Marshal.FreeHGlobal(cbPtr);
+            if (readFailed)
+            {
+                // PerformImport registers no title whose file is missing.
+                File.Delete(destFilePath);
+            }
             return mediaImportStatus;
         }
 
