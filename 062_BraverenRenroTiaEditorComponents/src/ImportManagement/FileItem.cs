@@ -251,8 +251,8 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 
                                 if (IsCanceled == false)
                                 {
-                                    // A read shorter than BufferSize ends the loop, as the
-                                    // do-while condition shows. An empty file writes 0 bytes and
+                                    // A read of 0 bytes ends the loop, as the do-while
+                                    // condition shows. An empty file writes 0 bytes and
                                     // stops after one pass.
                                     bytesRead = fsSrc.Read(buffer, 0, BufferSize);
                                     fsDest.Write(buffer, 0, bytesRead);
@@ -262,7 +262,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                                     SetTransferedBytesCount(bytesTransferred);
                                 }
                             }
-                            while (bytesRead == BufferSize && IsCanceled == false && IsLowDiskSpace == false);
+                            while (bytesRead > 0 && IsCanceled == false && IsLowDiskSpace == false);
+
+                            if (bytesRead > 0 && IsCanceled == false)
+                            {
+                                throw new IOException("Copy stopped on low disk space: " + destFilePath);
+                            }
                         }
                     }
                 }
@@ -274,8 +279,18 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             }
             catch (Exception e)
             {
-                // Copy errors are only logged. PerformImport notices the failure only because no
-                // destination file exists.
+                // Copy errors are logged and the partial destination is removed. PerformImport
+                // notices the failure only because no destination file exists.
+                try
+                {
+                    if (File.Exists(destFilePath) == true)
+                    {
+                        File.Delete(destFilePath);
+                    }
+                }
+                catch (Exception)
+                {
+                }
                 var sb = new StringBuilder();
                 sb.AppendFormat("ImportManagement.FileItem.Copy(): Files process exception: {0}\r\n", e.Message);
                 sb.AppendLine(e.StackTrace);
