@@ -53,6 +53,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 			if (this.IsRunning == false) return; // nothing to do
 
 			CancelEventArgs cancelEventArgs = new CancelEventArgs(false);
+			bool paused = false;
 			if (this.CancelImportRequested != null)
 			{
 				// Because we are sending a cancel event such that other components can sense
@@ -65,6 +66,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 					// PauseRun toggles the pause state, so this call and the one in the else
 					// branch are never both reached for the same request.
 					this._currentTask.PauseRun();
+					paused = true;
 				}
 				this.CancelImportRequested(this, cancelEventArgs);
 			}
@@ -85,7 +87,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 				// by pausing it. This way all the components of the app that want to handle the cancel event, will know whether or not a process is interrupted, and perform
 				// their task accordingly. (So that we do not face any unhandled exceptions) And in the end, we need to either resume or stop the import task(s) by
 				// calling ImportManager.Start() or ImportManager.Stop() respectively.
-				if (this._currentTask != null)
+				if (paused == false && this._currentTask != null)
 				{
 					this._currentTask.PauseRun();
 				}
@@ -118,17 +120,20 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                     
 				    // Read before PerformImport, because the task's queue is empty afterwards and
 				    // GetImportActions would then fall back to Import.
-				    itemAction = this._currentTask.GetImportActions();
+				    itemAction = task.GetImportActions();
 					List<string> unImportedFiles = task.PerformImport();
 
 					ImportFinishWindow.BrowsePath = task.ImportPath;
-					_unImportedFiles.AddRange(unImportedFiles);
+					lock (_lockCurrentTask)
+					{
+						_unImportedFiles.AddRange(unImportedFiles);
+					}
 				}
 
-				// The run counts as completed only when every queued task was dequeued. A cancel
-				// that leaves tasks queued is reported as not completed, and NotifyImportFinish is
+				// The run counts as completed only when every queued task was dequeued and none was
+				// canceled. A canceled run is reported as not completed, and NotifyImportFinish is
 				// not raised.
-				bool importCompleted = IsEmpty;
+				bool importCompleted = IsEmpty && IsCanceled == false;
 				if (IsEmpty == false)
 				{ 
 					// The canceler took away the ability to unqueue tasks
@@ -238,8 +243,13 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 				{
 					// This list belongs to the manager and is filled by the worker thread. It may
 					// hold nothing yet if the current task is still running.
-					GotUnimportedFiles(this, new Braveren.AppFramework.NotifyBraverenCollectionChangedEventArgs(Braveren.AppFramework.NotifyBraverenCollectionChangedAction.Add, this._unImportedFiles));
-					_unImportedFiles.Clear();
+					List<string> unImportedFiles;
+					lock (_lockCurrentTask)
+					{
+						unImportedFiles = new List<string>(this._unImportedFiles);
+						_unImportedFiles.Clear();
+					}
+					GotUnimportedFiles(this, new Braveren.AppFramework.NotifyBraverenCollectionChangedEventArgs(Braveren.AppFramework.NotifyBraverenCollectionChangedAction.Add, unImportedFiles));
 				}			
 			}
 		}
