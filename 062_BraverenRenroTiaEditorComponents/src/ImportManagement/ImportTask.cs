@@ -364,8 +364,15 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                     }
                     // SortedList.Add throws on a duplicate index, for example "a01.png" and
                     // "a1.png" are different groups, but the same index from two source folders in
-                    // one group would throw.
-                    animations[animation].ItemIndexes.Add(itemIndex, item);
+                    // one group would throw, so a repeated index is imported as a single picture.
+                    if (animations[animation].ItemIndexes.ContainsKey(itemIndex))
+                    {
+                        notAnimation.Add(item);
+                    }
+                    else
+                    {
+                        animations[animation].ItemIndexes.Add(itemIndex, item);
+                    }
                 }
                 else
                 {
