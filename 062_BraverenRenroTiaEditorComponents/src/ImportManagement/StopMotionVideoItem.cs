@@ -84,12 +84,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
 
           int div;
           int mod;
-          // A playback rate above the video rate makes the interval 0, and DivRem then throws
-          // DivideByZeroException.
-          div = Math.DivRem( imageIndex, extraFrameInterval, out mod ); // if imageIndex%extraFrameInterval == 0, mod==0 and thus correctionFrames will be corrected back to oneFrameInterval
+          // A playback rate above the video rate makes the interval 0, and the frames are then
+          // written only through the correction frames.
+          div = Math.DivRem( imageIndex, _playbackFramerate, out mod ); // if imageIndex%_playbackFramerate == 0, mod==0 and thus correctionFrames will be corrected back to oneFrameInterval
           if ( mod == 0 )
           {
-            // The budget of correction frames is refilled at each multiple of the interval, and
+            // The budget of correction frames is refilled at each multiple of the playback rate, and
             // extra copies are spent on the frames after it.
             correctionFrames = oneFrameInterval;
           }
