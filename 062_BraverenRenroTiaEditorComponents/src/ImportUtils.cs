@@ -240,9 +240,9 @@ namespace Braveren.RenroTia.EditorComponents.Import
                 int maxIndex = 0;
                 foreach (string file in files)
                 {
-                    string pattern = fileNamePrefix + string.Format("_{0}", fileIndexSnapshotPattern);
-                    // Matched against the full path; the prefix is used as a regex, so special
-                    // characters in it are treated as pattern syntax.
+                    string pattern = Regex.Escape(fileNamePrefix) + string.Format("_{0}", fileIndexSnapshotPattern);
+                    // Matched against the full path; the prefix is escaped, so special
+                    // characters in it match literally.
                     Match match = Regex.Match(file, pattern);
                     if (match.Success)
                     {
