@@ -49,7 +49,8 @@ namespace Braveren.RenroTia.EditorComponents.Import.ThumbnailGenerator.Wpd
         ThumbnailProperties thumbProps = requestProps as ThumbnailProperties;
         WpdThumbnailCacheItem itm = cacheItem as WpdThumbnailCacheItem;
         // Just check if dimentions of thumbnail are same, then don't need update.
-        if ( itm.CachedImage.Bitmap.Width == thumbProps.Width && itm.CachedImage.Bitmap.Height == thumbProps.Height )
+        if ( itm.CachedImage != null && itm.CachedImage.Bitmap != null &&
+             itm.CachedImage.Bitmap.Width == thumbProps.Width && itm.CachedImage.Bitmap.Height == thumbProps.Height )
           ret = false;
       }
       return ret;
