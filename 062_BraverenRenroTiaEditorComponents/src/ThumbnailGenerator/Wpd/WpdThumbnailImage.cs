@@ -85,6 +85,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ThumbnailGenerator.Wpd
       if ( bmap.Width != w || bmap.Height != h )
       {
         _bitmap = new Bitmap( bmap, new Size( w, h ) );
+        bmap.Dispose();
       }
       else
       {
