@@ -228,6 +228,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.Utils
             _file.Seek(_framesOffset + pos.Start, SeekOrigin.Begin);
             _file.Read(buffer, 0, pos.Length);
             memoryStream.Write(buffer, 0, pos.Length);
+            memoryStream.Position = 0;
             return memoryStream;
         }
 
