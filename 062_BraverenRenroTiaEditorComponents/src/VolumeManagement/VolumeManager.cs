@@ -120,6 +120,10 @@ namespace Braveren.RenroTia.EditorComponents.Import.VolumeManagement
         /// </summary>
         private void volumeControl_VolumeChanged(object sender, VolumeChangedEventArgs e)
         {
+            if (!Initialized)
+            {
+                return;
+            }
             SetVolumeAndMute(e.Volume, e.Mute);
         }
 
@@ -155,7 +159,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.VolumeManagement
         /// </summary>
         public Boolean UnregisterVolumeControl(IVolumeControl volumeControl)
         {
-            if (Initialized)
+            if (Initialized || _volumeControls.Contains(volumeControl))
             {
                 return DeintializeVolumeControl(volumeControl);
             }
@@ -190,6 +194,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.VolumeManagement
 
         public void SetVolumeAndMute(Double volume, Boolean mute)
         {
+            CheckInitialized();
             SetVolume(volume);
             SetMute(mute);
         }
