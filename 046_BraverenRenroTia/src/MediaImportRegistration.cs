@@ -649,6 +649,7 @@ namespace Braveren.RenroTia
         {
             // Normalize to Windows-style path separators
             string path2 = path.Replace('/', '\\').TrimEnd(new char[] { '\\' });
+            bool isUnc = path2.StartsWith("\\\\");
 
             string path3 = null;
             // Convert double backslashes to single backslashes
@@ -661,7 +662,8 @@ namespace Braveren.RenroTia
                 path3 = path2.Replace("\\\\", "\\");
             } while (path3.Length < path2.Length);
 
-            return path3;
+            // A leading "\\" of a network path is collapsed too, so it is put back.
+            return isUnc ? "\\" + path3 : path3;
         }
 
         private IFolderWatcher FolderWatcher

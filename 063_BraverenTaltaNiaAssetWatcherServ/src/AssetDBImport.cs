@@ -295,10 +295,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
             foreach (byte endcodedByte in endcodedBytes)
             {
                 char intChar = (char)endcodedByte;
-                // Only ASCII letters, digits, '/', ' ' and ':' survive; ASCII encoding turns other
+                // Only ASCII letters, digits, '/', '.', '-', ' ' and ':' survive; ASCII encoding turns other
                 // characters into '?', which is then dropped, so "2011:05:03 10:20" is passed
                 // through unchanged.
-                if ((intChar >= '0' && intChar <= '9' || intChar == '/' || intChar == ' ' || intChar == ':') || 
+                if ((intChar >= '0' && intChar <= '9' || intChar == '/' || intChar == '.' || intChar == '-' || intChar == ' ' || intChar == ':') || 
                     (intChar >= 'a' && intChar <= 'z' || intChar >= 'A' && intChar <= 'Z'))
                 {
                     newDateString += intChar.ToString();
@@ -618,6 +618,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             // Slashes are turned into backslashes and a trailing one is dropped, so "C:/a//b/"
             // becomes "C:\a\b".
             string s0 = path.Replace('/', '\\').TrimEnd('\\');
+            bool isUnc = s0.StartsWith(@"\\");
 
             string s1 = null;
             // Collapse "\\" farther down path into "\"
@@ -625,11 +626,10 @@ namespace Braveren.TaltaNia.AssetWatcherService
             {
                 if (s1 != null)
                     s0 = s1;
-                // A leading "\\" of a UNC path is collapsed too, so network paths lose their
-                // double backslash here.
+                // A leading "\\" of a UNC path is collapsed here and restored below.
                 s1 = s0.Replace(@"\\", @"\");
             } while (s1.Length < s0.Length);
-            return s1;
+            return isUnc ? @"\" + s1 : s1;
         }
 
         private bool ImportSanityCheck(string fileName, AssetDb.DbFileRecord existingOrNewDbRecord)
