@@ -249,7 +249,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
                 string ext = null;
                 // Name and extension are split only when the last dot follows the last slash;
                 // "C:/a.b/c" leaves both null.
-                if (dot >= slash)
+                if (dot > slash)
                 {
                     name = normPath.Substring(slash + 1, dot - slash - 1);
                     ext = normPath.Substring(dot);
