@@ -77,19 +77,22 @@ namespace Braveren.TaltaNia.AssetWatcherService
         {
             ResDebug.wPrintf(6u, 20u, "AssetWatcherService.Stop()\n");
 
-            foreach (IAssetWatcher watcher in _watchers)
+            lock (_startStopLock)
             {
-                try
+                foreach (IAssetWatcher watcher in _watchers)
                 {
-                    watcher.Stop();
+                    try
+                    {
+                        watcher.Stop();
+                    }
+                    catch (Exception)
+                    {
+                        ResDebug.wPrintf(6u, 20u, "AssetWatcherService.Stop(): watcher Stop() failed\n");
+                    }
                 }
-                catch (Exception)
-                {
-                    ResDebug.wPrintf(6u, 20u, "AssetWatcherService.Stop(): watcher Stop() failed\n");
-                }
-            }
 
-            _isRunning = false;
+                _isRunning = false;
+            }
 
             // The handler is detached so a later database start will not restart watchers after
             // Stop.
@@ -269,6 +272,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
         private Thread _watcherServiceThread = null;
         private AssetWatcherStartupMode _startupMode;
+        private readonly object _startStopLock = new object();
 
 
         #endregion
@@ -314,20 +318,23 @@ namespace Braveren.TaltaNia.AssetWatcherService
         #region IAssetWatcherService Members
         private void WatcherServiceStart() 
         {
-            // Just make sure they have all been initialized.
-            foreach (IAssetWatcher watcher in _watchers)
+            lock (_startStopLock)
             {
-                try
+                // Just make sure they have all been initialized.
+                foreach (IAssetWatcher watcher in _watchers)
                 {
-                    watcher.Start(_startupMode);
+                    try
+                    {
+                        watcher.Start(_startupMode);
+                    }
+                    catch (Exception)
+                    {
+                        ResDebug.wPrintf(6u, 20u, "AssetWatcherService.WatcherServiceStart(): watcher init failed\n");
+                    }
                 }
-                catch (Exception)
-                {
-                    ResDebug.wPrintf(6u, 20u, "AssetWatcherService.WatcherServiceStart(): watcher init failed\n");
-                }
+                // Set even when some watchers failed to start, since failures are only logged.
+                _isRunning = true;
             }
-            // Set even when some watchers failed to start, since failures are only logged.
-            _isRunning = true;
         }
 
 
