@@ -18,23 +18,26 @@ using UEIPCS;
 namespace Braveren.RenroTia.Editors.MultiCamEditor
 {
     /// <summary>
-    /// Holds no state; every undo and redo goes to the static current model, so it affects the
-    /// model created last.
+    /// Sends every undo and redo to the model that made the edit, or to the static current
+    /// model when none is set.
     /// </summary>
     [Serializable()]
     class MultiCamEditorModelUndoRedo : IMultiCamTrackAction
     {
+        [NonSerialized]
+        internal MultiCamEditorModel Model;
+
         public MultiCamEditorModelUndoRedo()
         { }
 
         public bool Undo(MultiCamTrackParam para)
         {
-            return MultiCamEditorModel.CurrentMultiCamEditorModel.OnUndo(para);
+            return (Model ?? MultiCamEditorModel.CurrentMultiCamEditorModel).OnUndo(para);
         }
 
         public bool Redo(MultiCamTrackParam para)
         {
-            return MultiCamEditorModel.CurrentMultiCamEditorModel.OnRedo(para);
+            return (Model ?? MultiCamEditorModel.CurrentMultiCamEditorModel).OnRedo(para);
         }
     }
 
@@ -153,7 +156,7 @@ namespace Braveren.RenroTia.Editors.MultiCamEditor
         public void OnDoEdit(EditType action, MultiCamTrackParam para)
         {
             IMultiCamTrackCommand command = CreateCommand<IMultiCamTrackCommand>();
-            command.TrackAction = new MultiCamEditorModelUndoRedo();
+            command.TrackAction = new MultiCamEditorModelUndoRedo() { Model = this };
             command.TrackParam = para;
             // The command carries the action object, so the command sequence calls back into
             // OnUndo and OnRedo.
