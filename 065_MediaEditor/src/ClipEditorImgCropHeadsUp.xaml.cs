@@ -110,8 +110,8 @@ namespace MediaEditor
             if (null == parent || !(parent is MediaEditorViewControl))
                 return;
 
-            // Relies on SetImagePresenter having set a crop frame, because a parent was found.
-            if (_CropAdorner.ShowPreview)
+            // Follows the requested state, whether or not a crop frame is set.
+            if (bPreview)
             {
                 _InfoBorder = new Border() { Style = Application.Current.Resources["Skin02_InfoBorder_Style"] as Style};
 
@@ -154,7 +154,7 @@ namespace MediaEditor
             if (null == hu || !(hu is MediaEditorHeadsUp))
                 return;
 
-            (hu as MediaEditorHeadsUp).Visibility = _CropAdorner.ShowPreview ? Visibility.Collapsed : Visibility.Visible;
+            (hu as MediaEditorHeadsUp).Visibility = bPreview ? Visibility.Collapsed : Visibility.Visible;
         }
         #endregion
     }
