@@ -1108,11 +1108,14 @@ namespace MediaEditor
                         ImageCrop c = this.FindImageOperatorInLists<ImageCrop>() as ImageCrop;
                         ImageRotate r = this.FindImageOperatorInLists<ImageRotate>() as ImageRotate;
                         ImageStraighten s = this.FindImageOperatorInLists<ImageStraighten>() as ImageStraighten;
-                        // Rotate is not handled here, so a disabled geometry entry turns off only
-                        // crop and straighten.
+                        // A disabled geometry entry turns off crop, rotate and straighten.
                         if (c != null)
                         {
                             c.IsUserDisabled = !bactive;
+                        }
+                        if (r != null)
+                        {
+                            r.IsUserDisabled = !bactive;
                         }
                         if (s != null)
                         {
