@@ -68,8 +68,10 @@ namespace MediaEditor
             _UserControl.View = this;
 
             _UserControl.DataContext = Model;
-            _M_BaseCE = (Model as ClipEditorAVModel).M_BaseCE;
-            _M_Transport = (Model as ClipEditorAVModel).M_Transport;
+            if (!(Model is ClipEditorAVModel avModel))
+                return;
+            _M_BaseCE = avModel.M_BaseCE;
+            _M_Transport = avModel.M_Transport;
             var hint = new MvViewHint(MvExpertLevel.Intermediate, "TransportControls");
             var viewTmp = Braveren.AppFramework.WPF.ModelViewManager.GetView(_M_Transport, hint);
             // Transport elements are set only when the returned view is an ITransportView; any
