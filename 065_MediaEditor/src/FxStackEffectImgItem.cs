@@ -78,7 +78,8 @@ namespace MediaEditor
                 {
                     _bActive = value;
                     if (_iOPs != null)
-                        _iOPs[0].IsUserDisabled = !_bActive;
+                        foreach (IImageOperator i in _iOPs)
+                            i.IsUserDisabled = !_bActive;
                     OnPropertyChanged("IsActive");
                 }
             }
