@@ -621,7 +621,9 @@ namespace MediaEditor
 
         public virtual void resetCommandExecute(object Parameter)
         {
-            (EffectEditor as EffectModel).ResetPreset();
+            EffectModel em = EffectEditor as EffectModel;
+            if (em != null)
+                em.ResetPreset();
         }
 
         private ModelCommand _resetCommand;
