@@ -221,20 +221,17 @@ namespace MediaEditor
 
         private void MouseUpped(object sender, MouseButtonEventArgs e)
         {
-            if( bDragging )
+            UIElement parent = this.Parent as UIElement;
+            if (parent == null)
             {
-                UIElement parent = this.Parent as UIElement;
-                if (parent == null)
-                {
-                    return;
-                }
-
-                parent.MouseMove -= MouseMoved;
-                parent.MouseLeftButtonUp -= MouseUpped;
-                Mouse.Capture(null);
-
-                bDragging = false;
+                return;
             }
+
+            parent.MouseMove -= MouseMoved;
+            parent.MouseLeftButtonUp -= MouseUpped;
+            Mouse.Capture(null);
+
+            bDragging = false;
         }
     }
 }
