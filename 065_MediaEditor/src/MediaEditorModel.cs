@@ -162,8 +162,8 @@ namespace MediaEditor
 				_editorBottomBarModel.CaptionChanged -= _editorBottomBarModel_CaptionChanged;
 				//move back active panels
 				_editorBottomBarModel.LibraryModel = null;
-				_editorBottomBarModel.PanZoomModel = _SubEditorModel.M_PanZoomModel;
-				_editorBottomBarModel.FullScreenCommand = _SubEditorModel.FullscreenCommand;
+				_editorBottomBarModel.PanZoomModel = null;
+				_editorBottomBarModel.FullScreenCommand = null;
 				_editorBottomBarModel.RotateLeftCommand = null;
 				_editorBottomBarModel.RotateRightCommand = null;
 
