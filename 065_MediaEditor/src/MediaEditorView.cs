@@ -169,9 +169,11 @@ namespace MediaEditor
                 }
             }
 
-            // The rebuilt view does not get KeyActivity back on the control; DetachUI removed
-            // those handlers.
+            // DetachUI removed the KeyActivity handlers, so they are attached again for the
+            // rebuilt view.
             CreateChildView(m, true);
+            this._userControl.PreviewKeyDown += this.KeyActivity;
+            this._userControl.PreviewKeyUp += this.KeyActivity;
         }
 
         /// <summary>
@@ -219,8 +221,8 @@ namespace MediaEditor
         {
             this._userControl.MediaContent.Child = null;
             this._userControl.CategoryDetailsPanel.Children.Clear();
-            // Key routing is attached only in the constructor, so after this call keys no longer
-            // reach the sub-editor.
+            // Key routing is attached in the constructor and again after a view mode change;
+            // after this call keys no longer reach the sub-editor until then.
             this._userControl.PreviewKeyDown -= this.KeyActivity;
             this._userControl.PreviewKeyUp -= this.KeyActivity;
 
