@@ -418,6 +418,8 @@ namespace MediaEditor
 				ReGetCursor(LBthumb, 135 - _model.ParR);
 				ReGetCursor(RBthumb, 45 - _model.ParR);
 			}
+			if (_model.PanZoomModel == null)
+				return finalSize;
 			PanAndZoomCalculator pzCal = _model.PanZoomModel.M_PanZoomModel.PnZCal as PanAndZoomCalculator;
 
 			StreamGeometry geometry = new StreamGeometry();
