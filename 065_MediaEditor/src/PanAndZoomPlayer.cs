@@ -24,8 +24,8 @@ namespace MediaEditor
             get { return _Start; }            
             set
             {
-                OnPropertyChanged("Start");
                 _Start = value;                
+                OnPropertyChanged("Start");
                 if (_Start.IsUnassigned) return;
                 if (_End.IsAssigned && _End < _Start)
                 {
@@ -136,8 +136,9 @@ namespace MediaEditor
         }
 
         /// <summary>
-        /// Disposing the timer stops further ticks, but a tick already queued to the dispatcher
-        /// still applies its position. Always leaves the player Paused and returns true.
+        /// Disposing the timer stops further ticks; a step already queued to the dispatcher then
+        /// runs with speed 0 and leaves Position where it is. Always leaves the player Paused and
+        /// returns true.
         /// </summary>
         public bool Pause()
         {
@@ -185,7 +186,7 @@ namespace MediaEditor
             this.Pause();
             if (speed != 1 && _shuttleState == default(PlayerStates))
             {
-                _shuttleState = this.State;
+                _shuttleState = PlayerStates.ShuttleFwd;
             }
             _playStart = from;
             _playEnd = to;
@@ -226,9 +227,14 @@ namespace MediaEditor
 
         /// <summary>
         /// System.Threading.Timer runs this on a thread-pool thread. The new position is computed
-        /// here but applied on the dispatcher thread through SyncPlay.
+        /// and applied on the dispatcher thread through PlayStep and SyncPlay.
         /// </summary>
         private void PlayTick(object state)
+        {
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(this.PlayStep));
+        }
+
+        private void PlayStep()
         {
             int direction = Math.Sign(_playspeed);
             MTime newPlayPos = _Position + _FrameLength * (MTime)direction;
@@ -250,7 +256,7 @@ namespace MediaEditor
                 this.Pause();
                 newPlayPos = _playEnd;
             }
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new SyncPlayDelegate(this.SyncPlay), newPlayPos);
+            this.SyncPlay(newPlayPos);
         }
 
         private delegate void SyncPlayDelegate(MTime newPlayPos);
