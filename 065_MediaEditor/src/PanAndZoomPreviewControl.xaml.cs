@@ -66,8 +66,14 @@ namespace MediaEditor
         {
             if (null != _model)
             {
+                if (null != _V_BaseCE1)
+                {
+                    InlayGrid.Children.Remove(_V_BaseCE1.UIElement);
+                }
                 CloseViews();
                 _model.PropertyChanged -= OnModelPropertyChanged;                
+                _model.M_PreviewBaseCE.PropertyChanged -= OnBasePlayerPropertyChanged;
+                _model.PreviewTransportModel.PropertyChanged -= this.OnTransportPropertyChanged;
             }
             _windowRatio = 0;
             _model = e.NewValue as PanAndZoomModel;
