@@ -95,6 +95,9 @@ namespace MediaEditor
 			{
 				_UserControl.InlayGrid.Children.Clear();
 				_UserControl.DataContext = null;
+				INotifyPropertyChanged baseNotifier = _M_BaseCE as INotifyPropertyChanged;
+				if (baseNotifier != null)
+					baseNotifier.PropertyChanged -= OnBasePlayerPropertyChanged;
 				_UserControl.EditorCanvas.Shutdown();
 
 				System.Windows.Data.BindingOperations.ClearAllBindings(_UserControl);

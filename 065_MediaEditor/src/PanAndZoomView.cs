@@ -91,6 +91,9 @@ namespace MediaEditor
                 // when another view later adds it to its own grid.
                 _UserControl.InlayGrid.Children.Clear();
                 _UserControl.DataContext = null;
+                INotifyPropertyChanged baseNotifier = _M_BaseCE as INotifyPropertyChanged;
+                if (baseNotifier != null)
+                    baseNotifier.PropertyChanged -= OnBasePlayerPropertyChanged;
                 _UserControl.EditorCanvas.Shutdown();
                 BindingOperations.ClearAllBindings(_UserControl);
             }
