@@ -937,7 +937,8 @@ namespace MediaEditor
 
         private bool IsCurrentClipEffect(IEffect effect)
         {
-            if (GetPanoramaEffect().ObjectId == effect.ObjectId)
+            IEffect panoramaEffect = GetPanoramaEffect();
+            if (panoramaEffect != null && panoramaEffect.ObjectId == effect.ObjectId)
                 return true;
 
             return false;
@@ -1526,8 +1527,8 @@ namespace MediaEditor
             M_PreviewBaseCE.Player.Position = _ParentSequence.GetTrack(trackIndex).GetClipTime(clipIndex, 0);
             M_PreviewBaseCE.Player.Refresh(true);
 
-            // The main transport drives the clip player. Both transports take their marks from the
-            // clip player's range.
+            // The main transport drives the clip player and takes its marks from the clip player's
+            // range. The preview transport takes its marks from the preview player's range.
             _TransportModel.SetPlayer(M_BaseCE.Player, true);
             _TransportModel.VideoFormat = _SequenceVideoFormat;
 
@@ -1537,9 +1538,9 @@ namespace MediaEditor
 
             _PreviewTransportModel.SetPlayer(M_PreviewBaseCE.Player, true);
             _PreviewTransportModel.VideoFormat = _SequenceVideoFormat;
-            _PreviewTransportModel.MarkIn = start;
-            _PreviewTransportModel.MarkOut = end;
-            _PreviewTransportModel.Position = start;
+            _PreviewTransportModel.MarkIn = M_PreviewBaseCE.Player.Start;
+            _PreviewTransportModel.MarkOut = M_PreviewBaseCE.Player.End;
+            _PreviewTransportModel.Position = M_PreviewBaseCE.Player.Start;
 
             VisibleTimespan = (double)(end - start);
             // Setting VisibleStartTime also sets the keyframe list's SeekOffset and the in-clip
@@ -1835,10 +1836,14 @@ namespace MediaEditor
 
         private void DelKeyframeCommandExecute(object Parameter)
         {
+            var selectedKeyframeList = Keyframes.Properties.SelectedKeyframeList;
+            if (selectedKeyframeList == null || selectedKeyframeList.Properties.SelectedKeyframe == null)
+                return;
+
             var tmpKFPList = GetTempKFPList();
             RefreshKeyframeList(ref tmpKFPList, false);
 
-            tmpKFPList.DeleteKeyframeAtPosForAll(Keyframes.Properties.SelectedKeyframeList.Properties.SelectedKeyframe.Time);
+            tmpKFPList.DeleteKeyframeAtPosForAll(selectedKeyframeList.Properties.SelectedKeyframe.Time);
         }
 
         public ICommand ExpandAllCommand
