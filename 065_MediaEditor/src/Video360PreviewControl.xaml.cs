@@ -76,6 +76,10 @@ namespace MediaEditor
 			// Clear old model if one exists.
 			if (this._model != null)
 			{
+				(((IModel)this._model.M_PreviewBaseCE) as INotifyPropertyChanged).PropertyChanged -= OnBasePlayerPropertyChanged;
+				(this._model.PreviewTransportModel as INotifyPropertyChanged).PropertyChanged -= OnTransportPropertyChanged;
+				if (_V_BaseCE1 != null)
+					InlayGrid.Children.Remove(_V_BaseCE1.UIElement);
 				CloseViews();
 				this._model.PropertyChanged -= OnModelPropertyChanged;
 			}
@@ -135,7 +139,7 @@ namespace MediaEditor
 		/// </summary>
 		private void OnTransportPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == "Position")
+			if (e.PropertyName == "Position" && _model != null && ReferenceEquals(sender, _model.PreviewTransportModel))
 			{
 				this.pos = _model.PreviewTransportModel.Position;
 				OnPropertyChanged("TimeStr");
