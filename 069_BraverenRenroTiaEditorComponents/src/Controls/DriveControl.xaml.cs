@@ -62,7 +62,9 @@ namespace Braveren.RenroTia.EditorComponents.Export.Controls
         {
             // DriveInfo takes the root of a rooted path, so any folder on the drive reports the
             // whole drive.
-            DriveInfo di = new DriveInfo(directory);
+            DriveInfo di;
+            try { di = new DriveInfo(directory); }
+            catch (ArgumentException) { return; }
             if (di.IsReady)
             {
                 // Get used space
