@@ -55,6 +55,8 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportSettingsStorage
         _document.DocumentElement.AppendChild(node);
       }
       _currExportType = node;
+      _currTransformer = null;
+      _currPreset = null;
       XmlAttribute attribute = ((XmlElement)_currExportType).GetAttributeNode(SelectedTransformerAttribute);
       if (attribute != null && !String.IsNullOrEmpty(attribute.Value)) SelectTransformer(new Guid(attribute.Value));
       ExportDebug.Write(ExportDebugUser.ExportSettingsManager, ExportDebugLevel.Trace, String.Format("Select Export Type - {0}", id));
