@@ -368,7 +368,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.FileUpload
             {
                 string space = jobparams.GetParameter("SpaceAvailable");
                 ulong size = 0;
-                if (space == null || ulong.TryParse(space, out size))
+                if (space != null && ulong.TryParse(space, out size))
                 {
                     // SpaceAvailable is scaled by 1024 before being compared with the total file
                     // size in bytes. Example: "500" gives 512000. A value that does not parse
