@@ -194,7 +194,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.FileUpload
                 (Model as IFileUploadModel).State = FileUploadModelState.WebUICancelled;
 
             // Handle Launch
-            if (e.Uri.AbsolutePath.Contains("StartExport"))
+            else if (e.Uri.AbsolutePath.Contains("StartExport"))
                 (Model as IFileUploadModel).State = FileUploadModelState.WebUIConfirmed;
             else
                 (Model as IFileUploadModel).State = FileUploadModelState.InWebUI;
