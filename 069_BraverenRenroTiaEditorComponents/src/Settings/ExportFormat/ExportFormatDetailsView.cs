@@ -233,12 +233,12 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
             AudioPresetDetails.Clear();
             IOperatorPropertyDescription desc = ExportFormatModel.GetParameterSetDetails();
             GetMediaDetail();
-            // Index 1 is read even though only Count > 0 is checked, so a set with a single detail
-            // throws.
+            // Index 1 is read only when a second detail is present.
             if ((desc != null) && (desc.Details.Count > 0))
             {
                 InitialList(VideoPresetDetails, desc.Details[0]);
-                InitialList(AudioPresetDetails, desc.Details[1]);
+                if (desc.Details.Count > 1)
+                    InitialList(AudioPresetDetails, desc.Details[1]);
                 PresetDescription = desc.Caption;
                 IOperatorPreset preset = ExportFormatModel.GetPreset();
                 if (preset != null)
