@@ -939,13 +939,15 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 					// handlers triggered by that assignment see them.
 					_isIninMyDVDExport = true;
 					_isInitMyDVDPerset = true;
-					_targetDriveModel.InitMyDVDExport = true;
+					if (_targetDriveModel != null)
+						_targetDriveModel.InitMyDVDExport = true;
 					_isIninMyDVDExport = false;
 					_isInitMyDVDPerset = false;
 				}
 				else
 				{
-					_targetDriveModel.InitMyDVDExport = false;
+					if (_targetDriveModel != null)
+						_targetDriveModel.InitMyDVDExport = false;
 				}
 
 				IList<IOperatorTypeDescription> transformerDescriptions = GetTransformers();
@@ -955,7 +957,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.ExportFormat
 				if (transformerDescriptions != null && transformerDescriptions.Count > 0)
 				{
 					targetType = _exportTypeSelectorModel.GetExportType();
-					if (targetType.HasValue && targetType.Value == ExporterDefines.MyDvdTargetGuid)
+					if (targetType.HasValue && targetType.Value == ExporterDefines.MyDvdTargetGuid && _targetDriveModel != null)
 					{
 						Guid targetGUID = new Guid();
 						if (_targetDriveModel.MyDVDType == MyDVDExportType.DVD_Video)
