@@ -209,11 +209,12 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
         /// </summary>
         public override void Shutdown()
         {
-            // Only PropertyChanging is removed here; the PropertyChanged handler stays attached.
+            // Both export model handlers are removed here.
             ExportModel exportModel = Model.ParentModel as ExportModel;
             if (exportModel != null)
             {
                 exportModel.PropertyChanging          -= OnExportModelPropertyChanging;
+                exportModel.PropertyChanged           -= OnExportModelPropertyChanged;
             }
 
             TargetDriveModel.QuaryFolder              -= OnTargetDriveModelQuaryFolder;
@@ -700,6 +701,8 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (!(value is bool) || !(bool)value)
+                return System.Windows.Data.Binding.DoNothing;
             return (MyDVDExportMode)parameter;
         }
     }
