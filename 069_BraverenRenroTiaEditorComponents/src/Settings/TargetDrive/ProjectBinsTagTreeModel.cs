@@ -151,8 +151,6 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
         {
             string label = tagObj as string;
             AddNewTag(label);
-            AddProjectBinsTag(label);
-            SendAddTagExecuted(label);
         }
 
         private void AddProjectBinsTag(string label)
