@@ -657,7 +657,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
                     // never used because i == 0 means no suffix and later numbers are i + 1.
                     do
                     {
-                        folderPath = CurrentDirectory.Trim(new char[] { '\\' }) + @"\" +
+                        folderPath = CurrentDirectory.TrimEnd(new char[] { '\\' }) + @"\" +
                                      FileName +
                                      (i == 0 ? string.Empty : string.Format(" ({0})", i + 1));
                         ++i;
@@ -760,7 +760,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
                 // Cloud exports use the transformer's default name; local auto-naming uses the
                 // user's FileName. Trailing backslashes are trimmed so the separator is not
                 // doubled.
-                string defaultFilePath = string.Format(@"{0}\{1}{2}", CurrentDirectory.Trim(new char[] { '\\' }), IsCloudExport ? defaultName : FileName, defaultExtention);
+                string defaultFilePath = string.Format(@"{0}\{1}{2}", CurrentDirectory.TrimEnd(new char[] { '\\' }), IsCloudExport ? defaultName : FileName, defaultExtention);
                 if (System.IO.File.Exists(defaultFilePath))
                 {
                     // Cloud exports never prompt and always get a new numbered name.
