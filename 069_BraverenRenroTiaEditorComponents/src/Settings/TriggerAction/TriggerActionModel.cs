@@ -463,11 +463,11 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TriggerAction
         }
 
         /// <summary>
-        /// Unhooks everything hooked in Initialize, but TaskChanged, hooked in the constructor,
-        /// stays attached.
+        /// Unhooks everything hooked in Initialize, and TaskChanged, hooked in the constructor.
         /// </summary>
         public override bool Shutdown()
         {
+            _exportManager.TaskChanged -= OnTaskChanged;
             _controlPanel.PropertyChanged -= OnControlPanelPropertyChanged;
             _exportModel.ProgressModel.TransformationFinished -= OnTransformerServiceTransformationFinished;
             _exportTypeSelectorModel.PropertyChanged -= OnExportTypeSelectorModelPropertyChanged;
