@@ -61,6 +61,7 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 			{
 				ParameterSubPropertyProperty_Clear(_subProp);
 				delete(_subProp);
+				_subProp = null;
 			}
 		}
 		_subValue = null;
