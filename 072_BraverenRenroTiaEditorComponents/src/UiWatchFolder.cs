@@ -27,7 +27,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
     }
 
     /// <summary>
-    /// The setter compares and assigns full options, so a value without Preserve also clears that
+    /// The setter keeps the stored Preserve flag, so a value without Preserve does not clear that
     /// flag in the stored folder.
     /// </summary>
     public FolderWatcherOptions Options
@@ -40,9 +40,10 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
 
       set
       {
-        if (_watchFolder.Options != value)
+        var options = value | (_watchFolder.Options & FolderWatcherOptions.Preserve);
+        if (_watchFolder.Options != options)
         {
-          _watchFolder.Options = value;
+          _watchFolder.Options = options;
           // Only real changes mark the model dirty, so reassigning the same options is ignored.
           _model.CheckIsDirty();
         }
