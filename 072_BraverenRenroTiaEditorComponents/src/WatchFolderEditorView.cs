@@ -94,6 +94,7 @@ namespace Braveren.RenroTia.EditorComponents.WatchFolderEditor
             if (SelectedFolders != null)
             {
                 SelectedFolders.Clear();
+                _uiElement.watchFolderListbox.SelectedItems.Clear();
             }
         }
 
