@@ -42,6 +42,15 @@ namespace Tests.Titles
 		}
 
 		[Fact]
+		public void BevelPanelWithoutATargetTakesAnEditWithoutThrowing()
+		{
+			IDocument document = Fake<IDocument>.Of((name, args) => null);
+			TitleBevelAttributeViewModel panel = new TitleBevelAttributeViewModel(null, document);
+			panel.BevelExtrusionValue = 7;
+			Assert.Equal(7, panel.BevelExtrusionValue);
+		}
+
+		[Fact]
 		public void CameraPanelReadsTheCameraAndSendsEveryChangeAsAWholeCamera()
 		{
 			Title3DCamera camera = new Title3DCamera(40, 10, 120, 5, 1, 50, -1, 0, 0);
