@@ -46,6 +46,16 @@ namespace Tests.EngineNative
 		}
 
 		[Fact]
+		public void AValueWrittenIsReadBackFromTheSameObject()
+		{
+			string picture = MakeImage(".jpg");
+			IFileMetaData writable = PublicInterface.Get<IFileMetaDataAccess>().GetWritableMetaData(picture);
+			writable.Title = "Harbour";
+			Assert.Equal("Harbour", writable.Title);
+			((IDisposable)writable).Dispose();
+		}
+
+		[Fact]
 		public void OnlyJpgNamesAreDecoded()
 		{
 			string picture = MakeImage(".png");
