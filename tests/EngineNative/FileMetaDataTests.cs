@@ -56,6 +56,18 @@ namespace Tests.EngineNative
 		}
 
 		[Fact]
+		public void WritingMetadataKeepsTheFileDates()
+		{
+			string picture = MakeImage(".jpg");
+			DateTime written = new DateTime(2010, 5, 1, 14, 5, 0, DateTimeKind.Utc);
+			File.SetLastWriteTimeUtc(picture, written);
+			IFileMetaData writable = PublicInterface.Get<IFileMetaDataAccess>().GetWritableMetaData(picture);
+			writable.Title = "Harbour";
+			((IDisposable)writable).Dispose();
+			Assert.Equal(written, File.GetLastWriteTimeUtc(picture));
+		}
+
+		[Fact]
 		public void OnlyJpgNamesAreDecoded()
 		{
 			string picture = MakeImage(".png");
