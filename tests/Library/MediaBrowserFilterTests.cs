@@ -57,5 +57,14 @@ namespace Tests.Library
 			filter.SetTags(new List<string> { "trip" }, TagFilterMode.NoneOf);
 			Assert.Equal(new[] { song.Id }, _fixture.Query.Query(filter.XmlQuery));
 		}
+
+		[Fact]
+		public void SearchTextEndingInTwoNotsIsSkippedLikeOtherUnparsableText()
+		{
+			AssetFilter filter = new AssetFilter();
+			string unsearched = filter.XmlQuery;
+			filter.SearchPattern = "lake not not";
+			Assert.Equal(unsearched, filter.XmlQuery);
+		}
 	}
 }
