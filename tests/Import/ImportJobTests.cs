@@ -327,5 +327,20 @@ namespace Tests.Import
             // The scan's items ignore duplicates on settings of their own, not the screen's.
             Assert.Equal(ItemActions.COPY, _model.Settings.ItemAction);
         }
+
+        [Fact]
+        public void AFileWithBracketsInItsNameImportedThreeTimesKeepsThreeCopies()
+        {
+            string[] chosen = { CardFile("beach (2).mp4", 10) };
+
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Empty(_model.CreateImportTask(FolderDevice(), chosen).PerformImport());
+            }
+
+            // The third copy is numbered after the second instead of overwriting it.
+            Assert.Equal(new[] { "beach (2).mp4", "beach (2)_001.mp4", "beach (2)_002.mp4" },
+                Directory.GetFiles(_library).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+        }
     }
 }
