@@ -342,5 +342,32 @@ namespace Tests.Import
             Assert.Equal(new[] { "beach (2).mp4", "beach (2)_001.mp4", "beach (2)_002.mp4" },
                 Directory.GetFiles(_library).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray());
         }
+
+        [Fact]
+        public void TwelvePicturesOfAStopMotionProjectBecomeOneSecondOfVideo()
+        {
+            // The screen is opened on "Clay.StopMotion.axp"; its pictures lie in "Clay" beside it.
+            string frames = Path.Combine(_folder, "Clay");
+            Directory.CreateDirectory(frames);
+            for (int i = 0; i < 12; i++)
+            {
+                using (System.Drawing.Bitmap frame = new System.Drawing.Bitmap(8, 8))
+                {
+                    frame.Save(Path.Combine(frames, "Clay(" + i + ").jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+                }
+            }
+            _model.StopMotionProjectFilePath = Path.Combine(_folder, "Clay" + Braveren.RenroTia.Api.ProjectFileTypes.ProjectStopMotionExt);
+            _model.ActiveMode = Braveren.RenroTia.Api.Import.ImportMode.StopMotion;
+
+            Assert.Empty(_model.CreateStopMotionTask(FolderDevice()).PerformImport());
+
+            // Shot at 12 pictures a second, they make 25 frames of the 25-a-second video: the
+            // total frames of the AVI's main header.
+            using (BinaryReader video = new BinaryReader(File.OpenRead(_access.Registered.Single())))
+            {
+                video.BaseStream.Seek(48, SeekOrigin.Begin);
+                Assert.Equal(25u, video.ReadUInt32());
+            }
+        }
     }
 }
