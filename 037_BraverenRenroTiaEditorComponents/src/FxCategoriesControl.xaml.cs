@@ -63,6 +63,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         INotifyPropertyChanged _NodeNotify;
+        ViewCommandList _CommandList;
 
         /// <summary>
         /// Unsubscribes from the old source before subscribing to the new one, so only one source
@@ -174,6 +175,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             RemovePopups();
             NodeNotify = null;
             ViewCommandList cmd_list = null;
+            _CommandList = null;
             // Removes shortcuts registered for the previous context.
             CommandRegistry.SetViewCommands(this, cmd_list);
             if (this.DataContext != null && this.DataContext is Collection<EffectCategory>)
@@ -201,6 +203,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             vc.Command = Command;
                             cmd_list.Add(vc);
                         }
+                        _CommandList = cmd_list;
                         CommandRegistry.SetViewCommands(this, cmd_list);
                     }
                 }
@@ -212,8 +215,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         }
 
         /// <summary>
-        /// Only the control in the level-up border gets the new command. Popup levels keep the
-        /// command they were created with.
+        /// The control in the level-up border and the number-key view commands get the new
+        /// command. Popup levels keep the command they were created with.
         /// </summary>
         public override void OnCommandChanged()
         {
@@ -221,6 +224,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 && GetLevelUp().Child is FxCategoriesControl)
             {
                 (GetLevelUp().Child as FxCategoriesControl).Command = Command;
+            }
+            if (_CommandList != null)
+            {
+                foreach (ViewCommand vc in _CommandList)
+                    vc.Command = Command;
             }
         }
 

@@ -83,6 +83,7 @@ namespace MediaEditor
             DependencyProperty.Register("LevelUpOverride", typeof(Border), typeof(FxCategoriesControlBase));
 
         INotifyPropertyChanged _NodeNotify;
+        ViewCommandList _CommandList;
 
         /// <summary>
         /// When set, sub-levels are shown in this border instead of the control's own LevelUp
@@ -240,13 +241,18 @@ namespace MediaEditor
         }
 
         /// <summary>
-        /// Only the sub-level in the level-up border is updated here. Controls already shown in
-        /// popups keep their command.
+        /// The sub-level in the level-up border and the digit-key view commands get the new
+        /// command. Controls already shown in popups keep their command.
         /// </summary>
         public override void OnCommandChanged()
         {
             if (GetLevelUp().Child != null && GetLevelUp().Child is FxCategoriesControl)
                 (GetLevelUp().Child as FxCategoriesControl).Command = this.Command;
+            if (_CommandList != null)
+            {
+                foreach (ViewCommand viewCommand in _CommandList)
+                    viewCommand.Command = this.Command;
+            }
         }
 
         /// <summary>
@@ -262,6 +268,7 @@ namespace MediaEditor
 
             NodeNotify = null;
             ViewCommandList commandList = null;
+            _CommandList = null;
             CommandRegistry.SetViewCommands(this, commandList);
 
             if (this.DataContext != null && this.DataContext is Collection<EffectCategory>)
@@ -294,6 +301,7 @@ namespace MediaEditor
                             commandList.Add(viewCommand);
                         }
 
+                        _CommandList = commandList;
                         CommandRegistry.SetViewCommands(this, commandList);
                     }
                 }
