@@ -32,6 +32,19 @@ namespace Tests.Export
 			Assert.Equal(new[] { "800", "600", "50" }, Picture(Path.Combine(_folder, "Holiday.mp4")));
 		}
 
+		[Fact]
+		public void APresetChosenUnderATypeWithoutAStoredTransformerLeavesThePreviousTypesPresetAlone()
+		{
+			_settings.SelectExportType(ExporterDefines.FileTargetGuid);
+			_settings.SelectTransformer(Mpeg4.Operator);
+			_settings.SelectPreset(1);
+			_settings.SelectExportType(ExporterDefines.DvdTargetGuid);
+			Assert.False(_settings.SelectPreset(2));
+
+			_settings.SelectExportType(ExporterDefines.FileTargetGuid);
+			Assert.Equal(1, _settings.GetPreset());
+		}
+
 		private static OperatorInterpolationAction SetValue(int parameterId, int value)
 		{
 			OperatorInterpolationAction action = new OperatorInterpolationAction();
