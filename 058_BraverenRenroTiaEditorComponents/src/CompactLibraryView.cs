@@ -75,13 +75,5 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			ctl.barToolButtonBox.CanOpenTools = false;
 			ctl.barToolButtonBox.ToolPanel = toolPanel;
  		}
-
-		public override void Shutdown()
-		{
-			base.Shutdown();
-			CompactLibraryControl ctl = UIElement as CompactLibraryControl;
-			if (ctl != null)
-				ctl.ReleaseWatcher();
-		}
 	}
 }

@@ -351,10 +351,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             }
         }
 
-        /// <summary>
-        /// Called when the view shuts down, so the watcher service lets go of this control.
-        /// </summary>
-        internal void ReleaseWatcher()
+        internal override void ReleaseWatcher()
         {
             if (_watcherService != null)
             {

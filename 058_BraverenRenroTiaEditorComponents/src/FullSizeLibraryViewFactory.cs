@@ -48,13 +48,5 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         public FullSizeLibraryView(IModel model):base(model, new FullSizeLibraryControl())
         {
         }
-
-        public override void Shutdown()
-        {
-            base.Shutdown();
-            FullSizeLibraryControl ctl = UIElement as FullSizeLibraryControl;
-            if (ctl != null)
-                ctl.ReleaseWatcher();
-        }
     }
 }

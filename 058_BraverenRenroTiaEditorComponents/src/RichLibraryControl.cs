@@ -68,6 +68,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
         public abstract void AddEmbeddedInspectorControl(UIElement inspectorControl);
 
+        /// <summary>
+        /// Called when the view shuts down, so the watcher service lets go of this control.
+        /// </summary>
+        internal abstract void ReleaseWatcher();
+
         protected void SetTaggingButtonStat(int stat)
         {
             _view.SetTaggingStat(stat);

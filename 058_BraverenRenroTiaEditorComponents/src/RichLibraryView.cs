@@ -115,6 +115,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (_viewControl != null)
             {
                 _viewControl.View = null;
+                _viewControl.ReleaseWatcher();
             }
             if (_collectionEditorModel != null)
             {
