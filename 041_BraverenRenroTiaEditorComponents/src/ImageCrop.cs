@@ -158,8 +158,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents {
         }
 
         // Written with the invariant culture; a value that an older file wrote in the machine's
-        // culture is read in that culture.
-        static double ParseDouble(string text) {
+        // culture is read in that culture. ImageStraighten reads its angle the same way.
+        internal static double ParseDouble(string text) {
             double value;
             if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) value = Convert.ToDouble(text);
             return value;

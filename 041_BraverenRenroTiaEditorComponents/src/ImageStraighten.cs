@@ -82,10 +82,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 			System.Xml.XmlElement e1 = (System.Xml.XmlElement)xml.FirstChild;
 			if(e1 == null) return true;
 			if(!e1.HasAttribute("Angle")) return true;
-			string angleText = e1.GetAttribute("Angle");
-			double angleValue;
-			if(!double.TryParse(angleText, NumberStyles.Float, CultureInfo.InvariantCulture, out angleValue)) angleValue = Convert.ToDouble(angleText);
-			this._straightenHelper.ApplyAngle(angleValue);
+			this._straightenHelper.ApplyAngle(ImageCrop.ParseDouble(e1.GetAttribute("Angle")));
 			return true;
 		}
 		#endregion
