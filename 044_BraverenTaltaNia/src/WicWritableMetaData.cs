@@ -16,10 +16,6 @@ namespace Braveren.TaltaNia
     {
         private FileMetaDataWriteMode _mode;
 
-        internal WicWritableMetaData(string fileName)
-            : base(fileName)
-        {}
-
         internal WicWritableMetaData(string fileName, FileMetaDataWriteMode mode)
             : base(fileName)
         {
