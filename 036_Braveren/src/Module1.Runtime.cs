@@ -1,5 +1,5 @@
 // Stands in for the C runtime's native start-up and exit state of the mixed assembly, which the
-// managed start-up helpers in Module1.3.cs read and change; no native runtime runs here.
+// managed start-up helpers in Module1.Startup.cs read and change; no native runtime runs here.
 using System;
 using System.Runtime.InteropServices;
 
