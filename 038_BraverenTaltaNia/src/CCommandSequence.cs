@@ -354,7 +354,7 @@ namespace Braveren.TaltaNia
                                     return false;
                                 }
 
-                                // Bypass windable check here (Issue 1973). Since SuperSequences embedded in the application
+                                // Bypass windable check here. Since SuperSequences embedded in the application
                                 // should be able to bypass the windable check of the inner sequences, and reflect any
                                 // exception that occurs on the Super Sequence responsibility.
                                 //
@@ -460,7 +460,7 @@ namespace Braveren.TaltaNia
                                     return false;
                                 }
 
-                                // Bypass windable check here (Issue 1973). Since SuperSequences embedded in the application
+                                // Bypass windable check here. Since SuperSequences embedded in the application
                                 // should be able to bypass the windable check of the inner sequences, and reflect any
                                 // exception that occurs on the Super Sequence responsibility.
                                 //
@@ -566,7 +566,7 @@ namespace Braveren.TaltaNia
                                 return false;
                             }
 
-                            // Bypass windable check here (Issue 1973). Since SuperSequences embedded in the application
+                            // Bypass windable check here. Since SuperSequences embedded in the application
                             // should be able to bypass the windable check of the inner sequences, and reflect any
                             // exception that occurs on the Super Sequence responsibility.
                             //
@@ -1234,7 +1234,7 @@ namespace Braveren.TaltaNia
                 // null. On an empty list _position starts at -1 and the first call returns null.
                 if (_position < 0) return null;
 
-                // Internal #1205: since the application will primarily have separate
+                // Since the application will primarily have separate
                 // sequences for sub commands than top level commands, we need to track 
                 // the name of the sequence for which we are collecting the undo / redo counts.
                 string currentSequenceName = _sequenceName;
@@ -1282,7 +1282,7 @@ namespace Braveren.TaltaNia
                         else
                         {
                             // Different group at deeper level.
-                            if (_list[_position].Level >= _level) // embedded issue #998 check for null sequence names
+                            if (_list[_position].Level >= _level) // embedded check for null sequence names
                             {
                                 // The group has started so we have found our marker ( the top OR outer..) group
                                 break;
