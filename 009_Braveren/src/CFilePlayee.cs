@@ -94,7 +94,7 @@ internal class CFilePlayee : CPlayee
         get
         {
             rtiGetCategories spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetCategories>();
-            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+            return spInterface == null ? Braveren.TaltaNia.SourceCategories.None : spInterface.GetCategories();
         }
     }
 
@@ -102,7 +102,7 @@ internal class CFilePlayee : CPlayee
     public override unsafe Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
     {
         rtiGetRouting spInterface = new rtObject(_clipObject.GetRtObject()).As<rtiGetRouting>();
-        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+        return spInterface == null ? Routings.None : spInterface.GetRouting((eSourceCategory)categories);
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ internal partial class CICategories
 	/// </summary>
 	public SourceCategories Categories
 	{
-		get { return _rtiGetCategories == null ? (SourceCategories)0 : _rtiGetCategories.GetCategories(); }
+		get { return _rtiGetCategories == null ? SourceCategories.None : _rtiGetCategories.GetCategories(); }
 	}
 
 	/// <summary>

@@ -110,7 +110,7 @@ internal class CIEffect : CProxyObjectSnapshot, IEffect
     get
     {
       rtiGetCategories categories = MasterObject().As<rtiGetCategories>(true);
-      return categories == null ? (SourceCategories)0 : categories.GetCategories();
+      return categories == null ? SourceCategories.None : categories.GetCategories();
     }
   }
 

@@ -330,7 +330,7 @@ internal partial class CISource : CProxyObjectSnapshot, Braveren.TaltaNia.ISourc
         get
         {
             rtiGetCategories categories = MasterObject().As<rtiGetCategories>(true);
-            return categories == null ? (SourceCategories)0 : categories.GetCategories();
+            return categories == null ? SourceCategories.None : categories.GetCategories();
         }
     }
 

@@ -252,7 +252,7 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
         get
         {
             rtiGetCategories spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetCategories>();
-            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+            return spInterface == null ? Braveren.TaltaNia.SourceCategories.None : spInterface.GetCategories();
         }
     }
 
@@ -260,7 +260,7 @@ public abstract class CNGObjIDPlayee : CPlayee, IPlayee
     public override unsafe Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
     {
         rtiGetRouting spInterface = new ngObject(_viewObjectFrozen.W(), _id).As<rtiGetRouting>();
-        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+        return spInterface == null ? Routings.None : spInterface.GetRouting((eSourceCategory)categories);
     }
 
     /// <summary>

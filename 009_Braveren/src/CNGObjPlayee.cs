@@ -127,7 +127,7 @@ public class CNGObjPlayee : CPlayee
         get
         {
             rtiGetCategories spInterface = _rtObject.As<rtiGetCategories>();
-            return spInterface == null ? (Braveren.TaltaNia.SourceCategories)0 : spInterface.GetCategories();
+            return spInterface == null ? Braveren.TaltaNia.SourceCategories.None : spInterface.GetCategories();
         }
     }
 
@@ -135,7 +135,7 @@ public class CNGObjPlayee : CPlayee
     public override Routings GetRoutings(Braveren.TaltaNia.SourceCategories categories)
     {
         rtiGetRouting spInterface = _rtObject.As<rtiGetRouting>();
-        return spInterface == null ? (Routings)0 : spInterface.GetRouting((eSourceCategory)categories);
+        return spInterface == null ? Routings.None : spInterface.GetRouting((eSourceCategory)categories);
     }
 
     /// <summary> The raw clip's video format at the position; false when it offers no rtiGetResolution or does not tell. </summary>

@@ -16,7 +16,7 @@ internal partial class Module1
     TypedParameterValue<int> typedParameterValue = new TypedParameterValue<int>(parameterType, value);
     MTime time = new MTime(0.0);
     ParameterPoint point = new ParameterPoint((ParameterValue) typedParameterValue, time);
-    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, (InterpolationTypes) 2, (TimeInterpolation) 0);
+    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, InterpolationTypes.linear, TimeInterpolation.linear);
     interpolationAction.key = keyframe;
     interpolationAction.ParameterID = parameterID;
     interpolationAction.type = actionType;
@@ -36,7 +36,7 @@ internal partial class Module1
     TypedParameterValue<double> typedParameterValue = new TypedParameterValue<double>(parameterType, value);
     MTime time = new MTime(0.0);
     ParameterPoint point = new ParameterPoint((ParameterValue) typedParameterValue, time);
-    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, (InterpolationTypes) 2, (TimeInterpolation) 0);
+    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, InterpolationTypes.linear, TimeInterpolation.linear);
     interpolationAction.key = keyframe;
     interpolationAction.ParameterID = parameterID;
     interpolationAction.type = actionType;
@@ -56,7 +56,7 @@ internal partial class Module1
     TypedParameterValue<byte[]> typedParameterValue = new TypedParameterValue<byte[]>(parameterType, value);
     MTime time = new MTime(0.0);
     ParameterPoint point = new ParameterPoint((ParameterValue) typedParameterValue, time);
-    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, (InterpolationTypes) 2, (TimeInterpolation) 0);
+    Keyframe keyframe = new Keyframe(point, (ParameterPoint[]) null, InterpolationTypes.linear, TimeInterpolation.linear);
     interpolationAction.key = keyframe;
     interpolationAction.ParameterID = parameterID;
     interpolationAction.type = actionType;

@@ -106,10 +106,10 @@ class CISpeed : CProxyObjectSnapshot, ISpeed
 
 			// Bit 0 maps to Smooth and bit 1 to HoldPitch. Any higher bits are dropped. For
 			// example, 3 gives Smooth and HoldPitch, and 2 gives HoldPitch alone.
-			SpeedOptions result = 0;
+			SpeedOptions result = SpeedOptions.None;
 			uint option = _rtiSpeed.GetSpeedOption();
 			result = ((option & 1) != 0) ? SpeedOptions.Smooth : SpeedOptions.None;
-			result |= ((option & 2) != 0) ? SpeedOptions.HoldPitch : (SpeedOptions)0;
+			result |= ((option & 2) != 0) ? SpeedOptions.HoldPitch : SpeedOptions.None;
 
 			return result;
 		}
