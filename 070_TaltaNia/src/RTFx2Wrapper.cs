@@ -251,10 +251,10 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 	/// </summary>
 	public static InterpolationTypes InterpolationTypeToInterpolationTypes(uint RT)
 	{
-		InterpolationTypes man = (InterpolationTypes)0;
+		InterpolationTypes man = InterpolationTypes.none;
 		if ((RT & RT_CUSTOM) != 0)
 		{
-			return 0;
+			return InterpolationTypes.none;
 		}
 		man = ((RT & RT_LINEAR) != 0) ? (InterpolationTypes.kLinear) : ((InterpolationTypes)man);
 		if ((RT & RT_EASEIN) != 0)
