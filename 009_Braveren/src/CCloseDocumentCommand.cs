@@ -47,8 +47,7 @@ class CCloseDocumentCommand : CDocumentCommand, ICloseDocumentCommand
 
   public override Type GetPublicType()
   {
-    Type i = typeof(ICloseDocumentCommand);
-    return i;
+    return typeof(ICloseDocumentCommand);
   }
 
   public override void Do()

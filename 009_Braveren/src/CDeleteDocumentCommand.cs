@@ -47,8 +47,7 @@ class CDeleteDocumentCommand : CDocumentCommand, IDeleteDocumentCommand
 
   public override Type GetPublicType()
   {
-    Type i = typeof(IDeleteDocumentCommand);
-    return i;
+    return typeof(IDeleteDocumentCommand);
   }
   #endregion
 

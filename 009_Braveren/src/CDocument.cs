@@ -462,7 +462,7 @@ using System.Diagnostics;
 
         if (Braveren.AppFramework.ResDebug.Is_wPrintf_User_Level_Active(342, traceLevel))
         {
-            object[] traceArgs = {_docId, version, ((Braveren.TaltaNia.DocumentChangeType)(type)).ToString(), changeList.Count};
+            object[] traceArgs = {_docId, version, type.ToString(), changeList.Count};
             Braveren.AppFramework.DebugLog.Traceln(342, traceLevel, "CVersionedDocument::NotifyChanged" + " " + " ->  DocumentId: {0} NewDocVersion: {1} Type: {2} ChangeCount: {3}", traceArgs);
         }
         // Listeners run synchronously on the calling thread after tracing.

@@ -50,8 +50,7 @@ protected override System.Guid UnmanagedInterfaceGuid
 {
   get
   {
-	System.Guid guid = new System.Guid("B8217133-CC5D-488f-9406-F8B670EFB8EF");
-	return guid;
+	return new System.Guid("B8217133-CC5D-488f-9406-F8B670EFB8EF");
   }
 }
 
@@ -151,8 +150,7 @@ public virtual uint SelectedObject
 {
 	get
 	{
-	  uint result = 42;
-	  return result;
+	  return 42;
 	}
 }
 
@@ -1500,8 +1498,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  int result = this._objectId;
-		  return result;
+		  return this._objectId;
 		}
 		set
 		{
@@ -1513,8 +1510,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  double result = this._startTime;
-		  return result;
+		  return this._startTime;
 		}
 		set
 		{
@@ -1526,8 +1522,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  double result = this._endTime;
-		  return result;
+		  return this._endTime;
 		}
 		set
 		{
@@ -1539,8 +1534,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  bool result = this._hasBodyMotion;
-		  return result;
+		  return this._hasBodyMotion;
 		}
 		set
 		{
@@ -1552,8 +1546,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  double result = this._bodyMotionStartTime;
-		  return result;
+		  return this._bodyMotionStartTime;
 		}
 		set
 		{
@@ -1565,8 +1558,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  bool result = this._hasOpenMotion;
-		  return result;
+		  return this._hasOpenMotion;
 		}
 		set
 		{
@@ -1578,8 +1570,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  double result = this._openMotionStartTime;
-		  return result;
+		  return this._openMotionStartTime;
 		}
 		set
 		{
@@ -1591,8 +1582,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  bool result = this._hasCloseMotion;
-		  return result;
+		  return this._hasCloseMotion;
 		}
 		set
 		{
@@ -1604,8 +1594,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  double result = this._closeMotionStartTime;
-		  return result;
+		  return this._closeMotionStartTime;
 		}
 		set
 		{
@@ -1617,8 +1606,7 @@ internal class CLayerTimeChange : ILayerTimeChange, IPublicInterface
 	{
 		get
 		{
-		  string result = "LayerTimeChange";
-		  return result;
+		  return "LayerTimeChange";
 		}
 	}
 }
@@ -1653,8 +1641,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  ParameterTypes result = this._type;
-		  return result;
+		  return this._type;
 		}
 	}
 	
@@ -1662,8 +1649,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  string result = this._name;
-		  return result;
+		  return this._name;
 		}
 		set
 		{
@@ -1675,8 +1661,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  double result = this._min;
-		  return result;
+		  return this._min;
 		}
 		set
 		{
@@ -1688,8 +1673,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  double result = this._max;
-		  return result;
+		  return this._max;
 		}
 		set
 		{
@@ -1701,8 +1685,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  double result = this._step;
-		  return result;
+		  return this._step;
 		}
 		set
 		{
@@ -1714,8 +1697,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  double result = this._value;
-		  return result;
+		  return this._value;
 		}
 		set
 		{
@@ -1727,8 +1709,7 @@ internal class DoubleParameterValue : IDoubleParameterValue, IPublicInterface
 	{
 		get
 		{
-		  string result = "DoubleParameterValue";
-		  return result;
+		  return "DoubleParameterValue";
 		}
 	}
 }
@@ -1758,8 +1739,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	{
 		get
 		{
-		  ParameterTypes result = this._type;
-		  return result;
+		  return this._type;
 		}
 	}
 	
@@ -1767,8 +1747,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	{
 		get
 		{
-		  string result = this._imageName;
-		  return result;
+		  return this._imageName;
 		}
 		set
 		{
@@ -1780,8 +1759,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	{
 		get
 		{
-		  int result = this._sourceRefID;
-		  return result;
+		  return this._sourceRefID;
 		}
 		set
 		{
@@ -1793,8 +1771,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	{
 		get
 		{
-		  FillSpreadTypes result = this._fillSpreadType;
-		  return result;
+		  return this._fillSpreadType;
 		}
 		set
 		{
@@ -1806,8 +1783,7 @@ internal class ImageParameterValue : IImageParameterValue, IPublicInterface
 	{
 		get
 		{
-		  string result = "ImageParameterValue";
-		  return result;
+		  return "ImageParameterValue";
 		}
 	}
 }
@@ -1843,8 +1819,7 @@ internal class LookDetail : ILookDetail
 	{
 		get
 		{
-		  int result = this._id;
-		  return result;
+		  return this._id;
 		}
 	}
 	
@@ -1852,8 +1827,7 @@ internal class LookDetail : ILookDetail
 	{
 		get
 		{
-		  string result = this._name;
-		  return result;
+		  return this._name;
 		}
 	}
 	
@@ -1861,8 +1835,7 @@ internal class LookDetail : ILookDetail
 	{
 		get
 		{
-		  bool result = this._isVisible;
-		  return result;
+		  return this._isVisible;
 		}
 	}
 	
@@ -1870,8 +1843,7 @@ internal class LookDetail : ILookDetail
 	{
 		get
 		{
-		  bool result = this._isExpanded;
-		  return result;
+		  return this._isExpanded;
 		}
 	}
 	
@@ -1879,8 +1851,7 @@ internal class LookDetail : ILookDetail
 	{
 		get
 		{
-		  IList<TitlerKeyframeParamter> result = this._parameterValues;
-		  return result;
+		  return this._parameterValues;
 		}
 	}
 }

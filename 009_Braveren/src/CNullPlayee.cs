@@ -50,8 +50,7 @@ internal class CNullPlayee : CPlayee
     {
         get
         {
-            MTime result = new MTime(0.0);
-            return result;
+            return new MTime(0.0);
         }
     }
 
@@ -59,8 +58,7 @@ internal class CNullPlayee : CPlayee
     {
         get
         {
-            MTime result = new MTime(1.0);
-            return result;
+            return new MTime(1.0);
         }
     }
 
@@ -135,8 +133,7 @@ internal class CNullPlayee : CPlayee
     {
         get
         {
-            MTime result = new MTime(0.0);
-            return result;
+            return new MTime(0.0);
         }
     }
 
@@ -144,8 +141,7 @@ internal class CNullPlayee : CPlayee
     {
         get
         {
-            MTime result = new MTime(1.0);
-            return result;
+            return new MTime(1.0);
         }
     }
 

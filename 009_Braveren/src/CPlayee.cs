@@ -113,8 +113,7 @@ public abstract class CPlayee : CExternalInterface, IPlayee
 
         // Only position 0 is sampled. If no info is available there, the source is treated as not
         // 3D.
-        bool ret = GetVideoSourceInfo(timePos, out info);
-        if (!ret)
+        if (!GetVideoSourceInfo(timePos, out info))
             return false;
 
         // Any stereoscopic type other than None counts as 3D.

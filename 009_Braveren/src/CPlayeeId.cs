@@ -37,8 +37,7 @@ internal class CDBGuidPlayeeId : CPlayeeId
         if (other.GetType() != GetType())
             return false;
 
-        bool result = (((CDBGuidPlayeeId)other)._guid == _guid);
-        return result;
+        return (((CDBGuidPlayeeId)other)._guid == _guid);
     }
 
     /// <summary> GUID </summary>

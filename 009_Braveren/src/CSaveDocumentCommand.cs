@@ -145,8 +145,7 @@ class CSaveDocumentCommand : CDocumentCommand, ISaveDocumentCommand
 
   public override Type GetPublicType()
   {
-    Type i = typeof(ISaveDocumentCommand);
-    return i;
+    return typeof(ISaveDocumentCommand);
   }
 
   #region ICreateTitleFromDocumentCommand implementation

@@ -53,8 +53,7 @@ partial class ExportSelectMarkInOutCommand : BaseExportCommand, IExportSelectMar
 
   public override Type GetPublicType()
   {
-    Type i = typeof(IExportSelectMarkInOutCommand);
-    return i;
+    return typeof(IExportSelectMarkInOutCommand);
   }
   #endregion
 

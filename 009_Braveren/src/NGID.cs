@@ -132,8 +132,7 @@ public partial class NGID : Braveren.TaltaNia.ID, ISerializable, Braveren.TaltaN
         }
 
         // Two ids are equal only when both the document id and the object path match.
-        bool ret = _docId == id._docId && ObjPathEquals(_pObjPath, id._pObjPath);
-        return ret;
+        return _docId == id._docId && ObjPathEquals(_pObjPath, id._pObjPath);
     }
     // IGetDocumentID implementation
     public virtual UInt32 GetDocID()

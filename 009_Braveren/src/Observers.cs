@@ -44,7 +44,7 @@ internal class
       ///<remarks>replace existing entries</remarks>
       if (_typeToInterfaceDictionary.TryGetValue(key,out oldTarget))
       {
-        oldHandler = (IWeakListener)(((System.WeakReference)(oldTarget)).Target);
+        oldHandler = (IWeakListener)oldTarget.Target;
         _typeToInterfaceDictionary.Remove(key);
       } //<< if
       _typeToInterfaceDictionary.Add(key,new System.WeakReference(handlingInterface));
@@ -76,7 +76,7 @@ internal class
       if (!_typeToInterfaceDictionary.TryGetValue(key,out oldTarget))
         return null;
 
-      oldInterface = (IWeakListener)(((System.WeakReference)(oldTarget)).Target);
+      oldInterface = (IWeakListener)oldTarget.Target;
       _typeToInterfaceDictionary.Remove(key);
     } //<< lock:this
 

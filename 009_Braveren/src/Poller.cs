@@ -196,8 +196,7 @@ public class Poller
                 }
 
                 // sleep a short amount of time before going another round
-                bool f = _endPollThreadEvent.WaitOne(_pollInterval, false);
-                if (f)
+                if (_endPollThreadEvent.WaitOne(_pollInterval, false))
                     break;
             }
             catch (Exception)

@@ -56,16 +56,14 @@ class SequenceRemoveTransitionCommand : BaseSequenceCommand, ISequenceRemoveTran
 
   public override Type GetPublicType()
   {
-    Type i = typeof(ISequenceRemoveTransitionCommand);
-    return i;
+    return typeof(ISequenceRemoveTransitionCommand);
   }
   #endregion
 
   #region Overloads
   public override unsafe bool OnCanDoEditSequence(SequenceHandle* iSequence)
   {
-    bool result = true;
-    return result;
+    return true;
   }
 
   public override bool OnIsInitialized()

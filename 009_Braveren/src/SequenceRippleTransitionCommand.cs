@@ -53,8 +53,7 @@ class SequenceRippleTransitionCommand : BaseSequenceCommand, ISequenceRippleTran
 
   public override Type GetPublicType()
   {
-    Type i = typeof(ISequenceRippleTransitionCommand);
-    return i;
+    return typeof(ISequenceRippleTransitionCommand);
   }
   #endregion
 

@@ -53,8 +53,7 @@ class SequenceSetTransitionCommand : BaseSequenceCommand, ISequenceSetTransition
 
   public override Type GetPublicType()
   {
-    Type i = typeof(ISequenceSetTransitionCommand);
-    return i;
+    return typeof(ISequenceSetTransitionCommand);
   }
   #endregion
 

@@ -2561,8 +2561,7 @@ namespace CompositeCProxy
 		{
 			DispatchQueueItem dispatchQueueItem;
 			DispatchQueueItem dispatchQueueItem1;
-			bool flag = this.pollFinishQueryPeaks();
-			if (!flag)
+			if (!this.pollFinishQueryPeaks())
 			{
 				return false;
 			}

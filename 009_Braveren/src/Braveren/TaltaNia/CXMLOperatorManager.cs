@@ -96,7 +96,7 @@ namespace Braveren.TaltaNia
             OperatorId id;
             DateTime dt;
             DateTime t1 = System.DateTime.Now;
-            CXMLOperatorRecord r = new CXMLOperatorRecord(xml, (DateTime)t1);
+            CXMLOperatorRecord r = new CXMLOperatorRecord(xml, t1);
             dt = System.DateTime.Now;
             id = r.ID;
             return new CXMLOperatorTypeDescription(xml.DocumentElement, id, dt, "->GetOperatorTypeDescription");
@@ -116,7 +116,7 @@ namespace Braveren.TaltaNia
             RTFx2Wrapper wrap = new RTFx2Wrapper();
 
             DateTime t1 = System.DateTime.Now;
-            r = new CXMLOperatorRecord(xml, (DateTime)t1);
+            r = new CXMLOperatorRecord(xml, t1);
 
             // Parameters from a valid record take precedence; the wrapper builds properties from
             // the XML with an empty operator ID only when the record gives none.
@@ -303,7 +303,7 @@ namespace Braveren.TaltaNia
             CXMLOperatorRecord r;
 
             DateTime t1 = System.DateTime.Now;
-            r = new CXMLOperatorRecord(xml, (DateTime)t1);
+            r = new CXMLOperatorRecord(xml, t1);
 
             if (r != null && r.IsValid)
                 return r.GetEffectEditorDescription();
@@ -317,7 +317,7 @@ namespace Braveren.TaltaNia
 
             DateTime t1 = System.DateTime.Now;
             // The record is built only for what its constructor does; its result is discarded.
-            new CXMLOperatorRecord(xml, (DateTime)t1);
+            new CXMLOperatorRecord(xml, t1);
 
             return new CXMLOperatorButtons(xml.DocumentElement);
         }
