@@ -23,16 +23,14 @@ internal unsafe partial class Module1
     {
         // MultiByteToWideChar takes its length as an int, so a count above int.MaxValue is
         // rejected before the narrowing cast could wrap it negative.
-        bool flag = _count > 2147483647u;
-        if (flag)
+        if (_count > 2147483647u)
         {
             throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
         }
         ulong num = (ulong)MultiByteToWideChar(3u, 0u, _str, (int)_count, null, 0);
         // A zero result from non-empty input means the conversion failed; an empty input
         // legitimately yields zero and returns 1, room for the terminator only.
-        bool flag2 = num == 0u && _count != 0u;
-        if (flag2)
+        if (num == 0u && _count != 0u)
         {
             throw new ArgumentException("Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings.");
         }
@@ -46,8 +44,7 @@ internal unsafe partial class Module1
     {
         cci(self);
         // Without bit 0 set, only cci runs and the 16-byte block stays allocated for its owner.
-        bool flag = (flags & 1u) > 0u;
-        if (flag)
+        if ((flags & 1u) > 0u)
         {
             delete(self, 16u);
         }
@@ -121,8 +118,7 @@ internal unsafe partial class Module1
     internal static jn* AllocWideStringHandle(jn* self, ulong _size)
     {
         ulong num;
-        bool flag = _size <= 9223372036854775807u;
-        if (flag)
+        if (_size <= 9223372036854775807u)
         {
             num = _size * 2u;
         }
@@ -139,8 +135,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static cl* CopyAssignNode(cl* self, cl* _Right)
     {
-        bool flag = self != _Right;
-        if (flag)
+        if (self != _Right)
         {
             cvv(self);
             cwe(self, _Right);
@@ -418,8 +413,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static cl* AllocateNodes(kl* self, ulong _Count)
     {
-        bool flag = _Count > 576460752303423487u;
-        if (flag)
+        if (_Count > 576460752303423487u)
         {
             cpy();
         }
@@ -501,8 +495,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static ulong ComputeNodeBytes(ulong _Count)
     {
-        bool flag = _Count > 576460752303423487u;
-        if (flag)
+        if (_Count > 576460752303423487u)
         {
             cpy();
         }
@@ -529,8 +522,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static cs* CopyAssignWString(cs* self, cs* _Right)
     {
-        bool flag = self != _Right;
-        if (flag)
+        if (self != _Right)
         {
             cfn(self);
             cfs(self, _Right);
@@ -771,8 +763,7 @@ internal unsafe partial class Module1
         }
         else
         {
-            bool flag2 = ulong.MaxValue / tLeft < tRight;
-            if (flag2)
+            if (ulong.MaxValue / tLeft < tRight)
             {
                 result = -2147024362;
             }
@@ -940,8 +931,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static rd* AllocateListNodes(rh* self, ulong _Count)
     {
-        bool flag = _Count > 384307168202282325u;
-        if (flag)
+        if (_Count > 384307168202282325u)
         {
             cpy();
         }
@@ -965,8 +955,7 @@ internal unsafe partial class Module1
     }
     internal static ulong ComputeListNodeBytes(ulong _Count)
     {
-        bool flag = _Count > 384307168202282325u;
-        if (flag)
+        if (_Count > 384307168202282325u)
         {
             cpy();
         }
@@ -1155,8 +1144,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static uint* AllocateUInts(vh* self, ulong _Count)
     {
-        bool flag = _Count > 4611686018427387903u;
-        if (flag)
+        if (_Count > 4611686018427387903u)
         {
             cpy();
         }
@@ -1193,8 +1181,7 @@ internal unsafe partial class Module1
     }
     internal static ulong ComputeUIntBytes(ulong _Count)
     {
-        bool flag = _Count > 4611686018427387903u;
-        if (flag)
+        if (_Count > 4611686018427387903u)
         {
             cpy();
         }

@@ -644,8 +644,7 @@ namespace Braveren.ElrenoServices.AssetDb
 
 			AddGroupStringValuesForPath(name, valueList);
 			// Returns null rather than an empty list when the name gives no ranges.
-			var returnedValues = valueList.Count > 0 ? valueList : null;
-			return returnedValues;
+			return valueList.Count > 0 ? valueList : null;
 		}
 
 		unsafe public virtual void CreateSubClips(Guid masterRecordGuid)
