@@ -198,8 +198,7 @@ namespace Braveren.TaltaNia
 				{
 					// The empty context is skipped by CommandContextLock, so these sequences never
 					// take a context lock.
-					ICommandSequence commandSequence = new CCommandSequence(CommandContext.Empty, name, handleCommandErrors, dispatcher);
-					return commandSequence;
+					return new CCommandSequence(CommandContext.Empty, name, handleCommandErrors, dispatcher);
 				}
 			}
 		
