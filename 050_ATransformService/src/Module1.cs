@@ -1953,8 +1953,7 @@ internal unsafe partial class Module1
         // The holder is cleared and the caller now owns the returned handle.
         long num = *(long*)e;
         *(long*)e = 0L;
-        void* result = (void*)num;
-        return result;
+        return (void*)num;
     }
 
     internal static ATL.CAtlReleaseManagedClassFactories* InitializeReleaseManagedClassFactories(ATL.CAtlReleaseManagedClassFactories* param_0)
