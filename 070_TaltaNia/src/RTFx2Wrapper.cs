@@ -256,7 +256,7 @@ partial class CXMLEffectParameter : IParameter, IDisposable
 		{
 			return InterpolationTypes.none;
 		}
-		man = ((RT & RT_LINEAR) != 0) ? (InterpolationTypes.kLinear) : ((InterpolationTypes)man);
+		man = ((RT & RT_LINEAR) != 0) ? (InterpolationTypes.kLinear) : man;
 		if ((RT & RT_EASEIN) != 0)
 		{
 			man |= InterpolationTypes.easeIn;
