@@ -124,14 +124,14 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
     {
         // If the point coincides with an endpoint, one length below is zero and the result is NaN,
         // so the test returns false.
-        double num = line.Point1.X - point.X;
-        double num2 = line.Point1.Y - point.Y;
-        double num3 = line.Point2.X - point.X;
-        double value = line.Point2.Y - point.Y;
+        double dx1 = line.Point1.X - point.X;
+        double dy1 = line.Point1.Y - point.Y;
+        double dx2 = line.Point2.X - point.X;
+        double dy2 = line.Point2.Y - point.Y;
         // True only when the vectors from the point to each endpoint point in opposite directions
         // (cosine of about -1), so the point lies strictly between Point1 and Point2. A point on
         // the extended line beyond an endpoint gives a cosine of +1 and fails.
-        bool result = Math.Abs((value * num2 + num3 * num) / Math.Sqrt(Math.Pow(num2, 2.0) + Math.Pow(num, 2.0)) / Math.Sqrt(Math.Pow(value, 2.0) + Math.Pow(num3, 2.0)) +
+        bool result = Math.Abs((dy2 * dy1 + dx2 * dx1) / Math.Sqrt(Math.Pow(dy1, 2.0) + Math.Pow(dx1, 2.0)) / Math.Sqrt(Math.Pow(dy2, 2.0) + Math.Pow(dx2, 2.0)) +
                                1.0) < 0.00001;
         GC.KeepAlive(this);
         return result;
@@ -166,10 +166,10 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
         // outline is tested. An empty list gives false.
         for (int i = 0; i < gp.PointList.Count; i++)
         {
-            int num = (i + 1) % gp.PointList.Count;
+            int next = (i + 1) % gp.PointList.Count;
             SplitGraphLine splitLine = new SplitGraphLine();
             splitLine.Point1 = gp.PointList[i];
-            splitLine.Point2 = gp.PointList[num];
+            splitLine.Point2 = gp.PointList[next];
             if (IsPointInLineContour(point, splitLine))
             {
                 return true;
@@ -303,13 +303,13 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
         TGPoint tGPoint = new TGPoint();
         tGPoint.X = line.Point1.X - line.Point2.X;
         tGPoint.Y = line.Point1.Y - line.Point2.Y;
-        double num;
-        double num2;
-        num = tGPoint.X;
-        num2 = Math.Sqrt(Math.Pow(num, 2.0) + Math.Pow(tGPoint.Y, 2.0));
+        double dx;
+        double length;
+        dx = tGPoint.X;
+        length = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(tGPoint.Y, 2.0));
         // The direction is normalized to a step of length 0.0001. Equal endpoints give 0/0 = NaN.
-        tGPoint.X = (num * 0.0001) / num2;
-        tGPoint.Y = tGPoint.Y * 0.0001 / num2;
+        tGPoint.X = (dx * 0.0001) / length;
+        tGPoint.Y = tGPoint.Y * 0.0001 / length;
         ExtendPointWithDirectionVector(iSequence, line.Point1, tGPoint);
         // The direction is reversed so that Point2 is pushed out the opposite way from Point1.
         tGPoint.X = tGPoint.X * -1.0;
@@ -330,12 +330,12 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
         // the control point.
         tGPoint.X = curve.CurveEndPoint1.X - curve.ControlPoint.X;
         tGPoint.Y = curve.CurveEndPoint1.Y - curve.ControlPoint.Y;
-        double num;
-        double num2;
-        num = tGPoint.X;
-        num2 = Math.Sqrt(Math.Pow(num, 2.0) + Math.Pow(tGPoint.Y, 2.0));
-        tGPoint.X = (num * 0.0001) / num2;
-        tGPoint.Y = tGPoint.Y * 0.0001 / num2;
+        double dx;
+        double length;
+        dx = tGPoint.X;
+        length = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(tGPoint.Y, 2.0));
+        tGPoint.X = (dx * 0.0001) / length;
+        tGPoint.Y = tGPoint.Y * 0.0001 / length;
         // A tail end is only extended while it lies inside the unit frame (0..1 on both axes).
         if (curve.StraightLineEndPoint1.X >= 0.0 && curve.StraightLineEndPoint1.X <= 1.0 &&
             curve.StraightLineEndPoint1.Y >= 0.0 && curve.StraightLineEndPoint1.Y <= 1.0)
@@ -345,10 +345,10 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
 
         tGPoint.X = curve.CurveEndPoint2.X - curve.ControlPoint.X;
         tGPoint.Y = curve.CurveEndPoint2.Y - curve.ControlPoint.Y;
-        num = tGPoint.X;
-        num2 = Math.Sqrt(Math.Pow(tGPoint.Y, 2.0) + Math.Pow(num, 2.0));
-        tGPoint.X = (num * 0.0001) / num2;
-        tGPoint.Y = tGPoint.Y * 0.0001 / num2;
+        dx = tGPoint.X;
+        length = Math.Sqrt(Math.Pow(tGPoint.Y, 2.0) + Math.Pow(dx, 2.0));
+        tGPoint.X = (dx * 0.0001) / length;
+        tGPoint.Y = tGPoint.Y * 0.0001 / length;
         if (curve.StraightLineEndPoint2.X >= 0.0 && curve.StraightLineEndPoint2.X <= 1.0 &&
             curve.StraightLineEndPoint2.Y >= 0.0 && curve.StraightLineEndPoint2.Y <= 1.0)
         {

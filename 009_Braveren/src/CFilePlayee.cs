@@ -149,9 +149,9 @@ internal class CFilePlayee : CPlayee
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (!A_0)
+        if (!disposing)
         {
             base.Dispose(false);
             return;

@@ -29,9 +29,9 @@ internal class CIKeyFrameList : CListBase<IKeyFrame>, IKeyFrameList, IDisposable
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (!A_0)
+        if (!disposing)
         {
             return;
         }
@@ -42,7 +42,7 @@ internal class CIKeyFrameList : CListBase<IKeyFrame>, IKeyFrameList, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 }

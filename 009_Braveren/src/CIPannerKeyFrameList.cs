@@ -17,11 +17,11 @@ internal class CIPannerKeyFrameList : CIKeyFrameList, IPannerKeyFrameList
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (!A_0)
+        if (!disposing)
         {
-            base.Dispose(A_0: false);
+            base.Dispose(disposing: false);
             return;
         }
 
@@ -29,7 +29,7 @@ internal class CIPannerKeyFrameList : CIKeyFrameList, IPannerKeyFrameList
         {
             // The base is disposed first, and the panner list is released in finally even if that
             // throws.
-            base.Dispose(A_0: true);
+            base.Dispose(disposing: true);
         }
         finally
         {

@@ -47,9 +47,9 @@ internal class CITransToken : ITransitionToken, IDisposable
     public virtual int Type => itransType;
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (!A_0)
+        if (!disposing)
         {
             return;
         }
@@ -60,7 +60,7 @@ internal class CITransToken : ITransitionToken, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 }

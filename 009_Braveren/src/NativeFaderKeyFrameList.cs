@@ -9,7 +9,7 @@ public partial class NativeFaderKeyFrameList : CDisposableInstance, IDisposable
     private unsafe MenuBinding* _t;
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         // Releases the native object regardless of the disposing flag.
         ReleaseNative();
@@ -17,7 +17,7 @@ public partial class NativeFaderKeyFrameList : CDisposableInstance, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 

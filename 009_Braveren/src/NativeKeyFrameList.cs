@@ -8,7 +8,7 @@ public partial class NativeKeyFrameList : CDisposableInstance, IDisposable
     private unsafe ProfileHandle* _t;
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         // Disposal releases the native object whatever the flag, including on the finalizer path.
         ReleaseNative();
@@ -16,7 +16,7 @@ public partial class NativeKeyFrameList : CDisposableInstance, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 

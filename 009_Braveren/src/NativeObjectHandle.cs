@@ -8,7 +8,7 @@ public partial class NativeObjectHandle : CDisposableInstance, IDisposable
     private unsafe ThreadSlot* _t;
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         // Both explicit disposal and the finalizer path release the native object.
         ReleaseNative();
@@ -16,7 +16,7 @@ public partial class NativeObjectHandle : CDisposableInstance, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 

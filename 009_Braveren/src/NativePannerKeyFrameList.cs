@@ -9,7 +9,7 @@ public partial class NativePannerKeyFrameList : CDisposableInstance, IDisposable
     private unsafe NotifierHandle* _t;
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         // The native object is released regardless of the disposing flag.
         ReleaseNative();
@@ -17,7 +17,7 @@ public partial class NativePannerKeyFrameList : CDisposableInstance, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 

@@ -15,7 +15,7 @@ public partial class NativeUnmanagedHandle : CDisposableInstance, IDisposable
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         // Releases the native object regardless of the disposing flag.
         ReleaseNative();
@@ -23,7 +23,7 @@ public partial class NativeUnmanagedHandle : CDisposableInstance, IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 }

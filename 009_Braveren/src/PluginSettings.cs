@@ -65,13 +65,13 @@ public class PluginSettings
         settings.WriteSettingString("PluginManager", "LastSavedState", ((long)RTState).ToString());
         // Keys are numbered from 1, giving Directory1, Type1, EnumerationPriority1 and so on.
         // Entries left over from a longer earlier list are not removed.
-        int num = 1;
+        int keyNumber = 1;
         foreach (XMLOperatorDirectory item in TheList)
         {
-            settings.WriteSettingString("PluginManager", "Directory" + num, item.path);
-            settings.WriteSettingString("PluginManager", "Type" + num, item.type.ToString());
-            settings.WriteSettingUInt("PluginManager", "EnumerationPriority" + num, item.level);
-            num++;
+            settings.WriteSettingString("PluginManager", "Directory" + keyNumber, item.path);
+            settings.WriteSettingString("PluginManager", "Type" + keyNumber, item.type.ToString());
+            settings.WriteSettingUInt("PluginManager", "EnumerationPriority" + keyNumber, item.level);
+            keyNumber++;
         }
 
         return true;
@@ -146,15 +146,15 @@ public class PluginSettings
     /// </summary>
     private static void AddToTheList(XMLOperatorDirectory Item)
     {
-        int num = 0;
-        while (num < TheList.Count)
+        int index = 0;
+        while (index < TheList.Count)
         {
-            if (TheList[num].path == Item.path && TheList[num].type == Item.type && TheList[num].level == Item.level)
+            if (TheList[index].path == Item.path && TheList[index].type == Item.type && TheList[index].level == Item.level)
             {
                 return;
             }
 
-            num++;
+            index++;
         }
 
         TheList.Add(Item);

@@ -13,9 +13,9 @@ internal class WNativeObjectTest : IDisposable
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        if (!A_0)
+        if (!disposing)
         {
             return;
         }
@@ -26,7 +26,7 @@ internal class WNativeObjectTest : IDisposable
 
     public void Dispose()
     {
-        Dispose(A_0: true);
+        Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
 }

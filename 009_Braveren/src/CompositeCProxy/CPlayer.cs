@@ -201,14 +201,14 @@ namespace CompositeCProxy
 		/// </summary>
 		public virtual bool StartPoll()
 		{
-			bool flag;
+			bool started;
 			if (_CmdToExec % 2 != 0)
 			{
 				if (ResDebug.Is_wPrintf_User_Level_Active(346, 23) && ResDebug.Is_wPrintf_User_Level_Active(346, 24))
 				{
 					return true;
 				}
-				flag = this.pollStartQueryPeaks();
+				started = this.pollStartQueryPeaks();
 			}
 			else
 			{
@@ -216,35 +216,35 @@ namespace CompositeCProxy
 				{
 					return true;
 				}
-				flag = pollStartQueryStateAndPosition();
+				started = pollStartQueryStateAndPosition();
 			}
 			
 			// If the query could not start, FinishPoll will not run, so the counter is advanced
 			// here to move on to the other query next time.
-			if (!flag)
+			if (!started)
 			{
 				_CmdToExec = _CmdToExec + 1;
 			}
-			return flag;
+			return started;
 		}
 
 		public virtual bool FinishPoll()
 		{
-			bool flag;
+			bool finished;
 			
 			if (_CmdToExec % 2 != 0)
 			{
-				flag = this.pollFinishGetPeak();
+				finished = this.pollFinishGetPeak();
 			}
 			else
 			{
-				flag = this.pollFinishStateAndPosition();
+				finished = this.pollFinishStateAndPosition();
 			}
 
 			// The counter advances whether or not the finish step succeeded, so one failing query
 			// cannot stall the other.
 			this._CmdToExec = this._CmdToExec + 1;
-			return flag;
+			return finished;
 		}
 
 		public abstract PlayerType Type { get; }
@@ -436,8 +436,8 @@ namespace CompositeCProxy
 				{
 					if (ResDebug.Is_wPrintf_User_Level_Active(341, 4))
 					{
-						object[] num = new object[] { (double)value };
-						DebugLog.LogFunc(341, 4, "CPlayer::Position::set", num);
+						object[] traceArgs = new object[] { (double)value };
+						DebugLog.LogFunc(341, 4, "CPlayer::Position::set", traceArgs);
 					}
 					else if (ResDebug.Is_wPrintf_User_Level_Active(341, 3))
 					{
@@ -1178,13 +1178,13 @@ namespace CompositeCProxy
 			{
 				if (ResDebug.Is_wPrintf_User_Level_Active(341, 4))
 				{
-					object[] num = new object[] { playee, tFirstSeek, NoCompile };
-					DebugLog.LogFunc(341, 4, "CPlayer::SetPlayee", num);
+					object[] traceArgs = new object[] { playee, tFirstSeek, NoCompile };
+					DebugLog.LogFunc(341, 4, "CPlayer::SetPlayee", traceArgs);
 				}
 				else if (ResDebug.Is_wPrintf_User_Level_Active(341, 3))
 				{
-					object[] num = new object[] {  };
-					DebugLog.LogFunc(341, 3, "CPlayer::SetPlayee", num);
+					object[] traceArgs = new object[] {  };
+					DebugLog.LogFunc(341, 3, "CPlayer::SetPlayee", traceArgs);
 				}
 				gBMess = new GBMess(346, 4, "CPlayer::SetPlayee");
 
@@ -1251,7 +1251,7 @@ namespace CompositeCProxy
 
 		public virtual bool Seek(MTime pos, bool bAudio, int id, bool bFirstSeek)
 		{
-			bool flag;
+			bool result;
 			GBMess gBMess = null;
 			try
 			{
@@ -1266,7 +1266,7 @@ namespace CompositeCProxy
 					DebugLog.LogFunc(341, 3, "CPlayer::Seek", objArray1);
 				}
 				gBMess = new GBMess(346, 4, "CPlayer::Seek");
-				flag = this.DoSeek(pos, bAudio, id, bFirstSeek);
+				result = this.DoSeek(pos, bAudio, id, bFirstSeek);
 			}
 			finally
 			{
@@ -1275,12 +1275,12 @@ namespace CompositeCProxy
 					gBMess.Dispose();
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		public virtual bool Seek(MTime pos, bool bAudio)
 		{
-			bool flag;
+			bool result;
 			GBMess gBMess = null;
 			try
 			{
@@ -1295,7 +1295,7 @@ namespace CompositeCProxy
 					DebugLog.LogFunc(341, 3, "CPlayer::Seek", objArray1);
 				}
 				gBMess = new GBMess(346, 4, "CPlayer::Seek");
-				flag = this.DoSeek(pos, bAudio, 0, false);
+				result = this.DoSeek(pos, bAudio, 0, false);
 			}
 			finally
 			{
@@ -1304,12 +1304,12 @@ namespace CompositeCProxy
 					gBMess.Dispose();
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		public virtual bool Play(MTime from, MTime to, MTime seekTo, double speed, bool seekFirst, bool Loop)
 		{
-			bool flag;
+			bool result;
 			GBMess gBMess = null;
 			try
 			{
@@ -1325,7 +1325,7 @@ namespace CompositeCProxy
 				}
 				gBMess = new GBMess(346, 4, "CPlayer::Play");
 				this.WaitForRefresh(500, false);
-				flag = this.DoPlay(from, to, seekTo, speed, seekFirst, Loop);
+				result = this.DoPlay(from, to, seekTo, speed, seekFirst, Loop);
 			}
 			finally
 			{
@@ -1334,7 +1334,7 @@ namespace CompositeCProxy
 					gBMess.Dispose();
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		public virtual bool Play(MTime from, MTime to, double speed, bool Loop)
@@ -1353,7 +1353,7 @@ namespace CompositeCProxy
 
 		public virtual bool Pause()
 		{
-			bool flag;
+			bool result;
 			GBMess gBMess = null;
 			try
 			{
@@ -1368,7 +1368,7 @@ namespace CompositeCProxy
 					DebugLog.LogFunc(341, 3, "CPlayer::Pause", objArray1);
 				}
 				gBMess = new GBMess(346, 4, "CPlayer::Pause");
-				flag = this.DoPause();
+				result = this.DoPause();
 			}
 			finally
 			{
@@ -1377,7 +1377,7 @@ namespace CompositeCProxy
 					gBMess.Dispose();
 				}
 			}
-			return flag;
+			return result;
 		}
 
 		/// <summary>
@@ -1556,12 +1556,12 @@ namespace CompositeCProxy
 						{
 							// The entry is removed only when a playee was attached, because only
 							// Init, run from SetPlayee, adds one.
-							for (int num = 0; num < _players.Count; num++)
+							for (int i = 0; i < _players.Count; i++)
 							{
-								WeakReference weakReference = _players[num];
+								WeakReference weakReference = _players[i];
 								if (object.ReferenceEquals(this, weakReference.Target))
 								{
-									_players.RemoveAt(num);
+									_players.RemoveAt(i);
 								}
 							}
 						}
@@ -2318,7 +2318,7 @@ namespace CompositeCProxy
 			DispatchQueueItem peaks;
 			DispatchQueueItem peaksFA;
 			DispatchQueueItem position;
-			double num;
+			double currentVolume;
 			MTime unassigned = default(MTime);
 			StateInfo = default(PlayerStates);
 			if (!this.pollFinishQueryStateAndPosition(ref unassigned, ref StateInfo))
@@ -2327,19 +2327,19 @@ namespace CompositeCProxy
 			}
 			// An unassigned stored position counts as a change, so the first valid poll always
 			// notifies. An unassigned poll result does not overwrite the stored position.
-			bool flag = (this._position.IsUnassigned || unassigned != this._position);
+			bool positionChanged = (this._position.IsUnassigned || unassigned != this._position);
 			if (unassigned.IsAssigned)
 			{
 				this._position = unassigned;
 			}
 			PlayerStates playerState = this._stateInfo;
-			bool flag1 = (StateInfo == playerState ? false : true);
+			bool stateChanged = (StateInfo == playerState ? false : true);
 			// IsStateChanging is true only while leaving Suspending or Suspended, and only until
 			// this poll finishes; it is cleared again below.
-			this._IsStateChanging = (playerState != PlayerStates.Suspending && playerState != PlayerStates.Suspended ? false : flag1);
+			this._IsStateChanging = (playerState != PlayerStates.Suspending && playerState != PlayerStates.Suspended ? false : stateChanged);
 			this._stateInfo = StateInfo;
 			// Position notices are held back while suspended.
-			if (flag && StateInfo != PlayerStates.Suspended)
+			if (positionChanged && StateInfo != PlayerStates.Suspended)
 			{
 				if (ResDebug.Is_wPrintf_User_Level_Active(346, 6))
 				{
@@ -2373,7 +2373,7 @@ namespace CompositeCProxy
 				}
 				this.OnPositionChanged();
 			}
-			if (flag1)
+			if (stateChanged)
 			{
 				if (ResDebug.Is_wPrintf_User_Level_Active(346, 6))
 				{
@@ -2428,8 +2428,8 @@ namespace CompositeCProxy
 						this._DQ.Mute.Changed = true;
 					}
 				}
-				num = (double)Volume;
-				if (num != this._VolumeDisplay)
+				currentVolume = (double)Volume;
+				if (currentVolume != this._VolumeDisplay)
 				{
 					this._VolumeDisplay = Volume;
 					if (ResDebug.Is_wPrintf_User_Level_Active(346, 6))

@@ -331,13 +331,13 @@ namespace Braveren.TaltaNia
             // Offset into the found range: a request at 1200 and a range starting at 1000 gives
             // offset 200. With Count 500 and 400 requested, min(600, 500) = 500, so 300 samples
             // are copied.
-            int num = WavProp.FirstSample - tmpWS.First;
-            int LastSample2 = Math.Min(WavProp.SampleCount + num, tmpWS.Count);
-            int num2 = LastSample2 - num;
-            ResDebug.wPrintf(93U, 4, $"WaveformCacheItem::GetData    -> {GetHashCode()} | Sample {num} to {LastSample2} = {num2} Samples -> return part of samples\n");
-            int n = num2;
+            int offset = WavProp.FirstSample - tmpWS.First;
+            int LastSample2 = Math.Min(WavProp.SampleCount + offset, tmpWS.Count);
+            int count = LastSample2 - offset;
+            ResDebug.wPrintf(93U, 4, $"WaveformCacheItem::GetData    -> {GetHashCode()} | Sample {offset} to {LastSample2} = {count} Samples -> return part of samples\n");
+            int n = count;
             for (byte itemp = (byte)0; itemp < Channels; itemp++)
-                Array.Copy(tmpWS.GetSamples(itemp), num, (Array)newWS.GetSamples(itemp), 0, n);
+                Array.Copy(tmpWS.GetSamples(itemp), offset, (Array)newWS.GetSamples(itemp), 0, n);
 
             // First is set to the absolute requested sample index.
             newWS.First = WavProp.FirstSample;
@@ -352,7 +352,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         public bool GetData(Wavform WavProp, ref byte[] WavData)
         {
-            int num = 0;
+            int index = 0;
             WavSamples tmpWS = null;
             WavData = new byte[WavProp.Channels * WavProp.SampleCount];
             if (!FindSamples(ref tmpWS, WavProp.FirstSample, WavProp.SampleCount) && !FindSamples(ref tmpWS, WavProp.FirstSample, 0))
@@ -361,15 +361,15 @@ namespace Braveren.TaltaNia
                 return false;
             }
 
-            int num2 = Math.Min(WavProp.Channels, tmpWS.Channels);
+            int channels = Math.Min(WavProp.Channels, tmpWS.Channels);
             int FirstSample = WavProp.FirstSample - tmpWS.First;
             int LastSample = Math.Min(WavProp.SampleCount + FirstSample, tmpWS.Count);
             ResDebug.wPrintf(93U,4, $"WaveformCacheItem::GetData    -> {GetHashCode()} | Sample {FirstSample} to {LastSample} = {LastSample - FirstSample} Samples\n");
             for (int i = FirstSample; i < LastSample; i++)
             {
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < channels; j++)
                 {
-                    WavData[num++] = tmpWS.GetSamples((byte)j)[i];
+                    WavData[index++] = tmpWS.GetSamples((byte)j)[i];
                 }
             }
             return true;
@@ -762,9 +762,9 @@ namespace Braveren.TaltaNia
         #endregion
 
         #region "IDispose"
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 osc();
             }
