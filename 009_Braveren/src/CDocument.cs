@@ -19,26 +19,26 @@ using System.Diagnostics;
     }
 
     public virtual event System.EventHandler<Braveren.TaltaNia.DocumentChangedEventArgs> Changed;
-    protected virtual void raise_Changed(object value0, Braveren.TaltaNia.DocumentChangedEventArgs value1)
+    protected virtual void raise_Changed(object sender, Braveren.TaltaNia.DocumentChangedEventArgs e)
     {
       System.EventHandler<Braveren.TaltaNia.DocumentChangedEventArgs> handler0 = this.Changed;
       // Copy the delegate to a local first so a listener removed on another thread between the
       // null check and the call cannot leave a null to invoke.
       if (handler0 != null)
       {
-        handler0(value0, value1);
+        handler0(sender, e);
       }
     }
 
     public virtual event System.EventHandler<Braveren.TaltaNia.DocumentStoredEventArgs> Stored;
-    protected virtual void raise_Stored(object value0, Braveren.TaltaNia.DocumentStoredEventArgs value1)
+    protected virtual void raise_Stored(object sender, Braveren.TaltaNia.DocumentStoredEventArgs e)
     {
       System.EventHandler<Braveren.TaltaNia.DocumentStoredEventArgs> handler0 = this.Stored;
       // Copy to a local before the null check so an unsubscribe in between cannot cause a null
       // invocation.
       if (handler0 != null)
       {
-        handler0(value0, value1);
+        handler0(sender, e);
       }
     }
 

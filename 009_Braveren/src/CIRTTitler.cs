@@ -73,13 +73,13 @@ public virtual event System.EventHandler<TitleChangedEventArgs> Changed
   }
 }
 
-protected virtual void raise_Changed(System.Object value0, TitleChangedEventArgs value1)
+protected virtual void raise_Changed(System.Object sender, TitleChangedEventArgs e)
 {
   // Copying the handler to a local means an unsubscribe racing with the null check cannot cause a
   // null call.
   System.EventHandler<TitleChangedEventArgs> handler = this._changed;
   if(handler != null)
-	handler(value0, value1);
+	handler(sender, e);
 }
 
 /// <summary>

@@ -125,13 +125,13 @@ public abstract class CPlayee : CExternalInterface, IPlayee
     /// <summary> Changed </summary>
     public event EventHandler<EventArgs> Changed;
 
-    protected void raise_Changed(object value0, EventArgs value1)
+    protected void raise_Changed(object sender, EventArgs e)
     {
         // Copying to a local prevents a null invoke if the last handler unsubscribes concurrently.
         var d1 = Changed;
         if ((d1 != null))
         {
-            d1.Invoke(value0, value1);
+            d1.Invoke(sender, e);
         }
     }
 

@@ -1765,12 +1765,12 @@ namespace CompositeCProxy
 		}
 
 		[SpecialName]
-		protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+		protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			PropertyChangedEventHandler propertyChangedEventHandler = this._propertyChanged;
 			if (propertyChangedEventHandler != null)
 			{
-				propertyChangedEventHandler(value0, value1);
+				propertyChangedEventHandler(sender, e);
 			}
 		}
 

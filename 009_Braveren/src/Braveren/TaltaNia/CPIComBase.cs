@@ -57,14 +57,14 @@ namespace Braveren.TaltaNia
 
         virtual public event EventHandler<SeekRequestedEventArgs> SeekRequested;
 
-        protected virtual void raise_SeekRequested(object value0, SeekRequestedEventArgs value1)
+        protected virtual void raise_SeekRequested(object sender, SeekRequestedEventArgs e)
         {
             // The handler is copied to a local first, so a subscriber removed after the null check
             // cannot cause a null invoke.
             EventHandler<SeekRequestedEventArgs> d1 = SeekRequested;
             if ((d1 != null))
             {
-                d1(value0, value1);
+                d1(sender, e);
             }
         }
 
@@ -274,13 +274,13 @@ internal partial class CIRTEffectEditor : CIRTInterfaceBase, IRTEffectEditor
     virtual public event EffectEditorChangedHandler EffectEditorChanged;
 
     /// <summary> raise_EffectEditorChanged </summary>
-    protected virtual void raise_EffectEditorChanged(object value0, EffectEditorChangedEventArgs value1)
+    protected virtual void raise_EffectEditorChanged(object sender, EffectEditorChangedEventArgs e)
     {
         // A local copy guards against a handler being removed between the check and the call.
         EffectEditorChangedHandler d1 = EffectEditorChanged;
         if ((d1 != null))
         {
-            d1(value0, value1);
+            d1(sender, e);
         }
     }
 
