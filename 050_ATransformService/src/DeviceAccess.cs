@@ -87,12 +87,12 @@ public partial class DeviceAccess : IExportDeviceAccess
 
     public virtual event EventHandler StateChanged;
 
-    protected virtual void OnStateChanged(object value0, EventArgs value1)
+    protected virtual void OnStateChanged(object sender, EventArgs e)
     {
         EventHandler handler = StateChanged;
         if (handler != null)
         {
-            handler(value0, value1);
+            handler(sender, e);
         }
     }
 

@@ -49,22 +49,22 @@ public partial class DeviceManagerCtrl : IDeviceManagerControl
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool Rescan()
     {
-        bool value0;
+        bool succeeded;
         unsafe
         {
             // Any non-negative scan result counts as success.
             if (_deviceManager->Scan() < 0)
             {
-                value0 = false;
+                succeeded = false;
             }
             else
             {
-                value0 = true;
+                succeeded = true;
             }
         }
 
         GC.KeepAlive(this);
-        return value0 != false;
+        return succeeded != false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -73,26 +73,26 @@ public partial class DeviceManagerCtrl : IDeviceManagerControl
         // The path is copied to unmanaged memory as a null-terminated UTF-16 string and freed
         // right after the native call.
         IntPtr tPointer = Marshal.StringToHGlobalUni(devicePath);
-        int value0;
+        int hr;
         unsafe
         {
-            value0 = _deviceManager->NotifyDevice(eReason, (ushort*)tPointer.ToPointer());
+            hr = _deviceManager->NotifyDevice(eReason, (ushort*)tPointer.ToPointer());
         }
 
         Marshal.FreeHGlobal(tPointer);
         GC.KeepAlive(this);
 
-        bool value1;
-        if (value0 < 0)
+        bool succeeded;
+        if (hr < 0)
         {
-            value1 = false;
+            succeeded = false;
         }
         else
         {
-            value1 = true;
+            succeeded = true;
         }
 
-        return value1 != false;
+        return succeeded != false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -100,26 +100,26 @@ public partial class DeviceManagerCtrl : IDeviceManagerControl
     {
         // Same marshalling as the device notice; only the native entry point differs.
         IntPtr tPointer = Marshal.StringToHGlobalUni(devicePath);
-        int value0;
+        int hr;
         unsafe
         {
-            value0 = _deviceManager->NotifyMedia(eReason, (ushort*)tPointer.ToPointer());
+            hr = _deviceManager->NotifyMedia(eReason, (ushort*)tPointer.ToPointer());
         }
 
         Marshal.FreeHGlobal(tPointer);
         GC.KeepAlive(this);
 
-        bool value1;
-        if (value0 < 0)
+        bool succeeded;
+        if (hr < 0)
         {
-            value1 = false;
+            succeeded = false;
         }
         else
         {
-            value1 = true;
+            succeeded = true;
         }
 
-        return value1 != false;
+        return succeeded != false;
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool freeManaged)

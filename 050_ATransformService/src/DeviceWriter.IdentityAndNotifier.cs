@@ -70,19 +70,19 @@ public partial class DeviceWriter
     {
         IntPtr tLocationsPointer = Marshal.StringToBSTR(string.Join("|", locations));
         IntPtr tDiscNamePointer = Marshal.StringToBSTR(discName);
-        int value0;
+        int hr;
         unsafe
         {
-            value0 = _deviceWriter->WriteData((ushort*)tLocationsPointer.ToPointer(), (ushort*)tDiscNamePointer.ToPointer(), eject, this);
+            hr = _deviceWriter->WriteData((ushort*)tLocationsPointer.ToPointer(), (ushort*)tDiscNamePointer.ToPointer(), eject, this);
         }
         Marshal.FreeBSTR(tLocationsPointer);
         Marshal.FreeBSTR(tDiscNamePointer);
-        if (value0 < 0)
+        if (hr < 0)
         {
             throw new Exception("Cannot write data");
         }
         GC.KeepAlive(this);
-        return value0 == 0;
+        return hr == 0;
     }
 
     private void InitNotifier()

@@ -35,43 +35,43 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool Eject()
     {
-        bool value0;
+        bool succeeded;
         unsafe
         {
             // A negative native result is treated as failure; zero and positive results count as
             // success.
             if (_deviceWriter->Eject() < 0)
             {
-                value0 = false;
+                succeeded = false;
             }
             else
             {
-                value0 = true;
+                succeeded = true;
             }
         }
 
         GC.KeepAlive(this);
-        return value0 != false;
+        return succeeded != false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool Load()
     {
-        bool value0;
+        bool succeeded;
         unsafe
         {
             if (_deviceWriter->Reload() < 0)
             {
-                value0 = false;
+                succeeded = false;
             }
             else
             {
-                value0 = true;
+                succeeded = true;
             }
         }
 
         GC.KeepAlive(this);
-        return value0 != false;
+        return succeeded != false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -84,10 +84,10 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
         unsafe
         {
             ushort* nativeStyle = (ushort*)tStringPtr.ToPointer();
-            int value0 = _deviceWriter->WriteImage(nativeStyle, eject, this);
+            int hr = _deviceWriter->WriteImage(nativeStyle, eject, this);
             Marshal.FreeBSTR(tStringPtr);
 
-            if (value0 < 0)
+            if (hr < 0)
             {
                 // Negative results throw, and only zero returns true, so a positive result returns
                 // false without an error.
@@ -95,7 +95,7 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
             }
 
             GC.KeepAlive(this);
-            return value0 == 0;
+            return hr == 0;
         }
     }
 
@@ -109,38 +109,38 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
             IntPtr tDiscNamePointer = Marshal.StringToBSTR(discName);
             ushort* tDiscName = (ushort*)tDiscNamePointer.ToPointer();
             // Both BSTRs are freed before the result check, so the throw below does not leak them.
-            int value0 = _deviceWriter->WriteFolder(tLocation, tDiscName, eject, this);
+            int hr = _deviceWriter->WriteFolder(tLocation, tDiscName, eject, this);
             Marshal.FreeBSTR(tLocationPointer);
             Marshal.FreeBSTR(tDiscNamePointer);
 
-            if (value0 < 0)
+            if (hr < 0)
             {
                 throw new Exception("Cannot write folder");
             }
 
             GC.KeepAlive(this);
-            return value0 == 0;
+            return hr == 0;
         }
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool IsMediaMounted()
     {
-        bool value0;
+        bool succeeded;
         unsafe
         {
             if (_deviceWriter->IsMediaMounted() < 0)
             {
-                value0 = false;
+                succeeded = false;
             }
             else
             {
-                value0 = true;
+                succeeded = true;
             }
         }
 
         GC.KeepAlive(this);
-        return value0 != false;
+        return succeeded != false;
     }
 
     public virtual void EraseMedia([MarshalAs(UnmanagedType.U1)] bool fastErase)
@@ -183,12 +183,12 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
         OnUpdate(this, args);
     }
 
-    protected virtual void OnUpdate(object value0, UpdateEventArgs value1)
+    protected virtual void OnUpdate(object sender, UpdateEventArgs e)
     {
         EventHandler<UpdateEventArgs> handler = Update;
         if (handler != null)
         {
-            handler(value0, value1);
+            handler(sender, e);
         }
     }
 
@@ -197,12 +197,12 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
         OnDisplayError(this, args);
     }
 
-    protected virtual void OnDisplayError(object value0, DisplayErrorEventArgs value1)
+    protected virtual void OnDisplayError(object sender, DisplayErrorEventArgs e)
     {
         EventHandler<DisplayErrorEventArgs> handler = DisplayError;
         if (handler != null)
         {
-            handler(value0, value1);
+            handler(sender, e);
         }
     }
 
@@ -211,12 +211,12 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
         OnExportEnded(this, args);
     }
 
-    protected virtual void OnExportEnded(object value0, ExportEndedEventArgs value1)
+    protected virtual void OnExportEnded(object sender, ExportEndedEventArgs e)
     {
         EventHandler<ExportEndedEventArgs> handler = ExportEnded;
         if (handler != null)
         {
-            handler(value0, value1);
+            handler(sender, e);
         }
     }
 
@@ -225,12 +225,12 @@ public partial class DeviceWriter : IExportDeviceWriter, IDVDExportProgress
         OnStateChanged(this, EventArgs.Empty);
     }
 
-    protected virtual void OnStateChanged(object value0, EventArgs value1)
+    protected virtual void OnStateChanged(object sender, EventArgs e)
     {
         EventHandler handler = StateChanged;
         if (handler != null)
         {
-            handler(value0, value1);
+            handler(sender, e);
         }
     }
 
