@@ -200,14 +200,14 @@ namespace Braveren.TaltaNia.Liquid
             }
         }
 
-        public virtual void raise_SystemStarted(object value0, EventArgs value1)
+        public virtual void raise_SystemStarted(object sender, EventArgs e)
         {
             // Reading the field into a local means a handler removed on another thread during the
             // call cannot make the invocation hit null.
             var handlers = _systemStartedHandlers;
             if (handlers != null)
             {
-                handlers(value0, value1);
+                handlers(sender, e);
             }
         }
 
@@ -243,12 +243,12 @@ namespace Braveren.TaltaNia.Liquid
             }
         }
 
-        public virtual void raise_SystemShuttingDown(object value0, EventArgs value1)
+        public virtual void raise_SystemShuttingDown(object sender, EventArgs e)
         {
             var handlers = _systemShuttingDownHandlers;
             if (handlers != null)
             {
-                handlers(value0, value1);
+                handlers(sender, e);
             }
         }
 
@@ -288,12 +288,12 @@ namespace Braveren.TaltaNia.Liquid
             }
         }
 
-        public virtual void raise_SystemShuttedDown(object value0, EventArgs value1)
+        public virtual void raise_SystemShuttedDown(object sender, EventArgs e)
         {
             var handlers = _systemShuttedDownHandlers;
             if (handlers != null)
             {
-                handlers(value0, value1);
+                handlers(sender, e);
             }
         }
 
@@ -313,12 +313,12 @@ namespace Braveren.TaltaNia.Liquid
             remove { _renderProgressHandlers = (EventHandler<RenderProgressEventArgs>)Delegate.Remove(_renderProgressHandlers, value); }
         }
 
-        protected virtual void raise_RenderProgress(object value0, RenderProgressEventArgs value1)
+        protected virtual void raise_RenderProgress(object sender, RenderProgressEventArgs e)
         {
             var handlers = _renderProgressHandlers;
             if (handlers != null)
             {
-                handlers(value0, value1);
+                handlers(sender, e);
             }
         }
 
