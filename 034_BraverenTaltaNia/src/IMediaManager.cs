@@ -94,7 +94,7 @@ namespace Braveren.TaltaNia
         SC_AudioEffectTrack = 0x1000000,
         SC_OFFLINE = 0x2000000,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         VideoAudio = AV,
     }
 
@@ -798,7 +798,7 @@ MultiStream_CrossEyed,
 // Left and right pictures in alternating frames.
 Frame_Sequential,
 
-// Spellings used by several parts (see DECISIONS.md of the engine core).
+// Spellings used by several parts.
 Mono = None,
 }
 

@@ -88,7 +88,7 @@ namespace Braveren.TaltaNia
         kDocumentChangedSelectEpisode = 41,
         kDocumentChangedSelectInstance = 42,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Undo = UndoRedo,
         Undone = UndoRedo,
         Redone = UndoRedo,

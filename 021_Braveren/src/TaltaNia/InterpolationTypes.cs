@@ -19,7 +19,7 @@ namespace Braveren.TaltaNia
         SetValues = 64,
         kInterpolationPointCloud = 128,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         None = none,
         Unassigned = none,
         Hold = hold,

@@ -13,7 +13,7 @@ namespace Braveren.TaltaNia
         // The whole clip, besides its layers, lines, words and letters.
         Clip,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Character = Letter
     }
 }

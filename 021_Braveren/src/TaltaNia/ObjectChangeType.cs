@@ -18,7 +18,7 @@ namespace Braveren.TaltaNia
         SequenceProperties,
         eOCT_OBJECT_RESOLUTION_CHANGED,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Add = Added,
         Removed = Deleted
     }

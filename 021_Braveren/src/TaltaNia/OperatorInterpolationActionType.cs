@@ -25,7 +25,7 @@ namespace Braveren.TaltaNia
         // Sets the value at the key's time and adjusts the neighbouring key.
         SetValueForKeyframeAndAdjustNeighbour,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         None = none,
         Add = AddKeyframe,
         Remove = RemoveKeyframe,

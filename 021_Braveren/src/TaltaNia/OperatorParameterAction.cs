@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia
         // Sets the parameters' values.
         SetValue,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         None = none,
         // The selective colour editor's two parameter lists: keyframes turned on (at a position)
         // and turned off.

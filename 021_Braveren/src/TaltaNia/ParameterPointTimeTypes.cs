@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia
         eInterOperatorTime = 8,
         eTime_NotStarting = 9,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Time = PARAMETER_POINT_TIME_ABSOLUTE
     }
 }

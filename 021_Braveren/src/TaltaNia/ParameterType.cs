@@ -22,7 +22,7 @@ namespace Braveren.TaltaNia
         Int64,
         Handle,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Bool = Boolean,
         ByteArray = Binary,
         Int = Int32,

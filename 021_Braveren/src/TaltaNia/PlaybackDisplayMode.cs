@@ -28,7 +28,7 @@ namespace Braveren.TaltaNia
         // error in place of the picture.
         Error = 256,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Auto = PS_Default,
         LeftView = PS_Stereo_LeftEye,
         HardwareM = PS_Stereo_Hardware

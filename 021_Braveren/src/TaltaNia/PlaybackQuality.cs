@@ -16,7 +16,7 @@ namespace Braveren.TaltaNia
         PQ_EditRender = PQ_Editing | PQ_Render,
         PQ_BypassEditing = PQ_Bypass | PQ_Editing,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Best = PQ_Render,
         GeneratedRender = PQ_Render
     }

@@ -9,7 +9,7 @@ namespace Braveren.TaltaNia
         Auto,
         IgnoreClipInOut,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         MoreFrames = IgnoreClipInOut
     }
 }

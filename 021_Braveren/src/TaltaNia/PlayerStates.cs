@@ -66,7 +66,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         PlayRange   = Range | PlayFwd,                          // 0x4000000F
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Seeking     = Searching,
         Judder      = Dropped,
         // Playing forward under the transport (PlayRange is the same limited to a range).

@@ -12,7 +12,7 @@ namespace Braveren.TaltaNia
         Title = 4,
         SourceViewer = 5,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         AssetPlayer = SourceViewer
     }
 }

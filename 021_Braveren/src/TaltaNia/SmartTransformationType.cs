@@ -14,7 +14,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         ReEncode = 3,
         Smart = 4,
-        // Spelling of the transform service (see DECISIONS.md of the engine core).
+        // Spelling of the transform service.
         Normal = Timeline
     }
 }

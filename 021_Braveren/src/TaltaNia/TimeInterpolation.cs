@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia
         BEZIER = 2048,
         FAST_IN_AND_OUT = 4096,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Linear = linear,
         LINEAR = linear,
         Ease = EaseInOutAtKey,

@@ -9,7 +9,7 @@ namespace Braveren.TaltaNia
         PAL,
         SECAM,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Default = NTSC
     }
 }

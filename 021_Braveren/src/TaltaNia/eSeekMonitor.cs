@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         SM_SeekAudio = 0x10000,
 
-        // Spellings used by several parts (see DECISIONS.md of the engine core).
+        // Spellings used by several parts.
         Timeline = SM_Default,
         Off = SM_NoSeek
     }
