@@ -104,7 +104,7 @@ namespace MovieEditorNS
 
         private bool _forceRefreshMaskOnce;
 
-        // PivotPointEditEvent is declared in MovieEditorModel.9.cs, without arguments, as PivotPointEdit is raised.
+        // PivotPointEditEvent is declared in MovieEditorModel.LibraryEditors.cs, without arguments, as PivotPointEdit is raised.
         public PivotPointEditEvent PivotPointEdit;
 
         private int _usedMediaTimestamp;    //used media file's last timestamp
