@@ -29,7 +29,7 @@ namespace MovieEditorNS
 {
     public partial class MovieEditorModel : EditorModel, IMovieEditorModel, IPublicInterface, INestedObjectEditorHost, IFeatureService, IExporting, IStuffInsert, ITitleInsert
     {
-#if MOVIEEDITOR_NESTED_SUBPROJECTDATA // SubProjectData stands twice; the fuller copy (MovieEditorModel.10.cs) is built.
+#if MOVIEEDITOR_NESTED_SUBPROJECTDATA // SubProjectData stands twice; the fuller copy (SubProjectData.cs) is built.
         /// <summary>
         /// 用于记录一个素材编辑器子对象相关的一些信息
         /// </summary>
