@@ -352,7 +352,7 @@ namespace MovieEditorNS
                             _sourcePreviewModel.SettingsSection = "MediaEditor";
                         }
                         _sourcePreviewModel.PropertyChanged += OnSourcePreviewPropertyChanged;
-                        _sourcePreviewModel.OnExecuteJump = ExecuteSourceJump; // To fix issue #9988
+                        _sourcePreviewModel.OnExecuteJump = ExecuteSourceJump;
 
                         _pathPreviewModel = new GenericPreviewModel();
                         this.AddNestedModel(_pathPreviewModel);

@@ -347,7 +347,6 @@ namespace MovieEditorNS
                         ActiveTimelinePreviewModel.SetDocument(null);
                     }
 
-                    // defect 929299
                     _pathPreviewModel.TryEditAndPreviewPath(null, ID.InvalidId, (MTime)0.0);
 
                     CloseDocument(_document.DocumentId);

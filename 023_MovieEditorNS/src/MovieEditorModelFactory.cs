@@ -178,7 +178,7 @@ namespace MovieEditorNS
 			}
 		}
 
-		//Added for Bug 11165551 - * Open the Bins folder in the Browser and locate an Assembly for Movie as a Project and try to double click on it in the browser result to open the movie. *
+		//For: Open the Bins folder in the Browser and locate an Assembly for Movie as a Project and try to double click on it in the browser result to open the movie.
 		private bool IsSupportedAssetType(DbFileRecord fileRec)
 		{
 			if (fileRec != null)
