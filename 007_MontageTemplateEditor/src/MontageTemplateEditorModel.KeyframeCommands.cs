@@ -392,7 +392,7 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             // The actions that will be executed
             List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
 
-            // Fix bug 46693 - When user change the Opacity Linkage with Split Shape, Extra keyframe created.
+            // Fix bug - When user change the Opacity Linkage with Split Shape, Extra keyframe created.
             // The reason: In the ExcutePropertyEffectChange() function, the function will find all the effect
             // property and find the interploted value to add key, that will mess up the exist keyframe.
             // Solution: Try to avoid add keyframe on those keyframes value.

@@ -124,7 +124,7 @@ namespace MontageTemplateEditor
                     return;
                 }
 
-                //SR-N0013937 - CR to reuse library from this editor.
+                //To reuse library from this editor.
                 var nav = _compactLibraryModel.CreateContextNavigator();
                 // The nested editor is given this editor's library navigator, so it reuses the
                 // same library instead of opening its own.
@@ -365,7 +365,7 @@ namespace MontageTemplateEditor
             _document = null;
         }
 
-        //The method may be called more than once(match 2967524)
+        //The method may be called more than once
         public void SetDocument(IDocument document, ID sourceID)
         {
             // Unhooks the previous document first. Because this method can run again for the same
