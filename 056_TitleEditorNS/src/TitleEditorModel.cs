@@ -502,17 +502,17 @@ namespace TitleEditorNS
 
                 // Only the file name is given to the dialog, never a full path, and the folder
                 // comes from InitialDirectory.
-                d.FileName = System.IO.Path.GetFileName(unique); // bug 841555: need to set filename, not pathname to force a bogus extension switch (such as bgfx.png or .avti)
+                d.FileName = System.IO.Path.GetFileName(unique); // need to set filename, not pathname to force a bogus extension switch (such as bgfx.png or .avti)
             }
             else
             {
-                d.FileName = System.IO.Path.GetFileName(FilePath); // bug 841555: same as above, but for existing title projects
+                d.FileName = System.IO.Path.GetFileName(FilePath); // same as above, but for existing title projects
             }
 
             // Extension stripping runs five times in all: once here and four times in the loop.
             // Each pass drops one trailing ".xxx", so "Copy of A.gfx.png" becomes "Copy of A". A
             // name such as "my.v2.intro" also loses its inner dotted parts and ends as "my".
-            String fdn = System.IO.Path.GetFileNameWithoutExtension(d.FileName); // bug 841555 & 834105: strip up to 4 possible garbage extensions added by the filesave dialog box
+            String fdn = System.IO.Path.GetFileNameWithoutExtension(d.FileName); // strip up to 4 possible garbage extensions added by the filesave dialog box
             for (short i=0; i<4; i++)
                 fdn = System.IO.Path.GetFileNameWithoutExtension(fdn);
             d.FileName = fdn;
@@ -531,8 +531,8 @@ namespace TitleEditorNS
                 // The folder the user chose becomes the shared initial folder for later Save As
                 // calls in the same mode, because these statics are shared by all editor
                 // instances.
-                var folder = System.IO.Path.GetDirectoryName(d.FileName); // bug 840485: saveas does not work if folder is different from initial
-                fdn = System.IO.Path.GetFileNameWithoutExtension(d.FileName); // bug 841555 & 834105: strip up to 4 possible garbage extensions added by the filesave dialog box
+                var folder = System.IO.Path.GetDirectoryName(d.FileName); // saveas does not work if folder is different from initial
+                fdn = System.IO.Path.GetFileNameWithoutExtension(d.FileName); // strip up to 4 possible garbage extensions added by the filesave dialog box
                 for (short i = 0; i < 4; i++)
                     fdn = System.IO.Path.GetFileNameWithoutExtension(fdn);
                 String filepath;
@@ -1363,7 +1363,7 @@ namespace TitleEditorNS
                     IDbObject dbObject = dbl[0];
                     // A title clip asset is opened as a copy with no file path, forced through
                     // Save As, and given a "Copy of" name and default file name.
-                    if (dbObject.Record != null && dbObject.Record.AssetType == _titleAssetType) // AAF-3336: title clip asset, not a title project
+                    if (dbObject.Record != null && dbObject.Record.AssetType == _titleAssetType) // title clip asset, not a title project
                     {
                         var dm = PublicInterface.Get<IDocumentManager>(); // moved this inside to avoid locking issue on Ink files
                         if (dm != null)
