@@ -46,7 +46,7 @@ namespace Motion3DTrackEditor
             
             // Parameter 4 must hold a string in Guid format; otherwise the Guid constructor throws
             // before any command runs.
-            sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value));
+            sequencAddMotion3DObj.SetMotionGuid(new Guid((Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value));
             sequencAddMotion3DObj.SetInsertInfo(new RecordInsertInfo(dbRecord.Guid, 0, sourceDuration));
             sequencAddMotion3DObj.SetSequence(this._parentSequence.ObjectId);
             sequencAddMotion3DObj.SetEditMode(SequenceEditMode.TROUGH);
@@ -56,12 +56,12 @@ namespace Motion3DTrackEditor
             List <OperatorInterpolationAction> insertParam = new List<OperatorInterpolationAction>();
             {
                 OperatorInterpolationAction motionPath = BuildMotionTrackPathAction(
-                        (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
+                        (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectPathID).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
                         new List<Tuple<List<Point>, MTime>>(),
                         GetPosInClipRel(PreviewModel.Position),
                         TlRecOut - TlRecIn,
                     true);
-                motionPath.ParameterID = 5;
+                motionPath.ParameterID = Motion3DObjectPathID;
 
                 OperatorInterpolationAction motion3DPath = BuildMotionTrack3DPathAction(
                         (Motion3DObjEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObject3DPathID).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value,
@@ -228,7 +228,7 @@ namespace Motion3DTrackEditor
                 // list element is copied, changed and written back; a field of a list indexer
                 // result cannot be set directly.
                 OperatorInterpolationAction action = motion3DPathAction;
-                action.ParameterID = 5;
+                action.ParameterID = Motion3DObjectPathID;
                 actions[0] = action;
             }
 
@@ -245,7 +245,7 @@ namespace Motion3DTrackEditor
                     // Each slave effect names its dependent clip effect through the string in
                     // parameter 4; slaves with no match add only themselves to the edit list.
                     curEffect = FindDependClipEffect(
-                        (slaveEffect.GetProperty(SourceCategories.Effect).GetParameter(4).InterpolatedValue(0) as TypedParameterValue<string>).Value,
+                        (slaveEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectIdentifyID).InterpolatedValue(0) as TypedParameterValue<string>).Value,
                         Motion3DObjectID.Operator);
                     if (curEffect != null)
                     {
@@ -270,7 +270,7 @@ namespace Motion3DTrackEditor
                     true);
                 {
                     OperatorInterpolationAction action = motion3DPathAction;
-                    action.ParameterID = 5;
+                    action.ParameterID = Motion3DObjectPathID;
                     actions[0] = action;
                 }
 
@@ -289,7 +289,7 @@ namespace Motion3DTrackEditor
             {
                 if (pathAction == null)
                 {
-                    var pathValue = (curEffect.GetProperty(SourceCategories.Effect).GetParameter(5).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
+                    var pathValue = (curEffect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectPathID).InterpolatedValue(0) as TypedParameterValue<byte[]>).Value;
                     pathAction = BuildMotionTrackPathAction(pathValue,
                         motinPathList,
                         GetPosInClipRel(PreviewModel.Position),

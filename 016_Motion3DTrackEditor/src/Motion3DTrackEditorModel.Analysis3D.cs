@@ -448,7 +448,7 @@ namespace Motion3DTrackEditor
 				return;
 
 			OperatorInterpolationAction action1 = BuildMotion3DTrackPointAction(motinPathList, GetPosInClipRel(PreviewModel.Position), TlRecOut - TlRecIn);
-			action1.ParameterID = 0;
+			action1.ParameterID = Motion3DTrackPointParameterID;
 
 			List<OperatorInterpolationAction> actions = new List<OperatorInterpolationAction>();
 			actions.Add(action1);
@@ -630,7 +630,7 @@ namespace Motion3DTrackEditor
 			byte[] motionTrackData = BuildMotionTrackInfo(pointPathlist);
 			OperatorInterpolationAction action2 = new OperatorInterpolationAction();
 			action2.type = OperatorInterpolationActionType.InsertKeyFrame;
-			action2.ParameterID = 5;
+			action2.ParameterID = Motion3DObjectPathID;
 			action2.key = new Keyframe(new ParameterPoint(new TypedParameterValue<byte[]>(ParameterType.Unknown, motionTrackData), PreviewModel.Position), null, InterpolationTypes.linear, TimeInterpolation.linear);
 
 			acitons.Add(action2);

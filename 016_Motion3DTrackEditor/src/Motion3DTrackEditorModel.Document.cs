@@ -431,7 +431,7 @@ namespace Motion3DTrackEditor
 
                                 }
                                 else if (effect.GetProperty(SourceCategories.Effect).ID == Motion3DObjectSlaveID &&
-                                          (effect.GetProperty(SourceCategories.Effect).GetParameter(4)
+                                          (effect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectIdentifyID)
                                           .InterpolatedValue((MTime)0.0) as TypedParameterValue<string>).Value.Length == 0)
                                 {
                                     //Add 2d object Item
@@ -479,7 +479,7 @@ namespace Motion3DTrackEditor
                             {
                                 uint index = 0;
                                 uint uTimeLineclipIndex = 0;
-                                var sl = (effect.GetProperty(SourceCategories.Effect).GetParameter(4)
+                                var sl = (effect.GetProperty(SourceCategories.Effect).GetParameter(Motion3DObjectIdentifyID)
                                         .InterpolatedValue((MTime)0.0) as TypedParameterValue<string>);
                                 string Identify = sl.Value;
                                 // A slave whose identify has no dependent track clip gets a new 2D

@@ -689,9 +689,9 @@ namespace Motion3DTrackEditor
             cmd.EffectId = effectID;
             List<OperatorInterpolationAction> opActions = new List<OperatorInterpolationAction>();
 
-            var effpath = ((CurEffect.GetProperty(SourceCategories.Effect)).GetParameter(5).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
+            var effpath = ((CurEffect.GetProperty(SourceCategories.Effect)).GetParameter(Motion3DObjectPathID).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
             var action = BuildMotionTrackPathAction(effpath, new List<Tuple<List<Point>, MTime>>(), GetPosInClipRel(PreviewModel.Position), TlRecOut - TlRecIn, false);
-            action.ParameterID = 5;
+            action.ParameterID = Motion3DObjectPathID;
             opActions.Add(action);
 
             var effpath3D = ((CurEffect.GetProperty(SourceCategories.Effect)).GetParameter(Motion3DObject3DPathID).InterpolatedValue((MTime)0) as TypedParameterValue<byte[]>).Value;
@@ -713,7 +713,7 @@ namespace Motion3DTrackEditor
             action.type = OperatorInterpolationActionType.Key;
             // Parameter 4 gets a fresh GUID, so the target gets its own link identity and does not
             // share the source's.
-            action.ParameterID = 4;
+            action.ParameterID = Motion3DObjectIdentifyID;
             action.key = new Keyframe(
                 new ParameterPoint(new TypedParameterValue<string>(ParameterType.String, Guid.NewGuid().ToString()), 0),
                 null,
