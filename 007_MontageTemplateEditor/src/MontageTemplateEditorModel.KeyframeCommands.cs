@@ -413,13 +413,13 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             switch (vpb.ID)
             {
                 case "PositionH":
-                    actions.Add(CreatePropertyValueAction(1, dNewValue));
-                    actionedIds.Add(1);
+                    actions.Add(CreatePropertyValueAction(ParameterID_Property_PositionX, dNewValue));
+                    actionedIds.Add(ParameterID_Property_PositionX);
                     break;
 
                 case "PositionV":
-                    actions.Add(CreatePropertyValueAction(2, dNewValue));
-                    actionedIds.Add(2);
+                    actions.Add(CreatePropertyValueAction(ParameterID_Property_PositionY, dNewValue));
+                    actionedIds.Add(ParameterID_Property_PositionY);
                     break;
 
                 case "PositionZ":
@@ -455,29 +455,29 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                                 dHVValue = dMaxRange;
                                 dTextBoxValue = bIsH ? (dHVValue - dMinRange) * dLockRatio + dMinRange : (dHVValue - dMinRange) / dLockRatio + dMinRange;
                             }
-                            actions.Add(CreatePropertyValueAction(bIsH ? 3 : 4, dTextBoxValue));
-                            actions.Add(CreatePropertyValueAction(bIsH ? 4 : 3, dHVValue));
+                            actions.Add(CreatePropertyValueAction(bIsH ? ParameterID_Property_SizeX : ParameterID_Property_SizeY, dTextBoxValue));
+                            actions.Add(CreatePropertyValueAction(bIsH ? ParameterID_Property_SizeY : ParameterID_Property_SizeX, dHVValue));
                             // Both size IDs are marked as actioned so the fill loop below does not
                             // add interpolated keys over the two new size values.
-                            actionedIds.Add(3);
-                            actionedIds.Add(4);
+                            actionedIds.Add(ParameterID_Property_SizeX);
+                            actionedIds.Add(ParameterID_Property_SizeY);
                         }
                         else
                         {
-                            actions.Add(CreatePropertyValueAction(bIsH ? 3 : 4, dNewValue));
-                            actionedIds.Add(bIsH ? 3 : 4);
+                            actions.Add(CreatePropertyValueAction(bIsH ? ParameterID_Property_SizeX : ParameterID_Property_SizeY, dNewValue));
+                            actionedIds.Add(bIsH ? ParameterID_Property_SizeX : ParameterID_Property_SizeY);
                         }
                     }
                     break;
 
                 case "RotateAngle":
-                    actions.Add(CreatePropertyValueAction(5, dNewValue));
-                    actionedIds.Add(5);
+                    actions.Add(CreatePropertyValueAction(ParameterID_Property_Rotation, dNewValue));
+                    actionedIds.Add(ParameterID_Property_Rotation);
                     break;
 
                 case "OpacityValue":
-                    actions.Add(CreatePropertyValueAction(6, dNewValue));
-                    actionedIds.Add(6);
+                    actions.Add(CreatePropertyValueAction(ParameterID_Property_Opacity, dNewValue));
+                    actionedIds.Add(ParameterID_Property_Opacity);
                     break;
 
                 // GraphicSplit link to geomask
@@ -804,11 +804,11 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
             if (clipIOP == null) return false;
 
 
-            var PanValue = clipIOP.GetParameter(1).InterpolatedValue(
+            var PanValue = clipIOP.GetParameter(ParameterID_Property_PositionX).InterpolatedValue(
                               PreviewModel.Position);
             propertyValueList.Add((PanValue as TypedParameterValue<double>).Value);
 
-            var TiltValue = clipIOP.GetParameter(2).InterpolatedValue(
+            var TiltValue = clipIOP.GetParameter(ParameterID_Property_PositionY).InterpolatedValue(
                             PreviewModel.Position);
             propertyValueList.Add((TiltValue as TypedParameterValue<double>).Value);
 
@@ -828,20 +828,20 @@ new ParameterPoint(keyFrames[index].key.Value, newKFTime)
                 propertyValueList.Add(0.0);
             }
 
-            var HeightValue = clipIOP.GetParameter(3).InterpolatedValue(
+            var HeightValue = clipIOP.GetParameter(ParameterID_Property_SizeX).InterpolatedValue(
                 PreviewModel.Position);
             propertyValueList.Add((HeightValue as TypedParameterValue<double>).Value);
 
-            var ZoomValue = clipIOP.GetParameter(4).InterpolatedValue(
+            var ZoomValue = clipIOP.GetParameter(ParameterID_Property_SizeY).InterpolatedValue(
                                PreviewModel.Position);
             propertyValueList.Add((ZoomValue as TypedParameterValue<double>).Value);
 
-            var RollValue = clipIOP.GetParameter(5).InterpolatedValue(
+            var RollValue = clipIOP.GetParameter(ParameterID_Property_Rotation).InterpolatedValue(
                                PreviewModel.Position);
             // Rotation is reported with its sign flipped.
             propertyValueList.Add(-(RollValue as TypedParameterValue<double>).Value);
 
-            var OpacityValue = clipIOP.GetParameter(6).InterpolatedValue(
+            var OpacityValue = clipIOP.GetParameter(ParameterID_Property_Opacity).InterpolatedValue(
                                PreviewModel.Position);
             propertyValueList.Add((OpacityValue as TypedParameterValue<double>).Value);
 
