@@ -410,7 +410,7 @@ namespace Motion3DTrackEditor
 				// 增设一次尝试，解决速度太快导致第二次尝试仍没有获取到Sample的问题
 				_M_Player.Player.Seek(GetPosInClip(PreviewModel.Position), false, 0, true);
 				sample = Braveren.RenroTia.EditorComponents.ClipEditorComponents.InlayConnector.GetCurrentMediaSample(_M_Player.hWnd);
-				Thread.Sleep(Motion3DLayerIdentifyID);
+				Thread.Sleep(100);
 			}
 
 			if (null == sample)
@@ -584,7 +584,7 @@ namespace Motion3DTrackEditor
 
 			float[] xyList = new float[8];
 			// Receives the four reprojected corners as x, y, z triples.
-			float[] xyzList = new float[Motion3DObjectYawID];
+			float[] xyzList = new float[12];
 
 			for (int i = 0; i < motionPathList.Count; i++)
 			{
