@@ -1171,8 +1171,7 @@ namespace MovieEditorNS
 
 		protected virtual ICommand GetNewCommand()
 		{
-			ICommand cmd = MovieEditorModelFactory.NewCommand;
-			return cmd;
+			return MovieEditorModelFactory.NewCommand;
 		}
 
 		#endregion
