@@ -136,8 +136,7 @@ namespace MontageTemplateEditor
                 Guid assetId = Guid.Empty;
                 if (db.FindRecord(pt, out assetId))
                 {
-                    IDbObject dbObj = db.GetDbObject(assetId);
-                    return dbObj;
+                    return db.GetDbObject(assetId);
                 }
             }
 
@@ -277,8 +276,7 @@ namespace MontageTemplateEditor
         {
             get
             {
-                string retName = StringTranslator.GetString("MontageTemplateEditor.MontageTemplate");
-                return retName;
+                return StringTranslator.GetString("MontageTemplateEditor.MontageTemplate");
             }
         }
     }

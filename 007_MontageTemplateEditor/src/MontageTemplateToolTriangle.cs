@@ -38,8 +38,7 @@ namespace MontageTemplateEditor
         }
         public override void OnMouseUp(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
         {
-            var ret = MontageTemplateToolShapeModify.MouseUp(drawingCanvas, e, ToolCursor);
-            if (!ret)
+            if (!MontageTemplateToolShapeModify.MouseUp(drawingCanvas, e, ToolCursor))
             {
                 base.OnMouseUp(drawingCanvas, e);
             }
