@@ -57,8 +57,7 @@ namespace Motion3DTrackEditor
         {
             get
             {
-                string ret = StringTranslator.GetString("Motion3DTrackEditor.Motion3DTrack");
-                return ret;
+                return StringTranslator.GetString("Motion3DTrackEditor.Motion3DTrack");
             }
         }
     }
