@@ -86,8 +86,7 @@ namespace TemplateEditor
         {
             get
             {
-                string _templateName = StringTranslator.GetString("TemplateEditor.Template");
-                return _templateName;
+                return StringTranslator.GetString("TemplateEditor.Template");
             }
         }
 
