@@ -97,8 +97,7 @@ namespace TitleEditorNS {
 		public MvRanking GetRanking(IModel model, MvViewHint hint) {
 			// Claims this view exclusively for TitleEditorModel and its subclasses and refuses
 			// every other model.
-			MvRanking mvRanking = (!(typeof (TitleEditorModel)).IsAssignableFrom(model.GetType()) ? MvRanking.NoneAvailable : MvRanking.ExclusiveMatch);
-			return mvRanking;
+			return (!(typeof (TitleEditorModel)).IsAssignableFrom(model.GetType()) ? MvRanking.NoneAvailable : MvRanking.ExclusiveMatch);
 		}
 	}
 
