@@ -53,7 +53,7 @@ namespace Motion3DTrackEditor
         private void InitCommands()
         {
             this.SetValue(Braveren.AppFramework.WPF.CommandRegistry.ContextProperty,
-                (object)"Motion Tracking Editor");
+                "Motion Tracking Editor");
 
 
             ResourceDictionary cmds = new ResourceDictionary();
