@@ -360,7 +360,7 @@ namespace MovieEditorNS
 
                         _maskPreviewModel = new GenericPreviewModel();
                         this.AddNestedModel(_maskPreviewModel);
-                        _maskPreviewModel.EnableMarkInOut = false; // to fix TC MYK00015760
+                        _maskPreviewModel.EnableMarkInOut = false;
                         _maskPreviewModel.PropertyChanged += OnMaskPreviewPropertyChanged;
 
                         _colorGradeModel = new ColorGradeModel();
