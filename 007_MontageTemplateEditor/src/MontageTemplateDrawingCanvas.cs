@@ -1252,13 +1252,13 @@ namespace MontageTemplateEditor
             // case returned above.
             double dis = (endPoint.Y - startPoint.Y) * (endPoint.Y - startPoint.Y) + (endPoint.X - startPoint.X) * (endPoint.X - startPoint.X);
             //垂足在线段上的比例
-            double cwtrc = ((destinationPoint.X - startPoint.X) * (endPoint.X - startPoint.X) + (destinationPoint.Y - startPoint.Y) * (endPoint.Y - startPoint.Y));
+            double footRatio = ((destinationPoint.X - startPoint.X) * (endPoint.X - startPoint.X) + (destinationPoint.Y - startPoint.Y) * (endPoint.Y - startPoint.Y));
             // The ratio is not clamped to 0..1, so this measures the distance to the infinite line
             // through the two points. A point beyond either end can still snap.
-            cwtrc /= dis;
+            footRatio /= dis;
             //垂足坐标
-            intersection.X = (endPoint.X - startPoint.X) * cwtrc + startPoint.X;
-            intersection.Y = (endPoint.Y - startPoint.Y) * cwtrc + startPoint.Y;
+            intersection.X = (endPoint.X - startPoint.X) * footRatio + startPoint.X;
+            intersection.Y = (endPoint.Y - startPoint.Y) * footRatio + startPoint.Y;
             return PointToPointDistance(intersection, destinationPoint);
         }
 

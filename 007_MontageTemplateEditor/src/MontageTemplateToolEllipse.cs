@@ -25,11 +25,11 @@ namespace MontageTemplateEditor
 
                 // setup new ellipse
                 MontageTemplateGraphicsEllipse ellipse = new MontageTemplateGraphicsEllipse(m_MouseDownPoint.X, m_MouseDownPoint.Y, m_MouseDownPoint.X + 1, m_MouseDownPoint.Y + 1, drawingCanvas.ActualWidth, drawingCanvas.ActualHeight, drawingCanvas.LineWidth, drawingCanvas.ObjectColor, drawingCanvas.ActualScale);
-                MontageTemplateDrawingCanvas dj = drawingCanvas as MontageTemplateDrawingCanvas;
+                MontageTemplateDrawingCanvas canvas = drawingCanvas as MontageTemplateDrawingCanvas;
                 // Starts the shape at the preview's aspect ratio, e.g. a 1920 by 1080 preview
                 // gives 1.777...; a zero preview height yields infinity or NaN rather than an
                 // exception.
-                ellipse.AspectRatio = (double)dj.PreviewContentRectWidth / (double)dj.PreviewContentRectHeight;//修改初始宽高比
+                ellipse.AspectRatio = (double)canvas.PreviewContentRectWidth / (double)canvas.PreviewContentRectHeight;//修改初始宽高比
                 // Put the new ellipse on the drawing canvas
                 ToolObject.AddNewObject(drawingCanvas, ellipse);
             }

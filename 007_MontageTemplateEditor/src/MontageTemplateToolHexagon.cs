@@ -25,10 +25,10 @@ namespace MontageTemplateEditor
 
                 // setup new shape
                 MontageTemplateGraphicsHexagon hexagon = new MontageTemplateGraphicsHexagon(m_MouseDownPoint.X, m_MouseDownPoint.Y, m_MouseDownPoint.X + 1, m_MouseDownPoint.Y + 1, drawingCanvas.ActualWidth, drawingCanvas.ActualHeight, drawingCanvas.LineWidth, drawingCanvas.ObjectColor, drawingCanvas.ActualScale);
-                MontageTemplateDrawingCanvas dj = drawingCanvas as MontageTemplateDrawingCanvas;
+                MontageTemplateDrawingCanvas canvas = drawingCanvas as MontageTemplateDrawingCanvas;
                 // Initial aspect ratio follows the preview, e.g. 1920 by 1080 gives 1.777...; a
                 // zero height gives infinity or NaN instead of throwing.
-                hexagon.AspectRatio = (double)dj.PreviewContentRectWidth / (double)dj.PreviewContentRectHeight;//修改初始宽高比
+                hexagon.AspectRatio = (double)canvas.PreviewContentRectWidth / (double)canvas.PreviewContentRectHeight;//修改初始宽高比
                 // Put the new shape on the drawing canvas
                 ToolObject.AddNewObject(drawingCanvas, hexagon);
             }

@@ -24,10 +24,10 @@ namespace MontageTemplateEditor
 
                 // setup new shape
                 MontageTemplateGraphicsMoon moon = new MontageTemplateGraphicsMoon(m_MouseDownPoint.X, m_MouseDownPoint.Y, m_MouseDownPoint.X + 1, m_MouseDownPoint.Y + 1, drawingCanvas.ActualWidth, drawingCanvas.ActualHeight, drawingCanvas.LineWidth, drawingCanvas.ObjectColor, drawingCanvas.ActualScale);
-                MontageTemplateDrawingCanvas dj = drawingCanvas as MontageTemplateDrawingCanvas;
+                MontageTemplateDrawingCanvas canvas = drawingCanvas as MontageTemplateDrawingCanvas;
                 // Matches the preview aspect ratio, e.g. 1920 by 1080 gives 1.777...; a zero
                 // height gives infinity or NaN, not an exception.
-                moon.AspectRatio = (double)dj.PreviewContentRectWidth / (double)dj.PreviewContentRectHeight;//修改初始宽高比
+                moon.AspectRatio = (double)canvas.PreviewContentRectWidth / (double)canvas.PreviewContentRectHeight;//修改初始宽高比
                 // Put the new shape on the drawing canvas
                 ToolObject.AddNewObject(drawingCanvas, moon);
             }
