@@ -403,10 +403,10 @@ namespace MovieEditorNS
                 // so the callback is never shown for unused media.
                 if (_browserModel.LibraryModel.IsMediaUsed(dbObject.Record))
                 {
-                    ItemAction object1 = new ItemAction();
-                    object1.Label = (string)Application.Current.FindResource("FindMediaInTimeline_String");
-                    object1.ActionCallback += OnFindMediaActionCallBack;
-                    listAction.Add(object1);
+                    ItemAction findMediaAction = new ItemAction();
+                    findMediaAction.Label = (string)Application.Current.FindResource("FindMediaInTimeline_String");
+                    findMediaAction.ActionCallback += OnFindMediaActionCallBack;
+                    listAction.Add(findMediaAction);
                 }
             }
             return listAction;
