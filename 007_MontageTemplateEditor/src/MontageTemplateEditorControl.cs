@@ -344,8 +344,8 @@ namespace MontageTemplateEditor
                 {
                     uri = new Uri("pack://application:,,,/X_MontageTemplateEditor;component/Cursor/closedhand.cur");
                 }
-                var info2 = Application.GetResourceStream(uri);
-                var cursor = new System.Windows.Input.Cursor(info2.Stream);
+                var cursorResource = Application.GetResourceStream(uri);
+                var cursor = new System.Windows.Input.Cursor(cursorResource.Stream);
                 this.motionCanvas.Cursor = cursor;
                 this.motionCanvas.m_montageTemplateClipEditCanvas.Cursor = cursor;
                 return;

@@ -284,19 +284,19 @@ namespace MontageTemplateEditor
                     {
                         if (nestedModel is IRichLibraryModel)
                         {
-                            IView view1 = ModelViewManager.GetView(nestedModel, new MvViewHint(MvExpertLevel.Novice, "compact"));
-                            view1.Initialize(new MVCInfo());
+                            IView libraryView = ModelViewManager.GetView(nestedModel, new MvViewHint(MvExpertLevel.Novice, "compact"));
+                            libraryView.Initialize(new MVCInfo());
 
-                            this._mediaLibraryView = view1 as IMediaLibraryView;
+                            this._mediaLibraryView = libraryView as IMediaLibraryView;
 
                             if (_mediaLibraryView != null)
                             {
                                 _mediaLibraryView.ItemPlayStarting += OnItemPlayStarting;
                             }
 
-                            AddNestedView(view1);
+                            AddNestedView(libraryView);
 
-                            FrameworkElement container = view1.UIElement;
+                            FrameworkElement container = libraryView.UIElement;
                             this._uiElement.BrowserBorder.Child = container;
                         }
                         else

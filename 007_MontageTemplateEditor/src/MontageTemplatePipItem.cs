@@ -132,8 +132,8 @@ namespace MontageTemplateEditor
                     {
                         // Without an image source there is nothing to preview, so the overlay is
                         // not drawn either.
-                        var wi0 = ((IQueryInterface)mSequence).As<IImageSource>();
-                        if (wi0 == null)
+                        var imageSource = ((IQueryInterface)mSequence).As<IImageSource>();
+                        if (imageSource == null)
                             return;
 
                         ImageParameters ip = new ImageParameters();
@@ -146,7 +146,7 @@ namespace MontageTemplateEditor
                         ip.IgnoreTrackEffect = true;
 
                         _ICT.IP = ip;
-                        _ICT.SourceObject = wi0;
+                        _ICT.SourceObject = imageSource;
                         _ICT.Reload();
                     }
                     // The first Draw only starts the load, so nothing is painted until
