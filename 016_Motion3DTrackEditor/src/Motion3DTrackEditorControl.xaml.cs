@@ -283,8 +283,8 @@ namespace Motion3DTrackEditor
                     // they cannot be moved or trimmed here; deleting them goes through
                     // MotionPathControl.
                     MotionPathList.Children.Clear();
-                    Motion3DTrackEditorModel model1 = DataContext as Motion3DTrackEditorModel;
-                    foreach (TimelinePanelItem item in model1.PathItems)
+                    Motion3DTrackEditorModel editorModel = DataContext as Motion3DTrackEditorModel;
+                    foreach (TimelinePanelItem item in editorModel.PathItems)
                     {
                         TimelineItem t_item = new TimelineItem();
                         t_item.SetValue(TimelinePanel.DurationProperty, item.Duration);
