@@ -1778,10 +1778,10 @@ namespace TitleEditorNS
             if (e.ExecutedDbObjects.Count == 0)
                 return; //if all of the items were removed there is nothing left to do
 
-            IEditorModelManager reg2 = PublicInterface.Get<IEditorModelManager>();
-            if (reg2 != null)
+            IEditorModelManager editorModelManager = PublicInterface.Get<IEditorModelManager>();
+            if (editorModelManager != null)
             {
-                IEditorModel model = reg2.GetEditorModel(e.ExecutedDbObjects, null, null);
+                IEditorModel model = editorModelManager.GetEditorModel(e.ExecutedDbObjects, null, null);
 
                 if (model == null)
                     return;
