@@ -98,7 +98,6 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 	/// </summary>
 	private static void UpdateProviderLists()
 	{
-		Exception ex = null;
 		ResDebug.wPrintfEx(201u, 0x13u, "CloudConnectorWrapperRegistration::UpdateProviderLists " + "\n");
 		if (ccs != null)
 		{
@@ -144,9 +143,8 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ex = ex2;
 				ResDebug.wPrintfEx(201u, 0x13u, "*** CloudConnectorWrapperRegistration::UpdateProviderLists exception " + ex.Message + "\n");
 			}
 			// The marker is written even when a refresh threw, so that refresh is not retried

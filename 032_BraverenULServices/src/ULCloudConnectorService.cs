@@ -161,9 +161,8 @@ namespace Braveren.ULServices {
 			_cloudConnectorWrp = null;
 			if (ptr != null)
 			{
-				CULCloudConnectorWrapper* ptr2 = ptr;
-				global::Module1.DestroyCloudConnectorWrapper(ptr2);
-				global::Module1.delete(ptr2, 8UL);
+				global::Module1.DestroyCloudConnectorWrapper(ptr);
+				global::Module1.delete(ptr, 8UL);
 			}
 			// This runs even when no wrapper exists.
 			global::Module1.ShutdownCloudConnectorWrapper();

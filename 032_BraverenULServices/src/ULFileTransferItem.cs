@@ -184,7 +184,6 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItem with NULL wrapper");
                 }
-                CULFileTransferItemWrapper* par0 = transferItemWrp ;
                 // The 16-byte allocation must match the size passed to delete in the finally block
                 // and in the teardown.
                 CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
@@ -193,7 +192,7 @@ namespace Braveren.ULServices
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, transferItemWrp) ;
                     }
                     else
                     {
@@ -226,14 +225,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItem with NULL interface");
                 }
-                UnifiedLibrary.IULFileTransferItem* par0 = item ;
                 CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, item) ;
                     }
                     else
                     {

@@ -186,14 +186,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItemList with NULL wrapper");
                 }
-                CULFileTransferItemListWrapper* par0 = itemListWrp ;
                 CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, itemListWrp) ;
                     }
                     else
                     {
@@ -224,14 +223,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItemList with NULL interface");
                 }
-                UnifiedLibrary.IULFileTransferItemList* par0 = itemList ;
                 CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, itemList) ;
                     }
                     else
                     {

@@ -268,7 +268,6 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJob with NULL wrapper");
                 }
-                CULFileTransferJobWrapper* par0 = transferJobWrp ;
                 // 16 bytes here, unlike the 32-byte list, set and queue wrappers; delete must use
                 // the same size.
                 CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
@@ -277,7 +276,7 @@ namespace Braveren.ULServices
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, transferJobWrp) ;
                     }
                     else
                     {
@@ -312,14 +311,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJob with NULL interface");
                 }
-                UnifiedLibrary.IULFileTransferJob* par0 = job ;
                 CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, job) ;
                     }
                     else
                     {

@@ -128,14 +128,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJobQueue with NULL wrapper");
                 }
-                CULFileTransferJobQueueWrapper* par0 = jobQueueWrp ;
                 CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, jobQueueWrp) ;
                     }
                     else
                     {
@@ -165,14 +164,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJobQueue with NULL interface");
                 }
-                UnifiedLibrary.IULFileTransferJobQueue* par0 = jobQueue ;
                 CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, par0) ;
+                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, jobQueue) ;
                     }
                     else
                     {

@@ -147,14 +147,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULParameterSet with NULL wrapper");
                 }
-                CULParameterSetWrapper* par0 = paramSetWrp ;
                 CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, par0) ;
+                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, paramSetWrp) ;
                     }
                     else
                     {
@@ -184,14 +183,13 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULParameterSet with NULL interface");
                 }
-                UnifiedLibrary.IULParameterSet* par0 = paramSet ;
                 CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
                     if (ret0 != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, par0) ;
+                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, paramSet) ;
                     }
                     else
                     {
