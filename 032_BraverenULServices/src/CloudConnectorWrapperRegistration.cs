@@ -113,11 +113,11 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 					// smaller than today's. A missing product ID reads as 0.
 					if ((dateTime.Year > DateTime.Now.Year || (dateTime.Year == DateTime.Now.Year && dateTime.DayOfYear >= DateTime.Now.DayOfYear)) && settings.ReadSettingInt("CloudManager", "LastProductIDUpdated", 0) == ccs.AppId)
 					{
-						string text = settings.ReadSettingString("CloudManager", "LastVersionUpdated", "");
-						if (!string.IsNullOrEmpty(text) && ccs.AppVersion == text)
+						string storedValue = settings.ReadSettingString("CloudManager", "LastVersionUpdated", "");
+						if (!string.IsNullOrEmpty(storedValue) && ccs.AppVersion == storedValue)
 						{
-							text = settings.ReadSettingString("CloudManager", "LastCultureUpdated", "");
-							if (!string.IsNullOrEmpty(text) && ccs.Culture == text)
+							storedValue = settings.ReadSettingString("CloudManager", "LastCultureUpdated", "");
+							if (!string.IsNullOrEmpty(storedValue) && ccs.Culture == storedValue)
 							{
 								ResDebug.wPrintfEx(201u, 0x13u, "CloudConnectorWrapperRegistration::UpdateProviderLists: lists uptodate -> nothing to do" + "\n");
 								return;
@@ -138,8 +138,8 @@ public class CloudConnectorWrapperRegistration : ExtenderRegistration {
 						uint categories = iULSProviderList.Categories;
 						ResDebug.wPrintfEx(201u, 0x13u, "CloudConnectorWrapperRegistration::UpdateProviderLists updating " + categories + "\n");
 						iULSProviderList.UpdateProviders();
-						uint categories2 = iULSProviderList.Categories;
-						ResDebug.wPrintfEx(201u, 0x13u, "CloudConnectorWrapperRegistration::UpdateProviderLists updated  " + categories2 + "\n");
+						uint updatedCategories = iULSProviderList.Categories;
+						ResDebug.wPrintfEx(201u, 0x13u, "CloudConnectorWrapperRegistration::UpdateProviderLists updated  " + updatedCategories + "\n");
 					}
 				}
 			}

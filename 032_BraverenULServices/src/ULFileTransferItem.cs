@@ -19,9 +19,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    string text = Module1.ULFileTransferItem__GetFileName(_transferItemWrp) ;
+                    string fileName = Module1.ULFileTransferItem__GetFileName(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return text;
+                    return fileName;
                 }
             }
         }
@@ -31,9 +31,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    string text = Module1.ULFileTransferItem__GetLocalFilePath(_transferItemWrp) ;
+                    string localFilePath = Module1.ULFileTransferItem__GetLocalFilePath(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return text;
+                    return localFilePath;
                 }
             }
         }
@@ -43,9 +43,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    string text = Module1.ULFileTransferItem__GetStatusLocalizedMessage(_transferItemWrp) ;
+                    string message = Module1.ULFileTransferItem__GetStatusLocalizedMessage(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return text;
+                    return message;
                 }
             }
         }
@@ -55,9 +55,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    string text = Module1.ULFileTransferItem__GetTransferDetails(_transferItemWrp) ;
+                    string details = Module1.ULFileTransferItem__GetTransferDetails(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return text;
+                    return details;
                 }
             }
         }
@@ -67,9 +67,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    string text = Module1.ULFileTransferItem__GetErrorReason(_transferItemWrp) ;
+                    string reason = Module1.ULFileTransferItem__GetErrorReason(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return text;
+                    return reason;
                 }
             }
         }
@@ -100,9 +100,9 @@ namespace Braveren.ULServices
                 {
                     // The native media type is cast straight across, so both enums must keep the
                     // same numeric values.
-                    UnifiedLibrary.MediaType dir = Module1.ULFileTransferItem__GetFileType(_transferItemWrp) ;
+                    UnifiedLibrary.MediaType fileType = Module1.ULFileTransferItem__GetFileType(_transferItemWrp) ;
                     GC.KeepAlive(this);
-                    return (MediaType)dir;
+                    return (MediaType)fileType;
                 }
             }
             set
@@ -186,17 +186,17 @@ namespace Braveren.ULServices
                 }
                 // The 16-byte allocation must match the size passed to delete in the finally block
                 // and in the teardown.
-                CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
+                CULFileTransferItemWrapper* wrapper = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, transferItemWrp) ;
+                        wrapper = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(wrapper, transferItemWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     // If the native constructor throws, this flag stays false and the raw block is
                     // freed.
@@ -206,10 +206,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 16ul);
+                        Module1.delete((void*)wrapper, 16ul);
                     }
                 }
-                _transferItemWrp = ret0;
+                _transferItemWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }
@@ -225,17 +225,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItem with NULL interface");
                 }
-                CULFileTransferItemWrapper* ret0 = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
+                CULFileTransferItemWrapper* wrapper = (CULFileTransferItemWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(ret0, item) ;
+                        wrapper = Module1.CULFileTransferItemWrapper__CULFileTransferItemWrapper(wrapper, item) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -243,10 +243,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 16ul);
+                        Module1.delete((void*)wrapper, 16ul);
                     }
                 }
-                _transferItemWrp = ret0;
+                _transferItemWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }

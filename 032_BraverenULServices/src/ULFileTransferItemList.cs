@@ -38,9 +38,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    ulong count = Module1.ULFileTransferItemList__GetTotalFileSize(_itemListWrp) ;
+                    ulong size = Module1.ULFileTransferItemList__GetTotalFileSize(_itemListWrp) ;
                     GC.KeepAlive(this);
-                    return count;
+                    return size;
                 }
             }
         }
@@ -50,9 +50,9 @@ namespace Braveren.ULServices
             {
                 unsafe
                 {
-                    ulong count = Module1.ULFileTransferItemList__GetMaxFileSize(_itemListWrp) ;
+                    ulong size = Module1.ULFileTransferItemList__GetMaxFileSize(_itemListWrp) ;
                     GC.KeepAlive(this);
-                    return count;
+                    return size;
                 }
             }
         }
@@ -110,17 +110,17 @@ namespace Braveren.ULServices
             {
                 // The enumerator gets its own copy of the wrapper, built from this list's wrapper,
                 // so it can be disposed independently of this list.
-                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                CULFileTransferItemListWrapper* wrapper = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, _itemListWrp) ;
+                        wrapper = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(wrapper, _itemListWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     // Set only after the native constructor returns; if that constructor throws,
                     // the finally block frees the raw 32-byte block.
@@ -130,11 +130,11 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
                 // Ownership of the copied wrapper passes to the enumerator, which frees it.
-                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(ret0);
+                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -148,17 +148,17 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                CULFileTransferItemListWrapper* wrapper = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, _itemListWrp) ;
+                        wrapper = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(wrapper, _itemListWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -166,10 +166,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(ret0);
+                ULFileTransferItemEnumerator ret = new ULFileTransferItemEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -186,17 +186,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItemList with NULL wrapper");
                 }
-                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                CULFileTransferItemListWrapper* wrapper = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, itemListWrp) ;
+                        wrapper = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(wrapper, itemListWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -204,10 +204,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _itemListWrp = ret0;
+                _itemListWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }
@@ -223,17 +223,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferItemList with NULL interface");
                 }
-                CULFileTransferItemListWrapper* ret0 = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
+                CULFileTransferItemListWrapper* wrapper = (CULFileTransferItemListWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(ret0, itemList) ;
+                        wrapper = Module1.CULFileTransferItemListWrapper__CULFileTransferItemListWrapper(wrapper, itemList) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -241,10 +241,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _itemListWrp = ret0;
+                _itemListWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }

@@ -225,9 +225,9 @@ namespace Braveren.ULServices
             unsafe
             {
                 // Returns the native result flag unchanged, with no handling added here.
-                bool flag = Module1.ULFileTransferJob__ProcessWebSessionResult(_transferJobWrp) ;
+                bool processed = Module1.ULFileTransferJob__ProcessWebSessionResult(_transferJobWrp) ;
                 GC.KeepAlive(this);
-                return flag;
+                return processed;
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -235,9 +235,9 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                bool flag = Module1.ULFileTransferJob__UpdateTransferStatus(_transferJobWrp) ;
+                bool updated = Module1.ULFileTransferJob__UpdateTransferStatus(_transferJobWrp) ;
                 GC.KeepAlive(this);
-                return flag;
+                return updated;
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -245,9 +245,9 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                bool flag = Module1.ULFileTransferJob__Cancel(_transferJobWrp) ;
+                bool cancelled = Module1.ULFileTransferJob__Cancel(_transferJobWrp) ;
                 GC.KeepAlive(this);
-                return flag;
+                return cancelled;
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
@@ -255,9 +255,9 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                bool flag = Module1.ULFileTransferJob__Deactivate(_transferJobWrp) ;
+                bool deactivated = Module1.ULFileTransferJob__Deactivate(_transferJobWrp) ;
                 GC.KeepAlive(this);
-                return flag;
+                return deactivated;
             }
         }
         internal unsafe ULFileTransferJob(CULFileTransferJobWrapper* transferJobWrp)
@@ -270,17 +270,17 @@ namespace Braveren.ULServices
                 }
                 // 16 bytes here, unlike the 32-byte list, set and queue wrappers; delete must use
                 // the same size.
-                CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
+                CULFileTransferJobWrapper* wrapper = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, transferJobWrp) ;
+                        wrapper = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(wrapper, transferJobWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     // Set only after the native constructor returns, so a throw from it frees the
                     // raw block instead of leaking it.
@@ -290,10 +290,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 16ul);
+                        Module1.delete((void*)wrapper, 16ul);
                     }
                 }
-                _transferJobWrp = ret0;
+                _transferJobWrp = wrapper;
                 // Runs after the wrapper is assigned, because the cache reads through
                 // _transferJobWrp.
                 InitJobCache();
@@ -311,17 +311,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJob with NULL interface");
                 }
-                CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
+                CULFileTransferJobWrapper* wrapper = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, job) ;
+                        wrapper = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(wrapper, job) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -329,10 +329,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 16ul);
+                        Module1.delete((void*)wrapper, 16ul);
                     }
                 }
-                _transferJobWrp = ret0;
+                _transferJobWrp = wrapper;
                 InitJobCache();
                 GC.KeepAlive(this);
             }

@@ -53,17 +53,17 @@ namespace Braveren.ULServices
             unsafe
             {
                 // Each enumerator gets its own queue wrapper copy, which it frees.
-                CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
+                CULFileTransferJobQueueWrapper* wrapper = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, _jobQueueWrp) ;
+                        wrapper = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(wrapper, _jobQueueWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     // If the native constructor throws, the raw block is freed in the finally
                     // block.
@@ -73,12 +73,12 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
                 // The enumerator resets the native cursor of the copied wrapper when it is
                 // constructed.
-                ULTransferJobEnumerator ret = new ULTransferJobEnumerator(ret0);
+                ULTransferJobEnumerator ret = new ULTransferJobEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -91,17 +91,17 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
+                CULFileTransferJobQueueWrapper* wrapper = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, _jobQueueWrp) ;
+                        wrapper = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(wrapper, _jobQueueWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -109,10 +109,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                ULTransferJobEnumerator ret = new ULTransferJobEnumerator(ret0);
+                ULTransferJobEnumerator ret = new ULTransferJobEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -128,17 +128,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJobQueue with NULL wrapper");
                 }
-                CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
+                CULFileTransferJobQueueWrapper* wrapper = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, jobQueueWrp) ;
+                        wrapper = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(wrapper, jobQueueWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -146,10 +146,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _jobQueueWrp = ret0;
+                _jobQueueWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }
@@ -164,17 +164,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULFileTransferJobQueue with NULL interface");
                 }
-                CULFileTransferJobQueueWrapper* ret0 = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
+                CULFileTransferJobQueueWrapper* wrapper = (CULFileTransferJobQueueWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(ret0, jobQueue) ;
+                        wrapper = Module1.CULFileTransferJobQueueWrapper__CULFileTransferJobQueueWrapper(wrapper, jobQueue) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -182,10 +182,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _jobQueueWrp = ret0;
+                _jobQueueWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }

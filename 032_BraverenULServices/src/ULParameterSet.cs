@@ -24,9 +24,9 @@ namespace Braveren.ULServices
                 unsafe
                 {
                     // Reads the mutability flag without a null check on the wrapper.
-                    bool flag = Module1.ULParameterSet__GetMutable(_paramSetWrp) ;
+                    bool mutable = Module1.ULParameterSet__GetMutable(_paramSetWrp) ;
                     GC.KeepAlive(this);
-                    return flag;
+                    return mutable;
                 }
             }
         }
@@ -72,17 +72,17 @@ namespace Braveren.ULServices
             {
                 // Each enumerator gets its own wrapper copy, so the native enumeration cursor is
                 // not shared between enumerators.
-                CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
+                CULParameterSetWrapper* wrapper = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, _paramSetWrp) ;
+                        wrapper = Module1.CULParameterSetWrapper__CULParameterSetWrapper(wrapper, _paramSetWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     // If the native constructor throws, this flag stays false and the raw block is
                     // freed in the finally block.
@@ -92,11 +92,11 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
                 // The new enumerator takes ownership of the copied wrapper and resets its cursor.
-                ULParameterEnumerator ret = new ULParameterEnumerator(ret0);
+                ULParameterEnumerator ret = new ULParameterEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -109,17 +109,17 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
+                CULParameterSetWrapper* wrapper = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, _paramSetWrp) ;
+                        wrapper = Module1.CULParameterSetWrapper__CULParameterSetWrapper(wrapper, _paramSetWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -127,10 +127,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                ULParameterEnumerator ret = new ULParameterEnumerator(ret0);
+                ULParameterEnumerator ret = new ULParameterEnumerator(wrapper);
                 GC.KeepAlive(this);
                 return ret;
             }
@@ -147,17 +147,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULParameterSet with NULL wrapper");
                 }
-                CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
+                CULParameterSetWrapper* wrapper = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, paramSetWrp) ;
+                        wrapper = Module1.CULParameterSetWrapper__CULParameterSetWrapper(wrapper, paramSetWrp) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -165,10 +165,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _paramSetWrp = ret0;
+                _paramSetWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }
@@ -183,17 +183,17 @@ namespace Braveren.ULServices
                 {
                     throw new Exception("Attempted to create ULParameterSet with NULL interface");
                 }
-                CULParameterSetWrapper* ret0 = (CULParameterSetWrapper*)Module1.@new(32ul) ;
+                CULParameterSetWrapper* wrapper = (CULParameterSetWrapper*)Module1.@new(32ul) ;
                 bool constructed = false;
                 try
                 {
-                    if (ret0 != null)
+                    if (wrapper != null)
                     {
-                        ret0 = Module1.CULParameterSetWrapper__CULParameterSetWrapper(ret0, paramSet) ;
+                        wrapper = Module1.CULParameterSetWrapper__CULParameterSetWrapper(wrapper, paramSet) ;
                     }
                     else
                     {
-                        ret0 = null;
+                        wrapper = null;
                     }
                     constructed = true;
                 }
@@ -201,10 +201,10 @@ namespace Braveren.ULServices
                 {
                     if (!constructed)
                     {
-                        Module1.delete((void*)ret0, 32ul);
+                        Module1.delete((void*)wrapper, 32ul);
                     }
                 }
-                _paramSetWrp = ret0;
+                _paramSetWrp = wrapper;
                 GC.KeepAlive(this);
             }
         }

@@ -45,18 +45,18 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobWrapper* tmp = _currentJob;
-                if (tmp != null)
+                CULFileTransferJobWrapper* previousJob = _currentJob;
+                if (previousJob != null)
                 {
-                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 16ul);
+                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(previousJob) ;
+                    Module1.delete((void*)previousJob, 16ul);
                     _currentJob = null;
                 }
                 UnifiedLibrary.IULFileTransferJob* job = Module1.ULFileTransferJobQueueEnumerator__MoveNext(_jobQueueWrp) ;
                 if (job != null)
                 {
-                    CULFileTransferJobWrapper* ret0 = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
-                    _currentJob = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(ret0, job) ;
+                    CULFileTransferJobWrapper* wrapper = (CULFileTransferJobWrapper*)Module1.@new(16ul) ;
+                    _currentJob = Module1.CULFileTransferJobWrapper__CULFileTransferJobWrapper(wrapper, job) ;
                 }
                 GC.KeepAlive(this);
                 return job != null;
