@@ -290,15 +290,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferItemWrapper* tmp ;
-                CULFileTransferItemWrapper* tmp2 = _transferItemWrp;
-                if (tmp2 != null)
+                CULFileTransferItemWrapper* wrapper = _transferItemWrp;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
                     // The pointer is cleared before freeing, so the teardown runs only once.
                     _transferItemWrp = null;
-                    Module1.CULFileTransferItemWrapper___CULFileTransferItemWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 16ul);
+                    Module1.CULFileTransferItemWrapper___CULFileTransferItemWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 16ul);
                 }
             }
             GC.KeepAlive(this);

@@ -69,12 +69,12 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferItemListWrapper* tmp = _itemListWrp;
-                if (tmp != null)
+                CULFileTransferItemListWrapper* wrapper = _itemListWrp;
+                if (wrapper != null)
                 {
                     _itemListWrp = null;
-                    Module1.CULFileTransferItemListWrapper___CULFileTransferItemListWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.CULFileTransferItemListWrapper___CULFileTransferItemListWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 32ul);
                 }
             }
             GC.KeepAlive(this);

@@ -283,16 +283,14 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferItemListWrapper* tmp ;
                 // The field is cleared after freeing, so a repeated teardown finds nothing to free.
-                CULFileTransferItemListWrapper* tmp2 = _itemListWrp;
-                if (tmp2 != null)
+                CULFileTransferItemListWrapper* wrapper = _itemListWrp;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
-                    Module1.CULFileTransferItemListWrapper___CULFileTransferItemListWrapper(tmp) ;
+                    Module1.CULFileTransferItemListWrapper___CULFileTransferItemListWrapper(wrapper) ;
                     // The size passed to delete matches the 32 bytes requested from new in the
                     // constructors.
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.delete((void*)wrapper, 32ul);
                     _itemListWrp = null;
                 }
             }

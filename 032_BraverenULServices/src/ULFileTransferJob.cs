@@ -388,15 +388,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobWrapper* tmp ;
-                CULFileTransferJobWrapper* tmp2 = _transferJobWrp;
-                if (tmp2 != null)
+                CULFileTransferJobWrapper* wrapper = _transferJobWrp;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
                     _transferJobWrp = null;
                     // The pointer is reset before freeing, so a second teardown does nothing.
-                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 16ul);
+                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 16ul);
                 }
             }
             GC.KeepAlive(this);

@@ -217,15 +217,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobQueueWrapper* tmp ;
-                CULFileTransferJobQueueWrapper* tmp2 = _jobQueueWrp;
-                if (tmp2 != null)
+                CULFileTransferJobQueueWrapper* wrapper = _jobQueueWrp;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
                     // The pointer is cleared, so a second teardown finds nothing to free.
                     _jobQueueWrp = null;
-                    Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 32ul);
                 }
             }
             GC.KeepAlive(this);

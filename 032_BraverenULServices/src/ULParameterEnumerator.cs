@@ -100,15 +100,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULParameterSetWrapper* tmp ;
-                CULParameterSetWrapper* tmp2 = _paramSetWrp;
-                if (tmp2 != null)
+                CULParameterSetWrapper* wrapper = _paramSetWrp;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
-                    Module1.CULParameterSetWrapper___CULParameterSetWrapper(tmp) ;
+                    Module1.CULParameterSetWrapper___CULParameterSetWrapper(wrapper) ;
                     // 32 bytes, the size the parameter set requests when it allocates this
                     // wrapper.
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.delete((void*)wrapper, 32ul);
                     _paramSetWrp = null;
                 }
             }

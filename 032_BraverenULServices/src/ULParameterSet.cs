@@ -252,15 +252,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULParameterSetWrapper* tmp ;
-                CULParameterSetWrapper* tmp2 = _paramSetWrp;
+                CULParameterSetWrapper* wrapper = _paramSetWrp;
                 // The pointer is reset after freeing, so a repeated teardown does nothing.
-                if (tmp2 != null)
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
                     _paramSetWrp = null;
-                    Module1.CULParameterSetWrapper___CULParameterSetWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.CULParameterSetWrapper___CULParameterSetWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 32ul);
                 }
             }
             GC.KeepAlive(this);

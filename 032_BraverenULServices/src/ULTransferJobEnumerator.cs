@@ -19,15 +19,13 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobWrapper* tmp ;
                 // Frees the current job wrapper before rewinding, so a stale job cannot be
                 // returned after Reset.
-                CULFileTransferJobWrapper* tmp2 = _currentJob;
-                if (tmp2 != null)
+                CULFileTransferJobWrapper* wrapper = _currentJob;
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
-                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 16ul);
+                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 16ul);
                     // Cleared so that GetCurrent returns null and a later teardown does not free
                     // the wrapper twice.
                     _currentJob = null;
@@ -137,25 +135,21 @@ namespace Braveren.ULServices
         {
             unsafe
             {
-                CULFileTransferJobQueueWrapper* tmp ;
-                CULFileTransferJobQueueWrapper* tmp2 = _jobQueueWrp;
+                CULFileTransferJobQueueWrapper* wrapper = _jobQueueWrp;
                 // The queue wrapper is freed first and then the current job; the two do not depend
                 // on each other here.
-                if (tmp2 != null)
+                if (wrapper != null)
                 {
-                    tmp = tmp2;
-                    Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(tmp) ;
-                    Module1.delete((void*)tmp, 32ul);
+                    Module1.CULFileTransferJobQueueWrapper___CULFileTransferJobQueueWrapper(wrapper) ;
+                    Module1.delete((void*)wrapper, 32ul);
                     _jobQueueWrp = null;
                 }
-                CULFileTransferJobWrapper* tmp3 ;
-                CULFileTransferJobWrapper* tmp4 = _currentJob;
-                if (tmp4 != null)
+                CULFileTransferJobWrapper* jobWrapper = _currentJob;
+                if (jobWrapper != null)
                 {
-                    tmp3 = tmp4;
-                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(tmp3) ;
+                    Module1.CULFileTransferJobWrapper___CULFileTransferJobWrapper(jobWrapper) ;
                     // The 16-byte size matches the job wrapper allocation.
-                    Module1.delete((void*)tmp3, 16ul);
+                    Module1.delete((void*)jobWrapper, 16ul);
                     _currentJob = null;
                 }
             }
