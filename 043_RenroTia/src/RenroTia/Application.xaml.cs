@@ -76,7 +76,7 @@ namespace RenroTia
         private static string MTBFREGKEY = "HKEY_CURRENT_USER\\Software\\" + JalreVia.JalreViaRegPath + "\\MTBF";
         private ExtenderManager _ExtenderManager;
 
-        // Bug 60573 a. init mode for S, b. only start required services for R (should be done by manager not here) 
+        // a. init mode for S, b. only start required services for R (should be done by manager not here) 
         private bool _initMode;
         private bool _waitForWatchers;
         private int _watchersToWaitFor;
@@ -273,9 +273,9 @@ namespace RenroTia
             // sooner: 600 MB on a 64-bit OS and 300 MB otherwise. Nothing here removes the
             // pressure again.
             if (OSVersionUtil.Is64BitOS == true)
-                GC.AddMemoryPressure(600 * 1024 * 1024);	// Bug 68535
+                GC.AddMemoryPressure(600 * 1024 * 1024);
             else
-                GC.AddMemoryPressure(300 * 1024 * 1024);	// Bug 68535
+                GC.AddMemoryPressure(300 * 1024 * 1024);
         }
 
         // Returns 'false' if initialization fails and we need to shut down
@@ -341,7 +341,7 @@ namespace RenroTia
             {
                 strResult = strResult.Replace("BuildNr=", "");
                 _BuildVersion = new Version(strResult);
-                return "Elromex " + _BuildVersion.MinorRevision.ToString();	// Bug 71477
+                return "Elromex " + _BuildVersion.MinorRevision.ToString();
             }
 
             return "Elromex";
@@ -538,8 +538,8 @@ namespace RenroTia
             object value = Microsoft.Win32.Registry.GetValue(keyName, "Language ID", " ");
             if (value != null)
             {
-                //Bug 45002.  //Bug 45002 The default language Text in Studio Main Menu is English, if user chooses other language from Language bar
-                //The LanguageText Registry key is too late, cross-refrence Bug 45834.
+                //The default language Text in Studio Main Menu is English, if user chooses other language from Language bar
+                //The LanguageText Registry key is too late.
                 if (value is Int32)
                 {
                     int languageId = (Int32)value;
@@ -839,7 +839,7 @@ namespace RenroTia
             // The usage statistics the watchers, the asset database and the timeline read.
             PublicInterface.Publish<IStatistics>(new Statistics());
 
-            // Bug 71614 - Move Extender Manager to Application
+            // Move Extender Manager to Application
             _ExtenderManager = new ExtenderManager();
             _ExtenderManager.Pattern = "D_*.dll,S_*.dll,X_*.dll,R_*.dll";
             // Beta builds and TAU machines run as non-customer builds; every other machine runs as
@@ -946,12 +946,12 @@ namespace RenroTia
         /// </summary>
         private void ConfigureWpfTracing()
         {
-            // Bug 45151 supress warning in VS 2008 SP1 dispatcher static builder : Failed to Freeze error
+            // supress warning in VS 2008 SP1 dispatcher static builder : Failed to Freeze error
             PresentationTraceSources.FreezableSource.Switch.Level = SourceLevels.Error;
         }
 
-        // Bugzilla 58862. If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
-        // Bugzilla 61182. Passed BVT test no matter the session is quit normally or quit through X button
+        // If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
+        // Passed BVT test no matter the session is quit normally or quit through X button
         public void CountAppStarts()
         {
             LogStartUpMethod("CountAppStarts start");
@@ -977,8 +977,8 @@ namespace RenroTia
             LogStartUpMethod("CountAppStarts end");
         }
 
-        // Bugzilla 58862. If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
-        // Bugzilla 61182. Passed BVT test no matter the session is quit normally or quit through X button
+        // If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
+        // Passed BVT test no matter the session is quit normally or quit through X button
         public void CountAppStopRequests()
         {
             LogStartUpMethod("CountAppStopRequests start");
@@ -1406,7 +1406,7 @@ namespace RenroTia
                         fxRecord = subRecord.SuperRecord as DbFxRecord;
                     }
 
-                    //Bug 88494 Studio report montage name with no catalog name to UEIP in case of Motions and customer designed Montages.
+                    //Studio report montage name with no catalog name to UEIP in case of Motions and customer designed Montages.
                     if (fxRecord != null)
                     {
                         OperatorId oid = new OperatorId(fxRecord.EngineGuid, fxRecord.EffectGuid, fxRecord.UIGuid);
@@ -1446,7 +1446,7 @@ namespace RenroTia
                     }
 
 
-                    // bug 71469 UEIP report one tag string instead of mulity
+                    // UEIP report one tag string instead of mulity
                     foreach (string tag in record.TagList)
                     {
                         effect.tag += tag + ";";
@@ -1545,8 +1545,8 @@ namespace RenroTia
             return virginStart;
         }
 
-        // Bugzilla 58862. If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
-        // Bugzilla 61182. Passed BVT test no matter the session is quit normally or quit through X button
+        // If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
+        // Passed BVT test no matter the session is quit normally or quit through X button
         public void CountAppStops()
         {
             LogStartUpMethod("CountAppStops start");
@@ -1579,8 +1579,8 @@ namespace RenroTia
             LogStartUpMethod("CountAppStops end");
         }
 
-        // Bugzilla 58862. If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
-        // Bugzilla 61182. Passed BVT test no matter the session is quit normally or quit through X button
+        // If JalreViaNG.exe runs in MTBF/BVT test mode, following code will be executed
+        // Passed BVT test no matter the session is quit normally or quit through X button
         public void CountAppShutdowns()
         {
             LogStartUpMethod("CountAppShutdowns start");
@@ -1745,7 +1745,7 @@ namespace RenroTia
 
             var watcherManager = PublicInterface.Get<IAssetWatcherService>();
             IFolderWatcher fWatcher = null;
-            //Bug 65480 Studio needs to allow change and edit release build.
+            //Studio needs to allow change and edit release build.
             bool onTAU = OSVersionUtil.IsonTAU(JalreVia.JalreViaRegPath);
 
             if (null != watcherManager)
