@@ -34,7 +34,7 @@ namespace JalreVia
         #endregion
 
         #region Members
-        //APT-60094 Commited as a fix for upgrading
+        //Commited as a fix for upgrading
         private bool _initMode                  = false;
         private bool _OnlySplash                = false;
         private bool _StartMe                   = false;

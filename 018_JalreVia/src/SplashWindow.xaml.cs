@@ -77,9 +77,9 @@ namespace JalreVia
                 SplashScreen.Source = FindResource("RalveTia.splashscreen_std") as ImageSource;
             }
 
-            // See TFS 740818 Set About text color
+            // Set About text color
             About.Foreground = new SolidColorBrush(Color.FromArgb(255, 186, 186, 186));
-            // See TFS 735723 Set progress text color
+            // Set progress text color
             AppProgress.Foreground = new SolidColorBrush(Color.FromArgb(255, 205, 205, 205));
             Legal.Foreground = new SolidColorBrush(Color.FromArgb(255, 205, 205, 205));
 
