@@ -147,26 +147,26 @@ namespace JalreVia
                     GetSystemMetrics(0);
                     HandleRef hWndScreen = new HandleRef(null, IntPtr.Zero);
                     HandleRef hds = new HandleRef(null, GetDC(hWndScreen));
-                    int RX = GetDeviceCaps(hds, BITSPIXEL);
-                    int XX = GetDeviceCaps(hds, DESKTOPHORZRES);
-                    int XY = GetDeviceCaps(hds, DESKTOPVERTRES);
+                    int bitPerPel = GetDeviceCaps(hds, BITSPIXEL);
+                    int xres = GetDeviceCaps(hds, DESKTOPHORZRES);
+                    int yres = GetDeviceCaps(hds, DESKTOPVERTRES);
                     // These HORZRES and VERTRES values replace the desktop values read just above,
                     // and they are the ones the 1024 x 600 check uses.
-                    XX = GetDeviceCaps(hds, HORZRES);
-                    XY = GetDeviceCaps(hds, VERTRES);
+                    xres = GetDeviceCaps(hds, HORZRES);
+                    yres = GetDeviceCaps(hds, VERTRES);
                     ReleaseDC(hWndScreen, hds);
 
                     // Any depth other than 32 bits per pixel stops startup. A screen below 1024 x
                     // 600 only warns, and startup continues.
-                    if (RX != 32)
+                    if (bitPerPel != 32)
                     {
                         MessageBox.Show((string)FindResource("JalreVia.Message5"), (string)FindResource("JalreVia.Message6"), MessageBoxButton.OK, MessageBoxImage.Error);
                         _CanStart = false;
                     }
 
-                    if (XX < 1024 || XY < 600)
+                    if (xres < 1024 || yres < 600)
                     {
-                        string strRes = (string)FindResource("JalreVia.Message13") + " = " + XX.ToString() + " x " + XY.ToString();
+                        string strRes = (string)FindResource("JalreVia.Message13") + " = " + xres.ToString() + " x " + yres.ToString();
                         MessageBox.Show((string)FindResource("JalreVia.Message11"), strRes, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
 
@@ -332,13 +332,13 @@ namespace JalreVia
             Process[] objs = Process.GetProcessesByName(ProcessName);
             if (bSetFocus == true && objs.Length > 0)
             {
-                IntPtr X = objs[0].MainWindowHandle;
+                IntPtr mainHandle = objs[0].MainWindowHandle;
                 if (IsWin10TP() == true)
                 {
                     //there is some bug for win10, we need to show window twice.the first time is split screen, and restores it by the second time.
-                    ShowWindow(X, 6);// WM_MINIMIZE 
+                    ShowWindow(mainHandle, 6);// WM_MINIMIZE 
                 }
-                ShowWindow(X, 1);// WM_RESTORE 
+                ShowWindow(mainHandle, 1);// WM_RESTORE 
                 // Every process of that name is killed, not only the first, and 0 is returned so
                 // callers treat it as not running.
                 if (bRestartIfProcesshangs == true && false == objs[0].Responding)// not respond
