@@ -377,7 +377,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 					else if ((obj.Record.StatusFlags 
 						& (StatusFlags.Master | StatusFlags.Video | StatusFlags.Audio | StatusFlags.Graphic | StatusFlags.InfoPlaylist)) != 0)
 						{
-						// For some notion 'unknown' files blow up the job queue (EP ticket #99809).
+						// For some notion 'unknown' files blow up the job queue.
 						// So we must make sure that only meaningful thumbnails are created!
 						ImageParameters imageParams = new ImageParameters();
 						imageParams.Width  = 64u;	// ignored except size is 0
