@@ -30,7 +30,7 @@ namespace Braveren.TaltaNia.AssetDb
 			_effectGuid = effectGuid;
 			_uiGuid = uiGuid;
 
-			_typeFlags = (DbEffectTypeFlags)0;
+			_typeFlags = DbEffectTypeFlags.None;
 
 			DisplayName = displayName;
 		}
