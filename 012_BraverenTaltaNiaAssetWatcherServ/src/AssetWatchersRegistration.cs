@@ -16,7 +16,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
         {
             depending = dependon;
             publishing = publish;
-            return 0;
+            return Error.None;
         }
 
         public override Error Init()
@@ -89,12 +89,12 @@ namespace Braveren.TaltaNia.AssetWatcherService
 			titleAssertWatcher.InitFolders();
 			_watcherService.AddWatcher(titleAssertWatcher);
 
-			return 0;
+			return Error.None;
         }
 
         public override Error ShutDown()
         {
-            return 0;
+            return Error.None;
         }
 
         private IAssetWatcherService _watcherService;

@@ -37,7 +37,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
         public void Start(AssetWatcherStartupMode startupMode)
         {
-            AppFramework.ResDebug.wPrintf(6, 20, "DbEntryWatcher.Start()\n");
+            AppFramework.ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "DbEntryWatcher.Start()\n");
 
             // A second Start while running is ignored, so no second handler is subscribed.
             if (_isRunning)
@@ -148,7 +148,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
         public void Stop()
         {
-            AppFramework.ResDebug.wPrintf(6, 20, "DbEntryWatcher.Stop()\n");
+            AppFramework.ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "DbEntryWatcher.Stop()\n");
 
             StopScanThread();
 
@@ -168,7 +168,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
         void ScanDataBase()
         {
-            AppFramework.ResDebug.wPrintf(6, 20, "DbEntryWatcher.ScanDataBase()\n");
+            AppFramework.ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "DbEntryWatcher.ScanDataBase()\n");
 
             IEffectManager fxMan = AppFramework.PublicInterface.Get<IEffectManager>();
             // Empty Guids in the pattern select every effect record.
@@ -339,7 +339,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
                 if (rec.AssetType == 0)
                 {
                     rec.AssetType = _assetDbImport.GetAssetTypeForFile(rec.FullPath);
-                    AppFramework.ResDebug.wPrintf(6, 20, "DbEntryWatcher: Set asset type " + rec.AssetType + 
+                    AppFramework.ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "DbEntryWatcher: Set asset type " + rec.AssetType + 
                         " for file record '" + rec.FullPath + "'\n");
                 }
             }

@@ -8,7 +8,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
         /// </summary>
         internal static void FWTrace(string msg)
         {
-            AppFramework.ResDebug.wPrintf(6, 20, "FolderWatcher: " + msg + "\n");
+            AppFramework.ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "FolderWatcher: " + msg + "\n");
         }
     }
 }

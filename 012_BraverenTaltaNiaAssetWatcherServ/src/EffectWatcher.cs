@@ -819,7 +819,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
 
 		private DbEffectTypeFlags MakeEffectTypeFlags(Braveren.TaltaNia.IOperatorTypeDescription iEDT)
 		{
-			DbEffectTypeFlags flags = 0;
+			DbEffectTypeFlags flags = DbEffectTypeFlags.None;
 			switch (iEDT.Usage)
 			{
 			case OperatorUsage.Transition:
@@ -832,8 +832,8 @@ namespace Braveren.TaltaNia.AssetWatcherService
 				flags = DbEffectTypeFlags.Multi;
 				break;
 			}
-			flags |= (((iEDT.SupportedSourceCategories & OperatorSourceCategory.Audio) == OperatorSourceCategory.Audio) ? DbEffectTypeFlags.AllTypesAudio : 0) |
-				(((iEDT.SupportedSourceCategories & OperatorSourceCategory.Image) == OperatorSourceCategory.Image) ? DbEffectTypeFlags.AllTypesImage : 0);
+			flags |= (((iEDT.SupportedSourceCategories & OperatorSourceCategory.Audio) == OperatorSourceCategory.Audio) ? DbEffectTypeFlags.AllTypesAudio : DbEffectTypeFlags.None) |
+				(((iEDT.SupportedSourceCategories & OperatorSourceCategory.Image) == OperatorSourceCategory.Image) ? DbEffectTypeFlags.AllTypesImage : DbEffectTypeFlags.None);
 
             // Only the operator with DreamGlowID that supports image sources is marked as not
             // efficient for images.

@@ -169,7 +169,7 @@ public class FolderWatcher : IFolderWatcher
             return;
         }
 
-        ResDebug.wPrintf(6, 20, "FolderWatcher.Start()\n");
+        ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "FolderWatcher.Start()\n");
 
         // Calling Start twice does not install duplicate watchers or a second scan.
         if (_isRunning == true)
@@ -217,7 +217,7 @@ public class FolderWatcher : IFolderWatcher
 
     public void Stop()
     {
-        ResDebug.wPrintf(6, 20, "FolderWatcher.Stop()\n");
+        ResDebug.wPrintf(ARD_Module.AssetWatcher, 20, "FolderWatcher.Stop()\n");
         if (_isRunning == false)
         {
             return;
