@@ -28,7 +28,7 @@ namespace Braveren.TaltaNia.AssetWatcherService
             // The folder list must be read from storage before the watcher is registered.
             IFolderWatcher folderWatcher = new FolderWatcher();
             folderWatcher.ReadFoldersFromStorage();
-            _watcherService.AddWatcher((IAssetWatcher)folderWatcher);
+            _watcherService.AddWatcher(folderWatcher);
 
 			var seWatcher = new SoundEffectWatcher();
 			seWatcher.ReadFoldersFromStorage();
