@@ -13,8 +13,7 @@ namespace Braveren.LocalizationTools
         /// </summary>
         protected override string EncodeLocalizedStringKey(object value)
         {
-            var resultKey = base.EncodeLocalizedStringKey(value) + "-toolTip";
-            return resultKey;
+            return base.EncodeLocalizedStringKey(value) + "-toolTip";
         }
 
         /// <summary>

@@ -35,8 +35,7 @@ namespace Braveren.LocalizationTools
             }
             // Keys are "FullTypeName/ToString()"; for an enum this is e.g. "My.Ns.Mode/Fast".
             // Renaming a type or member changes the key and drops its translation.
-            var resultKey = string.Format("{0}/{1}", value.GetType().FullName, value.ToString());
-            return resultKey;
+            return string.Format("{0}/{1}", value.GetType().FullName, value.ToString());
         }
 
         /// <summary>
