@@ -592,7 +592,7 @@ namespace RenroTia
             // true only keeps the error of the most recent P/Invoke call. The handle is returned
             // even when the named mutex already existed, so the return value is the only sign that
             // another holder exists.
-            int nLastError = (System.Int32)(System.UInt32)Marshal.GetLastWin32Error();
+            int nLastError = Marshal.GetLastWin32Error();
             LogStartUpMethod("SetRalveTiaMutex end");
             // Returns false when another process already created the mutex of this name, and true
             // otherwise.
