@@ -50,7 +50,7 @@ namespace Braveren.TaltaNia
 		OT_EXTERN_CLIP,
 		OT_PHOTO360,
 
-		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		// Spellings used by several parts.
 		Unknown = NGObject,
 		Clip = AV_Clip,
 		VideoClip = Video_Clip,

@@ -9,7 +9,7 @@ namespace Braveren.TaltaNia
 		Toggle,
 		Extend,
 
-		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		// Spellings used by several parts.
 		Select = Exclusive,
 		Replace = Exclusive,
 		None = Exclusive,

@@ -61,7 +61,7 @@ namespace Braveren.TaltaNia
 		kSequenceEditFull, //48
 		BeforeRates, //49
 
-		// Spellings used by several parts (see DECISIONS.md of the engine core).
+		// Spellings used by several parts.
 		Normal = Overwrite,
 		Insert = Ripple,
 		OVERWRITE = Overwrite,
