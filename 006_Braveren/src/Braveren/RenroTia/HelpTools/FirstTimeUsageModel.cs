@@ -115,7 +115,7 @@ namespace Braveren.RenroTia.HelpTools
             Api.IProjectSettingsInspectorControlPanelModel pm = AppFW.PublicInterface.Get<Api.IProjectSettingsInspectorControlPanelModel>();
             uint j = 0;
 
-            // Project is set standard by the request of U-8409 
+            // Project is set standard by request
             pm.IsHighDefinition = false;
             pm.ApplyChanges();
             // Watch folders, pre-version tags and pre-corrections are set up before the sample
@@ -170,7 +170,7 @@ namespace Braveren.RenroTia.HelpTools
             }
             
 
-            // Mid-Project 3_PRE_30, User requirement describes that it always use public media for sample movie 
+            // User requirement describes that it always use public media for sample movie 
             return settings.ExpandSymbolicPath("?{AllVideo}").Replace('/', '\\') + filename;
         }
 
@@ -298,7 +298,7 @@ namespace Braveren.RenroTia.HelpTools
 
             SVCFWWCH.IFolderWatcher imageWatcher = service.Watchers.OfType<SVCFWWCH.IFolderWatcher>().Where(w => w.Name == "watchfolders").FirstOrDefault();
 
-            // find collection image and use and set to db and close for task: 3744
+            // find collection image and use and set to db and close
             // it must be write before depositMoveEngineDBOperation thread
             if (imageWatcher != null)
             {
@@ -357,7 +357,6 @@ namespace Braveren.RenroTia.HelpTools
         }
         private void AddCollectionTag(string name)
         {
-            // UI SM0087004 
             if (string.IsNullOrWhiteSpace(name)) {
                 return;
             }
@@ -603,7 +602,7 @@ namespace Braveren.RenroTia.HelpTools
             }
         }
 
-        // read the precorrect settings for using mobile media FTE requirement:3774
+        // read the precorrect settings for using mobile media FTE
         private void LoadPreCorrectionsSettings()
         {
             AppFW.ISettings settings = AppFW.PublicInterface.Get<AppFW.ISettings>();
