@@ -478,7 +478,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
             bool bIsAllowedProjectType = true;
             string neededProjectTypeString = "";
 
-            // Disallow to switch different dics Dream:139137 -【MyDVD】App may become crash when open AVCHD project but trigger from transfer of import title from MPE side
+            // Disallow to switch different dics: 【MyDVD】App may become crash when open AVCHD project but trigger from transfer of import title from MPE side
             MyDVDProjectType oldProject = DVDProjectManager.Inst.ProjectType;
             DVDMakerViewModelBase dvdvm = _AppController.ViewManager.GetViewModel(_AppController.CurrentWorkPageView) as DVDMakerViewModelBase;
             if (dvdvm != null && dvdvm.TransferVideoFromCommandLine != null)
