@@ -93,7 +93,7 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         BrowserSortKey GroupKey { get; set; }
 
-        BrowserSortKey ProjectsGroupKey { get; set; }// PPro-22416 allow projects group by
+        BrowserSortKey ProjectsGroupKey { get; set; }// allow projects group by
 
         BrowserSortKey CollectionsGroupKey { get; set; }
 
@@ -103,15 +103,15 @@ namespace Braveren.RenroTia.Api
         BrowserSortKey PhotosGroupKey { get; set; }
         BrowserSortKey VideoGroupKey { get; set; }
         BrowserSortKey AudioGroupKey { get; set; }
-        BrowserSortKey ContentGroupKey { get; set; } // PPro-22401
-        BrowserSortKey MissingMediaGroupKey { get; set; } // PPro-31682
-		BrowserSortKey StudioMovieProjectsGroupKey { get; set; } //redDog-6378.
-		BrowserSortKey StudioDiscProjectsGroupKey { get; set; } //redDog-6378.
-		BrowserSortKey StudioProjectPackagesGroupKey { get; set; } //redDog-6378.
+        BrowserSortKey ContentGroupKey { get; set; }
+        BrowserSortKey MissingMediaGroupKey { get; set; }
+		BrowserSortKey StudioMovieProjectsGroupKey { get; set; }
+		BrowserSortKey StudioDiscProjectsGroupKey { get; set; }
+		BrowserSortKey StudioProjectPackagesGroupKey { get; set; }
 		/// <summary>
 		/// Applies to grouping, while SortOrder below applies to sorting within groups.
 		/// </summary>
-		ListSortDirection GroupOrder { get; set; } // PPro-19912
+		ListSortDirection GroupOrder { get; set; }
 
         ItemDisplayStyle ItemDisplay { get; set; }
         ItemDisplayOptions ItemDisplayOptions { get; set; }
@@ -123,9 +123,9 @@ namespace Braveren.RenroTia.Api
         double ItemDisplaySize { get; set; }
         double ItemDisplayMinSize { get; }
         double ItemDisplayMaxSize { get; }
-        double TextItemDisplaySize { get; }   // PPro-24320
+        double TextItemDisplaySize { get; }
 
-        // Binding to change thumbnail instead of icon - PPro-27067
+        // Binding to change thumbnail instead of icon
         bool IsZooming { get; set; }
 
         /// <summary>
@@ -144,16 +144,16 @@ namespace Braveren.RenroTia.Api
         BrowserSortKey AllMediaSortKey { get; set; }
         BrowserSortKey ProjectsSortKey { get; set; }
         BrowserSortKey ProjectBinsSortKey { get; set; }
-        BrowserSortKey CollectionsSortKey { get; set; } // PPro-23240
-        BrowserSortKey ContentSortKey { get; set; } // PPro-22401
+        BrowserSortKey CollectionsSortKey { get; set; }
+        BrowserSortKey ContentSortKey { get; set; }
         ListSortDirection SortOrder { get; set; }
         BrowserSortKey PhotoSortKey { get; set; }
         BrowserSortKey VideoSortKey { get; set; }
         BrowserSortKey AudioSortKey { get; set; }
         BrowserSortKey MissingMediaSortKey { get; set; }
-		BrowserSortKey StudioMovieProjectSortKey { get; set; } //redDog-6378.
-		BrowserSortKey StudioDiscProjectSortKey { get; set; } //redDog-6378.
-		BrowserSortKey StudioProjectPackageSortKey { get; set; } //redDog-6378.
+		BrowserSortKey StudioMovieProjectSortKey { get; set; }
+		BrowserSortKey StudioDiscProjectSortKey { get; set; }
+		BrowserSortKey StudioProjectPackageSortKey { get; set; }
 		bool UseStoredSettings { get; set; }
         bool IsLibraryInitialized { get; }
         bool AreSelectedItemsUserOwned { get; }
@@ -418,7 +418,6 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         bool UpdateDbViewImmediate();
 
-        // PPro-22375
         void ApplyCaptionToRecord(DbRecord record, string caption);
 
         /// <summary>
@@ -432,7 +431,6 @@ namespace Braveren.RenroTia.Api
         bool IsPurchaseMusicHttpWebConnection(uint recordId);
         bool IsPurchaseMusicAll();
 
-        //ppro. 25255.
         BrowserType GetCurrentBrowserType();
 
         /// <summary>
@@ -445,14 +443,13 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         void SetContentGroupKeyIgnoreGroupOrder(BrowserSortKey groupkey);
 
-        // bug 8927
         bool TryExecute3DTitleItem(BrowserItemExecuteEventArgs e);
         void Create3DTitle(string value, string fileName, double duration, object param);
         List<uint> CurrentView { get; }
 
         bool DisplayProject { get; set; }
 
-        /// PPro-13757 : Re-use code for Files drilldown view
+        /// Re-use code for Files drilldown view
         ShowAndHideType FilesDisplayKey { get; set; }
 
         event OpenLibraryEditorHandler OpenLibraryEditorHandlerEvent;
@@ -468,7 +465,7 @@ namespace Braveren.RenroTia.Api
 
         /// <summary>
         /// 根据Id获得color correction
-        /// PPro#35354,得到Item的Element数，判断数量,决定删除或增加新的Element
+        /// 得到Item的Element数，判断数量,决定删除或增加新的Element
         /// </summary>
         void RemoveAllCorrectionFromItem(IDbObject dbObject);
     }

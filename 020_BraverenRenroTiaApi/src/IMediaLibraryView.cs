@@ -14,7 +14,7 @@ namespace Braveren.RenroTia.Api
         event EventHandler<BrowserItemPlayEventArgs> ItemPlayStarting;
 
         /// <summary>
-        /// Pho-8451 - New Project Button
+        /// New Project Button
         /// Leverage current code to add this button to the brower footer.
         /// > MediaLibraryModel Interface Update
         /// > MediaLibraryViewModel Updates
@@ -32,7 +32,7 @@ namespace Braveren.RenroTia.Api
     /// </summary>
     public interface IMediaLibraryViewConfig : IPublicInterface
 	{
-		//PXL-2903 - Trimming and Proxies Module - Already present in MediaLibraryModelFactory
+		//Trimming and Proxies Module - Already present in MediaLibraryModelFactory
 		void SetThumbnailPlaceholder(AssetTypeSet assetTypes, ImageSource imageSource);
 		void SetThumbnailPlaceholderFromAppResources(AssetTypeSet assetTypes, string imageSourceResourceKey);
 	}

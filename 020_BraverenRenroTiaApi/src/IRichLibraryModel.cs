@@ -15,7 +15,7 @@ namespace Braveren.RenroTia.Api
     {
         /// <summary>
         /// Gets or sets a value indicating whether the current selection in library is a multi cam clip.
-        /// Can't use old mode, Refer to:25902
+        /// Can't use old mode.
         /// </summary>
         bool IsMultiCam { get; set; }
 
@@ -126,7 +126,7 @@ namespace Braveren.RenroTia.Api
         /// <param name="fileName">the filename</param>
         /// <param name="offset">the "IN" point, offset from source start, in MTime</param>
         /// <remarks>
-        /// WorkAround Braveren specific, ticket #28376, can be removed when the problem will be fixed inside the editor, or we should use the align to a track owner component
+        /// WorkAround Braveren specific, can be removed when the problem will be fixed inside the editor, or we should use the align to a track owner component
         /// </remarks>
         void NavigateToMediaFile(string fileName, MTime offset);
 
@@ -142,7 +142,7 @@ namespace Braveren.RenroTia.Api
         /// <param name="dbGuid">the database item's guid</param>
         /// <param name="offset">the "IN" point, offset from source start, in MTime</param>
         /// <remarks>
-        /// WorkAround Braveren specific, ticket #28376, can be removed when the problem will be fixed inside the editor, or we should use the align to a track owner component
+        /// WorkAround Braveren specific, can be removed when the problem will be fixed inside the editor, or we should use the align to a track owner component
         /// </remarks>
         void NavigateToDbItem(Guid dbGuid, MTime offset);
 
