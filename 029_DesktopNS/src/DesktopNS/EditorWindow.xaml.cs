@@ -553,7 +553,7 @@ namespace DesktopNS
 			/// </summary>
 			protected override List<AutomationPeer> GetChildrenCore()
 			{
-				return null; //jira 86758用于解决自动化问题导致窗体不显示
+				return null; //用于解决自动化问题导致窗体不显示
 			}
 		}
 		/// <summary>
@@ -569,7 +569,7 @@ namespace DesktopNS
 			}
 			if (!desktop.bUIAutomation)
 			{
-				return new _FakeWindowsPeer(this); //jira 86758用于解决自动化问题导致窗体不显示
+				return new _FakeWindowsPeer(this); //用于解决自动化问题导致窗体不显示
 			}
 			return null;
 		}
