@@ -658,13 +658,12 @@ namespace Cyrofen.MyDVDApp.Utility.General
 
             // string set which will skip when load theme
             // 4AE theme now have no any pre-render png, may have issue when loading, so skip this theme.
-            // refer to JIRA-8877
             string[] SKIPPED_THEME_NAMES = new string[] { @"4AE.dmsd" };
 
             var it = Directory.EnumerateFiles(strPath, strThemeExt).GetEnumerator();
 
             UEDVDThemeItem tiNoMenu = null; // No Menu theme
-            UEDVDThemeItem tiDefaultTemplate = null; // Default Template Theme for SD templates, refer to JIRA-8530
+            UEDVDThemeItem tiDefaultTemplate = null; // Default Template Theme for SD templates
             while (it.MoveNext())
             {
                 bool isSkippedTheme = false;
@@ -699,7 +698,7 @@ namespace Cyrofen.MyDVDApp.Utility.General
 
             //order by themename ascending
             ObservableCollection<UEDVDThemeItem> rtc = new ObservableCollection<UEDVDThemeItem>(rst);
-            // assuming no more than 2 non-customized items, refer to #8530 task for details
+            // assuming no more than 2 non-customized items
             // add Default Template Theme into the 1st position
             if (tiDefaultTemplate != null)
             {
@@ -906,7 +905,7 @@ namespace Cyrofen.MyDVDApp.Utility.General
                 {
                     // The built-in "New Template" item is hidden. A customized theme with the same
                     // key name is still shown.
-                    return !obj.IsDefaultTemplate() || obj.IsCustomize; //filter "Default Template", but don't filter out imported themes which also have displayName of "Default Template"(refer to JIRA-8547)
+                    return !obj.IsDefaultTemplate() || obj.IsCustomize; //filter "Default Template", but don't filter out imported themes which also have displayName of "Default Template"
                 }
                 return false;
             };
