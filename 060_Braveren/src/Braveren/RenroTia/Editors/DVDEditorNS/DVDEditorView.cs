@@ -1859,7 +1859,7 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
 
         /// <summary>
         /// Turns the pip on.
-        ///BUG #990196: Set the PiP FX correctly in the UI.
+        ///Set the PiP FX correctly in the UI.
         /// </summary>
         private void OnPipTurnOn()
         {
