@@ -770,22 +770,22 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     // A stored disc type of 0 means none was saved, so a default is chosen: AVCHD
                     // and DVD projects use the second entry of DiscTypes, and Blu-ray projects use
                     // the first.
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = ((int)DVDProjectManager.Inst.ProjectDiscType != 0) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType]: discTypes[1];
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType]: discTypes[1];
                     break;
 
                 case MyDVDProjectType.BlurayProject:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_Bluray") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = ((int)DVDProjectManager.Inst.ProjectDiscType != 0) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
                     break;
                 case MyDVDProjectType.UltraHDBlurayProject:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_UltraHDBluray") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = ((int)DVDProjectManager.Inst.ProjectDiscType != 0) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
                     break;
 
                 case MyDVDProjectType.DVDProject:
                 default:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_DVD") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = ((int)DVDProjectManager.Inst.ProjectDiscType != 0) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes[1];
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN) ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes[1];
                     break;
             }
 

@@ -330,7 +330,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 IDSProjectData projData = DVDProjectManager.Inst.ProjectDataObj as IDSProjectData;
                 if (projData.TitleCount == 0)
                 {
-                    return 0x8004521E;
+                    return VideoCoreError.E_RPLS_RECORD_TITLE_FIRST;
                 }
             }
 
@@ -511,17 +511,17 @@ namespace Cyrofen.MyDVDApp.ViewModels
             {
                 IsDiscReady = false;
 
-                return 0xEE000002;
+                return VideoCoreError.E_NO_DSIC_IN_DRIVER;
             }
             else if (driverInfo.bIsErasable > 0 && driverInfo.llUsedSpace > 0)
             {
-                return 0xEE000001;
+                return VideoCoreError.E_NEED_ERASE_DSIC;
             }
             else if (driverInfo.bIsErasable > 0 && driverInfo.bIsEmpty == 0 &&
                         (driverInfo.dwCurrentMediaType & 0x40000u) == 0x40000u &&
                         _AppController.LastProjectType == MyDVDProjectType.BlurayProject)
             {
-                return 0xEE000001;
+                return VideoCoreError.E_NEED_ERASE_DSIC;
             }
 
             try
@@ -1132,7 +1132,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 bool findOne = SelectTargetDrive(out drive);
                 if (!findOne)
                 {
-                    ResetBurningUI(BurnTask.InitBurn, UIStateType.ErrorAtStart, new string[] { VideoCoreError.GetErrorDesp(0xEE000003) }, null);
+                    ResetBurningUI(BurnTask.InitBurn, UIStateType.ErrorAtStart, new string[] { VideoCoreError.GetErrorDesp(VideoCoreError.E_NO_COMPATIBLE_DRIVE) }, null);
                     return;
                 }
                 else
@@ -1217,7 +1217,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 bool findOne = SelectTargetDrive(out driverByte);
                 if (!findOne)
                 {
-                    ResetBurningUI(BurnTask.InitBurn, UIStateType.ErrorAtStart, new string[] { VideoCoreError.GetErrorDesp(0xEE000003) }, null);
+                    ResetBurningUI(BurnTask.InitBurn, UIStateType.ErrorAtStart, new string[] { VideoCoreError.GetErrorDesp(VideoCoreError.E_NO_COMPATIBLE_DRIVE) }, null);
                     return;
                 }
                 else
@@ -1256,7 +1256,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     // chooses between ejecting it and erasing it first; with erase, _BurnTask
                     // becomes EraseDisc, so the DONE state of the erase starts the real burn in
                     // OnBurningStateChanged.
-                    if (ret == 0xEE000001)
+                    if (ret == VideoCoreError.E_NEED_ERASE_DSIC)
                     {
                         IDSProjectData projData = (IDSProjectData)DVDProjectManager.Inst.ProjectDataObj;
                         byte driverByteTmp = Encoding.ASCII.GetBytes(projData.TargetDrive)[0];

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using Cyrofen.MyDVDApp.Commands;
 using Cyrofen.MyDVDApp.Interfaces;
+using Cyrofen.MyDVDApp.Models;
 using Cyrofen.MyDVDApp.Models.DVDProject;
 using Cyrofen.MyDVDApp.Utility;
 using Cyrofen.MyDVDApp.Utility.General;
@@ -220,26 +221,26 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     // A disc type of zero means none was stored. In that case the default entry is
                     // used: index 1 for DVD and AVCHD, the first entry for Blu-ray. The list must
                     // therefore hold at least two entries.
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN
                         ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes[1];
                     break;
 
                 case MyDVDProjectType.BlurayProject:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_Bluray") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN
                         ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
                     break;
 
                 case MyDVDProjectType.UltraHDBlurayProject:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_UltraHDBluray") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN
                         ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes.FirstOrDefault();
                     break;
                     
                 case MyDVDProjectType.DVDProject:
                 default:
                     ProjectTypeLabel = _AppController.GetStringResource("Label_Of_DVD") + _AppController.GetStringResource("Label_Of_Video");
-                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = (int)DVDProjectManager.Inst.ProjectDiscType != 0
+                    DiscSpaceIndicatorCtrlVM.SelectedDiscType = DVDProjectManager.Inst.ProjectDiscType != DiscType.UNKNOWN
                             ? DiscSpaceIndicatorCtrlVM.DiscCapacities[DVDProjectManager.Inst.ProjectDiscType] : discTypes[1];
                     break;
             }            
