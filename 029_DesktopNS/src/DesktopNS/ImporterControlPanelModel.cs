@@ -414,7 +414,7 @@ namespace DesktopNS
                     return (ImportManagement.ImportItemAssetType)prop.SelectedItem;
                 }
 
-                return (ImportManagement.ImportItemAssetType)0;
+                return ImportManagement.ImportItemAssetType.Unknown;
             }
             set
             {
