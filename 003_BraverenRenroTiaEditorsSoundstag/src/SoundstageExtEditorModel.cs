@@ -283,9 +283,7 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 
             // Execute command
             Log.Trace(false, "Soundstage ExtEditor: executing command");
-            bool result = CommandSequence.Execute(cmd);
-
-            return result;
+            return CommandSequence.Execute(cmd);
         }
 
         /// <summary>
@@ -365,9 +363,7 @@ namespace Braveren.RenroTia.Editors.SoundstageExtEditor
 
             // Execute command
             Log.Trace(false, "Soundstage ExtEditor: executing command");
-            bool result = CommandSequence.Execute(cmd);
-
-            return result;
+            return CommandSequence.Execute(cmd);
         }
 
         /// <summary>
