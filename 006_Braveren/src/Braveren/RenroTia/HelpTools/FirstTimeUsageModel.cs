@@ -400,7 +400,7 @@ namespace Braveren.RenroTia.HelpTools
             }
 
             // Load collection tags from pre cache
-            dbService.ReadPreVersionCollectionCache((UInt32)uSrcVer, uVer);
+            dbService.ReadPreVersionCollectionCache(uSrcVer, uVer);
             _isReadPreCache = true;
 
             UInt32 tagItems = dbService.GetCollectionTagItems();
