@@ -25,7 +25,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
         /// </summary>
         private void OnProjectSizeChanged(double size)
         {
-            double fTms = (Math.Round((double)size / 1000 / 1000, 2));
+            double fTms = (Math.Round(size / 1000 / 1000, 2));
             if (fTms != this._UsedDiscSpace)
             {
                 this._UsedDiscSpace = fTms;
@@ -143,7 +143,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 double fSize = 0;
                 _Estimator.GetProjectSize(out fSize);
                 double fLeftSpace = (targetDiscSize - (fSize / 1000)) / 1000;
-                double fUsedSpace = (double)(fSize / 1000) / 1000;
+                double fUsedSpace = (fSize / 1000) / 1000;
                 return fUsedSpace;
             }
             return 0;

@@ -1145,8 +1145,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
 
         public bool ReplaceBackground()
         {
-            bool result = this.ReplaceBackgroundInternal();
-            return result;
+            return this.ReplaceBackgroundInternal();
         }
 
         public void RemoveBackground()

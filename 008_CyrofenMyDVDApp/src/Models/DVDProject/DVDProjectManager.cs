@@ -1527,8 +1527,7 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
         {
             var mainMenu = this.MenuObj;
             IDSMenu retDSMenu = mainMenu as IDSMenu;
-            uint retInfo = (uint)retDSMenu.ID;
-            return retInfo;
+            return (uint)retDSMenu.ID;
         }
 
         /// <summary>
@@ -2435,8 +2434,7 @@ namespace Cyrofen.MyDVDApp.Models.DVDProject
                 IDSMenu chapterDSMenu = projectUtilitiesProxy.GetLinkedMenu(chapterMenuBtn) as IDSMenu;
                 if (chapterDSMenu != null && chapterMenuBtn != null)
                 {
-                    var retItem = CreateDVDMenuTreeFromProject(null, dsChapterButtonId, chapterDSMenu.ID);
-                    return retItem;
+                    return CreateDVDMenuTreeFromProject(null, dsChapterButtonId, chapterDSMenu.ID);
                 }
             }
             return new UEDVDMenuTreeItemData();
