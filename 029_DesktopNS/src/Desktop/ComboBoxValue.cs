@@ -80,8 +80,7 @@ namespace Desktop
                 Memory.Seek(0, SeekOrigin.Begin);
 
                 DataContractSerializer Serializer = new DataContractSerializer(typeof(ComboBoxValue));
-                ComboBoxValue GData = (ComboBoxValue)Serializer.ReadObject(Memory);
-                return GData;
+                return (ComboBoxValue)Serializer.ReadObject(Memory);
             }
         }
         /// <summary>
@@ -118,8 +117,7 @@ namespace Desktop
         /// </summary>
         public override int GetHashCode()
         {
-            int hash = _selectedValue.GetHashCode();
-            return hash;
+            return _selectedValue.GetHashCode();
         }
     }
 }

@@ -93,8 +93,7 @@ namespace Desktop
                 Memory.Seek(0, SeekOrigin.Begin);
 
                 DataContractSerializer Serializer = new DataContractSerializer(typeof(EditingStyleValue));
-                EditingStyleValue GData = (EditingStyleValue)Serializer.ReadObject(Memory);
-                return GData;
+                return (EditingStyleValue)Serializer.ReadObject(Memory);
             }
         }
         public bool Equals(EditingStyleValue other)

@@ -311,9 +311,7 @@ namespace DesktopNS
             JalreVia.RestoreControlPanelFilePath = TmpCPRestoreFilePath;
             JalreVia.RestoreLibraryFilePath = TmpLibRestoreFilePath;
             
-            bool result = base.ApplyChanges();
-
-            return result;
+            return base.ApplyChanges();
         }
 
         /// <summary>
