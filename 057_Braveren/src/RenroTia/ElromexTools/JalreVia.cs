@@ -990,7 +990,7 @@ namespace Braveren.RenroTia.ElromexTools
                 for (uint index = 0; index < 5; index++)
                 {
                     string file;
-                    GetRecentFile((uint)index + 1, out file);
+                    GetRecentFile(index + 1, out file);
 
                     if (File.Exists(file))
                     {
