@@ -1948,15 +1948,15 @@ namespace Cyrofen.MyDVDApp.ViewModels
             // returns it to 100.
             double deltaX = left - widthRatio * left;
             double deltaY = top - heightRatio * top;
-            int num;
-            group.GetGroupSize(out num);
+            int elementCount;
+            group.GetGroupSize(out elementCount);
             // Running min/max of the resized children, seeded so that the first child sets every
             // edge.
             double l = double.MaxValue;
             double r = double.MinValue;
             double t = double.MaxValue;
             double b = double.MinValue;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < elementCount; i++)
             {
                 int elementId = 0;
                 group.GetElementIDInGroup(i, ref elementId);
@@ -2006,9 +2006,9 @@ namespace Cyrofen.MyDVDApp.ViewModels
             Size groupSize = new Size(0, 0);
             this.GetElementRectByID(id, out groupCenter, out groupSize, out groupRot);
 
-            int num;
-            group.GetGroupSize(out num);
-            for (int i = 0; i < num; i++)
+            int elementCount;
+            group.GetGroupSize(out elementCount);
+            for (int i = 0; i < elementCount; i++)
             {
                 int elementId = 0;
                 group.GetElementIDInGroup(i, ref elementId);
@@ -2139,9 +2139,9 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 IGroupInfoNode group = m_dataMgr.GetGroupByGroupID(groupIDs[i]);
                 if (null == group)
                     continue;
-                int num;
-                group.GetGroupSize(out num);
-                for (int j = 0; j < num; j++)
+                int elementCount;
+                group.GetGroupSize(out elementCount);
+                for (int j = 0; j < elementCount; j++)
                 {
                     int id = 0;
                     group.GetElementIDInGroup(j, ref id);
@@ -2256,9 +2256,9 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 center.Y += deltaY;
                 m_dataMgr.SetGroupRect(group.ID, ref center, ref size);
 
-                int num;
-                group.GetGroupSize(out num);
-                for (int i = 0; i < num; i++)
+                int elementCount;
+                group.GetGroupSize(out elementCount);
+                for (int i = 0; i < elementCount; i++)
                 {
                     int elementID = 0;
                     group.GetElementIDInGroup(i, ref elementID);

@@ -184,13 +184,13 @@ namespace Cyrofen.MyDVDApp.ViewModels
             String defaultName = DEFAULT_TEMPLATE_NAME;
             String formatProjectName = "New Template({0})";
             String defaultPath = Path.Combine(strFolderPath, defaultName + strExtension);
-            int num = 0;
+            int suffix = 0;
             // Returns the first free name among "New Template", "New Template(1)", "New
             // Template(2)" and so on that has no file with the same extension in that folder.
             while (File.Exists(defaultPath))
             {
-                ++num;
-                defaultName = String.Format(formatProjectName, num);
+                ++suffix;
+                defaultName = String.Format(formatProjectName, suffix);
                 defaultPath = Path.Combine(strFolderPath, defaultName + strExtension);
             }
             return defaultName;
