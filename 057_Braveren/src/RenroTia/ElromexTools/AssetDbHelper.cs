@@ -61,18 +61,18 @@ namespace Braveren.RenroTia.ElromexTools
         public static string BuildUserFileRecordQuery()
         {
             StringBuilder stringBuilder = new StringBuilder();
-            uint num = 0u;
+            uint typeCount = 0u;
             string text;
             foreach (uint current in AssetDbHelper._assetTypeRegistry.FileAssetTypeIds)
             {
                 stringBuilder.Append("<SELECT FIELD=\"DataType\" CONDITION=\"EQU\">");
                 stringBuilder.Append(current);
                 stringBuilder.Append("</SELECT>");
-                num += 1u;
+                typeCount += 1u;
             }
             // An OR group is only built for two or more types. With exactly one type the bare
             // SELECT is used. With none, the AND holds only the Status test.
-            if (num > 1u)
+            if (typeCount > 1u)
             {
                 text = "<OR>" + stringBuilder.ToString() + "</OR>";
             }
@@ -98,7 +98,7 @@ namespace Braveren.RenroTia.ElromexTools
         public static string BuildFileTreeQuery(IEnumerable<string> topLevelFolders)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            uint num = 0u;
+            uint folderCount = 0u;
             foreach (string current in topLevelFolders)
             {
                 string text = AssetDbHelper.NormalizedPath(current);
@@ -109,12 +109,12 @@ namespace Braveren.RenroTia.ElromexTools
                     text += "/";
                 }
                 stringBuilder.Append("<SELECT FIELD=\"File.Path\" CONDITION=\"PEQ\">" + AssetDbHelper.XmlEscape(text) + "</SELECT>");
-                num += 1u;
+                folderCount += 1u;
             }
             string result;
             // As in the user-file query, OR is only used for two or more folders. An empty input
             // gives an empty expression.
-            if (num > 1u)
+            if (folderCount > 1u)
             {
                 result = "<OR>" + stringBuilder.ToString() + "</OR>";
             }
@@ -151,15 +151,15 @@ namespace Braveren.RenroTia.ElromexTools
                     if (dbFxRecord != null)
                     {
                         // A name with no slash is itself a top-level group.
-                        int num = dbFxRecord.DisplayGroupName.IndexOf('/');
+                        int slashIndex = dbFxRecord.DisplayGroupName.IndexOf('/');
                         string value;
-                        if (num < 0)
+                        if (slashIndex < 0)
                         {
                             value = dbFxRecord.DisplayGroupName;
                         }
                         else
                         {
-                            value = dbFxRecord.DisplayGroupName.Substring(0, num);
+                            value = dbFxRecord.DisplayGroupName.Substring(0, slashIndex);
                         }
                         hashSet.Add(value);
                     }
@@ -201,15 +201,15 @@ namespace Braveren.RenroTia.ElromexTools
                         // The search starts after the parent name and its slash. This assumes the
                         // display-group name begins with parentGroup plus a slash. A shorter name
                         // would make Substring throw.
-                        int num = dbFxRecord.DisplayGroupName.IndexOf('/', parentGroup.Length + 1);
+                        int slashIndex = dbFxRecord.DisplayGroupName.IndexOf('/', parentGroup.Length + 1);
                         string text;
-                        if (num < 0)
+                        if (slashIndex < 0)
                         {
                             text = dbFxRecord.DisplayGroupName.Substring(parentGroup.Length + 1);
                         }
                         else
                         {
-                            text = dbFxRecord.DisplayGroupName.Substring(parentGroup.Length + 1, num - parentGroup.Length - 1);
+                            text = dbFxRecord.DisplayGroupName.Substring(parentGroup.Length + 1, slashIndex - parentGroup.Length - 1);
                         }
                         // A name that equals the parent plus a bare slash gives an empty segment,
                         // which is skipped.
@@ -234,9 +234,9 @@ namespace Braveren.RenroTia.ElromexTools
             string searchExpression = "<SELECT FIELD=\"FX.TypeFlags\" CONDITION=\"TST\">";
             // Flag value 64 is used as the transition filter here and in GetTopRatedTransitions.
             // Both queries must use the same value.
-            int num = 64;
-            List<uint> list = dbQuery.Query(searchExpression + num.ToString("x") + "</SELECT>", DbRecordSortKey.DisplayGroup, DbRecordSortOrder.Ascending, DbRecordSortKey.None, DbRecordSortOrder.Ascending, -1);
-            List<uint> list2 = new List<uint>();
+            int transitionFlag = (int)DbEffectTypeFlags.UseAsTransition;
+            List<uint> list = dbQuery.Query(searchExpression + transitionFlag.ToString("x") + "</SELECT>", DbRecordSortKey.DisplayGroup, DbRecordSortOrder.Ascending, DbRecordSortKey.None, DbRecordSortOrder.Ascending, -1);
+            List<uint> dissolveIds = new List<uint>();
             foreach (uint current in list)
             {
                 IDbObject dbObject = AssetDbHelper._dbQuery.GetDbObject(current);
@@ -247,17 +247,17 @@ namespace Braveren.RenroTia.ElromexTools
                     {
                         if (dbFxRecord.EffectGuid == fx_ID_Mix || dbFxRecord.EffectGuid == fx_ID_NDissolve)
                         {
-                            list2.Add(dbFxRecord.Id);
+                            dissolveIds.Add(dbFxRecord.Id);
                         }
                     }
                 }
             }
-            return list2;
+            return dissolveIds;
         }
         public static List<uint> GetTopRatedTransitions()
         {
             string text = AssetDbHelper.XmlEscape("5");
-            return AssetDbHelper._dbQuery.Query("<AND><SELECT FIELD=\"FX.TypeFlags\" CONDITION=\"TST\">" + 64.ToString("x") + "</SELECT><SELECT FIELD=\"Rating\" CONDITION=\"EQU\">" + text + "</SELECT></AND>", DbRecordSortKey.DisplayGroup, DbRecordSortOrder.Ascending, DbRecordSortKey.None, DbRecordSortOrder.Ascending, -1);
+            return AssetDbHelper._dbQuery.Query("<AND><SELECT FIELD=\"FX.TypeFlags\" CONDITION=\"TST\">" + ((int)DbEffectTypeFlags.UseAsTransition).ToString("x") + "</SELECT><SELECT FIELD=\"Rating\" CONDITION=\"EQU\">" + text + "</SELECT></AND>", DbRecordSortKey.DisplayGroup, DbRecordSortOrder.Ascending, DbRecordSortKey.None, DbRecordSortOrder.Ascending, -1);
         }
         public static IAssetTypeRegistry AssetTypeRegistry
         {
@@ -298,18 +298,18 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 '/'
             }).ToLowerInvariant();
-            string text2 = null;
+            string collapsed = null;
             // Each pass turns every "//" into "/". The loop repeats until the length stops
             // shrinking, so "a////b" becomes "a//b" and then "a/b".
             do
             {
-                if (text2 != null)
+                if (collapsed != null)
                 {
-                    text = text2;
+                    text = collapsed;
                 }
-                text2 = text.Replace("//", "/");
+                collapsed = text.Replace("//", "/");
             }
-            while (text2.Length < text.Length);
+            while (collapsed.Length < text.Length);
             return text;
         }
     }
