@@ -115,13 +115,13 @@ namespace Braveren.RenroTia.HelpTools
             int iMaxIncrementSec = 60;
             // Only Hours and Minutes are used, so Days are dropped: a session of 1 day 0 h 5 min
             // counts as 5 minutes here.
-            iAppWorkMin += (int)(60 * span.Hours + span.Minutes);
+            iAppWorkMin += 60 * span.Hours + span.Minutes;
             // For the first minutes of a session the cap stays at 60 s; later it grows to the real
             // time since the last pass (for example 150 s if a tick ran late).
             if (iAppWorkMin > 2) // only if session runs for more than 2 min
             {
                 // span2.Hours is ignored, so a gap of 1 h 2 min 10 s yields 130 s, not 3730 s.
-                iMaxIncrementSec = (int)(60 * span2.Minutes + span2.Seconds);
+                iMaxIncrementSec = 60 * span2.Minutes + span2.Seconds;
                 if (iMaxIncrementSec < 60) iMaxIncrementSec = 60;
             }
 
