@@ -177,7 +177,7 @@ namespace Cyrofen.MyDVDApp.ViewModels.ViewModels
             rect.bottom = (int)rc.Bottom;
             rect.right = (int)rc.Right;
             m_pGraphManager.Preview(0);
-            m_pGraphManager.ResizePreviewWindow(ref rect, (uint)0);
+            m_pGraphManager.ResizePreviewWindow(ref rect, 0);
         }
 
         //Control preview media
