@@ -341,7 +341,7 @@ namespace Braveren.RenroTia.HelpTools
                     // ones. Both lists are paired by position.
                     if (GetAssetTypeMap(dst, src, out srcItems, out dstItems))
                     {
-                        dbService.LoadPreVersionCache((UInt32)((Int32)i), (IList<UInt32>)srcItems, (IList<UInt32>)dstItems, isCurVersion);
+                        dbService.LoadPreVersionCache((UInt32)i, srcItems, dstItems, isCurVersion);
                     }
                 }
 
@@ -351,7 +351,7 @@ namespace Braveren.RenroTia.HelpTools
                 {
                     // Reading the cache here sets _isReadPreCache, which ApplyTagToEffect needs
                     // before it will tag effects.
-                    AddPreCacheColltionTag((UInt32)info.FileMajorPart, (UInt32)((Int32)i));
+                    AddPreCacheColltionTag((UInt32)info.FileMajorPart, (UInt32)i);
                 }
             }
         }
