@@ -240,7 +240,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                 var pattern = _AppController.GetStringResource("Free_Disc_Space");
                 // Free space in GB: used MB / 1000 is subtracted from capacity, e.g. 4.7 -
                 // 1200/1000 = 3.5.
-                return string.Format(pattern, Math.Round(DiscMgr.CapacityInGB(_SelectedDiscType) - (double)_UsedDiscSpace / 1000, 2));
+                return string.Format(pattern, Math.Round(DiscMgr.CapacityInGB(_SelectedDiscType) - _UsedDiscSpace / 1000, 2));
             }
         }
 
