@@ -648,22 +648,22 @@ namespace Braveren.RenroTia
         private string NormalizedPath(string path)
         {
             // Normalize to Windows-style path separators
-            string path2 = path.Replace('/', '\\').TrimEnd(new char[] { '\\' });
-            bool isUnc = path2.StartsWith("\\\\");
+            string normalized = path.Replace('/', '\\').TrimEnd(new char[] { '\\' });
+            bool isUnc = normalized.StartsWith("\\\\");
 
-            string path3 = null;
+            string collapsed = null;
             // Convert double backslashes to single backslashes
             do
             {
-                if (path3 != null)
+                if (collapsed != null)
                 {
-                    path2 = path3;
+                    normalized = collapsed;
                 }
-                path3 = path2.Replace("\\\\", "\\");
-            } while (path3.Length < path2.Length);
+                collapsed = normalized.Replace("\\\\", "\\");
+            } while (collapsed.Length < normalized.Length);
 
             // A leading "\\" of a network path is collapsed too, so it is put back.
-            return isUnc ? "\\" + path3 : path3;
+            return isUnc ? "\\" + collapsed : collapsed;
         }
 
         private IFolderWatcher FolderWatcher
