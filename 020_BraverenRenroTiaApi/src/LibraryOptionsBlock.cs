@@ -49,7 +49,7 @@ namespace Braveren.RenroTia.Api
         /// </summary>
         All = 0xFF,
 
-        // Spellings the library's callers use (see DECISIONS.md of the api).
+        // Spellings the library's callers use.
         Display = CurrentPreset,
         Filter = CurrentPreset,
         ViewFilter = CurrentPreset,
