@@ -1,86 +1,107 @@
 using System;
-using Braveren.AppFramework.WPF;
-using System.ComponentModel;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using Braveren.RenroTia.Api;
-using System.Windows.Controls;
 using Braveren.RenroTia.EditorComponents.Util.DrawCanvas;
-using Braveren.AppFramework;
+using System.Windows.Controls;
+using Braveren.AppFramework.WPF;
 
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.TimelineMediaEditor
 {
     /// <summary>
-    /// Builds the morphing-transition editor model when the request carries the matching hint.
+    /// A drawing canvas whose multi-line points are reported to the model as fractions of its size,
+    /// with right-click point deletion.
     /// </summary>
-    class MorphingTransitionEditorModelFactory : IEditorModelFactory
+    public partial class MorphingTransitionDrawingCanvas : DrawingCanvas
     {
-
-        #region IEditorModelFactory Members
-
-        public IEditorModel Create(object objData, string Hint, ICommandSequence ParentCommandSequence)
-        {
-            MorphingTransitionEditorModel model = new MorphingTransitionEditorModel();
-            // The model's command sequence is nested under the caller's sequence.
-            model.CreateCommandSequence("MorphingTransitionEditor Sequence", ParentCommandSequence);
-            model.objData = objData;
-            return model;
-        }
-
-        public string EditorName
-        {
-            get { return "Morphing Transition Editor"; }
-        }
-
-        public EditorModelRanking GetRanking(object ObjData, string Hint)
-        {
-            // The match ignores case; a null or different hint makes this factory unusable.
-            if (Hint != null && Hint.ToLower().Equals("morphingtransition"))
-                return EditorModelRanking.Preferred;
-            return EditorModelRanking.NoMatch;
-        }
-
         /// <summary>
-        /// The editor is never opened automatically or from the context menu, only on an explicit
-        /// hinted request.
+        /// This is a zero-based index into PointList, set by the right-click handler before the
+        /// menu opens.
         /// </summary>
-        public bool CanOpenWhenAdded(object objData, string Hint)
+        int m_deletePointIndex = 0;
+
+        public MorphingTransitionDrawingCanvas()
         {
-            return false;
+            DeletePointCommand = new ModelCommand(DeletePointCommandExec, null);
+            this.Loaded += OnLoaded;
         }
 
-        public bool CanOpenFromContextMenu(object objData, string Hint)
+        protected override void DrawingCanvas_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            return false;
+            if (tools[(int)base.Tool] == null)
+                return;
+
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                tools[(int)base.Tool].OnMouseUp(this, e);
+                NotifyPropertyValueChange();
+            }
+            else if (e.ChangedButton == MouseButton.Right)
+            {
+                int nSelectedIndex = this.GraphicsObject.MakeHitTest(e.GetPosition(this));
+                // Handles are one-based. The first and last handles can never be deleted, and
+                // deletion needs more than 5 handles. Example: hitting handle 3 targets PointList
+                // index 2.
+                if (nSelectedIndex > 1 && nSelectedIndex < this.GraphicsObject.HandleCount && this.GraphicsObject.HandleCount > 5)
+                {
+                    m_deletePointIndex = nSelectedIndex - 1;
+                    ContextMenu.IsOpen = true;
+                }
+            }
+            // Marked handled for every button, including ones not acted on.
+            e.Handled = true;
         }
 
-        public string DataName
+        void NotifyPropertyValueChange()
         {
-            get { return "MorphingTransition"; }
+            IMorphingTransitionEditorModel model = DataContext as IMorphingTransitionEditorModel;
+            if (model != null && this.GraphicsObject != null)
+            {
+                List<Point> point = new List<Point>();
+                if (this.GraphicsObject is GraphicsMultiLine)
+                {
+                    for (int index = 1; index <= this.GraphicsObject.HandleCount; index++)
+                    {
+                        // Coordinates are normalized to 0..1. Example: handle (150,40) on a
+                        // 300x200 canvas gives (0.5,0.2). Width and Height must be set explicitly,
+                        // since unset WPF sizes are NaN.
+                        point.Add(new Point(this.GraphicsObject.GetHandle(index).X / this.Width, this.GraphicsObject.GetHandle(index).Y / this.Height));
+                    }
+                    // The canvas Name tells the model which point list changed.
+                    model.OnAdjustPointListChanged(point, this.Name);
+                }
+            }
         }
 
-        #endregion
-        
-    }
-
-    public class MorphingTransitionEditorViewFactory : IViewFactory
-    {
-        #region IViewFactory Members
-
-        public IView Create(IModel model, MvViewHint hint)
+        void OnLoaded(object sender, RoutedEventArgs e)
         {
-            return new MorphingTransitionEditorView();
+            // Built on Loaded because FindResource needs the element tree, and it throws if a key
+            // is missing. Loaded can fire again, which rebuilds the menu.
+            ContextMenu = new ContextMenu();
+            ContextMenu.Style = (Style)FindResource("Skin02_ContextMenu_Style");
+            MenuItem item = new MenuItem();
+            item.Header = FindResource("MorphingTransitionEditorControl.DeletePoint");
+            item.Command = DeletePointCommand;
+            ContextMenu.Items.Add(item);
         }
 
-        public MvRanking GetRanking(IModel model, MvViewHint hint)
+        public ModelCommand DeletePointCommand { get; set; }
+
+        public void DeletePointCommandExec(object parameter)
         {
-            // The model must not be null, since GetType is called on it; subclasses of the editor
-            // model are accepted.
-            if (!typeof(MorphingTransitionEditorModel).IsAssignableFrom(model.GetType()))
-                return MvRanking.Unusable;
-
-            return MvRanking.Preferred;
+            if (m_deletePointIndex > 0 && this.GraphicsObject is GraphicsMultiLine)
+            {
+                GraphicsMultiLine graphicMultiLine = this.GraphicsObject as GraphicsMultiLine;
+                // The bounds are checked again because the list may have changed while the menu
+                // was open.
+                if ( m_deletePointIndex < graphicMultiLine.PointList.Count )
+                {
+                    graphicMultiLine.PointList.RemoveAt(m_deletePointIndex);
+                    NotifyPropertyValueChange( );
+                }
+            }
         }
-
-        #endregion
-    }
+    }    
 }
