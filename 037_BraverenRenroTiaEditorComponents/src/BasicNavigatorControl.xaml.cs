@@ -381,7 +381,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				{
 					VisibleStartTime = Math.Max(VisibleStartTime - VisibleTimespan, SequenceModel.TimelineStart);
 				}
-				// Bug 732 and 730: in old editor, the scrubber is something different than the 
+				// In old editor, the scrubber is something different than the 
 				// current time in playmodel. So if the user clicks in the navigator, first the selection
 				// is changed, which would also change the scrubber, so the subsequent jump would not be made.
 				SequenceModel.IsScrubbing = true;
@@ -403,7 +403,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					// find segment and select it.
 					// if select was successfull, also select backing object
 
-					// Bug 1464. It should be enough to select the first clip intersecting with the given timerange.
+					// It should be enough to select the first clip intersecting with the given timerange.
 					// (actually in makeselectionabsolute one should be enough)
 					uint selectBegin;
 					uint selectEnd;

@@ -3296,7 +3296,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         TimelineModel MyModel = this.SequenceModel as TimelineModel;
         MyModel.MarkIn = 0;
         MyModel.IsMarkInOutMode = false;
-        MyModel.MarkInState = false;//It fixes the TCM-453, where a drag with selecting 4-points would set the MarkIn.
+        MyModel.MarkInState = false;//It fixes the case where a drag with selecting 4-points would set the MarkIn.
       }
       _setMarkInWhile34PointDrag = false;
 

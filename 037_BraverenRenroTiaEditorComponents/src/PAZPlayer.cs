@@ -746,7 +746,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				if (p.KeyframesEnabled == false)
 					continue;
 
-				// AVPK-17737 그룹 (1CTF, 1RGI, 1TXVR3D, 2DPM) 이펙트의 키프레임 설정이 없음에도 불구하고
+				// 그룹 (1CTF, 1RGI, 1TXVR3D, 2DPM) 이펙트의 키프레임 설정이 없음에도 불구하고
 				// 키프레임이 설정되어있다고 표시됨
 				var keyframe = p.Keyframes;
 				if (null == keyframe || 0 == keyframe.Count)
@@ -914,7 +914,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (a.Items.Count <= 0)
 				return;
 
-			// AVPK-17591 [사본] PAZ(position, zoom, roration) 키프레임 조정후 재생바를 움직이면 튕김
+			// PAZ(position, zoom, roration) 키프레임 조정후 재생바를 움직이면 튕김
 			// 키프레임이 하나인데 MoveOffset에 따라 MoveKeyframe을 호출하면 같은 프레임에 여러개의 키프레임이 존재할 수 있다.
 			if (a.Items[0].Time == this._keyframeVisibleStartTime || a.Items[0].Time == this._keyframeVisibleStartTime + this._visibleTimespanValue)
 				return;

@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     return false;
                 }
 
-                // NGE-2664: Pixie28P 'off' breaks functionality: Project Files unable to export from asset manager or drag and drop into timeline when pixie 28P is 'off'
+                // Pixie28P 'off' breaks functionality: Project Files unable to export from asset manager or drag and drop into timeline when pixie 28P is 'off'
                 if (!mediaExplorerComponents && AssetDbHelper.AssetTypeRegistry.IsProjectAsset(dbObject.Record.AssetType))
                 {
                     // Indexing and filtering has been moved to the media browser, hiding the project files folder only means that we can't browser for project files.

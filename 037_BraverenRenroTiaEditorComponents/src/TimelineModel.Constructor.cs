@@ -68,9 +68,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private bool _forceUpdateSourceVolume = true;
 
-        #region TES #6631 - New Sequence Level Control
+        #region New Sequence Level Control
         ValuePropertyDouble _sequenceLevelProperty = new ValuePropertyDouble("SequenceLevelProperty", string.Empty, 0, 1, 1);
-        #endregion TES #6631 - New Sequence Level Control
+        #endregion New Sequence Level Control
 
         private double MinKeyFrameSpan = 0.001;
         private bool _isTimelineEnabled = true;
@@ -590,7 +590,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             set
             {
-                /** ME-13193: Timeline scrollbar thumb becomes tiny while moving for a long duration >1 hour for 15 tracks
+                /** Timeline scrollbar thumb becomes tiny while moving for a long duration >1 hour for 15 tracks
                 * Earlier the _timelineEnd value was greater then the VisibleTimeSpan which in some cases was giving negative values.
                 * Hence checking if the timeline length is greater than the visible timespan, if so subtracting  
                 **/
@@ -681,10 +681,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 else
                     _markIn = value;
 
-                #region TES #5564 - Timeline edit point disappears when single edit point is at 00:00:00:00 and you set a mark in or out.
+                #region Timeline edit point disappears when single edit point is at 00:00:00:00 and you set a mark in or out.
                 // Store the value when a mark in is set.
                 curMarkIn = _markIn;
-                #endregion TES #5564
+                #endregion
 
                 // These notifications are raised on every assignment, even when the mark-in did
                 // not change, because the soft mark-out and both soft-mark visibilities depend on

@@ -118,7 +118,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteTrim10Left(object parameter)
         {
             //tfp-only feature
-            if (IsTFPMode)// SWSP-5918, Ctrl+F9
+            if (IsTFPMode)// Ctrl+F9
             {
                 // The clip index is filled by the lookup but not used here. Only the track index
                 // matters.
@@ -176,7 +176,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteTrim10Right(object parameter)
         {
             //tfp-only feature
-            if (IsTFPMode)// SWSP-5918, Ctrl+F10
+            if (IsTFPMode)// Ctrl+F10
             {
                 uint clipIndex = 0;
                 uint trackIndex = GetCurSelecteClipTrackIndex(ref clipIndex);
@@ -228,7 +228,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteTrimLeft(object parameter)
         {
             //tfp-only feature
-            if (IsTFPMode)// SWSP-5918, Ctrl+F11
+            if (IsTFPMode)// Ctrl+F11
             {
                 uint clipIndex = 0;
                 uint trackIndex = GetCurSelecteClipTrackIndex(ref clipIndex);
@@ -289,7 +289,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         private void ExecuteTrimRight(object parameter)
         {
             //tfp-only feature
-            if (IsTFPMode)// SWSP-5918, Ctrl+F12
+            if (IsTFPMode)// Ctrl+F12
             {
                 uint clipIndex = 0;
                 uint trackIndex = GetCurSelecteClipTrackIndex(ref clipIndex);
@@ -831,7 +831,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
         }
 
-        #region SWDE_1000
+        #region Shift selection
 
         public ICommand ShiftLeftSelectCommand
         {
@@ -842,7 +842,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // In TFP mode, Shift+Left moves or rolls by ten frames instead of changing the
             // selection.
-            if (IsTFPMode)// SWSP-5918, Shift+Left
+            if (IsTFPMode)// Shift+Left
             {
                 uint clipIndex = 0;
                 uint trackIndex = GetCurSelecteClipTrackIndex(ref clipIndex);

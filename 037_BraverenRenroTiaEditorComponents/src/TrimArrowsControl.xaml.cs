@@ -163,7 +163,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				}
 				return _trimHandleTrimBrushLeft;
 			}
-			// For: AA #65403: In/Out points change from triangle to semicircle when you place the cursor over the controls
+			// In/Out points change from triangle to semicircle when you place the cursor over the controls
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)	
 			{
 				case TimelineEditModes.trimMove:
@@ -204,7 +204,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 				return _trimHandleTrimBrushRight;
 			}
 
-			// For: AA #65403: In/Out points change from triangle to semicircle when you place the cursor over the controls
+			// In/Out points change from triangle to semicircle when you place the cursor over the controls
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)
 			{
 				case TimelineEditModes.trimMove:
