@@ -131,7 +131,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString));
                     // A status flag value of zero places no visibility condition on composition
                     // records, where the filter branch requires Visible.
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = (DbRecordStatusFlags)0;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
                 }
 
                 // Categories that are neither filter, transition nor composition change no filter

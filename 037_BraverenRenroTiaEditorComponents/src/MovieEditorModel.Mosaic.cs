@@ -116,7 +116,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     CurPanorama = PanoramaType.None;
                     return;
                 }
-                var usage = (Braveren.TaltaNia.EffectUsage)0;
+                var usage = Braveren.TaltaNia.EffectUsage.Effects;
                 var displayName = GetCorrectionEffectName(cat);
                 // The existing item is updated in place when it is the only one and has the same
                 // effect id, keeping its editor; otherwise a new item replaces the list.

@@ -393,7 +393,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     if( track.IsGroupSelected( j ) ) //Check if the clip is Group Selected
                     {
                         uint groupType = track.GetGroup( j );
-                        if( ( groupType != 0 ) && !selectGroup.Contains( groupType ) ) //Group != 0 
+                        if( ( groupType != UNGROUPCLIP ) && !selectGroup.Contains( groupType ) ) //Group != 0 
                         {
                             selectGroup.Add( groupType );
                         }
@@ -512,12 +512,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // A new non-zero group is queued once for the breadth-first walk, and
                     // _arrayGroup keeps it from being queued again. Group 0 is only recorded and
                     // never expanded.
-                    if( iGroup != 0 && !_arrayGroup.Contains( iGroup ) )
+                    if( iGroup != UNGROUPCLIP && !_arrayGroup.Contains( iGroup ) )
                     {
                         _queue.Enqueue( iGroup );
                         _arrayGroup.Add( iGroup );
                     }
-                    if( iGroup == 0 )
+                    if( iGroup == UNGROUPCLIP )
                     {
                         _arrayGroup.Add( iGroup );
                     }
@@ -599,7 +599,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // breadth-first walk over its group, and that walk can reach further groups through
             // linked clips.
             uint group = track.GetGroup( clipIndex );
-            if( group == 0 )
+            if( group == UNGROUPCLIP )
             {
                 _arrayGroup.Add( group );
                 SubTrackClip( trackIndex + 1, track.GetClipTime( clipIndex, 0 ), track.GetClipTime( clipIndex, 1 ), SequenceHelper.GetClipMediaGuid( track, clipIndex ) );
@@ -639,7 +639,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     uint currectGroup = Track.GetGroup( curClip );
                     // Only clips newly added to the selection go on to their sub-track. Clips
                     // already collected are not walked again, which keeps the walk from looping.
-                    if( ( currectGroup != 0 ) && ( currectGroup == groupType ) )  // Select All				
+                    if( ( currectGroup != UNGROUPCLIP ) && ( currectGroup == groupType ) )  // Select All				
                     {
                         ClipInfo clip;
                         clip.trackIndex = curTrack;
@@ -707,7 +707,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     uint curGroup = Track.GetGroup(curClip);
                     // Clips in a group that has already been walked are skipped. The group walk
                     // has already added them.
-                    if ((curGroup != 0) && _arrayGroup.Contains(curGroup))
+                    if ((curGroup != UNGROUPCLIP) && _arrayGroup.Contains(curGroup))
                     {
                         continue;
                     }

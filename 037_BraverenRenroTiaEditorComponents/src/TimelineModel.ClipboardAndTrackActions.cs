@@ -128,7 +128,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint GroupID = hTrack.GetGroup(clip.clipIndex);
             // Group ID 0 means the clip is in no group. Any other value removes every selected
             // clip of that group, so a group is deselected as a whole.
-            if (GroupID == 0) //非板块，取消当前clip
+            if (GroupID == UNGROUPCLIP) //非板块，取消当前clip
             {
                 if (_selectAllClip.Contains(clip))
                 {
@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             uint group = hTrack.GetGroup(nClipIndexEnd);    //要求选中的clip是否属于任意板块
             // A click on a clip that belongs to a known group, outside ADD mode, only moves the
             // cursor to that clip. The group's selection is left as it is.
-            if (group != 0 && _arrayGroup.Contains(group) && paramSelect.SelectionType != Braveren.TaltaNia.SelectionType.Extend)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
+            if (group != UNGROUPCLIP && _arrayGroup.Contains(group) && paramSelect.SelectionType != Braveren.TaltaNia.SelectionType.Extend)   //是板块且不是添加状态,则将当前时间置于选中CLIP的起始时间
             {
                 ClickClipCursor(paramSelect);
 

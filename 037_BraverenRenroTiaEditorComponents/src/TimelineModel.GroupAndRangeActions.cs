@@ -55,7 +55,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // A clip that is not selected itself is still pulled in when its
                             // nonzero group id is in the list from FindGroup, so a group touched
                             // by the selection joins as a whole.
-                            if (group != 0u && arrayList.Contains(group))
+                            if (group != UNGROUPCLIP && arrayList.Contains(group))
                             {
                                 flag = true;
                             }
@@ -111,7 +111,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             item.trackIndex = num;
                             _selectAllClip.Add(item);
                             uint group = track.GetGroup(num2);
-                            if (group == 0u)
+                            if (group == UNGROUPCLIP)
                             {
                                 // Every ungrouped selected clip adds its own 0, duplicates
                                 // included, while a nonzero id is added only once. The count is

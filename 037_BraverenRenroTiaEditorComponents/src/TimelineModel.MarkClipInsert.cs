@@ -450,10 +450,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // the speed is kept. Cancelling the dialog aborts the insert.
                 bool onlyAlignIn = (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignIn) != 0 &&
                     (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignOut) == 0 &&
-                    (int)parm.EnabledSubOptions == 0;
+                    parm.EnabledSubOptions == MarkInsertOptionsAlignSubOptionsEnum.None;
                 bool onlyAlignOut = (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignOut) != 0 &&
                     (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignIn) == 0 &&
-                    (int)parm.EnabledSubOptions == 0;
+                    parm.EnabledSubOptions == MarkInsertOptionsAlignSubOptionsEnum.None;
                 if (!onlyAlignIn && !onlyAlignOut && false == parm.ShowWindow())
                 {
                     return EditActionResultBase.ErrorResult;
@@ -597,10 +597,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 bool onlyAlignIn = (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignIn) != 0 &&
                     (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignOut) == 0 &&
-                    (int)parm.EnabledSubOptions == 0;
+                    parm.EnabledSubOptions == MarkInsertOptionsAlignSubOptionsEnum.None;
                 bool onlyAlignOut = (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignOut) != 0 &&
                     (parm.EnalbedAlignOption & MarkInsertOptionsEnum.AlignIn) == 0 &&
-                    (int)parm.EnabledSubOptions == 0;
+                    parm.EnabledSubOptions == MarkInsertOptionsAlignSubOptionsEnum.None;
                 if (!onlyAlignIn && !onlyAlignOut && false == parm.ShowWindow())
                 {
                     return EditActionResultBase.ErrorResult;
