@@ -395,8 +395,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (Track != null)
             {
-                bool flag = Track.IsRippleTrim(this.ClipIndex);
-                return flag;
+                return Track.IsRippleTrim(this.ClipIndex);
             }
             return false;
         }

@@ -1379,13 +1379,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
     private bool IsMousePointingToLeftTrimTrans(MouseEventArgs e, out bool bAdjustFade)
     {
-      bool bResult = IsMousePointingToTrimTrans(e, true, out bAdjustFade);
-      return bResult;
+      return IsMousePointingToTrimTrans(e, true, out bAdjustFade);
     }
     private bool IsMousePointingToRightTrimTrans(MouseEventArgs e, out bool bAdjustFade)
     {
-      bool bResult = IsMousePointingToTrimTrans(e, false, out bAdjustFade);
-      return bResult;
+      return IsMousePointingToTrimTrans(e, false, out bAdjustFade);
     }
 
     private bool IsMousePointingToTrimTrans(MouseEventArgs e, bool leftTrimTrans, out bool bAdjustFade)
@@ -4265,7 +4263,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         return null;
 
       if (type.IsAssignableFrom(htr.VisualHit.GetType()))
-        return htr.VisualHit as DependencyObject;
+        return htr.VisualHit;
 
       return VisualTree.FindAssignableParent(htr.VisualHit, type) as DependencyObject;
     }

@@ -57,7 +57,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public void Clear()
         {
-            Array.Clear((Array)Buf, 0, Buf.Length);
+            Array.Clear(Buf, 0, Buf.Length);
         }
 
         public int Width { get { return _width; } }

@@ -174,7 +174,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public static readonly DependencyProperty IsScrubbingProperty =
             DependencyProperty.Register("IsScrubbing", typeof(bool), typeof(ChapterTrackViewCustomPanel),
-            new FrameworkPropertyMetadata((bool)false,
+            new FrameworkPropertyMetadata(false,
                 (FrameworkPropertyMetadataOptions.None), null));
         #endregion
 

@@ -161,7 +161,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public bool GetRGBFromSourceImg(double x, double y,ref int rgb)
         {
-            return (userControl as ColorGradeControl).GetRGBFromSource(x, y, ref rgb);
+            return userControl.GetRGBFromSource(x, y, ref rgb);
         }
         void InitTimelineModel()
         {
@@ -188,11 +188,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // Both the scope selection and its visibility require the video scope to be redrawn.
             if (e.PropertyName == "VideoScopeSelectChange")
             {
-                (userControl as ColorGradeControl).RenderVideoScope();
+                userControl.RenderVideoScope();
             }
             else if(e.PropertyName == "IsShowVideoScope")
             {
-                (userControl as ColorGradeControl).RenderVideoScope();
+                userControl.RenderVideoScope();
             }
         }
         public bool IsColorSelect
@@ -245,7 +245,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     // change see the current white balance value.
                     WhiteBalanceValue = args.Value;
                     IsColorBasicWhiteBalance = true;
-                    (userControl as ColorGradeControl).WhiteBalanceSelector();
+                    userControl.WhiteBalanceSelector();
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     HSLValue = args.Value;
                     EffectPropertyModel = sender as IEffectPropertyModel;
                     IsHSLAdjust = true;
-                    (userControl as ColorGradeControl).HSLColorSelector();
+                    userControl.HSLColorSelector();
                 }
             }
         }

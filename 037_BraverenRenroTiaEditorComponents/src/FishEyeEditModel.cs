@@ -679,7 +679,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             else if(_uiDispatcher.CheckAccess())
                 OnDocumentChangedUIThread(changedArgs);
             else
-                (_uiDispatcher as Dispatcher).BeginInvoke(DispatcherPriority.Send, new Action<DocumentChangedEventArgs>(OnDocumentChangedUIThread), changedArgs);
+                _uiDispatcher.BeginInvoke(DispatcherPriority.Send, new Action<DocumentChangedEventArgs>(OnDocumentChangedUIThread), changedArgs);
         }
 
         private void OnDocumentChangedUIThread(DocumentChangedEventArgs changedArgs)

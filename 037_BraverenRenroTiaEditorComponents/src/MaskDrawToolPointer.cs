@@ -421,8 +421,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                             // The final AddPoint reports whether the stroke is usable. The
                             // temporary graph is removed either way, and only a usable stroke's
                             // boundary is merged.
-                            bool ret = this._freehand.AddPoint(point, true);
-                            if(ret)
+                            if(this._freehand.AddPoint(point, true))
                             {
                                 canvas.RemoveGraphics(this._freehand);
                                 MultiPolygon.AddGraphics(this._freehand.ActualBoundaryPointList);

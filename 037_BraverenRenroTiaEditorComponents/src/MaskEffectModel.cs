@@ -1347,8 +1347,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             GraphCalculate_SegmentationTrack_DestroyTrackingManager(tracker);
-            byte[] arr = GraphFaceHelper.ListByteToPackage(res, _MaskEditorModel.FrameLength);
-            return arr;
+            return GraphFaceHelper.ListByteToPackage(res, _MaskEditorModel.FrameLength);
         }
 
         byte[] SegmentationTrack_GetFrameResult(IntPtr ptr, IBasePlayerModel _M_Player, MTime position, MTime vedioPos, ref uint displayTickCount, int nWidth, int nHeight, int nPitch, int sensitivity, int trackAlgorithm)
@@ -1673,8 +1672,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             pw.ShowDialog();
             motionParseThrad.Join();
             GraphCalculate_FaceTrack_DestroyTrackingManager(FaceTracker);
-            byte[] arr = GraphFaceHelper.ListByteToPackage(res, _MaskEditorModel.FrameLength);
-            return arr;
+            return GraphFaceHelper.ListByteToPackage(res, _MaskEditorModel.FrameLength);
         }
 
         private byte[] FaceTrack_GetFrameResult(IntPtr ptr, IBasePlayerModel _M_Player, MTime position, MTime vedioPos, ref uint displayTickCount, IOperatorProperty clipPropertyIOP = null)

@@ -301,8 +301,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public Size GetPreviewContentSize()
         {
-            var result = new Size(MaskCanvas.PreviewView.PreviewUIElementWidth, MaskCanvas.PreviewView.PreviewUIElementHeight);
-            return result;
+            return new Size(MaskCanvas.PreviewView.PreviewUIElementWidth, MaskCanvas.PreviewView.PreviewUIElementHeight);
         }
 
         public void CalcRadiusPercentList(

@@ -2546,8 +2546,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             GraphCalculate_MaskTools_SurroundFeather(height, width, 5, paramList.ToArray(), _pFeatherData.Buf, isFilled, 0, 0, null);
 
             int pitch = width * 4;
-            var bs = BitmapSource.Create(width, height, 96, 96, PixelFormats.Bgra32, null, _pFeatherData.Buf, pitch);
-            return bs;
+            return BitmapSource.Create(width, height, 96, 96, PixelFormats.Bgra32, null, _pFeatherData.Buf, pitch);
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 AddNestedView(view);
                 // Wave scrub zoom is turned off whenever the inlay view exists.
                 InlayView = view;
-                (GenericPreviewModel as IPreviewMediaPlayerModel).EnableWavePreviewScrubZoom = false;
+                GenericPreviewModel.EnableWavePreviewScrubZoom = false;
             }
 
             view = ModelViewManager.GetView(GenericPreviewModel, new MvViewHint(MvExpertLevel.Normal, "Timeline"));

@@ -112,7 +112,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             UpdateFloatWindowOwner(_maskEditorView, FloatWindowOwner);
             UpdateFloatWindowOwner(_libView as IView, FloatWindowOwner);
             UpdateFloatWindowOwner(_titleEditorView, FloatWindowOwner);
-            ((MovieEditorTabControl)userControl).UnDockClick += OnUndockClick;
+            userControl.UnDockClick += OnUndockClick;
             userControl.swapButton.Click += OnSwapButton_Click;
 
             var settings = Braveren.AppFramework.PublicInterface.Get<Braveren.AppFramework.ISettings>();
@@ -154,7 +154,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public override void Shutdown()
         {
-            ((MovieEditorTabControl) userControl).UnDockClick -= OnUndockClick;
+            userControl.UnDockClick -= OnUndockClick;
             userControl.swapButton.Click -= OnSwapButton_Click;
             (_maskEditorView as IFloatView).PropertyChanging -= OnViewPropertyChanging;
             (_titleEditorView as IFloatView).PropertyChanging -= OnViewPropertyChanging;

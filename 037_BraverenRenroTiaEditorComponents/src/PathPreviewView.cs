@@ -41,8 +41,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             // Create transport view
-            ITransportModel transport = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
-            IBasePlayerModel player = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Player;
+            ITransportModel transport = GenericPreviewModel.M_Transport;
+            IBasePlayerModel player = GenericPreviewModel.M_Player;
             _playerModel = player;
             IView playerView = ModelViewManager.GetView(player, this.MvViewHint);
             if (playerView != null)

@@ -949,14 +949,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // For a DVD menu, the type of its page renderer is reported instead of the menu's
                 // own type. A missing renderer gives null.
                 if (data == null || data.ObjectID == null || data.ObjectID.IsInvalid())
-                    return (ObjectType?)null;
+                    return null;
 
                 var objSnapshot = data.Document.GetObject(data.ObjectID);
                 if (objSnapshot.Is<IDVDMenu>())
                 {
                     var dvdMenu = objSnapshot.As<IDVDMenu>();
                     if (dvdMenu.PageRendererId == null || dvdMenu.PageRendererId.IsInvalid())
-                        return (ObjectType?)null;
+                        return null;
 
                     objSnapshot = data.Document.GetObject(dvdMenu.PageRendererId);
                 }
@@ -964,7 +964,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return (ObjectType?)objSnapshot.ObjectType;
             }
 
-            return (ObjectType?)null;
+            return null;
         }
         public bool IsOpenTitler(uint trackIndex, uint clipIndex, ID effectID, string hint)
         {

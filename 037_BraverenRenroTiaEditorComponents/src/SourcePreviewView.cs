@@ -73,7 +73,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 InlayView = inlayView;
                 // disable wave scrub zoom in the editor
                 // We don't want wave popup to show in source and timeline editors
-                ((IPreviewMediaPlayerModel)GenericPreviewModel).EnableWavePreviewScrubZoom = false;
+                GenericPreviewModel.EnableWavePreviewScrubZoom = false;
 
                 // Set to drag to timeline and insert to timeline
 
@@ -240,7 +240,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             get
             {
                 // Computed from the model. The inherited setter's stored value is not used here.
-                return ((IPreviewMediaPlayerModel)this.GenericPreviewModel).IsAssetLoaded;
+                return this.GenericPreviewModel.IsAssetLoaded;
             }
         }
         #endregion

@@ -69,7 +69,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             // Without a transport model no transport buttons are created and TransportView stays
             // null.
-            var transportModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
+            var transportModel = GenericPreviewModel.M_Transport;
             var _pixieHandler = PublicInterface.Get<IPixieHandler>();
 
             if (transportModel != null)

@@ -233,8 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
             }
             doc.AppendChild(property);           
-            string res = doc.InnerXml;
-            return res;
+            return doc.InnerXml;
         }
         private string doBrowse()
         {

@@ -281,8 +281,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             MRect Rect1 = new MRect();
             MRect Rect2 = new MRect();
-            bool isHeighter = isHighDef;
-            if (isHeighter)
+            if (isHighDef)
             {
                 double width = fixedWidth;
                 // Despite its name this is the width/height ratio of the base frame, e.g. 640/480

@@ -741,7 +741,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			if (cmd == null)
 				return false;
 
-			cmd.SetEditMode((SequenceEditMode)SequenceEditMode.SEQ_EDIT_MODE_EFFECTS);
+			cmd.SetEditMode(SequenceEditMode.SEQ_EDIT_MODE_EFFECTS);
 			cmd.SetSequence(_seq.ObjectId);
 			cmd.TrackIndex = _trackIndex;
 			cmd.ClipIndex = _clipIndex;

@@ -402,7 +402,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.UsePosition = false;
             command.Opposite = Opposite;
             command.TransIn = transIn;
-            command.SetEditMode((SequenceEditMode)SequenceEditMode);
+            command.SetEditMode(SequenceEditMode);
             command.SetSequence(Sequence.ObjectId);
             command.SnapFrames = MagneticFrames;
             command.IsOverlap = (_projectSettingsInspectorControlPanelModel != null) ? _projectSettingsInspectorControlPanelModel.IsOverLapOrMaintainTimeline : false;

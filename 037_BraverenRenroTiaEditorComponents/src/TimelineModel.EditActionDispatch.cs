@@ -46,12 +46,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
          // The action only proceeds when the clipboard holds the application's own clipboard
          // object format. Any other clipboard content, or an empty clipboard, gives the error
          // result.
-         if ((data == null) || (!(data is IDataObject)) || (!(data as IDataObject).GetDataPresent(DragDropFormats.Braveren_PinnacleServices_IClipboardObject)))
+         if ((data == null) || (!(data is IDataObject)) || (!data.GetDataPresent(DragDropFormats.Braveren_PinnacleServices_IClipboardObject)))
             return editActionResult;
          command.SetSequence(GetSequence());
          command.SetEditMode(EditMode);
 
-         command.Clipboard = DataObjectHelper.GetData(data as IDataObject,
+         command.Clipboard = DataObjectHelper.GetData(data,
                                                       DragDropFormats.Braveren_PinnacleServices_IClipboardObject) as IClipboardObject;
          command.TrackIndex = editActionParameterPasteInput.TrackIndex;
          command.ClipIndex = editActionParameterPasteInput.ClipIndex;

@@ -429,16 +429,16 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 IMovieEditorModel mvmodel = FindParentModel(typeof(IMovieEditorModel)) as IMovieEditorModel;
                 
                 //set require adjust start point, after refresh the binding value will be false
-                if(e.IsTitle && (mvmodel as IMovieEditorModel)!=null && (mvmodel as IMovieEditorModel).TimelinePreviewModel!=null
-                   && (mvmodel as IMovieEditorModel).TimelinePreviewModel.TitlePlayerModel!=null && 
-                   (mvmodel as IMovieEditorModel).NeedAdjustTitleScrubberTime)
+                if(e.IsTitle && mvmodel!=null && mvmodel.TimelinePreviewModel!=null
+                   && mvmodel.TimelinePreviewModel.TitlePlayerModel!=null && 
+                   mvmodel.NeedAdjustTitleScrubberTime)
                 {
                     pos = (MTime)track.GetClipTime(e.ClipIndex, 1);
                 }
 
                 //need to set NeedAdjustTitleScrubberTime seperately because above if wont run for regular title obj
                 if (mvmodel != null)
-                    (mvmodel as IMovieEditorModel).NeedAdjustTitleScrubberTime = false;
+                    mvmodel.NeedAdjustTitleScrubberTime = false;
 
 				if (!IsAutoScrolling)
 				{

@@ -75,9 +75,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             // that order.
             base.CreateChildViews();
 
-            var transportModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
+            var transportModel = GenericPreviewModel.M_Transport;
 
-            var playerModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Player;
+            var playerModel = GenericPreviewModel.M_Player;
 
             IView playerView = ModelViewManager.GetView(playerModel, MvViewHint);
             if (playerView != null)
@@ -147,8 +147,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         private void UpdateOnFullScreenChanged()
         {
-            var basePlayerModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Player;
-            var transportModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
+            var basePlayerModel = GenericPreviewModel.M_Player;
+            var transportModel = GenericPreviewModel.M_Transport;
 
             if (transportModel == null || basePlayerModel == null)
             {

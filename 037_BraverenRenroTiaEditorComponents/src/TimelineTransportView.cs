@@ -63,7 +63,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         public override void CreateChildViews()
         {
-            var transportModel = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
+            var transportModel = GenericPreviewModel.M_Transport;
             var _pixieHandler = PublicInterface.Get<IPixieHandler>();
 
             if (transportModel != null)
@@ -131,7 +131,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 {
                     // On a model change the transport child is given the new model's transport and
                     // the buttons are recomputed for its trim state.
-                    TransportView.Model = ((IPreviewMediaPlayerModel)GenericPreviewModel).M_Transport;
+                    TransportView.Model = GenericPreviewModel.M_Transport;
                     ReinitTransportButtons();
                 }
             }

@@ -417,7 +417,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (_userControl != null)
             {
                 offect += _userControl.GetGridHeight();
-                (_userControl.PART_scrollViewer as ScrollViewer).ScrollToVerticalOffset(offect);
+                _userControl.PART_scrollViewer.ScrollToVerticalOffset(offect);
             }
         }
         #endregion
