@@ -171,12 +171,12 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     case HitResult.Handle:
                         DrawCanvas.SelectGraph(result.GraphIndex);
 
-                        int num = result.HitHandleNumber;
+                        int handleNumber = result.HitHandleNumber;
                         // Handle 0 or below leaves the previous _handelNumber unchanged and does
                         // not capture the mouse.
-                        if (num > 0)
+                        if (handleNumber > 0)
                         {
-                            _handelNumber = num;
+                            _handelNumber = handleNumber;
                             DrawCanvas.CaptureMouse();
                             break;
                         }

@@ -35,45 +35,45 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
             IEditActionResult result = EditActionResultBase.SuccessResult;
             ArrayList arrayList = FindGroup();
-            uint num = 0u;
-            for (uint num2 = 0u; num2 < TrackStructure.Count; num2++)
+            uint groupId = 0u;
+            for (uint trackIndex = 0u; trackIndex < TrackStructure.Count; trackIndex++)
             {
-                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(num2);
+                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(trackIndex);
                 if (track != null)
                 {
                     uint trackLength = track.GetTrackLength();
-                    for (uint num3 = 0u; num3 < trackLength; num3++)
+                    for (uint clipIndex = 0u; clipIndex < trackLength; clipIndex++)
                     {
-                        bool flag = false;
-                        if (track.IsGroupSelected(num3))
+                        bool joinsGroup = false;
+                        if (track.IsGroupSelected(clipIndex))
                         {
-                            flag = true;
+                            joinsGroup = true;
                         }
                         else
                         {
-                            uint group = track.GetGroup(num3);
+                            uint group = track.GetGroup(clipIndex);
                             // A clip that is not selected itself is still pulled in when its
                             // nonzero group id is in the list from FindGroup, so a group touched
                             // by the selection joins as a whole.
                             if (group != UNGROUPCLIP && arrayList.Contains(group))
                             {
-                                flag = true;
+                                joinsGroup = true;
                             }
                         }
-                        if (flag)
+                        if (joinsGroup)
                         {
-                            if (num == 0u)
+                            if (groupId == 0u)
                             {
                                 // The first matching clip is regrouped with id 0, and the id it
                                 // reports afterwards becomes the shared id for every later match,
                                 // so all matched clips on all tracks end up in one group. If that
                                 // clip still reports 0, the next match takes this branch again.
-                                track.ModifyGroup(num3, 1, 0u);
-                                num = track.GetGroup(num3);
+                                track.ModifyGroup(clipIndex, 1, 0u);
+                                groupId = track.GetGroup(clipIndex);
                             }
                             else
                             {
-                                track.ModifyGroup(num3, 1, num);
+                                track.ModifyGroup(clipIndex, 1, groupId);
                             }
                         }
                     }
@@ -96,21 +96,21 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return;
             }
-            for (uint num = 0u; num < TrackStructure.Count; num++)
+            for (uint trackIndex = 0u; trackIndex < TrackStructure.Count; trackIndex++)
             {
-                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(num);
+                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(trackIndex);
                 if (track != null)
                 {
                     uint trackLength = track.GetTrackLength();
-                    for (uint num2 = 0u; num2 < trackLength; num2++)
+                    for (uint clipIndex = 0u; clipIndex < trackLength; clipIndex++)
                     {
-                        if (track.IsGroupSelected(num2))
+                        if (track.IsGroupSelected(clipIndex))
                         {
                             ClipInfo item = default(ClipInfo);
-                            item.clipIndex = num2;
-                            item.trackIndex = num;
+                            item.clipIndex = clipIndex;
+                            item.trackIndex = trackIndex;
                             _selectAllClip.Add(item);
-                            uint group = track.GetGroup(num2);
+                            uint group = track.GetGroup(clipIndex);
                             if (group == UNGROUPCLIP)
                             {
                                 // Every ungrouped selected clip adds its own 0, duplicates
@@ -149,8 +149,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IEditActionResult result = EditActionResultBase.ErrorResult;
             // Reads the cached list without refreshing it, so the result is true for zero or one
             // selected clip as of the last GetMultipleGroup call.
-            int num = ((_selectAllClip.Count <= 1) ? 1 : 0);
-            result.CanDo = num != 0;
+            int visible = ((_selectAllClip.Count <= 1) ? 1 : 0);
+            result.CanDo = visible != 0;
             return result;
         }
         private IEditActionResult DoEditAction_IsGroupVisible(EditActionType actionType, EditActionParameterBase parameter, bool testOnly)
@@ -195,7 +195,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 // one group with no loose clips. A single loose clip gives [0] and stays hidden.
                 if (value == 1)
                 {
-                    if (!_arrayGroup.Contains(0u))
+                    if (!_arrayGroup.Contains(UNGROUPCLIP))
                         result.CanDo = true;
                 }
             }
@@ -208,19 +208,19 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 return EditActionResultBase.SuccessResult;
             }
             IEditActionResult successResult = EditActionResultBase.SuccessResult;
-            for (uint num = 0u; num < TrackStructure.Count; num++)
+            for (uint trackIndex = 0u; trackIndex < TrackStructure.Count; trackIndex++)
             {
-                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(num);
+                Braveren.TaltaNia.ITrack track = Sequence.GetTrack(trackIndex);
                 if (track != null)
                 {
                     uint trackLength = track.GetTrackLength();
-                    for (uint num2 = 0u; num2 < trackLength; num2++)
+                    for (uint clipIndex = 0u; clipIndex < trackLength; clipIndex++)
                     {
-                        if (track.IsGroupSelected(num2))
+                        if (track.IsGroupSelected(clipIndex))
                         {
                             // Group id 0 is what the visibility checks treat as ungrouped. Clips
                             // of the same group that are not selected keep their id.
-                            track.ModifyGroup(num2, 0, 0u);
+                            track.ModifyGroup(clipIndex, 0, 0u);
                         }
                     }
                 }

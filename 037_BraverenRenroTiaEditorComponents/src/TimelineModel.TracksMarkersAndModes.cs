@@ -309,13 +309,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 }
 
                 string trackName = Sequence.GetTrackName(i);
-                uint num = 0;
+                uint clipCount = 0;
                 ITrack trackExtension = Sequence.GetTrack(i);
                 Guid assetGuid = Guid.Empty;
                 if (trackExtension != null)
                 {
-                    num = trackExtension.GetClipCount();
-                    for (uint j = 0; j < num; j++)
+                    clipCount = trackExtension.GetClipCount();
+                    for (uint j = 0; j < clipCount; j++)
                     {
                         IBaseClip clip = trackExtension.GetClip(j);
 

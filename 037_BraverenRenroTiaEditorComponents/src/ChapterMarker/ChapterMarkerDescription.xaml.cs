@@ -188,48 +188,48 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents.ChapterMarker
         //点击向前按钮,将名称，描述，时间更新到编辑框中
         private void ForwardClick(object sender, RoutedEventArgs e)
         {
-            Int32 num = 0;
+            Int32 chapterIndex = 0;
             // Finds the current chapter by name. With duplicate names the first match at or after
-            // SelectIndex wins; with no match num ends at Count, so nothing moves.
-            for (num = 0; num < _model.ChapterList.Count; num++)
+            // SelectIndex wins; with no match chapterIndex ends at Count, so nothing moves.
+            for (chapterIndex = 0; chapterIndex < _model.ChapterList.Count; chapterIndex++)
             {
-                if (num >= SelectIndex && _model.ChapterList[num].ChapterName == _ChapterName)
+                if (chapterIndex >= SelectIndex && _model.ChapterList[chapterIndex].ChapterName == _ChapterName)
                 { 
                     break; 
                 }
 
             }
-            if (num > 0 && num < _model.ChapterList.Count)
+            if (chapterIndex > 0 && chapterIndex < _model.ChapterList.Count)
             {
                 // SelectIndex is set first because the ChapterName and Description setters write
                 // into ChapterList[SelectIndex]; in the other order the chapter being left would
                 // be renamed.
-                SelectIndex = num - 1;
-                ChapterName = _model.ChapterList[num - 1].ChapterName;
-                Description = _model.ChapterList[num - 1].Description;
-                StartTime = _model.ChapterList[num - 1].StartTime;
+                SelectIndex = chapterIndex - 1;
+                ChapterName = _model.ChapterList[chapterIndex - 1].ChapterName;
+                Description = _model.ChapterList[chapterIndex - 1].Description;
+                StartTime = _model.ChapterList[chapterIndex - 1].StartTime;
             }
         }
 
         //点击向后按钮，将名称，描述，时间更新到编辑框中
         private void AfterwardClick(object sender, RoutedEventArgs e)
         {
-            Int32 num = 0;
-            for (num = 0; num < _model.ChapterList.Count; num++)
+            Int32 chapterIndex = 0;
+            for (chapterIndex = 0; chapterIndex < _model.ChapterList.Count; chapterIndex++)
             {
-                if (num >= SelectIndex && _model.ChapterList[num].ChapterName == _ChapterName)
+                if (chapterIndex >= SelectIndex && _model.ChapterList[chapterIndex].ChapterName == _ChapterName)
                 {
                     break;
                 }
             }
             // This is also false for an empty list, where Count - 1 is -1, and on the last
             // chapter.
-            if (num < _model.ChapterList.Count - 1)
+            if (chapterIndex < _model.ChapterList.Count - 1)
             {
-                SelectIndex = num + 1;
-                ChapterName = _model.ChapterList[num + 1].ChapterName;
-                Description = _model.ChapterList[num + 1].Description;
-                StartTime = _model.ChapterList[num + 1].StartTime;
+                SelectIndex = chapterIndex + 1;
+                ChapterName = _model.ChapterList[chapterIndex + 1].ChapterName;
+                Description = _model.ChapterList[chapterIndex + 1].Description;
+                StartTime = _model.ChapterList[chapterIndex + 1].StartTime;
             }
         }
         //将Model 传值出去
