@@ -612,7 +612,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 selectPa = parentOfMask.ID;
             }
             //		07 December 2012	Keyframe drag to another keyframe item will seek to that positon, but
-            //							when grab the drag item, it will select the destination item, added for bug#202068
+            //							when grab the drag item, it will select the destination item
             if (!item.IsSelected)
                 curveModel.ClearKeyframeSelect();
             _dragItem = item;

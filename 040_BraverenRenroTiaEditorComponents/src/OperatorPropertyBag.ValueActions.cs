@@ -308,7 +308,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             if (BagItem.PropertyLocking != null && BagItem.PropertyLocking.IsLocked)
             {
-                // XPD[21712]: The ratio shouldn't be recalculated everytime a slider value changes, it could create deviation/drift.
+                // The ratio shouldn't be recalculated everytime a slider value changes, it could create deviation/drift.
                 double ratio = BagItem.PropertyLocking.lockRatio;
 
                 // Adpat the ratio depending on the bag which triggered the slider move.
@@ -480,7 +480,6 @@ namespace Braveren.RenroTia.EditorComponents.Util
         #region
         private bool CheckLockedValueRange(ValuePropertyBase BagItem, double lockRatio, List<OperatorInterpolationAction> _actions)
         {
-            //jira:XPD-21557
             //check user selected one of the locked params:
             bool modified = false;
             var BagItemObject = BagItem;
@@ -615,7 +614,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // ratio; e.g. min 0, master 10, ratio 2 gives 5.
                 double masterShiftedValue = (master as ValuePropertyDouble).Value - minRange;
                 newVaule = (masterShiftedValue / lockRatio) + minRange;
-                //XPD #19222: we need to use the invariant culture here, otherwise text like "3,845" will be created for 3.845
+                //we need to use the invariant culture here, otherwise text like "3,845" will be created for 3.845
                 str = newVaule.ToString(CultureInfo.InvariantCulture);
             }
 
