@@ -249,7 +249,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // With no selected text input, keys are ignored even in edit mode.
             if (ModeManager.Adapter.Titler.GetSelectedInputId() == -1)
             {
-                //    This was getting triggered when off title (PDS-6112)
+                //    This was getting triggered when off title
                 ResDebug.wPrintf(RD.User, RD.Info, "text mode: key down ignored, no input selected\n");
                 return;
             }

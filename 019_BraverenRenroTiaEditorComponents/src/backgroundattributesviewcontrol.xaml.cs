@@ -361,12 +361,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     _previewModel.Initialize(new MVCInfo());
 
                     if (_previewModel.M_Player != null)
-                        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Inlay; // No mouse interactivity, no scrubbing, etc. TT 27543
+                        _previewModel.M_Player.PlaybackDisplayMode = PlaybackDisplayMode.PS_Inlay; // No mouse interactivity, no scrubbing, etc.
                 }
 
                 IObjectSnapshot snapshot = _backgroundModel.Document.GetObject(_backgroundModel.ClipID);
 
-                // Set the background clip and duration (TT 24543)
+                // Set the background clip and duration
                 if (snapshot != null && snapshot.Is<IBaseClip>())
                 {
                     IBaseClip baseClip = snapshot.As<IBaseClip>();
@@ -379,7 +379,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         isStill ? new MTime(0.0) : _backgroundModel.MarkIn);
 
                     if (_previewModel.M_Player != null)
-                        _previewModel.M_Player.EnableDoubleClick = false; // No mouse interactivity, no scrubbing, etc. TT 27543
+                        _previewModel.M_Player.EnableDoubleClick = false; // No mouse interactivity, no scrubbing, etc.
 
                     _previewModel.StartPos = new MTime(0.0);
 
