@@ -166,7 +166,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // Resets any effect display mode left from the previous item before the new item
                 // is set.
                 if (_preview.TransportModel.Player != null)
-                    _preview.PlayerModel.PlaybackDisplayMode = 0;
+                    _preview.PlayerModel.PlaybackDisplayMode = PlaybackDisplayMode.PS_Default;
 
                 IDbObject dataRecord = _preview.PreviewedItem as IDbObject;
                 // Compares the outgoing item's playability with the current item's; the transport

@@ -887,7 +887,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     }
                     if (res is InputValueproperty)
                     {
-                        (res as InputValueproperty).AllowedMedia = (DropZoneControlMedia)0;
+                        (res as InputValueproperty).AllowedMedia = DropZoneControlMedia.None;
                         if (strInput.ToLower().Contains("video"))
                         {
                             (res as InputValueproperty).AllowedMedia |= DropZoneControlMedia.Video;

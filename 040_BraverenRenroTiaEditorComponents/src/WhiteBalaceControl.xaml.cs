@@ -107,7 +107,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             ColorEyeDropper eyedropper = sender as ColorEyeDropper;
             // Acts only when the eyedropper reports state 0. Other property changes and other
             // states are ignored.
-            if (_value == null || eyedropper == null || eyedropper.EyeDropperState != 0)
+            if (_value == null || eyedropper == null || eyedropper.EyeDropperState != ColorEyeDropperState.Released)
                 return;
 
             // pick the color
