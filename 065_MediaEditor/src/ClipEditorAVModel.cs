@@ -659,7 +659,7 @@ namespace MediaEditor
                 else if (Source != null)
                     settingsInfo.SourceCategory = Source.As<ICategories>().Categories;
                 else
-                    settingsInfo.SourceCategory = 0;
+                    settingsInfo.SourceCategory = SourceCategories.None;
                 settingsInfo.Position = M_Transport.Position;
 
 

@@ -2647,7 +2647,7 @@ namespace MediaEditor
                     M_EffectLib.ItemDisplayOptions = ItemDisplayOptions.ShowDisplayNameAsTooltip;
                     M_EffectLib.SortKey = BrowserSortKey.None;
                     M_EffectLib.CurrentViewFilter.MediaTypeMask = new AssetTypeSet(AssetDbHelper.GetTypeId(EffectCompositionModel.AssetTypeString));
-                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = 0;
+                    M_EffectLib.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
                 }
                 M_EffectLib.IsUpdateViewEnabled = true;
                 M_EffectLib.UpdateDbViewImmediate();
