@@ -649,7 +649,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (parent != null)
                 {
                     bIsStill = true;
-                    ITrack track = (parent as IQueryInterface).As<ITrack>();
+                    ITrack track = parent.As<ITrack>();
 
                     if (track != null)
                     {
@@ -692,7 +692,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 return rtn;
             }
-            IBaseClip clip = (clipObj as IQueryInterface).As<IBaseClip>();
+            IBaseClip clip = clipObj.As<IBaseClip>();
             if (clip == null)
             {
                 return rtn;
@@ -830,7 +830,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     snapshot = _document.GetObject(_ObjectInDocument.AllObjects[1]);
                     if (snapshot != null)
                     {
-                        if ((snapshot as IQueryInterface).Is<IInputList>() || (snapshot as IQueryInterface).Is<ITrack>())
+                        if (snapshot.Is<IInputList>() || snapshot.Is<ITrack>())
                         {
                             iParent = snapshot;
                         }
@@ -842,7 +842,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     && !_ObjectInDocument.AllObjects[2].IsInvalid())
                 {
                     snapshot = _document.GetObject(_ObjectInDocument.AllObjects[2]);
-                    if (snapshot != null && (snapshot as IQueryInterface).Is<ISequence>())
+                    if (snapshot != null && snapshot.Is<ISequence>())
                     {
                         sequenceObject = snapshot;
                     }
@@ -911,9 +911,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 if (clip != null)
                 {
                     dur = clip.ClipDuration;
-                    if (parent != null && (parent as IQueryInterface).Is<ITrack>())
+                    if (parent != null && parent.Is<ITrack>())
                     {
-                        ITrack track = (parent as IQueryInterface).As<ITrack>();
+                        ITrack track = parent.As<ITrack>();
 
                         // In whole-track mode the slider covers the sum of all mark-in to mark-out
                         // spans and starts at zero. Otherwise it covers only this clip's span on
@@ -990,13 +990,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // container's context applies.
                     if (parent != null && cat.Categories != SourceCategories.Audio)
                     {
-                        if ((parent as IQueryInterface).Is<IInputList>())
+                        if (parent.Is<IInputList>())
                         {
                             (_previewModel as IPreviewEWPInputPlayerModel).SetEWPInput(parent, clip, Position);
                         }
-                        else if ((parent as IQueryInterface).Is<ITrack>())
+                        else if (parent.Is<ITrack>())
                         {
-                            _previewModel.SetClip((parent as IQueryInterface).As<ITrack>(), clip, Position, bEntireTrackToPlay);
+                            _previewModel.SetClip(parent.As<ITrack>(), clip, Position, bEntireTrackToPlay);
                         }
                     }
                     else
@@ -1038,11 +1038,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 GetClip(out clip, out cat, out parent);
                 if (parent != null)
                 {
-                    if ((parent as IQueryInterface).Is<IInputList>())
+                    if (parent.Is<IInputList>())
                     {
                         (_previewModel as IPreviewEWPInputPlayerModel).SetEWPInput(null, null, Position);
                     }
-                    else if ((parent as IQueryInterface).Is<ITrack>())
+                    else if (parent.Is<ITrack>())
                     {
                         _previewModel.SetClip(null, null, Position);
                     }
@@ -1081,9 +1081,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
 
             MTime dur = clip.ClipDuration;
-            if (parent != null && (parent as IQueryInterface).Is<ITrack>())
+            if (parent != null && parent.Is<ITrack>())
             {
-                ITrack track = (parent as IQueryInterface).As<ITrack>();
+                ITrack track = parent.As<ITrack>();
 
                 if (_bEntireTrackToPlay)
                 {
@@ -1113,7 +1113,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 markIn = new MTime(0.0);
             // This is the inverse of the mapping in PositionChanged. A slider value of 0.25 on a 4
             // s span with markIn = 2 s gives 2 + 4 * 0.25 = 3 s.
-            MTime pos = (_bEntireTrackToPlay ? new MTime(0.0) : markIn) + (MTime)dur * ((MTime)e.NewValue);
+            MTime pos = (_bEntireTrackToPlay ? new MTime(0.0) : markIn) + dur * ((MTime)e.NewValue);
             // Only write a changed position, so the PositionChanged callback setting the slider
             // does not start an endless slider/position loop.
             if (Position != pos)
@@ -1265,19 +1265,19 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 GetClip(out clip, out cat, out parent);
                 if (clip != null && parent != null)
                 {
-                    if ((parent as IQueryInterface).Is<IInputList>())
+                    if (parent.Is<IInputList>())
                     {
                         (_previewModel as IPreviewEWPInputPlayerModel).SetEWPInput(parent, clip, Position);
                     }
-                    else if ((parent as IQueryInterface).Is<ITrack>())
+                    else if (parent.Is<ITrack>())
                     {
-                        _previewModel.SetClip((parent as IQueryInterface).As<ITrack>(), clip, Position);
+                        _previewModel.SetClip(parent.As<ITrack>(), clip, Position);
                     }
                     bIsPlayerTemporary = true;
                 }
             }
             IImageSource image = _previewModel.M_Player.Clip != null
-                && _previewModel.M_Player.Clip.Valid ? (_previewModel.M_Player.Clip as IQueryInterface).As<IImageSource>() : null;
+                && _previewModel.M_Player.Clip.Valid ? _previewModel.M_Player.Clip.As<IImageSource>() : null;
             if (image != null)
             {
                 _thumbnailElement.Position = Position;
@@ -1482,13 +1482,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
                             IObjectSnapshot root = doc.GetObject(doc.RootObjectId);
                             if (root != null)
                             {
-                                IEffectCollection ec = (root as IQueryInterface).As<IEffectCollection>();
+                                IEffectCollection ec = root.As<IEffectCollection>();
                                 if (ec != null)
                                 {
                                     List<IOperatorProperty> ldv = new List<IOperatorProperty>();
                                     foreach (IEffect dv in ec)
                                     {
-                                        IAccessProperty iap = (dv as IQueryInterface).As<IAccessProperty>();
+                                        IAccessProperty iap = dv.As<IAccessProperty>();
                                         if (iap != null)
                                         {
                                             IOperatorProperty fp = iap.GetProperty(SourceCategories.Video);
@@ -1689,7 +1689,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 IObjectSnapshot snapshot = _document.GetObject(_ObjectInDocument.ObjectID);
                 if (snapshot != null)
                 {
-                    IBaseClip clip = (snapshot as IQueryInterface).As<IBaseClip>();
+                    IBaseClip clip = snapshot.As<IBaseClip>();
                     if (clip != null)
                     {
                         IDbObject dbObj = SequenceHelper.GetClipDbObject(clip);

@@ -125,7 +125,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         // because the audio branch is an else.
                         if ((cats & SourceCategories.Video) == SourceCategories.Video)
                         {
-                            IOperatorProperty iop = (effect as IAccessProperty).GetProperty(SourceCategories.Video);
+                            IOperatorProperty iop = effect.GetProperty(SourceCategories.Video);
                             if (iop != null)
                             {
                                 if (iop.ID == vidFiltId)
@@ -133,13 +133,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                     continue;
                                 }
                             }
-                            ValuePropertyBool ebool = new ValuePropertyBool(countEffect.ToString(), (effect as IObjectSnapshot).Name, "", ((checkedCats & SourceCategories.Video) == SourceCategories.Video), true, true, false, null, null);
+                            ValuePropertyBool ebool = new ValuePropertyBool(countEffect.ToString(), effect.Name, "", ((checkedCats & SourceCategories.Video) == SourceCategories.Video), true, true, false, null, null);
                             VideoEffectsEBag.Add(ebool);
                             addVideo = true;
                         }
                         else if ((cats & SourceCategories.Audio) == SourceCategories.Audio)
                         {
-                            ValuePropertyBool ebool = new ValuePropertyBool(countEffect.ToString(), (effect as IObjectSnapshot).Name, "", ((checkedCats & SourceCategories.Audio) == SourceCategories.Audio), true, true, false, null, null);
+                            ValuePropertyBool ebool = new ValuePropertyBool(countEffect.ToString(), effect.Name, "", ((checkedCats & SourceCategories.Audio) == SourceCategories.Audio), true, true, false, null, null);
                             AudioEffectsEBag.Add(ebool);
                             addAudio = true;
                         }
@@ -277,7 +277,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     if ((categ.Categories & SourceCategories.Video) == SourceCategories.Video)
                     {
                         OperatorId vidFiltId = new OperatorId(new Guid("DE43A45F-212E-41fe-8FFB-0F0203D79579"), new Guid("1AA2AED0-17F4-460C-B1B8-E71DC489EC7D"), new Guid("EF33C5A0-EA2E-4D29-8243-63B1EFB4DA8C"));
-                        IOperatorProperty iop = (iEffect as IAccessProperty).GetProperty(SourceCategories.Video);
+                        IOperatorProperty iop = iEffect.GetProperty(SourceCategories.Video);
                         if ((iop != null) && (iop.ID == vidFiltId))
                         {
                             continue;
@@ -297,7 +297,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 return false;
             }
 
-			uint docId = docMgr.NewFXCollectionDocument(selectedEffects as IList<IEffect>);
+			uint docId = docMgr.NewFXCollectionDocument(selectedEffects);
             bool ret = docMgr.SaveDocument(docId, FileName, false, true, false);
             // The document is closed whether or not the save succeeded.
             docMgr.CloseDocument(docId);
@@ -361,7 +361,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // object has to implement both.
                     for (int i = 0; i < ((ICollection<IEffect>)iEC).Count; ++i)
                     {
-                        ret.Add((((IList<IEffect>)iEC)[i] as IObjectSnapshot).Name);
+                        ret.Add(((IList<IEffect>)iEC)[i].Name);
                     }
                 }
             }

@@ -54,7 +54,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // When a library model is replaced, the inspector first drops the old model's
                     // command sequence. The inspector is cast without a check, so it must
                     // implement ICommandSequenceHolder.
-                    ICommandSequenceHolder inspectorCommandHolder = (ICommandSequenceHolder) _inspectorModel;
+                    ICommandSequenceHolder inspectorCommandHolder = _inspectorModel;
 
                     inspectorCommandHolder.CommandSequence = null;
                 }
@@ -63,11 +63,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     _libraryModel.BrowserSelectionChanged += OnBrowserSelectionChanged;
                     _libraryModel.PropertyChanged += OnLibraryModelPropertyChanged;
-                    ICommandSequenceHolder inspectorCommandHolder = (ICommandSequenceHolder)_inspectorModel;
+                    ICommandSequenceHolder inspectorCommandHolder = _inspectorModel;
 
                     // The inspector shares the library's command sequence, so the library model
                     // must also implement ICommandSequenceHolder.
-                    inspectorCommandHolder.CommandSequence = ((ICommandSequenceHolder)_libraryModel).CommandSequence;
+                    inspectorCommandHolder.CommandSequence = _libraryModel.CommandSequence;
                 }
 
             }

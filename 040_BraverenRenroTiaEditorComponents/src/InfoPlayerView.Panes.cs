@@ -221,7 +221,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 var transportView = _TransportButtonsView as Api.ITransportView;
                 transportView.Elements = Api.TransportElements.Buttons | Api.TransportElements.DynamicFeedback;
 
-                (_preview.TransportModel as IModel).ShuttingDown += TransportModel_ShuttingDown;
+                _preview.TransportModel.ShuttingDown += TransportModel_ShuttingDown;
                 // Registered once per created transport view; the ShuttingDown handler removes
                 // both hooks again.
                 _preview.TransportModel.OnExecuteJump = ExecuteJump;

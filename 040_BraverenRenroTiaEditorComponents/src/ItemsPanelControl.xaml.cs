@@ -233,7 +233,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             // Height is the number of rows times (ChildHeight + MinSpace), minus the last gap.
             // Example: 7 items at 3 per row give 3 * 170 - 10 = 500.
-            return new Size((childrenPerRow * (ChildWidth + MinSpace)) - MinSpace, (ChildHeight + MinSpace) * Math.Ceiling((Double)itemCount / (Double)childrenPerRow) - MinSpace);
+            return new Size((childrenPerRow * (ChildWidth + MinSpace)) - MinSpace, (ChildHeight + MinSpace) * Math.Ceiling(itemCount / (Double)childrenPerRow) - MinSpace);
         }
         protected override Size MeasureOverride(Size constraint)
         {

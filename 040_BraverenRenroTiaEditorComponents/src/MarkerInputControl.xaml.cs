@@ -316,7 +316,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             }
             // Frames become a fraction of a second, 5 frames at 25 fps being 0.2 s. With FrameRate
             // 0, the default, this division is not finite.
-            time = (MTime)(hour * 3600 + minute * 60 + second + (double)frame / (FrameRate));
+            time = (MTime)(hour * 3600 + minute * 60 + second + frame / (FrameRate));
             if (!string.IsNullOrEmpty(sign))
             {
                 time = -time;

@@ -319,7 +319,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             ArrayList enableal = new ArrayList();
             ArrayList disableal = new ArrayList();
 
-            IList<IParameter> paraList = _iEP.Parameters as IList<IParameter>;
+            IList<IParameter> paraList = _iEP.Parameters;
             List<OperatorInterpolationAction> aList = new List<OperatorInterpolationAction>();
 
             if (propertyName == "AddAnotherColor")
@@ -374,7 +374,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         /// </summary>
         private void ChangeAddAnotherColorButtonState(List<OperatorInterpolationAction> actions, bool isAdd)
         {
-            IList<IParameter> paraList = _iEP.Parameters as IList<IParameter>;
+            IList<IParameter> paraList = _iEP.Parameters;
             int paraID = paraList[paraList.Count - 1].ID;
             int value = 0;
 
@@ -406,7 +406,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // Removes one colour slot. Each later locked slot is moved up by one, and each source
             // slot is reset after it is copied. When there is no later locked slot, only the item
             // itself is reset.
-            IList<IParameter> paraList = _iEP.Parameters as IList<IParameter>;
+            IList<IParameter> paraList = _iEP.Parameters;
             int maxLockID = 99;
             bool isResetToDefault = false;
             int paraLayoutNum = 3;

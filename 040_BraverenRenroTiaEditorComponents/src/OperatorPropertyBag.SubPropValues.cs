@@ -444,10 +444,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (JalreVia.IsMaskShapeOperator(_iEP))
             {
-                ParameterValue val = _iEP.GetParameter((int)EffectGuidParameterIDs.MaskParameterID_NameID).InterpolatedValue(new MTime(0));
+                ParameterValue val = _iEP.GetParameter(EffectGuidParameterIDs.MaskParameterID_NameID).InterpolatedValue(new MTime(0));
                 _bag.SubPropName = (val as TypedParameterValue<string>).Value;
 
-                IParameter mascCompleteState = _iEP.GetParameter((int)EffectGuidParameterIDs.MaskParameterID_CompleteID);
+                IParameter mascCompleteState = _iEP.GetParameter(EffectGuidParameterIDs.MaskParameterID_CompleteID);
                 if (null != mascCompleteState)
                 {
                     val = mascCompleteState.InterpolatedValue(new MTime(0));
@@ -668,8 +668,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
         {
             if (null == par)
                 return null;
-            if (par.ValueType == (ParameterType)ParameterType.Binary)
-                return new TypedParameterValue<byte[]>((ParameterType)ParameterType.Binary, val);
+            if (par.ValueType == ParameterType.Binary)
+                return new TypedParameterValue<byte[]>(ParameterType.Binary, val);
             return null;
         }
 

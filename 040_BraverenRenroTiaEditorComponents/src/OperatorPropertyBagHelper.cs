@@ -283,7 +283,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // Parameters without numeric info get a 0..1 placeholder slider only when they are of
             // type Distribute; others yield null.
             IParameter par_distribute = iEP.GetParameter(control.ParameterIDs[iParamIdx]);
-            if (par_distribute != null && par_distribute.ValueType == (ParameterType)ParameterType.Distribute)
+            if (par_distribute != null && par_distribute.ValueType == ParameterType.Distribute)
             {
                 return new ValuePropertyDouble(ctrlUID, control.name, hint, 0, 1, 0, 1,  /*IsSoftware*/true, /*Enabled*/ true, /*Changing*/false, CustomType, null, hintStr);
             }          
@@ -1309,7 +1309,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             if (data.SubBags.ContainsKey(Group))
             {
                 ValuePropertyBag VPBag = data.SubBags[Group];
-                switch (((IOperatorEditorElement)Group).CheckConditions(iEP, CurrentPos, data.Environment))
+                switch (Group.CheckConditions(iEP, CurrentPos, data.Environment))
                 {
                     case ConditionAction.Hide:
                         VPBag.Visible = false;
@@ -1476,14 +1476,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 return;
 
             IParameter par = iEP.GetParameter(ids[0]);
-            if (par != null && par.ValueType == (ParameterType)ParameterType.String)
+            if (par != null && par.ValueType == ParameterType.String)
                 BagItem.Value.Text.Value = (par.InterpolatedValue(pos) as TypedParameterValue<string>).Value;
 
             int ParamIdx = 1;
             if ((BagItem.EditMask & BraverenFontAttributeEditMask.BraverenFontAttributeFamilyName) != 0)
             {
                 par = iEP.GetParameter(ids[ParamIdx]);
-                if (par != null && par.ValueType == (ParameterType)ParameterType.String)
+                if (par != null && par.ValueType == ParameterType.String)
                     BagItem.Value.FamilyName = (par.InterpolatedValue(pos) as TypedParameterValue<string>).Value;
                 ParamIdx++;
             }
@@ -1664,7 +1664,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     {
                         // Distribute parameters have no numeric value here; the placeholder slider
                         // from CreateNumericProperty is held at 0.
-                        if (par.ValueType == (ParameterType)ParameterType.Distribute)
+                        if (par.ValueType == ParameterType.Distribute)
                             (data.BagProp[propcount] as ValuePropertyDouble).Value = 0;
                         else if (data.BagProp[propcount] is ValuePropertyDouble)
                             (data.BagProp[propcount] as ValuePropertyDouble).Value = IParamererToDouble(par, time);
@@ -1692,7 +1692,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         break;
                     case ControlType.String:
                     {
-                        if (par.ValueType == (ParameterType)ParameterType.String)
+                        if (par.ValueType == ParameterType.String)
                         {
                             if (data.BagProp[propcount] as ValuePropertyString != null)
                                 (data.BagProp[propcount] as ValuePropertyString).Value =
@@ -1770,7 +1770,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     }
                 }
                 
-                ConditionAction conditionAction = ((IOperatorEditorElement)control).CheckConditions(iEP, time, data.Environment);
+                ConditionAction conditionAction = control.CheckConditions(iEP, time, data.Environment);
                 switch (conditionAction)
                 {
                     case ConditionAction.Hide:

@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         [Localizability(LocalizationCategory.ToolTip)]
         public object HiddenTooltip
         {
-            get { return (object)GetValue(HiddenTooltipProperty); }
+            get { return GetValue(HiddenTooltipProperty); }
             set { SetValue(HiddenTooltipProperty, value); }
         }
     }

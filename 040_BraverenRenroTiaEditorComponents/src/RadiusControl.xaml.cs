@@ -26,7 +26,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         /// </summary>
         public static readonly DependencyProperty RadiusNameProperty
             = DependencyProperty.Register("RadiusName", typeof(string), typeof(RadiusControl),
-                new PropertyMetadata((string)string.Empty));
+                new PropertyMetadata(string.Empty));
 
         public string RadiusName
         {
@@ -39,7 +39,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         /// </summary>
         public static readonly DependencyProperty RadiusProperty
             = DependencyProperty.Register("Radius", typeof(double), typeof(RadiusControl),
-                new PropertyMetadata((double)0.0));
+                new PropertyMetadata(0.0));
 
         public double Radius
         {
@@ -52,7 +52,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
         /// </summary>
         public static readonly DependencyProperty MaxRadiusProperty
             = DependencyProperty.Register("MaxRadius", typeof(double), typeof(RadiusControl),
-                new PropertyMetadata((double)100.0));
+                new PropertyMetadata(100.0));
 
         public double MaxRadius
         {
@@ -268,7 +268,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     newRadius = (int)((this.RadiusRectWidth / this.MaxRadiusRectWidth) * (this.MaxRadius));
                     if (newRadius != -1)
                     {
-                        this.Radius = (int)newRadius;
+                        this.Radius = newRadius;
                     }
                 }
             }
