@@ -2447,7 +2447,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
       }
       // Reads three digits per byte, so "001255" gives {1, 255}. Trailing digits short of a full
       // group are dropped.
-      int nCount = (int)str.Length / 3;
+      int nCount = str.Length / 3;
       byte[] arr = new byte[nCount];
       int index = 0;
       int value = 0;

@@ -430,7 +430,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             // Index 0 (the default item) is never written, so a stored index keeps the last
             // non-default choice. A cleared selection (-1) is written like any other value.
-            if (PanoramaComboBox.SelectedIndex != (int)0)
+            if (PanoramaComboBox.SelectedIndex != 0)
             {
                 settings.WriteSettingInt(_tag_path, _tag_index, PanoramaComboBox.SelectedIndex);
             }
