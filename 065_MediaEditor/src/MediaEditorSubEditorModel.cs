@@ -650,7 +650,7 @@ namespace MediaEditor
             }
             // With no start request, the effects tab opens on the top row whenever the clip has
             // effects.
-            if ((int)StartTypeEnum.none == (int)StartType)
+            if (StartTypeEnum.none == StartType)
             {
                 if (FxEffects != null && FxEffects.Count > 0)
                 {
