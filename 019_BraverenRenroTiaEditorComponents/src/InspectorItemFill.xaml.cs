@@ -694,7 +694,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 

@@ -23,7 +23,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         public static readonly DependencyProperty VisibleTimespanProperty =
             DependencyProperty.Register("VisibleTimespan", typeof(double), typeof(TimelineTreeView),
-            new FrameworkPropertyMetadata((double)10.0,
+            new FrameworkPropertyMetadata(10.0,
             FrameworkPropertyMetadataOptions.AffectsRender, null));
         public double VisibleTimespan
         {
