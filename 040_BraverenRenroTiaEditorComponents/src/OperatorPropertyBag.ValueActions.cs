@@ -483,8 +483,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             //check user selected one of the locked params:
             bool modified = false;
             var BagItemObject = BagItem;
-            var condition = BagItem is ExtendedParameterValueProperty;
-            if (condition)
+            if (BagItem is ExtendedParameterValueProperty)
                 BagItemObject = (BagItem as ExtendedParameterValueProperty).ValueProperty;
 
             if (BagItemObject == null)
@@ -501,8 +500,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             for (int i = 0; i < BagItem.PropertyLocking.LockedProperties.Length; i++)
             {
                 var prop = BagItem.PropertyLocking.LockedProperties[i];
-                var condition2 = prop is ExtendedParameterValueProperty;
-                if (condition2)
+                if (prop is ExtendedParameterValueProperty)
                     prop = (prop as ExtendedParameterValueProperty).ValueProperty;
 
                 if (prop == null || prop == BagItemObject || BagItemObject.GetType() != prop.GetType())

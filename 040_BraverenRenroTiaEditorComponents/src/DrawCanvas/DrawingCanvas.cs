@@ -444,8 +444,7 @@ namespace Braveren.RenroTia.EditorComponents.Util.DrawCanvas
         {
             get
             {
-                int retValue = graphicsList.Count;
-                return retValue;
+                return graphicsList.Count;
             }
         }
 
