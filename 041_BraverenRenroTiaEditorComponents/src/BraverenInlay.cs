@@ -758,8 +758,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         {
             if ((double.IsInfinity(availableSize.Height)) || (double.IsInfinity(availableSize.Width)))
             {
-                var temp = OriginalSize;
-                return temp;
+                return OriginalSize;
             }
 
             // Both ratios being 0 means no aspect ratio is kept and the children fill the whole

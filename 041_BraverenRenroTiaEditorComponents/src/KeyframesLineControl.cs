@@ -278,8 +278,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     {
       // value must be a Color; any other value throws on unboxing.
       Color brush = (Color)value;
-      Brush res = new SolidColorBrush(brush);
-      return res;
+      return new SolidColorBrush(brush);
     }
 
     public object ConvertBack(object value, Type targetType,
