@@ -1350,8 +1350,7 @@ namespace MediaEditor
 		{
 			// This also needs CanEffectEditorMode false, which the last sub editor creation set
 			// from whether the object is a timeline AV clip.
-			bool ret = (SubEditorModel != null && !IsEffectEditorMode && !CanEffectEditorMode && IsFeatureEnabled[PixieFeatureenum.ksSaveImageVariation.ToString()]);
-			return ret;
+			return SubEditorModel != null && !IsEffectEditorMode && !CanEffectEditorMode && IsFeatureEnabled[PixieFeatureenum.ksSaveImageVariation.ToString()];
 		}
 		#endregion
 
