@@ -277,8 +277,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
       // value must be a Color; any other value throws on unboxing.
-      Color brush = (Color)value;
-      return new SolidColorBrush(brush);
+      Color color = (Color)value;
+      return new SolidColorBrush(color);
     }
 
     public object ConvertBack(object value, Type targetType,
