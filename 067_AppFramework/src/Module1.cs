@@ -467,8 +467,7 @@ internal partial class Module1
 		// Turns decibels back into a linear level with dBFactor as the divisor. With dBFactor near
 		// 19.93, -6 dB gives 10^(-0.301), about 0.5, and 0 dB gives 1.0. dBFactor is not set on
 		// this path, so InitializeDbFactor must have run before the first call.
-		double num = Math.Pow(10.0, dB / (double)dBFactor);
-		return PCM2Pixel(num);
+		return PCM2Pixel(Math.Pow(10.0, dB / (double)dBFactor));
 	}
 
 	internal static unsafe char* wcsrchr([In] char* _String, [In] [MarshalAs(UnmanagedType.U2)] char _C)
@@ -543,8 +542,7 @@ internal partial class Module1
 		// Exit work is pending when managed exit callbacks exist and are not yet registered, or
 		// when native ones exist that are not registered while native start-up is still
 		// uninitialized.
-		bool flag = ((HasManagedExitWork() && !managedExitRegistered) || (HasNativeExitWork() && !nativeExitRegistered && __scrt_current_native_startup_state == __scrt_native_startup_state.__scrt_uninitialized));
-		return flag;
+		return ((HasManagedExitWork() && !managedExitRegistered) || (HasNativeExitWork() && !nativeExitRegistered && __scrt_current_native_startup_state == __scrt_native_startup_state.__scrt_uninitialized));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -911,9 +909,8 @@ internal partial class Module1
 	[SecurityCritical]
 	internal static unsafe int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (AcquireLock() == flag)
+		if (AcquireLock())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(256);
 			// The list start is kept only in encoded form, so it must pass through DecodePointer
@@ -935,8 +932,7 @@ internal partial class Module1
 	[SecurityCritical]
 	internal static unsafe int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (AcquireLock() == flag)
+		if (AcquireLock())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(256);
 			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
