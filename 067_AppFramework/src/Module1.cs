@@ -370,25 +370,25 @@ internal partial class Module1
 			// The 40-byte block is raw storage, and ConstructLaw builds the curve object in place
 			// inside it.
 			CLaw* _Where = (CLaw*)@new(40uL);
-			bool num = false;
+			bool constructed = false;
 			try
 			{
 				if (_Where != null)
 				{
 					cLaw = ConstructLaw(_Where, 0, -1440, 1023, 120);
-					num = true;
+					constructed = true;
 				}
 				else
 				{
 					cLaw = null;
-					num = true;
+					constructed = true;
 				}
 			}
 			finally
 			{
-				// num becomes true only after the constructor returns. If ConstructLaw throws, the
+				// constructed becomes true only after the constructor returns. If ConstructLaw throws, the
 				// block is freed here so it does not leak, and law stays null.
-				if (!num)
+				if (!constructed)
 				{
 					delete((void*)_Where, 40uL);
 				}
@@ -517,8 +517,8 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool __scrt_is_safe_for_managed_code()
 	{
-		uint num = __scrt_native_dllmain_reason;
-		if (num == 0 || num == 1)
+		uint reason = __scrt_native_dllmain_reason;
+		if (reason == 0 || reason == 1)
 		{
 			return false;
 		}
@@ -641,9 +641,9 @@ internal partial class Module1
 		{
 			// The count is read before the callbacks run. Only the caller that brings it to zero
 			// finalizes the module, after its own callbacks have finished.
-			bool flag = Interlocked.Decrement(ref moduleRefCount) == 0;
+			bool lastReference = Interlocked.Decrement(ref moduleRefCount) == 0;
 			RunExitCallbacks();
-			if (flag)
+			if (lastReference)
 			{
 				FinalizeModule();
 			}
@@ -661,16 +661,16 @@ internal partial class Module1
 	{
 		try
 		{
-			bool flag = Interlocked.Decrement(ref moduleRefCount) == 0;
+			bool lastReference = Interlocked.Decrement(ref moduleRefCount) == 0;
 			RunExitCallbacks();
-			if (flag)
+			if (lastReference)
 			{
 				FinalizeModule();
 			}
 		}
-		catch (Exception innerException2)
+		catch (Exception cleanupException)
 		{
-			ThrowNestedLoadException(innerException, innerException2);
+			ThrowNestedLoadException(innerException, cleanupException);
 		}
 		catch
 		{
@@ -700,13 +700,13 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	internal static unsafe void InitializeLanguageSupport([In] LanguageSupport* c)
 	{
-		bool flag = false;
+		bool referenceTaken = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
 			SetHandleString((HandleSlot*)c, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
-			// The empty try with the work in its finally keeps the increment and the flag together
+			// The empty try with the work in its finally keeps the increment and referenceTaken together
 			// in a constrained region. A thread abort cannot land between them, so the catch
 			// blocks undo the count only when it was really taken.
 			try
@@ -715,13 +715,13 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref moduleRefCount);
-				flag = true;
+				referenceTaken = true;
 			}
 			InitializeModule(c);
 		}
 		catch (Exception innerException)
 		{
-			if (flag)
+			if (referenceTaken)
 			{
 				CleanupFailedInitialization(c, innerException);
 			}
@@ -731,7 +731,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (referenceTaken)
 			{
 				CleanupFailedInitialization(c, null);
 			}
@@ -862,13 +862,13 @@ internal partial class Module1
 	{
 		// Takes the monitor only when a lock object exists. The return value tells the caller
 		// whether TryExitLock must be paired with it.
-		bool flag = false;
+		bool entered = false;
 		if (HasLockObject())
 		{
 			EnterLock();
-			flag = true;
+			entered = true;
 		}
-		return flag;
+		return entered;
 	}
 
 	[SecurityCritical]
@@ -876,13 +876,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool TryExitLock()
 	{
-		bool flag = false;
+		bool exited = false;
 		if (HasLockObject())
 		{
 			ExitLock();
-			flag = true;
+			exited = true;
 		}
-		return flag;
+		return exited;
 	}
 
 	[DebuggerStepThrough]
