@@ -28,6 +28,6 @@ unsafe partial class CategoriesWrapper
 	public SourceCategories GetCategories()
 	{
 		string documentClass = NativeDocuments.ClassOf(_pInterface.GetNative());
-		return documentClass == "Sequence" || documentClass == "SourceSequence" ? SourceCategories.Video | SourceCategories.Audio : (SourceCategories)0;
+		return documentClass == "Sequence" || documentClass == "SourceSequence" ? SourceCategories.Video | SourceCategories.Audio : SourceCategories.None;
 	}
 }

@@ -25,11 +25,11 @@ unsafe partial class GetRoutingWrapper
 	// Without the engine an object offers no routing.
 	public Routings GetAllowedRouting(eSourceCategory categories)
 	{
-		return (Routings)0;
+		return Routings.None;
 	}
 
 	public Routings GetRouting(eSourceCategory categories)
 	{
-		return (Routings)0;
+		return Routings.None;
 	}
 }
