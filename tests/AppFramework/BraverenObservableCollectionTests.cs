@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using Braveren.AppFramework;
 using Xunit;
 
-namespace Tests.FrameworkGaps
+namespace Tests.AppFramework
 {
     public class BraverenObservableCollectionTests
     {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Braveren.LocalizationTools;
 using Xunit;
 
-namespace Tests.FrameworkGaps
+namespace Tests.AppFramework
 {
     public class EnumLocalizationConverterTests
     {
