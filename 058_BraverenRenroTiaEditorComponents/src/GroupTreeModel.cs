@@ -1970,7 +1970,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (value != null)
             {
                 // Test if this is the magic string that indicates the file system branch of the tree
-                // IXOPRO_DEVTASK-20303
                 if (value.RangeStart.Length >= 2 && value.RangeStart[1] == ':')
                 {
                     UpdateFilterFromDirectoryNames(value);
@@ -1994,7 +1993,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (value != null)
             {
                 // Test if this is the magic string that indicates the file system branch of the tree
-                // IXOPRO_DEVTASK-20303
                 if (value.RangeStart.Length >= 2 && value.RangeStart[1] == ':')
                 {
                     UpdateFilterFromDirectoryNames(value);

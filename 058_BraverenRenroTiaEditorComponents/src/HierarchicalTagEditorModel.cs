@@ -17,10 +17,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     /// In addition to the tags a tag tree is managed in this model.
     /// Switches may control the GUI representation.
     /// </summary>
-    /// <reqid>
-    /// TR-PFN-1788 Eine Anzeige-Abfrage für Tag-Descriptions liefert für ein Tag ohne Description eine POST_MODEL-DB-Exception
-    /// TR-3495 Move or copy a tag to a tag
-    /// </reqid>
+    /// <remarks>
+    /// Eine Anzeige-Abfrage für Tag-Descriptions liefert für ein Tag ohne Description eine POST_MODEL-DB-Exception
+    /// Move or copy a tag to a tag
+    /// </remarks>
     public class HierarchicalTagEditorModel : TagEditorModel
     {
         #region [FIELD _treeBuilder]
@@ -413,7 +413,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Loads the settings and stores it in the instance variables.
         /// </summary>
-        /// <reqid>TR-4417 Do not show "Tag hierarchy" in storyboard tag editor</reqid>
+        /// <remarks>Do not show "Tag hierarchy" in storyboard tag editor</remarks>
         protected override void LoadSettings()
         {
             // Never read SetttingCategory.TagEditor : settings are now predefined in EditorConfigSchema.xml

@@ -46,7 +46,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     /// </summary>
     public class HierarchicalTagEditorView : View
     {
-        /// <reqid>TR-PFN-2125</reqid>
         #region [FIELD]
 
         /// <summary>

@@ -2506,7 +2506,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                         }
                         else
                         {
-                            //NGSWIN-24540 只有在组织窗口右键出现重命名
+                            //只有在组织窗口右键出现重命名
                             if (!recordLocked && (dbObject != null || JalreVia.QuickImportVisibility))
                             {
                                 if (action.Tag != null && action.Tag.ToString().Equals("rename") 
@@ -2805,7 +2805,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             _backEnd.ProjectsSortKey = _currentViewSettings.ProjectsSortKey;        //修正排序   
             _backEnd.ProjectBinsSortKey = _currentViewSettings.ProjectBinsSortKey;   //修正排序  
 			_backEnd.CollectionsSortKey = _currentViewSettings.CollectionsSortKey;
-			//NGSWIN-24548
             if(IsinNoPathList() && _currentViewSettings.ContentSortKey == BrowserSortKey.NoSort)
             {
 				_backEnd.ContentSortKey = BrowserSortKey.Name;
@@ -2872,7 +2871,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             switch (category)
             {
                 case "Projects":
-                    //NGSWIN-21966
                     isProjectsTag = true;
                     return SystemTagsClass.ProjectBin;
                 case "ProjectBins":
@@ -2970,7 +2968,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             bool isProject = false;
 
             string type = SysTagConvert(CurrentViewFilterPreset.Category, ref isProject);
-            //NGSWIN-20645
             string target_bin = CurrentViewFilter.GetFirstProjectBinName();
             // For the Projects category the target is the filter's first project bin; otherwise it
             // is the preset's group name.
@@ -3952,7 +3949,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			// it is done, so the batches that follow start from an empty list.
 			if (_uiDispatcher != null && !_uiDispatcher.CheckAccess())
 			{
-				// NGSWIN-18404 GenericCollectionView.Reset should only run in main thread
+				// GenericCollectionView.Reset should only run in main thread
 				_uiDispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
 					{
 						_uiViewDbRecordIds.Clear();
@@ -4608,7 +4605,6 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     return;
                 }
 
-                //NGSWIN-22905
                 Dictionary<Guid, PreviewMediaPlayerModel.PreviewClipSettingsInfo> previewClipSettingsDict = new Dictionary<Guid, PreviewMediaPlayerModel.PreviewClipSettingsInfo>();
                 Collection<Guid> previewClipSettingsList = new Collection<Guid>();
                 previewClipSettingsDict = setting.ReadObjectBin("MediaEditor", 

@@ -16,7 +16,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     /// In addition to the tags a tag tree is managed in this model.
     /// Switches may control the GUI representation.
     /// </summary>
-    /// <reqid>TR-7862, create a new binTagEditor with no Project structure hierarchy, Except of the inheriance the skeleton is same</reqid>
+    /// <remarks>create a new binTagEditor with no Project structure hierarchy, Except of the inheriance the skeleton is same</remarks>
     public class ProjectBinTagEditorModel : TagEditorModel
     {
         #region [FIELD _treeBuilder]
@@ -59,7 +59,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// Constructor
         /// </summary>
         /// <param name="sysTagClassId">The tag class id of the tags to be managed.</param>
-        /// <reqid>TR-PFN-419 Tag Editor und User Settings</reqid>
+        /// <remarks>Tag Editor und User Settings</remarks>
         public ProjectBinTagEditorModel(string sysTagClassId)
             : base(sysTagClassId)
         {
@@ -68,7 +68,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Constructor for dependency injection.
         /// </summary>
-        /// <reqid>TR-PFN-419 Tag Editor und User Settings</reqid>
+        /// <remarks>Tag Editor und User Settings</remarks>
         public ProjectBinTagEditorModel()
             : base()
         {
@@ -81,7 +81,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Adds or renames the selected tag.
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         protected override void AddTagExec(object tagObj)
         {
             string tag = tagObj as string;
@@ -102,7 +102,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Updates the local lists of added and removed tags.
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         protected override void UpdateTagsOverride(List<Tag> addedTags, List<Tag> removedTags)
         {
             // The tree is created on the first update, so TagTree and SelectedTag are unusable
@@ -178,7 +178,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// </summary>
         /// <param name="binLabel">label of the tag</param>
         /// <returns></returns>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         bool IsProjectBinsDefaultBin(string binLabel)
         {
             // Compares with a translated string, so the match depends on the current UI language.
@@ -196,7 +196,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// QueryMoveTags().
         /// </summary>
         /// <returns>success</returns>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         public bool MoveTags(IList<Tag> sourceTags, Tag targetParentTag)
         {
             // Validation is repeated here; nothing is renamed when it fails, and a failing rename
@@ -269,7 +269,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Moves Tag __sourceTag__ to new parent tag __targetParentTag__.
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         private void MoveTagTree(Tag tagTree, Tag newParent)
         {
             // Names are computed before any rename, so they reflect the tree before this move.
@@ -290,7 +290,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// Actually the tags are not renamed. This is done after closing of this dialog
         /// by MoveTag() with the results of QueryMoveTag().
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         public bool QueryMoveTag(Tag sourceTag, Tag targetTag)
         {
             // Null is accepted as root.
@@ -326,7 +326,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// Queries whether the elements in __sourceTags__ may be moved to a
         /// new parent tag __targetParentTag__.
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         public bool QueryMoveTags(IList<Tag> sourceTags, Tag targetParentTag)
         {
             // Check for null pointer
@@ -362,7 +362,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Creates a hierarchical tag.
         /// </summary>
-        /// <reqid>TR-PFN-419 Tag Editor und User Settings</reqid>
+        /// <remarks>Tag Editor und User Settings</remarks>
         protected override Tag CreateTag()
         {
             return new Tag(this, true);
@@ -370,8 +370,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Loads the settings and stores it in the instance variables.
         /// </summary>
-        /// <reqid>TR-PFN-625 UI: New settings page</reqid>
-        /// <reqid>TR-PFN-419 Tag Editor und User Settings</reqid>
+        /// <remarks>UI: New settings page</remarks>
+        /// <remarks>Tag Editor und User Settings</remarks>
         protected override void LoadSettings()
         {
             // Never read SetttingCategory.TagEditor : settings are now predefined in EditorConfigSchema.xml
@@ -380,8 +380,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// Saves the settings from the instance variables.
         /// </summary>
-        /// <reqid>TR-PFN-625 UI: New settings page</reqid>
-        /// <reqid>TR-PFN-419 Tag Editor und User Settings</reqid>
+        /// <remarks>UI: New settings page</remarks>
+        /// <remarks>Tag Editor und User Settings</remarks>
         protected override void SaveSettings()
         {
             // Never save SetttingCategory.TagEditor : settings are now predefined in EditorConfigSchema.xml
@@ -396,7 +396,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// <summary>
         /// behaviouralise ProjectBinTagEditor
         /// </summary>
-        /// <reqid>TR-7864 display the newly created bin while creating a newly selected bin.(8.3.0 regression)</reqid>
+        /// <remarks>display the newly created bin while creating a newly selected bin.(8.3.0 regression)</remarks>
         public bool IsProjectBin
         {
             get
