@@ -103,7 +103,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
                 }
             }
 
-            // SCHNITT-6018 In order to improve subctl discovery 
+            // In order to improve subctl discovery 
             // check for the return value of OpenDisc
             if ( !_discImporter.OpenDisc( _devicePath ) )
             {
