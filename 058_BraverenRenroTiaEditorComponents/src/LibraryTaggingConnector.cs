@@ -259,7 +259,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
 			// The mode is reset before the clauses are read; each clause can only add flags with
 			// |=.
-			_tagEditorModel.CheckMode = (TagCheckMode)0;
+			_tagEditorModel.CheckMode = TagCheckMode.None;
 			_tagEditorModel.FilterSelectionModel.SelectedItems.Clear();
 
 			foreach (string clause in tagClauses)
