@@ -170,7 +170,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 
             if (fileRecord == null)
             {
-                return (object)"";
+                return "";
             }
 
             return fileRecord.FileExtension;
@@ -212,11 +212,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (fileRecord == null)
             {
                 // Records without a file show "-" instead of a size.
-                return (object)"-";
+                return "-";
             }
 
             // Raw size as text, so sorting by this string would not be numeric.
-            return (object)fileRecord.FileSize.ToString();
+            return fileRecord.FileSize.ToString();
         }
     }
 

@@ -272,7 +272,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         {
             if (_viewControl is CompactLibraryControl Ctrl)
             {
-                (Ctrl as CompactLibraryControl).RefreshPinned(isActive);
+                Ctrl.RefreshPinned(isActive);
             }
         }
 
@@ -1596,7 +1596,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     foreach (IDbObject dbObject in libraryModel.SelectedDbObjects)
                     {
                         DbFileRecord record = dbObject.Record as DbFileRecord;
-                        if (((DbRecord)record).AssetType == pictureType)
+                        if (record.AssetType == pictureType)
                         {
                             imagePaths.Add(record.FullPath);
                         }
