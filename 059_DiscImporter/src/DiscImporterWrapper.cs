@@ -200,7 +200,7 @@ namespace DiscImporter
                 // it.
                 _titlesCount = CDiscImporter_GetTitlesCount(_discImporter);
                 // The disc type is found by probing the same path again.
-                _type = (DiskType)CheckPath(path);
+                _type = CheckPath(path);
             }
             else
             {
