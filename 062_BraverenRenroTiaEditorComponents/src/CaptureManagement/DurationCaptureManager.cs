@@ -43,12 +43,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
         { 
             // Send priority makes the read run ahead of queued dispatcher work while this worker
             // thread blocks.
-            get { return (TimeCode)_dispatcher.Invoke(new Func<TimeCode>(GetDeviceCurrentTime), DispatcherPriority.Send); }
+            get { return _dispatcher.Invoke(new Func<TimeCode>(GetDeviceCurrentTime), DispatcherPriority.Send); }
         }
 
         private DeviceMode DeviceMode
         {
-            get { return (DeviceMode)_dispatcher.Invoke(new Func<DeviceMode>(GetDeviceMode), DispatcherPriority.Send); }
+            get { return _dispatcher.Invoke(new Func<DeviceMode>(GetDeviceMode), DispatcherPriority.Send); }
         }
 
         private void DeviceRewind()

@@ -57,7 +57,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
             _discImporter = device.GetCurrentDiscImporter();
             _fileName = itemName;
             _titleSize = _discImporter.GetTitleSize(_titleIndex);
-            _creationTime = (DateTime)_discImporter.GetTitleRecordingTime(_titleIndex);
+            _creationTime = _discImporter.GetTitleRecordingTime(_titleIndex);
             _fileMetaData = GetMetaData();
         }
 
