@@ -35,7 +35,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Controls
 
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
     }

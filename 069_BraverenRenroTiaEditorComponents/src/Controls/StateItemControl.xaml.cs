@@ -18,7 +18,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Controls
         /// The default collection in the metadata is a single instance shared by every
         /// StateItemControl that has not been given its own Items.
         /// </summary>
-        public static DependencyProperty ItemsProperty = DependencyProperty.Register("Items", typeof(ObservableCollection<StateItem>), typeof(StateItemControl), new FrameworkPropertyMetadata((ObservableCollection<StateItem>)new ObservableCollection<StateItem>()));
+        public static DependencyProperty ItemsProperty = DependencyProperty.Register("Items", typeof(ObservableCollection<StateItem>), typeof(StateItemControl), new FrameworkPropertyMetadata(new ObservableCollection<StateItem>()));
 
         #endregion
 
