@@ -137,7 +137,7 @@ namespace Braveren.RenroTia.EditorComponents.DVDEditorComponents
 
         public IEnumerable<IChapterListItem> GetSelectableItems(ChapterThumbControl testElement, HitTestParameters adornedParam, HitTestParameters hitParam)
         {
-            ChapterThumbControl chapterltc = (ChapterThumbControl)testElement;
+            ChapterThumbControl chapterltc = testElement;
 
             // Yields a one-element array that holds null if the thumb's DataContext is not a
             // ChapterListItem.
