@@ -156,8 +156,7 @@ namespace CyriRel
         /// <returns>	The profile enumerator. </returns>
         public unsafe ProfileEnumerator GetProfileEnumerator()
         {
-            ProfileEnumerator e = new ProfileEnumerator(this._captureControl);
-            return e;
+            return new ProfileEnumerator(this._captureControl);
         }
 
         /// <summary>   prep.</summary>
@@ -229,8 +228,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_AudioBitrate);
-                return result;
+                return GetParameter(NativeMethods.PRMID_AudioBitrate);
             }
         }
 
@@ -240,8 +238,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_AudioEncodingFormat);
-                return result;
+                return GetParameter(NativeMethods.PRMID_AudioEncodingFormat);
             }
             set
             {
@@ -255,8 +252,7 @@ namespace CyriRel
         {
             get
             {
-                int[] result = GetParameters(NativeMethods.PRMID_AudioEncodingFormat);
-                return result;
+                return GetParameters(NativeMethods.PRMID_AudioEncodingFormat);
             }
         }
 
@@ -266,8 +262,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_CaptureFormat);
-                return result;
+                return GetParameter(NativeMethods.PRMID_CaptureFormat);
             }
             set
             {
@@ -287,8 +282,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_CaptureMode);
-                return result;
+                return GetParameter(NativeMethods.PRMID_CaptureMode);
             }
             set
             {
@@ -302,8 +296,7 @@ namespace CyriRel
         {
             get
             {
-                int[] result = GetParameters(NativeMethods.PRMID_CaptureFormat);
-                return result;
+                return GetParameters(NativeMethods.PRMID_CaptureFormat);
             }
         }
 
@@ -326,8 +319,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_Framerate);
-                return result;
+                return GetParameter(NativeMethods.PRMID_Framerate);
             }
             set
             {
@@ -341,8 +333,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_MuxFormat);
-                return result;
+                return GetParameter(NativeMethods.PRMID_MuxFormat);
             }
         }
 
@@ -352,8 +343,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_SceneDetectInterval);
-                return result;
+                return GetParameter(NativeMethods.PRMID_SceneDetectInterval);
             }
             set
             {
@@ -367,8 +357,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_SceneDetectMethod);
-                return result;
+                return GetParameter(NativeMethods.PRMID_SceneDetectMethod);
             }
             set
             {
@@ -382,8 +371,7 @@ namespace CyriRel
         {
             get
             {
-                int[] result = GetParameters(NativeMethods.PRMID_SceneDetectMethod);
-                return result;
+                return GetParameters(NativeMethods.PRMID_SceneDetectMethod);
             }
         }
 
@@ -393,8 +381,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_VideoBitrate);
-                return result;
+                return GetParameter(NativeMethods.PRMID_VideoBitrate);
             }
             set
             {
@@ -408,8 +395,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_VideoEncodingQuality);
-                return result;
+                return GetParameter(NativeMethods.PRMID_VideoEncodingQuality);
             }
             set
             {
@@ -423,8 +409,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_VideoStandard);
-                return result;
+                return GetParameter(NativeMethods.PRMID_VideoStandard);
             }
             set
             {
@@ -456,8 +441,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_Vmr9Allocator);
-                return result;
+                return GetParameter(NativeMethods.PRMID_Vmr9Allocator);
             }
             set
             {
@@ -474,8 +458,7 @@ namespace CyriRel
             {
                 // Only the exact value 1 counts as true. IsScenePiconAvailable queries the same
                 // parameter.
-                bool result = (GetParameter(NativeMethods.PRMID_CanCreateSceneDetectThumbnails) == 1);
-                return result;
+                return (GetParameter(NativeMethods.PRMID_CanCreateSceneDetectThumbnails) == 1);
             }
         }
 
@@ -486,8 +469,7 @@ namespace CyriRel
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool result = (GetParameter(NativeMethods.PRMID_CanCreateSceneDetectThumbnails) == 1);
-                return result;
+                return (GetParameter(NativeMethods.PRMID_CanCreateSceneDetectThumbnails) == 1);
             }
         }
 
@@ -553,8 +535,7 @@ namespace CyriRel
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool result = _isCapturing;
-                return result;
+                return _isCapturing;
             }
         }
 
@@ -566,8 +547,7 @@ namespace CyriRel
             get
             {
                 // Any nonzero driver value counts as enabled. The setter writes only 0 or 1.
-                bool result = (GetParameter(NativeMethods.PRMID_FrameGrabber) != 0);
-                return result;
+                return (GetParameter(NativeMethods.PRMID_FrameGrabber) != 0);
             }
             [param: MarshalAs(UnmanagedType.U1)]
             set
@@ -583,8 +563,7 @@ namespace CyriRel
         {
             get
             {
-                int result = GetParameter(NativeMethods.PRMID_NumCapturedFrames);
-                return result;
+                return GetParameter(NativeMethods.PRMID_NumCapturedFrames);
             }
         }
 

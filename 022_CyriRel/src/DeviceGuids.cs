@@ -13,8 +13,7 @@ namespace CyriRel
             // rather than a cached one.
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_BigBen);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_BigBen);
             }
         }
 
@@ -24,8 +23,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Bendino);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Bendino);
             }
         }
 
@@ -35,8 +33,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_DC10PlusB);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_DC10PlusB);
             }
         }
 
@@ -46,8 +43,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Marvin);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Marvin);
             }
         }
 
@@ -57,8 +53,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_MarvinPro);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_MarvinPro);
             }
         }
 
@@ -68,8 +63,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Marvin500USB);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Marvin500USB);
             }
         }
 
@@ -79,8 +73,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Marvin700USB);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Marvin700USB);
             }
         }
 
@@ -90,8 +83,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Marvin510USB);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Marvin510USB);
             }
         }
 
@@ -101,8 +93,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Marvin710USB);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Marvin710USB);
             }
         }
 
@@ -112,8 +103,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Amoeba);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Amoeba);
             }
         }
 
@@ -123,8 +113,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Dvc100);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Dvc100);
             }
         }
 
@@ -134,8 +123,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_DV);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_DV);
             }
         }
 
@@ -145,8 +133,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_SouthPark);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_SouthPark);
             }
         }
 
@@ -156,8 +143,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_DVC130);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_DVC130);
             }
         }
 
@@ -167,8 +153,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_DVC170);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_DVC170);
             }
         }
 
@@ -178,8 +163,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_DVTS);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_DVTS);
             }
         }
 
@@ -189,8 +173,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_MICROMV2);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_MICROMV2);
             }
         }
 
@@ -200,8 +183,7 @@ namespace CyriRel
         {
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_WEBCAM);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_WEBCAM);
             }
         }
 
@@ -213,8 +195,7 @@ namespace CyriRel
             // GalrozaDeviceInfo.DeviceId to tell device families apart.
             get
             {
-                Guid id = Util.FromGUID(NativeMethods.DEVID_Generic);
-                return id;
+                return Util.FromGUID(NativeMethods.DEVID_Generic);
             }
         }
     }

@@ -105,8 +105,7 @@ namespace CyriRel
         public int OnNewAllocatorFrame()
         {
             this.raise_FrameAllocatorChanged(this, new EventArgs());
-            int num = 0;
-            return num;
+            return 0;
         }
 
         /// <summary>
@@ -116,8 +115,7 @@ namespace CyriRel
         public int OnNewAllocatorSurface(IntPtr pSurface)
         {
             this.raise_SurfaceAllocatorChanged(this, new NewAllocatorSurfaceEventArgs(pSurface));
-            int num = 0;
-            return num;
+            return 0;
         }
 
         /// <summary>
