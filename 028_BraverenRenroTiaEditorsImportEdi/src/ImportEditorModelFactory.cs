@@ -102,8 +102,7 @@ namespace Braveren.RenroTia.Editors.ImportEditor
 		{
 			get
 			{
-				var result = StringTranslator.GetString("ImportEditor.Import");
-				return result;
+				return StringTranslator.GetString("ImportEditor.Import");
 			}
 		}
 
