@@ -169,9 +169,9 @@ namespace CyriRel
             {
                 result = NativeMethods.CaptureControlWrp_Prepare_Adapter(_captureControl, operation);
             }
-            catch (AccessViolationException exception2)
+            catch (AccessViolationException ex)
             {
-                exception = exception2;
+                exception = ex;
                 Trace(TraceError, exception.Message);
                 result = E_FAIL;
             }
@@ -588,9 +588,9 @@ namespace CyriRel
                 {
                     hr = NativeMethods.CaptureControlWrp_Start_Adapter(this._captureControl);
                 }
-                catch (AccessViolationException exception2)
+                catch (AccessViolationException ex)
                 {
-                    exception = exception2;
+                    exception = ex;
                     Trace(TraceError, exception.Message);
                     hr = E_FAIL;
                 }

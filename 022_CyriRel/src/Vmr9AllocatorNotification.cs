@@ -61,7 +61,7 @@ namespace CyriRel
         }
 
         [SpecialName]
-        protected void raise_SurfaceAllocatorChanged(object value0, NewAllocatorSurfaceEventArgs value1)
+        protected void raise_SurfaceAllocatorChanged(object sender, NewAllocatorSurfaceEventArgs e)
         {
             // Copies the delegate to a local first, so an unsubscribe between the null check and
             // the call cannot lead to invoking null.
@@ -69,7 +69,7 @@ namespace CyriRel
             surfaceAllocatorChanged = this._surfaceAllocatorChanged;
             if (surfaceAllocatorChanged != null)
             {
-                surfaceAllocatorChanged(value0, value1);
+                surfaceAllocatorChanged(sender, e);
             }
         }
 
@@ -88,13 +88,13 @@ namespace CyriRel
         }
 
         [SpecialName]
-        protected void raise_FrameAllocatorChanged(object value0, EventArgs value1)
+        protected void raise_FrameAllocatorChanged(object sender, EventArgs e)
         {
             EventHandler frameAllocatorChanged = null;
             frameAllocatorChanged = this._frameAllocatorChanged;
             if (frameAllocatorChanged != null)
             {
-                frameAllocatorChanged(value0, value1);
+                frameAllocatorChanged(sender, e);
             }
         }
 
