@@ -70,10 +70,10 @@ namespace DiscImporter
             // after construction succeeds.
             CDiscImporter* Ptr = (CDiscImporter*)Marshal.AllocHGlobal(sizeof(CDiscImporter));
             bool constructed = false;
-            CDiscImporter* tmp2;
+            CDiscImporter* importer;
             try
             {
-                tmp2 = CDiscImporter___ctor(Ptr);
+                importer = CDiscImporter___ctor(Ptr);
                 constructed = true;
             }
     
@@ -84,7 +84,7 @@ namespace DiscImporter
                     Marshal.FreeHGlobal((IntPtr)Ptr);
                 }
             }
-            _discImporter = tmp2;
+            _discImporter = importer;
 			// Keeps this object reachable until the native call has returned.
 			GC.KeepAlive(this);
 		}
@@ -92,14 +92,14 @@ namespace DiscImporter
         #region methods
         private void ReleaseNativeImporter()
         {
-            CDiscImporter* __this = _discImporter;
+            CDiscImporter* importer = _discImporter;
 
-            if (__this != null)
+            if (importer != null)
             {
                 // The destructor runs before the memory is freed, and the pointer is then cleared
                 // so a second release does nothing.
-                CDiscImporter___dtor(__this);
-                Marshal.FreeHGlobal((IntPtr)__this);
+                CDiscImporter___dtor(importer);
+                Marshal.FreeHGlobal((IntPtr)importer);
             }
             _discImporter = null;
 			GC.KeepAlive(this);
@@ -131,10 +131,10 @@ namespace DiscImporter
 
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_ImportProgressChanged(object value0, EventArgs value1)
+        protected void raise_ImportProgressChanged(object sender, EventArgs e)
         {
-            EventHandler tmp191 = ImportProgressChanged;
-            if (tmp191 != null) tmp191(value0, value1);
+            EventHandler handler = ImportProgressChanged;
+            if (handler != null) handler(sender, e);
         }
 
         /// <summary>
@@ -242,11 +242,11 @@ namespace DiscImporter
             if ((titleIndex >= 0) && (titleIndex <= (_titlesCount-1)))
             {
                 string str;
-                ushort* tmp1 = CDiscImporter_GetTitleVirtualFilename(_discImporter, titleIndex);
+                ushort* virtualFilename = CDiscImporter_GetTitleVirtualFilename(_discImporter, titleIndex);
 
-                if (tmp1 != null)
+                if (virtualFilename != null)
                 {
-                    str = new String((char*)tmp1);
+                    str = new String((char*)virtualFilename);
                     // Collapses a doubled backslash after a drive letter, so "D:\\VIDEO_TS"
                     // becomes "D:\VIDEO_TS"; strings of three characters or fewer are returned
                     // unchanged.
@@ -326,10 +326,10 @@ namespace DiscImporter
         }
 
 
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Native memory is released only on the explicit Dispose path.
-            if (A_0)
+            if (disposing)
             {
                 ReleaseNativeImporter();
             }
