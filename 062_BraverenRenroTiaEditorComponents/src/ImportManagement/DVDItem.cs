@@ -195,18 +195,18 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                     }
 
                     // Read the number of bytes returned by the native call
-                    int bytesRead2 = Marshal.ReadInt32(cbPtr);
+                    int bytesRead = Marshal.ReadInt32(cbPtr);
 
                     // A zero-byte read means the end of the title.
-                    if (bytesRead2 == 0)
+                    if (bytesRead == 0)
                     {
                         break;
                     }
 
                     // Write the number of bytes actually read in the last block.
-                    destFileStream.Write(buffer, 0, bytesRead2);
+                    destFileStream.Write(buffer, 0, bytesRead);
                     // The running total is reported, not the size of this chunk.
-                    bytesTransferred += bytesRead2;
+                    bytesTransferred += bytesRead;
 
                     // Specify the number of bytes transferred.
                     SetTransferedBytesCount(bytesTransferred);

@@ -303,13 +303,13 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
             var oldSubDevices = _items.ToArray();
             var newSubDevices = subdevices.ToArray();
 
-            IEnumerable<object> deviceFalg1 = oldSubDevices.Except( newSubDevices );
-            IEnumerable<object> deviceFalg2 = newSubDevices.Except( oldSubDevices );
+            IEnumerable<object> removedDevices = oldSubDevices.Except( newSubDevices );
+            IEnumerable<object> addedDevices = newSubDevices.Except( oldSubDevices );
 
-            foreach ( var device in deviceFalg1 )
+            foreach ( var device in removedDevices )
                 _items.Remove( device );
 
-            foreach ( var device in deviceFalg2 )
+            foreach ( var device in addedDevices )
                 _items.Add( device );
 
             // Clearing and re-adding all items makes bound views rebuild; this may drop the
