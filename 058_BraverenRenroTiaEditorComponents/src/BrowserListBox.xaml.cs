@@ -299,25 +299,25 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 				// max. When clamped, the count is reset to 0 so the next read takes the real count
 				// from the panel. Needs an IMediaLibraryModel as DataContext.
 				IMediaLibraryModel model = this.DataContext as IMediaLibraryModel;
-				double value2 = Math.Floor( GetItemDisplaySizeToFit( value ) );
+				double itemSize = Math.Floor( GetItemDisplaySizeToFit( value ) );
 				if ( AutoSizingMaxItemSize > 0 )
 				{
-					value2 = Math.Min( value2, AutoSizingMaxItemSize );
+					itemSize = Math.Min( itemSize, AutoSizingMaxItemSize );
 				}
 
-				if ( model.ItemDisplayMaxSize < value2 )
+				if ( model.ItemDisplayMaxSize < itemSize )
 				{
 					model.ItemDisplaySize = model.ItemDisplayMaxSize;
 					_itemsPerRow = 0;
 				}
-				else if ( model.ItemDisplayMinSize > value2 )
+				else if ( model.ItemDisplayMinSize > itemSize )
 				{
 					model.ItemDisplaySize = model.ItemDisplayMinSize;
 					_itemsPerRow = 0;
 				}
 				else
 				{
-					model.ItemDisplaySize = value2;
+					model.ItemDisplaySize = itemSize;
 					_itemsPerRow = value;
 				}
 			}

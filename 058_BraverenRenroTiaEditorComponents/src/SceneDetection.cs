@@ -235,13 +235,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             detectAction.Tag = "C";
             actions.Add(detectAction);
 
-            var detectAction1 = new ItemAction
+            var detectDateTimeAction = new ItemAction
             {
                 Label = StringTranslator.GetString("SceneDetection.contextMenuDetectDateTimeString")
             };
-            detectAction1.ActionCallback = OnDetectScenes;
-            detectAction1.Tag = "D";
-            actions.Add(detectAction1);
+            detectDateTimeAction.ActionCallback = OnDetectScenes;
+            detectDateTimeAction.Tag = "D";
+            actions.Add(detectDateTimeAction);
 
             var detectActionInterval = new ItemAction
             {
