@@ -142,19 +142,19 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
     {
         // The point is rotated by the oval's angle before comparing with the ellipse equation. For
         // example, 90 degrees turns (0.5, 0) into about (0, 0.5).
-        double value = oval.RotateAngle * 3.1415926535897931 / 180.0;
-        double value2 = Math.Cos(value);
-        double value3 = point.X;
-        double value4 = Math.Sin(value);
-        double value5 = point.Y;
-        double num = value3 * value2 - value5 * value4;
-        double num2 = value4 * value3 + value5 * value2;
-        double num3 = num - oval.CenterPoint.X;
-        num = num3 / oval.RadiusX;
-        num3 = num2 - oval.CenterPoint.Y;
+        double radians = oval.RotateAngle * 3.1415926535897931 / 180.0;
+        double cos = Math.Cos(radians);
+        double x = point.X;
+        double sin = Math.Sin(radians);
+        double y = point.Y;
+        double xTerm = x * cos - y * sin;
+        double yTerm = sin * x + y * cos;
+        double offset = xTerm - oval.CenterPoint.X;
+        xTerm = offset / oval.RadiusX;
+        offset = yTerm - oval.CenterPoint.Y;
         // The tolerance is on the normalized ellipse value, not on distance, so the accepted band
         // grows with the radii. A zero radius gives infinity or NaN and so returns false.
-        bool result = Math.Abs(Math.Pow(num3 / oval.RadiusY, 2.0) + Math.Pow(num, 2.0) - 1.0) < 0.005;
+        bool result = Math.Abs(Math.Pow(offset / oval.RadiusY, 2.0) + Math.Pow(xTerm, 2.0) - 1.0) < 0.005;
         GC.KeepAlive(this);
         return result;
     }
@@ -266,10 +266,10 @@ internal abstract class BaseSplitGraphCommand : BaseSequenceCommand, IBaseSplitG
             if (pipPropertyValue.ContainsKey(pipEffectPropertyKeyFrame) &&
                 pipPropertyValue2.ContainsKey(pipEffectPropertyKeyFrame))
             {
-                double num = pipPropertyValue[pipEffectPropertyKeyFrame];
-                double num2 = pipPropertyValue2[pipEffectPropertyKeyFrame];
+                double clipValue = pipPropertyValue[pipEffectPropertyKeyFrame];
+                double shapeValue = pipPropertyValue2[pipEffectPropertyKeyFrame];
                 // Values within 0.001 of each other count as equal.
-                if (Math.Abs(num - num2) > 0.001)
+                if (Math.Abs(clipValue - shapeValue) > 0.001)
                 {
                     return false;
                 }

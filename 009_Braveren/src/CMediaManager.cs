@@ -227,14 +227,14 @@ partial class CMediaManager :
 		}
 	}
 	[SpecialName]
-	protected virtual void raise_MediaAuxInitUpdate(object value0, MediaAuxInitUpdateEventArgs value1)
+	protected virtual void raise_MediaAuxInitUpdate(object sender, MediaAuxInitUpdateEventArgs e)
 	{
 		EventHandler<MediaAuxInitUpdateEventArgs> eventDelegate;
 
 		eventDelegate = this._mediaAuxInitUpdate;
 		if (eventDelegate != null)
 		{
-			eventDelegate(value0, value1);
+			eventDelegate(sender, e);
 		}
 	}
 

@@ -11,16 +11,16 @@ internal class CNullPlayee : CPlayee
 
     public CNullPlayee()
     {
-        bool flag = false;
+        bool constructed = false;
         try
         {
             // int.MaxValue is stored as the update thread id.
             _updateThreadId = int.MaxValue;
-            flag = true;
+            constructed = true;
         }
         finally
         {
-            if (!flag)
+            if (!constructed)
             {
                 base.Dispose(disposing: true);
             }

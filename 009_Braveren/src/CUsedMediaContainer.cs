@@ -49,10 +49,10 @@ public class CUsedMediaContainer : IMediaContainer, IDisposable
         get
         {
             // Reads through the native handle, so it must not be called after Dispose.
-            bool flag = _usedMediaList.Obj()->HasMedia() != 0U;
+            bool hasMedia = _usedMediaList.Obj()->HasMedia() != 0U;
             GC.KeepAlive((object)this);
 
-            return flag;
+            return hasMedia;
         }
     }
 

@@ -37,9 +37,9 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
 
         // The presence check uses the control name tag, but the value is read with the group name
         // tag. The stored name is the translated text.
-        string str = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_Name);
-        name_ = str;
-        name_ = CXMLOperatorTypeDescription.TranslateXMLTag(str, localization);
+        string rawName = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_Name);
+        name_ = rawName;
+        name_ = CXMLOperatorTypeDescription.TranslateXMLTag(rawName, localization);
 
         if (!group.HasAttribute(OperatorXMLTags.UIDesc_Editor_Control_Type))
         {
@@ -48,54 +48,54 @@ class CXMLOperatorEditorControlDescription : IOperatorEditorControlDescription
 			return;
 		}
 
-        string str2 = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Control_Type);
+        string typeName = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Control_Type);
 
-        string[] str3 = OperatorXMLTags.UIDesc_Editor_Control_TypeEnum.Split(';');
+        string[] typeNames = OperatorXMLTags.UIDesc_Editor_Control_TypeEnum.Split(';');
 		control_type_ = ControlType.e_unknown_control_type;
 			
         // The type string is matched by position in the ';'-separated list, so the order of that
         // list fixes which ControlType each entry maps to, for eleven entries in all.
-        if(str2 == str3[0])
+        if(typeName == typeNames[0])
         {
             control_type_ = ControlType.e_toggle_button_control;
         }
-		else if (str2 == str3[1])
+		else if (typeName == typeNames[1])
 		{
 			control_type_ = ControlType.e_push_button_control;
 		}
-		else if (str2 == str3[2])
+		else if (typeName == typeNames[2])
 		{
 			control_type_ = ControlType.e_slider_control;
 		}
-		else if (str2 == str3[3])
+		else if (typeName == typeNames[3])
 		{
 			control_type_ = ControlType.e_slider_edit_control;
 		}
-		else if (str2 == str3[4])
+		else if (typeName == typeNames[4])
 		{
 			control_type_ = ControlType.e_edit_control;
 		}
-		else if (str2 == str3[5])
+		else if (typeName == typeNames[5])
 		{
 			control_type_ = ControlType.e_static_control;
 		}
-		else if (str2 == str3[6])
+		else if (typeName == typeNames[6])
 		{
 			control_type_ = ControlType.e_combo_control;
 		}
-		else if (str2 == str3[7])
+		else if (typeName == typeNames[7])
 		{
 			control_type_ = ControlType.e_list_control;
 		}
-		else if (str2 == str3[8])
+		else if (typeName == typeNames[8])
 		{
 			control_type_ = ControlType.e_name_value_control;
 		}
-        else if (str2 == str3[9])
+        else if (typeName == typeNames[9])
         {
             control_type_ = ControlType.e_calculated_control;
         }
-        else if (str2 == str3[10])
+        else if (typeName == typeNames[10])
         {
             control_type_ = ControlType.e_progress_bar_control;
         }

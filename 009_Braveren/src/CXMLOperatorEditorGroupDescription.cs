@@ -40,20 +40,20 @@ class CXMLOperatorEditorGroupDescription : IOperatorEditorGroupDescription
             return;
         }
 
-        string str = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_Name);
-        _name = str;
+        string rawName = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_Name);
+        _name = rawName;
         // The raw attribute is stored first and then replaced by the translated text, so _name
         // ends up holding the translated label.
-        _name = CXMLOperatorTypeDescription.TranslateXMLTag(str, localization);
+        _name = CXMLOperatorTypeDescription.TranslateXMLTag(rawName, localization);
 
         // Expanded is the default. Only an exact match with the second entry of the ';'-separated
         // init-state list collapses the group; any other value keeps it expanded.
         _initialState = GroupInitialState.Expanded;
         if (group.HasAttribute(OperatorXMLTags.UIDesc_Editor_Group_InitState))
         {
-            string str2 = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_InitState);
-            string[] str3 = OperatorXMLTags.UIDesc_Editor_Group_InitStateEnum.Split(';');
-            if (str2 == str3[1])
+            string initStateName = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Group_InitState);
+            string[] initStateNames = OperatorXMLTags.UIDesc_Editor_Group_InitStateEnum.Split(';');
+            if (initStateName == initStateNames[1])
             {
                 _initialState = GroupInitialState.Collapsed;
             }

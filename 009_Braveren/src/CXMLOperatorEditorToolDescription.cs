@@ -33,47 +33,47 @@ class CXMLOperatorEditorToolDescription : IOperatorEditorToolDescription
           return;
         }
 
-        string str = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Tool_Type);
+        string typeName = group.GetAttribute(OperatorXMLTags.UIDesc_Editor_Tool_Type);
 
-        string[] str2 = OperatorXMLTags.UIDesc_Editor_Tool_TypeEnum.Split(';');
+        string[] typeNames = OperatorXMLTags.UIDesc_Editor_Tool_TypeEnum.Split(';');
         // name_ holds the raw, untranslated type string, not a label.
-        this.name_ = str;
+        this.name_ = typeName;
         // A type string that matches none of the nine enum entries leaves the type as
         // e_unknonwn_tool, and the tool is still accepted.
         this.tool_type_ = ToolType.e_unknonwn_tool;
-        if (str == str2[0])
+        if (typeName == typeNames[0])
         {
             this.tool_type_ = ToolType.e_place_keyframe_tool;
         }
-        else if (str == str2[1])
+        else if (typeName == typeNames[1])
         {
             this.tool_type_ = ToolType.e_move_keyframe_tool;
         }
-        else if (str == str2[2])
+        else if (typeName == typeNames[2])
         {
             this.tool_type_ = ToolType.e_remove_keyframe_tool;
         }
-        else if (str == str2[3])
+        else if (typeName == typeNames[3])
         {
             this.tool_type_ = ToolType.e_make_smooth_tool;
         }
-        else if (str == str2[4])
+        else if (typeName == typeNames[4])
         {
             this.tool_type_ = ToolType.e_make_linear_tool;
         }
-        else if (str == str2[5])
+        else if (typeName == typeNames[5])
         {
             this.tool_type_ = ToolType.e_interpolate_left_tool;
         }
-        else if (str == str2[6])
+        else if (typeName == typeNames[6])
         {
             this.tool_type_ = ToolType.e_interpolate_right_tool;
         }
-        else if (str == str2[7])
+        else if (typeName == typeNames[7])
         {
             this.tool_type_ = ToolType.e_reset_keyframe_tool;
         }
-        else if (str == str2[8])
+        else if (typeName == typeNames[8])
         {
             this.tool_type_ = ToolType.e_edit_keyframe_tool;
         }

@@ -71,7 +71,7 @@ internal class MotifySplitGraphCommand : BaseSplitGraphCommand, IMotifySplitGrap
 
         // The sign of locationIndex is carried into each copied location number. For example, -2
         // with a count of 4 copies -3 and -4.
-        bool flag = locationIndex > 0;
+        bool positiveIndex = locationIndex > 0;
         for (int i = Math.Abs(locationIndex) + 1; i <= locationCount; i++)
         {
             if (!AddTrack(iSequence, (uint)dstTrackIndex))
@@ -80,9 +80,9 @@ internal class MotifySplitGraphCommand : BaseSplitGraphCommand, IMotifySplitGrap
             }
 
             (*srcTrackIndex)++;
-            int num = *srcTrackIndex;
-            int num2 = (!flag) ? (-i) : i;
-            if (!CopyFilterList(iSequence, (uint)num, (uint)dstTrackIndex, graphID, num2))
+            int srcTrack = *srcTrackIndex;
+            int locationNumber = (!positiveIndex) ? (-i) : i;
+            if (!CopyFilterList(iSequence, (uint)srcTrack, (uint)dstTrackIndex, graphID, locationNumber))
             {
                 return false;
             }

@@ -45,16 +45,16 @@ internal class ObjectRemoveMarkerCommand : BaseObjectCommand, IObjectRemoveMarke
 				/// </summary>
 				public override unsafe bool OnCanDoEditObject(HookHandle* cObject)
 				{
-								bool flag;
+								bool ready;
 								if (base.IsInitialized && OnDoEditObject(cObject))
 								{
-												flag = true;
+												ready = true;
 								}
 								else
 								{
-												flag = false;
+												ready = false;
 								}
-								return flag;
+								return ready;
 				}
 				/// <summary>
 				/// Index 0 is a valid set value; only never setting it blocks the command.

@@ -44,16 +44,16 @@ internal class ObjectSetMetadataCommand : BaseObjectCommand, IObjectSetMetadataC
 				/// </summary>
 				public override unsafe bool OnCanDoEditObject(HookHandle* cObject)
 				{
-								bool flag;
+								bool ready;
 								if (base.IsInitialized && OnDoEditObject(cObject))
 								{
-												flag = true;
+												ready = true;
 								}
 								else
 								{
-												flag = false;
+												ready = false;
 								}
-								return flag;
+								return ready;
 				}
 				/// <summary>
 				/// An empty string counts as supplied; only null blocks the command.

@@ -45,16 +45,16 @@ internal class ObjectSetNameCommand : BaseObjectCommand, IObjectSetNameCommand
 				/// </summary>
 				public override unsafe bool OnCanDoEditObject(HookHandle* cObject)
 				{
-								bool flag;
+								bool ready;
 								if (base.IsInitialized && OnDoEditObject(cObject))
 								{
-												flag = true;
+												ready = true;
 								}
 								else
 								{
-												flag = false;
+												ready = false;
 								}
-								return flag;
+								return ready;
 				}
 				/// <summary>
 				/// An empty name is accepted; only null blocks the command.

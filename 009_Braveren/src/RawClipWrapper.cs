@@ -26,11 +26,11 @@ public unsafe partial class RawClipWrapper : IRTObjectWrapper, IDisposable
         // Logging work is skipped completely when this debug level is off.
         if (Braveren.AppFramework.ResDebug.Is_wPrintf_User_Level_Active(341u, 14u))
         {
-            object[] obj = new object[2];
+            object[] args = new object[2];
             CRTObject* PW = NativeModule.GetRTObject((CPRTObject*)pObj);
-            obj[0] = NativeModule.GetClassName(PW);
-            obj[1] = (int)ctype;
-            Braveren.AppFramework.DebugLog.Traceln(341u, 14u, "  " + ("rtiBase<class IRawClip>::ObjectChanged" + "Class: {0}, ChangeType: {1}"), obj);
+            args[0] = NativeModule.GetClassName(PW);
+            args[1] = (int)ctype;
+            Braveren.AppFramework.DebugLog.Traceln(341u, 14u, "  " + ("rtiBase<class IRawClip>::ObjectChanged" + "Class: {0}, ChangeType: {1}"), args);
         }
         _SetObject(pObj);
         // Keeps this wrapper alive until the rebind has finished.

@@ -42,8 +42,8 @@ internal class SequenceTrimSnapMonitorCommand : BaseSequenceCommand, ISequenceTr
 				{
 								if (ResDebug.Is_wPrintf_User_Level_Active(345u, 3u))
 								{
-												object[] array = new object[1] { _time };
-												DebugLog.Trace(345u, 3u, "SequenceTrimSnapMonitorCommand::OnDoEditSequence" + " " + " Time: {0}", array);
+												object[] args = new object[1] { _time };
+												DebugLog.Trace(345u, 3u, "SequenceTrimSnapMonitorCommand::OnDoEditSequence" + " " + " Time: {0}", args);
 								}
 								return false;
 				}

@@ -1741,26 +1741,26 @@ namespace CompositeCProxy
 			{
 				// Lock-free compare-and-swap loop on the delegate field; it retries until no other
 				// thread changed the field in between.
-				PropertyChangedEventHandler value2 = this._propertyChanged;
-				PropertyChangedEventHandler value3;
+				PropertyChangedEventHandler current = this._propertyChanged;
+				PropertyChangedEventHandler original;
 				do
 				{
-					value3 = value2;
-					value2 = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, value3 + value, value2);
+					original = current;
+					current = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, original + value, current);
 				}
-				while (value2 != value3);
+				while (current != original);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				PropertyChangedEventHandler value2 = this._propertyChanged;
-				PropertyChangedEventHandler value3;
+				PropertyChangedEventHandler current = this._propertyChanged;
+				PropertyChangedEventHandler original;
 				do
 				{
-					value3 = value2;
-					value2 = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, value3 - value, value2);
+					original = current;
+					current = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, original - value, current);
 				}
-				while (value2 != value3);
+				while (current != original);
 			}
 		}
 
@@ -1889,16 +1889,16 @@ namespace CompositeCProxy
 		{
 			lock (this)
 			{
-				int num;
+				int forced;
 				if (!this._forceRefresh && !force)
 				{
-					num = 0;
+					forced = 0;
 				}
 				else
 				{
-					num = 1;
+					forced = 1;
 				}
-				this._forceRefresh = num != 0;
+				this._forceRefresh = forced != 0;
 				AutoResetEvent _refreshEvent = this._refreshEvent;
 				if (_refreshEvent != null)
 				{
