@@ -26,7 +26,7 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -34,7 +34,7 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -42,7 +42,7 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -50,14 +50,14 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
     {
         get
         {
-            return ((string)"\"Apply Image To Face Detail\"");
+            return "\"Apply Image To Face Detail\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Apply Image To Face Detail\"");
+            return "\"Apply Image To Face Detail\"";
         }
     }
 
@@ -98,16 +98,14 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
     {
         set
         {
-            int value2 = value;
-            this._ObjectId = value2;
+            this._ObjectId = value;
         }
     }
     public virtual string MediaPath
     {
         set
         {
-            string value2 = value;
-            this._MediaPath = value2;
+            this._MediaPath = value;
         }
     }
     /// <summary>
@@ -117,24 +115,21 @@ internal unsafe partial class CApplyImageToFaceDetailTitleCommand : CBaseTitleCo
     {
         set
         {
-            int value2 = value;
-            this._PixelWidth = value2;
+            this._PixelWidth = value;
         }
     }
     public virtual int PixelHeight
     {
         set
         {
-            int value2 = value;
-            this._PixelHeight = value2;
+            this._PixelHeight = value;
         }
     }
     public virtual FillSpreadTypes FillSpreadType
     {
         set
         {
-            FillSpreadTypes value2 = value;
-            this._FillSpreadType = value2;
+            this._FillSpreadType = value;
         }
     }
 

@@ -10,7 +10,7 @@ internal partial class CDeleteBackgroundTitleCommand : CBaseTitleCommand, IDelet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -18,7 +18,7 @@ internal partial class CDeleteBackgroundTitleCommand : CBaseTitleCommand, IDelet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -26,7 +26,7 @@ internal partial class CDeleteBackgroundTitleCommand : CBaseTitleCommand, IDelet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -34,14 +34,14 @@ internal partial class CDeleteBackgroundTitleCommand : CBaseTitleCommand, IDelet
     {
         get
         {
-            return ((string)"\"Delete Background\"");
+            return "\"Delete Background\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Delete Background\"");
+            return "\"Delete Background\"";
         }
     }
 

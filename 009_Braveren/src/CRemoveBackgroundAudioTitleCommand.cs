@@ -10,7 +10,7 @@ internal partial class CRemoveBackgroundAudioTitleCommand : CBaseTitleCommand, I
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -18,7 +18,7 @@ internal partial class CRemoveBackgroundAudioTitleCommand : CBaseTitleCommand, I
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -26,7 +26,7 @@ internal partial class CRemoveBackgroundAudioTitleCommand : CBaseTitleCommand, I
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -34,14 +34,14 @@ internal partial class CRemoveBackgroundAudioTitleCommand : CBaseTitleCommand, I
     {
         get
         {
-            return ((string)"\"Remove Background Audio\"");
+            return "\"Remove Background Audio\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Remove Background Audio\"");
+            return "\"Remove Background Audio\"";
         }
     }
 

@@ -16,7 +16,7 @@ internal partial class CSaveLookTitleCommand : CBaseTitleCommand, ISaveLookTitle
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -24,7 +24,7 @@ internal partial class CSaveLookTitleCommand : CBaseTitleCommand, ISaveLookTitle
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     /// <summary>
@@ -35,7 +35,7 @@ internal partial class CSaveLookTitleCommand : CBaseTitleCommand, ISaveLookTitle
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -45,14 +45,14 @@ internal partial class CSaveLookTitleCommand : CBaseTitleCommand, ISaveLookTitle
         {
             // The escaped quotes are part of the returned text, so Name and Description both
             // include literal quote characters.
-            return ((string)"\"Save Look\"");
+            return "\"Save Look\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Save Look\"");
+            return "\"Save Look\"";
         }
     }
 
@@ -91,16 +91,14 @@ internal partial class CSaveLookTitleCommand : CBaseTitleCommand, ISaveLookTitle
     {
         set
         {
-            int value2 = value;
-            this._LookId = value2;
+            this._LookId = value;
         }
     }
     public virtual string FileName
     {
         set
         {
-            string value2 = value;
-            this._FileName = value2;
+            this._FileName = value;
         }
     }
 }

@@ -18,7 +18,7 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -26,7 +26,7 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -34,7 +34,7 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -42,14 +42,14 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
     {
         get
         {
-            return ((string)"\"Set Background Audio\"");
+            return "\"Set Background Audio\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background Audio\"");
+            return "\"Set Background Audio\"";
         }
     }
 
@@ -86,16 +86,14 @@ internal partial class CSetBackgroundAudioTitleCommand : CBaseTitleCommand, ISet
     {
         set
         {
-            double value2 = value;
-            this._StartTime = value2;
+            this._StartTime = value;
         }
     }
     public virtual double EndTime
     {
         set
         {
-            double value2 = value;
-            this._EndTime = value2;
+            this._EndTime = value;
         }
     }
 

@@ -14,7 +14,7 @@ internal partial class CSetBackgroundFitModeTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetBackgroundFitModeTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetBackgroundFitModeTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetBackgroundFitModeTitleCommand : CBaseTitleCommand, IS
     {
         get
         {
-            return ((string)"\"Set Background Fit Mode\"");
+            return "\"Set Background Fit Mode\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background Fit Mode\"");
+            return "\"Set Background Fit Mode\"";
         }
     }
 
@@ -76,8 +76,7 @@ internal partial class CSetBackgroundFitModeTitleCommand : CBaseTitleCommand, IS
     {
         set
         {
-            BackgroundFitModeTypes value2 = value;
-            this._BackgroundFitModeType = value2;
+            this._BackgroundFitModeType = value;
         }
     }
 }

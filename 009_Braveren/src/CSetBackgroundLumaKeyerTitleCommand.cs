@@ -14,7 +14,7 @@ internal partial class CSetBackgroundLumaKeyerTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetBackgroundLumaKeyerTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetBackgroundLumaKeyerTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetBackgroundLumaKeyerTitleCommand : CBaseTitleCommand, 
     {
         get
         {
-            return ((string)"\"Set Background Luma Keyer\"");
+            return "\"Set Background Luma Keyer\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background Luma Keyer\"");
+            return "\"Set Background Luma Keyer\"";
         }
     }
 
@@ -75,8 +75,7 @@ internal partial class CSetBackgroundLumaKeyerTitleCommand : CBaseTitleCommand, 
         [param: MarshalAs(UnmanagedType.U1)]
         set
         {
-            bool value2 = value;
-            this._UseLumaKeyer = value2;
+            this._UseLumaKeyer = value;
         }
     }
 }

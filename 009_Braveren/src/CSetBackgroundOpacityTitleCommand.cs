@@ -14,7 +14,7 @@ internal partial class CSetBackgroundOpacityTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetBackgroundOpacityTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetBackgroundOpacityTitleCommand : CBaseTitleCommand, IS
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetBackgroundOpacityTitleCommand : CBaseTitleCommand, IS
     {
         get
         {
-            return ((string)"\"Set Background Opacity\"");
+            return "\"Set Background Opacity\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background Opacity\"");
+            return "\"Set Background Opacity\"";
         }
     }
 
@@ -76,8 +76,7 @@ internal partial class CSetBackgroundOpacityTitleCommand : CBaseTitleCommand, IS
     {
         set
         {
-            double value2 = value;
-            this._Opacity = value2;
+            this._Opacity = value;
         }
     }
 }

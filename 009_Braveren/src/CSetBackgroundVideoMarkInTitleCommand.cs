@@ -14,7 +14,7 @@ internal partial class CSetBackgroundVideoMarkInTitleCommand : CBaseTitleCommand
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetBackgroundVideoMarkInTitleCommand : CBaseTitleCommand
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetBackgroundVideoMarkInTitleCommand : CBaseTitleCommand
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetBackgroundVideoMarkInTitleCommand : CBaseTitleCommand
     {
         get
         {
-            return ((string)"\"Set Background Video MarkIn\"");
+            return "\"Set Background Video MarkIn\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background Video MarkIn\"");
+            return "\"Set Background Video MarkIn\"";
         }
     }
 
@@ -73,8 +73,7 @@ internal partial class CSetBackgroundVideoMarkInTitleCommand : CBaseTitleCommand
     {
         set
         {
-            double value2 = value;
-            this._MarkIn = value2;
+            this._MarkIn = value;
         }
     }
 }

@@ -18,7 +18,7 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -26,7 +26,7 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -34,7 +34,7 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -42,14 +42,14 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
     {
         get
         {
-            return ((string)"\"Set Background With Color\"");
+            return "\"Set Background With Color\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background With Color\"");
+            return "\"Set Background With Color\"";
         }
     }
 
@@ -83,8 +83,7 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
     {
         set
         {
-            ISolidColorBrushParameterValue value2 = value;
-            this._Color = value2;
+            this._Color = value;
         }
     }
     /// <summary>
@@ -94,8 +93,7 @@ internal partial class CSetBackgroundWithColorTitleCommand : CBaseTitleCommand, 
     {
         set
         {
-            double value2 = value;
-            this._Time = value2;
+            this._Time = value;
         }
     }
 }

@@ -14,7 +14,7 @@ internal partial class CSetBackgroundWithGradientTitleCommand : CBaseTitleComman
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetBackgroundWithGradientTitleCommand : CBaseTitleComman
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetBackgroundWithGradientTitleCommand : CBaseTitleComman
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetBackgroundWithGradientTitleCommand : CBaseTitleComman
     {
         get
         {
-            return ((string)"\"Set Background With Gradient\"");
+            return "\"Set Background With Gradient\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background With Gradient\"");
+            return "\"Set Background With Gradient\"";
         }
     }
 
@@ -81,8 +81,7 @@ internal partial class CSetBackgroundWithGradientTitleCommand : CBaseTitleComman
     {
         set
         {
-            ILinearGradientBrushParameterValue value2 = value;
-            this._Gradient = value2;
+            this._Gradient = value;
         }
     }
 }

@@ -23,7 +23,7 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -31,7 +31,7 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -39,7 +39,7 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -47,14 +47,14 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
     {
         get
         {
-            return ((string)"\"Set Background With Media\"");
+            return "\"Set Background With Media\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Background With Media\"");
+            return "\"Set Background With Media\"";
         }
     }
 
@@ -92,8 +92,7 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
     {
         set
         {
-            string value2 = value;
-            this._MediaPath = value2;
+            this._MediaPath = value;
         }
     }
     /// <summary>
@@ -103,24 +102,21 @@ internal partial class CSetBackgroundWithMediaTitleCommand : CBaseTitleCommand, 
     {
         set
         {
-            int value2 = value;
-            this._PixelWidth = value2;
+            this._PixelWidth = value;
         }
     }
     public virtual int PixelHeight
     {
         set
         {
-            int value2 = value;
-            this._PixelHeight = value2;
+            this._PixelHeight = value;
         }
     }
     public virtual double Opacity
     {
         set
         {
-            double value2 = value;
-            this._Opacity = value2;
+            this._Opacity = value;
         }
     }
 

@@ -14,7 +14,7 @@ internal partial class CSetDurationTitleCommand : CBaseTitleCommand, ISetDuratio
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -22,7 +22,7 @@ internal partial class CSetDurationTitleCommand : CBaseTitleCommand, ISetDuratio
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -30,7 +30,7 @@ internal partial class CSetDurationTitleCommand : CBaseTitleCommand, ISetDuratio
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -38,14 +38,14 @@ internal partial class CSetDurationTitleCommand : CBaseTitleCommand, ISetDuratio
     {
         get
         {
-            return ((string)"\"Set Duration\"");
+            return "\"Set Duration\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Duration\"");
+            return "\"Set Duration\"";
         }
     }
 
@@ -76,8 +76,7 @@ internal partial class CSetDurationTitleCommand : CBaseTitleCommand, ISetDuratio
     {
         set
         {
-            double value2 = value;
-            this._Duration = value2;
+            this._Duration = value;
         }
     }
 }

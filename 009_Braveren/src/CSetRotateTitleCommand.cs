@@ -16,7 +16,7 @@ internal partial class CSetRotateTitleCommand : CBaseTitleCommand, ISetRotateTit
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool SubCommand
@@ -24,7 +24,7 @@ internal partial class CSetRotateTitleCommand : CBaseTitleCommand, ISetRotateTit
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
     public override bool ProtectDocumentVesion
@@ -32,7 +32,7 @@ internal partial class CSetRotateTitleCommand : CBaseTitleCommand, ISetRotateTit
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            return ((bool)false);
+            return false;
         }
     }
 
@@ -40,14 +40,14 @@ internal partial class CSetRotateTitleCommand : CBaseTitleCommand, ISetRotateTit
     {
         get
         {
-            return ((string)"\"Set Rotate\"");
+            return "\"Set Rotate\"";
         }
     }
     public override string Description
     {
         get
         {
-            return ((string)"\"Set Rotate\"");
+            return "\"Set Rotate\"";
         }
     }
 
@@ -81,16 +81,14 @@ internal partial class CSetRotateTitleCommand : CBaseTitleCommand, ISetRotateTit
     {
         set
         {
-            double value2 = value;
-            this._RotateX = value2;
+            this._RotateX = value;
         }
     }
     public virtual double RotateY
     {
         set
         {
-            double value2 = value;
-            this._RotateY = value2;
+            this._RotateY = value;
         }
     }
 }
