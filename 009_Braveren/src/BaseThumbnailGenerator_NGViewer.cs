@@ -139,10 +139,10 @@ internal abstract class BaseThumbnailGenerator_NGViewer : ICacheDataGenerator
 		_effMan = iEffectManager;
 		// The effect event is created only when the main priority group is not yet initialised, so
 		// it stays null if loading already finished.
-		if (_effMan != null && !((IOperatorBaseManager)_effMan).IsPrioGroupInitialized(OperatorLoadingPriority.System))
+		if (_effMan != null && !_effMan.IsPrioGroupInitialized(OperatorLoadingPriority.System))
 		{
 			_systemEffectLoadedEvent = new ManualResetEvent(initialState: false);
-			((IOperatorBaseManager)_effMan).PrioGroupInitialized += OnOperatorManagerPrioGroupInitialized;
+			_effMan.PrioGroupInitialized += OnOperatorManagerPrioGroupInitialized;
 		}
 	}
 

@@ -152,8 +152,8 @@ public class CNGEBaseRegistration : ExtenderRegistration
 		// and IEffectManager therefore share its state.
 		CXMLOperatorManager xmlOperatorManager = CXMLOperatorManager.Instance();
 
-		PublicInterface.Publish<IOperatorManager>((IOperatorManager)xmlOperatorManager);
- 		PublicInterface.Publish<IEffectManager>((IEffectManager)xmlOperatorManager);
+		PublicInterface.Publish<IOperatorManager>(xmlOperatorManager);
+ 		PublicInterface.Publish<IEffectManager>(xmlOperatorManager);
 
 		PublicInterface.Publish<IOperatorPropertyHelper>((IOperatorPropertyHelper)new COperatorPropertyHelper());
 		// DocumentManager is published as its singleton instance, not as a new object.
@@ -185,7 +185,7 @@ public class CNGEBaseRegistration : ExtenderRegistration
 		// IEffectPropertyHelper therefore never sees it without defaults.
 		CEffectPropertyHelper effectProperytHelper = new CEffectPropertyHelper();
 		effectProperytHelper.InitDefaultCorrections();
-		PublicInterface.Publish<IEffectPropertyHelper>((IEffectPropertyHelper)effectProperytHelper);
+		PublicInterface.Publish<IEffectPropertyHelper>(effectProperytHelper);
 
         PublicInterface.Publish<Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper>((Braveren.TaltaNia.Commands.Sequence.IStaticSourceHelper)new global::CStaticSourceHelper());
 

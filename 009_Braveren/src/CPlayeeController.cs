@@ -18,7 +18,7 @@ internal class CPlayeeController : IPlayeeController
 		// separately.
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", (object)trackID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", trackID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -26,7 +26,7 @@ internal class CPlayeeController : IPlayeeController
 		}
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", (object)clipID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", clipID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -49,7 +49,7 @@ internal class CPlayeeController : IPlayeeController
 	{
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", (object)id);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreatePlayee", id);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -138,7 +138,7 @@ internal class CPlayeeController : IPlayeeController
 	{
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CanCreatePlayee", (object)id);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CanCreatePlayee", id);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -180,7 +180,7 @@ internal class CPlayeeController : IPlayeeController
 	{
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateTrackPlayee", (object)trackID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateTrackPlayee", trackID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -188,7 +188,7 @@ internal class CPlayeeController : IPlayeeController
 		}
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateTrackPlayee", (object)seqID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateTrackPlayee", seqID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -215,7 +215,7 @@ internal class CPlayeeController : IPlayeeController
 	{
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateColorGradePlayee", (object)trackID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateColorGradePlayee", trackID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -223,7 +223,7 @@ internal class CPlayeeController : IPlayeeController
 		}
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateColorGradePlayee", (object)clipID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateColorGradePlayee", clipID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{
@@ -244,7 +244,7 @@ internal class CPlayeeController : IPlayeeController
 	{
 		if (ResDebug.Is_wPrintf_User_Level_Active(341u, 4u))
 		{
-			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateEWPInputPlayee", (object)clipID);
+			DebugLog.LogFunc(341u, 4u, "CPlayeeController::CreateEWPInputPlayee", clipID);
 		}
 		else if (ResDebug.Is_wPrintf_User_Level_Active(341u, 3u))
 		{

@@ -50,7 +50,7 @@ public class CUsedMediaContainer : IMediaContainer, IDisposable
         {
             // Reads through the native handle, so it must not be called after Dispose.
             bool hasMedia = _usedMediaList.Obj()->HasMedia() != 0U;
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
 
             return hasMedia;
         }

@@ -26,7 +26,7 @@ public partial class UsedMediaListHandle : CDisposableInstance, IDisposable
     {
         // Gives the native helper the current pointer together with the new one.
         Module1.AssignUsedMediaList(_t, pT);
-        GC.KeepAlive((object)this);
+        GC.KeepAlive(this);
         return this;
     }
 

@@ -192,8 +192,7 @@ public class WavSamples : IWavSamples, IComparable
 		WavSamples wavSamples = (WavSamples)obj;
 		if (wavSamples != null)
 		{
-			int num = m_iFirstSample;
-			return num.CompareTo(wavSamples.First);
+			return m_iFirstSample.CompareTo(wavSamples.First);
 		}
 		return 0;
 	}
