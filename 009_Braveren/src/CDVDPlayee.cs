@@ -88,15 +88,15 @@ internal partial class CDVDPlayee : CIMGTitlePlayee, Braveren.TaltaNia.IDVDPlaye
                 IDVDBucket bucket = dvdproj.GetBucket(i);
                 if (bucket != null)
                 {
-                    IResolution resolution2 = document.GetObject(bucket.GetSequenceID())?.As<IResolution>();
-                    if (resolution2 != null)
+                    IResolution resolution = document.GetObject(bucket.GetSequenceID())?.As<IResolution>();
+                    if (resolution != null)
                     {
-                        VideoSourceInfo info2 = default(VideoSourceInfo);
-                        MTime time2 = new MTime(0.0);
-                        if (resolution2.GetVideoSourceInfo(time2, out info2) && info2.VideoFormat.StereoscopicType.HasValue)
+                        VideoSourceInfo info = default(VideoSourceInfo);
+                        MTime time = new MTime(0.0);
+                        if (resolution.GetVideoSourceInfo(time, out info) && info.VideoFormat.StereoscopicType.HasValue)
                         {
-                            StereoscopicType stereoType2 = info2.VideoFormat.StereoscopicType.Value;
-                            if (stereoType2 != 0)
+                            StereoscopicType stereoType = info.VideoFormat.StereoscopicType.Value;
+                            if (stereoType != 0)
                             {
                                 _has3DContent = true;
                             }

@@ -21,24 +21,24 @@ using System.Diagnostics;
     public virtual event System.EventHandler<Braveren.TaltaNia.DocumentChangedEventArgs> Changed;
     protected virtual void raise_Changed(object sender, Braveren.TaltaNia.DocumentChangedEventArgs e)
     {
-      System.EventHandler<Braveren.TaltaNia.DocumentChangedEventArgs> handler0 = this.Changed;
+      System.EventHandler<Braveren.TaltaNia.DocumentChangedEventArgs> handler = this.Changed;
       // Copy the delegate to a local first so a listener removed on another thread between the
       // null check and the call cannot leave a null to invoke.
-      if (handler0 != null)
+      if (handler != null)
       {
-        handler0(sender, e);
+        handler(sender, e);
       }
     }
 
     public virtual event System.EventHandler<Braveren.TaltaNia.DocumentStoredEventArgs> Stored;
     protected virtual void raise_Stored(object sender, Braveren.TaltaNia.DocumentStoredEventArgs e)
     {
-      System.EventHandler<Braveren.TaltaNia.DocumentStoredEventArgs> handler0 = this.Stored;
+      System.EventHandler<Braveren.TaltaNia.DocumentStoredEventArgs> handler = this.Stored;
       // Copy to a local before the null check so an unsubscribe in between cannot cause a null
       // invocation.
-      if (handler0 != null)
+      if (handler != null)
       {
-        handler0(sender, e);
+        handler(sender, e);
       }
     }
 

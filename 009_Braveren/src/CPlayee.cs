@@ -128,10 +128,10 @@ public abstract class CPlayee : CExternalInterface, IPlayee
     protected void raise_Changed(object sender, EventArgs e)
     {
         // Copying to a local prevents a null invoke if the last handler unsubscribes concurrently.
-        var d1 = Changed;
-        if ((d1 != null))
+        var handler = Changed;
+        if ((handler != null))
         {
-            d1.Invoke(sender, e);
+            handler.Invoke(sender, e);
         }
     }
 

@@ -500,7 +500,7 @@ namespace CompositeCProxy
 			{
 				GBMess gBMess = null;
 				MTime mTime;
-				MTime mTime1;
+				MTime playeeStart;
 				try
 				{
 					if (ResDebug.Is_wPrintf_User_Level_Active(341, 4))
@@ -519,19 +519,19 @@ namespace CompositeCProxy
 					CPlayee playee = _playee as CPlayee;
 					if (playee != null)
 					{
-						mTime1 = playee.Start;
+						playeeStart = playee.Start;
 					}
 					else
 					{
-						mTime1 = MTime.Unassigned;                        
+						playeeStart = MTime.Unassigned;                        
 					}
-					MTime mTime2 = this._start;
-					if (mTime2.IsUnassigned)
+					MTime start = this._start;
+					if (start.IsUnassigned)
 					{
-						mTime = mTime1;
+						mTime = playeeStart;
                         return mTime;
                     }
-					mTime = mTime2;
+					mTime = start;
 				}
 				finally
 				{
@@ -586,7 +586,7 @@ namespace CompositeCProxy
 			{
 				GBMess gBMess = null;
 				MTime mTime;
-				MTime mTime1;
+				MTime playeeEnd;
 				try
 				{
 					if (ResDebug.Is_wPrintf_User_Level_Active(341, 4))
@@ -603,20 +603,20 @@ namespace CompositeCProxy
 					CPlayee playee = _playee as CPlayee;
 					if (playee != null)
 					{
-						mTime1 = playee.End;
+						playeeEnd = playee.End;
 					}
 					else
 					{
-						mTime1 = MTime.Unassigned;
+						playeeEnd = MTime.Unassigned;
 						
 					}
-					MTime mTime2 = this._end;
-					if (mTime2.IsUnassigned)
+					MTime end = this._end;
+					if (end.IsUnassigned)
 					{
-						mTime = mTime1;
+						mTime = playeeEnd;
                         return mTime;
 					}
-					mTime = mTime2;
+					mTime = end;
 				}
 				finally
 				{
@@ -2351,13 +2351,13 @@ namespace CompositeCProxy
 				// notice, so a polled position change is not announced here.
 				if (this._CalcPos == mTime)
 				{
-					DispatchQueueItem dispatchQueueItem3 = this._DQ.Position;
+					DispatchQueueItem positionItem = this._DQ.Position;
 					// At most one notice per property is in flight. A change during that time is
 					// only marked Changed, and the periodic block below re-sends it after the
 					// dispatcher clears Queued.
-					if (!dispatchQueueItem3.Queued)
+					if (!positionItem.Queued)
 					{
-						dispatchQueueItem3.Queued = true;
+						positionItem.Queued = true;
 						this._DQ.Position.Changed = false;
 						this.RaisePropertyChangedEvent("Position");
 					}
@@ -2380,10 +2380,10 @@ namespace CompositeCProxy
 					object[] objArray2 = new object[] { this._stateInfo };
 					DebugLog.Traceln(346, 6, "CPlayer::pollFinishStateAndPosition" + " " + "Notify State changed State: {0}", objArray2);
 				}
-				DispatchQueueItem dispatchQueueItem4 = this._DQ.State;
-				if (!dispatchQueueItem4.Queued)
+				DispatchQueueItem stateItem = this._DQ.State;
+				if (!stateItem.Queued)
 				{
-					dispatchQueueItem4.Queued = true;
+					stateItem.Queued = true;
 					this._DQ.State.Changed = false;
 					this.RaisePropertyChangedEvent("State");
 				}
@@ -2411,10 +2411,10 @@ namespace CompositeCProxy
 						object[] objArray4 = new object[] { this._MuteDisplay };
 						DebugLog.Traceln(346, 6, "CPlayer::pollFinishStateAndPosition" + " " + "Notify Mute changed new Mute: {0}", objArray4);
 					}
-					DispatchQueueItem dispatchQueueItem5 = this._DQ.Mute;
-					if (!dispatchQueueItem5.Queued)
+					DispatchQueueItem muteItem = this._DQ.Mute;
+					if (!muteItem.Queued)
 					{
-						dispatchQueueItem5.Queued = true;
+						muteItem.Queued = true;
 						this._DQ.Mute.Changed = false;
 						this.RaisePropertyChangedEvent("Mute");
 					}
@@ -2437,10 +2437,10 @@ namespace CompositeCProxy
 						object[] objArray6 = new object[] { (double)this._VolumeDisplay };
 						DebugLog.Traceln(346, 6, "CPlayer::pollFinishStateAndPosition" + " " + "Notify Volume changed new Volume: {0}", objArray6);
 					}
-					DispatchQueueItem dispatchQueueItem6 = this._DQ.Volume;
-					if (!dispatchQueueItem6.Queued)
+					DispatchQueueItem volumeItem = this._DQ.Volume;
+					if (!volumeItem.Queued)
 					{
-						dispatchQueueItem6.Queued = true;
+						volumeItem.Queued = true;
 						this._DQ.Volume.Changed = false;
 						this.RaisePropertyChangedEvent("Volume");
 					}
@@ -2461,10 +2461,10 @@ namespace CompositeCProxy
 						object[] objArray8 = new object[] {  };
 						DebugLog.Traceln(346, 6, "CPlayer::pollFinishStateAndPosition" + " " + "Notify SliceInfo changed", objArray8);
 					}
-					DispatchQueueItem dispatchQueueItem7 = this._DQ.SliceInfo;
-					if (!dispatchQueueItem7.Queued)
+					DispatchQueueItem sliceInfoItem = this._DQ.SliceInfo;
+					if (!sliceInfoItem.Queued)
 					{
-						dispatchQueueItem7.Queued = true;
+						sliceInfoItem.Queued = true;
 						this._DQ.SliceInfo.Changed = false;
 						this.RaisePropertyChangedEvent("SliceInfo");
 					}
@@ -2559,8 +2559,8 @@ namespace CompositeCProxy
 		/// </summary>
 		private bool pollFinishGetPeak()
 		{
-			DispatchQueueItem dispatchQueueItem;
-			DispatchQueueItem dispatchQueueItem1;
+			DispatchQueueItem peaksFAItem;
+			DispatchQueueItem peaksItem;
 			if (!this.pollFinishQueryPeaks())
 			{
 				return false;
@@ -2578,10 +2578,10 @@ namespace CompositeCProxy
 					object[] objArray = new object[] {  };
 					DebugLog.Traceln(346, 6, "CPlayer::pollFinishGetPeak" + " " + "Notify Peaks changed", objArray);
 				}
-				dispatchQueueItem1 = this._DQ.Peaks;
-				if (!dispatchQueueItem1.Queued)
+				peaksItem = this._DQ.Peaks;
+				if (!peaksItem.Queued)
 				{
-					dispatchQueueItem1.Queued = true;
+					peaksItem.Queued = true;
 					this._DQ.Peaks.Changed = false;
 					this.RaisePropertyChangedEvent("Peaks");
 				}
@@ -2602,10 +2602,10 @@ namespace CompositeCProxy
 					object[] objArray2 = new object[] {  };
 					DebugLog.Traceln(346, 6, "CPlayer::pollFinishGetPeak" + " " + "Notify Spectrum Peaks changed", objArray2);
 				}
-				dispatchQueueItem = this._DQ.PeaksFA;
-				if (!dispatchQueueItem.Queued)
+				peaksFAItem = this._DQ.PeaksFA;
+				if (!peaksFAItem.Queued)
 				{
-					dispatchQueueItem.Queued = true;
+					peaksFAItem.Queued = true;
 					this._DQ.PeaksFA.Changed = false;
 					this.RaisePropertyChangedEvent("PeaksFA");
 				}

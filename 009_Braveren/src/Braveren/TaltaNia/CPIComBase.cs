@@ -61,10 +61,10 @@ namespace Braveren.TaltaNia
         {
             // The handler is copied to a local first, so a subscriber removed after the null check
             // cannot cause a null invoke.
-            EventHandler<SeekRequestedEventArgs> d1 = SeekRequested;
-            if ((d1 != null))
+            EventHandler<SeekRequestedEventArgs> handler = SeekRequested;
+            if ((handler != null))
             {
-                d1(sender, e);
+                handler(sender, e);
             }
         }
 
@@ -277,10 +277,10 @@ internal partial class CIRTEffectEditor : CIRTInterfaceBase, IRTEffectEditor
     protected virtual void raise_EffectEditorChanged(object sender, EffectEditorChangedEventArgs e)
     {
         // A local copy guards against a handler being removed between the check and the call.
-        EffectEditorChangedHandler d1 = EffectEditorChanged;
-        if ((d1 != null))
+        EffectEditorChangedHandler handler = EffectEditorChanged;
+        if ((handler != null))
         {
-            d1(sender, e);
+            handler(sender, e);
         }
     }
 
