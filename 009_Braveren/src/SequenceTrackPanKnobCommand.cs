@@ -47,10 +47,8 @@ internal class SequenceTrackPanKnobCommand : BaseSequenceCommand, ISequenceTrack
 				/// </summary>
 				public SequenceTrackPanKnobCommand()
 				{
-								MTime unassigned2 = MTime.Unassigned;
-								_Position = unassigned2;
-								unassigned2 = MTime.Unassigned;
-								_SnapRange = unassigned2;
+								_Position = MTime.Unassigned;
+								_SnapRange = MTime.Unassigned;
 								_bBalance = false;
 								_bForceKeyframe = false;
 				}
