@@ -25,20 +25,17 @@ namespace Braveren.TaltaNia
 		{
 			if (_pan != null)
 			{
-				MTime position2 = (MTime)position;
-				*pan = ((TypedParameterValue<double>)_pan.InterpolatedValue(position2)).Value;
+				*pan = ((TypedParameterValue<double>)_pan.InterpolatedValue((MTime)position)).Value;
 			}
 
 			if (_tilt != null)
 			{
-				MTime position2 = (MTime)position;
-				*tilt = ((TypedParameterValue<double>)_tilt.InterpolatedValue(position2)).Value;
+				*tilt = ((TypedParameterValue<double>)_tilt.InterpolatedValue((MTime)position)).Value;
 			}
 
 			if (_fov != null)
 			{
-				MTime position2 = (MTime)position;
-				*fov = ((TypedParameterValue<double>)_fov.InterpolatedValue(position2)).Value;
+				*fov = ((TypedParameterValue<double>)_fov.InterpolatedValue((MTime)position)).Value;
 			}
 
 		}
@@ -50,14 +47,12 @@ namespace Braveren.TaltaNia
 		{
 			if (_pan != null)
 			{
-				MTime position2 = (MTime)position;
-				*pan = ((TypedParameterValue<double>)_pan.InterpolatedValue(position2)).Value;
+				*pan = ((TypedParameterValue<double>)_pan.InterpolatedValue((MTime)position)).Value;
 			}
 
 			if (_tilt != null)
 			{
-				MTime position2 = (MTime)position;
-				*tilt = ((TypedParameterValue<double>)_tilt.InterpolatedValue(position2)).Value;
+				*tilt = ((TypedParameterValue<double>)_tilt.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -65,8 +60,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_fov != null)
 			{
-				MTime position2 = (MTime)position;
-				*fov = ((TypedParameterValue<double>)_fov.InterpolatedValue(position2)).Value;
+				*fov = ((TypedParameterValue<double>)_fov.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -112,8 +106,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_leftCenterX != null)
 			{
-				MTime position2 = (MTime)position;
-				*leftCenterX = ((TypedParameterValue<double>)_leftCenterX.InterpolatedValue(position2)).Value;
+				*leftCenterX = ((TypedParameterValue<double>)_leftCenterX.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -121,8 +114,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_leftCenterY != null)
 			{
-				MTime position2 = (MTime)position;
-				*leftCenterY = ((TypedParameterValue<double>)_leftCenterY.InterpolatedValue(position2)).Value;
+				*leftCenterY = ((TypedParameterValue<double>)_leftCenterY.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -130,8 +122,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_rightCenterX != null)
 			{
-				MTime position2 = (MTime)position;
-				*rightCenterX = ((TypedParameterValue<double>)_rightCenterX.InterpolatedValue(position2)).Value;
+				*rightCenterX = ((TypedParameterValue<double>)_rightCenterX.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -139,8 +130,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_rightCenterY != null)
 			{
-				MTime position2 = (MTime)position;
-				*rightCenterY = ((TypedParameterValue<double>)_rightCenterY.InterpolatedValue(position2)).Value;
+				*rightCenterY = ((TypedParameterValue<double>)_rightCenterY.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
@@ -148,8 +138,7 @@ namespace Braveren.TaltaNia
 		{
 			if (_radius != null)
 			{
-				MTime position2 = (MTime)position;
-				*radius = ((TypedParameterValue<double>)_radius.InterpolatedValue(position2)).Value;
+				*radius = ((TypedParameterValue<double>)_radius.InterpolatedValue((MTime)position)).Value;
 			}
 		}
 
