@@ -65,7 +65,7 @@ internal partial class CDVDPlayee : CIMGTitlePlayee, Braveren.TaltaNia.IDVDPlaye
                         if (resolution.GetVideoSourceInfo(time, out info) && info.VideoFormat.StereoscopicType.HasValue)
                         {
                             StereoscopicType stereoType = info.VideoFormat.StereoscopicType.Value;
-                            if (stereoType != 0)
+                            if (stereoType != StereoscopicType.None)
                             {
                                 _has3DContent = true;
                             }
@@ -96,7 +96,7 @@ internal partial class CDVDPlayee : CIMGTitlePlayee, Braveren.TaltaNia.IDVDPlaye
                         if (resolution.GetVideoSourceInfo(time, out info) && info.VideoFormat.StereoscopicType.HasValue)
                         {
                             StereoscopicType stereoType = info.VideoFormat.StereoscopicType.Value;
-                            if (stereoType != 0)
+                            if (stereoType != StereoscopicType.None)
                             {
                                 _has3DContent = true;
                             }
