@@ -1051,15 +1051,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             // 移除多轨道素材显示片断            
-            bool flag = true;
+            bool rectangleRemoved = true;
             // Each Rectangle is removed on its own pass and the scan starts again, because
             // removing from LayoutRoot.Children while the foreach is running it would break the
             // enumeration. The named Rectangles inside the Grid are left alone, since reInserRect
             // sits in the Canvas and disableRectangle is the only other direct Rectangle child;
             // this loop would remove disableRectangle as well.
-            while (flag)
+            while (rectangleRemoved)
             {
-                flag = false;
+                rectangleRemoved = false;
                 foreach (var child in LayoutRoot.Children)
                 {
                     if (child is Rectangle)
@@ -1067,7 +1067,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         (child as Rectangle).Visibility = Visibility.Collapsed;
                         LayoutRoot.Children.Remove(child as Rectangle);
 
-                        flag = true;
+                        rectangleRemoved = true;
                         break;
                     }
                 }

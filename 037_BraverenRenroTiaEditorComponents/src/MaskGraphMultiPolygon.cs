@@ -1785,14 +1785,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                         var origFaceInfo = GraphFaceHelper.GetCurrentFaceInfo(_faces, Position);
                         if (origFaceInfo != null)
                         {
-                            var array2 = GraphFaceHelper.ConvertMontionFaceInfoToContoursArray(origFaceInfo);
-                            GraphCalculate_GetMaskByFaceInfoContours(orignalArray, nRows, nCols, array2,_height_ratio, _width_ratio, _sizeX, _sizeY, (_positionX + _image_positionX), (_positionY + _image_positionY));
+                            var faceContours = GraphFaceHelper.ConvertMontionFaceInfoToContoursArray(origFaceInfo);
+                            GraphCalculate_GetMaskByFaceInfoContours(orignalArray, nRows, nCols, faceContours,_height_ratio, _width_ratio, _sizeX, _sizeY, (_positionX + _image_positionX), (_positionY + _image_positionY));
                         }
                     }
                     else
                     {
-                        var array2 = GraphFaceHelper.ConvertMontionFaceInfoToContoursArray(_faceInfo);
-                        GraphCalculate_GetMaskByFaceInfoContours(orignalArray, nRows, nCols, array2, _height_ratio, _width_ratio, _sizeX, _sizeY, (_positionX + _image_positionX), (_positionY + _image_positionY));
+                        var faceContours = GraphFaceHelper.ConvertMontionFaceInfoToContoursArray(_faceInfo);
+                        GraphCalculate_GetMaskByFaceInfoContours(orignalArray, nRows, nCols, faceContours, _height_ratio, _width_ratio, _sizeX, _sizeY, (_positionX + _image_positionX), (_positionY + _image_positionY));
 
                     }
 
@@ -2596,10 +2596,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return;
             }
-            var array2 = new byte[length];
-            GraphCalculate_GetFaceInfoContours(orignalArray, height, width, ref length, array2);
+            var maskContours = new byte[length];
+            GraphCalculate_GetFaceInfoContours(orignalArray, height, width, ref length, maskContours);
 
-            var points = GraphFaceHelper.ConvertArrayToContours(array2);
+            var points = GraphFaceHelper.ConvertArrayToContours(maskContours);
             if (points != null)
             {
                 _graphCnt = points.Count;

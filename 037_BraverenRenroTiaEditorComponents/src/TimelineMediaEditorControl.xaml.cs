@@ -734,8 +734,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 this.scrubberGrid.IsHitTestVisible = true;
                 return;
             }
-            TimelineItem obj1 = VisualTree.FindParent<TimelineItem>(hitRes.VisualHit);
-            if (obj1 != null)
+            TimelineItem hitItem = VisualTree.FindParent<TimelineItem>(hitRes.VisualHit);
+            if (hitItem != null)
             {
                 // Over a keyframe item, the scrubber and the selection canvas stop taking hits, so
                 // the item itself receives the mouse.

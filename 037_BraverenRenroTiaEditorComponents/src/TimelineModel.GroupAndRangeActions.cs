@@ -452,7 +452,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return EditActionResultBase.ErrorResult;
             }
-            bool flag = actionType == EditActionType.DoWithoutUI;
+            bool commit = actionType == EditActionType.DoWithoutUI;
             ICommandRegistry commandRegistry = Braveren.AppFramework.PublicInterface.Get<ICommandRegistry>();
             if (commandRegistry == null)
             {
@@ -478,7 +478,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IPropertyChangedCommand propertyChangedCommand = commandRegistry.CreateCommand<IPropertyChangedCommand>();
             // Only DoWithoutUI applies the change. Every other action type runs it as a
             // simulation, and the same flag goes to ExecuteCommand.
-            propertyChangedCommand.Simulate = !flag;
+            propertyChangedCommand.Simulate = !commit;
             propertyChangedCommand.EffectId = editActionPropertyParameterChange.Effect.ObjectId;
             propertyChangedCommand.SetAction(editActionPropertyParameterChange.EnableKeyframe ? OperatorParameterAction.EnableKeyframes : OperatorParameterAction.DisableKeyframes);
             propertyChangedCommand.SetParameterIDs(list.ToArray());
@@ -489,7 +489,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             propertyChangedCommand.ChangeType = editActionPropertyParameterChange.PropertyType;
             propertyChangedCommand.SetActions(null);
             propertyChangedCommand.KeySnapTolerance = (MTime)FrameLength;
-            ExecuteCommand(propertyChangedCommand, flag);
+            ExecuteCommand(propertyChangedCommand, commit);
             // Success is returned whatever ExecuteCommand does.
             return EditActionResultBase.SuccessResult;
         }

@@ -486,9 +486,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return 0;
             }
-            VectorColorToolType value1 = (VectorColorToolType)values[0];
+            VectorColorToolType toolType = (VectorColorToolType)values[0];
             StateButton button = (StateButton)values[1];
-            if (button != null && button.CommandParameter != null && value1 == (VectorColorToolType)button.CommandParameter)
+            if (button != null && button.CommandParameter != null && toolType == (VectorColorToolType)button.CommandParameter)
             {
                 return 1;
             }
