@@ -2431,8 +2431,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 return new Point();
             }
-            var p = GraphicsHelper.RotatePoint(_actualPointList[pointIndex], -angle, center);
-            return p;
+            return GraphicsHelper.RotatePoint(_actualPointList[pointIndex], -angle, center);
         }
 
         private List<Point> GetRectPointAfterRotate()

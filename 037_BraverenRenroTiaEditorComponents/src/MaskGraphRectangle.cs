@@ -622,8 +622,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             byte[] nImage = new byte[_imageWidth * _imageHeight * 4];
             GraphCalculate_MaskTools_SurroundFeather(_imageHeight, _imageWidth, 0, buffRect.ToArray(), nImage, isFilled, 0, 0, null);
             int nStride = _imageWidth * 4;
-            BitmapSource bmp = BitmapSource.Create(_imageWidth, _imageHeight, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null, nImage, nStride);
-            return bmp;
+            return BitmapSource.Create(_imageWidth, _imageHeight, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null, nImage, nStride);
         }
         /// <summary>
         /// Fills the four corner fields from _pointList. The canvas points are rotated about the

@@ -404,8 +404,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         private Point PositionPtToValuePt(Point pt, DrawingCanvasBase drawingCanvas)
         {
-            Point result = new Point(PositionToValue(pt.X, drawingCanvas, true), PositionToValue(pt.Y, drawingCanvas, false));
-            return result;
+            return new Point(PositionToValue(pt.X, drawingCanvas, true), PositionToValue(pt.Y, drawingCanvas, false));
         }
 
         private double PositionToValue(double v, DrawingCanvasBase drawingCanvas, bool isHor)

@@ -111,32 +111,32 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public TitleEditorModel()
         {
             _layerListModel = ClassTypeImplementingInterface.CreateInstance<ILayerListModel>();
-            (this as Model).AddNestedModel((_layerListModel as Model));
+            AddNestedModel((_layerListModel as Model));
 
             _attributesPanelModel = ClassTypeImplementingInterface.CreateInstance<IAttributesPanelModel>();
             _attributesPanelModel.IsKeyframeFeatureEnable = true;
 
-            (this as Model).AddNestedModel((_attributesPanelModel as Model));
+            AddNestedModel((_attributesPanelModel as Model));
 
-            _lookModel = (this.FindModel(typeof(ILookAttributesModel), true as bool?) as ILookAttributesModel);
+            _lookModel = (this.FindModel(typeof(ILookAttributesModel), true) as ILookAttributesModel);
             _lookModel.PropertyChanged += new PropertyChangedEventHandler(OnSubModel_PropertyChanged);
 
 
-            _motionModel = (this.FindModel(typeof(IMotionAttributesModel), true as bool?) as IMotionAttributesModel);
+            _motionModel = (this.FindModel(typeof(IMotionAttributesModel), true) as IMotionAttributesModel);
             _motionModel.PropertyChanged += new PropertyChangedEventHandler(OnSubModel_PropertyChanged);
 
             _motionModel.VisibleStartTime = this.VisibleStartTime;
             _motionModel.VisibleTimespan = this.VisibleTimespan;
 
-            _legacyPresets = this.FindModel(typeof(ILegacyPresets), true as bool?) as ILegacyPresets;
+            _legacyPresets = this.FindModel(typeof(ILegacyPresets), true) as ILegacyPresets;
 
-            _fontModel = (this.FindModel(typeof(IFontAttributesModel), true as bool?) as IFontAttributesModel);
+            _fontModel = (this.FindModel(typeof(IFontAttributesModel), true) as IFontAttributesModel);
             _fontModel.PropertyChanged += new PropertyChangedEventHandler(OnSubModel_PropertyChanged);
             _fontModel.VisibleStartTime = this.VisibleStartTime;
             _fontModel.VisibleTimespan = this.VisibleTimespan;
 
 
-            _backgroundAttributesModel = (this.FindModel(typeof(IBackgroundAttributesModel), true as bool?) as IBackgroundAttributesModel);
+            _backgroundAttributesModel = (this.FindModel(typeof(IBackgroundAttributesModel), true) as IBackgroundAttributesModel);
             _backgroundAttributesModel.PropertyChanged += new PropertyChangedEventHandler(OnSubModel_PropertyChanged);
             _backgroundAttributesModel.VisibleStartTime = this.VisibleStartTime;
             _backgroundAttributesModel.VisibleTimespan = this.VisibleTimespan;
