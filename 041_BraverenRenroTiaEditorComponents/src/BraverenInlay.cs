@@ -1059,30 +1059,30 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// </summary>
         bool IsVisible(DependencyObject obj)
         {
-            FrameworkElement obj1 = obj as FrameworkElement;
-            if (obj1 != null)
+            FrameworkElement element = obj as FrameworkElement;
+            if (element != null)
             {
-                if (obj1.Opacity == 0)
+                if (element.Opacity == 0)
                 {
                     return false;
                 }
-                if (!obj1.IsVisible)
+                if (!element.IsVisible)
                 {
                     return false;
                 }
-                if ((obj1.ActualWidth == 0) || (obj1.ActualHeight == 0))
+                if ((element.ActualWidth == 0) || (element.ActualHeight == 0))
                 {
                     return false;
                 }
             }
-            DependencyObject obj2 = VisualTreeHelper.GetParent(obj);
-            if (obj2 == null)
+            DependencyObject parent = VisualTreeHelper.GetParent(obj);
+            if (parent == null)
             {
                 return true;
             }
             else
             {
-                return IsVisible(obj2);
+                return IsVisible(parent);
             }
         }
 

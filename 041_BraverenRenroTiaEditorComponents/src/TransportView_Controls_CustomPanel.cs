@@ -250,7 +250,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
         /// </summary>
         private double GetPlayToCenterOffset(double finalWidth, double offs)
         {
-            bool flag = true;
+            bool beforeCenterElement = true;
             double total_w = 0.0;
             foreach (FrameworkElement element in this.InternalChildren)
             {
@@ -260,9 +260,9 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
                     if (is_plus_one)
                     {
                         total_w += element.DesiredSize.Width / 2;
-                        flag = !flag;
+                        beforeCenterElement = !beforeCenterElement;
                     }
-                    else if (flag == false)
+                    else if (beforeCenterElement == false)
                         break;
                     else
                         total_w += element.DesiredSize.Width;
