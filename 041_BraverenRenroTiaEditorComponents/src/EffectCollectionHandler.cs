@@ -793,8 +793,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
 
             // Mask-background effects are read directly, with no extern merging.
             uint index = track.GetClipIndex(clip.ObjectId);
-            IEffectCollection ec = track.GetClipBgMaskEffects(index);
-            return ec;
+            return track.GetClipBgMaskEffects(index);
         }
 
         /// <summary>

@@ -262,8 +262,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
     /// </summary>
     protected override DependencyObject GetContainerForItemOverride()
     {
-      KeyframeListBoxItem item = new KeyframeListBoxItem();
-      return item;
+      return new KeyframeListBoxItem();
     }
   }
 
