@@ -1951,23 +1951,23 @@ namespace MediaEditor
 
             foreach (var param in Property.Parameters)
             {
-                var list2 = new KeyframeList();
-                list2.Properties.ParameterColor = Colors.White;
-                list2.ParameterID = param.ID;
+                var paramKeyframes = new KeyframeList();
+                paramKeyframes.Properties.ParameterColor = Colors.White;
+                paramKeyframes.ParameterID = param.ID;
                 foreach (var keyframe in param.Keyframes)
                 {
                     var kfli = new KeyframeListItem(keyframe);
-                    list2.Add(kfli);
+                    paramKeyframes.Add(kfli);
                     if (keyframe.AnchorPoints != null)
                     {
                         foreach (var anchor in keyframe.AnchorPoints)
                         {
                             kfli = new KeyframeListItem(keyframe, anchor);
-                            list2.Add(kfli);
+                            paramKeyframes.Add(kfli);
                         }
                     }
                 }
-                newlist.Add(list2);
+                newlist.Add(paramKeyframes);
 
                 if (onlyFirstParameter)
                     break;
