@@ -1153,11 +1153,11 @@ namespace MediaEditor
             do
             {
                 io = null;
-                foreach (IImageOperator i1 in list)
+                foreach (IImageOperator candidate in list)
                 {
-                    if (i1.ID == id)
+                    if (candidate.ID == id)
                     {
-                        io = i1;
+                        io = candidate;
                         break;
                     }
                 }
