@@ -294,8 +294,7 @@ namespace Braveren.RenroTia.EditorComponents.Smart.Controls
 
         private static UIElement GetTopContainer()
         {
-            UIElement element = Application.Current.MainWindow.Content as UIElement;
-            return element;
+            return Application.Current.MainWindow.Content as UIElement;
         }
 
         void CreateInsertCursorAdorner()
