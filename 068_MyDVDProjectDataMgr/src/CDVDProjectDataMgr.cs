@@ -417,8 +417,7 @@ namespace MyDVDProjectDataMgr {
             {
                 return null;
             }
-            Bitmap bmp = GetBitmapFromBinaryData(pData, w, h);
-            return bmp;
+            return GetBitmapFromBinaryData(pData, w, h);
         }
 
         public System.Drawing.Bitmap GetButtonThumbnail(DSProjectData.IDSMenuButton button)
