@@ -3088,8 +3088,7 @@ namespace Cyrofen.MyDVDApp.ViewModels
                     if (!File.Exists(titleBtnSource))
                         btnBmp.Save(titleBtnSource);
 
-                    bool ok = this.m_dataMgr.SetTitleNavButtonStyle(titleBtnSource);
-                    if (!ok)
+                    if (!this.m_dataMgr.SetTitleNavButtonStyle(titleBtnSource))
                         return false;
                     bNavBtnHomeIsTextBtn = true;
                 }
