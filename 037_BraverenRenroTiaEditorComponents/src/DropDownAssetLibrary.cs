@@ -712,12 +712,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             switch (libType)
             {
                 case DropDownAssetType.TitleMotion:
-                    var tmp = this.FindResource("DropDownAssetLibrary_Motions_FxCategoriesList");
-                    list = tmp as ArrayList;
+                    list = this.FindResource("DropDownAssetLibrary_Motions_FxCategoriesList") as ArrayList;
                     break;
                 case DropDownAssetType.TitleLooksPreset:
-                    var tmp2 = this.FindResource("DropDownAssetLibrary_Looks_FxCategoriesList");
-                    list = tmp2 as ArrayList;
+                    list = this.FindResource("DropDownAssetLibrary_Looks_FxCategoriesList") as ArrayList;
                     break;
             }
             return list;
