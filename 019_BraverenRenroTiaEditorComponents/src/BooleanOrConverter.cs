@@ -20,17 +20,17 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
         {
             foreach (var v in values)
             {
-                bool flag = false;
+                bool isTrue = false;
 
                 // An unset binding counts as false instead of failing the cast; any other non-bool
                 // value throws on the cast.
                 if (v != System.Windows.DependencyProperty.UnsetValue)
                 {
-                    flag = (bool)v;
+                    isTrue = (bool)v;
                 }
 
                 // Returns at the first true, so later values are never cast or checked.
-                if (flag)
+                if (isTrue)
                 {
                     return true;
                 }

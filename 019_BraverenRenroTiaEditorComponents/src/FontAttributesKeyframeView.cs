@@ -130,12 +130,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
         /// there is at most one entry per control.
         /// </summary>
         private SelectKeyframeItem GetSelectKeyframeItem(TimelineKeyframeControl tlkfc) {
-            var tmp = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi=>tsi.KeyframeControl==tlkfc);
-            if (null==tmp) {
+            var selectItem = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi=>tsi.KeyframeControl==tlkfc);
+            if (null==selectItem) {
                 SelectKeyframes.Add(new SelectKeyframeItem() { KeyframeControl = tlkfc });
-                tmp = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi => tsi.KeyframeControl == tlkfc);
+                selectItem = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi => tsi.KeyframeControl == tlkfc);
             }
-            return tmp;
+            return selectItem;
         }
 
         /// <summary>
@@ -247,19 +247,19 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
                     // Each property's sub-item selection is cleared first and then re-marked
                     // below, so no stale selection survives.
                     valuePro.UnSelectAll();
-                    SelectKeyframeItem tmp = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi => tsi.KeyframeControl == tlkeyframeControl);
+                    SelectKeyframeItem selectItem = SelectKeyframes.FirstOrDefault<SelectKeyframeItem>(tsi => tsi.KeyframeControl == tlkeyframeControl);
                     //Update All SubItem select status and canGroup
                     for (int i = 0; i < tlkeyframeControl.TimelinePanel.Children.Count; i++) {
                         TimelineItem tlItem = tlkeyframeControl.TimelinePanel.Children[i] as TimelineItem;
                         TimelineKeyframeButton tlKeyframeButton = tlItem.Content as TimelineKeyframeButton;
                         if (tlKeyframeButton!=null && valuePro!=null && tlItem!=null) {
                             Double start_time =(Double)tlItem.GetValue(TimelinePanel.StartTimeProperty);
-                            if (tmp != null && valuePro != null && valuePro.Keyframes.Count>i) {
+                            if (selectItem != null && valuePro != null && valuePro.Keyframes.Count>i) {
                                 // Times are compared within model.FrameLength, and ReplaceTime
                                 // stores the keyframe's exact time so later comparisons match
                                 // again.
-                                if (tmp.IsSelectTime((double)valuePro.Keyframes[i].key.Time, model.FrameLength)) {
-                                    tmp.ReplaceTime((double)valuePro.Keyframes[i].key.Time, model.FrameLength);
+                                if (selectItem.IsSelectTime((double)valuePro.Keyframes[i].key.Time, model.FrameLength)) {
+                                    selectItem.ReplaceTime((double)valuePro.Keyframes[i].key.Time, model.FrameLength);
                                     if (valuePro != null && valuePro.Keyframes.Count > i) {
                                         if (valuePro.Keyframes[i].key.GroupID != -1) {
                                             if (!selectGroup.Contains(valuePro.Keyframes[i].key.GroupID)) {
@@ -335,10 +335,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
                         TimelineItem tlItem = tlkeyframeControl.TimelinePanel.Children[i] as TimelineItem;
                         if (tlItem.Content is TimelineKeyframeButton && valuePro != null && valuePro.Keyframes.Count > i) {
                             if (selectGroup.Contains(valuePro.Keyframes[i].key.GroupID)) {
-                                SelectKeyframeItem tmp = GetSelectKeyframeItem(tlkeyframeControl);
-                                if (tmp != null) {
-                                    if (!tmp.SelectTimes.Contains(valuePro.Keyframes[i].key.Time)) {
-                                        tmp.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
+                                SelectKeyframeItem selectItem = GetSelectKeyframeItem(tlkeyframeControl);
+                                if (selectItem != null) {
+                                    if (!selectItem.SelectTimes.Contains(valuePro.Keyframes[i].key.Time)) {
+                                        selectItem.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
                                     }
                                 }
                             }
@@ -383,13 +383,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
                 TimelineItem tlItem = tlkeyframeControl.TimelinePanel.Children[i] as TimelineItem;
                 if (valuePro!=null && tlItem!=null) {
                     if (tlItem == tlTimelineItem) {
-                        SelectKeyframeItem tmp = GetSelectKeyframeItem(tlkeyframeControl);
-                        if (tmp != null) {
+                        SelectKeyframeItem selectItem = GetSelectKeyframeItem(tlkeyframeControl);
+                        if (selectItem != null) {
                             if (valuePro.DragParameter != null) {
-                                tmp.SelectTimes.Add((double)(valuePro.Keyframes[i].key.Time + (MTime)valuePro.DragParameter.ShiftTime));
+                                selectItem.SelectTimes.Add((double)(valuePro.Keyframes[i].key.Time + (MTime)valuePro.DragParameter.ShiftTime));
                             }
                             else {
-                                tmp.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
+                                selectItem.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
                             }
                         }
                     }
@@ -424,9 +424,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
                     TimelineItem tlItem = tlkeyframeControl.TimelinePanel.Children[i] as TimelineItem;
                     if (valuePro!=null && tlItem!=null) {
                         if (tlItem == tlTimelineItem) {
-                            SelectKeyframeItem tmp = GetSelectKeyframeItem(tlkeyframeControl);
-                            if (tmp != null) {
-                                tmp.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
+                            SelectKeyframeItem selectItem = GetSelectKeyframeItem(tlkeyframeControl);
+                            if (selectItem != null) {
+                                selectItem.SelectTimes.Add(valuePro.Keyframes[i].key.Time);
                             }
                         }
                     }
@@ -461,10 +461,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents {
                     if (valuePro!=null && valuePro == changeP) {
                         for(int k=0;k<valuePro.Keyframes.Count;k++) {
                             if(valuePro.Keyframes[k].key.Time == time) {
-                                SelectKeyframeItem tmp = GetSelectKeyframeItem(tlKeyframeControl);
-                                if (tmp != null) {
+                                SelectKeyframeItem selectItem = GetSelectKeyframeItem(tlKeyframeControl);
+                                if (selectItem != null) {
                                     valuePro.SelectSubItem(k);
-                                    tmp.SelectTimes.Add(valuePro.Keyframes[k].key.Time);
+                                    selectItem.SelectTimes.Add(valuePro.Keyframes[k].key.Time);
                                     model.NeedSelectChangedKeyframe = false;
                                     model.LastChangedPosition = -1;
                                     model.LastChangedValueProperty = null;

@@ -46,10 +46,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         var listbing = new List<InputBinding>();
                         foreach (object item in p.InputBindings)
                         {
-                            var temp = item as InputBinding;
-                            if (temp != null)
+                            var binding = item as InputBinding;
+                            if (binding != null)
                             {
-                                listbing.Add(temp);
+                                listbing.Add(binding);
                             }
                         }
                         p.InputBindings.Clear();

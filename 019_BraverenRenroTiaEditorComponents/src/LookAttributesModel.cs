@@ -2315,23 +2315,23 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 			}
 
 			TitlerKeyframeControl control = GetSelectKeyframeControl(curItem);
-			LookSelectKeyframeItem item1 = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
+			LookSelectKeyframeItem selectItem = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
 
-			if (item1 != null && item1.SelectTimes != null)
+			if (selectItem != null && selectItem.SelectTimes != null)
 			{
-				for (int i = 0; i < item1.SelectTimes.Count; i++)
+				for (int i = 0; i < selectItem.SelectTimes.Count; i++)
 				{
-					double time = item1.SelectTimes[i];
-					int index1 = curItem.Keyframes.FindIndex(it => Math.Abs(it.Time - time) < 0.0001);
-					if (index1 >= 0)
+					double time = selectItem.SelectTimes[i];
+					int keyframeIndex = curItem.Keyframes.FindIndex(it => Math.Abs(it.Time - time) < 0.0001);
+					if (keyframeIndex >= 0)
 					{
-						if (!indexs.Contains(index1))
+						if (!indexs.Contains(keyframeIndex))
 						{
-							indexs.Add(index1);
+							indexs.Add(keyframeIndex);
 						}
 						// Selected times are shifted by the same amount, so the selection follows
 						// the moved keyframes.
-						item1.SelectTimes[i] = time + item.DragParameter.ShiftTime;
+						selectItem.SelectTimes[i] = time + item.DragParameter.ShiftTime;
 					}
 				}
 			}
@@ -2590,11 +2590,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					parameter.SetAttribute("ParameterName", paramName);
 
 					TitlerKeyframeControl control = GetSelectKeyframeControl(p);
-					LookSelectKeyframeItem item1 = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
+					LookSelectKeyframeItem selectItem = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
 
 					foreach (TitlerKeyframe k in p.Keyframes)
 					{
-						if (item1 != null && item1.SelectTimes.Contains(k.Time))
+						if (selectItem != null && selectItem.SelectTimes.Contains(k.Time))
 						{
 							XmlElement keyframeElement = doc.CreateElement("Keyframe");
 							keyframeElement.SetAttribute("Time", k.Time.ToString());
@@ -2840,12 +2840,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 						detailID = BeforeChange(detailID);
 
 						TitlerKeyframeControl control = GetSelectKeyframeControl(p);
-						LookSelectKeyframeItem item1 = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
-						if (item1 != null && item1.SelectTimes != null)
+						LookSelectKeyframeItem selectItem = SelectKeyframes.FirstOrDefault(it => it.KeyframeControl == control);
+						if (selectItem != null && selectItem.SelectTimes != null)
 						{
-							for (int i = 0; i < item1.SelectTimes.Count; i++)
+							for (int i = 0; i < selectItem.SelectTimes.Count; i++)
 							{
-								time = item1.SelectTimes[i];
+								time = selectItem.SelectTimes[i];
 								action.ParameterName = paramName;
 								action.TargetObjectID = detailID;
 								action.Time = time / Duration;

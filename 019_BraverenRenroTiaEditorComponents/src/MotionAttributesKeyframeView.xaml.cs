@@ -375,10 +375,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                                 // SelectKeyframes reads. Contains compares this new instance by
                                 // reference unless SelectKeyframeItem overrides equality, so here
                                 // it only guards against adding the same instance twice.
-                                SelectKeyframeItem item1 = new SelectKeyframeItem() { KeyframeControl = tlkfc };
-                                if (!model.SelectKeyframes.Contains(item1))
+                                SelectKeyframeItem selectItem = new SelectKeyframeItem() { KeyframeControl = tlkfc };
+                                if (!model.SelectKeyframes.Contains(selectItem))
                                 {
-                                    model.SelectKeyframes.Add(item1);
+                                    model.SelectKeyframes.Add(selectItem);
                                 }
                                 SelectKeyframeItem sel_item = GetSelectKeyframeItem(tlkfc);
                                 if (sel_item != null)
@@ -417,8 +417,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             for (int i = 0; i < tlkfc.TimelinePanel.Children.Count; i++)
             {                
                 ExtendedParameterValueProperty para = tlkfc.DataContext as ExtendedParameterValueProperty;
-                TimelineItem item1 = tlkfc.TimelinePanel.Children[i] as TimelineItem;
-                if (para !=null && item1 != null && item1 == item)
+                TimelineItem child = tlkfc.TimelinePanel.Children[i] as TimelineItem;
+                if (para !=null && child != null && child == item)
                 {
                     SelectKeyframeItem sel_item = GetSelectKeyframeItem(tlkfc);
                     if (sel_item != null)
@@ -456,8 +456,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 for (int i = 0; i < tlkfc.TimelinePanel.Children.Count; i++)
                 {
                     ExtendedParameterValueProperty para = tlkfc.DataContext as ExtendedParameterValueProperty;
-                    TimelineItem item1 = tlkfc.TimelinePanel.Children[i] as TimelineItem;
-                    if (para != null && item1 != null && item1 == item)
+                    TimelineItem child = tlkfc.TimelinePanel.Children[i] as TimelineItem;
+                    if (para != null && child != null && child == item)
                     {
                         SelectKeyframeItem sel_item = GetSelectKeyframeItem(tlkfc);
                         if (sel_item != null)

@@ -552,10 +552,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
         private ValuePropertyBase FindRoot(ValuePropertyBase vp)
         {
-            ValuePropertyBase tmp = vp;
-            while (tmp != null && tmp.Parent != null)
-                tmp = tmp.Parent;
-            return tmp;
+            ValuePropertyBase node = vp;
+            while (node != null && node.Parent != null)
+                node = node.Parent;
+            return node;
         }
 
         /// <summary>
@@ -942,9 +942,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 // control is selected.
                 if (control != null && control.TimelinePanel.Children.Count>index)
                 {
-                    TimelineItem item1 = control.TimelinePanel.Children[index] as TimelineItem;
-                    TimelineKeyframeButton item2 = item1?.Content as TimelineKeyframeButton;
-                    selected = item2 != null && item2.IsSelected;
+                    TimelineItem timelineItem = control.TimelinePanel.Children[index] as TimelineItem;
+                    TimelineKeyframeButton button = timelineItem?.Content as TimelineKeyframeButton;
+                    selected = button != null && button.IsSelected;
                 }
 
                 if (curItem == item)
@@ -1169,9 +1169,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             for (var paramNodesIt = 0; paramNodesIt < cpDoc.DocumentElement.ChildNodes.Count; paramNodesIt++)
             {
-                List<bool> tmp = new List<bool>();
+                List<bool> keyframeSelects = new List<bool>();
                 XmlNode node = cpDoc.DocumentElement.ChildNodes[paramNodesIt];
-                List<GroupParameter> temp = new List<GroupParameter>();
+                List<GroupParameter> groupParameters = new List<GroupParameter>();
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
                     bool isSelect = false;
@@ -1184,7 +1184,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                         if (keyframeNode.HasAttribute("GroupID"))
                         {
                             int gid = Int32.Parse(keyframeNode.GetAttribute("GroupID"));
-                            temp.Add(new GroupParameter(){GroupID = gid});
+                            groupParameters.Add(new GroupParameter(){GroupID = gid});
                         }
 
                         if (keyframeNode.HasAttribute("IsSelect"))
@@ -1192,12 +1192,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                             isSelect = Boolean.Parse(keyframeNode.GetAttribute("IsSelect"));
                         }
                     }
-                    tmp.Add(isSelect);
+                    keyframeSelects.Add(isSelect);
                 }
 
-                selectList.Add(tmp);
-                if (temp.Count != 0)
-                    prop.Parameters[paramNodesIt].GroupParameter = temp.ToArray();
+                selectList.Add(keyframeSelects);
+                if (groupParameters.Count != 0)
+                    prop.Parameters[paramNodesIt].GroupParameter = groupParameters.ToArray();
             }
             return true;
         }

@@ -107,21 +107,21 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             {
                 //IME If you enter them one character at a time, they will not be forced to be cleaned.
                 TextBox Textbox = e.Source as TextBox;
-                bool b1 = true;
-                bool b2 = true;
+                bool sameBefore = true;
+                bool sameAfter = true;
                 // Nothing is forwarded when a forced set is pending, the input equals the whole
-                // box text and it came within 200ms of the previous input; b1 and b2 then stay
+                // box text and it came within 200ms of the previous input; sameBefore and sameAfter then stay
                 // true, so the flag is cleared.
                 if (this._needSetTextForce && Textbox != null && e.Text == Textbox.Text && (DateTime.Now - this._lastInputTime).TotalMilliseconds < 200)
                 {
                 }
                 else
                 {
-                    // b1 is the check before forwarding and b2 the check after. Only when both
+                    // sameBefore is the check before forwarding and sameAfter the check after. Only when both
                     // report a difference does OnTextInput push the whole box text.
                     if (this.CheckIsTextSame_TextBoxNoWpfUndo != null)
                     {
-                        b1 = this.CheckIsTextSame_TextBoxNoWpfUndo(Textbox.Text);
+                        sameBefore = this.CheckIsTextSame_TextBoxNoWpfUndo(Textbox.Text);
                     }
                     // The preset gets the box text before this input is applied, and always runs
                     // before TextInput_TextBoxNoWpfUndo.
@@ -135,10 +135,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     }
                     if (this.CheckIsTextSame_TextBoxNoWpfUndo != null)
                     {
-                        b2 = this.CheckIsTextSame_TextBoxNoWpfUndo(Textbox.Text);
+                        sameAfter = this.CheckIsTextSame_TextBoxNoWpfUndo(Textbox.Text);
                     }
                 }
-                if (!b1 && !b2)
+                if (!sameBefore && !sameAfter)
                 {
                     this._needSetTextForce = true;
                 }

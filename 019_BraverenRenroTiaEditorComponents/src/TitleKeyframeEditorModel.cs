@@ -1031,17 +1031,17 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             string parameterName = this.GetParamNameFromID(parameterId);
             if (pasteParameter.KeyframesEnabled == false)
             {
-                OperatorInterpolationAction action1 = new OperatorInterpolationAction();
-                action1.type = OperatorInterpolationActionType.EnableKeyframe;
-                action1.ParameterID = parameterId;
-                action1.ParameterStringID = parameterName;
-                list.Add(action1);
+                OperatorInterpolationAction enableAction = new OperatorInterpolationAction();
+                enableAction.type = OperatorInterpolationActionType.EnableKeyframe;
+                enableAction.ParameterID = parameterId;
+                enableAction.ParameterStringID = parameterName;
+                list.Add(enableAction);
             }
 
-            OperatorInterpolationAction action2 = new OperatorInterpolationAction();
-            action2.type = OperatorInterpolationActionType.SetKeyframe;
-            action2.ParameterID = parameterId;
-            action2.ParameterStringID = parameterName;
+            OperatorInterpolationAction setAction = new OperatorInterpolationAction();
+            setAction.type = OperatorInterpolationActionType.SetKeyframe;
+            setAction.ParameterID = parameterId;
+            setAction.ParameterStringID = parameterName;
             ParameterValue value = copyPar.InterpolatedValue(copyTime);
             if (isPasteBlank)
             {
@@ -1057,36 +1057,36 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return false;
             }
 
-            action2.key = new Keyframe(new ParameterPoint(value, pasteTime)
+            setAction.key = new Keyframe(new ParameterPoint(value, pasteTime)
             {
                 ParameterPointTimeType = ParameterPointTimeTypes.Time
             }, null, InterpolationTypes.linear, TimeInterpolation.Ease);
 
             // A cut keeps the source group id because the source key goes away. A copy gets -1,
             // meaning no group, so the pasted key does not join the original's group.
-            action2.key.SetGroupID(isCut ? copyKeyframe.key.GroupID : -1);
+            setAction.key.SetGroupID(isCut ? copyKeyframe.key.GroupID : -1);
             // Pasted keys are flagged as paste stage. The flag is cleared later through the
             // IsPasteStage branch of OnBagChanged.
-            action2.key.SetIsPasteStage(true);
+            setAction.key.SetIsPasteStage(true);
             if (isPasteBlank)
             {
-                action2.key.SetIsBlank(true);
+                setAction.key.SetIsBlank(true);
             }
 
-            list.Add(action2);
+            list.Add(setAction);
             if (isCut == true)
             {
-                OperatorInterpolationAction action3 = new OperatorInterpolationAction();
-                action3.type = OperatorInterpolationActionType.DeleteKeyframe;
+                OperatorInterpolationAction deleteAction = new OperatorInterpolationAction();
+                deleteAction.type = OperatorInterpolationActionType.DeleteKeyframe;
                 IParameter copyParameter = prop.GetParameter(parameterId);
-                action3.ParameterID = parameterId;
-                action3.ParameterStringID = parameterName;
-                action3.key = new Keyframe(new ParameterPoint(copyParameter.InterpolatedValue(copyTime), copyTime)
+                deleteAction.ParameterID = parameterId;
+                deleteAction.ParameterStringID = parameterName;
+                deleteAction.key = new Keyframe(new ParameterPoint(copyParameter.InterpolatedValue(copyTime), copyTime)
                 {
                     ParameterPointTimeType = ParameterPointTimeTypes.Time
                 }, null, InterpolationTypes.hold, TimeInterpolation.Ease);
 
-                list.Add(action3);
+                list.Add(deleteAction);
             }
 
             actions = list.ToArray();
@@ -1769,8 +1769,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     bool isBase = false;
                     if (timelineKeyframeControl != null && timelineKeyframeControl.TimelinePanel.Children.Count > order)
                     {
-                        TimelineItem item2 = timelineKeyframeControl.TimelinePanel.Children[order] as TimelineItem;
-                        TimelineKeyframeButton keyframeButton = item2 == null ? null : item2.Content as TimelineKeyframeButton;
+                        TimelineItem timelineItem = timelineKeyframeControl.TimelinePanel.Children[order] as TimelineItem;
+                        TimelineKeyframeButton keyframeButton = timelineItem == null ? null : timelineItem.Content as TimelineKeyframeButton;
                         if (keyframeButton == null)
                         {
                             isSelected = false;
@@ -2118,8 +2118,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                     TimelineKeyframeControl control = this.GetSelectKeyframeControl(item);
                     if (control != null && control.TimelinePanel.Children.Count > index)
                     {
-                        TimelineItem item2 = control.TimelinePanel.Children[index] as TimelineItem;
-                        TimelineKeyframeButton keyframeButton = item2 == null ? null : item2.Content as TimelineKeyframeButton;
+                        TimelineItem timelineItem = control.TimelinePanel.Children[index] as TimelineItem;
+                        TimelineKeyframeButton keyframeButton = timelineItem == null ? null : timelineItem.Content as TimelineKeyframeButton;
                         isSelected = keyframeButton != null && keyframeButton.IsSelected;
                     }
                 }
@@ -2240,9 +2240,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 foreach (TimelineKeyframeControl control in this.SelectKeyframeControls)
                 {
                     ExtendedParameterValueProperty ext = control.DataContext as ExtendedParameterValueProperty;
-                    foreach (object item2 in control.TimelinePanel.Children)
+                    foreach (object child in control.TimelinePanel.Children)
                     {
-                        TimelineItem tml = item2 as TimelineItem;
+                        TimelineItem tml = child as TimelineItem;
                         TimelineKeyframeButton keyframeButton = tml == null ? null : tml.Content as TimelineKeyframeButton;
                         if (keyframeButton != null && keyframeButton.IsSelected)
                         {

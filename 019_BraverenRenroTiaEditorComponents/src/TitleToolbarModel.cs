@@ -265,8 +265,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             if ( indexID == -1 )
                 return;
 
-            List<int> obj = new List<int>();
-            obj.Add( indexID );
+            List<int> objectIds = new List<int>();
+            objectIds.Add( indexID );
 
             var selectCmd = CreateTitleCommand<ISelectObjectsTitleCommand>();
             if ( selectCmd == null )
@@ -274,7 +274,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
             // Toggle false replaces the current selection instead of adding to it.
             selectCmd.Toggle = false;
-            selectCmd.ObjectIds = obj;
+            selectCmd.ObjectIds = objectIds;
             CommandSequence.Execute( selectCmd );
         }
 

@@ -91,8 +91,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		/// </summary>
 		public static T InterpolatePositions_Keyframes<T>(List<Braveren.TaltaNia.TitlerKeyframe> keyframes, double position)
 		{
-			T val;
-			val = default(T);
+			T result;
+			result = default(T);
 			if (keyframes != null && keyframes.Count > 0)
 			{
 				int count = keyframes.Count;
@@ -163,7 +163,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					}
 				}
 			}
-			return val;
+			return result;
 		}
 
 		/// <summary>
@@ -172,12 +172,12 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		/// </summary>
 		public static T InterpolatePositions<T>(Braveren.TaltaNia.TitlerKeyframeParamter tp, double position)
 		{
-			T val;
-			val = default(T);
+			T result;
+			result = default(T);
 			if (tp.IsKeyframeEnabled == true
 				&& tp.KeyframeCollection.Count > 0)
 			{
-				val = InterpolatePositions_Keyframes<T>(tp.KeyframeCollection, position);
+				result = InterpolatePositions_Keyframes<T>(tp.KeyframeCollection, position);
 			}
 			else
 			{
@@ -185,7 +185,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 					return (T)tp.ConstValue.Value;
 			}
 			
-			return val;
+			return result;
 		}
 
 		/// <summary>

@@ -168,8 +168,8 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 		private void Item_Click(object sender, RoutedEventArgs e)
 		{
 			var btn = sender as Button;
-		    var obj = e.OriginalSource as FrameworkElement;
-		    if(obj != null && obj.Name == "flatButton")
+		    var source = e.OriginalSource as FrameworkElement;
+		    if(source != null && source.Name == "flatButton")
 		    {
 		        return;
 		    }

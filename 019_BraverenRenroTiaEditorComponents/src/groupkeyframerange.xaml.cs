@@ -71,13 +71,13 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // 10, a width of 500 and 50 px moved, x is 1. The VisibleStartTime terms cancel out.
             double n = pt.X - _lastPoint.X;
             double x = model.VisibleStartTime + n * model.VisibleTimespan / rootGrid.ActualWidth - model.VisibleStartTime;
-            double num = (double)model.FrameLength;
+            double frameLength = (double)model.FrameLength;
             double f = _startStart;
             double f2 = _startDuration;
             // The offset is clamped first and then aligned to FrameLength, so alignment can move
             // it slightly outside the clamp range.
             x = Math.Max(_minDrag, Math.Min(_maxDrag, x));
-            x = (double)new Braveren.TaltaNia.MTime(x).Align(num);
+            x = (double)new Braveren.TaltaNia.MTime(x).Align(frameLength);
             // Dragging the left edge moves the start and shrinks the duration by the same amount,
             // so the right edge stays in place; the right edge changes only the duration.
             if (_isDragLeft)
