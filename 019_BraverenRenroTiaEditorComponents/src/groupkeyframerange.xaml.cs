@@ -71,7 +71,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // 10, a width of 500 and 50 px moved, x is 1. The VisibleStartTime terms cancel out.
             double n = pt.X - _lastPoint.X;
             double x = model.VisibleStartTime + n * model.VisibleTimespan / rootGrid.ActualWidth - model.VisibleStartTime;
-            double frameLength = (double)model.FrameLength;
+            double frameLength = model.FrameLength;
             double f = _startStart;
             double f2 = _startDuration;
             // The offset is clamped first and then aligned to FrameLength, so alignment can move
