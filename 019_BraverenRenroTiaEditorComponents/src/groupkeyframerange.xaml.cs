@@ -69,11 +69,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return;
             // Turns the pixel offset from the drag start into a time offset. With VisibleTimespan
             // 10, a width of 500 and 50 px moved, x is 1. The VisibleStartTime terms cancel out.
-            double n = pt.X - _lastPoint.X;
-            double x = model.VisibleStartTime + n * model.VisibleTimespan / rootGrid.ActualWidth - model.VisibleStartTime;
+            double pixelOffset = pt.X - _lastPoint.X;
+            double x = model.VisibleStartTime + pixelOffset * model.VisibleTimespan / rootGrid.ActualWidth - model.VisibleStartTime;
             double frameLength = model.FrameLength;
-            double f = _startStart;
-            double f2 = _startDuration;
+            double newStart = _startStart;
+            double newDuration = _startDuration;
             // The offset is clamped first and then aligned to FrameLength, so alignment can move
             // it slightly outside the clamp range.
             x = Math.Max(_minDrag, Math.Min(_maxDrag, x));
@@ -82,16 +82,16 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             // so the right edge stays in place; the right edge changes only the duration.
             if (_isDragLeft)
             {
-                f += x;
-                f2 -= x;
+                newStart += x;
+                newDuration -= x;
             }
             else
             {
-                f2 += x;
+                newDuration += x;
             }
             // The new and the original start are both passed relative to RecIn, together with both
             // durations.
-            model.ModifyKeyframesGroupTime(f - model.RecIn, f2,_startStart - model.RecIn,_startDuration, simulate);
+            model.ModifyKeyframesGroupTime(newStart - model.RecIn, newDuration,_startStart - model.RecIn,_startDuration, simulate);
         }
     }
 
