@@ -697,9 +697,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
             base.OnTitleChangedUIThread(changedArgs);
 
             bool deleteSelectionUpdate = false;
-            foreach (var obj in changedArgs.ChangedObjectIds)
+            foreach (var info in changedArgs.ChangedObjectIds)
             {
-                switch (obj.type)
+                switch (info.type)
                 {
                     case TitlerNotificationTypes.SceneChange:
                         InitializeModel();
@@ -707,55 +707,55 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     case TitlerNotificationTypes.ObjectAdded:
                         // Added arguments named "input" do not change the layer structure, so they
                         // do not trigger a selection refresh.
-                        if (obj.Parameter != "input") deleteSelectionUpdate = true;
+                        if (info.Parameter != "input") deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ObjectsCreated:
-                        if (obj.Parameter != "input") deleteSelectionUpdate = true;
+                        if (info.Parameter != "input") deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ParameterChange:
-                        if (obj.Parameter == "Name") UpdateLayerName(obj.ObjectId1);
+                        if (info.Parameter == "Name") UpdateLayerName(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.TextChange:
-                        if (Adapter != null && !Adapter.Titler.TextLayer_GetUseName(obj.ObjectId1))
-                            UpdateLayerName(obj.ObjectId1);
+                        if (Adapter != null && !Adapter.Titler.TextLayer_GetUseName(info.ObjectId1))
+                            UpdateLayerName(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.LayersChange:
-                        if (obj.Parameter == "layers") InitializeModel();
+                        if (info.Parameter == "layers") InitializeModel();
                         break;
                     case TitlerNotificationTypes.ObjectDeleted:
-                        DeleteLayer(obj.ObjectId1);
+                        DeleteLayer(info.ObjectId1);
                         deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ConnectionAdded:
-                        AddConnection(obj.ObjectId1, obj.ObjectId2, obj.ObjectId3);
+                        AddConnection(info.ObjectId1, info.ObjectId2, info.ObjectId3);
                         deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ConnectionRemoved:
-                        RemoveConnection(obj.ObjectId1, obj.ObjectId2);
+                        RemoveConnection(info.ObjectId1, info.ObjectId2);
                         deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ConnectionChanged:
                         // The titler sends the changed object in the second slot, so the ids are
                         // passed in a different order than for CONNECT_OBJECT.
-                        ChangeConnection(obj.ObjectId2, obj.ObjectId1, obj.ObjectId3);
+                        ChangeConnection(info.ObjectId2, info.ObjectId1, info.ObjectId3);
                         deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ConnectionMoved:
-                        OrderConnection(obj.ObjectId1, obj.ObjectId2);
+                        OrderConnection(info.ObjectId1, info.ObjectId2);
                         deleteSelectionUpdate = true;
                         break;
                     case TitlerNotificationTypes.ObjectTime:
-                        UpdateStartEndTime(obj.ObjectId1);
+                        UpdateStartEndTime(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.AddMotion:
                     case TitlerNotificationTypes.DeleteMotion:
-                        UpdateMotions(obj.ObjectId1);
+                        UpdateMotions(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.ChangeMotionDuration:
-                        UpdateMotionsDuration(obj.ObjectId1);
+                        UpdateMotionsDuration(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.ObjectsVisibleChange:
-                        UpdateLayersVisibilty(obj.ObjectId1);
+                        UpdateLayersVisibilty(info.ObjectId1);
                         break;
                     case TitlerNotificationTypes.NaturalPosition:
                         UpdateNaturalPosition();

@@ -768,8 +768,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
             bool isSubKey = (FindRootSubProp(property.ValueProperty) != null);
             if (isSubKey)
             {
-                Object obj;
-                GetSubKeyframeAction(BagKeyframeOperator.ModifyIsPasteStage, property, out actions, out obj, true, false, isPasteStage);
+                Object parameters;
+                GetSubKeyframeAction(BagKeyframeOperator.ModifyIsPasteStage, property, out actions, out parameters, true, false, isPasteStage);
             }
             else
             {

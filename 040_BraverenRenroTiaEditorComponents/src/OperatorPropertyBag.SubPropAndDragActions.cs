@@ -177,39 +177,39 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 foreach (OperatorPropertyBag bag in subProp.Value)
                 {
                     IOperatorProperty prop = bag._iEP;
-                    object obj = null;
-                    object tmp = null;
+                    object bagActions = null;
+                    object bagParameters = null;
                     switch (subOp)
                     {
                         case SubPropOperator.DeleteSubProp:
                             // deleteImportShapeId is set only by the bag that found the deleted
                             // import shape.
                             int bagImportShapeId;
-                            bag.GetActionsForDeleteSubProp(BagItem, out obj, out bagImportShapeId);
+                            bag.GetActionsForDeleteSubProp(BagItem, out bagActions, out bagImportShapeId);
                             if (bagImportShapeId != -1)
                             {
                                 deleteImportShapeId = bagImportShapeId;
                             }
                             break;
                         case SubPropOperator.SubKeyFrameAction:
-                            bag.GetSubKeyframeAction(op, BagItem as ExtendedParameterValueProperty, out obj, out tmp, getLockActions, isPanAndZoom);
+                            bag.GetSubKeyframeAction(op, BagItem as ExtendedParameterValueProperty, out bagActions, out bagParameters, getLockActions, isPanAndZoom);
                             break;
                         case SubPropOperator.ChangeSubPropName:
-                            bag.GetActionsForModifySubPropName(BagItem, newName, out obj);
+                            bag.GetActionsForModifySubPropName(BagItem, newName, out bagActions);
                             break;
                         case SubPropOperator.SubBagKeyframeAction:
-                            bag.GetSubBagKeyframesEnabledActions(BagItem as ValuePropertyBag, out obj);
+                            bag.GetSubBagKeyframesEnabledActions(BagItem as ValuePropertyBag, out bagActions);
                             break;
                         case SubPropOperator.AllToggleKeyframe:
-                            bag.GetAllToggleKeyframeAction(BagItem as ValuePropertyBag, out obj, type == "isAdd");
+                            bag.GetAllToggleKeyframeAction(BagItem as ValuePropertyBag, out bagActions, type == "isAdd");
                             break;
                     }
 
                     // Bags that produce no actions keep their current operator unchanged in
                     // opList, so positions stay aligned with the bag list.
-                    if ((obj) is OperatorInterpolationAction[])
+                    if ((bagActions) is OperatorInterpolationAction[])
                     {
-                        OperatorInterpolationAction[] tmpActions = obj as OperatorInterpolationAction[];
+                        OperatorInterpolationAction[] tmpActions = bagActions as OperatorInterpolationAction[];
                         IOperatorPropertyHelper helper = AppFramework.PublicInterface.Get<IOperatorPropertyHelper>();
                         prop = helper.ModifyOperator(bag._iEP, tmpActions);
                         hasAction = true;
@@ -426,7 +426,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 foreach (OperatorPropertyBag bag in subProp.Value)
                 {
                     IOperatorProperty prop = null;
-                    object obj = null;
+                    object bagActions = null;
 
                     IOperatorProperty sop = null;
                     if (sopsList != null && sopsList.Length == subProp.Value.Count)
@@ -440,11 +440,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                     // The stored sub-operator is passed down so nested levels also resolve
                     // keyframe times from the already-modified copy.
-                    bag.DealDragKeyframe_Internel(type, item, curItem, out obj, getLockActions, sop);
+                    bag.DealDragKeyframe_Internel(type, item, curItem, out bagActions, getLockActions, sop);
 
-                    if ((obj) is OperatorInterpolationAction[])
+                    if ((bagActions) is OperatorInterpolationAction[])
                     {
-                        OperatorInterpolationAction[] tmpActions = obj as OperatorInterpolationAction[];
+                        OperatorInterpolationAction[] tmpActions = bagActions as OperatorInterpolationAction[];
                         IOperatorPropertyHelper helper = AppFramework.PublicInterface.Get<IOperatorPropertyHelper>();
                         prop = helper.ModifyOperator(sop == null ? bag._iEP : sop, tmpActions);
                         hasAction = true;

@@ -339,12 +339,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             foreach (PS.IOperatorEditorElement iOperatorEditorElement in elements)
             {
-                bool flag = true;
+                bool toolInitialized = true;
                 if (iOperatorEditorElement is PS.IOperatorEditorToolDescription)
                 {
-                    flag = this.DoInitTool(iOperatorEditorElement as PS.IOperatorEditorToolDescription, valuePropertyBag, parentbag, ref iControlIdx, ExtendedParameters);
+                    toolInitialized = this.DoInitTool(iOperatorEditorElement as PS.IOperatorEditorToolDescription, valuePropertyBag, parentbag, ref iControlIdx, ExtendedParameters);
                 }
-                if (!flag)
+                if (!toolInitialized)
                 {
                     return false;
                 }
@@ -475,12 +475,12 @@ namespace Braveren.RenroTia.EditorComponents.Util
             ToolPropertyTrigger toolPropertyTrigger = sender as ToolPropertyTrigger;
             if (propertyname == "Trigger")
             {
-                bool flag = !toolPropertyTrigger.Active;
+                bool wasInactive = !toolPropertyTrigger.Active;
                 foreach (ToolPropertyTrigger tool in this._BagTools)
                 {
                     this.DeactivateTool(tool);
                 }
-                if (flag)
+                if (wasInactive)
                 {
                     this.ActivateTool(toolPropertyTrigger);
                 }
@@ -499,11 +499,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 return;
             }
             IList<PS.IOperatorEditorElement> elements = group.Elements;
-            foreach (PS.IOperatorEditorElement obj in elements)
+            foreach (PS.IOperatorEditorElement element in elements)
             {
-                if (obj is PS.IOperatorEditorGroupDescription)
+                if (element is PS.IOperatorEditorGroupDescription)
                 {
-                    this.UpdateGroupRatios(obj as PS.IOperatorEditorGroupDescription);
+                    this.UpdateGroupRatios(element as PS.IOperatorEditorGroupDescription);
                 }
             }
             if (this._SubBags.ContainsKey(group))
@@ -520,11 +520,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 return;
             }
             IList<PS.IOperatorEditorElement> elements = this._iEED.Elements;
-            foreach (PS.IOperatorEditorElement obj in elements)
+            foreach (PS.IOperatorEditorElement element in elements)
             {
-                if (obj is PS.IOperatorEditorGroupDescription)
+                if (element is PS.IOperatorEditorGroupDescription)
                 {
-                    this.UpdateGroupRatios(obj as PS.IOperatorEditorGroupDescription);
+                    this.UpdateGroupRatios(element as PS.IOperatorEditorGroupDescription);
                 }
             }
         }
@@ -563,19 +563,19 @@ namespace Braveren.RenroTia.EditorComponents.Util
             IList<PS.IOperatorEditorElement> elements = this._iEED.Elements;
             if (elements != null)
             {
-                foreach (PS.IOperatorEditorElement obj in elements)
+                foreach (PS.IOperatorEditorElement element in elements)
                 {
-                    if (obj is PS.IOperatorEditorGroupDescription)
+                    if (element is PS.IOperatorEditorGroupDescription)
                     {
-                        OperatorPropertyBagHelper.DoInitGroup(obj as PS.IOperatorEditorGroupDescription, this._bag, ref iControlIdx, ExtendedParameters, this.GroupUsageList, this.GroupUsageAction, this._controlCount, this._iEP, this._iEED, this.DefaultPropertyCreated, this, ref this._BagProps, ref this._Bag2FX, ref this._FX2Bag, this._EnableKeyframing, this.CurrentPos, false, ref this._SubBags, new CC.ValuePropertyBase.ChangeEventHandler(this.OnActivateTool), ref this._BagTools, ref this._Tool2Bag);
+                        OperatorPropertyBagHelper.DoInitGroup(element as PS.IOperatorEditorGroupDescription, this._bag, ref iControlIdx, ExtendedParameters, this.GroupUsageList, this.GroupUsageAction, this._controlCount, this._iEP, this._iEED, this.DefaultPropertyCreated, this, ref this._BagProps, ref this._Bag2FX, ref this._FX2Bag, this._EnableKeyframing, this.CurrentPos, false, ref this._SubBags, new CC.ValuePropertyBase.ChangeEventHandler(this.OnActivateTool), ref this._BagTools, ref this._Tool2Bag);
                     }
-                    else if (obj is PS.IOperatorEditorControlDescription)
+                    else if (element is PS.IOperatorEditorControlDescription)
                     {
-                        OperatorPropertyBagHelper.DoInitControl(obj as PS.IOperatorEditorControlDescription, this._bag, ref iControlIdx, ExtendedParameters, this._controlCount, this._iEP, this._iEED, this.DefaultPropertyCreated, this, ref this._BagProps, ref this._Bag2FX, ref this._FX2Bag, this._EnableKeyframing, this.CurrentPos, false);
+                        OperatorPropertyBagHelper.DoInitControl(element as PS.IOperatorEditorControlDescription, this._bag, ref iControlIdx, ExtendedParameters, this._controlCount, this._iEP, this._iEED, this.DefaultPropertyCreated, this, ref this._BagProps, ref this._Bag2FX, ref this._FX2Bag, this._EnableKeyframing, this.CurrentPos, false);
                     }
-                    else if (obj is PS.IOperatorEditorToolsDescription)
+                    else if (element is PS.IOperatorEditorToolsDescription)
                     {
-                        this.DoInitTools(obj as PS.IOperatorEditorToolsDescription, this._bag, ref iControlIdx, ExtendedParameters);
+                        this.DoInitTools(element as PS.IOperatorEditorToolsDescription, this._bag, ref iControlIdx, ExtendedParameters);
                     }
                 }
             }
