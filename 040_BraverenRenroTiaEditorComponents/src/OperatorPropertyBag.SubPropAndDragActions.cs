@@ -366,13 +366,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             List<OperatorInterpolationAction> _actions = new List<OperatorInterpolationAction>();
 
-            object tmp;
+            object itemActions;
 
-            DealDragKeyframe_Internel(type, item, item, out tmp, getLockActions);
+            DealDragKeyframe_Internel(type, item, item, out itemActions, getLockActions);
 
-            if (tmp is OperatorInterpolationAction[])
+            if (itemActions is OperatorInterpolationAction[])
             {
-                _actions.AddRange(tmp as OperatorInterpolationAction[]);
+                _actions.AddRange(itemActions as OperatorInterpolationAction[]);
             }
 
             // With no multi-selection, only the dragged item itself is moved.
@@ -388,17 +388,17 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 var other = p as ExtendedParameterValueProperty;
                 if (other != item)
                 {
-                    tmp = null;
+                    itemActions = null;
                     // ModifyOperator is rebuilt on every loop pass because _actions grows with
                     // each selected property.
                     IOperatorProperty prop = helper.ModifyOperator(_iEP, _actions.ToArray());
                     // Each further selected property is processed against an operator that already
                     // carries every action gathered so far, so later passes see the earlier moves
                     // rather than the original state.
-                    DealDragKeyframe_Internel(type, item, other, out tmp, getLockActions, prop);
-                    if (tmp is OperatorInterpolationAction[])
+                    DealDragKeyframe_Internel(type, item, other, out itemActions, getLockActions, prop);
+                    if (itemActions is OperatorInterpolationAction[])
                     {
-                        _actions.AddRange(tmp as OperatorInterpolationAction[]);
+                        _actions.AddRange(itemActions as OperatorInterpolationAction[]);
                     }
                 }
             }
@@ -419,8 +419,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 IOperatorProperty[] sopsList = null;
                 if (slpParam != null && slpParam.ValueType == ParameterType.SubProp)
                 {
-                    var tmp = slpParam.InterpolatedValue(0) as TypedParameterValue<IOperatorProperty[]>;
-                    sopsList = tmp == null ? null : tmp.Value;
+                    var subPropsValue = slpParam.InterpolatedValue(0) as TypedParameterValue<IOperatorProperty[]>;
+                    sopsList = subPropsValue == null ? null : subPropsValue.Value;
                 }
 
                 foreach (OperatorPropertyBag bag in subProp.Value)

@@ -174,15 +174,15 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         IOperatorEditorControlDescription eDCripion = FindControlDescription(_iEED.Elements, paramIDList[0]);
                         if (eDCripion != null)
                         {
-                            int tmp;
+                            int relatedId;
                             string strVal = eDCripion.GetAttribute("DisableRelatedKeyFrames");
                             // When a control names a related parameter in DisableRelatedKeyFrames,
                             // disabling this control's keyframes also disables that parameter's,
                             // added once.
-                            if (int.TryParse(strVal, out tmp) && action == OperatorParameterAction.DisableKeyframes)
+                            if (int.TryParse(strVal, out relatedId) && action == OperatorParameterAction.DisableKeyframes)
                             {
-                                if (idList.Contains(tmp) == false)
-                                    idList.Add(tmp);
+                                if (idList.Contains(relatedId) == false)
+                                    idList.Add(relatedId);
 
                                 paramIDList = idList.ToArray();
                             }
@@ -204,7 +204,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                                             // Related IDs are only collected on enable;
                                             // paramIDList[0] stays the main ID because new IDs are
                                             // appended after it.
-                                            if (int.TryParse(strVal, out tmp) && tmp == paramIDList[0] && action == OperatorParameterAction.EnableKeyframes)
+                                            if (int.TryParse(strVal, out relatedId) && relatedId == paramIDList[0] && action == OperatorParameterAction.EnableKeyframes)
                                             {
                                                 if (idList.Contains(parID) == false)
                                                     idList.Add(parID);

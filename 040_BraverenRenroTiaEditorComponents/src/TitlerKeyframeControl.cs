@@ -732,8 +732,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<ExtendedTitleParameterValueProperty> selectProperty = m == null ? null : m.GetSelectProperties() as List<ExtendedTitleParameterValueProperty>;
             if (selectProperty != null)
             {
-                foreach (ExtendedTitleParameterValueProperty temp in selectProperty)
-                    ret.Add(temp);
+                foreach (ExtendedTitleParameterValueProperty selected in selectProperty)
+                    ret.Add(selected);
             }
 
             return ret;

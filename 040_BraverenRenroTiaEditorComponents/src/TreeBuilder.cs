@@ -117,7 +117,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 int index = 0;
                 bool bInserted = false;
-                foreach (TreeNode temp in node.Children)
+                foreach (TreeNode sibling in node.Children)
                 {
                     if (index < startNodeIndex)
                     {
@@ -126,7 +126,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     }
                     // Insert before the first child whose name is greater than or equal to the new
                     // one, ignoring case. With children "a","c" and new "b", it lands at index 1.
-                    if (String.Compare(temp.Name, treeNode.Name, true) >= 0)
+                    if (String.Compare(sibling.Name, treeNode.Name, true) >= 0)
                     {
                         node.Children.Insert(index, treeNode);
                         bInserted = true;
@@ -302,9 +302,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 {
                     int index = 0;
                     bool bInserted = false;
-                    foreach (TreeNode temp in node.Children)
+                    foreach (TreeNode sibling in node.Children)
                     {
-                        if (String.Compare(temp.Name, treeNode.Name, true) >= 0)
+                        if (String.Compare(sibling.Name, treeNode.Name, true) >= 0)
                         {
                             node.Children.Insert(index, treeNode);
                             bInserted = true;
@@ -363,10 +363,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 foreach (TreeNode child in node.Children)
                 {
-                    TNode temp = (TNode)child;
-                    if (String.Compare(temp.Name, names[dirIndex], true) == 0)
+                    TNode childNode = (TNode)child;
+                    if (String.Compare(childNode.Name, names[dirIndex], true) == 0)
                     {
-                        UnrefRemovePathFromTreeRec(names, dirIndex + 1, temp);
+                        UnrefRemovePathFromTreeRec(names, dirIndex + 1, childNode);
                     }
                 }
             }
@@ -384,11 +384,11 @@ namespace Braveren.RenroTia.EditorComponents.Util
             List<TNode> emptyChildren = new List<TNode>();
             foreach (TreeNode child in node.Children)
             {
-                TNode temp = (TNode)child;
-                if (temp.TotalCount == 0 && temp.Children.Count == 0 && temp.DisplayName != StringTranslator.GetString("effectfavorites")) //mediabrowser effectfavorites folder not delete
+                TNode childNode = (TNode)child;
+                if (childNode.TotalCount == 0 && childNode.Children.Count == 0 && childNode.DisplayName != StringTranslator.GetString("effectfavorites")) //mediabrowser effectfavorites folder not delete
                 {
-                    emptyChildren.Add(temp);
-                    temp.PropertyChanged -= OnNodePropertyChanged;
+                    emptyChildren.Add(childNode);
+                    childNode.PropertyChanged -= OnNodePropertyChanged;
                 }
             }
             foreach (TNode child in emptyChildren)
