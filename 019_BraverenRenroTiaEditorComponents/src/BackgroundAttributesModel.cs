@@ -274,9 +274,9 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
 
                 RecordInsertInfo recordIns = null;
                 SceneInsertInfo sceneIns = null;
-                // A sub-record with bit 16 of StatusFlags set is inserted as a scene of its super
+                // A sub-record with HasSceneInformation set in StatusFlags is inserted as a scene of its super
                 // record, addressed by its sub-id path. Any other record is inserted by its Guid.
-                if (record is DbSubRecord && ((int)record.StatusFlags & 16) == 16)
+                if (record is DbSubRecord && (record.StatusFlags & DbRecordStatusFlags.HasSceneInformation) == DbRecordStatusFlags.HasSceneInformation)
                 {
                     DbSubRecord subRecord = (DbSubRecord)record;
                     // SceneInsertInfo takes the path as uint. Each element is converted one by
