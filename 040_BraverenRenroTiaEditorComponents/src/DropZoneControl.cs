@@ -1537,7 +1537,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
             IEffectManager effectMgr = PublicInterface.Get<IEffectManager>();
             if (effectMgr != null && FilterPropertyList != null)
             {
-                int n = 0;
+                int index = 0;
                 foreach (IOperatorProperty p in FilterPropertyList)
                 {
                     if (p == null)
@@ -1550,7 +1550,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     // FilterPropertyList, which DeleteEffectsExecute uses to RemoveAt.
                     if (IsDefaultProperty(p))
                     {
-                        n++;
+                        index++;
                         continue;
                     }
                     IOperatorTypeDescription otd = effectMgr.GetOperatorTypeDescription(p.ID);
@@ -1566,10 +1566,10 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     BraverenDropzoneBaseFilterInfo af = new BraverenDropzoneBaseFilterInfo();
                     af.Name = otd.name;
                     af.DeleteCommand = DeleteEffectsCommand;
-                    af.Index = n;
+                    af.Index = index;
 
                     alist.Add(af);
-                    n++;
+                    index++;
                 }
             }
             FilterInfoList = alist;
@@ -1626,14 +1626,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
         }
         private void DeleteEffectsExecute(object parameter)
         {
-            int n;
+            int index;
             // The index may arrive boxed as an int or as text from a XAML CommandParameter.
             // Anything that does not parse is ignored.
             if (parameter is int)
             {
-                n = (int)parameter;
+                index = (int)parameter;
             }
-            else if (!((parameter is string) && int.TryParse(parameter as string, out n)))
+            else if (!((parameter is string) && int.TryParse(parameter as string, out index)))
             {
                 return;
             }
@@ -1641,13 +1641,13 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 // An index of -1 removes every effect. Out-of-range indices are ignored, while
                 // other negative values reach RemoveAt.
-                if (n == -1)
+                if (index == -1)
                 {
                     FilterPropertyList.Clear();
                 }
-                else if (n < FilterPropertyList.Count)
+                else if (index < FilterPropertyList.Count)
                 {
-                    FilterPropertyList.RemoveAt(n);
+                    FilterPropertyList.RemoveAt(index);
                 }
             }
             UpdateFilterNames();

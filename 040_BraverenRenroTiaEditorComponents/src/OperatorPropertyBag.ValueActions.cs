@@ -491,8 +491,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
             //the value of the valus user changed
             double CurrentValue = (BagItemObject as ValuePropertyDouble).Value;
-            double d = (BagItemObject as ValuePropertyDouble).MinRange;
-            double d2 = (BagItemObject as ValuePropertyDouble).MaxRange;
+            double lowerBound = (BagItemObject as ValuePropertyDouble).MinRange;
+            double upperBound = (BagItemObject as ValuePropertyDouble).MaxRange;
             double min0 = 0.0;
             double max0 = 0.0;
 
@@ -511,29 +511,29 @@ namespace Braveren.RenroTia.EditorComponents.Util
 
                 // For each other locked double property, the lower bound rises to at least that
                 // property's min plus 0.1 scaled by the ratio; e.g. min0 = 0, ratio = 2 gives 0.2.
-                var max1 = min0 + 0.1 * lockRatio;
-                if (max1 > d)
-                    d = max1;
+                var lowerCandidate = min0 + 0.1 * lockRatio;
+                if (lowerCandidate > lowerBound)
+                    lowerBound = lowerCandidate;
 
                 // The upper bound falls to the point between the other property's min and max
                 // weighted by the ratio; e.g. min0 = 0, max0 = 10, ratio = 0.5 gives 5. With a
                 // ratio above 1 this can pass max0.
-                var min1 = max0 * lockRatio + min0 * (1 - lockRatio);
-                if (min1 < d2)
-                    d2 = min1;
+                var upperCandidate = max0 * lockRatio + min0 * (1 - lockRatio);
+                if (upperCandidate < upperBound)
+                    upperBound = upperCandidate;
             }
             //In case the min range of the current property is below the locked ones 
-            d = Math.Max(d, min0 + 0.1);
+            lowerBound = Math.Max(lowerBound, min0 + 0.1);
 
-            if (CurrentValue < d)
+            if (CurrentValue < lowerBound)
             {
-                CurrentValue = d;
+                CurrentValue = lowerBound;
                 modified = true;
             }
 
-            else if (CurrentValue > d2)
+            else if (CurrentValue > upperBound)
             {
-                CurrentValue = d2;
+                CurrentValue = upperBound;
                 modified = true;
             }
 

@@ -463,22 +463,22 @@ namespace Braveren.RenroTia.EditorComponents.Util
             // Raised before the Can* properties are read so the owner can refresh group state
             // before CanGroup and CanUnGroup consult it.
             RaiseEvent(new RoutedEventArgs(RefreshCanGroupAndCanUnGroupEvent, null));
-            int n = 0;
+            int menuIndex = 0;
             // The order of these calls is the menu order: Delete, Cut, Copy, Paste, Paste Blank,
             // Create, Separator, Group, UnGroup. Paste and Paste Blank share CanPaste.
-            SetContextMenuEnabled(n++, CanDelete);
-            SetContextMenuEnabled(n++, CanCut);
-            SetContextMenuEnabled(n++, CanCopy);
-            SetContextMenuEnabled(n++, CanPaste);
-            SetContextMenuEnabled(n++, CanPaste);
-            SetContextMenuVisibility(n++, (CanCreate ? Visibility.Visible : Visibility.Collapsed));
-            SetContextMenuVisibility(n++, Visibility.Visible); //Separator is visible when we do not hide create
-            // Group and UnGroup are always shown and only enabled or disabled. n is advanced only
+            SetContextMenuEnabled(menuIndex++, CanDelete);
+            SetContextMenuEnabled(menuIndex++, CanCut);
+            SetContextMenuEnabled(menuIndex++, CanCopy);
+            SetContextMenuEnabled(menuIndex++, CanPaste);
+            SetContextMenuEnabled(menuIndex++, CanPaste);
+            SetContextMenuVisibility(menuIndex++, (CanCreate ? Visibility.Visible : Visibility.Collapsed));
+            SetContextMenuVisibility(menuIndex++, Visibility.Visible); //Separator is visible when we do not hide create
+            // Group and UnGroup are always shown and only enabled or disabled. menuIndex is advanced only
             // by the enabled call.
-            SetContextMenuVisibility(n, Visibility.Visible);
-            SetContextMenuEnabled(n++, CanGroup);
-            SetContextMenuVisibility(n, Visibility.Visible);
-            SetContextMenuEnabled(n++, CanUnGroup);
+            SetContextMenuVisibility(menuIndex, Visibility.Visible);
+            SetContextMenuEnabled(menuIndex++, CanGroup);
+            SetContextMenuVisibility(menuIndex, Visibility.Visible);
+            SetContextMenuEnabled(menuIndex++, CanUnGroup);
         }
 
         /// <summary>

@@ -313,16 +313,16 @@ namespace Braveren.RenroTia.EditorComponents.Util
             {
                 // A parent counts as pinned only when all its children are pinned. This is
                 // repeated up to the root, and default-pinned parents keep their value.
-                bool b = true;
+                bool allPinned = true;
                 foreach(TreeNode t in p.Children)
                 {
                     if (!t.IsPinned)
                     {
-                        b = false;
+                        allPinned = false;
                         break;
                     }
                 }
-                p.IsPinned = b;
+                p.IsPinned = allPinned;
                 p.RefreshPinAllParent();
             }
         }
