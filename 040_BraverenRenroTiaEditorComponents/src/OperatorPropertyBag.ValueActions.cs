@@ -334,14 +334,14 @@ namespace Braveren.RenroTia.EditorComponents.Util
                 // A control with an integer SelectWhenChange attribute also gets that parameter
                 // set to 1 whenever this value changes.
                 var attr = eleDesc.GetAttribute("SelectWhenChange");
-                int val;
-                if (int.TryParse(attr, out val)) {
+                int selectParameterId;
+                if (int.TryParse(attr, out selectParameterId)) {
                     OperatorInterpolationAction act = new OperatorInterpolationAction();
                     act.type = OperatorInterpolationActionType.Change;
                     ParameterPoint point = new ParameterPoint(new TypedParameterValue<int>(ParameterType.Int, 1), pos);
                     act.key = new Keyframe(point);
 
-                    IParameter param = _iEP.GetParameter(val);
+                    IParameter param = _iEP.GetParameter(selectParameterId);
                     Keyframe key = new Keyframe();
                     key.SetGroupID(-1);
                     GetKeyframeAtTime(param.Keyframes, pos, ref key);
@@ -349,7 +349,7 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     act.key.SetIsBlank(key.key.IsBlank);
                     act.key.SetGroupID(key.key.GroupID);
 
-                    act.ParameterID = val;
+                    act.ParameterID = selectParameterId;
 
                     acts.Add(act);
                 }

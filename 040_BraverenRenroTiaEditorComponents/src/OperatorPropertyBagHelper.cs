@@ -1340,8 +1340,8 @@ namespace Braveren.RenroTia.EditorComponents.Util
                     
                     foreach(IOperatorEditorPathGroupDescription path in Group.PathGroups)
                     {
-                        int flag = iEP.InterpolatePositions<int>(path.ParameterID, 0.0, 0);
-                        defaultFlag = defaultFlag && (1 == flag);
+                        int pathFlag = iEP.InterpolatePositions<int>(path.ParameterID, 0.0, 0);
+                        defaultFlag = defaultFlag && (1 == pathFlag);
                     }
                     
                     // Path state is always set to disabled here regardless of the flags read in
