@@ -135,12 +135,12 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (_excludeMediaTypeMask == null)
             {
                 IAssetTypeRegistry atReg = PublicInterface.Get<IAssetTypeRegistry>();
-                uint assetType1 = atReg.GetTypeIdByName("Audio");
-                uint assetType2 = atReg.GetTypeIdByName("SoundStage");
+                uint audioTypeId = atReg.GetTypeIdByName("Audio");
+                uint soundStageTypeId = atReg.GetTypeIdByName("SoundStage");
 
                 _excludeMediaTypeMask = new AssetTypeSet("Exclusion_for_3D");
-                _excludeMediaTypeMask.Add(assetType1);
-                _excludeMediaTypeMask.Add(assetType2);                
+                _excludeMediaTypeMask.Add(audioTypeId);
+                _excludeMediaTypeMask.Add(soundStageTypeId);                
             }
         }
         #endregion

@@ -252,8 +252,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             for (int i = bag1.ValuePropertyList.Count - 1; i >= 0; i--)
             {
                 ValuePropertyBase prop = bag1.ValuePropertyList[i];
-                ValuePropertyBase prop2 = bag2.GetProperty(prop.ID);
-                if (prop2 == null)
+                ValuePropertyBase otherProp = bag2.GetProperty(prop.ID);
+                if (otherProp == null)
                 {
                     bag1.RemoveProperty(prop);
                     continue;
@@ -262,19 +262,19 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 // An entry survives only when both bags have the same ID, the same type and the
                 // same text; nested bags are intersected recursively, and an empty result removes
                 // the group.
-                if (prop.GetType() != prop2.GetType())
+                if (prop.GetType() != otherProp.GetType())
                 {
                     bag1.RemoveProperty(prop);
                 }
                 else if (prop is ValuePropertyBag)
                 {
-                    ValuePropertyBag result = IntersectBags(prop as ValuePropertyBag, prop2 as ValuePropertyBag);
+                    ValuePropertyBag result = IntersectBags(prop as ValuePropertyBag, otherProp as ValuePropertyBag);
                     if (result.ValuePropertyList.Count > 0)
                         bag1.ValuePropertyList[i] = result;
                     else
                         bag1.RemoveAtProperty(i);
                 }
-                else if (prop.ValueToText() != prop2.ValueToText())
+                else if (prop.ValueToText() != otherProp.ValueToText())
                 {
                     bag1.RemoveProperty(prop);
                 }

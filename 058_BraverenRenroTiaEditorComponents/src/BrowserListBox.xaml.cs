@@ -762,10 +762,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 							// Probes a 50 by 50 area at the top left of the viewport; if no item
 							// lies there, the old setting stays.
 							IEnumerable<uint> items = GroupPanel.GetItemsInRect( new Rect( 0, _scrollViewer.VerticalOffset, 50, 50 ) );
-							IEnumerator<uint> items2 = items.GetEnumerator();
-							if ( items2.MoveNext() )
+							IEnumerator<uint> itemEnumerator = items.GetEnumerator();
+							if ( itemEnumerator.MoveNext() )
 							{
-								_settings.WriteSettingUInt( model.SettingsCategory, "FirstVisibleItem2", items2.Current );
+								_settings.WriteSettingUInt( model.SettingsCategory, "FirstVisibleItem2", itemEnumerator.Current );
 							}
 						}
 					}
@@ -921,8 +921,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			// editor's parent. On the first call it is read from there; later it is written there.
 			// Nothing happens without a current editor.
 			IDesktop desktop = PublicInterface.Get<IDesktop>();
-			IMediaLibraryModel model2 = this.DataContext as IMediaLibraryModel;
-			if ( desktop != null && model2 != null )
+			IMediaLibraryModel libraryModel = this.DataContext as IMediaLibraryModel;
+			if ( desktop != null && libraryModel != null )
 			{
 				IEditorModel cur = desktop.CurrentEditor;
 				if ( cur == null )
@@ -936,11 +936,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 					{
 						if ( isInitial )
 						{
-							model2.FilesDisplayKey = movieModelEditor.BrowserModel.LibraryModel.FilesDisplayKey;
+							libraryModel.FilesDisplayKey = movieModelEditor.BrowserModel.LibraryModel.FilesDisplayKey;
 						}
 						else
 						{
-							movieModelEditor.BrowserModel.LibraryModel.FilesDisplayKey = model2.FilesDisplayKey;
+							movieModelEditor.BrowserModel.LibraryModel.FilesDisplayKey = libraryModel.FilesDisplayKey;
 						}
 					}
 				}

@@ -428,10 +428,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (_watcherService == null) return;
 
             IEffectWatcher watcher = _watcherService.GetWatcherByName("EffectWatcher") as IEffectWatcher;
-            IEnumerable<IDbObject> recordList1 = watcher.GetDbFxRecords();
-            if (recordList1 != null)
+            IEnumerable<IDbObject> fxRecords = watcher.GetDbFxRecords();
+            if (fxRecords != null)
             {
-                _effectRecodes = new List<IDbObject>(recordList1);
+                _effectRecodes = new List<IDbObject>(fxRecords);
             }
             else
             {
@@ -627,13 +627,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (_watcherService == null) return;
 
             IEffectWatcher watcher = _watcherService.GetWatcherByName("EffectWatcher") as IEffectWatcher;
-            IEnumerable<IDbObject> recordList1 = watcher.GetDbFxRecords();
+            IEnumerable<IDbObject> fxRecords = watcher.GetDbFxRecords();
 
             IDbObject preDbParent = null;
             int preDbParentIndex = 0;
-            if (recordList1 != null)
+            if (fxRecords != null)
             {
-                foreach (IDbObject recordItem in recordList1)
+                foreach (IDbObject recordItem in fxRecords)
                 {
                     if (recordItem.Record is DbFxRecord)
                     {

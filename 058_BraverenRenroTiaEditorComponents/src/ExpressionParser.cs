@@ -120,9 +120,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         public ExpressionNode Parse(string expression)
         {
             string[] tokens = SplitExpression(expression);
-            List<ExpressionNode> l1 = ClassifyTokens(tokens);
-            List<ExpressionNode> l2 = NormalizeExpression(l1);
-            ExpressionNode node = BuildExpressionTreeRec(l2);
+            List<ExpressionNode> classifiedNodes = ClassifyTokens(tokens);
+            List<ExpressionNode> normalizedNodes = NormalizeExpression(classifiedNodes);
+            ExpressionNode node = BuildExpressionTreeRec(normalizedNodes);
 
             return node;
         }

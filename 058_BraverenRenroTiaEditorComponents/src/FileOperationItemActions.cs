@@ -32,13 +32,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
     {
       _libraryModel = libraryModel;
 
-      ItemAction ia1 = libraryModel.RegisterItemAction(libraryModel.ProjectAssetTypes, "rename",
+      ItemAction renameAction = libraryModel.RegisterItemAction(libraryModel.ProjectAssetTypes, "rename",
         StringTranslator.GetString("renameProjectFileString"), OnItemRenameProjectFile, 18f);
-      ItemAction ia2 = libraryModel.RegisterDynamicItemAction(libraryModel.FileAssetTypes, "explorer",
+      ItemAction explorerAction = libraryModel.RegisterDynamicItemAction(libraryModel.FileAssetTypes, "explorer",
         StringTranslator.GetString("showInExplorerString"), OnItemCreateShowInExplorer, 12f);
-      ItemAction ia3 = libraryModel.RegisterDynamicItemAction(libraryModel.FileAssetTypes, "relink media",
+      ItemAction relinkMediaAction = libraryModel.RegisterDynamicItemAction(libraryModel.FileAssetTypes, "relink media",
         StringTranslator.GetString("relinkMediaString"), OnItemCreateRelinkMediaAction, 13f, 0, ItemActionFlags.CanExecuteDependsOnDbRecords);
-      ia3.IsAvailableInScenesView = true;
+      relinkMediaAction.IsAvailableInScenesView = true;
 
       // Position 390 puts the separator right before delete at 400. Unregistering uses the same
       // number.

@@ -1176,10 +1176,10 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                     MultiCamEditor.OnTrackMouseDown(sender, e);                
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                MessageBox.Show(e1.Message);
-                throw e1;
+                MessageBox.Show(ex.Message);
+                throw ex;
             }
         }
 

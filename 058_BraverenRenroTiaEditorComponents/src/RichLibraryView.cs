@@ -1307,25 +1307,25 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 recentlyUsedTags.Add(tag);
             }
             int recentItems = 0;
-            foreach (string tag2 in recentlyUsedTags)
+            foreach (string recentTag in recentlyUsedTags)
             {
-                if (CheckAddTagAction(dbObject, tag2))
+                if (CheckAddTagAction(dbObject, recentTag))
                 {
-                    AddTagAction(tag2, actions);
+                    AddTagAction(recentTag, actions);
                     recentItems++;
                 }
             }
             List<string> otherTags = new List<string>();
             int otherItems = 0;
-            foreach (string tag3 in _assetDbQuery.Tags)
+            foreach (string candidateTag in _assetDbQuery.Tags)
             {
                 // Tags already listed as recent are skipped here so that no tag appears twice in
                 // the menu.
-                if (!recentlyUsedTags.Contains(tag3))
+                if (!recentlyUsedTags.Contains(candidateTag))
                 {
-                    if (CheckAddTagAction(dbObject, tag3))
+                    if (CheckAddTagAction(dbObject, candidateTag))
                     {
-                        otherTags.Add(tag3);
+                        otherTags.Add(candidateTag);
                         otherItems++;
                     }
                 }

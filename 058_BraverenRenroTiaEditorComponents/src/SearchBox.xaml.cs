@@ -163,11 +163,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             {
                 // Changing HorizontalOffset and restoring it makes the Popup recompute its
                 // placement, so it stays under the search box when the window moves or resizes.
-                win.LocationChanged += (sender2, angs) =>
+                win.LocationChanged += (movedWindow, locationArgs) =>
                 {
                     double x = searchPopup.HorizontalOffset;  searchPopup.HorizontalOffset = x + .001; searchPopup.HorizontalOffset = x;
                 };
-                win.SizeChanged += (sender3, e2) =>
+                win.SizeChanged += (resizedWindow, sizeArgs) =>
                 {
                     double x = searchPopup.HorizontalOffset;  searchPopup.HorizontalOffset = x + .001; searchPopup.HorizontalOffset = x;
                 };

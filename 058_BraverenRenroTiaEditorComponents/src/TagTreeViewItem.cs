@@ -27,9 +27,9 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             args.MouseDownEventArgs = e;
             RaiseEvent(args);
 
-            SelectionAdorner.SelectEventArgs args2 = new SelectionAdorner.SelectEventArgs(SelectionAdorner.SelectEvent);
-            args2.MousePosition = e.GetPosition(this);
-            RaiseEvent(args2);
+            SelectionAdorner.SelectEventArgs selectArgs = new SelectionAdorner.SelectEventArgs(SelectionAdorner.SelectEvent);
+            selectArgs.MousePosition = e.GetPosition(this);
+            RaiseEvent(selectArgs);
         }
 
         protected override void OnGotFocus(RoutedEventArgs e)
