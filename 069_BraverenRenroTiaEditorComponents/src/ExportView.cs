@@ -582,9 +582,9 @@ namespace Braveren.RenroTia.EditorComponents.Export
             }
             else if (!this.IsFileNameValid())
             {
-                string content2 = string.Format(StringTranslator.GetString("Braveren.RenroTia.EditorComponents.Export/FileNameInvalid"), this._exportTargetDriveModel.FileName);
-                string caption2 = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export/Warning");
-                BraverenMessageBox.Show(Application.Current.MainWindow, content2, caption2, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                string content = string.Format(StringTranslator.GetString("Braveren.RenroTia.EditorComponents.Export/FileNameInvalid"), this._exportTargetDriveModel.FileName);
+                string caption = LocalizationHelper.GetString("Braveren.RenroTia.EditorComponents.Export/Warning");
+                BraverenMessageBox.Show(Application.Current.MainWindow, content, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             else
             {
@@ -891,15 +891,15 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     {
                         TaskButton.IsEnabled = true;
                     }
-                    string message3;
+                    string startButtonContentKey;
                     if (_exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid)
-                        message3 = "Braveren.RenroTia.EditorComponents.Export.ExportControl.StartUploadButton";
+                        startButtonContentKey = "Braveren.RenroTia.EditorComponents.Export.ExportControl.StartUploadButton";
                     else
-                        message3 = "Braveren.RenroTia.EditorComponents.Export.ExportControl.StartExportButton";
-                    UpdateButtonContent(this._userControl.TaskButton, message3);
+                        startButtonContentKey = "Braveren.RenroTia.EditorComponents.Export.ExportControl.StartExportButton";
+                    UpdateButtonContent(this._userControl.TaskButton, startButtonContentKey);
                     if (TaskButton != null)
                     {
-                        UpdateButtonContent(TaskButton, message3, true);
+                        UpdateButtonContent(TaskButton, startButtonContentKey, true);
                     }
                     break;
             }
@@ -912,15 +912,15 @@ namespace Braveren.RenroTia.EditorComponents.Export
 
         private void UpdateButtonContent(StateButton button, string defaultContent,bool setStyle = false)
         {
-            Style style1 = Application.Current.FindResource("Skin_StartExportButton_Style") as Style;
-            Style style2 = Application.Current.FindResource("Skin02_BottomBarStateButton_Style") as Style;
+            Style startButtonStyle = Application.Current.FindResource("Skin_StartExportButton_Style") as Style;
+            Style stateButtonStyle = Application.Current.FindResource("Skin02_BottomBarStateButton_Style") as Style;
 
             switch (this._exportStateManager.State)
             {
                 case ExportState.Stopped:
                     if (setStyle)
                     {
-                        button.Style = style1;
+                        button.Style = startButtonStyle;
                     }
                     button.Content = LocalizationHelper.GetString(defaultContent);
                     // Only the task buttons get a tooltip key, built as the content key plus
@@ -937,7 +937,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     {
                         if (setStyle)
                         {
-                            button.Style = style2;
+                            button.Style = stateButtonStyle;
                         }
                         if (this._exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid)
                         {
@@ -953,7 +953,7 @@ namespace Braveren.RenroTia.EditorComponents.Export
                 case ExportState.Cancelling:
                     if (setStyle)
                     {
-                        button.Style = style2;
+                        button.Style = stateButtonStyle;
                     }
                     if (this._exportTypeSelectorModel.TargetType == ExporterDefines.WebTargetGuid)
                     {
@@ -1443,9 +1443,9 @@ namespace Braveren.RenroTia.EditorComponents.Export
                     IView exportTypeSelectorView = base.FindView("ExportTypeSelectorView", false);
                     this._userControl.ExportTypeSelectorPresenter.Content = exportTypeSelectorView.UIElement;
                 }
-                IView view2 = ModelViewManager.GetView(this.ExportModel.FindModel(typeof(Settings.TargetDrive.TargetDriveModel), false), new MvViewHint(MvExpertLevel.Advanced, "DestinationView"));
-                this._userControl.ExportDestinationPresenter.Content = view2.UIElement;
-                AddNestedView(view2);
+                IView destinationView = ModelViewManager.GetView(this.ExportModel.FindModel(typeof(Settings.TargetDrive.TargetDriveModel), false), new MvViewHint(MvExpertLevel.Advanced, "DestinationView"));
+                this._userControl.ExportDestinationPresenter.Content = destinationView.UIElement;
+                AddNestedView(destinationView);
 
                 this._triggerActionView = base.FindView("TriggerActionView", false);
                 this._userControl.ExportTriggerActionPresenter.Content = this._triggerActionView.UIElement;

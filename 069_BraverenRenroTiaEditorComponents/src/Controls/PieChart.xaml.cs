@@ -101,40 +101,40 @@ namespace Braveren.RenroTia.EditorComponents.Export.Controls
            canvas.Children.Clear();
            double rotationAngle = InitialAngle;
            // FindResource throws if these brushes are not found in the resource scope.
-           Brush brush = (Brush)this.FindResource("Skin02_ExportChartBG_Brush");
-           Brush testbg = (Brush)FindResource("Skin02_ExportChartBG_Brush");
+           Brush freeStroke = (Brush)this.FindResource("Skin02_ExportChartBG_Brush");
+           Brush freeFill = (Brush)FindResource("Skin02_ExportChartBG_Brush");
            double wpAngle = CorrectWedgeAngle(freeSpace * 360.0 / totalValue);
-           PieChartPiece wp = new PieChartPiece
+           PieChartPiece freePiece = new PieChartPiece
            {
                Radius = midX,
                InnerRadius = innerRadius,
                CentreX = midX,
                CentreY = midX,
-               Stroke = brush,
+               Stroke = freeStroke,
                WedgeAngle = wpAngle,
                RotationAngle = rotationAngle,
-               Fill = testbg
+               Fill = freeFill
            };
            rotationAngle += wpAngle;
            // Inserting at index 0 places the later slice beneath the earlier one in drawing order.
-           canvas.Children.Insert(0, wp);
+           canvas.Children.Insert(0, freePiece);
 
-           Brush brush2 = (Brush)this.FindResource("Skin02_ExportActiveChartBG_Brush");
-           Brush testbg2 = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
+           Brush usedStroke = (Brush)this.FindResource("Skin02_ExportActiveChartBG_Brush");
+           Brush usedFill = (Brush)FindResource("Skin02_ExportActiveChartBG_Brush");
            wpAngle = CorrectWedgeAngle(usedSpace * 360.0 / totalValue);
-           PieChartPiece wp2 = new PieChartPiece
+           PieChartPiece usedPiece = new PieChartPiece
            {
                Radius = midX,
                InnerRadius = innerRadius,
                CentreX = midX,
                CentreY = midX,
-               Stroke = brush2,
+               Stroke = usedStroke,
                WedgeAngle = wpAngle,
                RotationAngle = rotationAngle,
-               Fill = testbg2
+               Fill = usedFill
            };
            rotationAngle += wpAngle;
-           canvas.Children.Insert(0, wp2);
+           canvas.Children.Insert(0, usedPiece);
        }
    }
 
