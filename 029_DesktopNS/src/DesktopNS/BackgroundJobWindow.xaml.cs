@@ -182,19 +182,19 @@ namespace DesktopNS
                 const string actualLeft = "_actualLeft",
                              actualTop = "_actualTop";
 
-                FieldInfo f1 = typeof(Window).GetField(actualLeft, BindingFlags.Instance | BindingFlags.NonPublic);
-                FieldInfo f2 = typeof(Window).GetField(actualTop, BindingFlags.Instance | BindingFlags.NonPublic);
+                FieldInfo leftField = typeof(Window).GetField(actualLeft, BindingFlags.Instance | BindingFlags.NonPublic);
+                FieldInfo topField = typeof(Window).GetField(actualTop, BindingFlags.Instance | BindingFlags.NonPublic);
 
                 // If the private fields are not found, 0,0 is used, and the panel is then placed
                 // from the screen origin.
-                if (f1 == null || f2 == null)
+                if (leftField == null || topField == null)
                 {
                     left = top = 0;
                     return;
                 }
 
-                left = (double)f1.GetValue(wnd);
-                top = (double)f2.GetValue(wnd);
+                left = (double)leftField.GetValue(wnd);
+                top = (double)topField.GetValue(wnd);
                 return;
             }
             left = wnd.Left;

@@ -152,10 +152,10 @@ namespace DesktopNS
                         MCEDocumentsFolder = _documentsBraverenDefaultPath;
 
 
-                        String msg1 = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsMessageHeader");
-                        String msg2 = StringTranslator.GetString("Desktop.StorageSettings.NoPermissionWarningString1") + "\r\n" +
+                        String caption = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsMessageHeader");
+                        String message = StringTranslator.GetString("Desktop.StorageSettings.NoPermissionWarningString1") + "\r\n" +
                             StringTranslator.GetString("Desktop.StorageSettings.NoPermissionWarningString2");
-                        BraverenMessageBox.Show(System.Windows.Application.Current.MainWindow, msg2, msg1, MessageBoxButton.OK);
+                        BraverenMessageBox.Show(System.Windows.Application.Current.MainWindow, message, caption, MessageBoxButton.OK);
                     
                 }
 
@@ -610,13 +610,13 @@ namespace DesktopNS
                         }
                     }
                 }
-                String msg1 = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsMessageHeader");
-                String msg2 = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsChanges");
+                String caption = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsMessageHeader");
+                String message = StringTranslator.GetString("Desktop.StorageSettings.StorageLocationsChanges");
                 // The message appears once per batch of changes; the flag is cleared so a second
                 // close does not repeat it.
                 if (_isFoldersChanged)
                 {
-                    BraverenMessageBox.Show(System.Windows.Application.Current.MainWindow, msg2, msg1, MessageBoxButton.OK);
+                    BraverenMessageBox.Show(System.Windows.Application.Current.MainWindow, message, caption, MessageBoxButton.OK);
                     _isFoldersChanged = false;
                 }
             }
