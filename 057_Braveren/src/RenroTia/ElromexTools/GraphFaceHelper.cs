@@ -58,7 +58,7 @@ namespace Braveren.RenroTia.ElromexTools
 
                 // Per group this skips a 4-byte length prefix. It matches the itemFaceArr.Count
                 // value that the writer puts before each face group.
-                int vv2 = BitConverter.ToInt32(arr, longStart);
+                int groupByteLength = BitConverter.ToInt32(arr, longStart);
                 longStart += 4;
                 int countItem = BitConverter.ToInt32(arr, longStart);
                 longStart += 4;
@@ -147,10 +147,10 @@ namespace Braveren.RenroTia.ElromexTools
                         foreach (List<Point> ternary in item)
                         {
                             itemFaceArr.AddRange(BitConverter.GetBytes(ternary.Count));
-                            foreach (Point item1 in ternary)
+                            foreach (Point point in ternary)
                             {
-                                itemFaceArr.AddRange(BitConverter.GetBytes((float)item1.X));
-                                itemFaceArr.AddRange(BitConverter.GetBytes((float)item1.Y));
+                                itemFaceArr.AddRange(BitConverter.GetBytes((float)point.X));
+                                itemFaceArr.AddRange(BitConverter.GetBytes((float)point.Y));
                             }
                         }
 
@@ -174,10 +174,10 @@ namespace Braveren.RenroTia.ElromexTools
                     foreach (List<Point> item in info.ContoursPoints)
                     {
                         contoursArr.AddRange(BitConverter.GetBytes(item.Count));
-                        foreach (Point item1 in item)
+                        foreach (Point point in item)
                         {
-                            contoursArr.AddRange(BitConverter.GetBytes((float)item1.X));
-                            contoursArr.AddRange(BitConverter.GetBytes((float)item1.Y));
+                            contoursArr.AddRange(BitConverter.GetBytes((float)point.X));
+                            contoursArr.AddRange(BitConverter.GetBytes((float)point.Y));
                         }
                     }
 
@@ -320,10 +320,10 @@ namespace Braveren.RenroTia.ElromexTools
                             return outList;
                         }
 
-                        int count1 = BitConverter.ToInt32(arr, dataStart);
+                        int faceGroupCount = BitConverter.ToInt32(arr, dataStart);
                         dataStart += 4;
 
-                        for (int i = 0; i < count1; i++)
+                        for (int i = 0; i < faceGroupCount; i++)
                         {
                             if (!HasBytes(arr, dataStart, 8))
                             {
@@ -332,15 +332,15 @@ namespace Braveren.RenroTia.ElromexTools
 
                             // This is the per-group byte length that the writer inserts. It is
                             // read only to step past it.
-                            int itemStart = BitConverter.ToInt32(arr, dataStart);
+                            int groupByteLength = BitConverter.ToInt32(arr, dataStart);
                             dataStart += 4;
 
-                            int count2 = BitConverter.ToInt32(arr, dataStart);
+                            int ternaryCount = BitConverter.ToInt32(arr, dataStart);
                             dataStart += 4;
 
                             List<List<Point>> item = new List<List<Point>>() { };
 
-                            for (int j = 0; j < count2; j++)
+                            for (int j = 0; j < ternaryCount; j++)
                             {
                                 List<Point> ternary = new List<Point>() { };
                                 if (!HasBytes(arr, dataStart, 4))
@@ -348,15 +348,15 @@ namespace Braveren.RenroTia.ElromexTools
                                     return outList;
                                 }
 
-                                int count3 = BitConverter.ToInt32(arr, dataStart);
+                                int pointCount = BitConverter.ToInt32(arr, dataStart);
                                 dataStart += 4;
 
-                                if (!HasBytes(arr, dataStart, (long)count3 * 8))
+                                if (!HasBytes(arr, dataStart, (long)pointCount * 8))
                                 {
                                     return outList;
                                 }
 
-                                for (int k = 0; k < count3; k++)
+                                for (int k = 0; k < pointCount; k++)
                                 {
                                     float x = BitConverter.ToSingle(arr, dataStart);
                                     dataStart += 4;
@@ -393,25 +393,25 @@ namespace Braveren.RenroTia.ElromexTools
                             return outList;
                         }
 
-                        int count3 = BitConverter.ToInt32(arr, dataStart);
+                        int contourCount = BitConverter.ToInt32(arr, dataStart);
                         dataStart += 4;
 
-                        for (int k = 0; k < count3; k++)
+                        for (int k = 0; k < contourCount; k++)
                         {
                             if (!HasBytes(arr, dataStart, 4))
                             {
                                 return outList;
                             }
 
-                            int count4 = BitConverter.ToInt32(arr, dataStart);
+                            int pointCount = BitConverter.ToInt32(arr, dataStart);
                             dataStart += 4;
 
-                            if (!HasBytes(arr, dataStart, (long)count4 * 8))
+                            if (!HasBytes(arr, dataStart, (long)pointCount * 8))
                             {
                                 return outList;
                             }
                             List<Point> item = new List<Point>() { };
-                            for (int m = 0; m < count4; m++)
+                            for (int m = 0; m < pointCount; m++)
                             {
                                 float x = BitConverter.ToSingle(arr, dataStart);
                                 dataStart += 4;
@@ -486,10 +486,10 @@ namespace Braveren.RenroTia.ElromexTools
                     foreach (List<Point> ternary in item)
                     {
                         itemFaceArr.AddRange(BitConverter.GetBytes(ternary.Count));
-                        foreach (Point item1 in ternary)
+                        foreach (Point point in ternary)
                         {
-                            itemFaceArr.AddRange(BitConverter.GetBytes((float)item1.X));
-                            itemFaceArr.AddRange(BitConverter.GetBytes((float)item1.Y));
+                            itemFaceArr.AddRange(BitConverter.GetBytes((float)point.X));
+                            itemFaceArr.AddRange(BitConverter.GetBytes((float)point.Y));
                         }
                     }
 
@@ -524,10 +524,10 @@ namespace Braveren.RenroTia.ElromexTools
                 foreach (List<Point> item in info.ContoursPoints)
                 {
                     contoursArr.AddRange(BitConverter.GetBytes(item.Count));
-                    foreach (Point item1 in item)
+                    foreach (Point point in item)
                     {
-                        contoursArr.AddRange(BitConverter.GetBytes((float)item1.X));
-                        contoursArr.AddRange(BitConverter.GetBytes((float)item1.Y));
+                        contoursArr.AddRange(BitConverter.GetBytes((float)point.X));
+                        contoursArr.AddRange(BitConverter.GetBytes((float)point.Y));
                     }
                 }
             }
@@ -556,25 +556,25 @@ namespace Braveren.RenroTia.ElromexTools
                 return null;
             }
 
-            int count3 = BitConverter.ToInt32(arr, dataStart);
+            int contourCount = BitConverter.ToInt32(arr, dataStart);
             dataStart += 4;
 
-            for (int k = 0; k < count3; k++)
+            for (int k = 0; k < contourCount; k++)
             {
                 if (!HasBytes(arr, dataStart, 4))
                 {
                     return null;
                 }
 
-                int count4 = BitConverter.ToInt32(arr, dataStart);
+                int pointCount = BitConverter.ToInt32(arr, dataStart);
                 dataStart += 4;
 
-                if (!HasBytes(arr, dataStart, (long)count4 * 8))
+                if (!HasBytes(arr, dataStart, (long)pointCount * 8))
                 {
                     return null;
                 }
                 List<Point> item = new List<Point>() { };
-                for (int m = 0; m < count4; m++)
+                for (int m = 0; m < pointCount; m++)
                 {
                     float x = BitConverter.ToSingle(arr, dataStart);
                     dataStart += 4;

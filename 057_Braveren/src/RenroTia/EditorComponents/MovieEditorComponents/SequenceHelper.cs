@@ -186,11 +186,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 					if (sequence.Name.ToLower().EndsWith(".mcam"))
 						return GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId(Api.ProjectFileTypes.ProjectMulticamAssetName));//Multi-cam
 
-					Guid guid3 = GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId("MovieProject"));
-					if (guid3 == Guid.Empty)
-						guid3 = GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId(Api.ProjectFileTypes.ProjectTemplateAssetName));
-					if (guid3 != Guid.Empty)
-						return guid3;
+					Guid projectGuid = GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId("MovieProject"));
+					if (projectGuid == Guid.Empty)
+						projectGuid = GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId(Api.ProjectFileTypes.ProjectTemplateAssetName));
+					if (projectGuid != Guid.Empty)
+						return projectGuid;
 					else
 						return GetDbRecordGuidByPattern(sequence.Name, ElromexTools.AssetDbHelper.GetTypeId(Api.ProjectFileTypes.ProjectMontageTemplateAssetName));
 				}
