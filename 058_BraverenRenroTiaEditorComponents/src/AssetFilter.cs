@@ -122,7 +122,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             _ratingMode = RatingMode.GreaterThanOrEqual;
             _isRatingModifiable = true;
 
-            _effectFlags = 0;
+            _effectFlags = DbEffectTypeFlags.None;
 
             _isDateRangeApplied = false;
 

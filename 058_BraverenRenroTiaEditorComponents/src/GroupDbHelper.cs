@@ -100,7 +100,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             Condition.Append(filter.RecordFlags.ToString("x"));
             Condition.Append("</SELECT>");
             // Test excluded database flags
-			if (excludedRecordStatusFlags != 0)
+			if (excludedRecordStatusFlags != DbRecordStatusFlags.NONE)
 			{
 				Condition.Append("<SELECT FIELD=\"Status\" CONDITION=\"TNT\">");
 				Condition.Append(excludedRecordStatusFlags.ToString("x"));

@@ -467,8 +467,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
             if (hasSelectionChanged)
             {
                 _libraryModel.CurrentViewFilter.ClearGroupFilters(false);
-                _libraryModel.CurrentViewFilter.RequiredStatusFlags = 0;
-                _libraryModel.CurrentViewFilter.ExcludedStatusFlags = 0;
+                _libraryModel.CurrentViewFilter.RequiredStatusFlags = DbRecordStatusFlags.None;
+                _libraryModel.CurrentViewFilter.ExcludedStatusFlags = DbRecordStatusFlags.None;
 
                 _libraryModel.CurrentViewFilter.AssetTypeRequiredStatusFlags = null;
                 _libraryModel.CurrentViewFilter.AssetTypeExcludedStatusFlags = null;

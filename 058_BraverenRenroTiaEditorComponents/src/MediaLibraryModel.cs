@@ -2547,7 +2547,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 separatorAction.AppliedAssetTypes = new AssetTypeSet(new uint[] { 1, 2 }); // Audio / Video
                 separatorAction.ActionCallback = _OnMultiCamTrackRemove;
                 separatorAction.Position = 0;
-                separatorAction.Flags = 0;
+                separatorAction.Flags = ItemActionFlags.None;
                 resultList.Add(separatorAction);
             }
 
