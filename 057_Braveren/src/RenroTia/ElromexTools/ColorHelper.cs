@@ -21,9 +21,9 @@ namespace Braveren.RenroTia.ElromexTools
         {
             return Color.FromArgb(
                 Convert.ToByte(value >> 24),
-                Convert.ToByte((value >> 16) & (uint)0xffu),
-                Convert.ToByte((value >> 8) & (uint)0xffu),
-                Convert.ToByte(value & (uint)0xffu));
+                Convert.ToByte((value >> 16) & 0xffu),
+                Convert.ToByte((value >> 8) & 0xffu),
+                Convert.ToByte(value & 0xffu));
         }
     }
 }
