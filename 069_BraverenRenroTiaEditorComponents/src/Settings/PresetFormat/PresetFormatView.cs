@@ -81,7 +81,7 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.PresetFormat
             // The details view and the advanced format view must already exist when this runs; a
             // missing one gives null and the next dereference throws.
             var _presetFormatView = FindParentView(typeof(ExportView))
-                .FindView("AdvancedExportFormatDetailsView", false) as IView;
+                .FindView("AdvancedExportFormatDetailsView", false);
             _userControl.PresetDetails.Content = _presetFormatView.UIElement;
             var formatSettingsview = FindRootView().FindView("AdvancedExportFormatView", true) as ExportFormatView;
             // Takes a shared resource from the format view and sets its DataContext, so both views
