@@ -22,10 +22,10 @@ internal unsafe partial class Module1
 	internal static int UnloadRegistered;
 	internal static int ExitGuard;
 	internal static bool ExitHandlerRegistered;
-	internal static b.Progress StartupProgress;
-	internal static b.Progress InitProgress;
-	internal static b.Progress ShutdownProgress;
-	internal static b.Progress UnloadProgress;
+	internal static CrtImplementationDetails.Progress StartupProgress;
+	internal static CrtImplementationDetails.Progress InitProgress;
+	internal static CrtImplementationDetails.Progress ShutdownProgress;
+	internal static CrtImplementationDetails.Progress UnloadProgress;
 	internal static void* CurrentDomainHandle;
 	internal static int LockDepth;
 	internal static delegate*<void>* caq;
@@ -53,7 +53,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Starts the native part of the module: marks it started and registers for unloading.
 	/// </summary>
-	internal static void dnj(b.LanguageSupport* loadState)
+	internal static void dnj(CrtImplementationDetails.LanguageSupport* loadState)
 	{
 		__scrt_current_native_startup_state = __scrt_native_startup_state.__scrt_native_startup_state___initialized;
 		bym = true;

@@ -101,22 +101,22 @@ internal partial class Module1
 
 	internal static void ThrowNestedException(Exception innerException, Exception nestedException)
 	{
-		throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+		throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
 	internal static void ThrowLoadFailure(string errorMessage)
 	{
-		throw new b.ModuleLoadException(errorMessage);
+		throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
 	}
 
 	internal static void ThrowLoadFailure(string errorMessage, Exception innerException)
 	{
-		throw new b.ModuleLoadException(errorMessage, innerException);
+		throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
 	}
 
 	internal static void RegisterUnloadHandler(EventHandler handler)
 	{
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+		CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -180,26 +180,26 @@ internal partial class Module1
 
 	internal static void ResetStartupProgress()
 	{
-		StartupProgress = (b.Progress)0;
+		StartupProgress = (CrtImplementationDetails.Progress)0;
 	}
 
 	internal static void ResetInitProgress()
 	{
-		InitProgress = (b.Progress)0;
+		InitProgress = (CrtImplementationDetails.Progress)0;
 	}
 
 	internal static void ResetShutdownProgress()
 	{
-		ShutdownProgress = (b.Progress)0;
+		ShutdownProgress = (CrtImplementationDetails.Progress)0;
 	}
 
 	internal static void ResetUnloadProgress()
 	{
-		UnloadProgress = (b.Progress)0;
+		UnloadProgress = (CrtImplementationDetails.Progress)0;
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* loadState)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* loadState)
 	{
 		SetErrorMessage((GCHandleSlot*)loadState, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		dmv();
@@ -207,7 +207,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void RegisterUnloadEvents(b.LanguageSupport* loadState)
+	internal unsafe static void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* loadState)
 	{
 		SetErrorMessage((GCHandleSlot*)loadState, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterUnloadHandler(OnUnloadRequested);
@@ -259,7 +259,7 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void ReleaseAfterFailure(b.LanguageSupport* pLoadState, Exception innerException)
+	internal unsafe static void ReleaseAfterFailure(CrtImplementationDetails.LanguageSupport* pLoadState, Exception innerException)
 	{
 		// A failure while unwinding is wrapped together with the original exception, so the load
 		// failure is not lost.
@@ -283,14 +283,14 @@ internal partial class Module1
 	}
 
 	[SecurityCritical]
-	internal unsafe static b.LanguageSupport* AllocateHandleSlot(b.LanguageSupport* c)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* AllocateHandleSlot(CrtImplementationDetails.LanguageSupport* c)
 	{
 		AllocErrorHandle((GCHandleSlot*)c);
 		return c;
 	}
 
 	[SecurityCritical]
-	internal unsafe static void FreeHandleSlot(b.LanguageSupport* c)
+	internal unsafe static void FreeHandleSlot(CrtImplementationDetails.LanguageSupport* c)
 	{
 		FreeErrorHandle((GCHandleSlot*)c);
 	}
@@ -298,7 +298,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void LoadNativeModule(b.LanguageSupport* pLoadState)
+	internal unsafe static void LoadNativeModule(CrtImplementationDetails.LanguageSupport* pLoadState)
 	{
 		bool flag = false;
 		// The increment sits in the finally of an empty try inside a constrained region. That way
@@ -548,7 +548,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[SecurityCritical]

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
     internal partial class Module1
     {

@@ -2,7 +2,7 @@ using System;
 using System.Security.Permissions;
 using System.Runtime.Serialization;
 
-namespace b
+namespace CrtImplementationDetails
 {
     [Serializable]
     class ModuleLoadException : System.Exception

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Security;
 
-namespace d
+namespace CrtImplementationDetails
 {
   /// <summary>
   /// Provides a pseudo module unload feature by offering a singleton

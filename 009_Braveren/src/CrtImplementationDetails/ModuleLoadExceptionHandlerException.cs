@@ -3,7 +3,7 @@ using System.Security;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-namespace d
+namespace CrtImplementationDetails
 {
   /// <summary>
   /// Exception providing information about an exceptions that occurs in

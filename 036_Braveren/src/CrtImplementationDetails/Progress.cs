@@ -1,4 +1,4 @@
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// How far a stage of the C++ module's start-up or shutdown has come.

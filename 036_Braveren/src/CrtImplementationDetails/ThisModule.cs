@@ -1,4 +1,4 @@
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Marks the module of this assembly for resolving method tokens.

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Native load state of the C++ module; its first word is the GCHandleSlot of the error message.

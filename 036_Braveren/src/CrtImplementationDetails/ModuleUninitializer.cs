@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security.Permissions;
 using System.Security;
 
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Process-wide stack of handlers that are run when the AppDomain unloads or the process exits.

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-namespace d
+namespace CrtImplementationDetails
 {
   /// <summary>
   /// Exception providing information when the C++ module fails to load.
