@@ -144,8 +144,8 @@ namespace Braveren.RenroTia.Export
         public override void Shutdown()
         {
             IDocumentManager DocMan = PublicInterface.Get<IDocumentManager>();
-            // A task document can still be open if RefreshBySelectTask returned early, so it is
-            // closed here.
+            // The copy loaded by RefreshBySelectTask stays open while the model works on it, so it
+            // is closed here.
             if (_taskDocId != uint.MaxValue)
                 DocMan.CloseDocument(_taskDocId);
 
@@ -290,11 +290,6 @@ namespace Braveren.RenroTia.Export
             _model.ExportModel.ExecuteApplyParameterSetCommand(ParameterSet.XML.OuterXml);
             
             _model.ExportModel.IsInitializeDocument = false;
-
-            // The copy is closed straight after loading and the id is reset, so Shutdown has
-            // nothing left to close on this path.
-            DocMan.CloseDocument(_taskDocId);
-            _taskDocId = uint.MaxValue;
         }
 
         /// <summary>
