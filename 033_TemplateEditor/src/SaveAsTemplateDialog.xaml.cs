@@ -26,12 +26,13 @@ namespace TemplateEditor
         #region publich method
         /// <summary>
         /// 执行弹窗
+        /// Returns the entered template name after save, or an empty string after cancel.
         /// </summary>
-        public static void RunDialog()
+        public static string RunDialog()
         {
             SaveAsTemplateDialog dialog = new SaveAsTemplateDialog();
             dialog.Owner = Application.Current.MainWindow;
-            dialog.ShowDialog();
+            return dialog.ShowDialog() == true ? dialog.TemplateName : string.Empty;
         }
         #endregion
 
