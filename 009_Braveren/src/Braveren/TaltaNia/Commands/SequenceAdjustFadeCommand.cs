@@ -150,14 +150,15 @@ namespace Braveren.TaltaNia.Commands
       uint iCRCUsePosition = (uint)_usePosition.GetHashCode();
       uint iCRCOpposite = (uint)_Opposite.GetHashCode();
       uint iCRCTransIn = (uint)_transIn.GetHashCode();
+      uint iCRCIsOverlap = (uint)_isOverlap.GetHashCode();
 
       // Fold order fixes the checksum value; reordering changes it for identical settings.
       crc = KVL_CRCUtils.GetCRCValue(iTrackIndex, crc);
       crc = KVL_CRCUtils.GetCRCValue(iSnapFrames, crc);
       crc = KVL_CRCUtils.GetCRCValue(iCRCUsePosition, crc);
       crc = KVL_CRCUtils.GetCRCValue(iCRCOpposite, crc);
-      // IsOverlap is not part of the checksum, so two commands differing only there hash the same.
       crc = KVL_CRCUtils.GetCRCValue(iCRCTransIn, crc);
+      crc = KVL_CRCUtils.GetCRCValue(iCRCIsOverlap, crc);
       
       uint iClipIndex = (uint)_clipIndex.GetValueOrDefault().GetHashCode();
       crc = KVL_CRCUtils.GetCRCValue(iClipIndex, crc);
