@@ -69,6 +69,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       _registeredPins.Add(pinId, pin);
     }
 
+    protected void UnregisterPinInternal(string pinId)
+    {
+      _registeredPins.Remove(pinId);
+    }
+
     protected IViewRangeConnectionPin<T> FindPin(string pinId)
     {
       if (_registeredPins.ContainsKey(pinId))

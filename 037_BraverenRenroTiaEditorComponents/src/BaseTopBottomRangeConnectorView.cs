@@ -29,10 +29,9 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       if (_topPin.Value != null)
       {
         _topPin.Value.Disconnect();
+        UnregisterPinInternal(_topPin.Key);
       }
 
-      // The old id stays in the base dictionary when a different id is registered, so the old pin
-      // still receives range pushes.
       RegisterPinInternal(pinId, pin);
 
       _topPin = new KeyValuePair<string, IViewRangeConnectionPin<T>>(pinId, pin);
@@ -45,6 +44,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
       if (_bottomPin.Value != null)
       {
         _bottomPin.Value.Disconnect();
+        UnregisterPinInternal(_bottomPin.Key);
       }
 
       RegisterPinInternal(pinId, pin);
