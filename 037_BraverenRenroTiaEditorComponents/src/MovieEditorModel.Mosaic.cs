@@ -125,8 +125,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     this._fxPanorama[0].Update(this._fxPanorama, _source, _seq, _track, _source.As<Braveren.TaltaNia.IBaseClip>(), panoramaEffect.ObjectId,
                         CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Effect, displayName, true, true, false, false, this._fxPanorama[0].EffectEditor);
                     this._fxPanorama[0].NotifyPropertyChanged("IsActive");
-                    // This line runs before the null check on CurrentEffectModel further down.
-                    CurrentEffectModel.PanoramaUpdate = true;
+                    if (CurrentEffectModel != null)
+                    {
+                        CurrentEffectModel.PanoramaUpdate = true;
+                    }
                 }
                 else
                 {
@@ -137,7 +139,10 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                     item.IsExpandEnable = IsExpandEnable;
                     this._fxPanorama.Add(item);
 
-                    CurrentEffectModel.PanoramaUpdate = false;
+                    if (CurrentEffectModel != null)
+                    {
+                        CurrentEffectModel.PanoramaUpdate = false;
+                    }
                 }
                 // Only the three conversions to standard output raise UpdatePanorama.
                 if (cat.ID == Convert360ToStandardID || cat.ID == SingleFisheyeToStandardID || cat.ID == DoubleFisheyeToStandardID)
