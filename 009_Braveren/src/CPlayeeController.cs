@@ -164,7 +164,7 @@ internal class CPlayeeController : IPlayeeController
 		{
 			return true;
 		}
-		if (CIMGTitlePlayee.CanHandle(nGObject))
+		if (CDVDPlayee.CanHandle(NGID.op_Implicit(id)))
 		{
 			return true;
 		}
