@@ -282,14 +282,15 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                 return;
             }
 
-            // The target's origin in popup coordinates. A negative Y means the target lies above
-            // the content, so the popup opened below it.
-            var targetPos = this.PlacementTarget.TranslatePoint(new Point(0, 0), this._popup.Child);
             var target = this.PlacementTarget as FrameworkElement;
             var content = this._popup.Child as FrameworkElement;
 
             if (target == null || content == null)
                 return;
+
+            // The target's origin in popup coordinates. A negative Y means the target lies above
+            // the content, so the popup opened below it.
+            var targetPos = this.PlacementTarget.TranslatePoint(new Point(0, 0), this._popup.Child);
 
             // Removes the previous triangle so repeated opens don't stack polygons.
             if (_pg != null)
