@@ -53,14 +53,13 @@ namespace Braveren.TaltaNia
 		}
 
         /// <summary>
-        /// The pixel aspect is hashed exactly, so two values that are equal within the tolerance
-        /// can produce different hashes.
+        /// The pixel aspect is left out, as Equals compares it only within a tolerance and not at
+        /// all when one side has none; equal formats thus always hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             return this.FrameLength.GetHashCode() ^ 
                 this.InterlacedType.GetHashCode() ^ 
-                this.PixelAspect.GetHashCode() ^ 
                 this.PixelX.GetHashCode() ^ 
                 this.PixelY.GetHashCode() ^ 
                 this.StereoscopicType.GetHashCode() ^
