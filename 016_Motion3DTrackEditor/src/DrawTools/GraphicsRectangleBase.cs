@@ -197,10 +197,12 @@ namespace Motion3DTrackEditor.DrawTools
         /// <returns></returns>
         public override GraphicsBase MoveHandleTo(Point point, ref int handleNumber)
         {
+            // The zoom methods number eight handles clockwise from the top-left (corners odd, edge
+            // centres even); the four corner handles 1 to 4 here are their 1, 3, 5 and 7.
             if (IsProportionZoom)//等比例缩放
-                ProportionZoom(point, handleNumber);
+                ProportionZoom(point, handleNumber * 2 - 1);
             else//普通移动
-                OrdinaryZoom(point, handleNumber);
+                OrdinaryZoom(point, handleNumber * 2 - 1);
             RefreshDrawing();
             return this;
         }
