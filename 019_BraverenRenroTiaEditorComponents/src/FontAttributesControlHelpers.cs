@@ -47,11 +47,11 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             if (value is TextFlowTypes) {
                 switch ((TextFlowTypes)value) {
                     case TextFlowTypes.LeftToRightTopToBottom:
-                        return Application.Current.Resources["Skin_TextFlowLeftRightBottomTop_Geometry"];
+                        return Application.Current.Resources["Skin_TextFlowLeftRightTopBottom_Geometry"];
                     case TextFlowTypes.RightToLeftBottomToTop:
                         return Application.Current.Resources["Skin_TextFlowRightLeftBottomTop_Geometry"];
                     case TextFlowTypes.LeftToRightBottomToTop:
-                        return Application.Current.Resources["Skin_TextFlowLeftRightTopBottom_Geometry"];
+                        return Application.Current.Resources["Skin_TextFlowLeftRightBottomTop_Geometry"];
                     case TextFlowTypes.RightToLeftTopToBottom:
                         return Application.Current.Resources["Skin_TextFlowRightLeftTopBottom_Geometry"];
                     case TextFlowTypes.TopToBottomLeftToRight:
