@@ -654,7 +654,7 @@ class CXMLOperatorEditorConditionDescription
                     {
                         int iVal = XmlConvert.ToInt32(_StringParameterValue);
                         _NumericParameterValue = iVal;
-                        _ParameterValue = new TypedParameterValue<int>(ParameterType.Int32, iVal);
+                        _ParameterValue = new TypedParameterValue<int>(parameter.ValueType, iVal);
                     }
                     break;
                     case ParameterType.Double :

@@ -54,5 +54,17 @@ namespace Tests.Commands
 			Assert.True(load.Join(20000));
 			Assert.Equal("Blur", type.name);
 		}
+
+		[Fact]
+		public void AConditionOnAnEnumerationParameterHoldsForItsValue()
+		{
+			XmlDocument xml = Blur("<Condition ID=\"1\" ParamID=\"3\" Value=\"2\" Relation=\"equal\" Action=\"deactivate\" />");
+			xml.GetElementsByTagName("Editor")[0].InnerXml = "<Control Name=\"Shape\" Type=\"combo\" IDs=\"3\" ConditionIDs=\"1\" />";
+			IOperatorEditorElement shape = CXMLOperatorManager.Instance().GetOperatorEditorDescription(xml).Elements[0];
+			XmlDocument properties = new XmlDocument();
+			properties.LoadXml("<Properties><Parameter ID=\"3\" Name=\"Shape\" Type=\"Enumeration\" Default=\"0\" Value=\"2\" /></Properties>");
+
+			Assert.Equal(ConditionAction.Disable, shape.CheckConditions(new RTFx2Wrapper().Properties_Create(properties.DocumentElement, OperatorId.Empty), new MTime(0.0), null));
+		}
 	}
 }
