@@ -206,9 +206,11 @@ namespace Braveren.CloudManager
                         {
                             httpRequest.FileName = fileTransferItem.FileName;
                             httpRequest.VideoFileType = fileTransferItem.FileType;
-                            FileInfo fileInfo = new FileInfo(fileTransferItem.LocalFilePath);
+                            // A blank path or a file that is gone counts no file bytes here;
+                            // the per-file steps below report it.
+                            long fileLength = File.Exists(fileTransferItem.LocalFilePath) ? new FileInfo(fileTransferItem.LocalFilePath).Length : 0;
                             fileTransferItem.Progress.TotalBytes = 
-                                (ulong)httpRequest.ContentLength + (ulong)fileInfo.Length;
+                                (ulong)httpRequest.ContentLength + (ulong)fileLength;
                             _totalBytes += fileTransferItem.Progress.TotalBytes;
                         }
                     }

@@ -139,5 +139,36 @@ namespace Tests.Cloud
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void UploadJobOfAFileGoneSinceItWasListedFailsAndTheManagerRuns()
+        {
+            string file = Path.GetTempFileName();
+            StartCloudManager();
+            IULSCloudConnector connector = ULCloudConnectorService.Instance();
+            connector.ConnectionServer = BraverenWebServiceServer.Local;
+            Assert.True(connector.InitCloudManager());
+            try
+            {
+                IULSProvider provider = connector.CreateProviderList(ProviderListTypes.websessions).GetProvider("YouTube");
+                IULSFileTransferJob job = connector.CreateFileTransferJob(provider, FileTransferDirection.upload);
+                job.FileTransferItemList.AddFileTransferItem(file);
+                new WebClient().DownloadString(job.WebAppUrl);
+                Assert.True(job.ProcessWebSessionResult());
+                File.Delete(file);
+                Assert.True(connector.FileTransferJobQueue.AddJob(job));
+                for (int i = 0; i < 50 && job.Status != FileTransferStatus.failed; i++)
+                {
+                    Thread.Sleep(200);
+                    job.UpdateTransferStatus();
+                }
+                Assert.Equal(FileTransferStatus.failed, job.Status);
+                Assert.Equal("OK", Send("Ping"));
+            }
+            finally
+            {
+                connector.ReleaseCloudManager();
+            }
+        }
     }
 }

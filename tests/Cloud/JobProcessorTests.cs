@@ -61,5 +61,14 @@ namespace Tests.Cloud
             Assert.Equal(FileTransferStatus.ErrorAborted, process.GetFileProgress(0).Status);
             File.Delete(file);
         }
+
+        [Fact]
+        public void UploadOfABlankPathEndsCancelledWithoutThrowing()
+        {
+            string transferData = "<ULProviderInfo><Upload><Provider>YouTube</Provider></Upload><UploadData><UploadURL>http://127.0.0.1:1/upload</UploadURL></UploadData></ULProviderInfo>";
+            FileUploadProcess process = new FileUploadProcess(new[] { new FileTransferItem(" ") }, transferData);
+            Assert.True(process.Execute());
+            Assert.Equal(FileTransferStatus.Cancelled, process.Status);
+        }
     }
 }
