@@ -747,6 +747,13 @@ namespace Cyrofen.MyDVDApp.ViewModels
                         _ChapterInfoList.Remove(deletedChapter);
                     }));
                 }
+                // The production drops markers only all at once: when chapters with a marker were
+                // removed, its markers are cleared and every chapter left is added again below.
+                if (deletedChapterList.Count > 0)
+                {
+                    proMarker.MarkerClear();
+                    foreach (var chapter in _ChapterInfoList) chapter.Identifier = DEFAULT_CHAPTER_ID;
+                }
                 foreach (var chapter in _ChapterInfoList)
                 {
                     // Each new chapter gets a marker in the production, and its id is replaced by
