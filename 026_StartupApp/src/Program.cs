@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -246,7 +247,9 @@ namespace StartupApp
                 // Clearing the proxy keeps the client from searching for a proxy before
                 // connecting.
                 webclient.Proxy = null;
-                webclient.Credentials = new NetworkCredential("FTP_USER", "FTP_PASSWORD");
+                // The account is read from the program's settings (StartupApp.exe.config).
+                KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(typeof(Program).Assembly.Location).AppSettings.Settings;
+                webclient.Credentials = new NetworkCredential(settings["FtpUser"].Value, settings["FtpPassword"].Value);
                 webclient.BaseAddress = @"ftp://ftp.dumps.example";
 
                 Console.Write(@"Uploading " + filename + ".\n");

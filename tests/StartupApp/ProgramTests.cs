@@ -30,6 +30,19 @@ namespace Tests.StartupApp
 
                 // A store the server refuses is a failed upload, not an exception.
                 Assert.False((bool)Call("UploadFileToFTP", "missing/" + name, path));
+
+                // The account is the one of the program's settings.
+                string config = Type.GetType("StartupApp.Program, StartupApp", true).Assembly.Location + ".config";
+                string shipped = File.ReadAllText(config);
+                File.WriteAllText(config, shipped.Replace("\"FTP_PASSWORD\"", "\"changed\""));
+                try
+                {
+                    Assert.False((bool)Call("UploadFileToFTP", name, path));
+                }
+                finally
+                {
+                    File.WriteAllText(config, shipped);
+                }
             }
             finally
             {
