@@ -28,7 +28,7 @@ namespace Tests.Commands
             new CommandSequence::Braveren.TaltaNia.Registration().Init();
             _registry = PublicInterface.Get<ICommandRegistry>();
             foreach (string name in new[] { "DeleteClipEffectCommand", "AddChapterMarkerCommand", "CDeleteEffectSceneCommand", "MultiCamTrackCommand", "NGE.CDVDDeleteItemsCommand",
-                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand", "CCloseDocumentCommand" })
+                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand", "Braveren.TaltaNia.Commands.SequenceAdjustFadeCommand", "CCloseDocumentCommand" })
                 _registry.RegisterCommandClass(typeof(NGID).Assembly.GetType(name, true));
             _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("NGEBase");
             _doc = ++_nextDoc;
@@ -127,6 +127,22 @@ namespace Tests.Commands
             Assert.False(((CCommand)speed).IsInitialized);
             speed.CommandList = new List<SpeedSetCommandBase>();
             Assert.True(((CCommand)speed).IsInitialized);
+        }
+
+        [Fact]
+        public void TheFadeChecksumTellsOverlapFromNoOverlap()
+        {
+            uint[] crcs = new uint[2];
+            for (int i = 0; i < 2; i++)
+            {
+                ISequenceAdjustFadeCommand fade = _registry.CreateCommand<ISequenceAdjustFadeCommand>();
+                fade.TrackIndex = 1;
+                fade.Shift = new MTime(1.0);
+                fade.Position = new MTime(2.0);
+                fade.IsOverlap = i == 1;
+                Assert.True(((CCommand)fade).CalculateCRC(ref crcs[i]));
+            }
+            Assert.NotEqual(crcs[0], crcs[1]);
         }
 
         [Fact]
