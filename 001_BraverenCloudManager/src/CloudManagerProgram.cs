@@ -117,6 +117,10 @@ namespace Braveren.CloudManager
 			Trace.Listeners.Clear();
 			_traceLog.Close();
 			_traceLog = null;
+
+			// The pipe and timer threads may still be running. Exit ends them with the process; a
+			// plain return makes Mono abort each one, which now and then crashes or hangs the exit.
+			Environment.Exit(0);
         }
 
         private static bool TimerFlag = false;
