@@ -670,6 +670,7 @@ class CXMLOperatorEditorConditionDescription
                         {
                             case ConditionRelation.CR_EQUAL :
                             case ConditionRelation.CR_NOTEQUAL :
+                                _ParameterValue = new TypedParameterValue<string>(ParameterType.String, _StringParameterValue);
                                 break;
                             default:
                                 ResDebug.wPrintf(DebugMask, DebugLevel,

@@ -66,5 +66,17 @@ namespace Tests.Commands
 
 			Assert.Equal(ConditionAction.Disable, shape.CheckConditions(new RTFx2Wrapper().Properties_Create(properties.DocumentElement, OperatorId.Empty), new MTime(0.0), null));
 		}
+
+		[Fact]
+		public void AConditionOnAStringParameterHoldsForItsText()
+		{
+			XmlDocument xml = Blur("<Condition ID=\"1\" ParamID=\"4\" Value=\"Arial\" Relation=\"equal\" Action=\"deactivate\" />");
+			xml.GetElementsByTagName("Editor")[0].InnerXml = "<Control Name=\"Font\" Type=\"combo\" IDs=\"4\" ConditionIDs=\"1\" />";
+			IOperatorEditorElement font = CXMLOperatorManager.Instance().GetOperatorEditorDescription(xml).Elements[0];
+			XmlDocument properties = new XmlDocument();
+			properties.LoadXml("<Properties><Parameter ID=\"4\" Name=\"Font\" Type=\"String\" Default=\"\" Value=\"Arial\" /></Properties>");
+
+			Assert.Equal(ConditionAction.Disable, font.CheckConditions(new RTFx2Wrapper().Properties_Create(properties.DocumentElement, OperatorId.Empty), new MTime(0.0), null));
+		}
 	}
 }
