@@ -2270,7 +2270,7 @@ namespace MediaEditor
 
             for (int i = 0; i < InterpolationActions.Length; i++)
             {
-                InterpolationActions[i].type = OperatorInterpolationActionType.InsertKeyFrame;
+                InterpolationActions[i].type = type;
             }
 
             for (int i = 0; i < InterpolationActions.Length; i++)
