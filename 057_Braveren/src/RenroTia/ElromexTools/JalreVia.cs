@@ -1093,7 +1093,7 @@ namespace Braveren.RenroTia.ElromexTools
             {
                 return IPPCS.IPP_Result.IPP_INVALID_REQUEST;
             }
-            return IPPCS.IPP_Result.IPP_PARAM_INVAILD;
+            return IPPCS.IPP_Result.IPP_RESULT_SUCCESS;
         }
 
         public static IntPtr GetIPPWelcomeBookWindow()
