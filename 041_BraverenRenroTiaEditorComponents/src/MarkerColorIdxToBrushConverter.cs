@@ -35,15 +35,14 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
             {
                 int izvorniMarkerIdx = (int)values[0];
                 markerIdx = izvorniMarkerIdx;
-                // When a second index is given and it differs from the first, the brush comes from
-                // the second index in its inactive variant. For example, values 2 and 4 give
-                // Skin02_GeneralMarker5Inactive_Brush.
+                // When a second index is given and it differs from the first, the brush keeps the
+                // first index in its inactive variant. For example, values 2 and 4 give
+                // Skin02_GeneralMarker3Inactive_Brush.
                 if (values.Length == 2 && values[1] != null && values[1] != DependencyProperty.UnsetValue)
                 {
                     int selectedMarkerIdx = (int)values[1];
                     if (izvorniMarkerIdx != selectedMarkerIdx)
                     {
-                        markerIdx = selectedMarkerIdx;
                         isActiveColor = false;
                     }
                 }
