@@ -26,15 +26,15 @@ namespace TitleEditorNS {
 				return Visibility.Visible;
 			}
 
-			// Collapsed when the flag is false or the mode is Menu; only a Title with the flag
+			// Collapsed when the flag is false or the mode is not Menu; only a Menu with the flag
 			// true stays Visible.
 			if (   (((bool)values[1]) == false) 
-				|| (((TitleEditorModes)values[0]) == TitleEditorModes.Menu)
+				|| (((TitleEditorModes)values[0]) != TitleEditorModes.Menu)
 			   ) {
 				return Visibility.Collapsed;
 			}
 
-			return Visibility.Visible;	// a Title is not a Menu
+			return Visibility.Visible;	// a Menu shows its own elements
 		}
 
 		/// Not available
