@@ -955,7 +955,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             {
                 ITrack track = Sequence.GetTrack(curTrackIndex);
                 uint clipCount = track.GetClipCount();
-                for (uint curClip = 0; curClip <= clipCount; curClip++)
+                for (uint curClip = 0; curClip < clipCount; curClip++)
                 {
                     if ( ( (MTime)track.GetClipTime(curClip, 0) >= (MTime)selectAreaBgTime && (MTime)track.GetClipTime(curClip, 0) < (MTime)selectAreaEndTime) ||
                         ((MTime)track.GetClipTime(curClip, 1) > (MTime)selectAreaBgTime && (MTime)track.GetClipTime(curClip, 1) <= (MTime)selectAreaEndTime) ||
