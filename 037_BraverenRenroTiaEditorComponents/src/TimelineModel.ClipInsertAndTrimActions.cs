@@ -127,7 +127,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             ITrack track = Sequence.GetTrack(parameterClipInsert.ToTrackIndex);
 
-            if (track.GetTrackType() == TrackType.Normal)
+            if (track != null && track.GetTrackType() == TrackType.Normal)
             {
 
                 //get track info
