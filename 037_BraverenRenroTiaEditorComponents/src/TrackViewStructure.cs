@@ -12,8 +12,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         public TrackViewStructure(bool isNode)
         {
             this._isNode = isNode;
-            // Self-parenting lets a root track's own list hand it out to children; OnChange checks
-            // for it to avoid forwarding to itself.
+            // A root track is its own parent; OnChange checks for it to avoid forwarding to
+            // itself.
             this.ParentTrack = this;
         }
         #region event

@@ -4,8 +4,8 @@ using Braveren.RenroTia.Api;
 namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 {
     /// <summary>
-    /// Tracks added here get this list's ParentTrack as their parent, so changes they raise reach
-    /// the owning track.
+    /// Tracks added here get the track that owns this list as their parent (the list itself when
+    /// it is a track, else its ParentTrack), so changes they raise reach the owning track.
     /// </summary>
     public class TrackViewStructureList : ObservableCollection<ITrackViewStructure>
     {
@@ -13,7 +13,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
         protected override void InsertItem(int index, ITrackViewStructure item)
         {
-            item.ParentTrack = this.ParentTrack;
+            item.ParentTrack = this as ITrackViewStructure ?? this.ParentTrack;
             base.InsertItem(index, item);
         }
     }
