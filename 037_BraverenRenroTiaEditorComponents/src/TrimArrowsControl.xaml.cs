@@ -167,9 +167,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)	
 			{
 				case TimelineEditModes.trimMove:
-					// The left handle reads _ignoreTrimOut, not _ignoreTrimIn; the right getter
-					// mirrors this with _ignoreTrimIn.
-					if (_ignoreTrimOut)
+					if (_ignoreTrimIn)
 						return _trimHandleIgnoreAdjustBrushLeft;
 					else
 						return _trimHandleAdjustBrushLeft;
@@ -208,7 +206,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 			switch ((SequenceModel as ITimelineModel).TimelineEditModes)
 			{
 				case TimelineEditModes.trimMove:
-					if (_ignoreTrimIn)
+					if (_ignoreTrimOut)
 						return _trimHandleIgnoreAdjustBrushRight;
 					else
 						return _trimHandleAdjustBrushRight;
