@@ -120,7 +120,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 oldM.PropertyChanged -= this.OnModelPropertyChanged;
             }
             var newM = e.NewValue as TimelineMediaEditorModel;
-            if (newM != null)
+            if (newM != null && this.IsLoaded)
             {
                 newM.PropertyChanged += this.OnModelPropertyChanged;
             }

@@ -96,7 +96,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             }
 
             TimelineMediaEditorModel model = e.NewValue as TimelineMediaEditorModel;
-            if (model != null)
+            if (model != null && IsLoaded)
             {
                 model.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnModelPropertyChanged);
             }
