@@ -188,13 +188,13 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             OperatorInterpolationAction[] actions = new OperatorInterpolationAction[InterpolationActions.Length];
             for (int i = 0; i < InterpolationActions.Length; i++)
             {
-                // When keyframes are disabled for a parameter, the action carries the first
-                // action's key rather than this parameter's own key.
+                // When keyframes are disabled for a parameter, the action carries this
+                // parameter's own key unchanged instead of an anchor.
                 if (!iop.Parameters[InterpolationActions[i].ParameterID].KeyframesEnabled)
                 {
                     OperatorInterpolationAction changeAction = new OperatorInterpolationAction();
                     changeAction.type = (OperatorInterpolationActionType.none);
-                    changeAction.key = (InterpolationActions[0].key);
+                    changeAction.key = (InterpolationActions[i].key);
                     changeAction.ParameterID = (InterpolationActions[i].ParameterID);
                     actions[i] = changeAction;
                     continue;
