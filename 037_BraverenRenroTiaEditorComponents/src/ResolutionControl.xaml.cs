@@ -64,9 +64,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             if (stereoscopicComboBox.SelectedItem == null && stereoscopicComboBox.Items.Count >= 1)
             {
-                // If the format asks for 3D but only the 2D entry exists, Items[1] would be out of
-                // range.
-                if (selectedVF.StereoscopicType.HasValue && selectedVF.StereoscopicType.Value == StereoscopicType.SBS_100)
+                // If the format asks for 3D but only the 2D entry exists, the 2D entry is taken.
+                if (selectedVF.StereoscopicType.HasValue && selectedVF.StereoscopicType.Value == StereoscopicType.SBS_100 && stereoscopicComboBox.Items.Count > 1)
                 {
                     stereoscopicComboBox.SelectedItem = stereoscopicComboBox.Items[1];
                 }
