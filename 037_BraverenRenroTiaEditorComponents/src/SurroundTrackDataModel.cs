@@ -29,7 +29,6 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         /// </summary>
         public SurroundTrackDataModel(ITimelineModel timelineModel, uint trackIndex, Func<MTime, double> getKeyFrameSnapRange)
         {
-            TimelineModel = timelineModel;
             TrackIndex = trackIndex;
             _getKeyframeSnapRange = getKeyFrameSnapRange;
             _angle = 0.0;
@@ -38,6 +37,8 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             _center = 1.0;
             _lfe = 0.0;
             _lfeonly = false;
+            // Set last, so the values read back at the playhead are this track's and stay.
+            TimelineModel = timelineModel;
         }
 
         #endregion
