@@ -332,6 +332,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             IsColorAssigned = SequenceHelper.IsClipColorAssignedExceptDefaultColor(BaseClip);
             // Any speed mode other than NormalSpeed counts as assigned.
             IsSpeedAssigned = (Track.GetSpeedMode(ClipIndex) != SpeedMode.None);
+            IsPanAndZoomAssigned = SequenceHelper.IsClipPanAndZoomAssignedAssigned(Track, ClipIndex);
             LeftTransitionSource = Track.GetFadeIn(ClipIndex);
             RightTransitionSource = Track.GetFadeOut(ClipIndex);
         }
