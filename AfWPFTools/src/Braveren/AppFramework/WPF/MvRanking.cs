@@ -41,7 +41,6 @@ namespace Braveren.AppFramework.WPF
         NotApplicable = CantHandle,
         NotFitting = CantHandle,
         NotPossible = CantHandle,
-        NotSuggested = CantHandle,
         NotSupported = CantHandle,
         Nothing = CantHandle,
         Null = CantHandle,
@@ -67,6 +66,7 @@ namespace Braveren.AppFramework.WPF
         // can show it, any other factory is preferred
         Low = 10,
         Lowest = Low,
+        NotSuggested = Low,
         Weak = Low,
         Mandatory = Low,
         NotSoHigh = Low,
