@@ -127,7 +127,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
 
             ITrack track = Sequence.GetTrack(parameterClipInsert.ToTrackIndex);
 
-            if (track != null && track.GetTrackType() == TrackType.Normal)
+            if (track != null && track.GetTrackType() == TrackType.Visual)
             {
 
                 //get track info
@@ -641,7 +641,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             if (parameterTrim.TrackIndex < Sequence.GetTrackCount()) 
             {
                 ITrack track = Sequence.GetTrack(parameterTrim.TrackIndex);
-                if (track != null && track.GetTrackType() == TrackType.Normal)
+                if (track != null && track.GetTrackType() == TrackType.Visual)
                 {
                     return EditActionResultBase.SuccessResult;
                 }

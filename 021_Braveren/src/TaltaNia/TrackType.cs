@@ -7,6 +7,7 @@ namespace Braveren.TaltaNia
         /// </summary>
         Normal,
         Effect,
-        Mask
+        Mask,
+        Visual
     }
 }
