@@ -2142,7 +2142,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             }
             return ret;
         }
-        public void Thumb_DragDelta(object panel, double dtime, Point pt, double time)
+        public void Thumb_DragDelta(object panel, double dtime, Point pt, ref double time)
         {
 
         }

@@ -282,7 +282,7 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
             return parameter;
         }
 
-        public void Thumb_DragDelta(object panel, double dtime, Point pt, double time)
+        public void Thumb_DragDelta(object panel, double dtime, Point pt, ref double time)
         {
         }
 

@@ -40,9 +40,9 @@ namespace Braveren.RenroTia.Api
         object GetDragParameter(double startTime, double time, double visibleStartTime, object timelinePanel);
 
         /// <summary>
-        /// Handles a thumb drag by dtime at point pt.
+        /// Handles a thumb drag by dtime at point pt; time comes back snapped where the model snaps it.
         /// </summary>
-        void Thumb_DragDelta(object panel, double dtime, Point pt, double time);
+        void Thumb_DragDelta(object panel, double dtime, Point pt, ref double time);
 
         void ClearKeyframeSelect();
 

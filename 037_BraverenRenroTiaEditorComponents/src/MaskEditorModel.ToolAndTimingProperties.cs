@@ -1390,7 +1390,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             return dp;
         }
 
-        public void Thumb_DragDelta(object panel, double dtime, Point pt, double time)
+        public void Thumb_DragDelta(object panel, double dtime, Point pt, ref double time)
         {
         }
 

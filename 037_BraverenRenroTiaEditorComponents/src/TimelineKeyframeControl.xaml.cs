@@ -1269,7 +1269,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             var mediaEditorKeyframeMunipulatorContorl = this.timelinePanel.DataContext as IMediaEditorKeyframeContentModel;
             if (mediaEditorKeyframeMunipulatorContorl != null)
             {
-                mediaEditorKeyframeMunipulatorContorl.Thumb_DragDelta(this.timelinePanel, delta, pt, time);
+                mediaEditorKeyframeMunipulatorContorl.Thumb_DragDelta(this.timelinePanel, delta, pt, ref time);
             }
             // shift is measured from DragParameter.DragTime, which stays fixed for the whole drag,
             // so each step passes the total offset rather than the per-step delta. Example:

@@ -544,7 +544,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents {
         public double LastChangedPosition { get { return _lastChangedPosition; } set { if (value != _lastChangedPosition) { _lastChangedPosition = value; } } }
         public bool NeedSelectChangedKeyframe { get { return _needSelectChangedKeyframe; } set { if (value != _needSelectChangedKeyframe) { _needSelectChangedKeyframe = value; } } }
 
-        public void Thumb_DragDelta(object panel, double dtime, Point pt, double time) {
+        public void Thumb_DragDelta(object panel, double dtime, Point pt, ref double time) {
             TimelinePanel timePanel = panel as TimelinePanel;
             if (timePanel == null)
                 return;
