@@ -100,6 +100,22 @@ namespace Tests.Import
         }
 
         [Fact]
+        public void AnOriginalToBeDeletedAfterItsCopyStaysWhenTheCopyFails()
+        {
+            _model.Settings.DeleteOriginal = DeleteOriginalType.YES;
+            string[] chosen = { CardFile("beach.mp4", 10), CardFile("dinner.mp4", 10) };
+            // A folder of the first file's name in the library: its copy cannot be written.
+            Directory.CreateDirectory(Path.Combine(_library, "beach.mp4"));
+            ImportTask task = _model.CreateImportTask(FolderDevice(), chosen);
+
+            Assert.Empty(task.PerformImport());
+
+            Assert.True(File.Exists(chosen[0]));
+            Assert.False(File.Exists(chosen[1]));
+            Assert.Equal(new[] { Path.Combine(_library, "dinner.mp4") }, Unix(_access.Registered));
+        }
+
+        [Fact]
         public void AFileGoneBeforeAnImportInPlaceIsReportedAsNotImported()
         {
             _model.Settings.ItemAction = ItemActions.Import;

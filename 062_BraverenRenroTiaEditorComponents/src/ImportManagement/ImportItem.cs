@@ -306,7 +306,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                 {
                     RemoveFile(destFilePath);
                 }
-                else if (_importSettings.DeleteOriginal == DeleteOriginalType.YES)
+                else if (_importSettings.DeleteOriginal == DeleteOriginalType.YES && File.Exists(destFilePath))
                 {
                     RemoveDeviceItem();
                 }
