@@ -87,13 +87,12 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement
 				Sharpness.ReadXml(reader);
 			}
 
-			// When a profile already exists, its XML element is not consumed here, so the crop
-			// parameters that follow may be read from the wrong position.
+			// A profile element is read into the profile already held, or into a new one.
 			if (customProfile == null)
 			{
 				customProfile = new CaptureProfile();
-				customProfile.ReadXml(reader);
 			}
+			customProfile.ReadXml(reader);
 
 			// Crop values may be missing from older files; each missing one keeps its value or
 			// gets a new default parameter.
