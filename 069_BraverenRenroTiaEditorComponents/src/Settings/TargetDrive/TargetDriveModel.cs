@@ -685,9 +685,11 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
                         return ;
                     }
 
+                    // Only an export folder named after the project, whose overwrite the
+                    // destination view confirmed, is removed; a folder chosen as it is stays.
                     try
                     {
-                        if (System.IO.Directory.Exists(e.Folder))
+                        if (exportModel != null && System.IO.Path.GetFileName(e.Folder) == exportModel.ExportDirectory && System.IO.Directory.Exists(e.Folder))
                             System.IO.Directory.Delete(e.Folder, true);
                     }
                     catch (Exception)
