@@ -134,13 +134,13 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportProgress
         /// </summary>
         /// <param name="sourcePath">Nonempty fully qualified source path name</param>
         /// <param name="destinationPath">Nonempty fully qualified destination path name</param>
-        private void ReplaceFile(string sourcePath, string destinationPath)
+        private bool ReplaceFile(string sourcePath, string destinationPath)
         {
             // Check if the temporary file path exists
             if (!File.Exists(sourcePath))
             {
                 // A missing temporary file leaves the destination untouched.
-                return;
+                return true;
             }
 
             // The destination is removed first because File.Move fails when the target already
@@ -155,16 +155,17 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportProgress
                 }
             }
 
-            // A failed move is ignored, so the temporary file can stay behind and the target can
-            // be missing.
+            // A failed move returns false; the temporary file stays behind and the target is
+            // missing.
             try
             {
                 File.Move(sourcePath, destinationPath);
             }
             catch (Exception)
             {
+                return false;
             }
-
+            return true;
         }
 
 
@@ -206,10 +207,12 @@ namespace Braveren.RenroTia.EditorComponents.Export.ExportProgress
                 string targetFile = _exportModel.ControlPanelModel.TargetFilePath;
 
                 // DVD and web exports do not produce a file at the target path, so only other
-                // targets get the temporary file moved into place.
+                // targets get the temporary file moved into place. An export whose file cannot be
+                // moved there is reported as failed.
                 if (targeType != ExporterDefines.DvdTargetGuid &&
-                    targeType != ExporterDefines.WebTargetGuid)
-                    ReplaceFile( _exportModel.ControlPanelModel.TempFilePath, targetFile );
+                    targeType != ExporterDefines.WebTargetGuid &&
+                    !ReplaceFile( _exportModel.ControlPanelModel.TempFilePath, targetFile ))
+                    e = new TransformationFinishedEventArgs(false, e.TransformerID, e.NewDocumentID);
 
             }
             else
