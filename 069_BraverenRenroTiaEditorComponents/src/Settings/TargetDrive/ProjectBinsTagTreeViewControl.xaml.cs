@@ -42,10 +42,11 @@ namespace Braveren.RenroTia.EditorComponents.Export.Settings.TargetDrive
                 _selectionAdorner.CanClearSingleSelection = false;
                 _selectionAdorner.ManualSelectionMode = SelectionAdornerSelectionMode.Replace;
                 _selectionAdorner.IsNavigationEnabled = false;
-                selModel.SelectionChanged += OnTagSelectionChanged;
                 // The old selection is cleared before the stored label is restored, so the saved
-                // bin wins over whatever was selected.
+                // bin wins over whatever was selected; the handler is attached after the clear,
+                // which would otherwise empty the stored label.
                 selModel.ClearSelectedItems(true);
+                selModel.SelectionChanged += OnTagSelectionChanged;
                 UpdateSelectedTag();
                 UpdateSelectedTagFromSelectionModel(selModel);
             }
