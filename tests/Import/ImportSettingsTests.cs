@@ -67,34 +67,8 @@ namespace Tests.Import
             Assert.Equal(CyriRel.CaptureFormat.MPEG2, deviceProfile.CaptureFormat);
             Assert.Equal(CaptureMode.AudioOnly, deviceProfile.CaptureMode);
             Assert.Equal(AudioEncodingFormat.MP2, deviceProfile.AudioEncodingFormat);
-        }
 
-        [Fact]
-        public void SavedVideoSettingsReadIntoSettingsAlreadyHeldReplaceTheirValues()
-        {
-            CaptureProfile custom = new CaptureProfile();
-            custom.CaptureFormat = CyriRel.CaptureFormat.MPEG2;
-            VideoSettings video = new VideoSettings
-            {
-                DeviceName = "DV camcorder",
-                VideoStandard = VideoStandard.PAL,
-                AspectRatio = AspectRatio.Wide,
-                Brightness = DeviceParameter.NewDeviceParameter(),
-                Contrast = DeviceParameter.NewDeviceParameter(),
-                Hue = DeviceParameter.NewDeviceParameter(),
-                ColorSaturation = DeviceParameter.NewDeviceParameter(),
-                Sharpness = DeviceParameter.NewDeviceParameter(),
-                CropTop = DeviceParameter.NewDeviceParameter(),
-                CropBottom = DeviceParameter.NewDeviceParameter(),
-                CropLeft = DeviceParameter.NewDeviceParameter(),
-                CropRight = DeviceParameter.NewDeviceParameter()
-            };
-            video.CropLeft.Value = 8;
-            video.SetCustomProfiles(custom);
-            DeviceSettingsDictionary<VideoSettings> saved = new DeviceSettingsDictionary<VideoSettings>();
-            saved.Add(video.DeviceName, video);
-
-            // Settings of the same device that already hold a profile and values of their own.
+            // Read into settings of the same device that already hold a profile and values.
             VideoSettings held = new VideoSettings();
             held.SetCustomProfiles(new CaptureProfile());
             held.CropLeft = DeviceParameter.NewDeviceParameter();
@@ -103,9 +77,8 @@ namespace Tests.Import
                 reader.MoveToContent();
                 held.ReadXml(reader);
             }
-
             Assert.Equal(8, held.CropLeft.Value);
-            CaptureProfile deviceProfile = new CaptureProfile();
+            deviceProfile = new CaptureProfile();
             held.ApplyCustomProfiles(deviceProfile);
             Assert.Equal(CyriRel.CaptureFormat.MPEG2, deviceProfile.CaptureFormat);
         }
