@@ -109,6 +109,7 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
   public int Idx
   {
     get { return _iIdx; }
+    set { _iIdx = value; }
   }
 
   public MTime OrigStartTime
@@ -177,7 +178,8 @@ namespace Braveren.RenroTia.EditorComponents.ClipEditorComponents
   {
     if (NewIsHidden != null)
     {
-      // Sends _iIdx, which Update keeps in step with the item's position in ScenesList.
+      // Sends _iIdx, which Update and RemoveSceneAt keep in step with the item's position in
+      // ScenesList.
       NewIsHidden(this, new SetNewIsHiddenEventArgs(_iIdx, bNewIsHidden));
     }
   }
@@ -364,6 +366,11 @@ public class ScenesList : System.Collections.ObjectModel.ObservableCollection<Sc
 
     UnSubscribeEvents(this[iIdx]);
     RemoveAt(iIdx);
+    // The items after it move up one place, and their indices with them.
+    for (int i = iIdx; i < Count; ++i)
+    {
+      this[i].Idx = i;
+    }
 
     // When an item now sits at iIdx, UpdateSceneImpl also fixes the end of the item before it.
     if (iIdx < Count)

@@ -29,5 +29,24 @@ namespace Tests.Clip
             Assert.Equal(5.0, scenes[1].EndTime);
             Assert.Equal(0.0, scenes[1].Duration);
         }
+
+        [Fact]
+        public void AfterAMiddleSceneIsRemovedALaterSceneReportsItsNewPlace()
+        {
+            ScenesList scenes = new ScenesList();
+            scenes.UpdateScenes(new List<SceneBoundary> { Scene(0), Scene(5), Scene(12) });
+            scenes.RemoveScene(scenes[1]);
+
+            int hiddenIdx = -1;
+            scenes.NewIsHidden += delegate(object sender, SetNewIsHiddenEventArgs e) { hiddenIdx = e.iSceneIdx; };
+            scenes[1].SetNewIsHidden(true);
+            Assert.Equal(1, hiddenIdx);
+
+            uint[] deleted = null;
+            scenes.DeleteScenes += delegate(object sender, SetDeleteEventArgs e) { deleted = e.Scenes; };
+            scenes[1].IsSceneSelected = true;
+            scenes.DeleteSelectedScenes();
+            Assert.Equal(new uint[] { 1 }, deleted);
+        }
     }
 }
