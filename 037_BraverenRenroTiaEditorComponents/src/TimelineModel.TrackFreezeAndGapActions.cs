@@ -140,11 +140,11 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             command.TrackIndex = param.TrackIndex;
             command.ClipIndex = param.ClipIndex;
             // The freeze is always inserted in overwrite mode and runs straight through
-            // CommandSequence, so it happens whatever the actionType or testOnly.
+            // CommandSequence, so it happens whatever the actionType; testOnly only asks CanDo.
             command.SetEditMode(SequenceEditMode.OVERWRITE);
             command.Simulate = false;
 
-            result.CanDo = CommandSequence.Execute(command);
+            result.CanDo = testOnly ? command.CanDo() : CommandSequence.Execute(command);
             return result;
         }
 
