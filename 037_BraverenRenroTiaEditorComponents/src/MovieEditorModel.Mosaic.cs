@@ -133,7 +133,7 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
                 else
                 {
                     this._fxPanorama.Clear();
-                    var item = new TimelineFxItem(_fxColor, _source, _seq, _track, _source.As<Braveren.TaltaNia.IBaseClip>(), panoramaEffect.ObjectId,
+                    var item = new TimelineFxItem(this._fxPanorama, _source, _seq, _track, _source.As<Braveren.TaltaNia.IBaseClip>(), panoramaEffect.ObjectId,
                         CommandSequence, cat.ID, usage, Braveren.TaltaNia.SourceCategories.Effect, displayName, true, true, false, false, null);
                     item.IsKeyframeExpand = IsKeyframeExpand;
                     item.IsExpandEnable = IsExpandEnable;
