@@ -692,16 +692,15 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
         {
             SpeedSetCommandDoubleSet command = new SpeedSetCommandDoubleSet();
             command.Type = SpeedDoubleSetType.Anchor;
+            command.value = _speedPosition;
             if (_speed == null)
             {
-                // Without speed data the position is moved back by RecIn minus MarkIn so the
-                // anchor is given in the same frame as the first- and last-frame commands, which
-                // use mark-in and mark-out.
+                // Without speed data the anchor is moved back by RecIn minus MarkIn so it is
+                // given in the same frame as the first- and last-frame commands, which use
+                // mark-in and mark-out. The speed position itself stays where it is.
                 var diff = RecIn - MarkIn;
-                _speedPosition -= diff;
-                this.OnPropertyChanged("SpeedPosition");
+                command.value -= diff;
             }
-            command.value = _speedPosition;
             ExcuteSpeedCommand(command, true);
         }
 
