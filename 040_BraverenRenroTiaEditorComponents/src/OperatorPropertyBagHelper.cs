@@ -1684,8 +1684,9 @@ namespace Braveren.RenroTia.EditorComponents.Util
                         (data.BagProp[propcount] as ValuePropertyBinary).Value = IParameterToByteArray(par, time);
                         break;
                     case ControlType.Input:
-                        // Drop zones return before the visibility and keyframe steps and without
-                        // advancing propcount.
+                        // Drop zones return before the visibility and keyframe steps, past the
+                        // entry that DoInitControl made for them.
+                        propcount++;
                         return;
                     case ControlType.SubProp:
                         data.IParameterToSubProp(par, data.BagProp[propcount] as ValuePropertyBag);
