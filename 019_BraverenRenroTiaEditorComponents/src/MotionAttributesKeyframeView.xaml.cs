@@ -177,10 +177,10 @@ namespace Braveren.RenroTia.EditorComponents.TitleEditorComponents
                                 if (sel_item != null)
                                 {                                                                     
                                     para.SelectSubItem(i);                                    
-                                    sel_item.SelectTimes.Add((double)para.Keyframes[i].key.Time);
 
                                     if (para != null && para.Keyframes.Count > i)
                                     {
+                                        sel_item.SelectTimes.Add((double)para.Keyframes[i].key.Time);
                                         if (para.Keyframes[i].key.GroupID != -1)
                                         {
                                             if (!groupIdList.Contains(para.Keyframes[i].key.GroupID))
