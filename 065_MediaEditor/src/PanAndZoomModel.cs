@@ -626,6 +626,7 @@ namespace MediaEditor
 
         private void InitVelocityList()
         {
+            _velocityList.Clear();
             _velocityList.Add(StringTranslator.GetString("MediaEditor.PanAndZoom.EaseIn"));
             _velocityList.Add(StringTranslator.GetString("MediaEditor.PanAndZoom.EaseOut"));
             _velocityList.Add(StringTranslator.GetString("MediaEditor.PanAndZoom.Smooth"));
