@@ -2505,7 +2505,7 @@ namespace MediaEditor
                                 t.Align((double)_SequenceVideoFormat.FrameLength);
                                 newpoints[k] = new ParameterPoint(key.AnchorPoints[k].Value, t);
                             }
-                            else
+                            else if (j == 0)
                             {
                                 newpoints[k] = key.AnchorPoints[k];
                             }
