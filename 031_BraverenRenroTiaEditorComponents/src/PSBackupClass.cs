@@ -106,9 +106,6 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
 				
 			var api = Braveren.AppFramework.PublicInterface.Get<IMediaImportAccess>();
 			var ts = new List<TagStruct>();
-			// Existing collection, system collection and project bin tags are deleted before the
-			// file is read, so a missing or bad file still leaves them cleared.
-			ClearTags();
 			try 
 			{
 				using (var filestream = new FileStream(JalreVia.RestoreLibraryFilePath, FileMode.Open, FileAccess.Read))
@@ -120,6 +117,9 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
 					var element = xml.FirstChild.FirstChild as XmlElement;
 					if (element == null || element.Name != "MediaLibrary")
 						return;
+					// Existing collection, system collection and project bin tags are deleted only
+					// once the file has been read as a backup, so a missing or bad file keeps them.
+					ClearTags();
 
 					foreach (XmlElement e in element.ChildNodes) 
 					{

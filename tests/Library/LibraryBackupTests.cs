@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml;
 using Braveren.AppFramework;
 using Braveren.RenroTia.EditorComponents.ControlPanelComponents;
+using Braveren.RenroTia.ElromexTools;
 using Braveren.TaltaNia.AssetDb;
 using Tests.AssetDb;
 using Xunit;
@@ -11,7 +12,7 @@ namespace Tests.Library
 {
 	/// <summary>
 	/// The control panel's library backup writes every collection and project bin with the files
-	/// it holds.
+	/// it holds; its restore replaces them only from a backup it can read.
 	/// </summary>
 	[Collection("AssetDb")]
 	public class LibraryBackupTests
@@ -48,6 +49,27 @@ namespace Tests.Library
 			XmlElement unused = entries.Single(e => e.InnerText == "Unused");
 			Assert.StartsWith(SystemTagsClass.Collection + "_", unused.Name);
 			Assert.True(unused.NextSibling == null || !((XmlElement)unused.NextSibling).Name.Contains("CurTagIndex"));
+		}
+
+		[Fact]
+		public void LibraryRestoreWithoutItsFileKeepsTheLibrarysTags()
+		{
+			_fixture.Db.AddSystemTag(SystemTagsClass.Collection, "Holidays");
+			_fixture.Db.AddSystemTag(SystemTagsClass.ProjectBin, "Birthday");
+			JalreVia.IsRestoreLibrary = true;
+			JalreVia.RestoreLibraryFilePath = Path.Combine(_fixture.DataFolder, "Restore", "library.xml");
+			try
+			{
+				PSBackupClass.RestoreLibrary();
+			}
+			finally
+			{
+				JalreVia.IsRestoreLibrary = false;
+				JalreVia.RestoreLibraryFilePath = string.Empty;
+			}
+
+			Assert.Contains("Holidays", _fixture.Query.GetSystemTags(SystemTagsClass.Collection));
+			Assert.Contains("Birthday", _fixture.Query.GetSystemTags(SystemTagsClass.ProjectBin));
 		}
 	}
 }
