@@ -38,11 +38,11 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         public override void LineLeft()
         {
             BrowserGroupPanel groupPanel = this.ContentElement as BrowserGroupPanel;
-            if (groupPanel != null)
+            if (groupPanel != null && groupPanel.ColumnWidth > 0)
             {
                 // Scrolls by about half of the visible columns minus one: with 7 visible columns
-                // the step is floor(6/2) = 3 columns. A zero ColumnWidth makes the step
-                // non-finite.
+                // the step is floor(6/2) = 3 columns. While the panel has no column width yet
+                // there is no step, and the offset is left as it is.
                 double offset = HorizontalOffset - System.Math.Floor((ActualWidth / groupPanel.ColumnWidth - 1) / 2) * groupPanel.ColumnWidth;
                 SetHorizontalOffset(System.Math.Max(offset, 0));
             }
@@ -51,7 +51,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         public override void LineRight()
         {
             BrowserGroupPanel groupPanel = this.ContentElement as BrowserGroupPanel;
-            if (groupPanel != null)
+            if (groupPanel != null && groupPanel.ColumnWidth > 0)
             {
                 double offset = HorizontalOffset + System.Math.Floor((ActualWidth / groupPanel.ColumnWidth - 1) / 2) * groupPanel.ColumnWidth;
                 SetHorizontalOffset(offset);
