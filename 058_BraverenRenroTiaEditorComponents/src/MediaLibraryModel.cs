@@ -2670,16 +2670,20 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			TracelnSettings(string.Format("SaveOptions({0}): pending={1}", optionsBlock, _optionSavePending));
 			// The first dirty block registers this model once in the static pending list and wakes
 			// the save thread. Further blocks are only OR-ed in until DoSaveOptions clears the
-			// mask.
-			if (_optionSavePending == LibraryOptionsBlock.None)
+			// mask. The list's lock makes a block marked while this model is being saved wait
+			// until that save has ended.
+			lock (_optionSavePendingModels)
 			{
-				_optionSavePending = optionsBlock;
-				_optionSavePendingModels.Add(this);
-                _doSaveOptions = true;
-            }
-			else
-			{
-				_optionSavePending |= optionsBlock;
+				if (_optionSavePending == LibraryOptionsBlock.None)
+				{
+					_optionSavePending = optionsBlock;
+					_optionSavePendingModels.Add(this);
+					_doSaveOptions = true;
+				}
+				else
+				{
+					_optionSavePending |= optionsBlock;
+				}
 			}
 		}
 
@@ -2701,8 +2705,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
                 }
                 else
                 {
-                    _doSaveOptions = false;
-                    _optionSavePendingModels[0].DoSaveOptions();
+                    lock (_optionSavePendingModels)
+                    {
+                        _doSaveOptions = false;
+                        // SaveAllPendingOptions may have emptied the list meanwhile.
+                        if (_optionSavePendingModels.Count > 0)
+                            _optionSavePendingModels[0].DoSaveOptions();
+                    }
                 }
             }
         }
@@ -2711,7 +2720,7 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 		/// <summary>
 		/// This writes every dirty block to settings under _settingsCategory and then clears the
 		/// mask and unregisters the model. It can run on the save thread or synchronously through
-		/// SaveAllPendingOptions.
+		/// SaveAllPendingOptions; both hold the pending list's lock while it runs.
 		/// </summary>
 		public void DoSaveOptions()
 		{
@@ -2790,8 +2799,8 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
 			}
 
 			// The mask is cleared only after all the writes. A block marked dirty by another
-			// thread during the writes is lost, because it is OR-ed into the mask and then cleared
-			// here.
+			// thread meanwhile waits on the pending list's lock in SaveOptions, so none is cleared
+			// here unsaved.
 			_optionSavePending = LibraryOptionsBlock.None;
 			_optionSavePendingModels.Remove(this);
             _isSaveFinished = true;
@@ -4257,10 +4266,13 @@ namespace Braveren.RenroTia.EditorComponents.MediaBrowser
         /// </summary>
         private static void SaveAllPendingOptions()
         {
-			while(_optionSavePendingModels.Count > 0)
+			lock (_optionSavePendingModels)
 			{
-				Dbg.TracelnSettings(_optionSavePendingModels[0], "SaveAllPendingOptions(): library model has unsaved options");
-				_optionSavePendingModels[0].DoSaveOptions();
+				while(_optionSavePendingModels.Count > 0)
+				{
+					Dbg.TracelnSettings(_optionSavePendingModels[0], "SaveAllPendingOptions(): library model has unsaved options");
+					_optionSavePendingModels[0].DoSaveOptions();
+				}
 			}
         }
 
