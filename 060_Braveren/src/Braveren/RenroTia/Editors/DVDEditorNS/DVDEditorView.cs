@@ -748,8 +748,8 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
             {
                 // Saved widths are normalised to fractions of their pair, rounded to two places,
                 // before being written out. Example: library 300 and preview 700 are stored as 0.3
-                // and 0.7. If the sum is zero, as in the single-mode profile's tab pair (0 + 0),
-                // the division gives NaN.
+                // and 0.7. A pair whose sum is zero, as the single-mode profile's tab pair can be
+                // (0 + 0), is written as it is, since the division would give NaN.
                 double total = pair.Value.libraryColWidth + pair.Value.previewColWidth;
                 // These values then feed star GridLengths, so only the ratio matters when they are
                 // read back. Pixel widths from a screen of another size load with the same
@@ -757,8 +757,11 @@ namespace Braveren.RenroTia.Editors.DVDEditorNS
                 pair.Value.libraryColWidth = Math.Round(pair.Value.libraryColWidth / total, 2);
                 pair.Value.previewColWidth = Math.Round(pair.Value.previewColWidth / total, 2);
                 total = pair.Value.mainTabColWidth + pair.Value.secondTabColWidth;
-                pair.Value.mainTabColWidth = Math.Round(pair.Value.mainTabColWidth / total, 2);
-                pair.Value.secondTabColWidth = Math.Round(pair.Value.secondTabColWidth / total, 2);
+                if (total > 0)
+                {
+                    pair.Value.mainTabColWidth = Math.Round(pair.Value.mainTabColWidth / total, 2);
+                    pair.Value.secondTabColWidth = Math.Round(pair.Value.secondTabColWidth / total, 2);
+                }
             }
             _settings.WriteObjectBin(SettingsPath, "LayoutGridProfiles", _gridLayoutProfiles);
             if (SourcePreviewView != null)
