@@ -803,7 +803,7 @@ namespace Braveren.CloudManager
                         // which UploadFile turns into ErrorAborted.
                         io.Write(inBuffer, 0, numBytesRead);
                     }
-                    catch(WebException wex)
+                    catch(Exception wex) when (wex is WebException || wex is IOException)
                     {
                         ULError.ErrorCode err = ULError.ErrorCode.FileTransferFailed;
                         fileStream.Close();

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Braveren.CloudManager;
 using Xunit;
 
@@ -60,6 +61,48 @@ namespace Tests.Cloud
             Assert.Equal(FileTransferStatus.ErrorAborted, process.Status);
             Assert.Equal(FileTransferStatus.ErrorAborted, process.GetFileProgress(0).Status);
             File.Delete(file);
+        }
+
+        [Fact]
+        public void UploadWhoseConnectionDropsMidFileEndsThatFileErrorAbortedAndGoesOn()
+        {
+            // The site takes the start of each upload, then resets the connection while the file
+            // is still being sent; the file is far larger than the socket buffers hold.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Thread site = new Thread(() =>
+            {
+                byte[] buffer = new byte[8192];
+                for (int i = 0; i < 2; i++)
+                {
+                    Socket connection = listener.AcceptSocket();
+                    for (int read = 0, n; read < 65536 && (n = connection.Receive(buffer)) > 0; read += n)
+                    {
+                    }
+                    connection.LingerState = new LingerOption(true, 0);
+                    connection.Close();
+                }
+            });
+            site.IsBackground = true;
+            site.Start();
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[32 * 1024 * 1024]);
+            string transferData = "<ULProviderInfo><Upload><Provider>YouTube</Provider></Upload><UploadData><UploadURL>http://127.0.0.1:" + port +
+                "/upload</UploadURL><UploadHTTPHeaders><Header><Name>Content-Length</Name><Value>0</Value></Header></UploadHTTPHeaders></UploadData></ULProviderInfo>";
+            FileUploadProcess process = new FileUploadProcess(new[] { new FileTransferItem(file), new FileTransferItem(file) }, transferData);
+            try
+            {
+                Assert.False(process.Execute());
+                Assert.Equal(FileTransferStatus.ErrorAborted, process.GetFileProgress(0).Status);
+                Assert.Equal(FileTransferStatus.ErrorAborted, process.GetFileProgress(1).Status);
+                Assert.Equal(2u, process.FilesTransferred);
+            }
+            finally
+            {
+                listener.Stop();
+                File.Delete(file);
+            }
         }
 
         [Fact]
