@@ -72,7 +72,7 @@ namespace Braveren.CloudManager
                     if (_numChannels < _numPipes)
                     {
                         //Create the pipe server and start it up	
-                        PipeServer server = new PipeServer(_pipeName,_numPipes);
+                        PipeServer server = new PipeServer(_pipeName,_numPipes, this);
 
                         try
                         {

@@ -81,6 +81,16 @@ namespace Braveren.CloudManager
         /// </summary>
         private static int _threadIndex = 1;
 
+        /// <summary>
+        /// The manager that counts this pipe and keeps it in its table.
+        /// </summary>
+        private PipeManager _manager;
+
+        /// <summary>
+        /// The handle the manager keys this pipe by, taken when the first client connects.
+        /// </summary>
+        private Microsoft.Win32.SafeHandles.SafePipeHandle _pipeHandle;
+
         /// <summary>Gets the status of the pipe.</summary>
         /// <value>The status.</value>
         public PipeStatus Status
@@ -88,18 +98,20 @@ namespace Braveren.CloudManager
             get { return _status; }
         }
 
-        /// <summary>Gets the safe pipe handle.</summary>
+        /// <summary>Gets the safe pipe handle, as taken when the first client connected, so it
+        /// still reads the same once the listener has closed the pipe.</summary>
         /// <value>The safe pipe handle.</value>
         public Microsoft.Win32.SafeHandles.SafePipeHandle SafePipeHandle
         {
-            get { return _pipeServer.SafePipeHandle; }
+            get { return _pipeHandle ?? _pipeServer.SafePipeHandle; }
         }
 
 
         /// <summary>Initializes a new instance of the <see cref="PipeServer"/> class.</summary>
         /// <param name="name">The name of the pipe.</param>
         /// <param name="maxPipes">The maximum pipes.</param>
-        internal PipeServer(string name, int maxPipes)
+        /// <param name="manager">The manager told when this pipe closes.</param>
+        internal PipeServer(string name, int maxPipes, PipeManager manager)
         {
             // Up to maxPipes server instances may share this pipe name at once. Byte mode, since
             // message mode is Windows only; StreamString's length prefix frames each message.
@@ -119,6 +131,7 @@ namespace Braveren.CloudManager
             _pipeThread.Name = "ACM Pipe Thread " + _pipeIndex;
             _listen = true;
             _status = PipeStatus.Created;
+            _manager = manager;
         }
 
         /// <summary>
@@ -139,6 +152,7 @@ namespace Braveren.CloudManager
             // This blocks the caller until the first client connects, and only then starts the
             // listener thread, so the loop always begins on a connected pipe.
             _pipeServer.WaitForConnection();
+            _pipeHandle = _pipeServer.SafePipeHandle;
             _status = PipeStatus.ConnectedToClient;
             _pipeThread.Start();
         }
@@ -215,11 +229,13 @@ namespace Braveren.CloudManager
             finally
             {
                 // Every exit path ends here, errors included, and the pipe is closed, so this
-                // instance cannot be started again.
+                // instance cannot be started again; the manager is then told, so it drops this
+                // pipe and starts another in its place.
                 _listen = false;
                 _status = PipeStatus.Closed;
                 Trace.WriteLine("Close pipe on " + _pipeThread.Name);
                 _pipeServer.Close();
+                _manager.RemoveServerChannel(_pipeHandle);
             }
         }
 

@@ -102,6 +102,29 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public void ClientsThatLeaveBeforeTheReplyLeaveThePipeAnswering()
+        {
+            StartCloudManager();
+            // Each client connects and leaves at once, so the reply fails to be written; there are
+            // more such clients than the manager keeps pipes.
+            for (int i = 0; i < 8; i++)
+            {
+                using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", "GardaToPipe", PipeDirection.InOut))
+                {
+                    pipe.Connect(2000);
+                }
+                Thread.Sleep(100);
+            }
+            string reply = Send("Ping");
+            for (int i = 0; i < 10 && reply != "OK"; i++)
+            {
+                Thread.Sleep(200);
+                reply = Send("Ping");
+            }
+            Assert.Equal("OK", reply);
+        }
+
+        [Fact]
         public void QueuedUploadJobReachesTheSite()
         {
             byte[] content = new byte[50000];
