@@ -124,7 +124,7 @@ namespace Braveren.TaltaNia
         {
             const uint padding = 2048;
 
-            if (!Decoder.CodecInfo.FileExtensions.Contains("jpg"))
+            if (Decoder == null || !Decoder.CodecInfo.FileExtensions.Contains("jpg"))
                 return;
 
             if (MetaData.GetQuery("/app1/ifd/PaddingSchema:Padding") != null ||

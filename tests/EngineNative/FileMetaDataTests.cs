@@ -75,6 +75,13 @@ namespace Tests.EngineNative
 			Assert.Equal("", read.Title);
 			Assert.Equal(0.0, read.Rating);
 			((IDisposable)read).Dispose();
+
+			// A value written to it is not kept, and the file stays as it was.
+			byte[] before = File.ReadAllBytes(picture);
+			IFileMetaData writable = PublicInterface.Get<IFileMetaDataAccess>().GetWritableMetaData(picture);
+			writable.Rating = 3;
+			((IDisposable)writable).Dispose();
+			Assert.Equal(before, File.ReadAllBytes(picture));
 		}
 	}
 }
