@@ -282,11 +282,16 @@ namespace Tests.Import
             Write("Disc/VIDEO_TS/VTS_01_1.VOB", 3000);
             Write("Disc/VIDEO_TS/VTS_02_1.VOB", 500);
             _model.Settings.ItemAction = ItemActions.Import;
-            // As the device manager's detector makes the disc device, and the model's CurrentFolder
-            // opens a disc's folder on it.
-            DVDBDDevice disc = (DVDBDDevice)new DVDBDDeviceDetector(null).GetDevices().Single();
+            // As the device manager's detector makes the disc device over the drives it lists (its
+            // scan asks Windows for each drive's type), and the model's CurrentFolder opens a disc's
+            // folder on it: the folder lies on a listed drive that is not selected yet.
+            DVDBDDeviceDetector detector = new DVDBDDeviceDetector(null);
+            detector.GetSubdevices().Add(new DVDBDSubdevice("Disc drive", 1, _folder));
+            DVDBDDevice disc = new DVDBDDevice("DVD / Blu-Ray", "236eb723-9998-4d49-aa07-bae636f3dd91", detector);
             string discFolder = Path.Combine(_folder, "Disc");
             Assert.True(disc.CheckForValidDevice(discFolder));
+            // The drive shows as selected; the titles are read from the folder.
+            Assert.Equal("Disc drive", disc.SelectedItem.ToString());
 
             IList titles = _model.GetItems(disc, discFolder);
             ImportTask task = _model.CreateImportTask(disc, titles);

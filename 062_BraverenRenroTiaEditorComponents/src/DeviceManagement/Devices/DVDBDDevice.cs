@@ -166,9 +166,10 @@ namespace Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices
             if ( _currentSubdevice != null && _currentSubdevice.DiscImporter != null )
                 _currentSubdevice.Dispose();
 
-            _currentSubdevice = device;
-
             SelectActualDevice( device );
+
+            // After the selection, whose handler makes the selected drive current.
+            _currentSubdevice = device;
 
             if ( !device.IsActivated )
                 device.Activate();
