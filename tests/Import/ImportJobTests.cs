@@ -13,6 +13,7 @@ using Braveren.RenroTia.EditorComponents.Import.CaptureManagement;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Detectors;
 using Braveren.RenroTia.EditorComponents.Import.DeviceManagement.Devices;
 using Braveren.RenroTia.EditorComponents.Import.ImportManagement;
+using Braveren.TaltaNia;
 using CyriRel;
 using PortableDeviceApiLib;
 using Xunit;
@@ -129,6 +130,31 @@ namespace Tests.Import
             Assert.Equal(new[] { chosen[0] }, Unix(_access.Registered));
             Assert.Equal(new[] { chosen[1] }, Unix(notImported));
             Assert.False(Directory.Exists(_library));
+        }
+
+        [Fact]
+        public void APictureImportedInPlaceTakesTheDateTheSettingsAssign()
+        {
+            // The picture metadata service, as the program's start joins it.
+            new FileMetaDataRegistration().Init();
+            string picture = Path.Combine(_folder, "Card", "IMG_0001.jpg");
+            File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0x00, 0x04, 0x4A, 0x46, 0xFF, 0xD9 });
+            _model.Settings.ItemAction = ItemActions.Import;
+            _model.Settings.DateCorrectionSettings = new DateCorrectionSettings();
+            _model.Settings.DateCorrectionSettings.DateCorrectionType = DateCorrectionType.SpecificDateTime;
+            _model.Settings.DateCorrectionSettings.SpecificDateTime = new DateTime(2010, 5, 1, 14, 5, 0);
+
+            Assert.Empty(_model.CreateImportTask(FolderDevice(), new[] { picture }).PerformImport());
+
+            // The picture registered in place is the one whose date is set (within the hour that
+            // daylight saving may shift it).
+            Assert.Equal(new[] { picture }, Unix(_access.Registered));
+            bool success;
+            using (IDisposable read = (IDisposable)PublicInterface.Get<IFileMetaDataAccess>().GetReadOnlyMetaData(picture))
+            {
+                Assert.Equal(new DateTime(2010, 5, 1), ((IReadOnlyFileMetaData)read).GetDateTaken(out success).Date);
+            }
+            Assert.True(success);
         }
 
         [Fact]

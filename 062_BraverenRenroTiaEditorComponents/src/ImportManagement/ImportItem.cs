@@ -322,6 +322,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                 // Import mode registers the source path itself.
                 _mediaImportAccess.PrepareFileImport(srcFilePath, FileMetaData);
                 metaData = Import();
+                destFilePath = srcFilePath;
             }
 
             if (IsCanceled == false && IsLowDiskSpace == false)
@@ -330,7 +331,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                 {
                     if (Settings.DateCorrectionSettings.DateCorrectionType == DateCorrectionType.CorrectTimeZone)
                     {
-                        // Date correction targets destFilePath in both modes.
+                        // Date correction targets the registered file: the copy, or in import mode the source.
                         FileDateCorrection.CorrectFileDate(destFilePath, CreationTime, Settings.DateCorrectionSettings.CorrectTimeZone);
                     }
                     else
