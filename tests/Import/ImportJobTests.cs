@@ -141,15 +141,24 @@ namespace Tests.Import
             File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0x00, 0x04, 0x4A, 0x46, 0xFF, 0xD9 });
             _model.Settings.ItemAction = ItemActions.Import;
             _model.Settings.DateCorrectionSettings = new DateCorrectionSettings();
-            _model.Settings.DateCorrectionSettings.DateCorrectionType = DateCorrectionType.SpecificDateTime;
             _model.Settings.DateCorrectionSettings.SpecificDateTime = new DateTime(2010, 5, 1, 14, 5, 0);
+            bool success;
 
+            // With no correction chosen, the picture keeps the date it has: none.
+            _model.Settings.DateCorrectionSettings.DateCorrectionType = DateCorrectionType.None;
+            Assert.Empty(_model.CreateImportTask(FolderDevice(), new[] { picture }).PerformImport());
+            using (IDisposable read = (IDisposable)PublicInterface.Get<IFileMetaDataAccess>().GetReadOnlyMetaData(picture))
+            {
+                ((IReadOnlyFileMetaData)read).GetDateTaken(out success);
+            }
+            Assert.False(success);
+
+            _model.Settings.DateCorrectionSettings.DateCorrectionType = DateCorrectionType.SpecificDateTime;
             Assert.Empty(_model.CreateImportTask(FolderDevice(), new[] { picture }).PerformImport());
 
             // The picture registered in place is the one whose date is set (within the hour that
             // daylight saving may shift it).
-            Assert.Equal(new[] { picture }, Unix(_access.Registered));
-            bool success;
+            Assert.Equal(new[] { picture, picture }, Unix(_access.Registered));
             using (IDisposable read = (IDisposable)PublicInterface.Get<IFileMetaDataAccess>().GetReadOnlyMetaData(picture))
             {
                 Assert.Equal(new DateTime(2010, 5, 1), ((IReadOnlyFileMetaData)read).GetDateTaken(out success).Date);

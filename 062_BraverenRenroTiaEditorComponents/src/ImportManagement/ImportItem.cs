@@ -334,7 +334,7 @@ namespace Braveren.RenroTia.EditorComponents.Import.ImportManagement
                         // Date correction targets the registered file: the copy, or in import mode the source.
                         FileDateCorrection.CorrectFileDate(destFilePath, CreationTime, Settings.DateCorrectionSettings.CorrectTimeZone);
                     }
-                    else
+                    else if (Settings.DateCorrectionSettings.DateCorrectionType == DateCorrectionType.SpecificDateTime)
                     {
                         FileDateCorrection.CorrectFileDate(destFilePath, Settings.DateCorrectionSettings.SpecificDateTime);
                     }
