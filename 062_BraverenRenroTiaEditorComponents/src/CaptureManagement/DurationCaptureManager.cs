@@ -167,9 +167,9 @@ namespace Braveren.RenroTia.EditorComponents.Import.CaptureManagement
             }
 
             _stage = CaptureStage.Finishing;
+            _isRunning = false;
             // StateChanged is queued on the dispatcher, not raised on the worker thread.
             _dispatcher.BeginInvoke(new ThreadStart(() => { if (StateChanged != null) StateChanged(this, EventArgs.Empty); }));
-            _isRunning = false;
         }
 
         enum Direction
