@@ -562,14 +562,14 @@ namespace Braveren.RenroTia.EditorComponents.MovieEditorComponents
             ISource source = _clipModel.BaseClip.As<ISource>();
 
             var timelineModel = _clipModel.SequenceModel as TimelineModel;
-            // The sequence model is cast without a null check here, unlike the edit commands, so
-            // this needs a TimelineModel.
+            // The sequence model is cast without a null check here, unlike the edit commands:
+            // CanExecuteColorDelete lets the command run only on a TimelineModel.
             _seq = timelineModel.CommandSequence;
             EffectCollectionHandler.RemoveAllEffect(source, EffectUsage.Colors, _seq);
         }
         bool CanExecuteColorDelete(object parameter)
         {
-            return true;
+            return IsClipModelValid && ClipModel.SequenceModel is TimelineModel;
         }
 
         public ICommand PanoramaCopyCommand { get { return _panoramaCopyCommand; } }
