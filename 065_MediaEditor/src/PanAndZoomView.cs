@@ -21,6 +21,7 @@ namespace MediaEditor
         PanAndZoomControl                   _UserControl;
 
         PanAndZoomFullScreenWindow          _panAndZoomFullScreenWindow;
+        IView                               _fullScreenTransportView;
 
         private IModel _M_BaseCE;
         private IModel _M_Transport;
@@ -183,8 +184,10 @@ namespace MediaEditor
             // FullScreen and drops the reference.
             _panAndZoomFullScreenWindow.Closed += OnFullScreenWindowClosed;
             
-            // Initialize the transport controls.
-            ModelViewManager.GetView(mdl.TransportModel, new MvViewHint(MvExpertLevel.ExpertBeginner, "Inlay")).Initialize(default(MVCInfo));
+            // Initialize the transport controls; they are kept until the window closes.
+            _fullScreenTransportView = ModelViewManager.GetView(mdl.TransportModel, new MvViewHint(MvExpertLevel.ExpertBeginner, "Inlay"));
+            if (_fullScreenTransportView != null)
+                _fullScreenTransportView.Initialize(default(MVCInfo));
 
             _panAndZoomFullScreenWindow.DataContext = mdl;
             _panAndZoomFullScreenWindow.Show();
@@ -198,6 +201,11 @@ namespace MediaEditor
             // back at this view.
             _panAndZoomFullScreenWindow.Closed -= OnFullScreenWindowClosed;
             _panAndZoomFullScreenWindow = null;
+            if (_fullScreenTransportView != null)
+            {
+                _fullScreenTransportView.Shutdown();
+                _fullScreenTransportView = null;
+            }
         }
 
         #region FullScreenWindow
