@@ -542,8 +542,8 @@ namespace Braveren.CloudManager
                         else if (string.Compare(headerKey, "Content-Length", true) == 0)
                         {
                             // The configured Content-Length value is not used. It only switches on
-                            // setting ContentLength from the computed body size in UploadFile and
-                            // ProcessUploadMetadata.
+                            // setting ContentLength from the computed body size in
+                            // ProcessUploadMetadata; UploadFile always sets it.
                             _addContentLengthHeader = true;
                         }
                         else if (string.Compare(headerKey, "User-Agent", true) == 0)
@@ -633,10 +633,9 @@ namespace Braveren.CloudManager
             // Body size is the template text length plus the file size. For example, a template
             // ContentLength of 512 and a 1,048,576-byte file give 1,049,088.
             long totalLength = (long)req.ContentLength + fileInfo.Length;
-            if (_addContentLengthHeader == true)
-            {
-                _httpRequest.ContentLength = totalLength;
-            }
+            // A streamed body must state its length, so it is set whether or not the template
+            // lists Content-Length.
+            _httpRequest.ContentLength = totalLength;
             Trace.WriteLine("Upload content length = " + totalLength, "FileUploadProcess");
             string formData = req.BodyData;
             string uploadFileHeader = req.UploadFileHeader;

@@ -106,6 +106,54 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public void UploadWhoseTemplateListsNoContentLengthIsSentAndCompletes()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int received = -1;
+            Thread site = new Thread(() =>
+            {
+                using (Socket connection = listener.AcceptSocket())
+                using (StreamReader reader = new StreamReader(new NetworkStream(connection), System.Text.Encoding.ASCII))
+                {
+                    int length = 0;
+                    for (string line; !string.IsNullOrEmpty(line = reader.ReadLine()); )
+                    {
+                        if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                        {
+                            length = int.Parse(line.Substring(15).Trim());
+                        }
+                    }
+                    char[] body = new char[length];
+                    received = 0;
+                    for (int n; received < length && (n = reader.Read(body, received, length - received)) > 0; received += n)
+                    {
+                    }
+                    connection.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 201 Created\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                }
+            });
+            site.IsBackground = true;
+            site.Start();
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[1000]);
+            string transferData = "<ULProviderInfo><Upload><Provider>YouTube</Provider></Upload><UploadData><UploadURL>http://127.0.0.1:" + port +
+                "/upload</UploadURL><UploadFormData>form</UploadFormData></UploadData></ULProviderInfo>";
+            FileUploadProcess process = new FileUploadProcess(new[] { new FileTransferItem(file) }, transferData);
+            try
+            {
+                Assert.True(process.Execute());
+                Assert.Equal(FileTransferStatus.Complete, process.GetFileProgress(0).Status);
+                Assert.Equal(1004, received);
+            }
+            finally
+            {
+                listener.Stop();
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void UploadOfABlankPathEndsCancelledWithoutThrowing()
         {
             string transferData = "<ULProviderInfo><Upload><Provider>YouTube</Provider></Upload><UploadData><UploadURL>http://127.0.0.1:1/upload</UploadURL></UploadData></ULProviderInfo>";
