@@ -176,7 +176,9 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
 			catch {}
 		}
 		
-		public static void BackupLibrary(string path) 
+		// Returns false when the backup file could not be written, so the caller can tell the user
+		// that no backup exists.
+		public static bool BackupLibrary(string path) 
 		{
 			var queryDb = Braveren.AppFramework.PublicInterface.Get<IAssetDbQuery>();
 			var result = new XmlDocument();
@@ -234,8 +236,9 @@ namespace Braveren.RenroTia.EditorComponents.ControlPanelComponents
 					Directory.CreateDirectory(backupPath);
 				}
 				result.Save(path);
+				return true;
 			}
-			catch {}
+			catch { return false; }
 		}
 		
 		public static string GetAutoBackupFileName(string suffix)

@@ -35,7 +35,7 @@ namespace Tests.Library
 			_fixture.Db.AddSystemTag(SystemTagsClass.Collection, "Unused");
 
 			string backup = Path.Combine(folder, "saved", "library.xml");
-			PSBackupClass.BackupLibrary(backup);
+			Assert.True(PSBackupClass.BackupLibrary(backup));
 
 			XmlDocument xml = new XmlDocument();
 			xml.Load(backup);
@@ -49,6 +49,15 @@ namespace Tests.Library
 			XmlElement unused = entries.Single(e => e.InnerText == "Unused");
 			Assert.StartsWith(SystemTagsClass.Collection + "_", unused.Name);
 			Assert.True(unused.NextSibling == null || !((XmlElement)unused.NextSibling).Name.Contains("CurTagIndex"));
+		}
+
+		[Fact]
+		public void LibraryBackupThatCannotBeWrittenReportsFailure()
+		{
+			string notAFolder = Path.Combine(_fixture.DataFolder, "NotAFolder");
+			File.WriteAllText(notAFolder, string.Empty);
+
+			Assert.False(PSBackupClass.BackupLibrary(Path.Combine(notAFolder, "library.pslibrary")));
 		}
 
 		[Fact]
