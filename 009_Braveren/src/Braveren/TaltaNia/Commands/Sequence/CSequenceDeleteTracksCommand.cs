@@ -81,6 +81,14 @@ namespace Braveren.TaltaNia.Commands.Sequence
 		#region BaseCommand overrides
 
 		/// <summary>
+		/// The engine's edit that deletes the tracks; OnDoEditSequence hands its work on to it.
+		/// </summary>
+		public override unsafe bool OnCanDoEditSequence( SequenceHandle* iSequence )
+		{
+			return base.OnDoEditSequence( iSequence );
+		}
+
+		/// <summary>
 		/// The trace runs only when debug level 3 is active for category 345. The result is
 		/// whatever OnCanDoEditSequence returns for the same handle.
 		/// </summary>
