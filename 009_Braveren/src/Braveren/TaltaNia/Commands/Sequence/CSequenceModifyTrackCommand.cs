@@ -154,6 +154,14 @@ namespace Braveren.TaltaNia.Commands.Sequence
 
 		#region BaseCommand overrides
 
+		/// <summary>
+		/// The engine's edit that modifies the track; OnDoEditSequence hands its work on to it.
+		/// </summary>
+		public override unsafe bool OnCanDoEditSequence( SequenceHandle* iSequence )
+		{
+			return base.OnDoEditSequence( iSequence );
+		}
+
 		public override unsafe bool OnDoEditSequence( SequenceHandle* iSequence )
 		{
 			if ( ResDebug.Is_wPrintf_User_Level_Active( 345, 3u ) )
