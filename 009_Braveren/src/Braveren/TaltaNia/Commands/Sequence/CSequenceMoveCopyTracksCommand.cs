@@ -77,6 +77,14 @@ namespace Braveren.TaltaNia.Commands.Sequence
 
 		#region BaseCommand overrides
 
+		/// <summary>
+		/// The engine's edit that moves or copies the track; OnDoEditSequence hands its work on to it.
+		/// </summary>
+		public override unsafe bool OnCanDoEditSequence( SequenceHandle* iSequence )
+		{
+			return base.OnDoEditSequence( iSequence );
+		}
+
 		public override unsafe bool OnDoEditSequence( SequenceHandle* iSequence )
 		{
 			if ( ResDebug.Is_wPrintf_User_Level_Active( 345, 3u ) )
