@@ -28,7 +28,8 @@ namespace Tests.Commands
             new CommandSequence::Braveren.TaltaNia.Registration().Init();
             _registry = PublicInterface.Get<ICommandRegistry>();
             foreach (string name in new[] { "DeleteClipEffectCommand", "AddChapterMarkerCommand", "CDeleteEffectSceneCommand", "MultiCamTrackCommand", "NGE.CDVDDeleteItemsCommand",
-                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand", "Braveren.TaltaNia.Commands.SequenceAdjustFadeCommand", "CCloseDocumentCommand" })
+                "SequenceSpeedCommand", "SequenceTimeFreezeCommand", "SequenceDeleteTimeFreezeCommand", "Braveren.TaltaNia.Commands.SequenceAdjustFadeCommand", "CCloseDocumentCommand",
+                "Braveren.TaltaNia.Commands.Sequence.CSequenceDeleteTracksCommand", "Braveren.TaltaNia.Commands.Sequence.CSequenceModifyTrackCommand", "Braveren.TaltaNia.Commands.Sequence.CSequenceMoveCopyTracksCommand" })
                 _registry.RegisterCommandClass(typeof(NGID).Assembly.GetType(name, true));
             _sequence = PublicInterface.Get<ICommandSequenceManager>().CreateCommandSequence("NGEBase");
             _doc = ++_nextDoc;
@@ -80,6 +81,27 @@ namespace Tests.Commands
             _sequence.Execute(add);
 
             Assert.Equal(1u, _sequence.UndoCount);
+        }
+
+        [Fact]
+        public void TrackDeleteModifyAndMoveAreDone()
+        {
+            ISequenceDeleteTracksCommand delete = _registry.CreateCommand<ISequenceDeleteTracksCommand>();
+            delete.AddTrackIndex(1);
+            ISequenceModifyTrackCommand modify = _registry.CreateCommand<ISequenceModifyTrackCommand>();
+            modify.TrackIndex = 0;
+            modify.TrackName = "Voice";
+            ISequenceMoveCopyTracksCommand move = _registry.CreateCommand<ISequenceMoveCopyTracksCommand>();
+            move.Copy = false;
+            move.TrackIndex = 0;
+            move.TargetIndex = 1;
+            foreach (ICommand cmd in new ICommand[] { delete, modify, move })
+            {
+                ((ISequenceEditCommand)cmd).SetSequence(Id(1));
+                _sequence.Execute(cmd);
+                Assert.True(((ICommandControl)cmd).QuerySuccess());
+            }
+            Assert.Equal(3u, _sequence.UndoCount);
         }
 
         [Fact]
